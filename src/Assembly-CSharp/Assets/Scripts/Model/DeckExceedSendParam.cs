@@ -1,0 +1,5 @@
+public class DeckExceedSendParam
+{
+	public string ucId;
+	public int[] exceedTypes;
+}

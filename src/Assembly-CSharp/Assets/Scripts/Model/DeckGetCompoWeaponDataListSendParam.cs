@@ -1,0 +1,5 @@
+public class DeckGetCompoWeaponDataListSendParam
+{
+  // 武器のID
+  public int wId = (-1);
+}

@@ -1,0 +1,2953 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using UnityEngine;
+
+public class DamageData
+{
+	public enum Efficacy
+	{
+		Excellent,
+		Great,
+		Normal,
+		Bad
+	}
+
+	public enum WeakResistType
+	{
+		None,
+		Weak,
+		Resist
+	}
+
+	public class VictimInfo
+	{
+		public int victimID;
+
+		public int count;
+
+		public float height;
+
+		private int DAMAGE_EFFECT_COUNT_MAX = 100;
+
+		public VictimInfo()
+		{
+		}
+
+		public static DamageData.VictimInfo Create(StageObject owner)
+		{
+			return new DamageData.VictimInfo
+			{
+				victimID = owner.GetInstanceID(),
+				height = owner.Height
+			};
+		}
+
+		public static DamageData.VictimInfo Create(int ownerId)
+		{
+			return new DamageData.VictimInfo
+			{
+				victimID = ownerId
+			};
+		}
+
+		public void IncreaseCount()
+		{
+			this.count++;
+			if (this.count >= this.DAMAGE_EFFECT_COUNT_MAX)
+			{
+				this.count = 0;
+			}
+		}
+	}
+
+	public const int THRESHOLD_BLOCK_VALUE_EXCELLENT = -50;
+
+	public const int THRESHOLD_BLOCK_VALUE_GREAT = -10;
+
+	public const int THRESHOLD_BLOCK_VALUE_NORMAL = 20;
+
+	public const int THRESHOLD_BLOCK_VALUE_MONSTER = 30;
+
+	private const float lowDefenceCoeff = 2f;
+
+	private const float midDefenceCoeff = 3.5f;
+
+	private const float highDefenceCoeff = 5f;
+
+	private const float th1 = 130f;
+
+	private const float th2 = 200f;
+
+	public int shieldBreakEffectId = 1309;
+
+	private BlockType blockType = BlockType.BlockTypeNone;
+
+	public float StatusDamageAmpRate;
+
+	public BulletController bulletComponent;
+
+	private WeaponAttributeBlock defenderWeaponAttributeBlock;
+
+	private AttributeBlock defenderAttributeBlock;
+
+	private ElementInvalid elementInvalid;
+
+	private float weaponWeakPointKillerRate;
+
+	public DamageData.WeakResistType WeakResist;
+
+	private int? overwriteAttackerTeamId;
+
+	public int DamageValue
+	{
+		get;
+		set;
+	}
+
+	public Refer.ElementType Element
+	{
+		get;
+		private set;
+	}
+
+	public int ElementDamageValue
+	{
+		get;
+		set;
+	}
+
+	public int ShieldDamageValue
+	{
+		get;
+		set;
+	}
+
+	public int ElementAbsorptValue;
+
+	public int LimitDamageUpRate = -1;
+
+	public int LimitDamageValue;
+
+	public bool IsUpperLimit()
+	{
+		return this.LimitDamageUpRate >= 0;
+	}
+
+	public int HpRateDamageValue;
+
+	public bool IsHpRateDamage;
+
+	private int damageHpRate;
+
+	public Vector3 AttackerPosition
+	{
+		get;
+		set;
+	}
+
+	public StageObject Attacker
+	{
+		get;
+		private set;
+	}
+
+	public StageObject Defencer
+	{
+		get;
+		private set;
+	}
+
+	public int SkillId
+	{
+		get;
+		set;
+	}
+
+	public int DrainSkillId
+	{
+		get;
+		set;
+	}
+
+	public string HitObjName
+	{
+		get;
+		set;
+	}
+
+	public StageObject ReceivedDefencer
+	{
+		get;
+		set;
+	}
+
+	public DamageData.Efficacy HitEfficacy
+	{
+		get;
+		private set;
+	}
+
+	public int HitEffect
+	{
+		get;
+		set;
+	}
+
+	public int HitId
+	{
+		get;
+		private set;
+	}
+
+	public SoundManager.SE HitSE
+	{
+		get;
+		set;
+	}
+
+	public int GuardStgObjId
+	{
+		get;
+		set;
+	}
+
+	public bool IsCritical
+	{
+		get;
+		set;
+	}
+
+	public bool IsGuard
+	{
+		get;
+		set;
+	}
+
+	public bool IsShield
+	{
+		get;
+		set;
+	}
+
+	public bool IsJustGurd
+	{
+		get;
+		set;
+	}
+
+	public bool IsShieldBreak
+	{
+		get;
+		set;
+	}
+
+	public int ShieldValue
+	{
+		get;
+		set;
+	}
+
+	public int ShieldTotalDamage
+	{
+		get;
+		set;
+	}
+
+	public int ShieldLevel
+	{
+		get;
+		set;
+	}
+
+	public bool IsProjectileWeapon
+	{
+		get;
+		private set;
+	}
+
+	public bool IsBow
+	{
+		get;
+		private set;
+	}
+
+	public bool IsBackAttack
+	{
+		get;
+		private set;
+	}
+
+	public bool IsSlipDamage
+	{
+		get;
+		private set;
+	}
+
+	public bool IsDestruct
+	{
+		get;
+		set;
+	}
+
+	public bool IsInstantDeath
+	{
+		get;
+		set;
+	}
+
+	public bool IsForcedCutSpAdd
+	{
+		get;
+		set;
+	}
+
+	public bool IsBarrier
+	{
+		get;
+		set;
+	}
+
+	public bool IsIgnoreDamage
+	{
+		get;
+		set;
+	}
+
+	public bool IsLongRange
+	{
+		get;
+		set;
+	}
+
+	public bool IsAbsoluteDamage
+	{
+		get;
+		set;
+	}
+
+	public bool IsFixDamage
+	{
+		get;
+		set;
+	}
+
+	public bool IsFixDamageBarrier
+	{
+		get;
+		set;
+	}
+
+	public bool IsChanging
+	{
+		get;
+		set;
+	}
+
+	public bool IsDistanceAttenator
+	{
+		get;
+		set;
+	}
+
+	public bool IsParry
+	{
+		get;
+		set;
+	}
+
+	public bool IsInvalidNormalDamage
+	{
+		get;
+		set;
+	}
+
+	public bool IsRollOver
+	{
+		get;
+		set;
+	}
+
+	public bool IsBurning
+	{
+		get;
+		set;
+	}
+
+	public bool IsIgnoreDamageCut
+	{
+		get;
+		set;
+	}
+
+	public bool IsMuteHitSE
+	{
+		get;
+		set;
+	}
+
+	public DamageFontBase.ColorType FontColorType
+	{
+		get;
+		set;
+	}
+
+	public int HitNum
+	{
+		get;
+		set;
+	}
+
+	public float Distance
+	{
+		get;
+		set;
+	}
+
+	public int ChainCount
+	{
+		get;
+		set;
+	}
+
+	public Refer.WeaponAttribute AttackerWeaponAttribute
+	{
+		get;
+		private set;
+	}
+
+	public int AttackHitType
+	{
+		get;
+		set;
+	}
+
+	public int RaceKillerGroupId
+	{
+		get;
+		set;
+	}
+
+	public int RaceKillerSecondGroupId
+	{
+		get;
+		set;
+	}
+
+	public bool IsForceDamageEnemyKnockDownAttack
+	{
+		get;
+		set;
+	}
+
+	private int ElementAttack
+	{
+		get;
+		set;
+	}
+
+	public BlockType BlockType
+	{
+		get
+		{
+			return this.blockType;
+		}
+	}
+
+	public bool IsBlockTypePerfect
+	{
+		get
+		{
+			return this.blockType.Type == Refer.BlockType.Perfect;
+		}
+	}
+
+	public bool IsBlockTypeSqrt
+	{
+		get
+		{
+			return this.blockType.Type == Refer.BlockType.SquareRoot;
+		}
+	}
+
+	public float KillerBoostRate
+	{
+		get;
+		set;
+	}
+
+	public StageObject BadStatusDamageAttacker
+	{
+		get;
+		private set;
+	}
+
+	public DamageData()
+	{
+		this.DamageValue = 0;
+		this.AttackerPosition = Vector3.zero;
+		this.Attacker = null;
+		this.Defencer = null;
+		this.SkillId = -1;
+		this.DrainSkillId = -1;
+		this.HitObjName = string.Empty;
+		this.HitEfficacy = DamageData.Efficacy.Normal;
+		this.HitId = 0;
+		this.GuardStgObjId = -1;
+		this.IsCritical = false;
+		this.IsGuard = false;
+		this.IsShield = false;
+		this.IsJustGurd = false;
+		this.IsShieldBreak = false;
+		this.IsProjectileWeapon = false;
+		this.IsBow = false;
+		this.IsBackAttack = false;
+		this.IsDestruct = false;
+		this.IsInstantDeath = false;
+		this.IsForcedCutSpAdd = false;
+		this.IsBarrier = false;
+		this.IsIgnoreDamage = false;
+		this.IsLongRange = false;
+		this.IsChanging = false;
+		this.IsDistanceAttenator = false;
+		this.IsParry = false;
+		this.IsRollOver = false;
+		this.IsFixDamage = false;
+		this.IsFixDamageBarrier = false;
+		this.IsMuteHitSE = false;
+		this.IsBurning = false;
+		this.IsIgnoreDamageCut = false;
+		this.Element = Refer.ElementType.None;
+		this.ElementAttack = 0;
+		this.FontColorType = DamageFontBase.ColorType.ToEnemy;
+		this.HitNum = 0;
+		this.Distance = 0f;
+		this.ShieldValue = 0;
+		this.ShieldTotalDamage = 0;
+		this.ShieldLevel = 0;
+		this.RaceKillerGroupId = 0;
+		this.RaceKillerSecondGroupId = 0;
+		this.IsForceDamageEnemyKnockDownAttack = false;
+		this.ChainCount = 0;
+		this.blockType = BlockType.BlockTypeNone;
+		this.WeakResist = DamageData.WeakResistType.None;
+	}
+
+	public DamageData(StageObject attacker, int damageValue, int elementDamageValue)
+	{
+		this.Attacker = attacker;
+		this.DamageValue = damageValue;
+		this.ElementDamageValue = elementDamageValue;
+	}
+
+	public void SetAttacker(StageObject attacker)
+	{
+		this.Attacker = attacker;
+	}
+
+	private float CalcBaseDamage(float attackerBaseAttack, float defenderBaseDefense)
+	{
+		float num = attackerBaseAttack;
+		float num2 = defenderBaseDefense;
+		float num3 = 0f;
+		if (num2 < 130f)
+		{
+			num3 = num2 / 2f;
+		}
+		else
+		{
+			num3 += 65f;
+			num2 -= 130f;
+			if (num2 < 70f)
+			{
+				num3 += num2 / 3.5f;
+			}
+			else
+			{
+				num3 += 20f;
+				num2 -= 70f;
+				num3 += num2 / 5f;
+			}
+		}
+		if (this.IsCritical)
+		{
+			num3 /= 2f;
+		}
+		if (this.IsAttackerAdvancedJob())
+		{
+			return Mathf.Max(1f, num - num3 / 2f);
+		}
+		return Mathf.Max(1f, (num - num3) / 2f);
+	}
+
+	private bool CheckCriticalOccur(int hitValue, bool isBackAttack, float occurrenceUpRate = 0f)
+	{
+		float num = 0f;
+		num = this.CalculateCriticalOccurrenceRate(hitValue);
+		num += occurrenceUpRate;
+		if (isBackAttack)
+		{
+			num = 1f;
+		}
+		return !this.IsGuard && !this.IsBarrier && UnityEngine.Random.Range(0f, 1f) <= num;
+	}
+
+	private float CalculateCriticalOccurrenceRate(int hitValue)
+	{
+		return this.CalculateAccumuratedRate(hitValue, Singleton<GlobalDataManager>.I.m_Player.info.criticalHitThresholds, Singleton<GlobalDataManager>.I.m_Player.info.criticalOccurrenceCoefficients, Singleton<GlobalDataManager>.I.m_Player.info.criticalOccurrenceRange);
+	}
+
+	private float CalculateCriticalDamageUpRate(int hitValue)
+	{
+		return this.CalculateAccumuratedRate(hitValue, Singleton<GlobalDataManager>.I.m_Player.info.criticalHitThresholds, Singleton<GlobalDataManager>.I.m_Player.info.criticalDamageCoefficients, Singleton<GlobalDataManager>.I.m_Player.info.criticalDamageUpRange);
+	}
+
+	private float CalculateAccumuratedRate(int hitValue, List<int> thresholds, List<float> coefficients, UserInfoModel.CriticalRange range)
+	{
+		float num = 0f;
+		float num2 = 0f;
+		int num3 = hitValue;
+		for (int i = 0; i < thresholds.Count; i++)
+		{
+			int num4 = thresholds[i];
+			num2 = coefficients[i] * 0.001f;
+			if (num3 < num4)
+			{
+				num += (float)hitValue * num2;
+				break;
+			}
+			if (i > 0)
+			{
+				num4 -= thresholds[i - 1];
+			}
+			num += (float)num4 * num2;
+			hitValue -= num4;
+		}
+		return Mathf.Clamp(num, range.min, range.max);
+	}
+
+	private void SetupHitEfficacyWithSkill()
+	{
+		this.SetupHitEfficacy();
+		if (this.Attacker != null && this.Attacker.IsPenetrate(this.IsCritical) && this.Attacker.IsPenetrateWeaponRegist(this.IsCritical) && this.HitEfficacy == DamageData.Efficacy.Bad)
+		{
+			this.HitEfficacy = DamageData.Efficacy.Normal;
+		}
+	}
+
+	private void SetupHitEfficacy()
+	{
+		if (this.IsCritical)
+		{
+			this.HitEfficacy = DamageData.Efficacy.Excellent;
+		}
+		int guardValue = this.GetGuardValue(this.AttackerWeaponAttribute);
+		if (guardValue <= -50)
+		{
+			this.HitEfficacy = DamageData.Efficacy.Excellent;
+		}
+		else if (guardValue <= -10)
+		{
+			this.HitEfficacy = DamageData.Efficacy.Great;
+		}
+		else if (guardValue <= 20)
+		{
+			this.HitEfficacy = DamageData.Efficacy.Normal;
+		}
+		else
+		{
+			this.HitEfficacy = DamageData.Efficacy.Bad;
+		}
+	}
+
+	public bool IsElementalEffecive()
+	{
+		BlockTypeElement blockTypeElement = this.BlockType as BlockTypeElement;
+		return !(blockTypeElement == null) && blockTypeElement.IsEffective(this);
+	}
+
+	private int CalculateNormalDamage(AttackCollision.Attack attack, StageObject.Defence defense, AttackTable.HitData hitData, int? damageValue)
+	{
+		int num = 0;
+		if (this.IsGuard || this.IsBarrier || this.IsIgnoreDamage || defense.IsInvalidNormalDamage)
+		{
+			return 0;
+		}
+		Refer.ValueType? valueType = (hitData == null) ? null : new Refer.ValueType?((Refer.ValueType)hitData.type);
+		bool flag = false;
+		if (valueType != null && damageValue != null)
+		{
+			float rand = UnityEngine.Random.Range(0.95f, 1.05f);
+			Character character = defense.defencer as Character;
+			if (character != null && character.IsActiveDeadlyWeaponAtb(this.AttackerWeaponAttribute))
+			{
+				valueType = new Refer.ValueType?(Refer.ValueType.MaxHpRateFix);
+				damageValue = new int?(100);
+			}
+			else if (this.Attacker != null && this.Attacker.IsPenetrate(this.IsCritical))
+			{
+				valueType = new Refer.ValueType?(Refer.ValueType.DeffenseIgnore);
+			}
+			if (valueType != null)
+			{
+				switch (valueType.Value)
+				{
+				case Refer.ValueType.Rate:
+				case Refer.ValueType.Rate10:
+					num = this.CalcRateDamage(attack, defense, rand, damageValue.Value);
+					flag = true;
+					break;
+				case Refer.ValueType.Value:
+					num = damageValue.Value;
+					break;
+				case Refer.ValueType.DeffenseIgnore:
+				{
+					float num2 = this.CalcBaseDamage(attack.AttackValue, 0f);
+					if (this.Attacker != null && this.Attacker.IsPenetrateWeaponRegist(this.IsCritical))
+					{
+						float val = this.GetNormalDamageAttributeCorrection(defense);
+						val = Mathf.Max(val, 0f);
+						num = (int)(num2 * (1f + val) * rand);
+					}
+					else
+					{
+						num = (int)(num2 * (1f + this.GetNormalDamageAttributeCorrection(defense)) * rand);
+					}
+					num = (int)((float)num * (float)damageValue.Value / 100f);
+					flag = true;
+					break;
+				}
+				case Refer.ValueType.MaxHpRateFix:
+					num = this.CalcHpRateDamage(defense, false, damageValue.Value);
+					flag = true;
+					break;
+				case Refer.ValueType.NowHpRateFix:
+					num = this.CalcHpRateDamage(defense, true, damageValue.Value);
+					flag = true;
+					break;
+				case Refer.ValueType.AbsoluteHpRate:
+				{
+					bool flag2 = Singleton<StageManager>.IsValid() && Singleton<StageManager>.I.IsBossMap();
+					bool flag3 = Singleton<GlobalDataManager>.IsValid() && Singleton<GlobalDataManager>.I.m_Player != null && Singleton<GlobalDataManager>.I.m_Player.info != null && Singleton<GlobalDataManager>.I.m_Player.info.IsAbsoluteBossHit;
+					if (defense.defencer != null)
+					{
+						if (flag3 && !flag2)
+						{
+							num = this.CalcHpRateDamage(defense, true, hitData.value);
+						}
+						flag = true;
+					}
+					break;
+				}
+				case Refer.ValueType.AbsoluteHpRateOnce:
+					if (defense.defencer != null)
+					{
+						this.HpRateDamageValue = this.CalcHpRateDamage(defense, true, this.damageHpRate);
+						num = this.CalcRateDamage(attack, defense, rand, damageValue.Value);
+						flag = true;
+					}
+					break;
+				}
+			}
+			if (flag && num <= 0)
+			{
+				num = 1;
+			}
+		}
+		else
+		{
+			num = attack.AttackValue;
+		}
+		return num;
+	}
+
+	private int CalculateDamage(AttackCollision.Attack attack, StageObject.Defence defense, AttackTable.HitData hitData, int? damageValue, float damageUpRate, float criticalDamageUpRate)
+	{
+		if (this.IsFixDamage)
+		{
+			return hitData.value;
+		}
+		int num = 0;
+		num = this.CalculateNormalDamage(attack, defense, hitData, damageValue);
+		Refer.ValueType? valueType = (hitData == null) ? null : new Refer.ValueType?((Refer.ValueType)hitData.type);
+		if (this.IsUpperLimit())
+		{
+			this.LimitDamageValue = num + Util.Ftoi((float)num * (float)this.LimitDamageUpRate * 0.01f);
+		}
+		if (this.IsBlockTypePerfect)
+		{
+			return (!this.IsCritical) ? 1 : 2;
+		}
+		if (this.IsNotCorrection(attack, defense, valueType))
+		{
+			return num;
+		}
+		num += (int)((float)num * (attack.DamageUpRate + damageUpRate));
+		num += (int)((float)num * criticalDamageUpRate);
+		return num;
+	}
+
+	private bool IsNotCorrection(AttackCollision.Attack attack, StageObject.Defence defense, Refer.ValueType? damageValueType)
+	{
+		if (attack == null || defense == null || damageValueType == null)
+		{
+			return false;
+		}
+		if (damageValueType != null)
+		{
+			switch (damageValueType.Value)
+			{
+			case Refer.ValueType.MaxHpRateFix:
+			case Refer.ValueType.NowHpRateFix:
+			case Refer.ValueType.AbsoluteHpRateOnce:
+				return attack.TeamId == defense.defencer.TeamID;
+			case Refer.ValueType.AbsoluteHpRate:
+				return true;
+			}
+		}
+		return false;
+	}
+
+	private int CalcRateDamage(AttackCollision.Attack attack, StageObject.Defence defense, float rand, int damageValue)
+	{
+		int num = 0;
+		float num2 = this.CalcBaseDamage(attack.AttackValue, defense.DefenseValue);
+		num = Util.Ftoi(num2 * (1f + this.GetNormalDamageAttributeCorrection(defense)) * rand);
+		return Util.Ftoi((float)num * (float)damageValue / 100f);
+	}
+
+	private int CalcHpRateDamage(StageObject.Defence defense, bool currentHp, int damageValue)
+	{
+		int result = 0;
+		if (defense.defencer != null)
+		{
+			float num;
+			if (currentHp)
+			{
+				num = (float)defense.defencer.Hp;
+			}
+			else
+			{
+				num = (float)defense.defencer.MaxHp;
+			}
+			result = Mathf.CeilToInt(num * ((float)damageValue / 100f));
+		}
+		return result;
+	}
+
+	private long CalculateElementDamage(AttackCollision.Attack attack, StageObject.Defence defence)
+	{
+		if (this.IsIgnoreDamage || this.IsBlockTypePerfect)
+		{
+			return 0L;
+		}
+		if (this.IsFixDamage)
+		{
+			return (long)this.ElementAttack;
+		}
+		Character character = defence.defencer as Character;
+		float absorptRate = this.GetAbsorptRate(character);
+		if (absorptRate > 0f)
+		{
+			character.UpdateMonsterAdvice(MonsterAdvice.ConditionCategory.AbsorptElement, null);
+			return (long)this.ElementAttack;
+		}
+		long num = (long)this.ElementAttack * (long)this.GetDefenseElementAttributeCorrection(this.Element, defence) / 100L;
+		return num;
+	}
+
+	public float GetAbsorptRate(StageObject obj)
+	{
+		if (obj == null)
+		{
+			return 0f;
+		}
+		MonsterTable.Data monsterData = obj.GetMonsterData();
+		if (monsterData == null)
+		{
+			return 0f;
+		}
+		float result = 0f;
+		switch (this.Element)
+		{
+		case Refer.ElementType.Fire:
+			result = (float)monsterData.fireAbsorpt / 100f;
+			break;
+		case Refer.ElementType.Water:
+			result = (float)monsterData.waterAbsorpt / 100f;
+			break;
+		case Refer.ElementType.Thunder:
+			result = (float)monsterData.thunderAbsorpt / 100f;
+			break;
+		case Refer.ElementType.Dark:
+			result = (float)monsterData.blackAbsorpt / 100f;
+			break;
+		case Refer.ElementType.Light:
+			result = (float)monsterData.whiteAbsorpt / 100f;
+			break;
+		}
+		return result;
+	}
+
+	private int CulcBaseElementNormalAtk(Character i_chara, Refer.ElementType i_elmType, int elementVal)
+	{
+		int num = elementVal;
+		if (i_chara == null)
+		{
+			return num;
+		}
+		num = Util.Ftoi((float)num * i_chara.GetBaseElmNorAtkAddRate(i_elmType));
+		return num + i_chara.GetBaseElmNorAtkAddValue(i_elmType);
+	}
+
+	public void CalculateFinalDamage(ref int damageValue, ref int elementDamageValue)
+	{
+		if (!this.IsAttackerAdvancedJob())
+		{
+			if (this.IsBlockTypeSqrt)
+			{
+				damageValue = (int)Math.Pow((double)damageValue, Singleton<GlobalDataManager>.I.monsterMultiInfo);
+				elementDamageValue = (int)Math.Pow((double)elementDamageValue, Singleton<GlobalDataManager>.I.monsterMultiInfo);
+				this.DamageValue = damageValue;
+				this.ElementDamageValue = elementDamageValue;
+			}
+			if (this.IsFixDamageBarrier)
+			{
+				Character character = ((this.Defencer == null) ? this.ReceivedDefencer : this.Defencer) as Character;
+				if (character != null)
+				{
+					CharacterStatus status = character.GetStatus(Refer.Status.HpDamageBarrier);
+					if (status != null)
+					{
+						CharacterStatusHpDamageBarrier characterStatusHpDamageBarrier = status as CharacterStatusHpDamageBarrier;
+						characterStatusHpDamageBarrier.CalculateFinalDamage(ref damageValue, ref elementDamageValue);
+						this.DamageValue = damageValue;
+						this.ElementDamageValue = elementDamageValue;
+					}
+				}
+			}
+		}
+	}
+
+	public void SetupAdvancedJobDamage(AttackCollision.Attack attack, StageObject attacker, int skillId, StageObject.Defence defence, AttackTable.HitData hitData, bool isBackAttack, bool isSlipDamage, bool isForcedCutSpAdd, DamageFontBase.ColorType fontColorType = DamageFontBase.ColorType.ToEnemy, bool isDistanceAttenator = true)
+	{
+		this.SetParameter(attack, attacker, skillId, defence, hitData, isBackAttack, isSlipDamage, isForcedCutSpAdd, fontColorType, isDistanceAttenator);
+		Player player = attacker as Player;
+		SummonsMonster summonsMonster = attacker as SummonsMonster;
+		Character character = defence.defencer as Character;
+		bool flag = InGameUtility.IsAllUnitActionSkill(skillId);
+		bool isSkillID = false;
+		Refer.ValueType? a = null;
+		int? b = null;
+		float num = 0f;
+		float num2 = 0f;
+		float num3 = 0f;
+		if (hitData != null)
+		{
+			a = new Refer.ValueType?((Refer.ValueType)hitData.type);
+			b = new int?(hitData.value);
+			if (a == Refer.ValueType.NoDamageHit && a != null)
+			{
+				this.SetupNoDamageWithEffect();
+				return;
+			}
+			if (a == Refer.ValueType.AbsoluteHpRateOnce && a != null)
+			{
+				this.damageHpRate = hitData.rate;
+			}
+		}
+		if (hitData != null && player != null)
+		{
+			if (hitData.effect == 213)
+			{
+				CharacterStatus status = player.GetStatus((Refer.Status)hitData.num0);
+				if (status != null)
+				{
+					num += (float)hitData.Num1 / 100f;
+				}
+			}
+			isSkillID = player.IsActionSkill(skillId);
+			if (isSkillID)
+			{
+				this.AttackerWeaponAttribute = this.GetActionWeaponAttribute(hitData.attribute, player.EquipWeapon.WeaponAttribute);
+				this.Element = player.GetElement(hitData, true);
+				this.ElementAttack = player.GetElementAttack(hitData, true);
+				if (this.CanAddBuffRate(player, hitData, defence) && !flag)
+				{
+					this.ElementAttack += this.GetElemetAttackForActionSkillValue((int)this.Element, player);
+					num2 += player.GetActionSkillUpRate(this.SkillId);
+					num2 += player.GetActionSkillCategoryElementAtkBuffRate(this.SkillId);
+					num2 += attack.GetActionUpRate();
+					num2 += this.GetElemetAttackForActionSkillRate((int)this.Element, player, defence, this.IsCritical, hitData, attack);
+					num += player.GetActionSkillUpRate(this.SkillId);
+					num += player.GetActionSkillCategoryAtkBuffRate(this.SkillId);
+					num += attack.SkillDamageUpRate;
+					num += player.ActionSkillDamageRate;
+					if (this.IsCritical)
+					{
+						num3 += player.CriticalActionDamageUpRate + player.BuffParams.addParam.criticalDamageUpRate;
+						if (attack.IsEnableChargeParamUp())
+						{
+							num3 += player.GetParameterRateChargeParamUp(Refer.PassiveSkillParameterUpCategory.CriticaldamageUp);
+						}
+					}
+				}
+			}
+			else if (InGameUtility.IsAdventureSkill(skillId) || player.IsSpecialActionAreaEffect)
+			{
+				this.Element = (Refer.ElementType)hitData.elem;
+				this.ElementAttack = hitData.elemAtk;
+			}
+			else
+			{
+				this.AttackerWeaponAttribute = this.GetActionWeaponAttribute(hitData.attribute, player.EquipWeapon.WeaponAttribute);
+				this.Element = player.GetElement(hitData, 0 != hitData.elem);
+				this.ElementAttack = player.GetElementAttack(hitData, 0 != hitData.elem);
+				this.ElementAttack += this.GetElemetAttackForNormalValue((int)this.Element, player);
+				this.ElementAttack += player.GetBaseElmNorAtkAddValue(this.Element);
+				float[] townAddElmAtkRate = player.unit.GetTownAddElmAtkRate();
+				num2 += player.GetBaseElmNorAtkAddRate(this.Element) - 1f;
+				num2 += this.GetElemetAttackForNormalRate((int)this.Element, player, defence, this.IsCritical, hitData, attack);
+				if (InGameUtility.IsNormalAttack(skillId))
+				{
+					num += player.AttackNormalDamageUpRate;
+				}
+				num += player.AttackDamageUpRate;
+				num += attack.RejectBurstDamageUpRate;
+				if (player.IsJustDodgeAttack(skillId))
+				{
+					num += player.GetStatusUpRate(Refer.Status.CounterAttackBuff) + player.CounterAttackDamageUpRate;
+				}
+				int specialAttackSkillIndex = player.GetSpecialAttackSkillIndex(skillId);
+				num += player.GetSpecialActionDamageUpRate(specialAttackSkillIndex);
+				CharacterStatusShowEnemyRegist characterStatusShowEnemyRegist = player.GetStatus(Refer.Status.ShowEnemyRegist) as CharacterStatusShowEnemyRegist;
+				if (defence.defencer != null && characterStatusShowEnemyRegist != null && ((character != null && characterStatusShowEnemyRegist.IsShowEnemyRegist()) || (player.TargetObject != null && Singleton<StageManager>.I.GetStageObjectId(player.TargetObject) == Singleton<StageManager>.I.GetStageObjectId(defence.defencer))))
+				{
+					characterStatusShowEnemyRegist.SetShowRegistChara(character, defence);
+				}
+				if (this.IsCritical)
+				{
+					num3 += player.CriticalNormalDamageUpRate + player.BuffParams.addParam.criticalDamageUpRate;
+					if (attack.IsEnableChargeParamUp())
+					{
+						num3 += player.GetParameterRateChargeParamUp(Refer.PassiveSkillParameterUpCategory.CriticaldamageUp);
+					}
+				}
+			}
+			num += this.GetDamageUpRateWithSkillEffect(hitData, attack, player);
+			if (attack.SimultaneousAtkNum > 1)
+			{
+				float simultaneousAtkDamageRate = this.GetSimultaneousAtkDamageRate(attack, hitData);
+				num += simultaneousAtkDamageRate;
+				num2 += simultaneousAtkDamageRate;
+			}
+			if (this.IsBackAttack)
+			{
+				num += player.BackAttackDamageUpRate;
+			}
+			if (character != null)
+			{
+				num += this.CalculateRaceKillerDamageAddRate(character);
+				this.SetPreStatusDamageAmp(character, hitData);
+				num += this.StatusDamageAmpRate;
+				num += this.GetLvGapDamageUpRate(character);
+				num += this.GetDistanceAmplificationSkillCorrection();
+			}
+			if (this.IsCritical && Singleton<GlobalDataManager>.I.m_Player.info.isNewHitSpecification && !player.IsEnemy())
+			{
+				num3 += this.CalculateCriticalDamageUpRate(attack.HitValue);
+			}
+		}
+		else if (hitData != null && attacker.IsUsing)
+		{
+			if (hitData.effect == 213)
+			{
+				CharacterStatus status2 = summonsMonster.GetStatus((Refer.Status)hitData.num0);
+				if (status2 != null)
+				{
+					num += (float)hitData.Num1 / 100f;
+				}
+			}
+			this.Element = (Refer.ElementType)hitData.elem;
+			this.ElementAttack = hitData.elemAtk;
+			this.ElementAttack += summonsMonster.GetBaseElmNorAtkAddValue(this.Element);
+			num2 += summonsMonster.GetBaseElmNorAtkAddRate(this.Element) - 1f;
+			num2 += Singleton<InGameManager>.I.terrainEffectData.GetElementUpRate(this.Element);
+		}
+		this.SetupHitEfficacyWithSkill();
+		this.SetupHitEffect();
+		this.SetupWeakResist(character);
+		if (!flag)
+		{
+			num += attack.GetActionUpRate();
+			num += this.GetDamageUpRate(hitData, player, character, isSkillID, attack);
+		}
+		num += attack.DamageUpRate;
+		long num4 = 0L;
+		long num5 = 0L;
+		num4 = (long)this.CalculateNormalDamage(attack, defence, hitData, b);
+		num5 = this.CalculateElementDamage(attack, defence);
+		if (this.IsUpperLimit())
+		{
+			long num6 = num4 + num4 * (long)this.LimitDamageUpRate / 100L;
+			if (num6 > 2147483647L)
+			{
+				num6 = 2147483647L;
+			}
+			this.LimitDamageValue = (int)num6;
+		}
+		if (!this.IsNotCorrection(attack, defence, a))
+		{
+			UserInfoModel.Param.AdvancedJobCalcInfo advancedJobCalcInfo = Singleton<GlobalDataManager>.I.m_Player.info.advancedJobCalcInfo;
+			if (!this.IsInvalidNormalDamage)
+			{
+				num4 += num4 * (long)Util.Ftoi(num * 10000f) / 10000L;
+				num4 += num4 * (long)Util.Ftoi(num3 * 10000f) / 10000L;
+				if (attack.DivergenceNum > 1)
+				{
+					num4 = this.DivergenceDamageValue(num4, attack.DivergenceNum);
+				}
+				num4 = num4 * (long)advancedJobCalcInfo.damageRate / 100L;
+			}
+			num5 += num5 * (long)Util.Ftoi(num2 * 10000f) / 10000L;
+			if (attack.DivergenceNum > 1)
+			{
+				num5 = this.DivergenceDamageValue(num5, attack.DivergenceNum);
+			}
+			num5 = num5 * (long)advancedJobCalcInfo.elementDamageRate / 100L;
+		}
+		if (this.IsBlockTypePerfect)
+		{
+			num4 = (long)((!this.IsCritical) ? 1 : 2);
+			num5 = 0L;
+		}
+		if (defence.defencer != null)
+		{
+			num4 = num4 * (long)Util.Ftoi(defence.defencer.ReceiveDamageUpRate() * 10000f) / 10000L;
+		}
+		if (this.IsBlockTypeSqrt)
+		{
+			num4 = (long)Math.Pow((double)num4, Singleton<GlobalDataManager>.I.monsterMultiInfo);
+			num5 = (long)Math.Pow((double)num5, Singleton<GlobalDataManager>.I.monsterMultiInfo);
+		}
+		if (this.IsFixDamageBarrier)
+		{
+			Character character2 = ((this.Defencer == null) ? this.ReceivedDefencer : this.Defencer) as Character;
+			if (character2 != null)
+			{
+				CharacterStatus status3 = character2.GetStatus(Refer.Status.HpDamageBarrier);
+				if (status3 != null)
+				{
+					CharacterStatusHpDamageBarrier characterStatusHpDamageBarrier = status3 as CharacterStatusHpDamageBarrier;
+					characterStatusHpDamageBarrier.CalculateFinalDamage(ref num4, ref num5);
+				}
+			}
+		}
+		if (this.IsFixDamage)
+		{
+			this.DamageValue = hitData.value;
+			this.ElementDamageValue = this.ElementAttack;
+		}
+		if (num4 < 2147483647L)
+		{
+			this.DamageValue = (int)num4;
+		}
+		else
+		{
+			this.DamageValue = int.MaxValue;
+		}
+		if (num5 < 2147483647L)
+		{
+			this.ElementDamageValue = (int)num5;
+		}
+		else
+		{
+			this.ElementDamageValue = int.MaxValue;
+		}
+	}
+
+	private void SetParameter(AttackCollision.Attack attack, StageObject attacker, int skillId, StageObject.Defence defence, AttackTable.HitData hitData, bool isBackAttack, bool isSlipDamage, bool isForcedCutSpAdd, DamageFontBase.ColorType fontColorType = DamageFontBase.ColorType.ToEnemy, bool isDistanceAttenator = true)
+	{
+		this.Attacker = attacker;
+		this.Defencer = defence.defencer;
+		this.SkillId = skillId;
+		this.defenderWeaponAttributeBlock = defence.WeaponAttributeBlock;
+		this.defenderAttributeBlock = defence.AttributeBlock;
+		this.elementInvalid = defence.ElementInvalid;
+		this.FontColorType = fontColorType;
+		this.IsBackAttack = isBackAttack;
+		this.IsSlipDamage = isSlipDamage;
+		this.IsForcedCutSpAdd = isForcedCutSpAdd;
+		this.IsProjectileWeapon = attack.IsFlying;
+		this.IsIgnoreDamage = attack.IsIgnoreDamage;
+		this.IsInvalidNormalDamage = defence.IsInvalidNormalDamage;
+		Character attackerCharacter = attacker as Character;
+		Player player = attacker as Player;
+		Character character = this.Defencer as Character;
+		if (attack.DefaultHitValue > 0)
+		{
+			attack.HitValue = attack.DefaultHitValue;
+		}
+		attack.DefaultHitValue = attack.HitValue;
+		this.SetupActionEffect(hitData);
+		ActionSkillTable.Data actionSkillTableData = Util.GetActionSkillTableData(skillId);
+		if (actionSkillTableData != null)
+		{
+			this.LimitDamageUpRate = actionSkillTableData.limitDamageUpRate;
+		}
+		if (player != null)
+		{
+			if (attack.IsEnableChargeParamUp())
+			{
+				float parameterRateChargeParamUp = player.GetParameterRateChargeParamUp(Refer.PassiveSkillParameterUpCategory.HitUp);
+				if (parameterRateChargeParamUp > 0f)
+				{
+					attack.HitValue = player.GetCalcLimitRateAdjustParam(Refer.PassiveSkillParameterUpCategory.HitUp, attack.HitValue, parameterRateChargeParamUp);
+				}
+			}
+			if (player.unit != null)
+			{
+				attack.HitValue += (int)player.unit.ExtraParam.hit;
+			}
+			this.KillerBoostRate += player.KillerBoostRate;
+			if (hitData != null && hitData.effect == 168)
+			{
+				this.ChainCount = player.ChainCount;
+			}
+			if (player.IsUsing && null != attackerCharacter.SummonsOwner)
+			{
+				this.IsChanging = player.SummonsOwner.IsChangingChanger();
+			}
+			else
+			{
+				this.IsChanging = player.IsChangingChanger();
+			}
+			if (player.EquipWeapon.type == Refer.WeaponType.Bow)
+			{
+				this.IsBow = true;
+			}
+			if (player.HasInstantDeath)
+			{
+				float num = UnityEngine.Random.Range(0f, 1f);
+				if (num < player.InstantDeathRate)
+				{
+					this.IsInstantDeath = true;
+				}
+			}
+			CharacterStatusRaceKillerAdd characterStatusRaceKillerAdd = player.GetStatus(Refer.Status.RaceKillerAdd) as CharacterStatusRaceKillerAdd;
+			if (characterStatusRaceKillerAdd != null)
+			{
+				this.RaceKillerGroupId = characterStatusRaceKillerAdd.GroupId;
+			}
+			CharacterStatusMultiBuff characterStatusMultiBuff = player.GetStatus(Refer.Status.MultiBuff) as CharacterStatusMultiBuff;
+			if (characterStatusMultiBuff != null)
+			{
+				CharacterStatusRaceKillerAdd characterStatusRaceKillerAdd2 = characterStatusMultiBuff.GetStatus(Refer.Status.RaceKillerAdd) as CharacterStatusRaceKillerAdd;
+				if (characterStatusRaceKillerAdd2 != null)
+				{
+					this.RaceKillerSecondGroupId = characterStatusRaceKillerAdd2.GroupId;
+				}
+			}
+		}
+		if (hitData != null)
+		{
+			this.HitId = hitData.orderId;
+			this.IsLongRange = hitData.IsLongRange;
+			this.IsDestruct = (hitData.effect == 33);
+			if (this.IsDestruct || hitData.type == 6)
+			{
+				this.IsCritical = false;
+			}
+			this.IsFixDamage = (hitData.type == 8);
+			this.DrainSkillId = -1;
+			if (hitData.effect == 24 || hitData.effect == 25 || hitData.effect == 267 || hitData.effect == 268 || hitData.effect == 96 || hitData.effect == 97 || hitData.effect == 232 || hitData.effect == 233)
+			{
+				if (attackerCharacter != null && !attackerCharacter.IsActionSkill(skillId))
+				{
+					int num2 = Player.STAND_STATUS.Length;
+					for (int i = 0; i < num2; i++)
+					{
+						if (player != null)
+						{
+							CharacterStatusShadowCloneStand characterStatusShadowCloneStand = player.GetStatus(Player.STAND_STATUS[i]) as CharacterStatusShadowCloneStand;
+							if (characterStatusShadowCloneStand != null)
+							{
+								this.DrainSkillId = characterStatusShadowCloneStand.GetActionSkillId();
+								break;
+							}
+						}
+					}
+				}
+			}
+		}
+		if (null != attacker && null != this.Defencer)
+		{
+			this.Distance = Vector3.Distance(attacker.myTransform.position, this.Defencer.myTransform.position);
+			this.IsDistanceAttenator = isDistanceAttenator;
+		}
+		else
+		{
+			this.Distance = 0f;
+			this.IsDistanceAttenator = false;
+		}
+		if (character != null)
+		{
+			this.blockType = character.blockType;
+		}
+		if (!this.IsSlipDamage && !defence.IsInvalidCritical)
+		{
+			bool flag = defence.IsDeterminedCritical;
+			if (player != null)
+			{
+				for (int j = 0; j < player.passiveSkillStatusRateConditions.Count; j++)
+				{
+					PassiveSkillStatusRateCondition passiveSkillStatusRateCondition = player.passiveSkillStatusRateConditions[j];
+					if (passiveSkillStatusRateCondition.IsEffective(player))
+					{
+						bool[] allAttackCritical = passiveSkillStatusRateCondition.allAttackCritical;
+						if (allAttackCritical[0])
+						{
+							flag = true;
+						}
+						else if (InGameUtility.IsActionSkill(this.SkillId))
+						{
+							flag |= allAttackCritical[2];
+						}
+						else
+						{
+							flag |= allAttackCritical[1];
+						}
+					}
+				}
+			}
+			if (flag)
+			{
+				this.IsCritical = true;
+			}
+			else if (hitData != null && (hitData.effect == 113 || hitData.effect == 198))
+			{
+				this.IsCritical = true;
+			}
+			else
+			{
+				float criticalOccurrenceRate = 0f;
+				if (player != null)
+				{
+					criticalOccurrenceRate = player.CriticalOccurrenceUpRate + player.BuffParams.addParam.criticalOccurrenceUpRate;
+				}
+				this.IsCritical = this.CheckCriticalOccur(attack.HitValue, isBackAttack, criticalOccurrenceRate);
+			}
+		}
+	}
+
+	private void SetupWeakResist(Character defenceCharacter)
+	{
+		if (defenceCharacter == null)
+		{
+			return;
+		}
+		if (this.Attacker != Singleton<CharacterManager>.I.myChara)
+		{
+			return;
+		}
+		if (!Singleton<GlobalDataManager>.IsValid() || !Singleton<GlobalDataManager>.I.m_Config.isVisibleWeakResist)
+		{
+			return;
+		}
+		if (!defenceCharacter.IsVisibleWeakResist(this.Attacker))
+		{
+			return;
+		}
+		defenceCharacter.SetRecentAttacker(this.Attacker);
+		int weakResistThreshold = defenceCharacter.GetWeakResistThreshold();
+		int num = weakResistThreshold;
+		int num2 = (weakResistThreshold != 0) ? weakResistThreshold : 30;
+		int guardValue = this.GetGuardValue(this.AttackerWeaponAttribute);
+		if (guardValue < num)
+		{
+			this.WeakResist = DamageData.WeakResistType.Weak;
+		}
+		else if (guardValue > num2)
+		{
+			this.WeakResist = DamageData.WeakResistType.Resist;
+		}
+	}
+
+	public float CalculateRaceKillerDamageAddRate(Character defenceCharacter)
+	{
+		Player player = this.Attacker as Player;
+		if (player == null || player.EquipWeapon == null)
+		{
+			return 0f;
+		}
+		if (!defenceCharacter.Races.Any((int r) => r > 0))
+		{
+			return 0f;
+		}
+		float num = 0f;
+		AttackTable.HitData hitData = this.GetHitData(0);
+		if (hitData != null && DamageData.IsAddRaceKillerAS(player, hitData, defenceCharacter.defence))
+		{
+			num += player.GetRaceKillerRateAS(defenceCharacter.Races, (int)hitData.Num0);
+		}
+		num += player.GetRaceKillerRatePS(defenceCharacter.Races);
+		num += player.GetRaceKillerRateAdd(defenceCharacter.Races, this.RaceKillerGroupId);
+		num += player.GetRaceKillerRateAdd(defenceCharacter.Races, this.RaceKillerSecondGroupId);
+		if (this.KillerBoostRate > 0f && num > 0f)
+		{
+			num += this.KillerBoostRate;
+		}
+		return num;
+	}
+
+	public void SetPreStatusDamageAmp(Character defenceCharacter, AttackTable.HitData hitData)
+	{
+		if (this.IsDestruct)
+		{
+			return;
+		}
+		if (this.IsBlockTypePerfect)
+		{
+			return;
+		}
+		float num = 0f;
+		float sleep = Singleton<GlobalDataManager>.I.m_Player.info.badstatusDamageUp.sleep;
+		float freeze = Singleton<GlobalDataManager>.I.m_Player.info.badstatusDamageUp.freeze;
+		float stickiness = Singleton<GlobalDataManager>.I.m_Player.info.badstatusDamageUp.stickiness;
+		if (defenceCharacter.GetStatus(Refer.Status.Sleep) != null || defenceCharacter.GetStatus(Refer.Status.SuperiorSleep))
+		{
+			num += sleep;
+		}
+		CharacterStatus characterStatus = null;
+		if (this.Attacker != null)
+		{
+			Player player = this.Attacker as Player;
+			if (player != null)
+			{
+				if (defenceCharacter.GetStatus(Refer.Status.Freeze) != null || defenceCharacter.GetStatus(Refer.Status.DevilFreeze) != null)
+				{
+					if (this.AttackerWeaponAttribute == Refer.WeaponAttribute.Beat)
+					{
+						num += freeze;
+					}
+				}
+				if (defenceCharacter.GetStatus(Refer.Status.Stickiness) != null && Singleton<InGameManager>.I.IsEnemy(defenceCharacter) && !InGameUtility.IsActionSkill(this.SkillId) && !InGameUtility.IsAdventureSkill(this.SkillId))
+				{
+					num += stickiness;
+				}
+				characterStatus = player.GetStatus(Refer.Status.StatusKillerAdd);
+			}
+			float num2 = num;
+			if (this.Attacker.HasBadStatusKiller || hitData.effect == 136 || hitData.effect == 237 || characterStatus != null)
+			{
+				int num3 = 290;
+				bool flag = false;
+				bool flag2 = false;
+				CharacterStatus[] statusList = defenceCharacter.GetStatusList();
+				for (int i = 1; i < num3; i++)
+				{
+					if (statusList[i] != null)
+					{
+						if (this.Attacker.HasBadStatusKiller)
+						{
+							if (!flag && Character.CheckCharacterBadStates((Refer.Status)i))
+							{
+								num += this.Attacker.GetBadStatusKillerAmp(0);
+								flag = true;
+							}
+							num += this.Attacker.GetBadStatusKillerAmp(i);
+						}
+						if (characterStatus != null)
+						{
+							CharacterStatusStatusKillerAdd characterStatusStatusKillerAdd = characterStatus as CharacterStatusStatusKillerAdd;
+							if (characterStatusStatusKillerAdd != null && i == characterStatusStatusKillerAdd.TargetStatusId)
+							{
+								num += characterStatusStatusKillerAdd.GetRate();
+							}
+						}
+						if (hitData.effect == 136 || hitData.effect == 237)
+						{
+							switch (hitData.num1)
+							{
+							case -7:
+								if (!flag2 && statusList[i].IsDebuff())
+								{
+									num += (float)hitData.num0 * 0.01f;
+									flag2 = true;
+								}
+								break;
+							case -6:
+								if (!flag2 && statusList[i].IsRule())
+								{
+									num += (float)hitData.num0 * 0.01f;
+									flag2 = true;
+								}
+								break;
+							case -5:
+								if (!flag2 && Character.CheckCharacterBadStates((Refer.Status)i) && statusList[i].IsBad())
+								{
+									num += (float)hitData.num0 * 0.01f;
+									flag2 = true;
+								}
+								break;
+							case -4:
+								if (!flag2 && !statusList[i].IsBad() && !statusList[i].IsRule() && !statusList[i].IsDebuff())
+								{
+									num += (float)hitData.num0 * 0.01f;
+									flag2 = true;
+								}
+								break;
+							case -3:
+								if (!flag2 && statusList[i].IsBad())
+								{
+									num += (float)hitData.num0 * 0.01f;
+									flag2 = true;
+								}
+								break;
+							case -2:
+								if (!flag2)
+								{
+									num += (float)hitData.num0 * 0.01f;
+									flag2 = true;
+								}
+								break;
+							default:
+								if (i == hitData.num1 || i == hitData.num2)
+								{
+									num += (float)hitData.num0 * 0.01f;
+								}
+								break;
+							}
+						}
+					}
+				}
+			}
+			if (this.KillerBoostRate > 0f && num > num2)
+			{
+				num += this.KillerBoostRate;
+			}
+		}
+		this.StatusDamageAmpRate = num;
+	}
+
+	public float GetLvGapDamageUpRate(Character defenceCharacter)
+	{
+		float num = 0f;
+		if (this.IsDestruct)
+		{
+			return 0f;
+		}
+		if (this.IsBlockTypePerfect)
+		{
+			return 0f;
+		}
+		if (this.Attacker != null)
+		{
+			float num2 = this.CalculateDamageUpLvGapAddRate(defenceCharacter);
+			num += num2;
+		}
+		return num;
+	}
+
+	public float CalculateDamageUpLvGapAddRate(Character defenceCharacter)
+	{
+		float num = 0f;
+		int num2 = -1;
+		int num3 = -1;
+		AttackTable.HitData hitData = this.GetHitData(0);
+		Refer.Status status = Refer.Status.None;
+		if (hitData != null)
+		{
+			status = (Refer.Status)hitData.effect;
+		}
+		List<PassiveSkill.ParamUpLvGap> list = null;
+		Player player = this.Attacker as Player;
+		if (player != null)
+		{
+			list = player.GetPsParamUpLvGaps;
+		}
+		if (status != Refer.Status.DamageUpLvGap && (list == null || list.Count == 0))
+		{
+			return 0f;
+		}
+		if (player != null)
+		{
+			num2 = player.unit.Level;
+		}
+		else
+		{
+			Monster monster = this.Attacker as Monster;
+			if (monster != null)
+			{
+				num2 = (int)monster.stageEnemyData.param.level;
+			}
+		}
+		Player player2 = defenceCharacter as Player;
+		if (player2 != null)
+		{
+			num3 = player2.unit.Level;
+		}
+		else
+		{
+			Monster monster2 = defenceCharacter as Monster;
+			if (monster2 != null)
+			{
+				num3 = (int)monster2.stageEnemyData.param.level;
+			}
+		}
+		if (num2 > 0 && num3 > 0)
+		{
+			int lvGap = num3 - num2;
+			if (player != null && list != null && list.Count > 0)
+			{
+				for (int i = list.Count - 1; i >= 0; i--)
+				{
+					num += this.CalcDamageUpLvGapRate(lvGap, list[i].hiDamageRate, list[i].lowDamageRate, list[i].limitRate);
+				}
+			}
+			if (status == Refer.Status.DamageUpLvGap)
+			{
+				num += this.CalcDamageUpLvGapRate(lvGap, (float)hitData.num0 * 0.001f, (float)hitData.num1 * 0.001f, (float)hitData.num2 * 0.001f);
+			}
+		}
+		return num;
+	}
+
+	private float CalcDamageUpLvGapRate(int lvGap, float hi, float low, float max)
+	{
+		float num = 0f;
+		if (lvGap > 0)
+		{
+			num += (float)lvGap * hi;
+		}
+		if (lvGap < 0)
+		{
+			num += (float)(-(float)lvGap) * low;
+		}
+		if (num > max)
+		{
+			num = max;
+		}
+		if (num < -max)
+		{
+			num = -max;
+		}
+		return num;
+	}
+
+	public float GetDistanceAmplificationSkillCorrection()
+	{
+		float num = 0f;
+		Player player = this.Attacker as Player;
+		if (player != null)
+		{
+			if (player.EquipWeapon != null && player.IsDistanceAmplificationSkill())
+			{
+				if (this.SkillId == -1)
+				{
+					return 0f;
+				}
+				List<PassiveSkill.DistanceAmplificationInfo> distanceAmplificationInfos = player.GetDistanceAmplificationInfos();
+				bool flag = player.IsActionSkill(this.SkillId);
+				float distance = this.Distance;
+				using (List<PassiveSkill.DistanceAmplificationInfo>.Enumerator enumerator = distanceAmplificationInfos.GetEnumerator())
+				{
+					while (enumerator.MoveNext())
+					{
+						PassiveSkill.DistanceAmplificationInfo current = enumerator.Current;
+						if ((!flag && current.mode == 0) || ((flag && current.mode == 1) || current.mode == 2))
+						{
+							num += Math.Min(current.maxAmplification, current.amplification * distance);
+						}
+					}
+				}
+			}
+			AttackTable.HitData hitData = this.GetHitData(0);
+			if (hitData != null)
+			{
+				Refer.Status effect = (Refer.Status)hitData.effect;
+				if (effect == Refer.Status.DistanceAmplificationFar || effect == Refer.Status.DistanceAmplificationNear)
+				{
+					float num2 = (float)hitData.Num0 / 100f;
+					float num3 = (float)hitData.Num1;
+					float num4 = (float)hitData.Num2;
+					bool flag2 = hitData.effect == 142;
+					float num5 = this.Distance;
+					num5 = Mathf.Max(num5 - num3, 0f);
+					num4 = Mathf.Max(num4 - num3, 1f);
+					float num6 = Mathf.Clamp01(num5 / num4);
+					num6 = num2 * ((!flag2) ? num6 : (1f - num6));
+					num += num6;
+				}
+			}
+		}
+		return num;
+	}
+
+	private float GetSimultaneousAtkDamageRate(AttackCollision.Attack attack, AttackTable.HitData hitData)
+	{
+		int num = attack.SimultaneousAtkNum;
+		if (num < 1)
+		{
+			return 0f;
+		}
+		if (num >= hitData.num1)
+		{
+			num = hitData.num1;
+		}
+		float num2 = (float)hitData.num0 * 0.01f * (float)num;
+		return num2 - 1f;
+	}
+
+	public void Setup(AttackCollision.Attack attack, StageObject attacker, int skillId, StageObject.Defence defence, AttackTable.HitData hitData, bool isBackAttack, bool isSlipDamage, bool isForcedCutSpAdd, DamageFontBase.ColorType fontColorType = DamageFontBase.ColorType.ToEnemy, bool isDistanceAttenator = true, StageObject badStatusDamageAttacker = null)
+	{
+		this.BadStatusDamageAttacker = badStatusDamageAttacker;
+		if (attacker != null && attacker.IsAdvancedJob() && !this.IsSlipDamage)
+		{
+			this.SetupAdvancedJobDamage(attack, attacker, skillId, defence, hitData, isBackAttack, isSlipDamage, isForcedCutSpAdd, fontColorType, isDistanceAttenator);
+			return;
+		}
+		this.SetParameter(attack, attacker, skillId, defence, hitData, isBackAttack, isSlipDamage, isForcedCutSpAdd, fontColorType, isDistanceAttenator);
+		Character character = this.Defencer as Character;
+		Refer.ValueType? valueType = null;
+		int? num = null;
+		float num2 = 0f;
+		float num3 = 0f;
+		bool flag = InGameUtility.IsAllUnitActionSkill(skillId);
+		Character character2 = null;
+		PlacementObject placementObject = null;
+		Player player = null;
+		bool isSkillID = false;
+		if (hitData != null)
+		{
+			valueType = new Refer.ValueType?((Refer.ValueType)hitData.type);
+			num = new int?(hitData.value);
+			if (valueType == Refer.ValueType.NoDamageHit && valueType != null)
+			{
+				this.SetupNoDamageWithEffect();
+				return;
+			}
+			if (valueType == Refer.ValueType.AbsoluteHpRateOnce && valueType != null)
+			{
+				this.damageHpRate = hitData.rate;
+			}
+			character2 = (attacker as Character);
+			placementObject = (attacker as PlacementObject);
+			if (character2 != null)
+			{
+				if (hitData.effect == 213)
+				{
+					CharacterStatus status = character2.GetStatus((Refer.Status)hitData.num0);
+					if (status != null)
+					{
+						num2 += (float)hitData.Num1 / 100f;
+					}
+				}
+				if (character2.EquipWeapon != null)
+				{
+					player = (character2 as Player);
+					isSkillID = character2.IsActionSkill(skillId);
+					if (isSkillID)
+					{
+						this.AttackerWeaponAttribute = this.GetActionWeaponAttribute(hitData.attribute, character2.EquipWeapon.WeaponAttribute);
+						this.Element = player.GetElement(hitData, true);
+						int elementAttack = player.GetElementAttack(hitData, true);
+						if (this.CanAddBuffRate(attacker, hitData, defence) && !flag)
+						{
+							float num4 = player.GetActionSkillUpRate(this.SkillId) + player.GetActionSkillCategoryElementAtkBuffRate(this.SkillId);
+							this.ElementAttack = elementAttack + Util.Ftoi((float)elementAttack * num4);
+							this.ElementAttack = this.CalcElemetAttackForActionSkill(this.ElementAttack, (int)this.Element, player, defence, this.IsCritical, hitData, attack);
+							float num5 = (float)this.ElementAttack * attack.GetActionUpRate();
+							this.ElementAttack = Util.Ftoi((float)this.ElementAttack + num5);
+							float num6 = player.GetActionSkillUpRate(this.SkillId) + player.GetActionSkillCategoryAtkBuffRate(this.SkillId) + attack.SkillDamageUpRate;
+							int? num7;
+							if (num == null)
+							{
+								num7 = null;
+							}
+							else
+							{
+								num7 = new int?(num.Value + Util.Ftoi((float)num.Value * num6));
+							}
+							num = num7;
+							num2 += player.ActionSkillDamageRate + this.GetDamageUpRateWithSkillEffect(hitData, attack, player);
+							if (this.IsCritical)
+							{
+								num3 += player.CriticalActionDamageUpRate + player.BuffParams.addParam.criticalDamageUpRate;
+								if (attack.IsEnableChargeParamUp())
+								{
+									num3 += player.GetParameterRateChargeParamUp(Refer.PassiveSkillParameterUpCategory.CriticaldamageUp);
+								}
+							}
+						}
+						else
+						{
+							this.ElementAttack = elementAttack;
+						}
+					}
+					else if (InGameUtility.IsAdventureSkill(skillId) || player.IsSpecialActionAreaEffect)
+					{
+						this.Element = (Refer.ElementType)hitData.elem;
+						this.ElementAttack = hitData.elemAtk;
+					}
+					else
+					{
+						this.AttackerWeaponAttribute = this.GetActionWeaponAttribute(hitData.attribute, character2.EquipWeapon.WeaponAttribute);
+						this.Element = player.GetElement(hitData, 0 != hitData.elem);
+						int elementVal = this.CulcBaseElementNormalAtk(character2, this.Element, player.GetElementAttack(hitData, 0 != hitData.elem));
+						this.ElementAttack = this.CalcElementAttackForNormal(elementVal, (int)this.Element, player, defence, this.IsCritical, hitData, attack);
+						if (InGameUtility.IsNormalAttack(skillId))
+						{
+							num2 += player.AttackNormalDamageUpRate;
+						}
+						num2 += player.AttackDamageUpRate;
+						num2 += attack.RejectBurstDamageUpRate;
+						if (player.IsJustDodgeAttack(skillId))
+						{
+							num2 += character2.GetStatusUpRate(Refer.Status.CounterAttackBuff) + player.CounterAttackDamageUpRate;
+						}
+						int specialAttackSkillIndex = player.GetSpecialAttackSkillIndex(skillId);
+						num2 += player.GetSpecialActionDamageUpRate(specialAttackSkillIndex);
+						if (this.IsCritical)
+						{
+							num3 += player.CriticalNormalDamageUpRate + player.BuffParams.addParam.criticalDamageUpRate;
+							if (attack.IsEnableChargeParamUp())
+							{
+								num3 += player.GetParameterRateChargeParamUp(Refer.PassiveSkillParameterUpCategory.CriticaldamageUp);
+							}
+						}
+						CharacterStatusShowEnemyRegist characterStatusShowEnemyRegist = player.GetStatus(Refer.Status.ShowEnemyRegist) as CharacterStatusShowEnemyRegist;
+						if (defence.defencer != null && characterStatusShowEnemyRegist != null && ((character != null && characterStatusShowEnemyRegist.IsShowEnemyRegist()) || (player.TargetObject != null && Singleton<StageManager>.I.GetStageObjectId(player.TargetObject) == Singleton<StageManager>.I.GetStageObjectId(defence.defencer))))
+						{
+							characterStatusShowEnemyRegist.SetShowRegistChara(character, defence);
+						}
+					}
+					if (this.IsBackAttack)
+					{
+						num2 += player.BackAttackDamageUpRate;
+					}
+					if (this.IsCritical && Singleton<GlobalDataManager>.I.m_Player.info.isNewHitSpecification && !character2.IsEnemy())
+					{
+						num3 += this.CalculateCriticalDamageUpRate(attack.HitValue);
+					}
+				}
+				else
+				{
+					this.Element = (Refer.ElementType)hitData.elem;
+					this.ElementAttack = this.CulcBaseElementNormalAtk(character2, this.Element, hitData.elemAtk);
+					this.ElementAttack = this.CalcElementAttackForMonster(this.ElementAttack, this.Element, character2);
+				}
+			}
+			else if (placementObject != null)
+			{
+				this.Element = placementObject.GetElement(hitData, 0 != hitData.elem);
+				this.ElementAttack = placementObject.GetElementAttack(hitData, 0 != hitData.elem);
+				Monster monster = this.Defencer as Monster;
+				SummonsMonster summonsMonster = this.Defencer as SummonsMonster;
+				if (monster != null && summonsMonster == null && placementObject.IsSpecialMonsterAttack() && placementObject.GetSpecialMonsterAttackValue() > 0)
+				{
+					int? num8 = num;
+					int? num9;
+					if (num8 == null)
+					{
+						num9 = null;
+					}
+					else
+					{
+						num9 = new int?(num8.Value * placementObject.GetSpecialMonsterAttackValue());
+					}
+					num = num9;
+				}
+			}
+		}
+		this.SetupHitEfficacyWithSkill();
+		this.SetupHitEffect();
+		this.SetupWeakResist(character);
+		if (character != null && hitData != null)
+		{
+			this.SetPreStatusDamageAmp(character, hitData);
+		}
+		if (!flag)
+		{
+			num2 += attack.GetActionUpRate();
+			num2 += this.GetDamageUpRate(hitData, player, character, isSkillID, attack);
+		}
+		this.DamageValue = this.CalculateDamage(attack, defence, hitData, num, num2, num3);
+		this.ElementDamageValue = (int)this.CalculateElementDamage(attack, defence);
+		this.ApplyEnemyDamageRate(character, character2);
+	}
+
+	private void ApplyEnemyDamageRate(Character defender, Character attacker)
+	{
+		if (defender == attacker)
+		{
+			return;
+		}
+		if (this.IsBlockTypePerfect)
+		{
+			return;
+		}
+		if (defender == null || !defender.IsEnemy())
+		{
+			return;
+		}
+		if (attacker == null || !attacker.IsEnemy())
+		{
+			return;
+		}
+		if (InGameDefines.IsUserTeam(attacker.TeamID) || InGameDefines.IsUserTeam(defender.TeamID))
+		{
+			return;
+		}
+		bool flag = InGameDefines.IsThirdForceTeam(attacker.TeamID);
+		bool flag2 = InGameDefines.IsThirdForceTeam(defender.TeamID);
+		int num = (int)attacker.stageEnemyData.param.enemyDamageRate;
+		int num2 = (int)defender.stageEnemyData.param.enemyDamageRate;
+		int num3;
+		if (!flag && num > 0)
+		{
+			num3 = num;
+		}
+		else if (flag)
+		{
+			num3 = num;
+		}
+		else
+		{
+			if (!flag2)
+			{
+				return;
+			}
+			num3 = num2;
+		}
+		this.DamageValue = Util.Ftoi((float)this.DamageValue * ((float)num3 / 100f));
+		this.ElementDamageValue = Util.Ftoi((float)this.ElementDamageValue * (float)num3 / 100f);
+	}
+
+	private void SetupActionEffect(AttackTable.HitData hitData)
+	{
+		this.KillerBoostRate = 0f;
+		this.weaponWeakPointKillerRate = 0f;
+		if (hitData == null)
+		{
+			return;
+		}
+		switch (hitData.effect)
+		{
+		case 155:
+			this.weaponWeakPointKillerRate = (float)hitData.Num0 * 0.01f;
+			break;
+		case 156:
+			this.KillerBoostRate = (float)hitData.Num0 * 0.01f;
+			break;
+		}
+	}
+
+	private float GetDamageUpRateWithSkillEffect(AttackTable.HitData hitData, AttackCollision.Attack attack, Player attackPlayer)
+	{
+		float num = 0f;
+		float num2 = 0.01f;
+		switch (hitData.effect)
+		{
+		case 152:
+		{
+			float num3 = Mathf.Clamp01((float)(this.Attacker.MaxHp - hitData.num2) / (float)(hitData.num1 - hitData.num2));
+			num += (float)hitData.num0 * num2 * num3;
+			break;
+		}
+		case 168:
+		{
+			float num4 = (float)hitData.Num0 * num2 * (float)attack.ChainDamageNum;
+			num += num4;
+			break;
+		}
+		case 221:
+			if (attackPlayer != null && attackPlayer.GetReserverElement(hitData.num0) == 0)
+			{
+				num += (float)hitData.num1 * num2;
+			}
+			break;
+		case 255:
+			num += (1f - this.Attacker.HpRate) * (float)hitData.Num0 * num2;
+			break;
+		case 285:
+		{
+			int num5 = hitData.num0 * Mathf.Min(hitData.num2, attackPlayer.GetAddStatusCount());
+			num5 = Mathf.Max(0, num5);
+			num += (float)num5 * 0.1f * num2;
+			break;
+		}
+		}
+		return num + attack.SoulBoostDamageUpRate;
+	}
+
+	public void ApplyDivergenceDamage(int divisionNum)
+	{
+		this.DamageValue = (int)this.DivergenceDamageValue((long)this.DamageValue, divisionNum);
+		this.ElementDamageValue = (int)this.DivergenceDamageValue((long)this.ElementDamageValue, divisionNum);
+	}
+
+	private long DivergenceDamageValue(long damageValue, int divisionNum)
+	{
+		if (divisionNum < 1)
+		{
+			return damageValue;
+		}
+		return damageValue / (long)divisionNum;
+	}
+
+	public void ApplySimultaneousAtkDamage(int simNum, AttackTable.HitData hitData)
+	{
+		if (simNum < 1)
+		{
+			return;
+		}
+		if (simNum >= hitData.num1)
+		{
+			simNum = hitData.num1;
+		}
+		float num = (float)hitData.num0 * 0.01f;
+		this.DamageValue = (int)((float)this.DamageValue * (float)simNum * num);
+		this.ElementDamageValue = (int)((float)this.ElementDamageValue * (float)simNum * num);
+	}
+
+	private Refer.WeaponAttribute GetActionWeaponAttribute(int attribute, Refer.WeaponAttribute attackerEquipWeaponAttribute)
+	{
+		Refer.WeaponAttribute result = Refer.WeaponAttribute.None;
+		if (attribute != 0)
+		{
+			result = (Refer.WeaponAttribute)attribute;
+		}
+		else
+		{
+			result = attackerEquipWeaponAttribute;
+		}
+		return result;
+	}
+
+	public void Setup(int damageValue, Refer.ElementType element, int elementDamageValue, Vector3 attackerPosition, StageObject attacker, int skillId, int drainSkillId, string hitObjName, DamageData.Efficacy hitEfficacy, int hitEffect, int hitId, SoundManager.SE hitSE, int guardStgObjId, bool isCritical, bool isGuard, bool isProjectileWeapon, bool isBow, bool isBackAttack, bool isSlipDamage, bool isDestruct, bool isForcedCutSpAdd, int hitNum, bool isInstantDeath, DamageFontBase.ColorType fontColorType, float distance, bool isShield, bool isJustGurd, bool isShieldBreak, int shieldValue, int shieldTotalDamage, int shieldLevel, bool isBarrier, bool isIgnoreDamage, bool isLongRange, bool isDistanceAttenator, int raceKillerGroupId, int raceKillerSecondGroupId, bool isChanging, bool isAbsoluteDamage, bool isFixDamage, bool isFixDamageBarrier, float killerBoostRate, int chainCount, Refer.BlockType blockType, bool isParry, Refer.WeaponAttribute attackerWeaponAttribute, bool isInvalidNormalDamage, bool isRollOver, int limitDamageValue, int limitDamageUpRate, int hpRateDamageValue, bool isHpRateDamage, int elementAbsorptValue, int weakResist, bool isMuteHitSE, bool isIgnoreDamageCut)
+	{
+		this.DamageValue = damageValue;
+		this.Element = element;
+		this.ElementDamageValue = elementDamageValue;
+		this.AttackerPosition = attackerPosition;
+		this.Attacker = attacker;
+		this.SkillId = skillId;
+		this.DrainSkillId = drainSkillId;
+		this.HitObjName = hitObjName;
+		this.HitEfficacy = hitEfficacy;
+		this.HitEffect = hitEffect;
+		this.HitId = hitId;
+		this.HitSE = hitSE;
+		this.GuardStgObjId = guardStgObjId;
+		this.IsCritical = isCritical;
+		this.IsGuard = isGuard;
+		this.IsProjectileWeapon = isProjectileWeapon;
+		this.IsBow = isBow;
+		this.IsBackAttack = isBackAttack;
+		this.IsSlipDamage = isSlipDamage;
+		this.IsDestruct = isDestruct;
+		this.IsForcedCutSpAdd = isForcedCutSpAdd;
+		this.IsBarrier = isBarrier;
+		this.IsIgnoreDamage = isIgnoreDamage;
+		this.IsLongRange = isLongRange;
+		this.IsDistanceAttenator = isDistanceAttenator;
+		this.FontColorType = fontColorType;
+		this.HitNum = hitNum;
+		this.IsInstantDeath = isInstantDeath;
+		this.Distance = distance;
+		this.IsShield = isShield;
+		this.IsJustGurd = isJustGurd;
+		this.IsShieldBreak = isShieldBreak;
+		this.ShieldValue = shieldValue;
+		this.ShieldTotalDamage = shieldTotalDamage;
+		this.ShieldLevel = shieldLevel;
+		this.RaceKillerGroupId = raceKillerGroupId;
+		this.RaceKillerSecondGroupId = raceKillerSecondGroupId;
+		this.IsChanging = isChanging;
+		this.IsAbsoluteDamage = isAbsoluteDamage;
+		this.IsFixDamage = isFixDamage;
+		this.IsFixDamageBarrier = isFixDamageBarrier;
+		this.KillerBoostRate = killerBoostRate;
+		this.ChainCount = chainCount;
+		this.blockType = BlockType.Create(blockType, null);
+		this.IsParry = isParry;
+		this.AttackerWeaponAttribute = attackerWeaponAttribute;
+		this.IsInvalidNormalDamage = isInvalidNormalDamage;
+		this.IsRollOver = isRollOver;
+		this.LimitDamageValue = limitDamageValue;
+		this.LimitDamageUpRate = limitDamageUpRate;
+		this.HpRateDamageValue = hpRateDamageValue;
+		this.IsHpRateDamage = isHpRateDamage;
+		this.ElementAbsorptValue = elementAbsorptValue;
+		this.WeakResist = (DamageData.WeakResistType)weakResist;
+		this.IsMuteHitSE = isMuteHitSE;
+		this.IsIgnoreDamageCut = isIgnoreDamageCut;
+	}
+
+	public static bool IsHit(int baseHit, int baseAgi)
+	{
+		return true;
+	}
+
+	protected int GetGuardValue(Refer.WeaponAttribute weaponAttribute)
+	{
+		Refer.WeaponAttribute result = weaponAttribute;
+		switch (result)
+		{
+		case Refer.WeaponAttribute.Slash:
+			return this.defenderWeaponAttributeBlock.SlashBlock;
+		case Refer.WeaponAttribute.Beat:
+			return this.defenderWeaponAttributeBlock.BeatBlock;
+		case Refer.WeaponAttribute.Stab:
+			return this.defenderWeaponAttributeBlock.StabBlock;
+		case Refer.WeaponAttribute.Magic:
+			return this.defenderWeaponAttributeBlock.MagicBlock;
+		case Refer.WeaponAttribute.None:
+			return this.defenderWeaponAttributeBlock.MonsterBlock;
+		}
+		return 0;
+	}
+
+	public void SetupHitEffect()
+	{
+		this.HitEffect = 3;
+		this.HitSE = SoundManager.SE.None;
+		if (this.IsGuard || this.IsBarrier)
+		{
+			return;
+		}
+		if (this.HitEfficacy == DamageData.Efficacy.Excellent)
+		{
+			this.HitEffect = 10;
+		}
+		else if (this.HitEfficacy == DamageData.Efficacy.Great)
+		{
+			this.HitEffect = 4;
+		}
+		else if (this.HitEfficacy == DamageData.Efficacy.Normal)
+		{
+			this.HitEffect = 3;
+		}
+		else
+		{
+			this.HitEffect = 9;
+		}
+		Refer.WeaponAttribute attackerWeaponAttribute = this.AttackerWeaponAttribute;
+		switch (attackerWeaponAttribute)
+		{
+		case Refer.WeaponAttribute.Slash:
+			this.HitSE = SoundManager.SE.sword_hit_small;
+			if (this.HitEfficacy == DamageData.Efficacy.Excellent || this.HitEfficacy == DamageData.Efficacy.Great)
+			{
+				this.HitSE = SoundManager.SE.sword_hit_large;
+			}
+			else if (this.HitEfficacy == DamageData.Efficacy.Bad)
+			{
+				this.HitSE = SoundManager.SE.ineffective;
+			}
+			break;
+		case Refer.WeaponAttribute.Beat:
+			this.HitSE = SoundManager.SE.hammer_hit_small;
+			if (this.HitEfficacy == DamageData.Efficacy.Excellent || this.HitEfficacy == DamageData.Efficacy.Great)
+			{
+				this.HitSE = SoundManager.SE.hammer_hit_large;
+			}
+			else if (this.HitEfficacy == DamageData.Efficacy.Bad)
+			{
+				this.HitSE = SoundManager.SE.ineffective;
+			}
+			break;
+		case Refer.WeaponAttribute.Stab:
+			this.HitSE = SoundManager.SE.lance_hit_small;
+			if (this.HitEfficacy == DamageData.Efficacy.Excellent || this.HitEfficacy == DamageData.Efficacy.Great)
+			{
+				this.HitSE = SoundManager.SE.lance_hit_large;
+			}
+			else if (this.HitEfficacy == DamageData.Efficacy.Bad)
+			{
+				this.HitSE = SoundManager.SE.ineffective;
+			}
+			break;
+		case Refer.WeaponAttribute.Magic:
+			this.HitSE = SoundManager.SE.magic_hit_small;
+			if (this.HitEfficacy == DamageData.Efficacy.Excellent || this.HitEfficacy == DamageData.Efficacy.Great)
+			{
+				this.HitSE = SoundManager.SE.magic_hit_large;
+			}
+			else if (this.HitEfficacy == DamageData.Efficacy.Bad)
+			{
+				this.HitSE = SoundManager.SE.ineffective;
+			}
+			break;
+		default:
+			this.HitSE = SoundManager.SE.damage;
+			break;
+		}
+		Character character = this.Attacker as Character;
+		if (character != null && character.EquipWeapon != null)
+		{
+			Refer.WeaponType type = character.EquipWeapon.type;
+			if (type == Refer.WeaponType.Berserker)
+			{
+				this.HitSE = SoundManager.SE.berserker_hit_small;
+				if (this.HitEfficacy == DamageData.Efficacy.Excellent || this.HitEfficacy == DamageData.Efficacy.Great)
+				{
+					this.HitSE = SoundManager.SE.berserker_hit_large;
+				}
+				else if (this.HitEfficacy == DamageData.Efficacy.Bad)
+				{
+					this.HitSE = SoundManager.SE.ineffective;
+				}
+			}
+		}
+		if (this.AttackerWeaponAttribute != Refer.WeaponAttribute.None && this.IsCritical)
+		{
+			this.HitEffect = 241;
+		}
+		SoundManager.SE hitSE = this.BlockType.GetHitSE(this);
+		if (hitSE != SoundManager.SE.None)
+		{
+			this.HitSE = hitSE;
+		}
+		int hitEffect = this.BlockType.GetHitEffect(this);
+		if (hitEffect != 0)
+		{
+			this.HitEffect = hitEffect;
+		}
+	}
+
+	private void SetupElementalEffect(Character diffence_character)
+	{
+		if (diffence_character == null)
+		{
+			return;
+		}
+	}
+
+	public DamageFont PlayHitEffect(int value, int elementDamageValue, Vector3 fontStartPosition, Vector3 attackerPosition, StageObject parent, bool isDispFont, DamageData.VictimInfo victimInfo)
+	{
+		return this.PlayHitEffect(value, elementDamageValue, fontStartPosition, attackerPosition, parent.myTransform, isDispFont, victimInfo);
+	}
+
+	public DamageFont PlayHitEffect(int value, int elementDamageValue, Vector3 fontStartPosition, Vector3 attackerPosition, Transform parentTransform, bool isDispFont, DamageData.VictimInfo victimInfo)
+	{
+		return this.PlayHitEffect(value, elementDamageValue, fontStartPosition, attackerPosition, parentTransform, this.Element, isDispFont, victimInfo);
+	}
+
+	public DamageFont PlayHitEffect(int value, int elementDamageValue, Vector3 fontStartPosition, Vector3 attackerPosition, Transform parentTransform, Refer.ElementType element, bool isDispFont, DamageData.VictimInfo victimInfo)
+	{
+		if (Singleton<GlobalDataManager>.IsValid() && Singleton<GlobalDataManager>.I.m_Config.IsRenderingAll && this.HitEffect > 0)
+		{
+			Singleton<EffectManager>.I.Create(this.HitEffect, parentTransform);
+		}
+		if (Singleton<InGameManager>.I.IsLowMultiMode(this.Attacker))
+		{
+			return null;
+		}
+		if (!Singleton<InGameManager>.I.IsShowDamage(this.Attacker))
+		{
+			return null;
+		}
+		if (this.IsShieldBreak)
+		{
+			Player component = parentTransform.gameObject.GetComponent<Player>();
+			if (component != null)
+			{
+				Player guardPlayer = component.GetGuardPlayer(this);
+				Singleton<EffectManager>.I.Create(this.shieldBreakEffectId, guardPlayer.myTransform);
+			}
+			else
+			{
+				Singleton<EffectManager>.I.Create(this.shieldBreakEffectId, parentTransform);
+			}
+			this.HitSE = SoundManager.SE.shield_break;
+		}
+		else if (this.IsShield || this.IsBarrier)
+		{
+			this.HitSE = SoundManager.SE.shield;
+		}
+		else if (this.IsFixDamageBarrier)
+		{
+			this.HitSE = SoundManager.SE.None;
+		}
+		if (!this.IsMuteHitSE && this.HitSE != SoundManager.SE.None)
+		{
+			if (this.IsGuard)
+			{
+				this.HitSE = SoundManager.SE.guard;
+			}
+			Singleton<SoundManager>.I.Play(this.HitSE, false, 0f);
+		}
+		if (!isDispFont || this.IsIgnoreDamage)
+		{
+			return null;
+		}
+		DamageFont result = null;
+		if (this.IsGuard)
+		{
+			CachedObject cachedObject = Singleton<CachedObjectManager>.I.BorrowObject(Resources.Load("Common/Prefabs/GuardFont") as GameObject);
+			GameObject gameObject = cachedObject.gameObject;
+			gameObject.transform.parent = Singleton<InGameManager>.I.InGameUI.damageFontRoot;
+			Vector3 position = Singleton<CameraManager>.I.root2D.camera.ScreenToWorldPoint(Singleton<CameraManager>.I.root3D.camera.WorldToScreenPoint(parentTransform.position));
+			position.z = -0.05f;
+			gameObject.transform.position = position;
+		}
+		else
+		{
+			if (this.IsBarrier)
+			{
+				return null;
+			}
+			if (this.IsCritical)
+			{
+				this.HitEfficacy = DamageData.Efficacy.Excellent;
+			}
+			if (this.IsCritical && !Singleton<GlobalDataManager>.I.m_Config.doAggregateCriticalDamage)
+			{
+				Singleton<InGameManager>.I.InGameUI.DrawCriticalText(fontStartPosition, victimInfo.height);
+			}
+			if (this.WeakResist != DamageData.WeakResistType.None)
+			{
+				Singleton<InGameManager>.I.InGameUI.DrawWeakResistText(fontStartPosition, this.GetWeakRegistFontPosY(), this.WeakResist, this.AttackerWeaponAttribute);
+			}
+			Singleton<InGameManager>.I.InGameUI.DrawDamageText(value, this.FontColorType, elementDamageValue, element, fontStartPosition, attackerPosition, this.HitEfficacy, victimInfo, this.GetAttackerTeamId());
+		}
+		return result;
+	}
+
+	public float GetWeakRegistFontPosY()
+	{
+		return -0.8f - 1.1f * Singleton<InGameManager>.I.FieldCamera.GetDistanceRate();
+	}
+
+	private int GetDefenseElementAttributeCorrection(Refer.ElementType type, StageObject.Defence defence)
+	{
+		int num = 0;
+		int num2 = 0;
+		Character character = defence.defencer as Character;
+		if (character != null)
+		{
+			CharacterStatusDebuffAllElementDown characterStatusDebuffAllElementDown = character.GetStatus(Refer.Status.DebuffAllElementDown) as CharacterStatusDebuffAllElementDown;
+			if (characterStatusDebuffAllElementDown != null)
+			{
+				num2 = characterStatusDebuffAllElementDown.GetValue();
+			}
+		}
+		switch (type)
+		{
+		case Refer.ElementType.None:
+			num = 0;
+			break;
+		case Refer.ElementType.Fire:
+			if (this.elementInvalid.IsFireInvalid)
+			{
+				num = 0;
+			}
+			else
+			{
+				num = 100 - (this.defenderAttributeBlock.FireBlock + num2);
+			}
+			break;
+		case Refer.ElementType.Water:
+			if (this.elementInvalid.IsWaterInvalid)
+			{
+				num = 0;
+			}
+			else
+			{
+				num = 100 - (this.defenderAttributeBlock.WaterBlock + num2);
+			}
+			break;
+		case Refer.ElementType.Thunder:
+			if (this.elementInvalid.IsThunderInvalid)
+			{
+				num = 0;
+			}
+			else
+			{
+				num = 100 - (this.defenderAttributeBlock.ThunderBlock + num2);
+			}
+			break;
+		case Refer.ElementType.Dark:
+			if (this.elementInvalid.IsDarkInvalid)
+			{
+				num = 0;
+			}
+			else
+			{
+				num = 100 - (this.defenderAttributeBlock.DarkBlock + num2);
+			}
+			break;
+		case Refer.ElementType.Light:
+			if (this.elementInvalid.IsLightInvalid)
+			{
+				num = 0;
+			}
+			else
+			{
+				num = 100 - (this.defenderAttributeBlock.LightBlock + num2);
+			}
+			break;
+		}
+		if (character != null)
+		{
+			if (0 <= num && num < 100)
+			{
+				character.UpdateMonsterAdvice(MonsterAdvice.ConditionCategory.ResistElement, null);
+			}
+			else if (num < 0)
+			{
+				character.UpdateMonsterAdvice(MonsterAdvice.ConditionCategory.AbsorptElement, null);
+			}
+		}
+		if (num < -100)
+		{
+			num = -100;
+		}
+		return num;
+	}
+
+	private float GetNormalDamageAttributeCorrection(StageObject.Defence defence)
+	{
+		float weaponAttributeCorrection = this.GetWeaponAttributeCorrection(defence, this.defenderWeaponAttributeBlock);
+		Character character = defence.defencer as Character;
+		if (weaponAttributeCorrection > 0f)
+		{
+			if (character != null)
+			{
+				CharacterStatusDebuffWeakBlockDown characterStatusDebuffWeakBlockDown = character.GetStatus(Refer.Status.DebuffWeakBlockDown) as CharacterStatusDebuffWeakBlockDown;
+				if (characterStatusDebuffWeakBlockDown != null)
+				{
+					weaponAttributeCorrection -= characterStatusDebuffWeakBlockDown.GetRate();
+				}
+			}
+			if (this.weaponWeakPointKillerRate > 0f)
+			{
+				weaponAttributeCorrection += this.weaponWeakPointKillerRate;
+			}
+		}
+		else if (weaponAttributeCorrection < 0f && character != null)
+		{
+			character.UpdateMonsterAdvice(MonsterAdvice.ConditionCategory.ResistType, null);
+		}
+		return weaponAttributeCorrection;
+	}
+
+	public float GetWeaponAttributeCorrection(StageObject.Defence defence, WeaponAttributeBlock attributeBlock)
+	{
+		float result = 0f;
+		switch (this.AttackerWeaponAttribute)
+		{
+		case Refer.WeaponAttribute.None:
+			result = -((float)attributeBlock.MonsterBlock / 100f);
+			break;
+		case Refer.WeaponAttribute.Slash:
+			result = -((float)attributeBlock.SlashBlock / 100f);
+			break;
+		case Refer.WeaponAttribute.Beat:
+			result = -((float)attributeBlock.BeatBlock / 100f);
+			break;
+		case Refer.WeaponAttribute.Stab:
+			result = -((float)attributeBlock.StabBlock / 100f);
+			break;
+		case Refer.WeaponAttribute.Magic:
+			result = -((float)attributeBlock.MagicBlock / 100f);
+			break;
+		}
+		return result;
+	}
+
+	private bool CanAddBuffRate(StageObject attacker, AttackTable.HitData hitData, StageObject.Defence defence)
+	{
+		Character attacker2 = attacker as Character;
+		if (attacker2 != null && attacker2.IsEnemy())
+		{
+			return false;
+		}
+		Refer.Status effect = (Refer.Status)hitData.effect;
+		if (effect == Refer.Status.Destruct)
+		{
+			Character character = defence.defencer as Character;
+			return character != null && character.IsEnemy();
+		}
+		return true;
+	}
+
+	private float GetDamageUpRate(AttackTable.HitData hitData, Player attacker, Character defencer, bool isActionSkill, AttackCollision.Attack attack)
+	{
+		float num = 0f;
+		num += this.GetEnemySizeDamageUpRate(hitData, defencer, false);
+		num += this.GetBackAttackDamageUpRate(hitData, defencer, false);
+		num += this.GetRevengeDamageUpRate(hitData, attacker, defencer, false);
+		num += this.GetSameEnemyChainDamageUpRate(hitData, attacker, defencer, false);
+		if (isActionSkill)
+		{
+			for (int i = 0; i < attacker.GetSkillDamageUpByUsedSpParams.Count; i++)
+			{
+				num += attacker.GetSkillDamageUpByUsedSpParams[i].GetSkillDamageUpRateByUsedSp(attack.UsedSpBySkill);
+			}
+		}
+		return num;
+	}
+
+	private int CalcElemetAttackForActionSkill(int elementAttack, int element, Player attackerPlayer, StageObject.Defence defence, bool IsCritical, AttackTable.HitData hitData, AttackCollision.Attack attack)
+	{
+		int num = Util.Ftoi((float)elementAttack * this.GetAddElementRate(element, attackerPlayer, defence, IsCritical, false, hitData, attack));
+		int num2 = elementAttack + attackerPlayer.GetElementActionSkillUpFixed(element);
+		num2 += attackerPlayer.GetElementUpFixed(element);
+		InGameLeaderSkill validLeaderSkill = attackerPlayer.GetValidLeaderSkill();
+		if (validLeaderSkill != null)
+		{
+			num2 += validLeaderSkill.GetElementActionSkillUpFixed(attackerPlayer.EquipWeapon.type, element);
+			num2 += validLeaderSkill.GetElementUpFixed(attackerPlayer.EquipWeapon.type, element);
+		}
+		num2 += attackerPlayer.GetElementActionSkillUpRateValue(num2, element);
+		num2 += Util.Ftoi((float)num2 * attackerPlayer.GetElementUpRate(element));
+		if (validLeaderSkill != null)
+		{
+			num2 += Util.Ftoi((float)num2 * validLeaderSkill.GetElementActionSkillUpRate(attackerPlayer.EquipWeapon.type, element));
+			num2 += Util.Ftoi((float)num2 * validLeaderSkill.GetElementUpRate(attackerPlayer.EquipWeapon.type, element, attackerPlayer.unit.Card.TribeTypes));
+		}
+		return num2 + num;
+	}
+
+	private float GetElemetAttackForActionSkillRate(int element, Player attackerPlayer, StageObject.Defence defence, bool IsCritical, AttackTable.HitData hitData, AttackCollision.Attack attack)
+	{
+		float num = 0f;
+		num += this.GetAddElementRate(element, attackerPlayer, defence, IsCritical, false, hitData, attack);
+		num += attackerPlayer.GetElementActionSkillUpRate(element);
+		num += attackerPlayer.GetElementUpRate(element);
+		InGameLeaderSkill validLeaderSkill = attackerPlayer.GetValidLeaderSkill();
+		if (validLeaderSkill != null)
+		{
+			num += validLeaderSkill.GetElementActionSkillUpRate(attackerPlayer.EquipWeapon.type, element);
+			num += validLeaderSkill.GetElementUpRate(attackerPlayer.EquipWeapon.type, element, attackerPlayer.unit.Card.TribeTypes);
+		}
+		return num;
+	}
+
+	private int GetElemetAttackForActionSkillValue(int element, Player attackerPlayer)
+	{
+		int num = 0;
+		num += attackerPlayer.GetElementActionSkillUpFixed(element);
+		num += attackerPlayer.GetElementUpFixed(element);
+		InGameLeaderSkill validLeaderSkill = attackerPlayer.GetValidLeaderSkill();
+		if (validLeaderSkill != null)
+		{
+			num += validLeaderSkill.GetElementActionSkillUpFixed(attackerPlayer.EquipWeapon.type, element);
+			num += validLeaderSkill.GetElementUpFixed(attackerPlayer.EquipWeapon.type, element);
+		}
+		return num;
+	}
+
+	private float CalcElemetAttackForActionSkillHit(StageObject.Defence defence, AttackTable.HitData hitData)
+	{
+		Character target = defence.defencer as Character;
+		if (target == null)
+		{
+			return 0f;
+		}
+		float num = 0f;
+		if (hitData.effect == 215 || hitData.effect == 237)
+		{
+			Func<int, bool> func = (int index) => target.GetStatusByRealStatusId((Refer.Status)index) != null || target.IsEnableStatusRecovery(index);
+			if (func(hitData.num1) || func(hitData.num2))
+			{
+				num += (float)hitData.num0 * 0.01f;
+			}
+		}
+		if (hitData.effect == 235 && InGameUtility.GetWeakPointElementTypes(defence).FindIndex((Refer.ElementType elementType) => (int)elementType == hitData.num1) != -1)
+		{
+			num += (float)hitData.num0 * 0.01f;
+		}
+		return num;
+	}
+
+	private int CalcElementAttackForNormal(int elementAttack, int element, Player attackerPlayer, StageObject.Defence defence, bool IsCritical, AttackTable.HitData hitData, AttackCollision.Attack attack)
+	{
+		int num = Util.Ftoi((float)elementAttack * this.GetAddElementRate(element, attackerPlayer, defence, IsCritical, true, hitData, attack));
+		int num2 = elementAttack + attackerPlayer.GetElementNormalUpFixed(element);
+		num2 += attackerPlayer.GetElementUpFixed(element);
+		InGameLeaderSkill validLeaderSkill = attackerPlayer.GetValidLeaderSkill();
+		if (validLeaderSkill != null)
+		{
+			num2 += validLeaderSkill.GetElementNormalUpFixed(attackerPlayer.EquipWeapon.type, element);
+			num2 += validLeaderSkill.GetElementUpFixed(attackerPlayer.EquipWeapon.type, element);
+		}
+		num2 += attackerPlayer.GetElementNormalUpRateValue(num2, element);
+		num2 += Util.Ftoi((float)num2 * attackerPlayer.GetElementUpRate(element));
+		if (validLeaderSkill != null)
+		{
+			num2 += Util.Ftoi((float)num2 * validLeaderSkill.GetElementNormalUpRate(attackerPlayer.EquipWeapon.type, element));
+			num2 += Util.Ftoi((float)num2 * validLeaderSkill.GetElementUpRate(attackerPlayer.EquipWeapon.type, element, attackerPlayer.unit.Card.TribeTypes));
+		}
+		return num2 + num;
+	}
+
+	private float GetElemetAttackForNormalRate(int element, Player attackerPlayer, StageObject.Defence defence, bool IsCritical, AttackTable.HitData hitData, AttackCollision.Attack attack)
+	{
+		float num = 0f;
+		num += this.GetAddElementRate(element, attackerPlayer, defence, IsCritical, true, hitData, attack);
+		num += attackerPlayer.GetElementNormalUpRate(element);
+		num += attackerPlayer.GetElementUpRate(element);
+		InGameLeaderSkill validLeaderSkill = attackerPlayer.GetValidLeaderSkill();
+		if (validLeaderSkill != null)
+		{
+			num += validLeaderSkill.GetElementNormalUpRate(attackerPlayer.EquipWeapon.type, element);
+			num += validLeaderSkill.GetElementUpRate(attackerPlayer.EquipWeapon.type, element, attackerPlayer.unit.Card.TribeTypes);
+		}
+		return num;
+	}
+
+	private int GetElemetAttackForNormalValue(int element, Player attackerPlayer)
+	{
+		int num = 0;
+		num += attackerPlayer.GetElementNormalUpFixed(element);
+		num += attackerPlayer.GetElementUpFixed(element);
+		InGameLeaderSkill validLeaderSkill = attackerPlayer.GetValidLeaderSkill();
+		if (validLeaderSkill != null)
+		{
+			num += validLeaderSkill.GetElementNormalUpFixed(attackerPlayer.EquipWeapon.type, element);
+			num += validLeaderSkill.GetElementUpFixed(attackerPlayer.EquipWeapon.type, element);
+		}
+		return num;
+	}
+
+	private float GetAddElementRate(int element, Player attackerPlayer, StageObject.Defence defence, bool isCritical, bool isNormal, AttackTable.HitData hitData, AttackCollision.Attack attack)
+	{
+		if (attackerPlayer == null)
+		{
+			return 0f;
+		}
+		float num = 0f;
+		Character character = defence.defencer as Character;
+		if (isCritical)
+		{
+			num += attackerPlayer.GetElementCriticalDamageUp(element);
+		}
+		if (attack.IsEnableChargeParamUp())
+		{
+			num += attackerPlayer.GetElementChargeUpDamageUp(element);
+		}
+		if (!isNormal)
+		{
+			num += attackerPlayer.GetElementChargeLevelDamageUp(element, attack.ChargeModeValue);
+		}
+		num += attackerPlayer.passiveElementUpRate[element];
+		for (int i = 0; i < attackerPlayer.passiveSkillStatusRateConditions.Count; i++)
+		{
+			PassiveSkillStatusRateCondition passiveSkillStatusRateCondition = attackerPlayer.passiveSkillStatusRateConditions[i];
+			if (passiveSkillStatusRateCondition.IsEffective(attackerPlayer))
+			{
+				num += passiveSkillStatusRateCondition.elementBoostRate[element];
+				if (isNormal)
+				{
+					num += passiveSkillStatusRateCondition.normalElementDamageUpRate[element];
+				}
+				else
+				{
+					num += passiveSkillStatusRateCondition.actionElementDamageUpRate[element];
+				}
+			}
+		}
+		int specialAttackSkillIndex = attackerPlayer.GetSpecialAttackSkillIndex(this.SkillId);
+		num += attackerPlayer.GetSpecialActionElementDamageUpRate(specialAttackSkillIndex);
+		if (isNormal && attackerPlayer.GetNormalAtkChainDamageUp != null)
+		{
+			num += attackerPlayer.GetNormalAtkChainDamageUp.GetElementDamageUpRate();
+		}
+		else if (!isNormal && attackerPlayer.GetSkillAtkChainDamageUp != null)
+		{
+			num += attackerPlayer.GetSkillAtkChainDamageUp.GetElementDamageUpRate();
+		}
+		InGameLeaderSkill validLeaderSkill = attackerPlayer.GetValidLeaderSkill();
+		if (validLeaderSkill != null)
+		{
+			num += validLeaderSkill.GetAddElementUpRate(attackerPlayer);
+			num += validLeaderSkill.GetAdditionalElementUpRate();
+			num += validLeaderSkill.GetTargetEventTypeParamUp(Refer.LeaderSkillCategory.AllElementUp, attackerPlayer.EquipWeapon.type, attackerPlayer.unit.Card.TribeTypes, attackerPlayer.unit.Card.eventType, element);
+		}
+		num += this.CalculateRaceKillerElementDamageAddRate(attackerPlayer, defence);
+		if (Singleton<InGameManager>.IsValid() && Singleton<InGameManager>.I.terrainEffectData.IsActive)
+		{
+			num += Singleton<InGameManager>.I.terrainEffectData.GetElementUpRate((Refer.ElementType)element);
+		}
+		if (attackerPlayer.HasBadStatusKillerElement && character != null)
+		{
+			int num2 = 290;
+			List<int> list = new List<int>(4);
+			for (int j = 1; j < num2 && character != null; j++)
+			{
+				if (character.GetStatus((Refer.Status)j))
+				{
+					list.Add(j);
+				}
+			}
+			num += attackerPlayer.CalcBadStatusKillerElementAmp(list);
+		}
+		if (hitData.effect == 213)
+		{
+			CharacterStatus status = attackerPlayer.GetStatus((Refer.Status)hitData.num0);
+			if (status != null)
+			{
+				num += (float)hitData.Num2 / 100f;
+			}
+		}
+		if (!isNormal)
+		{
+			num += this.CalcElemetAttackForActionSkillHit(defence, hitData);
+			for (int k = 0; k < attackerPlayer.GetSkillDamageUpByUsedSpParams.Count; k++)
+			{
+				num += attackerPlayer.GetSkillDamageUpByUsedSpParams[k].GetSkillElementDamageUpRateByUsedSp(attack.UsedSpBySkill);
+			}
+			if (hitData.effect == 285)
+			{
+				int num3 = hitData.num1 * Mathf.Min(hitData.num2, attackerPlayer.GetAddStatusCount());
+				num3 = Mathf.Max(0, num3);
+				num += (float)num3 / 1000f;
+			}
+		}
+		num += this.GetEnemySizeDamageUpRate(hitData, character, true);
+		num += this.GetBackAttackDamageUpRate(hitData, character, true);
+		num += this.GetRevengeDamageUpRate(hitData, attackerPlayer, character, true);
+		num += this.GetSameEnemyChainDamageUpRate(hitData, attackerPlayer, character, true);
+		return num;
+	}
+
+	private int CalcElementAttackForMonster(int elementAttack, Refer.ElementType elementType, Character chara)
+	{
+		float num = 0f;
+		num += Singleton<InGameManager>.I.terrainEffectData.GetElementUpRate(elementType);
+		return elementAttack + Util.Ftoi((float)elementAttack * num);
+	}
+
+	public AttackTable.HitData GetHitData(int index = 0)
+	{
+		ActionSkillTable.Data data = null;
+		ActionSkillTable.Datas.TryGetValue(this.SkillId, out data);
+		if (data == null)
+		{
+			return null;
+		}
+		AttackTable.Data data2 = null;
+		AttackTable.Datas.TryGetValue(data.attackIds[index], out data2);
+		if (data2 == null)
+		{
+			return null;
+		}
+		if (this.HitId >= data2.hitDatas.Count)
+		{
+			return null;
+		}
+		return data2.hitDatas[this.HitId];
+	}
+
+	public static bool IsAddRaceKillerAS(StageObject attacker, AttackTable.HitData hitData, StageObject.Defence defence)
+	{
+		if (hitData == null)
+		{
+			return false;
+		}
+		Refer.Status effect = (Refer.Status)hitData.effect;
+		if (effect != Refer.Status.RaceKiller)
+		{
+			return false;
+		}
+		Character character = attacker as Character;
+		if (character == null)
+		{
+			return false;
+		}
+		if (character.IsEnemy())
+		{
+			return false;
+		}
+		if (defence.defencer == null)
+		{
+			return false;
+		}
+		Character character2 = defence.defencer as Character;
+		return !(character2 == null) && character2.IsEnemy();
+	}
+
+	private float CalculateRaceKillerElementDamageAddRate(Player attackerPlayer, StageObject.Defence defence)
+	{
+		if (attackerPlayer == null || attackerPlayer.EquipWeapon == null)
+		{
+			return 0f;
+		}
+		Character character = defence.defencer as Character;
+		if (character == null)
+		{
+			return 0f;
+		}
+		if (!character.Races.Any((int r) => r > 0))
+		{
+			return 0f;
+		}
+		float num = 0f;
+		AttackTable.HitData hitData = this.GetHitData(0);
+		if (hitData != null && DamageData.IsAddRaceKillerAS(attackerPlayer, hitData, defence))
+		{
+			num += attackerPlayer.GetRaceKillerRateAS(character.Races, (int)hitData.Num1);
+		}
+		if (this.KillerBoostRate > 0f && num > 0f)
+		{
+			num += this.KillerBoostRate;
+		}
+		return num;
+	}
+
+	public float GetEnemySizeDamageUpRate(AttackTable.HitData hitData, Character enemy, bool IsElement)
+	{
+		if (enemy == null || !enemy.IsEnemy())
+		{
+			return 0f;
+		}
+		if (hitData == null)
+		{
+			return 0f;
+		}
+		if (hitData.effect != 225 && hitData.effect != 234)
+		{
+			return 0f;
+		}
+		float questHeight = enemy.GetQuestHeight();
+		float num = questHeight - (float)hitData.Num0 * 0.01f;
+		if (num <= 0f)
+		{
+			return 0f;
+		}
+		AttackTable.Data data = AttackTable.Datas[hitData.attackId];
+		AttackTable.HitData hitData2 = data.hitDatas[hitData.orderId + 1];
+		float num2 = (float)hitData2.Num0 * 0.01f;
+		float num3 = 0f;
+		float num4 = 0f;
+		if (IsElement)
+		{
+			num3 = (float)hitData.Num2 * 0.01f;
+			num4 = (float)hitData2.Num2 * 0.01f;
+		}
+		else
+		{
+			num3 = (float)hitData.Num1 * 0.01f;
+			num4 = (float)hitData2.Num1 * 0.01f;
+		}
+		float num5 = num / num2;
+		float num6 = num4 * num5;
+		if (num6 > num3)
+		{
+			num6 = num3;
+		}
+		if (this.KillerBoostRate > 0f && num6 > 0f)
+		{
+			num6 += this.KillerBoostRate;
+		}
+		return num6;
+	}
+
+	private float GetBackAttackDamageUpRate(AttackTable.HitData hitData, Character enemy, bool IsElement)
+	{
+		Monster monster = enemy as Monster;
+		if (enemy == null || enemy.EquipWeapon != null || !enemy.IsEnemy())
+		{
+			return 0f;
+		}
+		if (hitData == null || hitData.effect != 261)
+		{
+			return 0f;
+		}
+		float result = 0f;
+		if (CharacterUtility.IsBack(this.Attacker, monster))
+		{
+			result = (float)((!IsElement) ? hitData.Num0 : hitData.Num1) * 0.01f;
+		}
+		return result;
+	}
+
+	private float GetRevengeDamageUpRate(AttackTable.HitData hitData, Player attacker, Character enemy, bool IsElement)
+	{
+		if (attacker == null || enemy == null || attacker.LastRevengeRaces.Count <= 0)
+		{
+			return 0f;
+		}
+		CharacterStatusRevengeDamageUp characterStatusRevengeDamageUp = attacker.GetStatus(Refer.Status.RevengeDamageUp) as CharacterStatusRevengeDamageUp;
+		if (characterStatusRevengeDamageUp == null)
+		{
+			return 0f;
+		}
+		if (!attacker.LastRevengeRaces.Any((int race) => enemy.Races != null && enemy.Races.Any((int r) => r == race)))
+		{
+			return 0f;
+		}
+		return (!IsElement) ? characterStatusRevengeDamageUp.GetNormalRate() : characterStatusRevengeDamageUp.GetElementRate();
+	}
+
+	private float GetSameEnemyChainDamageUpRate(AttackTable.HitData hitData, Player attacker, Character enemy, bool IsElement)
+	{
+		if (attacker == null || enemy == null)
+		{
+			return 0f;
+		}
+		if (hitData.effect != 283)
+		{
+			return 0f;
+		}
+		int stageObjectId = Singleton<StageManager>.I.GetStageObjectId(enemy);
+		int rootSkillId = attacker.skillHierarchyMemory.GetRootSkillId(this.SkillId);
+		int count = attacker.sameEnemyChain.GetCount(rootSkillId, stageObjectId);
+		int a = (!IsElement) ? hitData.num0 : hitData.num1;
+		int b = (!IsElement) ? hitData.statVal1 : hitData.statVal2;
+		return (float)Mathf.Min(a * count, b) * 0.01f;
+	}
+
+	public void SetPerfect(Character owner)
+	{
+		this.DamageValue = 0;
+		this.ElementDamageValue = 0;
+		this.blockType = BlockType.Create(Refer.BlockType.Perfect, owner);
+	}
+
+	public bool IsAttackerAdvancedJob()
+	{
+		return this.Attacker != null && this.Attacker.IsAdvancedJob();
+	}
+
+	public void SetupNoDamageWithEffect()
+	{
+		this.DamageValue = 0;
+		this.ElementDamageValue = 0;
+		this.SetupHitEffect();
+		this.IsIgnoreDamage = true;
+		this.IsCritical = false;
+	}
+
+	public void ForceSetAttackerTeamId(int attackerTeamId)
+	{
+		this.overwriteAttackerTeamId = new int?(attackerTeamId);
+	}
+
+	public int GetAttackerTeamId()
+	{
+		if (this.IsDestruct)
+		{
+			return -1;
+		}
+		int result = DamageData.GetAttackerTeamId(this.Attacker);
+		if (this.overwriteAttackerTeamId != null)
+		{
+			result = this.overwriteAttackerTeamId.Value;
+		}
+		if (result < 0 && this.BadStatusDamageAttacker != null)
+		{
+			result = this.BadStatusDamageAttacker.TeamID;
+		}
+		return result;
+	}
+
+	public static int GetAttackerTeamId(StageObject attacker)
+	{
+		return (!(attacker == null)) ? attacker.TeamID : -1;
+	}
+}

@@ -1,0 +1,660 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using UnityEngine;
+
+public partial class InGameManager : Singleton<InGameManager>
+{
+	private void PreCacheObjects()
+	{
+		UnityEngine.Object original = Resources.Load("Common/Prefabs/ImageNumber") as GameObject;
+		UnityEngine.Object original2 = Resources.Load("Common/Prefabs/DamageFont") as GameObject;
+		UnityEngine.Object original3 = Resources.Load("Common/Prefabs/AggregateDamageFont") as GameObject;
+		UnityEngine.Object original4 = Resources.Load("Common/Prefabs/ElementDamageFont") as GameObject;
+		UnityEngine.Object original5 = Resources.Load("Common/Prefabs/HitCounter") as GameObject;
+		UnityEngine.Object original6 = Resources.Load("Character/Prefabs/CharacterHit") as GameObject;
+		UnityEngine.Object original7 = Resources.Load("Common/Prefabs/GuardFont") as GameObject;
+		UnityEngine.Object original8 = Resources.Load("Common/Prefabs/CriticalFont") as GameObject;
+		UnityEngine.Object original9 = Resources.Load("Common/Prefabs/SpDamageFont") as GameObject;
+		UnityEngine.Object original10 = Resources.Load("Common/Prefabs/HealFont") as GameObject;
+		UnityEngine.Object original11 = Resources.Load("Common/Prefabs/SpHealFont") as GameObject;
+		UnityEngine.Object original12 = Resources.Load("Common/Prefabs/JustGuardFont") as GameObject;
+		UnityEngine.Object original13 = Resources.Load("Common/Prefabs/WeakFont") as GameObject;
+		UnityEngine.Object original14 = Resources.Load("Common/Prefabs/ResistFont") as GameObject;
+		int num = (!Singleton<GlobalDataManager>.I.m_Tutorial.IsTutorial()) ? 200 : 50;
+		int num2 = num / 10;
+		Singleton<CachedObjectManager>.I.PreCacheObject(original, num);
+		Singleton<CachedObjectManager>.I.PreCacheObject(original2, num);
+		Singleton<CachedObjectManager>.I.PreCacheObject(original3, num2);
+		Singleton<CachedObjectManager>.I.PreCacheObject(original4, num2);
+		Singleton<CachedObjectManager>.I.PreCacheObject(original5, num2);
+		Singleton<CachedObjectManager>.I.PreCacheObject(original6, 10);
+		Singleton<CachedObjectManager>.I.PreCacheObject(original7, 5);
+		Singleton<CachedObjectManager>.I.PreCacheObject(original8, 5);
+		Singleton<CachedObjectManager>.I.PreCacheObject(original9, 10);
+		Singleton<CachedObjectManager>.I.PreCacheObject(original10, 20);
+		Singleton<CachedObjectManager>.I.PreCacheObject(original11, 10);
+		Singleton<CachedObjectManager>.I.PreCacheObject(original12, 5);
+		Singleton<CachedObjectManager>.I.PreCacheObject(original13, num2);
+		Singleton<CachedObjectManager>.I.PreCacheObject(original14, num2);
+	}
+
+	public void ResetInGameUI()
+	{
+		InGameUI.ResetPosition();
+	}
+
+	public bool IsLastStage()
+	{
+		QuestGenerateModel.Stage stage = generate.stageDatas.LastOrDefault<QuestGenerateModel.Stage>();
+		if (stage == null)
+		{
+			return false;
+		}
+		if (currentStageId == stage.stageId)
+		{
+			return true;
+		}
+		return false;
+	}
+
+	public bool IsMissionFinished()
+	{
+		if (Singleton<StageManager>.I.StateContext.CurrentState is StageManagerStateStageClear || Singleton<StageManager>.I.StateContext.CurrentState is StageManagerStateStageFail)
+		{
+			return true;
+		}
+		return false;
+	}
+
+	public bool IsMissionFinishedOrResult()
+	{
+		if (IsMissionFinished() || Singleton<StageManager>.I.StateContext.CurrentState is StageManagerStateResult)
+		{
+			return true;
+		}
+		return false;
+	}
+
+	public bool IsHardMode()
+	{
+		if (Singleton<CoopManager>.I.IsGTSingle2p && !Singleton<CoopManager>.I.IsRoomOwner())
+		{
+			return Singleton<CoopManager>.I.RoomInfo.userLobby.hard != 0;
+		}
+		if (IsEventMode() && Singleton<GlobalDataManager>.I.m_CurrentQuest != null)
+		{
+			int locationId = Singleton<GlobalDataManager>.I.m_CurrentQuest.locationId;
+			return Singleton<GlobalDataManager>.I.m_CommonSaveData.GetLastSelectEventDifficulty(locationId) != AreaModel.Param.Difficulty.Normal;
+		}
+		return Singleton<GlobalDataManager>.I.m_CommonSaveData.LastQuestDifficulty != AreaModel.Param.Difficulty.Normal;
+	}
+
+	public AreaModel.Param.Difficulty GetDifficulty()
+	{
+		if (Singleton<CoopManager>.IsValid() && Singleton<CoopManager>.I.IsCoop)
+		{
+			if (Singleton<CoopManager>.I.IsGTSingle2p && !Singleton<CoopManager>.I.IsRoomOwner())
+			{
+				return (AreaModel.Param.Difficulty)Singleton<CoopManager>.I.RoomInfo.userLobby.hard;
+			}
+			if (!Singleton<CoopManager>.I.IsGTSingle2p)
+			{
+				return AreaModel.Param.Difficulty.Normal;
+			}
+		}
+		AreaModel.Param.Difficulty result = AreaModel.Param.Difficulty.Normal;
+		if (Singleton<GlobalDataManager>.I.isExploreQuest)
+		{
+			result = AreaModel.Param.Difficulty.Normal;
+		}
+		else if (Singleton<GlobalDataManager>.I.IsFourStar())
+		{
+			if (Singleton<GlobalDataManager>.I.m_CommonSaveData.isLastQuestEvent)
+			{
+				result = Singleton<GlobalDataManager>.I.m_CommonSaveData.GetLastSelectEventDifficulty(Singleton<GlobalDataManager>.I.m_CurrentQuest.locationId);
+			}
+			else
+			{
+				result = (AreaModel.Param.Difficulty)Singleton<GlobalDataManager>.I.m_CommonSaveData.lastQuestDifficultyValue;
+			}
+		}
+		else if (IsInfinite)
+		{
+			result = AreaModel.Param.Difficulty.Normal;
+		}
+		else if (Singleton<GlobalDataManager>.I.m_CommonSaveData.isLastQuestEvent)
+		{
+			result = Singleton<GlobalDataManager>.I.m_CommonSaveData.GetLastSelectEventDifficulty(Singleton<GlobalDataManager>.I.m_CurrentQuest.locationId);
+		}
+		else
+		{
+			result = (AreaModel.Param.Difficulty)Singleton<GlobalDataManager>.I.m_CommonSaveData.lastQuestDifficultyValue;
+		}
+		return result;
+	}
+
+	public bool IsEventMode()
+	{
+		if (Singleton<CoopManager>.IsValid() && Singleton<CoopManager>.I.IsCoop)
+		{
+			return Singleton<CoopManager>.I.RoomInfo.userLobby.isEvent;
+		}
+		return Singleton<GlobalDataManager>.I.m_CommonSaveData.isLastQuestEvent;
+	}
+
+	public static int GetUserTeamId()
+	{
+		if (Singleton<InGameManager>.IsValid())
+		{
+			return Singleton<InGameManager>.I.UserTeamId;
+		}
+		return 0;
+	}
+
+	public void SetDialogWindowType(int type)
+	{
+		dialogWindowType = type;
+	}
+
+	public bool IsValidQuestRetry()
+	{
+		if (Singleton<CoopManager>.IsValid() && Singleton<CoopManager>.I.IsCoop)
+		{
+			return false;
+		}
+		if (IsScenario)
+		{
+			return false;
+		}
+		if (Singleton<GlobalDataManager>.I.m_CurrentGeneratedQuest.retryInfo == null)
+		{
+			return false;
+		}
+		return Singleton<GlobalDataManager>.I.m_CurrentGeneratedQuest.retryInfo.Enable;
+	}
+
+	public bool IsValidCoopQuestRetry()
+	{
+		return (Singleton<CoopManager>.I.IsGTCoop4 || Singleton<CoopManager>.I.IsGTCoop2p) && Singleton<GlobalDataManager>.I.m_CurrentGeneratedQuest.isCoopRetryOpen;
+	}
+
+	public void ClearSubBullet()
+	{
+		subBulletInfos.Clear();
+	}
+
+	public void ShootSubBulletAll(StageObject shooter, BulletController mainBullet, GlobalDataManager.ProjectileWeapon.Bullet bulletInfo)
+	{
+		if (null == shooter)
+		{
+			return;
+		}
+		if (null == mainBullet)
+		{
+			return;
+		}
+		if (bulletInfo == null)
+		{
+			return;
+		}
+		subBulletInfos.Add(new ShootSubBulletInfo(shooter, mainBullet, bulletInfo));
+	}
+
+	public void ShootSubBulletInstant(StageObject shooter, BulletController mainBullet, GlobalDataManager.ProjectileWeapon.Bullet bulletInfo)
+	{
+		if (null == shooter)
+		{
+			return;
+		}
+		if (null == mainBullet)
+		{
+			return;
+		}
+		if (bulletInfo == null)
+		{
+			return;
+		}
+		ShootSubBullet(new ShootSubBulletInfo(shooter, mainBullet, bulletInfo));
+	}
+
+	private void ShootSubBullet(ShootSubBulletInfo info)
+	{
+		if (info == null)
+		{
+			return;
+		}
+		GlobalDataManager.ProjectileWeapon projectileWeapon = Singleton<ProjectileWeaponManager>.I.GetProjectileWeapon(info.bulletInfo.BulletId);
+		if (projectileWeapon == null)
+		{
+			return;
+		}
+		AttackTable.Data data = AttackTable.Datas[info.attackId];
+		if (data.hitDatas.Count <= info.bulletInfo.AttackNo)
+		{
+			return;
+		}
+		AttackTable.HitData hitData = data.hitDatas[info.bulletInfo.AttackNo];
+		Vector3 vector = info.position + info.bulletInfo.Offset;
+		if (info.startTransform != null)
+		{
+			Vector4 vector2 = info.startTransform.localToWorldMatrix * new Vector4(info.bulletInfo.Offset.x, info.bulletInfo.Offset.y, info.bulletInfo.Offset.z, 0f);
+			vector = info.startTransform.position + new Vector3(vector2.x, vector2.y, vector2.z);
+		}
+		if (info.shooter == null)
+		{
+			return;
+		}
+		BulletController bulletController = info.shooter.Shoot(hitData, info.bulletInfo.BulletId, info.bulletInfo.Speed, vector, info.rotate * Quaternion.Euler(0f, info.bulletInfo.Rotate, 0f), info.shooter.AttackValue, info.shooter.Hit, info.startTransform, false, 0f, 10f, false, false);
+		if (null != bulletController)
+		{
+			bulletController.SkillId = info.skillId;
+			bulletController.ActionUpRateToTheEnd = info.actionUpRateToTheEnd;
+			bulletController.skillDamageUpRate = info.skillDamageUpRate;
+			bulletController.soulBoostDamageUpRate = info.soulBoostDamageUpRate;
+			bulletController.rejectBurstDamageUpRate = info.rejectBurstDamageUpRate;
+			bulletController.AttackBoostValue = info.attackBoostValue;
+			bulletController.usedSpBySkill = info.usedSpBySkill;
+			bulletController.OffsetOrderId = info.bulletInfo.AttackNo;
+			bulletController.SetupShootAttackCollision(info.shooter, projectileWeapon.lifeTime, hitData, info.shooter.AttackValue + bulletController.AttackBoostValue, info.shooter.Hit);
+			AttackCollision component = bulletController.GetComponent<AttackCollision>();
+			if (null != component)
+			{
+				Player player = info.shooter as Player;
+				if (player == null || (!GlobalDataManager.IsBerumeru(player.unit.Card) && !GlobalDataManager.IsTWSpecialChar(player.unit.Card)))
+				{
+					component.skillId = info.skillId;
+				}
+				component.attack.ActionUpRateToTheEnd = bulletController.ActionUpRateToTheEnd;
+				component.attack.SkillDamageUpRate = bulletController.skillDamageUpRate;
+				component.attack.SoulBoostDamageUpRate = bulletController.soulBoostDamageUpRate;
+				component.attack.RejectBurstDamageUpRate = bulletController.rejectBurstDamageUpRate;
+				component.attack.ChainDamageNum = bulletController.ChainDamageNum;
+				component.attack.UsedSpBySkill = bulletController.usedSpBySkill;
+			}
+		}
+	}
+
+	public bool CheckPluralHelper(int slotNo)
+	{
+		return IsAllNpcMode() && slotNo >= 4;
+	}
+
+	public bool IsLowMultiMode(StageObject chara)
+	{
+		bool result = false;
+		if (Singleton<CoopManager>.IsValid() && Singleton<CoopManager>.I.IsCoop)
+		{
+			Player player = chara as Player;
+			if (player != null && !player.IsOriginal && !player.IsEnemy() && !player.IsFriendshipGhost)
+			{
+				result = (Singleton<GlobalDataManager>.IsValid() && Singleton<GlobalDataManager>.I.m_Config.isLowMultiMode);
+			}
+		}
+		return result;
+	}
+
+	public bool IsShowDamage(StageObject chara)
+	{
+		if (chara == null)
+		{
+			return true;
+		}
+		if (Singleton<CoopManager>.IsValid() && Singleton<CoopManager>.I.IsCoop)
+		{
+			if (Singleton<GlobalDataManager>.I.m_Config.doAggregateDamage)
+			{
+				Player attackPlayer = GetAttackPlayer(chara);
+				return attackPlayer == null || attackPlayer.IsOriginal;
+			}
+			return true;
+		}
+		return true;
+	}
+
+	private Player GetAttackPlayer(StageObject so)
+	{
+		Player player = so as Player;
+		if (player != null && !player.IsEnemy())
+		{
+			return player;
+		}
+		if (so.SummonsOwner != null)
+		{
+			player = (StageObject)so.SummonsOwner as Player;
+			if (player != null && !player.IsEnemy())
+			{
+				return player;
+			}
+		}
+		return null;
+	}
+
+	public bool IsAllNpcMode()
+	{
+		return Singleton<GlobalDataManager>.IsValid() && Singleton<GlobalDataManager>.I.m_CurrentQuest.IsPluralHelper && !(Singleton<CoopManager>.IsValid() && Singleton<CoopManager>.I.IsCoop);
+	}
+
+	public bool IsAllPlayableMode()
+	{
+		return Singleton<GlobalDataManager>.IsValid() && Singleton<GlobalDataManager>.I.m_CurrentQuest.IsAllPlayable && !(Singleton<CoopManager>.IsValid() && Singleton<CoopManager>.I.IsCoop);
+	}
+
+	public bool IsAllPlayableModeAI()
+	{
+		if (IsCoop())
+		{
+			return false;
+		}
+		if (!Singleton<GlobalDataManager>.IsValid())
+		{
+			return false;
+		}
+		bool result = false;
+		if (Singleton<GlobalDataManager>.I.m_CurrentQuest != null)
+		{
+			result |= Singleton<GlobalDataManager>.I.m_CurrentQuest.IsAllPlayableAI;
+		}
+		if (Singleton<GlobalDataManager>.I.m_CurrentGeneratedQuest != null)
+		{
+			result |= Singleton<GlobalDataManager>.I.m_CurrentGeneratedQuest.IsAllPlayableAI;
+		}
+		return result;
+	}
+
+	public bool IsDominationMode()
+	{
+		return Singleton<GlobalDataManager>.IsValid() && Singleton<GlobalDataManager>.I.m_CurrentQuest.IsDomination && !(Singleton<CoopManager>.IsValid() && Singleton<CoopManager>.I.IsCoop);
+	}
+
+	private bool IsCoop()
+	{
+		return Singleton<CoopManager>.IsValid() && Singleton<CoopManager>.I.IsCoop;
+	}
+
+	public void UpdateTotalActionTime(Character chara)
+	{
+		if ((Singleton<CoopManager>.I.IsCoop && chara.IsOriginal) || (!Singleton<CoopManager>.I.IsCoop && chara is Player && !Singleton<CharacterManager>.I.IsHelper(chara)))
+		{
+			int num = Math.Min((int)Singleton<InGameManager>.I.result.TotalActionTime + Util.Ftoi((float)(Singleton<TimeManager>.I.DeltaTime3D * 1000f)), 2147482647);
+			Singleton<InGameManager>.I.result.TotalActionTime = num;
+		}
+	}
+
+	private void PickUpPlayableAIInfoList(List<QuestGenerateModel.PlayableAIInfo> srclist, CardModel.Param card, List<QuestGenerateModel.PlayableAIInfo> destlist)
+	{
+		if (srclist == null)
+		{
+			return;
+		}
+		if (card == null)
+		{
+			return;
+		}
+		for (int i = 0; i < srclist.Count; i++)
+		{
+			QuestGenerateModel.PlayableAIInfo playableAIInfo = srclist[i];
+			if (playableAIInfo.cId == card.cId)
+			{
+				destlist.Add(playableAIInfo);
+			}
+		}
+	}
+
+	public List<QuestGenerateModel.PlayableAIInfo> LookUpPlayableAIInfoList(CardModel.Param card)
+	{
+		List<QuestGenerateModel.PlayableAIInfo> list = new List<QuestGenerateModel.PlayableAIInfo>();
+		if (generate == null || generate.playableAiInfoList == null)
+		{
+			return list;
+		}
+		PickUpPlayableAIInfoList(generate.playableAiInfoList, card, list);
+		return list;
+	}
+
+	public List<QuestGenerateModel.PlayableAIInfo> LookUpSummonPlayerAIInfoList(CardModel.Param card)
+	{
+		List<QuestGenerateModel.PlayableAIInfo> list = new List<QuestGenerateModel.PlayableAIInfo>();
+		if (generate == null || generate.summonPlayerAiInfoList == null)
+		{
+			return list;
+		}
+		PickUpPlayableAIInfoList(generate.summonPlayerAiInfoList, card, list);
+		return list;
+	}
+
+	public QuestGenerateModel.ExtraCameraInfo GetExtraCameraInfo()
+	{
+		if (generate == null || generate.exCameraInfo == null)
+		{
+			return null;
+		}
+		return generate.exCameraInfo;
+	}
+
+	public QuestGenerateModel.Stage.StageMapCameraInfo GetStageMapCameraInfo()
+	{
+		Stage value;
+		if (!stages.TryGetValue(currentStageId, out value))
+		{
+			return null;
+		}
+		if (value.data.stageMapCameraInfoDatas == null)
+		{
+			return null;
+		}
+		if (value.data.stageMapCameraInfoDatas.Count <= 0)
+		{
+			return null;
+		}
+		return value.data.stageMapCameraInfoDatas[0];
+	}
+
+	public void SetCoopPartyInfo(int uid, int ucid)
+	{
+		if (uid == Singleton<GlobalDataManager>.I.m_Player.info.id)
+		{
+			return;
+		}
+		if (coopPartyIds == null)
+		{
+			coopPartyIds = new Dictionary<int, int>();
+		}
+		if (!coopPartyIds.ContainsKey(uid))
+		{
+			coopPartyIds.Add(uid, ucid);
+		}
+		else
+		{
+			coopPartyIds[uid] = ucid;
+		}
+	}
+
+	public void RequestPing()
+	{
+		if (currentRequestPing == 0f || Time.realtimeSinceStartup - currentRequestPing > requestSpan)
+		{
+			currentRequestPing = Time.realtimeSinceStartup;
+			Singleton<NetworkManager>.I.Request<PingModel>(PingModel.URL, delegate(PingModel ret)
+			{
+			}, string.Empty);
+		}
+	}
+
+	private void CreateMyCharaRevivalParam()
+	{
+		if (myCharaRevivalParam == null)
+		{
+			myCharaRevivalParam = new CharacterRevivalField.Param();
+			int num = 0;
+			int num2 = 0;
+			int num3 = players.Length;
+			for (int i = 0; i < num3; i++)
+			{
+				Player player = Singleton<InGameManager>.I.players[i];
+				if (!(player == null) && player.PlayerSlotNo >= 0)
+				{
+					bool flag = false;
+					if (Singleton<CoopManager>.I.IsCoop)
+					{
+						flag = Singleton<CoopManager>.I.IsMyChara(player.PlayerSlotNo);
+					}
+					else if (player.PlayerSlotNo != 4 && !Singleton<InGameManager>.I.CheckPluralHelper(player.PlayerSlotNo))
+					{
+						flag = true;
+					}
+					if (flag)
+					{
+						int revivalLimit = player.GetRevivalLimit();
+						if (revivalLimit > 0)
+						{
+							PassiveSkill.RaysPowerUp getRaysPowerUpParam = player.GetRaysPowerUpParam;
+							int num4 = 0;
+							if (getRaysPowerUpParam != null)
+							{
+								num4 = getRaysPowerUpParam.raysAddCount;
+							}
+							if (num + num2 < revivalLimit + num4)
+							{
+								num = revivalLimit;
+								num2 = num4;
+							}
+						}
+					}
+				}
+			}
+			myCharaRevivalParam.limitCount = num + num2;
+			myCharaRevivalParam.defaultLimitCount = num - 1;
+		}
+	}
+
+	public CharacterRevivalField.Param GetMyCharaRevivalParam()
+	{
+		CreateMyCharaRevivalParam();
+		return myCharaRevivalParam;
+	}
+
+	public void MyCharaRevivalCountUp()
+	{
+		if (myCharaRevivalParam != null)
+		{
+			myCharaRevivalParam.raysCount++;
+		}
+	}
+
+	public bool IsStartQuickTimeEvent()
+	{
+		if (!generate.IsQuickTimeEvent())
+		{
+			return false;
+		}
+		if (quickTimeEventManager == null)
+		{
+			return false;
+		}
+		return quickTimeEventManager.IsEventTime;
+	}
+
+	public bool IsJudgeQuickTimeEvent()
+	{
+		if (!generate.IsQuickTimeEvent())
+		{
+			return false;
+		}
+		if (quickTimeEventManager == null)
+		{
+			return false;
+		}
+		return quickTimeEventManager.IsEventJudge;
+	}
+
+	private List<string> GetRebornQuestAssetPaths()
+	{
+		return new List<string>
+		{
+			AssetModel.Effect.GetAssetPath(11529),
+			AssetModel.Effect.GetAssetPath(11529),
+			AssetModel.Sound.GetAssetPath(RebornSE)
+		};
+	}
+
+	public Player GetCurrentOperatedPlayer(bool isBuddy = false)
+	{
+		if (isBuddy)
+		{
+			return players[Singleton<CoopManager>.I.buddyPlayerSlotNo];
+		}
+		return players[CurrentCharacterSlotNo];
+	}
+
+	public bool AutoSupportPacketProcess(Coop_Model_Base model)
+	{
+		int count = buddyMembers.Count;
+		for (int i = 0; i < count; i++)
+		{
+			Player player = buddyMembers[i];
+			if (Singleton<StageManager>.I.GetStageObjectId(player) == model.dest_object_id && player.HasAutoSupportSkill)
+			{
+				player.StartAutoSupport();
+				return true;
+			}
+		}
+		return false;
+	}
+
+	private bool HasHpGauge
+	{
+		get
+		{
+			return m_hpGaugeObject != null;
+		}
+	}
+
+	public UI_InGameHpGauge CreateHpGauge(string prefabName)
+	{
+		UnityEngine.Object original = Resources.Load("UI/Prefabs/UI_InGameHpGauge" + prefabName);
+		m_hpGaugeObject = (UnityEngine.Object.Instantiate(original) as GameObject);
+		UI_InGameHpGauge component = m_hpGaugeObject.GetComponent<UI_InGameHpGauge>();
+		component.transform.parent = InGameUI.transform;
+		component.transform.localPosition = Vector3.zero;
+		component.transform.localScale = Vector3.one;
+		if (Singleton<InGameEventObserver>.IsValid())
+		{
+			Singleton<InGameEventObserver>.I.NotifyEvent(new InGameEventChangeHandednessType(Singleton<GlobalDataManager>.I.m_Config.IsFriendIconLeft));
+		}
+		return component;
+	}
+
+	public void DestroyHpGauge()
+	{
+		Util.SafeDestroy(m_hpGaugeObject);
+		m_hpGaugeObject = null;
+	}
+
+	public void saveCrusadeStats()
+	{
+		foreach (Player player in Singleton<InGameManager>.I.players)
+		{
+			if (player != null)
+			{
+				crusadeCardHps.Add(player.Hp);
+				crusadeCardSps.Add((int)player.Sp);
+				crusadeUserCardIds.Add(player.unit.ucId);
+			}
+		}
+	}
+
+	public void ActiveInGameUI()
+	{
+		InGameUI.gameObject.SetActive(true);
+		virtualStick.SetVirtualStickDisp(false);
+	}
+
+	public void CloseInGameUI()
+	{
+		InGameUI.CleanupEventLogs();
+		InGameUI.ResetSkillCutIn();
+		InGameUI.gameObject.SetActive(false);
+		virtualStick.SetVirtualStickDisp(false);
+	}
+}

@@ -1,0 +1,4 @@
+public class Card
+{    public void SetupParameter(CardModel.Param src) {
+    }
+} // public class Card

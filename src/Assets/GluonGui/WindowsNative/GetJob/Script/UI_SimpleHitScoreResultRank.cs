@@ -1,0 +1,25 @@
+using System;
+using UnityEngine;
+
+public class UI_SimpleHitScoreResultRank : UI_SimpleHitScoreResultSin2
+{
+    [SerializeField]
+    protected UILabel m_labelNowRank;
+    [SerializeField]
+    protected UILabel m_labelNextExp;
+
+    public override void Open(QuestCompleteModel.ScoreAttackRewards score, System.Action onClose)
+    {
+
+        if (score.rankInfo == null)
+        {
+            Close();
+            return;
+        }
+
+        m_labelNowRank.text = score.rankInfo.nowRank;
+        m_labelNextExp.text = score.rankInfo.nextExp;
+
+        base.Open(score, onClose);
+    }
+}

@@ -1,0 +1,46 @@
+using UnityEngine;
+
+public class CharacterStatusExtremeKnockDown : CharacterStatus
+{
+	private StageObject attacker;
+
+	public void Setup(Character owner, AttackTable.HitData hit, StageObject attacker)
+	{
+		this.attacker = attacker;
+		this.Setup(owner, hit);
+	}
+
+	#region method
+	public override void Setup(Character owner, AttackTable.HitData hit)
+	{
+		base.Setup(owner, hit);
+		this.statusId = 187;
+		Player player = owner as Player;
+		if (player != null)
+		{
+			float num0 = hit.Num0;
+			float num1 = hit.Num1;
+			int num2 = hit.num2;
+			player.ExtremeKnockDown(this.attacker, num0, num1, num2);
+		}
+	}
+
+	protected override void UpdateTimer()
+	{
+		if (this.owner.StateContext.CurrentState == null || this.owner.StateContext.CurrentState.GetID() != 38)
+		{
+			this.OnTimeupStatus();
+		}
+	}
+
+	public override bool IsBad()
+	{
+		return false;
+	}
+
+	public override bool IsCancel()
+	{
+		return false;
+	}
+	#endregion method
+}

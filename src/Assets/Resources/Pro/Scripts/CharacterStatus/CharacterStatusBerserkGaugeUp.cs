@@ -1,0 +1,12 @@
+using UnityEngine;
+
+public class CharacterStatusBerserkGaugeUp : ComparableStatus
+{
+	public override void Setup(Character owner, AttackTable.HitData hit)
+	{
+		base.Setup(owner, hit, hit.num2);
+		statusId = 218;
+	}
+
+	public override bool IsBad() { return false; }
+}

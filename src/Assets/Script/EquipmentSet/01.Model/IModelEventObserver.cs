@@ -1,0 +1,8 @@
+namespace EquipmentSet
+{
+    public interface IModelEventObserver
+    {
+        void Raise(ModelEvent ev);
+    }
+
+}

@@ -1,0 +1,7 @@
+namespace EquipmentSet
+{
+    public interface IViewEventObserver
+    {
+        void Raise(IViewEvent ev);
+    }
+}

@@ -1,0 +1,20 @@
+using UnityEngine;
+
+public class UI_UnitEnhanceDetailRune : MonoBehaviour {
+
+	public UISprite bg;
+	public UISprite black;
+
+	public UITexture rune;
+
+	public UILabel needNum;
+	public UILabel stockNum;
+
+	void Start () {
+	
+	}
+	
+	void Update () {
+	
+	}
+}

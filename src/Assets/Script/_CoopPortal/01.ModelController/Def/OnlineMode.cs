@@ -1,0 +1,13 @@
+using System;
+namespace CoopPortal
+{
+    public enum OnlineMode
+    {
+
+        None,
+        Follower,
+        Random,
+    }
+
+
+}

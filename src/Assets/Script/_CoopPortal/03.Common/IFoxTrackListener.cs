@@ -1,0 +1,7 @@
+namespace Galtavex.Common
+{
+    public interface IFoxTrackListener
+    {
+        void LoadTrackComplete();
+    }
+}

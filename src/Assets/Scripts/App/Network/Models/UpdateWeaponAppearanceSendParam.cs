@@ -1,0 +1,8 @@
+using Deprecated;
+
+public class UpdateWeaponAppearanceSendParam
+{
+    public int userId;
+    public int uwId;
+    public int awId;
+}

@@ -1,0 +1,14 @@
+using Deprecated;
+
+// 購入可能チェック
+public class UserCanPurchaseModel : BaseModel
+{
+    public static string URL = "ajax/gold/canpurchase";
+
+
+    // リクエストパラメータ
+    public class Param
+    {
+    }
+    public Param result = new Param();
+}

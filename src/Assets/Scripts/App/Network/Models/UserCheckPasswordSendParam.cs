@@ -1,0 +1,7 @@
+using Deprecated;
+
+// パスワード確認
+public class UserCheckPasswordSendParam
+{
+	public string password = string.Empty;		// パスワード
+}

@@ -1,0 +1,7 @@
+using Jsb;
+
+public class UserGoldCompleteModel : BaseModel
+{
+	public static string path = "ajax/gold/complete";
+	public int currentGold;
+}

@@ -1,0 +1,8 @@
+public class ExploreShortenSendParam
+{
+	public int dn;
+
+	public int useCrystal;
+
+	public int nowCrystal;
+}

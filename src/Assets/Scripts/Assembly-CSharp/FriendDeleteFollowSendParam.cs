@@ -1,0 +1,4 @@
+public class FriendDeleteFollowSendParam
+{
+	public int friendUserId;
+}

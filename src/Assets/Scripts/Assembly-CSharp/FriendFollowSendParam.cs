@@ -1,0 +1,4 @@
+public class FriendFollowSendParam
+{
+	public int friendUserId;
+}

@@ -1,0 +1,4 @@
+public class FriendUnfollowSendParam
+{
+	public int friendUserId;
+}

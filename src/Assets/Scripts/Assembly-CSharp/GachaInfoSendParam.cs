@@ -1,0 +1,6 @@
+public class GachaInfoSendParam
+{
+	public int id;
+
+	public int execGachaId;
+}

@@ -1,0 +1,4 @@
+public class HelperUserInfo : UserInfoModel.Param
+{
+	public int type = 1;
+}

@@ -1,0 +1,10 @@
+using UnityEngine;
+
+public class BootSceneChecker : MonoBehaviour
+{
+	public static SceneManager.Scene m_StartScene = SceneManager.Scene.Register;
+
+	void Awake()
+	{
+	}
+}

@@ -1,0 +1,17 @@
+using UnityEngine;
+using Master;
+
+public class BuildingItemButton : MonoBehaviour
+{
+    public BuildingModel.Param data;
+
+	// Use this for initialization
+	void Start ()
+	{
+	}
+	
+	// Update is called once per frame
+	void Update ()
+	{
+	}
+}

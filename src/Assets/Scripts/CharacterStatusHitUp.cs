@@ -1,0 +1,34 @@
+public class CharacterStatusHitUp : CharacterStatus
+{
+	public CharacterStatusHitUp()
+	{
+	}
+
+	public override void Setup(Character owner, AttackTable.HitData hit)
+	{
+		int esn = 0;
+		if (0 < hit.num2)
+		{
+			esn = hit.num2;
+		}
+
+		base.Setup(owner, hit, esn);
+		statusId = 26;
+	}
+
+	public override float GetRate()
+	{
+		return hit.Num0 * 0.01f;
+	}
+
+	public override bool IsBad()
+	{
+		return false;
+	}
+
+	protected override float GetEffectTime()
+	{
+		float time = base.GetEffectTime();
+		return owner.GetBuffTime(time);
+	}
+}

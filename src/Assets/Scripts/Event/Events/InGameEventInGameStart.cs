@@ -1,0 +1,22 @@
+public class InGameEventInGameStart : InGameEventBase
+{
+	#region Constructor
+
+	public InGameEventInGameStart()
+	{
+	}
+
+	#endregion
+
+	#region InGameEventBase
+
+	public override InGameEventBase.Id EventId
+	{
+		get
+		{
+			return InGameEventBase.Id.InGameStart;
+		}
+	}
+
+	#endregion
+}

@@ -1,0 +1,6 @@
+using UnityEngine;
+
+public class UI_PortalPlayerListMenu : MonoBehaviour 
+{
+
+}

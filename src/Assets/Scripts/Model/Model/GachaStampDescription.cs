@@ -1,0 +1,11 @@
+using UnityEngine;
+
+public class GachaStampDescription 
+{
+	public string descKey;
+	public string title;
+	public string desc;
+	public int resType;
+	public int itemId;
+	public int weaponId;
+}

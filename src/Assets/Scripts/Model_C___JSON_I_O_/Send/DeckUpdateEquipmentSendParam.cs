@@ -1,0 +1,5 @@
+public class DeckUpdateEquipmentSendParam : CoopUpdateSendParamBase
+{
+	public string ueid;
+	public string uwid;
+}

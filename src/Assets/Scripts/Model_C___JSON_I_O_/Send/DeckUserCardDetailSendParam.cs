@@ -1,0 +1,6 @@
+public class DeckUserCardDetailSendParam
+{
+	public string ucId = 0.ToString();
+
+	public int npc;
+}

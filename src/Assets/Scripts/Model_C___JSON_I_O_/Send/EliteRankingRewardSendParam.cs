@@ -1,0 +1,4 @@
+public class EliteRankingRewardSendParam
+{
+	public int userId;
+}

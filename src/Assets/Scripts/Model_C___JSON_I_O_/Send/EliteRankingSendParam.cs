@@ -1,0 +1,4 @@
+public class EliteRankingSendParam
+{
+	public int userId;
+}

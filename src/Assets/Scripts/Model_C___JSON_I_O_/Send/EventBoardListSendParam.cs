@@ -1,0 +1,5 @@
+public class EventBoardListSendParam
+{
+	public int hard;
+	public int lid = 1;
+}

@@ -1,0 +1,5 @@
+using UnityEngine;
+
+public class Monster_0094 : Monster_0035 {
+
+}

@@ -1,0 +1,5 @@
+using Cute;
+
+public class Monster_2065 : Monster_2063
+{
+}

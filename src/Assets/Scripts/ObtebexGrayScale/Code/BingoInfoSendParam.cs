@@ -1,0 +1,4 @@
+public class BingoInfoSendParam
+{
+    public int bingoId;
+}

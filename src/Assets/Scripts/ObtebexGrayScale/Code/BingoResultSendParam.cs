@@ -1,0 +1,4 @@
+public class BingoResultSendParam
+{
+    public int bingoId;
+}

@@ -1,0 +1,5 @@
+ 
+public class BoardGuildPostSendParam
+{
+    public string message = string.Empty;
+}

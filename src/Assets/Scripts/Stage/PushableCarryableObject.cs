@@ -1,0 +1,8 @@
+using UnityEngine;
+
+public class PushableCarryableObject : PushableCarryableObjectBase
+{
+	protected override void OnTriggerEnter(Collider collider)
+	{
+	}
+}

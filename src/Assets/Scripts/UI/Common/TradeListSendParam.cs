@@ -1,0 +1,9 @@
+/// <summary>
+/// Trade list send parameter.
+/// </summary>
+public class TradeListSendParam
+{
+	public int bId;
+	public int areaId;
+	public int groupId;
+}

@@ -1,0 +1,4 @@
+public class UI_OtherItemTab : UI_ItemTab 
+{
+
+}

@@ -1,0 +1,8 @@
+public class PresentListSendParam
+{
+	public int page;
+
+	public string filters;
+
+	public int sortOrder;
+}

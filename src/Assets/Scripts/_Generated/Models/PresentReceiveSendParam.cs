@@ -1,0 +1,6 @@
+using System.Collections.Generic;
+
+public class PresentReceiveSendParam
+{
+	public List<string> ids = new List<string>();
+}

@@ -1,0 +1,5 @@
+public class CatoraItemExchangeSendParam
+{
+	public int id;
+	public int exchangeCount;
+}

@@ -1,0 +1,6 @@
+/// <summary>
+/// ダンジョン完了モデル
+/// </summary>
+public class InfiniteQuestCompleteModel : QuestCompleteModel
+{
+}

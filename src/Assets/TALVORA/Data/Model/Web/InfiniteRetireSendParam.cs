@@ -1,0 +1,11 @@
+public class InfiniteRetireSendParam
+{
+    /// <summary>
+    /// 通信データ
+    /// </summary>
+    public int dn;
+    /// <summary>
+    /// 通信データ
+    /// </summary>
+    public int cancel;  
+}

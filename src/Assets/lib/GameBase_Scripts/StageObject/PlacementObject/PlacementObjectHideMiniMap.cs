@@ -1,0 +1,9 @@
+using UnityEngine;
+
+public class PlacementObjectHideMiniMap : PlacementObject
+{
+	public override bool IsDispInMiniMap()
+	{
+		return false;
+	}
+}

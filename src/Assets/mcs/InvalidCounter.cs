@@ -1,0 +1,10 @@
+using System;
+
+/// <summary>
+/// 回数無効
+/// </summary>
+[Serializable]
+public class InvalidCounter
+{
+	public int	hpSpControl;		// HP/SP吸収.
+}

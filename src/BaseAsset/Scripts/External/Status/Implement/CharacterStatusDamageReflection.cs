@@ -1,0 +1,34 @@
+/// <summary>
+/// ダメージ反射状態.
+/// </summary>
+public class CharacterStatusDamageReflection : CharacterStatus
+{	
+	/// <summary>
+	/// ステータス設定.
+	/// </summary>
+	/// <param name="owner">対象キャラ.</param>
+	/// <param name="hit">被ダメージ情報.</param>
+	public override void Setup(Character owner, AttackTable.HitData hit)
+	{
+		base.Setup(owner, hit, 293);
+		
+		statusId = 46;
+	}
+
+	/// <summary>
+	/// ダメージ反射率を返す.
+	/// </summary>
+	public float GetDamageReflectRate()
+	{ 
+		return this.hit.Num0 * 0.01f;
+	}
+
+    /// <summary>
+    /// 状態がBADかどうかを返す
+    /// </summary>
+    /// <returns>状態がBADだったら:true / BADじゃなかったら:false</returns>
+    public override bool IsBad()
+    {
+        return false;
+    }
+}

@@ -1,0 +1,17 @@
+/// <summary>
+/// 防御力ダウン.
+/// </summary>
+public class CharacterStatusDebuffDefDown : CharacterStatusDebuffBase
+{
+    /// <summary>
+    /// ステータス設定.
+    /// </summary>
+    /// <param name="owner">対象キャラ.</param>
+    /// <param name="hit">被ダメージ情報.</param>
+    public override void Setup(Character owner, AttackTable.HitData hit)
+	{
+        base.Setup(owner, hit, 1176);
+
+        statusId = 107;
+    }
+}

@@ -1,0 +1,3 @@
+public class UserResetParentPassSendParam {
+	public string password = string.Empty;
+}

@@ -1,0 +1,3 @@
+public class UserStaminaRecoverySendParam {
+	public int nowCrystal;
+}

@@ -1,0 +1,3 @@
+public class UserUpadateCommentSendParam {
+	public string comment = string.Empty;
+}

@@ -1,0 +1,3 @@
+public class UserUpdateNameSendParam {
+	public string name = string.Empty;
+}

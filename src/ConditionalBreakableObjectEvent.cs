@@ -1,0 +1,177 @@
+using UnityEngine;
+using System.Linq;
+
+/// <summary>
+/// 条件付きの、壊されるオブジェクト.
+/// </summary>
+public class ConditionalBreakableObjectEvent : BreakableObjectEvent
+{
+    protected const string KEY_TRRIGER_NoGUARD = "NoGUARD";
+
+    private EffectController guardEffect = null;    // ガードエフェクト
+
+    private bool isDispGuardEffect = true;
+
+    private ConditionalChecker m_conditionalChecker;
+
+    /// <summary>
+    /// クエストデータの設定.
+    /// </summary>
+    public override void SetupQuestData(InGameManager.PlacementObject data)
+    {
+        base.SetupQuestData(data);
+        var placement = baseData as InGameManager.PlacementObject;
+        m_conditionalChecker = new ConditionalChecker(placement);
+        setParam();
+    }
+
+
+    private void setParam()
+    {
+        var placement = baseData as InGameManager.PlacementObject;
+        if (placement == null)
+        {
+            return;
+        }
+        if (placement.generateData == null)
+        {
+            return;
+        }
+
+        string variable = placement.generateData.variable;
+        if (string.IsNullOrEmpty(variable))
+        {
+            return;
+        }
+        string[] settings = variable.Split('|');
+        foreach (var setting in settings)
+        {
+            if (string.IsNullOrEmpty(setting))
+            {
+                continue;
+            }
+            string[] words = setting.Split(':');
+            if (words.Count() == 1)
+            {
+                switch (words[0])
+                {
+                    case KEY_TRRIGER_NoGUARD:
+                        isDispGuardEffect = false;
+                        break;
+                }
+            }
+        }
+    }
+
+    /// <summary>
+    /// ヒット時の反応
+    /// </summary>
+    protected override void HitReaction(Collider collider)
+    {
+        var ac = collider.gameObject.GetComponent<AttackCollision>();
+        HitReaction_Impl(ac);
+    }
+
+    /// <summary>
+    /// ヒット時の反応
+    /// ※fireballの場合
+    /// </summary>
+    protected override void HitReaction(AttackCollision ac)
+    {
+        HitReaction_Impl(ac);
+    }
+
+    void HitReaction_Impl(AttackCollision ac)
+    {
+        // ターゲット判定
+        if (m_conditionalChecker.IsValidAttackable(ac) == true)
+        {
+            m_conditionalChecker.UnLock();			// ロックを解除する
+            base.HitReaction(ac);
+        }
+        else
+        {
+            PlayGurdReaction(true);
+        }
+    }
+
+
+    public override bool HandleCoopEvent(Coop_Model_Base model)
+    {
+        var type = model.packet_type;
+
+        switch (type)
+        {
+            // ガードエフェクト登場
+            case PACKET_TYPE.CONDITIONAL_GUARD:
+                PlayGurdReaction(false);
+                return true;
+        }
+
+        return base.HandleCoopEvent(model);
+    }
+
+
+    /// <summary>
+    /// コールバック.
+    /// 優先度の高い攻撃を受けたか.
+    /// </summary>
+    protected override bool IsValidAttackCollision(AttackCollision ac)
+    {
+        return m_conditionalChecker.IsValidAttackCollisionForPlacementObject(
+            ac,
+            IsAttackable,
+            baseData);       
+    }
+
+    /// <summary>
+    /// コールバック.
+    /// 優先度の高い攻撃を受けたか.
+    /// </summary>
+    protected override bool IsValidDamage(Collider collider)
+    {
+        return m_conditionalChecker.IsValidDamageForPlacementObject(
+            collider,
+            IsAttackable,
+            baseData);
+    }
+
+
+     /// <summary>
+    /// ガードエフェクトを登場させる.
+    /// </summary>
+    protected virtual void PlayGurdReaction(bool isSync)
+    {
+        if (!isDispGuardEffect)
+        {
+            return;
+        }
+
+        Singleton<SoundManager>.I.Play(SoundManager.SE.guard, false, 0.0f);
+        if (guardEffect != null)
+        {
+            Singleton<EffectManager>.I.Destroy(guardEffect);
+            guardEffect = null;
+        }
+
+        guardEffect = Singleton<EffectManager>.I.Create(EffectManager.Effect.PuzzleSwitchSkillAtk, transform);
+        guardEffect.LocalScale = myTransform.lossyScale;
+        guardEffect.Parent = myTransform;
+
+		var isCoop = Singleton<CoopManager>.IsValid() && Singleton<CoopManager>.I.IsCoop;
+
+		//----------------------------------------------
+		// パケット送受信
+		if (isSync == true)
+		{
+			if (isCoop == true)
+			{
+                var packet = new Coop_Model_ConditionalGuard();
+                packet.dest_object_id = Singleton<StageManager>.I.GetStageObjectId(this); // 送信先は「対象のオブジェクト」
+				Singleton<CoopManager>.I.SendInGameEventPacketBroadcast<Coop_Model_ConditionalGuard>(packet);
+			}
+		}
+		//----------------------------------------------
+    }
+
+}

@@ -1,0 +1,4 @@
+public class DebugMonsterSendParam
+{
+	public string monsterId;
+}

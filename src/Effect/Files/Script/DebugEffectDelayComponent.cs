@@ -1,0 +1,15 @@
+using System;
+using UnityEngine;
+
+namespace DebugEffectDelayComponentSpace
+{
+    [Serializable]
+    public class DataSet
+    {
+    }
+
+    [DisallowMultipleComponent]
+    public class DebugEffectDelayComponent : MonoBehaviour
+    {
+    }
+}

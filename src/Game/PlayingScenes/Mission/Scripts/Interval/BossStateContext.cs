@@ -1,0 +1,8 @@
+using UnityEngine;
+
+/// <summary>
+/// ボス状態管理クラス
+/// </summary>
+public class BossStateContext : CharacterStateContext<Monster>
+{
+}

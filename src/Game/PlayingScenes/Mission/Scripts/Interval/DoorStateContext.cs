@@ -1,0 +1,18 @@
+using UnityEngine;
+
+/// <summary>
+/// ドア状態管理クラス
+/// </summary>
+public class DoorStateContext : StateContext<Door>
+{
+	protected override bool isSyncState(IState state)
+	{
+		switch(state.GetID()){
+		case (int)Door.StateID.Open:
+		case (int)Door.StateID.Close:
+			return true;
+		default:
+			return false;
+		}
+	}
+}

@@ -1,0 +1,18 @@
+using UnityEngine;
+
+/// <summary>
+/// 花のベル状態管理クラス
+/// </summary>
+public class FlowerBellStateContext : StateContext<FlowerBell>
+{
+	protected override bool isSyncState(IState state)
+	{
+		switch(state.GetID()){
+		case (int)FlowerBell.StateID.Open:
+		case (int)FlowerBell.StateID.Close:
+			return true;
+		default:
+			return false;
+		}
+	}
+}

@@ -1,0 +1,18 @@
+using UnityEngine;
+
+/// <summary>
+/// 花回復ポイント状態管理クラス
+/// </summary>
+public class FlowerSpRecoveryStateContext : StateContext<FlowerSpRecovery>
+{
+	protected override bool isSyncState(IState state)
+	{
+		switch(state.GetID()){
+		case (int)FlowerSpRecovery.StateID.Open:
+		case (int)FlowerSpRecovery.StateID.Close:
+			return true;
+		default:
+			return false;
+		}
+	}
+}

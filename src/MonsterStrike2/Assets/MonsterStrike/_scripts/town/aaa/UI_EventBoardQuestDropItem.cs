@@ -1,0 +1,9 @@
+using UnityEngine;
+
+public class UI_EventBoardQuestDropItem : UI_ExploreDropItem
+{
+	protected override void SetTexture(int itemId)
+	{
+		ShowItemTexture(itemId);
+	}
+}

@@ -1,0 +1,197 @@
+using System;
+using UnityEngine;
+
+public class Monster_2148 : BossMonster
+{
+	private Transform catchBulletSpawnTrans;
+
+	private float diffenceAngle = 30f;
+
+	private bool isModeChange;
+
+	private readonly string[] ForceExecActionObjectNames = new string[9]
+	{
+		"\u30e2\u30f3\u30b9\u30bf\u30fc\u53ec\u559a",
+		"\u30e2\u30f3\u30b9\u30bf\u30fc\u53ec\u559a Param\u8a2d\u5b9a",
+		"\u30e2\u30f3\u30b9\u30bf\u30fc\u53ec\u559a Node\u8a2d\u5b9a",
+		"\u8868\u793a",
+		"LimitedHeal",
+		"RandomAreaSpawn",
+		"\u30ad\u30e3\u30e9\u5f53\u308a\u5224\u5b9a",
+		"SetNodeActive",
+		"OnFinishInstantDeath"
+	};
+
+	public void OnHeal(float healRate)
+	{
+		int param = (int)((float)MaxHp * healRate);
+		HealData param2 = new HealData(param);
+		if (!CoopManager.IsSynchronize || IsOriginal || IsStandalone)
+		{
+			Heal(param2);
+		}
+	}
+
+	private void PlayEffectOnAngry(int effectId)
+	{
+		if (isModeChange)
+		{
+			PlayEffect(effectId);
+		}
+	}
+
+	private void SetDiffenceAngle(float angle)
+	{
+		diffenceAngle = angle;
+	}
+
+	private bool IsBackAttackDefence(StageObject attacker)
+	{
+		if (attacker == null)
+		{
+			return false;
+		}
+		if (diffenceAngle == 0f)
+		{
+			return false;
+		}
+		Vector3 normalized = (attacker.myTransform.position - myTransform.position).normalized;
+		Vector3 rhs = myTransform.forward * -1f;
+		if (Vector3.Dot(normalized, rhs) <= 0f)
+		{
+			return false;
+		}
+		float num = Vector3.Angle(rhs, normalized);
+		if (num > diffenceAngle)
+		{
+			return false;
+		}
+		return true;
+	}
+
+	public override string[] ForceExecActionObjectName()
+	{
+		return ForceExecActionObjectNames;
+	}
+
+	protected override void Start()
+	{
+		base.Start();
+		GameObject gameObject = new GameObject("CatchBulletSpawnLocation");
+		catchBulletSpawnTrans = gameObject.transform;
+		SetAvoidInstantDeathTargetHp(1);
+		isModeChange = false;
+	}
+
+	public override void SetupBehaviour()
+	{
+		behaviourAvoidInstantDeath = (CreateBehaviour(MonsterBehaviour.BehaviourType.AvoidInstantDeath) as MonsterBehaviourAvoidInstantDeath);
+		base.SetupBehaviour();
+	}
+
+	public override void OnAvoidInstantDeath()
+	{
+		OnMessageTrriger("OnModeChange");
+	}
+
+	private void OnFinishInstantDeath(float healRate)
+	{
+		if (behaviourAvoidInstantDeath != null)
+		{
+			RemoveBehaviour(MonsterBehaviour.BehaviourType.AvoidInstantDeath);
+			behaviourAvoidInstantDeath = null;
+		}
+		OnHeal(healRate);
+		isModeChange = true;
+	}
+
+	public override int Damage(DamageData damage)
+	{
+		if (isModeChange && IsBackAttackDefence(damage.Attacker))
+		{
+			damage.IsGuard = true;
+			damage.DamageValue = 0;
+			damage.ElementDamageValue = 0;
+		}
+		return base.Damage(damage);
+	}
+
+	protected override void SetupShadow()
+	{
+		if (shadows.Count == 0)
+		{
+			string[] names = new string[1]
+			{
+				"Root"
+			};
+			SearchShadows(names, myTransform, ref shadows);
+		}
+		base.SetupShadow(2f);
+	}
+
+	protected override void OnDestroy()
+	{
+		if ((bool)catchBulletSpawnTrans)
+		{
+			UnityEngine.Object.Destroy(catchBulletSpawnTrans.gameObject);
+		}
+		base.OnDestroy();
+	}
+
+	private void RandomAreaSpawn(object[] args)
+	{
+		float minRadius = (float)args[0];
+		float maxRadius = (float)args[1];
+		int spawnCount = (int)args[2];
+		int key = (int)args[3];
+		int clusterId = (int)args[4];
+		float angleSpace = (int)args[5];
+		SpawnEnemiesInRingArea(minRadius, maxRadius, spawnCount, key, clusterId, angleSpace);
+	}
+
+	private void SpawnEnemiesInRingArea(float minRadius, float maxRadius, int spawnCount, int key, int clusterId, float angleSpace)
+	{
+		if (spawnCount != 0)
+		{
+			SetupPopEnemyParam(key, clusterId);
+			float num = Mathf.Min(360 / spawnCount, angleSpace);
+			float num2 = num / 2f;
+			float num3 = 0f;
+			int num4 = spawnCount;
+			for (int i = 0; i < spawnCount; i++)
+			{
+				num4--;
+				float num5 = num3 + num2;
+				float max = 360f - (num2 + num * (float)num4);
+				float num6 = UnityEngine.Random.Range(num5, max);
+				num3 = num6 + num2;
+				Vector3 euler = Vector3.up * num6;
+				Vector3 b = Quaternion.Euler(euler) * Vector3.forward;
+				float d = UnityEngine.Random.Range(minRadius, maxRadius);
+				Vector3 vector = b * d;
+				catchBulletSpawnTrans.position = myTransform.position + vector;
+				PopEnemyAtPosition(key, catchBulletSpawnTrans);
+			}
+		}
+	}
+
+	private void Attracted(bool isValid)
+	{
+		if (isValid)
+		{
+			StartForceMoveWithPlayer(-5f, 0f, null);
+		}
+		else
+		{
+			StopForceMoveWithPlayer();
+		}
+	}
+
+	private void LimitedHeal(float healRate)
+	{
+		if (isModeChange)
+		{
+			OnHeal(healRate);
+		}
+	}
+}

@@ -1,0 +1,8 @@
+public class ItemSellItemSendParam
+{
+	public int iId;
+
+	public int sellNum;
+
+	public int nowNum;
+}

@@ -1,0 +1,191 @@
+using UnityEngine;
+
+public class AttackInChargeStand : ShadowCloneAutoStand
+{
+	private bool doAttack;
+
+	protected AttackInChargeStand.StandAttackType standAttackType;
+
+	private enum AttackType
+	{
+		Attack,
+		Charge
+	}
+
+	public enum StandAttackType
+	{
+		ChargeOnly,
+		ChargeAndAttack,
+		ChargeAndAuto
+	}
+
+	public void SetStandAttackType(AttackInChargeStand.StandAttackType type)
+	{
+		this.standAttackType = type;
+	}
+
+	private Refer.Status GetStatusId()
+	{
+		switch (this.standAttackType)
+		{
+		case AttackInChargeStand.StandAttackType.ChargeOnly:
+			return Refer.Status.AttackInChargeStand;
+		case AttackInChargeStand.StandAttackType.ChargeAndAttack:
+			return Refer.Status.AttackInAtkChargeStand;
+		case AttackInChargeStand.StandAttackType.ChargeAndAuto:
+			return Refer.Status.ChargeAndAutoAttackAlma;
+		default:
+			return Refer.Status.None;
+		}
+	}
+
+	protected override void RemoveStand()
+	{
+		this.owner.RemoveStatus(this.GetStatusId());
+	}
+
+	protected override void Update()
+	{
+		this.SetAnimationTypeIndex();
+		base.Update();
+	}
+
+	private void SetAnimationTypeIndex()
+	{
+		this.doAttack = false;
+		if (this.IsChargeAtUserController())
+		{
+			this.doAttack = true;
+			this.SetAnimationTypeIndex(1);
+		}
+		else if (this.standAttackType == AttackInChargeStand.StandAttackType.ChargeAndAttack)
+		{
+			if ((Character.StateID)this.owner.StateContext.CurrentState.GetID() == Character.StateID.Action)
+			{
+				PlayerStateAction playerStateAction = this.owner.StateContext.CurrentState as PlayerStateAction;
+				if (playerStateAction != null && InGameUtility.IsNormalAttack(playerStateAction.SkillId))
+				{
+					this.doAttack = true;
+					this.SetAnimationTypeIndex(0);
+				}
+			}
+		}
+		else if (this.standAttackType == AttackInChargeStand.StandAttackType.ChargeAndAuto && this.owner.TargetObject != null && !(this.owner.TargetObject is PlacementObject))
+		{
+			int num = this.owner.GetCurrentSkillId();
+			if (!InGameUtility.IsActionSkill(num) && this.CheckTargetDist())
+			{
+				this.doAttack = true;
+				this.SetAnimationTypeIndex(0);
+			}
+		}
+	}
+
+	private bool CheckTargetDist()
+	{
+		if (this.owner == null || this.owner.TargetObject == null)
+		{
+			return false;
+		}
+		float num = Util.SqrMagnitudeIgnoreHeight(this.owner.myTransform.position, this.owner.TargetObject.myTransform.position);
+		return this.targetSqrDist <= 0f || num < this.targetSqrDist * this.targetSqrDist;
+	}
+
+	public override void PlayAttack(CharacterStateAction.SKILL_TYPE skillType = CharacterStateAction.SKILL_TYPE.NONE)
+	{
+		this.SetAnimationTypeIndex();
+		if (!this.doAttack)
+		{
+			return;
+		}
+		base.PlayAttack(skillType);
+	}
+
+	protected override void UpdateAutoAttack()
+	{
+		if (Singleton<StageManager>.IsValid() && Singleton<StageManager>.I.StateContext.CurrentState.GetID() != 3)
+		{
+			if (this.userController != null)
+			{
+				this.userController.InvalidatePunicon();
+			}
+			return;
+		}
+		if (!this.attackFlag && this.doAttack)
+		{
+			this.PlayAttack(CharacterStateAction.SKILL_TYPE.NONE);
+		}
+		else if (!this.attackFlag)
+		{
+			this.ResetStandRotation();
+		}
+	}
+
+	protected override bool IsValidAutoAttack()
+	{
+		bool flag = true;
+		if (this.isCannonWarp)
+		{
+			flag = false;
+		}
+		Player player = this.owner as Player;
+		if (player != null && player.IsReturning)
+		{
+			flag = false;
+		}
+		PlayerStateAction playerStateAction = this.owner.StateContext.CurrentState as PlayerStateAction;
+		if (playerStateAction != null && InGameUtility.IsActionSkill(playerStateAction.SkillId))
+		{
+			flag = false;
+		}
+		bool flag2 = false;
+		if (flag)
+		{
+			if (this.standAttackType == AttackInChargeStand.StandAttackType.ChargeAndAuto && this.animationTypeIndex != 1)
+			{
+				flag = (this.owner.TargetObject != null && !(this.owner.TargetObject as PlacementObject) && this.CheckTargetDist());
+			}
+			else
+			{
+				flag = this.IsCharge();
+				flag2 = flag;
+			}
+		}
+		if (this.userController != null)
+		{
+			this.userController.IsAttackInChargeFromStatus = flag2;
+		}
+		if (!flag && this.owner != null && this.owner.TargetObject == null)
+		{
+			this.ResetStandRotation();
+		}
+		return flag;
+	}
+
+	private void ResetStandRotation()
+	{
+		if (this.standEffectController != null)
+		{
+			this.standEffectController.myTransform.localRotation = Quaternion.identity;
+		}
+	}
+
+	public bool IsCharge()
+	{
+		if (this.IsChargeAtUserController())
+		{
+			return true;
+		}
+		Player player = this.owner as Player;
+		bool result = false;
+		if (player != null && this.standAttackType == AttackInChargeStand.StandAttackType.ChargeAndAttack && (Character.StateID)player.StateContext.CurrentState.GetID() == Character.StateID.Action)
+		{
+			PlayerStateAction playerStateAction = this.owner.StateContext.CurrentState as PlayerStateAction;
+			if (playerStateAction != null && InGameUtility.IsNormalAttack(playerStateAction.SkillId))
+			{
+				result = true;
+			}
+		}
+		return result;
+	}
+}

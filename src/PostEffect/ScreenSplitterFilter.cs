@@ -1,0 +1,23 @@
+using UnityEngine;
+
+public class ScreenSplitterFilter : MonoBehaviour
+{
+	[SerializeField]
+	Material mat;
+
+	void Awake()
+	{
+		if (mat == null)
+		{
+			mat = new Material(Shader.Find("Custom/Mobile/ImageEffect/ScreenSplitter"));
+		}
+	}
+	void OnRenderImage(RenderTexture src, RenderTexture dest)
+	{
+		Graphics.Blit(src, dest, mat);
+	}
+
+	void OnDestroy()
+	{
+		UnityEngine.Object.Destroy(mat);
+	}}

@@ -1,0 +1,9 @@
+namespace BestHTTP.Authentication
+{
+	public enum AuthenticationTypes
+	{
+		Unknown,
+		Basic,
+		Digest
+	}
+}

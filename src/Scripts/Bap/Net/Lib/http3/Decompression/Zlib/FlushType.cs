@@ -1,0 +1,11 @@
+namespace BestHTTP.Decompression.Zlib
+{
+	public enum FlushType
+	{
+		None,
+		Partial,
+		Sync,
+		Full,
+		Finish
+	}
+}

@@ -1,0 +1,9 @@
+namespace BestHTTP.Decompression.Zlib
+{
+	internal enum ZlibStreamFlavor
+	{
+		ZLIB = 1950,
+		DEFLATE,
+		GZIP
+	}
+}

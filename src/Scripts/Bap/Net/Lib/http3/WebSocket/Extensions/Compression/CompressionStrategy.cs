@@ -1,0 +1,9 @@
+namespace BestHTTP.Decompression.Zlib
+{
+	public enum CompressionStrategy
+	{
+		Default,
+		Filtered,
+		HuffmanOnly
+	}
+}

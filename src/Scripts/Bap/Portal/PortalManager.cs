@@ -1,0 +1,11 @@
+using UnityEngine;
+
+namespace CoopPortal
+{
+	public interface IView
+	{
+		void RecvModelEvent(ModelEventBase ev);
+
+		void SetViewManager(ViewManager viewManager);
+	}
+}

@@ -1,0 +1,10 @@
+using App.Network;
+
+namespace CoopPortal
+{
+	public enum ControllerFilter
+	{
+		All,
+		CoopType
+	}
+}

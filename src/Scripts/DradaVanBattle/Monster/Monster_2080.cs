@@ -1,0 +1,5 @@
+using UnityEngine;
+
+public class Monster_2080 : Monster_2079
+{
+}

@@ -1,0 +1,5 @@
+using UnityEngine;
+
+public class Monster_2081 : Monster_2079
+{
+}

@@ -1,0 +1,9 @@
+using System;
+
+[Serializable]
+public class HandicapLevelChangeSendParam
+{
+	public int changeTargetId;
+
+	public int level;
+}

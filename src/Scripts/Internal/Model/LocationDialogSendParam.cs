@@ -1,0 +1,5 @@
+public class LocationDialogSendParam
+{
+    public int locationId;
+    public int hard;
+}

@@ -1,0 +1,3 @@
+public class Monster_1080 : Monster_1026
+{
+}

@@ -1,0 +1,3 @@
+public class Monster_1803 : Monster_1004
+{
+}

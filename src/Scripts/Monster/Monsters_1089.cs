@@ -1,0 +1,3 @@
+public class Monster_1089 : Monster_1063
+{
+}

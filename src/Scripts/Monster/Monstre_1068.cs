@@ -1,0 +1,3 @@
+public class Monster_1068 : Monster_1061
+{
+}

@@ -1,0 +1,3 @@
+public class Monster_1069 : Monster_1061
+{
+}

@@ -1,0 +1,3 @@
+public class Monster_1070 : Monster_1061
+{
+}

@@ -1,0 +1,3 @@
+public class Monster_1071 : Monster_1062
+{
+}

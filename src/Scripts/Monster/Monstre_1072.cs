@@ -1,0 +1,3 @@
+public class Monster_1072 : Monster_1062
+{
+}

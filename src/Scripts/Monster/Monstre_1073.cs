@@ -1,0 +1,3 @@
+public class Monster_1073 : Monster_1062
+{
+}

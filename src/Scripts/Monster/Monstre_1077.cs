@@ -1,0 +1,3 @@
+public class Monster_1077 : Monster_1004
+{
+}

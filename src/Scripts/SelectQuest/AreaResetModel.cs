@@ -1,0 +1,7 @@
+/// <summary>
+/// エリアリセットを実行するModelクラス
+/// </summary>
+public class AreaResetModel : BaseModel
+{
+	public static string URL = "ajax/area/newgame";
+}

@@ -1,0 +1,9 @@
+public class AssetErrorSendParam 
+{
+	public AssetErrorSendParam () 
+	{
+	}
+
+	public int userId;
+	public string url;
+}

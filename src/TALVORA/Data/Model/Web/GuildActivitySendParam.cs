@@ -1,0 +1,4 @@
+public class GuildActivitySendParam
+{
+	public int guildId;
+}

@@ -1,0 +1,6 @@
+public class GuildApprovalJoinSendParam
+{
+	public int guildId;
+	public int targetUserId;
+	public int isApprove;
+}

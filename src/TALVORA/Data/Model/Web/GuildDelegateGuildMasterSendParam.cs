@@ -1,0 +1,5 @@
+public class GuildDelegateGuildMasterSendParam
+{
+	public int guildId;
+	public int targetUserId;
+}

@@ -1,0 +1,5 @@
+public class GuildDelegateGuildSubMasterSendParam
+{
+	public int guildId;
+	public int targetUserId;
+}

@@ -1,0 +1,4 @@
+public class GuildDisbandSendParam
+{
+	public int guildId;
+}

@@ -1,0 +1,4 @@
+public class GuildJoinSendParam
+{
+	public int guildId;
+}

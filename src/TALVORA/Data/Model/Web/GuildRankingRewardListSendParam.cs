@@ -1,0 +1,4 @@
+public class GuildRankingRewardListSendParam
+{
+	public int rankingId;
+}

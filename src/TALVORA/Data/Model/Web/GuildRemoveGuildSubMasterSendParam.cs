@@ -1,0 +1,5 @@
+public class GuildRemoveGuildSubMasterSendParam
+{
+	public int guildId;
+	public int targetUserId;
+}

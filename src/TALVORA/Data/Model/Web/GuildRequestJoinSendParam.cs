@@ -1,0 +1,5 @@
+public class GuildRequestJoinSendParam
+{
+	public int guildId;
+	public string message;
+}

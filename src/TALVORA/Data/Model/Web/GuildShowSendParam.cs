@@ -1,0 +1,4 @@
+public class GuildShowSendParam
+{
+	public int guildId;
+}

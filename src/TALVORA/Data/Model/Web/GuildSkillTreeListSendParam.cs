@@ -1,0 +1,4 @@
+public class GuildSkillTreeListSendParam
+{
+	public int boardNo;
+}

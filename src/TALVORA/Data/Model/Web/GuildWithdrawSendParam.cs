@@ -1,0 +1,5 @@
+public class GuildWithdrawSendParam
+{
+	public int guildId;
+	public int targetUserId;
+}

@@ -1,0 +1,621 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using ConfigModel;
+using UnityEngine;
+
+public class UI_UnitSortList : MonoBehaviour
+{
+	private enum SubWindowMode
+	{
+		WEAPON,
+		RARITY,
+		TRIBE,
+		EVENT,
+		ELEMENT,
+		MAX
+	}
+
+	[SerializeField]
+	private UISprite m_SpriteCursorType;
+
+	[SerializeField]
+	private UISprite m_SpriteCursorOrder;
+
+	[SerializeField]
+	private UIButton m_ButtonOrderAsc;
+
+	[SerializeField]
+	private UIButton m_ButtonOrderDesc;
+
+	[SerializeField]
+	private GameObject m_ObjSortButtons;
+
+	[SerializeField]
+	private GameObject window2;
+
+	[SerializeField]
+	private GameObject button1OpenFilterWeaponWindow;
+
+	[SerializeField]
+	private GameObject button2OpenFilterWeaponWindow;
+
+	[SerializeField]
+	private GameObject button1OpenFilterRarityWindow;
+
+	[SerializeField]
+	private GameObject button2OpenFilterRarityWindow;
+
+	[SerializeField]
+	private GameObject button1OpenFilterTribeWindow;
+
+	[SerializeField]
+	private GameObject button2OpenFilterTribeWindow;
+
+	[SerializeField]
+	private GameObject button1OpenFilterEventWindow;
+
+	[SerializeField]
+	private GameObject button2OpenFilterEventWindow;
+
+	[SerializeField]
+	private GameObject button1OpenFilterElementWindow;
+
+	[SerializeField]
+	private GameObject button2OpenFilterElementWindow;
+
+	[SerializeField]
+	private GameObject filterWeaponButtons;
+
+	[SerializeField]
+	private List<GameObject> buttonFilterWeapon = new List<GameObject>();
+
+	[SerializeField]
+	private GameObject filterRarityButtons;
+
+	[SerializeField]
+	private List<GameObject> buttonFilterRarity = new List<GameObject>();
+
+	[SerializeField]
+	private GameObject filterTribeButtons;
+
+	[SerializeField]
+	private List<GameObject> buttonFilterTribe = new List<GameObject>();
+
+	[SerializeField]
+	private GameObject filterEventButtons;
+
+	[SerializeField]
+	private List<GameObject> buttonFilterEvent = new List<GameObject>();
+
+	[SerializeField]
+	private GameObject filterElementButtons;
+
+	[SerializeField]
+	private List<GameObject> buttonFilterElement = new List<GameObject>();
+
+	[SerializeField]
+	private UI_Toggle m_ToggleShowFavoriteOnly;
+
+	private Param.SortTypeCharacter m_SortType;
+
+	private Param.SortOrder m_SortOrder;
+
+	private Param.SortTypeCharacter m_SortTypeOld;
+
+	private Param.SortOrder m_SortOrderOld;
+
+	[SerializeField]
+	private List<Param.FilterTypeCharacter> m_FilterTypes;
+
+	private List<Param.FilterTypeCharacter> m_FilterTypesOld;
+
+	private bool m_ShowFavoriteOnlyOld;
+
+	private Action<Param.SortTypeCharacter, Param.SortOrder, List<Param.FilterTypeCharacter>, bool> m_OnClose;
+
+	[SerializeField]
+	private GameObject m_NewButton;
+
+	[SerializeField]
+	private SubWindowMode m_subWindowMode;
+
+	public void Open(Param.SortTypeCharacter defaultSortType, Param.SortOrder defaultSortOrder, List<Param.FilterTypeCharacter> defaultFilterTypes, Action<Param.SortTypeCharacter, Param.SortOrder, List<Param.FilterTypeCharacter>, bool> onClose)
+	{
+		m_SortType = (m_SortTypeOld = defaultSortType);
+		m_SortOrder = (m_SortOrderOld = defaultSortOrder);
+		m_FilterTypes = new List<Param.FilterTypeCharacter>(defaultFilterTypes);
+		m_FilterTypesOld = new List<Param.FilterTypeCharacter>(defaultFilterTypes);
+		m_ShowFavoriteOnlyOld = Singleton<GlobalDataManager>.I.m_Config.showFavoriteCharaOnly;
+		m_OnClose = onClose;
+		m_NewButton.gameObject.SetActive(Singleton<GlobalDataManager>.I.dummyOpen);
+		using (List<UIButtonMessage>.Enumerator enumerator = new List<UIButtonMessage>((IEnumerable<UIButtonMessage>)base.gameObject.GetComponentsInChildren<UIButtonMessage>(true)).GetEnumerator())
+		{
+			while (enumerator.MoveNext())
+			{
+				UIButtonMessage current = enumerator.Current;
+				if (((UnityEngine.Object)current).name == "Button Sort " + m_SortType)
+				{
+					((Component)m_SpriteCursorType).transform.localPosition = m_ObjSortButtons.transform.localPosition + ((Component)current).transform.localPosition;
+				}
+				if (((UnityEngine.Object)current).name.Contains("Button Filter "))
+				{
+					string text = ((UnityEngine.Object)current).name.Replace("Button Filter ", string.Empty);
+					Param.FilterTypeCharacter val = (Param.FilterTypeCharacter)(int)Enum.Parse(typeof(Param.FilterTypeCharacter), text);
+					SetFilterButton(((Component)current).gameObject, !m_FilterTypes.Contains(val));
+				}
+				if (!((UnityEngine.Object)current).name.Contains("Button Filter2 "))
+				{
+					continue;
+				}
+				string text2 = ((UnityEngine.Object)current).name.Replace("Button Filter2 ", string.Empty);
+				Param.FilterTypeCharacter val2 = (Param.FilterTypeCharacter)(int)Enum.Parse(typeof(Param.FilterTypeCharacter), text2);
+				SetFilterButton(((Component)current).gameObject, !m_FilterTypes.Contains(val2));
+			}
+		}
+		switch (m_SortOrder)
+		{
+		case Param.SortOrder.Desc:
+			((Component)m_SpriteCursorOrder).transform.localPosition = ((Component)m_ButtonOrderDesc).transform.localPosition;
+			break;
+		case Param.SortOrder.Asc:
+		default:
+			((Component)m_SpriteCursorOrder).transform.localPosition = ((Component)m_ButtonOrderAsc).transform.localPosition;
+			break;
+		}
+		if ((UnityEngine.Object)m_ToggleShowFavoriteOnly != (UnityEngine.Object)null)
+		{
+			m_ToggleShowFavoriteOnly.IsValid = m_ShowFavoriteOnlyOld;
+		}
+		SetAllOpenFilterWindowButtons();
+	}
+
+	public void Close()
+	{
+		base.gameObject.SetActive(false);
+	}
+
+	public void OnOpenFilterWeaponWindowButton(GameObject buttonObj)
+	{
+		SetSubWindow(SubWindowMode.WEAPON);
+	}
+
+	public void OnOpenFilterRarityWindowButton(GameObject buttonObj)
+	{
+		SetSubWindow(SubWindowMode.RARITY);
+	}
+
+	public void OnOpenFilterTribeWindowButton(GameObject buttonObj)
+	{
+		SetSubWindow(SubWindowMode.TRIBE);
+	}
+
+	public void OnOpenFilterEventWindowButton(GameObject buttonObj)
+	{
+		SetSubWindow(SubWindowMode.EVENT);
+	}
+
+	public void OnOpenFilterElementWindowButton(GameObject buttonObj)
+	{
+		SetSubWindow(SubWindowMode.ELEMENT);
+	}
+
+	public void OnCloseFilterWindowButton(GameObject buttonObj)
+	{
+		if (IsAllFilteringInWeaponType())
+		{
+			Singleton<UIManager>.I.CommonUI.OpenDialog(Dialog.Type.OK, Singleton<MessageManager>.I.GetMessage(Message.Common_msg.SORT_FILTER_SELECTED_ALL), (Action<Dialog.Result>)delegate
+			{
+			}, false);
+		}
+		else if (IsAllFilteringInRarity())
+		{
+			Singleton<UIManager>.I.CommonUI.OpenDialog(Dialog.Type.OK, Singleton<MessageManager>.I.GetMessage(Message.Common_msg.SORT_FILTER_SELECTED_ALL_RARITY), (Action<Dialog.Result>)delegate
+			{
+			}, false);
+		}
+		else if (IsAllFilteringTribe())
+		{
+			Singleton<UIManager>.I.CommonUI.OpenDialog(Dialog.Type.OK, Singleton<MessageManager>.I.GetMessage(Message.Common_msg.SORT_FILTER_SELECTED_ALL_TRIBE), (Action<Dialog.Result>)delegate
+			{
+			}, false);
+		}
+		else if (IsAllFilteringEvent())
+		{
+			Singleton<UIManager>.I.CommonUI.OpenDialog(Dialog.Type.OK, Singleton<MessageManager>.I.GetMessage(Message.Common_msg.SORT_FILTER_SELECTED_ALL_EVENT), (Action<Dialog.Result>)delegate
+			{
+			}, false);
+		}
+		else if (IsAllFilteringElement())
+		{
+			Singleton<UIManager>.I.CommonUI.OpenDialog(Dialog.Type.OK, Singleton<MessageManager>.I.GetMessage(Message.Common_msg.SORT_FILTER_SELECTED_ALL_ELEMENT), (Action<Dialog.Result>)delegate
+			{
+			}, false);
+		}
+		else
+		{
+			SetOpenFilterWindowButton(m_subWindowMode);
+			window2.SetActive(false);
+		}
+	}
+
+	public void OnButton(GameObject buttonObj)
+	{
+		string text = ((UnityEngine.Object)buttonObj).name;
+		switch (text)
+		{
+		case "Button OK":
+			if (IsAllFilteringInWeaponType())
+			{
+				Singleton<UIManager>.I.CommonUI.OpenDialog(Dialog.Type.OK, Singleton<MessageManager>.I.GetMessage(Message.Common_msg.SORT_FILTER_SELECTED_ALL), (Action<Dialog.Result>)delegate
+				{
+				}, false);
+			}
+			else if (IsAllFilteringInRarity())
+			{
+				Singleton<UIManager>.I.CommonUI.OpenDialog(Dialog.Type.OK, Singleton<MessageManager>.I.GetMessage(Message.Common_msg.SORT_FILTER_SELECTED_ALL_RARITY), (Action<Dialog.Result>)delegate
+				{
+				}, false);
+			}
+			else if (IsAllFilteringTribe())
+			{
+				Singleton<UIManager>.I.CommonUI.OpenDialog(Dialog.Type.OK, Singleton<MessageManager>.I.GetMessage(Message.Common_msg.SORT_FILTER_SELECTED_ALL_TRIBE), (Action<Dialog.Result>)delegate
+				{
+				}, false);
+			}
+			else if (IsAllFilteringEvent())
+			{
+				Singleton<UIManager>.I.CommonUI.OpenDialog(Dialog.Type.OK, Singleton<MessageManager>.I.GetMessage(Message.Common_msg.SORT_FILTER_SELECTED_ALL_EVENT), (Action<Dialog.Result>)delegate
+				{
+				}, false);
+			}
+			else if (IsAllFilteringElement())
+			{
+				Singleton<UIManager>.I.CommonUI.OpenDialog(Dialog.Type.OK, Singleton<MessageManager>.I.GetMessage(Message.Common_msg.SORT_FILTER_SELECTED_ALL_ELEMENT), (Action<Dialog.Result>)delegate
+				{
+				}, false);
+			}
+			else if (m_OnClose != null)
+			{
+				OnClose();
+			}
+			return;
+		case "Button Back":
+			if (m_OnClose != null)
+			{
+				m_OnClose(m_SortTypeOld, m_SortOrderOld, m_FilterTypesOld, m_ShowFavoriteOnlyOld);
+			}
+			return;
+		case "Button Order Asc":
+			m_SortOrder = Param.SortOrder.Asc;
+			((Component)m_SpriteCursorOrder).transform.localPosition = ((Component)m_ButtonOrderAsc).transform.localPosition;
+			return;
+		case "Button Order Desc":
+			m_SortOrder = Param.SortOrder.Desc;
+			((Component)m_SpriteCursorOrder).transform.localPosition = ((Component)m_ButtonOrderDesc).transform.localPosition;
+			return;
+		case "Button Reset Filter":
+			m_FilterTypes.Clear();
+			foreach (UIButtonMessage current in base.gameObject.GetComponentsInChildren<UIButtonMessage>())
+			{
+				if (((UnityEngine.Object)current).name.Contains("Button Filter "))
+				{
+					SetFilterButton(((Component)current).gameObject, flag: true);
+				}
+			}
+			return;
+		case "All On":
+			SetAllSubWindowButtons(isSetOn: true);
+			return;
+		case "All Off":
+			SetAllSubWindowButtons(isSetOn: false);
+			return;
+		}
+		if (((UnityEngine.Object)buttonObj).name.Contains("Button Sort "))
+		{
+			string text2 = ((UnityEngine.Object)buttonObj).name.Replace("Button Sort ", string.Empty);
+			m_SortType = (Param.SortTypeCharacter)(int)Enum.Parse(typeof(Param.SortTypeCharacter), text2);
+			((Component)m_SpriteCursorType).transform.localPosition = m_ObjSortButtons.transform.localPosition + buttonObj.transform.localPosition;
+		}
+		if (!((UnityEngine.Object)buttonObj).name.Contains("Button Filter "))
+		{
+			return;
+		}
+		string text3 = ((UnityEngine.Object)buttonObj).name.Replace("Button Filter ", string.Empty);
+		Param.FilterTypeCharacter val = (Param.FilterTypeCharacter)(int)Enum.Parse(typeof(Param.FilterTypeCharacter), text3);
+		if (m_FilterTypes.Contains(val))
+		{
+			m_FilterTypes.Remove(val);
+			SetFilterButton(buttonObj, flag: true);
+		}
+		else
+		{
+			m_FilterTypes.Add(val);
+			SetFilterButton(buttonObj, flag: false);
+		}
+		SetAllOpenFilterWindowButtons();
+	}
+
+	private void OnClose()
+	{
+		bool showFavoriteOnly = false;
+		if ((UnityEngine.Object)m_ToggleShowFavoriteOnly != (UnityEngine.Object)null)
+		{
+			showFavoriteOnly = m_ToggleShowFavoriteOnly.IsValid;
+		}
+		m_OnClose(m_SortType, m_SortOrder, m_FilterTypes, showFavoriteOnly);
+	}
+
+	private void SetSubWindow(SubWindowMode mode)
+	{
+		m_subWindowMode = mode;
+		filterWeaponButtons.SetActive(value: false);
+		filterRarityButtons.SetActive(value: false);
+		filterTribeButtons.SetActive(value: false);
+		filterEventButtons.SetActive(value: false);
+		filterElementButtons.SetActive(value: false);
+		switch (mode)
+		{
+		case SubWindowMode.WEAPON:
+			filterWeaponButtons.SetActive(value: true);
+			break;
+		case SubWindowMode.RARITY:
+			filterRarityButtons.SetActive(value: true);
+			break;
+		case SubWindowMode.TRIBE:
+			filterTribeButtons.SetActive(value: true);
+			break;
+		case SubWindowMode.EVENT:
+			filterEventButtons.SetActive(value: true);
+			break;
+		case SubWindowMode.ELEMENT:
+			filterElementButtons.SetActive(value: true);
+			break;
+		}
+		window2.SetActive(value: true);
+	}
+
+	private void SetAllOpenFilterWindowButtons()
+	{
+		for (int i = 0; i < 5; i++)
+		{
+			SetOpenFilterWindowButton((SubWindowMode)i);
+		}
+	}
+
+	private void SetOpenFilterWindowButton(SubWindowMode mode)
+	{
+		switch (mode)
+		{
+		case SubWindowMode.WEAPON:
+			if (CountWeaponTypeFilter() > 0)
+			{
+				button1OpenFilterWeaponWindow.SetActive(value: false);
+				button2OpenFilterWeaponWindow.SetActive(value: true);
+			}
+			else
+			{
+				button1OpenFilterWeaponWindow.SetActive(value: true);
+				button2OpenFilterWeaponWindow.SetActive(value: false);
+			}
+			break;
+		case SubWindowMode.RARITY:
+			if (CountRarityFilter() > 0)
+			{
+				button1OpenFilterRarityWindow.SetActive(value: false);
+				button2OpenFilterRarityWindow.SetActive(value: true);
+			}
+			else
+			{
+				button1OpenFilterRarityWindow.SetActive(value: true);
+				button2OpenFilterRarityWindow.SetActive(value: false);
+			}
+			break;
+		case SubWindowMode.TRIBE:
+			if (CountTribeFilter() > 0)
+			{
+				button1OpenFilterTribeWindow.SetActive(value: false);
+				button2OpenFilterTribeWindow.SetActive(value: true);
+			}
+			else
+			{
+				button1OpenFilterTribeWindow.SetActive(value: true);
+				button2OpenFilterTribeWindow.SetActive(value: false);
+			}
+			break;
+		case SubWindowMode.EVENT:
+			if (CountEventFilter() > 0)
+			{
+				button1OpenFilterEventWindow.SetActive(value: false);
+				button2OpenFilterEventWindow.SetActive(value: true);
+			}
+			else
+			{
+				button1OpenFilterEventWindow.SetActive(value: true);
+				button2OpenFilterEventWindow.SetActive(value: false);
+			}
+			break;
+		case SubWindowMode.ELEMENT:
+			if (CountElementFilter() > 0)
+			{
+				button1OpenFilterElementWindow.SetActive(value: false);
+				button2OpenFilterElementWindow.SetActive(value: true);
+			}
+			else
+			{
+				button1OpenFilterElementWindow.SetActive(value: true);
+				button2OpenFilterElementWindow.SetActive(value: false);
+			}
+			break;
+		}
+	}
+
+	private void SetFilterButton(GameObject buttonObj, bool flag)
+	{
+		if (!Singleton<GlobalDataManager>.I.dammyOpen && ((UnityEngine.Object)buttonObj).name.Contains(Param.FilterTypeWeapon.Berserker.ToString()))
+		{
+			buttonObj.gameObject.SetActive(value: false);
+			return;
+		}
+		if (!Singleton<GlobalDataManager>.I.dummyOpen && ((UnityEngine.Object)buttonObj).name.Contains(Param.FilterTypeWeapon.RuneSaber.ToString()))
+		{
+			buttonObj.gameObject.SetActive(value: false);
+			return;
+		}
+		Color val = (!flag) ? Color.gray : Color.white;
+		UISprite component = buttonObj.GetComponent<UISprite>();
+		component.color = val;
+		foreach (Transform item in buttonObj.transform)
+		{
+			Transform val2 = item;
+			UISprite component2 = ((Component)val2).GetComponent<UISprite>();
+			if ((UnityEngine.Object)component2 != (UnityEngine.Object)null)
+			{
+				component2.color = val;
+			}
+			if (((UnityEngine.Object)val2).name == "Label OFF")
+			{
+				((Component)val2).gameObject.SetActive(!flag);
+			}
+		}
+	}
+
+	private int CountWeaponTypeFilter()
+	{
+		return (from w in m_FilterTypes
+			where Param.IsWeaponFilter_Of_FilterTypeCharacter(w)
+			select w).Count();
+	}
+
+	private int CountRarityFilter()
+	{
+		return (from w in m_FilterTypes
+			where Param.IsRarityFilter_Of_FilterTypeCharacter(w)
+			select w).Count();
+	}
+
+	private int CountTribeFilter()
+	{
+		return (from w in m_FilterTypes
+			where Param.IsTribeFilter_Of_FilterTypeCharacter(w)
+			select w).Count();
+	}
+
+	private int CountEventFilter()
+	{
+		return (from w in m_FilterTypes
+			where Param.IsEventFilter_Of_FilterTypeCharacter(w)
+			select w).Count();
+	}
+
+	private int CountElementFilter()
+	{
+		return (from w in m_FilterTypes
+			where Param.IsElementFilter_Of_FilterTypeCharacter(w)
+			select w).Count();
+	}
+
+	private void SetAllSubWindowButtons(bool isSetOn)
+	{
+		List<int> list = new List<int>();
+		switch (m_subWindowMode)
+		{
+		case SubWindowMode.WEAPON:
+		{
+			IEnumerable<int> collection2 = Enumerable.Range(1, 10);
+			list.AddRange(collection2);
+			if (Singleton<GlobalDataManager>.I.dummyOpen)
+			{
+				list.Add(1001);
+			}
+			for (int l = 0; l < buttonFilterWeapon.Count; l++)
+			{
+				SetFilterButton(buttonFilterWeapon[l], isSetOn);
+			}
+			SetOpenFilterWindowButton(SubWindowMode.WEAPON);
+			break;
+		}
+		case SubWindowMode.RARITY:
+		{
+			IEnumerable<int> collection3 = Enumerable.Range(11, 10);
+			list.AddRange(collection3);
+			for (int j = 0; j < buttonFilterRarity.Count; j++)
+			{
+				SetFilterButton(buttonFilterRarity[j], isSetOn);
+			}
+			SetOpenFilterWindowButton(SubWindowMode.RARITY);
+			break;
+		}
+		case SubWindowMode.TRIBE:
+		{
+			IEnumerable<int> collection4 = Enumerable.Range(21, 7);
+			list.AddRange(collection4);
+			for (int n = 0; n < buttonFilterTribe.Count; n++)
+			{
+				SetFilterButton(buttonFilterTribe[n], isSetOn);
+			}
+			SetOpenFilterWindowButton(SubWindowMode.TRIBE);
+			break;
+		}
+		case SubWindowMode.EVENT:
+		{
+			IEnumerable<int> collection = Enumerable.Range(28, 5);
+			list.AddRange(collection);
+			for (int i = 0; i < buttonFilterEvent.Count; i++)
+			{
+				SetFilterButton(buttonFilterEvent[i], isSetOn);
+			}
+			SetOpenFilterWindowButton(SubWindowMode.EVENT);
+			break;
+		}
+		case SubWindowMode.ELEMENT:
+		{
+			IEnumerable<int> collection = Enumerable.Range(40, 6);
+			list.AddRange(collection);
+			for (int k = 0; k < buttonFilterElement.Count; k++)
+			{
+				SetFilterButton(buttonFilterElement[k], isSetOn);
+			}
+			SetOpenFilterWindowButton(SubWindowMode.ELEMENT);
+			break;
+		}
+		}
+		foreach (int item in list)
+		{
+			Param.FilterTypeCharacter val = (Param.FilterTypeCharacter)item;
+			if (isSetOn && m_FilterTypes.Contains(val))
+			{
+				m_FilterTypes.Remove(val);
+			}
+			else if (!isSetOn && !m_FilterTypes.Contains(val))
+			{
+				m_FilterTypes.Add(val);
+			}
+		}
+	}
+
+	private bool IsAllFilteringInWeaponType()
+	{
+		return (CountWeaponTypeFilter() == (Singleton<GlobalDataManager>.I.dummyOpen ? buttonFilterWeapon.Count : (buttonFilterWeapon.Count - 1))) ? true : false;
+	}
+
+	private bool IsAllFilteringInRarity()
+	{
+		return (CountRarityFilter() == buttonFilterRarity.Count) ? true : false;
+	}
+
+	private bool IsAllFilteringTribe()
+	{
+		return (CountTribeFilter() == buttonFilterTribe.Count) ? true : false;
+	}
+
+	private bool IsAllFilteringEvent()
+	{
+		return (CountEventFilter() == buttonFilterEvent.Count) ? true : false;
+	}
+
+	private bool IsAllFilteringElement()
+	{
+		return (CountElementFilter() == buttonFilterElement.Count) ? true : false;
+	}
+}

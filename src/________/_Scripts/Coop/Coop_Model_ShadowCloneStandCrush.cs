@@ -1,0 +1,23 @@
+using System;
+
+public class Coop_Model_ShadowCloneStandCrush : Coop_Model_Base
+{
+	public enum Type
+	{
+		Crush,	// とどめ（同期待ち・シャドウクローンも消滅）
+		Attack,	// 通常攻撃
+		Guard,
+	}
+
+	public int				bodyId;
+	public int				comboNum;
+	public int				specialAttackId;
+	public int				guardMotionId;
+	public Type				type;
+
+	public
+	Coop_Model_ShadowCloneStandCrush()
+	{
+		packet_type		= Coop_Model_Base.PACKET_TYPE.SHADOW_CLONE_STAND_CRUSH;
+	}
+}

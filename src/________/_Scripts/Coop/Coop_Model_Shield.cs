@@ -1,0 +1,10 @@
+public class Coop_Model_Shield : Coop_Model_Base
+{
+	public bool isShield;
+
+	public
+	Coop_Model_Shield()
+	{
+		packet_type = Coop_Model_Base.PACKET_TYPE.SHIELD;
+	}
+}

@@ -1,0 +1,313 @@
+using System.Collections.Generic;
+using UnityEngine;
+
+public class Monster_2020 : BossMonster
+{
+	public enum AiType
+	{
+		Muscle = 0,
+		Nightmare = 1,
+		NightmareMoving = 2
+	}
+
+	public enum StateID
+	{
+		GetAngry = 45,
+		Max = 46
+	}
+
+	private AngleArea howlingArea;
+
+	private float angryRate = 0.3f;
+
+	protected override void Awake()
+	{
+		base.Awake();
+		RotateSpeed = 3f;
+		isLookDamage = false;
+	}
+
+	protected override void Start()
+	{
+		base.Start();
+		switch (MonsterAi)
+		{
+		case 2:
+			RotateSpeed = 0f;
+			break;
+		}
+		if (stageEnemyData != null && 0 < stageEnemyData.data.val2)
+		{
+			angryRate = (float)stageEnemyData.data.val2 * 0.01f;
+		}
+	}
+
+	protected override void Update()
+	{
+		base.Update();
+		if (MonsterAi != 2)
+		{
+			return;
+		}
+		List<Character> validCharas = Singleton<CharacterManager>.I.GetValidCharas();
+		for (int i = 0; i < validCharas.Count; i++)
+		{
+			Character character = validCharas[i];
+			if (character.TeamID == base.TeamID || character.characterController == null)
+			{
+				continue;
+			}
+			Vector3 vector = myTransform.position + myTransform.forward * characterController.radius;
+			Vector3 vector2 = character.myTransform.position - vector;
+			vector2.y = 0f;
+			Vector3 right = myTransform.right;
+			right.y = 0f;
+			Vector3 vector3 = Vector3.Cross(right, vector2);
+			if (!(vector3.y < 0f))
+			{
+				float d = Mathf.Sqrt(vector3.sqrMagnitude / right.sqrMagnitude);
+				character.characterController.Move(myTransform.forward * d);
+			}
+		}
+		Vector3 position = myTransform.position;
+		position.y = 0f;
+		myTransform.position = position;
+	}
+
+	public override void UpdatePosition()
+	{
+		if (MonsterAi == 2 && Singleton<StageManager>.I.StateContext.CurrentState is StageManagerStatePlaying)
+		{
+			base.MoveDirection = myTransform.forward;
+			base.MoveSpeed = ((!IsAngry) ? ((float)GetWalkSpeed()) : ((float)GetRunSpeed()));
+		}
+		base.UpdatePosition();
+	}
+
+	public override float GetRunSpeed()
+	{
+		if (MonsterAi == 2)
+		{
+			return base.GetRunSpeed() * 2f;
+		}
+		return base.GetRunSpeed();
+	}
+
+	public override int AddHp(int num, bool forceHeal = false, bool isHotSpringsHeal = false)
+	{
+		int result = base.AddHp(num, forceHeal);
+		if (0 < Hp && 0f < angryRate && HpRate <= angryRate)
+		{
+			switch (MonsterAi)
+			{
+			case 1:
+			case 2:
+			{
+				EnemyAIController enemyAIController = controller as EnemyAIController;
+				if (null != enemyAIController)
+				{
+					enemyAIController.aiRuntimeController.SetBool("EnableAngry", true);
+				}
+				angryRate = 0f;
+				break;
+			}
+			}
+		}
+		return result;
+	}
+
+	public override void Death()
+	{
+		base.Death();
+		ReleaseChara();
+	}
+
+	protected override bool CanKnockBack()
+	{
+		return false;
+	}
+
+	protected override DamageFont PlayDamageEffect(StageObject hitObj, DamageData damage, int damageValue, int elementDamageValue, Vector3 attackerPosition)
+	{
+		return damage.PlayHitEffect(damageValue, elementDamageValue, GetCenterPosition(), attackerPosition, hitObj, !damage.IsRollOver, base.PopDamageEffectInfo());
+	}
+
+	public override int Damage(DamageData damage)
+	{
+		switch (MonsterAi)
+		{
+		case 1:
+		case 2:
+			if (!damage.IsSlipDamage && IsBackWithNightmare(damage.Attacker) && (!damage.IsCritical || !Singleton<GlobalDataManager>.I.m_Player.info.isNewHitSpecification))
+			{
+				Singleton<SoundManager>.I.Play(SoundManager.SE.guard, false, 0f);
+				damage.IsGuard = true;
+				damage.DamageValue = 0;
+				damage.ElementDamageValue = 0;
+			}
+			break;
+		}
+		return base.Damage(damage);
+	}
+
+	protected bool IsBackWithNightmare(StageObject obj)
+	{
+		if (null == obj)
+		{
+			return false;
+		}
+		Vector3 vector = myTransform.forward;
+		Vector3 vector2 = obj.myTransform.position - myTransform.position;
+		float num = Vector3.Angle(vector, vector2);
+		return 90f < Mathf.Abs(num);
+	}
+
+	public override float GetMoveToActionRotationSpeed()
+	{
+		return 1f;
+	}
+
+	private void Shake()
+	{
+		Singleton<CameraManager>.I.root3D.GetComponent<FieldCamera>().Shake(new Vector3(0f, 0.1f, 0f), 0.5f, true, false);
+	}
+
+	private void Attracted(bool isValid)
+	{
+		if (isValid)
+		{
+			StartForceMoveWithPlayer(-5f, 0f, null);
+		}
+		else
+		{
+			StopForceMoveWithPlayer();
+		}
+	}
+
+	private void CreateAreaFan(object[] args)
+	{
+		if (howlingArea != null)
+		{
+			Object.Destroy(howlingArea.gameObject);
+			howlingArea = null;
+		}
+		bool flag = (bool)args[0];
+		if (flag)
+		{
+			float range = (float)args[1];
+			float num = (float)args[2];
+			howlingArea = CreateAngleArea(range, num, 0f, Color.red);
+		}
+	}
+
+	private void CatchChara(object[] args)
+	{
+		string text = (string)args[0];
+		float num = (float)args[1];
+		Transform transform = SearchTransform(text);
+		if (!(transform == null))
+		{
+			SetCatchTransform(transform);
+			Vector3 vector = (myTransform.position + CatchTransform.position) * 0.5f;
+			List<Character> list = Singleton<CharacterManager>.I.SearchValidFriends();
+			for (int i = 0; i < list.Count; i++)
+			{
+				Character character = list[i];
+				if ((character.IsOriginal || character.IsStandalone) && (character.GetCenterPosition() - vector).sqrMagnitude < num * num)
+				{
+					CatchCharacter(character);
+				}
+			}
+		}
+	}
+
+	private void ReleaseChara()
+	{
+		ReleaseAllCatchCharacter();
+	}
+
+	private void CatchDamage(int attackId)
+	{
+		Character[] catchCharacters = GetCatchCharacters();
+		if (catchCharacters == null)
+		{
+			return;
+		}
+		AttackCollision attackCollision = AttackCollision.CreateAttackBoxCollision(this, base.gameObject, currentAttack, attackId, Vector3.zero, Vector3.one, string.Empty);
+		for (int i = 0; i < catchCharacters.Length; i++)
+		{
+			Character character = catchCharacters[i];
+			character.BeHurt(character.GetWeakPointTransform(this).gameObject, attackCollision);
+		}
+	}
+
+	private void Stump(object[] args)
+	{
+		int attackId = (int)args[0];
+		string text = (string)args[1];
+		float num = (float)args[2];
+		Transform transform = SearchTransform(text);
+		List<Character> list = new List<Character>();
+		if (null != transform)
+		{
+			Vector3 vector = (myTransform.position + transform.position) * 0.5f;
+			Character[] array = GetCatchCharacters();
+			List<Character> list2 = Singleton<CharacterManager>.I.SearchValidFriends();
+			for (int i = 0; i < list2.Count; i++)
+			{
+				Character character = list2[i];
+				if ((character.IsOriginal || character.IsStandalone) && ((System.Linq.Enumerable.Contains(array, character) == true) ? true : ((character.GetCenterPosition() - vector).sqrMagnitude < num * num)))
+				{
+					list.Add(character);
+				}
+			}
+		}
+		AttackCollision attackCollision = AttackCollision.CreateAttackBoxCollision(this, base.gameObject, currentAttack, attackId, Vector3.zero, Vector3.one, string.Empty);
+		for (int j = 0; j < list.Count; j++)
+		{
+			Character character2 = list[j];
+			character2.BeHurt(character2.GetWeakPointTransform(this).gameObject, attackCollision);
+		}
+		ReleaseAllCatchCharacter(true);
+	}
+
+	protected override void Angry(float time)
+	{
+		StoneGolemStateGetAngry stoneGolemStateGetAngry = new StoneGolemStateGetAngry(this);
+		stoneGolemStateGetAngry.Setup(time, "act_12020011");
+		base.StateContext.SetState(stoneGolemStateGetAngry);
+	}
+
+	public void BaseAngry(float time)
+	{
+		base.Angry(time);
+	}
+
+	protected override void OnCatchCharacter(Character target)
+	{
+		base.OnCatchCharacter(target);
+		target.myTransform.localScale = Vector3.zero;
+	}
+
+	public void MoveRotateEasing(object[] args)
+	{
+		float a = (float)args[0];
+		float a2 = (float)args[1];
+		float num = (float)args[2];
+		CharacterStateAction characterStateAction = base.StateContext.CurrentState as CharacterStateAction;
+		if (!(characterStateAction == null))
+		{
+			characterStateAction.StartMoveRotateEasing(a, a2, num);
+		}
+	}
+
+	public override void OnActionEnd(ActionSkillTable.Data skill)
+	{
+		base.OnActionEnd(skill);
+		if (howlingArea != null)
+		{
+			EraseAngleArea(howlingArea, 0f);
+			howlingArea = null;
+		}
+	}
+}

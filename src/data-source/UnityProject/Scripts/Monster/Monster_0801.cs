@@ -1,0 +1,5 @@
+using UnityEngine;
+
+public class Monster_0801 : Monster_0001 {
+
+}

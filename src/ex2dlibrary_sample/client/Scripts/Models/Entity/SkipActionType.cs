@@ -1,0 +1,5 @@
+using UnityEngine;
+
+public enum SkipActionType {
+	REVENGE_ATTACK = 0 ,
+}

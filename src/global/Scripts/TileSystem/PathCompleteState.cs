@@ -1,0 +1,6 @@
+public enum PathCompleteState {
+    NotCalculated = 0,
+    Error,
+    Complete,
+    Partial
+}

@@ -1,0 +1,7 @@
+public enum PathState {
+    Created,
+    PathQueue,
+    Processing,
+    ReturnQueue,
+    Returned
+}

@@ -1,0 +1,8 @@
+namespace AISystem
+{
+    public enum LogicGateType
+    {
+        And = 0,
+        or,
+    }
+}

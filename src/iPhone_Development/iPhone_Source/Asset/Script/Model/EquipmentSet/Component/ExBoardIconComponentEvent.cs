@@ -1,0 +1,9 @@
+namespace EquipmentSet
+{
+	public class ExBoardIconComponentEvent : IViewEvent
+	{
+		public int slotNo;
+
+		public bool isOpen;
+	}
+}

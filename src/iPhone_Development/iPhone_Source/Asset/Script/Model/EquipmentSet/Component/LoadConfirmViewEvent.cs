@@ -1,0 +1,14 @@
+namespace EquipmentSet
+{
+	public class LoadConfirmViewEvent : IViewEvent
+	{
+		public enum EventType
+		{
+			OK
+		}
+
+		public LoadConfirmViewEvent.EventType eventType;
+
+		public int slotNo;
+	}
+}

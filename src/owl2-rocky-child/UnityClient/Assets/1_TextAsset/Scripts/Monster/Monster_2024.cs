@@ -1,0 +1,6 @@
+using UnityEngine;
+
+public class Monster_2024 : Monster_2022
+{
+
+}
