@@ -6,7 +6,7 @@ using System.Collections.Generic;
 /// <summary>
 /// アクションスキルテーブル
 /// </summary>
-public static class ActionSkillTable
+public static partial class ActionSkillTable
 {
 	public class Data
 	{

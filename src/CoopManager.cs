@@ -3,13 +3,6 @@ using System.Collections;
 using System.Collections.Generic;
 using App;
 using App.Network;
-using App.Web.Model;
-using Coop;
-using Coop.Model;
-using Coop.Network;
-using Coop.Network.ProtoBuf;
-using Coop.Scene.InGameResult.Model;
-using Coop.UI;
 using UnityEngine;
 
 public partial class CoopManager : Singleton<CoopManager>

@@ -1,6 +1,6 @@
 using System.Collections.Generic;
 using UnityEngine;
-using Refer;
+using static Refer;
 
 public static class InGameUtility
 {

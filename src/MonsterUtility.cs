@@ -1,5 +1,5 @@
 using UnityEngine;
-using Refer;
+using static Refer;
 
 public static class MonsterUtility
 {

@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using UnityEngine;
-using Warship;
 
 /// <summary>追尾するバーストする弾コントローラ</summary>
 public class PenetrateTouchBurstChaseBulletController : PenetrateBulletController

@@ -1,5 +1,4 @@
 using UnityEngine;
-using Warship;
 
 /// <summary>
 /// 貫通＆ヒットキャラとオブジェクトに反応するバースト弾

@@ -1,5 +1,4 @@
 using UnityEngine;
-using Warship;
 
 /// <summary>
 /// フィールドの壁を貫通する弾（敵は当たる）

@@ -1,5 +1,4 @@
 using UnityEngine;
-using Warship;
 
 public class PierceBulletController : BulletController
 {

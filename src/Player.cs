@@ -1,10 +1,6 @@
 using System;
 using System.Linq;
 using UnityEngine;
-using Enums;
-using Learning;
-using Cute;
-using SkillAdjuster;
 
 /// <summary>
 /// プレイヤーキャラの制御を行うクラス。

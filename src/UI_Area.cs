@@ -5,7 +5,6 @@ using System.Linq;
 
 using UnityEngine;
 
-using LitJson;
 
 public partial class UI_Area : UIController
 {

@@ -517,7 +517,7 @@ public class UI_UnitListItem : MonoBehaviour
 		m_ItemTexture.gameObject.SetActive(false);
 		Singleton<ResourceManager>.I.LoadAsyncRequest(m_Paths, this, (AssetsModel assets) =>
 		{
-			if (assets.Error != AssetsModel.ErrorCode.NONE)
+			if (assets.Error != App.Network.Error.NONE)
 			{
 				Singleton<UIManager>.I.CommonUI.OpenDialog(Dialog.Type.YesNo, assets.Error, (sel) =>
 				                                    {
@@ -1000,7 +1000,7 @@ public class UI_UnitListItem : MonoBehaviour
         m_FaceIcon.gameObject.SetActive(false);
         Singleton<ResourceManager>.I.LoadAsyncRequest(m_Paths, this, delegate(AssetsModel assets) 
         { 
-            if (assets.Error != AssetsModel.ErrorCode.NONE)
+            if (assets.Error != App.Network.Error.NONE)
 			{
 				Singleton<UIManager>.I.CommonUI.OpenDialog(Dialog.Type.YesNo, assets.Error, (sel) =>
 				{

@@ -4,7 +4,7 @@ using System.Collections.Generic;
 using System.Linq;
 
 [ExecuteInEditMode]
-public class StageObject : MonoBehaviour
+public partial class StageObject : MonoBehaviour
 {
 	public const float LOWER_LIMIT = -10f;
 

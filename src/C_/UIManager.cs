@@ -1,7 +1,6 @@
 using UnityEngine;
 using System.Collections.Generic;
 using System;
-using Brarovik;
 
 public class UIManager : Singleton<UIManager>
 {

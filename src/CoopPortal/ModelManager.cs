@@ -2,7 +2,6 @@ using System.Collections.Generic;
 using System.Linq;
 using App.Network;
 using UnityEngine;
-using UnityTools.Extensions;
 using Assets.App.Scripts.UI.Coop.Model;
 
 namespace CoopPortal

@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using UnityEngine;
-using Pane = OutGameCommon.CharaInfoCommonPane.Pane;
 using Network = App.Network;
 
 namespace EquipmentSet {

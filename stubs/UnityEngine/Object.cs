@@ -5,15 +5,16 @@ using System.Collections.Generic;
 
 namespace UnityEngine
 {
-	public class Object
+	public partial class Object
 	{
 		static int s_nextId = 1;
-		internal static readonly List<Object> s_all = new List<Object>();
-		readonly int m_id;
+		internal static readonly HashSet<Object> s_all = new HashSet<Object>(ReferenceEqualityComparer.Instance);
+		int m_id;
 		internal bool m_destroyed;
 		string m_name = "";
 
-		public Object()
+		public Object() { InitObject(); }
+		internal void InitObject()
 		{
 			m_id = s_nextId++;
 			s_all.Add(this);
@@ -46,7 +47,7 @@ namespace UnityEngine
 		public static void DontDestroyOnLoad(Object target) { EngineLoop.KeepOnLoad(target); }
 
 		// 破棄時の後始末 (派生で上書き)
-		internal virtual void OnDestroyObject() { m_destroyed = true; s_all.Remove(this); }
+		internal virtual void OnDestroyObject() { s_all.Remove(this); m_destroyed = true; }
 
 		public static Object Instantiate(Object original) { return Cloner.Clone(original, null, false); }
 		public static Object Instantiate(Object original, Transform parent) { return Cloner.Clone(original, parent, false); }
@@ -78,4 +79,21 @@ namespace UnityEngine
 
 	[Flags]
 	public enum HideFlags { None = 0, HideInHierarchy = 1, HideInInspector = 2, DontSaveInEditor = 4, NotEditable = 8, DontSaveInBuild = 16, DontUnloadUnusedAsset = 32, DontSave = 52, HideAndDontSave = 61 }
+}
+
+namespace UnityEngine
+{
+	public partial class Object
+	{
+		public static Object Instantiate(Object original, Vector3 position, Quaternion rotation) { return Instantiate(original, position, rotation, null); }
+		public static Object Instantiate(Object original, Vector3 position, Quaternion rotation, Transform parent)
+		{
+			Object o = Cloner.Clone(original, parent, false);
+			Transform t = o is GameObject g ? g.transform : (o as Component)?.transform;
+			if (t != null) { t.position = position; t.rotation = rotation; }
+			return o;
+		}
+		public static T Instantiate<T>(T original, Vector3 position, Quaternion rotation) where T : Object { return (T)Instantiate((Object)original, position, rotation, null); }
+		public static T Instantiate<T>(T original, Vector3 position, Quaternion rotation, Transform parent) where T : Object { return (T)Instantiate((Object)original, position, rotation, parent); }
+	}
 }

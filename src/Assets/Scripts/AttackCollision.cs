@@ -1,4 +1,3 @@
-using Master;
 using UnityEngine;
 
 [ExecuteInEditMode]

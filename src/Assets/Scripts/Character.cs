@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Collections;
 using UnityEngine;
-using Coop;
 
 public partial class Character : StageObject
 {

@@ -1,6 +1,5 @@
 using System;
 using System.Collections.Generic;
-using Cute;
 using UnityEngine;
 
 public class Monster_2059 : BossMonster

@@ -1,7 +1,4 @@
 using System.Linq;
-using Cute;
-using Quest;
-using Quest.Conditions;
 using UnityEngine;
 
 public class Monster_2062 : BossMonster

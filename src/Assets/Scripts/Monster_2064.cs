@@ -1,6 +1,3 @@
-using Cute;
-using Quest;
-using Quest.Conditions;
 using UnityEngine;
 
 public class Monster_2064 : Monster_2062

@@ -1,4 +1,3 @@
-using Cute;
 
 public class Monster_2065 : Monster_2063
 {

@@ -1,4 +1,3 @@
-using Cute;
 using System;
 using System.Collections.Generic;
 using System.Linq;

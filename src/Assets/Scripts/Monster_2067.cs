@@ -1,4 +1,3 @@
-using Cute;
 using UnityEngine;
 
 public class Monster_2067 : BossMonster

@@ -2,11 +2,9 @@ using UnityEngine;
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using UnityTools.UI;
 using Message;
 using UI.Tutorial;
 using UI.Common;
-using DeckData;
 using App.Network;
 
 public partial class UI_WeaponEditList : MonoBehaviour

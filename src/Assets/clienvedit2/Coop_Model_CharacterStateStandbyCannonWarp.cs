@@ -1,5 +1,4 @@
 using UnityEngine;
-using ObjectModel;
 
 /// <summary>
 /// キャラクターの状態送信用Model　CannonWarpへの移動

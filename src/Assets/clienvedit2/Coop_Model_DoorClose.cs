@@ -1,6 +1,5 @@
 using UnityEngine;
 using System;
-using ObjectModel;
 
 /// <summary>
 /// ドア閉じのModel

@@ -1,5 +1,4 @@
 using UnityEngine;
-using ObjectModel;
 
 /// <summary>
 /// キャラクター-CharacterAction送信用Model

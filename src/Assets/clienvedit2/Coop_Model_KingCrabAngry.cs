@@ -1,5 +1,4 @@
 using UnityEngine;
-using ObjectModel;
 
 /// <summary>
 /// 一定時間Skill使用禁止Model

@@ -1,6 +1,5 @@
 using UnityEngine;
 using System;
-using ObjectModel;
 
 /// <summary>
 /// 停止動作モデル

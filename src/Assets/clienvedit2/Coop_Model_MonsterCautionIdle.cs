@@ -1,5 +1,4 @@
 using UnityEngine;
-using ObjectModel;
 
 /// <summary>
 /// モンスターの状態送信用Model 単純停止

@@ -1,6 +1,5 @@
 using UnityEngine;
 using System;
-using ObjectModel;
 
 /// <summary>
 /// モンスターの状態送信用Model 移動

@@ -2,7 +2,6 @@ using UnityEngine;
 using System;
 using System.Collections;
 using System.Collections.Generic;
-using UnityTools;
 
 public class BingoEffectController : MonoBehaviour
 {

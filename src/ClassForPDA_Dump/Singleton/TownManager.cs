@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.Collections;
 using UnityEngine;
 using App;
-using Network;
 
 public partial class TownManager : Singleton<TownManager>
 {

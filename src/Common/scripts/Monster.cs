@@ -3,21 +3,6 @@ using System.Collections.Generic;
 using UnityEngine;
 
 public partial class Monster : Character, ICatchable {
-	public enum SizeType {
-		Small = 1,
-		Middle,
-		Large,
-		LargeFlying,
-		Num,
-	}
-
-	public enum DefaultMotionId {
-		IDLE = 0,
-		WALK,
-		DAMAGE,
-		SPL_IDLE
-	};
-
 	#region Override Functions
 	/**
 	 * スロー演出をするか.
@@ -197,7 +182,7 @@ public partial class Monster : Character, ICatchable {
 
 	public override void PlayMotionIdle() {
 		base.PlayMotionIdle();
-		currentAnimationName = GetMotionName((int) DefaultMotionId.IDLE);
+		currentAnimationName = GetMotionName((int) DefaultMotionId.Idle);
 		Motion.CrossFade( animation, currentAnimationName, -1);
 	}
 
@@ -208,13 +193,13 @@ public partial class Monster : Character, ICatchable {
 	public override void PlayMotionIdleStun() {
 
 		base.PlayMotionIdleStun();
-		currentAnimationName = GetMotionName((int) DefaultMotionId.SPL_IDLE);
+		currentAnimationName = GetMotionName((int) DefaultMotionId.IdleStan);
 		Motion.CrossFade( animation, currentAnimationName, -1);
 	}
 
 	public override void PlayMotionWalk() {
 		base.PlayMotionWalk();
-		string motionName = GetMotionName((int) DefaultMotionId.WALK);
+		string motionName = GetMotionName((int) DefaultMotionId.Walk);
 		if(animation.GetClip(motionName) != null) {
 			currentAnimationName = motionName;
 			Motion.CrossFade(animation, currentAnimationName, -1);
@@ -234,7 +219,7 @@ public partial class Monster : Character, ICatchable {
 	}
 	public override void PlayMotionDamage() {
 		base.PlayMotionDamage();
-		currentAnimationName = GetMotionName((int) DefaultMotionId.DAMAGE);
+		currentAnimationName = GetMotionName((int) DefaultMotionId.Damage);
 		animation.CrossFade( currentAnimationName);
 	}
 

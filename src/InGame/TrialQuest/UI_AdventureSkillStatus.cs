@@ -1,5 +1,4 @@
 using UnityEngine;
-using Gameframe;
 
 public class UI_AdventureSkillStatus : MonoBehaviour
 {

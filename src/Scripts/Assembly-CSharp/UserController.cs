@@ -1,7 +1,7 @@
 using UnityEngine;
 using System.Collections;
 using System.Collections.Generic;
-using Refer;
+using static Refer;
 using System;
 
 public class UserController : UserControllerBase
@@ -2711,8 +2711,8 @@ public class UserController : UserControllerBase
 			}
 
 			for (int i = 0; i < (int)ActionSkillTable.Slot.MAX; i++) {
-				virtualStick.SetPunicon(i, isEnable: false, isPlayAnimation: true);
-				virtualStick.SetPuniconSweep(i, isEnable: false, isPlayAnimation: true);
+				virtualStick.SetPunicon(i, flag: false, isPlayAnim: true);
+				virtualStick.SetPuniconSweep(i, flag: false, isPlayAnim: true);
 				virtualStick.powerController.SetSkillActive(i, false);
 				virtualStick.SetChargeSprite(i, false);
 			}
@@ -2724,8 +2724,8 @@ public class UserController : UserControllerBase
 				}
 				else {
 					if (slotNo < (int)ActionSkillTable.Slot.MAX_NORMAL_SKILL_NO) {
-						virtualStick.SetPunicon(slotNo, isEnable: false, isPlayAnimation: isPlayAnimation);
-						virtualStick.SetPuniconSweep(slotNo, isEnable: false, isPlayAnimation: isPlayAnimation);
+						virtualStick.SetPunicon(slotNo, flag: false, isPlayAnim: isPlayAnimation);
+						virtualStick.SetPuniconSweep(slotNo, flag: false, isPlayAnim: isPlayAnimation);
 					}
 					virtualStick.powerController.SetSkillActive(slotNo, false);
 					virtualStick.powerController.SetSkillInvalidActive(slotNo, enable: false);
@@ -2737,14 +2737,14 @@ public class UserController : UserControllerBase
 	public void SetPunicon(bool isPlayAnimation, int slotNo, int actionSkillId) {
 		bool isChangedActionSkill = player.IsChangeActionSkill(slotNo);
 		if (player.IsChangeSkill(actionSkillId)) { 
-			virtualStick.SetPunicon(slotNo, isEnable: true, isPlayAnimation: isPlayAnimation);
-			virtualStick.SetPuniconSweep(slotNo, isEnable: true, isPlayAnimation: isPlayAnimation);
+			virtualStick.SetPunicon(slotNo, flag: true, isPlayAnim: isPlayAnimation);
+			virtualStick.SetPuniconSweep(slotNo, flag: true, isPlayAnim: isPlayAnimation);
 			virtualStick.powerController.SetSkillActive(slotNo, true);
 			virtualStick.powerController.SetSkillInvalidActive(slotNo, enable: false);
 		}
 		else if (player.IsSkillBan(slotNo) || this.HasNormalSkillRecastTime(slotNo)) { // クールタイム中のスキルはアイコン表示を変えておく
-			virtualStick.SetPunicon(slotNo, isEnable: false, isPlayAnimation: isPlayAnimation);
-			virtualStick.SetPuniconSweep(slotNo, isEnable: false, isPlayAnimation: isPlayAnimation);
+			virtualStick.SetPunicon(slotNo, flag: false, isPlayAnim: isPlayAnimation);
+			virtualStick.SetPuniconSweep(slotNo, flag: false, isPlayAnim: isPlayAnimation);
 			virtualStick.powerController.SetSkillActive(slotNo, true);
 			virtualStick.powerController.SetSkillInvalidActive(slotNo, true, false);
 			
@@ -2754,8 +2754,8 @@ public class UserController : UserControllerBase
 		}
 		else if (player.IsNeedSpSkill(actionSkillId)
 			&& player.HasSkillSp(actionSkillId)) {
-			virtualStick.SetPunicon(slotNo, isEnable: true, isPlayAnimation: isPlayAnimation);
-			virtualStick.SetPuniconSweep(slotNo, isEnable: true, isPlayAnimation: isPlayAnimation);
+			virtualStick.SetPunicon(slotNo, flag: true, isPlayAnim: isPlayAnimation);
+			virtualStick.SetPuniconSweep(slotNo, flag: true, isPlayAnim: isPlayAnimation);
 			virtualStick.powerController.SetSkillActive(slotNo, true);
 			virtualStick.powerController.SetSkillInvalidActive(slotNo, enable: false);
 			
@@ -2763,14 +2763,14 @@ public class UserController : UserControllerBase
 				virtualStick.ChangeSpecialSkillFrame(slotNo, enble: true, banned: false);
 			}
 		} else {
-			virtualStick.SetPunicon(slotNo, isEnable: false, isPlayAnimation: isPlayAnimation);
-			virtualStick.SetPuniconSweep(slotNo, isEnable: false, isPlayAnimation: isPlayAnimation);
+			virtualStick.SetPunicon(slotNo, flag: false, isPlayAnim: isPlayAnimation);
+			virtualStick.SetPuniconSweep(slotNo, flag: false, isPlayAnim: isPlayAnimation);
 			virtualStick.powerController.SetSkillActive(slotNo, true);
 			virtualStick.powerController.SetSkillInvalidActive(slotNo, enable: true);
 		}
 		if (player.handicapParam.IsHandicapSkillBanned && player.IsBanSkillBySlotNo(slotNo)) {
-			virtualStick.SetPunicon(slotNo, isEnable: false, isPlayAnimation: isPlayAnimation);
-			virtualStick.SetPuniconSweep(slotNo, isEnable: false, isPlayAnimation: isPlayAnimation);
+			virtualStick.SetPunicon(slotNo, flag: false, isPlayAnim: isPlayAnimation);
+			virtualStick.SetPuniconSweep(slotNo, flag: false, isPlayAnim: isPlayAnimation);
 			virtualStick.powerController.SetSkillActive(slotNo, true);
 			virtualStick.powerController.SetSkillInvalidActive(slotNo, true, false);
 		}

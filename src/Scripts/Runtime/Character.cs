@@ -958,21 +958,6 @@ public partial class Character : StageObject
     }
 
     //--------------------------------------------------------------------------
-    // 弱点以外の場所が必要になるキャラ用の追加情報
-    public class ExtWeakPointInfo
-    {
-        // 結果
-        public Transform transform = null;
-
-        //====
-        // ここから引数
-        public Transform minDistanceTransform = null;
-        public Vector3 gimmickCenter = Vector3.zero;
-        public Vector3 gimmickRadius = Vector3.zero;
-        //====
-
-    };
-    //--------------------------------------------------------------------------
     public virtual List<ExtWeakPointInfo> GetExtWeakPointsTransform(StageObject attacker)
     {
         return null;

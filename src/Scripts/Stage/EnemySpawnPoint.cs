@@ -1,6 +1,5 @@
 using UnityEngine;
 using System;
-using Stage.Enemy;
 
 public class EnemySpawnPoint : StageEvent
 {

@@ -3,8 +3,6 @@ using System;
 using System.Collections;
 using System.Collections.Generic;
 using System.Linq;
-using SRPG;
-using CoopEventPacket;
 
 public partial class StageManager : Singleton<StageManager>
 {

@@ -258,7 +258,7 @@ public partial class UI_WeaponEditList : MonoBehaviour
 			m_EffPath = AssetModel.Effect.GetAssetPath(m_EffectCombineBaseId);
 			Singleton<ResourceManager>.I.LoadAsyncRequest(m_EffPath, this, (asset) =>
 					{
-						if (asset != null && asset.Error == AssetModel.ErrorType.NoError)
+						if (asset != null && asset.Error == App.Network.Error.NoError)
 						{
 							m_EffectCombineBase = Singleton<EffectManager>.I.Create(m_EffectCombineBaseId, m_EffectObjectParent.transform);
 							if (m_EffectCombineBase != null)

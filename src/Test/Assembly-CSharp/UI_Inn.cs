@@ -1,12 +1,9 @@
 using App.Network;
-using ConfigData;
-using CRIWARE;
 using System;
 using System.Collections;
 using System.Collections.Generic;
 using System.Linq;
 using UI;
-using UIShare;
 using UnityEngine;
 
 public partial class UI_Inn : UIController

@@ -1,7 +1,7 @@
 using System;
 using UnityEngine;
-using Refer;
-using MonsterBook;
+using static Refer;
+using static MonsterBook;
 using MonsterBookExtension;
 
 public class UI_MonsterBookDetail : MonoBehaviour, MonsterBookHelper.UI.IReleasable

@@ -1,7 +1,7 @@
 using System.Collections.Generic;
 using UnityEngine;
-using MonsterBook;
-using Refer;
+using static MonsterBook;
+using static Refer;
 using MonsterBookExtension;
 
 public class UI_MonsterBookIconGroup : MonoBehaviour

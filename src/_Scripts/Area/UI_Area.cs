@@ -162,7 +162,7 @@ public partial class UI_Area : UIController
             this,
             delegate (AssetModel asset)
             {
-                if (asset.Error == AssetModel.ErrorCode.None)
+                if (asset.Error == App.Network.Error.None)
                 {
                     return;
                 }
@@ -362,7 +362,7 @@ public partial class UI_Area : UIController
             this,
             delegate (AssetModel asset)
             {
-                if (asset.Error != AssetModel.ErrorCode.None)
+                if (asset.Error != App.Network.Error.None)
                 {
                     // 演出を再生済みとして扱う
                     Singleton<GlobalDataManager>.I.m_CommonSaveData.read.SetLocationTalk(this.GetTitleName());

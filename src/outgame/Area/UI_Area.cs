@@ -4,8 +4,6 @@ using System.Linq;
 
 using UnityEngine;
 
-using Picto;
-using Picto.Impl;
 
 public partial class UI_Area : UIController
 {

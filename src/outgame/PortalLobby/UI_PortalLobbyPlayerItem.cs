@@ -1,5 +1,4 @@
 using UnityEngine;
-using Coop_Model_ClientEditStatus = ServerDataDefine.Coop_Model_ClientEditStatus;
 using System.Collections;
 using System.Collections.Generic;
 using System.Linq;

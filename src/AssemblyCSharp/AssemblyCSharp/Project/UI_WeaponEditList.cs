@@ -3,38 +3,6 @@ using UnityEngine;
 
 public partial class UI_WeaponEditList : MonoBehaviour
 {
-	///<summary> 装備または解析の種類 </summary>
-	public enum MODE
-	{
-		/// <summary>強化</summary>
-		ENHANCE,
-		/// <summary>進化</summary>
-		EVOL,
-		/// <summary>併装</summary>
-		EQUIPMENT,
-		/// <summary>売却</summary>
-		SELL,
-		/// <summary>解放交換</summary>
-		TRADE_PRIZE,
-		/// <summary>解放交換材料</summary>
-		TRADE_MATERIAL,
-		/// <summary>錬成(ベース)</summary>
-		COMBINE_BASE,
-		/// <summary>カスタマイズ(ベース)</summary>
-		CUSTOM_BASE,
-		/// <summary>カスタマイズ素材</summary>
-		CUSTOM_MATERIAL,
-		/// <summary>カスタマイズ(選択)</summary>
-		CUSTOM_SELECT,
-		/// <summary>倉庫入出庫</summary>
-		STORAGE,
-		/// <summary>交換チケット解放</summary>
-		TRADE_TICKET,
-		/// <summary>クエスト用（装備タブ）</summary>
-		QUEST_ENHANCE,
-	}
-
-
 	private readonly Color dedicatedColor = new Color(1f, (float)100 / 255, 0f);
 	private readonly Color defaultColor = Color.white;
 

@@ -1,4 +1,3 @@
-using ex2D;
 using UnityEngine;
 using System;
 using System.Collections.Generic;

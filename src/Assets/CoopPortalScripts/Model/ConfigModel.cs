@@ -1,7 +1,5 @@
 using System;
 using UnityEngine;
-using CommonData;
-using App.OutGame;
 
 namespace CoopPortal
 {

@@ -2,8 +2,6 @@ using System;
 using System.Collections;
 using System.Collections.Generic;
 using UnityEngine;
-using Network;
-using Sphere.SphereBattle;
 
 
 public partial class InGameManager : Singleton<InGameManager>

@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using UnityEngine;
-using Coop_Model;
 
 public partial class Character : StageObject {
 	public override bool HandleCoopEvent(Coop_Model_Base model)
@@ -390,9 +389,6 @@ public partial class Character : StageObject {
 		StateID stateId = (StateID)state.GetID();
 		return !this.IsPredation() && stateId != StateID.Resurrection && base.CurrentStateCanDie();
 	}
-
-	/// <summary> プレイヤー復活時に動作させるdelegate. </summary>
-	public delegate void	    AnyReviveHandler( StageObject player, StageObject reviver );
 
 	/// <summary> プレイヤーが復活した時に通知を行う. </summary>
 	public void NotifyPlayerRevive( StageObject player, StageObject reviver )

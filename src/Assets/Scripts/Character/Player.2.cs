@@ -1,5 +1,5 @@
 using System;
-using Refer;
+using static Refer;
 using UnityEngine;
 using Message;
 

@@ -1,11 +1,6 @@
 using System.Linq;
 using System.Collections.Generic;
 using UnityEngine;
-using Cute;
-using Elements;
-using ExitGames.Client.Photon;
-using Player_Multi;
-using ConfigData;
 
 public partial class Player : Character
 {

@@ -2,7 +2,6 @@ using System.Collections.Generic;
 using System.Linq;
 using UnityEngine;
 using Message;
-using GameData;
 
 namespace EquipmentSet
 {

@@ -1,7 +1,6 @@
 using UnityEngine;
 
 using Message;
-using GameData;
 
 namespace EquipmentSet
 {

@@ -1,5 +1,3 @@
-using Consts;
-using Network;
 using System;
 using System.Collections;
 using System.Collections.Generic;

@@ -4,7 +4,6 @@ using System.Collections.Generic;
 using System.Linq;
 
 using App;
-using App.MiniJSON;
 using App.Network;
 
 /// <summary>

@@ -1,6 +1,5 @@
 using UnityEngine;
 using App;
-using App.MiniJSON;
 using Error = App.Network.Error;
 
 public class UI_PortalQuestMenu : MonoBehaviour

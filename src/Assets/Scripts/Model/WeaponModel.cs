@@ -733,11 +733,11 @@ public class WeaponModel : BaseModel
         {
             switch (value)
             {
-                case (int)Refer.Element.Fire:    return "txt_fire";
-                case (int)Refer.Element.Water:   return "txt_water";
-                case (int)Refer.Element.Thunder: return "txt_thunder";
-                case (int)Refer.Element.Dark:    return "txt_dark";
-                case (int)Refer.Element.Light:   return "txt_light";
+                case (int)Refer.ElementType.Fire:    return "txt_fire";
+                case (int)Refer.ElementType.Water:   return "txt_water";
+                case (int)Refer.ElementType.Thunder: return "txt_thunder";
+                case (int)Refer.ElementType.Dark:    return "txt_dark";
+                case (int)Refer.ElementType.Light:   return "txt_light";
             }
             return string.Empty;
         }
@@ -984,6 +984,10 @@ public class WeaponModel : BaseModel
 		Hit = 2, //命中.
 		Element = 3, //属性.
 		Max,
+		Defense = Defence,
+		Critical = Hit,
+		ElementAttack = Element,
+		CategoryNum = Max,
 	}
 
 	public class WeaponEnhanceParams

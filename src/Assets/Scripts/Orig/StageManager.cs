@@ -2,8 +2,6 @@ using UnityEngine;
 using System;
 using System.Collections;
 using System.Collections.Generic;
-using UnityTools;
-using BasicAppModel;
 
 /// <summary>
 /// クエスト進行を管理するクラス

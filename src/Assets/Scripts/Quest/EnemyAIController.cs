@@ -1,7 +1,7 @@
 using UnityEngine;
 using FriendAI;
 
-public class EnemyAIController : AIControllerBase {
+public partial class EnemyAIController : AIControllerBase {
     static uint EnemyAICounter = 0;
     uint selfCounter = 0;
     StageObject actSkillPlayer = null;

@@ -24,8 +24,12 @@ public partial class Monster : Character, ICatchable
         Damage = 2, //怯み
         IdleStan = 3,
         Die = 4,
+        Idle1 = 5,
+        Idle2 = 6,
+        Flight = 7,
         Run = 8,
         Guard = 9,
+        Standing = 10,
     }
 
     public enum Effect

@@ -4,8 +4,6 @@ using System.Linq;
 
 using UnityEngine;
 
-using Network;
-using Stage;
 
 
 // プレイヤー

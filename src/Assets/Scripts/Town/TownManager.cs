@@ -1,7 +1,6 @@
 using UnityEngine;
 using System;
 using System.Collections;
-using CodeStage.AntiCheat.ObscuredTypes;
 using System.Collections.Generic;
 using System.Linq;
 

@@ -2,12 +2,6 @@ using UnityEngine;
 
 public partial class UI_Area : UIController
 {
-	private UI_FourStarSelectList m_FourStarSelectList;//新規追加 4?の画面
-
-    [SerializeField]
-    private GameObject m_CommonBG;
-    public LocationInfo m_LocationInfo;
-
     void OnCompleteToFourStar()
     {
         SetOverAll(false);

@@ -169,7 +169,7 @@ public class UI_WeaponSlotOpenDetail : MonoBehaviour
 
 			Singleton<ResourceManager>.I.LoadAsyncRequest( list, this, (assets)=>{
 				if(this != null){
-					if(assets.Error != AssetsModel.ErrorCode.None){
+					if(assets.Error != App.Network.Error.None){
 						return;
 					}
 					

@@ -1,8 +1,6 @@
 using UnityEngine;
 using System.Collections;
 using System.Collections.Generic;
-using ObjectExtensions;
-using Network;
 
 public class Splash : MonoBehaviour {
 

@@ -1,5 +1,4 @@
 using UnityEngine;
-using ObjectExtensions;
 
 
 public class SplashObject : MonoBehaviour {

@@ -2,7 +2,6 @@ using System.Collections.Generic;
 using UnityEngine;
 
 using Message;
-using CountryCode;
 
 namespace CoopPortal
 {

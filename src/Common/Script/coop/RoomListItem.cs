@@ -1,6 +1,5 @@
 using UnityEngine;
 
-using CountryCode;
 
 namespace CoopPortal
 {
@@ -74,7 +73,7 @@ public class RoomListItem : MonoBehaviour
 		Singleton<ResourceManager>.I.LoadAsyncRequest( path, this, asset =>
 		{
 			if( this == null ) { return; }
-			if( asset.Error != ResourceManager.ERROR_CODE.OK ) { return; }
+			if( asset.Error != App.Network.Error.OK ) { return; }
 			m_Banner.mainTexture = asset.asset as Texture;
 		}, true, false, true );
 	}
@@ -86,7 +85,7 @@ public class RoomListItem : MonoBehaviour
 		Singleton<ResourceManager>.I.LoadAsyncRequest( path, this, asset =>
 		{
 			if( this == null ) { return; }
-			if( asset.Error != ResourceManager.ERROR_CODE.OK ) { return; }
+			if( asset.Error != App.Network.Error.OK ) { return; }
 			m_CampaignStamp = Instantiate( asset.asset ) as GameObject;
 			m_CampaignStamp.transform.SetParent( this.transform, false );
 		}, true, false, true );

@@ -4,7 +4,7 @@ using UnityEngine;
 /// <summary>
 /// スキルツリー
 /// </summary>
-public class SkillTreeListModel : BaseModel
+public partial class SkillTreeListModel : BaseModel
 {
   /// <summary>
   /// パラメータ

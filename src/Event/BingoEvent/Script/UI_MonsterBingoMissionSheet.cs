@@ -2,7 +2,7 @@ using System;
 using System.Collections;
 using System.Collections.Generic;
 using UnityEngine;
-using MonsterBook;
+using static MonsterBook;
 using System.Linq;
 
 public class UI_MonsterBingoMissionSheet : MonoBehaviour

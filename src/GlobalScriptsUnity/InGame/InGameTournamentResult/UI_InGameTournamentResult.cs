@@ -1,5 +1,5 @@
 using UnityEngine;
-using QuestRankingModel;
+using static QuestRankingModel;
 using System.Collections.Generic;
 using System.Linq;
 using System;

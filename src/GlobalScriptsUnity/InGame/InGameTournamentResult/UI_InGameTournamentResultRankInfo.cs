@@ -1,4 +1,4 @@
-using QuestRankingModel;
+using static QuestRankingModel;
 using System;
 using UnityEngine;
 using System.Collections;

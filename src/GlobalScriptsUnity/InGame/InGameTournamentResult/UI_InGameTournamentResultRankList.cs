@@ -2,7 +2,7 @@ using System;
 using UnityEngine;
 using System.Collections;
 using System.Collections.Generic;
-using QuestRankingModel;
+using static QuestRankingModel;
 
 public class UI_InGameTournamentResultRankList : MonoBehaviour
 {

@@ -2,7 +2,7 @@ using UnityEngine;
 using System.Collections;
 using System;
 using System.Collections.Generic;
-using QuestRankingModel;
+using static QuestRankingModel;
 
 public class UI_InGameTournamentResultRankListItem : MonoBehaviour
 {

@@ -1,6 +1,6 @@
 using UnityEngine;
 using System.Collections;
-using QuestGenerateModel;
+using static QuestGenerateModel;
 
 public class UI_InGameTournamentRivalInfo : MonoBehaviour
 {

@@ -1,7 +1,6 @@
 using UnityEngine;
 using System.Collections;
 using System.Collections.Generic;
-using KTB_Lib;
 
 /// <summary>
 /// スタンプ管理

@@ -9,10 +9,6 @@ namespace EquipmentSet {
 	public interface IViewEvent {
 	}
 
-	public interface IViewEventObserver {
-		void Raise( IViewEvent ev );
-	}
-
 	public abstract class ViewBase : MonoBehaviour {
 		protected class ButtonEvent {
 			public string name;

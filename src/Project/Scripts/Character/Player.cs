@@ -1,14 +1,10 @@
 using UnityEngine;
 using CardModel;
-using Data;
 using System;
 using System.Collections.Generic;
 using System.Linq;
 using ExtensionSkillDatas = CardModel.Param.ExtendData.ExtendSkill;
 using ExtensionAttackDatas = CardModel.Param.ExtendData.ExtendAttack;
-using AttackInfo = PassiveSkill.AttackInfo;
-using Module.Log;
-using Collection;
 
 /// <summary>
 /// キャラクター Player制御担当

@@ -158,7 +158,7 @@ public class UI_WeaponSlotOpenResult : MonoBehaviour
 		Singleton<ResourceManager>.I.LoadAsyncRequest(m_paths
 		, this,(asset)
 		=>{
-			if(asset.Error != AssetsModel.ERROR_TYPE.NONE)
+			if(asset.Error != App.Network.Error.NONE)
 			{
 				Singleton<UIManager>.I.CommonUI.OpenDialog(Dialog.Type.YesNo, asset.Error,(sel)
 				=>{

@@ -577,7 +577,7 @@ public class UI_WeaponDetail : MonoBehaviour
 			{
 				// 死んでたらロードしないで帰れ
 				if( this == null ) return;
-				if( assets.Error != AssetsModel.ErrorNum.NONE ) return;
+				if( assets.Error != App.Network.Error.NONE ) return;
 
 				// 武器のオブジェクトをデストロイ
 				if( m_WeaponObject != null )
@@ -673,7 +673,7 @@ public class UI_WeaponDetail : MonoBehaviour
 						// 死んでたらロードしないで帰れ
 						if (this == null)
 							return;
-						if (assets.Error != AssetsModel.ErrorNum.NONE)
+						if (assets.Error != App.Network.Error.NONE)
 							return;
 
 						// 武器のオブジェクトをデストロイ

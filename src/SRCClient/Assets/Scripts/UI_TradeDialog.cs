@@ -81,7 +81,7 @@ public class UI_TradeDialog : MonoBehaviour
 			{
 				if (this)
 				{
-					if (asset.Error != AssetModel.ErrorType.NONE)
+					if (asset.Error != App.Network.Error.NONE)
 						return;
 					Texture2D texture = asset.asset as Texture2D;
 					if (texture == null)

@@ -1,4 +1,4 @@
-public class Refer
+public partial class Refer
 {
 	public enum AbnormalState
 	{
@@ -30,6 +30,8 @@ public class Refer
 		Dominant,
 		SuperiorFaint,
 		SuperiorPoison,
+		AllStatus,
+		Normal = None,
 		WeakAbnormalState = 999,
 		DebuffAtkDown = 1000,
 		DebuffDefDown,
@@ -74,7 +76,9 @@ public class Refer
 		SpecialAttack,
 		ActionAttack,
 		AdventureAttack,
-		MonsterAttack = 100
+		MonsterAttack = 100,
+		Action = ActionAttack,
+		MonsterAction = MonsterAttack
 	}
 
 	public enum AdventureSkill
@@ -85,7 +89,8 @@ public class Refer
 		Reaction = 9,
 		Snipe = 14,
 		SummonMonster = 17,
-		AimToTargetAutoStart = 18
+		AimToTargetAutoStart = 18,
+		Sniping = Snipe
 	}
 
 	public enum AttackTarget
@@ -98,7 +103,8 @@ public class Refer
 		Enemy,
 		FriendAndReservesWithoutMyself,
 		StageObject = 100,
-		PlacementObject
+		PlacementObject,
+		Friends = Friend
 	}
 
 	public enum AvoidGimmickType
@@ -117,7 +123,8 @@ public class Refer
 		HpLower,
 		BadStatus,
 		DebuffStatus,
-		BasicEnhanceStatusCount
+		BasicEnhanceStatusCount,
+		NONE = None
 	}
 
 	public enum BlockType
@@ -254,7 +261,10 @@ public class Refer
 		Bird,
 		Humanoid,
 		Dragon,
-		Humanoid_S
+		Humanoid_S,
+		Bow,
+		Magic,
+		Human = Humanoid
 	}
 
 	public enum CharacterType
@@ -264,6 +274,7 @@ public class Refer
 		Middle,
 		Boss,
 		EnemyPlayer,
+		Enemy
 	}
 
 	public enum CheckStatusParamUpCategory
@@ -448,7 +459,16 @@ public class Refer
 		Thunder,
 		Dark,
 		Light,
-		MAX
+		MAX,
+		NONE = None,
+		Non = None,
+		FIRE = Fire,
+		WATER = Water,
+		THUNDER = Thunder,
+		DARK = Dark,
+		LIGHT = Light,
+		Num = MAX,
+		Max = MAX
 	}
 
 	public enum EmotionType
@@ -458,7 +478,10 @@ public class Refer
 		Banzai,
 		HighFive,
 		Dogeza,
-		Distress
+		Distress,
+		Happy,
+		Angry,
+		Sad
 	}
 
 	public enum EnemyStageParam
@@ -588,7 +611,8 @@ public class Refer
 		Rider,
 		Changer,
 		Berserker,
-		RuneSaber
+		RuneSaber,
+		All = AllMember
 	}
 
 	public enum MonsterHpGaugeType
@@ -831,7 +855,99 @@ public class Refer
 		HpConditionAndUseSkillParamUp,
 		AdvancedLancerShieldLevel,
 		MentalUpsageParamChange,
-		HpConditionAndKillBuffUp
+		HpConditionAndKillBuffUp,
+		ActUpByNeedSp,
+		ActionSkillCategoryBuff,
+		Aggro,
+		AttackHitHeal,
+		AttackHitUp,
+		AttackHitUpCustom,
+		AttackSprUp,
+		BadStatusUp,
+		Bait,
+		BuffBoostRate,
+		BurstDriveCondParameterUp,
+		ChargeLevelAttributeDamegeUp,
+		ChargeLevelSetOnSkillActive,
+		CommandRequest,
+		CondBuffEffectWithHpFinthJewel,
+		CondReduceChargeTimeParam,
+		CriticalImmediatelyCharge,
+		DamageBlock,
+		DamageOffSpecific,
+		DarkUp,
+		DeleteFieldBulletOnActiveSkill,
+		DescentForce,
+		Dodge,
+		ElementUp,
+		FeverCondParameterUp,
+		FireUp,
+		Force,
+		ForceTarget,
+		Fury,
+		Guilty,
+		HealBurstGaugeAllStatus,
+		HpAbsorption,
+		HpAbsorptionWithChange,
+		HpConditionAndBurstDriveParamUp,
+		HpConditionAndEvadeDamageWithBuff,
+		HpConditionAndHitDamageWithBuff,
+		HpConditionAndKillBuffUpFriends,
+		HpSpRegenEx,
+		JustGuardHpSpRecover,
+		KillBuff,
+		KillDebuff,
+		KillElementParamUp,
+		KillGainIntervalCount,
+		KillerBoostRate,
+		LightUp,
+		LonelyKing,
+		MultiBadStatusKillerElement,
+		NormalAtkChainDamageUp,
+		OnActionSkillBuff,
+		OnActionSkillBuff2,
+		OnDamageBuff,
+		OnHitConditionSpRecovery,
+		OnHitSpRecoveryCustom,
+		OnHpConditionNormalAttackDamageUp,
+		OnHpConditionRegen,
+		OnHpConditionSkillBuff,
+		OnHpConditionSpOff,
+		OnJobGroupHitStatusUp,
+		OnKillSpecialBuff,
+		OnSpGainPenalize,
+		ParamUpLvGap,
+		ParameterUpWithElementAttribute,
+		ParameterUpWithTargetJob,
+		PenetrateDamage,
+		PollingMoveSpecialActionBuff,
+		PollingSpecialActionBuff,
+		PollingSpecialActionEffect,
+		PollingSpecialActionRecoverEffect,
+		ProperWeaponTypeCondition,
+		ReduceComboBoostCharge,
+		Regenaration,
+		ReleaseGameAbility,
+		RuneDriveCondParameterUp,
+		SPBurstActionSkillUp,
+		ShieldLevelBuff,
+		SkillCoolTimeDownOrBuffTimeUp,
+		SkillDamageUpDashDistance,
+		SpOffByChanging,
+		SpecialActionBuff,
+		SpecialActionSPRUp,
+		SpecialActionSpSkillRecoverAndElementAlign,
+		SpeedParamUp,
+		SpellBurstEndParamUp,
+		Spoil,
+		StartUpJustGuardNum,
+		StatusAilmentDown,
+		StatusAilmentUp,
+		StatusFaintUp,
+		TargetJobExistParamUp,
+		ThingsControl,
+		ThunderUp,
+		WaterUp
 	}
 
 	public enum PassiveSkillParameterUpCategory
@@ -924,7 +1040,8 @@ public class Refer
 		DangerousTimeAttack,
 		EventTowerAttack,
 		WeaponEnhance,
-		DamageAttack
+		DamageAttack,
+		Tower = TowerAttack
 	}
 
 	public enum QuickTimeEventType
@@ -936,7 +1053,11 @@ public class Refer
 		FlickUp,
 		FlickDown,
 		MultyTap,
-		SelectionQuiz
+		SelectionQuiz,
+		Right = FlickRight,
+		Left = FlickLeft,
+		Up = FlickUp,
+		Down = FlickDown
 	}
 
 	public enum RuneColor
@@ -991,7 +1112,8 @@ public class Refer
 		FlagSwitch,
 		SpecificSwitch,
 		EnemyGroupCrushAndTime,
-		StageEnemyDestroyRevival
+		StageEnemyDestroyRevival,
+		CharaGroup
 	}
 
 	public enum SpecialActionType
@@ -1035,7 +1157,23 @@ public class Refer
 		ShiftAttack2,
 		ShiftAttack3,
 		ShiftAttack4,
-		Max
+		AA,
+		Attack1,
+		Charge3,
+		AddBurst,
+		AdvBurst2At,
+		AdvBurst5,
+		AdvBurst5At,
+		AdvBurst5Reinf,
+		AdvBurst5Coop,
+		Berserker_Active,
+		Duel,
+		Instigate,
+		NormalShot,
+		Pyre,
+		Max,
+		ShiftAttack = ShiftAttack1,
+		Maximum = Max
 	}
 
 	public enum StageCategory
@@ -1375,7 +1513,51 @@ public class Refer
 		AttackInsideStepUpField,
 		SuperiorPoison,
 		ComboChargeAccelerator,
-		Max
+		AtkUpByEnemyHealthConverter_100,
+		SpeedUpByEnemyHealthConverter_100,
+		Avoidable,
+		AxeInvalid,
+		BlockStatus,
+		Divergence,
+		DownCount,
+		FiringCableChargeAttack,
+		OneselfDrain,
+		PropOneselfDrain,
+		FriendDrain,
+		PropFriendDrain,
+		LossSpMyself,
+		LossPropSpMyself,
+		LossSpFriend,
+		LossPropSpFriend,
+		MaxHpSpControl,
+		NRW,
+		OWN_BARRIER,
+		OperationForcus,
+		OrchestraBreakBuff,
+		SPMaxHeal,
+		ShadowCloneBuff_Relative,
+		SpCollapse,
+		SpCollapseAttack,
+		StopTime,
+		Max,
+		AbnormalAccumulationEnchant = AbnormalAcumulationGrant,
+		BHL = DamageBarrierHeal,
+		CBA = CounterAttackBuff,
+		CHOCO = ChocolateCovered,
+		CNV = Conversion,
+		CON = Confusion,
+		CRU = CriticalUpBuff,
+		CTD = CountdownDeath,
+		RPG = CounterAttack,
+		RPH = CounterHeal,
+		Dominate = Dominant,
+		Shadow_Clone_Stand = ShadowCloneStand,
+		ReduceChargeTime = ReduceChargeTimeBuff,
+		SPRegen = SimpleSPRegen,
+		NONE = None,
+		NoStatus = None,
+		MAX = Max,
+		Invalid = Max
 	}
 
 	public enum StyleType
@@ -1444,7 +1626,10 @@ public class Refer
 		AbsoluteHpRate,
 		AbsoluteHpRateOnce,
 		Fix,
-		NoDamageHit
+		NoDamageHit,
+		Value0,
+		Param,
+		HEAL_RELATIVE_SP
 	}
 
 	public enum VoiceType
@@ -1461,7 +1646,10 @@ public class Refer
 		Beat,
 		Stab,
 		Magic,
-		MAX
+		Monster,
+		MAX,
+		Num = MAX,
+		Max = MAX
 	}
 
 	public enum WeaponSkillCategory
@@ -1494,7 +1682,11 @@ public class Refer
 		Orb,
 		Berserker,
 		RuneSaber,
-		MAX
+		FakeMagic,
+		MAX,
+		Arrow = Bow,
+		BigSword = Sword,
+		Lancer = Spear
 	}
 
 	public enum Weather

@@ -381,7 +381,7 @@ public class TransitionManager : Singleton<TransitionManager>
 	/// <summary>
 	/// FadeOut処理（黒）
 	/// </summary>
-	public void FadeOut(float delay, float time, System.Action on_start_fadeout, System.Action on_complete_fadeout)
+	public void FadeOut(float delay, float time, System.Action on_start_fadeout = null, System.Action on_complete_fadeout = null)
 	{
 		ColorOut(Color.black, delay, time, on_start_fadeout, on_complete_fadeout);
 	}
@@ -389,7 +389,7 @@ public class TransitionManager : Singleton<TransitionManager>
 	/// <summary>
 	/// FadeIn処理（黒）
 	/// </summary>
-	public void FadeIn(float delay, float time, System.Action on_start_fadein, System.Action on_complete_fadein)
+	public void FadeIn(float delay, float time, System.Action on_start_fadein = null, System.Action on_complete_fadein = null)
 	{
 		ColorIn(Color.black, delay, time, on_start_fadein, on_complete_fadein);
 	}

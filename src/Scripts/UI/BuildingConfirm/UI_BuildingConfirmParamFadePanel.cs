@@ -1,7 +1,6 @@
 using System.Collections;
 using System.Collections.Generic;
 using UnityEngine;
-using LovePlus;
 public class UI_BuildingConfirmParamFadePanel : MonoBehaviour {
 	public enum StatusType {
 		None,

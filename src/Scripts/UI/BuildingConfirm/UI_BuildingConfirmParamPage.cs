@@ -1,6 +1,5 @@
 using System.Collections.Generic;
 using UnityEngine;
-using LovePlus;
 
 public class UI_BuildingConfirmParamPage : MonoBehaviour {
 	[SerializeField]

@@ -1,5 +1,4 @@
 using UnityEngine;
-using LovePlus;
 public class UI_BuildingConfirmTitle : MonoBehaviour {
 	[SerializeField]
 	UISprite bgSprite = null;

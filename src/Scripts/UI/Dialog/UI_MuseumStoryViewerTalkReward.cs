@@ -1,6 +1,5 @@
 using UnityEngine;
 using System.Collections.Generic;
-using ValraLix.Net.API;
 
 public class UI_MuseumStoryViewerTalkReward : MonoBehaviour {
 	public UISprite bg;

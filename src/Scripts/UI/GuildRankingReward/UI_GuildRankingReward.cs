@@ -2,7 +2,6 @@ using UnityEngine;
 using System;
 using System.Collections.Generic;
 
-using JsonFx.Json;
 
 /// <summary>
 /// ギルドランキング報酬画面UIクラス.

@@ -1,5 +1,4 @@
 using UnityEngine;
-using UnityTools;
 
 /// <summary>
 /// UIオブジェクトの衝突検知クラス

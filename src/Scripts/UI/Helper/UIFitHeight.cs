@@ -1,5 +1,4 @@
 using UnityEngine;
-using UnityTools;
 
 /// <summary>
 /// 高さを画面サイズに追従させる

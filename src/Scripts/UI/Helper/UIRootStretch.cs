@@ -1,5 +1,4 @@
 using UnityEngine;
-using UnityTools;
 
 /// <summary>
 /// UIRootを画面サイズに合わせて更新

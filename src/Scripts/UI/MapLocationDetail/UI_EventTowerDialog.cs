@@ -1,5 +1,4 @@
 using UnityEngine;
-using Map;
 
 /// <summary>
 /// 常設クエストのダイアログ

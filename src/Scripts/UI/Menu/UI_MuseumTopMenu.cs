@@ -1,5 +1,4 @@
 using UnityEngine;
-using ValraLix.Net.API;
 
 public class UI_MuseumTopMenu : MonoBehaviour {
 	// カテゴリリストのプレハブをアタッチ

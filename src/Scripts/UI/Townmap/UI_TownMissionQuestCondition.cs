@@ -1,7 +1,6 @@
 using System;
 using UnityEngine;
 using Message;
-using KeepBuyUtil;
 
 public class UI_TownMissionQuestCondition : UI_TownMission
 {

@@ -1,11 +1,6 @@
 using System;
 using UnityEngine;
 using Message;
-using KeepBuyUtil;
-using LobbyDefine;
-using ServerDefine.QuestData;
-using ServerDefine.TownMapData;
-using ServerDefine.GachaData;
 
 public class UI_TownMissionRecommendItem : MonoBehaviour
 {

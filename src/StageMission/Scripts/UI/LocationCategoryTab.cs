@@ -1,6 +1,5 @@
 using UnityEngine;
 using System;
-using UnityTools;
 
 // 舞台タブ上のカテゴリータブを管理するクラス
 public class LocationCategoryTab : MonoBehaviour
@@ -60,7 +59,7 @@ public class LocationCategoryTab : MonoBehaviour
 			{
 				if ( this == null ) return;
 
-				if ( asset.Error == AssetModel.AssetError.None )
+				if ( asset.Error == App.Network.Error.None )
 				{
 					GameObject obj = (GameObject)GameObject.Instantiate( asset.asset );
 					

@@ -4,7 +4,6 @@ using System.Collections.Generic;
 using System.Linq;
 using UnityEngine;
 using App.Network;
-using App.Data;
 
 
 public class UI_ItemTrade : MonoBehaviour

@@ -1,4 +1,4 @@
-using Refer;
+using static Refer;
 using System;
 using System.Collections.Generic;
 using UnityEngine;

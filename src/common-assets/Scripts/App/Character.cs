@@ -4,7 +4,6 @@ using System.Linq;
 using UnityEngine;
 using System.Security.Cryptography;
 
-using Rein;
 
 public partial class Character : StageObject
 {

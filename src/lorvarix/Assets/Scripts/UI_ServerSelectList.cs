@@ -1,7 +1,6 @@
 using UnityEngine;
 using System.Collections.Generic;
 using System;
-using LitJson;
 
 public class UI_ServerSelectList : MonoBehaviour
 {

@@ -3,7 +3,7 @@ using System.Collections;
 using System.Collections.Generic;
 using UnityEngine;
 using Message;
-using Refer;
+using static Refer;
 
 public class BuildingMenu : MonoBehaviour
 {

@@ -1,4 +1,4 @@
-using Refer;
+using static Refer;
 
 public class Coop_Model_BurstGaugeHeal : Coop_Model_Base
 {

@@ -3,7 +3,7 @@ using System.Collections.Generic;
 using UnityEngine;
 
 // デイリーボーナス実行
-public class DailyBonusModel : BaseModel
+public partial class DailyBonusModel : BaseModel
 {
 	public Param result = new Param();
 

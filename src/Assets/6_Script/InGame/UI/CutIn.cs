@@ -1,8 +1,6 @@
 using UnityEngine;
 using System;
-using Refer;
-using UnitStatus;
-using Gameplay;
+using static Refer;
 
 public class CutIn : MonoBehaviour {
 	protected enum Step {

@@ -1,7 +1,6 @@
 using System;
 using System.Collections;
 using App.Network;
-using Extensions;
 
 namespace CoopPortal
 {

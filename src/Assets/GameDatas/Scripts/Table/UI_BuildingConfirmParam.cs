@@ -1,6 +1,6 @@
 using System;
 using System.Collections.Generic;
-using Refer;
+using static Refer;
 using UnityEngine;
 
 public class UI_BuildingConfirmParam : MonoBehaviour

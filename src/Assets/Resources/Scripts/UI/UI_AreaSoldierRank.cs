@@ -1,6 +1,5 @@
 using UnityEngine;
 using App.Network;
-using Earthquake.Area;
 
 /// <summary>
 /// Area 軍人ランクリストのクラス

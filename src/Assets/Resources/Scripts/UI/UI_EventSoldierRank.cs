@@ -2,7 +2,6 @@ using UnityEngine;
 using System;
 using System.Collections;
 using App.Network;
-using Earthquake.Area;
 
 /// <summary>
 /// Event軍人ランクリストのクラス

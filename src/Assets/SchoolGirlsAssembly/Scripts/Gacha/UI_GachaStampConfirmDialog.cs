@@ -2,7 +2,6 @@ using System;
 
 using UnityEngine;
 
-using XUI.UserInputPost;
 
 public class UI_GachaStampConfirmDialog : UI_Dialog
 {

@@ -95,7 +95,7 @@ public class UI_GachaStampDescription : UI_GachaStampDialogBase
 				return;
 			}
 			
-			if (asset.Error != ResourceManager.ERROR_CODE.NONE)
+			if (asset.Error != App.Network.Error.NONE)
 			{
 				LoadRequest(path, isModel);
 				return;

@@ -3,7 +3,6 @@ using System;
 using System.Collections;
 using System.Collections.Generic;
 using System.Linq;
-using MasterDataTable;
 using App.Network;
 
 public partial class UI_Area : UIController

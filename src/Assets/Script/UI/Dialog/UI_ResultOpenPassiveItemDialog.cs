@@ -1,4 +1,3 @@
-using Constant;
 using System.Collections.Generic;
 using UnityEngine;
 

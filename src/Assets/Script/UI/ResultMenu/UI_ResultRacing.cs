@@ -1,8 +1,5 @@
 using UnityEngine;
 using System.Collections.Generic;
-using TimeAttack;
-using Util;
-using Raid;
 
 /// <summary>
 /// レーシングリザルト.

@@ -3,7 +3,7 @@ using System;
 using System.Collections.Generic;
 
 [Serializable]
-public class AssetModel : BaseModel {
+public partial class AssetModel : BaseModel {
 
     public int version = -1;
     public AssetBundle assetBundle;

@@ -80,8 +80,8 @@ public partial class StageManager : Singleton<StageManager> {
       player.ResetRuneDriveEnergy();
 
       // リスポンしてくれた人のインクリメント処理をリスポンする人にやらせるかも。
-      if(null != fdb) {
-        fdb.Invoke(player, reviver);
+      if(null != TakeRevive) {
+        TakeRevive.Invoke(player, reviver);
       }
     }
 
@@ -111,9 +111,9 @@ public partial class StageManager : Singleton<StageManager> {
         isActionRevive = Singleton<CoopManager>.I.IsMyChara(slotNo);
       }
 
-      if (null != fdb)
+      if (null != TakeRevive)
       {
-        fdb.Invoke(player, reviver);
+        TakeRevive.Invoke(player, reviver);
       }
     }
 

@@ -1,9 +1,7 @@
-using ConfigData;
 using System;
 using System.Collections.Generic;
 using UnityEngine;
 using App.Network;
-using UnityTools;
 using System.Linq;
 
 public class UI_RuneDriver : UIController

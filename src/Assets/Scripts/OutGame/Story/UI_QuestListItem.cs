@@ -3,8 +3,7 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Collections;
 using UnityEngine;
-using LitJson;
-using Refer;
+using static Refer;
 
 public class UI_QuestListItem : MonoBehaviour
 {

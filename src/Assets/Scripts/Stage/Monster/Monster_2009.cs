@@ -1,12 +1,8 @@
 using AISystem;
-using Colors;
-using Elements;
 using System;
 using System.Collections.Generic;
 using System.Linq;
 using UnityEngine;
-using Elements.Attachments;
-using Ex2D;
 using Text;
 
 public class Monster_2009 : BossMonster

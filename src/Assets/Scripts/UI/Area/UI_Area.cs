@@ -4,7 +4,6 @@ using System.Collections.Generic;
 using System.Linq;
 using App;
 using UnityEngine;
-using Sequence;
 
 /// <summary>エリア画面</summary>
 public partial class UI_Area : UIController {

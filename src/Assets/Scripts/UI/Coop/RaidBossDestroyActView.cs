@@ -58,7 +58,7 @@ namespace CoopPortal
                     return;
                 }
 
-                if (result.Error == AssetsModel.ErrorType.Success)
+                if (result.Error == App.Network.Error.Success)
                 {
                     onLoadAssetComplete(result);
                 }

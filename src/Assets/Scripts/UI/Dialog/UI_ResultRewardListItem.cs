@@ -38,7 +38,7 @@ public class UI_ResultRewardListItem : MonoBehaviour
     private void LoadTicketImage(string imgPath) {
         Singleton<ResourceManager>.I.LoadAsyncRequest( imgPath, this, (asset) => {
             if (this == null) { return; }
-            if (asset.Error != AssetModel.ErrorCode.None) { return; }
+            if (asset.Error != App.Network.Error.None) { return; }
 
             if (m_DownloadTicketIcon != null) {
                 m_DownloadTicketIcon.gameObject.SetActive(true);

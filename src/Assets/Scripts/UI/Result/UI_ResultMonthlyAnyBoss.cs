@@ -1,5 +1,4 @@
 using System;
-using Gsc.Om;
 using System.Collections.Generic;
 using System.Collections;
 using CoopQuestModel;

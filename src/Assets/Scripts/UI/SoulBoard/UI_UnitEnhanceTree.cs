@@ -282,7 +282,7 @@ public class UI_UnitEnhanceTree : MonoBehaviour
     {
         Singleton<ResourceManager>.I.LoadAsyncRequest(paths, this, asset =>
         {
-            if (asset.Error != AssetsModel.ErrorCode.None)
+            if (asset.Error != App.Network.Error.None)
             {
                 Singleton<UIManager>.I.CommonUI.OpenDialog(Dialog.Type.YesNo, asset.Error, (result) =>
                 {
@@ -2183,7 +2183,7 @@ public class UI_UnitEnhanceTree : MonoBehaviour
 
             Singleton<ResourceManager>.I.LoadAsyncRequest(paths, this, asset =>
             {
-                if (asset == null || asset.Error != AssetsModel.ErrorCode.None)
+                if (asset == null || asset.Error != App.Network.Error.None)
                 {
                     return;
                 }
@@ -2354,7 +2354,7 @@ public class UI_UnitEnhanceTree : MonoBehaviour
             paths.Add(AssetModel.Effect.GetAssetPath(exboard.userFragment.LvMaxLoopEffect));
             Singleton<ResourceManager>.I.LoadAsyncRequest(paths, this, asset =>
             {
-                if (asset == null || asset.Error != AssetsModel.ErrorCode.None)
+                if (asset == null || asset.Error != App.Network.Error.None)
                 {
                     return;
                 }

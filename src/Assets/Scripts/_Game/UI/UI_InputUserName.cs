@@ -24,7 +24,7 @@ public class UI_InputUserName : MonoBehaviour
 
 	void Awake()
 	{
-		Message.Common_msg key = (Message.Common_msg)Random.Range( (int)Message.Common_msg.SYS_NAME_DEFAULT, (int)Message.Common_msg.SYS_NAME_WARNING );
+		Message.Common_msg key = (Message.Common_msg)Random.Range( (int)Message.Common_msg.SYS_NAME_DEFAULT_0, (int)Message.Common_msg.SYS_NAME_DEFAULT_38 + 1 );
 		m_InputName.value = Singleton<MessageManager>.I.GetMessage(key);
 
 		UpdateTerms();

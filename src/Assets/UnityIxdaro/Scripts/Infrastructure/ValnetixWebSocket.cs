@@ -6,7 +6,6 @@ using System.Linq;
 using System.Text;
 using BestHTTP.WebSocket;
 using MsgPack;
-using UnityTools;
 
 public class ValnetixWebSocket : Singleton<ValnetixWebSocket>
 {

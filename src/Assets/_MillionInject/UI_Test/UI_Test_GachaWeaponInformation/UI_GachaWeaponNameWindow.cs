@@ -1,4 +1,3 @@
-using CodeStage.AntiCheat.ObscuredTypes;
 using System.Collections.Generic;
 using System.Linq;
 using UnityEngine;

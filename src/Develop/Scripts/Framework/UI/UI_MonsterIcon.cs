@@ -1,7 +1,5 @@
 using UnityEngine;
-using UnityEngineEx;
 using System;
-using GameDataTable;
 
 /** キャラアイコン. */
 public class UI_MonsterIcon : MonoBehaviour

@@ -1,8 +1,6 @@
 using System.Linq;
 using System.Collections.Generic;
 using UnityEngine;
-using CustomAssetBundle;
-using Server;
 
 public class UI_RuneDriverAreaSelectView : UI_RuneDriverViewBase
 {

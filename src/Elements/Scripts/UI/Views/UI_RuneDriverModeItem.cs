@@ -1,5 +1,4 @@
 using UnityEngine;
-using CustomAssetBundle;
 
 public class UI_RuneDriverModeItem : MonoBehaviour
 {

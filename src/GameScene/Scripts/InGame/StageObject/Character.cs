@@ -1,7 +1,5 @@
 using System.Collections.Generic;
-using GameDataEditor;
 using System;
-using Elements;
 
 /// <summary>
 /// キャラクター

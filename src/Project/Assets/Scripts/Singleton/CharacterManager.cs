@@ -2,9 +2,7 @@ using UnityEngine;
 using System.Collections;
 using System.Collections.Generic;
 using System.Text.RegularExpressions;
-using CharacterAnimationInfo;
-using Refer;
-using Networking;
+using static Refer;
 
 /// <summary>
 /// 

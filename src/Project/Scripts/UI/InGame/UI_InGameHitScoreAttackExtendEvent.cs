@@ -1,7 +1,6 @@
 using System.Collections.Generic;
 using UnityEngine;
 using Message;
-using brameren.Network;
 
 public class UI_InGameHitScoreAttackExtendEvent : UI_InGameHitScoreAttack
 {

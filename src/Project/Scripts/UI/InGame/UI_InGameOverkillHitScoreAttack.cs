@@ -1,8 +1,6 @@
 using System.Collections.Generic;
-using brameren.Serialization;
 using UnityEngine;
 using Message;
-using brameren.Network;
 
 public class UI_InGameOverkillHitScoreAttack : UI_InGameHitScoreAttack
 {

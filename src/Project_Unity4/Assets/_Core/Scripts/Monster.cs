@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.Linq;
 using UnityEngine;
 using AISystem;
-using UnityTools;
 
 
 public partial class Monster : Character, ICatchable

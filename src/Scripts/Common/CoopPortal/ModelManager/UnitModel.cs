@@ -2,7 +2,7 @@ using System;
 using System.Linq;
 using App.Network;
 
-using Refer;
+using static Refer;
 
 namespace CoopPortal
 {

@@ -1,6 +1,6 @@
 using UnityEngine;
 
-using Refer;
+using static Refer;
 
 namespace CoopPortal
 {

@@ -2,7 +2,7 @@ using System;
 using System.Linq;
 using System.Collections.Generic;
 
-using Refer;
+using static Refer;
 
 namespace CoopPortal
 {

@@ -1,4 +1,3 @@
-using ml;
 
 /// <summary>
 /// 防御力ダウン状態.

@@ -1,5 +1,4 @@
 using UnityEngine;
-using ResourcesModel;
 
 /// <summary>
 /// ゲージフェーズ表示クラス

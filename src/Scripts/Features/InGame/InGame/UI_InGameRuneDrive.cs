@@ -1,7 +1,5 @@
 using UnityEngine;
 using System.Collections.Generic;
-using Coop;
-using ResourcesModel;
 
 public class UI_InGameRuneDrive : MonoBehaviour
 {

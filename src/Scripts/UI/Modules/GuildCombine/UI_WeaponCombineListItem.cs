@@ -1,7 +1,6 @@
 using UnityEngine;
 using System.Collections.Generic;
 using System.Linq;
-using Elect;
 
 public class UI_WeaponCombineListItem : MonoBehaviour
 {

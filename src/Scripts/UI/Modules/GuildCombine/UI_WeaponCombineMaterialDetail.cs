@@ -1,5 +1,4 @@
 using UnityEngine;
-using Elect;
 
 public class UI_WeaponCombineMaterialDetail : MonoBehaviour
 {

@@ -1,6 +1,5 @@
 using System.Collections;
 using UnityEngine;
-using LovePlus;
 public class UI_CitizenIcon : MonoBehaviour {
 	enum State {
 		Idle,

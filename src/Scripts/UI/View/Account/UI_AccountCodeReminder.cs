@@ -4,8 +4,6 @@ using System.Linq; // NOTE: required for LinQ
 
 using UnityEngine;
 
-using Menu.Common;
-using Menu.Constant;
 
 public class UI_AccountCodeReminder : MonoBehaviour
 {

@@ -1,7 +1,6 @@
 using UnityEngine;
 using System;
 using System.Collections.Generic;
-using Guild;
 
 public class UI_PortalSearchNumMenu : MonoBehaviour {
 	public UI_Portal_Old Owner { get; set; }

@@ -1,12 +1,5 @@
 using System.Linq;
 using UnityEngine;
-using UnityTools;
-using Portal.Location;
-using Portal.Quest;
-using Portal.DifficultSelector;
-using Portal.QuestSelector;
-using Portal.JoinSelector;
-using GarbeMexTools;
 
 namespace CoopPortal
 {

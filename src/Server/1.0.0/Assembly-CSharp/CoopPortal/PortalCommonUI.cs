@@ -1,6 +1,5 @@
 using System;
 using UnityEngine;
-using Portal.JoinSelector;
 
 namespace CoopPortal
 {

@@ -1,6 +1,5 @@
 using System.Linq;
 using UnityEngine;
-using CoopPortal.ModelEvents;
 
 namespace CoopPortal
 {

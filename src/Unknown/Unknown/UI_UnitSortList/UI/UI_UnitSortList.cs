@@ -1,7 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using ConfigModel;
+using static ConfigModel;
 using UnityEngine;
 
 public class UI_UnitSortList : MonoBehaviour

@@ -1,8 +1,6 @@
 using System;
 using UnityEngine;
 using AISystem;
-using PeerInput;
-using Network;
 
 /// <summary>
 /// モブモードで起爆状態

@@ -1,6 +1,5 @@
 using UnityEngine;
 using AISystem;
-using Network;
 
 /// <summary>
 /// 回復VH

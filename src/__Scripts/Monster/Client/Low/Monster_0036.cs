@@ -1,7 +1,6 @@
 using UnityEngine;
 using System.Collections.Generic;
 using AISystem;
-using Network;
 
 /// <summary>
 /// 擬態中（アイテム）VH

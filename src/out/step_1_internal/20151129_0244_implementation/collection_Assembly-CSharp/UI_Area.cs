@@ -4,7 +4,6 @@ using System.Collections;
 using System.Collections.Generic;
 using System.Linq;
 
-using LitJson;
 using Message;
 
 public partial class UI_Area : UIController

@@ -1,19 +1,7 @@
 using System.Collections.Generic;
 using System.Linq;
 using UnityEngine;
-using ObjectData = Message.StageScript.ObjectData;
-using MsgStageScript = Message.StageScript;
-using ProgramDefine = Message.Define;
-using MenuScript = Message.Menu.Script;
-using CoopDefine = Message.Coop.Define;
-using ItemDefine = Message.Item.Define;
-using GachaDefine = Message.Gacha.Define;
-using ServerDataDefine = Message.ServerData.Define;
-using WorldDefine = Message.World.Define;
-using CoopApp;
 using System;
-using ExtensionMethods;
-using Instance;
 
 public class BreakableSpawnObjectBase : BreakableObjectBase
 {

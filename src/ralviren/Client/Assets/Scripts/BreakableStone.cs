@@ -1,8 +1,4 @@
 using UnityEngine;
-using ItemDefine = Message.Item.Define;
-using ProgramDefine = Message.Define;
-using MsgStageScript = Message.StageScript;
-using ObjectData = Message.StageScript.ObjectData;
 
 public class BreakableStone : BreakableObjectBase
 {

@@ -1,7 +1,5 @@
 using UnityEngine;
 using System.Collections.Generic;
-using ItemDefine = Message.Item.Define;
-using ProgramDefine = Message.Define;
 
 //
 // 弾発射台

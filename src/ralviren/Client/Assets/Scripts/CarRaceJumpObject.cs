@@ -1,6 +1,5 @@
 using UnityEngine;
 using System.Collections.Generic;
-using ExtensionMethods;
 using System;
 public class CarRaceJumpObject : PlacementObject
 {

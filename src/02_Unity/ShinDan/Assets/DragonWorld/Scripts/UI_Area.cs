@@ -3,14 +3,6 @@ using UnityEngine;
 using System.Collections;
 using System.Collections.Generic;
 using System;
-using DW;
-using DW.Character.Battle;
-using LevelupExtensions;
-using LevelupEvents;
-using XUtil;
-using UtageExtensions;
-using SpineScenarios;
-using DW.Model;
 
 /// <summary>
 /// 「UI_Area」クラス

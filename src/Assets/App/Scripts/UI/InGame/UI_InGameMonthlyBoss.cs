@@ -1,4 +1,3 @@
-using Generators;
 using System.Collections.Generic;
 using UnityEngine;
 

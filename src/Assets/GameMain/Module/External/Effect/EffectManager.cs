@@ -6,7 +6,7 @@ using System.IO;
 
 using UnityEngine;
 
-using Refer;
+using static Refer;
 
 public class EffectManager : Singleton<EffectManager>
 {	

@@ -3,7 +3,6 @@ using System;
 using System.Collections;
 using System.Collections.Generic;
 using System.Linq;
-using Message = MessageConst.Message;
 using UnityEngine.SceneManagement;
 
 public partial class UI_Gacha : UIController

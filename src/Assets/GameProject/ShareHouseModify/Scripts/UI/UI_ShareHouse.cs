@@ -2,7 +2,6 @@ using UnityEngine;
 using System.Collections.Generic;
 using System.Linq;
 
-using Network;
 using Message;
 
 public class UI_ShareHouse2 : MonoBehaviour

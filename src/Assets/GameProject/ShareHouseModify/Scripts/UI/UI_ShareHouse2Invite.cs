@@ -1,7 +1,6 @@
 using UnityEngine;
 using System.Linq;
 
-using Network;
 using Message;
 
 public class UI_ShareHouse2Invite : MonoBehaviour

@@ -1,4 +1,3 @@
-using Quest.PlayerSkill;
 using UnityEngine;
 
 public class CharacterStatusElementUp : CharacterStatus

@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using Quest.PlayerSkill;
 using UnityEngine;
 
 public class CharacterStatusFlameDiffuser : CharacterStatusSkillBallBase

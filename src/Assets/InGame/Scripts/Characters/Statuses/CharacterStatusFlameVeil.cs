@@ -1,5 +1,4 @@
 using System.Collections.Generic;
-using Quest.PlayerSkill;
 using UnityEngine;
 
 public class CharacterStatusFlameVeil : CharacterStatusParamUp

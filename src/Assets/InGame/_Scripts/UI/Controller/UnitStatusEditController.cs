@@ -5,7 +5,7 @@ using System.Collections.Generic;
 using UnityEngine;
 using UnityEngine.UI;
 using App.Network;
-using Refer;
+using static Refer;
 
 
 public class UnitStatusEditController : MonoBehaviour

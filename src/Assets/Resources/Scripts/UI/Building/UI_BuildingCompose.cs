@@ -1,8 +1,6 @@
 using System;
 using System.Collections.Generic;
-using DeviceKit;
 using UnityEngine;
-using Boomlagoon.JSON;
 
 public class UI_BuildingCompose : MonoBehaviour
 {

@@ -1,6 +1,5 @@
 using System;
 using System.Collections.Generic;
-using DeviceKit;
 using UnityEngine;
 /// <summary>
 /// 施設建設/強化 確認

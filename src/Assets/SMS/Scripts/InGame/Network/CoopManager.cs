@@ -1,7 +1,6 @@
 using System.Collections;
 using System.Collections.Generic;
 using System.Diagnostics.CodeAnalysis;
-using LitJson;
 using UnityEngine;
 using App.Network;
 using App;

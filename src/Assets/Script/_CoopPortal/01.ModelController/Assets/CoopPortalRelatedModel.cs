@@ -1,15 +1,8 @@
 using Galtavex.Common;
 
-using CoopPortal.LocationList;
-using CoopPortal.SupportEquipGiftList;
 
-using SystemConfig.Online;
-using SystemConfig.Online.ControlSerial;
 
-using TcpClientImplementation.Client;
-using TcpClientImplementation.Data;
 
-using ExEventController;
 
 namespace CoopPortal
 {

@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using UnityEngine;
-using Refer = BattleParamData.Refer;
 
 //======================================================================
 // NAME : コンフィグ設定モデル

@@ -1,4 +1,3 @@
-using Deprecated;
 using System.Collections.Generic;
 
 public class UpdateExploreDeck : BaseModel

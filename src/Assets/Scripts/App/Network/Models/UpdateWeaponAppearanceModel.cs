@@ -1,5 +1,4 @@
 using System;
-using Deprecated;
 using App.Network;
 
 public class UpdateWeaponAppearanceModel : BaseModel

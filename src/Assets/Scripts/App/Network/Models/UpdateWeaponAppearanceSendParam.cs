@@ -1,4 +1,3 @@
-using Deprecated;
 
 public class UpdateWeaponAppearanceSendParam
 {

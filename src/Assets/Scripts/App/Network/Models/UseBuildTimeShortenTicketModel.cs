@@ -1,4 +1,3 @@
-using Jsb;
 
 public class UseBuildTimeShortenTicketModel : BaseModel
 {

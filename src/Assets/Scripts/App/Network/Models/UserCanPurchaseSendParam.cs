@@ -1,4 +1,3 @@
-using Deprecated;
 
 // 購入可能チェック
 public class UserCanPurchaseSendParam

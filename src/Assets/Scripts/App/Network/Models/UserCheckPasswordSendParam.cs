@@ -1,4 +1,3 @@
-using Deprecated;
 
 // パスワード確認
 public class UserCheckPasswordSendParam

@@ -1,5 +1,4 @@
 using System;
-using Deprecated;
 
 public class UserExploreModel : BaseModel
 {

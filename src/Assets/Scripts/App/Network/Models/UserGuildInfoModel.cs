@@ -1,8 +1,5 @@
-using Deprecated;
 using App.Network;
 using System;
-using Helpers;
-using Network;
 
 public class UserGuildInfoModel : BaseModel
 {

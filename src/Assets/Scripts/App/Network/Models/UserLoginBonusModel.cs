@@ -1,6 +1,5 @@
 using System.Collections.Generic;
 
-using Deprecated;
 
 public class UserLoginBonusModel : BaseModel
 {

@@ -1,7 +1,5 @@
 using System;
 using System.Collections.Generic;
-using Jsb;
-using Deprecated;
 
 public class UserPurchaseItemListModel : BaseModel
 {

@@ -143,7 +143,7 @@ namespace CoopPortal
 				{
 					return;
 				}
-				if (assets == null || assets.Error != ResourceManager.ErrorCode.OK)
+				if (assets == null || assets.Error != App.Network.Error.OK)
 				{
 					return;
 				}
@@ -173,7 +173,7 @@ namespace CoopPortal
 			{
 				// リクエスト途中で Unload された場合 Dialog は開けないように
 				if(!this) { return; }
-				if(asset==null||asset.Error!=ResourceManager.ErrorCode.OK) { return; }
+				if(asset==null||asset.Error!=App.Network.Error.OK) { return; }
 
 				if(m_renderTexture) { Destroy(m_renderTexture); }
 				m_renderTexture = new RenderTexture(1024,512,24);
@@ -201,7 +201,7 @@ namespace CoopPortal
 			{
 				// リクエスト途中で Unload された場合 Dialog は開けないように
 				if(!this) { return; }
-				if(assets==null || assets.Error != ResourceManager.ErrorCode.OK) { return; }
+				if(assets==null || assets.Error != App.Network.Error.OK) { return; }
 
 				// とりあえず最大Size分回す
 				for( int i = 0;i < Util.Size(m_EventArts);i++) {

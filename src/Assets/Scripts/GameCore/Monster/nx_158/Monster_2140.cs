@@ -3,7 +3,6 @@
 //--------------------------------------------------------------------------------
 using System.Collections.Generic;
 using UnityEngine;
-using KMiniMap;
 
 /// <summary>
 /// 鏡面反射

@@ -4,7 +4,6 @@
 using System.Collections;
 using System.Collections.Generic;
 using UnityEngine;
-using KMiniMap;
 
 public class Monster_2141 : BossMonster
 {

@@ -2,7 +2,6 @@
 // Monster_2144.cs
 //--------------------------------------------------------------------------------
 using System.Collections.Generic;
-using KMiniMap;
 
 /// <summary>
 /// バリアを持つ兵

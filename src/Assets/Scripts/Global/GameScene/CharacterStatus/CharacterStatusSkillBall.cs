@@ -1,6 +1,5 @@
 using System.Collections.Generic;
 using UnityEngine;
-using ChangeTurnModeEvent = LevelGameController.ChangeTurnModeEvent;
 
 public class CharacterStatusSkillBall : CharacterStatusSkillBallBase
 {

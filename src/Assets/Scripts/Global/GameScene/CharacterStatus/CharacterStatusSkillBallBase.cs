@@ -1,7 +1,6 @@
 using System.Collections.Generic;
 using UnityEngine;
 using System.Linq;
-using ChangeTurnModeEvent = LevelGameController.ChangeTurnModeEvent;
 
 public abstract class CharacterStatusSkillBallBase : CharacterStatusGoodStatus
 {

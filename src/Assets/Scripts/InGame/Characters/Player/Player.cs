@@ -1,6 +1,5 @@
 using System;
 using UnityEngine;
-using RaidResult = InGameResultParam.RaidResult;
 
 public partial class Player : Character
 {

@@ -1,7 +1,7 @@
 using UnityEngine;
 using System.Collections.Generic;
 
-using Refer;
+using static Refer;
 
 public class QuestEventListModel : BaseModel
 {

@@ -93,7 +93,7 @@ public class ChangeQuestSelector : MonoBehaviour
 			{
 				return;
 			}
-			if (asset == null || asset.Error != AssetsModel.ErrorType.None)
+			if (asset == null || asset.Error != App.Network.Error.None)
 			{
 				return;
 			}

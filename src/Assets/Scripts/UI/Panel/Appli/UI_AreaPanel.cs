@@ -617,17 +617,6 @@ public partial class UI_Area : UIController {
 
         private float timescale = 0.4f;
 
-        private struct MonsterBookLoadInfo
-        {
-            public MonsterBookLoadInfo(string path_, UnitModel.Param param_)
-            {
-                path = path_;
-                param = param_;
-
-            }
-            public readonly string path;
-            public readonly UnitModel.Param param;
-        }
         private List<MonsterBookLoadInfo> m_MonsterModelList = new List<MonsterBookLoadInfo>();
 
         static readonly Vector3[] unitArrowPosR = new Vector3[] { new Vector3(10, 0f), Vector3.zero };

@@ -2,7 +2,6 @@ using UnityEngine;
 using System.Collections.Generic;
 using System.Linq;
 using App;
-using Refer = WeaponModel.Refer;
 
 /// <summary>
 /// 武器交換所の交換用 UI

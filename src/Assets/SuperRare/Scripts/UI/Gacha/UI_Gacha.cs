@@ -2,9 +2,6 @@ using UnityEngine;
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using JsonFx.Json;
-using CallbackDefs;
-using Extensions;
 
 public partial class UI_Gacha : UIController
 {

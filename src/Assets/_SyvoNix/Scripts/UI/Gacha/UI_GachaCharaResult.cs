@@ -4,7 +4,6 @@ using System.Collections;
 using System.Collections.Generic;
 using System.Linq;
 using App;
-using Message = App.Message;
 
 /// <summary>
 /// ガチャ結果表示.

@@ -1,5 +1,4 @@
 using UnityEngine;
-using GameDataEditor;
 
 
 public class DeformBurstBulletController : PumpkinBomb

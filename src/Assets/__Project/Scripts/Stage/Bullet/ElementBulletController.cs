@@ -1,6 +1,5 @@
 using System;
 using UnityEngine;
-using GameDataEditor;
 
 
 public class ElementBulletController : MagicBulletController
@@ -66,7 +65,7 @@ public class ElementBulletController : MagicBulletController
         }
         else if (char_shooter != null
             && char_shooter.EquipWeapon != null
-            && char_shooter.EquipWeapon.Element != Refer.Element.Normal)
+            && char_shooter.EquipWeapon.Element != Refer.ElementType.None)
         {
             index = (int)char_shooter.EquipWeapon.Element;
         }

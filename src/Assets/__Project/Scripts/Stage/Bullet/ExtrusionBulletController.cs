@@ -1,6 +1,5 @@
 using System.Collections.Generic;
 using UnityEngine;
-using GameDataEditor;
 
 
 public class ExtrusionBulletController : BulletController

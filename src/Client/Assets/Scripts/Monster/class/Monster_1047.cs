@@ -1,5 +1,4 @@
 using UnityEngine;
-using LitJson;
 using System.Collections;
 using System.Collections.Generic;
 using UnityEngine.Assertions;

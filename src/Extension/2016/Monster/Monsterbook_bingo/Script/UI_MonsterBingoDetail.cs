@@ -1,6 +1,6 @@
 using UnityEngine;
 using System;
-using MonsterBook;
+using static MonsterBook;
 
 public class UI_MonsterBingoDetail : MonoBehaviour {
 	

@@ -4,9 +4,7 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Text;
-using Message = AppDefine.Message;
 using MsgPack;
-using NativePlugin;
 
 public partial class TownManager : Singleton<TownManager>
 {
@@ -318,20 +316,6 @@ public partial class TownManager : Singleton<TownManager>
     /// </summary>
     private Coroutine m_SetupAsyncCoroutine;
 
-    /// <summary>
-    /// 非同期でセットアップを処理中のステート
-    /// </summary>
-    public enum SetupASyncState
-    {
-        None,
-
-        LoadBuilding,
-
-        // 以下の2つは1の読み込み完了を受けて追加ロード（2020/2/4 の時点では街にしか追加ロードしていない）
-        Body,
-        Arm,
-
-    }
     private SetupASyncState m_SetupASyncState;
     public bool IsInitialSuppressDsableCharaEventIcon;
     #endregion

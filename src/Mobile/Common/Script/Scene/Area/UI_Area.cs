@@ -4,20 +4,12 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using UnityEngine;
-using UnityModule.UI;
 
 /// <summary>
 /// エリア
 /// </summary>
 public partial class UI_Area : UIController
 {
-	private enum Place
-	{
-		Map,
-		Deck,
-		Coop
-	}
-
 	/// <summary>
 	/// カットシーン
 	/// </summary>

@@ -1,6 +1,5 @@
 using System;
 using UnityEngine;
-using GameParameter;
 using Message;
 
 public static class BidGameHelper

@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using UnityEngine;
 using Message;
-using Param = GameParameter.Parameter;
 
 public class UI_BidGame : UIController
 {

@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using UIExtensions;
 using UnityEngine;
 
 // カードトレード詳細

@@ -1,6 +1,4 @@
-using LitJson;
 using UnityEngine;
-using UIExtensions;
 
 // カードトレードの素材
 public class CardTradeMaterial {

@@ -1,5 +1,5 @@
 using System;
-using MonsterBook;
+using static MonsterBook;
 using UnityEngine;
 
 public class UI_MonsterBookMissionListItem : MonoBehaviour

@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using UnityEngine;
-using RenteVan.Model;
 
 public partial class UI_Area
 {

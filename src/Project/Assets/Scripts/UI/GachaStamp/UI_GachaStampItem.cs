@@ -69,7 +69,7 @@ public class UI_GachaStampItem : MonoBehaviour
 					return ;
 				}
 
-				if( asset.error == (int)ResourceManager.ASSET_ERROR.NO_ERROR )
+				if( asset.error == (int)App.Network.Error.NO_ERROR )
 				{
 					m_ImgTexture.mainTexture = asset.asset as Texture2D ;
 				}

@@ -1,6 +1,5 @@
 using UnityEngine;
 using System.Collections.Generic;
-using GameParameter;
 
 /// <summary>
 /// スキル抽象クラス

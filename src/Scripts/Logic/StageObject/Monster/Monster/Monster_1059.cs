@@ -2,7 +2,6 @@ using UnityEngine;
 
 using System;
 
-using ExitGames.Client.Photon;
 
 public class Monster_1059 : MiddleMonster
 {

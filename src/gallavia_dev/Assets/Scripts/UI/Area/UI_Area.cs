@@ -8,10 +8,6 @@ using System;
 using System.Collections.Generic;
 using System.Collections;
 using System.Linq;
-using ClassLibrary;
-using ExtraTween;
-using DetectDisconnectSystem;
-using ShopItemView;
 
 /// <summary>
 ///  UIコントローラーの継承クラス

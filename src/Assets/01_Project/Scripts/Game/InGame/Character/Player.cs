@@ -1,8 +1,6 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using ExitGames.Client.Photon;
-using GameDefine;
 using UnityEngine;
 
 public partial class Player : Character

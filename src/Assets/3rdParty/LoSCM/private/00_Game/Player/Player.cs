@@ -1,7 +1,5 @@
 using System.Collections.Generic;
 using UnityEngine;
-using Refer = Params.Refer;
-using CardModel = BattleParam.ResultParam.CardModel;
 
 public partial class Player : Character
 {

@@ -1,6 +1,3 @@
-using Coop;
-using Coop.Model;
-using ModelCommon;
 using System;
 using System.Collections.Generic;
 using System.Linq;

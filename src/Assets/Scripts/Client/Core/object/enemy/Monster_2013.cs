@@ -1,6 +1,6 @@
 using System.Collections.Generic;
 using System.Linq;
-using Refer;
+using static Refer;
 using UnityEngine;
 
 /// <summary>

@@ -3,7 +3,6 @@ using System;
 using System.Linq;
 using System.Collections;
 using System.Collections.Generic;
-using FarmData;
 
 public class UI_WeaponEnhanceLocationBg : MonoBehaviour
 {
@@ -50,7 +49,7 @@ public class UI_WeaponEnhanceLocationBg : MonoBehaviour
         }.ToList();
         AssetsModel assets = null;
         yield return StartCoroutine(ResourceManager.I.LoadAsync(path, this, (ret) => assets = ret));
-        if (assets == null || assets.Error != AssetsModel.ErrorCode.None || assets.results == null)
+        if (assets == null || assets.Error != App.Network.Error.None || assets.results == null)
         {
             yield break;
         }

@@ -1,7 +1,6 @@
 using UnityEngine;
 using System.Linq;
 using System;
-using FarmData;
 
 public class UI_WeaponEnhanceTitle : MonoBehaviour 
 {

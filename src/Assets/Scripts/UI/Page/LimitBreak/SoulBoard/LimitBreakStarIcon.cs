@@ -1,5 +1,4 @@
 using UnityEngine;
-using TextDBManager;
 using Message;
 
 public class LimitBreakStarIcon : MonoBehaviour

@@ -63,7 +63,7 @@ namespace CoopPortal
 
 			ResourceManager.I.LoadAsyncRequest(assetList, this.m_Owner, asset =>
 			{
-				if (asset.Error != ResourceManager.Error.None)
+				if (asset.Error != App.Network.Error.None)
 				{
 					this.m_NextState = new StateError(this.m_Owner);
 					return;

@@ -1,5 +1,4 @@
 using UnityEngine;
-using Seldenia;
 
 public class ComboDerive : SpecialAction
 {

@@ -4,7 +4,6 @@ using System.Collections;
 using System.Collections.Generic;
 using System.Linq;
 using Message;
-using DefinitionEnums;
 
 /// <summary>
 /// シェアハウスミッションスクリーン（親窓）

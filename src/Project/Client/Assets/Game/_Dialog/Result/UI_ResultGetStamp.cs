@@ -1,6 +1,5 @@
 using System;
 using UnityEngine;
-using ServerDataDefine;
 
 public class UI_ResultGetStamp : MonoBehaviour
 {

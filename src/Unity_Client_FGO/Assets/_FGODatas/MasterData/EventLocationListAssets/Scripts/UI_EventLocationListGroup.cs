@@ -4,7 +4,6 @@ using System.Collections.Generic;
 using System.Linq;
 using UnityEngine;
 
-using Event = ConfigModel.Param.Event;
 using SortTypeEvent = ConfigModel.Param.SortTypeEvent;
 
 

@@ -2,8 +2,6 @@ using System;
 using System.Collections;
 using System.Collections.Generic;
 using UnityEngine;
-using Constants;
-using CriwareTools;
 
 public partial class CharacterManager : Singleton<CharacterManager>
 {
@@ -527,8 +525,6 @@ public partial class CharacterManager : Singleton<CharacterManager>
 
 		return monster;
 	}
-
-	public delegate void AddCharacterHandler(Character addCharacter);
 
 	protected override void OnDestroy()
 	{

@@ -3,12 +3,10 @@ using System.Collections;
 using App;
 using System.Collections.Generic;
 using System.Linq;
-using UniRx;
 
 /// <summary>
 /// 無限ダンジョン用パーティ編成一覧
 /// </summary>
-using CommonSelect = ConfigModel.Param.CommonSelect;
 
 public class UI_InfiniteUnitSelectList : UI_UnitSelectList
 {

@@ -5,8 +5,6 @@ using Message;
 using System;
 using System.Linq;
 using UI.CommonDialog;
-using ChangePhaseModel;
-using Gesture;
 using Object = UnityEngine.Object;
 
 public class UI_InGame : UIController 

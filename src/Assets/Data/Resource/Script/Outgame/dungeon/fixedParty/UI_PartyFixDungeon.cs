@@ -2,7 +2,7 @@ using UnityEngine;
 using System.Collections;
 using System.Collections.Generic;
 using System.Linq;
-using MonsterBook;
+using static MonsterBook;
 
 public class UI_PartyFixDungeon : UI_DungeonPortalBase
 {

@@ -1,6 +1,5 @@
 using UnityEngine;
 using System.Collections.Generic;
-using ExtObjColle;
 
 public class ChangeAnimObjWithHp : BreakableObjectBase
 {

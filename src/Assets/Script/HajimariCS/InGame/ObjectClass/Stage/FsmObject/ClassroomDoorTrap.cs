@@ -1,5 +1,4 @@
 using UnityEngine;
-using Star;
 
 public class ClassroomDoorTrap : BreakableObjectBase
 {

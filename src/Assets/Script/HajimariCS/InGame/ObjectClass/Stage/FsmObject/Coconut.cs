@@ -1,6 +1,4 @@
 using UnityEngine;
-using ExtObjColle;
-using Star;
 
 public class Coconut : PlacementObject
 {

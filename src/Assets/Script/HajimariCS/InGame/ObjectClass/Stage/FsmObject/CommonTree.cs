@@ -1,5 +1,4 @@
 using UnityEngine;
-using ExtObjColle;
 
 public class CommonTree : PlacementObject
 {

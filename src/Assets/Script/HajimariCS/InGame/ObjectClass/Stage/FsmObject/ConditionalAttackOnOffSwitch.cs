@@ -1,8 +1,6 @@
 using System;
 
 using UnityEngine;
-using ExtObjColle;
-using Star;
 
 public class ConditionalAttackOnOffSwitch : AttackOnOffSwitch
 {

@@ -1,4 +1,3 @@
-using Star;
 using System;
 using System.Collections.Generic;
 using UnityEngine;

@@ -1,4 +1,3 @@
-using DeviceKit;
 using System;
 using System.Collections;
 using System.Collections.Generic;

@@ -1,6 +1,6 @@
 using System;
 using System.Collections.Generic;
-using MonsterBook;
+using static MonsterBook;
 using MonsterBookExtension;
 using UnityEngine;
 

@@ -4,7 +4,6 @@ using System.Collections.Generic;
 using System.Linq;
 using App;
 using App.Network;
-using DeviceKit;
 using UnityEngine;
 
 /// <summary>

@@ -6,7 +6,7 @@ using Assets.App.Scripts.UI.Coop.Model;
 using CoopPortal;
 using Message;
 using QuestModel.Param;
-using Refer;
+using static Refer;
 using UnityEngine;
 
 namespace CoopPortal

@@ -1,5 +1,4 @@
 using System.Collections;
-using Coop.Model.Module.Event;
 
 
 public class DragLockOnAttack : OATActionSkillBase<DragLockOnAttack>

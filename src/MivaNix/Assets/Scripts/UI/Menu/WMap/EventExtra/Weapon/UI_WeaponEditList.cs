@@ -2,9 +2,7 @@ using UnityEngine;
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using DataTableList;
-using Refer = DataTableList.WeaponEditTables.Refer;
-using Message = DataTableList.WeaponEditTables.Message;
+using static DataTableList;
 
 public partial class UI_WeaponEditList : MonoBehaviour 
 {
@@ -267,7 +265,7 @@ public partial class UI_WeaponEditList : MonoBehaviour
 		Singleton<ResourceManager>.I.LoadAsyncRequest(paths, this, delegate(AssetsModel assets) 
 		{
 			if(!this) return; // ローディング中に呼ばれた場合はアウト.
-			if(assets.Error != AssetsModel.ErrorType.None) 
+			if(assets.Error != App.Network.Error.None) 
 			{
 				return;
 			}

@@ -376,7 +376,7 @@ public class UI_Common : UIController
             bool isSuccess = false;
             Singleton<ResourceManager>.I.LoadAsyncRequest(paths, m_WindowHint, (AssetsModel r) =>
             {
-                if (r.Error == AssetsModel.ErrorCode.Success)
+                if (r.Error == App.Network.Error.Success)
                 {
                     isLoadTipsImage = true;
                 }

@@ -1,0 +1,12 @@
+using System;
+using System.Collections.Generic;
+using UnityEngine;
+
+// 実績情報
+public class AchievementModel : BaseModel
+{
+	[Serializable]
+	public class Param
+	{
+	}
+}

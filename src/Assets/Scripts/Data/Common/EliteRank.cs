@@ -1,0 +1,5 @@
+// エリートランク（サーバーの rank 値）
+public enum EliteRank
+{
+	None = 0,
+}

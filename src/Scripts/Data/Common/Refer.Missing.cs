@@ -1,0 +1,203 @@
+// Refer の別版で使われていた定義（呼び出し側に合わせた分）
+public partial class Refer
+{
+	public enum AcceptLostBoost
+	{
+		NO_ACCEPT,
+		ACCEPT
+	}
+
+	public enum ActionSkillSubType
+	{
+		None,
+		JobSword
+	}
+
+	public enum BuildType
+	{
+		None,
+		Town_Center,
+		Town_Ajito,
+		Basement,
+		FloorQ13
+	}
+
+	/// <summary>溜め段階（-1 は溜め無し）</summary>
+	public enum ChargeMode
+	{
+		NONE = -1,
+		Charge0,
+		Charge1,
+		Charge2,
+		Charge3,
+		Full
+	}
+
+	public enum DropDirectionType
+	{
+		UPPER,
+		SELF_DIR,
+		REVERSE_SELF_DIR,
+		TARGET_DIR,
+		REVERSE_TARGET_DIR
+	}
+
+	/// <summary>属性（ElementType と同じ並び）</summary>
+	public enum ElementalType
+	{
+		Fire = (int)ElementType.Fire,
+		Water = (int)ElementType.Water,
+		Thunder = (int)ElementType.Thunder,
+		Dark = (int)ElementType.Dark,
+		Light = (int)ElementType.Light
+	}
+
+	/// <summary>敵スキル番号（monsterData.skillId1～12 に対応）</summary>
+	public enum EnemySkillNo
+	{
+		SKILL1 = 1,
+		SKILL2,
+		SKILL3,
+		SKILL4,
+		SKILL5,
+		SKILL6,
+		SKILL7,
+		SKILL8,
+		SKILL9,
+		SKILL10,
+		SKILL11,
+		SKILL12
+	}
+
+	public enum EnemyExcludeType
+	{
+		None,
+		ExcludeEnable
+	}
+
+	public enum EpisodeSituation
+	{
+		None,
+		Story,
+		BossPowerUp
+	}
+
+	public enum ExcludeType
+	{
+		None,
+		ALL,
+		DeadLook
+	}
+
+	/// <summary>hit.effect（状態ID）のうち回復系</summary>
+	public static class Effect
+	{
+		public const int Heal = (int)Status.Heal;
+		public const int SpHeal = (int)Status.SpHeal;
+		public const int BurstGaugeHeal = (int)Status.BurstGaugeHeal;
+	}
+
+	/// <summary>hit.effect（状態ID）のうち吹き飛ばし系</summary>
+	public enum HitEffect
+	{
+		ResKnockOver = (int)Status.KnockBack,
+		Blast = (int)Status.Blast,
+		Upper = (int)Status.Upper
+	}
+
+	public enum PassiveSkillChangeParameterUpCategory
+	{
+		AtkUp,
+		DefUp,
+		HitUp,
+		SpdUp,
+		AtkSpdUp,
+		DamageOff
+	}
+
+	public enum PassiveSkillCondition
+	{
+		None,
+		Pinch,
+		Enough
+	}
+
+	public enum PassiveSkillElementBlock
+	{
+		None,
+		FireInvalid = (int)ElementType.Fire,
+		WaterInvalid = (int)ElementType.Water,
+		ThunderInvalid = (int)ElementType.Thunder
+	}
+
+	public enum PassiveSkillStatusBlock
+	{
+		None,
+		BurningInvalid,
+		SlowInvalid,
+		ShockInvalid,
+		PoisonInvalid,
+		DarkInvalid,
+		FreezeInvalid,
+		StunInvalid,
+		SpPoisonInvalid,
+		SkillBanInvalid,
+		ConversionInvalid,
+		ConfusionInvalid,
+		ChocolateCoveredInvalid,
+		HpSpControlInvalid,
+		InfectInvalid,
+		SleepInvalid,
+		StickinessInvalid
+	}
+
+	public enum QuestHard
+	{
+		EASY
+	}
+
+	public enum SkillType
+	{
+		Action,
+		Auto
+	}
+
+	public enum SsTalkReadType
+	{
+		NORMAL,
+		SKIPPED
+	}
+
+	public enum StageEnemyAppear
+	{
+		None,
+		AppearDesignateByBattle,
+		AppearDesignateByKill,
+		AppearDesignateByKillAndIncludeBattle
+	}
+
+	/// <summary>状態ID（キャラクターの Idle/Action/Move は Character.StateID と同じ並び）</summary>
+	public enum State
+	{
+		Idle,
+		Action,
+		Move,
+		Working,
+		JumpBuilding,
+		Boss,
+		ResultBegin
+	}
+
+	public enum Target
+	{
+		SELF = (int)AttackTarget.Myself
+	}
+
+	/// <summary>建築数の種別（roomSale + 2*部屋番号 で各部屋）</summary>
+	public enum TownStatusType
+	{
+		town,
+		ajito,
+		roomSale
+	}
+}
