@@ -211,7 +211,7 @@ public class NotificationManager : Singleton<NotificationManager> {
 		// 最終更新日時の取得
 		Singleton<NetworkManager>.I.Request<NotificationImportantNewsModel>("ajax/news/news-info", ( ret ) => 
 		{
-			if (ret.Error == Error.None)
+			if (ret.Error == App.Network.Error.None)
 			{
 				importantTimeLabel.text = ret.result.importantLastUpdate;
 			}
@@ -464,7 +464,7 @@ public class NotificationManager : Singleton<NotificationManager> {
 			Singleton<NetworkManager>.I.Request<NotificationOperationModel.SendParam, NotificationOperationModel>( 
 				"ajax/web-analyze/send", m_operationInfoSentParam,
 				(  ret ) => {
-					if( ret.Error == Error.None ) {
+					if( ret.Error == App.Network.Error.None ) {
 						m_operationInfoSentParam = null;
 					}
 				}, 

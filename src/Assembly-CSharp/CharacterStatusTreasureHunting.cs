@@ -20,7 +20,7 @@ public class CharacterStatusTreasureHunting : CharacterStatus {
 		{
 			effectId = hit.num2;
 		}
-		statusId = (int)CharacterStatus.StatusList.E_TREASURE_HUNTING;
+		statusId = (int)Refer.Status.TreasureHunting;
 		allowEffectId = effectId + 1;
 		base.Setup( owner, hit, effectId );
 	}

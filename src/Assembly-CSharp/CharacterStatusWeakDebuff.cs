@@ -11,7 +11,7 @@ public class CharacterStatusWeakDebuff : CharacterStatus
 	public override void Setup( Character pOwner, AttackTable.HitData pHit )
 	{
 		base.Setup( pOwner, pHit, (int)pHit.num2 );
-		statusId = (int)CharacterStatus.StatusList.E_WEAK;
+		statusId = (int)Refer.Status.WeakDebuff;
 		m_downVal = pHit.statVal1;
 		ThinkDelayTime = pHit.statVal2 / 100f;
 

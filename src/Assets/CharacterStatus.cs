@@ -7,7 +7,7 @@ using System.Collections.Generic;
 /// キャラクターに付加するステータスの基本クラス
 
 /// </summary>
-public abstract class CharacterStatus : MonoBehaviour
+public abstract partial class CharacterStatus : MonoBehaviour
 {
 	/// <summary>
 

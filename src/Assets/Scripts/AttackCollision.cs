@@ -393,7 +393,7 @@ public class AttackCollision : CachedObject
         attack.SimultaneousAtkNum = SimNum;
     }
 
-	public DamageData CreateDamageData(StageObject.Defence defence, bool isBackAttack)
+	public DamageData CreateDamageData(StageObject.Defence defence, bool isBackAttack = false)
 	{
         DamageFontBase.ColorType colorType = DamageFontBase.ColorType.ToUser;
         if (Singleton<InGameManager>.IsValid() &&
@@ -487,7 +487,12 @@ public class AttackCollision : CachedObject
         return CreateAttackBoxCollision(attacker, attacker.gameObject, attack, GetHitId(attack, hitId), center, size, parent, time);
     }
 
-    public static AttackCollision CreateAttackBoxCollision(StageObject attacker, GameObject attackerObj, AttackTable.Data attack, int hitId, Vector3 center, Vector3 size, string parent, float time)
+    public static AttackCollision CreateAttackBoxCollision(StageObject attacker, GameObject attackerObj, AttackTable.Data attack, int hitId)
+    {
+        return CreateAttackBoxCollision(attacker, attackerObj, attack, hitId, Vector3.zero, Vector3.one);
+    }
+
+    public static AttackCollision CreateAttackBoxCollision(StageObject attacker, GameObject attackerObj, AttackTable.Data attack, int hitId, Vector3 center, Vector3 size, string parent = "", float time = -1f)
     {
         if(hitId < 0 || (attack != null && attack.hitDatas != null && attack.hitDatas.Count <= hitId))
         {
@@ -503,7 +508,7 @@ public class AttackCollision : CachedObject
         return CreateAttackBoxCollision(attacker, attackerObj, hitData, center, size, parent, time);
     }
 
-    public static AttackCollision CreateAttackBoxCollision(StageObject attacker, GameObject attackerObj, AttackTable.HitData hit, Vector3 center, Vector3 size, string parent, float time)
+    public static AttackCollision CreateAttackBoxCollision(StageObject attacker, GameObject attackerObj, AttackTable.HitData hit, Vector3 center, Vector3 size, string parent = "", float time = -1f)
     {
         if (hit == null)
         {

@@ -776,7 +776,7 @@ this.choiceRadius = choiceRadius;
 	{
 	}
 
-    public void Burst(Collider colliHitOther)
+    public void Burst(Collider colliHitOther = null)
     {
         if (isBursted)
         {

@@ -339,7 +339,7 @@ namespace CoopPortal
 				{
 					return;
 				}
-				if (asset.Error != Error.None || asset.asset == null)
+				if (asset.Error != App.Network.Error.None || asset.asset == null)
 				{
 					return;
 				}

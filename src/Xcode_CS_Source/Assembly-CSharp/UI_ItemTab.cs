@@ -102,7 +102,7 @@ public class UI_ItemTab : MonoBehaviour
 		List<string> paths = displayItems.Select((ItemModel.Param w) => w.GetImagePath()).ToList<string>();
 		Singleton<ResourceManager>.I.LoadAsyncRequest(paths, this, delegate(AssetsModel assets)
 		{
-			if (assets.Error != ErrorCode.None)
+			if (assets.Error != App.Network.Error.None)
 			{
 				Singleton<UIManager>.I.CommonUI.OpenDialog(Dialog.Type.YesNo, assets.Error, delegate(Dialog.Result sel)
 				{

@@ -15,7 +15,7 @@ namespace CoopPortal
 
         public override int GetID()
         {
-            return (int)StateID.LoadData;
+            return (int)CoopStateId.LoadData;
         }
 
         public override void OnEnter( IState prev_state )

@@ -17,7 +17,7 @@ namespace CoopPortal
 
         public override int GetID()
         {
-            return (int)StateID.PlayEffect;
+            return (int)CoopStateId.PlayEffect;
         }
 
         protected override void OnUpdate()

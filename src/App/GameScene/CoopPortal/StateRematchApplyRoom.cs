@@ -15,7 +15,7 @@ namespace CoopPortal
 
         public override int GetID()
         {
-            return (int)StateID.RematchApplyRoom;
+            return (int)CoopStateId.RematchApplyRoom;
         }
 
         public override void OnEnter( IState prev_state )

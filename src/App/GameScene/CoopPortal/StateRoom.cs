@@ -19,7 +19,7 @@ namespace CoopPortal
 
         public override int GetID()
         {
-            return (int)StateID.Room;
+            return (int)CoopStateId.Room;
         }
 
         public override void OnEnter( IState prev_state )

@@ -15,7 +15,7 @@ namespace CoopPortal
 
         public override int GetID()
         {
-            return (int)StateID.SelectChileLocation;
+            return (int)CoopStateId.SelectChildLocation;
         }
 
         public LocationModel CurrentLocation

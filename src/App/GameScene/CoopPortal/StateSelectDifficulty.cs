@@ -20,7 +20,7 @@ namespace CoopPortal
 
         public override int GetID()
         {
-            return (int)StateID.SelectDifficulty;
+            return (int)CoopStateId.SelectDifficulty;
         }
         
         protected override IState GetNextState()

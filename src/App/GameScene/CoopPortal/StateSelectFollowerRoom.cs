@@ -31,7 +31,7 @@ namespace CoopPortal
 
         public override int GetID()
         {
-            return (int)StateID.SelectFollowerRoom;
+            return (int)CoopStateId.SelectFollowerRoom;
         }
         
         public override void OnEnter( IState prev_state )

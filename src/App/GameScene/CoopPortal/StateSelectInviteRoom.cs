@@ -14,7 +14,7 @@ namespace CoopPortal
 
         public override int GetID()
         {
-            return (int)StateID.SelectInviteRoom;
+            return (int)CoopStateId.SelectInviteRoom;
         }
 
         public override void OnEnter( IState prev_state )

@@ -18,7 +18,7 @@ namespace CoopPortal
 
         public override int GetID()
         {
-            return (int)StateID.SelectJoinMode;
+            return (int)CoopStateId.SelectJoinMode;
         }
 
         public QuestModel CurrentQuest

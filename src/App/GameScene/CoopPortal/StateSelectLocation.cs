@@ -35,7 +35,7 @@ namespace CoopPortal
 
         public override int GetID()
         {
-            return (int)StateID.SelectLocation;
+            return (int)CoopStateId.SelectLocation;
         }
 
 

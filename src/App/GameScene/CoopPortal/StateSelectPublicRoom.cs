@@ -35,7 +35,7 @@ namespace CoopPortal
 
         public override int GetID()
         {
-            return (int)StateID.SelectPublicRoom;
+            return (int)CoopStateId.SelectPublicRoom;
         }
 
         protected override void OnUpdate()

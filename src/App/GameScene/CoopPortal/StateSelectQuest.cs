@@ -23,7 +23,7 @@ namespace CoopPortal
 
         public override int GetID()
         {
-            return (int)StateID.SelectQuest;			
+            return (int)CoopStateId.SelectQuest;			
         }
 
         protected override IState GetNextState()

@@ -9,7 +9,7 @@ public class CharacterStatusCounterDiffuser : CharacterStatusGoodStatus
 
 	public void SetSkillId( int Id ) { skillId = Id; }
 
-	private static readonly int CounterVeil = (int)CharacterStatus.Status.CTV;
+	private static readonly int CounterVeil = (int)Refer.Status.CounterVeil;
 
 	public override void Setup( Character owner, AttackTable.HitData hit )
 	{

@@ -26,7 +26,7 @@ public class CharacterStatusCounterVeil : CharacterStatusParamUp {
 	//親クラスから設定
 	protected override int GetStatusId()
 	{
-		return (int)CharacterStatus.Status.CTV;
+		return (int)Refer.Status.CounterVeil;
 	}
 
 	protected override CharacterStatusParamUp.ParamUpData CreateParamUpData( AttackTable.HitData hit ) {

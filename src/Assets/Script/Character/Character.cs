@@ -393,7 +393,7 @@ public partial class Character : StageObject {
 	/// <summary> プレイヤーが復活した時に通知を行う. </summary>
 	public void NotifyPlayerRevive( StageObject player, StageObject reviver )
 	{
-		if( ecm != null ) { ecm(player, reviver); }
+		if( AnyRevive != null ) { AnyRevive(player, reviver); }
 	}
 
 	public bool IsResurrection()

@@ -171,7 +171,7 @@ public static class CharacterUtility
 	/// <param name="type">武器種類</param>
 	/// <param name="isSub">サブ武器か</param>
 	/// <returns>ボーン名</returns>
-	public static string GetWeaponParentName(Refer.WeaponType type, bool isSub)
+	public static string GetWeaponParentName(Refer.WeaponType type, bool isSub = false)
 	{
 		string parentName = string.Empty;
 		switch (type) {

@@ -1212,7 +1212,7 @@ public partial class Player : Character
 		}
 
 		this.currentAnimationName = this.unit.Card.GetJetCanonLoopMotion(this.CurrentWeaponSubType, this.jobStyleScene);
-		this.Motion.CrossFade(this.animation, this.currentAnimationName);
+		Motion.CrossFade(this.animation, this.currentAnimationName);
 	}
 
 	/// <summary>
@@ -1231,7 +1231,7 @@ public partial class Player : Character
 		}
 
 		this.currentAnimationName = this.unit.Card.GetMountableBallistaIdleMotion(this.CurrentWeaponSubType, this.jobStyleScene);
-		this.Motion.CrossFade(this.animation, this.currentAnimationName);
+		Motion.CrossFade(this.animation, this.currentAnimationName);
 	}
 
 	/// <summary>
@@ -1250,7 +1250,7 @@ public partial class Player : Character
 		}
 
 		this.currentAnimationName = this.unit.Card.GetMountableBallistaPullMotion(this.CurrentWeaponSubType, this.jobStyleScene);
-		this.Motion.CrossFade(this.animation, this.currentAnimationName);
+		Motion.CrossFade(this.animation, this.currentAnimationName);
 	}
 
 	/// <summary>
@@ -1286,7 +1286,7 @@ public partial class Player : Character
 		}
 
 		this.currentAnimationName = this.unit.Card.GetMountableCarIdleMotion(this.CurrentWeaponSubType, this.jobStyleScene);
-		this.Motion.CrossFade(this.animation, this.currentAnimationName);
+		Motion.CrossFade(this.animation, this.currentAnimationName);
 	}
 
 	// 大型ランディングの移動モーションを再生
@@ -1303,7 +1303,7 @@ public partial class Player : Character
 		}
 
 		this.currentAnimationName = this.unit.Card.GetMountableCarRunMotion(this.CurrentWeaponSubType, this.jobStyleScene);
-		this.Motion.CrossFade(this.animation, this.currentAnimationName);
+		Motion.CrossFade(this.animation, this.currentAnimationName);
 	}
 
 	// 空飛ぶ無人機搭乗待機モーションを再生
@@ -1320,7 +1320,7 @@ public partial class Player : Character
 		}
 
 		this.currentAnimationName = this.unit.Card.GetMountableFloatRingIdleMotion(this.CurrentWeaponSubType, this.jobStyleScene);
-		this.Motion.CrossFade(this.animation, this.currentAnimationName);
+		Motion.CrossFade(this.animation, this.currentAnimationName);
 	}
 
 	// 空飛ぶ無人機移動モーションを再生
@@ -1337,7 +1337,7 @@ public partial class Player : Character
 		}
 
 		this.currentAnimationName = this.unit.Card.GetMountableFloatRingRunMotion(this.CurrentWeaponSubType, this.jobStyleScene);
-		this.Motion.CrossFade(this.animation, this.currentAnimationName);
+		Motion.CrossFade(this.animation, this.currentAnimationName);
 	}
 
 	// 汎用オブジェクト移動モーションを再生
@@ -1354,7 +1354,7 @@ public partial class Player : Character
 		}
 
 		this.currentAnimationName = this.unit.Card.GetMountableObjectJumpMotion(this.CurrentWeaponSubType, this.jobStyleScene);
-		this.Motion.CrossFade(this.animation, this.currentAnimationName);
+		Motion.CrossFade(this.animation, this.currentAnimationName);
 	}
 
 	// ショートボート搭乗待機モーションを再生
@@ -1371,7 +1371,7 @@ public partial class Player : Character
 		}
 
 		this.currentAnimationName = this.unit.Card.GetMountableBoatIdleMotion(this.CurrentWeaponSubType, this.jobStyleScene);
-		this.Motion.CrossFade(this.animation, this.currentAnimationName);
+		Motion.CrossFade(this.animation, this.currentAnimationName);
 	}
 
 	// ショートボート移動モーションを再生
@@ -1388,7 +1388,7 @@ public partial class Player : Character
 		}
 
 		this.currentAnimationName = this.unit.Card.GetMountableBoatRunMotion(this.CurrentWeaponSubType, this.jobStyleScene);
-		this.Motion.CrossFade(this.animation, this.currentAnimationName);
+		Motion.CrossFade(this.animation, this.currentAnimationName);
 	}
 
 	// ショートボート離れ小島ジャンプモーションを再生
@@ -1405,7 +1405,7 @@ public partial class Player : Character
 		}
 
 		this.currentAnimationName = this.unit.Card.GetMountableBoatJumpMotion(this.CurrentWeaponSubType, this.jobStyleScene);
-		this.Motion.CrossFade(this.animation, this.currentAnimationName);
+		Motion.CrossFade(this.animation, this.currentAnimationName);
 	}
 
 	// フック移動開始モーションを再生
@@ -1422,7 +1422,7 @@ public partial class Player : Character
 		}
 
 		this.currentAnimationName = this.unit.Card.GetFookShotMoveMotion(this.CurrentWeaponSubType, this.jobStyleScene);
-		this.Motion.CrossFade(this.animation, this.currentAnimationName);
+		Motion.CrossFade(this.animation, this.currentAnimationName);
 	}
 
 	// 温泉入室モーションを再生
@@ -1439,6 +1439,6 @@ public partial class Player : Character
 		}
 
 		this.currentAnimationName = this.unit.Card.GetSpaInMotion(this.CurrentWeaponSubType, this.jobStyleScene);
-		this.Motion.CrossFade(this.animation, this.currentAnimationName);
+		Motion.CrossFade(this.animation, this.currentAnimationName);
 	}
 }

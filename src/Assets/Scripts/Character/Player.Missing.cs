@@ -1,3 +1,4 @@
+using System.Collections.Generic;
 using UnityEngine;
 
 /// <summary>
@@ -81,5 +82,116 @@ public partial class Player : Character
 		}
 		skillRecastTimer[slotNo] = GetSkillCoolTime(data.skillRecastTime);
 		enableSkillCoolTime[slotNo] = true;
+	}
+	// ---------------------------------------------
+	// リザーブプレイヤー（控えキャラの独立した実体）
+	// ---------------------------------------------
+
+	/// <summary> 使用中のリザーブがいるか </summary>
+	protected bool enableReservePlayer()
+	{
+		return currentReserveAnimSlotList.Count > 0 && enableReservePlayer(currentReserveAnimSlotList[0]);
+	}
+
+	/// <summary> 指定スロットのリザーブが生成済みか </summary>
+	protected bool enableReservePlayer(int slot)
+	{
+		return 0 <= slot && slot < reservePlayers.Length && reservePlayers[slot] != null;
+	}
+
+	/// <summary> 控えにいる（フィールドに出ていない）味方プレイヤーを探す </summary>
+	protected Player GetReservePlayer(List<int> excludeSlots = null)
+	{
+		if (!Singleton<CharacterManager>.IsValid())
+		{
+			return null;
+		}
+		List<Character> players = Singleton<CharacterManager>.I.GetPlayers();
+		for (int i = 0; i < players.Count; ++i)
+		{
+			Player p = players[i] as Player;
+			if (p == null || p == this || p.IsEnemy() || p.IsOriginal != IsOriginal)
+			{
+				continue;
+			}
+			if (excludeSlots != null && excludeSlots.Contains(p.PlayerSlotNo))
+			{
+				continue;
+			}
+			if (p.gameObject.activeInHierarchy)
+			{
+				continue;
+			}
+			return p;
+		}
+		return null;
+	}
+
+	/// <summary> 直前まで操作していたプレイヤー </summary>
+	protected Player GetReserveLastOperatedPlayer()
+	{
+		if (!Singleton<InGameManager>.IsValid())
+		{
+			return null;
+		}
+		Player last = Singleton<InGameManager>.I.LastOperatedPlayer;
+		return last != this ? last : null;
+	}
+
+	/// <summary> リザーブの実体を作る（作成済みならそのまま） </summary>
+	protected void CreateReservePlayer(int slot, Player target)
+	{
+		if (enableReservePlayer(slot) || target == null)
+		{
+			return;
+		}
+		ReservePlayerAnim reserve = new ReservePlayerAnim();
+		reserve.CreatePlayerObject(this, target);
+		if (target.unit != null && target.unit.Weapon != null)
+		{
+			reserve.CreateWeapon(target.unit.Weapon);
+		}
+		reservePlayers[slot] = reserve;
+	}
+
+	/// <summary> リザーブの位置（offset）と向き（range: Y軸回転角）を設定 </summary>
+	protected void SetReservePlayerPosAndRotate(int slot, Vector3 offset, float range)
+	{
+		if (enableReservePlayer(slot))
+		{
+			reservePlayers[slot].SetPosAndRotate(offset, range);
+		}
+	}
+
+	protected void SelectReservePlayerPlayAnim(string animName, int slot)
+	{
+		if (enableReservePlayer(slot))
+		{
+			reservePlayers[slot].PlayAnimation(animName);
+		}
+	}
+
+	/// <summary> 使用中の全リザーブにモーションを再生させる </summary>
+	protected void ReservePlayerPlayAnime(string motionName)
+	{
+		for (int i = 0; i < currentReserveAnimSlotList.Count; ++i)
+		{
+			SelectReservePlayerPlayAnim(motionName, currentReserveAnimSlotList[i]);
+		}
+	}
+
+	protected void PlayEffectSelectReservePlayer(int slot, int effectType, string effectName)
+	{
+		if (enableReservePlayer(slot))
+		{
+			reservePlayers[slot].PlayEffect(effectType, effectName);
+		}
+	}
+
+	/// <summary> リザーブのアニメーションを終了し、使用リストを空にする </summary>
+	protected void EndAnimateReservePlayer()
+	{
+		HideReservePlayer();
+		currentReserveAnimSlotList.Clear();
 	}
 }

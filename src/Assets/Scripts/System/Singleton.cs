@@ -37,7 +37,7 @@ public abstract class Singleton<T> : MonoBehaviour
 	{
 		if (m_Instance != null && m_Instance != this)
 		{
-			Debug.LogWarning(typeof(T).Name + " is already exists.");
+			Debug.LogWarning(typeof(T).Name + " already exists.");
 		}
 		m_Instance = (T)this;
 	}

@@ -78,7 +78,7 @@ public class UI_EventBingoMission : MonoBehaviour
 			yield return null;
 		}
 
-		if (response != null && response.Error != Error.SUCCESS) {
+		if (response != null && response.Error != App.Network.Error.SUCCESS) {
 			Singleton<UIManager>.I.CommonUI.OpenDialog(
 				Dialog.Type.OK,
 				response.Error,

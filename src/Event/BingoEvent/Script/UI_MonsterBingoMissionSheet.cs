@@ -327,7 +327,7 @@ public class UI_MonsterBingoMissionSheet : MonoBehaviour
 
 	public IEnumerator PlayLogoEffect(
 		BingoEffectType type, 
-		bool isAutoEnd, 
+		bool isAutoEnd = true, 
 		float autoEndWait = 0
 	)
 	{

@@ -189,7 +189,7 @@ public class TownMissionBalloon : TownBalloonBase
             // 選択中の建物が存在しない場合はバック処理.
             isBackScreen = true;
         }
-        else if( selectedBuilding.MoveStateMode == Building.MOVE_STATE_MODE.MOVE_NONE )
+        else if( selectedBuilding.MoveStateMode == Building.MoveMode.None )
         {
             // 選択中の建物が存在し、建物移動完了中は建物が選択されたままにならないように選択解除
             isBackScreen = true;

@@ -56,7 +56,7 @@ public class TradeBalloon : TownBalloonBase
         Building selectedBuilding = Singleton<TownManager>.I.GetTargetBuilding();
 
         // 建物の移動が終わってない場合は処理しない
-        if( selectedBuilding != null && selectedBuilding.MoveStateMode != Building.MOVE_STATE_MODE.MOVE_NONE )
+        if( selectedBuilding != null && selectedBuilding.MoveStateMode != Building.MoveMode.None )
         {
             return;
         }

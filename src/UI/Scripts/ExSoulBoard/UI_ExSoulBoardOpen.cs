@@ -61,7 +61,7 @@ public class UI_ExSoulBoardOpen : MonoBehaviour
 		// prefabロード
 		yield return StartCoroutine(Singleton<ResourceManager>.I.LoadAsync(m_path, this, (AssetModel asset) =>
 			{
-				if (asset.Error != Error.Success)
+				if (asset.Error != App.Network.Error.Success)
 				{
 					Singleton<UIManager>.I.CommonUI.OpenDialog(Dialog.Type.YesNo, asset.Error, (Dialog.Result sel) =>
 						{

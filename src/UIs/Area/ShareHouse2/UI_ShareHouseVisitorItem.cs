@@ -55,7 +55,7 @@ public class UI_ShareHouseVisitorItem : MonoBehaviour
 		var path = model.card.GetImagePath(CardModel.Param.ImageKind.Icon);
 		ResourceManager.I.LoadAsyncRequest(path, this, (asset) =>
 		{
-			if (asset.Error != ERROR_TYPE.NONE)
+			if (asset.Error != App.Network.Error.NONE)
 			{
 				return;
 			}

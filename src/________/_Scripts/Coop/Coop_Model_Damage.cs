@@ -77,12 +77,12 @@ public class Coop_Model_Damage : Coop_Model_Base
 	// デフォルトコンストラクタ
 	public Coop_Model_Damage()
 	{
-		packet_type = Coop_Model_Base.PACKET_TYPE.DAMAGE;
+		packet_type = PACKET_TYPE.DAMAGE;
 	}
 
 	public Coop_Model_Damage(DamageData damage)
 	{
-		packet_type = Coop_Model_Base.PACKET_TYPE.DAMAGE;
+		packet_type = PACKET_TYPE.DAMAGE;
 		AttackerPosition = damage.AttackerPosition;
 		HitObjName = damage.HitObjName;
 		Distance = damage.Distance;

@@ -18,6 +18,6 @@ public class Coop_Model_ShadowCloneStandCrush : Coop_Model_Base
 	public
 	Coop_Model_ShadowCloneStandCrush()
 	{
-		packet_type		= Coop_Model_Base.PACKET_TYPE.SHADOW_CLONE_STAND_CRUSH;
+		packet_type		= PACKET_TYPE.SHADOW_CLONE_STAND_CRUSH;
 	}
 }

@@ -5,6 +5,6 @@ public class Coop_Model_Shield : Coop_Model_Base
 	public
 	Coop_Model_Shield()
 	{
-		packet_type = Coop_Model_Base.PACKET_TYPE.SHIELD;
+		packet_type = PACKET_TYPE.SHIELD;
 	}
 }

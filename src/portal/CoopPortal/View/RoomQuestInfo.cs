@@ -162,7 +162,7 @@ namespace CoopPortal
 				return;
 
 			Singleton<ResourceManager>.I.LoadAsyncRequest(path, this, (AssetModel asset) => {
-				if( this == null || asset.Error != ResourceErrorType.None)
+				if( this == null || asset.Error != App.Network.Error.None)
 					return;
 				
 				m_CampaignStamp = (GameObject) GameObject.Instantiate(asset.asset);

@@ -31,7 +31,7 @@ public class PlayerStateStepIn : CharacterState
 
 	public override int GetID()
 	{
-		return (int)StateAction.StepIn;
+		return (int)Character.StateID.StepIn;
 	}
 
 	/// <summary>

@@ -43,6 +43,7 @@ public class SoundManager : Singleton<SoundManager> {
 
 	public enum BGM {
 		None = 0,
+		NONE = None,
 
 		Title,
 		Menu,

@@ -165,7 +165,7 @@ public class UI_UnitEnhanceDetailAllSkill : MonoBehaviour
 	{
 		Singleton<ResourceManager>.I.LoadAsyncRequest( path, this, ( AssetModel asset ) =>
 		{
-			if( asset.Error != Error.None )
+			if( asset.Error != App.Network.Error.None )
 			{
 				Singleton<UIManager>.I.CommonUI.OpenDialog( Dialog.Type.YesNo, asset.Error, ( Dialog.Result sel ) =>
 				{
@@ -224,7 +224,7 @@ public class UI_UnitEnhanceDetailAllSkill : MonoBehaviour
 
 			Singleton<NetworkManager>.I.Request<SkillTreeLearnAllSkillSendParam, SkillTreeLearnSkillModel>( SkillTreeLearnSkillModel.URLALL, sendParam, ( ret ) =>
 			{
-				if( ret.Error == Error.None )
+				if( ret.Error == App.Network.Error.None )
 				{
 					Singleton<UIManager>.I.CommonUI.FrontalCollider = false;
 

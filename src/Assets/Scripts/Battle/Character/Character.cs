@@ -769,7 +769,7 @@ public partial class Character : StageObject
 				attacker = attacker.FriendshipOwner;
 			}
 		}
-		onAnyDamage(this, attacker, damage);
+		AnyDamage(this, attacker, damage);
 		damage.DamageValue = damageValue2;
 		damage.ElementDamageValue = elementDamageValue2;
 	}

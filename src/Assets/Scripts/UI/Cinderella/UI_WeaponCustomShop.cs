@@ -306,7 +306,7 @@ public class UI_WeaponCustomShop : MonoBehaviour
 			Singleton<ResourceManager>.I.LoadAsyncRequest(m_EffPath, this
 				, ( AssetModel asset ) => 
 				{
-					if(asset != null && asset.Error == ErrorType.NONE)
+					if(asset != null && asset.Error == App.Network.Error.NONE)
 					{
 						m_EffectSkillChange = Singleton<EffectManager>.I.Create(m_SkillChangeEffectId, transform);
 						if(m_EffectSkillChange != null)

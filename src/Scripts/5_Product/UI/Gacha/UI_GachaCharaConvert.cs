@@ -96,7 +96,7 @@ public class UI_GachaCharaConvert : MonoBehaviour
         Singleton<NetworkManager>.I.RetriableRequest<ConvertTicketModel.PostParameter, ConvertTicketModel>(ConvertTicketModel.URL, parameter, (ret) =>
         {
             Singleton<UIManager>.I.CommonUI.FrontalCollider = false;
-            if (ret.Error != Error.None)
+            if (ret.Error != App.Network.Error.None)
             {
                 Singleton<UIManager>.I.CommonUI.OpenDialog(Dialog.Type.OK, ret.ErrorMsg, null);
             }

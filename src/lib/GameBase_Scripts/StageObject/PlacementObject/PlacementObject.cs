@@ -4,7 +4,7 @@ using System.Collections.Generic;
 /// <summary>
 /// 配置オブジェクト（宝箱・扉・スイッチ・床など、ステートで動くステージ上の物）の基底.
 /// </summary>
-public class PlacementObject : StageObject
+public partial class PlacementObject : StageObject
 {
 	/// <summary>
 	/// セーブデータ（ステージ上の配置）
@@ -179,7 +179,7 @@ public class PlacementObject : StageObject
 	}
 
 	/// <summary>クエストデータの攻撃力（無ければ defaultValue）</summary>
-	protected int GetAttackValueFromGenerateData(int defaultValue)
+	protected int GetAttackValueFromGenerateData(int defaultValue = 0)
 	{
 		var data = this.baseData as InGameManager.PlacementObject;
 		if (data == null || data.generateData == null) {

@@ -111,9 +111,9 @@ public partial class Character : StageObject
       // 0:8 if (s != null)
       if (s != null) {
         // 0:12 if (ecn != null)
-        if (ecn != null) {
+        if (AnyBuff != null) {
           // 0:16 ecn.Invoke(this, attacker, s);
-          ecn.Invoke(this, attacker, s);
+          AnyBuff.Invoke(this, attacker, s);
         }
 
         // 0:12 if (CheckCharacterBadStates((Refer.Status)s.statusId))
@@ -160,9 +160,9 @@ public partial class Character : StageObject
           // 0:16 s.SetStatusAdder(attacker);
           s.SetStatusAdder(attacker);
           // 0:16 if (ecn != null)
-          if (ecn != null) {
+          if (AnyBuff != null) {
             // 0:20 ecn.Invoke(this, attacker, s);
-            ecn.Invoke(this, attacker, s);
+            AnyBuff.Invoke(this, attacker, s);
           }
         }
 

@@ -38,7 +38,7 @@ namespace CoopPortal
 					return;
 				}
 
-				if(asset.Error == Error.None)
+				if(asset.Error == App.Network.Error.None)
 				{
 					m_Texture.mainTexture = asset.asset as Texture;
 				}

@@ -256,9 +256,9 @@ public partial class Character : StageObject
 		}
 
 		// HPヒール回復量
-		if(this.ecl != null && healer != null)
+		if(this.AnyHeal != null && healer != null)
 		{
-			this.ecl(this, healer, healValue, false);
+			this.AnyHeal(this, healer, healValue, false);
 		}
 		
 		return base.EvaluateHeal( healValue, isDrawFont, isForceHeal, isOverFlowHeal, isTargetOfHpOverflow, hit, healer, isStopRecoveryLimiter);
@@ -267,9 +267,9 @@ public partial class Character : StageObject
 	protected void OnOverflowHeal(int healValue, StageObject healer)
 	{
 		// HPヒール回復量
-		if (this.ecl != null && healer != null)
+		if (this.AnyHeal != null && healer != null)
 		{
-			this.ecl(this, healer, healValue, true);
+			this.AnyHeal(this, healer, healValue, true);
 		}
 	}
 

@@ -152,7 +152,7 @@ public class CoopQuestModel : BaseModel
 		public string campaignImg;
 		public CoopQuestModel.RaidBoss.DestroyAct destroyAct;
 		public int locationId;
-		public Status status;  //?newclass
+		public Status status;
 		public class DestroyAct
 		{
 			public string asset;
@@ -175,7 +175,7 @@ public class CoopQuestModel : BaseModel
 			public string expiredAt;
 			public float HP;
 			public string icon;
-			public int level;  //?heur
+			public int level;
 			public int MaxHP;
 		}
 	}
@@ -190,7 +190,7 @@ public class CoopQuestModel : BaseModel
 	public class MonthlyBoss
 	{
 		public int[] bosses;
-		public Item item;  //?newclass
+		public Item item;
 		public int locationId;
 		public float rate;
 		public class BossStatus

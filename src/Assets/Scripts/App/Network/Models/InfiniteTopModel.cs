@@ -134,12 +134,12 @@ public class InfiniteTopModel : BaseModel
 		public float endPosY;
 		public int labelPosX;
 		public int labelPosY;
-		public string mapBaseBg;  //?heur
-		public string mapFrameImage;  //?heur
+		public string mapBaseBg;
+		public string mapFrameImage;
 		public string mapIcon;
 		public string mapImagePath;
-		public string mapLabelSprite;  //?heur
-		public string mapMaskImage;  //?heur
+		public string mapLabelSprite;
+		public string mapMaskImage;
 		public string mapName;
 		public int maskInvalid;
 		public int resultEffect;

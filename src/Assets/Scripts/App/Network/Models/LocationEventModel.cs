@@ -16,7 +16,7 @@ public class LocationEventModel : BaseModel
 	[Serializable]
 	public class Param
 	{
-		public string advertiseImg;  //?heur
+		public string advertiseImg;
 		public int areaId;
 		public int category;
 		public PresentModel.Param dungeonReward;
@@ -46,7 +46,7 @@ public class LocationEventModel : BaseModel
 		public bool IsLockNightmare { get { return isLockNightmare == 1; } }
 		public int locationId;
 		public string lockDescription;
-		public string lockText;  //?heur
+		public string lockText;
 		public int rankPriority;
 		public bool recommendUpdate;
 		public int restTime;

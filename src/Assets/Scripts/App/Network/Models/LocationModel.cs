@@ -63,12 +63,12 @@ public class LocationModel : BaseModel
 		public int locationId;
 		public int lockBpLv;
 		public string lockBpName;
-		public LockInfo lockInfo;  //?newclass
-		public MoveInfo moveInfo;  //?newclass
+		public LockInfo lockInfo;
+		public MoveInfo moveInfo;
 		public string name;
 		public string newsUrl;
 		public string newsUrlIcon;
-		public NewsUrlIconPosition newsUrlIconPosition;  //?newclass
+		public NewsUrlIconPosition newsUrlIconPosition;
 		public string notTouchableMsg;
 		public LocationModel.PassiveItemInfo passiveItemInfo;
 		public float x;
@@ -87,7 +87,7 @@ public class LocationModel : BaseModel
 		public int warpId;
 		public AreaModel.Param.Difficulty warpMode;
 		public List<LocationModel.WeaponEnhanceGroupParam> weaponEnhanceGroup = new List<LocationModel.WeaponEnhanceGroupParam>();
-		public WebviewButton webviewButton;  //?newclass
+		public WebviewButton webviewButton;
 		public string bgImg;
 		public string GetImageAssetPath() { return GetLocationImageAssetPath(bgImg); }
 		public string designAtlas;
@@ -155,7 +155,7 @@ public class LocationModel : BaseModel
 
 		public class LocationDialogParam
 		{
-			public BaseInfo baseInfo;  //?newclass
+			public BaseInfo baseInfo;
 			public List<LocationModel.Param.LocationDialogParam.ObjectLevelInfo> objectLevelInfo = new List<LocationModel.Param.LocationDialogParam.ObjectLevelInfo>();
 			public bool IsValid() { return baseInfo != null && !string.IsNullOrEmpty(baseInfo.AssetName); }
 			public class ObjectLevelInfo
@@ -203,7 +203,7 @@ public class LocationModel : BaseModel
 		{
 			public string prefab;
 			public bool shouldDisplayNew;
-			public string url;  //?heur
+			public string url;
 		}
 	}
 

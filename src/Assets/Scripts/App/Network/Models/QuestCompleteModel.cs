@@ -37,7 +37,7 @@ public class QuestCompleteModel : BaseModel
 		public List<int> bestConditionList = new List<int>();
 		public QuestCompleteModel.BountyHuntResult bountyHuntResult;
 		public List<CardModel.Param> cards = new List<CardModel.Param>();
-		public ClearFloorTo clearFloorTo;  //?newclass
+		public ClearFloorTo clearFloorTo;
 		public string clearFloorTxt;
 		public bool completeTower;
 		public List<DeckModel.Param> decks = new List<DeckModel.Param>();
@@ -53,7 +53,7 @@ public class QuestCompleteModel : BaseModel
 		public List<string> nightmareModeOpenMsg = new List<string>();
 		public List<QuestCompleteModel.PartyInfo> partyInfoList = new List<QuestCompleteModel.PartyInfo>();
 		public LocationModel.PassiveItemInfo passiveItemInfo;
-		public QuestResultTalk questResultTalk;  //?newclass
+		public QuestResultTalk questResultTalk;
 		public string resultAct;
 		public string resultIcon;
 		public string resultTimeText;
@@ -63,7 +63,7 @@ public class QuestCompleteModel : BaseModel
 		public List<QuestCompleteModel.Param.StaminaLessInfo> staminaLessUcIds = new List<QuestCompleteModel.Param.StaminaLessInfo>();
 		public string towerTitle;
 		public List<QuestCompleteModel.UserCard> userCards = new List<QuestCompleteModel.UserCard>();
-		public UserStatusInfo userStatus;  //?newclass
+		public UserStatusInfo userStatus;
 		public List<WeaponModel.Param> weapons = new List<WeaponModel.Param>();
 		public bool IsBackToEventList() { return backToEventList == 1; }
 		public int boostMoney;
@@ -108,16 +108,16 @@ public class QuestCompleteModel : BaseModel
 			public class RandomDropAccessories
 			{
 				public List<AccessoryModel.Param> drops = new List<AccessoryModel.Param>();
-				public Texts texts;  //?newclass
-				public UserRandomDropAccessory userRandomDropAccessory;  //?newclass
+				public Texts texts;
+				public UserRandomDropAccessory userRandomDropAccessory;
 				public string baseImage;
 				public string GetBaseImagePath() { return string.Format("Event/RandomAccessory/Textures/{0}.png", baseImage); }
 
 				public class Texts
 				{
-					public Confirm confirm;  //?newclass
-					public Drops drops;  //?newclass
-					public PossessionStatus possessionStatus;  //?newclass
+					public Confirm confirm;
+					public Drops drops;
+					public PossessionStatus possessionStatus;
 					public string recovery;
 				}
 
@@ -131,18 +131,18 @@ public class QuestCompleteModel : BaseModel
 					public string caution;
 					public string receiveConfirm;
 					public string sellAllConfirm;
-					public string title;  //?heur
+					public string title;
 				}
 
 				public class Drops
 				{
-					public string title;  //?heur
+					public string title;
 				}
 
 				public class PossessionStatus
 				{
 					public string notPossession;
-					public string title;  //?heur
+					public string title;
 				}
 			}
 		}
@@ -164,9 +164,9 @@ public class QuestCompleteModel : BaseModel
 		public class QuestResultTalk
 		{
 			public string charaAsset;
-			public string charaName;  //?guess
-			public string comment;  //?guess
-			public string commentAsset;  //?heur
+			public string charaName;
+			public string comment;
+			public string commentAsset;
 			public string voiceAsset;
 		}
 
@@ -270,11 +270,11 @@ public class QuestCompleteModel : BaseModel
 		public int messageType;
 		public QuestCompleteModel.RewardInfo questRewards;
 		public QuestCompleteModel.RaidAchieveRewards raidAchieveRewards;
-		public RankingRewards rankingRewards;  //?newclass
+		public RankingRewards rankingRewards;
 		public QuestCompleteModel.ScoreAttackRewards scoreAttackRewards;
 		public QuestCompleteModel.ShareHouseRewardInfo shareHouseRewards;
-		public TimeAttackRewards timeAttackRewards;  //?newclass
-		public TowerAttackRewards towerAttackRewards;  //?newclass
+		public TimeAttackRewards timeAttackRewards;
+		public TowerAttackRewards towerAttackRewards;
 
 		public class RankingRewards
 		{
@@ -388,7 +388,7 @@ public class QuestCompleteModel : BaseModel
 		public float getScore;
 		public QuestCompleteModel.AreaScoreAchieveRewards.ScoreInfo lastInfo;
 		public QuestCompleteModel.AreaScoreAchieveRewards.ScoreInfo nextInfo;
-		public RaidBossInfo raidBossInfo;  //?newclass
+		public RaidBossInfo raidBossInfo;
 		public string theme;
 		public string unit;
 		public class PointRate
@@ -435,7 +435,7 @@ public class QuestCompleteModel : BaseModel
 		public QuestCompleteModel.MonthlyBossAchieveRewards.PointRate[] getPointRates;
 		public QuestCompleteModel.MonthlyBossAchieveRewards.Point[] getPoints;
 		public string name;
-		public Rate rate;  //?newclass
+		public Rate rate;
 		public string theme;
 		public long totalBossHP;
 		public long totalDamage;
@@ -455,8 +455,8 @@ public class QuestCompleteModel : BaseModel
 
 		public class Rate
 		{
-			public int after;  //?default
-			public int before;  //?default
+			public int after;
+			public int before;
 			public string stringAfterScore;
 			public string stringBeforeScore;
 		}
@@ -472,7 +472,7 @@ public class QuestCompleteModel : BaseModel
 	{
 		public int afterPoint;
 		public int beforePoint;
-		public NextTotalReward nextTotalReward;  //?newclass
+		public NextTotalReward nextTotalReward;
 		public List<int> rewardsPoints = new List<int>();
 		public List<QuestCompleteModel.RewardInfo> totalGuildRankingRewards = new List<QuestCompleteModel.RewardInfo>();
 
@@ -487,25 +487,25 @@ public class QuestCompleteModel : BaseModel
 
 	public class ScoreAttackRewards
 	{
-		public int bestScore;  //?heur
+		public int bestScore;
 		public int bonus;
 		public QuestCompleteModel.ResultDesignParam design;
 		public int grade;
 		public bool IsNewRecord;
 		public int originalScore;
 		public int playingTimeScore;
-		public RankInfo rankInfo;  //?newclass
+		public RankInfo rankInfo;
 		public int restTime;
 		public QuestCompleteModel.Drop rewards;
-		public int score;  //?heur
+		public int score;
 		public QuestCompleteModel.AreaScoreAchieveRewards scoreAchieveRewards;
 		public int scoreRate;
 		public int updateScore;
 
 		public class RankInfo
 		{
-			public int nextExp;  //?heur
-			public int nowRank;  //?heur
+			public int nextExp;
+			public int nowRank;
 		}
 	}
 
@@ -548,7 +548,7 @@ public class QuestCompleteModel : BaseModel
 
 	public class SpecialBehaviorData
 	{
-		public AfterAction afterAction;  //?newclass
+		public AfterAction afterAction;
 		public enum AfterActionType
 		{
 			None,

@@ -92,7 +92,7 @@ public class RoomModel : BaseModel
 	public class Param
 	{
 		public RoomModel.CampaignMessageData campaignMessageData;
-		public CoopQuestInfo coopQuestInfo;  //?newclass
+		public CoopQuestInfo coopQuestInfo;
 		public int gameType;
 		public CoopManager.GameType GameType { get { return (CoopManager.GameType)gameType; } }
 		public bool IsEnableSuspendResume;
@@ -103,7 +103,7 @@ public class RoomModel : BaseModel
 		public QuestModel.Param questInfo;
 		public CoopQuestModel.RaidBoss raidBoss;
 		public string roomAssetPath;
-		public SelfKick selfKick;  //?newclass
+		public SelfKick selfKick;
 		public RoomModel.UserLobby userLobby;
 
 		public class CoopQuestInfo
@@ -141,7 +141,7 @@ public class RoomModel : BaseModel
 
 	public class UserLobby
 	{
-		public ChangeInfo changeInfo;  //?newclass
+		public ChangeInfo changeInfo;
 		public int createPartyVersion;
 		public int filterTag;
 		public int hard;

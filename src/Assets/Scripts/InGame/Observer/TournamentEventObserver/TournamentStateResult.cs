@@ -68,7 +68,7 @@ public class TournamentStateResult : StateBaseWithoutOwner
             (QuestRankingModel.addres, sendParam, 
                 delegate(QuestRankingModel ret)
                 {
-                    if (ret.Error != Error.None)
+                    if (ret.Error != App.Network.Error.None)
                     {
                         Singleton<UIManager>.I.CommonUI.OpenDialog(Dialog.Type.YesNo, ret.Error,
                             delegate(Dialog.Result sel)

@@ -6,7 +6,7 @@ public class StageManagerStateTalkWaiting : StageManagerStateBase
 	public StageManagerStateTalkWaiting(StageManager sm) : base(sm) { }
 
 	public override int GetID()
-	{ return (int)StageManager.StateID.TALK_WAITING; }
+	{ return (int)StageManager.StateID.TalkWaiting; }
 
 	/// <summary>ステート開始時処理(1回)</summary>
 	public override void Start()

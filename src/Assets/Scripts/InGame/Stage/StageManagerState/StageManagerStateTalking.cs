@@ -24,7 +24,7 @@ public class StageManagerStateTalking : StageManagerStateBase
 	}
 
 	public	override int GetID()
-	{ return (int)StageManager.StateID.TALKING; }
+	{ return (int)StageManager.StateID.Talking; }
 
 	/// <summary>ステート開始時処理(1回)</summary>
 	public	override void Start()

@@ -118,7 +118,7 @@ public class UI_AreaLinkToWebList : MonoBehaviour
         }
     }
 
-    public void Show(float delay)
+    public void Show(float delay = 0f)
     {
         isShow = true;
         iTween.MoveTo(gameObject, iTween.Hash(

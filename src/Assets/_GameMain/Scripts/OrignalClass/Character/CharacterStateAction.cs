@@ -618,7 +618,7 @@ public class CharacterStateAction : CharacterState
 	/// </summary>
 	/// <param name="skillPath">アクションのロードパス.</param>
 	/// <param name="actingAction">アクションアクティング.</param>
-	public bool SetupSkillPath(string skillPath, Character.ActingActionMode actingAction, System.Action onComplete = null)
+	public bool SetupSkillPath(string skillPath, Character.ActingActionMode actingAction = Character.ActingActionMode.None, System.Action onComplete = null)
 	{
 		this.skillPath = skillPath;
 

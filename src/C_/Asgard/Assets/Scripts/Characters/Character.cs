@@ -896,9 +896,9 @@ public partial class Character : StageObject
         if (baseStatus != null && baseStatus.StatusAdder != attacker)
         {
             baseStatus.SetStatusAdder(attacker);
-            if (ecn != null)
+            if (AnyBuff != null)
             {
-                ecn(this, attacker, baseStatus);
+                AnyBuff(this, attacker, baseStatus);
             }
         }
 

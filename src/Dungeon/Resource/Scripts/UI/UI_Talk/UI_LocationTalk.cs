@@ -774,7 +774,7 @@ public class UI_LocationTalk : MonoBehaviour, UI_TalkListItem.IHandler
 		yield return m_Owner.StartCoroutine (ResourceManager.I.LoadAsync (assetPathList, this, 
 			(AssetsModel assets) =>
 			{
-				if(assets.Error != ErrorCode.None)
+				if(assets.Error != App.Network.Error.None)
 				{
 					UIManager.I.CommonUI.OpenDialog(
 						Dialog.Type.OK,
@@ -817,7 +817,7 @@ public class UI_LocationTalk : MonoBehaviour, UI_TalkListItem.IHandler
 				NetworkManager.I.Request<QuestEventListModel.ReadRouteTalkSendParam, BaseModel> (url, param, 
 					(BaseModel ret) => 
 					{
-						if( ret.Error == ErrorCode.None )
+						if( ret.Error == App.Network.Error.None )
 						{
 							Close();
 						}

@@ -13,7 +13,7 @@ namespace CoopPortal
 
         public override int GetID()
         {
-            return (int)StateType.SelectRomdomRoom;
+            return (int)CoopStateId.SelectRondomRoom;
         }
 
         public override void OnEnter(IState prev_state)

@@ -10,7 +10,7 @@ namespace CoopPortal
 
         public override int GetID()
         {
-            return (int)StateType.SelectSkip;
+            return (int)CoopStateId.SelectSkip;
         }
 
         public override void OnEnter(IState prev_state)

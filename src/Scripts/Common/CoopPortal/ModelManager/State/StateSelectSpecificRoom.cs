@@ -15,7 +15,7 @@ namespace CoopPortal
 
         public override int GetID()
         {
-            return (int)StateType.SelectSpecificRoom;
+            return (int)CoopStateId.SelectSpecificRoom;
         }
 
         protected override void OnUpdate()

@@ -7,7 +7,7 @@ namespace CoopPortal
         public StateStart(ModelManager owner) : base(owner) { }
         public override int GetID()
         {
-            return (int)StateType.Start;
+            return (int)CoopStateId.Start;
         }
 
         protected override IState GetNextState()

@@ -52,7 +52,7 @@ public class UI_EmblemList : MonoBehaviour
 		Singleton<NetworkManager>.I.Request<EmblemModel>(EmblemModel.URL, (ret) =>
 		{
 			Singleton<UIManager>.I.CommonUI.FrontalCollider = false;
-			if (ret.Error == Error.None)
+			if (ret.Error == App.Network.Error.None)
 			{
 				m_emblemInfo = ret.result;
 				string userEmblem = Singleton<GlobalDataManager>.I.m_Player.info.emblemAsset;
@@ -302,7 +302,7 @@ public class UI_EmblemList : MonoBehaviour
 		Singleton<NetworkManager>.I.Request<EmblemSetModel.PostData, EmblemSetModel>(EmblemSetModel.URL, postData, (ret) =>
 		{
 			Singleton<UIManager>.I.CommonUI.FrontalCollider = false;
-			if (ret.Error == Error.None)
+			if (ret.Error == App.Network.Error.None)
 			{
 				Singleton<GlobalDataManager>.I.m_Player.info.emblemAsset = ret.result.userSetEmblem.asset;
 				Util.SafeInvoke(m_onClose, true, m_selectEmblem);

@@ -21,7 +21,7 @@ namespace CoopPortal
 		/// </summary>
 		public override int GetID()
 		{
-			return (int)State.BootMainState;
+			return (int)CoopStateId.BootMainState;
 		}
 
 		/// <summary>

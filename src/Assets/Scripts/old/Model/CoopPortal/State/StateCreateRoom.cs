@@ -20,7 +20,7 @@ namespace CoopPortal
 		/// </summary>
 		public override int GetID()
 		{
-			return (int)State.CreateRoom;
+			return (int)CoopStateId.CreateRoom;
 		}
 
 		/// <summary>

@@ -31,7 +31,7 @@ namespace CoopPortal
 		/// </summary>
 		public override int GetID()
 		{
-			return (int)State.DeckEdit;
+			return (int)CoopStateId.DeckEditRestrict;
 		}
 
 		/// <summary>

@@ -30,7 +30,7 @@ namespace CoopPortal
 		/// </summary>
 		public override int GetID()
 		{
-			return (int)State.Error;
+			return (int)CoopStateId.Error;
 		}
 
 		/// <summary>

@@ -19,7 +19,7 @@ namespace CoopPortal
 		/// </summary>
 		public override int GetID()
 		{
-			return (int)State.JoinRoom;
+			return (int)CoopStateId.JoinRoom;
 		}
 
 		/// <summary>

@@ -25,7 +25,7 @@ namespace CoopPortal
 		/// </summary>
 		public override int GetID()
 		{
-			return (int)State.LoadAssets;
+			return (int)CoopStateId.LoadAsset;
 		}
 
 		/// <summary>

@@ -591,7 +591,7 @@ public static class MonsterBookHelper
 				(ret) =>
 				{
 					Singleton<UIManager>.I.CommonUI.FrontalCollider = false;
-					if(ret.Error == ErrorCode.SUCCESS)
+					if(ret.Error == App.Network.Error.SUCCESS)
 					{
 						Util.SafeInvoke(onComplete, ret.Resolve());
 					}
@@ -629,7 +629,7 @@ public static class MonsterBookHelper
 				(ret) =>
 				{
 					Singleton<UIManager>.I.CommonUI.FrontalCollider = false;
-					if(ret.Error == ErrorCode.SUCCESS)
+					if(ret.Error == App.Network.Error.SUCCESS)
 					{
 						Util.SafeInvoke(onComplete, ret);
 					}
@@ -662,7 +662,7 @@ public static class MonsterBookHelper
 				(ret) =>
 				{
 					Singleton<UIManager>.I.CommonUI.FrontalCollider = false;
-					if(ret.Error == ErrorCode.SUCCESS)
+					if(ret.Error == App.Network.Error.SUCCESS)
 					{
 						Util.SafeInvoke(onComplete, ret);
 					}
@@ -694,7 +694,7 @@ public static class MonsterBookHelper
 				(ret) =>
 				{
 					Singleton<UIManager>.I.CommonUI.FrontalCollider = false;
-					if(ret.Error == ErrorCode.SUCCESS)
+					if(ret.Error == App.Network.Error.SUCCESS)
 					{
 						Util.SafeInvoke(onComplete, ret);
 					}
@@ -726,7 +726,7 @@ public static class MonsterBookHelper
 				(ret) =>
 				{
 					Singleton<UIManager>.I.CommonUI.FrontalCollider = false;
-					if(ret.Error == ErrorCode.SUCCESS)
+					if(ret.Error == App.Network.Error.SUCCESS)
 					{
 						Util.SafeInvoke(onComplete, ret);
 					}

@@ -1,0 +1,11 @@
+using UnityEngine;
+
+public abstract partial class CharacterStatus
+{
+	/// <summary>エフェクト再生に使われるID（effectId の別名）</summary>
+	protected int esn
+	{
+		get { return effectId; }
+		set { effectId = value; }
+	}
+}
