@@ -17,7 +17,7 @@ public class StampData {
 		public Texture2D tex;					// テクスチャ
 
 		public Param() { }
-		public Param( Network.StampModel.StampReceiveParam param){
+		public Param( StampModel.StampReceiveParam param){
 			if( param == null ) return;
 			this.key = param.ustId;
 			this.stampId = param.stId;

@@ -264,7 +264,7 @@ public class StampMaker : MonoBehaviour {
 					bool waiting = true;
 					Singleton<UIManager>.I.CommonUI.OpenDialog(
 						Dialog.Type.YesNo,
-						Network.Error.DownloadContentData,
+						App.Network.Error.DownloadContentData,
 						(s) => {
 							if(s == Dialog.Result.Yes){
 								waiting = false;

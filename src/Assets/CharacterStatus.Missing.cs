@@ -8,4 +8,11 @@ public abstract partial class CharacterStatus
 		get { return effectId; }
 		set { effectId = value; }
 	}
+
+	/// <summary>エフェクトを出したスキルのID（effectSkillId の別名）</summary>
+	protected int eso
+	{
+		get { return effectSkillId; }
+		set { effectSkillId = value; }
+	}
 }

@@ -4,5 +4,6 @@ namespace UnityEngine
 	public sealed class SystemInfo
 	{
 		public static int processorCount { get { return System.Environment.ProcessorCount; } }
+		public static string operatingSystem { get { return System.Runtime.InteropServices.RuntimeInformation.OSDescription; } }
 	}
 }

@@ -109,7 +109,7 @@ public class CharacterStatusHpSpControl : CharacterStatusSpaceTimeEffectBase
 		owner.RemoveStatusColor(this);
 
 		var currState = owner.StateContext.CurrentState;
-		if(currState != null && currState.GetID() == StateMove.ID)
+		if(currState != null && currState.GetID() == (int)Character.StateID.Move)
 		{
 			owner.Idle(apply_ground: false);
 		}

@@ -276,7 +276,7 @@ public class CharacterStatusInfect : CharacterStatusSpaceTimeEffectBase
 		base.OnDestroy();
 		
 		var currState = owner.StateContext.CurrentState;
-		if (currState != null && currState.GetID() == StateMove.ID)
+		if (currState != null && currState.GetID() == (int)Character.StateID.Move)
 		{
 			owner.Idle(apply_ground : false);
 		}

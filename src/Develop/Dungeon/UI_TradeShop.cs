@@ -200,7 +200,7 @@ public class UI_TradeShop : MonoBehaviour
 
 		NetworkManager.I.Request<TradeListSendParam, TradeShopListModel>(TradeShopListModel.URL, param, delegate (TradeShopListModel ret)
 		{
-			if(ret.Error != Network.Error.None)
+			if(ret.Error != App.Network.Error.None)
 			{
 				UIManager.I.CommonUI.FrontalCollider = false;
 
@@ -497,7 +497,7 @@ public class UI_TradeShop : MonoBehaviour
 
 			switch(ret.Error)
 			{
-				case Network.Error.None:
+				case App.Network.Error.None:
 				{
 					Singleton<GlobalDataManager>.I.m_Player.status = ret.result.userStatus;
 
@@ -525,8 +525,8 @@ public class UI_TradeShop : MonoBehaviour
 				}
 
 				// アイテム不足、期限切れのエラー
-				case Network.Error.ERR_TRADE_ITEM_NOT_ENOUGH:
-				case Network.Error.ERR_TRADE_ITEM_LIMIT_BREAK_TIME_OVER:
+				case App.Network.Error.ERR_TRADE_ITEM_NOT_ENOUGH:
+				case App.Network.Error.ERR_TRADE_ITEM_LIMIT_BREAK_TIME_OVER:
 				{
 					UIManager.I.CommonUI.OpenDialog(Dialog.Type.OK, ret.Error,  delegate (Dialog.Result s) {
 						SceneManager.ChangeOutGame(OutGameManager.Scene.Fatal);
@@ -535,7 +535,7 @@ public class UI_TradeShop : MonoBehaviour
 					break;
 				}
 
-				case Network.Error.ERR_EXCEED_ADVANCED_JOB_ITEM_TRADE:
+				case App.Network.Error.ERR_EXCEED_ADVANCED_JOB_ITEM_TRADE:
 				{
 					UIManager.I.CommonUI.OpenDialog(Dialog.Type.OK, Singleton<MessageManager>.I.GetMessage(Message.Common_msg.ERR_EXCEED_ADVANCED_JOB_ITEM_TRADE), null, false);
 					break;

@@ -40,7 +40,7 @@ public class StageManagerStateStageFail : StageManagerStateBase
 
 		//協力プレイなら、ルーム退室をしておきます
 		if (isCoopSync) {
-			if (Singleton<KtbWebSocket>.I.IsConnected ()) {
+			if (Singleton<ValnetixWebSocket>.I.IsConnected ()) {
 				//クエスト結果同期をして、かつクエスト失敗しているときは
 				if (Singleton<CoopManager>.I.IsQuestResultSync && Singleton<StageManager>.I.IsFailed) {
 					//ホストがFailQuestを送信します

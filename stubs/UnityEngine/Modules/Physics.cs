@@ -164,6 +164,7 @@ namespace UnityEngine
 	{
 		public Vector3 point { get; internal set; }
 		public Vector3 normal { get; internal set; }
+		public Collider otherCollider { get; internal set; }
 	}
 
 	public class Collision

@@ -54,7 +54,7 @@ namespace CoopPortal
 
         void OnCompleteCreateRoom(bool isSuccess)
         {
-            var type = isSuccess ? CreateRoomStatusEvent.StatusType.Success : CreateRoomStatusEvent.StatusType.Error;
+            var type = isSuccess ? CreateRoomStatusEvent.StatusType.End : CreateRoomStatusEvent.StatusType.Failed;
 
             m_Owner.Portal.SetInviteCode( string.Empty );
 

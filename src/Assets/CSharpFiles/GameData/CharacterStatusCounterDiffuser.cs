@@ -63,7 +63,7 @@ public class CharacterStatusCounterDiffuser : CharacterStatusGoodStatus
 
 	protected override int GetStatusId()
 	{
-		return (int)Status.CHD;
+		return (int)Refer.Status.CounterDiffuser;
 	}
 
 	// 自身のカウンター斬りに成功するとここに来る

@@ -71,7 +71,7 @@ public class CharacterStatusDamageBarrier : CharacterStatusDamageBarrierBase {
 
 		base.Setup( owner, hit, effectId );
 
-		statusId = (int)Status.BAR;
+		statusId = (int)Refer.Status.DamageBarrier;
 		hitCount = (int)( hit.Num0 );
 	}
 

@@ -1269,7 +1269,7 @@ public partial class Player : Character
 		}
 
 		this.currentAnimationName = this.unit.Card.GetMountableBallistaShootMotion(this.CurrentWeaponSubType, this.jobStyleScene);
-		this.Motion.Play(this.animation, this.currentAnimationName);
+		Motion.Play(this.animation, this.currentAnimationName);
 	}
 
 	// 大型ランディングの搭乗待機モーションを再生

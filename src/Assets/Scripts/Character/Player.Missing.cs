@@ -20,6 +20,20 @@ public partial class Player : Character
 		return unit.Card != null ? unit.Card.extendData : null;
 	}
 
+	/// <summary> 装備武器のスタイルID（-1:主武器未装備） </summary>
+	public int GetStyleId()
+	{
+		if (unit == null)
+		{
+			return -1;
+		}
+		if (unit.Weapon != null)
+		{
+			return unit.Weapon.styleId;
+		}
+		return unit.Card != null ? unit.Card.styleId : -1;
+	}
+
 	/// <summary> 有効なリーダースキル </summary>
 	public InGameLeaderSkill GetValidLeaderSkill()
 	{
@@ -83,6 +97,20 @@ public partial class Player : Character
 		skillRecastTimer[slotNo] = GetSkillCoolTime(data.skillRecastTime);
 		enableSkillCoolTime[slotNo] = true;
 	}
+	/// <summary> 石像（分身スタンド）状態 </summary>
+	protected CharacterStatusShadowCloneStand GetStandStatus()
+	{
+		for (int i = 0; i < STAND_STATUS.Length; ++i)
+		{
+			CharacterStatusShadowCloneStand status = GetStatus(STAND_STATUS[i]) as CharacterStatusShadowCloneStand;
+			if (status != null)
+			{
+				return status;
+			}
+		}
+		return null;
+	}
+
 	// ---------------------------------------------
 	// リザーブプレイヤー（控えキャラの独立した実体）
 	// ---------------------------------------------

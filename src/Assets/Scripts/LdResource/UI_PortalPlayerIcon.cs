@@ -22,7 +22,7 @@ public class UI_PortalPlayerIcon : MonoBehaviour
 			starIcons[card.rarity].gameObject.SetActive( false );
 		}
 
-		this.StartCoroutine( App.Singleton<App.ResourceManager>.I.LoadAsync( card.GetImagePath( CardModel.Param.ImageKind.Icon ), this, ( AssetModel asset ) => 
+		this.StartCoroutine( Singleton<ResourceManager>.I.LoadAsync( card.GetImagePath( CardModel.Param.ImageKind.Icon ), this, ( AssetModel asset ) => 
 		{
 			if ( asset == null )
 			{

@@ -367,7 +367,7 @@ public class PushSwitch : SwitchBase
 
 	protected void SendOnTouchEventPacket(Collider collider)
 	{
-		if (Singleton<CoopManager>.I.IsCoop && !Singleton<CoopManager>.I.IsRoomOwner() && Singleton<KtbWebSocket>.I.IsConnected())
+		if (Singleton<CoopManager>.I.IsCoop && !Singleton<CoopManager>.I.IsRoomOwner() && Singleton<ValnetixWebSocket>.I.IsConnected())
 		{
 			StageObject component = collider.gameObject.GetComponent<StageObject>();
 			if (!(component == null) && !(Singleton<CharacterManager>.I.myChara != component))

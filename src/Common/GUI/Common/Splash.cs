@@ -76,7 +76,7 @@ public class Splash : MonoBehaviour {
 				Singleton<NetworkManager>.I.RequestCoroutine<SplashVersionModel> (
 					SplashVersionModel.URL, 
 					(ret) => {
-						if(ret.Error == Network.Error.None) {
+						if(ret.Error == App.Network.Error.None) {
 							splashName = ret.splash;
 						}
 					}));

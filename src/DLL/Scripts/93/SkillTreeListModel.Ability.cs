@@ -3,12 +3,12 @@ public partial class SkillTreeListModel
 	// アビリティ（スキルツリーの1マス）
 	public class Ability
 	{
-		// 習得状態（Skill.LearnStatusIndex と同じ値）
-		public enum LearnStatus
+		// 習得状態（Skill.LearnStatusIndex の別名）
+		public static class LearnStatus
 		{
-			LOCK = 0,
-			LEARNABLE = 1,
-			LEARNED = 2,
+			public const Skill.LearnStatusIndex LOCKED = Skill.LearnStatusIndex.Lock;
+			public const Skill.LearnStatusIndex LEARNABLE = Skill.LearnStatusIndex.Learnable;
+			public const Skill.LearnStatusIndex LEARNED = Skill.LearnStatusIndex.Learned;
 		}
 	}
 }

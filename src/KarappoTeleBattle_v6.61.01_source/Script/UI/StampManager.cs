@@ -302,9 +302,9 @@ public class StampManager : Singleton<StampManager>
     /// <param name="stampId">送るスタンプのID</param>
     public void SendRoomStampPacket(int stampId)
     {
-        if (!Singleton<KtbWebSocket>.IsValid())
+        if (!Singleton<ValnetixWebSocket>.IsValid())
             return;
-        if (!Singleton<KtbWebSocket>.I.IsConnected())
+        if (!Singleton<ValnetixWebSocket>.I.IsConnected())
             return;
 
         Coop_Model_StampRoom stampModel = new Coop_Model_StampRoom();
@@ -422,9 +422,9 @@ public class StampManager : Singleton<StampManager>
 
         if (isLocal)
         {
-            if (!Singleton<KtbWebSocket>.IsValid())
+            if (!Singleton<ValnetixWebSocket>.IsValid())
                 return;
-            if (!Singleton<KtbWebSocket>.I.IsConnected())
+            if (!Singleton<ValnetixWebSocket>.I.IsConnected())
                 return;
 
             Coop_Model_StampInGame stampInGame = new Coop_Model_StampInGame();

@@ -40,7 +40,7 @@ public abstract class CoopEventEmitter : UnityEngine.MonoBehaviour
 
 			var model = this.CreateCoopEvent();
 
-			if (Singleton<KtbWebSocket>.I.IsConnected() && model != null)
+			if (Singleton<ValnetixWebSocket>.I.IsConnected() && model != null)
 			{
 				try
 				{

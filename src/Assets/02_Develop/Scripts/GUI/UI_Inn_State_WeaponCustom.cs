@@ -337,7 +337,7 @@ public partial class UI_Inn : UIController
             this.RequestCustomSkillLock(sender.context.weapon, slotIndex,(WeaponCustomLockModel res) =>
             {
                 // Lock status API Result
-                if(res.Error == Network.Error.None)
+                if(res.Error == App.Network.Error.None)
                 {
                     var update_data = res.result;
                     Singleton<GlobalDataManager>.I.m_Player.UpdateWeapon(update_data.weapon);
@@ -370,7 +370,7 @@ public partial class UI_Inn : UIController
                     // ぐるぐるカーソル終了
                     Singleton<UIManager>.I.CommonUI.FrontalCollider = false;
 
-                    if(res.Error != Network.Error.None)
+                    if(res.Error != App.Network.Error.None)
                     {
                         Singleton<UIManager>.I.CommonUI.OpenDialog(
                             Dialog.Type.OK,
@@ -501,7 +501,7 @@ public partial class UI_Inn : UIController
                 (DeckCustomWeaponSkillModel ret) =>
                 {
                     // エラーが起きなかった場合は、成長後の情報が返ってくる
-                    if (ret.Error == Network.Error.None)
+                    if (ret.Error == App.Network.Error.None)
                     {
                         Singleton<UIManager>.I.CommonUI.FrontalCollider = false;
 

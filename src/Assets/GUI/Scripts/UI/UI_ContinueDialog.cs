@@ -69,7 +69,7 @@ public class UI_ContinueDialog : UI_Dialog
         SpriteButtonYes.UpdateAnchors();
     }
 
-    protected override void SetupButtons(Type type)
+    protected override void SetupButtons(Dialog.Type type)
     {
         m_ButtonYes.collider.enabled = m_ButtonYes.isEnabled = true;
         m_ButtonNo.collider.enabled = m_ButtonNo.isEnabled = true;
@@ -116,14 +116,14 @@ public class UI_ContinueDialog : UI_Dialog
         switch (buttonObj.name)
         {
             case "Button Retry":
-                Close(Result.Retry);
+                Close(Dialog.Result.Retry);
                 break;
             case "Button Yes":
-                Close(Result.Yes);
+                Close(Dialog.Result.Yes);
                 break;
 
             case "Button No":
-                Close(Result.No);
+                Close(Dialog.Result.No);
                 break;
 
             default: break;

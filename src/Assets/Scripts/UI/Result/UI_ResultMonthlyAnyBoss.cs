@@ -1,7 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Collections;
-using CoopQuestModel;
+using static CoopQuestModel;
 using UnityEngine;
 
 namespace Assets.App.Scripts.UI.Result

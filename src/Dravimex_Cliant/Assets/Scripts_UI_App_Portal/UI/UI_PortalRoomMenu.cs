@@ -903,11 +903,11 @@ public class UI_PortalRoomMenu : UI_PortalRoomBase {
 
     private void OnEmotion(Refer.EmotionType emotionType)
     {
-        if (!Singleton<KtbWebSocket>.IsValid())
+        if (!Singleton<ValnetixWebSocket>.IsValid())
         {
             return;
         }
-        if (!Singleton<KtbWebSocket>.I.IsConnected())
+        if (!Singleton<ValnetixWebSocket>.I.IsConnected())
         {
             return;
         }

@@ -181,7 +181,7 @@ public partial class CoopManager : Singleton<CoopManager> {
 					yield return StartCoroutine(StampManager.I.RequestLoadStamp(stampList));
 				}
 				// JOIN送信
-				if (Singleton<KtbWebSocket>.I.IsConnected()) {
+				if (Singleton<ValnetixWebSocket>.I.IsConnected()) {
 					Coop_Model_RoomJoin joinPacket = new Coop_Model_RoomJoin();
 					joinPacket.roomId = GetRoomId();
 					SendRoomJoin_JoinRoom(joinPacket, onComplete);
@@ -239,12 +239,12 @@ public partial class CoopManager : Singleton<CoopManager> {
 			RoomModel.RequestLeave.path, requestData, (ret) => { resultData = ret; }, string.Empty
 		));
 
-		if (Singleton<KtbWebSocket>.I.IsConnected()) {
+		if (Singleton<ValnetixWebSocket>.I.IsConnected()) {
 			Coop_Model_RoomLeave model = new Coop_Model_RoomLeave();
 			model.token = GetLocalAccessId();
 			model.kick = this.isSelfKick;
 			int sendId = SendRoomPacketBroadcast(model, true, false);
-			while (Singleton<KtbWebSocket>.I.IsCompleteSend(sendId) == false && Singleton<KtbWebSocket>.I.IsConnected()) {
+			while (Singleton<ValnetixWebSocket>.I.IsCompleteSend(sendId) == false && Singleton<ValnetixWebSocket>.I.IsConnected()) {
 				yield return new WaitForEndOfFrame();
 			}
 			yield return StartCoroutine(RequestCoroutineLeave(null));
@@ -334,7 +334,7 @@ public partial class CoopManager : Singleton<CoopManager> {
 	/// </summary>
 	/// <returns>The coroutine monitor connection.</returns>
 	IEnumerator RequestCoroutineMonitorConnection() {
-		while (Singleton<KtbWebSocket>.I.IsConnected()) {
+		while (Singleton<ValnetixWebSocket>.I.IsConnected()) {
 			// 5秒間隔で送信
 			yield return new WaitForSeconds(5f);
 			Coop_Model_RoomStatusRequest model = new Coop_Model_RoomStatusRequest();

@@ -498,7 +498,7 @@ public partial class UI_Area : UIController {
 			}
 		}
 
-		ghn.SafeInvoke();
+		OnPostTalkEndComplete.SafeInvoke();
 
 
 		yield break;

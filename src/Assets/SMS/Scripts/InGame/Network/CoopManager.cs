@@ -233,7 +233,7 @@ public partial class CoopManager : Singleton<CoopManager>
 	public bool IsRoomOwner()
 	{
 		if( null == RoomInfo ) return false;
-		if( !Singleton<KtbWebSocket>.I.IsConnected() ) return true;
+		if( !Singleton<ValnetixWebSocket>.I.IsConnected() ) return true;
 		return ( RoomInfo.userLobby.hostUserId == GlobalDataManager.I.m_Player.info.id );
 	}
 
@@ -447,7 +447,7 @@ public partial class CoopManager : Singleton<CoopManager>
 	bool IsValidSendRoomPacket()
 	{
 		bool bValid = true;
-		bValid &= Singleton<KtbWebSocket>.I.IsConnected();
+		bValid &= Singleton<ValnetixWebSocket>.I.IsConnected();
 		bValid &= RoomInfo != null;
 		bValid &= ! string.IsNullOrEmpty( GetLocalAccessId() );
 
@@ -458,7 +458,7 @@ public partial class CoopManager : Singleton<CoopManager>
 	{
 		if (IsCoop == false) return -1;
 
-		bool bValid = Singleton<KtbWebSocket>.I.IsConnected();
+		bool bValid = Singleton<ValnetixWebSocket>.I.IsConnected();
 		bValid = bValid && ( null != RoomInfo );
 		bValid = bValid && ( !string.IsNullOrEmpty( GetLocalAccessId() ) );
 
@@ -477,7 +477,7 @@ public partial class CoopManager : Singleton<CoopManager>
 			model.to_user_id = GetLocalAccessId();
 			model.p = false;
 
-			Singleton<KtbWebSocket>.I.OnReceivePacket( model );
+			Singleton<ValnetixWebSocket>.I.OnReceivePacket( model );
 		}
 
 		return SendBroadcast<T>( model, promise );
@@ -487,7 +487,7 @@ public partial class CoopManager : Singleton<CoopManager>
 	{
 		if( IsCoop == false ) return -1;
 
-		bool bValid = Singleton<KtbWebSocket>.I.IsConnected();
+		bool bValid = Singleton<ValnetixWebSocket>.I.IsConnected();
 		bValid = bValid && (null != RoomInfo);
 		bValid = bValid && (!string.IsNullOrEmpty(GetLocalAccessId()));
 
@@ -506,7 +506,7 @@ public partial class CoopManager : Singleton<CoopManager>
 			model.to_user_id = GetLocalAccessId();
 			model.p = false;
 
-			Singleton<KtbWebSocket>.I.OnReceivePacket(model);
+			Singleton<ValnetixWebSocket>.I.OnReceivePacket(model);
 		}
 
 		return SendBroadcast<T>(model, promise);
@@ -798,7 +798,7 @@ public partial class CoopManager : Singleton<CoopManager>
 
 					if( ret )
 					{
-						if( Singleton<KtbWebSocket>.I.IsConnected() )
+						if( Singleton<ValnetixWebSocket>.I.IsConnected() )
 						{
 							Coop_Model_MatchStart model = new Coop_Model_MatchStart();
 							SendRoomPacketBroadcast( model );

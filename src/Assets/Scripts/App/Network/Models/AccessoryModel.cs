@@ -18,14 +18,17 @@ public class AccessoryModel : BaseModel
 		}
 		return list;
 	}
+
 	public static string GetImagePath(int id)
 	{
 		return string.Format("Accessory/Textures/acs_{0:D8}.png", id);
 	}
+
 	public static string GetThumbnailImagePath(int id)
 	{
 		return string.Format("Accessory/ThumbnailTextures/acs_{0:D8}.png", id);
 	}
+
 	// 装着アクセサリーの組み合わせが同じか
 	public static bool IsSame(List<AccessoryModel.Param> a, List<AccessoryModel.Param> b)
 	{
@@ -38,6 +41,7 @@ public class AccessoryModel : BaseModel
 		}
 		return true;
 	}
+
 	[Serializable]
 	public class Param
 	{
@@ -78,11 +82,14 @@ public class AccessoryModel : BaseModel
 		public int sType2;
 		public int sType3;
 		public string uaId;
+
 		public bool bHasDedicatedAccessorySkill(int skillId)
 		{
 			return skillId > 0 && dedicatedAccessories != null && dedicatedAccessories.Exists(d => d.sId1 == skillId || d.sId2 == skillId || d.sId3 == skillId);
 		}
+
 		public string GetImagePath() { return AccessoryModel.GetImagePath(accessoryId); }
+
 		public List<PassiveSkill> GetPassiveSkillList(PassiveSkill.TargetType skillTarget, int advancedJobLevel = 0)
 		{
 			var list = new List<PassiveSkill>();
@@ -91,26 +98,30 @@ public class AccessoryModel : BaseModel
 			AddPassiveSkill(list, skillTarget, advancedJobLevel, sId3, sMainGroup3, sName3, sDesc3, sType3, sNums3, sDType3, sTarget3, sAdvancedJobLevel3);
 			return list;
 		}
-		
+
 		public static void AddPassiveSkill(List<PassiveSkill> list, PassiveSkill.TargetType skillTarget, int advancedJobLevel, int id, int group, string name, string desc, int type, List<int> nums, int dType, int target, int skillLevel)
 		{
 			if (id <= 0 || type != (int)WeaponModel.SkillType.PassiveSkill) return;
 			if (target != (int)skillTarget || skillLevel > advancedJobLevel) return;
 			list.Add(new PassiveSkill(new PassiveSkill.Param(id, group, 0, name, desc, type, nums ?? new List<int>(), string.Empty, dType, target, skillLevel)));
 		}
+
 		public string GetRarityStarSpriteName(bool isLargeSize = false)
 		{
 			return isLargeSize ? string.Format("icn_raritystar_m_{0:00}", rar) : string.Format("icn_raritystar_{0:00}", rar);
 		}
+
 		public string GetStoneImagePath() { return string.Format("Accessory/Textures/stone_{0:D8}.png", nameId); }
 		public string GetStoneThumbnailImagePath() { return string.Format("Accessory/ThumbnailTextures/stone_{0:D8}.png", nameId); }
 		public string GetThumbnailImagePath() { return AccessoryModel.GetThumbnailImagePath(accessoryId); }
+
 		// 指定カード専用のスキル情報（専用でなければ null）
 		public AccessoryModel.DedicatedAccessory IsDedicatedAccessory(int cId)
 		{
 			if (dedicatedAccessories == null) return null;
 			return dedicatedAccessories.Find(d => d.cId == cId);
 		}
+
 		// 同じ効果グループのスキルを持つか
 		public bool IsPositiveCategoryOverlapped(AccessoryModel.Param other)
 		{
@@ -123,6 +134,7 @@ public class AccessoryModel : BaseModel
 			}
 			return false;
 		}
+
 		public List<int> sNums1 = new List<int>();
 		public List<int> sNums2 = new List<int>();
 		public List<int> sNums3 = new List<int>();
@@ -131,7 +143,7 @@ public class AccessoryModel : BaseModel
 		public int sTarget3;
 		public List<AccessoryModel.DedicatedAccessory> dedicatedAccessories = new List<AccessoryModel.DedicatedAccessory>();
 		public ulong UaId { get { ulong v; ulong.TryParse(uaId, out v); return v; } }
-		public int rarity { get { return rar; } }
+		public int rarity { get { return rar; } set { rar = value; } }
 	}
 
 	public class DedicatedAccessory
@@ -151,10 +163,12 @@ public class AccessoryModel : BaseModel
 		public int sType1;
 		public int sType2;
 		public int sType3;
+
 		public int cId;
 		public List<int> sNums1 = new List<int>();
 		public List<int> sNums2 = new List<int>();
 		public List<int> sNums3 = new List<int>();
+
 		public List<PassiveSkill> GetPassiveSkillList(int advancedJobLevel)
 		{
 			var list = new List<PassiveSkill>();

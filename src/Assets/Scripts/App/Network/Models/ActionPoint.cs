@@ -9,11 +9,13 @@ public class ActionPoint
 	public class RecoveryModel : BaseModel
 	{
 		public Param result = new Param();
+
 		public class SendParam
 		{
 			public int locationId;
 			public List<int> useItemIdList = new List<int>();
 		}
+
 		[Serializable]
 		public class Param
 		{

@@ -5,6 +5,12 @@ using UnityEngine;
 // エリアの会話一覧
 public class AreaTalkModel : BaseModel
 {
+	// 難易度ごとの会話一覧
+	public class TalkDataMode
+	{
+		public int mode;
+		public List<TalkData> talkDataArray = new List<TalkData>();
+	}
 	public static string URL = "ajax/area/talklist";
 
 	public Param result = new Param();
@@ -13,7 +19,7 @@ public class AreaTalkModel : BaseModel
 	public class Param
 	{
 		public string bgImg;
-		public List<AreaTalkModel.TalkData> talkDataModeArray = new List<AreaTalkModel.TalkData>();
+		public List<AreaTalkModel.TalkDataMode> talkDataModeArray = new List<AreaTalkModel.TalkDataMode>();
 	}
 
 	public class TalkData

@@ -33,10 +33,12 @@ public class CoopQuestModel : BaseModel
 		public string townMissionAccessToken;
 		public BaseModel.WcatDateTime townMissionClearExpire;
 		public BaseModel.WcatDateTime townMissionNewExpire;
+
 		public string GetCampaignIconName(int campaignIconId)
 		{
 			return (campaignIconId >= 0 && campaignIconId < campaignIconNames.Count) ? campaignIconNames[campaignIconId] : string.Empty;
 		}
+
 		public bool HasCampaignBannerList() { return campaignBannerList != null && campaignBannerList.Count > 0; }
 		public bool HasRaidBoss() { return raidBoss != null && raidBoss.locationId > 0; }
 		public bool HasRaidReward() { return raidReward != null && raidReward.reward != null && raidReward.reward.Length > 0; }
@@ -53,8 +55,10 @@ public class CoopQuestModel : BaseModel
 		public int gameType;
 		public int gt;
 		public bool HasChild { get { return childLocationIdList != null && childLocationIdList.Count > 0; } }
+
 		public int isLock;
 		public bool IsLocked { get { return isLock == 1; } }
+
 		public int locationId;
 		public string lockDescription;
 		public string message;
@@ -62,6 +66,7 @@ public class CoopQuestModel : BaseModel
 		public Dictionary<int, int> questCountMap;
 		public string stampAsset;
 		public string GetStampPath() { return string.IsNullOrEmpty(stampAsset) ? string.Empty : string.Format("TexturesDL/Coop/Stamp/{0}.png", stampAsset); }
+
 		public int GetTotalQuestNumInDifficulty(int difficulty)
 		{
 			int num;
@@ -82,6 +87,7 @@ public class CoopQuestModel : BaseModel
 		public string newsUrl;
 		public string newsUrlIcon;
 		public LocationModel.PassiveItemInfo passiveItemInfo;
+
 		public List<string> GetImageAssetPaths()
 		{
 			var paths = new List<string>();
@@ -89,8 +95,10 @@ public class CoopQuestModel : BaseModel
 			if (hasBgImg()) paths.Add(string.Format("TexturesDL/Coop/Event/{0}.png", bgImg));
 			return paths;
 		}
+
 		public static string GetNoOffsetCampaignStampPath(string name) { return string.Format("TexturesDL/Coop/CampaignStamp/NoOffset/{0}.png", name); }
 		public string GetPrefabAssetPath() { return string.Format("Coop/Event/{0}/Prefab/EventLocation.prefab", locationId); }
+
 		public string bgImg;
 		public bool hasBgImg() { return !string.IsNullOrEmpty(bgImg); }
 	}
@@ -120,11 +128,15 @@ public class CoopQuestModel : BaseModel
 		public string imgSpriteBG;
 		public string imgSubMissionDescription;
 		public string imgTitleLine;
+
 		public int alone;
 		public bool IsAlone { get { return alone == 1; } }
+
 		public bool IsNew { get { return QuestStatus == QuestModel.Param.Status.New; } }
+
 		public int talk;
 		public bool IsTalk { get { return talk == 1; } }
+
 		public int listId;
 		public List<QuestModel.Param.MonsterInfo> monsterData = new List<QuestModel.Param.MonsterInfo>();
 		public string name;
@@ -141,6 +153,7 @@ public class CoopQuestModel : BaseModel
 		public int teamExp;
 		public List<BaseModel.TipsGroup> tips = new List<BaseModel.TipsGroup>();
 		public Vector3 GetTalkImgOffset() { return new Vector3(talkImgOffsetX, talkImgOffsetY, 0f); }
+
 		public string talkImg;
 		public float talkImgOffsetX;
 		public float talkImgOffsetY;
@@ -158,6 +171,7 @@ public class CoopQuestModel : BaseModel
 			public string asset;
 			public int level;
 			public string se;
+
 			public bool CompareNotEqualTo(DestroyAct other)
 			{
 				if (other == null) return true;
@@ -189,12 +203,13 @@ public class CoopQuestModel : BaseModel
 
 	public class MonthlyBoss
 	{
-		public int[] bosses;
+		public CoopQuestModel.MonthlyBoss.BossStatus[] bosses;
 		public Item item;
 		public int locationId;
 		public float rate;
 		public class BossStatus
 		{
+			public long HP { get { return hp; } }
 			public int hp;
 			public string IconPath;
 			public int id;
@@ -203,6 +218,7 @@ public class CoopQuestModel : BaseModel
 			public Vector3 ModelOffset;
 			public Vector3 ModelRotation;
 			public Vector3 ModelScale;
+
 			public Vector3[] twoModelOffsets;
 			public Vector3 TwoModelOffset(int index)
 			{
@@ -228,8 +244,10 @@ public class CoopQuestModel : BaseModel
 	{
 		public bool HasValidImgPath { get { return !string.IsNullOrEmpty(imgPath); } }
 		public string imgPath;
+
 		public string url;
 		public string URL { get { return url; } }
+
 		public string wideImgPath;
 		public string WideImgPath { get { return string.IsNullOrEmpty(wideImgPath) ? imgPath : wideImgPath; } }
 	}

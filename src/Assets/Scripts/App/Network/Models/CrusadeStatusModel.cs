@@ -10,6 +10,7 @@ public class CrusadeStatusModel : BaseModel
 	public Rewards rewards = new Rewards();
 	public ModeRate spRegenRate = new ModeRate();
 	public UserStatus userStatus = new UserStatus();
+
 	public class BossMonster
 	{
 		public string name;
@@ -17,22 +18,33 @@ public class CrusadeStatusModel : BaseModel
 		public int hp;
 		public float maxHp;
 	}
+
 	public class ModeValue
 	{
 		public int normal;
 		public int hard;
 		public int nightmare;
 	}
+
 	public class ModeRate
 	{
 		public float normal;
 		public float hard;
 		public float nightmare;
 	}
+
 	public class Rewards
 	{
-		public List<PresentModel.Param> rewardFloorPresents = new List<PresentModel.Param>();
+		public List<FloorPresent> rewardFloorPresents = new List<FloorPresent>();
 	}
+
+	// 到達階層の報酬
+	public class FloorPresent
+	{
+		public int targetNum;
+		public List<GlobalDataManager.Item> items = new List<GlobalDataManager.Item>();
+	}
+
 	public class UserStatus
 	{
 		public int floor;

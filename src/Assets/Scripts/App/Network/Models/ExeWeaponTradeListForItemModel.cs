@@ -14,7 +14,7 @@ public class ExeWeaponTradeListForItemModel : BaseModel
 		public int wId;
 		public List<int> itemIds = new List<int>();
 		public List<int> itemNums = new List<int>();
-		
+
 		public static SendParam Create(int wId, List<WeaponModel.RequiredItem> requiredItems)
 		{
 			var p = new SendParam();

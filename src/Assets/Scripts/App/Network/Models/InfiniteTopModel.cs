@@ -34,16 +34,20 @@ public class InfiniteTopModel : BaseModel
 		public List<BaseModel.TipsGroup> dungeonHint = new List<BaseModel.TipsGroup>();
 		public List<int> dungeonItemIds = new List<int>();
 		public int enableGiveUp;
+
 		public int enableSummon;
 		public bool EnableSummon { get { return enableSummon == 1; } }
+
 		public LocationModel.EventTradeShop eventTradeShop;
 		public InfiniteTopModel.Param.ExtraAddParamsInfo extraAddParamsInfo;
 		public string helpLink;
 		public InfiniteTopModel.ButtonPosition helpLinkPosition;
 		public InfiniteTopModel.InfiniteDungeonInfo info;
 		public bool IsAllFloorClear { get { return allFloorClear == 1; } }
+
 		public int partyDecision;
 		public bool IsPartyDecision { get { return partyDecision == 1; } }
+
 		public int mode;
 		public List<int> modeList = new List<int>();
 		public List<int> monsterModelIds = new List<int>();
@@ -64,15 +68,19 @@ public class InfiniteTopModel : BaseModel
 		public string tutorialRes;
 		public string tutorialTitle;
 		public int warning;
+
 		public string bgAsset;
 		public string titleAsset;
 		public string locationAsset;
 		public string GetBGAssetPath() { return string.Format("TexturesDL/Infinite/{0}.png", bgAsset); }
+
 		public DeckModel.Param GetCurrentDeck()
 		{
 			return (currentDeckNo >= 0 && currentDeckNo < decks.Count) ? decks[currentDeckNo] : null;
 		}
+
 		public string GetLocationPath() { return string.Format("Infinite/Location/{0}.prefab", locationAsset); }
+
 		public List<StaminaInfo> staminaList = new List<StaminaInfo>();
 		public class StaminaInfo
 		{
@@ -84,23 +92,33 @@ public class InfiniteTopModel : BaseModel
 			var s = staminaList.Find(x => x.ucId == ucId);
 			return s == null ? 100 : s.stamina;
 		}
+
 		public int summonerCardId;
 		public InfiniteTopModel.TradingCardSummonCardData GetSummonerCardData()
 		{
 			return tradingCardSummonCardData.Find(x => x.cId == summonerCardId);
 		}
+
 		public string GetTitleAssetPath() { return string.Format("TexturesDL/Infinite/{0}.png", titleAsset); }
+
 		public List<int> challengeCardIds = new List<int>();
 		public bool IsChallengeCard(CardModel.Param card) { return card != null && challengeCardIds.Contains(card.cId); }
+
 		public List<string> limitUnitUcIds = new List<string>();
 		public bool IsContinasLimitUnit(string ucId) { return limitUnitUcIds.Contains(ucId); }
+
 		public bool IsDisplayGiveUp() { return enableGiveUp == 1; }
+
 		public int limitedReward;
 		public bool IsExistLimitedReward() { return limitedReward == 1; }
+
 		public bool IsMonster(int id) { return monsterModelIds.Contains(id); }
+
 		public int staminaFree;
 		public bool IsStaminaFree() { return staminaFree == 1; }
+
 		public void RemoveStaminaLess(string ucId) { staminaList.RemoveAll(x => x.ucId == ucId); }
+
 		public class ExtraAddParamsInfo
 		{
 			public InfiniteTopModel.AddParamInfo atkInfo;
@@ -115,12 +133,16 @@ public class InfiniteTopModel : BaseModel
 		public string clearRequirement;
 		public string hcText;
 		public QuestRestrict restrict;
+
 		public List<InfiniteTopModel.InfiniteBossInfo> bosses = new List<InfiniteTopModel.InfiniteBossInfo>();
 		// ボス本体（joint 指定がないもの）
 		public InfiniteTopModel.InfiniteBossInfo GetBossParent() { return bosses.Find(b => string.IsNullOrEmpty(b.joint)); }
+
 		public List<InfiniteTopModel.InfiniteBossInfo> GetBossParts() { return bosses.FindAll(b => !string.IsNullOrEmpty(b.joint)); }
+
 		public string questEffectText;
 		public string GetQuestEffectText() { return questEffectText ?? string.Empty; }
+
 		public string sectionTitle;
 		public string GetSectionTitle() { return sectionTitle ?? string.Empty; }
 	}
@@ -144,6 +166,7 @@ public class InfiniteTopModel : BaseModel
 		public int maskInvalid;
 		public int resultEffect;
 		public float startPosY;
+
 		public string buttonImage;
 		public string GetButtonImagePath() { return string.Format("TexturesDL/Infinite/{0}.png", buttonImage); }
 	}
@@ -153,9 +176,11 @@ public class InfiniteTopModel : BaseModel
 		public string joint;
 		public int monsterId;
 		public string GetAnimationPath() { return string.Format("Monster/Animations/mon_{0:D8}.controller", modelId); }
+
 		public int modelId;
 		public int size;
 		public string GetModelPath() { return string.Format("Monster/Models/mon_{0:D8}.prefab", modelId); }
+
 		public int GetSize() { return size; }
 		public int GetSize(int id) { return id == monsterId ? size : 0; }
 	}
@@ -167,6 +192,7 @@ public class InfiniteTopModel : BaseModel
 		public int level;
 		public string restrictText;
 		public string sectionTitle;
+
 		public string questEffectText;
 		public string GetQuestEffectText() { return questEffectText ?? string.Empty; }
 	}
@@ -174,13 +200,13 @@ public class InfiniteTopModel : BaseModel
 	public class InfiniteFloorRewardInfo
 	{
 		public int current;
-		public List<PresentModel.Param> firstRewards = new List<PresentModel.Param>();
+		public List<InfiniteTopModel.InfiniteFloorRewardItemInfo> firstRewards = new List<InfiniteTopModel.InfiniteFloorRewardItemInfo>();
 		public int getFirstReward;
 		public int level;
 		public string sectionTitle;
 	}
 
-	public class InfiniteFloorRewardItemInfo
+	public class InfiniteFloorRewardItemInfo : PresentModel.Param
 	{
 		public int num;
 		public int Num { get { return num; } }
@@ -200,10 +226,12 @@ public class InfiniteTopModel : BaseModel
 		public string itemSprite;
 		public string itemStoryColor;
 		public List<InfiniteTopModel.InfinitePassedTalkScriptInfo> talkScripts = new List<InfiniteTopModel.InfinitePassedTalkScriptInfo>();
+
 		public string buttonImage;
 		public string itemAtlas;
 		public string location;
 		public string GetButtonImagePath() { return string.Format("TexturesDL/Infinite/{0}.png", buttonImage); }
+
 		public string GetItemAtlasPath() { return string.Format("Infinite/Atlas/{0}.prefab", itemAtlas); }
 		public string GetLocationPath() { return string.Format("Infinite/Location/{0}.prefab", location); }
 	}

@@ -33,31 +33,44 @@ public class LocationModel : BaseModel
 		public string iconName;
 		public string IconName { get { return iconName; } }
 		public float iconScale;
+
 		public int isAreaChange;
 		public bool IsAreaChange { get { return isAreaChange == 1; } }
+
 		public int isBidGame;
 		public bool IsBidGame { get { return isBidGame == 1; } }
+
 		public int isBoardQuest;
 		public bool IsBoardQuest { get { return isBoardQuest == 1; } }
+
 		public int isChallengeDungeon;
 		public bool IsChallengeDungeon { get { return isChallengeDungeon == 1; } }
+
 		public int isChangeScene;
 		public bool IsChangeScene { get { return isChangeScene == 1; } }
+
 		public int isEventTower;
 		public bool IsEventTower { get { return isEventTower == 1; } }
-		
+
 		public bool isLock;
+
 		public int isModeChange;
 		public bool IsModeChange { get { return isModeChange == 1; } }
+
 		public int isNeedChangeTitleBG;
 		public bool IsNeedChangeTitleBG { get { return isNeedChangeTitleBG == 1; } }
+
 		public bool IsNeedModeOpenMsg { get { return hasModeOpenMsgFlg == 1; } }
+
 		public int isSummonBattle;
 		public bool IsSummonBattle { get { return isSummonBattle == 1; } }
+
 		public int isUseEventBoardTicket;
 		public bool IsUseEventBoardTicket { get { return isUseEventBoardTicket == 1; } }
+
 		public int isWeaponEnhance;
 		public bool IsWeaponEnhance { get { return isWeaponEnhance == 1; } }
+
 		public LocationModel.Param.LocationDialogParam locationDialogParam;
 		public LocationModel.Param.LocationEffectType locationEffectType;
 		public int locationId;
@@ -71,9 +84,11 @@ public class LocationModel : BaseModel
 		public NewsUrlIconPosition newsUrlIconPosition;
 		public string notTouchableMsg;
 		public LocationModel.PassiveItemInfo passiveItemInfo;
+
 		public float x;
 		public float y;
 		public Vector3 Pos { get { return new Vector3(x, y, 0f); } }
+
 		public int prevLocationId;
 		public string questListTitleBG;
 		public string questListTitleColor;
@@ -88,15 +103,19 @@ public class LocationModel : BaseModel
 		public AreaModel.Param.Difficulty warpMode;
 		public List<LocationModel.WeaponEnhanceGroupParam> weaponEnhanceGroup = new List<LocationModel.WeaponEnhanceGroupParam>();
 		public WebviewButton webviewButton;
+
 		public string bgImg;
 		public string GetImageAssetPath() { return GetLocationImageAssetPath(bgImg); }
+
 		public string designAtlas;
 		public bool IsExistDesignAtlas { get { return !string.IsNullOrEmpty(designAtlas); } }
 		public string GetLocationDesignAtlasPath() { return string.Format("Location/Atlas/{0}.prefab", designAtlas); }
+
 		public static string GetLocationImageAssetPath(string name) { return string.Format("TexturesDL/Location/{0}.png", name); }
 		public static string GetLocationPrefabAssetPath(string name) { return string.Format("Location/Prefab/{0}.prefab", name); }
 		public Vector3 GetNewPosition() { return new Vector3(newPosX, newPosY, 0f); }
 		public static string GetNewsIconImagePath(string name) { return string.Format("TexturesDL/News/Icon/{0}.png", name); }
+
 		public List<string> GetPassiveItemUIPath()
 		{
 			var paths = new List<string>();
@@ -105,22 +124,29 @@ public class LocationModel : BaseModel
 			paths.Add(passiveItemInfo.ListItemAssetPath);
 			return paths;
 		}
+
 		public string GetPrefabAssetPath() { return GetLocationPrefabAssetPath(iconName); }
+
 		public string questListBg;
 		public string GetQuestListBgImagePath() { return string.Format("TexturesDL/Location/QuestList/{0}.png", questListBg); }
+
 		public string separatorAtlas;
 		public string separatorPrefab;
 		public string GetSeparatorImageAtlasPath() { return string.Format("Location/Atlas/{0}.prefab", separatorAtlas); }
+
 		public string GetSeparatorPrefabPath() { return string.Format("Location/Prefab/{0}.prefab", separatorPrefab); }
+
 		public string talkItemAtlas;
 		public string talkItemSprite;
 		public string talkItemLabelColor;
 		public string talkItemStoryColor;
 		public string GetTalkItemImageAtlasPath() { return string.Format("Location/Atlas/{0}.prefab", talkItemAtlas); }
+
 		public Color? GetTalkItemLabelColor() { return ParseColor(talkItemLabelColor); }
 		public string GetTalkItemSpriteName() { return talkItemSprite; }
+
 		public Color? GetTalkItemStoryColor() { return ParseColor(talkItemStoryColor); }
-		
+
 		// "#RRGGBB" 形式の色（未指定なら null）
 		private static Color? ParseColor(string html)
 		{
@@ -128,20 +154,30 @@ public class LocationModel : BaseModel
 			if (string.IsNullOrEmpty(html) || !ColorUtility.TryParseHtmlString(html, out c)) return null;
 			return c;
 		}
+
 		public float newPosX;
 		public float newPosY;
 		public bool HasNewPos() { return newPosX != 0f || newPosY != 0f; }
+
 		public int eventBgImage;
 		public bool IsEventBgImage() { return eventBgImage == 1; }
+
 		public int coopFlag;
 		public bool IsHasCoopFlag() { return coopFlag == 1; }
+
 		public bool IsLocationDialog() { return locationDialogParam != null && locationDialogParam.IsValid(); }
+
 		public int notTouchable;
 		public bool IsNotTouchable() { return notTouchable == 1; }
+
 		public int secret;
 		public bool IsSecret() { return secret == 1; }
+
 		public int hideName;
 		public bool IsShowName() { return hideName == 0; }
+
+		// ロケーションに入る前に演出を出すか
+		public bool HasEffectBeforeOnLocation { get { return locationEffectType != LocationEffectType.None; } }
 		public enum Status
 		{
 			COUNT_TOTAL,
@@ -169,11 +205,21 @@ public class LocationModel : BaseModel
 			public class BaseInfo
 			{
 				public string AssetName;
+
 				public Dictionary<string, int> values = new Dictionary<string, int>();
 				public int GetInt(string key, int defaultValue)
 				{
 					int v;
 					return (values != null && values.TryGetValue(key, out v)) ? v : defaultValue;
+				}
+
+				public Dictionary<string, string> strings = new Dictionary<string, string>();
+				public string touchOpenAsset;
+				public string TouchOpenAssetName { get { return touchOpenAsset; } }
+				public string GetString(string key, string defaultValue)
+				{
+					string v;
+					return (strings != null && strings.TryGetValue(key, out v)) ? v : defaultValue;
 				}
 			}
 		}
@@ -224,6 +270,7 @@ public class LocationModel : BaseModel
 		public int actionPoint;
 		public string description;
 		public int maxActionPoint;
+
 		// 回復時間から現在の行動ポイントを求める
 		public int NowActionPoint
 		{
@@ -236,10 +283,12 @@ public class LocationModel : BaseModel
 				return Math.Min(maxActionPoint, actionPoint + Math.Max(0, recovered));
 			}
 		}
-		public List<ItemModel.Param> recoveryItemList = new List<ItemModel.Param>();
+
+		public List<ActionPoint.RecoveryItemModel> recoveryItemList = new List<ActionPoint.RecoveryItemModel>();
 		public int recoveryTime;
 		public BaseModel.WcatDateTime refreshedActionAt;
 		public string title;
+
 		public void Reset(LocationModel.ActionPointParam other)
 		{
 			if (other == null) return;
@@ -265,6 +314,7 @@ public class LocationModel : BaseModel
 		public string buttonAsset;
 		public string listItemAsset;
 		public string ButtonAssetPath { get { return string.Format("PassiveItem/Prefab/{0}.prefab", buttonAsset); } }
+
 		public int id;
 		public List<LocationModel.PassiveItemModel> itemList = new List<LocationModel.PassiveItemModel>();
 		public string ListItemAssetPath { get { return string.Format("PassiveItem/Prefab/{0}.prefab", listItemAsset); } }
@@ -284,6 +334,7 @@ public class LocationModel : BaseModel
 		public string name;
 		public string text;
 		public bool IsAcquired() { return acquired > 0; }
+
 		public int selected;
 		public bool IsSelected() { return selected == 1; }
 	}
@@ -292,6 +343,7 @@ public class LocationModel : BaseModel
 	{
 		public string enterButton;
 		public int groupId;
+
 		public float x;
 		public float y;
 		public Vector2 Pos { get { return new Vector2(x, y); } }
@@ -308,8 +360,10 @@ public class LocationModel : BaseModel
 		public int score;
 		public string unit;
 		public bool IsDisplayAsNewsLink() { return displayType == 1; }
+
 		public List<int> displayModes = new List<int>();
 		public bool IsDisplayMode(int difficulty) { return displayModes.Count == 0 || displayModes.Contains(difficulty); }
+
 		public class NextCompensation
 		{
 			public int id;
@@ -338,6 +392,7 @@ public class LocationModel : BaseModel
 		public string nextComment;
 		public float progress;
 		public string rankName;
+
 		public string asset;
 		public string GetAssetPath() { return string.Format("TexturesDL/ShareHouse/Rank/{0}.png", asset); }
 	}

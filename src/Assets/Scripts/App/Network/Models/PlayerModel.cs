@@ -24,11 +24,13 @@ public class PlayerModel : BaseModel
 			}
 		}
 	}
+
 	public static void RefreshDecks(PlayerModel.Param player, List<DeckModel.Param> decks)
 	{
 		if (decks == null) return;
 		foreach (var deck in decks) RefreshDeck(player, deck);
 	}
+
 	public Param result = new Param();
 
 	[Serializable]
@@ -38,10 +40,12 @@ public class PlayerModel : BaseModel
 		public AdvancedJobItemModel.Param advancedJobItemInfo;
 		public UserStatusModel.BadgeParam badgeStatus;
 		public List<CrusadeCardModel> crusadeCards = new List<CrusadeCardModel>();
+
 		public DeckModel.Param CurrentDeck
 		{
 			get { return (status != null && status.deckNo >= 0 && status.deckNo < decks.Count) ? decks[status.deckNo] : null; }
 		}
+
 		public ExploreModel.Param currentExplore;
 		public List<DeckModel.Param> decks = new List<DeckModel.Param>();
 		public UserStatusModel.GuildAddParam guildAddParam;
@@ -50,8 +54,9 @@ public class PlayerModel : BaseModel
 		public bool IsEnableCardTrade;
 		public bool IsEnableWeaponSkill;
 		public bool IsEnableWeaponTrade;
+
 		public event Action<PlayerModel.Param> OnStockItemUpdated;
-		
+
 		// 所持アイテム（更新時に通知する）
 		private List<ItemModel.Param> m_StockItems = new List<ItemModel.Param>();
 		public List<ItemModel.Param> stockItems
@@ -63,6 +68,7 @@ public class PlayerModel : BaseModel
 				if (OnStockItemUpdated != null) OnStockItemUpdated(this);
 			}
 		}
+
 		public UserStatusModel.Param status;
 		public List<AccessoryModel.Param> stockAccessories = new List<AccessoryModel.Param>();
 		public List<CardModel.Param> stockCards = new List<CardModel.Param>();
@@ -72,17 +78,20 @@ public class PlayerModel : BaseModel
 		public List<WeaponModel.Param> storageWeapons = new List<WeaponModel.Param>();
 		public TownModel.Param town;
 		public int WeaponWarehouseOpenLevel;
+
 		public List<UnitModel.Param> heroUnits = new List<UnitModel.Param>();
 		// 主人公ユニット（1:主人公 2:ヒロイン）
 		public UnitModel.Param GetHeroUnit(int heroNo)
 		{
 			return (heroNo >= 1 && heroNo <= heroUnits.Count) ? heroUnits[heroNo - 1] : null;
 		}
+
 		public int GetStockItemNum(int iId)
 		{
 			var item = stockItems.Find(i => i.iId == iId);
 			return item == null ? 0 : item.num;
 		}
+
 		public int GetWeaponTicketNum()
 		{
 			int num = 0;
@@ -92,10 +101,12 @@ public class PlayerModel : BaseModel
 			}
 			return num;
 		}
+
 		public bool HasBuildTimeShortenTicket()
 		{
 			return stockItems.Exists(i => i.itemType == (int)ItemModel.Param.ItemType.TownBuildTicket && i.num > 0);
 		}
+
 		public bool IsCurrentCostOver()
 		{
 			var deck = CurrentDeck;
@@ -107,26 +118,32 @@ public class PlayerModel : BaseModel
 			}
 			return cost > status.maxCost;
 		}
+
 		public void RefreshDecks() { PlayerModel.RefreshDecks(this, decks); }
+
 		public void RefreshStockCards(List<CardModel.Param> cards)
 		{
 			SetStockCards(cards);
 			RefreshDecks();
 		}
+
 		public void SetAdvancedJobItem(AdvancedJobItemModel.Param info)
 		{
 			if (info != null) advancedJobItemInfo = info;
 		}
+
 		public void SetDecks(List<DeckModel.Param> newDecks)
 		{
 			if (newDecks == null) return;
 			decks = newDecks;
 		}
+
 		public void SetStockCards(List<CardModel.Param> cards)
 		{
 			if (cards == null) return;
 			stockCards = cards;
 		}
+
 		public void UpdateCard(CardModel.Param card)
 		{
 			if (card == null) return;
@@ -134,6 +151,7 @@ public class PlayerModel : BaseModel
 			if (index >= 0) stockCards[index] = card; else stockCards.Add(card);
 			RefreshDecks();
 		}
+
 		// 1ユニットの装備情報を所持品から補完する
 		public void UpdateDeckUnitEquipmentInfo(UnitModel.Param unit)
 		{
@@ -142,11 +160,13 @@ public class PlayerModel : BaseModel
 			deck.units.Add(unit);
 			PlayerModel.RefreshDeck(this, deck);
 		}
+
 		public void UpdateDeckUnitInfo(List<DeckModel.Param> newDecks)
 		{
 			SetDecks(newDecks);
 			RefreshDecks();
 		}
+
 		public void UpdateWeapon(WeaponModel.Param weapon)
 		{
 			if (weapon == null) return;

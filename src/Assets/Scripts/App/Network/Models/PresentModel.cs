@@ -13,6 +13,7 @@ public class PresentModel : BaseModel
 		for (int i = 0; i < types.Length; i++) values[i] = ((int)types[i]).ToString();
 		return string.Join(",", values);
 	}
+
 	// プレゼントボックスで絞り込みできる種類
 	public static PresentModel.Param.TypeIndex[] GetAllFilters()
 	{
@@ -25,6 +26,7 @@ public class PresentModel : BaseModel
 			PresentModel.Param.TypeIndex.TradingCard,
 		};
 	}
+
 	public static PresentModel.Param.TypeIndex[] StringToFilterTypes(string str)
 	{
 		var list = new List<PresentModel.Param.TypeIndex>();
@@ -36,6 +38,7 @@ public class PresentModel : BaseModel
 		}
 		return list.ToArray();
 	}
+
 	[Serializable]
 	public class Param
 	{
@@ -44,14 +47,17 @@ public class PresentModel : BaseModel
 		public string buildingModelId;
 		public int cId;
 		public string comment;
+
 		public int elem;
 		public int Element { get { return elem; } }
+
 		public string exboardModelId;
 		public string expire;
 		public int fId;
 		public string id;
 		public int iId;
 		public string name;
+
 		public string val = "0";
 		// 個数（num が無ければ val から。アイテムは "id,個数" 形式）
 		public int Num
@@ -65,21 +71,29 @@ public class PresentModel : BaseModel
 				return int.TryParse(s, out n) ? n : 1;
 			}
 		}
+
 		public int num;
+
 		public PresentModel.Param.TypeIndex PresentType
 		{
 			get { return (PresentModel.Param.TypeIndex)type; }
 			set { type = (int)value; }
 		}
+
 		public int rar;
 		public int Rarity { get { return rar; } }
+
 		public int setId;
 		public int sId;
+
 		public string stampImg;
 		public string StampImg { get { return stampImg; } }
+
 		public int type;
+
 		public int weaponClass;
 		public int WeaponClass { get { return weaponClass; } }
+
 		public int wId;
 		// プレゼントの種類
 		public enum TypeIndex

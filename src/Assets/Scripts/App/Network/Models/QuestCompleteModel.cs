@@ -66,6 +66,7 @@ public class QuestCompleteModel : BaseModel
 		public UserStatusInfo userStatus;
 		public List<WeaponModel.Param> weapons = new List<WeaponModel.Param>();
 		public bool IsBackToEventList() { return backToEventList == 1; }
+
 		public int boostMoney;
 		public int boostSoul;
 		public int boostEventMoney;
@@ -73,11 +74,13 @@ public class QuestCompleteModel : BaseModel
 		public int boostCampaign;
 		public int backToEventList;
 		public bool IsBoosted() { return IsBoostedMoney() || IsBoostedSoul() || IsBoostedEventMoney(); }
+
 		public bool IsBoostedEventMoney() { return boostEventMoney == 1; }
 		public bool IsBoostedMoney() { return boostMoney == 1; }
 		public bool IsBoostedSoul() { return boostSoul == 1; }
 		public bool IsCampaignBoosted() { return boostCampaign == 1; }
 		public bool IsItemBoosted() { return boostItem == 1; }
+
 		public class StaminaLessInfo
 		{
 			public string ucId;
@@ -109,7 +112,8 @@ public class QuestCompleteModel : BaseModel
 			{
 				public List<AccessoryModel.Param> drops = new List<AccessoryModel.Param>();
 				public Texts texts;
-				public UserRandomDropAccessory userRandomDropAccessory;
+				public AccessoryModel.Param userRandomDropAccessory;
+
 				public string baseImage;
 				public string GetBaseImagePath() { return string.Format("Event/RandomAccessory/Textures/{0}.png", baseImage); }
 
@@ -119,11 +123,6 @@ public class QuestCompleteModel : BaseModel
 					public Drops drops;
 					public PossessionStatus possessionStatus;
 					public string recovery;
-				}
-
-				public class UserRandomDropAccessory
-				{
-					public int accessoryId;
 				}
 
 				public class Confirm
@@ -199,10 +198,14 @@ public class QuestCompleteModel : BaseModel
 		public string rankName;
 		public string rankUpLogoName;
 		public QuestCompleteModel.RewardInfo rewards;
+
 		public class Ticket
 		{
 			public int id;
 			public int getNum;
+			public string name;
+			public string img;
+			public string message;
 		}
 	}
 
@@ -216,9 +219,15 @@ public class QuestCompleteModel : BaseModel
 				public string name;
 				public PresentModel.Param.TypeIndex PresentType { get { return (PresentModel.Param.TypeIndex)rewardType; } }
 				public int rewardId;
-				public static int rewardNum;
+				public int rewardNum;
 				public int rewardRarity;
-				public QuestCompleteModel.RewardTypeIndex RewardType { get { return (QuestCompleteModel.RewardTypeIndex)rewardType; } }
+
+				public QuestCompleteModel.RewardTypeIndex RewardType
+				{
+					get { return (QuestCompleteModel.RewardTypeIndex)rewardType; }
+					set { rewardType = (int)value; }
+				}
+
 				public int rewardType;
 			}
 		}
@@ -230,6 +239,7 @@ public class QuestCompleteModel : BaseModel
 		public QuestCompleteModel.UserCard.LoveInfo before;
 		public List<string> loveInfos = new List<string>();
 		public bool lvMaxUnlocked;
+
 		public class LoveInfo
 		{
 			public float love;
@@ -241,6 +251,7 @@ public class QuestCompleteModel : BaseModel
 	public class ResultAdvancedJobItem
 	{
 		public string dialogText;
+
 		public AdvancedJobItemModel.Item getItem;
 		public AdvancedJobItemModel.Item exceedItem;
 		public AdvancedJobItemModel.Item current;
@@ -322,6 +333,7 @@ public class QuestCompleteModel : BaseModel
 		public int showNextReward;
 		public string theme;
 		public string unit;
+
 		public class ScoreInfo
 		{
 			public int isEnd;
@@ -347,8 +359,10 @@ public class QuestCompleteModel : BaseModel
 		public QuestCompleteModel.ShareHouseCharaInfo.HeartInfo beforeInfo;
 		public int gainedHeart;
 		public string name;
+
 		public int charaId;
 		public string GetIconPath() { return string.Format("TexturesDL/ShareHouse/Chara/icon_{0}.png", charaId); }
+
 		public class HeartInfo
 		{
 			public int heartLevel;
@@ -365,13 +379,16 @@ public class QuestCompleteModel : BaseModel
 	{
 		public float dailyBonusRate;
 		public string icon;
+
 		public int friendData;
 		public int playEvent;
 		public bool IsFriendData { get { return friendData == 1; } }
+
 		public bool IsPlayEvent { get { return playEvent == 1; } }
 		public int money;
 		public QuestCompleteModel.ShareHouseCharaInfo shareHouseCharacters;
 		public int statusValue;
+
 		public string addJobLogo;
 		public bool IsAddJob { get { return !string.IsNullOrEmpty(addJobLogo); } }
 		// 追加された職のロゴ（なければ null）
@@ -391,6 +408,7 @@ public class QuestCompleteModel : BaseModel
 		public RaidBossInfo raidBossInfo;
 		public string theme;
 		public string unit;
+
 		public class PointRate
 		{
 			public float rate;
@@ -405,6 +423,7 @@ public class QuestCompleteModel : BaseModel
 			public string ImgPath { get { return string.Format("TexturesDL/Raid/Boss/{0}.png", icon); } }
 			public int level;
 			public string maxHp;
+
 			public string icon;
 		}
 		public class Point
@@ -417,6 +436,7 @@ public class QuestCompleteModel : BaseModel
 		public class RaidBossInfo
 		{
 			public int damage;
+
 			public List<string> GetIconPaths()
 			{
 				var paths = new List<string>();
@@ -566,6 +586,7 @@ public class QuestCompleteModel : BaseModel
 	{
 		public int id;
 		public QuestCompleteModel.ResultDesignParam.DesignInfo info;
+
 		public class DesignInfo
 		{
 			public int effectId;
@@ -579,6 +600,7 @@ public class QuestCompleteModel : BaseModel
 		public List<string> messageList = new List<string>();
 		public string rankName;
 		public string title;
+
 		public string image;
 		public string GetImagePath() { return string.Format("TexturesDL/Event/Rank/{0}.png", image); }
 	}

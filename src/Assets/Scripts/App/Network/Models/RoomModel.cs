@@ -93,8 +93,10 @@ public class RoomModel : BaseModel
 	{
 		public RoomModel.CampaignMessageData campaignMessageData;
 		public CoopQuestInfo coopQuestInfo;
+
 		public int gameType;
 		public CoopManager.GameType GameType { get { return (CoopManager.GameType)gameType; } }
+
 		public bool IsEnableSuspendResume;
 		public bool isUseMessagePack;
 		public LocationModel.Param locationInfo;
@@ -125,6 +127,7 @@ public class RoomModel : BaseModel
 		public RoomModel.SlotInfo.CardGroupEffect crdGrpEffct;
 		public RoomModel.SlotInfo.Status status;
 		public RoomModel.UserInfo userInfo;
+
 		public class CardGroupEffect
 		{
 			public int effectId;
@@ -150,8 +153,10 @@ public class RoomModel : BaseModel
 		public string id;
 		public string inviteLink;
 		public bool isEvent;
+
 		public int openRandom;
 		public bool IsOpendRandom { get { return openRandom == 1; } }
+
 		public bool isQuestSync;
 		public string message;
 		public string notice;
@@ -193,6 +198,7 @@ public class RoomModel : BaseModel
 		public int userId;
 		public WeaponModel.Param weapon;
 		public WeaponModel.Param[] weapons;
+
 		public List<AccessoryModel.Param> GetAccessories(string[] uaIds)
 		{
 			var ret = new List<AccessoryModel.Param>();
@@ -200,6 +206,7 @@ public class RoomModel : BaseModel
 			foreach (var a in accessories) if (Array.IndexOf(uaIds, a.uaId) >= 0) ret.Add(a);
 			return ret;
 		}
+
 		public CardModel.Param GetCard(string ucId)
 		{
 			if (cards != null)
@@ -208,11 +215,13 @@ public class RoomModel : BaseModel
 			}
 			return card;
 		}
+
 		// 4人協力では equipment の装着アクセサリー
 		public List<AccessoryModel.Param> GetCoop4Accessories()
 		{
 			return equipment == null ? new List<AccessoryModel.Param>() : GetAccessories(equipment.CreateUaIdArray());
 		}
+
 		public ExBoardModel.Param GetExBoard(string ufId)
 		{
 			if (fragments != null)
@@ -221,6 +230,7 @@ public class RoomModel : BaseModel
 			}
 			return null;
 		}
+
 		public WeaponModel.Param GetWeapon(string uwId, Refer.WeaponType weaponType)
 		{
 			if (weapons != null)
@@ -249,6 +259,7 @@ public class RoomModel : BaseModel
 		public string eid;
 		public string ucid;
 		public string uwid;
+
 		public string uaid;
 		public string uaid2;
 		public string uaid3;

@@ -9,6 +9,7 @@ public class RouletteModel : BaseModel
 	{
 		return string.Format("Roulette/Models/reward_{0}_{1}.prefab", reward.rewardType, reward.rewardId);
 	}
+
 	public static string GetRouletteBackModelPath(int id) { return string.Format("Roulette/Models/roulette_back_{0}.prefab", id); }
 	public static string GetRouletteModelPath(int id) { return string.Format("Roulette/Models/roulette_{0}.prefab", id); }
 	[Serializable]

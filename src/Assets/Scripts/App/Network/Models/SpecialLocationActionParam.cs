@@ -9,6 +9,7 @@ public class SpecialLocationActionParam
 	public int locationId;
 	public Vector3 otherLocationEffectPosition;
 	public string prevLocationIconName;
+
 	// 対象ロケーションの位置に演出を出す
 	public GameObject DoEffect(GameObject owner, GameObject effectPrefab)
 	{
@@ -18,15 +19,19 @@ public class SpecialLocationActionParam
 		effect.transform.localPosition = otherLocationEffectPosition;
 		return effect;
 	}
+
 	public string actPrefab;
 	public string actSeName;
 	public string locationIconName;
 	public float iconChangeWaitTime;
 	public string GetActPrefabPath() { return string.Format("Area/Effect/{0}.prefab", actPrefab); }
+
 	public float GetIconChangeWaitTime() { return iconChangeWaitTime; }
+
 	public string GetLocationIconPath(int areaId, string areaFolderSuffix)
 	{
 		return string.Format("Area/{0}{1}/Location/{2}.png", areaId, areaFolderSuffix, locationIconName);
 	}
+
 	public string GetSePath() { return string.Format("Sound/SE/{0}.ogg", actSeName); }
 }

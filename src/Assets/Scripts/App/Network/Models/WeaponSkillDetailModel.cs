@@ -6,7 +6,9 @@ using UnityEngine;
 public class WeaponSkillDetailModel : BaseModel
 {
 	public static string URL = "ajax/weapon/skilldetail";
+
 	public Param result = new Param();
+
 	[Serializable]
 	public class Param
 	{

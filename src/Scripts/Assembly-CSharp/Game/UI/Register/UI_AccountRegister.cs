@@ -246,26 +246,26 @@ public class UI_AccountRegister : MonoBehaviour
 		Singleton<NetworkManager>.I.Request<RegistCreateWcatAccountSendParam, RegistCreateWcatAccountModel>(RegistCreateWcatAccountModel.URL, sendParam, (ret)=> {
 			switch(ret.Error)
 			{
-			case Network.Error.ERR_REGISTER_EMPTY_EMAIL:
-			case Network.Error.ERR_REGISTER_TOO_LONG_EMAIL:
-			case Network.Error.ERR_REGISTER_EMPTY_PASSWORD:
-			case Network.Error.ERR_REGISTER_EMPTY_PASSWORDCONFIRM:
-			case Network.Error.ERR_REGISTER_TOO_SHORT_PASSWORD:
-			case Network.Error.ERR_REGISTER_TOO_SHORT_PASSWORD_CONFIRM:
-			case Network.Error.ERR_REGISTER_DIFFERENT_PASSWORD_CONFIRM_PASSWORD:
-			case Network.Error.ERR_REGISTER_ADVANCED_PASSWORD_VULNERABLE_PASSWORD:
-			case Network.Error.ERR_REGISTER_NOT_SELECTED_SECRET_QUESTION_TYPE:
-			case Network.Error.ERR_REGISTER_NOT_INPUT_SECRET_QUESTION_ANSWER:
-			case Network.Error.ERR_REGISTER_TOO_LONG_SECRET_QUESTION_ANSWER:
-			case Network.Error.ERR_REGISTER_ALREADY_REGISTERED_EMAIL:
-			case Network.Error.ERR_REGISTER_INCLUDE_MULTIBYTE_CHARACTER:
-			case Network.Error.ERR_REGISTER_GOOGLE_VALIDATION_FALSE:
-			case Network.Error.ERR_REGISTER_GOOGLE_STATUS_BANNED:
-			case Network.Error.ERR_REGISTER_GOOGLE_INVALID_PASSWORD:
-			case Network.Error.ERR_WCAT_ACCOUNT_NOT_INPUT_EMAIL:
-			case Network.Error.ERR_WCAT_ACCOUNT_NOT_INPUT_PASSWORD:
-			case Network.Error.ERR_WCAT_ACCOUNT_LOGIN_DIFFERENT_EMAIL_OR_PASSWORD:
-			case Network.Error.ERR_WCAT_ACCOUNT_INPUT_ILLEGAL_EMAIL:
+			case App.Network.Error.ERR_REGISTER_EMPTY_EMAIL:
+			case App.Network.Error.ERR_REGISTER_TOO_LONG_EMAIL:
+			case App.Network.Error.ERR_REGISTER_EMPTY_PASSWORD:
+			case App.Network.Error.ERR_REGISTER_EMPTY_PASSWORDCONFIRM:
+			case App.Network.Error.ERR_REGISTER_TOO_SHORT_PASSWORD:
+			case App.Network.Error.ERR_REGISTER_TOO_SHORT_PASSWORD_CONFIRM:
+			case App.Network.Error.ERR_REGISTER_DIFFERENT_PASSWORD_CONFIRM_PASSWORD:
+			case App.Network.Error.ERR_REGISTER_ADVANCED_PASSWORD_VULNERABLE_PASSWORD:
+			case App.Network.Error.ERR_REGISTER_NOT_SELECTED_SECRET_QUESTION_TYPE:
+			case App.Network.Error.ERR_REGISTER_NOT_INPUT_SECRET_QUESTION_ANSWER:
+			case App.Network.Error.ERR_REGISTER_TOO_LONG_SECRET_QUESTION_ANSWER:
+			case App.Network.Error.ERR_REGISTER_ALREADY_REGISTERED_EMAIL:
+			case App.Network.Error.ERR_REGISTER_INCLUDE_MULTIBYTE_CHARACTER:
+			case App.Network.Error.ERR_REGISTER_GOOGLE_VALIDATION_FALSE:
+			case App.Network.Error.ERR_REGISTER_GOOGLE_STATUS_BANNED:
+			case App.Network.Error.ERR_REGISTER_GOOGLE_INVALID_PASSWORD:
+			case App.Network.Error.ERR_WCAT_ACCOUNT_NOT_INPUT_EMAIL:
+			case App.Network.Error.ERR_WCAT_ACCOUNT_NOT_INPUT_PASSWORD:
+			case App.Network.Error.ERR_WCAT_ACCOUNT_LOGIN_DIFFERENT_EMAIL_OR_PASSWORD:
+			case App.Network.Error.ERR_WCAT_ACCOUNT_INPUT_ILLEGAL_EMAIL:
 				{
 					Singleton<UIManager>.I.CommonUI.OpenDialog(Dialog.Type.OK, ret.Error, (sel)=> {
 						Singleton<UIManager>.I.CommonUI.FrontalCollider = false;
@@ -273,7 +273,7 @@ public class UI_AccountRegister : MonoBehaviour
 				}
 				break;
 
-			case Network.Error.None:
+			case App.Network.Error.None:
 				{
 					Singleton<GlobalDataManager>.I.m_Player.info = ret.result;
 
@@ -330,26 +330,26 @@ public class UI_AccountRegister : MonoBehaviour
 		Singleton<NetworkManager>.I.Request<RegistCreateGoogleAccountSendParam, RegistCreateWcatAccountModel>(RegistCreateGoogleAccountModel.URL, sendParam, (ret)=> {
 			switch(ret.Error)
 			{
-			case Network.Error.ERR_REGISTER_EMPTY_EMAIL:
-			case Network.Error.ERR_REGISTER_TOO_LONG_EMAIL:
-			case Network.Error.ERR_REGISTER_EMPTY_PASSWORD:
-			case Network.Error.ERR_REGISTER_EMPTY_PASSWORDCONFIRM:
-			case Network.Error.ERR_REGISTER_TOO_SHORT_PASSWORD:
-			case Network.Error.ERR_REGISTER_TOO_SHORT_PASSWORD_CONFIRM:
-			case Network.Error.ERR_REGISTER_DIFFERENT_PASSWORD_CONFIRM_PASSWORD:
-			case Network.Error.ERR_REGISTER_ADVANCED_PASSWORD_VULNERABLE_PASSWORD:
-			case Network.Error.ERR_REGISTER_NOT_SELECTED_SECRET_QUESTION_TYPE:
-			case Network.Error.ERR_REGISTER_NOT_INPUT_SECRET_QUESTION_ANSWER:
-			case Network.Error.ERR_REGISTER_TOO_LONG_SECRET_QUESTION_ANSWER:
-			case Network.Error.ERR_REGISTER_ALREADY_REGISTERED_EMAIL:
-			case Network.Error.ERR_REGISTER_INCLUDE_MULTIBYTE_CHARACTER:
-			case Network.Error.ERR_REGISTER_GOOGLE_VALIDATION_FALSE:
-			case Network.Error.ERR_REGISTER_GOOGLE_STATUS_BANNED:
-			case Network.Error.ERR_REGISTER_GOOGLE_INVALID_PASSWORD:
-			case Network.Error.ERR_WCAT_ACCOUNT_NOT_INPUT_EMAIL:
-			case Network.Error.ERR_WCAT_ACCOUNT_NOT_INPUT_PASSWORD:
-			case Network.Error.ERR_WCAT_ACCOUNT_LOGIN_DIFFERENT_EMAIL_OR_PASSWORD:
-			case Network.Error.ERR_WCAT_ACCOUNT_INPUT_ILLEGAL_EMAIL:
+			case App.Network.Error.ERR_REGISTER_EMPTY_EMAIL:
+			case App.Network.Error.ERR_REGISTER_TOO_LONG_EMAIL:
+			case App.Network.Error.ERR_REGISTER_EMPTY_PASSWORD:
+			case App.Network.Error.ERR_REGISTER_EMPTY_PASSWORDCONFIRM:
+			case App.Network.Error.ERR_REGISTER_TOO_SHORT_PASSWORD:
+			case App.Network.Error.ERR_REGISTER_TOO_SHORT_PASSWORD_CONFIRM:
+			case App.Network.Error.ERR_REGISTER_DIFFERENT_PASSWORD_CONFIRM_PASSWORD:
+			case App.Network.Error.ERR_REGISTER_ADVANCED_PASSWORD_VULNERABLE_PASSWORD:
+			case App.Network.Error.ERR_REGISTER_NOT_SELECTED_SECRET_QUESTION_TYPE:
+			case App.Network.Error.ERR_REGISTER_NOT_INPUT_SECRET_QUESTION_ANSWER:
+			case App.Network.Error.ERR_REGISTER_TOO_LONG_SECRET_QUESTION_ANSWER:
+			case App.Network.Error.ERR_REGISTER_ALREADY_REGISTERED_EMAIL:
+			case App.Network.Error.ERR_REGISTER_INCLUDE_MULTIBYTE_CHARACTER:
+			case App.Network.Error.ERR_REGISTER_GOOGLE_VALIDATION_FALSE:
+			case App.Network.Error.ERR_REGISTER_GOOGLE_STATUS_BANNED:
+			case App.Network.Error.ERR_REGISTER_GOOGLE_INVALID_PASSWORD:
+			case App.Network.Error.ERR_WCAT_ACCOUNT_NOT_INPUT_EMAIL:
+			case App.Network.Error.ERR_WCAT_ACCOUNT_NOT_INPUT_PASSWORD:
+			case App.Network.Error.ERR_WCAT_ACCOUNT_LOGIN_DIFFERENT_EMAIL_OR_PASSWORD:
+			case App.Network.Error.ERR_WCAT_ACCOUNT_INPUT_ILLEGAL_EMAIL:
 				{
 					Singleton<UIManager>.I.CommonUI.OpenDialog(Dialog.Type.OK, ret.Error, (sel)=> {
 						Singleton<UIManager>.I.CommonUI.FrontalCollider = false;
@@ -357,7 +357,7 @@ public class UI_AccountRegister : MonoBehaviour
 				}
 				break;
 
-			case Network.Error.None:
+			case App.Network.Error.None:
 				{
 					Singleton<GlobalDataManager>.I.m_Player.info = ret.result;
 
@@ -559,7 +559,7 @@ public class UI_AccountRegister : MonoBehaviour
 		Singleton<NetworkManager>.I.Request<AreaResetModel>(AreaResetModel.URL, (ret)=> {
 			switch(ret.Error)
 			{
-			case Network.Error.None:
+			case App.Network.Error.None:
 				{
                     Singleton<UIManager>.I.CommonUI.OpenDialog(Dialog.Type.OK, Singleton<MessageManager>.I.GetMessage(Common_msg.RESET_SUCCESS), (sel) =>
                     {
@@ -582,10 +582,10 @@ public class UI_AccountRegister : MonoBehaviour
 				}
 				break;
 
-			case Network.Error.ERR_NEW_GAME_NO_EXIST_CAMPAIGN:				//現在開催中のキャンペーンが存在しない場合。
-			case Network.Error.ERR_NEW_GAME_PREMISE_AREA_NOT_CLEAR:		//→前提エリアがクリアされていない
-			case Network.Error.ERR_NEW_GAME_LIMIT_OVER:				//→回数を超えた場合
-			case Network.Error.ERR_NEW_GAME_REQUIRE_ADVANCED_USER:		//→本登録ユーザーでない場合
+			case App.Network.Error.ERR_NEW_GAME_NO_EXIST_CAMPAIGN:				//現在開催中のキャンペーンが存在しない場合。
+			case App.Network.Error.ERR_NEW_GAME_PREMISE_AREA_NOT_CLEAR:		//→前提エリアがクリアされていない
+			case App.Network.Error.ERR_NEW_GAME_LIMIT_OVER:				//→回数を超えた場合
+			case App.Network.Error.ERR_NEW_GAME_REQUIRE_ADVANCED_USER:		//→本登録ユーザーでない場合
 				{
 					Singleton<UIManager>.I.CommonUI.OpenDialog(Dialog.Type.OK, ret.Error, (sel)=> {
 						Singleton<UIManager>.I.CommonUI.FrontalCollider = false;

@@ -17,7 +17,7 @@ public class MultiLockOnWithSkill : MultiLockOn
 
 	public override int GetID()
 	{
-		return (int)ActionSkillSubType.MultiLockOnWithSkill;
+		return (int)Refer.SpecialActionType.MultiSkillTargetting;
 	}
 
 	// ユーザーデータのセットアップ

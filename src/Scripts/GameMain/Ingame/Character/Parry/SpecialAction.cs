@@ -254,27 +254,27 @@ public abstract class SpecialAction : MonoBehaviour
 				int specialActionType = ed.skill.specialAttackType[ no ];
 				switch (specialActionType)
 				{
-				case (int)ActionSkillSubType.JustGuard:
+				case (int)Refer.SpecialActionType.JustGuard:
 					ids.Add(1308);
 					ids.Add(1309);
 					ids.Add(1334);
 					break;
 
-				case (int)ActionSkillSubType.SpecialActionParry:
+				case (int)Refer.SpecialActionType.Parry:
 					ids.AddRange(SpecialActionParry.GetEffectIds());
 					break;
 
-				case (int)ActionSkillSubType.ShieldField:
+				case (int)Refer.SpecialActionType.ShieldField:
 					ids.Add((int)ed.attack.chargeTime[no]);
 					ids.Add((int)ed.attack.chargeAtkBoost[no]);
 					break;
 
-				case (int)ActionSkillSubType.MultiLockOn:
+				case (int)Refer.SpecialActionType.MultiTargetting:
 					// エフェクトが呼ばれうるのでとりあえず格納しておく
 					ids.AddRange(MultiLockOn.GetEffectIds((int)ed.attack.num[no], MultiLockOn.MultiLockOnEffectMax));
 					break;
 				
-				case (int)ActionSkillSubType.MultiLockOnWithSkill:
+				case (int)Refer.SpecialActionType.MultiSkillTargetting:
 					ids.AddRange(MultiLockOn.GetEffectIds((int)ed.attack.num[no], MultiLockOnWithSkill.MultiLockOnWithSkillEffectMax));
 					break;
 
@@ -316,11 +316,11 @@ public abstract class SpecialAction : MonoBehaviour
 				int specialActionType = ed.skill.specialAttackType[no];
 				switch (specialActionType)
 				{
-				case (int)ActionSkillSubType.SpecialActionParry:
+				case (int)Refer.SpecialActionType.Parry:
 					seNames.AddRange(SpecialActionParry.GetSeNames());
 					break;
 				
-				case (int)ActionSkillSubType.MultiLockOnWithSkill:
+				case (int)Refer.SpecialActionType.MultiSkillTargetting:
 					List<string> skillSeNames = MultiLockOnWithSkill.GetSeNameList((int)ed.attack.num[no]);
 					if (skillSeNames != null)
 					{

@@ -85,7 +85,7 @@ namespace CoopPortal
 		/// </param>
 		private void OnCompleteCreateRoom(bool isSuccess)
 		{
-			CreateRoomStatusEvent.StatusType status = isSuccess ? CreateRoomStatusEvent.StatusType.Success : CreateRoomStatusEvent.StatusType.Failed;
+			CreateRoomStatusEvent.StatusType status = isSuccess ? CreateRoomStatusEvent.StatusType.End : CreateRoomStatusEvent.StatusType.Failed;
 			m_Owner.SendEventToView(new CreateRoomStatusEvent(status, m_Owner.Portal.CurrentJoinMode));
 			
 			if (isSuccess)

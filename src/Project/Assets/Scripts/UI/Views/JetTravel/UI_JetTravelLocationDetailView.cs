@@ -116,7 +116,7 @@ public class UI_JetTravelLocationDetailView : UI_JetTravelViewBase
 					return;
 				}
 
-				if (ret.Error == Network.ErrorCode.None)
+				if (ret.Error == App.Network.Error.None)
 				{
 					locationInfo = ret.result;
 					ShowDetail();
@@ -431,7 +431,7 @@ public class UI_JetTravelLocationDetailView : UI_JetTravelViewBase
 					return;
 				}
 
-				if (ret.Error == Network.ErrorCode.None)
+				if (ret.Error == App.Network.Error.None)
 				{
 					// 開放したSE
 					Singleton<SoundManager>.I.Play(SoundManager.JINGLE.Result_itemget, false);
@@ -508,7 +508,7 @@ public class UI_JetTravelLocationDetailView : UI_JetTravelViewBase
 					return;
 				}
 
-				if (ret.Error == Network.ErrorCode.None)
+				if (ret.Error == App.Network.Error.None)
 				{
 					item.OnGetReward();
 

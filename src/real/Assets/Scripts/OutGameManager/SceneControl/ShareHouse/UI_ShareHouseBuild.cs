@@ -168,7 +168,7 @@ public class UI_ShareHouseBuild : MonoBehaviour
         };
         Singleton<NetworkManager>.I.Request<ShareHouseSkipBuildModel.PostParameter, ShareHouseSkipBuildModel>(ShareHouseSkipBuildModel.URL, param, (ret) =>
         {
-            if (ret.Error != NetworkManager.Error.None)
+            if (ret.Error != App.Network.Error.None)
             {
                 Singleton<UIManager>.I.CommonUI.OpenDialog(Dialog.Type.YesNo, ret.Error, (inputId) =>
                 {
@@ -212,7 +212,7 @@ public class UI_ShareHouseBuild : MonoBehaviour
         };
         Singleton<NetworkManager>.I.Request<ShareHouseLevelupBuildModel.PostParameter, ShareHouseLevelupBuildModel>(ShareHouseLevelupBuildModel.URL, param, (ret) =>
         {
-            if (ret.Error != NetworkManager.Error.None)
+            if (ret.Error != App.Network.Error.None)
             {
                 Singleton<UIManager>.I.CommonUI.OpenDialog(Dialog.Type.YesNo, ret.Error, (inputId) =>
                 {
