@@ -680,7 +680,7 @@ public static partial class ActionSkillTable
 					{
 						for (int tapActionIndex = 0; tapActionIndex < aTable.TouchActionLength; ++tapActionIndex)
 						{
-							int skillActionId = CharacterStateAction.GetTapActId(attackData, tapActionIndex);
+							string skillActionId = CharacterStateAction.GetTapActId(attackData, tapActionIndex);
 							ActionObjectTable tapActionObject = CharacterManager.I.LoadAction(skillActionId) as ActionObjectTable;
 
 							if (tapActionObject == null)

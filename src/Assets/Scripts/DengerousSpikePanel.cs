@@ -22,7 +22,7 @@ public class DengerousSpikePanel : SpikePanel
 		base.Start();
 		startPosY = boxCollider.center.y + START_POS_MARGIN;
 
-		isIgnoreInvincibleAction = true;
+		IsIgnoreInvincibleAction = true;
 	}
 
 	protected override void Update()

@@ -59,7 +59,7 @@ namespace CoopPortal
 			cameraList.fieldOfView /= Singleton<UIManager>.I.DefaultPerActiveHeightRatio;
 		}
 
-		private void Open(UnitModel.Param unit)
+		private void Open(global::UnitModel.Param unit)
 		{
 			m_UnitEditList = CreateUnitEditList();
 			m_UnitEditList.Open(unit, OnCloseUnitEditList);
@@ -82,7 +82,7 @@ namespace CoopPortal
 			}
 		}
 
-		private void OnCloseUnitEditList(UnitModel.Param unitPram)
+		private void OnCloseUnitEditList(global::UnitModel.Param unitPram)
 		{
 			if(unitPram != null)
 			{

@@ -82,7 +82,7 @@ namespace CoopPortal
 			m_Manager.SendViewEvent (new CompleteEditUnitEquipViewEvent(ucid), ControllerFilter.All);
 		}
 
-		private void Open(UnitModel.Param unit, WeaponModelList weaponList, UnitModelList unitList, DeckModelList deckList, EditType editType)
+		private void Open(global::UnitModel.Param unit, WeaponModelList weaponList, UnitModelList unitList, DeckModelList deckList, EditType editType)
 		{
 			SetCamera();
 			var accessoryIndex = editType == EditType.ACCESSORY2 ? 1 : 0; 
@@ -103,7 +103,7 @@ namespace CoopPortal
 			m_EditPlayerCamera.enabled = false;
 		}
 
-		private void CreateEditorView(UnitModel.Param unit, int accessoryIndex)
+		private void CreateEditorView(global::UnitModel.Param unit, int accessoryIndex)
 		{
 			var weaponPrefab = Resources.Load (WeaponEditorView.AssetPath);
 			m_WeaponEditor = m_Manager.CreateView<WeaponEditorView> (weaponPrefab, this.transform);

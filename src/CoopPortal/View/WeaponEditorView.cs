@@ -40,7 +40,7 @@ namespace CoopPortal
 			SetCallback ();
 		}
 
-		public void InitializeOpen(UnitModel.Param unit, WeaponModelList weaponList, UnitModelList unitList, DeckModelList deckList, bool isDirectAccessory)
+		public void InitializeOpen(global::UnitModel.Param unit, WeaponModelList weaponList, UnitModelList unitList, DeckModelList deckList, bool isDirectAccessory)
 		{
 			m_WeaponEditList.gameObject.SetActive (true);
 			var weaponListByType = weaponList.GetParamListFromType (unit.Weapon.WeaponType, true);
@@ -87,7 +87,7 @@ namespace CoopPortal
 			m_Manager.SceneChangeListener.Remove(OnOutGameChangeScene);
 		}
 
-		private void OnCloseWeaponEdit(WeaponModel.Param weapon)
+		private void OnCloseWeaponEdit(global::WeaponModel.Param weapon)
 		{
 			UpdateModel (weapon, OnCompleteUpdateModel);
 		}
@@ -100,7 +100,7 @@ namespace CoopPortal
 			}
 			Util.SafeInvoke (m_OnClose, isSuccess, ucid);
 		}
-		private void UpdateModel(WeaponModel.Param weaponParam, Action<bool, ulong> onComplete)
+		private void UpdateModel(global::WeaponModel.Param weaponParam, Action<bool, ulong> onComplete)
 		{
 			var isWeaponAppearanceChanged = m_WeaponEditList.m_IsWeaponAppearanceChanged;
 			m_WeaponEditList.m_IsWeaponAppearanceChanged = false;
@@ -112,7 +112,7 @@ namespace CoopPortal
 			Util.SafeInvoke (m_OnSuspend);
 		}
 
-		private void OnUpdateWeaponForSwitchAccessory (WeaponModel.Param weapon)
+		private void OnUpdateWeaponForSwitchAccessory (global::WeaponModel.Param weapon)
 		{
 			UpdateModel (weapon, (success, ucid)=> {
 				if (!success) {

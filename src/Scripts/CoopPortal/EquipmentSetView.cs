@@ -95,7 +95,7 @@ namespace CoopPortal
 		/// 編成セットを読み込む
 		/// </summary>
 		/// <param name="unit"></param>
-		private void LoadEquipmentSet(UnitModel.Param unit)
+		private void LoadEquipmentSet(global::UnitModel.Param unit)
 		{
 			m_Manager.SendViewEvent(new CompleteEquipmentSetLoadEvent(unit.UcId), ControllerFilter.All);
 		}
@@ -114,7 +114,7 @@ namespace CoopPortal
 		/// 開く
 		/// </summary>
 		/// <param name="unit"></param>
-		private void Open(UnitModel.Param unit)
+		private void Open(global::UnitModel.Param unit)
 		{
 			m_unitMenu = UI_Util.CreateUI<UI_UnitMenu>(Singleton<UIManager>.I.UICamera.transform);
 			m_unitMenu.m_OnClickWeaponChange    = OnOpenWeaponEditList;

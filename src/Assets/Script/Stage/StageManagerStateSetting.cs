@@ -23,7 +23,7 @@ public class StageManagerStateSetting : StageManagerStateBase
 	/// <returns>ID.</returns>
 	public override int GetID()
 	{
-		return (int)StageManager.State.Setting;
+		return (int)StageManager.StateID.Setting;
 	}
 
 	/// <summary>

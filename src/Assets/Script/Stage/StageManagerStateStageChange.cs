@@ -31,7 +31,7 @@ public class StageManagerStateStageChange : StageManagerStateBase
 	/// <returns>ID.</returns>
 	public override int GetID()
 	{
-		return (int)StageManager.State.StageChange;
+		return (int)StageManager.StateID.StageChange;
 	}
 
 	/// <summary>

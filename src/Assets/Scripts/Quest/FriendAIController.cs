@@ -29,7 +29,7 @@ public class FriendAIController : AIControllerBase {
     }
 
     // AI設定
-    public void SetupAIController(Refer.WeaponType weaponType, int aiid) {
+    public virtual void SetupAIController(Refer.WeaponType weaponType, int aiid) {
         this.SetupAIController("AISystem/Player/" + FriendAIController.friendAIInfo.aiAssetName);
     }
 

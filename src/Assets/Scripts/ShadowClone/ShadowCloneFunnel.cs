@@ -113,7 +113,7 @@ public class ShadowCloneFunnel : MonoBehaviour
 	{
 		switch (skillType)
 		{
-			case CharacterStateAction.SKILL_TYPE.NORMAL:
+			case CharacterStateAction.SKILL_TYPE.NONE:
 				return true;
 		}
 		return false;

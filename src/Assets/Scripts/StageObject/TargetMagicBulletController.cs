@@ -82,7 +82,7 @@ public class TargetMagicBulletController : MagicBulletController {
 		}
 		// 発射者が指定してからターゲット指定。(ロックオンスキルとか参照）
 		StageObject target = shooter.TargetObject;
-		if (target != null && target.stageObjectType == StageObject.StageObjectType.PLAYER) {
+		if (target != null && target.stageObjectType == StageObject.StageObjectType.Player) {
 			return target;
 		}
 

@@ -136,7 +136,7 @@ public class AggregateDamageFont : DamageFontBase
 
             // グッド色
 
-            if (damageEfficacy == DamageData.Efficacy.Great || damageEfficacy == DamageData.Efficacy.Good)
+            if (damageEfficacy == DamageData.Efficacy.Great || damageEfficacy == DamageData.Efficacy.Excellent)
             {
                 if (goodColorTween != null)
                 {

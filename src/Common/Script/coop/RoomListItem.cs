@@ -107,7 +107,7 @@ public class RoomListItem : MonoBehaviour
 
 
     
-    private UI_UnitListItem GenerateIcon( UnitModel.Param unit, Transform parent )
+    private UI_UnitListItem GenerateIcon( global::UnitModel.Param unit, Transform parent )
     {
         var face = Instantiate( Resources.Load( FaceIconPath ) ) as GameObject;
         face.transform.SetParent( parent, false );

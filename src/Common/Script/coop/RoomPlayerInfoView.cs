@@ -278,7 +278,7 @@ public class RoomPlayerInfoView : MonoBehaviour, IView
         }
     }
 
-    private bool IsNeedFaceIconUpdate( UnitModel.Param[] units )
+    private bool IsNeedFaceIconUpdate( global::UnitModel.Param[] units )
     {
         if( units.Length != m_FaceIconList.Count )
         {
@@ -311,7 +311,7 @@ public class RoomPlayerInfoView : MonoBehaviour, IView
         m_FaceIconList.Clear();
     }
     
-    private UI_UnitListItem GenerateIcon( UnitModel.Param unit, Transform parent )
+    private UI_UnitListItem GenerateIcon( global::UnitModel.Param unit, Transform parent )
     {
         var face = Instantiate( Resources.Load( FaceIconPath ) ) as GameObject;
         face.transform.SetParent( parent, false );

@@ -19,6 +19,9 @@ public class UI_TalkEmoItem : MonoBehaviour
     [SerializeField]
     private float m_PopTime = 0.2f;
 
+    private Vector3 m_BasePosition = Vector3.zero;
+    private Vector3 m_Offset = Vector3.zero;
+
     /// <summary>
     /// 感情演出を出す (NONE で消す)
     /// </summary>
@@ -49,6 +52,15 @@ public class UI_TalkEmoItem : MonoBehaviour
     }
 
     /// <summary>
+    /// キャラタイプの位置からのずれ (演出ごとの位置合わせ, zero で戻す)
+    /// </summary>
+    public void SetPositionByOffset(Vector3 offset)
+    {
+        m_Offset = offset;
+        transform.localPosition = m_BasePosition + m_Offset;
+    }
+
+    /// <summary>
     /// キャラの種類(背の高さなど)に合わせた位置へ
     /// </summary>
     public void SetPositionByCharaType(UI_Talk.TalkCharaType charaType)
@@ -56,7 +68,8 @@ public class UI_TalkEmoItem : MonoBehaviour
         int index = (int)charaType;
         if (index >= 0 && index < m_PositionByCharaType.Length)
         {
-            transform.localPosition = m_PositionByCharaType[index];
+            m_BasePosition = m_PositionByCharaType[index];
+            transform.localPosition = m_BasePosition + m_Offset;
         }
     }
 }

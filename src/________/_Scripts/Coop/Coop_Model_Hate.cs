@@ -17,7 +17,7 @@ public class Coop_Model_Hate : Coop_Model_Base
 			for( int i = 0; i < tids.Count; i++ )
 			{
 				StageObject 	so 	= Singleton<StageManager>.I.GetStageObject( tids[i]);
-				ret.Add( new Character.HateWrapper( so, new Character.Hate(){ Accumulation = acs[i], Volatilization = vls[i]}));
+				ret.Add( new Character.HateWrapper( so, new Hate(){ Accumulation = acs[i], Volatilization = vls[i]}));
 			}
 
 			return ret;

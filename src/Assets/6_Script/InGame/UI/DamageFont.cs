@@ -41,7 +41,7 @@ public class DamageFont : DamageFontBase
             tween = Singleton<LWTweenManager>.I.AddTween(0, 1f, DamageFontBase.TWEEN_LENGTH_MOVE_NORMAL, 0, new LWTween.Ease(LWTween.EaseType.easeOutQuad), LWTween.MoveTo(transform, to, false), OnCompleteMove);
             StoreTween(tween);
 
-            if (damageEfficacy == DamageData.Efficacy.Great || damageEfficacy == DamageData.Efficacy.Good) {
+            if (damageEfficacy == DamageData.Efficacy.Great || damageEfficacy == DamageData.Efficacy.Excellent) {
                 transform.localScale = Vector3.one * baseScale * 3;
                 tween = Singleton<LWTweenManager>.I.AddTween(0, 1f, DamageFontBase.TWEEN_LENGTH_MOVE_NORMAL, 0, new LWTween.Ease(LWTween.EaseType.easeInBack), LWTween.ScaleTo(transform, Vector3.one * baseScale), null);
                 StoreTween(tween);

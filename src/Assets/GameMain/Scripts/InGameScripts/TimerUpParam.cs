@@ -134,7 +134,7 @@ public class TimerUpParam {
 	/// </summary>
 	public void UpdateTimer(Character chara) {
 		if(Singleton<InGameManager>.I.IsDuringPause) return;
-		if(Singleton<StageManager>.I.StateContext.CurrentState.GetID() != (int)StageState.StateID.Game) return;
+		if(Singleton<StageManager>.I.StateContext.CurrentState.GetID() != (int)StageManager.StateID.Playing) return;
 		for(int i = 0, count = m_params.Count; i < count; ++i) {
 			Param param = m_params[i];
 			if(param.m_limit.current >= param.m_limit.end) continue;

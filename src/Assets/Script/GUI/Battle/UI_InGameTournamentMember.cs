@@ -365,7 +365,7 @@ public class UI_InGameTournamentMember : MonoBehaviour
 
     private void LateUpdate()
     {
-        if(Singleton<StageManager>.I.StateContext.CurrentState.GetID() !=(int) StageState.State.Battle)
+        if(Singleton<StageManager>.I.StateContext.CurrentState.GetID() !=(int)StageManager.StateID.Playing)
         {
             return;
         }

@@ -237,7 +237,7 @@ public class UI_InGameTournamentMemberListItem : MonoBehaviour
             m_FlashTime += Time.deltaTime * m_Speed;
         }
 
-        if(Singleton<StageManager>.I.StateContext.CurrentState.GetID() !=(int) StageState.State.Battle )
+        if(Singleton<StageManager>.I.StateContext.CurrentState.GetID() !=(int)StageManager.StateID.Playing )
         {
             return;
         }

@@ -212,7 +212,7 @@ public class CharacterStatusShadowCloneFunnelCharge : CharacterStatusShadowClone
 			if(!owner.IsSkillPlaying) { return false; }
 
 			if(Singleton<StageManager>.IsValid()
-				&& (Singleton<StageManager>.I.StateContext.CurrentState.GetID() != (int)StageState.StateType.BATTLE)
+				&& (Singleton<StageManager>.I.StateContext.CurrentState.GetID() != (int)StageManager.StateID.Playing)
 			){
 				return false;
 			}

@@ -54,7 +54,7 @@ namespace CoopPortal
             {
                 if (this == null)
                 {
-                    Util.SafeInvoke(onLoadAssetComplete);
+                    Util.SafeInvoke(onLoadAssetComplete, null);
                     return;
                 }
 

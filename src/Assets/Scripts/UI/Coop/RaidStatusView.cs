@@ -286,7 +286,7 @@ namespace CoopPortal
             {
                 if (this == null)
                 {
-                    Util.SafeInvoke(onLoadAssetComplete);
+                    Util.SafeInvoke(onLoadAssetComplete, null);
                     return;
                 }
 

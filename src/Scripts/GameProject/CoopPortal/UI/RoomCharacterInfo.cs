@@ -94,7 +94,7 @@ namespace CoopPortal
 		/// <summary>
 		/// 初期化
 		/// </summary>
-		public void Setup(UnitModel.Param unit, string userName, int bpLevel, int slotIndex)
+		public void Setup(global::UnitModel.Param unit, string userName, int bpLevel, int slotIndex)
 		{
 			m_UserName.text = userName;
 			m_Level.text = "Lv." + unit.Level;
@@ -110,7 +110,7 @@ namespace CoopPortal
 			gameObject.SetActive(false);
 		}
 
-		void SetupReality(UnitModel.Param unit)
+		void SetupReality(global::UnitModel.Param unit)
 		{
 			int rarity = unit.Card.rarity;
 			for (int i = 0; i < m_StarList.Length; ++i)
@@ -122,7 +122,7 @@ namespace CoopPortal
 			m_StarGrid.Reposition();
 		}
 
-		void SetupWeapon(UnitModel.Param unit, int bpLevel)
+		void SetupWeapon(global::UnitModel.Param unit, int bpLevel)
 		{
 			m_WeaponSprite.spriteName = unit.Card.GetWeaponIconSpriteName();
 
@@ -138,7 +138,7 @@ namespace CoopPortal
 			}
 		}
 
-		void SetupPresent(UnitModel.Param unit)
+		void SetupPresent(global::UnitModel.Param unit)
 		{
 			if (!unit.isPresentUnit())
 			{
@@ -196,7 +196,7 @@ namespace CoopPortal
 			m_ClassEffect = null;
 		}
 
-		void SetupElement(UnitModel.Param unit)
+		void SetupElement(global::UnitModel.Param unit)
 		{
 			int elementType = unit.Card.elementType;
 			if (elementType <= 0)

@@ -163,7 +163,7 @@ namespace CoopPortal
 			return false;
 		}
 
-		void CreateCharacter(UnitModel.Param unit, Action onCompleteCreation = null)
+		void CreateCharacter(global::UnitModel.Param unit, Action onCompleteCreation = null)
 		{
 			if (unit == null)
 			{

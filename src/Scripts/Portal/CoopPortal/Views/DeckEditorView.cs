@@ -146,7 +146,7 @@ public class DeckEditorView : StackableViewBase{
 	/// </summary>
 	/// <param name="based">ユニットデータ</param>
 	/// <param name="units">ユニットリスト</param>
-	void OnCloseUnitEditList(UnitModel.Param based, UnitModel.Param[] units) {
+	void OnCloseUnitEditList(global::UnitModel.Param based, global::UnitModel.Param[] units) {
 		if (m_OnChangeSceneHookAction != null) {
 			m_OnChangeSceneHookAction();
 			m_OnChangeSceneHookAction = null;
@@ -184,7 +184,7 @@ public class DeckEditorView : StackableViewBase{
 	/// </summary>
 	/// <param name="unit">ユニット</param>
 	/// <param name="onClose">画面を閉じたとき(戻る時も含む)のコールバック</param>
-	void OnOpenEnhanceTree(UnitModel.Param unit, System.Action onClose) {
+	void OnOpenEnhanceTree(global::UnitModel.Param unit, System.Action onClose) {
 		m_OnResumeFromSoulBorad = onClose;
 		m_UIStacker.OpenModal<UnitSoulBoradView>("UI/Prefabs/Coop/UnitSoulBoradView", unit.UcId, null);
 	}
@@ -194,7 +194,7 @@ public class DeckEditorView : StackableViewBase{
 	/// </summary>
 	/// <param name="unit">指定ユニット</param>
 	/// <param name="onClose">Action.</param>
-	void OnOpenWeaponEditList(UnitModel.Param unit, System.Action onClose){
+	void OnOpenWeaponEditList(global::UnitModel.Param unit, System.Action onClose){
 		m_OnResumeFromWeaponEdit = onClose;
 		m_UIStacker.OpenModal<UnitEquipmentEditorView>("UI/Prefabs/Coop/UnitEquipmentEditorView", 
 			new UnitEquipmentEditorView.Argument
@@ -216,7 +216,7 @@ public class DeckEditorView : StackableViewBase{
 	/// <param name="unit">ユニット.</param>
 	/// <param name="onClose">On close.</param>
 	/// <param name="index">編集index.</param>
-	void OnOpenAccessoryEditList(UnitModel.Param unit, System.Action onClose, int index){
+	void OnOpenAccessoryEditList(global::UnitModel.Param unit, System.Action onClose, int index){
 		m_OnResumeFromWeaponEdit = onClose;
 
 		m_UIStacker.OpenModal<UnitEquipmentEditorView>(
@@ -260,7 +260,7 @@ public class DeckEditorView : StackableViewBase{
 	/// ユニット編成のロード終了
 	/// </summary>
 	/// <param name="unit">Unit.</param>
-	void LoadEquipmentSet(UnitModel.Param unit){
+	void LoadEquipmentSet(global::UnitModel.Param unit){
 		m_Manager.SendViewEvent(new CompleteEquipmentSetLoadEvent(unit.UcId),
 			ControllerFilter.All);
 	}

@@ -164,7 +164,7 @@ public class JetCannon : CannonWarp
 			return;
 		}
 
-		if (Singleton<StageManager>.I.StateContext.CurrentState.GetID() != (int)StageState.InGame)
+		if (Singleton<StageManager>.I.StateContext.CurrentState.GetID() != (int)StageManager.StateID.Playing)
 		{
 			return;
 		}

@@ -83,7 +83,7 @@ public abstract class MoveWarp : PlacementObject
 			return;
 		}
 
-		if (Singleton<StageManager>.I.StateContext.CurrentState.GetID() != (int)StageState.InGame)
+		if (Singleton<StageManager>.I.StateContext.CurrentState.GetID() != (int)StageManager.StateID.Playing)
 		{
 			return;
 		}

@@ -235,7 +235,16 @@ public partial class PlacementObject : StageObject
 		} else if (collider.GetComponent<Character>() != null) {
 			TouchReaction();
 		}
+		// プレイヤーの武器ならば
+		if (collider.gameObject.layer == LayerMask.NameToLayer("PlayerAction")) {
+			OnDamaged(StageEvent.TouchCharacterType.Player);
+		}
 		HitReaction(collider);
+	}
+
+	/// <summary>攻撃を受けた時（攻撃したキャラの種類）</summary>
+	protected virtual void OnDamaged(StageEvent.TouchCharacterType type)
+	{
 	}
 
 	/// <summary>キャラクターが触れた時のリアクション</summary>

@@ -22,7 +22,7 @@ public class StageManagerStatePlaying : StageManagerStateBase
 
     public override int GetID()
     {
-        return (int)StageManager.State.Playing;
+        return (int)StageManager.StateID.Playing;
     }
 
     /// <summary>

@@ -35,7 +35,7 @@ public class StageManagerStatePreResult : StageManagerStateBase
     /// <returns>ステートID</returns>
     public override int GetID()
 	{
-		return (int)StageManager.State.PreResult;
+		return (int)StageManager.StateID.PreResult;
 	}
 	
 	/// <summary>

@@ -119,7 +119,7 @@ public class StageManagerStateResult : StageManagerStateBase, ITimeMeasurementLo
 	/// <returns></returns>
 	public override int GetID()
 	{
-		return (int)StageManager.State.Result;
+		return (int)StageManager.StateID.Result;
 	}
 
 	/// <summary>

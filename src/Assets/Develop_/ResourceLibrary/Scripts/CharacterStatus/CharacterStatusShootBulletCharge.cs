@@ -289,7 +289,7 @@ public class CharacterStatusShootBulletCharge : CharacterStatus
 		}
 
 		// クエストシーン以外なら終了
-		if( StageManager.IsValid() && StageManager.I.StateContext.CurrentState.GetID() != StageState.ID.Quest ) {
+		if( StageManager.IsValid() && StageManager.I.StateContext.CurrentState.GetID() != (int)StageManager.StateID.Playing ) {
 			return false;
 		}
 		

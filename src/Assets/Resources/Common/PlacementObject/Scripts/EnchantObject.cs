@@ -26,7 +26,7 @@ public class EnchantObject : PlacementObject
 		effectTransform = this.myTransform.Find("Model_parts_C").transform;
 		DoesKillShadowClone = false;
 
-		isIgnoreInvincibleAction = true;
+		IsIgnoreInvincibleAction = true;
 	}
 
 	protected override void Start()

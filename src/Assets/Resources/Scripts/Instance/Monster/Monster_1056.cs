@@ -252,7 +252,7 @@ public class Monster_1056 : MiddleMonster
 
 	public void UpdateSleepingVal()
 	{
-		if (Singleton<StageManager>.I.StateContext.CurrentState.GetID() != StageState.Phase.Field)
+		if (Singleton<StageManager>.I.StateContext.CurrentState.GetID() != (int)StageManager.StateID.Playing)
 		{
 			return;
 		}

@@ -303,7 +303,7 @@ namespace CoopPortal
 			}
 		}
 
-		UI_UnitListItem GenerateIcon(UnitModel.Param unit, Transform parent)
+		UI_UnitListItem GenerateIcon(global::UnitModel.Param unit, Transform parent)
 		{
 			GameObject item = Instantiate(Resources.Load(FaceIconPath)) as GameObject;
 			item.transform.SetParent(parent, false);
@@ -355,7 +355,7 @@ namespace CoopPortal
 			Singleton<NotificationManager>.I.Open(Singleton<NotificationManager>.I.ReplaceUrl(NetworkManager.APP_HOST+ m_HelpURL), null);
 		}
 
-		QuestModel.Param	m_MonsterInfoCache = new QuestModel.Param();
+		global::QuestModel.Param	m_MonsterInfoCache = new global::QuestModel.Param();
 		void OnClickMonsterInfo(GameObject button)
 		{
 			Singleton<OutGameManager>.I.Menu.OpenCoopMonsterInfoList(m_MonsterInfoCache, transform, OnOpenCharacterDetail, OnCloseCharacterDetail, null);

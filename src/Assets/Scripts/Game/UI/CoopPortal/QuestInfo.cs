@@ -46,7 +46,7 @@ namespace CoopPortal
 			UpdateRestrict();
 		}
 
-		QuestModel.Param	m_MonsterInfoCache = new QuestModel.Param();
+		global::QuestModel.Param	m_MonsterInfoCache = new global::QuestModel.Param();
 		void SetupMonsterInfo(QuestModel quest) {
 			if(m_MonsterInfoButton != null ) {
 
@@ -133,7 +133,7 @@ namespace CoopPortal
 
 					if( deckNo < Singleton<GlobalDataManager>.I.m_Player.decks.Count)
 					{
-						DeckModel.Param deck = Singleton<GlobalDataManager>.I.m_Player.decks[deckNo];
+						global::DeckModel.Param deck = Singleton<GlobalDataManager>.I.m_Player.decks[deckNo];
 
 						// ソロの場合はリーダー
 						if( Singleton<CoopManager>.I.gameType == CoopManager.GameType.Single )

@@ -64,7 +64,7 @@ public class AttackSwitchBase : SwitchBase
 	{
 		switch(model.packet_type)
 		{
-			case Common.PACKET_TYPE.HIT:
+			case PACKET_TYPE.HIT:
 			{
 				var packet = (Coop_Model_Hit)model;
 				IsUnlock = packet.IsUnlock;

@@ -43,7 +43,7 @@ namespace CoopPortal {
 				(AssetModel ret) => { asset = ret; }
 			));
 
-			if (asset.Error != Refer.ErrorCode.Success) {
+			if (asset.Error != App.Network.Error.Success) {
 				Singleton<UIManager>.I.CommonUI.OpenDialog(
 					Dialog.Type.YesNo,
 					asset.Error,

@@ -63,7 +63,7 @@ namespace CoopPortal {
 			m_LastRotation = m_Player.transform.rotation;
 		}
 
-		public void Create(UnitModel.Param unitParam, System.Action onCompleteCreation = null) {
+		public void Create(global::UnitModel.Param unitParam, System.Action onCompleteCreation = null) {
 			if (unitParam == null) return;
 
 			StopDestroy();
@@ -78,7 +78,7 @@ namespace CoopPortal {
 			}
 		}
 
-		private IEnumerator _Create(UnitModel.Param unitParam, System.Action onComplete = null) {
+		private IEnumerator _Create(global::UnitModel.Param unitParam, System.Action onComplete = null) {
 			{
 				bool isFinished = false;
 				Destroy(() => isFinished = true);

@@ -33,7 +33,7 @@ namespace CoopPortal {
 				assetPathList,
 				owner,
 				(AssetsModel assets) => {
-					if (assets.Error != Refer.ErrorCode.Success) {
+					if (assets.Error != App.Network.Error.Success) {
 						Singleton<UIManager>.I.CommonUI.OpenDialog(
 							Dialog.Type.YesNo,
 							assets.Error,

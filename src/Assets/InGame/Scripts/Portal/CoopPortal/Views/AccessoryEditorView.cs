@@ -55,7 +55,7 @@ namespace CoopPortal{
 		}
 
 
-		public void Setup(UnitModel.Param unit, Camera playerCamera, int accessoryIndex){
+		public void Setup(global::UnitModel.Param unit, Camera playerCamera, int accessoryIndex){
 			m_AccessoryEditList = UI_AccessoryEquipList.Create(Singleton<UIManager>.I.UICamera.transform, null);
 			SetCallback(unit);
 			m_AccessoryEditList.m_CameraPlayer = playerCamera;
@@ -93,7 +93,7 @@ namespace CoopPortal{
 		/// <summary>
 		/// コールバック設定.
 		/// </summary>
-		void SetCallback(UnitModel.Param unit){
+		void SetCallback(global::UnitModel.Param unit){
 			m_AccessoryEditList.m_OnClose = OnCloseAccessoryEdit;
 			m_AccessoryEditList.m_OnUpdateAccessory = (accessories =>	OnUpdateWeaponForSwitchWeapon(accessories, unit));
 			m_AccessoryEditList.m_OnSwitchWeapon = OnSwitchWeapon;
@@ -117,7 +117,7 @@ namespace CoopPortal{
 		/// アクセサリー編集を閉じた時の処理
 		/// </summary>
 		/// <param name="accessories">accessories</param>
-		void OnCloseAccessoryEdit(List<AccessoryModel.Param> accessories) {
+		void OnCloseAccessoryEdit(List<global::AccessoryModel.Param> accessories) {
 			m_Manager.SetFrontalCollider(true);
 			UpdateModel(accessories, OnCompleteUpdateModel);
 		}
@@ -142,7 +142,7 @@ namespace CoopPortal{
 		/// </summary>
 		/// <param name="accessories">アクセサリー装備情報</param>
 		/// <param name="onComplete">完了コールバック</param>
-		void UpdateModel(List<AccessoryModel.Param> accessories, Action<bool, ulong> onComplete) {
+		void UpdateModel(List<global::AccessoryModel.Param> accessories, Action<bool, ulong> onComplete) {
 			m_Manager.SendViewEvent(new UpdateUnitAccessoryViewEvent(
 				m_AccessoryEditList.UcId, 
 				accessories.Select(a => a.uaId).ToArray(),  
@@ -160,7 +160,7 @@ namespace CoopPortal{
 		/// </summary>
 		/// <param name="accessories">アクセサリー配列</param>
 		/// <param name="unit">ユニット.</param>
-		void OnUpdateWeaponForSwitchWeapon(List<AccessoryModel.Param> accessories, UnitModel.Param unit) {
+		void OnUpdateWeaponForSwitchWeapon(List<global::AccessoryModel.Param> accessories, global::UnitModel.Param unit) {
 			m_Manager.SetFrontalCollider(true);
 			UpdateModel(accessories, (success, ucid) => {
 				m_Manager.SetFrontalCollider(false);

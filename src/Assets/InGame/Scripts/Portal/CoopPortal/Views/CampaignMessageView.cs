@@ -14,7 +14,7 @@ namespace CoopPortal
 		[SerializeField] private UISprite m_Bg;
 		[SerializeField] private UILabel m_Label;
 
-		private RoomModel.CampaignMessageData m_CampaignMessageData;
+		private global::RoomModel.CampaignMessageData m_CampaignMessageData;
 		private IEnumerator m_MessageEnumerator;
 
 		private ViewManager m_Manager;

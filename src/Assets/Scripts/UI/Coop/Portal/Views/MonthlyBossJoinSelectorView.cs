@@ -286,7 +286,7 @@ namespace CoopPortal
 			Singleton<NotificationManager>.I.Open(Singleton<NotificationManager>.I.ReplaceUrl(NetworkManager.APP_HOST + m_helpURL), null);
 		}
 
-		void SetupEventMessage(LocationModel.EventStatusParam eventStatus)
+		void SetupEventMessage(global::LocationModel.EventStatusParam eventStatus)
 		{
 			if(m_eventMessage != null) {
 				GameObject.Destroy(m_eventMessage.gameObject);
@@ -294,7 +294,7 @@ namespace CoopPortal
 			m_eventMessage = UI_EventBoardQuestTicketWindow.Create(eventStatus, m_extraViewRoot.transform, null);
 		}
 
-		void SetupTradeShopButton(LocationModel.EventTradeShop tradeShopParam)
+		void SetupTradeShopButton(global::LocationModel.EventTradeShop tradeShopParam)
 		{
 			if (m_tradeShopShowingButton != null) {
 				GameObject.Destroy(m_tradeShopShowingButton.gameObject);

@@ -644,7 +644,7 @@ namespace CoopPortal
 			}
 
 			// メインキャラの判定
-			UnitModel.Param mainUnit = this.Client.UnitParam;
+			global::UnitModel.Param mainUnit = this.Client.UnitParam;
 
 			// バリデーションNGだったら
 			if (quest.restrict.IsUnitRestricted(mainUnit, deck.Param))
@@ -659,7 +659,7 @@ namespace CoopPortal
 			}
 
 			// それ以外のキャラのチェック
-			UnitModel.Param[] subUnits = this.Client.UnitParams;
+			global::UnitModel.Param[] subUnits = this.Client.UnitParams;
 			if (subUnits == null)
 			{
 				return true;
@@ -667,7 +667,7 @@ namespace CoopPortal
 
 			for (int i = 0; i < subUnits.Length; i++)
 			{
-				UnitModel.Param subUnit = subUnits[i];
+				global::UnitModel.Param subUnit = subUnits[i];
 				if (quest.restrict.IsUnitRestricted(subUnit, deck.Param))
 				{
 					return false;

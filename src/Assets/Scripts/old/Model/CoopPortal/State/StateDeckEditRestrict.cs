@@ -50,7 +50,7 @@ namespace CoopPortal
 		void OnOutGameChangeScene(SceneChangeListener.OnComplete onComplete)
 		{
 			m_IsGoToOutGame = true;
-			Util.SafeInvoke(onComplete);
+			if (onComplete != null) onComplete();
 		}
 
 		public override void OnExit(IState next_state)

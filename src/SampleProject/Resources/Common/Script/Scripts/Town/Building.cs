@@ -1416,7 +1416,7 @@ public class Building : StageObject
 
 		int minProduction = (maxValue <= SHOW_PRODUCTION_ICON_VAL_MAX ? SHOW_PRODUCTION_ICON_VAL_MIN : SHOW_PRODUCTION_ICON_VAL_MAX);
 
-		if (default(Refer.TownState) != Singleton<TownManager>.I.NowPlayingMode)
+		if (default(TownManager.PlayingMode) != Singleton<TownManager>.I.NowPlayingMode)
 		{
 			//夜会中は出さない
 			this.productionValueIcon.Show(false);
@@ -1758,7 +1758,7 @@ public class Building : StageObject
 			
 			
 			var effect = Singleton<EffectManager>.I.Create(
-				resourceType == Refer.BuildingResourceType.Soul ? EffectManager.OutGameEffect.Get_Soul : EffectManager.OutGameEffect.Get_Money
+				resourceType == Refer.BuildingResourceType.Soul ? EffectManager.OutGameEffect.GetSoul : EffectManager.OutGameEffect.GetGold
 				, this.transform);
 			if (null != effect)
 			{
@@ -1800,7 +1800,7 @@ public class Building : StageObject
 			return;
 		}
 
-		if(default(Refer.TownState) != Singleton<TownManager>.I.NowPlayingMode)
+		if(default(TownManager.PlayingMode) != Singleton<TownManager>.I.NowPlayingMode)
 		{
 			this.townMissionBalloon.Show(false);
 			return;
@@ -2194,7 +2194,7 @@ public class Building : StageObject
 		if(!Singleton<TownManager>.IsValid())
 			return;
 		
-		if(default(Refer.TownState) != Singleton<TownManager>.I.NowPlayingMode || Singleton<TownManager>.I.IsWalkingMode)
+		if(default(TownManager.PlayingMode) != Singleton<TownManager>.I.NowPlayingMode || Singleton<TownManager>.I.IsWalkingMode)
 		{
 			this.exploreBalloon.Show(false);
 			return;
@@ -2220,7 +2220,7 @@ public class Building : StageObject
 		if(Singleton<TownManager>.I.isMultiStorageMode)
 			isActive = false;
 		//夜会中
-		if(default(Refer.TownState) != Singleton<TownManager>.I.NowPlayingMode || Singleton<TownManager>.I.IsWalkingMode)
+		if(default(TownManager.PlayingMode) != Singleton<TownManager>.I.NowPlayingMode || Singleton<TownManager>.I.IsWalkingMode)
 			isActive = false;
 		//溜まったお金インジケーターが出ている
 		if(null != this.productionValueIconObject && this.productionValueIconObject.gameObject.activeSelf)
@@ -2265,7 +2265,7 @@ public class Building : StageObject
 		}
 		
 		//夜会中
-		if(default(Refer.TownState) != Singleton<TownManager>.I.NowPlayingMode || Singleton<TownManager>.I.IsWalkingMode)
+		if(default(TownManager.PlayingMode) != Singleton<TownManager>.I.NowPlayingMode || Singleton<TownManager>.I.IsWalkingMode)
 		{
 			this.balloonBase.gameObject.SetActive(false);
 			return;

@@ -517,11 +517,11 @@ namespace CoopPortal
 			Assets.App.Scripts.UI.Coop.Model.EventMonthlyBossData monthly = room.GetMonthlyBossData();
 			if (monthly != null && monthly.Data.bosses != null)
 			{
-				QuestModel.Param.MonsterInfo[] monsters = new QuestModel.Param.MonsterInfo[monthly.Data.bosses.Length];
+				global::QuestModel.Param.MonsterInfo[] monsters = new global::QuestModel.Param.MonsterInfo[monthly.Data.bosses.Length];
 				for (int i = 0; i < monthly.Data.bosses.Length; i++)
 				{
 					int monsId = monthly.Data.bosses[i].id;
-					monsters[i] = room.Quest.Param.monsterData.FirstOrDefault((QuestModel.Param.MonsterInfo m) => m.id == monsId);
+					monsters[i] = room.Quest.Param.monsterData.FirstOrDefault((global::QuestModel.Param.MonsterInfo m) => m.id == monsId);
 				}
 				if (monsters.Length > 1)
 				{
@@ -914,7 +914,7 @@ namespace CoopPortal
 			m_RaidStatusView = null;
 		}
 
-		private void SetupMonthlyView(QuestModel.Param.MonsterInfo monster)
+		private void SetupMonthlyView(global::QuestModel.Param.MonsterInfo monster)
 		{
 			GameObject gameObject = (GameObject)UnityEngine.Object.Instantiate(Resources.Load("UI/Prefabs/UI_MonsterInfoView"));
 			gameObject.transform.parent = base.transform;
@@ -926,7 +926,7 @@ namespace CoopPortal
 			m_monthlyView = gameObject;
 		}
 
-		private void SetupMonthlyAnyBossView(QuestModel.Param.MonsterInfo[] monsters)
+		private void SetupMonthlyAnyBossView(global::QuestModel.Param.MonsterInfo[] monsters)
 		{
 			GameObject gameObject = (GameObject)UnityEngine.Object.Instantiate(Resources.Load("UI/Prefabs/UI_TwinMonsterInfoView"));
 			gameObject.transform.parent = base.transform;
