@@ -625,7 +625,7 @@ public static partial class ActionSkillTable
 				var attackData = AttackTable.Datas[attackId];
 				foreach (var hitData in attackData.hitDatas)
 				{
-					heal += (int)HealData.CalculateHealValue(totalAttack, hitData, actionSkillBuffRate, healUpRate, healUpValue, healer, target);
+					heal += (int)HealData.CalculateHealValue(totalAttack, hitData, actionSkillBuffRate, healUpRate, healUpValue);
 				}
 			}
 		}

@@ -432,7 +432,7 @@ public class UI_MuseumStoryViewerTalkList : MonoBehaviour
 	{
 		Singleton<TownManager>.I.MainCamera.gameObject.SetActive(false);
 
-		if(request.bgmIndex == SoundManager.BGM.NONE)
+		if(request.bgmIndex == SoundManager.BGM.None)
 		{
 			Singleton<SoundManager>.I.StopBGM(0.0f);
 		}

@@ -8,6 +8,9 @@ public static class ScreenSafeArea
 	public class EdgeInsets
 	{
 		public float top;
+		public float bottom;
+		public float left;
+		public float right;
 	}
 
 	/// <summary>

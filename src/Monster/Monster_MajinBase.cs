@@ -16,7 +16,7 @@ public class Monster_MajinBase : MiddleMonster
 
 	#region Properties
 	// 捕食吸収属性種類.
-	protected Refer.ElementType absorbElement = Refer.ElementType.Non;
+	protected Refer.ElementType absorbElement = Refer.ElementType.None;
 	// 焔の結界エフェクトID.
 	protected int skinEffectId = 0;
 	// 焔の結界スキル番号.

@@ -41,7 +41,7 @@ public partial class ResourceManager : Singleton<ResourceManager>
 		/** エラーを返す */
 		public App.Network.Error GetErrorCode()
 		{
-			return (this.m_Asset != null ? this.m_Asset.Error : App.Network.Error.NetFromFileFailed);
+			return (this.m_Asset != null ? this.m_Asset.Error : App.Network.Error.AssetLoadFailed);
 		}
 	}
 

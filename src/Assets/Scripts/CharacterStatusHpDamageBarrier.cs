@@ -85,10 +85,10 @@ public class CharacterStatusHpDamageBarrier : CharacterStatusDamageBarrierBase
 			}
 
 			// 無敵扱いで再設定
-			return (int)DamageData.Type.Invincible;
+			return (int)DamageState.CancelDamage;
 		}
 
-		return (int)DamageData.Type.None;
+		return (int)DamageState.Damage;
 	}
 	
 	public override void PreDestroy()

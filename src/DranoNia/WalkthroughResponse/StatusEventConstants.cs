@@ -24,7 +24,6 @@ namespace App.Network
 		NotConnectInternet = 102003,
 		AssetNotFound = 105001,
 		AssetLoadFailed = 105002,
-		NetFromFileFailed = AssetLoadFailed,
 		DecryptFailed = 107001,
 		DecryptResponceIsNull = 107002,
 		DecryptFailedByDefaultKey = 107002,

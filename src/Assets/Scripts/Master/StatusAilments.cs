@@ -1094,7 +1094,7 @@ public class StatusAilments
 
 		setHitData.stat = (int)block.GetWeakDebuffState();
 
-		if( (int)Refer.AbnormalState.Normal == setHitData.stat )
+		if( (int)Refer.AbnormalState.None == setHitData.stat )
 		{
 			return setHitData;
 		}
@@ -1113,7 +1113,7 @@ public class StatusAilments
 		int setStatNo = statNo - chengeStateCount;
 		if( Singleton<GlobalDataManager>.I.m_Player.info.weakDebuffStat1.Count <= setStatNo  || Singleton<GlobalDataManager>.I.m_Player.info.weakDebuffStat1[setStatNo] <= 0 )
 		{
-			setHitData.stat = (int)Refer.AbnormalState.Normal;
+			setHitData.stat = (int)Refer.AbnormalState.None;
 		}
 		else
 		{

@@ -7,7 +7,7 @@ using UnityEngine;
 /// <summary>
 /// 汎用処理
 /// </summary>
-public static class Util
+public static partial class Util
 {
 	/// <summary>テレポート中のレイヤー</summary>
 	public static readonly int LAYER_TELEPO = LayerMask.NameToLayer("Telepo");

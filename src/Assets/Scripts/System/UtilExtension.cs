@@ -43,4 +43,10 @@ public static class UtilExtension
 		list[index1] = list[index2];
 		list[index2] = tmp;
 	}
+
+	/// <summary>指定秒数後に実行</summary>
+	public static void InvokeAfterSeconds(this MonoBehaviour owner, float seconds, Action action)
+	{
+		Util.InvokeAfterSeconds(owner, seconds, action);
+	}
 }

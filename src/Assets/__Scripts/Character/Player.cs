@@ -230,7 +230,7 @@ public partial class Player : Character {
                 }
                 rate *= param.rate;
                 for (int i = 0; i < param.types.Length; ++i) {
-                    PassiveSkill.HpSpRatioUpType type = param.types[i];
+                    PassiveSkill.HpSpRatioUpType type = (PassiveSkill.HpSpRatioUpType)param.types[i];
                     switch(type) {
                     case PassiveSkill.HpSpRatioUpType.Atk:
                         tmpUpAtkRate += rate;

@@ -69,7 +69,7 @@ public class UI_MonsterBook : UIController
         //  表示データを更新する
         m_PageLabel.text            = Message.Common_msg.MONSTER_BOOK_PAGEING.GetMessage(m_MonsterList.page + 1, m_MonsterList.maxPage.Natural());
         m_CollectionNumLabel.text   = Message.Common_msg.MONSTER_BOOK_PAGEING.GetMessage(m_MonsterList.collectionNum, m_MonsterList.total);
-        m_SortLabel.text            = ((Message.Common_msg)((int)Message.Common_msg.MONSTER_BOOK_SORT_TYPE_1 + ((int)Singleton<GlobalDataManager>.I.m_CommonSaveData.sort_v2.monsterBookType - 1))).GetMessage();
+        m_SortLabel.text            = ((Message.Common_msg)((int)Message.Common_msg.MONSTER_BOOK_SORT_001 + ((int)Singleton<GlobalDataManager>.I.m_CommonSaveData.sort_v2.monsterBookType - 1))).GetMessage();
         m_LeftButton.isEnabled      = m_MonsterList.page > 0;
         m_RightButton.isEnabled     = m_MonsterList.page < m_MonsterList.maxPage - 1;
         onComplete.SafeInvoke(true);

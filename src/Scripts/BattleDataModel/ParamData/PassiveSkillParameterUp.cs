@@ -395,7 +395,7 @@ public abstract class PassiveSkillParameterUpBase
 
 		private void SetAllElementDamageCutRate( int val )
 		{
-			for( int i=0; i<( int )Refer.ElementType.Max; ++i )
+			for( int i=0; i<( int )Refer.ElementType.MAX; ++i )
 			{
 				SetElementDamageCutRate( ( Refer.ElementType )i , val );
 			}

@@ -30,8 +30,6 @@ public partial class Refer
 		Dominant,
 		SuperiorFaint,
 		SuperiorPoison,
-		AllStatus,
-		Normal = None,
 		WeakAbnormalState = 999,
 		DebuffAtkDown = 1000,
 		DebuffDefDown,
@@ -459,16 +457,7 @@ public partial class Refer
 		Thunder,
 		Dark,
 		Light,
-		MAX,
-		NONE = None,
-		Non = None,
-		FIRE = Fire,
-		WATER = Water,
-		THUNDER = Thunder,
-		DARK = Dark,
-		LIGHT = Light,
-		Num = MAX,
-		Max = MAX
+		MAX
 	}
 
 	public enum EmotionType
@@ -478,10 +467,7 @@ public partial class Refer
 		Banzai,
 		HighFive,
 		Dogeza,
-		Distress,
-		Happy,
-		Angry,
-		Sad
+		Distress
 	}
 
 	public enum EnemyStageParam
@@ -1682,11 +1668,7 @@ public partial class Refer
 		Orb,
 		Berserker,
 		RuneSaber,
-		FakeMagic,
-		MAX,
-		Arrow = Bow,
-		BigSword = Sword,
-		Lancer = Spear
+		MAX
 	}
 
 	public enum Weather

@@ -161,7 +161,7 @@ public class ElementAttackOnSwitch : AttackSwitchBase
 		if (ac.Attacker == null) {
 			return;
 		}
-		if (this.element == Refer.ElementType.NONE) {
+		if (this.element == Refer.ElementType.None) {
 			return;
 		}
 

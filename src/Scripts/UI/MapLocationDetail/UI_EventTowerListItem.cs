@@ -156,7 +156,7 @@ public class UI_EventTowerListItem : UI_QuestListItem {
 			StringBuilder builder = new StringBuilder();
 			MessageManager msgMgr = Singleton<MessageManager>.I;
 			for( int x = 0, size = tribeTypes.Size(); x < size; x++ ) {
-				string param = msgMgr.GetMessage( Message.Common_msg.CMN_TRIBE_NONE + tribeTypes[x] );
+				string param = msgMgr.GetMessage( Message.Common_msg.TRIBE_HERO - 1 + tribeTypes[x] );
 				builder.Append( msgMgr.GetMessage( Message.Common_msg.CMN_BRACKET1, param ) );
 			}
 			// 種族情報

@@ -64,7 +64,7 @@ public class AttributeBlock
     public List<Param> GetLowBlock()
     {
         List<Param> result = new List<Param>();
-        for (int i = 0; i < (int)Refer.ElementType.Num; i++) {
+        for (int i = 0; i < (int)Refer.ElementType.MAX; i++) {
             if (i == 0) {
                 continue;
             }
@@ -128,7 +128,7 @@ public class AttributeBlock
     // 引数にて渡された判定値より、属性の値が低いものを返す.
     public List<int> GetWeakPointList( int judgeValue = 0 ) {
         List<int> result = new List<int>();
-        for (int i = 0; i < (int)Refer.ElementType.Num; i++) {
+        for (int i = 0; i < (int)Refer.ElementType.MAX; i++) {
             if (i == 0) {
                 continue;
             }
@@ -149,7 +149,7 @@ public class AttributeBlock
     // 引数にて渡された判定値より、属性の値が高いものを返す.
     public List<int> GetResistanceList( int judgeValue = 0 ) {
         List<int> result = new List<int>();
-        for (int i = 0; i < (int)Refer.ElementType.Num; i++) {
+        for (int i = 0; i < (int)Refer.ElementType.MAX; i++) {
             if (i == 0) {
                 continue;
             }
@@ -168,7 +168,7 @@ public class AttributeBlock
     // すべての属性が耐性
     // 全耐性であるか判定
     public bool IsAllResistance() {
-        for (int i = 0; i < (int)Refer.ElementType.Num; i++) {
+        for (int i = 0; i < (int)Refer.ElementType.MAX; i++) {
             if (i == 0) {
                 continue;
             }

@@ -9,7 +9,7 @@ public class HealData
 	/// 攻撃情報から作る. 回復量は攻撃力とヒット情報から計算し、回復アップ率・回復アップ値を加える.
 	/// </summary>
 	public HealData( int attackValue, AttackTable.HitData hit, StageObject healer, float actionSkillBuffRate, bool isDrawFont, float healUpRate, int healUpValue, bool isForceHeal, bool isOverFlowHeal, bool isTargetOfHpOverflow, StageObject target )
-		: this( CalculateHealValue( attackValue, hit, actionSkillBuffRate, healUpRate, healUpValue ), isDrawFont, healer, hit.target, isForceHeal, isOverFlowHeal, isTargetOfHpOverflow )
+		: this( CalculateHealValue( attackValue, hit, actionSkillBuffRate, healUpRate, healUpValue ), isDrawFont, healer, (Refer.AttackTarget)hit.target, isForceHeal, isOverFlowHeal, isTargetOfHpOverflow )
 	{
 		HitData = hit;
 		Target = target;

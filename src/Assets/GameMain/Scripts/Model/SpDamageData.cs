@@ -8,7 +8,7 @@ public class SpDamageData
 	/// <summary>
 	/// 攻撃によるダメージ値とヒットマーク、ダメージ数値を描画するかどうかを指定します。
 	/// </summary>
-	public SpDamageData( int attackValue, AttackTable.HitData hit, float actionSkillBuffRate, bool isDrawFont, Vector3 attackerPosition ) : this( CalculateDamageValue( attackValue, hit, actionSkillBuffRate ), isDrawFont, hit.target, attackerPosition )
+	public SpDamageData( int attackValue, AttackTable.HitData hit, float actionSkillBuffRate, bool isDrawFont, Vector3 attackerPosition ) : this( CalculateDamageValue( attackValue, hit, actionSkillBuffRate ), isDrawFont, (Refer.AttackTarget)hit.target, attackerPosition )
 	{
 	}
 

@@ -5,7 +5,7 @@ using UnityEngine;
 /// </summary>
 public class SpHealData
 {
-	public SpHealData( int attackValue, AttackTable.HitData hit, float actionSkillBuffRate, bool isDrawFont, StageObject attacker, bool isForceHeal ) : this( CalculateHealValue( attackValue, hit, actionSkillBuffRate ), isDrawFont, hit.target, attacker, isForceHeal )
+	public SpHealData( int attackValue, AttackTable.HitData hit, float actionSkillBuffRate, bool isDrawFont, StageObject attacker, bool isForceHeal ) : this( CalculateHealValue( attackValue, hit, actionSkillBuffRate ), isDrawFont, (Refer.AttackTarget)hit.target, attacker, isForceHeal )
 	{
 		HitData = hit;
 	}

@@ -43,7 +43,6 @@ public class SoundManager : Singleton<SoundManager> {
 
 	public enum BGM {
 		None = 0,
-		NONE = None,
 
 		Title,
 		Menu,

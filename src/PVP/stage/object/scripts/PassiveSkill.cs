@@ -1,7 +1,7 @@
 using UnityEngine;
 using System.Collections.Generic;
 
-public class PassiveSkill
+public partial class PassiveSkill
 {
 	public enum PenetrateType
 	{
@@ -1758,19 +1758,19 @@ public class PassiveSkill
 			HasInstantDeath = true;
 			break;
 		case (int)Refer.PassiveSkillCategory.FireUp:
-			SetElementUpData ((int)Refer.ElementType.FIRE);
+			SetElementUpData ((int)Refer.ElementType.Fire);
 			break;
 		case (int)Refer.PassiveSkillCategory.WaterUp:
-			SetElementUpData ((int)Refer.ElementType.WATER);
+			SetElementUpData ((int)Refer.ElementType.Water);
 			break;
 		case (int)Refer.PassiveSkillCategory.ThunderUp:
-			SetElementUpData ((int)Refer.ElementType.THUNDER);
+			SetElementUpData ((int)Refer.ElementType.Thunder);
 			break;
 		case (int)Refer.PassiveSkillCategory.DarkUp:
-			SetElementUpData ((int)Refer.ElementType.DARK);
+			SetElementUpData ((int)Refer.ElementType.Dark);
 			break;
 		case (int)Refer.PassiveSkillCategory.LightUp:
-			SetElementUpData ((int)Refer.ElementType.LIGHT);
+			SetElementUpData ((int)Refer.ElementType.Light);
 			break;
 		case (int)Refer.PassiveSkillCategory.ElementUp:
 			SetElementUpData(Nums[1], 1);
@@ -2533,11 +2533,11 @@ public class PassiveSkill
 			case Refer.CheckStatusParamUpCategory.AbsorptionAS		: StatusAilmentAbsorptionRateAS = this.Nums[index + 1] * 0.001f; break;
 			case Refer.CheckStatusParamUpCategory.AbsorptionNormal	: StatusAilmentAbsorptionRateNormal = this.Nums[index + 1] * 0.001f; break;
 
-			case Refer.CheckStatusParamUpCategory.ElementFire				: StatusAilmentUpElementUpRateArray [(int)Refer.ElementType.FIRE] = this.Nums [index + 1] * 0.01f; break;
-			case Refer.CheckStatusParamUpCategory.ElementWater				: StatusAilmentUpElementUpRateArray [(int)Refer.ElementType.WATER] = this.Nums [index + 1] * 0.01f; break;
-			case Refer.CheckStatusParamUpCategory.ElementThunder			: StatusAilmentUpElementUpRateArray [(int)Refer.ElementType.THUNDER] = this.Nums [index + 1] * 0.01f; break;
-			case Refer.CheckStatusParamUpCategory.ElementDark				: StatusAilmentUpElementUpRateArray [(int)Refer.ElementType.DARK] = this.Nums [index + 1] * 0.01f; break;
-			case Refer.CheckStatusParamUpCategory.ElementLight				: StatusAilmentUpElementUpRateArray [(int)Refer.ElementType.LIGHT] = this.Nums [index + 1] * 0.01f; break;
+			case Refer.CheckStatusParamUpCategory.ElementFire				: StatusAilmentUpElementUpRateArray [(int)Refer.ElementType.Fire] = this.Nums [index + 1] * 0.01f; break;
+			case Refer.CheckStatusParamUpCategory.ElementWater				: StatusAilmentUpElementUpRateArray [(int)Refer.ElementType.Water] = this.Nums [index + 1] * 0.01f; break;
+			case Refer.CheckStatusParamUpCategory.ElementThunder			: StatusAilmentUpElementUpRateArray [(int)Refer.ElementType.Thunder] = this.Nums [index + 1] * 0.01f; break;
+			case Refer.CheckStatusParamUpCategory.ElementDark				: StatusAilmentUpElementUpRateArray [(int)Refer.ElementType.Dark] = this.Nums [index + 1] * 0.01f; break;
+			case Refer.CheckStatusParamUpCategory.ElementLight				: StatusAilmentUpElementUpRateArray [(int)Refer.ElementType.Light] = this.Nums [index + 1] * 0.01f; break;
 			case Refer.CheckStatusParamUpCategory.AtkNormDamage				: StatusAilmentUpAtkNormDmgRate		= this.Nums[index+1] * 0.01f; break;
 			case Refer.CheckStatusParamUpCategory.CriticalDamageUp			: StatusAilmentUpCrtclDmgRate		= this.Nums[index+1] * 0.01f; break;
 			case Refer.CheckStatusParamUpCategory.ReduceChargeTime			: StatusAilmentUpChargTimeRate		= this.Nums[index+1] * 0.01f; break;
@@ -4312,34 +4312,34 @@ public class PassiveSkill
 					this.OnKillAndHpCondBuff.criticalDamageUpRate = buffRate;
 					break;
 				case Refer.PassiveSkillParameterUpCategory.FireUp:
-					this.OnKillAndHpCondBuff.elementUpRate[(int)Refer.ElementType.FIRE] = buffRate;
+					this.OnKillAndHpCondBuff.elementUpRate[(int)Refer.ElementType.Fire] = buffRate;
 					break;
 				case Refer.PassiveSkillParameterUpCategory.WaterUp:
-					this.OnKillAndHpCondBuff.elementUpRate[(int)Refer.ElementType.WATER] = buffRate;
+					this.OnKillAndHpCondBuff.elementUpRate[(int)Refer.ElementType.Water] = buffRate;
 					break;
 				case Refer.PassiveSkillParameterUpCategory.ThunderUp:
-					this.OnKillAndHpCondBuff.elementUpRate[(int)Refer.ElementType.THUNDER] = buffRate;
+					this.OnKillAndHpCondBuff.elementUpRate[(int)Refer.ElementType.Thunder] = buffRate;
 					break;
 				case Refer.PassiveSkillParameterUpCategory.DarkUp:
-					this.OnKillAndHpCondBuff.elementUpRate[(int)Refer.ElementType.DARK] = buffRate;
+					this.OnKillAndHpCondBuff.elementUpRate[(int)Refer.ElementType.Dark] = buffRate;
 					break;
 				case Refer.PassiveSkillParameterUpCategory.LightUp:
-					this.OnKillAndHpCondBuff.elementUpRate[(int)Refer.ElementType.LIGHT] = buffRate;
+					this.OnKillAndHpCondBuff.elementUpRate[(int)Refer.ElementType.Light] = buffRate;
 					break;
 				case Refer.PassiveSkillParameterUpCategory.FireDamageCut:
-					this.OnKillAndHpCondBuff.elementCutRate[(int)Refer.ElementType.FIRE] = buffRate;
+					this.OnKillAndHpCondBuff.elementCutRate[(int)Refer.ElementType.Fire] = buffRate;
 					break;
 				case Refer.PassiveSkillParameterUpCategory.WaterDamageCut:
-					this.OnKillAndHpCondBuff.elementCutRate[(int)Refer.ElementType.WATER] = buffRate;
+					this.OnKillAndHpCondBuff.elementCutRate[(int)Refer.ElementType.Water] = buffRate;
 					break;
 				case Refer.PassiveSkillParameterUpCategory.ThunderDamageCut:
-					this.OnKillAndHpCondBuff.elementCutRate[(int)Refer.ElementType.THUNDER] = buffRate;
+					this.OnKillAndHpCondBuff.elementCutRate[(int)Refer.ElementType.Thunder] = buffRate;
 					break;
 				case Refer.PassiveSkillParameterUpCategory.DarkDamageCut:
-					this.OnKillAndHpCondBuff.elementCutRate[(int)Refer.ElementType.DARK] = buffRate;
+					this.OnKillAndHpCondBuff.elementCutRate[(int)Refer.ElementType.Dark] = buffRate;
 					break;
 				case Refer.PassiveSkillParameterUpCategory.LightDamageCut:
-					this.OnKillAndHpCondBuff.elementCutRate[(int)Refer.ElementType.LIGHT] = buffRate;
+					this.OnKillAndHpCondBuff.elementCutRate[(int)Refer.ElementType.Light] = buffRate;
 					break;
 				case Refer.PassiveSkillParameterUpCategory.ElementDamageCut:
 					for(int i=0; i<6; ++i)

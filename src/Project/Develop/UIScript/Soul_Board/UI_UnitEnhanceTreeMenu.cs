@@ -7,7 +7,7 @@ using UnityEngine;
 /// <summary>
 /// 魂メニュー（横スライドメニュー）
 /// </summary>
-public class UI_UnitEnhanceTreeMenu : MonoBehaviour
+public partial class UI_UnitEnhanceTreeMenu : MonoBehaviour
 {
 	private float panelWidth = 600.0f;
 	public Player m_Character;

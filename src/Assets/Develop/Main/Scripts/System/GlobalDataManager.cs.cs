@@ -2351,7 +2351,7 @@ public class GlobalDataManager : Singleton<GlobalDataManager>
 	}
 
 	//----------------------------------------------------------------------------
-	public void LoadStageEnvironmentDataRequest(Action onComplete)
+	public void LoadStageEnvironmentDataRequest(Action onComplete = null)
 	{
 		StartCoroutine(LoadStageEnvironmentData(onComplete));
 	}
@@ -3632,7 +3632,7 @@ public class GlobalDataManager : Singleton<GlobalDataManager>
 			eventLocationIdRecords.Add(eventLocationId);
 		}
 
-		public void InsertEventLocationIdRecord(int eventLocationId, int index)
+		public void InsertEventLocationIdRecord(int eventLocationId, int index = 0)
 		{
 			eventLocationIdRecords.RemoveAll(id => id == eventLocationId);
 			eventLocationIdRecords.Insert(index, eventLocationId);

@@ -73,6 +73,56 @@ public partial class UI_Inn : UIController
 		public virtual void OnButtonRelease(GameObject buttonObj)
 		{
 		}
+
+		/// <summary>倉庫の武器・装飾品を取得 (取得済みならそのまま onComplete)</summary>
+		protected void RequestStorageInfo(Action onComplete)
+		{
+			if (owner.IsCashedStorage)
+			{
+				if (onComplete != null)
+				{
+					onComplete();
+				}
+				return;
+			}
+
+			var send = new WarehouseListSendParam();
+			send.warehouseId = 1;
+			send.dataType = WarehouseListSendParam.DetailDataType;
+
+			Singleton<UIManager>.I.CommonUI.FrontalCollider = true;
+			Singleton<NetworkManager>.I.Request<WarehouseListSendParam, WarehouseListModel>(WarehouseListModel.URL, send, (ret) =>
+			{
+				if (ret.Error != App.Network.Error.None)
+				{
+					Singleton<UIManager>.I.CommonUI.OpenDialog(Dialog.Type.YesNo, ret.Error, (sel) =>
+					{
+						if (sel == Dialog.Result.Yes)
+						{
+							RequestStorageInfo(onComplete);
+						}
+						else
+						{
+							Singleton<UIManager>.I.CommonUI.FrontalCollider = false;
+							SceneManager.ChangeOutGame(OutGameManager.Scene.Fatal);
+						}
+					});
+					return;
+				}
+
+				Singleton<UIManager>.I.CommonUI.FrontalCollider = false;
+
+				Singleton<GlobalDataManager>.I.m_Player.storageWeapons = ret.result.weaponList;
+				Singleton<GlobalDataManager>.I.m_Player.storageAccessories = ret.result.accessoryList;
+				Singleton<GlobalDataManager>.I.m_Player.RefreshDecks();
+				owner.IsCashedStorage = true;
+
+				if (onComplete != null)
+				{
+					onComplete();
+				}
+			});
+		}
 	}
 
 	/// <summary>

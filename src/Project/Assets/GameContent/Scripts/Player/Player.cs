@@ -920,7 +920,7 @@ public partial class Player : Character
 			{
 				switch (pair.Key)
 				{
-					case PassiveSkill.SpecialDamageOff.Metal:
+					case PassiveSkill.SpecialDamageOff.OnNormalAttack:
 						{
 							// 近接武器　勝手な片思い発動のチェック.
 							PlayerStateAction action = StateContext.CurrentState as PlayerStateAction;

@@ -641,7 +641,7 @@ public partial class Player : Character
 	/// <summary>
 	/// 防御貫通系パッシブのタイプ
 	/// </summary>
-	private PassiveSkill.PenetrateType m_penetrateType = PassiveSkill.PenetrateType.Disable;
+	private PassiveSkill.PenetrateType m_penetrateType = PassiveSkill.PenetrateType.NONE;
 
 	/// <summary>
 	/// 属性パッシブ発動時

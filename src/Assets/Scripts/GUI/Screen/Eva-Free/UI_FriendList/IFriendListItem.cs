@@ -6,4 +6,7 @@ using UnityEngine;
 public interface IFriendListItem
 {
 	GameObject GetGameObject();
+
+	// 表示ページ(情報の種類)を切り替える
+	void ChangePage();
 }

@@ -161,7 +161,7 @@ public class UI_Present : MonoBehaviour
 	{
 		bool isFiltered = m_FilterDialog.CurrentHideFilters().Length > 0;
 		m_FIlterButtonSprite.spriteName = isFiltered ? FILTER_BUTTON_SPR_FILTERED : FILTER_BUTTON_SPR_DEFAULT;
-		m_FilterButtonLabel.text = Singleton<MessageManager>.I.GetMessage(isFiltered ? Message.Common_msg.filtered : Message.Common_msg.filter);
+		m_FilterButtonLabel.text = Singleton<MessageManager>.I.GetMessage(isFiltered ? Message.Common_msg.SYS_PRESENT_FILTER_ON : Message.Common_msg.SYS_PRESENT_FILTER_OFF);
 	}
 
 	private void UpdateView(bool bReposition)

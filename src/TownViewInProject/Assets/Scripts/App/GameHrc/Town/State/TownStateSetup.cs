@@ -51,7 +51,7 @@ public class TownStateSetup : StateBase<TownManager>
 
           //開始時の距離に応じてズームアニメーションを行う
           owner.MainCamera.IsPolarDirect = true;
-          if (GlobalDataManager.instance.m_Config.isTownSaveCameraPos)
+          if (Singleton<GlobalDataManager>.I.m_Config.isTownSaveCameraPos)
           {
             owner.MainCamera.LoadTownCameraData();
           }
@@ -70,8 +70,8 @@ public class TownStateSetup : StateBase<TownManager>
           if (owner.IsFirstTown)
           {
             float rate = 1.0f;
-            if (GlobalDataManager.instance.m_Player.town.basement == 1 ||
-              GlobalDataManager.instance.m_Player.town.basement == 3)
+            if (Singleton<GlobalDataManager>.I.m_Player.town.basement == 1 ||
+              Singleton<GlobalDataManager>.I.m_Player.town.basement == 3)
             {
               rate = 1.5f;
             }
@@ -89,8 +89,8 @@ public class TownStateSetup : StateBase<TownManager>
           else
           {
             float rate = 1.0f;
-            if (GlobalDataManager.instance.m_Player.town.basement == 1 ||
-              GlobalDataManager.instance.m_Player.town.basement == 3)
+            if (Singleton<GlobalDataManager>.I.m_Player.town.basement == 1 ||
+              Singleton<GlobalDataManager>.I.m_Player.town.basement == 3)
             {
               rate = 1.5f;
             }
@@ -136,7 +136,7 @@ public class TownStateSetup : StateBase<TownManager>
         }
         else
         {
-          if (GlobalDataManager.instance.m_Config.isTownSaveCameraPos)
+          if (Singleton<GlobalDataManager>.I.m_Config.isTownSaveCameraPos)
           {
             owner.MainCamera.LoadTownCameraData();
             owner.MainCamera.Apply();
@@ -183,7 +183,7 @@ public class TownStateSetup : StateBase<TownManager>
   //--------------------------------------------------
   public static IState GetNextState(TownManager owner)
   {
-    if (GlobalDataManager.instance.HasBingoInfo())
+    if (Singleton<GlobalDataManager>.I.HasBingoInfo())
     {
       return new TownStateBingoEvent(owner);
     }

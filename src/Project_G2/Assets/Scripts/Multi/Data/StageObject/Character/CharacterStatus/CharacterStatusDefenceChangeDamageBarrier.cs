@@ -177,27 +177,27 @@ public class CharacterStatusDefenceChangeDamageBarrier : CharacterStatusAccumula
             return 0;
         }
 
-        int damageState = (int)DamageData.HitState.DamageBarrier;
+        int damageState = (int)DamageState.CancelDamageAndGurd;
         if( InGameUtility.IsActionSkill(damage.SkillId) && this.skillBlockType < (int)BlockType.Max )
         {
-            damageState = ((this.skillBlockType == (int)BlockType.DamageBlock) || (this.skillBlockType == (int)BlockType.DamageCount)) ? (int)DamageData.HitState.DamageOne : (int)DamageData.HitState.DamageHalf;
+            damageState = ((this.skillBlockType == (int)BlockType.DamageBlock) || (this.skillBlockType == (int)BlockType.DamageCount)) ? (int)DamageState.DamageOnePoint : (int)DamageState.DamageCut;
 
             if(true == this.IsMuteHitSE(damage, damageState, true))
             {
-                damageState = (int)DamageData.HitState.DamageBarrierSilent ;
+                damageState = (int)DamageState.CancelDamageAndGurdSilent ;
             }
         }
         else if(this.normalBlockType < (int)BlockType.Max )
         {
-            damageState = ((this.normalBlockType == (int)BlockType.DamageBlock) || (this.normalBlockType == (int)BlockType.DamageCount)) ? (int)DamageData.HitState.DamageOne : (int)DamageData.HitState.DamageHalf;
+            damageState = ((this.normalBlockType == (int)BlockType.DamageBlock) || (this.normalBlockType == (int)BlockType.DamageCount)) ? (int)DamageState.DamageOnePoint : (int)DamageState.DamageCut;
 
             if(true == this.IsMuteHitSE(damage, damageState, false))
             {
-                damageState = (int)DamageData.HitState.DamageBarrierSilent ;
+                damageState = (int)DamageState.CancelDamageAndGurdSilent ;
             }
         }
 
-        if(Singleton<CoopManager>.I.IsCoop && this.owner.IsMirror && (int)DamageData.HitState.DamageBarrier == damageState && this.Damage < this.DamageLimit)
+        if(Singleton<CoopManager>.I.IsCoop && this.owner.IsMirror && (int)DamageState.CancelDamageAndGurd == damageState && this.Damage < this.DamageLimit)
         {
             //カウント型のバリアはクライアントで管理
             return 0;
@@ -300,7 +300,7 @@ public class CharacterStatusDefenceChangeDamageBarrier : CharacterStatusAccumula
     //カウントバリア専用。消音判定。
     private bool IsMuteHitSE(DamageData damage, int damageState, bool isSkill)
     {
-        if((int)DamageData.HitState.DamageOne != damageState)
+        if((int)DamageState.DamageOnePoint != damageState)
         {
             return false;
         }
@@ -341,7 +341,7 @@ public class CharacterStatusDefenceChangeDamageBarrier : CharacterStatusAccumula
 
     private bool HasWeakElementForCount()
     {
-        for(int loop = 0; loop < (int)Refer.ElementType.Max; loop ++)
+        for(int loop = 0; loop < (int)Refer.ElementType.MAX; loop ++)
         {
             if(this.IsWeakElementForCount((Refer.ElementType)loop))
             {
