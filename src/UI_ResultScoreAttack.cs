@@ -294,7 +294,7 @@ public class UI_ResultScoreAttack : UI_ResultTimeAttack
         }
 
         if(m_labelOriginalScore)
-            m_labelOriginalScore.SetText(m_Result.retRewards.scoreAttackRewards.originalScore);
+            m_labelOriginalScore.SetText(m_Result.retRewards.scoreAttackRewards.originalScore.ToString());
 
         Transform place = base.gameObject.transform.FindChild(PLACE_LOGO_NAME);
         if(place != null)
@@ -432,7 +432,7 @@ public class UI_ResultScoreAttack : UI_ResultTimeAttack
         
         if(m_labelBestScore != null)
         {
-            m_labelBestScore.text = m_Result.retRewards.scoreAttackRewards.bestScore;
+            m_labelBestScore.text = m_Result.retRewards.scoreAttackRewards.bestScore.ToString();
         }
         
         if(m_LabelTotalScoreUnit != null)
@@ -562,7 +562,7 @@ public class UI_ResultScoreAttack : UI_ResultTimeAttack
     protected override System.Collections.IEnumerator CountupScoreNumAsync()
     {
         if(m_labelBonusText){
-            m_labelBonusText.text = m_Result.retRewards.scoreAttackRewards.bonus;
+            m_labelBonusText.text = m_Result.retRewards.scoreAttackRewards.bonus.ToString();
         }
 
         int iTweenWait = 1;

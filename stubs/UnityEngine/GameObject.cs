@@ -47,6 +47,7 @@ namespace UnityEngine
 		public Renderer renderer { get { return GetComponent<Renderer>(); } }
 		public Collider collider { get { return GetComponent<Collider>(); } }
 		public Animation animation { get { return GetComponent<Animation>(); } }
+		public Rigidbody rigidbody { get { return GetComponent<Rigidbody>(); } }
 		public ParticleSystem particleSystem { get { return GetComponent<ParticleSystem>(); } }
 
 		// クリップに曲線が無い (アートが無い) ので動かすものは無い

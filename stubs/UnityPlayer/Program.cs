@@ -100,7 +100,7 @@ static class Program
 			}
 			go.SetActive(true);
 		}
-		Log("scene '" + scene + "'" + (additive ? " (additive)" : "") + ": " + string.Join(", ", made)
+		Log("scene '" + scene + "'" + (additive ? " (additive)" : "") + ": up " + (made.Count > 0 ? string.Join(", ", made) : "nothing")
 			+ (missing.Count > 0 ? "; not in the build: " + string.Join(", ", missing) : ""));
 	}
 

@@ -606,7 +606,7 @@ public partial class Player : Character
         if (mc != null && mc.RealStatausId == Refer.StatusId.MentalConcentrationLv2)
         {
             mentalConcentrationAtkUp = mc.GetActionSkillUpRate();
-            chargeMode = Refer.ChargeMode.Charge0;
+            chargeMode = (int)Refer.ChargeMode.Charge0;
             isMentalConcentrationLv2 = true;
             mc.OnActionSkillStart();
         }
@@ -618,7 +618,7 @@ public partial class Player : Character
             if (buff != null)
             {
                 addDamageForMentalUpsage = buff.GetMentalUpsageActionSkillUpRate();
-                chargeMode = Refer.ChargeMode.Charge0;
+                chargeMode = (int)Refer.ChargeMode.Charge0;
                 isMentalConcentrationLv2 = true;
                 buff.OnActionSkillStart();
             }
@@ -669,7 +669,7 @@ public partial class Player : Character
                 {
                     shieldLevelBuffActionSkillUpRatio += shieldLevelBuffBoostParam.actionSkillUpRatio;
                 }
-                chargeMode = Refer.ChargeMode.Charge0;
+                chargeMode = (int)Refer.ChargeMode.Charge0;
                 isMentalConcentrationLv2 = true;
                 buff.OnActionSkillStart();
             }
@@ -682,7 +682,7 @@ public partial class Player : Character
             if (buff != null)
             {
                 doubleSwordPursuitSuccessUp += buff.GetActionSkillUpRatio();
-                chargeMode = Refer.ChargeMode.Charge0;
+                chargeMode = (int)Refer.ChargeMode.Charge0;
                 isMentalConcentrationLv2 = true;
                 buff.OnActionSkillStart();
             }
@@ -695,7 +695,7 @@ public partial class Player : Character
             mentalConcentrationAtkUp += mc.GetActionSkillUpRate();
             mc.OnActionSkillStart();
 
-            chargeMode = Refer.ChargeMode.Charge1;
+            chargeMode = (int)Refer.ChargeMode.Charge1;
             isMentalConcentrationLv2 = true;
             mc.SetActionSkillFinishCallback(MentalConcentrationLv2FinishCallBack);
         }
@@ -712,7 +712,7 @@ public partial class Player : Character
             if (ActionSkillTable.Datas[actionSkillId].IsActionSkill())
             {
                 // アクションスキル
-                if (chargeMode == Refer.ChargeMode.NONE && !ActionSkillTable.Datas[actionSkillId].IsBatonTouchSkill())
+                if (chargeMode == (int)Refer.ChargeMode.NONE && !ActionSkillTable.Datas[actionSkillId].IsBatonTouchSkill())
                 {
                     Singleton<SoundManager>.I.Play(SoundManager.SE.skill_cam);
                     PlayEffect(EffectManager.Effect.SkillCam, name, Vector3.zero);
@@ -721,19 +721,19 @@ public partial class Player : Character
                 {
                     switch (chargeMode)
                     {
-                        case Refer.ChargeMode.Charge0:
+                        case (int)Refer.ChargeMode.Charge0:
                             Singleton<SoundManager>.I.Play(SoundManager.SE.skill_ch_mo1);
                             break;
-                        case Refer.ChargeMode.Charge1:
+                        case (int)Refer.ChargeMode.Charge1:
                             Singleton<SoundManager>.I.Play(SoundManager.SE.skill_ch_mo2);
                             break;
-                        case Refer.ChargeMode.Charge2:
+                        case (int)Refer.ChargeMode.Charge2:
                             Singleton<SoundManager>.I.Play(SoundManager.SE.skill_ch_mo3);
                             break;
-                        case Refer.ChargeMode.Charge3:
+                        case (int)Refer.ChargeMode.Charge3:
                             Singleton<SoundManager>.I.Play(SoundManager.SE.skill_ch_mo4);
                             break;
-                        case Refer.ChargeMode.Full:
+                        case (int)Refer.ChargeMode.Full:
                             Singleton<SoundManager>.I.Play(SoundManager.SE.skill_ch_mo4);
                             break;
                     }
@@ -776,7 +776,7 @@ public partial class Player : Character
 
         if (isMentalConcentrationLv2)
         {
-            chargeMode = Refer.ChargeMode.Charge2;
+            chargeMode = (int)Refer.ChargeMode.Charge2;
         }
 
         // アクションスキルでなければ、威力上昇なし

@@ -32,6 +32,7 @@ public class UI_Title : UIController {
 	private float m_Timeout = 0f;
 	private Action m_onTimeOut = null;
 	private readonly object lockObj = new System.Object();
+	private UIManager ui { get { return Singleton<UIManager>.I; } }
 	
 
 	void OnDestroy()

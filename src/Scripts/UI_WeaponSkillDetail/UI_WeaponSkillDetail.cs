@@ -465,8 +465,8 @@ public class UI_WeaponSkillDetail : MonoBehaviour
         skill0.Id = weapon.wsId1;
         skill0.Name = weapon.wsName1;
         skill0.Desc = weapon.wsDesc1;
-        skill0.Sp = unit != null ? unit.GetSPCostWithPassiveSkill(unit.GetNeedSp(weapon.wsSp1, weapon.wsSpType1, unit.ExceedSP(), unit.ExceedSP())) : weapon.wsSp1;
-        skill0.BaseSp = unit != null ? unit.GetNeedSp(weapon.wsSp1, weapon.wsSpType1, unit.ExceedSP(), unit.ExceedSP()) : weapon.wsSp1;
+        skill0.Sp = unit != null ? unit.GetSPCostWithPassiveSkill(unit.GetNeedSp(weapon.wsSp1, weapon.wsSpType1, unit.ExceedSP(0), unit.ExceedSP(0))) : weapon.wsSp1;
+        skill0.BaseSp = unit != null ? unit.GetNeedSp(weapon.wsSp1, weapon.wsSpType1, unit.ExceedSP(0), unit.ExceedSP(0)) : weapon.wsSp1;
         skill0.ColorType = weapon.wsDType1;
         skill0.AdvancedJobLevel = weapon.wsAdvancedJobLevel1;
         skillList.Add(skill0);
@@ -479,8 +479,8 @@ public class UI_WeaponSkillDetail : MonoBehaviour
         skill1.Id = weapon.wsId2;
         skill1.Name = weapon.wsName2;
         skill1.Desc = weapon.wsDesc2;
-        skill1.Sp = unit != null ? unit.GetSPCostWithPassiveSkill(unit.GetNeedSp(weapon.wsSp2, weapon.wsSpType2, unit.ExceedSP(), unit.ExceedSP())) : weapon.wsSp2;
-        skill1.BaseSp = unit != null ? unit.GetNeedSp(weapon.wsSp2, weapon.wsSpType2, unit.ExceedSP(), unit.ExceedSP()) : weapon.wsSp2;
+        skill1.Sp = unit != null ? unit.GetSPCostWithPassiveSkill(unit.GetNeedSp(weapon.wsSp2, weapon.wsSpType2, unit.ExceedSP(0), unit.ExceedSP(0))) : weapon.wsSp2;
+        skill1.BaseSp = unit != null ? unit.GetNeedSp(weapon.wsSp2, weapon.wsSpType2, unit.ExceedSP(0), unit.ExceedSP(0)) : weapon.wsSp2;
         skill1.ColorType = weapon.wsDType2;
         skill1.AdvancedJobLevel = weapon.wsAdvancedJobLevel2;
         skillList.Add(skill1);
@@ -492,8 +492,8 @@ public class UI_WeaponSkillDetail : MonoBehaviour
         skill2.Id = (Int32)weapon.wsId3;
         skill2.Name = weapon.wsName3;
         skill2.Desc = weapon.wsDesc3;
-        skill2.Sp = unit != null ? unit.GetSPCostWithPassiveSkill(unit.GetNeedSp(weapon.wsSp3, weapon.wsSpType3, unit.ExceedSP(), unit.ExceedSP())) : weapon.wsSp3;
-        skill2.BaseSp = unit != null ? unit.GetNeedSp(weapon.wsSp3, weapon.wsSpType3, unit.ExceedSP(), unit.ExceedSP()) : weapon.wsSp3;
+        skill2.Sp = unit != null ? unit.GetSPCostWithPassiveSkill(unit.GetNeedSp(weapon.wsSp3, weapon.wsSpType3, unit.ExceedSP(0), unit.ExceedSP(0))) : weapon.wsSp3;
+        skill2.BaseSp = unit != null ? unit.GetNeedSp(weapon.wsSp3, weapon.wsSpType3, unit.ExceedSP(0), unit.ExceedSP(0)) : weapon.wsSp3;
         skill2.ColorType = weapon.wsDType3;
         skill2.AdvancedJobLevel = weapon.wsAdvancedJobLevel3;
         skillList.Add(skill2);
@@ -505,8 +505,8 @@ public class UI_WeaponSkillDetail : MonoBehaviour
         skill3.Id = (Int32)weapon.wsId4;
         skill3.Name = weapon.wsName4;
         skill3.Desc = weapon.wsDesc4;
-        skill3.Sp = unit != null ? unit.GetSPCostWithPassiveSkill(unit.GetNeedSp(weapon.wsSp4, weapon.wsSpType4, unit.ExceedSP(), unit.ExceedSP())) : weapon.wsSp4;
-        skill3.BaseSp = unit != null ? unit.GetNeedSp(weapon.wsSp4, weapon.wsSpType4, unit.ExceedSP(), unit.ExceedSP()) : weapon.wsSp4;
+        skill3.Sp = unit != null ? unit.GetSPCostWithPassiveSkill(unit.GetNeedSp(weapon.wsSp4, weapon.wsSpType4, unit.ExceedSP(0), unit.ExceedSP(0))) : weapon.wsSp4;
+        skill3.BaseSp = unit != null ? unit.GetNeedSp(weapon.wsSp4, weapon.wsSpType4, unit.ExceedSP(0), unit.ExceedSP(0)) : weapon.wsSp4;
         skill3.ColorType = weapon.wsDType4;
         skill3.AdvancedJobLevel = weapon.wsAdvancedJobLevel4;
         skillList.Add(skill3);
@@ -640,7 +640,7 @@ public class UI_WeaponSkillDetail : MonoBehaviour
 
 			if (m_Unit != null)
 			{
-				var needSp = m_Unit.GetNeedSp(weaponParam.wsSp1, weaponParam.wsSpType1, m_Unit.ExceedSP(), m_Unit.ExceedSP());
+				var needSp = m_Unit.GetNeedSp(weaponParam.wsSp1, weaponParam.wsSpType1, m_Unit.ExceedSP(0), m_Unit.ExceedSP(0));
 				skill = new UI_ActionSkillDetail.Skill(weaponParam.wsName1, m_Unit.GetSPCostWithPassiveSkill(needSp), needSp, weaponParam.wsDesc1);
 			}
 			else

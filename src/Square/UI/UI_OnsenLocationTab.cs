@@ -100,9 +100,9 @@ public class UI_OnsenLocationTab : UI_LocationTab
         List<QuestModel.Param> hasNewCleardQuestList = paramList.FindAll(q => q.IsCleared);
         List<QuestModel.Param> clearedHalfwayQuestList = paramList.FindAll(q => q.QuestStatus == QuestModel.Param.Status.ClearedHalfway);
         List<QuestModel.Param> notCleardSubMissionQuestList = paramList.FindAll(q => q.IsComplete == false);
-        QuestModel.Param.Status ret = (paramList.Count <= 0) ? QuestModel.Param.Status.Unknown
+        QuestModel.Param.Status ret = (paramList.Count <= 0) ? QuestModel.Param.Status.Lock
             : (hasNewElementQuestList.Count > 0) ? QuestModel.Param.Status.New
-            : (hasNewCleardQuestList.Count >= paramList.Count && notCleardSubMissionQuestList.Count <= 0) ? ((clearedHalfwayQuestList.Count <= 0) ? QuestModel.Param.Status.ClearedComplete : QuestModel.Param.Status.ClearedHalfway) : QuestModel.Param.Status.Started;
+            : (hasNewCleardQuestList.Count >= paramList.Count && notCleardSubMissionQuestList.Count <= 0) ? ((clearedHalfwayQuestList.Count <= 0) ? QuestModel.Param.Status.ClearedComplete : QuestModel.Param.Status.ClearedHalfway) : QuestModel.Param.Status.Normal;
         IsComplete = (paramList.FindAll(q => q.IsSubMissionComplete == true).Count == paramList.Count);
 
         return ret;

@@ -73,57 +73,57 @@ public class UI_ResultDropItem : MonoBehaviour {
 		public void SetTimeAttackGrade( int grade )
 		{
 				switch ( grade ) {
-				case (int)TimeAttackDef.Grade.G :
+				case (int)UI_Grade.Grade.G :
 						m_SpriteBG.gameObject.SetActive (false);
 						m_SpriteTimeAttackBG.gameObject.SetActive (true);
 						m_SpriteTimeAttackBG.spriteName = "bg_item_g";
 						break;
-				case (int)TimeAttackDef.Grade.F :
+				case (int)UI_Grade.Grade.F :
 						m_SpriteBG.gameObject.SetActive (false);
 						m_SpriteTimeAttackBG.gameObject.SetActive (true);
 						m_SpriteTimeAttackBG.spriteName = "bg_item_f";
 						break;
-				case (int)TimeAttackDef.Grade.E :
+				case (int)UI_Grade.Grade.E :
 						m_SpriteBG.gameObject.SetActive (false);
 						m_SpriteTimeAttackBG.gameObject.SetActive (true);
 						m_SpriteTimeAttackBG.spriteName = "bg_item_e";
 						break;
-				case (int)TimeAttackDef.Grade.D :
+				case (int)UI_Grade.Grade.D :
 						m_SpriteBG.gameObject.SetActive (false);
 						m_SpriteTimeAttackBG.gameObject.SetActive (true);
 						m_SpriteTimeAttackBG.spriteName = "bg_item_d";
 						break;
-				case (int)TimeAttackDef.Grade.C :
+				case (int)UI_Grade.Grade.C :
 						m_SpriteBG.gameObject.SetActive (false);
 						m_SpriteTimeAttackBG.gameObject.SetActive (true);
 						m_SpriteTimeAttackBG.spriteName = "bg_item_c";
 						break;
-				case (int)TimeAttackDef.Grade.B :
+				case (int)UI_Grade.Grade.B :
 						m_SpriteBG.gameObject.SetActive (false);
 						m_SpriteTimeAttackBG.gameObject.SetActive (true);
 						m_SpriteTimeAttackBG.spriteName = "bg_item_b";
 						break;
-				case (int)TimeAttackDef.Grade.A :
+				case (int)UI_Grade.Grade.A :
 						m_SpriteBG.gameObject.SetActive (false);
 						m_SpriteTimeAttackBG.gameObject.SetActive (true);
 						m_SpriteTimeAttackBG.spriteName = "bg_item_a";
 						break;
-				case (int)TimeAttackDef.Grade.S :
+				case (int)UI_Grade.Grade.S :
 						m_SpriteBG.gameObject.SetActive (false);
 						m_SpriteTimeAttackBG.gameObject.SetActive (true);
 						m_SpriteTimeAttackBG.spriteName = "bg_item_s";
 						break;
-				case (int)TimeAttackDef.Grade.SS :
+				case (int)UI_Grade.Grade.SS :
 						m_SpriteBG.gameObject.SetActive (false);
 						m_SpriteTimeAttackBG.gameObject.SetActive (true);
 						m_SpriteTimeAttackBG.spriteName = "bg_item_ss";
 						break;
-				case (int)TimeAttackDef.Grade.SS_Y :
+				case (int)UI_Grade.Grade.SSP :
 						m_SpriteBG.gameObject.SetActive (false);
 						m_SpriteTimeAttackBG.gameObject.SetActive (true);
 						m_SpriteTimeAttackBG.spriteName = "bg_item_ss";
 						break;
-				case (int)TimeAttackDef.Grade.SSS :
+				case (int)UI_Grade.Grade.SSS :
 						m_SpriteBG.gameObject.SetActive (false);
 						m_SpriteTimeAttackBG.gameObject.SetActive (true);
 						m_SpriteTimeAttackBG.spriteName = "bg_item_sss";

@@ -728,8 +728,8 @@ public class TownMainMenu : MonoBehaviour
 				{
 					switch (Singleton<TownManager>.I.State.CurrentState.GetID())
 					{
-						case (int)TownManager.State.Walk:
-						case (int)TownManager.State.NormalSpList:
+						case (int)TownManager.StateID.Walking:
+						case (int)TownManager.StateID.NormalSpList:
 							break;
 						default:
 							return;

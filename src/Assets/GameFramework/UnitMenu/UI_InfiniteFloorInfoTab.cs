@@ -22,7 +22,7 @@ public class UI_InfiniteFloorInfoTab : MonoBehaviour
     {
         if (param.allFloorClear > 0)
         {
-            m_FloorLabel.text = param.rewardStatus.currentFloor;
+            m_FloorLabel.text = param.rewardStatus.currentFloor.ToString();
         }
         else
         {

@@ -438,7 +438,7 @@ public partial class Character : StageObject
     //json無視で再生
     //skillIdじゃないので注意
     //プレイヤーキャラのアイドル変更とかで使う
-    public CharacterStateAction PlayActionPath(string skillPath, ActingActionMode actingActiong, bool isNoDamage, Action onComplete = null, bool isSync = true)
+    public CharacterStateAction PlayActionPath(string skillPath, ActingActionMode actingActiong = ActingActionMode.Normal, bool isNoDamage = false, Action onComplete = null, bool isSync = true)
     {
         CharacterStateAction state = new CharacterStateAction(this);
         state.SetupSkillPath(skillPath, actingActiong, onComplete);

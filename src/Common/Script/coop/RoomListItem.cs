@@ -113,7 +113,7 @@ public class RoomListItem : MonoBehaviour
         face.transform.SetParent( parent, false );
         var item = face.GetComponent<UI_UnitListItem>();
 
-        item.Open( unit, UI_UnitListItem.ParamShowType.None, false, false, false, false, false, false, null, QuestModel.Param.TrialNpcIconType.NORMAL, false, 0 );
+        item.Open( unit, UI_UnitListItem.ParamShowType.None, false, false, false, false, false, false, null, global::QuestModel.Param.TrialNpcIconType.NORMAL, false, 0 );
         return item;
     }
 

@@ -232,7 +232,7 @@ public class RoomPlayerInfoView : MonoBehaviour, IView
         {
             var unit = paramList[ i ];
             var item = GenerateIcon( unit, m_FaceIconRootList[i] );
-            item.Open( unit, UI_UnitListItem.ParamShowType.None, false, false, false, false, false, false, null, QuestModel.Param.TrialNpcIconType.NORMAL, false, 0 );
+            item.Open( unit, UI_UnitListItem.ParamShowType.None, false, false, false, false, false, false, null, global::QuestModel.Param.TrialNpcIconType.NORMAL, false, 0 );
             m_FaceIconList.Add( item );
         }
     }
@@ -257,7 +257,7 @@ public class RoomPlayerInfoView : MonoBehaviour, IView
                 var unit = paramList[ i ];
 
                 var item = GenerateIcon( unit, m_FaceIconRootList[i] );
-                item.Open( unit, UI_UnitListItem.ParamShowType.None, false, false, false, false, false, false, null, QuestModel.Param.TrialNpcIconType.NORMAL, false, 0 );
+                item.Open( unit, UI_UnitListItem.ParamShowType.None, false, false, false, false, false, false, null, global::QuestModel.Param.TrialNpcIconType.NORMAL, false, 0 );
 				item.m_OnClick = ( UI_UnitListItem _item ) => {
                     FastEditChara( unit.UcId, _roomSlotModel );
                 };

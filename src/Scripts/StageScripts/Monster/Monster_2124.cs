@@ -13,6 +13,7 @@ public class Monster_2124 : BossMonster {
 	const string PARAMETER_KEY_USE_SPECIAL_ATTACK = "ParameterKey_UseSpecialAttack";
 	const string PARAMETER_KEY_CREATE_BULLET = "ParameterKey_CreateBullet";
 	const string PARAMETER_KEY_LOST_TARGET = "ParameterKey_LostTarget";
+	const string PARAMETER_KEY_PAIR_SKILL = "ParameterKey_PairSkill";
 	
 	enum MonsterAction
     {

@@ -64,7 +64,7 @@ namespace CoopPortal
 				var wk = 0;
 				for(int i = 0; i < locationModels.Count(); i++)
 				{
-					if(locationModels[i].GetStatus() == QuestModel.Param.Status.New)
+					if(locationModels[i].GetStatus() == global::QuestModel.Param.Status.New)
 					{
 						wk++;
 					}

@@ -7,20 +7,20 @@ public partial class InGameManager : Singleton<InGameManager>
 {
 	private void PreCacheObjects()
 	{
-		UnityEngine.Object original = Resources.Load("Common/Prefabs/ImageNumber") as GameObject;
-		UnityEngine.Object original2 = Resources.Load("Common/Prefabs/DamageFont") as GameObject;
-		UnityEngine.Object original3 = Resources.Load("Common/Prefabs/AggregateDamageFont") as GameObject;
-		UnityEngine.Object original4 = Resources.Load("Common/Prefabs/ElementDamageFont") as GameObject;
-		UnityEngine.Object original5 = Resources.Load("Common/Prefabs/HitCounter") as GameObject;
-		UnityEngine.Object original6 = Resources.Load("Character/Prefabs/CharacterHit") as GameObject;
-		UnityEngine.Object original7 = Resources.Load("Common/Prefabs/GuardFont") as GameObject;
-		UnityEngine.Object original8 = Resources.Load("Common/Prefabs/CriticalFont") as GameObject;
-		UnityEngine.Object original9 = Resources.Load("Common/Prefabs/SpDamageFont") as GameObject;
-		UnityEngine.Object original10 = Resources.Load("Common/Prefabs/HealFont") as GameObject;
-		UnityEngine.Object original11 = Resources.Load("Common/Prefabs/SpHealFont") as GameObject;
-		UnityEngine.Object original12 = Resources.Load("Common/Prefabs/JustGuardFont") as GameObject;
-		UnityEngine.Object original13 = Resources.Load("Common/Prefabs/WeakFont") as GameObject;
-		UnityEngine.Object original14 = Resources.Load("Common/Prefabs/ResistFont") as GameObject;
+		GameObject original = Resources.Load("Common/Prefabs/ImageNumber") as GameObject;
+		GameObject original2 = Resources.Load("Common/Prefabs/DamageFont") as GameObject;
+		GameObject original3 = Resources.Load("Common/Prefabs/AggregateDamageFont") as GameObject;
+		GameObject original4 = Resources.Load("Common/Prefabs/ElementDamageFont") as GameObject;
+		GameObject original5 = Resources.Load("Common/Prefabs/HitCounter") as GameObject;
+		GameObject original6 = Resources.Load("Character/Prefabs/CharacterHit") as GameObject;
+		GameObject original7 = Resources.Load("Common/Prefabs/GuardFont") as GameObject;
+		GameObject original8 = Resources.Load("Common/Prefabs/CriticalFont") as GameObject;
+		GameObject original9 = Resources.Load("Common/Prefabs/SpDamageFont") as GameObject;
+		GameObject original10 = Resources.Load("Common/Prefabs/HealFont") as GameObject;
+		GameObject original11 = Resources.Load("Common/Prefabs/SpHealFont") as GameObject;
+		GameObject original12 = Resources.Load("Common/Prefabs/JustGuardFont") as GameObject;
+		GameObject original13 = Resources.Load("Common/Prefabs/WeakFont") as GameObject;
+		GameObject original14 = Resources.Load("Common/Prefabs/ResistFont") as GameObject;
 		int num = (!Singleton<GlobalDataManager>.I.m_Tutorial.IsTutorial()) ? 200 : 50;
 		int num2 = num / 10;
 		Singleton<CachedObjectManager>.I.PreCacheObject(original, num);

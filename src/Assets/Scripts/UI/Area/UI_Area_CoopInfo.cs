@@ -628,7 +628,7 @@ public partial class UI_Area : UIController
 		{
 			QuestModel.Param questParam = Singleton<GlobalDataManager>.I.m_CurrentQuest;
 			if ( questParam.restrict != null
-			    && questParam.restrict.MainType > QuestModel.Restrict.MainTypes.NONE )
+			    && questParam.restrict.MainType > QuestRestrict.RestrictMainType.NONE )
 				return true;
 			return false;
 		}

@@ -61,7 +61,7 @@ public class UI_ResultLoveListItem : MonoBehaviour
 		m_TextureCara.mainTexture = tex;
 		m_TextureCara.color = Color.white;
 		CheckExclusive(card);
-		WriteLove(m_UserCard.before.love, m_UserCard.before.loveLevel);
+		WriteLove((int)m_UserCard.before.love, m_UserCard.before.loveLevel);
 		SetSpriteBG();
 		SetLevelIcon(m_UserCard.before.loveLevel, false);
 		m_SliderLove.value = GetSliderValue(m_UserCard.before.loveLevel, m_UserCard.before.love);
@@ -241,7 +241,7 @@ public class UI_ResultLoveListItem : MonoBehaviour
 		}
 		else
 		{
-			WriteLove(m_UserCard.after.love, m_UserCard.after.loveLevel);
+			WriteLove((int)m_UserCard.after.love, m_UserCard.after.loveLevel);
 			m_SliderLove.value = GetSliderValue(m_NowLoveLevel, Mathf.Min(m_UserCard.after.love, GetLoveMax(m_NowLoveLevel)));
 			float time = 0f;
 

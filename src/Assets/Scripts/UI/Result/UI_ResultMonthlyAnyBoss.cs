@@ -83,7 +83,7 @@ namespace Assets.App.Scripts.UI.Result
 
 			yield return new WaitForSeconds(0.5f);
 			yield return StartCoroutine(ScoreShow());
-			m_labelSumScore.text = m_rewards.totalPoint;
+			m_labelSumScore.text = m_rewards.totalPoint.ToString();
 
 			yield return StartCoroutine(RatingShow());
 

@@ -73,7 +73,7 @@ namespace CoopPortal
 
     public bool IsRestrict()
     {
-      if( Param.restrict != null && Param.restrict.MainType > QuestRestrict.MainTypeEnum.NONE )
+      if( Param.restrict != null && Param.restrict.MainType > QuestRestrict.RestrictMainType.NONE )
       {
         return true;
       }

@@ -282,16 +282,16 @@ public class DeckEditorView : StackableViewBase{
 		++m_WeaponReloadCount;
 		{ // 前の武器のアンロード
 			List<string> paths = new List<string>();
-			paths.Add(WeaponModel.GetModelPath(prevWeapon.Param.appearanceId, false));
+			paths.Add(global::WeaponModel.GetModelPath(prevWeapon.Param.appearanceId, false));
 			if (prevWeapon.WeaponType == Refer.WeaponType.DoubleSword) {
-				paths.Add(WeaponModel.GetModelPath(prevWeapon.Param.appearanceId, true));
+				paths.Add(global::WeaponModel.GetModelPath(prevWeapon.Param.appearanceId, true));
 			}
 			Singleton<ResourceManager>.I.Unload(paths, this);
 		}
 		List<string> path = new List<string>();
-		path.Add(WeaponModel.GetModelPath(weapon.Param.appearanceId, false));
+		path.Add(global::WeaponModel.GetModelPath(weapon.Param.appearanceId, false));
 		if( weapon.WeaponType == Refer.WeaponType.DoubleSword) {
-			path.Add(WeaponModel.GetModelPath(weapon.Param.appearanceId, true));
+			path.Add(global::WeaponModel.GetModelPath(weapon.Param.appearanceId, true));
 		}
 		AssetsModel assets = null;
 		yield return StartCoroutine(Singleton<ResourceManager>.I.LoadAsync(path, this, (AssetsModel a) => { assets = a; }, true, false, true, false));

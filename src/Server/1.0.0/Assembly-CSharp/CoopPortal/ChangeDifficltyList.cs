@@ -46,7 +46,7 @@ namespace CoopPortal
 				obj.transform.localScale = scale;
 
 				UI_PortalDifficultListItem item = obj.GetComponent<UI_PortalDifficultListItem>();
-				item.Setup(diff.Difficulty, QuestModel.Param.Status.Normal, diff.IncludeLockQuestCount, diff.ClearQuestCount);
+				item.Setup(diff.Difficulty, global::QuestModel.Param.Status.Normal, diff.IncludeLockQuestCount, diff.ClearQuestCount);
 				item.m_OnButton = OnSelectDifficultItem;
 
 				m_ItemList.Add(item);

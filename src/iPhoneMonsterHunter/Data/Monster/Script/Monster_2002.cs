@@ -55,6 +55,7 @@ public class Monster_2002 : BossMonster
 	private InGameManager.Enemy barrierMonsterData = null;
 
 	private int barrierCount = 0;
+	private EffectController barrierEffect = null;
 
 	private List<SatelliteBulletController> sateliteBullets = new List<SatelliteBulletController>();
 

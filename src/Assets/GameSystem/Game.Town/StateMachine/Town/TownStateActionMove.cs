@@ -44,7 +44,7 @@ public class TownStateActionMove : StateBase<TownManager>
 	{
 	}
 
-	public override int GetID(){ return (int)TownManager.State.ActionStart; }
+	public override int GetID(){ return (int)TownManager.StateID.ActionMove; }
 	
 	public override void Start()
 	{

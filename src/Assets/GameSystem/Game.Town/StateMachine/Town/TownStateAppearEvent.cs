@@ -9,7 +9,7 @@ public class TownStateAppearEvent : StateBase<TownManager>
 	{
 	}
 
-	public override int GetID(){ return (int)TownManager.State.AppearEvent; }
+	public override int GetID(){ return (int)TownManager.StateID.AppearEvent; }
 	
 	public override void Start()
 	{

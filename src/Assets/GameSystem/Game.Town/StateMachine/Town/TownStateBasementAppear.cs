@@ -28,7 +28,7 @@ public class TownStateBasementAppear : StateBase<TownManager>
 	}
 	
 	
-	public override int GetID(){ return (int)TownManager.State.BasementAppear; }
+	public override int GetID(){ return (int)TownManager.StateID.BasementAppear; }
 	
 	public override void Start()
 	{

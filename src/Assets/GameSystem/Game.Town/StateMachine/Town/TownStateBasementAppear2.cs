@@ -46,7 +46,7 @@ public class TownStateBasementAppear2 : StateBase<TownManager>
 	}
 	
 	
-	public override int GetID(){ return (int)TownManager.State.BasementAppear2; }
+	public override int GetID(){ return (int)TownManager.StateID.BasementAppear2; }
 	
 	public override void Start()
 	{

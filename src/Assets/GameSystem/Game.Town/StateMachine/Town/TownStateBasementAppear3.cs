@@ -22,7 +22,7 @@ public class TownStateBasementAppear3 : StateBase<TownManager>
 	}
 	
 	
-	public override int GetID(){ return (int)TownManager.State.BasementAppear3; }
+	public override int GetID(){ return (int)TownManager.StateID.BasementAppear3; }
 	
 	public override void Start()
 	{

@@ -6,7 +6,7 @@ public class TownStateBingoEvent : StateBase<TownManager>
 	public TownStateBingoEvent(TownManager b) : base(b)
 	{
 	}
-	public override int GetID(){ return (int)TownManager.State.BingoEventAppear; }
+	public override int GetID(){ return (int)TownManager.StateID.BingoEvent; }
 
 	public override void OnEnter(IState prev_state)
 	{

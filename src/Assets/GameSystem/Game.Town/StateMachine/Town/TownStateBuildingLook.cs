@@ -31,7 +31,7 @@ public class TownStateBuildingLook : StateBase<TownManager>
 	{
 	}
 	
-	public override int GetID(){ return (int)TownManager.State.BuildingLook; }
+	public override int GetID(){ return (int)TownManager.StateID.BuildingLook; }
 	
 	public override void Start()
 	{

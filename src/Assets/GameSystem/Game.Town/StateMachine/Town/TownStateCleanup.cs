@@ -9,7 +9,7 @@ public class TownStateCleanup : StateBase<TownManager>
 	{
 	}
 
-	public override int GetID(){ return (int)TownManager.State.Cleanup; }
+	public override int GetID(){ return (int)TownManager.StateID.Cleanup; }
 	
 	public override void Start()
 	{

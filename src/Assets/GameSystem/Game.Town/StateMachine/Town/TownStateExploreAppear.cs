@@ -15,7 +15,7 @@ public class TownStateExploreAppear : StateBase<TownManager>
 	{
 	}
 	
-	public override int GetID(){ return (int)TownManager.State.AppearExplore; }
+	public override int GetID(){ return (int)TownManager.StateID.ExploreAppear; }
 	
 	public override void Start()
 	{

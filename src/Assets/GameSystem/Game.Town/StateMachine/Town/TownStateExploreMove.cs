@@ -32,7 +32,7 @@ public class TownStateExploreMove : StateBase<TownManager>
 	{
 	}
 	
-	public override int GetID(){ return (int)TownManager.State.ExploreStart; }
+	public override int GetID(){ return (int)TownManager.StateID.ExploreMove; }
 	
 	public override void Start()
 	{

@@ -18,7 +18,7 @@ public class TownStateIdle : StateBase<TownManager>
 	{
 	}
 
-	public override int GetID(){ return (int)TownManager.State.Idle; }
+	public override int GetID(){ return (int)TownManager.StateID.Idle; }
 
 	/// <summary>
 	/// Start this instance.

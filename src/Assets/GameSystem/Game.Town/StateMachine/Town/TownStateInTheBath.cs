@@ -31,7 +31,7 @@ public class TownStateInTheBath : StateBase<TownManager>
 	{
 	}
 
-	public override int GetID(){ return (int)TownManager.State.InTheBath; }
+	public override int GetID(){ return (int)TownManager.StateID.InTheBath; }
 
 	public override void Start()
 	{

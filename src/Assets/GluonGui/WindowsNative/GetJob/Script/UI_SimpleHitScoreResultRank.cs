@@ -17,8 +17,8 @@ public class UI_SimpleHitScoreResultRank : UI_SimpleHitScoreResultSin2
             return;
         }
 
-        m_labelNowRank.text = score.rankInfo.nowRank;
-        m_labelNextExp.text = score.rankInfo.nextExp;
+        m_labelNowRank.text = score.rankInfo.nowRank.ToString();
+        m_labelNextExp.text = score.rankInfo.nextExp.ToString();
 
         base.Open(score, onClose);
     }

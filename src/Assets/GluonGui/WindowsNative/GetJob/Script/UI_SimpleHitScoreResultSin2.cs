@@ -22,8 +22,8 @@ public class UI_SimpleHitScoreResultSin2 : MonoBehaviour
     {
 
 
-        m_beforeScore.text = score.originalScore;
-        m_afterScore.text = score.updateScore;
+        m_beforeScore.text = score.originalScore.ToString();
+        m_afterScore.text = score.updateScore.ToString();
         m_onClose = onClose;
 
         m_anim.Sample();

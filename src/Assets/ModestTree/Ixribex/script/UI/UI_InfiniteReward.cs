@@ -43,7 +43,7 @@ public class UI_InfiniteReward : MonoBehaviour
 		
 		if(m_CurrentData.rewardStatus != null && m_FloorLabel != null  && m_FloorLabel2 != null)
 		{
-			m_FloorLabel.text = m_FloorLabel2.text = m_CurrentData.rewardStatus.currentFloor;
+			m_FloorLabel.text = m_FloorLabel2.text = m_CurrentData.rewardStatus.currentFloor.ToString();
 		}
 
 		bool isExistLimitReward = m_CurrentData.IsExistLimitedReward();

@@ -153,7 +153,7 @@ public class InfiniteTopModel : BaseModel
 		public InfiniteTopModel.ButtonPosition buttonPos;
 		public int charaIconPosX;
 		public int charaIconPosY;
-		public float endPosY;
+		public int endPosY;
 		public int labelPosX;
 		public int labelPosY;
 		public string mapBaseBg;
@@ -165,7 +165,7 @@ public class InfiniteTopModel : BaseModel
 		public string mapName;
 		public int maskInvalid;
 		public int resultEffect;
-		public float startPosY;
+		public int startPosY;
 
 		public string buttonImage;
 		public string GetButtonImagePath() { return string.Format("TexturesDL/Infinite/{0}.png", buttonImage); }

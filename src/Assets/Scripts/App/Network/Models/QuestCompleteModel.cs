@@ -457,8 +457,8 @@ public class QuestCompleteModel : BaseModel
 		public string name;
 		public Rate rate;
 		public string theme;
-		public long totalBossHP;
-		public long totalDamage;
+		public int totalBossHP;
+		public int totalDamage;
 		public int totalPoint;
 		public string unit;
 		public class Point

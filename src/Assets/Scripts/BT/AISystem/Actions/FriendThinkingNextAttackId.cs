@@ -21,7 +21,7 @@ namespace AISystem.Actions
 
 		public override void OnEnter()
 		{
-			NamedParameter p0 = owner.GetParameter(outputIntParameter);
+			BaseParameter p0 = owner.GetParameter(outputIntParameter);
 
 			if( p0 == null )
 			{

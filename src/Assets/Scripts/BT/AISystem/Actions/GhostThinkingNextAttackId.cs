@@ -19,13 +19,13 @@ namespace AISystem.Actions
 		
 		public override void OnEnter()
 		{
-			NamedParameter p0 = owner.GetParameter(outputIntParameter);
+			BaseParameter p0 = owner.GetParameter(outputIntParameter);
 			if( p0 == null )
 			{
 				Finish();
 				return;
 			}
-			NamedParameter p1 = owner.GetParameter(comboCountParamater);
+			BaseParameter p1 = owner.GetParameter(comboCountParamater);
 			if( p1 == null )
 			{
 				Finish();

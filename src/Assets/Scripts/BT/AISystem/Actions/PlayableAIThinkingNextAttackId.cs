@@ -21,7 +21,7 @@ namespace AISystem.Actions
 		
 		public override void OnEnter()
 		{
-			NamedParameter p0 = owner.GetParameter(outputIntParameter);
+			BaseParameter p0 = owner.GetParameter(outputIntParameter);
 			
 			if( p0 == null )
 			{
@@ -182,7 +182,7 @@ namespace AISystem.Actions
 
 		protected override int GetComboNum(Player p)
 		{
-			NamedParameter param = owner.GetParameter(comboCountParamater);
+			BaseParameter param = owner.GetParameter(comboCountParamater);
 			if( param == null )
 				return 0;
 			
@@ -202,7 +202,7 @@ namespace AISystem.Actions
 			param.Value = skillId;
 			
 			// コンボ回数のリセット
-			NamedParameter cp = owner.GetParameter(comboCountParamater);
+			BaseParameter cp = owner.GetParameter(comboCountParamater);
 			if( cp == null )
 				return;
 			

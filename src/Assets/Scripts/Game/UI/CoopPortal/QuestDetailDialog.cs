@@ -289,7 +289,7 @@ namespace CoopPortal
 				false,
 				false,
 				null,
-				QuestModel.Param.TrialNpcIconType.NORMAL,
+				global::QuestModel.Param.TrialNpcIconType.NORMAL,
 				false,
 				0);
 			m_FaceIcon = icon;

@@ -72,6 +72,9 @@ public partial class TownManager : Singleton<TownManager>
         BuildingLook,
         JewelGeneratorAppear,
         BingoEvent,
+        BasementAppear2,
+        BasementAppear3,
+        NormalSpList,
 
         Max
     }

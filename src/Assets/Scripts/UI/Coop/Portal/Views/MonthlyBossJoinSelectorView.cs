@@ -105,7 +105,7 @@ namespace CoopPortal
 		private IEnumerator SetupTicketInfo(Assets.App.Scripts.UI.Coop.Model.EventMonthlyBossData monthly) {
 			m_ratingLabel.text = monthly.Data.rate.ToString();
 			m_ticketCurrentNum.text = monthly.Data.item.GetHaveNum();
-			m_ticketRequireNum.text = monthly.Data.item.requireNum;
+			m_ticketRequireNum.text = monthly.Data.item.requireNum.ToString();
 			Singleton<OutGameManager>.I.Menu.OnCloseMenu = () => {
 				if (m_ticketRequireNum) {
 					m_ticketCurrentNum.text = monthly.Data.item.GetHaveNum();

@@ -52,7 +52,7 @@ public class WeaponCustomLockModel : BaseModel
 			}
 
 			// 対象のスキル枠のロック状態を変更する
-			s_lockStatus[slotIndex] = ( ( s_lockStatus[slotIndex] == WeaponModel.CustomSkillLockStatus.Locked ) ? WeaponModel.CustomSkillLockStatus.Normal : WeaponModel.CustomSkillLockStatus.Locked );
+			s_lockStatus[slotIndex] = ( ( s_lockStatus[slotIndex] == WeaponModel.CustomSkillLockStatus.Locked ) ? WeaponModel.CustomSkillLockStatus.Lockable : WeaponModel.CustomSkillLockStatus.Locked );
 
 			// ロックが掛かっているスキル枠だけPostDataに登録する
 			PostData postData = new PostData();

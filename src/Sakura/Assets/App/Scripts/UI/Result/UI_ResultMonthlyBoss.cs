@@ -212,7 +212,7 @@ public class UI_ResultMonthlyBoss : MonoBehaviour
 
 		yield return StartCoroutine(ScoreShow());
 
-        m_labelSumScore.text = m_rewards.totalPoint;
+        m_labelSumScore.text = m_rewards.totalPoint.ToString();
 
 		yield return StartCoroutine(RatingShow());
 

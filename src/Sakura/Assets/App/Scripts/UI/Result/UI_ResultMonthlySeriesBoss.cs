@@ -113,7 +113,7 @@ namespace Assets.App.Scripts.UI.Result
 
 		    yield return StartCoroutine(ScoreShow());
 
-            m_labelSumScore.text = m_rewards.totalPoint;
+            m_labelSumScore.text = m_rewards.totalPoint.ToString();
 
 		    yield return StartCoroutine(RatingShow());
 

@@ -111,7 +111,7 @@ namespace AISystem.Actions {
 
 		//パラメータ初期化チェック
 		protected bool InitializeParameter() {
-			NamedParameter param;
+			BaseParameter param;
 			// 出力変数が無ければ、中断
 			param = owner.GetParameter(outputIntParameter);
 			if(param == null) { return false; }
@@ -869,7 +869,7 @@ namespace AISystem.Actions {
 		//パラメータ初期化 チャック(かえる)
 		protected bool InitializeReturnIdleFlagValue() {
 			if(returnIdleParam == null) {
-				NamedParameter param = owner.GetParameter(returnIdleParamater);
+				BaseParameter param = owner.GetParameter(returnIdleParamater);
 				if(param == null) { return false; }
 				returnIdleParam = param as BoolParameter;
 				if(returnIdleParam == null) { return false; }
@@ -880,7 +880,7 @@ namespace AISystem.Actions {
 		//パラメータ初期化 チャック(支援型)
 		protected bool InitializeSelectSupportSkillFlagValue() {
 			if(selectSupportSkill == null) {
-				NamedParameter param = owner.GetParameter(selectSupportSkillParamater);
+				BaseParameter param = owner.GetParameter(selectSupportSkillParamater);
 				if(param == null) { return false; }
 				selectSupportSkill = param as BoolParameter;
 				if(selectSupportSkill == null) { return false; }

@@ -44,7 +44,7 @@ public class TownStateJewelGeneratorAppear : StateBase<TownManager>
   //---------------------------------------------
   public override int GetID()
   {
-    return (int)TownManager.State.JewelGeneratorAppear;
+    return (int)TownManager.StateID.JewelGeneratorAppear;
   }
 
   //--------------------------------------------------

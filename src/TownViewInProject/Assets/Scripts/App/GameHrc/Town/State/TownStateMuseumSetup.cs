@@ -17,7 +17,7 @@ public class TownStateMuseumSetup : StateBase<TownManager>
 
   public override int GetID()
   {
-    return (int)TownManager.State.Setup;
+    return (int)TownManager.StateID.Setup;
   }
 
   public TownStateMuseumSetup(TownManager b) : base(b) { }

@@ -32,7 +32,7 @@ public class TownStateMuseumTheaterAppear : StateBase<TownManager>
   //---------------------------------------------
   public override int GetID()
   {
-    return (int)TownManager.State.MuseumTheaterAppear;
+    return (int)TownManager.StateID.MuseumAppear;
   }
 
   //--------------------------------------------------

@@ -16,7 +16,7 @@ public class TownStateSetup : StateBase<TownManager>
 
   public override int GetID()
   {
-    return (int)TownManager.State.Setup;
+    return (int)TownManager.StateID.Setup;
   }
 
   public override void Start()

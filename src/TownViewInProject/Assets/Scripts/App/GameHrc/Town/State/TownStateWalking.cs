@@ -4,7 +4,7 @@ public class TownStateWalking : StateBase<TownManager>
 
   public override int GetID()
   {
-    return (int)TownManager.State.Walking;
+    return (int)TownManager.StateID.Walking;
   }
 
   public override void Start()

@@ -5,7 +5,6 @@ using System.Linq;
 using Assets.App.Scripts.UI.Coop.Model;
 using CoopPortal;
 using Message;
-using QuestModel.Param;
 using static Refer;
 using UnityEngine;
 

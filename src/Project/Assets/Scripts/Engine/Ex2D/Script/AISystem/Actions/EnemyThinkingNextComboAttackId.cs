@@ -20,7 +20,7 @@ namespace AISystem.Actions
 		
 		public override void OnEnter()
 		{
-			NamedParameter r = owner.GetParameter(attackIdIntParameter);
+			BaseParameter r = owner.GetParameter(attackIdIntParameter);
 			if (null == r) {
 				Finish();
 				return;

@@ -1,0 +1,5 @@
+// エリアの会話一覧取得
+public class AreaTalkListSendParam
+{
+	public int aid;			// エリアID
+}

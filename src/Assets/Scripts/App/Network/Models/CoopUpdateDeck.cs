@@ -1,0 +1,5 @@
+// 協力クエストのデッキ更新
+public class CoopUpdateDeck : BaseModel
+{
+	public static string URL = "ajax/coop/updatedeck";
+}

@@ -1,0 +1,5 @@
+// 協力クエストのデッキ更新
+public class CoopUpdateDeckSendParam
+{
+	public string ueid;
+}

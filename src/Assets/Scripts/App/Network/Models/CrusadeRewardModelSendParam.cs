@@ -1,0 +1,5 @@
+// 討伐イベントの報酬一覧
+public class CrusadeRewardModelSendParam
+{
+	public int eventId;
+}

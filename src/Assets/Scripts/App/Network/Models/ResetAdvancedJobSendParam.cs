@@ -1,0 +1,5 @@
+// 上級職リセット
+public class ResetAdvancedJobSendParam
+{
+	public string ucId;
+}

@@ -1,0 +1,5 @@
+// 武器スキル詳細
+public class WeaponSkillDetailSendParam
+{
+	public int wId;
+}
