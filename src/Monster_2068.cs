@@ -201,7 +201,7 @@ public class Monster_2068 : BossMonster
                     }
                     else
                     {
-                        AddHate(wrapper.Key, 1f);
+                        AddHate(wrapper.Key, 0f, 1f);
                     }
                 }
             }

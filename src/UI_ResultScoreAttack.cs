@@ -605,7 +605,7 @@ public class UI_ResultScoreAttack : UI_ResultTimeAttack
         };
         System.Action CompleteRestTimeView = () =>
         {
-            Singleton<SoundManager>.I.Play(SoundManager.SE.gold, false, Consts.CHANNEL_1 * 0);
+            Singleton<SoundManager>.I.Play(SoundManager.SE.gold, false, 0);
             UpdateRestTImeView(1);
             iTweenWait--;
         };
@@ -732,13 +732,13 @@ public class UI_ResultScoreAttack : UI_ResultTimeAttack
 
         m_CountSE++;
         if(m_CountSE % 2 == 0) {
-            Singleton<SoundManager>.I.Play(SoundManager.SE.count, false, Consts.CHANNEL_1 * 0);
+            Singleton<SoundManager>.I.Play(SoundManager.SE.count, false, 0);
         }
     }
 
     private void OnCompleteTotalCountUp()
     {
-        Singleton<SoundManager>.I.Play(SoundManager.SE.count, false, Consts.CHANNEL_1 * 0);
+        Singleton<SoundManager>.I.Play(SoundManager.SE.count, false, 0);
         //現在獲得報酬が最後報酬より多い場合、報酬データが存在した場合はランクアップ処理を実行する
         if (isAchieveScoreNextWithRewards() && m_TotalScoreReward.currentScore >=  GetAchieveScoreNext())
         {

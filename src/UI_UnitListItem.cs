@@ -301,7 +301,7 @@ public class UI_UnitListItem : MonoBehaviour
 	}
 	
 	//================================================================
-	public void Open(CardModel.Param card, ParamShowType paramShowType, bool isShowMark, int eliteRank = 0)
+	public void Open(CardModel.Param card, ParamShowType paramShowType, bool isShowMark = false, int eliteRank = 0)
 	{
 		UnitModel.Param u = new UnitModel.Param();
 		u.Card = card;
@@ -309,7 +309,7 @@ public class UI_UnitListItem : MonoBehaviour
 		Open(u, paramShowType, isShowMark);
 	}
 
-	public void Open(UnitModel.Param unit, ParamShowType paramShowType, bool isShowMark, bool isHideCharacter = false, bool isShowLimitBreakBar = false, bool isHideWeaponIcon = false, bool isHideRarityStars = false, bool isHideCharaDetail = false, List<UnitModel.Param> handUnits = null, QuestModel.Param.TrialNpcIconType trialNpcIconType = QuestModel.Param.TrialNpcIconType.NORMAL, bool isHideAttribute = false, int eliteRank = 0)
+	public void Open(UnitModel.Param unit, ParamShowType paramShowType = ParamShowType.None, bool isShowMark = false, bool isHideCharacter = false, bool isShowLimitBreakBar = false, bool isHideWeaponIcon = false, bool isHideRarityStars = false, bool isHideCharaDetail = false, List<UnitModel.Param> handUnits = null, QuestModel.Param.TrialNpcIconType trialNpcIconType = QuestModel.Param.TrialNpcIconType.NORMAL, bool isHideAttribute = false, int eliteRank = 0)
 	{
 		if (handUnits == null)
 		{

@@ -2,6 +2,14 @@ using UnityEngine;
 
 public class CharacterStatusWeaponModelChangeParamUp : CharacterStatusHitCountParamUp
 {
+	// 武器モデルの添字（model / model2）
+	private enum WeaponObject
+	{
+		MAIN,
+		SUB,
+		MAX
+	}
+
 	private WeaponAppearance	m_defaultAppearance;
 	private GameObject[]		m_defaultWeapon		= new GameObject[2];
 	private GameObject[]		m_changedWeapon		= new GameObject[2];

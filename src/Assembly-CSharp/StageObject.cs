@@ -2765,7 +2765,7 @@ public partial class StageObject : MonoBehaviour
 	//実際の一撃ダメージからヒール値を計算して設定する
 	public virtual SpHealData CreateSpHealData(AttackTable.HitData hit, float upRate, bool isDrawFont, StageObject attacker, int skillId, bool isAddActionSkillUpRate = true)
 	{
-		return new SpHealData(attackValue, hit, upRate, isDrawFont, attacker);
+		return new SpHealData(attackValue, hit, upRate, isDrawFont, attacker, false);
 	}
 
 	//実際の範囲ダメージからSP値を計算する

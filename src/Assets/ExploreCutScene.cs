@@ -170,15 +170,15 @@ public partial class ExploreCutScene : MonoBehaviour
 	/// </summary>
 	protected string GetMotionName(UnitModel.Param unit)
 	{
-		if(m_RetReward.HasQuest) return unit.GetPathExploreMotion(0);
+		if(m_RetReward.HasQuest) return unit.GetPathExploreMotion(0, 0, CardModel.Param.JobStyleScene.None);
 		else{
 			if (m_Rank == ExploreCompleteModel.Rank.Success)
 			{
-				return unit.GetPathExploreMotion(1);
+				return unit.GetPathExploreMotion(1, 0, CardModel.Param.JobStyleScene.None);
 			}
 			else
 			{
-				return unit.GetPathExploreMotion(2);
+				return unit.GetPathExploreMotion(2, 0, CardModel.Param.JobStyleScene.None);
 			}
 		}
 	}

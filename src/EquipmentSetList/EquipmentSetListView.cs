@@ -39,7 +39,7 @@ namespace EquipmentSet {
 		void IViewEventObserver.Raise( IViewEvent ev ) {
 			var eventView = ( ev as SetContentsViewEvent );
 			switch ( eventView.eventType ) {
-				case SetContentsViewEvent.EventType.EditName: {
+				case SetContentsViewEvent.EventType.EDIT_NAME: {
 					var nextEvent = new SetListViewEvent();
 					nextEvent.eventType = SetListViewEvent.EventType.EDIT_NAME;
 					nextEvent.index = m_currentPageIndex;

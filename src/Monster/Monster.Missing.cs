@@ -231,4 +231,10 @@ public partial class Monster : Character, ICatchable
 		target.y = myTransform.position.y;
 		MovePos(target, true, isRun);
 	}
+
+	/// <summary> 指定秒数のダウン（起き上がるまで動かない） </summary>
+	public void Down(float time)
+	{
+		StateContext.SetState(new MonsterStateDown(this, time));
+	}
 }

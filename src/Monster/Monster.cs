@@ -140,7 +140,7 @@ public partial class Monster : Character, ICatchable
 	/// <summary>
 	/// エフェクトの再生
 	/// </summary>
-	public EffectController PlayEffect(Effect effect, string parent_node_name, Vector3 offset)
+	public EffectController PlayEffect(Effect effect, string parent_node_name = null, Vector3 offset = default(Vector3))
 	{
 		return base.PlayEffect ((int)effect, parent_node_name, offset);
 	}

@@ -522,7 +522,7 @@ public class UI_ExBoard : MonoBehaviour
         IOrderedEnumerable<ExBoardModel.Param> exs;
         switch (m_sortOrderExBoard)
         {
-            case ConfigModel.Param.SortOrder.Ascending:
+            case ConfigModel.Param.SortOrder.Asc:
                 exs = exboardList.Where(w => filterFunc(w)).OrderBy(w => sortFunc(w));
                 break;
             default:
@@ -541,8 +541,8 @@ public class UI_ExBoard : MonoBehaviour
     protected bool filterFunc(ExBoardModel.Param exboard)
     {
         return
-            !m_filterTypesExBoard.Contains((ConfigModel.Param.FilterTypeExBoard)(exboard.rarity + (int)ConfigModel.Param.FilterTypeExBoard.Star1 - 1)) &&
-            !m_filterTypesExBoard.Contains(exboard.HasSkill ? ConfigModel.Param.FilterTypeExBoard.HasEffect : ConfigModel.Param.FilterTypeExBoard.HasNotEffect);
+            !m_filterTypesExBoard.Contains((ConfigModel.Param.FilterTypeExBoard)(exboard.rarity + (int)ConfigModel.Param.FilterTypeExBoard.Rarity1 - 1)) &&
+            !m_filterTypesExBoard.Contains(exboard.HasSkill ? ConfigModel.Param.FilterTypeExBoard.ExSkill : ConfigModel.Param.FilterTypeExBoard.NonExSkill);
     }
 
     #endregion
@@ -755,7 +755,7 @@ public class UI_ExBoard : MonoBehaviour
         if (skills.Empty())
         {
             skills = info.skillTree;
-            skills = skills.FindAll(skill => skill.learnStatus == (int)UI_UnitEnhanceTreeItem.LearnStatus.Open);
+            skills = skills.FindAll(skill => skill.learnStatus == (int)SkillTreeListModel.Skill.LearnStatusIndex.Learnable);
         }
         
         var unitEnhanceDetail = UI_Util.CreateUI<UI_UnitEnhanceDetail>(Singleton<OutGameManager>.I.Menu.transform, "SoulBoard/UI_UnitEnhanceDetail");
@@ -820,8 +820,8 @@ public class UI_ExBoard : MonoBehaviour
         List<SkillTreeListModel.Skill> result = new List<SkillTreeListModel.Skill>();
         List<ItemModel.Param> items = new List<ItemModel.Param>();
 
-        var backup = skills.FindAll(c => c.learnStatus == (int)UI_UnitEnhanceTreeItem.LearnStatus.Learned);
-        skills = skills.FindAll(c => c.learnStatus == (int)UI_UnitEnhanceTreeItem.LearnStatus.Open);
+        var backup = skills.FindAll(c => c.learnStatus == (int)SkillTreeListModel.Skill.LearnStatusIndex.Learned);
+        skills = skills.FindAll(c => c.learnStatus == (int)SkillTreeListModel.Skill.LearnStatusIndex.Learnable);
         skills.Sort((x, y) => x.prevNo - y.prevNo);
 
         var CC = 0;

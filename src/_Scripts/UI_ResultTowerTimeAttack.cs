@@ -436,7 +436,7 @@ public class UI_ResultTowerTimeAttack : UI_ResultGameTypeBase
         //--------------
         // 残りタイムダウン
         //--------------
-        if ( m_Result.retRewards.towerAttackRewards.allClear != TowerAttackModel.AllClear.None ) {
+        if ( m_Result.retRewards.towerAttackRewards.allClear != (int)TowerAttackModel.AllClear.None ) {
             
             // カウントダウン
             para = 1;
@@ -628,7 +628,7 @@ public class UI_ResultTowerTimeAttack : UI_ResultGameTypeBase
             yield return new WaitForEndOfFrame();
 
         //ボスフェニックスは勝利できない
-        if (m_Result.retRewards.towerAttackRewards.allClear == TowerAttackModel.AllClear.None)
+        if (m_Result.retRewards.towerAttackRewards.allClear == (int)TowerAttackModel.AllClear.None)
         {
             //to_smallと個別
             m_SpriteFaild.gameObject.SetActive(true);

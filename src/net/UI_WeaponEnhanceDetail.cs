@@ -260,7 +260,7 @@ public class UI_WeaponEnhanceDetail : MonoBehaviour
 				return;
 
 			// load failed
-			if (assets.Error != AssetsModel.ErrorType.NONE)
+			if (assets.Error != App.Network.Error.NONE)
 				return;
 
 			if (m_WeaponObject != null)

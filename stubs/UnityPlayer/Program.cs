@@ -92,7 +92,9 @@ static class Program
 			{
 				Type t = Find(name);
 				if (t == null) { missing.Add(name); continue; }
-				Component c = go.AddComponent(t);
+				Component c;
+				try { c = go.AddComponent(t); }
+				catch (Exception e) { Log(name + ": " + (e.InnerException ?? e).Message); continue; }
 				s_Made.Add(c);
 				made.Add(name);
 				FillReferences(c);

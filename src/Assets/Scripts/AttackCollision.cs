@@ -487,6 +487,12 @@ public class AttackCollision : CachedObject
         return CreateAttackBoxCollision(attacker, attacker.gameObject, attack, GetHitId(attack, hitId), center, size, parent, time);
     }
 
+    // 先頭の当たり判定で生成
+    public static AttackCollision CreateAttackBoxCollision(StageObject attacker, GameObject attackerObj, AttackTable.Data attack)
+    {
+        return CreateAttackBoxCollision(attacker, attackerObj, attack, 0);
+    }
+
     public static AttackCollision CreateAttackBoxCollision(StageObject attacker, GameObject attackerObj, AttackTable.Data attack, int hitId)
     {
         return CreateAttackBoxCollision(attacker, attackerObj, attack, hitId, Vector3.zero, Vector3.one);

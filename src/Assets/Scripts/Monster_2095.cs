@@ -157,7 +157,7 @@ public class Monster_2095 : BossMonster {
 	void SetSpeedRate(float rate)
 	{
 		SetMoveSpeedRate(rate);
-		behaviourAtkSpeed.SpeedUp(rate);
+		behaviourAtkSpeed.SpeedUp(rate, 0f);
 	}
 
 	void SetMoveSpeedRate(float rate)

@@ -492,7 +492,7 @@ public partial class Player : Character
 
     public bool PlaySkill(int actionSkillId, CharacterStateAction.SKILL_TYPE skillType = CharacterStateAction.SKILL_TYPE.NONE, bool skillVoice = true, bool isSync = true)
     {
-        Character.PlaySkillParam playSkillParam = new Character.PlaySkillParam(skillType, skillVoice, isSync);
+        Character.PlaySkillParam playSkillParam = new Character.PlaySkillParam(skillType, skillVoice, isSync, false);
         return PlaySkill(actionSkillId, playSkillParam);
     }
 

@@ -87,7 +87,7 @@ public class ShadowCloneChainChaseStand : ShadowCloneStand {
 
 	protected override void LateUpdate() {
         // ワールド状態が Play 以外の場合、固定して移動処理を行わない
-        if (Singleton<StageManager>.I.StateContext.CurrentState.GetID() != StageManager.StateID.Playing) {
+        if (Singleton<StageManager>.I.StateContext.CurrentState.GetID() != (int)StageManager.StateID.Playing) {
             return;
         }
 

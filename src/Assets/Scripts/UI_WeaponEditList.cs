@@ -3,8 +3,6 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using Message;
-using UI.Tutorial;
-using UI.Common;
 using App.Network;
 
 public partial class UI_WeaponEditList : MonoBehaviour
@@ -577,7 +575,7 @@ public partial class UI_WeaponEditList : MonoBehaviour
 				selectNum += m_SelectAccessoriesList.Count;
 			}
 
-			this.m_LabelSelectNum.text = string.Format("{0}/{1}", selectNum, UI_WeaponEditList.SEQ_CUSTOM_MATERIAL_MAX);
+			this.m_LabelSelectNum.text = string.Format("{0}/{1}", selectNum, this.SEQ_CUSTOM_MATERIAL_MAX);
 		}
 	}
 

@@ -171,4 +171,12 @@ public static class Debug
 		#endif
 	}
 
+	[Conditional("ENABLE_LOG_EVAL")]
+	public static void Assert(bool condition)
+	{
+		#if UNITY_EDITOR
+		UnityEngine.Debug.Assert(condition);
+		#endif
+	}
+
 }

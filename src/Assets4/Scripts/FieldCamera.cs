@@ -2,7 +2,7 @@ using UnityEngine;
 using System.Collections;
 using System.Collections.Generic;
 
-public class FieldCamera : MonoBehaviour
+public partial class FieldCamera : MonoBehaviour
 {
 	public static readonly float defaultPosLerpTime = 0.25f; // カメラ注視座標の補完間隔.
 	public static readonly float defaultRotateHLerpTime = 0.5f; // カメラ回転のＨ方向補完間隔.
@@ -544,7 +544,7 @@ public class FieldCamera : MonoBehaviour
 		this.modeChangeTimer = 0;
 	}
 	
-	public void Init(StageObject target_character, float h_deg, float v_deg, float distance, float min_distance, float max_distance, Vector3 offset)
+	public void Init(StageObject target_character, float h_deg, float v_deg, float distance, float min_distance, float max_distance, Vector3 offset = default(Vector3))
 	{
  		this.targetCharacter = target_character;
 		
@@ -595,7 +595,7 @@ public class FieldCamera : MonoBehaviour
 	/// <param name="time">総経過時間</param>
 	/// <param name="is_attenuation">徐々に減衰させるか</param>
 	/// <param name="is_ignoreFixStage">無視するか</param>
-	public void Shake(Vector3 distance, float time, bool is_attenuation, bool is_ignoreFixStage = false) {
+	public void Shake(Vector3 distance, float time, bool is_attenuation = true, bool is_ignoreFixStage = false) {
 		// 動かないカメラステージの時は実行しない
 		if (!is_ignoreFixStage && IsCameraFixStage()) {
 			return;

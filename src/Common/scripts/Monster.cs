@@ -74,7 +74,7 @@ public partial class Monster : Character, ICatchable {
 				if(chara.IsUsing) continue;
 				if(chara.IsDead()) continue;
 				if(chara.Hp <= 0) continue;
-				if(chara.stageEnemyData != null && chara.stageEnemyData.data.excludeType == Refer.ExcludeType.ALL) continue;
+				if(chara.stageEnemyData != null && chara.stageEnemyData.data.excludeType == (int)Refer.ExcludeType.ALL) continue;
 				return false;
 
 			}

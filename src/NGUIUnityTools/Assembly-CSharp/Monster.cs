@@ -9,7 +9,7 @@ using System.Collections.Generic;
 //===========================================================================
 public partial class Monster : Character, ICatchable
 {
-	protected BulletController MonsterDropBullet(StageObject target, int attackId, float speed, int bulletType, float height, int dirType, float rotateY, int bulletId, bool isTargetPos, float radius, float angle, bool isPlayerDirectionAngle = false)
+	protected BulletController MonsterDropBullet(StageObject target, int attackId, float speed, int bulletType, float height, int dirType, float rotateY, int bulletId, bool isTargetPos = true, float radius = 0f, float angle = 0f, bool isPlayerDirectionAngle = false)
 	{
 		Vector3 pos = myTransform.position;
 

@@ -446,7 +446,7 @@ public partial class Player : Character
         if (unit.Card.asExtId1 > 0)
         {
             var actionSkillData = Util.GetActionSkillTableData((int)unit.Card.asExtId1);
-            if (actionSkillData != null && actionSkillData.batonTouchConditionType != Refer.BatonTouchConditionType.NONE)
+            if (actionSkillData != null && actionSkillData.batonTouchConditionType != (int)Refer.BatonTouchConditionType.NONE)
             {
                 batonTouchSkill = actionSkillData;
             }
@@ -457,7 +457,7 @@ public partial class Player : Character
         if (unit.Card.asExtId2 > 0 && batonTouchSkill == null)
         {
             var actionSkillData = Util.GetActionSkillTableData((int)unit.Card.asExtId2);
-            if (actionSkillData != null && actionSkillData.batonTouchConditionType != Refer.BatonTouchConditionType.NONE)
+            if (actionSkillData != null && actionSkillData.batonTouchConditionType != (int)Refer.BatonTouchConditionType.NONE)
             {
                 batonTouchSkill = actionSkillData;
             }

@@ -2749,7 +2749,7 @@ public class UserController : UserControllerBase
 			virtualStick.powerController.SetSkillInvalidActive(slotNo, true, false);
 			
 			if (isChangedActionSkill) {
-				virtualStick.ChangeSpecialSkillFrame(slotNo, enble: true, banned: true);
+				virtualStick.ChangeSpecialSkillFrame(slotNo, true, true);
 			}
 		}
 		else if (player.IsNeedSpSkill(actionSkillId)
@@ -2760,7 +2760,7 @@ public class UserController : UserControllerBase
 			virtualStick.powerController.SetSkillInvalidActive(slotNo, enable: false);
 			
 			if (isChangedActionSkill) {
-				virtualStick.ChangeSpecialSkillFrame(slotNo, enble: true, banned: false);
+				virtualStick.ChangeSpecialSkillFrame(slotNo, true, false);
 			}
 		} else {
 			virtualStick.SetPunicon(slotNo, flag: false, isPlayAnim: isPlayAnimation);

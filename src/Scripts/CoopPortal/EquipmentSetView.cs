@@ -76,7 +76,7 @@ namespace CoopPortal
 			m_UIStacker.OpenModal<UnitEquipmentEditorView>("UI/Prefabs/Coop/UnitEquipmentEditorView", new UnitEquipmentEditorView.Argument
 			                                               {
 				ucid = unitMenu.m_Unit.UcId,
-				editType = index == 0 ? UnitEquipmentEditorView.EditType.AccessoryA : UnitEquipmentEditorView.EditType.AccessoryB,
+				editType = index == 0 ? UnitEquipmentEditorView.EditType.ACCESSORY1 : UnitEquipmentEditorView.EditType.ACCESSORY2,
 				onClose = (bool isSuccess) => 
 				{
 

@@ -94,7 +94,7 @@ public class ExploreCutSceneDeparture : MonoBehaviour
     // パーティメンバーのモーション番号を所得
     private string GetMotionName(UnitModel.Param unit, Int32 slotIndex)
     {
-        return unit.Card.GetPathExploreDepatureMotion(slotIndex);
+        return unit.Card.GetPathExploreDepatureMotion(slotIndex, 0, CardModel.Param.JobStyleScene.None);
     }
 
     // 3Dアセットのロード

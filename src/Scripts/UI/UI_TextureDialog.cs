@@ -96,7 +96,7 @@ public class UI_TextureDialog : MonoBehaviour
 			{
 				if ( this != null )
 				{
-					if ( assets.Error != AssetsModel.ErrorCode.None )
+					if ( assets.Error != App.Network.Error.None )
 					{
 						return;
 					}

@@ -110,13 +110,13 @@ public class HealingSpot : PlacementObject
 	{
 		if (hpRecoverVal > 0)
 		{
-			HealData healData = new HealData(hpRecoverVal, isAbsolute: true, null, Refer.AttackTarget.Myself);
+			HealData healData = new HealData(hpRecoverVal, true, null, Refer.AttackTarget.Myself, false, false, true);
 			player.Heal(healData);
 			yield return new WaitForSeconds(0.4f);
 		}
 		if (spRecoverVal > 0)
 		{
-			SpHealData spHealData = new SpHealData(spRecoverVal, isAbsolute: true, Refer.AttackTarget.Myself, player);
+			SpHealData spHealData = new SpHealData(spRecoverVal, true, Refer.AttackTarget.Myself, player);
 			player.SpHeal(spHealData);
 		}
 	}

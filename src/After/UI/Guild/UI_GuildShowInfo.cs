@@ -210,7 +210,7 @@ public class UI_GuildShowInfo : MonoBehaviour
     /// </summary>
     private void SetGuildInfo(GuildInfoModel.Param guildBaseInfo)
     {
-        if( m_EventStatus == (int)GuildInfoHelper.GuildEventStatus.RANKING)
+        if( m_EventStatus == (int)GuildInfoHelper.GuildEventStatus.Open)
         {
             m_GuildRankingObj.SetActive(true);
             m_GuildRankingLabel.text = guildBaseInfo.currentRanking.ToString("#,0");
@@ -242,7 +242,7 @@ public class UI_GuildShowInfo : MonoBehaviour
 
         Util.ClearPanelScroll(m_GuildMemberListPanel, Vector3.zero);
 
-        bool isTournamentStatus = m_GuildShowParam.eventStatus == (int)GuildInfoHelper.GuildEventStatus.RANKING ? true : false;
+        bool isTournamentStatus = m_GuildShowParam.eventStatus == (int)GuildInfoHelper.GuildEventStatus.Open ? true : false;
 
         m_UserGuildListItems.AddRange(Enumerable.Repeat<UI_UserGuildListItem>(null, m_GuildMemberNum));
         m_UserGuildItemCenter.AddRange(Enumerable.Repeat<Vector3>(Vector3.one, m_GuildMemberNum));
@@ -594,12 +594,12 @@ public class UI_GuildShowInfo : MonoBehaviour
 			}
 
 			// 承認無しギルド
-			if(m_GuildBaseInfo.acceptType == (int)GuildInfoModel.GuildAcceptType.NO_REQ)
+			if(m_GuildBaseInfo.acceptType == (int)GuildInfoModel.GuildAcceptType.Public)
 			{
                 RequestJoinGuild(m_GuildBaseInfo.id, ShowJoinGuildLogo);
 			}
 			// 承認ギルド
-			else if(m_GuildBaseInfo.acceptType == (int)GuildInfoModel.GuildAcceptType.REQ)
+			else if(m_GuildBaseInfo.acceptType == (int)GuildInfoModel.GuildAcceptType.Approve)
 			{
 				// 入会申請ダイアログ表示.
 				GameObject instantiateObj = UnityEngine.Object.Instantiate(Resources.Load("UI/Prefabs/UI_GuildRequestJoin")) as GameObject;

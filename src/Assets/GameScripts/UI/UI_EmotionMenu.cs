@@ -78,7 +78,7 @@ public class UI_EmotionMenu : MonoBehaviour
 			menuButton.transform.localScale = Vector3.one;
 		}
 
-		StampData.DeckType type = (Singleton<CoopManager>.I.IsInGame()) ? StampData.DeckType.COOP : StampData.DeckType.NORMAL;
+		StampData.DeckType type = (Singleton<CoopManager>.I.IsInGame()) ? StampData.DeckType.Ingame : StampData.DeckType.Lobby;
 		SetStampButtons(type);
 	}
 
@@ -88,7 +88,7 @@ public class UI_EmotionMenu : MonoBehaviour
 
 		ConfigModel.Param.CommunicationType communicationType = Singleton<GlobalDataManager>.I.m_Config.commyunicationType;
 
-		if (communicationType == ConfigModel.Param.CommunicationType.None || !Singleton<StampManager>.I.CAN_USE_STAMP) {
+		if (communicationType == ConfigModel.Param.CommunicationType.Emotion || !Singleton<StampManager>.I.CAN_USE_STAMP) {
 			emotionRoot.gameObject.SetActive(true);
 			stampRoot.gameObject.SetActive(false);
 			isStamp = false;
@@ -164,7 +164,7 @@ public class UI_EmotionMenu : MonoBehaviour
 			isStamp = true;
 		}
 
-		ConfigModel.Param.CommunicationType communicationType = (isStamp) ? ConfigModel.Param.CommunicationType.Stamp : ConfigModel.Param.CommunicationType.None;
+		ConfigModel.Param.CommunicationType communicationType = (isStamp) ? ConfigModel.Param.CommunicationType.Stamp : ConfigModel.Param.CommunicationType.Emotion;
 		Singleton<GlobalDataManager>.I.m_Config.commyunicationType = communicationType;
 	}
 

@@ -56,7 +56,7 @@ public class CutSceneManager : Singleton<CutSceneManager>
     /// <summary>
     /// Play cutscene.
     /// </summary>
-    public void Play(GameObject cut, Texture2D lightMap, bool isAutoDestroy)
+    public void Play(GameObject cut, Texture2D lightMap = null, bool isAutoDestroy = true)
     {
         // レイヤー:BackGround用カラー
         Shader.SetGlobalColor("_BackGroundMulColor", new Color(0.2f, 0.6f, 1.0f, 1.0f));

@@ -557,7 +557,7 @@ public partial class Character : StageObject {
 
 	public override SpHealData CreateSpHealData(AttackTable.HitData hit, float upRate, bool isDrawFont, StageObject attacker, int skillId, bool isAddActionSkillUpRate = true)
 	{			
-		SpHealData healData = new SpHealData(AttackValue, hit, upRate, isDrawFont, attacker);		
+		SpHealData healData = new SpHealData(AttackValue, hit, upRate, isDrawFont, attacker, false);		
 		return healData;
 	}
 	public override SpDamageData CreateSpDamageData(AttackTable.HitData hit, float upRate, bool isDrawFont, Vector3 attackerPosition)

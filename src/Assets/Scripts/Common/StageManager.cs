@@ -456,7 +456,7 @@ public partial class StageManager : Singleton<StageManager>
 				{
 					if (isTouchWarpBox)
 					{
-						vector = (0f - startTransform.forward) * (startTransform.localScale.z + 0.42f);
+						vector = (-startTransform.forward) * (startTransform.localScale.z + 0.42f);
 						player.myTransform.rotation *= Quaternion.Euler(0f, 180f, 0f);
 					}
 					vector += startTransform.rotation * RESET_COOP2P_POSITION_MOVE_DISTNACE_BASES[(!flag) ? 0 : 1];
@@ -468,7 +468,7 @@ public partial class StageManager : Singleton<StageManager>
 			}
 			else if (isTouchWarpBox)
 			{
-				vector = (0f - startTransform.forward) * (startTransform.localScale.z + 0.42f);
+				vector = (-startTransform.forward) * (startTransform.localScale.z + 0.42f);
 				if (i == 4 || (Singleton<InGameManager>.IsValid() && Singleton<InGameManager>.I.CheckPluralHelper(i)))
 				{
 					vector += RESET_HELPER_POSITION_VECTOR;
@@ -528,7 +528,7 @@ public partial class StageManager : Singleton<StageManager>
 			{
 				if (isTouchWarpBox)
 				{
-					vector = (0f - transform.forward) * (transform.localScale.z + 0.42f);
+					vector = (-transform.forward) * (transform.localScale.z + 0.42f);
 				}
 				vector += transform.rotation * RESET_COOP2P_POSITION_MOVE_DISTNACE_BASES[(!flag) ? 0 : 1];
 			}
@@ -542,7 +542,7 @@ public partial class StageManager : Singleton<StageManager>
 			int playerSlotNo = player.PlayerSlotNo;
 			if (isTouchWarpBox)
 			{
-				vector = (0f - transform.forward) * (transform.localScale.z + 0.42f);
+				vector = (-transform.forward) * (transform.localScale.z + 0.42f);
 				if (playerSlotNo == 4 || (Singleton<InGameManager>.IsValid() && Singleton<InGameManager>.I.CheckPluralHelper(playerSlotNo)))
 				{
 					vector += RESET_HELPER_POSITION_VECTOR;

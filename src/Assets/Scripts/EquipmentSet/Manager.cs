@@ -143,7 +143,7 @@ namespace EquipmentSet
 
 		void OnCloseExBoardList(UI_ExBoard.CloseType closeType, int slot, ExBoardModel.Param exBoard, ExBoardTreeListModel.Board board )
 		{
-			if (closeType != UI_ExBoard.CloseType.CloseView)
+			if (closeType != UI_ExBoard.CloseType.None)
 			{
 				m_work.RebuildCurrentSet();
 			}

@@ -6,7 +6,7 @@ namespace EquipmentSet
 	{
 		public override void Raise(IViewEvent ev)
 		{
-			if (Man.GetWork().currentPhase != WorkModel.Phase.SELECT_SET) { return; }
+			if (Man.GetWork().currentPhase != WorkModel.Phase.SAVE) { return; }
 			SafeRaiseViewEvent<SetListViewEvent>(ev, HandleSetListViewEvent); 
 		}
 

@@ -3,7 +3,7 @@ using System.Collections.Generic;
 using System.Linq;
 using UnityEngine;
 
-public class MonitoringCameraObjectBase : PlacementObject
+public partial class MonitoringCameraObjectBase : PlacementObject
 {
     // 監視カメラオブジェクトの状態管理ID.
     public enum StateID
@@ -383,7 +383,7 @@ public class MonitoringCameraObjectBase : PlacementObject
 
         foreach (var pair in dic)
         {
-            Singleton<StageManager>.I.SpawnEnemies(pair);
+            Singleton<StageManager>.I.SpawnEnemies(pair, false);
         }
     }
 

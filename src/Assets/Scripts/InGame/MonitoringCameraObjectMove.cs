@@ -125,7 +125,7 @@ public class MonitoringCameraObjectMove : MonitoringCameraObjectBase
             enemy.questData.hp = enemy.questData.maxHp;
         }
         var pair = new KeyValuePair<int, List<InGameManager.Enemy>>(spawnId, enemies.ToList());
-        Singleton<StageManager>.I.SpawnEnemies(pair);
+        Singleton<StageManager>.I.SpawnEnemies(pair, false);
 	}
 
 	// こいつがtrueなら出現させる

@@ -464,7 +464,7 @@ public class MoveFloor : PlacementObject
     {
         if( this.moveFloorState == MoveFloorState.Move ) { return; }
 
-        if( StageManager.StateID.Playing != Singleton<StageManager>.I.StateContext.CurrentState.GetID() ) { return; }
+        if( (int)StageManager.StateID.Playing != Singleton<StageManager>.I.StateContext.CurrentState.GetID() ) { return; }
 
         if( collider.gameObject.layer == LayerMask.NameToLayer( "Player" ) )
         {
@@ -493,7 +493,7 @@ public class MoveFloor : PlacementObject
 
     protected override void OnTriggerEnter( Collider collider )
     {
-        if( StageManager.StateID.Playing != Singleton<StageManager>.I.StateContext.CurrentState.GetID() ) { return; }
+        if( (int)StageManager.StateID.Playing != Singleton<StageManager>.I.StateContext.CurrentState.GetID() ) { return; }
 
         PumpkinBomb pumpkinBomb = collider.gameObject.GetComponent< PumpkinBomb >();
         if ( pumpkinBomb == null ) { return; }

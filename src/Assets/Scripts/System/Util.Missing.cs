@@ -93,4 +93,14 @@ public static partial class Util
 			talk.Next();
 		};
 	}
+
+	/// <summary>
+	/// 種別とサブタイプが一致する場合のみアクションスキルのテーブルデータを返す
+	/// </summary>
+	public static ActionSkillTable.Data GetActionSkillTableData(int skillId, int type, int subType)
+	{
+		ActionSkillTable.Data data = GetActionSkillTableData(skillId);
+		if (data == null || data.type != type || data.subType != subType) return null;
+		return data;
+	}
 }

@@ -49,4 +49,11 @@ public static class UtilExtension
 	{
 		Util.InvokeAfterSeconds(owner, seconds, action);
 	}
+
+	/// <summary>null か、破棄済みの Unity オブジェクトなら true</summary>
+	public static bool IsNullComponent(this object obj)
+	{
+		UnityEngine.Object uo = obj as UnityEngine.Object;
+		return obj == null || (!object.ReferenceEquals(uo, null) && uo == null);
+	}
 }

@@ -170,12 +170,12 @@ public class AlbumList : MonoBehaviour
 	{
 		if (id != SoundManager.BGM.FADEOUT_INSTANTLY)
 		{
-			Singleton<SoundManager>.I.Play(id, isLoop:true, bgmEndCb:null, isForce:false);
+			Singleton<SoundManager>.I.Play(id, isLoop:true, onPlay:null);
 		}
 		else
 		{
 			// デフォルト曲に戻す
-			Singleton<SoundManager>.I.Play(Singleton<TownManager>.I.GetDefaultBGM(), isLoop:true, bgmEndCb:null, isForce:false);
+			Singleton<SoundManager>.I.Play(Singleton<TownManager>.I.GetDefaultBGM(), isLoop:true, onPlay:null);
 		}
 		m_MusicList.PlayMusic(albumId, id);
 	}

@@ -209,7 +209,7 @@ public class UI_ShareHouse2InviteResult : MonoBehaviour
 
 			yield return StartCoroutine(Singleton<ResourceManager>.I.LoadAsync(moPaths, area));
 
-			UI_AreaObject uiobj =	UI_AreaObject.CreateObject(mp, area.m_MapInfo);
+			UI_AreaObject uiobj =	UI_AreaObject.CreateObject(mp, area.m_MapInfo, null);
 			area.m_modelObjects.Add(mp.modelId, uiobj);
 
 			// カメラ移動
@@ -217,7 +217,7 @@ public class UI_ShareHouse2InviteResult : MonoBehaviour
 
 			if(root != null)
 			{
-				area.m_MapInfo.MoveTo(root);
+				area.m_MapInfo.MoveTo(root, 1.0f);
 			}
 		}
 

@@ -39,7 +39,7 @@ public class UI_ShareHouse2Renovation : MonoBehaviour
 		var root = m_area.m_modelObjects.Select(mo => mo.Value.GetRenovationCameraTransform()).FirstOrDefault(m => m != null);
 		if(root != null)
 		{
-			m_area.m_MapInfo.MoveTo(root);
+			m_area.m_MapInfo.MoveTo(root, 1.0f);
 		}
 
 		StartCoroutine(_OpenImpl());

@@ -50,7 +50,7 @@ public partial class Character : StageObject
         CleanupSensorArea();
     }
 
-    public virtual CharacterStateMoveToPos MovePos(Vector3 targetPosition, bool use_path_find, bool forcedRun)
+    public virtual CharacterStateMoveToPos MovePos(Vector3 targetPosition, bool use_path_find = true, bool forcedRun = false)
     {
         if (IsDead())
         {
@@ -230,7 +230,7 @@ public partial class Character : StageObject
             return null;
         }
 
-        if (StateContext.CurrentState.GetID() == (int)CharacterStateID.MoveToTarget)
+        if (StateContext.CurrentState.GetID() == CharacterState.ID.MoveToTarget)
         {
             if (use_path_find)
             {
@@ -258,7 +258,7 @@ public partial class Character : StageObject
             return null;
         }
 
-        if (StateContext.CurrentState.GetID() == (int)CharacterStateID.MoveToTarget)
+        if (StateContext.CurrentState.GetID() == CharacterState.ID.MoveToTarget)
         {
             if (use_path_find)
             {
@@ -329,7 +329,7 @@ public partial class Character : StageObject
     public int GetPlayingSkillId()
     {
         int returnSkillId = -1;
-        if (StateContext != null && StateContext.CurrentState != null && StateContext.CurrentState.GetID() == (int)CharacterStateID.Action)
+        if (StateContext != null && StateContext.CurrentState != null && StateContext.CurrentState.GetID() == CharacterState.ID.Action)
         {
             CharacterStateAction state = StateContext.CurrentState as CharacterStateAction;
             returnSkillId = state.SkillId;
@@ -921,7 +921,7 @@ public partial class Character : StageObject
         IState currentState = StateContext.CurrentState;
         if (currentState != null)
         {
-            if (currentState.GetID() == (int)CharacterStateID.MoveToTarget)
+            if (currentState.GetID() == CharacterState.ID.MoveToTarget)
             {
                 if (isExistsTarget)
                 {

@@ -2,7 +2,7 @@ using UnityEngine;
 using System.IO;
 using System.Collections.Generic;
 
-public class AttackTable {
+public partial class AttackTable {
 	public class HitData {
 		public int attackId = -1;
 		public int orderId = -1;

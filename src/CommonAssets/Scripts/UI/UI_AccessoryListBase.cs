@@ -1390,7 +1390,7 @@ public abstract class UI_AccessoryListBase : MonoBehaviour
             }
         }
 
-        boIsShow = boIsShow && !m_filterTypesAccessory.Contains((ConfigModel.Param.FilterTypeAccessory)(w.rarity + (int)ConfigModel.Param.FilterTypeAccessory.Rarity_1 - 1));
+        boIsShow = boIsShow && !m_filterTypesAccessory.Contains((ConfigModel.Param.FilterTypeAccessory)(w.rarity + (int)ConfigModel.Param.FilterTypeAccessory.Rarity1 - 1));
 
         return boIsShow;
     }

@@ -96,4 +96,12 @@ public static class MonsterBookModelExtension
 	{
 		return MonsterUtility.GetSizeType(info.modelId).Fix();
 	}
+
+	/// <summary>
+	/// 一覧のサムネイルのアセットパス
+	/// </summary>
+	public static List<string> GetThumbnailAssetsPath(this List<MonsterBook.MonsterInfo> monsterList)
+	{
+		return monsterList.ConvertAll(info => AssetModel.Monster.GetThumbnailAssetPath(info.id));
+	}
 }

@@ -1,5 +1,5 @@
 using UnityEngine;
-using CardModel;
+using static CardModel;
 using System;
 using System.Collections.Generic;
 using System.Linq;

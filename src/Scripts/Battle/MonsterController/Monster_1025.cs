@@ -298,7 +298,7 @@ public class Monster_1025 : MiddleMonster
 
 				//ヘイトを発生させる
 				if (null != TargetObject) {
-					generatechara.AddHate (TargetObject);
+					generatechara.AddHate (TargetObject, 0f, 1f);
 				}
 
 				//--オンラインか判定

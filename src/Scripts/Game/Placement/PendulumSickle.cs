@@ -1,5 +1,5 @@
 using UnityEngine;
-using InGameUtility;
+using static InGameUtility;
 public class PendulumSickle : PlacementObject
 {
 	/// <summary>

@@ -953,7 +953,7 @@ public partial class UI_ExploreMenu : MonoBehaviour
 
         if(userEx != null && item != null)
         {
-            var isEnable = userEx.CurrentStatus == UserExploreModel.Param.Status.Wait && userEx.deck.HandUnits.Count > 0;
+            var isEnable = userEx.CurrentStatus == UserExploreModel.Param.Status.End && userEx.deck.HandUnits.Count > 0;
             m_ButtonChallenge.collider.enabled = isEnable;
             m_ButtonChallenge.isEnabled = isEnable;
 

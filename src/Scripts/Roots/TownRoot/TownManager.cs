@@ -366,7 +366,7 @@ public partial class TownManager : Singleton<TownManager>
 		}
 		isRunningJukeBox = true;
 		TownUserController controller = Singleton<CharacterManager>.I.myChara.controller as TownUserController;
-		App.Character.User.Player p = controller.owner as App.Character.User.Player;
+		Player p = controller.owner as Player;
 		p.PlayEmotion(Refer.EmotionType.Banzai, true);
 
 		// 次のBGMを取得

@@ -380,24 +380,24 @@ public class ShopTownBuildingList : MonoBehaviour
 		switch (targetCategory)
 		{
 			case ShopMenu.Category.Decoration:
-				isTargetBuilding = param.category == (int)BuildingManager.Category.DECORATION;
-				isTargetBuilding &= param.subCategory != (int)BuildingManager.SubCategory.RARE_CHARACTER;
+				isTargetBuilding = param.category == (int)Refer.BuildingCategory.Decoration;
+				isTargetBuilding &= param.subCategory != (int)Refer.BuildingSubCategory.Statue;
 				break;
 			case ShopMenu.Category.House:
-				isTargetBuilding = param.category == (int)BuildingManager.Category.HOUSE;
+				isTargetBuilding = param.category == (int)Refer.BuildingCategory.House;
 				break;
 			case ShopMenu.Category.Laboratory:
-				isTargetBuilding = param.category == (int)BuildingManager.Category.LABO;
+				isTargetBuilding = param.category == (int)Refer.BuildingCategory.Laboratory;
 				break;
 			case ShopMenu.Category.Resource:
-				isTargetBuilding = param.category == (int)BuildingManager.Category.RESOURCE;
+				isTargetBuilding = param.category == (int)Refer.BuildingCategory.Resource;
 				break;
 			case ShopMenu.Category.Training:
-				isTargetBuilding = param.category == (int)BuildingManager.Category.TRAINING;
+				isTargetBuilding = param.category == (int)Refer.BuildingCategory.TrainingField;
 				break;
 			case ShopMenu.Category.Character:
-				isTargetBuilding = param.category == (int)BuildingManager.Category.DECORATION;
-				isTargetBuilding &= param.subCategory == (int)BuildingManager.SubCategory.RARE_CHARACTER;
+				isTargetBuilding = param.category == (int)Refer.BuildingCategory.Decoration;
+				isTargetBuilding &= param.subCategory == (int)Refer.BuildingSubCategory.Statue;
 				break;
 			default:
 				break;

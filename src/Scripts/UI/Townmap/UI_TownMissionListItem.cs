@@ -118,7 +118,7 @@ public class UI_TownMissionListItem : MonoBehaviour
                 m_mnCleared.m_LabelTitle.text = m_TownMission.name;
             }
             if (this.m_mnCleared.m_LabelTimeInfo != null && !String.IsNullOrEmpty(m_TownMission.timeInfo))
-                m_mnCleared.m_LabelTimeInfo.text = Message.MessageManager.I.GetMessage(Message.Common_msg.TOWN_MISSION_TIMEINFO_REWARD) + m_TownMission.timeInfo;
+                m_mnCleared.m_LabelTimeInfo.text = MessageManager.I.GetMessage(Message.Common_msg.TOWN_MISSION_TIMEINFO_REWARD) + m_TownMission.timeInfo;
             if (this.m_mnCleared.m_LabelStatus != null)
                 m_mnCleared.m_LabelStatus.text = m_TownMission.status;
             m_SliderProgless.gameObject.SetActive(false);
@@ -141,7 +141,7 @@ public class UI_TownMissionListItem : MonoBehaviour
                 m_mnBeginner.m_LabelTitle.text = m_TownMission.name;
             }
             if (this.m_mnBeginner.m_LabelTimeInfo != null && !String.IsNullOrEmpty(m_TownMission.timeInfo))
-                m_mnBeginner.m_LabelTimeInfo.text = Message.MessageManager.I.GetMessage(Message.Common_msg.TOWN_MISSION_TIMEINFO) + m_TownMission.timeInfo;
+                m_mnBeginner.m_LabelTimeInfo.text = MessageManager.I.GetMessage(Message.Common_msg.TOWN_MISSION_TIMEINFO) + m_TownMission.timeInfo;
             if (this.m_mnBeginner.m_LabelStatus != null)
                 m_mnBeginner.m_LabelStatus.text = m_TownMission.status;
 
@@ -171,7 +171,7 @@ public class UI_TownMissionListItem : MonoBehaviour
                 m_mnNormal.m_LabelTitle.text = m_TownMission.name;
             }
             if (this.m_mnNormal.m_LabelTimeInfo != null && !String.IsNullOrEmpty(m_TownMission.timeInfo))
-                m_mnNormal.m_LabelTimeInfo.text = Message.MessageManager.I.GetMessage(Message.Common_msg.TOWN_MISSION_TIMEINFO) + m_TownMission.timeInfo;
+                m_mnNormal.m_LabelTimeInfo.text = MessageManager.I.GetMessage(Message.Common_msg.TOWN_MISSION_TIMEINFO) + m_TownMission.timeInfo;
             if (this.m_mnNormal.m_LabelStatus != null)
                 m_mnNormal.m_LabelStatus.text = m_TownMission.status;
 

@@ -54,7 +54,7 @@ public class UI_UnitMenu : MonoBehaviour,EquipmentSet.IManagerObserver {
 
   void EquipmentSet.IManagerObserver.OnExBoardClose(UI_ExBoard.CloseType closeType, int slot, ExBoardModel.Param e,ExBoardTreeListModel.Board board)
   {
-    if (closeType != UI_ExBoard.CloseType.CLOSE) {
+    if (closeType != UI_ExBoard.CloseType.None) {
       Util.SafeInvoke(m_OnClickExBoardChange);
     }
   }

@@ -38,7 +38,7 @@ public class UI_StartupDownload : UIController {
 		}
 		GlobalDataManager.I.m_TW_NG_wordList = new List<string> ();
 		ResourceManager.I.LoadAsyncRequest (AssetModel.List.TWNGWORD.GetTWNGWORDPath (), this, (asset) => {
-			if(asset.error != AssetModel.Error.None) {
+			if(asset.Error != App.Network.Error.None) {
 				ChangeFatal();
 			}
 			else{
@@ -58,7 +58,7 @@ public class UI_StartupDownload : UIController {
 		ResourceManager.I.LoadAsyncRequest
 			(AssetModel.List.BulkDownload.GetStartupAssetPath(), this, 
 				(asset) => {
-			if(asset.error != AssetModel.Error.None){
+			if(asset.Error != App.Network.Error.None){
 				ChangeFatal();
 			}
 			else{
@@ -82,7 +82,7 @@ public class UI_StartupDownload : UIController {
 					this.nums.gameObject.SetActive(true);
 					this.checkNum = dList.Count;
 					ResourceManager.I.LoadAsyncRequest (dList, GlobalDataManager.I, (assets) => {
-						if (asset.error != AssetModel.Error.None){
+						if (asset.Error != App.Network.Error.None){
 							OutGameManager.I.ChangeScene (OutGameManager.Scene.Fatal);
 						} else {
 							ChangeScene();

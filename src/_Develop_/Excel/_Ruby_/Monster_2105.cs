@@ -85,7 +85,7 @@ public class Monster_2105 : BossMonster, IShieldGaugeEventListner
 		SetHitMode(false);
 
 		// ターゲットオブジェクト 強制制御
-		EnableForceLookTargetOjbect_this();
+		EnableForceLookTargetOjbect_this(FieldCamera.defaultRotateHLerpTime);
 		// スキル発動中カメラ無効化
 		EnableForceCameraInvalidSkillProduction(true);
 	

@@ -50,7 +50,7 @@ public class Monster_2117 : PartsMonster
 	{
 		this.m_MyType = PartsType.CameraParts;
 		// ターゲットオブジェクト 強制制御
-		EnableForceLookTargetOjbect_this();
+		EnableForceLookTargetOjbect_this(FieldCamera.defaultRotateHLerpTime);
 		SetTargetable(false);
 		SetHitMode(false);
 	}
@@ -156,7 +156,7 @@ public class Monster_2117 : PartsMonster
 	// ターゲットオブジェクト 強制制御
 	public void SetForceLookTargetOjbect()
 	{
-		EnableForceLookTargetOjbect_this();
+		EnableForceLookTargetOjbect_this(FieldCamera.defaultRotateHLerpTime);
 	}
 
 	// ダメージ受けられるか

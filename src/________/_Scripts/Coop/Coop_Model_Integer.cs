@@ -1,4 +1,4 @@
-public class Coop_Model_Integer : Coop_Model_Base
+public partial class Coop_Model_Integer : Coop_Model_Base
 {
 	public int		itv;
 

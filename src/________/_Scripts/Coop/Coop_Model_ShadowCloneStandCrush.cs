@@ -7,6 +7,7 @@ public class Coop_Model_ShadowCloneStandCrush : Coop_Model_Base
 		Crush,	// とどめ（同期待ち・シャドウクローンも消滅）
 		Attack,	// 通常攻撃
 		Guard,
+		Destroy,	// シャドウクローンを消す
 	}
 
 	public int				bodyId;

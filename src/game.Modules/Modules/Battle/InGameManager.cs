@@ -119,7 +119,7 @@ public partial class InGameManager : Singleton<InGameManager>
             }, null);
             if (!string.IsNullOrEmpty(showTextureDialogTitle))
             {
-                questHelpDialog.SetCaption(showTextureDialogTitle);
+                questHelpDialog.SetCaption(showTextureDialogTitle, UI_TextureDialog.CaptionBgType.Default);
             }
             isShowTextureDialogOpened = true;
         }

@@ -608,7 +608,7 @@ public class BuildingMenu : MonoBehaviour
 
                 // レベルアップ指令送信
                 Action<TownModel.BuiltBuildingInfo> sendServerLevelupAction = (builtBuildingInfo) => {
-                    Singleton<TownManager>.I.RequestServerLevelupBuilding(builtBuildingInfo);
+                    Singleton<TownManager>.I.RequestServerLevelupBuilding(builtBuildingInfo, null);
 
                     // 選択状態の解除
                     Singleton<TownManager>.I.CancelSelectBuilding();
@@ -669,7 +669,7 @@ public class BuildingMenu : MonoBehaviour
         {
             Singleton<TownManager>.I.CancelSelectBuilding();
             // 何かを選択された場合は合成指示
-            if (target != null) Singleton<TownManager>.I.ComposeBuilding(target);
+            if (target != null) Singleton<TownManager>.I.ComposeBuilding(target, null);
         });
         }
     }

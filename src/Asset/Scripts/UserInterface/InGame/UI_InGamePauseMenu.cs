@@ -94,7 +94,7 @@ public class UI_InGamePauseMenu : MonoBehaviour
 	// オプションで設定が変更になっているかどうか監視
 	ConfigModel.Param.MiniMapPos		miniMapPos = ConfigModel.Param.MiniMapPos.Unknown;
 	ConfigModel.Param.FriendIconPos		friendIconPos = ConfigModel.Param.FriendIconPos.Unknown;
-	ConfigModel.Param.HandednessType	handedness = ConfigModel.Param.HandednessType.Left;
+	ConfigModel.Param.HandednessType	handedness = ConfigModel.Param.HandednessType.L;
 
 
 	public UI_Option Option { get{ return option; } }

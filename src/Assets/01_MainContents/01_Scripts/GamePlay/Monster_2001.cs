@@ -156,7 +156,7 @@ public class Monster_2001 : BossMonster
 				this.StopEffect(Monster.Effect.StomachDamage);
 				if(null != this.howlingArea)
 				{
-					this.EraseAngleArea(this.howlingArea);
+					this.EraseAngleArea(this.howlingArea, 0f);
 					this.howlingArea = null;
 				}
 				this.ReleaseAllCatchCharacter();
@@ -680,7 +680,7 @@ public class Monster_2001 : BossMonster
 		this.StopEffect(Monster.Effect.StomachDamage);
 		if(null != this.howlingArea)
 		{
-		    this.EraseAngleArea(this.howlingArea);
+		    this.EraseAngleArea(this.howlingArea, 0f);
 		    this.howlingArea = null;
 		}
 	}

@@ -466,7 +466,7 @@ public class UI_RentalUnitSelectList : UI_UnitSelectList {
                 o.v.SetColorEnable(IsSelectableItem(o.v) == UI_UnitSelectList.Error.None);
                 if (isShowMainDeckIcn)
                 {
-                    o.v.ShowInMainDeckIcn();
+                    o.v.ShowInMainDeckIcn(true);
                 }
 
                 if (bChange)

@@ -80,6 +80,9 @@ public class LWTween
 	private float m_Delay;
 	private float m_Time;
 
+	/// <summary>最後まで進んだか</summary>
+	public bool IsFinished { get; private set; }
+
 	public LWTween(float from, float to, float duration, float delay, Ease ease, Action<float> onUpdate, Action onComplete)
 	{
 		m_From = from;
@@ -113,6 +116,7 @@ public class LWTween
 		{
 			return false;
 		}
+		IsFinished = true;
 		if (m_OnComplete != null)
 		{
 			m_OnComplete();

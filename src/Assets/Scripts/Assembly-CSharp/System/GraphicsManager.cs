@@ -213,7 +213,7 @@ public class GraphicsManager : Singleton<GraphicsManager>
 	{
 		bool isFast = isFastDevice();
 
-		ConfigModel.Param.GraphicsModeType mode = isFast ? ConfigModel.Param.GraphicsModeType.Mid : ConfigModel.Param.GraphicsModeType.Minimum;
+		ConfigModel.Param.GraphicsModeType mode = isFast ? ConfigModel.Param.GraphicsModeType.Performance : ConfigModel.Param.GraphicsModeType.Lowest;
 		Singleton<GlobalDataManager>.I.m_Config.graphicsMode = mode;
 
 		// FPS設定は無制限固定とする

@@ -162,7 +162,7 @@ public class HelperMonster : SummonsMonster
 
     protected override bool IsUsingCharaAttackCollision(Refer.Status st)
     {
-        if (IsReinforcementAttackCollision((int)st) && !IsValidReinforcementStatus(st))
+        if (IsReinforcementAttackCollision((int)st, 0) && !IsValidReinforcementStatus(st))
         {
             return false;
         }
@@ -183,7 +183,7 @@ public class HelperMonster : SummonsMonster
 
     public override bool IsBlockStatus(Refer.Status statusId)
     {
-        if (IsReinforcementAttackCollision((int)statusId))
+        if (IsReinforcementAttackCollision((int)statusId, 0))
         {
             return !IsValidReinforcementStatus(statusId);
         }

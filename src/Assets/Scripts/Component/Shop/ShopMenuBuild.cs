@@ -239,7 +239,7 @@ public class ShopMenuBuild : MonoBehaviour, ShopMenuInterface {
                 level = item.BuiltBuilding.bLevel;
             StartCoroutine(Singleton<TownManager>.I.Build(level, buildingParam, 0, 0, 0, delegate(Building building) {
                 building.Info = item.BuiltBuilding;
-                building.Info.status = (int)Building.STATUS.BUILD_COMPLETE;
+                building.Info.status = (int)BuiltBuildingModel.Status.Built;
                 building.isStartup = true;
 
                 building.SetPosition(build_pos);

@@ -111,7 +111,7 @@ namespace CoopPortal
 				CoopManager.I.OnReciveInvokeMatchPacket -= OnReciveInvokeMatchPacketForGuest;
 				CoopManager.I.RemoveRecvPacketListener(OnRecvPacket);
 				if (!m_IsStartInGame) {	//ゲーム開始してたらキャンセルしない
-					CoopManager.I.CancelRoom();
+					CoopManager.I.CancelRoom(null);
 				}
 			}
 		}
@@ -927,7 +927,7 @@ namespace CoopPortal
 			if (m_Owner.CurrentQuest.Param.IsAlone && CoopManager.I.IsSinglePlayer())
 			{
 				CoopManager.I.IsSinglePlay = true;
-				CoopManager.I.StopMatch();
+				CoopManager.I.StopMatch(null);
 			}
 			else
 			{

@@ -159,7 +159,7 @@ public partial class StageManager : Singleton<StageManager> {
         }
         else
         {
-          aiController.SetupAIController(player.EquipWeapon.type);
+          aiController.SetupAIController(player.EquipWeapon.type, 0);
         }
 
       player.controller = aiController;
@@ -309,7 +309,7 @@ public partial class StageManager : Singleton<StageManager> {
           }
           else
           {
-            aiController.SetupAIController(player.EquipWeapon.type);
+            aiController.SetupAIController(player.EquipWeapon.type, 0);
           }
         }
       }

@@ -687,7 +687,7 @@ public partial class Player : Character
         }
 
         List<Character> cs = new List<Character>();
-        effectArea.GetCharactersInside(ref cs);
+        effectArea.GetCharactersInside(ref cs, null);
 
         // ヘルパーを含めるか
         if (!Singleton<CoopManager>.I.IsCoop && !InGameManager.I.IsAllPlayableMode() && !InGameManager.I.IsAllPlayableModeAI() && !InGameManager.I.IsRelay && !InGameManager.I.IsDominationMode())

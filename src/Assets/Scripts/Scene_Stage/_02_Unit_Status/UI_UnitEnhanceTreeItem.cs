@@ -79,7 +79,7 @@ public class UI_UnitEnhanceTreeItem : MonoBehaviour
 
 	public void UpdateView()
 	{
-		bool isOpen = (m_Skill.learnStatus==SkillTreeListModel.LearnStatus.Base);
+		bool isOpen = (m_Skill.learnStatus==(int)SkillTreeListModel.Skill.LearnStatusIndex.Lock);
 		m_LockIcon.gameObject.SetActive( isOpen );
 	}
 
@@ -102,7 +102,7 @@ public class UI_UnitEnhanceTreeItem : MonoBehaviour
 		bool isLineOpen = false;
 		if( m_PrevItem != null )
 		{
-			isLineOpen = ( m_PrevItem.m_Skill.learnStatus == SkillTreeListModel.LearnStatus.Learn );
+			isLineOpen = ( m_PrevItem.m_Skill.learnStatus == (int)SkillTreeListModel.Skill.LearnStatusIndex.Learned );
 		}
 		else
 		{
@@ -111,8 +111,8 @@ public class UI_UnitEnhanceTreeItem : MonoBehaviour
 		}
 		if( isLineOpen )
 		{
-			if( m_Skill.learnStatus == SkillTreeListModel.LearnStatus.Base ||
-					m_Skill.learnStatus == SkillTreeListModel.LearnStatus.OpenOnly
+			if( m_Skill.learnStatus == (int)SkillTreeListModel.Skill.LearnStatusIndex.Lock ||
+					m_Skill.learnStatus == (int)SkillTreeListModel.Skill.LearnStatusIndex.Learnable
 				){
 				//釣りライン表示
 				m_SimpleLine.m_UITexture.color = new Color(0.9f,0.9f,0.9f,0.8f);							// lockedのとき
@@ -134,8 +134,8 @@ public class UI_UnitEnhanceTreeItem : MonoBehaviour
 
 		if( isSelect ){
 			//釣りラインのときだけ
-			if( m_Skill.learnStatus == SkillTreeListModel.LearnStatus.Base ||
-					m_Skill.learnStatus == SkillTreeListModel.LearnStatus.OpenOnly
+			if( m_Skill.learnStatus == (int)SkillTreeListModel.Skill.LearnStatusIndex.Lock ||
+					m_Skill.learnStatus == (int)SkillTreeListModel.Skill.LearnStatusIndex.Learnable
 			  ){
 				Color col0 = new Color(0.5f,0.5f,0.5f,0.8f);				// それ以外
 				Color col1 = new Color(1.0f,1.0f,1.0f,1.0f);	// learned のとき

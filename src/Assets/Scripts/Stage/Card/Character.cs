@@ -55,7 +55,7 @@ public partial class Character : StageObject
 		// 影響範囲を削除
 		if (effectArea != null)
 		{
-			EraseAngleArea(effectArea);
+			EraseAngleArea(effectArea, 0f);
 			effectArea = null;
 		}
 		StopEffect(EffectManager.Effect.AlwaysHitAttackWarning);
@@ -615,7 +615,7 @@ public partial class Character : StageObject
 	//* id			: 再生するエフェクトのid
 	//* parent_node	: エフェクトの配置位置の基準
 	//* offset		: エフェクトの表示座標 
-	public virtual EffectController PlayEffect(int id, string parent_node_name, Vector3 offset)
+	public virtual EffectController PlayEffect(int id, string parent_node_name = null, Vector3 offset = default(Vector3))
 	{
 		Transform parent_node = null;
 		if (!string.IsNullOrEmpty(parent_node_name))

@@ -193,7 +193,7 @@ public class UI_UnitEnhanceTree : MonoBehaviour
         {
             if (Singleton<SoundManager>.I.m_LastBgm == SoundManager.BGM.exb_bgm.ToString())
             {
-                Singleton<SoundManager>.I.Play(Singleton<SoundManager>.I.m_PrevBgm, is_force: true, callback: null, loop: false);
+                Singleton<SoundManager>.I.Play(Singleton<SoundManager>.I.m_PrevBgm, isLoop: false, onPlay: null);
             }
         }
 
@@ -1702,7 +1702,7 @@ public class UI_UnitEnhanceTree : MonoBehaviour
             labelRoot.SetActive(false);
             exboardLabelRoot.SetActive(true);
             
-            Singleton<SoundManager>.I.Play(SoundManager.BGM.exb_bgm, is_force: true, callback: null, loop: false);
+            Singleton<SoundManager>.I.Play(SoundManager.BGM.exb_bgm, isLoop: false, onPlay: null);
 
             EndFade();
             ClearBurstEffects();
@@ -1990,7 +1990,7 @@ public class UI_UnitEnhanceTree : MonoBehaviour
         m_ExCameraPos = m_Camera.transform.localPosition;
         m_Camera.transform.localPosition = m_SoulCameraPos;
         // SoulBoard BGMの最後に戻す
-        Singleton<SoundManager>.I.Play(Singleton<SoundManager>.I.m_PrevBgm, is_force: true, callback: null, loop: false);
+        Singleton<SoundManager>.I.Play(Singleton<SoundManager>.I.m_PrevBgm, isLoop: false, onPlay: null);
     }
 
     /// <summary>

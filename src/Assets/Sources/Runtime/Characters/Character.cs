@@ -714,7 +714,7 @@ public partial class Character : StageObject
 		return status;
 	}
 
-	private T SetupAttackInsideField<T>(Refer.Status statusId, AttackTable.HitData hit, int skillId, bool isOverwrite)
+	private T SetupAttackInsideField<T>(Refer.Status statusId, AttackTable.HitData hit, int skillId, bool isOverwrite = true)
 		where T : CharacterStatusAttackInsideField
 	{
 		var status = GetStatus(statusId) as T;

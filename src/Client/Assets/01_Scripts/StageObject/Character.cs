@@ -1,6 +1,6 @@
 using UnityEngine;
 using Ionic.Zlib;
-using Beehive;
+using static Beehive;
 
 public partial class Character : StageObject
 {

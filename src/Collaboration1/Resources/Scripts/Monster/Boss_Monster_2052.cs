@@ -375,7 +375,7 @@ public class Monster_2052 : BossMonster
         }
 
         var data = new KeyValuePair<int, List<InGameManager.Enemy>>(popMonsterData.data.spawnId, spawnedEnemyList);
-        var results = StageManager.I.SpawnEnemies(data);
+        var results = StageManager.I.SpawnEnemies(data, false);
 
         if (results == null)
         {

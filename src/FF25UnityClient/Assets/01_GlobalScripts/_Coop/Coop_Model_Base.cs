@@ -4,7 +4,7 @@
 using System;
 
 [Serializable]
-public class Coop_Model_Base {
+public partial class Coop_Model_Base {
 	/// <summary>クライアント種別.</summary>
 	public enum CLIENT_TYPE {
 		NONE,

@@ -102,7 +102,7 @@ public class UI_InGameHpGaugeShield : UI_InGameHpGauge
 	/// </summary>
 	void SetupStateContext()
 	{
-		this.m_StateContext.SetState(new ItemGaugeNormalState(this), force: true);
+		this.m_StateContext.SetState(new ItemGaugeNormalState(this));
 	}
 
 	/// <summary>

@@ -660,7 +660,7 @@ public partial class UI_UnitEnhanceTreeMenu : MonoBehaviour
 					OpenExBoardList(CloseUnitEnhanceExBoardDetail);
 					break;
 				}
-				case UI_UnitEnhanceExBoardDetail.ResultType.LearnSkill:
+				case UI_UnitEnhanceExBoardDetail.ResultType.OpenSkill:
 				{
 					// スキル習得画面を開く
 					OpenExBoardSkillStart();
@@ -1131,7 +1131,7 @@ public partial class UI_UnitEnhanceTreeMenu : MonoBehaviour
 							UI_UnitEnhanceTreeItem item = m_ParentMenu.m_UnitEnhanceTreeItems[i];
 							SkillTreeListModel.Skill.LearnStatusIndex learnStatusIndex = item.m_Skill.LearnStatus;
 							int skillNo = item.m_Skill.no;
-							if (learnStatusIndex != SkillTreeListModel.Skill.LearnStatusIndex.Unlearnable && skillNos.Contains(skillNo))
+							if (learnStatusIndex != SkillTreeListModel.Skill.LearnStatusIndex.Lock && skillNos.Contains(skillNo))
 							{
 								item.m_Skill.LearnStatus = SkillTreeListModel.Skill.LearnStatusIndex.Learned;
 							}
@@ -1219,7 +1219,7 @@ public partial class UI_UnitEnhanceTreeMenu : MonoBehaviour
 					{
 						UIManager.I.CommonUI.OpenDialog(Dialog.Type.OK, MessageManager.I.GetMessage(Message.Common_msg.SOULBOARD_OPEN_RELEASED_ALREADY), null);
 					}
-					else if(item.m_Skill.LearnStatus == SkillTreeListModel.Skill.LearnStatusIndex.Unlearnable)
+					else if(item.m_Skill.LearnStatus == SkillTreeListModel.Skill.LearnStatusIndex.Lock)
 					{
 						UIManager.I.CommonUI.OpenDialog(Dialog.Type.OK, MessageManager.I.GetMessage(Message.Common_msg.SOULBOARD_OPEN_NOT_YET), null);
 					}
@@ -1583,7 +1583,7 @@ public partial class UI_UnitEnhanceTreeMenu : MonoBehaviour
 					{
 						UIManager.I.CommonUI.OpenDialog(Dialog.Type.OK, MessageManager.I.GetMessage(Message.Common_msg.SOULBOARD_OPEN_RELEASED_ALREADY), null);
 					}
-					else if(item.m_Skill.LearnStatus == SkillTreeListModel.Skill.LearnStatusIndex.Unlearnable)
+					else if(item.m_Skill.LearnStatus == SkillTreeListModel.Skill.LearnStatusIndex.Lock)
 					{
 						UIManager.I.CommonUI.OpenDialog(Dialog.Type.OK, MessageManager.I.GetMessage(Message.Common_msg.SOULBOARD_OPEN_NOT_YET), null);
 					}

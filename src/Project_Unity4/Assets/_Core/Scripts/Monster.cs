@@ -528,7 +528,7 @@ public partial class Monster : Character, ICatchable
         state.IsStopWhenLookToTarget = true;
         state.Margin = 20.0f;
 
-        StateContext.SetState(state, isForceChange: true);
+        StateContext.SetState(state);
     }
 
     protected virtual void MoveToParners()
@@ -563,7 +563,7 @@ public partial class Monster : Character, ICatchable
         {
             Idle(false);
         };
-        StateContext.SetState(state, isForceChange: true);
+        StateContext.SetState(state);
     }
 
     protected virtual bool IsTargetNear()
@@ -980,7 +980,7 @@ public partial class Monster : Character, ICatchable
 
         CharacterStatePredation state = new CharacterStatePredation(target);
         state.PreyingObject = this;
-        target.StateContext.SetState(state, isForceChange: true);
+        target.StateContext.SetState(state);
         return true;
     }
 

@@ -74,7 +74,7 @@ public class UI_InGameRacingRemainStart : MonoBehaviour
                 break;
             case SubState.starting_count:
                 {
-                    Singleton<SoundManager>.I.Play(SoundManager.SE.racing_start_count, is_loop: false, delay: 0f);
+                    Singleton<SoundManager>.I.Play(SoundManager.SE.racing_start_count, isLoop: false);
 
                     SetupLogo(LogoType.StartCount);
 
@@ -93,7 +93,7 @@ public class UI_InGameRacingRemainStart : MonoBehaviour
                 {
                     Singleton<InGameManager>.I.RacingStartSignalWait = false;
 
-                    Singleton<SoundManager>.I.Play(SoundManager.SE.racing_start_go, is_loop: false, delay: 0f);
+                    Singleton<SoundManager>.I.Play(SoundManager.SE.racing_start_go, isLoop: false);
 
                     SetupLogo(LogoType.StartGo);
 

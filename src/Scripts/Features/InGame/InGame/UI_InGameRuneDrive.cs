@@ -309,7 +309,7 @@ public class UI_InGameRuneDrive : MonoBehaviour
 
         if (Singleton<SoundManager>.IsValid())
         {
-            Singleton<SoundManager>.I.Play(SoundManager.SE.off, is_loop: false, delay: 0f);
+            Singleton<SoundManager>.I.Play(SoundManager.SE.off, isLoop: false);
         }
     }
 
@@ -389,7 +389,7 @@ public class UI_InGameRuneDrive : MonoBehaviour
 
         if (Singleton<SoundManager>.IsValid())
         {
-            Singleton<SoundManager>.I.Play(SoundManager.SE.set, is_loop: false, delay: 0f);
+            Singleton<SoundManager>.I.Play(SoundManager.SE.set, isLoop: false);
         }
 
         UpdateRuneDriveNodes();
@@ -580,7 +580,7 @@ public class UI_InGameRuneDrive : MonoBehaviour
         // SE
         if (Singleton<SoundManager>.IsValid())
         {
-            Singleton<SoundManager>.I.Play(SoundManager.SE.set, is_loop: false, delay: 0f);
+            Singleton<SoundManager>.I.Play(SoundManager.SE.set, isLoop: false);
             Singleton<SoundManager>.I.PlaySplitSE(SE_POWER_START, false, 0, false, false, -1);
         }
     }

@@ -91,9 +91,15 @@ namespace CoopPortal
 			this.m_CommonActivator = new PortalUIStacker.CommonUIActivator();
 		}
 
-		public void ChangeUI<T>(string prefabPath, object param, UI_PortalCounter.Anim bgAnimType = UI_PortalCounter.Anim.None, Action onComplete = null, bool isFade = false, bool isBGActive = true)
+		public void ChangeUI<T>(string prefabPath, object param, UI_PortalCounter.Anim bgAnimType = UI_PortalCounter.Anim.None, Action onComplete = null, bool isFade = false, bool isBGActive = true, bool isStackable = false)
 		{
 			this.m_RequestBGAnimType = bgAnimType;
+			// 積み重ね可能なら、今のUIを残したまま上に積む
+			if (isStackable)
+			{
+				this.OpenModal<T>(prefabPath, param, onComplete);
+				return;
+			}
 			this.m_IsRequestFade = isFade;
 			this.m_IsBGActive = isBGActive;
 			this.Change<T>(prefabPath, param, onComplete);

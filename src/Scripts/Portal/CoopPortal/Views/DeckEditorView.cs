@@ -295,7 +295,7 @@ public class DeckEditorView : StackableViewBase{
 		}
 		AssetsModel assets = null;
 		yield return StartCoroutine(Singleton<ResourceManager>.I.LoadAsync(path, this, (AssetsModel a) => { assets = a; }, true, false, true, false));
-		if(assets.Error != Constants.Error.None) {
+		if(assets.Error != App.Network.Error.None) {
 			// ロードに失敗
 			Singleton<UIManager>.I.CommonUI.OpenDialog(Dialog.Type.YesNo, assets.Error, (Dialog.Result sel) => {
 				if(sel == Dialog.Result.Yes) {

@@ -93,7 +93,7 @@ public class JetCannon : CannonWarp
 	{
 		m_target = player;
 
-		if (m_target.StateContext.CurrentState.GetID() == CharacterStateMachine.State.KEY_MoveWarp)
+		if (m_target.StateContext.CurrentState.GetID() == CharacterState.ID.JetCannon)
 		{
 			CharacterStateJetCannon current = m_target.StateContext.CurrentState as CharacterStateJetCannon;
 			current.MoveWarp.StopAllCoroutines();
@@ -110,7 +110,7 @@ public class JetCannon : CannonWarp
 			Character c = charaList[i];
 			if (c != null && c.IsAlive())
 			{
-				if (c.StateContext.CurrentState.GetID() == CharacterStateMachine.State.KEY_MoveWarp)
+				if (c.StateContext.CurrentState.GetID() == CharacterState.ID.JetCannon)
 				{
 					CharacterStateJetCannon current = c.StateContext.CurrentState as CharacterStateJetCannon;
 					current.MoveWarp.StopAllCoroutines();
@@ -179,7 +179,7 @@ public class JetCannon : CannonWarp
 				return;
 			}
 
-			var isJetCannon = c.StateContext.CurrentState.GetID() == CharacterStateMachine.State.KEY_MoveWarp;
+			var isJetCannon = c.StateContext.CurrentState.GetID() == CharacterState.ID.JetCannon;
 			//ジェットガン以外で、コントローラーがoffだったら、関係ないキャラ.
 			if (false == c.controller.enabled && false == isJetCannon)
 			{

@@ -76,7 +76,7 @@ public class UI_ExploreMap : MonoBehaviour
 			}
 		};
 
-		string messageId = Message.Common_msg.EXPLORE_QUEST_CONFIRM;
+		Message.Common_msg messageId = Message.Common_msg.EXPLORE_QUEST_CONFIRM;
 		string msg = Singleton<MessageManager>.I.GetMessage(messageId);
 
 		this.m_Dialog.hideBGColliderDialog();
@@ -84,7 +84,7 @@ public class UI_ExploreMap : MonoBehaviour
 	}
 
 	private void DialogMapConfirm(){
-		string messageId = Message.Common_msg.EXPLORE_QUEST_CANCEL_CONFIRM;
+		Message.Common_msg messageId = Message.Common_msg.EXPLORE_QUEST_CANCEL_CONFIRM;
 		string msg = Singleton<MessageManager>.I.GetMessage(messageId);
 
 		Singleton<UIManager>.I.CommonUI.OpenDialog(Dialog.Type.YesNo, msg, (sel) => {

@@ -176,7 +176,7 @@ namespace CoopPortal
 
 		void ToInputNumber(StateBase nextv)
 		{
-			m_UIStacker.ChangeUI<InputNumberView>("UI/Prefabs/Coop/InputNumberView", state: null, anim: UI_PortalCounter.Anim.Normal_In, isStackable: IsRoom());
+			m_UIStacker.ChangeUI<InputNumberView>("UI/Prefabs/Coop/InputNumberView", null, UI_PortalCounter.Anim.Normal_In, isStackable: IsRoom());
 		}
 
 		void ToRoomSelect(LocationModel currentLocation, bool hasQuest, bool isPublic, RoomFilter filter)
@@ -219,7 +219,7 @@ namespace CoopPortal
 			{
 				anim = state.CurrentLocation.IsEventLocation ? UI_PortalCounter.Anim.Event_In : UI_PortalCounter.Anim.Normal_In;
 			}
-			m_UIStacker.OpenModalWithBGAnimation<DeckEditorView>("UI/Prefabs/Coop/DeckEditorView", anim: anim);
+			m_UIStacker.OpenModalWithBGAnimation<DeckEditorView>("UI/Prefabs/Coop/DeckEditorView", null, anim);
 		}
 
 		void SetCommonUIActivate(ModelEventBase evBase)
@@ -236,11 +236,11 @@ namespace CoopPortal
 			}
 
 			bool isActive = false;
-			if (commonUIEvent.TryGetActive(CommonUIActivateEvent.Type.Header, out isActive))
+			if (commonUIEvent.TryGetActive(CommonUIActivateEvent.Type.Header, ref isActive))
 			{
 				m_UIStacker.CommonActivator.SetHeaderEnable(isActive);
 			}
-			if (commonUIEvent.TryGetActive(CommonUIActivateEvent.Type.Footer, out isActive))
+			if (commonUIEvent.TryGetActive(CommonUIActivateEvent.Type.Footer, ref isActive))
 			{
 				m_UIStacker.CommonActivator.SetFooterEnable(isActive);
 			}
@@ -292,13 +292,13 @@ namespace CoopPortal
 			{
 				RecommendCoopGraphicSetting();
 			}
-			m_Manager.SetFrontalCollider(enable: true);
+			m_Manager.SetFrontalCollider(true);
 			m_Manager.SendViewEvent(new StartPortalCompleteViewEvent(isSuccess), ControllerFilter.All);
 		}
 
 		void OnPlayEffect()
 		{
-			m_Manager.SetFrontalCollider(enable: false); //ここからControllerにバインドしないことで、演出中に操作できないようにする
+			m_Manager.SetFrontalCollider(false); //ここからControllerにバインドしないことで、演出中に操作できないようにする
 		}
 
 		/// <summary>

@@ -1,5 +1,5 @@
 using UnityEngine;
-using FriendModel;
+using static FriendModel;
 
 public class UI_HelperMonsterListItem : MonoBehaviour, IFriendListItem {
 

@@ -2,8 +2,6 @@ using System;
 using System.Collections;
 using System.Collections.Generic;
 using System.Linq;
-using UI.Common;
-using UI.ShingekiEnhance;
 using UnityEngine;
 
 public class UI_ShingekiEnhanceDialog : UI_EventObjectEnhanceDialog

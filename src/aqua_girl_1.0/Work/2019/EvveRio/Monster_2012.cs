@@ -718,7 +718,7 @@ public class Monster_2012
 		// ポップ実行
 		foreach (var unit in friendUnits)
 		{
-			var result = Singleton<StageManager>.I.SpawnEnemies(unit);
+			var result = Singleton<StageManager>.I.SpawnEnemies(unit, false);
 			if (result == null)
 			{
 				continue;

@@ -124,7 +124,7 @@ public class RegisterManager : Singleton<RegisterManager> {
 				Singleton<GlobalDataManager>.I.SetItemShopBannerData(modelRegister.result.itemShopBannerData);
 				
 				// 新利用規約
-				OutGameSettingsManager.Terms terms = modelRegister.result.tos;
+				UpdateTosVersionModel.TermsOfService terms = modelRegister.result.tos;
 				Singleton<GlobalDataManager>.I.UpdateTermsOfService(terms);
 				
 				// reset launch keys

@@ -30,7 +30,7 @@ public class AffectingFloor : AffectingObject
 		attackCollision = this.gameObject.AddComponent<AttackCollision>();
 		
 		// スポーンした際の元素値補正値を加味
-		AttackTable.AttackValue value = GetAttackValueFromGenerateData( 100 );
+		int value = GetAttackValueFromGenerateData( 100 );
 		attackCollision.SetCollisionData( float.PositiveInfinity, boxCollider.center, boxCollider.size, value, 100 );
 		attackCollision.SetupAttacker( this ); //< 発生オブジェクトが攻撃者（ダメージを与えた人）になる。
 		attackCollision.attack.IsSurehit = true;

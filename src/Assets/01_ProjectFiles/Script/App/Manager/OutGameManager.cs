@@ -149,7 +149,7 @@ public class OutGameManager : Singleton<OutGameManager> {
     protected override void Awake() {
         base.Awake();
 		if ( Singleton<TransitionManager>.IsValid() ) {
-            Singleton<TransitionManager>.I.FadeOut( 0f );
+            Singleton<TransitionManager>.I.FadeOut( 0f, 0f );
 		}
 		camera.backgroundColor = Color.black;
 	}

@@ -207,7 +207,7 @@ public class UI_BuildTimeShortenTicketConfirmDialog : MonoBehaviour
         }
         else
         {
-            Singleton<TownManager>.I.UseShortenTicket(this.m_targetBuildingInfo, this.m_ticketParam);
+            Singleton<TownManager>.I.UseShortenTicket(this.m_targetBuildingInfo, this.m_ticketParam, null);
         }
 
         this.CloseDialog(false);

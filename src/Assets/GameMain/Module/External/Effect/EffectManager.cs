@@ -564,6 +564,7 @@ public class EffectManager : Singleton<EffectManager>
 
 	public enum Effect
 	{
+		None = 0,
 		FootStep = 2,
 		Damage = 3,
 		HitGreat = 4,

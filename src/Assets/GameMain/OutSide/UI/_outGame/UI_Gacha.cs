@@ -148,7 +148,7 @@ public partial class UI_Gacha : UIController
 				string path = (!Singleton<GlobalDataManager>.I.m_Player.IsEnableWeaponSkill) ? "UI/Prefabs/Gacha/UI_GachaWeaponCrystal" : "UI/Prefabs/Gacha/UI_GachaWeaponCrystal_v2";
 				if (!info2.isCrystalGacha)
 				{
-					path = this.CatoraWeaponGachaPrefabPath;
+					path = CatoraWeaponGachaPrefabPath;
 				}
 				GameObject gameObject = Instantiate(Resources.Load(path)) as GameObject;
 				UI_GachaWeaponCrystal component = gameObject.GetComponent<UI_GachaWeaponCrystal>();

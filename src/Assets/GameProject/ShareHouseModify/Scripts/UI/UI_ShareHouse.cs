@@ -206,7 +206,7 @@ public class UI_ShareHouse2 : MonoBehaviour
           post,
           ret =>
           {
-            if (ret.Error == NetworkError.Code.OK) // OK
+            if (ret.Error == App.Network.Error.None) // OK
             {
               _inviteInfo = ret.result;
               Util.SafeInvoke(onComplete, ret);
@@ -242,7 +242,7 @@ public class UI_ShareHouse2 : MonoBehaviour
       post,
       ret =>
       {
-        if (ret.Error == NetworkError.Code.OK) // OK
+        if (ret.Error == App.Network.Error.None) // OK
         {
           Util.SafeInvoke(onComplete);
         }
@@ -277,7 +277,7 @@ public class UI_ShareHouse2 : MonoBehaviour
       post,
       ret =>
       {
-        if (ret.Error == NetworkError.Code.OK) // OK
+        if (ret.Error == App.Network.Error.None) // OK
         {
           _inviteInfo = null;
           Util.SafeInvoke(onComplete);
@@ -312,7 +312,7 @@ public class UI_ShareHouse2 : MonoBehaviour
       post,
       ret =>
       {
-        if (ret.Error == NetworkError.Code.OK) // OK
+        if (ret.Error == App.Network.Error.None) // OK
         {
           _inviteInfo = null;
           Util.SafeInvoke(onComplete, ret.result);
@@ -355,7 +355,7 @@ public class UI_ShareHouse2 : MonoBehaviour
         post,
         ret =>
         {
-          if (ret.Error == NetworkError.Code.OK) // OK
+          if (ret.Error == App.Network.Error.None) // OK
           {
             _inviteInfo = ret.result;
             Util.SafeInvoke(onComplete, ret.result);

@@ -36,7 +36,7 @@ public class TownStateBasementAppear : StateBase<TownManager>
 		// 地下を探す.
 		Building targetBuilding = owner.Buildings.Find( (Building v)=>{
 			
-			return v.Data.bId == (int)Building.Type.Basement;
+			return v.Data.bId == (int)Building.Type.BasementEntrance;
 		});
 		// なかった.
 		if( targetBuilding == null ){

@@ -47,7 +47,7 @@ public class CharacterStatusHPOverflow : CharacterStatus
 	{
 		if (this.OwnerPlayer != null)
 		{
-			this.OwnerPlayer.OverFlowHp.OnRemoveBuff();
+			this.OwnerPlayer.OverFlowHp.OnRemoveBuff(true);
 		}
 
 		base.OnDestroy();

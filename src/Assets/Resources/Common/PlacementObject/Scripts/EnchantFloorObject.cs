@@ -144,7 +144,7 @@ public class EnchantFloorObject : PlacementObject
 		const float weaponSize = 2f;
 		var size = new Vector3(weaponSize * myTransform.localScale.x, 5f, weaponSize * myTransform.localScale.z);
 
-		ac.SetCollisionData(collisionLifeTime, new Vector3(0, (size.y / 2f), 0), size);
+		ac.SetCollisionData(collisionLifeTime, new Vector3(0, (size.y / 2f), 0), size, ac.attack.AttackValue, ac.attack.HitValue);
 		ac.SetupAttacker(this);
 		ac.attack.IsSurehit = true; // 必中にしてます
 		ac.gameObject.layer = LayerMask.NameToLayer("StageAction");

@@ -84,7 +84,7 @@ public class EnchantObject : PlacementObject
 	private void HitReaction_Impl(AttackCollision ac)
 	{
 		// コリジョンの生成者が自身だった場合は判定しない
-		if (ac.Attacker == (Character)this) return;
+		if (ac.Attacker == this) return;
 		// プレイヤーの攻撃に対して反応する
 		var player = ac.Attacker as Player;
 		if (player == null) return;
@@ -123,7 +123,7 @@ public class EnchantObject : PlacementObject
 		const float weaponSize = 4f;
 		var scale = weaponSize * myTransform.localScale.x;
 
-		ac.SetCollisionData(collisionLifeTime, new Vector3(0f, scale / 2f, 0f), new Vector3(scale, 5f, scale));
+		ac.SetCollisionData(collisionLifeTime, new Vector3(0f, scale / 2f, 0f), new Vector3(scale, 5f, scale), ac.attack.AttackValue, ac.attack.HitValue);
 		ac.SetupAttacker(this);
 		ac.attack.IsSurehit = true; // 必中にしてます
 		ac.gameObject.layer = LayerMask.NameToLayer("StageAction");

@@ -8,5 +8,6 @@ public class AchievementModel : BaseModel
 	[Serializable]
 	public class Param
 	{
+		public string id;	// 端末の実績サービスでの実績ID
 	}
 }

@@ -147,7 +147,7 @@ public class CoopQuestModel : BaseModel
 		public int questStatus;
 		public List<int> recommendJobList = new List<int>();
 		public QuestRestrict restrict;
-		public List<PresentModel.Param> rewardList = new List<PresentModel.Param>();
+		public List<ItemModel.Param> rewardList = new List<ItemModel.Param>();
 		public string talkEventName;
 		public int teamBp;
 		public int teamExp;

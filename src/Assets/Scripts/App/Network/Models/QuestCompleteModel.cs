@@ -371,7 +371,7 @@ public class QuestCompleteModel : BaseModel
 			public int heartRemain;
 			public int maxHeartLevel;
 			public bool IsLvMax { get { return heartLevel >= maxHeartLevel; } }
-			public float GetGaugeRate() { return (IsLvMax || nextHeart <= 0) ? 1f : Mathf.Clamp01((float)heart / nextHeart); }
+			public float GetGaugeRate { get { return (IsLvMax || nextHeart <= 0) ? 1f : Mathf.Clamp01((float)heart / nextHeart); } }
 		}
 	}
 
@@ -517,7 +517,7 @@ public class QuestCompleteModel : BaseModel
 		public RankInfo rankInfo;
 		public int restTime;
 		public QuestCompleteModel.Drop rewards;
-		public int score;
+		public string score;
 		public QuestCompleteModel.AreaScoreAchieveRewards scoreAchieveRewards;
 		public int scoreRate;
 		public int updateScore;
@@ -531,13 +531,13 @@ public class QuestCompleteModel : BaseModel
 
 	public class Drop
 	{
-		public List<AccessoryModel.Param> getAccessories = new List<AccessoryModel.Param>();
-		public List<CardModel.Param> getCards = new List<CardModel.Param>();
-		public List<ExBoardModel.Param> getFragments = new List<ExBoardModel.Param>();
-		public List<ItemModel.Param> getItems = new List<ItemModel.Param>();
-		public List<BuildingModel.Param> getOrnaments = new List<BuildingModel.Param>();
+		public List<string> getAccessories = new List<string>();
+		public List<string> getCards = new List<string>();
+		public List<string> getFragments = new List<string>();
+		public List<int> getItems = new List<int>();
+		public List<int> getOrnaments = new List<int>();
 		public List<int> getPassiveItems = new List<int>();
-		public List<WeaponModel.Param> getWeapons = new List<WeaponModel.Param>();
+		public List<string> getWeapons = new List<string>();
 		public class EventTicket
 		{
 			public string description;

@@ -195,7 +195,7 @@ public class QuickTimeEventManager : MonoBehaviour
 			}
 			if (player != null && player.RuneDriveController != null)
 			{
-				player.RuneDriveController.OnQTE(isActive: true);
+				player.RuneDriveController.OnQTE(true);
 			}
 			SetFriendAIEnable(enable: false);
 			SetUserControllEnable(enable: false);
@@ -266,7 +266,7 @@ public class QuickTimeEventManager : MonoBehaviour
 				{
 					m_isWaitApperPlayer = false;
 					Singleton<InGameManager>.I.InGameUI.gameObject.SetActive(value: false);
-					Singleton<InGameManager>.I.virtualStick.SetVirtualStickDisp(disp: false);
+					Singleton<InGameManager>.I.virtualStick.SetVirtualStickDisp(false);
 					SetUserControllEnable(enable: false);
 				}
 			}
@@ -364,7 +364,7 @@ public class QuickTimeEventManager : MonoBehaviour
 		Player player = Singleton<CharacterManager>.I.myChara as Player;
 		if (player != null && player.RuneDriveController != null)
 		{
-			player.RuneDriveController.OnQTE(isActive: false);
+			player.RuneDriveController.OnQTE(false);
 		}
 		SetFriendAIEnable(enable: true);
 		SetUserControllEnable(enable: true);
@@ -564,7 +564,7 @@ public class QuickTimeEventManager : MonoBehaviour
 	{
 		if (m_IsEventTime && Singleton<InGameManager>.IsValid())
 		{
-			Singleton<InGameManager>.I.virtualStick.SetVirtualStickDisp(disp: false);
+			Singleton<InGameManager>.I.virtualStick.SetVirtualStickDisp(false);
 			Singleton<InGameManager>.I.virtualStick.HideMoveCircleForced();
 		}
 	}

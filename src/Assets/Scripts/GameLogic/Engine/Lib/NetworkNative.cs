@@ -70,19 +70,19 @@ public static class NetworkNative
 		return false;
 	}
 
-	public static void unlockAchievements(List<string> achievementIds)
+	public static void unlockAchievements(List<AchievementModel.Param> achievements)
 	{
-		if (achievementIds == null) return;
-		foreach (string id in achievementIds) {
-			if (!string.IsNullOrEmpty(id) && !s_UnlockedAchievements.Contains(id)) s_UnlockedAchievements.Add(id);
+		if (achievements == null) return;
+		foreach (AchievementModel.Param a in achievements) {
+			if (a != null && !string.IsNullOrEmpty(a.id) && !s_UnlockedAchievements.Contains(a.id)) s_UnlockedAchievements.Add(a.id);
 		}
 	}
 
 	/// <summary>送信済みの実績のうち、端末で解除済みのものを通知する</summary>
-	public static void syncUnlockedAchievements(List<string> uploaded)
+	public static void syncUnlockedAchievements(List<AchievementModel.Param> uploaded)
 	{
 		List<string> unlocked = new List<string>();
-		if (uploaded != null) unlocked.AddRange(uploaded.FindAll(s_UnlockedAchievements.Contains));
+		if (uploaded != null) unlocked.AddRange(uploaded.FindAll(a => a != null && s_UnlockedAchievements.Contains(a.id)).ConvertAll(a => a.id));
 		if (Singleton<NativeReceiver>.IsValid() && Singleton<NativeReceiver>.I.m_OnAchievementSyncUnlock != null) {
 			Singleton<NativeReceiver>.I.m_OnAchievementSyncUnlock(unlocked);
 		}

@@ -1164,7 +1164,7 @@ public partial class Player : Character
 					ai2.AttachOwner();
 				}
 				ai2.SetLeaderCharacter(Singleton<CharacterManager>.I.myChara);
-				ai2.SetupAIController(EquipWeapon.type);
+				ai2.SetupAIController(EquipWeapon.type, 0);
 				controller = ai2;
 				prevPlayerController = null;
 			}

@@ -82,7 +82,7 @@ public class UI_InGameDangerousTimeAttack : QuestTypeEventListener, IDangerousRi
 			stateList.Add(newState);
 		}
 
-		this.m_StateContext.SetState(stateList[0], force: true);
+		this.m_StateContext.SetState(stateList[0]);
 
 		DrawGauge(0.0f);
 

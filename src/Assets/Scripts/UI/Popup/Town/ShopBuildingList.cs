@@ -457,7 +457,7 @@ public class ShopBuildingList : MonoBehaviour
 			return;
 		}
 
-		if (SortOrder == ConfigModel.Param.SortOrder.Ascending)
+		if (SortOrder == ConfigModel.Param.SortOrder.Asc)
 		{
 			list = list.OrderBy(sortFunc).ToList();
 		}

@@ -485,7 +485,7 @@ public class Monster_2098 : BossMonster
 
 	protected void ChangeAngryMode()
 	{
-		Angry();
+		Angry(0f);
 		SetAngryMode(true);
 
 		float speed = (float)this.GetParameter<int>(ANGRY_ATK_SPEED_KEY_NAME) / 1000f;

@@ -8,8 +8,8 @@ public class DoorStateContext : StateContext<Door>
 	protected override bool isSyncState(IState state)
 	{
 		switch(state.GetID()){
-		case (int)Door.StateID.Open:
-		case (int)Door.StateID.Close:
+		case (int)Door.StateID.OPEN:
+		case (int)Door.StateID.CLOSE:
 			return true;
 		default:
 			return false;

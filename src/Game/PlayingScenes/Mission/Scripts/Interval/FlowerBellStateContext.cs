@@ -8,8 +8,8 @@ public class FlowerBellStateContext : StateContext<FlowerBell>
 	protected override bool isSyncState(IState state)
 	{
 		switch(state.GetID()){
-		case (int)FlowerBell.StateID.Open:
-		case (int)FlowerBell.StateID.Close:
+		case (int)FlowerBell.StateID.IDLE:
+		case (int)FlowerBell.StateID.RINGING:
 			return true;
 		default:
 			return false;

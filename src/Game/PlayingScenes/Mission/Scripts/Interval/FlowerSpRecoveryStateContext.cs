@@ -8,8 +8,8 @@ public class FlowerSpRecoveryStateContext : StateContext<FlowerSpRecovery>
 	protected override bool isSyncState(IState state)
 	{
 		switch(state.GetID()){
-		case (int)FlowerSpRecovery.StateID.Open:
-		case (int)FlowerSpRecovery.StateID.Close:
+		case (int)FlowerSpRecovery.StateID.BUDDING:
+		case (int)FlowerSpRecovery.StateID.BLOOMING:
 			return true;
 		default:
 			return false;

@@ -8,8 +8,8 @@ public class MonitoringCameraObjectStateContext : StateContext<MonitoringCameraO
     protected override bool isSyncState(IState state)
     {
 		switch(state.GetID()){
-		case (int)MonitoringCameraObjectBase.StateID.Open:
-		case (int)MonitoringCameraObjectBase.StateID.Close:
+		case (int)MonitoringCameraObjectBase.StateID.MONITORING:
+		case (int)MonitoringCameraObjectBase.StateID.STOP_MONITORING:
 			return true;
 		default:
 			return false;

@@ -86,7 +86,7 @@ public class AreaTownTypeCamera : FieldCamera
 		endFovY = m_cameraParam.ViewFoV;
 		ApplyFovY();
 
-		endPolar = new FieldCamera.Polar(m_cameraParam.ViewDistance, m_cameraParam.ViewRotationV,m_cameraParam.ViewRotationH);
+		endPolar = new Polar(m_cameraParam.ViewDistance, m_cameraParam.ViewRotationV,m_cameraParam.ViewRotationH);
 		minDistance = m_cameraParam.ViewDistanceMin;
 		maxDistance = m_cameraParam.ViewDistanceMax;
 	}

@@ -219,7 +219,7 @@ public partial class UI_WeaponEditList : UnityEngine.MonoBehaviour {
 			}
 			Singleton<ResourceManager>.I.LoadAsyncRequest(request, this, delegate(AssetsModel assets)
 				{
-					if (!(this != null) || assets.Error != AssetsModel.Error.NONE)
+					if (!(this != null) || assets.Error != App.Network.Error.NONE)
 					{
 						return;
 					}
@@ -343,7 +343,7 @@ public partial class UI_WeaponEditList : UnityEngine.MonoBehaviour {
 				break;
 			case UI_WeaponEditList.MODE.SELL:
 				this.m_LabelName.text = ((this.m_TempWeapon != null) ? this.m_TempWeapon.name : Singleton<MessageManager>.I.GetMessage((!(this.m_LabelDescShort != null)) ? Message.Common_msg.WEAPON_DEFAULTMSG_SELL : Message.Common_msg.WEAPON_DEFAULTMSG_SELL2));
-				this.m_LabelCount.text = string.Format(Singleton<MessageManager>.I.GetMessage(Message.Common_msg.WEAPON_COUNT_SELECT), selected, UI_WeaponEditList.SEQ_SELL_MAX);
+				this.m_LabelCount.text = string.Format(Singleton<MessageManager>.I.GetMessage(Message.Common_msg.WEAPON_COUNT_SELECT), selected, this.SEQ_SELL_MAX);
 				isSetLimitLabel = (this.m_TempWeapon != null);
 				break;
 			case UI_WeaponEditList.MODE.EVOL:
@@ -354,7 +354,7 @@ public partial class UI_WeaponEditList : UnityEngine.MonoBehaviour {
 				break;
 			case UI_WeaponEditList.MODE.TRADE_MATERIAL:
 				this.m_LabelName.text = ((this.m_TempWeapon != null) ? this.m_TempWeapon.name : Singleton<MessageManager>.I.GetMessage(Message.Common_msg.WEAPON_TRADE_SELECT_PAY));
-				this.m_LabelCount.text = string.Format(Singleton<MessageManager>.I.GetMessage(Message.Common_msg.WEAPON_COUNT_SELECT), selected, UI_WeaponEditList.TRADE_SELECT_MAX);
+				this.m_LabelCount.text = string.Format(Singleton<MessageManager>.I.GetMessage(Message.Common_msg.WEAPON_COUNT_SELECT), selected, this.TRADE_SELECT_MAX);
 				isSetLimitLabel = (this.m_TempWeapon != null);
 				break;
 			case UI_WeaponEditList.MODE.TRADE_TICKET:
@@ -379,7 +379,7 @@ public partial class UI_WeaponEditList : UnityEngine.MonoBehaviour {
 			case UI_WeaponEditList.MODE.STORAGE:
 				this.m_LabelName.text = ((this.m_TempWeapon != null) ? this.m_TempWeapon.name : Singleton<MessageManager>.I.GetMessage((!this.IsStorage()) ? Message.Common_msg.WEAPON_OUTPUT : Message.Common_msg.WEAPON_INPUT));
 				this.m_LabelName.text = this.m_LabelName.text.Replace("<BR>", System.Environment.NewLine);
-				this.m_LabelCount.text = string.Format(Singleton<MessageManager>.I.GetMessage(Message.Common_msg.WEAPON_COUNT_SELECT), selected, UI_WeaponEditList.SEQ_STORAGE_MAX);
+				this.m_LabelCount.text = string.Format(Singleton<MessageManager>.I.GetMessage(Message.Common_msg.WEAPON_COUNT_SELECT), selected, this.SEQ_STORAGE_MAX);
 				isSetLimitLabel = (this.m_TempWeapon != null);
 				break;
 			case UI_WeaponEditList.MODE.QUEST_ENHANCE:
@@ -395,7 +395,7 @@ public partial class UI_WeaponEditList : UnityEngine.MonoBehaviour {
 			{
 			case UI_WeaponEditList.MODE.TRADE_PRIZE:
 			case UI_WeaponEditList.MODE.TRADE_MATERIAL:
-				this.m_LabelHeader.text = string.Format(Singleton<MessageManager>.I.GetMessage(Message.Common_msg.WEAPON_TRADE_HEAD), UI_WeaponEditList.TRADE_SELECT_MAX);
+				this.m_LabelHeader.text = string.Format(Singleton<MessageManager>.I.GetMessage(Message.Common_msg.WEAPON_TRADE_HEAD), this.TRADE_SELECT_MAX);
 				break;
 			case UI_WeaponEditList.MODE.TRADE_TICKET:
 				this.m_LabelHeader.text = Singleton<MessageManager>.I.GetMessage(Message.Common_msg.TRADE_WEAPON_TICKET_DESCRIPTION);
@@ -567,9 +567,9 @@ public partial class UI_WeaponEditList : UnityEngine.MonoBehaviour {
 				Singleton<UIManager>.I.CommonUI.OpenDialog(Dialog.Type.OK, message2, null, false);
 				return;
 			}
-			if (this.m_SelectWeapons.Count >= UI_WeaponEditList.SEQ_SELL_MAX)
+			if (this.m_SelectWeapons.Count >= this.SEQ_SELL_MAX)
 			{
-				string message3 = string.Format(Singleton<MessageManager>.I.GetMessage(Message.Common_msg.WEAPON_SELL_WARN_MULTI_LIMIT), UI_WeaponEditList.SEQ_SELL_MAX);
+				string message3 = string.Format(Singleton<MessageManager>.I.GetMessage(Message.Common_msg.WEAPON_SELL_WARN_MULTI_LIMIT), this.SEQ_SELL_MAX);
 				Singleton<UIManager>.I.CommonUI.OpenDialog(Dialog.Type.OK, message3, null, false);
 				return;
 			}
@@ -582,7 +582,7 @@ public partial class UI_WeaponEditList : UnityEngine.MonoBehaviour {
 				}
 				Singleton<UIManager>.I.CommonUI.OpenDialog(Dialog.Type.OK, message4, null, false);
 			}
-			else if (weapon.rar > UI_WeaponEditList.RARITY_SELL_WARN)
+			else if (weapon.rar > this.RARITY_SELL_WARN)
 			{
 				string message5 = string.Format(Singleton<MessageManager>.I.GetMessage(Message.Common_msg.WEAPON_SELL_WARN_HIRARE), new object[0]);
 				Singleton<UIManager>.I.CommonUI.OpenDialog(Dialog.Type.OK, message5, null, false);

@@ -59,7 +59,7 @@ public class UI_SeriesEventMenu : MonoBehaviour {
             delegate (AssetsModel assets) {
                 Singleton<UIManager>.I.CommonUI.FrontalCollider = false;
 
-                if (assets.Error == AssetsModel.Error.NONE) {
+                if (assets.Error == App.Network.Error.NONE) {
                     onComplete(info);
                 } else {
                     Singleton<UIManager>.I.CommonUI.OpenDialog(

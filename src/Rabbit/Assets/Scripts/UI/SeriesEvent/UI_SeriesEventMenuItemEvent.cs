@@ -44,7 +44,7 @@ public class UI_SeriesEventMenuItemEvent : MonoBehaviour, ISeriesEventMenuItem {
 
     public void OnButton() {
         switch (m_linkType) {
-        case SeriesEventModel.EventInfo.LinkType.LOCATION_EVENT:
+        case SeriesEventModel.EventInfo.LinkType.EVENT_LIST:
             var area = Singleton<OutGameManager>.I.CurrentGroup as UI_Area;
             if (area != null) {
                 area.OpenEventList(m_linkId);

@@ -326,7 +326,7 @@ public class SpecialActionParry : SpecialAction
 
     private void PlaySuccessHeal()
     {
-        owner.SpHealByGuard( Refer.SpecialActionType.Parry );
+        owner.SpHealByGuard( Refer.SpecialActionType.Parry, false );
         owner.HealByGuard( Refer.SpecialActionType.Parry );
     }
 

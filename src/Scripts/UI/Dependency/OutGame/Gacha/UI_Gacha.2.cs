@@ -210,7 +210,7 @@ public partial class UI_Gacha : UIController
         var param = new UnitModel.Param{Card = order.card};
         param.Weapon = WeaponModel.GetDefaultWeapon(param.Card.WeaponType);
         var playerCut03 = Singleton<CharacterManager>.I.PopGachaCharacter( param, Vector3.zero, Quaternion.identity, layer );
-        playerCut03.StateContext.SetState( null, forcibly : true );
+        playerCut03.StateContext.SetState( null );
 
         if (isNewChara == false)
         {
@@ -436,7 +436,7 @@ public partial class UI_Gacha : UIController
             m_ObjGachaEffectRarity = null;
         }
         //player destroy
-        m_Players.ForEach(x => Singleton<CharacterManager>.I.DePopCharacter(x, forcibly: true));
+        m_Players.ForEach(x => Singleton<CharacterManager>.I.DePopCharacter(x, true));
         m_Players.Clear();
 
         foreach (var weapon in m_Weapons)

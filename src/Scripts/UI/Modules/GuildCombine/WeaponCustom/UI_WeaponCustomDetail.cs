@@ -295,7 +295,7 @@ public class UI_WeaponCustomDetail : MonoBehaviour, IWeaponCustomDetail
 			{
 				if(this != null)
 				{
-					if(assets.Error != Assets.RequestResult.ErrorType.None)
+					if(assets.Error != App.Network.Error.None)
 					{
 						return;
 					}

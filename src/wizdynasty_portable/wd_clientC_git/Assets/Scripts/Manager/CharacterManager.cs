@@ -39,7 +39,7 @@ public partial class CharacterManager : Singleton<CharacterManager>
 
 		paths.AddRange(unit.GetMotionPathsPortalLobby());
 
-		yield return StartCoroutine(Singleton<ResourceManager>.I.LoadAsync(paths));
+		yield return StartCoroutine(Singleton<ResourceManager>.I.LoadAsync(paths, this));
 	}
 
 	// ロビー用のUnitロード
@@ -75,7 +75,7 @@ public partial class CharacterManager : Singleton<CharacterManager>
 
 		paths.AddRange(unit.GetMotionPathsPortalLobby());
 
-		yield return StartCoroutine(Singleton<ResourceManager>.I.LoadAsync(paths));
+		yield return StartCoroutine(Singleton<ResourceManager>.I.LoadAsync(paths, this));
 	}
 
 	public IEnumerator LoadUnitForPortalRoom(UnitModel.Param unit, UnityEngine.Object owner = null)
@@ -227,7 +227,7 @@ public partial class CharacterManager : Singleton<CharacterManager>
 			GetVoicePaths(paths, card, true);
 		}
 
-		yield return StartCoroutine(ResourceManager.I.LoadAsync (paths));
+		yield return StartCoroutine(ResourceManager.I.LoadAsync(paths, this));
 	}
 
 	public IEnumerator LoadAsyncCoop2pUnit()
@@ -299,12 +299,12 @@ public partial class CharacterManager : Singleton<CharacterManager>
 			}
 		}
 
-		yield return StartCoroutine(ResourceManager.I.LoadAsync (paths));
+		yield return StartCoroutine(ResourceManager.I.LoadAsync(paths, this));
 	}
 
 	// Portal時　合流後にプレイヤーとゲストのデータを取ってくる
 
-	public IEnumerator LoadJoinCardModels(List<CardModel.Param> cards, Action onComplete)
+	public IEnumerator LoadJoinCardModels(List<CardModel.Param> cards, Action onComplete = null)
 	{
 		var paths = new List<string>();
 		foreach(var card in cards)
@@ -334,7 +334,7 @@ public partial class CharacterManager : Singleton<CharacterManager>
 	}
 
 	// Portal時　転生後にプレイヤーのデータを取ってくる
-	public IEnumerator LoadEvolCardModels(List<CardModel.Param> cards, Action onComplete)
+	public IEnumerator LoadEvolCardModels(List<CardModel.Param> cards, Action onComplete = null)
 	{
 		var paths = new List<string>();
 		foreach(var card in cards)
@@ -362,7 +362,7 @@ public partial class CharacterManager : Singleton<CharacterManager>
 		} ));
 	}
 	// 街で使うcardモデルの取ってくる
-	public IEnumerator LoadTownCardModel(CardModel.Param card, System.Action onComplete, TownManager townManager = null)
+	public IEnumerator LoadTownCardModel(CardModel.Param card, System.Action onComplete = null, TownManager townManager = null)
 	{
 		var tm = townManager;
 		yield return StartCoroutine(LoadCardDefaultData(card, 0, tm));
@@ -433,7 +433,7 @@ public partial class CharacterManager : Singleton<CharacterManager>
 		paths.AddRange(player.GetMotionPathsForEvolutionPlayer());
 		paths.AddRange(evolution_card.GetMotionPathsForEvolution());
 
-		yield return StartCoroutine(ResourceManager.I.LoadAsync (paths));
+		yield return StartCoroutine(ResourceManager.I.LoadAsync(paths, this));
 	}
 
 	//　二次転生緊急ミッション
@@ -447,7 +447,7 @@ public partial class CharacterManager : Singleton<CharacterManager>
 		var paths = new List<string>();
 		paths.AddRange(evolCard.GetMotionPathsForSecondEvolution());
 
-		yield return StartCoroutine(ResourceManager.I.LoadAsync (paths));
+		yield return StartCoroutine(ResourceManager.I.LoadAsync(paths, this));
 	}
 
 	//　JOBチェンジ
@@ -462,7 +462,7 @@ public partial class CharacterManager : Singleton<CharacterManager>
 		paths.Add(GetPlayerAnimationPath( evolCard.GetAdvancedJobLoopMotion(0, CardModel.Param.JobStyleScene.Evolu ) ));
 
 
-		yield return StartCoroutine(ResourceManager.I.LoadAsync (paths));
+		yield return StartCoroutine(ResourceManager.I.LoadAsync(paths, this));
 	}
 
 	// ガチャで全キャラを表示するためのロード処理
@@ -638,6 +638,6 @@ public partial class CharacterManager : Singleton<CharacterManager>
 		paths.Add(AssetModel.Monster.GetAssetPath(id));
 		yield return StartCoroutine(LoadAsyncMonsterAnimations(id));
 
-		yield return StartCoroutine(ResourceManager.I.LoadAsync (paths));
+		yield return StartCoroutine(ResourceManager.I.LoadAsync(paths, this));
 	}
 }

@@ -2,9 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using UI;
-using UI.InGame;
-using UI.InGame.HudMenu;
-using UI.InGame.HudMenu.Container;
 using UnityEngine;
 
 /// <summary>
@@ -291,7 +288,7 @@ public class UI_InGameHitScoreAttack : QuestTypeEventListener
     /// </summary>
     protected virtual void SetupStateContext()
     {
-        this.m_stateContext.SetState(new HitScoreAttackNormalState(this), forceSet: true);
+        this.m_stateContext.SetState(new HitScoreAttackNormalState(this));
     }
 
     /// <summary>
@@ -725,7 +722,7 @@ public class UI_InGameHitScoreAttack : QuestTypeEventListener
 
         if (!CoopManager.IsSynchronize || Singleton<CoopManager>.I.IsRoomOwner())
         {
-            StateContext.SetState(new HitScoreAttackNormalState(this), forceSet: true);
+            StateContext.SetState(new HitScoreAttackNormalState(this));
         }
     }
 
@@ -981,11 +978,11 @@ public class UI_InGameHitScoreAttack : QuestTypeEventListener
                 var Coop_Model_Bool = (Coop_Model_Bool)model;
                 if (Coop_Model_Bool.Value)
                 {
-                    StateContext.SetState(new HitScoreAttackFeaverState(this), forceSet: true);
+                    StateContext.SetState(new HitScoreAttackFeaverState(this));
                 }
                 else
                 {
-                    StateContext.SetState(new HitScoreAttackNormalState(this), forceSet: true);
+                    StateContext.SetState(new HitScoreAttackNormalState(this));
                 }
                 break;
             }

@@ -611,7 +611,7 @@ public partial class UI_Area : UIController
 			UI_SimpleTalk.OpenInfo openInfo = new UI_SimpleTalk.OpenInfo();
 			UI_SimpleTalk.PageInfo pageInfo = new UI_SimpleTalk.PageInfo();
 			pageInfo.m_Body = Singleton<MessageManager>.I.GetMessage(Message.Common_msg.TUTO_TALK_AREA_ICON);
-			pageInfo.SetCharacter((int)TutorialModel.Param.Character.Airis);
+			pageInfo.SetCharacter((int)CardModel.Param.NPCIndex.Airis);
 			openInfo.m_PageInfos.Add(pageInfo);
 			simpleTalk.Open(openInfo, () =>
 			{
@@ -630,7 +630,7 @@ public partial class UI_Area : UIController
 			UI_SimpleTalk.OpenInfo openInfo = new UI_SimpleTalk.OpenInfo();
 			UI_SimpleTalk.PageInfo pageInfo = new UI_SimpleTalk.PageInfo();
 			pageInfo.m_Body = Singleton<MessageManager>.I.GetMessage(Message.Common_msg.TUTO_TALK_SOUL_GOTO_SOUL);
-			pageInfo.SetCharacter((int)TutorialModel.Param.Character.Airis);
+			pageInfo.SetCharacter((int)CardModel.Param.NPCIndex.Airis);
 			openInfo.m_PageInfos.Add(pageInfo);
 			simpleTalk.Open(openInfo, () =>
 			{
@@ -658,11 +658,11 @@ public partial class UI_Area : UIController
 			openInfo.m_ColorBG = new Color(0, 0, 0, 0.01f);
 			UI_SimpleTalk.PageInfo pageInfo = new UI_SimpleTalk.PageInfo();
 			pageInfo.m_Body = Singleton<MessageManager>.I.GetMessage(Message.Common_msg.TUTO_TALK_GACHA_GOTO_CHARA_GACHA_0);
-			pageInfo.SetCharacter((int)TutorialModel.Param.Character.Airis);
+			pageInfo.SetCharacter((int)CardModel.Param.NPCIndex.Airis);
 			openInfo.m_PageInfos.Add(pageInfo);
 			pageInfo = new UI_SimpleTalk.PageInfo();
 			pageInfo.m_Body = Singleton<MessageManager>.I.GetMessage(Message.Common_msg.TUTO_TALK_GACHA_GOTO_CHARA_GACHA_1);
-			pageInfo.SetCharacter((int)TutorialModel.Param.Character.Airis);
+			pageInfo.SetCharacter((int)CardModel.Param.NPCIndex.Airis);
 			openInfo.m_PageInfos.Add(pageInfo);
 			simpleTalk.Open(openInfo, () =>
 			{

@@ -6,7 +6,7 @@ using System.Collections.Generic;
 using UnityEngine;
 
 // キャラ選択リスト
-public class UI_UnitSelectList : MonoBehaviour
+public partial class UI_UnitSelectList : MonoBehaviour
 {
 	// エラー定義
 	public enum Error
@@ -883,7 +883,7 @@ public class UI_UnitSelectList : MonoBehaviour
 		Func<UnitModel.Param, int> sortForseFunc    = sortForse.Invoke(SortType);
 
 
-		var orderedStocks = ((ConfigModel.Param.SortOrder)SortOrder == ConfigModel.Param.SortOrder.Ascending)
+		var orderedStocks = ((ConfigModel.Param.SortOrder)SortOrder == ConfigModel.Param.SortOrder.Asc)
 			? m_StockUnits.Where(u => FilterUnit(u)).OrderBy(u => sortFavoriteFunc(u)).ThenBy(u => sortFunc(u))
 			: m_StockUnits.Where(u => FilterUnit(u)).OrderBy(u => sortFavoriteFunc(u)).ThenByDescending(u => sortFunc(u));
 		orderedStocks = orderedStocks.ToList().Where(u => FilterUnit(u)).OrderBy(u => sortForseFunc(u)).ThenBy(u => sortForseFunc(u));

@@ -14,7 +14,7 @@ using UnityEngine;
 /// <para>　toh: 離陸時の高さ (マイナスの場合はデフォルト値を使用)</para>
 /// <para>　camOff: カメラの高さ (マイナスの場合はデフォルト値を使用)</para>
 /// </summary>
-public class TakeOffPoint : PlacementObject
+public partial class TakeOffPoint : PlacementObject
 {
     private const string EFFECT_KEY = "ef";
     private const string JOB_KEY = "job";

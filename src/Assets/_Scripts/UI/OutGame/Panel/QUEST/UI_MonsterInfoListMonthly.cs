@@ -136,7 +136,7 @@ public class UI_MonsterInfoListMonthly : UI_MonsterInfoListItem
                     ElementType element = (ElementType)weakList[j];
                     if (IsElementIconLastJudge(m_infos[i], element))
                     {
-                        CreateRegistIcon(m_MonsterInfo[i].m_weakIconList, m_MonsterInfo[i].m_ObjWeakParent.transform, element);
+                        CreateRegistIcon(m_MonsterInfo[i].m_weakIconList, m_MonsterInfo[i].m_ObjWeakParent.transform, element, false);
                     }
                     else
                     {
@@ -150,7 +150,7 @@ public class UI_MonsterInfoListMonthly : UI_MonsterInfoListItem
                 List<int> resistList = elementBlock.GetResistanceList(isOver8 ? iconOver8Walue : 30);
                 for (int j = 0; j < resistList.Count; j++)
                 {
-                    CreateRegistIcon(m_MonsterInfo[i].m_blockIconList, m_MonsterInfo[i].m_ObjResistParent.transform, (ElementType)resistList[j]);
+                    CreateRegistIcon(m_MonsterInfo[i].m_blockIconList, m_MonsterInfo[i].m_ObjResistParent.transform, (ElementType)resistList[j], false);
                 }
             }
             //ステータス表示部作成

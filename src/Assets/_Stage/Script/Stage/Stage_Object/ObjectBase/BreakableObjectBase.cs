@@ -5,7 +5,7 @@ using System.Collections.Generic;
 /// <summary>
 /// 破壊可能なオブジェクトのクラスをこちらへ
 /// </summary>
-public abstract class BreakableObjectBase : PlacementObject
+public abstract partial class BreakableObjectBase : PlacementObject
 {
 	public bool isBreaked;
 	public Animator animator;

@@ -85,7 +85,7 @@ public class FlowerBell : BreakableObjectBase {
 			{
 				return;
 			}
-			DamageData damageData = CreateDamageData(gameObject, attackCollision);
+			DamageData damageData = CreateDamageData(gameObject, attackCollision, false);
 			Damage(damageData);
 			OnDamageReaction(damageData);
 		}

@@ -70,7 +70,7 @@ public class UI_PortalDifficultListMenu : MonoBehaviour
 	
 	private void CreateListItem(CoopQuestModel.Mission mission)
 	{
-		CoopQuestModel questModel = Portal.CoopQuest;
+		CoopQuestModel.Param questModel = Portal.CoopQuest;
 		List<CoopQuestModel.Quest> homeCoopQuestList = questModel.coopQuests.FindAll(o => o.listId == mission.locationId);
 		List<int> difficultList = new List<int>();
 		int tmpWeight = -1;

@@ -530,7 +530,7 @@ public class Monster_2022 : BossMonster
 
 				if (TargetObject != null)
 				{
-					popEnemy.AddHate(TargetObject);
+					popEnemy.AddHate(TargetObject, 0f, 1f);
 				}
 
 				if (popPointNames.Length <= id.i) continue;

@@ -76,7 +76,7 @@ public class UI_ShareHouseBuild : MonoBehaviour
         }
 
         Singleton<ResourceManager>.I.LoadAsyncRequest(GetItemImagePath(), Singleton<OutGameManager>.I.CurrentGroup, (asset) => {
-            if (asset.Error != AssetModel.Error.None)
+            if (asset.Error != App.Network.Error.None)
             {
                 return;
             }

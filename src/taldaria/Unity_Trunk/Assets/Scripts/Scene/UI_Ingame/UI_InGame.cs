@@ -4,7 +4,6 @@ using System.Collections.Generic;
 using Message;
 using System;
 using System.Linq;
-using UI.CommonDialog;
 using Object = UnityEngine.Object;
 
 public class UI_InGame : UIController 

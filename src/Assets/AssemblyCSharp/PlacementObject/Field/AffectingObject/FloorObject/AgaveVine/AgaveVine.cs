@@ -22,7 +22,7 @@ public class AgaveVine : PlacementObject
 		attackCollision = boxCollider.gameObject.AddComponent< AttackCollision >();
 
 		//スポーンした際の元素値補正値を加味
-		AttackTable.AttackValue value = GetAttackValueFromGenerateData(100);
+		int value = GetAttackValueFromGenerateData(100);
 		attackCollision.SetCollisionData( float.PositiveInfinity, boxCollider.center, boxCollider.size, value, 100 );
 
 		//発行オブジェクトが攻撃者（ダメージを与えた人）になる。

@@ -1,3 +1,5 @@
+using UnityEngine;
+
 /// <summary>
 /// 宝石生成装置 出現ステート
 /// </summary>

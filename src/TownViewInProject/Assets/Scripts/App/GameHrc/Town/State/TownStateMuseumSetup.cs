@@ -1,3 +1,5 @@
+using UnityEngine;
+
 public class TownStateMuseumSetup : StateBase<TownManager>
 {
   public static string PRE_LOAD_PATH_CUT_SCENE = "CutScene/Prefabs/CutScene_0009.prefab";

@@ -1,3 +1,5 @@
+using UnityEngine;
+
 /// <summary>
 /// 博物館劇場出現ステート
 /// </summary>

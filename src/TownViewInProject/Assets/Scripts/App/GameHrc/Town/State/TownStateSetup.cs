@@ -1,3 +1,5 @@
+using UnityEngine;
+
 public class TownStateSetup : StateBase<TownManager>
 {
   enum Step

@@ -223,7 +223,7 @@ public class UI_VoteMatchUpListItem : MonoBehaviour {
 		m_Guage.Show( data[ 0 ].votes, data[ 1 ].votes );
 
 		switch ( ( VoteTournamentModel.MatchUpInfo.RoundType )roundType ) {
-		case VoteTournamentModel.MatchUpInfo.RoundType.Type0 :
+		case VoteTournamentModel.MatchUpInfo.RoundType.None :
 			m_MatchTypeSprite.gameObject.SetActive( false );
 			m_MatchTypeSprite.transform.localPosition = Vector3.zero;
 			break;

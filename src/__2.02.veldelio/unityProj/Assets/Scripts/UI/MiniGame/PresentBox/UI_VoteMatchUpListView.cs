@@ -251,7 +251,7 @@ public class UI_VoteMatchUpListView : UI_VoteMatchUpViewBase {
 					}
 				);
 			} // for j
-			var roundType = ( !isTypeCache[ list[ i ].roundType ] ) ? ( list[ i ].roundType ) : ( ( int )VoteTournamentModel.MatchUpInfo.RoundType.Type0 ); // 2人以上同じタイプがいたら、1種類目以外の画像タイプはType0にする
+			var roundType = ( !isTypeCache[ list[ i ].roundType ] ) ? ( list[ i ].roundType ) : ( ( int )VoteTournamentModel.MatchUpInfo.RoundType.None ); // 2人以上同じタイプがいたら、1種類目以外の画像タイプはType0にする
 			isTypeCache[ list[ i ].roundType ] = true;
 			refreshTarget.Refresh( viewData, m_IsResultList, roundType, OnLoadEnd );
 			Vector2 margin = refreshTarget.GetMargin();

@@ -789,7 +789,7 @@ public partial class Character : StageObject
 			cacheCharaList.Clear();
 			if (!isAll)
 			{
-				effectArea.GetCharactersInside(ref cacheCharaList);
+				effectArea.GetCharactersInside(ref cacheCharaList, null);
 			}
 			else
 			{
@@ -843,7 +843,7 @@ public partial class Character : StageObject
 			{
 				cacheCharaList[i].BeHurt(cacheCharaList[i].GetWeakPointTransform().gameObject, collision);
 
-				List<ExtWeakPointInfo> infos = cacheCharaList[i].GetExtWeakPointsTransform();
+				List<ExtWeakPointInfo> infos = cacheCharaList[i].GetExtWeakPointsTransform(this);
 				if (null != infos)
 				{
 					foreach (ExtWeakPointInfo info in infos)
@@ -906,7 +906,7 @@ public partial class Character : StageObject
 			cacheCharaList.Clear();
 			if (!isAll)
 			{
-				effectArea.GetCharactersInside(ref cacheCharaList);
+				effectArea.GetCharactersInside(ref cacheCharaList, null);
 			}
 			else
 			{
@@ -917,7 +917,7 @@ public partial class Character : StageObject
 			{
 				cacheCharaList[i].BeHurt(cacheCharaList[i].GetWeakPointTransform().gameObject, collision);
 
-				List<ExtWeakPointInfo> infos = cacheCharaList[i].GetExtWeakPointsTransform();
+				List<ExtWeakPointInfo> infos = cacheCharaList[i].GetExtWeakPointsTransform(this);
 				if (null != infos)
 				{
 					foreach (ExtWeakPointInfo info in infos)

@@ -752,7 +752,7 @@ namespace CoopPortal
 
 		private void OnButtonCharaChange()
 		{
-			m_UIStacker.OpenModal<UnitEditorView>("UI/Prefabs/Coop/UnitEditorView");
+			m_UIStacker.OpenModal<UnitEditorView>("UI/Prefabs/Coop/UnitEditorView", null);
 		}
 
 		private void OnButtonWeaponChange()
@@ -827,7 +827,7 @@ namespace CoopPortal
 
 		private void OnButtonChangeDeck()
 		{
-			m_UIStacker.OpenModal<DeckEditorView>("UI/Prefabs/Coop/DeckEditorView");
+			m_UIStacker.OpenModal<DeckEditorView>("UI/Prefabs/Coop/DeckEditorView", null);
 		}
 
 		private void OnButtonQuestChange()
@@ -844,7 +844,7 @@ namespace CoopPortal
 			}
 			else
 			{
-				m_UIStacker.OpenModal<RoomQuestChangerView>("UI/Prefabs/Coop/QuestChanger");
+				m_UIStacker.OpenModal<RoomQuestChangerView>("UI/Prefabs/Coop/QuestChanger", null);
 			}
 		}
 

@@ -1337,7 +1337,7 @@ public class UI_Common : UIController
     */
     /*==========================================================================*/
     private UI_Talk m_Talk = null;			// 画面内に存在するObject
-    private UI_Talk.TalkUIMode m_CurrentTalkMode = UI_Talk.TalkUIMode.Default;
+    private UI_Talk.TalkUIMode m_CurrentTalkMode = UI_Talk.TalkUIMode.Normal;
     /*==========================================================================*/
     /*!
         @brief トーク画面

@@ -1,0 +1,15 @@
+//攻撃速度ダウン
+public class CharacterStatusAttackSpeedDown : CharacterStatus
+{
+	public override void Setup(Character owner, AttackTable.HitData hit)
+	{
+		base.Setup(owner, hit, (0 < hit.num2) ? hit.num2 : 0);
+		statusId = (int)Refer.Status.AttackSpeedDown;
+	}
+
+	// 攻撃速度の減少割合
+	public override float GetRate()
+	{
+		return hit.Num0 * 0.01f;
+	}
+}

@@ -1,0 +1,18 @@
+public partial class AttackTable {
+	/// <summary>
+	/// 攻撃対象 (HitData.target の値、Refer.AttackTarget と同じ)
+	/// </summary>
+	public enum TargetType {
+		ALL			= (int)Refer.AttackTarget.All,		// 敵と味方
+		SelfAlly	= (int)Refer.AttackTarget.Myself,	// 自分
+		Target		= (int)Refer.AttackTarget.Friend,	// 味方
+		Enemy		= (int)Refer.AttackTarget.Enemy,	// 敵のみ
+	}
+
+	/// <summary>
+	/// 回復の計算方法 (HitData.type の値、Refer.ValueType と同じ)
+	/// </summary>
+	public enum HealType {
+		ADD_VALUE	= (int)Refer.ValueType.Value,	// 固定値
+	}
+}
