@@ -162,7 +162,7 @@ public class ConditionalPushSwitch : PushSwitch
 
     protected override void UpdateSwitchState()
     {
-        if (StateContext.CurrentState.GetID() != SwitchBase.SwitchBaseStateID.Scanning)
+        if (StateContext.CurrentState.GetID() != (int)SwitchBase.StateID.PRESSING)
         {
             // スキャン中ではない
             if (pushingCount > 0 && prevUserCount == 0)
@@ -172,7 +172,7 @@ public class ConditionalPushSwitch : PushSwitch
                 Pressing();
             }
         }
-        else if (this.switchAnimator.GetCurrentAnimatorStateInfo(0).IsName("FinishScan"))
+        else if (this.fwk.GetCurrentAnimatorStateInfo(0).IsName("FinishScan"))
         {
             // スキャン中で、アニメが終わったところ
             if (isValidPlayer)

@@ -627,7 +627,7 @@ public class Monster_2016 : BossMonster
 
 		Singleton< SoundManager >.I.PlaySplitSE( SoundManager.DirectActionSe.se_as_12001101_2 );
 
-		RisingRock rockObject = (RisingRock)Singleton< StageManager >.I.PopPlacementObject( 30013, pos, Quaternion.identity );
+		RisingRock rockObject = (RisingRock)Singleton< StageManager >.I.PopPlacementObject( 30013, pos, Quaternion.identity, Vector3.one, -1, -1, true );
 		rockObject.Owner = this;
 		rockObject.Wait = endWait;
 		rockObject.HitData = AttackTable.Datas[ 12016005 ].hitDatas[ 0 ];

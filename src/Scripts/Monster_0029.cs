@@ -126,7 +126,7 @@ public class Monster_0029 : LowMonster
                     {
                         if ( null != Funnels[i] )
                         {
-                            if ( Funnels[i].FunnelStep == FunnelController.Step.Move )
+                            if ( Funnels[i].FunnelStep == FunnelController.Step.Moving )
                             {
                                 MoveFunnnel( i, funnelMoveTime );
                             }

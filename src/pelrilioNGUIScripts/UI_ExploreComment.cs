@@ -133,7 +133,7 @@ public class UI_ExploreComment : MonoBehaviour
 
 	public void UpdateComment(ExploreModel.Param explore, UserExploreModel.Param userExplore)
 	{
-		if (userExplore.CurrentStatus == ExploreModel.ExploreStatus.PROGRESS)
+		if (userExplore.CurrentStatus == UserExploreModel.Param.Status.Progress)
 		{
 			m_HeaderObj.SetActive(true);
 			var point = UI_Explore.GetExplorePointSum(userExplore.deck.HandUnits, explore);

@@ -453,7 +453,7 @@ public class UI_WeaponSkillDetail : MonoBehaviour
         }
     }
 
-    public static List<Skill> CreateWeaponSkills(WeaponModel.Param weapon, UnitModel.Param unit)
+    public static List<Skill> CreateWeaponSkills(WeaponModel.Param weapon, UnitModel.Param unit = null)
     {
         var skillList = new List<Skill>();
 

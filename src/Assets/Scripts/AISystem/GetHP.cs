@@ -51,7 +51,7 @@ namespace AISystem
 		public override bool Validate()
 		{
 			if (mTarget != null) {
-				if (ValueType.Direct == valueType) {
+				if (ValueType.Value == valueType) {
 					switch(comparer)
 					{
 						case FloatComparer.Greater:

@@ -85,7 +85,7 @@ namespace AISystem
 			float targetCompareValue = targetValue;
 			float conditionCompareValue = conditionValue;
 			
-			if (type != ValueType.Direct) {
+			if (type != ValueType.Value) {
 				targetCompareValue = Convert.ToSingle(targetValue) / Convert.ToSingle(targetMaxValue);
 				conditionCompareValue = conditionValue / 100.0f;
 			}

@@ -125,7 +125,7 @@ public partial class Player : Character
 		{
 			sp = Mathf.Max( 0 , value );
 
-			Player.DisplaySp = sp;
+			DisplaySp = sp;
 		}
 	}
 	public float SpRate

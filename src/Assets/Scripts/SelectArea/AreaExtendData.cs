@@ -6,7 +6,7 @@ public class AreaExtendData : BaseModel
 	/// <summary>
 	/// 階層情報用フォルダ名
 	/// </summary>
-	public static string GetPath(int areaId, string suffix)
+	public static string GetPath(int areaId, string suffix = "")
 	{
 		return string.Format("Area/{0}/exd_area_data.json", AreaModel.GetAreaFolderName(areaId, suffix));
 	}

@@ -1124,7 +1124,7 @@ public partial class Player : Character
                 continue;
             }
 
-            Vector3 diffPosition = co.GetWeakPointPosition() - myTransform.position;
+            Vector3 diffPosition = co.GetWeakPointPosition(this) - myTransform.position;
             diffPosition.y = 0f;
 
             float finalSearchLength = searchLength + co.GetWeakPointRadius();

@@ -103,4 +103,23 @@ public static partial class Util
 		if (data == null || data.type != type || data.subType != subType) return null;
 		return data;
 	}
+
+	/// <summary>
+	/// 対象以下のアニメーションを、それぞれ index 番目のクリップで再生する（顔Optionの目パチ等）
+	/// </summary>
+	public static void PlayTargetObjectAnimation(this Transform target, int index)
+	{
+		foreach (Animation anim in target.GetComponentsInChildren<Animation>(true))
+		{
+			int i = 0;
+			foreach (AnimationState state in anim)
+			{
+				if (i++ == index)
+				{
+					anim.Play(state.name);
+					break;
+				}
+			}
+		}
+	}
 }

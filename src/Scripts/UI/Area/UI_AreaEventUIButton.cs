@@ -389,7 +389,7 @@ public class UI_AreaEventUIButton : MonoBehaviour
 		Singleton<UIManager>.I.CommonUI.FrontalCollider = true;
 
 		// OutGameMenu
-		Singleton<ResourceManager>.I.LoadAsyncOnce("Area/GiantEvent/UI_EventSoldierRank.prefab", this,
+		Singleton<ResourceManager>.I.LoadAsyncRequest("Area/GiantEvent/UI_EventSoldierRank.prefab", this,
 			soldier_asset =>
 			{
 				var obj = Instantiate(soldier_asset.asset) as GameObject;

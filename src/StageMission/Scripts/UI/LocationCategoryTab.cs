@@ -54,7 +54,7 @@ public class LocationCategoryTab : MonoBehaviour
 	/// <param name="path"></param>
 	private void SetupAssetBadge( string path )
 	{
-		var loadData = Singleton<ResourceManager>.I.LoadAsyncRequest(path, this,
+		Singleton<ResourceManager>.I.LoadAsyncRequest(path, this,
 			( asset ) =>
 			{
 				if ( this == null ) return;

@@ -146,7 +146,7 @@ public class Monster_1002 : MiddleMonster
 
 				Vector3 up = position - this.myTransform.position;
 				up.y = 0f;
-				StageObject createObject = Singleton<StageManager>.I.PopPlacementObject(10013, position, Util.LookRotation(up) * Quaternion.Euler(0f, Random.Range(-15f, 15f), 0f), new Vector3(0, 0, 0), DeathFlowerEventID);
+				StageObject createObject = Singleton<StageManager>.I.PopPlacementObject(10013, position, Util.LookRotation(up) * Quaternion.Euler(0f, Random.Range(-15f, 15f), 0f), new Vector3(0, 0, 0), DeathFlowerEventID, -1);
 
                 iTween.ScaleTo(createObject.gameObject, iTween.Hash("scale", Vector3.one, "time", 0.5f, "delay", delayCount * 0.2f, "easetype", iTween.EaseType.easeOutBack));
                 delayCount++;
@@ -174,7 +174,7 @@ public class Monster_1002 : MiddleMonster
 
 		Singleton<SoundManager>.I.PlaySplitSE(SoundManager.DirectActionSe.se_as_11002202_e, false);
 
-		AgaveVine vineObject = (AgaveVine)Singleton<StageManager>.I.PopPlacementObject(int.Parse(objectName.Substring(4, 8)), pos, Quaternion.identity, Vector3.one);
+		AgaveVine vineObject = (AgaveVine)Singleton<StageManager>.I.PopPlacementObject(int.Parse(objectName.Substring(4, 8)), pos, Quaternion.identity, Vector3.one, -1, -1);
         vineObject.Owner = this;
 		vineObject.HitData = this.attackDataPushUpDamage.hitDatas[0];
 	}

@@ -414,7 +414,7 @@ public partial class UI_Inn : UIController
             m_WeaponCustomMaterialDetail = go.GetComponent<UI_WeaponCustomMaterialDetail>();
 
             //錬金に必要なマテリアルを検索
-            WeaponCustomListModel.LockedCutomCost cost = this.FindCost(m_CustomWeapon);
+            List<WeaponCustomListModel.CustomCost> cost = this.FindCost(m_CustomWeapon);
 
             m_WeaponCustomMaterialDetail.Open( m_CustomWeapon, cost, (mat, d)=>{
 

@@ -39,6 +39,11 @@ public class LeaderSkill
 		return Create(ls.lsType, ls.lsWType, ls.lsTType, ls.lsElementType, ls.lsEventType, ls.lsEffect, ls.lsNum1, ls.lsNum2, ls.lsNum3, ls.lsNum4);
 	}
 
+	public static LeaderSkill Create(QuestGenerateModel.PartySkillInfo pts)
+	{
+		return Create(pts.ptsType, pts.ptsWType, pts.ptsTType, pts.ptsElementType, pts.ptsEventType, pts.ptsEffect, pts.ptsNum1, pts.ptsNum2, pts.ptsNum3, pts.ptsNum4);
+	}
+
 	private static LeaderSkill Create(int type, int wType, int tType, int elementType, int eventType, int effect, int num1, int num2, int num3, int num4)
 	{
 		var skill = new LeaderSkill();

@@ -3,7 +3,7 @@ using UnityEngine;
 /// <summary>
 /// 移動速度ダウン. hit.value（武器の能力からなら weaponParamStatVal1）: 下がる割合（%）
 /// </summary>
-public class CharacterStatusSpeedDown : CharacterStatus
+public partial class CharacterStatusSpeedDown : CharacterStatus
 {
 	private float downRate = 0f;
 	private float effectTime = 0f;

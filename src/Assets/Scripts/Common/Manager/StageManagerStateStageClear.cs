@@ -442,7 +442,7 @@ public class StageManagerStateStageClear : StageManagerStateBase
 
 	private void InvisibleOtherChara()
 	{
-		using (List<Character>.Enumerator enumerator = Singleton<CharacterManager>.I.helpers.GetEnumerator())
+		using (IEnumerator<Character> enumerator = ((IEnumerable<Character>)Singleton<CharacterManager>.I.helpers).GetEnumerator())
 		{
 			while (enumerator.MoveNext())
 			{

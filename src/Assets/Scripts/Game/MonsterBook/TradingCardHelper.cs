@@ -10,10 +10,10 @@ public static class TradingCardHelper {
 			param.page = page;
 			param.sortType = (int)Singleton<GlobalDataManager>.I.m_CommonSaveData.sort_v2.tradingCardAlbumType;
 			param.sortDesc = (int)Singleton<GlobalDataManager>.I.m_CommonSaveData.sort_v2.tradingCardAlbumOrder;
-			Singleton<NetworkManager>.I.Request(TradingCardListModel.URL, param, (result) => {
+			Singleton<NetworkManager>.I.Request<TradingCardListModel.SendParam, TradingCardListModel>(TradingCardListModel.URL, param, (result) => {
 				Singleton<UIManager>.I.CommonUI.FrontalCollider = false;
 
-				if (result.Error == ErrorCode.None) {
+				if (result.Error == App.Network.Error.None) {
 					Util.SafeInvoke(onComplete, result);
 				} else {
 					Singleton<UIManager>.I.CommonUI.OpenDialog(Dialog.Type.YesNo, result.Error, sel => {
@@ -33,10 +33,10 @@ public static class TradingCardHelper {
 
 			var param = new TradingCardDetailModel.SendParam();
 			param.tradingCardId = info.id;
-			Singleton<NetworkManager>.I.Request(TradingCardDetailModel.URL, param, (result) => {
+			Singleton<NetworkManager>.I.Request<TradingCardDetailModel.SendParam, TradingCardDetailModel>(TradingCardDetailModel.URL, param, (result) => {
 				Singleton<UIManager>.I.CommonUI.FrontalCollider = false;
 
-				if (result.Error == ErrorCode.None) {
+				if (result.Error == App.Network.Error.None) {
 					Util.SafeInvoke(onComplete, result);
 				} else {
 					Singleton<UIManager>.I.CommonUI.OpenDialog(Dialog.Type.YesNo, result.Error, sel => {

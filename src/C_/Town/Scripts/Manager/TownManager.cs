@@ -661,7 +661,7 @@ public partial class TownManager : Singleton<TownManager>
                      {
 
                          target.ConstructStartTime = result.result.updatedTime;
-                         target.ProductionStartTime = this.GetNowDateTime();
+                         target.ProductionStartTime = GetNowDateTime();
                          target.ProductionValue = 0;
 
                          target.Info = result.result;

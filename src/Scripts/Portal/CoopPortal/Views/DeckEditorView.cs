@@ -175,7 +175,7 @@ public class DeckEditorView : StackableViewBase{
 			m_OnChangeSceneHookAction = onComplete;
 			m_UnitEditList.OnCancelEvent(true);	//このUIを戻る
 		} else {
-			Util.SafeInvoke(onComplete);
+			if (onComplete != null) onComplete();
 		}
 	}
 

@@ -224,7 +224,7 @@ public class UI_ShareHouse2 : MonoBehaviour
                   {
                     SceneManager.ChangeOutGame(OutGameManager.Scene.Fatal);
                   }
-                  Util.SafeInvoke(onComplete);
+                  Util.SafeInvoke(onComplete, ret);
                 });
               return;
             }

@@ -244,7 +244,13 @@ public class InfiniteTopModel : BaseModel
 
 	public class InfiniteTalkInfo
 	{
-		public List<string> talkScripts = new List<string>();
+		public List<InfiniteTopModel.InfiniteTalkScriptInfo> talkScripts = new List<InfiniteTopModel.InfiniteTalkScriptInfo>();
+	}
+
+	public class InfiniteTalkScriptInfo
+	{
+		public string scriptCd;
+		public string scriptName;
 	}
 
 	public class TradingCardSummonCardData

@@ -34,7 +34,7 @@ public class QuestCompleteModel : BaseModel
 		public List<AchievementModel.Param> achievements = new List<AchievementModel.Param>();
 		public UserStatusModel.AddParameter addParameter;
 		public AdvancedJobItemModel.Param advancedJobItemInfo;
-		public List<int> bestConditionList = new List<int>();
+		public List<string> bestConditionList = new List<string>();
 		public QuestCompleteModel.BountyHuntResult bountyHuntResult;
 		public List<CardModel.Param> cards = new List<CardModel.Param>();
 		public ClearFloorTo clearFloorTo;
@@ -430,7 +430,7 @@ public class QuestCompleteModel : BaseModel
 		{
 			public int point;
 			public string text;
-			public string value;
+			public int value;
 		}
 
 		public class RaidBossInfo

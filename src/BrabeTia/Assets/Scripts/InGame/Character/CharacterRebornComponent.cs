@@ -172,7 +172,7 @@ public class CharacterRebornComponent : MonoBehaviour
 				// reborn時に表示する必要のあるダイアログを閉じる
 				if(Singleton<UIManager>.IsValid() == true
 				&& Singleton<UIManager>.I.CommonUI.IsOpenDialog() == true ) {
-					Singleton<UIManager>.I.CommonUI.CloseDialog();
+					Singleton<UIManager>.I.CommonUI.CloseDialog(Dialog.Result.No);
 				}
 				Singleton<CoopManager>.I.CloseCoopDialogs();	// coop専用ダイアログを閉じる
 			}

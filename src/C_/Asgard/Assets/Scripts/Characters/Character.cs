@@ -488,7 +488,7 @@ public partial class Character : StageObject
           return validatedStatus((int index) => { return !this.statusList[index].IsBad() && !this.statusList[index].IsRule() && !this.statusList[index].IsDebuff(); });
 
         case EnableRecoveryStauts.PossessionBadStatus:      // 所持している状態異常のみ回復.
-          return validatedStatus((int index) => { return this.CheckCharacterBadStates((Refer.Status)index) && this.statusList[index].IsBad(); });
+          return validatedStatus((int index) => { return CheckCharacterBadStates((Refer.Status)index) && this.statusList[index].IsBad(); });
 
         case EnableRecoveryStauts.FlagBadStatus:          // 状態異常フラグで回復.
           return validatedStatus((int index) => { return this.statusList[index].IsRule(); });

@@ -1225,7 +1225,7 @@ public class UI_Friend : UIController
                     }
 
                     // 未読数の更新
-                    Player player = Singleton<GlobalDataManager>.I.m_Player;
+                    PlayerModel.Param player = Singleton<GlobalDataManager>.I.m_Player;
                     player.status.noReadNum = Mathf.Max(player.status.noReadNum - friendInfo.noReadNum, 0);
                     friendInfo.noReadNum = 0;
                     if (Singleton<OutGameManager>.IsValid())

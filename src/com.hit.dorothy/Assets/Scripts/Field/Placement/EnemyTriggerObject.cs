@@ -340,7 +340,7 @@ public class EnemyTriggerObject : AffectingObject
             return false;
         }
 
-        PassiveSkillStatusRateCondition[] conditions = player.passiveSkillStatusRateConditions;
+        List<PassiveSkillStatusRateCondition> conditions = player.passiveSkillStatusRateConditions;
 
         for ( int i = 0 ; i < Util.Size(conditions); i ++ )
         {

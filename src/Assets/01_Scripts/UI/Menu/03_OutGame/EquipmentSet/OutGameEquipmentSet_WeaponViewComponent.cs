@@ -26,7 +26,7 @@ namespace EquipmentSet
 		// 表示の更新
 		public void Refresh(WeaponData data)
 		{
-			m_weaponItem.Open(data.weapon);
+			m_weaponItem.Open(data.weapon, true);
 			m_labelName.text = data.weapon.name;
 		}
 

@@ -222,7 +222,7 @@ namespace CoopPortal
 					Util.SetLayerInChildren(m_monsters[index].transform, "WCAT_UI");
 				}
 				m_monsters[index].transform.localPosition = m_monsters.Length <= 1 ? boss.ModelOffset : boss.TwoModelOffset(index);
-				m_monsters[index].transform.rotation = boss.ModelRotation;
+				m_monsters[index].transform.rotation = Quaternion.Euler(boss.ModelRotation);
 				m_monsters[index].transform.localScale = boss.ModelScale;
 				Singleton<GraphicsManager>.I.lightDirection = boss.ModelLightDir;
 				if (m_monsters[index].animation) {

@@ -23,7 +23,7 @@ namespace AISystem.Actions
 
 			Monster monster = owner.gameObject.GetComponent<Monster>();
 			if(null != monster && null != targetParameter){
-				monster.EscapeFromCertainPos(targetParameter.Position,distance,isRun);
+				monster.EscapeFromCertainPos(targetParameter.Value.transform.position,distance,isRun);
 			}
 			
 			Finish();
