@@ -55,7 +55,7 @@ public partial class CoopManager : Singleton<CoopManager>
 					clientInfo.slotIndex = i;
 					clientInfo.accessId = text;
 					clientInfo.message = ((!clientInfo.isOwner) ? Singleton<GlobalDataManager>.I.m_Player.info.comment : RoomInfo.userLobby.hostComment);
-					clientInfo.status = ((!clientInfo.isOwner) ? ClientStatus.GUEST : ClientStatus.HOST);
+					clientInfo.status = ((!clientInfo.isOwner) ? ClientStatus.WAIT : ClientStatus.READY);
 					clientInfo.userName = userInfo.name;
 					clientInfo.level = userInfo.level;
 					clientInfo.bpLevel = userInfo.bpLevel;

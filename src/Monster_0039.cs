@@ -5,7 +5,7 @@ using UnityEngine;
 /// ステージ「7-1」、「7-3」に登場
 /// 【simulator_monsters_ai(JSON)】の「monster_ai_type」が「1」でマフィアAI適用
 /// </summary>
-public class Monster_0039 : LowMonsterSkeleton
+public partial class Monster_0039 : LowMonsterSkeleton
 {
     private enum MonsterAiType
     {

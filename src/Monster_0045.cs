@@ -10,7 +10,7 @@ using UnityEngine;
 ///  AI3		          女版AI1
 ///  AI4		          女版AI2
 /// </summary>
-public class Monster_0045 : LowMonster
+public partial class Monster_0045 : LowMonster
 {
     AISystem.IntParameter attackModeParameter;   // 攻撃モードパラメータ
 

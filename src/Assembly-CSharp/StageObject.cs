@@ -2939,7 +2939,7 @@ public partial class StageObject : MonoBehaviour
 	protected bool CheckHpCondition(float hpValue, AISystem.ValueType valueType, AISystem.FloatComparer comparer)
 	{
 		// 自分のHP値
-		float stageObjectHpValue = ((int)valueType == (int)AISystem.ValueType.AbsoluteValue) ? Hp : HpRate * 100.0f;		
+		float stageObjectHpValue = ((int)valueType == (int)AISystem.ValueType.Value) ? Hp : HpRate * 100.0f;		
 		
 		bool judge = false;
 		switch(comparer)

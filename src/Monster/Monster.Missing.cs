@@ -127,6 +127,38 @@ public partial class Monster : Character, ICatchable
 	public event Action OnDead { add { eei += value; } remove { eei -= value; } }
 	public event ParameterChangedEvent<object> OnParameterChanged { add { eej += value; } remove { eej -= value; } }
 
+	/// <summary> トリガー型ボスのモーションリスト番号 </summary>
+	protected enum eMotionListName
+	{
+		TriggerAIIdle = 0,
+		TriggerAIIdleStun,
+		TriggerAIWalk,
+		TriggerAIWalkStun,
+		TriggerTargetLost,
+		TriggerTargetFound,
+		TriggerCombat,
+		TriggerAbilityUp,
+		TriggerHit,
+		TriggerHit2,
+		TriggerAIIdle2,
+		TriggerAIIdleStun2,
+		TriggerAIWalk2,
+		TriggerAIWalkStun2,
+	}
+
+	/// <summary> モンスターの差分番号（モデルIDの一の位） </summary>
+	public int MonsterDiff { get { return ModelSubType; } }
+
+	/// <summary> 敵AIコントローラーが持つAI実行コントローラー </summary>
+	protected AIRuntimeController MyEnemyAIRuntimeController
+	{
+		get
+		{
+			EnemyAIController ai = controller as EnemyAIController;
+			return ai != null ? ai.aiRuntimeController : null;
+		}
+	}
+
 	/// <summary> モンスターIDからサイズタイプを取り出す </summary>
 	public static SizeType MonsterIdToSizeType(int monsterId)
 	{

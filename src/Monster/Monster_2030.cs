@@ -5,7 +5,7 @@ using System.Linq;
 /// <summary>
 /// #02030 巨大ガラス猫.
 /// </summary>
-public class Monster_2030 : BossMonster
+public partial class Monster_2030 : BossMonster
 {
 	/// <summary>
 	/// ナイフ衛星マーカー配列.

@@ -5,7 +5,7 @@ using System.Linq;
 /// <summary>
 /// #02031 金猫 シェルダム.
 /// </summary>
-public class Monster_2031 : BossMonster
+public partial class Monster_2031 : BossMonster
 {
 	/// <summary>
 	/// モード番号.

@@ -74,7 +74,7 @@ public class UI_PortalOpenOnlineDialog : MonoBehaviour
 
 		case "GlobeMatching":
 			BoardCoopInviteSendParam sendParam = new BoardCoopInviteSendParam();
-			sendParam.roomType = (int)UI_PortalRoomMenu.OpenSlotType.EVERYONE;
+			sendParam.roomType = (int)BoardMessageModel.BoardType.Global;
 			sendParam.roomId = Singleton<GlobalDataManager>.I.m_BoardParameter.globalRoomId;
 			sendParam.lobbyId = Singleton<CoopManager>.I.RoomInfo.userLobby.id;
 			sendParam.partyId = Singleton<CoopManager>.I.RoomInfo.userLobby.partyNumber;

@@ -175,7 +175,7 @@ public partial class TownManager : Singleton<TownManager>
     {
         UnitModel.Param unit = null;
 
-        if (NowPlayingMode == PlayingMode.MyTown)
+        if (NowPlayingMode == PlayingMode.MyHome)
         {
             // 自分のタウンの場合はUCIDから自分の仲間からデッキを検索
             foreach (var deck in Singleton<GlobalDataManager>.I.m_Player.decks)
@@ -229,7 +229,7 @@ public partial class TownManager : Singleton<TownManager>
 
         MainMenu.ShowWalkButton(true, false);
 
-        if (NowPlayingMode == PlayingMode.MyTown)
+        if (NowPlayingMode == PlayingMode.MyHome)
         {
             MainMenu.ShowSliderMenu(false);
         }
@@ -300,7 +300,7 @@ public partial class TownManager : Singleton<TownManager>
     public void CleanupWalkingMode()
     {
         MainMenu.ShowWalkButton(false, true);
-        if (NowPlayingMode == PlayingMode.MyTown)
+        if (NowPlayingMode == PlayingMode.MyHome)
         {
             MainMenu.ShowSliderMenu(true);
         }
@@ -322,7 +322,7 @@ public partial class TownManager : Singleton<TownManager>
 
         // 船
         // カメラを根本巻き戻しツール位置に設置.
-        bool isSwitchCamera = Data.basement == (int)TownModel.BasementType.BlackShip;
+        bool isSwitchCamera = Data.basement == (int)TownModel.BasementType.Gallery;
 
         tc.SetupEditMode(lookPos, isSwitchCamera);
 
@@ -617,7 +617,7 @@ public partial class TownManager : Singleton<TownManager>
 
         townChara.gameObject.AddComponent<TownUserController>();
 
-        Singleton<CharacterManager>.I.AttachPlayerEmotionAnime(townChara, TownCharacter.AnimationType.Common);
+        Singleton<CharacterManager>.I.AttachPlayerEmotionAnime(townChara, 0);
 
         townChara.StatusColor = characterColor;
 

@@ -149,7 +149,7 @@ public partial class UI_WeaponEditList : MonoBehaviour
 			break;
 
 		case "Button Accessory":
-			if(mMode == MODE.EQUIP) TransAccessoryEquipment();
+			if(mMode == MODE.EQUIPMENT) TransAccessoryEquipment();
 			else TransAccessoryShop();
 			break;
 		case "Button Storage":
@@ -390,7 +390,7 @@ public partial class UI_WeaponEditList : MonoBehaviour
 	/// </summary>
 	public void UpdateTutorialFinger()
 	{
-		if ( Singleton<GlobalDataManager>.I.m_Tutorial.IsWeaponEquipTutorial() == true && mMode == MODE.EQUIP ) {
+		if ( Singleton<GlobalDataManager>.I.m_Tutorial.IsWeaponEquipTutorial() == true && mMode == MODE.EQUIPMENT ) {
 			if( m_WeaponListItems.Count > 1 ) {
 				if(m_TempWeapon == null || m_TempWeapon == m_EquipedWeapon) {
 					CreateFinger( m_WeaponListItems[1].gameObject );
@@ -772,7 +772,7 @@ public partial class UI_WeaponEditList : MonoBehaviour
 				return;
 			}
 
-			if(this.mMode == MODE.EQUIP ) {
+			if(this.mMode == MODE.EQUIPMENT ) {
 				if ( !Singleton<GlobalDataManager>.I.m_QuestInfo.IsTutorial ) {
 					m_EquipUnitItem.UpdateStatus( result.result.deck.userUnit );
 				}

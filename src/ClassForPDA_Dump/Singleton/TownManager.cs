@@ -8,11 +8,11 @@ public partial class TownManager : Singleton<TownManager>
 {
 	private void OnTouchDown(Vector2 screen_pos)
 	{
-		if (base.IsRegulateUI)
+		if (this.IsRegulateUI)
 		{
 			return;
 		}
-		if (this.NowPlayingMode != TownManager.PlayingMode.Town)
+		if (this.NowPlayingMode != TownManager.PlayingMode.MyHome)
 		{
 			return;
 		}
@@ -82,7 +82,7 @@ public partial class TownManager : Singleton<TownManager>
 				{
 					flag = true;
 				}
-				else if (targetBuilding.MoveStateMode == Building.MOVE_STATE_MODE.Normal)
+				else if (targetBuilding.MoveStateMode == Building.MoveMode.None)
 				{
 					flag = true;
 				}
@@ -113,7 +113,7 @@ public partial class TownManager : Singleton<TownManager>
 			Building targetBuilding2 = this.GetTargetBuilding();
 			if (null != targetBuilding2)
 			{
-				if (targetBuilding2.MoveStateMode != Building.MOVE_STATE_MODE.Normal)
+				if (targetBuilding2.MoveStateMode != Building.MoveMode.None)
 				{
 					return;
 				}
@@ -129,7 +129,7 @@ public partial class TownManager : Singleton<TownManager>
 
 	private void OnTouchUp(Vector2 screen_pos)
 	{
-		if (base.IsRegulateUI)
+		if (this.IsRegulateUI)
 		{
 			return;
 		}
@@ -172,7 +172,7 @@ public partial class TownManager : Singleton<TownManager>
 				return;
 			}
 		}
-		if (this.NowPlayingMode != TownManager.PlayingMode.Town)
+		if (this.NowPlayingMode != TownManager.PlayingMode.MyHome)
 		{
 			return;
 		}
@@ -200,7 +200,7 @@ public partial class TownManager : Singleton<TownManager>
 			building2 = null;
 		}
 		Building building3 = this.GetTargetBuilding();
-		if (null != building3 && building3.MoveStateMode != Building.MOVE_STATE_MODE.Normal)
+		if (null != building3 && building3.MoveStateMode != Building.MoveMode.None)
 		{
 			return;
 		}
@@ -232,13 +232,13 @@ public partial class TownManager : Singleton<TownManager>
 
 	private void SelectPlayer(TownCharacter target)
 	{
-		if (this.NowPlayingMode != TownManager.PlayingMode.Town)
+		if (this.NowPlayingMode != TownManager.PlayingMode.MyHome)
 		{
 			target.Greet();
 			return;
 		}
 		Building targetBuilding = this.GetTargetBuilding();
-		if (null != targetBuilding && targetBuilding.MoveStateMode != Building.MOVE_STATE_MODE.Normal)
+		if (null != targetBuilding && targetBuilding.MoveStateMode != Building.MoveMode.None)
 		{
 			return;
 		}

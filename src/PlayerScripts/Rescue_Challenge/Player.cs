@@ -268,7 +268,7 @@ public partial class Player : Character
         int lowerLimit = 1;
         int upperLimit = (int)MaxSp + (int)MaxOverSp;
 
-        if (m_startUpSpParam.valueType == StartUpParam.StartUpSpValueType.INT)
+        if (m_startUpSpParam.valueType == (int)PassiveSkill.ValueTypeEnum.ABS)
         {
             Sp = Mathf.Clamp(m_startUpSpParam.value, lowerLimit, upperLimit);
         }

@@ -41,7 +41,7 @@ public partial class UI_WeaponEditList : MonoBehaviour
 		}
 		if (m_ButtonAccessory != null) {
 			if (isAccessory) {
-				if (mMode == MODE.SELL || mMode == MODE.EQUIP || mMode == MODE.CUSTOM_MATERIAL || mMode == MODE.STORAGE) {
+				if (mMode == MODE.SELL || mMode == MODE.EQUIPMENT || mMode == MODE.CUSTOM_MATERIAL || mMode == MODE.STORAGE) {
 					if (!Singleton<GlobalDataManager>.I.m_Tutorial.IsTutorial ()) {
 						m_ButtonAccessory.gameObject.SetActive (true);
 					}
@@ -355,7 +355,7 @@ public partial class UI_WeaponEditList : MonoBehaviour
 	public void Resume()
 	{
 		// 画面が戻ってきたとき
-		if (mMode == MODE.EQUIP)
+		if (mMode == MODE.EQUIPMENT)
 		{
 			ResumeEquip();
 		}

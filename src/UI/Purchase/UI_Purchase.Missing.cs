@@ -3,6 +3,8 @@ using System.Collections;
 
 public partial class UI_Purchase
 {
+	private bool m_IsNewsShown = false;
+
 	/// <summary>
 	/// 購入アイテムを取得して一覧を作り直す.
 	/// </summary>
@@ -19,9 +21,13 @@ public partial class UI_Purchase
 		}
 		itemList.Clear();
 
-		// ニュースは初回だけ枠を作る.
-		if (m_UserPurchaseItemList.newsBanner != null && !string.IsNullOrEmpty(m_UserPurchaseItemList.newsBanner.title) && !m_SpriteNews.gameObject.activeSelf) {
+		// ニュース（枠は初回だけ作る）.
+		bool hasNews = m_UserPurchaseItemList.newsBanner != null && !string.IsNullOrEmpty(m_UserPurchaseItemList.newsBanner.title);
+		if (!hasNews) {
+			m_SpriteNews.gameObject.SetActive(false);
+		} else if (!m_IsNewsShown) {
 			ShowNews();
+			m_IsNewsShown = true;
 		}
 
 		// 上から順に並べる.

@@ -24,7 +24,7 @@ public partial class UI_WeaponEditList : MonoBehaviour
 			return true;
 		}
 		
-		if(mMode != MODE.WEAPON)
+		if(mMode != MODE.EQUIPMENT)
 		{
 			if (FilterTypes.Contains ((ConfigModel.Param.FilterTypeWeapon)(w.WeaponType)) && w.WeaponType < WeaponModel.WEAPON_TYPE.ACCESSORY ||
 			    FilterTypes.Contains ((ConfigModel.Param.FilterTypeWeapon)((int)w.WeaponType - (int)WeaponModel.WEAPON_TYPE.ACCESSORY + ConfigModel.Param.ACCESSORY_FILTER_OFFSET)) && w.WeaponType >= WeaponModel.WEAPON_TYPE.ACCESSORY) {
@@ -32,7 +32,7 @@ public partial class UI_WeaponEditList : MonoBehaviour
 			}
 		}
 		
-		if(FilterTypes.Contains((ConfigModel.Param.FilterTypeWeapon)(w.rarity + (int)ConfigModel.Param.FilterTypeWeapon.RARITY - 1)) ||
+		if(FilterTypes.Contains((ConfigModel.Param.FilterTypeWeapon)(w.rarity + (int)ConfigModel.Param.FilterTypeWeapon.Rarity1 - 1)) ||
 		   FilterTypes.Contains((ConfigModel.Param.FilterTypeWeapon)ConfigModel.Param.ConvertAbnormalStateToFilterType(w.stat))) {
 			return false;
 		}
@@ -47,7 +47,7 @@ public partial class UI_WeaponEditList : MonoBehaviour
 	{
 		if(Util.Empty(w.changeList))
 		{
-			if(FilterTypes.Contains((ConfigModel.Param.FilterTypeWeapon)(w.elem + (int)ConfigModel.Param.FilterTypeWeapon.ELEM)))
+			if(FilterTypes.Contains((ConfigModel.Param.FilterTypeWeapon)(w.elem + (int)ConfigModel.Param.FilterTypeWeapon.ElemNone)))
 			{
 				return false;
 			}
@@ -56,7 +56,7 @@ public partial class UI_WeaponEditList : MonoBehaviour
 		{
 			for(int i = 0; i < w.changeList.Count(); i++)
 			{
-				if(!FilterTypes.Contains((ConfigModel.Param.FilterTypeWeapon)(w.changeList[i].elem + (int)ConfigModel.Param.FilterTypeWeapon.ELEM)))
+				if(!FilterTypes.Contains((ConfigModel.Param.FilterTypeWeapon)(w.changeList[i].elem + (int)ConfigModel.Param.FilterTypeWeapon.ElemNone)))
 				{
 					return true;
 				}
@@ -151,7 +151,7 @@ public partial class UI_WeaponEditList : MonoBehaviour
 
 	public void ReadyToEaseInUI()
 	{
-		if(mMode == MODE.WEAPON) {
+		if(mMode == MODE.EQUIPMENT) {
 			m_EaseUnitName.ReadyToEaseIn();
 			m_EaseModel.ReadyToEaseIn();
 		} else {
@@ -177,12 +177,12 @@ public partial class UI_WeaponEditList : MonoBehaviour
 
 	public void EaseInUI()
 	{
-		if(mMode == MODE.WEAPON) {
+		if(mMode == MODE.EQUIPMENT) {
 			m_EaseUnitName.EaseIn(()=>{});
 			m_EaseModel.EaseIn(()=>{});
 		}
 		
-		if(mMode != MODE.WEAPON) {
+		if(mMode != MODE.EQUIPMENT) {
 			m_EaseGold.EaseIn(()=>{});
 		}
 		if (m_EaseCustom.target != null) {
@@ -208,7 +208,7 @@ public partial class UI_WeaponEditList : MonoBehaviour
 		if(m_Unit != null)
 		{
 			CardModel.Param cardParam = m_Unit.Card;
-			if(mMode == MODE.WEAPON && weapon != null && weapon.dedicatedWeapon != null)
+			if(mMode == MODE.EQUIPMENT && weapon != null && weapon.dedicatedWeapon != null)
 			{
 				WeaponModel.DedicatedWeapon dWeapon = weapon.dedicatedWeapon;
 				SetCharaValue(m_LabelAtkChara
@@ -302,7 +302,7 @@ public partial class UI_WeaponEditList : MonoBehaviour
 			return;
 		}
 		
-		if(mMode == MODE.WEAPON)
+		if(mMode == MODE.EQUIPMENT)
 		{
 			if(m_Unit != null && m_Unit.ucId == snatchedUnit.ucId) {
 				onComplete();
@@ -323,7 +323,7 @@ public partial class UI_WeaponEditList : MonoBehaviour
 
 	private void CheckWeaponElement(Action onComplete)
 	{
-		if(mMode != MODE.WEAPON)
+		if(mMode != MODE.EQUIPMENT)
 		{
 			onComplete();
 			return;
@@ -499,11 +499,11 @@ public partial class UI_WeaponEditList : MonoBehaviour
 	{
 		PrePlayCloseAnimation ();
 
-		if(mMode == MODE.WEAPON) {
+		if(mMode == MODE.EQUIPMENT) {
 			m_EaseUnitName.EaseOut(()=>{});
 		}
 		
-		if(mMode != MODE.WEAPON) {
+		if(mMode != MODE.EQUIPMENT) {
 			m_EaseGold.EaseOut(()=>{});
 		}
 		if (m_EaseCustom.target != null && m_EaseCustom.target.activeSelf) {

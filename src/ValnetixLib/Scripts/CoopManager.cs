@@ -269,14 +269,14 @@ public partial class CoopManager : Singleton<CoopManager>
     {
         ClientInfo clientInfo = GetLocalClientInfo();
         if (clientInfo == null) return false;
-        return ClientStatus.INGAME <= clientInfo.status;
+        return ClientStatus.PLAY_INGAME <= clientInfo.status;
     }
 
     public bool IsInLobby()
     {
         ClientInfo clientInfo = GetLocalClientInfo();
         if (clientInfo == null) return false;
-        return clientInfo.status < ClientStatus.INGAME;
+        return clientInfo.status < ClientStatus.PLAY_INGAME;
     }
 
     /// <summary>
@@ -286,8 +286,8 @@ public partial class CoopManager : Singleton<CoopManager>
     {
         ClientInfo clientInfo = GetLocalClientInfo();
         if (clientInfo == null) return false;
-        if (clientInfo.status < ClientStatus.INGAME) return false;
-        if (ClientStatus.INGAME_END <= clientInfo.status) return false;
+        if (clientInfo.status < ClientStatus.PLAY_INGAME) return false;
+        if (ClientStatus.CLEAR <= clientInfo.status) return false;
         return true;
     }
 

@@ -190,7 +190,7 @@ public partial class TownManager : Singleton<TownManager> {
 	}
 
 	private void Complete_Imp(Building target, BuildingCompleteModel.Param ret, bool isSkipCompleteActing = false) {
-		if (target.Info.status == (int)BuiltBuildingModel.Status.Demolition) {
+		if (target.Info.status == (int)BuiltBuildingModel.Status.Destroy) {
 		} else {
 			target.Info.status = BuiltBuildingModel.GetStatusInteger(BuiltBuildingModel.Status.Built, Data.basement, Data.roomNo);
 			if (!isSkipCompleteActing) {
@@ -223,7 +223,7 @@ public partial class TownManager : Singleton<TownManager> {
 			SyncCardInfo(card);
 		}
 
-		if (target.Info.status == (int)BuiltBuildingModel.Status.Demolition) {
+		if (target.Info.status == (int)BuiltBuildingModel.Status.Destroy) {
 			DestroyObstructBuilding(target);
 		}
 
@@ -302,7 +302,7 @@ public partial class TownManager : Singleton<TownManager> {
 				building.Info.ResetUseTicketCount();
 				target.ResetUseTicketCount();
 
-				if(target.status == (int)BuiltBuildingModel.Status.Demolition) {
+				if(target.status == (int)BuiltBuildingModel.Status.Destroy) {
 					DestroyObstructBuilding(building);
 				}
 			}
@@ -390,7 +390,7 @@ public partial class TownManager : Singleton<TownManager> {
 					case Error.None:
 						target.isStartup = true;
 						target.Info.buildRestTime = string.Empty;
-						target.Info.status = (int)BuiltBuildingModel.Status.Demolition;
+						target.Info.status = (int)BuiltBuildingModel.Status.Destroy;
 						target.OnConstruction(false);
 						target.ConstructStartTime = result.result.updatedTime;
 						target.ProductionStartTime = GetNowDateTime();
@@ -480,7 +480,7 @@ public partial class TownManager : Singleton<TownManager> {
 					target.isStartup = false;
 					target.OnIdle();
 
-					if(target.Info.status == (int)BuiltBuildingModel.Status.Demolition) {
+					if(target.Info.status == (int)BuiltBuildingModel.Status.Destroy) {
 						target.Info.status = BuiltBuildingModel.GetStatusInteger(BuiltBuildingModel.Status.Built, Data.basement, Data.roomNo);
 					} else {
 						//レベルを一つ戻す

@@ -110,9 +110,9 @@ public partial class InGameManager : Singleton<InGameManager>
 
 	IEnumerator SetupGlobalData()
 	{
-		yield return StartCoroutine(Singleton<GlobalDataManager>.I.LoadPlacementObjectData());
-		yield return StartCoroutine(Singleton<GlobalDataManager>.I.LoadProjectileWeaponData());
-		yield return StartCoroutine(Singleton<GlobalDataManager>.I.LoadStageEnvironmentData());
+		yield return StartCoroutine(Singleton<GlobalDataManager>.I.LoadPlacementObjectData(null));
+		yield return StartCoroutine(Singleton<GlobalDataManager>.I.LoadProjectileWeaponData(null));
+		yield return StartCoroutine(Singleton<GlobalDataManager>.I.LoadStageEnvironmentData(null));
 		yield return StartCoroutine(Singleton<GlobalDataManager>.I.LoadRaceKillerMaster());	// レースデータ
 	}
 

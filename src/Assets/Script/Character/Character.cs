@@ -284,7 +284,7 @@ public partial class Character : StageObject {
 
 		case PACKET_TYPE.PLAYER_MOVE_OUTSIDE_SYNC:
 		{
-			if( Util.IsValid( this.StateContext ) && this.StateContext.CurrentState.GetID() == (int)Player.StateID.MasterOutside ) {
+			if( Util.IsValid( this.StateContext ) && this.StateContext.CurrentState.GetID() == (int)Player.StateID.MoveOutside ) {
 				var param = model as Coop_Model_PlayerMoveOutsideSync;
 				if( param != null ) {
 					this.MoveSpeed = param.velocity;

@@ -221,7 +221,7 @@ public class StageManagerStateStageChange : StageManagerStateBase
 					character.RemoveAllBullets(true);
 
 					// Standからスタンド解除
-					foreach(Character.Status stand_status in Player.STAND_STATUS)
+					foreach(Refer.Status stand_status in Player.STAND_STATUS)
 					{
 						CharacterStatusShadowCloneStand status_stand = character.GetStatus(stand_status) as CharacterStatusShadowCloneStand;
 						if(status_stand != null)

@@ -151,11 +151,11 @@ public partial class Player : Character
 		{
 			if (IsInvalidWeaponSubType == false
 				&& unit.Card.WeaponType == WeaponType.Orb
-				&& CurrentWeaponSubType != Refer.OrbSubType.None
+				&& CurrentWeaponSubType != (int)Refer.ChangerSubType.None
 				&& (int)Sp <= 0
 				&& IsChangeEndState())
 			{
-				ChaingeSubWeaponTypePlayEffect(Refer.OrbSubType.None, useSP: true);
+				ChaingeSubWeaponTypePlayEffect((int)Refer.ChangerSubType.None);
 				Idle();
 			}
 		}

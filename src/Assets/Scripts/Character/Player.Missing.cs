@@ -216,6 +216,193 @@ public partial class Player : Character
 		}
 	}
 
+	// ---------------------------------------------
+	// 忍耐（HPが一定割合以上なら致死ダメージでもHP1で耐える）
+	// ---------------------------------------------
+
+	/// <summary> パッシブによる忍耐があるか </summary>
+	private bool m_HasPassivePatience;
+	/// <summary> パッシブによる忍耐の発動参照HP割合 </summary>
+	private float m_PatienceRate;
+
+	/// <summary> パッシブの忍耐を反映 </summary>
+	private void ApplyPatience(PassiveSkill passive)
+	{
+		if (passive == null || !passive.HasPatience)
+		{
+			return;
+		}
+		m_HasPassivePatience = true;
+		m_PatienceRate = Mathf.Max(m_PatienceRate, passive.PatienceRate);
+		HasPatience = true;
+		UpdatePatienceHp();
+	}
+
+	/// <summary> 忍耐が発動するHPを最大HPから計算しなおす </summary>
+	private void UpdatePatienceHp()
+	{
+		PatienceHp = Util.Ftoi(MaxHp * m_PatienceRate);
+	}
+
+	/// <summary> チャージ中に死なない効果が働いているか </summary>
+	private bool CheckChargeDamageDead()
+	{
+		return EnableChargeDamageDead && chargeMode != -1;
+	}
+
+	/// <summary> チャージ中はチャージ用の割合で忍耐を働かせ、それ以外はパッシブの忍耐に戻す </summary>
+	private void UpdateChargeDamageDead()
+	{
+		if (CheckChargeDamageDead())
+		{
+			HasPatience = true;
+			PatienceHp = Util.Ftoi(MaxHp * ChargePatienceRate);
+			return;
+		}
+		HasPatience = m_HasPassivePatience;
+		UpdatePatienceHp();
+	}
+
+	// ---------------------------------------------
+	// 常時効果のパッシブ
+	// ---------------------------------------------
+
+	/// <summary> 定期的なバーストゲージ回復パッシブのタイマーを進める </summary>
+	private void UpdateBurstGaugePassive()
+	{
+		for (int i = 0; i < m_AutoAddBurstGaugeDatas.Count; ++i)
+		{
+			m_AutoAddBurstGaugeDatas[i].UpdateTimer(this);
+		}
+	}
+
+	/// <summary> 常駐バフ：効果が切れていたら掛けなおす（本体のみ、掛けなおしは同期される） </summary>
+	private void UpdateResidentBuff()
+	{
+		if (OnResidentBuff == null || IsDead() || !(IsStandalone || IsOriginal))
+		{
+			return;
+		}
+		List<PassiveSkillBuffParam.BuffParam> buffs = OnResidentBuff.GetBuffParam();
+		for (int i = 0; i < buffs.Count; ++i)
+		{
+			if (GetStatus((Refer.Status)buffs[i].effect) == null)
+			{
+				OnResidentBuff.OnBuffStart();
+				return;
+			}
+		}
+	}
+
+	// ---------------------------------------------
+	// 控えの属性を借りるスキル（effect 221 : num0 = 控えのスロット番号）
+	// ---------------------------------------------
+
+	/// <summary> 指定スロットの味方プレイヤー </summary>
+	private Player FindReserver(int slotNo)
+	{
+		if (!Singleton<CharacterManager>.IsValid())
+		{
+			return null;
+		}
+		List<Character> players = Singleton<CharacterManager>.I.GetPlayers();
+		for (int i = 0; i < players.Count; ++i)
+		{
+			Player p = players[i] as Player;
+			if (p != null && p != this && p.PlayerSlotNo == slotNo && !p.IsEnemy())
+			{
+				return p;
+			}
+		}
+		return null;
+	}
+
+	/// <summary> 控えの属性（-1:控えがいない） </summary>
+	public int GetReserverElement(int slotNo)
+	{
+		Player reserver = FindReserver(slotNo);
+		return reserver != null ? (int)reserver.GetElement(null, false) : -1;
+	}
+
+	/// <summary> 控えの属性攻撃力を加えた属性攻撃力 </summary>
+	public int GetReserverElementAttack(int slotNo, int addAttack)
+	{
+		Player reserver = FindReserver(slotNo);
+		if (reserver == null)
+		{
+			return addAttack;
+		}
+		return addAttack + reserver.GetElementAttack(new AttackTable.HitData(), false);
+	}
+
+	// ---------------------------------------------
+	// 引っ張り攻撃（タップ範囲攻撃）
+	// ---------------------------------------------
+
+	/// <summary> 引っ張り攻撃を終了してコンポーネントを外す </summary>
+	protected void EndTapAreaAttack()
+	{
+		if (tapAreaAttack == null)
+		{
+			return;
+		}
+		tapAreaAttack.EndAttack();
+		Destroy(tapAreaAttack);
+		tapAreaAttack = null;
+	}
+
+	// ---------------------------------------------
+	// 周囲のバフの複製
+	// ---------------------------------------------
+
+	/// <summary> 複製対象のステータスを追加（0:なし、290以上はバフ以外） </summary>
+	protected void AddCopiableBuff(List<Refer.Status> statuses, int statusNo)
+	{
+		if (0 < statusNo && statusNo < 290 && !statuses.Contains((Refer.Status)statusNo))
+		{
+			statuses.Add((Refer.Status)statusNo);
+		}
+	}
+
+	/// <summary> ステータスごとに、キャラクター達の中で最も効果値の高いものを集める </summary>
+	protected List<CharacterStatus> FindAllPeakBuffFromCharacters(List<Character> characters, List<Refer.Status> statuses)
+	{
+		List<CharacterStatus> peaks = new List<CharacterStatus>();
+		for (int i = 0; i < statuses.Count; ++i)
+		{
+			CharacterStatus peak = null;
+			for (int j = 0; j < characters.Count; ++j)
+			{
+				CharacterStatus s = characters[j].GetStatus(statuses[i]);
+				if (s == null || s.hit == null)
+				{
+					continue;
+				}
+				if (peak == null || peak.hit.value < s.hit.value || (peak.hit.value == s.hit.value && peak.timer < s.timer))
+				{
+					peak = s;
+				}
+			}
+			if (peak != null)
+			{
+				peaks.Add(peak);
+			}
+		}
+		return peaks;
+	}
+
+	/// <summary> 各キャラクターのステータスを上書きする（buffTime:効果時間） </summary>
+	protected void OverrideMultiStatusToCharacters(List<AttackTable.HitData> hitDatas, List<Character> characters, float upRate, float buffTime)
+	{
+		for (int i = 0; i < hitDatas.Count; ++i)
+		{
+			for (int j = 0; j < characters.Count; ++j)
+			{
+				characters[j].OverrideStatus(this, hitDatas[i], upRate, buffTime);
+			}
+		}
+	}
+
 	/// <summary> リザーブのアニメーションを終了し、使用リストを空にする </summary>
 	protected void EndAnimateReservePlayer()
 	{

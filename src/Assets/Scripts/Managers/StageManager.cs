@@ -343,7 +343,7 @@ public partial class StageManager : Singleton<StageManager>
 		var list = GetAliveDefenceTargetObject();
 		foreach(var it in list)
 		{
-			it.SetupIcon(isShow ? UI_Life.IconType.DefenceCarryingTarget : UI_Life.IconType.None);
+			it.SetupIcon(isShow ? UI_Life.IconType.Transport : UI_Life.IconType.None);
 		}
 	}
 	
@@ -359,7 +359,7 @@ public partial class StageManager : Singleton<StageManager>
 		var list = GetAliveDefenceTargetObject();
 		foreach(var it in list)
 		{
-			it.SetupIcon(isShow ? UI_Life.IconType.Target : UI_Life.IconType.None);
+			it.SetupIcon(isShow ? UI_Life.IconType.DeffenceObject : UI_Life.IconType.None);
 		}
 	}
 
@@ -375,7 +375,7 @@ public partial class StageManager : Singleton<StageManager>
 		var list = GetAliveBreakTargetObject();
 		foreach(var it in list)
 		{
-			it.SetupIcon(isShow ? UI_Life.IconType.BreakTarget : UI_Life.IconType.None);
+			it.SetupIcon(isShow ? UI_Life.IconType.DestroyObject : UI_Life.IconType.None);
 		}
 	}
 
@@ -384,7 +384,7 @@ public partial class StageManager : Singleton<StageManager>
 		var list = GetInvalidFlagSwitchObject();
 		foreach (var it in list)
 		{
-			it.SetupIcon(isShow ? UI_Life.IconType.FlagSwitch : UI_Life.IconType.None);
+			it.SetupIcon(isShow ? UI_Life.IconType.Flag : UI_Life.IconType.None);
 		}
 
 		InGameManager.I.InGameUI.SetupBossCounter(UI_InGame.CounterType.Flag);		// 小さいアイコンのセットアップはプレイヤー位置依存

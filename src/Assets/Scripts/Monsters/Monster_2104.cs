@@ -2,7 +2,7 @@ using System;
 using System.Collections.Generic;
 using UnityEngine;
 
-public class Monster_2104 : BossMonster, IItemGaugeEventListner
+public partial class Monster_2104 : BossMonster, IItemGaugeEventListner
 {
     #region 定数宣言
 

@@ -254,7 +254,7 @@ public partial class StageManager : Singleton<StageManager>
             touchWarp.generateWarpDate = generateWarpDate;
 
             if (CoopManager.I.IsCoop)
-                touchWarp.CoopMode = CoopManager.I.IsRoomOwner() ? StageObject.CoopModeType.IsMaster : StageObject.CoopModeType.IsClient;
+                touchWarp.CoopMode = CoopManager.I.IsRoomOwner() ? StageObject.CoopModeType.ORIGINAL : StageObject.CoopModeType.MIRROR;
 
             stageObjects.Add(touchWarp);
             AddStageObjectToIdMap(touchWarp);
@@ -491,7 +491,7 @@ public partial class StageManager : Singleton<StageManager>
             // マルチ用の処理
             var breakableObj = po as BreakableObjectBase;
             if (breakableObj != null)
-                breakableObj.CoopMode = CoopManager.I.IsRoomOwner() ? StageObject.CoopModeType.IsMaster : StageObject.CoopModeType.IsClient;
+                breakableObj.CoopMode = CoopManager.I.IsRoomOwner() ? StageObject.CoopModeType.ORIGINAL : StageObject.CoopModeType.MIRROR;
         }
 
         // イベント設定
@@ -529,7 +529,7 @@ public partial class StageManager : Singleton<StageManager>
             tbsp.myTransform.localScale = saveData.scale;
 
             if (CoopManager.I.IsCoop)
-                tbsp.CoopMode = CoopManager.I.IsRoomOwner() ? StageObject.CoopModeType.IsMaster : StageObject.CoopModeType.IsClient;
+                tbsp.CoopMode = CoopManager.I.IsRoomOwner() ? StageObject.CoopModeType.ORIGINAL : StageObject.CoopModeType.MIRROR;
 
             stageObjects.Add(tbsp);
             AddStageObjectToIdMap(tbsp);

@@ -268,7 +268,7 @@ public partial class Player : Character
         int heal = Util.Ftoi(MaxHp * rate + value);
         if (0 < heal)
         {
-            HealData healData = new HealData(heal, true, this);
+            HealData healData = new HealData(heal, true, this, Refer.AttackTarget.Myself, false, false, true);
             Heal(healData);
         }
         else if (heal <= -1)
@@ -938,7 +938,7 @@ public partial class Player : Character
             }
             else
             {
-                if (CoopMode == CoopStageMode.SINGLE)
+                if (CoopMode == CoopModeType.STANDALONE)
                 {
                     isSend = true;
                 }
@@ -1020,7 +1020,7 @@ public partial class Player : Character
             }
             else
             {
-                if (CoopMode == CoopStageMode.SINGLE)
+                if (CoopMode == CoopModeType.STANDALONE)
                 {
                     isSend = true;
                 }

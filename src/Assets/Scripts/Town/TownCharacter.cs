@@ -51,7 +51,7 @@ public class TownCharacter : Player
 		uipanel.depth += Index;
 		depth = uipanel.depth;
 		if (this.Card == null
-			|| TownManager.PlayingMode.Play != Singleton<TownManager>.I.NowPlayingMode)
+			|| TownManager.PlayingMode.MyHome != Singleton<TownManager>.I.NowPlayingMode)
 		{
 			citizenObject.SetActive(false);
 		}
@@ -150,12 +150,12 @@ public class TownCharacter : Player
 	// メモリアルイベントが開始されるかどうか.
 	public bool ShouldOpenMemoryEvent()
 	{
-		if (Card.talkEventName0Status == (int)CardModel.TalkEventStatus.Before ||
-			Card.talkEventName1Status == (int)CardModel.TalkEventStatus.Before ||
-			Card.talkEventName2Status == (int)CardModel.TalkEventStatus.Before ||
-			Card.talkEventName3Status == (int)CardModel.TalkEventStatus.Before ||
-			Card.talkEventName4Status == (int)CardModel.TalkEventStatus.Before ||
-			Card.talkEventName6Status == (int)CardModel.TalkEventStatus.Before)
+		if (Card.talkEventName0Status == (int)CardModel.Param.TalkEventStatus.Open ||
+			Card.talkEventName1Status == (int)CardModel.Param.TalkEventStatus.Open ||
+			Card.talkEventName2Status == (int)CardModel.Param.TalkEventStatus.Open ||
+			Card.talkEventName3Status == (int)CardModel.Param.TalkEventStatus.Open ||
+			Card.talkEventName4Status == (int)CardModel.Param.TalkEventStatus.Open ||
+			Card.talkEventName6Status == (int)CardModel.Param.TalkEventStatus.Open)
 		{
 			return true;
 		}
@@ -173,7 +173,7 @@ public class TownCharacter : Player
 	{
 		if (string.IsNullOrEmpty(Card.spoilerAlert)) { return false; }
 		// 初回のボイスイベント前のみ
-		if (Card.talkEventName0Status == (int)CardModel.TalkEventStatus.After)
+		if (Card.talkEventName0Status == (int)CardModel.Param.TalkEventStatus.EventEnd)
 		{
 			return false;
 		}
@@ -200,7 +200,7 @@ public class TownCharacter : Player
 
 		// ランダムで感情表現を再生
 		this.PlayEmotion((Refer.EmotionType)UnityEngine.Random.Range(0, 3));
-		SoundManager.VoiceType voice_type = (SoundManager.VoiceType)(SoundManager.VoiceType.town_01+UnityEngine.Random.Range(0, 5));
+		SoundManager.VoiceType voice_type = (SoundManager.VoiceType)(SoundManager.VoiceType.Greet1+UnityEngine.Random.Range(0, 5));
 		Singleton<SoundManager>.I.PlayVoice(this.Card.cardId, voice_type);
 
 		
@@ -220,7 +220,7 @@ public class TownCharacter : Player
 		//--------------------------------
 		// タウン画面以外では
 		//--------------------------------
-		if (TownManager.PlayingMode.Play != Singleton<TownManager>.I.NowPlayingMode)
+		if (TownManager.PlayingMode.MyHome != Singleton<TownManager>.I.NowPlayingMode)
 		{
 			return;
 		}
@@ -250,7 +250,7 @@ public class TownCharacter : Player
 	// メモリアルイベント
 	public void TalkEvent(bool isRequestEvolMenu = false, System.Action<bool, bool> onCompleted = null)
 	{
-		if (Card.eventStepActionType == (int)CardModel.EventStepActionType.Evolve)
+		if (Card.eventStepActionType == (int)CardModel.Param.EventStepActionType.IllustOnlyCutScene)
 		{
 			Singleton<TownManager>.I.RequestTalkEnd(this, onCompleted);
 			return;

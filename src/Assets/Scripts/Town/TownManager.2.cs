@@ -466,8 +466,8 @@ public partial class TownManager : Singleton<TownManager> {
             return;
         }
         UI_GiftMenu.GiftType giftType = type == CardModel.EvolveStep.FriendEvol
-            ? UI_GiftMenu.GiftType.AWAKE
-            : UI_GiftMenu.GiftType.TOMORROW;
+            ? UI_GiftMenu.GiftType.FirstAwake
+            : UI_GiftMenu.GiftType.SecondAwake;
 
         GiftMenu.Open(chara.Card.name, awakeCost,chara.Card.FiendEvolveDirectionType,
             (ret =>

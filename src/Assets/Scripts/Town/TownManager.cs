@@ -47,7 +47,7 @@ public partial class TownManager: Singleton<TownManager>
 	{
 		yield return StartCoroutine( LoadTownInfo() );
 
-		if( NowPlayingMode == PlayingMode.Normal )
+		if( NowPlayingMode == PlayingMode.MyHome )
 		{
 			Data = Singleton<GlobalDataManager>.I.m_Player.town;
 		}
@@ -63,7 +63,7 @@ public partial class TownManager: Singleton<TownManager>
 			Singleton<OutGameManager>.I.Menu.ScreenInBottomMenu( time );
 		}
 
-		if( NowPlayingMode == PlayingMode.Normal ) {
+		if( NowPlayingMode == PlayingMode.MyHome ) {
 			if( isNeedMainMenu ) MainMenu.ScreenIn( time );
 			if( isNeedCarpenterMenu ) carpenterMenu.ScreenIn( time );
 			if( isNeedGallaryMenu && Singleton<GlobalDataManager>.I.m_CurrentBasementType == TownModel.BasementType.Gallery ) {
@@ -79,7 +79,7 @@ public partial class TownManager: Singleton<TownManager>
 			Singleton<OutGameManager>.I.Menu.ScreenOutBottomMenu( time );
 		}
 
-		if( NowPlayingMode == PlayingMode.Normal ) {
+		if( NowPlayingMode == PlayingMode.MyHome ) {
 			MainMenu.ScreenOut( time );
 			carpenterMenu.ScreenOut( time );
 			if( Singleton<GlobalDataManager>.I.m_CurrentBasementType == TownModel.BasementType.Gallery ) {
@@ -98,7 +98,7 @@ public partial class TownManager: Singleton<TownManager>
 		}
 		Singleton<OutGameManager>.I.Menu.ScreenOutItemAndMenu( time );
 		Singleton<OutGameManager>.I.Menu.ScreenOutBottomMenu( time );
-		if( NowPlayingMode == PlayingMode.Normal ) {
+		if( NowPlayingMode == PlayingMode.MyHome ) {
 			MainMenu.ScreenOut( time );
 			carpenterMenu.ScreenOut( time );
 			if( Singleton<GlobalDataManager>.I.m_CurrentBasementType == TownModel.BasementType.Gallery ) {
@@ -127,7 +127,7 @@ public partial class TownManager: Singleton<TownManager>
 		Singleton<OutGameManager>.I.Menu.ScreenInTopMenu( time );
 		Singleton<OutGameManager>.I.Menu.ScreenInBottomMenu( time );
 
-		if( NowPlayingMode == PlayingMode.Normal ) {
+		if( NowPlayingMode == PlayingMode.MyHome ) {
 			MainMenu.ScreenIn( time );
 			carpenterMenu.ScreenIn( time );
 			if( Singleton<GlobalDataManager>.I.m_CurrentBasementType == TownModel.BasementType.Gallery ) {
@@ -174,14 +174,14 @@ public partial class TownManager: Singleton<TownManager>
 
 	public void ScreenOutForStorage( float time = 1.0f )
 	{
-		if( NowPlayingMode != PlayingMode.Normal ) {
+		if( NowPlayingMode != PlayingMode.MyHome ) {
 			return;
 		}
 		// 拡張カメラ使用中の被写体登録はシーンが遷移するので、被写体登録を抜ける
 		if( OutGameManager.IsValid() && Singleton<OutGameManager>.I.IsChangingScene() ) {
 			return;
 		}
-		if( NowPlayingMode == PlayingMode.Normal ) {
+		if( NowPlayingMode == PlayingMode.MyHome ) {
 			MainMenu.ScreenOut( time );
 			carpenterMenu.ScreenOut( time );
 			if( Singleton<GlobalDataManager>.I.m_CurrentBasementType == TownModel.BasementType.Gallery ) {
@@ -209,7 +209,7 @@ public partial class TownManager: Singleton<TownManager>
 		Singleton<OutGameManager>.I.Menu.ScreenInTopMenu( time );
 		Singleton<OutGameManager>.I.Menu.ScreenInBottomMenu( time );
 
-		if( NowPlayingMode == PlayingMode.Normal ) {
+		if( NowPlayingMode == PlayingMode.MyHome ) {
 			MainMenu.ScreenIn( time );
 			carpenterMenu.ScreenIn( time );
 			if( Singleton<GlobalDataManager>.I.m_CurrentBasementType == TownModel.BasementType.Gallery ) {
@@ -281,7 +281,7 @@ public partial class TownManager: Singleton<TownManager>
 
 		yield return StartCoroutine( LoadCommonBuildingModels() );
 
-		if( NowPlayingMode == PlayingMode.Normal ) {
+		if( NowPlayingMode == PlayingMode.MyHome ) {
 			Data = Singleton<GlobalDataManager>.I.m_Player.town;
 
 			if( Singleton<GlobalDataManager>.I.m_CurrentBasementType == TownModel.BasementType.Unknown ) {
@@ -445,7 +445,7 @@ public partial class TownManager: Singleton<TownManager>
 
 		StateID stateID = (StateID)currentState.GetID();
 		switch( stateID ) {
-		case StateID.Appear:
+		case StateID.JewelGeneratorAppear:
 			return true;
 		}
 		return false;
@@ -509,7 +509,7 @@ public partial class TownManager: Singleton<TownManager>
 	private List<TownModel.WalkCardInfo> GetWalkCharacters() {
 		var walkCharas = new List<TownModel.WalkCardInfo>();
 
-		if( NowPlayingMode == PlayingMode.Normal ) {
+		if( NowPlayingMode == PlayingMode.MyHome ) {
 			for( int i = 0; i < Data.walkCardArr.Count; i++ ) {
 				var info = Data.walkCardArr[ i ];
 				var card = Singleton<GlobalDataManager>.I.m_Player.stockCards.Find( (CardModel.Param o) => { return o.UcId == info.UcId; } );
@@ -666,7 +666,7 @@ public partial class TownManager: Singleton<TownManager>
 		bool editInBuilding = Data.basement == 3;
 		MainCamera.SetupEditMode( Vector3.zero, editInBuilding );
 
-		if( NowPlayingMode == PlayingMode.Normal ) {
+		if( NowPlayingMode == PlayingMode.MyHome ) {
 
 			odekakeMenu.Close();
 

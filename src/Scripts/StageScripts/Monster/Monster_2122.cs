@@ -1,6 +1,6 @@
 using UnityEngine;
 
-public class Monster_2122 : Monster_2068 {
+public partial class Monster_2122 : Monster_2068 {
     private enum HandMotionIndex {
         IDLE = 0,
         DAMAGE = 1,

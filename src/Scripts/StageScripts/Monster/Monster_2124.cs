@@ -1,7 +1,7 @@
 using System.Collections.Generic;
 using UnityEngine;
 
-public class Monster_2124 : BossMonster {
+public partial class Monster_2124 : BossMonster {
     enum ModeType{
         Walk = 0,
         Fly,

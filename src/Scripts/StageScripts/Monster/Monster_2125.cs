@@ -1,4 +1,4 @@
-public class Monster_2125 : BossMonster {
+public partial class Monster_2125 : BossMonster {
     private const int DAMAGE_DATA_PARAM_KEY = 0;
     private const string DAMAGE_DATA_PARAM_MESSAGE = "FlinchDamage";
 

@@ -162,13 +162,13 @@ public class HotSprings
 			return;
 		}
 
-		if ( player.StateContext.CurrentState.GetID() == (int)Character.StateID.InHotspringsState )
+		if ( player.StateContext.CurrentState.GetID() == (int)Character.StateID.InHotSprings )
 		{
 			inHotSpringsTime = 0f;
 			return;
 		}
 
-		if ( player.StateContext.CurrentState.GetID() == (int)Character.StateID.Normal )
+		if ( player.StateContext.CurrentState.GetID() == (int)Character.StateID.Idle )
 		{
 			inHotSpringsTime = inHotSpringsTime + Singleton<TimeManager>.I.DeltaTime3D;
 		}

@@ -269,7 +269,7 @@ public class UI_AreaEventUIList : MonoBehaviour
 			UI_AreaMenu uiAreaMenu = m_uiArea.m_MapInfo.m_AreaMenu;
             UI_AreaMenu.ViewState viewState = uiAreaMenu.GetViewState;
 
-			if ( viewState == UI_AreaMenu.ViewState.ShowFirstRow ||
+			if ( viewState == UI_AreaMenu.ViewState.Show ||
 				viewState == UI_AreaMenu.ViewState.ShowMove ) // 1段目を見ている場合は命令ボタンへ
 			{
 				//一段目が出ていればポジション移動

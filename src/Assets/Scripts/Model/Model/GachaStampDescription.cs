@@ -1,6 +1,6 @@
 using UnityEngine;
 
-public class GachaStampDescription 
+public partial class GachaStampDescription 
 {
 	public string descKey;
 	public string title;

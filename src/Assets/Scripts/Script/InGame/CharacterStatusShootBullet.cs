@@ -237,7 +237,7 @@ public abstract class CharacterStatusShootBullet : CharacterStatus
 			return;
 		}
 
-		if (StageManager.IsValid() && StageManager.I.StateContext.CurrentState.GetID() == (int)StageManagerBase.StateID.Play)
+		if (StageManager.IsValid() && StageManager.I.StateContext.CurrentState.GetID() == (int)StageManager.StateID.Playing)
 		{
 			if (0 < hideRequests.Count)
 			{

@@ -250,7 +250,7 @@ public partial class Character : StageObject
 		if (state == null) return false;
 		int stateId = state.GetID();
 		if( stateId == (int)Character.StateID.Dead )	return true;
-		if( stateId == (int)Character.StateID.SkillDeathAnimation )	return true;
+		if( stateId == (int)Character.StateID.DeathAction )	return true;
 		return false;
 	}
 

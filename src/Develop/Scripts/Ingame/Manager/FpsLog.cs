@@ -12,6 +12,8 @@ public class FpsLog
 	private float m_WorstSecFps = -1f;	// 1秒区切りで最も低かったfps
 	private float m_Under30Duration;	// 30fps未満が続いている時間
 	private float m_Under30DurationWorst;
+	private float m_Under15Duration;	// 15fps未満が続いている時間
+	private float m_Under15DurationWorst;
 
 	public int TotalFrames { get; private set; }
 	public float TotalTime { get; private set; }
@@ -28,6 +30,8 @@ public class FpsLog
 		m_WorstSecFps = -1f;
 		m_Under30Duration = 0f;
 		m_Under30DurationWorst = 0f;
+		m_Under15Duration = 0f;
+		m_Under15DurationWorst = 0f;
 		TotalFrames = 0;
 		TotalTime = 0f;
 		TotalUnder30FpsTime = 0f;
@@ -61,6 +65,12 @@ public class FpsLog
 		if (dt > 1f / 15f)
 		{
 			TotalUnder15FpsTime += dt;
+			m_Under15Duration += dt;
+			m_Under15DurationWorst = Mathf.Max(m_Under15DurationWorst, m_Under15Duration);
+		}
+		else
+		{
+			m_Under15Duration = 0f;
 		}
 
 		m_SecTime += dt;
@@ -95,6 +105,21 @@ public class FpsLog
 	public float GetUnder30FpsDurationWorst()
 	{
 		return m_Under30DurationWorst;
+	}
+
+	/// <summary>15fps未満が最も長く続いた時間</summary>
+	public float GetUnder15FpsDurationWorst()
+	{
+		return m_Under15DurationWorst;
+	}
+
+	/// <summary>アプリの一時停止（再開直後の1フレームは停止時間を含むので数えない）</summary>
+	public void OnPause(bool pauseStatus)
+	{
+		if (!pauseStatus && m_SkipFrames < 1)
+		{
+			m_SkipFrames = 1;
+		}
 	}
 
 	public static string GetFpsString(float fps)

@@ -275,7 +275,7 @@ public partial class CoopManager : Singleton<CoopManager> {
 	/// <summary>退室処理.</summary>
 	IEnumerator RequestCoroutineLeave(System.Action onLeave) {
 		StopCoroutine("RequestCoroutineMonitorConnection");
-		yield return StartCoroutine(RequestCoroutineClose(WebSocketSharp.CloseStatusCode.Normal, "Bye!"));
+		yield return StartCoroutine(RequestCoroutineClose((ushort)WebSocketSharp.CloseStatusCode.Normal, "Bye!"));
 		if (onLeave != null) {
 			onLeave();
 		}

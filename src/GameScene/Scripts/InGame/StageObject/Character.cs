@@ -570,6 +570,9 @@ public partial class Character : StageObject {
 		JumpWarp,      // ジャンプワープ
 		StandbyJetCannon, // ジェットキャノン開始ステート
 		JetCannon, // ジェットキャノン
+		KnockBack, // ノックバック
+		PsychokinesisKnockBack, // 念動力によるノックバック
+		Valkyrie, // ヴァルキリー
 		Max,
 	}
 }

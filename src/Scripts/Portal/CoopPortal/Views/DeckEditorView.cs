@@ -225,8 +225,8 @@ public class DeckEditorView : StackableViewBase{
 			{
 				ucid = unit.UcId,
 				editType = index == 0
-					? UnitEquipmentEditorView.EditType.Weapon
-					: UnitEquipmentEditorView.EditType.Accessory,
+					? UnitEquipmentEditorView.EditType.WEAPON
+					: UnitEquipmentEditorView.EditType.ACCESSORY1,
 				onClose = isSuccess =>
 				{
 					if (isSuccess == false)

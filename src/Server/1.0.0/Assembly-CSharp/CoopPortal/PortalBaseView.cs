@@ -54,7 +54,7 @@ namespace CoopPortal
 			}
 
 			// 通常ポータルからの遷移時のみ
-			if (prev.GetID() == (int)CoopStateId.PortalStart)
+			if (prev.GetID() == (int)CoopStateId.Start)
 			{
 				Initialize();
 			}

@@ -204,6 +204,6 @@ public class UI_ShareHouse3 : MonoBehaviour
 		GameObject gameObject = new GameObject("viewMode");
 		gameObject.transform.parent = area.transform;
 		area.m_AreaViewMode = gameObject.AddComponent<UI_AreaViewMode>();
-		area.m_AreaViewMode.SetViewMode(UI_AreaViewMode.ViewMode.All);
+		area.m_AreaViewMode.SetViewMode((int)UI_AreaViewMode.Parts.ALL);
 	}
 }

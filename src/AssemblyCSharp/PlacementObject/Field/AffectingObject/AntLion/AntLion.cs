@@ -215,7 +215,7 @@ public class AntLion : BreakableObjectBase
 
 	protected void OnTriggerStay(Collider collider)
 	{
-		if(Singleton< StageManager >.I.StateContext.CurrentState.GetID() != (int)StageManager.State.BATTLE) {
+		if(Singleton< StageManager >.I.StateContext.CurrentState.GetID() != (int)StageManager.StateID.Playing) {
 			return;
 		}
 		Player player = collider.gameObject.GetComponent< Player >();

@@ -76,7 +76,7 @@ public partial class UI_Gacha : UIController
 			while (enumerator2.MoveNext())
 			{
 				GachaWeaponInfoModel.Param.Info current2 = enumerator2.Current;
-				if (!string.IsNullOrEmpty(current2.PathBannerImg) && current2.AdPlacementType == GachaWeaponInfoModel.Param.Info.AD_PLACEMENT_TYPE.Bottom)
+				if (!string.IsNullOrEmpty(current2.PathBannerImg) && current2.AdPlacementType == GachaWeaponInfoModel.Param.Info.AD_PLACEMENT_TYPE.Top)
 				{
 					num -= this.CreateBanner(current2, num);
 				}

@@ -59,7 +59,7 @@ public abstract class CharacterStatusGoodStatus : CharacterStatus
 			return;
 		}
 
-		if (Singleton<StageManager>.IsValid() && Singleton<StageManager>.I.StateContext.CurrentState.GetID() == (int)StageManager.StateID.Battle
+		if (Singleton<StageManager>.IsValid() && Singleton<StageManager>.I.StateContext.CurrentState.GetID() == (int)StageManager.StateID.Playing
 			&& 0 < hideRequests.Count)
 		{
 			foreach (var enable in hideRequests)

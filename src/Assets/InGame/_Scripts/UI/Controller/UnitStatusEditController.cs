@@ -720,7 +720,7 @@ public class UnitStatusEditController : MonoBehaviour
 						{
 							player.currentAnimationName = player.unit.GetIdleMotion(0, player.jobStyleScene);
                         }
-						player.animation.ResetAnimation(player.currentAnimationName);
+						Motion.ResetAnimation(player.animation, player.currentAnimationName);
 					}
 				}
 			}

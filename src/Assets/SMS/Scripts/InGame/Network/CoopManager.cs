@@ -714,7 +714,7 @@ public partial class CoopManager : Singleton<CoopManager>
 		ClientInfo info = GetClientInfo( editStatusModel.from_user_id );
 		if( null != info && info.editStatus != editStatusModel.Status )
 		{
-			info.editStatus = (CoopManager.EditStatus)editStatusModel.Status;
+			info.editStatus = editStatusModel.Status;
 
 			bool bPlayEmotion = !( IsLocalClient( info ) ); //! 自身の編成時にはエモーションを出さない
 			bPlayEmotion &= !( IsCoop2p ); //! 2人協力の時はエモーションを出さない

@@ -117,7 +117,7 @@ public partial class UI_Gacha : UIController
                 continue;
             }
 
-            if (gachaMaster.AdPlacementType != GachaMaster.AD_PLACEMENT_TYPE.AboveList) {
+            if (gachaMaster.AdPlacementType != GachaMaster.AD_PLACEMENT_TYPE.Top) {
                 continue;
             }
 

@@ -17,6 +17,8 @@ public partial class TownManager : Singleton<TownManager>
         InGalleryNextRoom,
         InGalleryPreRoom,
         JukeBoxOpen,
+        InGalleryExit,
+        InMarathonExit,
         Max
     }
 

@@ -6,7 +6,7 @@ using System.Collections.Generic;
 /// <summary>
 /// 超大型タイタン用処理
 /// </summary>
-public class Monster_2098 : BossMonster
+public partial class Monster_2098 : BossMonster
 {
 	/// <summary>
 	/// 速度上昇適応モーション名リスト

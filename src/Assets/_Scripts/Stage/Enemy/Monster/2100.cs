@@ -1,4 +1,4 @@
-public class Monster_2100 : Monster_2035
+public partial class Monster_2100 : Monster_2035
 {
 	/// <summary>
 	/// 速度上昇適応モーション取得処理

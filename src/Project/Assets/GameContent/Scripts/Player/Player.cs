@@ -771,7 +771,7 @@ public partial class Player : Character
 				valkyrieAttack = true;
 			}
 
-			if ( ac.GetEnemyAttackType() != Refer.EnemyAttackType.None || ac.IsIgnoreInvincibleActionGimmick() )
+			if ( ac.GetEnemyAttackType() != AttackCollision.EnemyAttackType.None || ac.IsIgnoreInvincibleActionGimmick() )
 			{
 				if (IsBlockDangerousAttack() == false)
 				{
@@ -924,7 +924,7 @@ public partial class Player : Character
 						{
 							// 近接武器　勝手な片思い発動のチェック.
 							PlayerStateAction action = StateContext.CurrentState as PlayerStateAction;
-							if (action != null && action.SkillType != Refer.SpecialActionType.NormalShot)
+							if (action != null && action.SkillType != CharacterStateAction.SKILL_TYPE.NONE)
 							{	// 通常攻撃以外.
 								continue;
 							}

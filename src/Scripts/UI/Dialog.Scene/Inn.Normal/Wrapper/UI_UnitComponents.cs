@@ -129,7 +129,7 @@ public class UI_UnitComponents : MonoBehaviour
         for (int i = 0, iend = m_deckItems.Size(); i < iend; ++i)
         {
             var deckListItem = m_deckItems[i];
-            var deckListItemInfo = new DeckListItemInfo(m_decks[i], null);
+            var deckListItemInfo = new DeckListItemInfo(m_decks[i], null, false, false, false, false);
             deckListItem.transform.localPosition = Vector3.right * m_deckItemWrapContent.itemSize * (i - m_workData.deckno);
             deckListItem.Open(deckListItemInfo);
         }

@@ -88,7 +88,7 @@ public partial class Player : Character
             if (passive.Category == 135
                 && passive.Nums.Count > 0 && passive.Nums[0] == 0)
             {
-                PassiveSkillHpCondition hpCondition = passive.HPConditionParamUp;
+                ParamUpStatusRateCondition hpCondition = passive.HPConditionParamUp;
                 if (hpCondition != null)
                 {
                     hpCondition.SetupAlwaysValidHpConditionSkill(this);
@@ -157,7 +157,7 @@ public partial class Player : Character
                 ReduceComboChargeNum += passive.reduceComboChargeNum;
             }
 
-            if (passive.ChargeUp != null && passive.ChargeUp.chargeMode != ChargeMode.NONE)
+            if (passive.ChargeUp != null && passive.ChargeUp.chargeMode != (int)Refer.ChargeMode.NONE)
             {
                 var info = new PassiveSkill.ChargeUpInfo();
                 info.Set(passive.ChargeUp);
@@ -169,7 +169,7 @@ public partial class Player : Character
                 m_chargeLevelDamageUpInfoList.Add(passive.chargeLevelDamageUp);
             }
 
-            if (passive.ChargeParamUp != null && passive.ChargeParamUp.chargeMode != ChargeMode.NONE)
+            if (passive.ChargeParamUp != null && passive.ChargeParamUp.chargeMode != (int)Refer.ChargeMode.NONE)
             {
                 var info = new PassiveSkill.ChargeParamUpInfo();
                 info.Set(passive.ChargeParamUp);

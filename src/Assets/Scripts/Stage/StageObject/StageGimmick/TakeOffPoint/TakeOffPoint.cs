@@ -144,7 +144,7 @@ public partial class TakeOffPoint : PlacementObject
         {
             return false;
         }
-        if (Singleton<StageManager>.I.StateContext.CurrentState.GetID() != (int)InGameManager.StateType.IN_GAME)
+        if (Singleton<StageManager>.I.StateContext.CurrentState.GetID() != (int)StageManager.StateID.Playing)
         {
             return false;
         }
@@ -159,7 +159,7 @@ public partial class TakeOffPoint : PlacementObject
             return false;
         }
 
-        if (player.StateContext.CurrentState.GetID() != (int)Player.StateType.NORMAL)
+        if (player.StateContext.CurrentState.GetID() != (int)Character.StateID.Move)
         {
             return false;
         }

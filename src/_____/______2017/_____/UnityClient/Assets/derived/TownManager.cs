@@ -289,7 +289,7 @@ public partial class TownManager : Singleton<TownManager>
         {
             return;
         }
-        if (JewelGeneratorParam.userStatus != (int)JewelGeneratorInfoModel.Param.Status.COMPLETE)
+        if (JewelGeneratorParam.userStatus != (int)JewelGenerator.UserStatus.Enable)
         {
             return;
         }
@@ -346,7 +346,7 @@ public partial class TownManager : Singleton<TownManager>
 
     bool CanOpenEachMyHomeMenuFromBalloonUI()
     {
-        if ( Singleton<TownManager>.I.NowPlayingMode != PlayingMode.NormalMode ||
+        if ( Singleton<TownManager>.I.NowPlayingMode != PlayingMode.MyHome ||
              Singleton<TownManager>.I.IsWalkingMode == true)
         {
             return false;
@@ -363,7 +363,7 @@ public partial class TownManager : Singleton<TownManager>
         Building currentBuilding = GetTargetBuilding();
         if (currentBuilding != null)
         {
-            if (currentBuilding.MoveStateMode != Building.StateMode.eIdle)
+            if (currentBuilding.MoveStateMode != Building.MoveMode.None)
             {
                 return false;
             }
@@ -547,7 +547,7 @@ public partial class TownManager : Singleton<TownManager>
                     // チュートリアルフラグを立てる
                     // 実はエリアイン時に必ず通る処理での取得なので
                     // 1度起動したら非常にきれいにフラグが立てられます
-                    if (ret.result.userStatus == (int)JewelGeneratorInfoModel.Param.Status.TUTORIAL)
+                    if (ret.result.userStatus == (int)JewelGenerator.UserStatus.Appear)
                     {
                         GlobalDataManager.Instance.m_CommonSaveData.isJewelGeneratorTutorial = true;
                     }

@@ -1621,7 +1621,7 @@ public class UI_InGame : UIController
 		// 移動中であれば何もしない
 		{
 			foreach( var eventLog in eventLogs ) { 
-				if( eventLog.state == UI_EventLog.State.MoveToY ||
+				if( eventLog.state == UI_EventLog.State.Move ||
 					eventLog.state == UI_EventLog.State.Appear ) 
 				{
 					return;

@@ -516,7 +516,7 @@ public partial class UI_Area : UIController
 				{
 					CreateFriendListItem(cnt, noBodyDiffNum, out friendListItem);
 
-					var type = Singleton<GlobalDataManager>.I.m_CurrentQuest.IsNothingPartner ? UI_FriendListItem.DispType.NOTHING_PARTNER : UI_FriendListItem.DispType.NO_PLAYABLE_PARTNER;
+					var type = Singleton<GlobalDataManager>.I.m_CurrentQuest.IsNothingPartner ? UI_FriendListItem.DispType.NOBODY_NOTHING : UI_FriendListItem.DispType.NOBODY;
 					setupData = new FriendListItemSetupInfo(null, type);
 					friendListItem.Setup(setupData);
 

@@ -199,15 +199,15 @@ public class AttackHitParam
 		}
 		if (num > 0)
 		{
-			targetChara.Heal(new HealData(num,true));
+			targetChara.Heal(new HealData(num, true, null, Refer.AttackTarget.Myself, false, false, true));
 		}
 		if (num2 > 0)
 		{
-			targetChara.SpHeal(new SpHealData(num2, true, target:(StageObject)targetChara), false);
+			targetChara.SpHeal(new SpHealData(num2, true), false);
 		}
 		if (num3 > 0)
 		{
-			targetChara.BurstGaugeHeal(new BurstGaugeHealData(num3, target: (StageObject)targetChara), false);
+			targetChara.BurstGaugeHeal(new BurstGaugeHealData(num3), false);
 		}
 	}
 
