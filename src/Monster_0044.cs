@@ -5,7 +5,7 @@ using System.Collections.Generic;
 /// <summary>
 /// 不良隊ゴーレム
 /// </summary>
-public class Monster_0044 : LowMonster
+public partial class Monster_0044 : LowMonster
 {
     AngleArea fireBreathArea = null;
 

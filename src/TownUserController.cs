@@ -83,7 +83,7 @@ public class TownUserController : UserControllerBase
 				}
 				// 博物館での建物表示切り替え時はターゲットに「！」は出さない
 				var state = Singleton<TownManager>.I.State.CurrentState;
-				if (state != null && state.GetID() != (int)TownManager.StateID.Playing)
+				if (state != null && state.GetID() != (int)TownManager.StateID.Walking)
 				{
 					return;
 				}

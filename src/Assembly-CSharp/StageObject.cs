@@ -801,7 +801,7 @@ public partial class StageObject : MonoBehaviour
 		return false;
 	}
 
-	protected virtual bool UpdateDie(DamageData damage)
+	protected virtual bool UpdateDie(DamageData damage = null)
 	{
 		if(!CurrentStateCanDie())
 		{

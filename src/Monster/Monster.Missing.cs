@@ -225,6 +225,25 @@ public partial class Monster : Character, ICatchable
 		sphere.center = center;
 	}
 
+	/// <summary> 補助当たり判定（カプセル）を追加 </summary>
+	public virtual void AddDamageCapsule(Transform damageTransform, float radius, Vector3 center, float height)
+	{
+		if (damageTransform == null)
+		{
+			return;
+		}
+		CapsuleCollider capsule = damageTransform.gameObject.AddComponent<CapsuleCollider>();
+		capsule.radius = radius;
+		capsule.center = center;
+		capsule.height = height;
+	}
+
+	/// <summary> 指定位置まで強制的に走って移動する </summary>
+	public void ForceMoveRun(Vector3 pos)
+	{
+		MovePos(pos, true, true);
+	}
+
 	/// <summary> 敵スキル1～12のうち、特殊アクション（サブタイプ）を持つものを登録 </summary>
 	public void SetupMonsterSpecialActinSkillIds()
 	{

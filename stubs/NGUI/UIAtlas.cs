@@ -17,7 +17,7 @@ public class UIAtlas : MonoBehaviour
 	[SerializeField] Material material;
 	[SerializeField] List<UISpriteData> mSprites = new List<UISpriteData>();
 
-	internal Material spriteMaterial { get { return material; } set { material = value; } }
+	public Material spriteMaterial { get { return material; } set { material = value; } }
 	internal List<UISpriteData> spriteList { get { return mSprites; } set { mSprites = value ?? new List<UISpriteData>(); } }
 	internal Texture texture { get { return material != null ? material.mainTexture : null; } }
 

@@ -67,6 +67,14 @@ public class UIButtonColor : MonoBehaviour
 		}
 	}
 
+	/// <summary>Shows the current state's colour again (e.g. after defaultColor changed); without force only when it differs from the shown one.</summary>
+	public void UpdateColor(bool instant, bool force)
+	{
+		if (!mInitDone) OnInit();
+		Color c = mState == State.Hover ? hover : mState == State.Pressed ? pressed : mState == State.Disabled ? disabledColor : mDefaultColor;
+		if (force || mWidget == null || mWidget.color != c) SetColor(c, instant);
+	}
+
 	protected virtual void OnHover(bool isOver)
 	{
 		if (isEnabled) SetState(isOver ? State.Hover : State.Normal, false);
@@ -107,7 +115,7 @@ public class UIButton : UIButtonColor
 	}
 
 	/// <summary>Shows the normal colour when enabled, the disabled one when not.</summary>
-	public void UpdateColor(bool shouldBeEnabled, bool immediate)
+	public new void UpdateColor(bool shouldBeEnabled, bool immediate)
 	{
 		SetState(shouldBeEnabled ? State.Normal : State.Disabled, immediate);
 	}

@@ -31,7 +31,7 @@ public partial class Character : StageObject
 			Singleton<InGameManager>.I.QuestTypeEventController.OnCharacterDamaged(this, damageData, damageValue + elementDamageValue);
 		}
 		AnyRollOverDamageProcess();
-		UpdateDie();
+		UpdateDie(damageData);
 	}
 
 	private void UpdateDamageStatistics(DamageData damage, int damageValue)
@@ -776,7 +776,7 @@ public partial class Character : StageObject
 			}
 			if (!ret)
 			{
-				var actionParry = player.GetSpecialAction<SpecialActionParry>(Character.ActionType.ActionParry);
+				var actionParry = player.GetSpecialAction<SpecialActionParry>((int)Refer.SpecialActionType.Parry);
 				if (actionParry != null)
 				{
 					ret = actionParry.IsJudging;

@@ -54,7 +54,7 @@ public class Monster_2063 : BossMonster
         }
 
         {
-            if (this.StateContext != null && this.StateContext.CurrentState != null && this.StateContext.CurrentState.GetID() == (int)EState.IDLE)
+            if (this.StateContext != null && this.StateContext.CurrentState != null && this.StateContext.CurrentState.GetID() == (int)Character.StateID.Idle)
             {
                 LookupTarget();
                 ClearHateMap();

@@ -603,7 +603,7 @@ public partial class Player : Character
         bool isMentalConcentrationLv2 = false;
         float mentalConcentrationAtkUp = 0f;
         CharacterStatusMentalConcentration mc = GetStatus(Refer.Status.MentalConcentration) as CharacterStatusMentalConcentration;
-        if (mc != null && mc.RealStatausId == Refer.StatusId.MentalConcentrationLv2)
+        if (mc != null && mc.RealStatausId == (int)Refer.Status.MentalConcentrationLv2)
         {
             mentalConcentrationAtkUp = mc.GetActionSkillUpRate();
             chargeMode = (int)Refer.ChargeMode.Charge0;

@@ -964,7 +964,7 @@ public partial class Monster : Character, ICatchable
 			return;
 		}
 		//ステージイン中でない場合
-		if (Singleton<StageManager>.I.StateContext.CurrentState.GetID() != StageManagerState.ID.STATE_STAGE_IN)
+		if (Singleton<StageManager>.I.StateContext.CurrentState.GetID() != (int)StageManager.StateID.StageIn)
 		{
 			return;
 		}

@@ -2561,7 +2561,7 @@ public class UserController : UserControllerBase
 					targetAngle = Mathf.LerpAngle(targetAngle, targetAngle - 90, 1.0f);
 				}
 			}
-			firldC.ForcedPolar(new Polar(3.0f, 70.0f, targetAngle), time_:EnableRollingTime);
+			firldC.ForcedPolar(new Polar(3.0f, 70.0f, targetAngle), EnableRollingTime);
 			firldC.lookMode = FieldCamera.LookMode.PolarCenter;
 			firldC.isIgnoreShake = true;
 			firldC.IsSlideValid = false;
@@ -2819,7 +2819,7 @@ public class UserController : UserControllerBase
 		currentEnableRollingTime += Singleton<TimeManager>.I.DeltaTime3D;
 
 		if( owner != null && owner.StateContext!=null && owner.StateContext.CurrentState!=null
-			&& owner.StateContext.CurrentState.GetID()==(int)Character.StateID.Stand)
+			&& owner.StateContext.CurrentState.GetID()==(int)Character.StateID.Idle)
 		{
 			drawingPuniconTimer += Singleton<TimeManager>.I.DeltaTime3D;
 		}

@@ -13,7 +13,7 @@ public class StageManagerStateStageFail : StageManagerStateBase
 
 	override public int GetID()
 	{
-		return (int)StageManager.State.STAGE_FAIL;
+		return (int)StageManager.StateID.Fail;
 	}
 
 	override public void OnEnter(IState prev)

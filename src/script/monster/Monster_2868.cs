@@ -4,7 +4,7 @@ using System.Collections.Generic;
 //=============================================================================
 //　エネミー定義（No.2868 / デルデイラオフセットコアLeft・Right）
 //=============================================================================
-public class Monster_2868 : BossMonster
+public partial class Monster_2868 : BossMonster
 {
 	#region Field declaration
 

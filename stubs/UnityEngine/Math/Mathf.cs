@@ -31,6 +31,13 @@ namespace UnityEngine
 		public static int Min(int a, int b) { return a < b ? a : b; }
 		public static float Max(float a, float b) { return a > b ? a : b; }
 		public static int Max(int a, int b) { return a > b ? a : b; }
+		public static int Min(params int[] values)
+		{
+			if (values.Length == 0) return 0;
+			int m = values[0];
+			foreach (int v in values) if (v < m) m = v;
+			return m;
+		}
 
 		public static float Sign(float f) { return f >= 0f ? 1f : -1f; }
 		public static float Floor(float f) { return (float)Math.Floor(f); }

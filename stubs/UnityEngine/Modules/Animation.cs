@@ -298,7 +298,8 @@ namespace UnityEngine
 		readonly Dictionary<int, float> m_Floats = new Dictionary<int, float>();
 		readonly Dictionary<int, int> m_Ints = new Dictionary<int, int>();
 		readonly Dictionary<int, bool> m_Bools = new Dictionary<int, bool>();
-		string m_State = "";
+		// 今の状態: 名前が分かるときは完全パスと短い名前のハッシュ、ハッシュで指定されたときは両方そのハッシュ
+		int m_FullHash = StringToHash("Base Layer."), m_ShortHash = StringToHash("");
 		float m_StateTime;
 		float m_LastTick = float.NaN;
 
@@ -356,10 +357,20 @@ namespace UnityEngine
 		public void Play(string stateName, int layer) { Play(stateName, layer, float.NegativeInfinity); }
 		public void Play(string stateName, int layer, float normalizedTime)
 		{
+			string name = stateName ?? "";
+			int dot = name.LastIndexOf('.');
+			PlayHash(StringToHash(dot >= 0 ? name : "Base Layer." + name), StringToHash(dot >= 0 ? name.Substring(dot + 1) : name), normalizedTime);
+		}
+		public void Play(int stateNameHash) { Play(stateNameHash, -1, float.NegativeInfinity); }
+		public void Play(int stateNameHash, int layer) { Play(stateNameHash, layer, float.NegativeInfinity); }
+		public void Play(int stateNameHash, int layer, float normalizedTime) { PlayHash(stateNameHash, stateNameHash, normalizedTime); }
+		void PlayHash(int full, int shortHash, float normalizedTime)
+		{
 			Tick();
-			if (m_State != stateName || !float.IsNegativeInfinity(normalizedTime))
+			if (m_FullHash != full || !float.IsNegativeInfinity(normalizedTime))
 				m_StateTime = float.IsNegativeInfinity(normalizedTime) ? 0f : normalizedTime;
-			m_State = stateName ?? "";
+			m_FullHash = full;
+			m_ShortHash = shortHash;
 		}
 		public void CrossFade(string stateName, float transitionDuration) { Play(stateName); }
 		public void CrossFade(string stateName, float transitionDuration, int layer) { Play(stateName, layer); }
@@ -372,12 +383,9 @@ namespace UnityEngine
 		public AnimatorStateInfo GetCurrentAnimatorStateInfo(int layerIndex)
 		{
 			Tick();
-			int dot = m_State.LastIndexOf('.');
-			string shortName = dot >= 0 ? m_State.Substring(dot + 1) : m_State;
-			string full = dot >= 0 ? m_State : "Base Layer." + m_State;
 			AnimatorStateInfo info = new AnimatorStateInfo();
-			info.m_FullPath = StringToHash(full);
-			info.m_Name = StringToHash(shortName);
+			info.m_FullPath = m_FullHash;
+			info.m_Name = m_ShortHash;
 			info.m_Length = 1f;
 			info.m_NormalizedTime = m_StateTime;
 			return info;

@@ -212,12 +212,16 @@ namespace UnityEngine
 			}
 		}
 
-		// 光線 (半径 radius の球で太らせる) と境界箱の交差
 		internal static bool HitBounds(Collider c, Ray ray, float maxDistance, float radius, out RaycastHit hit)
+		{ return HitBounds(c, ray, maxDistance, radius, Vector3.zero, out hit); }
+
+		// 光線 (半径 radius の球、またはその球を線分 span に沿って伸ばしたカプセルで太らせる) と境界箱の交差
+		internal static bool HitBounds(Collider c, Ray ray, float maxDistance, float radius, Vector3 span, out RaycastHit hit)
 		{
 			hit = new RaycastHit();
 			Bounds b = c.bounds;
 			if (radius > 0f) b.Expand(radius * 2f);
+			b.extents += new Vector3(Math.Abs(span.x), Math.Abs(span.y), Math.Abs(span.z)) * 0.5f;
 			float d;
 			if (!b.IntersectRay(ray, out d) || d > maxDistance) return false;
 			Vector3 p = ray.GetPoint(d);
@@ -230,20 +234,21 @@ namespace UnityEngine
 				if (r > best) { best = r; n = Vector3.zero; n[i] = rel[i] >= 0f ? 1f : -1f; }
 			}
 			if (d == 0f) n = -ray.direction;
-			hit.point = radius > 0f ? p - n * radius : p;
+			hit.point = p - n * (radius + Math.Abs(Vector3.Dot(span, n)) * 0.5f);
 			hit.normal = n;
 			hit.distance = d;
 			hit.collider = c;
 			return true;
 		}
 
-		static RaycastHit[] CastAll(Ray ray, float radius, float maxDistance, int layerMask)
+		static RaycastHit[] CastAll(Ray ray, float radius, float maxDistance, int layerMask) { return CastAll(ray, radius, Vector3.zero, maxDistance, layerMask); }
+		static RaycastHit[] CastAll(Ray ray, float radius, Vector3 span, float maxDistance, int layerMask)
 		{
 			List<RaycastHit> hits = new List<RaycastHit>();
 			foreach (Collider c in Colliders(layerMask))
 			{
 				RaycastHit h;
-				if (HitBounds(c, ray, maxDistance, radius, out h)) hits.Add(h);
+				if (HitBounds(c, ray, maxDistance, radius, span, out h)) hits.Add(h);
 			}
 			hits.Sort((a, b) => a.distance.CompareTo(b.distance));
 			return hits.ToArray();
@@ -302,6 +307,14 @@ namespace UnityEngine
 		{ return CastAll(new Ray(origin, direction), radius, maxDistance, layerMask); }
 		public static RaycastHit[] SphereCastAll(Ray ray, float radius, float maxDistance, int layerMask)
 		{ return CastAll(ray, radius, maxDistance, layerMask); }
+
+		// カプセル (point1-point2 の線分を radius で太らせたもの) を direction へ動かして最初に当たるもの
+		public static bool CapsuleCast(Vector3 point1, Vector3 point2, float radius, Vector3 direction, out RaycastHit hitInfo, float maxDistance, int layerMask)
+		{
+			RaycastHit[] hits = CastAll(new Ray((point1 + point2) * 0.5f, direction), radius, point2 - point1, maxDistance, layerMask);
+			hitInfo = hits.Length > 0 ? hits[0] : new RaycastHit();
+			return hits.Length > 0;
+		}
 
 		public static Collider[] OverlapSphere(Vector3 position, float radius) { return OverlapSphere(position, radius, AllLayers); }
 		public static Collider[] OverlapSphere(Vector3 position, float radius, int layerMask)

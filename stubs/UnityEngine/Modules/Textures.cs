@@ -77,6 +77,26 @@ namespace UnityEngine
 			Array.Copy(colors, Pixels, colors.Length);
 		}
 
+		// 矩形の範囲 (左下から行ごと)
+		public Color[] GetPixels(int x, int y, int blockWidth, int blockHeight)
+		{
+			CheckBlock(x, y, blockWidth, blockHeight);
+			Color[] px = Pixels, result = new Color[blockWidth * blockHeight];
+			for (int j = 0; j < blockHeight; j++) Array.Copy(px, (y + j) * m_Width + x, result, j * blockWidth, blockWidth);
+			return result;
+		}
+		public void SetPixels(int x, int y, int blockWidth, int blockHeight, Color[] colors)
+		{
+			CheckBlock(x, y, blockWidth, blockHeight);
+			if (colors == null || colors.Length < blockWidth * blockHeight) throw new ArgumentException("Array size must be at least blockWidth*blockHeight");
+			Color[] px = Pixels;
+			for (int j = 0; j < blockHeight; j++) Array.Copy(colors, j * blockWidth, px, (y + j) * m_Width + x, blockWidth);
+		}
+		void CheckBlock(int x, int y, int w, int h)
+		{
+			if (x < 0 || y < 0 || w < 0 || h < 0 || x + w > m_Width || y + h > m_Height) throw new ArgumentException("Texture rectangle is out of bounds");
+		}
+
 		public bool Resize(int width, int height)
 		{
 			m_Width = Math.Max(0, width);

@@ -461,7 +461,7 @@ public class UI_AreaCamera : MonoBehaviour
             return false;
         }
 
-        if (Area.CurrentPlace != UI_Area.Place.Parent)
+        if (Area.CurrentPlace != UI_Area.Place.Map)
         {
             return false;
         }

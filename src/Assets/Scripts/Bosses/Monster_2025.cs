@@ -209,8 +209,8 @@ public class Monster_2025 : BossMonster
 		}
 		int targetId = ids[Random.Range(0, ids.Count)];
 		List<PlacementObject> source = moveTargetObjects.FindAll((PlacementObject po) => po.objectId == targetId);
-		PlacementObject choiceTargetObject = source[Random.Range(0, source.Count)];
-		this.choiceTargetObject = choiceTargetObject;
+		PlacementObject choice = source[Random.Range(0, source.Count)];
+		this.choiceTargetObject = choice;
 	}
 
 	private void StartForceMove()

@@ -21,7 +21,7 @@ public partial class Character : StageObject
 		// このキャラが無敵動作中（移動完了まで攻撃を受けつけない状態）で、
 		// かつ 攻撃が無敵動作中攻撃無視で無い場合
 		if (IsDuringInvincibleAction() &&
-			ac.GetEnemyAttackType() == AttackCollision.EnemyAttackType.Normal &&
+			ac.GetEnemyAttackType() == AttackCollision.EnemyAttackType.None &&
 			!ac.IsIgnoreInvincibleActionGimmick()
 			)
 		{
@@ -690,7 +690,7 @@ public partial class Character : StageObject
 				instance.attack.ActionUpRateToTheEnd	= actionUpRateToTheEnd;
 				instance.transform.localScale			= UnityEngine.Vector3.one * radius * 2;
 				instance.transform.position				= tmpPosition;
-				instance.transform.parent				= CreateExternalTransform();
+				instance.transform.parent				= CreateExternalTransform("AreaAttack");
 				instance.collider.enabled				= false;
 
 				List<Character> characters =  Singleton<CharacterManager>.I.GetValidCharas();

@@ -335,6 +335,30 @@ public partial class Player : Character
 		return addAttack + reserver.GetElementAttack(new AttackTable.HitData(), false);
 	}
 
+	/// <summary> SPの条件判定（valueType: 値 or 割合(%)） </summary>
+	public bool CheckSpCondition(float spValue, AISystem.ValueType valueType, AISystem.FloatComparer comparer)
+	{
+		float sp = (valueType == AISystem.ValueType.Value) ? (float)(int)Sp : SpRate * 100.0f;
+		switch (comparer)
+		{
+			case AISystem.FloatComparer.Greater:		return sp > spValue;
+			case AISystem.FloatComparer.Less:			return sp < spValue;
+			case AISystem.FloatComparer.GreaterEqual:	return sp >= spValue;
+			case AISystem.FloatComparer.LessEqual:		return sp <= spValue;
+		}
+		return false;
+	}
+
+	/// <summary> スキルのエフェクトを自分から見た位置（offset）に自分の向きで出す </summary>
+	protected void PlaySkillVFX(int effectId, Vector3 offset)
+	{
+		if (effectId <= 0 || !Singleton<EffectManager>.IsValid())
+		{
+			return;
+		}
+		Singleton<EffectManager>.I.Create(effectId, myTransform.TransformPoint(offset), myTransform.rotation);
+	}
+
 	// ---------------------------------------------
 	// 引っ張り攻撃（タップ範囲攻撃）
 	// ---------------------------------------------

@@ -10,6 +10,7 @@ public partial class StageManager : Singleton<StageManager>
 {
     public enum StateID
     {
+        None = -1,//ステートなし
         FirstSetting = 0,
         Setting,
         StageIn,
@@ -22,6 +23,8 @@ public partial class StageManager : Singleton<StageManager>
         Result,//リザルト
         TalkWaiting,//会話確認
         PreResult,//リザルト遷移前演出
+        BeforeStageClear,//ステージクリア前
+        MissionComplete,//ミッション達成
         Max
     }
     public enum ReviveType

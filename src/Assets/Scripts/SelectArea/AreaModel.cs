@@ -36,6 +36,7 @@ public class AreaModel : BaseModel
 			// システムエリアステータス
 			Closed = 10,	// 未実装
 			UpdateRequired,	// 新しいバージョンへのアップデートが必要です
+			Reserved,		// 予約中
 		}
 
 		public enum Difficulty

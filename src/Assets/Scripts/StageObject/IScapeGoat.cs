@@ -3,4 +3,6 @@
 /// </summary>
 public interface IScapeGoat
 {
+	/// <summary> 本人へのダメージを受けた時（肩代わり分を受ける） </summary>
+	void OnDamage(DamageData damage);
 }

@@ -105,6 +105,19 @@ public static partial class Util
 	}
 
 	/// <summary>
+	/// キャラクターの当たり(CharacterController)のカプセルを direction へ distance 動かしたときに当たるものを調べる
+	/// </summary>
+	public static bool CapsuleCastForCharacter(Character chara, Vector3 direction, float distance, int layerMask, out RaycastHit hit)
+	{
+		CharacterController cc = chara.characterController;
+		float radius = chara.GetRadius();
+		float halfHeight = (cc != null) ? Mathf.Max(cc.height * chara.baseScale * 0.5f - radius, 0.0f) : 0.0f;
+		Vector3 center = (cc != null) ? chara.transform.TransformPoint(cc.center) : chara.GetCenterPosition();
+		Vector3 up = chara.transform.up * halfHeight;
+		return Physics.CapsuleCast(center - up, center + up, radius, direction, out hit, distance, layerMask);
+	}
+
+	/// <summary>
 	/// 対象以下のアニメーションを、それぞれ index 番目のクリップで再生する（顔Optionの目パチ等）
 	/// </summary>
 	public static void PlayTargetObjectAnimation(this Transform target, int index)

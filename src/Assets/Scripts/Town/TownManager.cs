@@ -445,7 +445,7 @@ public partial class TownManager: Singleton<TownManager>
 
 		StateID stateID = (StateID)currentState.GetID();
 		switch( stateID ) {
-		case StateID.JewelGeneratorAppear:
+		case StateID.AppearEvent:
 			return true;
 		}
 		return false;

@@ -298,8 +298,7 @@ public class AlbumList : MonoBehaviour
 			for( int i = 0; i < musicParam.musicList.Count; ++i)
 			{
 				JukeBoxMusicListModel.Music musicInfo = musicParam.musicList[i];
-				if( musicInfo.Status == JukeBoxMusicListModel.eStatus.Lock
-					 || musicInfo.Status == JukeBoxMusicListModel.eStatus.None)
+				if( musicInfo.Status == JukeBoxMusicListModel.eStatus.Lock)
 				{
 					status = JukeBoxAlbumListModel.eStatus.NotComplete;
 					break;

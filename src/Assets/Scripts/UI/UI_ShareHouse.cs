@@ -77,7 +77,7 @@ public class UI_ShareHouse : MonoBehaviour
 
 	protected void Update()
 	{
-		bool isOpen = ( m_status != null ) && m_area && (int)m_area.CurrentPlace == (int)UI_Area.Place.ShareHouse
+		bool isOpen = ( m_status != null ) && m_area && m_area.CurrentPlace == UI_Area.Place.Map
 		           && !( Singleton<OutGameManager>.IsValid() && Singleton<OutGameManager>.I.IsPlayingRoulette() );
 		if ( isOpen != m_uiOpened ) {
 			foreach ( var el in m_openTween ) {

@@ -4,7 +4,7 @@ using Enemy = InGameManager.Enemy;
 //==================================================
 // 四属性スライムC（やわらか)
 //==================================================
-public class Monster_1023 : MiddleMonster
+public partial class Monster_1023 : MiddleMonster
 {
 	//--------------------------------------------------
 	// メンバ変数

@@ -92,7 +92,7 @@ public class UI_JukeBox : MonoBehaviour {
 		,	( ret ) => {
 				if( ret == Dialog.Result.Yes ) {
 					m_MusicList.MusicSelectButtonSetActive( false );
-					m_AlbumList.SetPlayingBGM( -1 );
+					m_AlbumList.SetPlayingBGM( -1, 0, string.Empty );
 
 					// ダイアログ
 					// 初期化を完了しました。

@@ -423,7 +423,7 @@ public class ShopTownBuildingList : MonoBehaviour
 					isTargetBuilding &= !BuiltBuildingModel.IsConstruct((BuiltBuildingModel.Status)info.status, Singleton<TownManager>.I.Data.roomMaxNo);
 
 					//レベルアップタスクが可能か
-					isTargetBuilding &= param.levelup == (int)LevelupManager.LevelUpType.LEVELUP;
+					isTargetBuilding &= param.levelup == 1;
 
 					//資源が不足している場合は非表示
 					if (Singleton<GlobalDataManager>.I.m_Config.showEnableLevelUpBuildingOnly)

@@ -174,8 +174,8 @@ public class TownMissionBalloon : TownBalloonBase
 
         // 町ステート以外では無効.
         TownManager townManager = Singleton<TownManager>.I;
-        if ( townManager.State.CurrentState.GetID() != (int)TownManager.PHASE.TOWN &&
-             townManager.State.CurrentState.GetID() != (int)TownManager.PHASE.TOWN_MOVING )
+        if ( townManager.State.CurrentState.GetID() != (int)TownManager.StateID.Idle &&
+             townManager.State.CurrentState.GetID() != (int)TownManager.StateID.Walking )
         {
             return;
         }

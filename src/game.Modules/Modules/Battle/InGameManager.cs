@@ -502,7 +502,7 @@ public partial class InGameManager : Singleton<InGameManager>
     {
         if (Singleton<CoopManager>.I.IsCoop2p)
         {
-            for (int i = 0; i < (int)Library_SerializeData.User.Deck.NUM.MEMBER; ++i)
+            for (int i = 0; i < InGameUI.playerInfos.Length; ++i)
             {
                 if (partyMembers.Count > i)
                 {
@@ -521,7 +521,7 @@ public partial class InGameManager : Singleton<InGameManager>
         }
         else
         {
-            for (int i = 0; i < (int)Library_SerializeData.User.Deck.NUM.MEMBER; ++i)
+            for (int i = 0; i < InGameUI.playerInfos.Length; ++i)
             {
                 InGameUI.playerInfos[i].AttachPlayer(players[i]);
             }

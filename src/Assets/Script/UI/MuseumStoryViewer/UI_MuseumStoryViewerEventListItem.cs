@@ -49,19 +49,19 @@ public class UI_MuseumStoryViewerEventListItem : MonoBehaviour
 
 	public virtual void setQuestStatus( int status ){
 		switch( status ){
-			case (int)QuestProgressState.NOT_STARTED:		//未開始
+			case (int)MuseumStoryViewerEventListModel.StatusType.New:		//未開始
 				this.m_SpriteNewBG.gameObject.SetActive( true );
 				this.m_SpriteNewShine.gameObject.SetActive( true );
 				this.m_SpriteComplete.gameObject.SetActive( false );
 
 				playNewAnimation( m_SpriteNewBG.gameObject, m_SpriteNewShine );
 				break;
-			case (int)QuestProgressState.END:				//終了
+			case (int)MuseumStoryViewerEventListModel.StatusType.Completed:				//終了
 				this.m_SpriteNewBG.gameObject.SetActive( false );
 				this.m_SpriteNewShine.gameObject.SetActive( false );
 				this.m_SpriteComplete.gameObject.SetActive( true );
 				break;
-			case (int)QuestProgressState.PROGRESS:	//途中
+			case (int)MuseumStoryViewerEventListModel.StatusType.NotComplete:	//途中
 			default:	
 				this.m_SpriteNewBG.gameObject.SetActive( false );
 				this.m_SpriteNewShine.gameObject.SetActive( false );

@@ -9,6 +9,12 @@ public partial class CharacterStatusSpeedDown
 		downRate = 0f;
 	}
 
+	/// <summary>思考の遅れ（秒）. 弱体化デバフと同じく hit.statVal2 / 100</summary>
+	public float ThinkDelayTime
+	{
+		get { return (hit != null) ? hit.statVal2 / 100f : 0f; }
+	}
+
 	/// <summary>速度ダウンを無効にする（効果時間は残る）</summary>
 	public void DisableSpeedDown()
 	{

@@ -4,7 +4,7 @@ using System.Collections.Generic;
 using System.Linq;
 using UnityEngine;
 
-public class Monster_2008 : BossMonster
+public partial class Monster_2008 : BossMonster
 {
 	private IntParameter attackModeParameter;
 	
@@ -261,19 +261,19 @@ public class Monster_2008 : BossMonster
 	{
 		base.PlayMotionIdle();
 
-		currentAnimationName = GetMotionName((attackMode != 0)?Monster.Motion.Act4Idle:Monster.Motion.Idle);
-		this.Motion.CrossFade(animation, currentAnimationName);
+		currentAnimationName = GetMotionName((attackMode != 0)?MotionNo.Act4Idle:MotionNo.Idle);
+		Motion.CrossFade(animation, currentAnimationName);
 	}
 
 	public override void PlayMotionWalk()
 	{
 		base.PlayMotionWalk();
 
-		string destName = GetMotionName((attackMode != 0) ? Monster.Motion.Act4Walk : Monster.Motion.Walk);
+		string destName = GetMotionName((attackMode != 0) ? MotionNo.Act4Walk : MotionNo.Walk);
 		if (animation.GetClip(destName) != null)
 		{
 			currentAnimationName = destName;
-			this.Motion.CrossFade(animation, currentAnimationName);
+			Motion.CrossFade(animation, currentAnimationName);
 		}
 	}
 
@@ -281,7 +281,7 @@ public class Monster_2008 : BossMonster
 	{
 		base.PlayMotionDamage();
 
-		currentAnimationName = GetMotionName((attackMode != 0) ? Monster.Motion.Act4Damage : Monster.Motion.Damage);
+		currentAnimationName = GetMotionName((attackMode != 0) ? MotionNo.Act4Damage : MotionNo.Damage);
 		animation.CrossFade(currentAnimationName);
 	}
 
@@ -289,13 +289,13 @@ public class Monster_2008 : BossMonster
 	{
 		base.PlayMotionIdleStun();
 
-		currentAnimationName = GetMotionName((attackMode != 0) ? Monster.Motion.Act4IdleStun : Monster.Motion.IdleStun);
-		this.Motion.CrossFade(animation, currentAnimationName);
+		currentAnimationName = GetMotionName((attackMode != 0) ? MotionNo.Act4IdleStun : MotionNo.IdleStun);
+		Motion.CrossFade(animation, currentAnimationName);
 	}
 
 	public override void PlayMotionDie()
 	{
-		currentAnimationName = GetMotionName((attackMode != 0) ? Monster.Motion.Act4Die : Monster.Motion.Die);
-		this.Motion.CrossFade(animation, currentAnimationName);
+		currentAnimationName = GetMotionName((attackMode != 0) ? MotionNo.Act4Die : MotionNo.Die);
+		Motion.CrossFade(animation, currentAnimationName);
 	}
 }

@@ -15,9 +15,9 @@ public class SwitchStateContext : StateContext<SwitchBase>
 	{
 		switch(state.GetID())
 		{
-            case (int)Switch.StateID.WaitFirst:
-            case (int)Switch.StateID.Wait:
-            case (int)Switch.StateID.End:
+            case (int)SwitchBase.StateID.VALIDATE:
+            case (int)SwitchBase.StateID.INVALIDATE:
+            case (int)SwitchBase.StateID.PRESSING:
              return true;
 		}
 

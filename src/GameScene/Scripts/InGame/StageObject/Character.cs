@@ -525,6 +525,7 @@ public partial class Character : StageObject {
 	/// </summary>
 	public enum StateID
 	{
+		None = -1,       // なし
 		Idle,            // 立ち
 		Action,          // アクション
 		Move,            // 地上移動
@@ -573,6 +574,7 @@ public partial class Character : StageObject {
 		KnockBack, // ノックバック
 		PsychokinesisKnockBack, // 念動力によるノックバック
 		Valkyrie, // ヴァルキリー
+		PlayingSkillNormalMove, // スキル中の通常移動（チャージ攻撃など）
 		Max,
 	}
 }

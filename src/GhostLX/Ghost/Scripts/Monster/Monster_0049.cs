@@ -1,7 +1,7 @@
 using System;
 using UnityEngine;
 
-public class Monster_0049 : LowMonster
+public partial class Monster_0049 : LowMonster
 {
 	private const int MotionIndex_Entry = 7;
 	private const int MotionIndex_EscapeAfter = 13;

@@ -1070,6 +1070,11 @@ public partial class PassiveSkill
 			}
 			return 0.0f;
 		}
+		//溜め段階レート取得(属性を問わない)
+		public float	GetChargeLevelRate( int _chargeMode )
+		{
+			return ( 0 <= _chargeMode && m_rate.Count > _chargeMode ) ? m_rate[_chargeMode] * 0.01f : 0.0f;
+		}
 	}
 
 	/// <summary>

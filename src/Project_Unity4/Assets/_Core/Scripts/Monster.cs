@@ -947,7 +947,7 @@ public partial class Monster : Character, ICatchable
             // パリィ検査：パリィ実行かどうかを判定
             else
             {
-                SpecialActionParry parry = player.GetSpecialAction<SpecialActionParry>((int)SpecialActionIndex.PARRY);
+                SpecialActionParry parry = player.GetSpecialAction<SpecialActionParry>((int)Refer.SpecialActionType.Parry);
                 if (parry != null && parry.IsJudging)
                 {
                     isGuard = true;

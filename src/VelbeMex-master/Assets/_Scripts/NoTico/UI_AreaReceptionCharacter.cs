@@ -265,7 +265,7 @@ public class UI_AreaReceptionCharacter : UI_AreaReceptionActor {
 		}
 		isFirstEnter = false;
 		// エリアのみ
-		if (place != UI_Area.Place.World || !HasVoice(VoiceType.Enter)) {
+		if (place != UI_Area.Place.Map || !HasVoice(VoiceType.Enter)) {
 			return;
 		}
 		StartCoroutine(StartTapAnim(VoiceType.Enter));

@@ -87,7 +87,7 @@ public class UI_ShareHouse3 : MonoBehaviour
 
 	protected void Update()
 	{
-		bool flag = this.m_status != null && this.m_area && this.m_area.CurrentPlace == UI_Area.PlaceType.Outstairs && !(Singleton<OutGameManager>.IsValid() && Singleton<OutGameManager>.I.IsPlayingRoulette());
+		bool flag = this.m_status != null && this.m_area && this.m_area.CurrentPlace == UI_Area.Place.Map && !(Singleton<OutGameManager>.IsValid() && Singleton<OutGameManager>.I.IsPlayingRoulette());
 		if (flag != this.m_uiOpened)
 		{
 			foreach (UITweener current in this.m_openTween)

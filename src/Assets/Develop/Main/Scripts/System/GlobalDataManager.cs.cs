@@ -1664,7 +1664,7 @@ public class GlobalDataManager : Singleton<GlobalDataManager>
 		}
 	}
 
-	public void SetTownConstructLocalNotification(DateTime time)
+	public void SetTownConstructLocalNotification(DateTime time = default(DateTime))
 	{
 		localNotificationTownConstructTime = time;
 	}
@@ -2643,7 +2643,7 @@ public class GlobalDataManager : Singleton<GlobalDataManager>
 			true, isPreload, true, false));
 	}
 
-	public IEnumerator LoadMonsterMotions(List<int> monsterIds, System.Action onComplete, bool isPreload = false)
+	public IEnumerator LoadMonsterMotions(List<int> monsterIds, System.Action onComplete = null, bool isPreload = false)
 	{
 		return LoadMonsterMotions(this.monsterMotions, monsterIds, onComplete, isPreload);
 	}

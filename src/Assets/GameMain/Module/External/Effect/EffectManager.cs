@@ -790,6 +790,11 @@ public class EffectManager : Singleton<EffectManager>
 		return Create( (int)effect, pos, rot );
 	}
 
+	public EffectController Create( EffectManager.Effect effect, Vector3 pos )
+	{
+		return Create( (int)effect, pos, Quaternion.identity );
+	}
+
 	private UnityEngine.Object LoadEffect( int id )
 	{
 		UnityEngine.Object ret = null;

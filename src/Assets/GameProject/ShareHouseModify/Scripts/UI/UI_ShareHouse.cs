@@ -67,7 +67,7 @@ public class UI_ShareHouse2 : MonoBehaviour
   {
     bool opened = m_status != null
                && m_area
-               && m_area.CurrentPlace == UI_Area.Place.Area
+               && m_area.CurrentPlace == UI_Area.Place.Map
                && !(Singleton<OutGameManager>.IsValid()
                && Singleton<OutGameManager>.I.IsPlayingRoulette() == true);
 

@@ -35,7 +35,7 @@ public class BuildingStateConstructionComplete : BuildingStateBase
 
 	public override int GetID()
 	{
-		return (int)BuildingState.State.ConstructionComplete;
+		return (int)Building.State.ConstructionComplete;
 	}
 
 	/// <summary>
@@ -46,7 +46,7 @@ public class BuildingStateConstructionComplete : BuildingStateBase
 		Singleton<TownManager>.I.RefreshTownInfo();
 		string modelName = string.Empty;
 
-		if( owner.Info.status != (int)eBuildState.BUILD )
+		if( owner.Info.status != (int)BuiltBuildingModel.Status.Destroy )
 		{
 			if( owner.GridX <= 1 && owner.GridZ <= 1 )
 			{
@@ -163,7 +163,7 @@ public class BuildingStateConstructionComplete : BuildingStateBase
 		Singleton<TownManager>.I.CancelSelectBuilding( owner, true );
 
 		//資材.
-		if( owner.Info.status == (int)eBuildState.BUILD )
+		if( owner.Info.status == (int)BuiltBuildingModel.Status.Destroy )
 		{
 			Singleton<TownManager>.I.DestroyObstructBuilding( owner );
 			if( !isBundle )

@@ -12,7 +12,7 @@ public class BuildingStateIdle : BuildingStateBase
 	{
 	}
 
-	public override int GetID(){ return (int)BuildingState.State.Idle; }
+	public override int GetID(){ return (int)Building.State.Idle; }
 	
 	/// <summary>
 	/// Start this instance.

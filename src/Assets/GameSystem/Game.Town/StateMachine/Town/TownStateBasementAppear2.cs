@@ -34,7 +34,7 @@ public class TownStateBasementAppear2 : StateBase<TownManager>
 	public static bool IsCanOpen()
 	{
 		// 最初の会話を言ってなければ出さないように
-		if( Singleton<GlobalDataManager>.I.m_Player.town.basement == (int)TownModel.BasementStatus.Introduced
+		if( Singleton<GlobalDataManager>.I.m_Player.town.basement == (int)TownModel.BasementType.Basement
 		   && Singleton<GlobalDataManager>.I.m_CommonSaveData.read.IsTutorial(TownStateBasementAppear.TALK_NAME)
 		   && !Singleton<GlobalDataManager>.I.m_CommonSaveData.read.IsTutorial(TALK_NAME)
 		   )

@@ -23,7 +23,7 @@ public class TownStateExploreAppear : StateBase<TownManager>
 		// 研究所を探す.
 		Building targetBuilding = owner.Buildings.Find( (Building v)=>{
 			
-			return (v.Data.bId == (int)Building.Type.LaboratoryLevel01);
+			return v.IsExploreEntrance();
 		});
 		// なかった.
 		if( targetBuilding == null ){

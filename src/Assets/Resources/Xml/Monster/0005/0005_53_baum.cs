@@ -117,7 +117,7 @@ public class Monster_0005 : LowMonster
 	private void UpdateRolling()
 	{
 		//頭をさげているモーションのキャンセル
-		if (null != this.StateContext && null != this.StateContext.CurrentState && this.StateContext.CurrentState.GetID() != (int)MonsterBase.StateID.Idle) {
+		if (null != this.StateContext && null != this.StateContext.CurrentState && this.StateContext.CurrentState.GetID() != (int)Character.StateID.Idle) {
 			if ( null != isRollingTackledParameter && isRollingTackledParameter.Value ) {
 				isRollingTackledParameter.Value = false;
 			}

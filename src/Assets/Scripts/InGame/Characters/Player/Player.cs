@@ -495,7 +495,7 @@ public partial class Player : Character
 	/// </summary>
 	public ActionSkillTable.Data GetNormalActionSkill(int slotNo)
 	{
-		return actionSkillDatas[slotNo, (int)Player.ActionSkillStatus.BASE];
+		return actionSkillDatas[slotNo, (int)Player.ActionSkillStatus.Normal];
 	}
 
 	/// <summary>
@@ -1074,7 +1074,7 @@ public partial class Player : Character
 
 		Util.SetLayerInChildren(this.transform, "Monster");
 
-		if (CoopMode == CoopModeType.STANDALONE || CoopMode == CoopModeType.LEADER)
+		if (CoopMode == CoopModeType.STANDALONE || CoopMode == CoopModeType.ORIGINAL)
 		{
 			prevPlayerController = controller;
 			prevPlayerController.enabled = false;

@@ -126,10 +126,10 @@ public class TownEvolMenu : MonoBehaviour
 
     private bool FilterCard(CardModel.Param param)
     {
-        bool filter = FilterTypes.Contains((ConfigModel.Param.FilterTypeCharacter) param.WeaponType) && param.WeaponType < (CardModel.Weapon) 11 ||
-            FilterTypes.Contains((ConfigModel.Param.FilterTypeCharacter) (param.WeaponType - 11 + 1001)) && param.WeaponType >= (CardModel.Weapon) 11 ||
+        bool filter = FilterTypes.Contains((ConfigModel.Param.FilterTypeCharacter) param.WeaponType) && param.WeaponType < (Refer.WeaponType) 11 ||
+            FilterTypes.Contains((ConfigModel.Param.FilterTypeCharacter) (param.WeaponType - 11 + 1001)) && param.WeaponType >= (Refer.WeaponType) 11 ||
             FilterTypes.Contains((ConfigModel.Param.FilterTypeCharacter) (param.tribeType1 + 21 - 1)) ||
-            FilterTypes.Contains((ConfigModel.Param.FilterTypeCharacter) (param.rarity + 11 - 1 + (param.evolveStep >= CardModel.EvolveStep.First ? 5 : 0))) ||
+            FilterTypes.Contains((ConfigModel.Param.FilterTypeCharacter) (param.rarity + 11 - 1 + (param.evolveStep >= (int)CardModel.EvolveStep.FriendEvol ? 5 : 0))) ||
             FilterTypes.Contains((ConfigModel.Param.FilterTypeCharacter) (param.eventType + 28 - 1)) ||
             FilterTypes.Contains((ConfigModel.Param.FilterTypeCharacter) (param.elementType + 40));
 

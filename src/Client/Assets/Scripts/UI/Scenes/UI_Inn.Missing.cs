@@ -310,6 +310,235 @@ public partial class UI_Inn : UIController
 		});
 	}
 
+	/// <summary> 装備編集でのキャラクターモデルの位置 </summary>
+	private static readonly Vector3 EquipmentEditModelPosition = new Vector3(-0.1f, 0.0f, 9.0f);
+
+	/// <summary>
+	/// 装備編集（武器／アクセサリー）を開く。武器とアクセサリーの画面は行き来でき、閉じたら onClose
+	/// （リストの片付けは呼び出し側のステートが行う）
+	/// </summary>
+	public void ShowEquipmentEdit(UnitModel.Param unit, ShowEquipmentEditConfig config, System.Action onClose = null)
+	{
+		UI_WeaponEditList weaponEditList = m_InnWeaponEditList;
+		UI_AccessoryEquipList accessoryEditList = m_AccessoryEquipList;
+
+		System.Action switchToWeapon = () =>
+		{
+			weaponEditList.gameObject.SetActive(true);
+			weaponEditList.SetModelParent(accessoryEditList.Player, EquipmentEditModelPosition);
+			weaponEditList.Resume();
+			accessoryEditList.gameObject.SetActive(false);
+		};
+
+		// アクセサリー
+		accessoryEditList.m_OnSwitchWeapon = () => switchToWeapon();
+		accessoryEditList.Setup(unit, config.accessoryIndex);
+		accessoryEditList.gameObject.SetActive(false);
+
+		AccessoryEditHelper.Argument closeArgument = new AccessoryEditHelper.Argument();
+		closeArgument.ui = accessoryEditList;
+		closeArgument.editUnit = unit;
+		closeArgument.onKeep = onClose;
+		closeArgument.onComplete = onClose;
+		AccessoryEditHelper.SetOnClose(closeArgument);
+
+		AccessoryEditHelper.Argument updateArgument = new AccessoryEditHelper.Argument();
+		updateArgument.ui = accessoryEditList;
+		updateArgument.editUnit = unit;
+		updateArgument.onComplete = () =>
+		{
+			// 更新されたデッキからアクセサリー情報を反映
+			UnitModel.Param updated = Singleton<GlobalDataManager>.I.m_Player.CurrentDeck.units.Find(u => u.ucId == unit.ucId);
+			if (updated != null)
+			{
+				unit.SetUaIds(updated.CreateUaidArray());
+				unit.RefreshAccessoriesCache(Singleton<GlobalDataManager>.I.m_Player.stockAccessories);
+			}
+			switchToWeapon();
+		};
+		updateArgument.onFailed = () => switchToWeapon();
+		updateArgument.onKeep = () => switchToWeapon();
+		AccessoryEditHelper.SetOnUpdate(updateArgument);
+
+		// 武器
+		weaponEditList.m_OnSwitchAccessory = () =>
+		{
+			accessoryEditList.gameObject.SetActive(true);
+			accessoryEditList.SetModelParent(weaponEditList.Player, EquipmentEditModelPosition);
+			accessoryEditList.Resume();
+			weaponEditList.gameObject.SetActive(false);
+		};
+		weaponEditList.m_OnUpdateWeapon = (weapon) =>
+		{
+			if (weapon == null || weapon.uwId == unit.Weapon.uwId)
+			{
+				weaponEditList.m_OnSwitchAccessory();
+				return;
+			}
+			RequestEquipmentWeaponUpdate(unit, weapon, () =>
+			{
+				unit.Weapon = weapon;
+				LoadCharacterWeapon(unit, weapon, null);
+				weaponEditList.m_OnSwitchAccessory();
+			});
+		};
+		weaponEditList.m_OnClose = (weapon) =>
+		{
+			if (weapon == null || weapon.uwId == unit.Weapon.uwId)
+			{
+				Util.SafeInvoke(onClose);
+				return;
+			}
+			RequestEquipmentWeaponUpdate(unit, weapon, () =>
+			{
+				unit.Weapon = weapon;
+				LoadCharacterWeapon(unit, weapon, onClose);
+			});
+		};
+		weaponEditList.gameObject.SetActive(true);
+		weaponEditList.Open(UI_WeaponEditList.CreateUnitWeapons(Singleton<GlobalDataManager>.I.m_Player.stockWeapons, unit), EquipmentEditModelPosition,
+			UI_WeaponEditList.CreateEquipmentUnits(), unit, config.equipmentType == ShowEquipmentEditConfig.EquipmentType.ACCESSORY);
+	}
+
+	/// <summary> 装備武器の変更を送る（エラー時は再送か致命的エラー） </summary>
+	private void RequestEquipmentWeaponUpdate(UnitModel.Param unit, WeaponModel.Param weapon, System.Action onComplete)
+	{
+		DeckUpdateEquipmentSendParam sendParam = new DeckUpdateEquipmentSendParam();
+		sendParam.ueid = unit.ueId;
+		sendParam.uwid = weapon.uwId;
+
+		Singleton<UIManager>.I.CommonUI.FrontalCollider = true;
+		Singleton<NetworkManager>.I.Request<DeckUpdateEquipmentSendParam, DeckUpdateEquipmentModel>(DeckUpdateEquipmentModel.URL, sendParam, (DeckUpdateEquipmentModel ret) =>
+		{
+			if (ret.Error != App.Network.Error.None)
+			{
+				Singleton<UIManager>.I.CommonUI.OpenDialog(Dialog.Type.YesNo, ret.Error, (Dialog.Result sel) =>
+				{
+					if (sel == Dialog.Result.Yes)
+					{
+						RequestEquipmentWeaponUpdate(unit, weapon, onComplete);
+					}
+					else
+					{
+						Singleton<UIManager>.I.CommonUI.FrontalCollider = false;
+						SceneManager.ChangeOutGame(OutGameManager.Scene.Fatal);
+					}
+				});
+				return;
+			}
+			Singleton<UIManager>.I.CommonUI.FrontalCollider = false;
+			Singleton<GlobalDataManager>.I.m_Player.SetStockCards(ret.result.cards);
+			Singleton<GlobalDataManager>.I.m_Player.SetDecks(ret.result.decks);
+			Singleton<GlobalDataManager>.I.m_Player.RefreshDecks();
+			Util.SafeInvoke(onComplete);
+		});
+	}
+
+	/// <summary> 宿屋のキャラ編成から武器編集を開く（閉じたら編成に戻る） </summary>
+	public void OpenWeaponEditInnCardEdit(UnitModel.Param unit, System.Action onClose)
+	{
+		m_PlaceInnWeaponEdit.SetActive(true);
+		ShowEquipmentEdit(unit, new ShowEquipmentEditConfig(), () => CloseEquipmentEditInnCardEdit(onClose));
+	}
+
+	/// <summary> 宿屋のキャラ編成からアクセサリー編集を開く（index: アクセサリー枠） </summary>
+	public void OpenAccessoryEditInnCardEdit(UnitModel.Param unit, System.Action onClose, int index)
+	{
+		m_PlaceInnWeaponEdit.SetActive(true);
+		ShowEquipmentEditConfig config = new ShowEquipmentEditConfig();
+		config.equipmentType = ShowEquipmentEditConfig.EquipmentType.ACCESSORY;
+		config.accessoryIndex = index;
+		ShowEquipmentEdit(unit, config, () => CloseEquipmentEditInnCardEdit(onClose));
+	}
+
+	private void CloseEquipmentEditInnCardEdit(System.Action onClose)
+	{
+		m_InnWeaponEditList.ClearList();
+		m_InnWeaponEditList.gameObject.SetActive(false);
+		m_AccessoryEquipList.ClearList();
+		m_AccessoryEquipList.gameObject.SetActive(false);
+		m_PlaceInnWeaponEdit.SetActive(false);
+		Util.SafeInvoke(onClose);
+	}
+
+	/// <summary> 背景のレンダラーが持つマテリアル（インスタンス）を破棄する </summary>
+	private void CleanUpBGMaterial()
+	{
+		if (m_InnBGRenderers == null)
+		{
+			return;
+		}
+		foreach (Renderer renderer in m_InnBGRenderers)
+		{
+			if (renderer == null)
+			{
+				continue;
+			}
+			foreach (Material material in renderer.materials)
+			{
+				Destroy(material);
+			}
+		}
+		m_InnBGRenderers = null;
+	}
+
+	public partial class State_WeaponTrade : State_Base
+	{
+		/// <summary> 武器交換の実行リクエスト（選んだ交換先と素材武器）。成功したら進化の台で演出して交換画面に戻る </summary>
+		void RequestWeaponTrade()
+		{
+			DeckTradeWeaponSendParam sendParam = new DeckTradeWeaponSendParam();
+			sendParam.wId = m_SelectedPrize.wId.ToString();
+			sendParam.SetMaterialUwIds(m_SelectedCosts);
+
+			Singleton<UIManager>.I.CommonUI.FrontalCollider = true;
+			Singleton<NetworkManager>.I.Request<DeckTradeWeaponSendParam, DeckTradeWeaponModel>(DeckTradeWeaponModel.URL, sendParam, (DeckTradeWeaponModel ret) =>
+			{
+				switch (ret.Error)
+				{
+					case App.Network.Error.None:
+						Singleton<UIManager>.I.CommonUI.FrontalCollider = false;
+						Singleton<GlobalDataManager>.I.m_Player.stockWeapons = ret.result.weapons;
+						Singleton<GlobalDataManager>.I.m_Player.RefreshDecks();
+
+						WeaponModel.Param material = m_SelectedCosts.Count > 0 ? m_SelectedCosts[0] : null;
+						WeaponModel.Param tradeWeapon = ret.result.tradeWeapon;
+						owner.m_WeaponCreateExecAction = () =>
+						{
+							owner.m_WeaponShop.PlayEvolution(material, tradeWeapon, () =>
+							{
+								owner.m_StateContext.ChangeState(State.WeaponTrade);
+							});
+						};
+						owner.m_StateContext.ChangeState(State.WeaponEvolutionExec);
+						break;
+					case App.Network.Error.ERR_DECK_NOT_TRADE_WEAPON:
+						Singleton<UIManager>.I.CommonUI.OpenDialog(Dialog.Type.OK, Singleton<MessageManager>.I.GetMessage(Message.Common_msg.ERR_WEAPON_TRADE_COMMON), (Dialog.Result sel) =>
+						{
+							Singleton<UIManager>.I.CommonUI.FrontalCollider = false;
+							Singleton<OutGameManager>.I.Menu.OpenBottomMenu();
+							ProcSelectPrize();
+						}, false);
+						break;
+					default:
+						Singleton<UIManager>.I.CommonUI.OpenDialog(Dialog.Type.YesNo, ret.Error, (Dialog.Result sel) =>
+						{
+							if (sel == Dialog.Result.Yes)
+							{
+								RequestWeaponTrade();
+							}
+							else
+							{
+								Singleton<UIManager>.I.CommonUI.FrontalCollider = false;
+								SceneManager.ChangeOutGame(OutGameManager.Scene.Fatal);
+							}
+						});
+						break;
+				}
+			}, string.Empty);
+		}
+	}
+
 	public partial class State_InnTop : State_Base
 	{
 		/// <summary> 簡易会話 </summary>

@@ -8,7 +8,8 @@ public class BreakableSpawnObjectStateContext : StateContext<BreakableSpawnObjec
 	protected override bool isSyncState(IState state)
 	{
 		switch(state.GetID()){
-		case (int)BreakableSpawnObjectBase.StateID.Base:
+		case (int)BreakableSpawnObjectBase.StateID.WATING:
+		case (int)BreakableSpawnObjectBase.StateID.SPAWN:
 			return true;
 		default:
 			return false;

@@ -20,7 +20,7 @@ public class CharacterStateContext<T> : StateContext<T> where T : Character
 		this.elapsedTime += Singleton<TimeManager>.I.DeltaTime3D;
 		
 		switch(state.GetID()){
-		case (int)Character.StateID.Dash:
+		case (int)Character.StateID.Move:
 			if (this.elapsedTime < SYNC_STATE_INTERVAL) {
 				isSync = false;
 			} else {

@@ -9,10 +9,10 @@ public class MoveObjectStateContext : StateContext<MoveObject>
     {
         switch (state.GetID())
         {
-        case (int)MoveObject.StateID.Move:
-		case (int)MoveObject.StateID.Stop:
-		case (int)MoveObject.StateID.CollisionWaitMove:
-		case (int)MoveObject.StateID.CollisionWaitStop:
+        case (int)MoveObject.StateID.Idle:
+		case (int)MoveObject.StateID.Wait:
+		case (int)MoveObject.StateID.Moving:
+		case (int)MoveObject.StateID.Reset:
 			return true;
         default:
             return false;

@@ -8,9 +8,8 @@ public class PitfallAtTwiceStateContext : StateContext<PitfallAtTwice>
     protected override bool isSyncState(IState state)
     {
 		switch(state.GetID()){
-		case (int)PitfallAtTwice.StateID.SwitchOnPitfall:
-		case (int)PitfallAtTwice.StateID.SwitchOnPitfallPlay:
-		case (int)PitfallAtTwice.StateID.SwitchOnPitfallRecovery:
+		case (int)PitfallAtTwice.StateID.HALFBREAK:
+		case (int)PitfallAtTwice.StateID.COMPBREAK:
 			return true;
 		default:
 			return false;

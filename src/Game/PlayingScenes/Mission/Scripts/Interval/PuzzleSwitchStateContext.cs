@@ -8,9 +8,9 @@ public class PuzzleSwitchStateContext : StateContext<PuzzleSwitchBase>
 	protected override bool isSyncState(IState state)
 	{
 		switch(state.GetID()){
-		case (int)PuzzleSwitchBase.StateID.ContinuousIdle:
-		case (int)PuzzleSwitchBase.StateID.ContinuousPress:
-		case (int)PuzzleSwitchBase.StateID.One2VariousContinuousIdle:
+		case (int)PuzzleSwitchBase.StateID.ALPHA:
+		case (int)PuzzleSwitchBase.StateID.BETA:
+		case (int)PuzzleSwitchBase.StateID.GAMMA:
 			return true;
 		default:
 			return false;

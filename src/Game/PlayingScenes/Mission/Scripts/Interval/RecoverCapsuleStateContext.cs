@@ -8,7 +8,7 @@ public class RecoverCapsuleStateContext : StateContext<RecoverCapsule>
 	protected override bool isSyncState( IState state )
 	{
 		switch( state.GetID() ){
-		case (int)RecoverCapsule.RecoverCapsuleStateID.AI_OPERATE:
+		case (int)RecoverCapsule.StateID.PlayerIn:
 			return true;
 		default:
 			return false;

@@ -124,7 +124,7 @@ public class AreaTownTypeCamera : FieldCamera
 				SetLocationNpcCamera();
 			}
 		}
-		else if ( m_areaObject != null && m_uiArea.CurrentPlace == UI_Area.Place.Area && !IsZoomTime() ){
+		else if ( m_areaObject != null && m_uiArea.CurrentPlace == UI_Area.Place.Map && !IsZoomTime() ){
 
 			EndLocationNpcCamera();
 		}
@@ -605,7 +605,7 @@ public class AreaTownTypeCamera : FieldCamera
 			return false;
 		}
 
-		if ( m_uiArea.CurrentPlace != UI_Area.Place.Area )
+		if ( m_uiArea.CurrentPlace != UI_Area.Place.Map )
 		{
 			return false;
 		}

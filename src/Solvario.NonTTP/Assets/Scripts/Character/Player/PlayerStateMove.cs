@@ -58,7 +58,7 @@ public class PlayerStateMove : CharacterState
 
 	public override int GetID()
 	{
-		return (int) idState.MOVE;
+		return (int)Character.StateID.Move;
 	}
 
 	public override bool IsThinkingValid()

@@ -48,7 +48,7 @@ public class PlayerStateMoveOutside : CharacterState
 	
 	public override int GetID()
 	{
-		return (int)idState.MOVE_OUTSIDE;
+		return (int)Character.StateID.MoveOutside;
 	}
 	
 	public override void OnEnter (IState prev_state)
@@ -139,8 +139,7 @@ public class PlayerStateMoveOutside : CharacterState
 		{
 			switch(Singleton<StageManager>.I.StateContext.CurrentState.GetID())
 			{
-			case (int)StageManager.State.FAIL:
-			case (int)StageManager.State.TIMEOVER:
+			case (int)StageManager.StateID.Fail:
 				m_Player.IsGravity = !on;
 				m_Player.ShadowRoot.SetActive(!on);
 				break;

@@ -30,7 +30,7 @@ public class StageManagerStateContext : StateContext<StageManager>
 		case (int)StageManager.StateID.Playing:
 		case (int)StageManager.StateID.BeforeStageClear:
 		case (int)StageManager.StateID.MissionComplete:
-		case (int)StageManager.StateID.StageClear:
+		case (int)StageManager.StateID.Clear:
 			return true;
 		default:
 			return false;

@@ -45,7 +45,7 @@ public class TownStateSetup : StateBase<TownManager>
     case Step.Setup:
       {
         //目標位置に移動 ホームモードならば
-        if (owner.NowPlayingMode == TownData.PlayingMode.Home
+        if (owner.NowPlayingMode == TownManager.PlayingMode.MyHome
             && !Singleton<TownManager>.I.IsEvolu
             && !Singleton<TownManager>.I.IsSecondEvolu
             && !Singleton<TownManager>.I.IsCharaMemoryEvent)

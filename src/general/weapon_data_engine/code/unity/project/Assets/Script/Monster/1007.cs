@@ -134,7 +134,7 @@ public class Monster_1007 : MiddleMonster {
 			string	motionName = "anm_11007000_u";
 			if ( null != this.animation.GetClip( motionName ) ) {
 				this.currentAnimationName = motionName;
-				this.Motion.CrossFade( this.animation, this.currentAnimationName, -1.0f );
+				Motion.CrossFade( this.animation, this.currentAnimationName, -1.0f );
 			}
 
 		} else {
@@ -149,7 +149,7 @@ public class Monster_1007 : MiddleMonster {
 			string	motionName = "anm_11007000_u";
 			if ( null != this.animation.GetClip( motionName ) ) {
 				this.currentAnimationName = motionName;
-				this.Motion.CrossFade( this.animation, this.currentAnimationName, -1.0f );
+				Motion.CrossFade( this.animation, this.currentAnimationName, -1.0f );
 			}
 
 		} else {

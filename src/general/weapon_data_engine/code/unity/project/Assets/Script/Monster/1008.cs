@@ -34,7 +34,7 @@ public class Monster_1008 : MiddleMonster {
 			this.headMonster = CharacterManager.I.GetEnemiesFromGroup( this.GroupID ).Find( (Character o ) => o.stageEnemyData == headEnemyData) as Monster_1007;
 		}
 
-		this.Motion.ResetAnimation( this.animation, "anm_11008000_u" );
+		Motion.ResetAnimation( this.animation, "anm_11008000_u" );
 
 		EnemyAIController aic = this.controller as EnemyAIController;
 		if ( null != aic && null != aic.aiRuntimeController ) {
@@ -86,7 +86,7 @@ public class Monster_1008 : MiddleMonster {
 			string	motionName = "anm_11008000_u";
 			if ( null != this.animation.GetClip( motionName ) ) {
 				this.currentAnimationName = motionName;
-				this.Motion.CrossFade( this.animation, this.currentAnimationName, -1.0f );
+				Motion.CrossFade( this.animation, this.currentAnimationName, -1.0f );
 			}
 
 		} else {
@@ -101,7 +101,7 @@ public class Monster_1008 : MiddleMonster {
 			string	motionName = "anm_11008000_u";
 			if ( null != this.animation.GetClip( motionName ) ) {
 				this.currentAnimationName = motionName;
-				this.Motion.CrossFade( this.animation, this.currentAnimationName, -1.0f );
+				Motion.CrossFade( this.animation, this.currentAnimationName, -1.0f );
 			}
 
 		} else {

@@ -1,0 +1,59 @@
+using System.Collections.Generic;
+using System.Reflection;
+using UnityEngine;
+using Xunit;
+
+// SaveData over JSONSerializer and CryptoPrefs: models kept as JSON, values kept hashed and encrypted.
+public class SaveDataTests
+{
+	[Fact]
+	public void ModelComesBackFromSaveData()
+	{
+		SaveData.DeleteKey(SaveData.Key.Test);
+		Assert.Empty(SaveData.GetData<GachaStampModel>(SaveData.Key.Test).stamps);	// nothing saved yet
+
+		GachaStampModel m = new GachaStampModel { gachaId = 12, countPerPage = 5 };
+		m.stamps.Add(new GachaStampSection { id = 1, isComp = 1, img = "s1" });
+		SaveData.SetData(SaveData.Key.Test, m);
+		GachaStampModel back = SaveData.GetData<GachaStampModel>(SaveData.Key.Test);
+		Assert.Equal(12, back.gachaId);
+		Assert.Equal(5, back.countPerPage);
+		Assert.True(back.stamps[0].IsComplete);
+
+		SaveData.SetData(SaveData.Key.Test, "not a model");
+		Assert.Equal(10, SaveData.GetData<GachaStampModel>(SaveData.Key.Test).countPerPage);	// unreadable: a new model
+		SaveData.DeleteKey(SaveData.Key.Test);
+	}
+
+	[Fact]
+	public void CryptoPrefsHidesValuesAndDropsBrokenOnes()
+	{
+		PlayerPrefs.DeleteAll();
+		CryptoPrefs.SetInt("Sound", 7);
+		CryptoPrefs.SetFloat("Volume", 0.25f);
+		CryptoPrefs.SetString("Name", "ゆうしゃ");
+		Assert.Equal(7, CryptoPrefs.GetInt("Sound"));
+		Assert.Equal(0.25f, CryptoPrefs.GetFloat("Volume"));
+		Assert.Equal("ゆうしゃ", CryptoPrefs.GetString("Name"));
+		Assert.False(PlayerPrefs.HasKey("Sound"));	// the key is not stored in plain
+		Assert.Equal(3, CryptoPrefs.GetInt("Missing", 3));
+
+		PlayerPrefs.DeleteAll();
+		CryptoPrefs.SetInt("Sound", 7);
+		string stored = StoredKeys()[0];
+		Assert.NotEqual("7", PlayerPrefs.GetString(stored));
+		PlayerPrefs.SetString(stored, "#broken#");
+		Assert.Equal(-1, CryptoPrefs.GetInt("Sound", -1));
+		PlayerPrefs.DeleteAll();
+	}
+
+	// the keys the engine stand-in holds
+	static List<string> StoredKeys()
+	{
+		foreach (FieldInfo f in typeof(PlayerPrefs).GetFields(BindingFlags.NonPublic | BindingFlags.Static))
+		{
+			if (f.GetValue(null) is Dictionary<string, string> d) return new List<string>(d.Keys);
+		}
+		return new List<string>();
+	}
+}
