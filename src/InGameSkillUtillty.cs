@@ -123,7 +123,7 @@ public static class InGameSkillUtillty
         }
 
         // 離脱ダメージ無効
-        if (stateContext.CurrentState.GetID() == (int)Refer.CharacterStateID.SlipOut)
+        if (stateContext.CurrentState.GetID() == (int)Character.StateID.MoveOutside)
         {
             return false;
         }

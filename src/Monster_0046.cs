@@ -32,7 +32,7 @@ public class Monster_0046 : LowMonster
             var stage = Singleton<InGameManager>.I.stages[Singleton<InGameManager>.I.currentStageId];
             if (stage != null)
             {
-                popMonsterData = stage.enemies.Find(o => o.data.group == stageEnemyData.data.group && o.data.appear == (int)QuestGenerateModel.Appear.NORMAL && o.data.clusterId == stageEnemyData.data.clusterId + 1);
+                popMonsterData = stage.enemies.Find(o => o.data.group == stageEnemyData.data.group && o.data.appear == (int)Refer.StageEnemyAppear.None && o.data.clusterId == stageEnemyData.data.clusterId + 1);
             }
         }
 

@@ -24,7 +24,7 @@ public class CharacterStatusWeaponModelChangeParamUp : CharacterStatusHitCountPa
 
 	protected override int GetStatusId()
 	{
-		return (int)StatusList.E_SPECIAL_HEART;
+		return (int)Refer.Status.WeaponModelChangeParamUp;
 	}
 
 	public override void Setup( Character owner, AttackTable.HitData hit )

@@ -225,7 +225,7 @@ public partial class TownManager : Singleton<TownManager>
     /// </summary>
     public void SetupWalkingMode()
     {
-        CancelSelectBuilding(focusCamera: true);
+        CancelSelectBuilding();
 
         MainMenu.ShowWalkButton(true, false);
 

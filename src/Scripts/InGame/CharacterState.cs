@@ -52,7 +52,11 @@ public abstract class CharacterState : StateBase<Character>
         public const int JumpWarp = 42;    // ジャンプワープ
         public const int StandbyJetCannon = 43;    // ジェットキャノン開始
         public const int JetCannon = 44;    // ジェットキャノン
-        public const int Max = 45;
+        public const int KnockBack = 45;    // ノックバック
+        public const int PsychokinesisKnockBack = 46;    // 念動力によるノックバック
+        public const int Valkyrie = 47;    // ヴァルキリー
+        public const int PlayingSkillNormalMove = 48;    // スキル中の通常移動
+        public const int Max = 49;
 
         public const int ACTION = Action;
         public const int Damaged = Damage;

@@ -287,7 +287,8 @@ namespace UnityEngine
 		public bool IsName(string name)
 		{
 			int h = Animator.StringToHash(name);
-			return h == m_FullPath || h == m_Name;
+			// ハッシュで再生された状態は完全パスのハッシュしか分からないことがあるので、ベースレイヤーの完全パスとも比べる
+			return h == m_FullPath || h == m_Name || (name != null && name.IndexOf('.') < 0 && Animator.StringToHash("Base Layer." + name) == m_FullPath);
 		}
 		public bool IsTag(string tag) { return Animator.StringToHash(tag) == m_Tag; }
 	}

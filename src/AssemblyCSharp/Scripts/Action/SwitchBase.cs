@@ -7,6 +7,7 @@ public class SwitchBase : PlacementObject
 	{
 		Red = 0,
 		Blue,
+		White,
 	}
 
 	public enum StateID

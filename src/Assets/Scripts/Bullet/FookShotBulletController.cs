@@ -214,7 +214,7 @@ public class FookShotBulletController : HookShotBulletControllerBase
             return;
         }
 
-        var state = new CharacterStateFookShotMove(player, target, this);
+        var state = new CharacterStateFookShotMove(player, target, null);
         player.StateContext.SetState(state, true);
 
         foreach(Character helper in Singleton<CharacterManager>.I.helpers)

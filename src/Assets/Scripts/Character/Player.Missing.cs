@@ -335,6 +335,12 @@ public partial class Player : Character
 		return addAttack + reserver.GetElementAttack(new AttackTable.HitData(), false);
 	}
 
+	/// <summary> 攻撃判定の生成時：攻撃に写すパラメータ（チャージ段階などによる上昇）をその時点の値に更新する </summary>
+	public void OnCreateAttackCollision(AttackTable.HitData hit)
+	{
+		UpdateParameter();
+	}
+
 	/// <summary> SPの条件判定（valueType: 値 or 割合(%)） </summary>
 	public bool CheckSpCondition(float spValue, AISystem.ValueType valueType, AISystem.FloatComparer comparer)
 	{

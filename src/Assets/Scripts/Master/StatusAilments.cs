@@ -1072,7 +1072,7 @@ public class StatusAilments
 
 		setHitData.stat = (int)block.GetWeakAbnormalState( chara, overwriteParam );
 
-		if( (int)Refer.AbnormalState.AllStatus == setHitData.stat )
+		if( (int)Refer.AbnormalState.None == setHitData.stat )
 		{
 			setHitData.statVal1 = 0;
 		}

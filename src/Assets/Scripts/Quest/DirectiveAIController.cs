@@ -229,7 +229,7 @@ public class DirectiveAIController : PlayableAIController {
     }
 
     protected override void UpdateHate() {
-        if (this.isActive && 0 < this.insideObjects.Count) {
+        if (this.isActiveAndEnabled && 0 < this.insideObjects.Count) {
             foreach (var targetPlacement in this.insideObjects) {
                 if (targetPlacement == null || targetPlacement.IsDead()) continue;
                 if (!this.owner.IsMatchedRerationShip(targetPlacement, Relationship.Type.Enemy)) continue;

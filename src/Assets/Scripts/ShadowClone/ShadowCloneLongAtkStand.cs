@@ -7,7 +7,7 @@ public class ShadowCloneLongAtkStand : ShadowCloneStand
         base.Setup(id, owner, effectId, finishEffectId, hit);
 
         // 射撃コンボスタンドに設定
-        standType = (int)eStandType.LongATK;
+        standType = (int)StandType.StandTypeLong;
 	}
 
 	// 攻撃情報作成

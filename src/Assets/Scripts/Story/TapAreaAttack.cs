@@ -243,7 +243,7 @@ public class TapAreaAttack : MonoBehaviour
 	/// </summary>
 	private bool BurstAttack(Vector3 atkPos, Quaternion rotation)
 	{
-		BulletController burstController = m_owner.Shoot(m_attackOrderNo, m_projectileWeaponId);
+		BulletController burstController = m_owner.Shoot(m_attackOrderNo, m_projectileWeaponId, -1f, 0f, null, Vector3.zero);
 		if (burstController == null)
 		{
 			return false;

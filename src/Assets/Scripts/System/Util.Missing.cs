@@ -118,6 +118,19 @@ public static partial class Util
 	}
 
 	/// <summary>
+	/// アトラスを複製し、マテリアルのシェーダーを差し替える（不要になったら複製の gameObject を破棄すること）
+	/// </summary>
+	public static UIAtlas CreateOtherShaderAtlas(UIAtlas src, Shader shader)
+	{
+		if (src == null) return null;
+		UIAtlas atlas = UnityEngine.Object.Instantiate(src);
+		Material material = new Material(src.spriteMaterial);
+		material.shader = shader;
+		atlas.spriteMaterial = material;
+		return atlas;
+	}
+
+	/// <summary>
 	/// 対象以下のアニメーションを、それぞれ index 番目のクリップで再生する（顔Optionの目パチ等）
 	/// </summary>
 	public static void PlayTargetObjectAnimation(this Transform target, int index)

@@ -472,7 +472,7 @@ public partial class TownManager: Singleton<TownManager>
 					buildingCount = buildingList.Count - i;
 				}
 
-				yield return StartCoroutine( BulkBuild( buildingList.GetRange( i, buildingCount ) ) );
+				yield return StartCoroutine( BulkBuild( buildingList.GetRange( i, buildingCount ), false ) );
 			}
 		}
 		else {
@@ -709,7 +709,7 @@ public partial class TownManager: Singleton<TownManager>
 	public void SetupPathFinding()
 	{
 		// ゲームのみ
-		Singleton<PathFindingManager>.I.SetupGridGraph( 2, Singleton<GlobalDataManager>.I.townMaster.fieldXMax, Singleton<GlobalDataManager>.I.townMaster.fieldZMax );
+		Singleton<PathFindingManager>.I.SetupGridGraph( 2, Singleton<GlobalDataManager>.I.townMaster.fieldXMax, Singleton<GlobalDataManager>.I.townMaster.fieldZMax, false, null );
 		Singleton<PathFindingManager>.I.Scan();
 	}
 

@@ -168,7 +168,7 @@ public class AlbumList : MonoBehaviour
 	// kind of interface
 	public void PlayBGM(int albumId, SoundManager.BGM id)
 	{
-		if (id != SoundManager.BGM.FADEOUT_INSTANTLY)
+		if (id != SoundManager.BGM.None)
 		{
 			Singleton<SoundManager>.I.Play(id, isLoop:true, onPlay:null);
 		}

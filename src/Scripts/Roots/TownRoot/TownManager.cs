@@ -406,11 +406,11 @@ public partial class TownManager : Singleton<TownManager>
 		switch (Singleton<GlobalDataManager>.I.m_Player.town.basement)
 		{
 			case 0:
-				Shader.SetGlobalColor("_BackGroundMulColor", colors[(int)TownThemeColor.eIndex.SKY_BACK]);
+				Shader.SetGlobalColor("_BackGroundMulColor", colors[(int)TownThemeColor.ColorIndex.Sky]);
 				break;
 			case 1:
-				Shader.SetGlobalColor("_BackGroundMulColor", colors[(int)TownThemeColor.eIndex.SKY_BACK]);
-				Shader.SetGlobalColor("_HorizontalColor", colors[(int)TownThemeColor.eIndex.HORIZON]);
+				Shader.SetGlobalColor("_BackGroundMulColor", colors[(int)TownThemeColor.ColorIndex.Sky]);
+				Shader.SetGlobalColor("_HorizontalColor", colors[(int)TownThemeColor.ColorIndex.WaterHrzn]);
 				break;
 		}
 		if (Data.NeedShipModel())
@@ -422,17 +422,17 @@ public partial class TownManager : Singleton<TownManager>
 					if (renderer.materials[i].shader.name.Contains("Mobile/Unlit (Supports Lightmap)"))
 					{
 						renderer.materials[i].shader = Shader.Find("Custom/Town/Unlit (Supports Lightmap)");
-						renderer.materials[i].SetColor("_Color", colors[(int)TownThemeColor.eIndex.BUILDING]);
+						renderer.materials[i].SetColor("_Color", colors[(int)TownThemeColor.ColorIndex.Building]);
 					}
 					else if (renderer.materials[i].shader.name.Contains("Unlit/Transparent"))
 					{
 						renderer.materials[i].shader = Shader.Find("Custom/Town/Transparent Color");
-						renderer.materials[i].SetColor("_Color", colors[(int)TownThemeColor.eIndex.BUILDING]);
+						renderer.materials[i].SetColor("_Color", colors[(int)TownThemeColor.ColorIndex.Building]);
 					}
 					else if (renderer.materials[i].shader.name.Contains("Custom/Stage/Object/Cut"))
 					{
 						renderer.materials[i].shader = Shader.Find("Custom/Town/Object/Cut");
-						renderer.materials[i].SetColor("_Color", colors[(int)TownThemeColor.eIndex.BUILDING]);
+						renderer.materials[i].SetColor("_Color", colors[(int)TownThemeColor.ColorIndex.Building]);
 					}
 				}
 			}
@@ -445,12 +445,12 @@ public partial class TownManager : Singleton<TownManager>
 				if (mat.shader.name.Contains("Mobile/Unlit (Supports Lightmap)"))
 				{
 					mat.shader = Shader.Find("Custom/Town/Unlit (Supports Lightmap)");
-					mat.SetColor("_Color", colors[(int)TownThemeColor.eIndex.GROUND]);
+					mat.SetColor("_Color", colors[(int)TownThemeColor.ColorIndex.Field]);
 				}
 				else if (mat.shader.name.Contains("Unlit/Transparent"))
 				{
 					mat.shader = Shader.Find("Custom/Town/Transparent Color");
-					mat.SetColor("_Color", colors[(int)TownThemeColor.eIndex.GROUND]);
+					mat.SetColor("_Color", colors[(int)TownThemeColor.ColorIndex.Field]);
 				}
 				else if (mat.name.Contains("_wat"))
 				{
@@ -469,12 +469,12 @@ public partial class TownManager : Singleton<TownManager>
 					if (renderer.materials[i].shader.name.Contains("Mobile/Unlit (Supports Lightmap)"))
 					{
 						renderer.materials[i].shader = Shader.Find("Custom/Town/Unlit (Supports Lightmap)");
-						renderer.materials[i].SetColor("_Color", colors[(int)TownThemeColor.eIndex.SKY_ITEM]);
+						renderer.materials[i].SetColor("_Color", colors[(int)TownThemeColor.ColorIndex.Sky]);
 					}
 					else if (renderer.materials[i].shader.name.Contains("Mobile/Particles/Alpha Blended"))
 					{
 						renderer.materials[i].shader = Shader.Find("Custom/Town/Alpha Blended");
-						renderer.materials[i].SetColor("_Color", colors[(int)TownThemeColor.eIndex.SKY_ITEM]);
+						renderer.materials[i].SetColor("_Color", colors[(int)TownThemeColor.ColorIndex.Sky]);
 					}
 				}
 			}

@@ -178,7 +178,7 @@ public class UI_ExploreResult : UI_ResultGameTypeBase
 
 			var card = cardLinq.First ();
 
-			if (card.excludeFlag != CardModel.Param.ExcludeFlag.Exclude) {
+			if (card.excludeFlag != 1) {
 				m_ResultLoveListItems [displayCardCount].SetupCard (card, ucard, charaImages [cardCount]);
 				displayCardCount++;
 			}

@@ -121,7 +121,7 @@ public class PassiveSkillBuffParam
         AttackTable.HitData hit = new AttackTable.HitData();
         hit.attackId = -1;
         hit.target = buff.target;
-        hit.type = (int)Refer.Attack.Type.Buff;
+        hit.type = 1;	// 割合で効くバフ（テーブルに無いステータスと同じ）
         hit.effect = buff.effect;
         hit.value = buff.value;
         hit.num0 = buff.num0;

@@ -87,7 +87,7 @@ public class BuildingStateConstructionComplete : BuildingStateBase
 			{
 			case Building.Type.GoldMine:	// 金鉱石.
 
-				CreateTutorialFinger( owner.gameObject, (int)EffectManager.Depth.GAME_EFFECT_NEAR);
+				CreateTutorialFinger( owner.gameObject, 8);
 				break;
 
 			default:

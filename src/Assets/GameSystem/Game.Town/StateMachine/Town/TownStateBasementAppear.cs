@@ -103,7 +103,7 @@ public class TownStateBasementAppear : StateBase<TownManager>
 		finger.m_ConstPrevOffset			= new Vector3( 0, 2 , 0 );
 		finger.m_ConstTargetCamera			= Singleton<TownManager>.I.PlayerCanera;
 		finger.m_IsAutoDestroy 				= true;
-		finger.Depth						= (int)EffectManager.Depth.GAME_EFFECT_NEAR;
+		finger.Depth						= 8;
 	}
 	
 }

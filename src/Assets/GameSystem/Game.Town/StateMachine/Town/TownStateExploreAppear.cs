@@ -79,7 +79,7 @@ public class TownStateExploreAppear : StateBase<TownManager>
 		finger.m_ConstPrevOffset			= new Vector3( 0, 12, 0 );
 		finger.m_ConstTargetCamera			= Singleton<TownManager>.I.PlayerCanera;
 		finger.m_IsAutoDestroy 				= true;
-		finger.Depth						= (int)EffectManager.Depth.GAME_EFFECT_NEAR;
+		finger.Depth						= 8;
 	}
 	
 	private GameObject m_FingerObj;

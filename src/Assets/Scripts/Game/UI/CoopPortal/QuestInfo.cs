@@ -136,7 +136,7 @@ namespace CoopPortal
 						global::DeckModel.Param deck = Singleton<GlobalDataManager>.I.m_Player.decks[deckNo];
 
 						// ソロの場合はリーダー
-						if( Singleton<CoopManager>.I.gameType == CoopManager.GameType.Single )
+						if( Singleton<CoopManager>.I.gameType == CoopManager.GameType.Single2p )
 						{
 							if( m_RestrictData.IsUnitRestricted(deck.HandLeaderUnit ,deck) )
 							{

@@ -44,7 +44,7 @@ public class Monster_2014 : BossMonster
 		if (this.shadows.Count == 0)
 		{
 			var parentNode = new string[1] { "Root" };
-			Character.SearchShadows(parentNode, this.myTransform, ref this.shadows);
+			this.SearchShadows(parentNode, this.myTransform, ref this.shadows);
 		}
 		base.SetupShadow(0.75f, false);
 	}

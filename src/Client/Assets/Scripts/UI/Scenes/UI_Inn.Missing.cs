@@ -539,6 +539,126 @@ public partial class UI_Inn : UIController
 		}
 	}
 
+	public partial class State_WeaponCombine : State_Base
+	{
+		/// <summary>
+		/// [武器合成]素材（武器／アクセサリー）選択オープン。選んだ素材は両方のリストで数え、
+		/// 決定したら合成の前確認へ、何も選ばずに閉じたらベース武器選択に戻る
+		/// </summary>
+		private void OpenSelectCustomMaterial()
+		{
+			if (m_CustomWeapon == null)
+			{
+				owner.m_StateContext.ChangeState(State.WeaponTop);
+				return;
+			}
+			if (null == m_SelectMaterialIds)
+			{
+				m_SelectMaterialIds = new List<string>();
+			}
+			if (null == m_SelectedAccessoryIds)
+			{
+				m_SelectedAccessoryIds = new List<string>();
+			}
+
+			List<UnitModel.Param> equipments = new List<UnitModel.Param>();
+			Singleton<GlobalDataManager>.I.m_Player.decks.ForEach(deck =>
+			{
+				foreach (UnitModel.Param u in deck.units)
+				{
+					if (u.uwId != "0")
+					{
+						equipments.Add(u);
+					}
+				}
+			});
+			InitMaterialWeaponCandidate();
+			GenerateMaterialCandidate();
+
+			UI_WeaponEditList weaponList = owner.m_WeaponCustomMaterialList;
+			UI_AccessoryCustomList accessoryList = owner.m_AccessoryCustomList;
+
+			// 武器素材
+			weaponList.mMode = UI_WeaponEditList.MODE.CUSTOM_MATERIAL;
+			weaponList.TempCustomWeapon = m_CustomWeapon;
+			weaponList.gameObject.SetActive(true);
+			accessoryList.gameObject.SetActive(false);
+			owner.m_WeaponCombineList.gameObject.SetActive(false);
+			weaponList.UpdateMoney(0);
+			weaponList.Open(m_WeaponMaterialCandidates, Vector3.zero, equipments);
+
+			// アクセサリー素材
+			accessoryList.CustomWeaponModel = m_CustomWeapon;
+			accessoryList.Setup();
+
+			// 前確認から戻ったときは前回選んだ素材を選び直す
+			weaponList.SetSelectMaterialWeapons(m_SelectMaterialIds);
+			accessoryList.SetSelectMaterialAccessories(m_SelectedAccessoryIds);
+			m_SelectMaterialIds.Clear();
+			m_SelectedAccessoryIds.Clear();
+			weaponList.SelectAccessoriesList = accessoryList.SelectAccessoriesList;
+			accessoryList.SelectWeaponList = weaponList.m_SelectWeapons;
+			weaponList.UpadateGaugeView(true);
+
+			weaponList.m_OnClickDescription = () =>
+			{
+				OpenDescription();
+			};
+			weaponList.m_OnWeaponUnEquip = (weapon, unit) =>
+			{
+				owner.SetDefaultWeaponInnCharacter(weapon, unit);
+			};
+			weaponList.m_OnSwitchAccessory = () =>
+			{
+				accessoryList.SelectWeaponList = weaponList.m_SelectWeapons;
+				accessoryList.gameObject.SetActive(true);
+				accessoryList.UpadateGaugeView(true);
+				accessoryList.ReOpen();
+				weaponList.gameObject.SetActive(false);
+			};
+			weaponList.m_OnSwitchStorage = () =>
+			{
+				SwitchStorage();
+				weaponList.SwitchStorageWeaponList(m_WeaponMaterialCandidates, equipments);
+				accessoryList.SwitchStorageAccessoryList();
+			};
+			accessoryList.m_OnSwitchWeapon = () =>
+			{
+				weaponList.SelectAccessoriesList = accessoryList.SelectAccessoriesList;
+				weaponList.gameObject.SetActive(true);
+				weaponList.SwitchStorageWeaponList(m_WeaponMaterialCandidates, equipments);
+				weaponList.UpadateGaugeView(true);
+				accessoryList.gameObject.SetActive(false);
+			};
+			accessoryList.m_OnSwitchStorage = () =>
+			{
+				SwitchStorage();
+				accessoryList.SwitchStorageAccessoryList();
+				weaponList.SwitchStorageWeaponList(m_WeaponMaterialCandidates, equipments);
+			};
+
+			// どちらのリストを閉じても、両方の選択で決める
+			System.Action onDecide = () =>
+			{
+				m_SelectedMaterials = new List<WeaponModel.Param>();
+				if (weaponList.m_SelectWeapons != null)
+				{
+					m_SelectedMaterials.AddRange(weaponList.m_SelectWeapons);
+				}
+				m_SelectedAccessories = new List<AccessoryModel.Param>(accessoryList.SelectAccessoriesList);
+				if (m_SelectedMaterials.Count == 0 && m_SelectedAccessories.Count == 0)
+				{
+					// 素材選択無し
+					OpenSelectCombineBaseWeapon(false);
+					return;
+				}
+				OpenCombineDetail();
+			};
+			weaponList.m_OnClose = (weapon) => onDecide();
+			accessoryList.m_OnClose = (accessories) => onDecide();
+		}
+	}
+
 	public partial class State_InnTop : State_Base
 	{
 		/// <summary> 簡易会話 </summary>

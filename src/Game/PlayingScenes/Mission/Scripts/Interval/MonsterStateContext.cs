@@ -10,7 +10,7 @@ public class MonsterStateContext : CharacterStateContext<Monster>
 		bool isSync = false;
 		
 		switch(state.GetID()){
-		case (int)Monster.StateID.Attack:
+		case (int)Monster.StateID.Action:
 			isSync = true;
 			break;
 		default:

@@ -10,10 +10,10 @@ public class MonsterStateModeChengeContext : CharacterStateContext<Monster>
 		bool isResult = false;
 		
 		switch(state.GetID()){
-		case (int)Monster.StateID.SummonIdle:
+		case (int)Monster.StateID.ModeChange:
 			isResult = true;
 			break;
-		case (int)Monster.StateID.Attack:
+		case (int)Monster.StateID.Action:
 			isResult = true;
 			break;
 		}

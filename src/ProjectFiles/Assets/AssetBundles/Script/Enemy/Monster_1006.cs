@@ -30,7 +30,7 @@ public class Monster_1006 : MiddleMonster
 				"Tail1",
 				"Tail3"
 			};
-			CharacterUtility.SearchShadows(names, this.myTransform, ref this.shadows);
+			this.SearchShadows(names, this.myTransform, ref this.shadows);
 		}
 		this.shadowRoot = base.SetupShadow(0.75f, false, false);
 	}

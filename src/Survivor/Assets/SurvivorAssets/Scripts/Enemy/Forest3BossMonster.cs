@@ -873,7 +873,7 @@ public class Monster_1806 : MiddleMonster
 		if( false == IsOriginal && false == IsStandalone){return;}
 
 		//モード変更中なら続行しない
-		if( StateBase.ID.ModeChange == StateContext.CurrentState.GetID()){return;}
+		if( (int)Character.StateID.ModeChange == StateContext.CurrentState.GetID()){return;}
 
 
 		//考えない

@@ -778,7 +778,7 @@ public class Monster_2013 : BossMonster
                 // ひるみ耐性をリセット.
                 this.ModeType = eModeType.REPAIR_START;
                 this.IsTargetable = true;
-                this.statusAilments.ResetHarding(Status.Stun);
+                this.statusAilments.ResetHarding(Refer.Status.Stun);
             }
             else if (id == (int)SubMonster.eModeType.REPAIR_SUCCESS)
             {

@@ -497,7 +497,7 @@ public class Monster_2022 : BossMonster
 		bool isOwner = coopPlay && Singleton<CoopManager>.I.IsRoomOwner();
 		if (coopPlay && !isOwner) return;
 
-		QuestGenerateModel.Stage.Enemy data = baseData.data;
+		QuestGenerateModel.Stage.Enemy data = ((InGameManager.Enemy)baseData).data;
 		if (data == null) return;
 
 		EnemySpawnPoint spawnPoint = Singleton<StageManager>.I.GetEnemySpawnPoint(data.spawnId);

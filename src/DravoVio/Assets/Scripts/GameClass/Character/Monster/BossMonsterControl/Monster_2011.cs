@@ -257,7 +257,7 @@ public class Monster_2011 : BossMonster
 	
 	public override CharacterStateMoveToTarget MoveToTarget(bool use_path_find, bool forcedRun)
 	{
-		if (StateContext.CurrentState.GetID() == CharacterState.Type.MOVE_TO_TARGET)
+		if (StateContext.CurrentState.GetID() == (int)Character.StateID.MoveToTarget)
 		{
 			if(use_path_find)
 			{
