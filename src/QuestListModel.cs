@@ -120,8 +120,8 @@ public class QuestListModel : BaseModel
 		
 		public bool AllowNightmare {
 			get {
-				return nmFlag == 1 && AreaStatus >= AreaModel.Param.Status.BOSS &&
-					AreaStatus < AreaModel.Param.Status.NM_CLEAR;
+				return nmFlag == 1 && AreaStatus >= AreaModel.Param.Status.Cleared &&
+					AreaStatus < AreaModel.Param.Status.Closed;	// ボスクリア済み（システムエリアステータスは除く）
 			}
 		}
 		

@@ -233,7 +233,7 @@ public class UI_WeaponShop : MonoBehaviour
 
 			m_AnimatorInputEnhanceEffect.gameObject.SetActive(isEnhanceMode);
 			m_AnimatorInputEvolutionEffect.gameObject.SetActive(!isEnhanceMode);
-			SoundManager.I.Play(isEnhanceMode ? SoundManager.SE.wep_enhance_start : SoundManager.SE.wep_evolv);
+			SoundManager.I.Play(isEnhanceMode ? SoundManager.SE.wep_enhance : SoundManager.SE.wep_evolv);
 		
 			PlayAnimation(m_AnimationCamera, "IN_enshutu_create");
 			PlayAnimation(m_AnimationWeapon, "appear");

@@ -3389,6 +3389,8 @@ public class CardModel : BaseModel {
 			Portal,
 			InGame,
 			Costume,
+			ChangeCharaAreaSelect,	// エリアでのキャラ変更（選択中）
+			ChangeCharaDecide,		// キャラ変更（決定）
 		}
 
 		// ライダー表示になるシーンかどうか

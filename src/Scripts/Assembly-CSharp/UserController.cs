@@ -1767,7 +1767,7 @@ public class UserController : UserControllerBase
 
 		CharacterStateAction state;
 		if ( ActionSkillTable.Datas.ContainsKey(skillId) ) {
-			state = player.Skill(skillId, CharacterStateAction.SKILL_TYPE.NONE, isLeaveActionSkill: true, notLimitReservation: true);
+			state = player.Skill(skillId, CharacterStateAction.SKILL_TYPE.NONE);
 		} else {
 			string name = player.unit.Card.GetRollingActionName(skillId);
 			state = player.PlayActionPath( name, Character.ActingActionMode.Normal, true );
@@ -2463,7 +2463,7 @@ public class UserController : UserControllerBase
 		// skillId実処理
 		if (!owner.IsSkillPlaying) {
 			if (player.IsChangeSkill(actionSkillId)) {
-				player.Skill(actionSkillId, skillType, skillFixedMaxPower: 0.0f, activeTimer: 0.0f, isLeaveActionSkill: false, notLimitReservation: true);
+				player.Skill(actionSkillId, skillType);
 				player.IsSkillPlaying = true;
 				player.IsChangeAmbientColor = true;
 				ResetNextActionReserve();
@@ -2926,7 +2926,7 @@ public class UserController : UserControllerBase
 		Singleton<InGameManager>.I.SetAdventureSkillStartTime(skillId);
 
 		if (ActionSkillTable.Datas.ContainsKey(skillId)) {
-			player.Skill(skillId, CharacterStateAction.SKILL_TYPE.ADVENTURE_SKILL, notLimitReservation: true);
+			player.Skill(skillId, CharacterStateAction.SKILL_TYPE.ADVENTURE_SKILL);
 			return;
 		}
 	}

@@ -413,13 +413,13 @@ public abstract class UserControllerBase : ControllerBase
 			{
 				switch (currentWeaponId)
 				{
-					case (int)WeaponType.SWORD_MID:
-					case (int)WeaponType.SWORD_LONG:
-					case (int)WeaponType.STAND:
-					case (int)WeaponType.WAND:
+					case (int)Refer.WeaponType.Sword:
+					case (int)Refer.WeaponType.Axe:
+					case (int)Refer.WeaponType.Spear:
+					case (int)Refer.WeaponType.Rod:
 						moveSpeed = GetPlayerMoveSpeed();
 						break;
-					case (int)WeaponType.ORB:
+					case (int)Refer.WeaponType.Orb:
 						if (Singleton<GlobalDataManager>.IsValid() && 
 							Singleton<GlobalDataManager>.I.m_Player != null &&
 							Singleton<GlobalDataManager>.I.m_Player.info != null &&

@@ -45,7 +45,7 @@ public class UI_CharaEvolu : UIController
 		}
 		
 		//失敗＝進化・超進化のできないカードを指定されている
-		if (DeckModel.ErrorCode.NONE == detail.Error)
+		if (App.Network.Error.None == detail.Error)
 		{
 			//レジェンド
 			if (detail.result.cardDetail.isLegend == 1)

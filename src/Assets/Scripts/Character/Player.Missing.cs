@@ -6,6 +6,12 @@ using UnityEngine;
 /// </summary>
 public partial class Player : Character
 {
+	/// <summary> 武器ごとのアクションの番号（アクションID = weaponId * 10000 + 番号） </summary>
+	public enum ActionID
+	{
+		ROLLING = 10,	// 回避（既定設定の例 "ActionID=10" と同じ）
+	}
+
 	/// <summary> 武器・カードの拡張データ（武器側にあれば武器側を優先） </summary>
 	public CardModel.Param.ExtendData GetExtendData()
 	{

@@ -386,8 +386,7 @@ public class RuneDriveController
         {
             switch (stageCtx.CurrentState.GetID())
             {
-                case (int)StageManagerState.Id.PLAYING:
-                case (int)StageManagerState.Id.COOP_SYNC:
+                case (int)StageManager.StateID.Playing:
                     break;
                 default:
                     return false;
@@ -399,9 +398,7 @@ public class RuneDriveController
         if (Util.IsValid(ownerCtx))
         {
             int stateId = ownerCtx.CurrentState.GetID();
-            if (stateId == (int)CharacterState.Id.NON_CONTROL ||                // 演出時などに利用されるコントロールできない状態
-                stateId == (int)CharacterState.Id.BOUNCE ||                     // 吹き飛ばされ中は、操作不能
-                stateId == (int)CharacterState.Id.SLASH_EFFECT_ATTACK)          // ハドライフォーム敵状態: 全画面攻撃
+            if (stateId == (int)CharacterState.Id.BOUNCE)                       // 吹き飛ばされ中は、操作不能
             {
                 return false;
             }

@@ -415,7 +415,7 @@ public class EncampmentBattleStone : BreakableSpawnObjectBase
 	/// </summary>
 	private void UpdateHpGauge() {
 		this.UpdateHpBar();
-		this.SetupIcon(InGameDefines.IsUserTeam(this.TeamID) ? UI_Life.IconType.Ally : UI_Life.IconType.Enemy);
+		this.SetupIcon(InGameDefines.IsUserTeam(this.TeamID) ? UI_Life.IconType.DeffenceObject : UI_Life.IconType.DestroyObject);
 	}
 
 	/// <summary>

@@ -77,7 +77,7 @@ public partial class Player : Character
 					if (Singleton<InGameManager>.I.IsReborn && IsEnemy() == false) {
 						if (Singleton<GlobalDataManager>.IsValid()) {
 							if (Singleton<GlobalDataManager>.I.m_CurrentGeneratedQuest != null) {
-								if (Singleton<GlobalDataManager>.I.m_CurrentGeneratedQuest.respawnType != GameDefine.RespawnType.FINISH) {
+								if (Singleton<GlobalDataManager>.I.m_CurrentGeneratedQuest.respawnType != (int)QuestGenerateModel.Param.RespawnType.FINISH) {
 									resporn = true;
 								}
 							}

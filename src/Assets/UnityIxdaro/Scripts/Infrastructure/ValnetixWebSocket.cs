@@ -221,7 +221,7 @@ public class ValnetixWebSocket : Singleton<ValnetixWebSocket>
         {
             m_ReceivedAck[i] = new AckLog();
         }
-        m_ReceivedAck[(int)PACKET_TYPE.DAMAGE_CALC].receivedIds = new int[damageAckLogCapacity];
+        m_ReceivedAck[(int)PACKET_TYPE.DAMAGE].receivedIds = new int[damageAckLogCapacity];
         NativeConnect(m_RelayServer);
     }
 

@@ -18,7 +18,7 @@ public class Bomb : PlacementObject
 
 	public override void Death()
 	{
-		base.Death (141);
+		base.Death (141, new PlacementObjectStateCrush(this));
 
 		AttackTable.Data table = AttackTable.Datas[20014000];
 		AttackCollision attackCollision = AttackCollision.CreateAttackBoxCollision(this, gameObject, table, 0, Vector3.zero, Vector3.one, string.Empty, LIFE_TIME);

@@ -46,7 +46,7 @@ public class VoteMatchUpAnimationEventListener : MonoBehaviour
 	{
 		if(Singleton<SoundManager>.IsValid() == true)
 		{
-			Singleton<SoundManager>.I.PlaySplitSE(UseSoundList[(int)type], isInvokeCancel: false, fadeInTime: 0f, isKeepOldSE: false, isUniqueSE: false);
+			Singleton<SoundManager>.I.PlaySplitSE(UseSoundList[(int)type], false, 0f, false, false);
 		}
 	}
 }

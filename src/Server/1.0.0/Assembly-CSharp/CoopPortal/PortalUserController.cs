@@ -93,10 +93,10 @@ namespace CoopPortal
 			virtualStick.OnTouchUpArrowAction();
 
 			var type = player.StateContext.CurrentState.GetID();
-			if (type == (int)PlayerState.WALK || type == (int)PlayerState.IDLE)
+			if (type == CharacterState.ID.Move || type == CharacterState.ID.Idle)
 			{
 				player.Idle();
-				m_Manager.SendViewEvent(new SendPlayerMoveViewEvent(isMoving: false, forward: player.transform.forward, moveSpeed: 0, position: player.transform.position), ControllerFilter.All);
+				m_Manager.SendViewEvent(new SendPlayerMoveViewEvent(isWalk: false, direction: player.transform.forward, speed: 0, position: player.transform.position), ControllerFilter.All);
 			}
 		}
 
@@ -109,7 +109,7 @@ namespace CoopPortal
 			{
 				return;
 			}
-			m_Manager.SendViewEvent(new SendPlayerMoveViewEvent(isMoving: true, forward: playerMove.Direction, moveSpeed: playerMove.Speed, position: playerMove.PlayerPosition), ControllerFilter.All);
+			m_Manager.SendViewEvent(new SendPlayerMoveViewEvent(isWalk: true, direction: playerMove.Direction, speed: playerMove.Speed, position: playerMove.PlayerPosition), ControllerFilter.All);
 		}
 
 		protected override void OnShortTap(Vector2 pos)

@@ -123,7 +123,7 @@ namespace CoopPortal
 						m_HelpSprite.enabled = false;
 						m_HelpTexture.mainTexture = asset.asset as Texture2D;
 					}
-				}, overrideReferenceCounts: true, loadScene: false, isWideImage: true);
+				});
 			}
 		}
 
@@ -175,7 +175,7 @@ namespace CoopPortal
 					m_CampaignStamp = (GameObject)Instantiate(obj);
 					m_CampaignStamp.transform.SetParent(m_StampRoot, false);
 				}
-			}, overrideReferenceCounts: true, loadScene: false, isWideImage: true);
+			});
 		}
 
 		private void SetupQuest(QuestModel quest)

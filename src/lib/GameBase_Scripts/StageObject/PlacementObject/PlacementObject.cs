@@ -179,7 +179,7 @@ public partial class PlacementObject : StageObject
 	}
 
 	/// <summary>クエストデータの攻撃力（無ければ defaultValue）</summary>
-	protected int GetAttackValueFromGenerateData(int defaultValue = 0)
+	public int GetAttackValueFromGenerateData(int defaultValue = 0)
 	{
 		var data = this.baseData as InGameManager.PlacementObject;
 		if (data == null || data.generateData == null) {

@@ -604,7 +604,7 @@ public class UnitStatusEditController : MonoBehaviour
 			{
 				onClose();
 			}
-		}, load3DEventData: true));
+		}));
 	}
 
 	void RequestWeaponUpdate(DeckUpdateEquipmentSendParam sendParam, Action onComplete, Action onFailed)

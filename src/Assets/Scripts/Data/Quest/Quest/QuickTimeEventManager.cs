@@ -240,7 +240,10 @@ public class QuickTimeEventManager : MonoBehaviour
 		Character myChara = Singleton<CharacterManager>.I.myChara;
 		if (myChara != null && !myChara.IsDead() && !myChara.IsResurrection() && !m_isPlayerStartAction)
 		{
-			myChara.Idle(isSend: false);
+			// 同期は送らずに立ちにする
+			CharacterStateIdle idle = new CharacterStateIdle(myChara);
+			idle.Setup(false);
+			myChara.StateContext.SetState(idle, false);
 		}
 	}
 

@@ -80,4 +80,19 @@ public partial class UI_Area : UIController
 			yOffsetVec += Vector3.down * height;
 		}
 	}
+
+	/// <summary>
+	/// 歩きモードでロケーション（m_CurrentLocation）に入る。isEvent ならイベント選択へ
+	/// </summary>
+	public void ChangePlaceWalkModeLocation(bool isEvent)
+	{
+		if (isEvent)
+		{
+			ChangePlace(Place.EventSelect);
+			return;
+		}
+		m_IsEventMode = false;
+		m_LocationInfo.m_Quests = Singleton<GlobalDataManager>.I.m_CurrentArea.questList.quests;
+		ChangePlace(Place.Location, null, false);
+	}
 }

@@ -60,7 +60,7 @@ namespace CoopPortal {
 
             var localSlot = m_ModelManager.Room.GetLocalSlotModel();
             if(localSlot != null) {
-                localSlot.StartEditDeck(forDiscardCache: true);
+                localSlot.StartEditDeck(isCoop2p: true);
             }
         }
 
@@ -71,7 +71,7 @@ namespace CoopPortal {
 
             var localSlot = m_ModelManager.Room.GetLocalSlotModel();
             if(localSlot != null) {
-                localSlot.EndEditDeck(forDiscardCache: true);
+                localSlot.EndEditDeck(isCoop2p: true);
             }
 
             Util.SafeInvoke(onComplete, true);

@@ -482,6 +482,109 @@ public partial class UI_Inn : UIController
 		m_InnBGRenderers = null;
 	}
 
+	/// <summary> 宿屋の背景（3D、カメラ入り）と武器屋のプレハブ </summary>
+	private const string InnBGPrefabPath = "UI/Prefabs/Inn/InnBG";
+	private const string WeaponShopPrefabPath = "UI/Prefabs/Inn/WeaponShop";
+
+	/// <summary>
+	/// 開く前の読み込み：背景と武器屋を作り、デッキ情報（バナー）を取得してバナー画像を読み込む。
+	/// OpenProc はこれらが揃うまで待つ
+	/// </summary>
+	public void LoadAsync()
+	{
+		if (m_InnBG == null)
+		{
+			m_InnBG = Instantiate(Resources.Load(InnBGPrefabPath)) as GameObject;
+			m_InnBG.SetActive(false);
+			Transform bgCamera = m_InnBG.transform.Find("BGCamera");
+			m_InnBGCamera = (bgCamera != null) ? bgCamera.GetComponent<Camera>() : m_InnBG.GetComponentInChildren<Camera>(true);
+			Transform playerCamera = m_InnBG.transform.Find("PlayerCamera");
+			m_InnPlayerCamera = (playerCamera != null) ? playerCamera.GetComponent<Camera>() : null;
+			m_InnBGAnimation = m_InnBG.GetComponentInChildren<Animation>(true);
+			m_InnBGRenderers = m_InnBG.GetComponentsInChildren<Renderer>(true);
+		}
+		if (m_WeaponShop == null)
+		{
+			GameObject shop = Instantiate(Resources.Load(WeaponShopPrefabPath)) as GameObject;
+			m_WeaponShop = shop.GetComponent<UI_WeaponShop>();
+			shop.SetActive(false);
+		}
+
+		m_DeckInfoModel = null;
+		m_AssetsPrepared = false;
+		RequestDeckInfo();
+	}
+
+	private void RequestDeckInfo()
+	{
+		Singleton<NetworkManager>.I.Request<DeckInfoModel>(DeckInfoModel.URL, (DeckInfoModel ret) =>
+		{
+			if (ret.Error != App.Network.Error.None)
+			{
+				Singleton<UIManager>.I.CommonUI.OpenDialog(Dialog.Type.YesNo, ret.Error, (Dialog.Result sel) =>
+				{
+					if (sel == Dialog.Result.Yes)
+					{
+						RequestDeckInfo();
+					}
+					else
+					{
+						SceneManager.ChangeOutGame(OutGameManager.Scene.Fatal);
+					}
+				});
+				return;
+			}
+			List<string> paths = new List<string>();
+			if (!string.IsNullOrEmpty(ret.result.topWeaponBanner))
+			{
+				paths.Add(DeckInfoModel.GetButtonBannerPath(ret.result.topWeaponBanner));
+			}
+			if (!string.IsNullOrEmpty(ret.result.weaponCombineBanner))
+			{
+				paths.Add(DeckInfoModel.GetButtonBannerPath(ret.result.weaponCombineBanner));
+			}
+			m_DeckInfoModel = ret.result;
+			Singleton<ResourceManager>.I.LoadAsyncRequest(paths, this, (AssetsModel assets) =>
+			{
+				m_Assets = assets;
+				m_AssetsPrepared = true;
+			});
+		});
+	}
+
+	/// <summary> インゲームへ行く前に、宿屋で読み込んだもの（キャラクター・背景・武器屋・アセット）を破棄する </summary>
+	public void Cleanup()
+	{
+		foreach (CharacterInfo info in m_InnCharacterInfos)
+		{
+			if (info.m_Character != null)
+			{
+				Destroy(info.m_Character.gameObject);
+				info.m_Character = null;
+			}
+			info.m_Unit = null;
+		}
+		m_LastHandUnitUeIds.Clear();
+		CleanUpBGMaterial();
+		if (m_InnBG != null)
+		{
+			Destroy(m_InnBG);
+			m_InnBG = null;
+		}
+		m_InnBGCamera = null;
+		m_InnPlayerCamera = null;
+		m_InnBGAnimation = null;
+		if (m_WeaponShop != null)
+		{
+			Destroy(m_WeaponShop.gameObject);
+			m_WeaponShop = null;
+		}
+		m_DeckInfoModel = null;
+		m_Assets = null;
+		m_AssetsPrepared = false;
+		Singleton<ResourceManager>.I.Unload(this);
+	}
+
 	public partial class State_WeaponTrade : State_Base
 	{
 		/// <summary> 武器交換の実行リクエスト（選んだ交換先と素材武器）。成功したら進化の台で演出して交換画面に戻る </summary>

@@ -144,6 +144,7 @@ public class QuestGenerateModel : BaseModel
 		{
 			Normal = 0,
 			NowPosition = 1,
+			FINISH = 2,		// リスポーンしない（倒れたら終わり）
 		}
 
 		public string qt;				//クエストトークン

@@ -16,7 +16,7 @@ public class UI_WeaponCustomDetail : MonoBehaviour, IWeaponCustomDetail
 
 	private List<UI_WeaponSkillDetail.Skill> m_Skills = new List<UI_WeaponSkillDetail.Skill>();
 
-	private WeaponCustomContext m_Context = null;
+	private WeaponCustomContext m_Context;
 
 	
 	private Action<bool> m_OnClose = null;

@@ -17,7 +17,7 @@ public class FireWorks : PlacementObject {
 		{
 			return;
 		}
-		effectId = (int)EffectManager.Effect.FireWorksMine;
+		effectId = (int)EffectManager.Effect.FireWorks;
 	}
 
 	private void PlayEffect()

@@ -43,9 +43,7 @@ namespace EquipmentSet
 		private void ShowWeaponSkillDetail(UI_WeaponSkillDetail.Skill skill)
 		{
 			Singleton<OutGameManager>.I.Menu.OpenActionSkillDetail(
-				new UI_ActionSkillDetail.Skill(skill.Name, skill.Sp, skill.Sp, skill.Desc),
-				isActivated: false
-			);
+				new UI_ActionSkillDetail.Skill(skill.Name, skill.Sp, skill.Sp, skill.Desc));
 		}
 		
 		// データから初期化

@@ -42,7 +42,7 @@ namespace CoopPortal
 
 		private void SendCommonUIShowEvent()
 		{
-			CommonUIActivateEvent e = new CommonUIActivateEvent(enable: true, videoLock:true);
+			CommonUIActivateEvent e = new CommonUIActivateEvent(true, true);
 			e.SetActive( CommonUIActivateEvent.Type.Header, true );
 			e.SetActive( CommonUIActivateEvent.Type.Footer, true );
 			m_Owner.SendEventToView(e);

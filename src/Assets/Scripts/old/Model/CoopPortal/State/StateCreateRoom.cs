@@ -73,7 +73,7 @@ namespace CoopPortal
 			int questId = this.m_Owner.CurrentQuest.QuestId;
 
 			m_Owner.SendEventToView(new CreateRoomStatusEvent(CreateRoomStatusEvent.StatusType.Begin, m_Owner.Portal.CurrentJoinMode));
-			CoopManager.I.CreateRoom(questId, OnCompleteCreateRoom, isOwner:false, isPublished:this.IsPublished());
+			CoopManager.I.CreateRoom(questId, OnCompleteCreateRoom, isPublished:this.IsPublished());
 		}
 
 		/// <summary>

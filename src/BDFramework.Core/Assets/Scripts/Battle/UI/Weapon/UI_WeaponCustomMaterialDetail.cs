@@ -97,13 +97,13 @@ public class UI_WeaponCustomMaterialDetail : MonoBehaviour
 
 		foreach (var costItem in this.m_Costs)
 		{
-			if (costItem.type == WeaponCustomListModel.CustomCost.Type.GOLD)
+			if (costItem.type == (int)WeaponCustomListModel.TypeIndex.Gold)
 			{
 				cost_gold += costItem.num;
 				continue;
 			}
 
-			if (costItem.type != WeaponCustomListModel.CustomCost.Type.RUNE)
+			if (costItem.type != (int)WeaponCustomListModel.TypeIndex.Item)
 			{
 				continue;
 			}

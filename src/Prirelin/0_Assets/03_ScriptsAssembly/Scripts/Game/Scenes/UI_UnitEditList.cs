@@ -121,7 +121,7 @@ public class UI_UnitEditList : UI_UnitSelectList
 
     private bool IsCostOver()
     {
-        var totalCost = 0, maxCost = Singleton<GlobalDataManager>.I.m_Player.status.maxCost;
+        int totalCost = 0, maxCost = Singleton<GlobalDataManager>.I.m_Player.status.maxCost;
         foreach (var unit in m_SelectUnits) {
             if (unit != null) {
                 totalCost += unit.Card.cost;

@@ -158,7 +158,7 @@ public class FlowerBell : BreakableObjectBase {
 					Coop_Model_FlowerBellRinging rm
                         = model as Coop_Model_FlowerBellRinging;
 					IState state = rm.ToState();
-					this.StateContext.SetState(state, isResetTimer: false);
+					this.StateContext.SetState(state, false);
 				}
 				break;
 		    default:

@@ -242,7 +242,7 @@ public class FlowerSpRecovery : PlacementObject {
 				Coop_Model_FlowerSpRecoveryBud bm
 					= model as Coop_Model_FlowerSpRecoveryBud;
 				IState state = bm.ToState();
-				this.StateContext.SetState( state, isResetTimer: false );
+				this.StateContext.SetState( state, false );
                 CurrentStateId = (StateID)state.GetID();
             }
             break;
@@ -250,7 +250,7 @@ public class FlowerSpRecovery : PlacementObject {
 				Coop_Model_FlowerSpRecoveryBlooming bm
 					= model as Coop_Model_FlowerSpRecoveryBlooming;
 				IState state = bm.ToState();
-				this.StateContext.SetState( state, isResetTimer: false );
+				this.StateContext.SetState( state, false );
                 CurrentStateId = (StateID)state.GetID();
     		}
 			break;

@@ -161,7 +161,7 @@ public class FlyingFloorAutoMove : PlacementObject
 
         List<StageObject> enemies = new List<StageObject>();
         var allEnemies = Singleton<CharacterManager>
-            .I.GetEnemies(isStealthIgnored: false);
+            .I.GetEnemies();
 
         using (var e = allEnemies.GetEnumerator())
         {
