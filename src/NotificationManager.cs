@@ -72,7 +72,7 @@ public class NotificationManager : Singleton<NotificationManager> {
 			if( this.IsOpen == true ) return;
 
 			GameObject frame = null; 
-			if (FailCode.None == asset.Error &&
+			if (App.Network.Error.None == asset.Error &&
 			  null != asset.asset)
 			{
 				frame = Instantiate(asset.asset) as GameObject;

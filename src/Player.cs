@@ -137,7 +137,7 @@ public partial class Player : Character
         }
 
         var value = addSpValue + Util.Ftoi(ShieldSPRUpValue + AddShieldSPRUpValue);
-        AddSpProcess(value, isPlayLimitOverEffect: false, isSkillUsed: true, isGuardSuccess: isGuardSuccess);
+        AddSpProcess(value, false);
         UpdatePunicon();
 
         if (!bCanSkill && CanUseSkill())
@@ -319,7 +319,7 @@ public partial class Player : Character
             {
                 var bCanSkill = CanUseSkill();
 
-                AddSpProcess(Util.Ftoi(CounterSpRecoverValue), isPlayLimitOverEffect: false, isSkillUsed: true, isGuardSuccess: false);
+                AddSpProcess(Util.Ftoi(CounterSpRecoverValue), false);
 
                 if (!bCanSkill && CanUseSkill())
                 {

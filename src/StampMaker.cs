@@ -35,12 +35,18 @@ public class StampMaker : MonoBehaviour {
 	/// </summary>
 	public IEnumerator LoadAsync()
 	{
+		// 所持スタンプの画像を読み込む
+		List<StampData.Param> stampList = Singleton<StampManager>.IsValid() ? Singleton<StampManager>.I.GetMyStampList() : null;
 		List<string> paths = new List<string>();
+		if (stampList != null)
+		{
+			stampList.ForEach(o => paths.Add(o.imageFilePath));
+		}
 		yield return StartCoroutine(Singleton<ResourceManager>.I.LoadAsync(paths, this, (AssetsModel asset) => {
 
 			if (Singleton<StampManager>.IsValid())
 			{
-				Singleton<StampManager>.I.AddStampData(asset);
+				Singleton<StampManager>.I.AddStampData(asset, stampList);
 			}
 		}, true, false, true, false));
 	}
@@ -264,7 +270,7 @@ public class StampMaker : MonoBehaviour {
 					bool waiting = true;
 					Singleton<UIManager>.I.CommonUI.OpenDialog(
 						Dialog.Type.YesNo,
-						App.Network.Error.DownloadContentData,
+						App.Network.Error.AssetLoadFailed,
 						(s) => {
 							if(s == Dialog.Result.Yes){
 								waiting = false;

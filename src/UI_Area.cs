@@ -212,7 +212,7 @@ public partial class UI_Area : UIController
 			{
 				GameObject actOwnerLocationObject = FindLocationObject(targetLocationId);
 				Debug.Assert(actOwnerLocationObject != null);
-				param.DoEffect(actOwnerLocationObject, Singleton<ResourceManager>.I.GetAsset(param.GetActPrefabPath()).asset as GameObject);
+				param.DoEffect(actOwnerLocationObject, Singleton<ResourceManager>.I.GetAssetModel(param.GetActPrefabPath()).asset as GameObject);
 			}
 
 		}, true, false, true, false));

@@ -14,7 +14,7 @@ public class TurtleStateKnockDown : CharacterState
 	public TurtleStateKnockDown( Character p ) : base(p)
 	{}
 	
-	public override int GetID() { return (int)StateAction.KnockDown; }
+	public override int GetID() { return CharacterState.ID.Down; }
 	
 	public override void OnEnter( IState prev_state )
 	{

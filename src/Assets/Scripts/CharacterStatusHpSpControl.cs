@@ -111,7 +111,7 @@ public class CharacterStatusHpSpControl : CharacterStatusSpaceTimeEffectBase
 		var currState = owner.StateContext.CurrentState;
 		if(currState != null && currState.GetID() == (int)Character.StateID.Move)
 		{
-			owner.Idle(apply_ground: false);
+			owner.Idle();
 		}
 	}
 }

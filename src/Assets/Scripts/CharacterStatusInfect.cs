@@ -278,7 +278,7 @@ public class CharacterStatusInfect : CharacterStatusSpaceTimeEffectBase
 		var currState = owner.StateContext.CurrentState;
 		if (currState != null && currState.GetID() == (int)Character.StateID.Move)
 		{
-			owner.Idle(apply_ground : false);
+			owner.Idle();
 		}
 	}
 }

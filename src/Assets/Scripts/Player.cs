@@ -48,7 +48,7 @@ public partial class Player : Character
             List<Player> players = (Singleton<CoopManager>.I.IsCoop2p && Singleton<CoopManager>.I.IsMyChara(PlayerSlotNo)) ? Singleton<InGameManager>.I.partyMembers : Singleton<CharacterManager>.I.SearchAliveFriends();
             bool isAllPlayableModeAI = Singleton<InGameManager>.IsValid() && Singleton<InGameManager>.I.IsAllPlayableModeAI();
 
-            var next = ChangePlayer(players, !isAllPlayableModeAI, playSound: false);
+            var next = ChangePlayer(players, !isAllPlayableModeAI);
             if (next != null)
             {
                 GameObject.Destroy(this.gameObject.GetComponent<UserController>());

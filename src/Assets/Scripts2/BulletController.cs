@@ -448,7 +448,7 @@ this.choiceRadius = choiceRadius;
 				ChargeMode = player.ActionChargeMode;
 				usedSpBySkill = player.UsedSpBySkill;
 
-				if (hitData != null && hitData.effect == (int)SkillInfo.SkillEffectData.SKILL_EFFECT_CODE.CHAIN_ATTACK)
+				if (hitData != null && hitData.effect == 168)
 				{
 					ChainDamageNum = player.ChainCount;
 				}
@@ -895,7 +895,7 @@ this.choiceRadius = choiceRadius;
 
 			if (null == atkData)
 			{
-				atkData = Singleton<AttackTableManager>.I.GetAttackData(weaponData.hitId);
+				atkData = Singleton<AttackTableManager>.I.GetAttackData(AttackId);
 				if (null == atkData) continue;
 			}
 

@@ -1,7 +1,7 @@
 using UnityEngine;
 using System.Collections;
 
-public class DropItem : CachedObject
+public partial class DropItem : CachedObject
 {
 	private enum AppearMoveType
 	{

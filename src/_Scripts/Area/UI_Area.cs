@@ -704,7 +704,7 @@ public partial class UI_Area : UIController
             // UI開く
             OpenWeaponEnhanceLocation();
             // グループ数が1なら直接クエストを開く
-            if (location.weaponEnhanceGroup.Length == 1)
+            if (location.weaponEnhanceGroup.Count == 1)
             {
                 // ショートカット
                 OpenWeaponEnhanceLocationGroup(location.weaponEnhanceGroup[0]);
@@ -836,7 +836,7 @@ public partial class UI_Area : UIController
             GameObject.Destroy(weaponEnhanceGroup.gameObject);
         }
         var location = Singleton<GlobalDataManager>.I.m_CurrentLocation;
-        var weaponEnhanceGroupParamArr = location.weaponEnhanceGroup;
+        var weaponEnhanceGroupParamArr = location.weaponEnhanceGroup.ToArray();
 
         var weaponEnhanceGroupPrefab = Resources.Load("UI/Prefabs/Area/WeaponEnhance/UI_WeaponEnhanceGroup");
         var obj = (GameObject)GameObject.Instantiate(weaponEnhanceGroupPrefab);

@@ -13,7 +13,7 @@ public class StoneGolemStateKnockDown : CharacterState
 	public StoneGolemStateKnockDown( Character p ) : base(p)
 	{}
 	
-	public override int GetID() { return (int)StateAction.KnockDown; }
+	public override int GetID() { return CharacterState.ID.Down; }
 	
 	public override void OnEnter( IState prev_state )
 	{

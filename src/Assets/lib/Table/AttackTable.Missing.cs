@@ -15,4 +15,12 @@ public partial class AttackTable {
 	public enum HealType {
 		ADD_VALUE	= (int)Refer.ValueType.Value,	// 固定値
 	}
+
+	/// <summary>
+	/// 攻撃効果 (HitData.effect の値、DamageData と同じ番号)
+	/// </summary>
+	public enum Effect {
+		CarveGround			= 261,	// 背後からの攻撃でダメージアップ、num2 のエフェクトを出す
+		SameEnemyHitChain	= 283,	// 同じ敵への連続ヒットでダメージアップ
+	}
 }

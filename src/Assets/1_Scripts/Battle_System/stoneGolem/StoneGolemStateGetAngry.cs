@@ -10,7 +10,7 @@ public class StoneGolemStateGetAngry : CharacterStateAction
 		
 	}
 	
-	public override int GetID() { return (int)Refer.StatusId.AngryAct; }
+	public override int GetID() { return CharacterState.ID.AngryExpression; }
 
 	public float AngryTime{
 		get{ return angryTime; }

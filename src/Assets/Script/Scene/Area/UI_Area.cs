@@ -169,7 +169,7 @@ public partial class UI_Area : UIController
 
 
 		var param = m_MapInfo.GetTownAreaParam;
-		UnitModel.Param hero_param = Singleton<GlobalDataManager>.I.m_Player.GetHeroUnit(UnitType.Row.GLADIATOR);
+		UnitModel.Param hero_param = Singleton<GlobalDataManager>.I.m_Player.GetHeroUnit(1);
 		Vector3 start_pos = Vector3.zero;
 		if (param.PlayerPos != null &&
 			param.PlayerPos.Length > 2)
@@ -239,8 +239,8 @@ public partial class UI_Area : UIController
 			btnParam.iconAssetName = param.BtnAssetName;
 			btnParam.offSetX = param.BtnPosX;
 			btnParam.offSetY = param.BtnPosY;
-			btnParam.eventType = AdditionalEventButtonInfo.ExecEventType.TOWN_AREA_VIEW_SCENARIO;
-			btnParam.firstAppearEffect = (int)AdditionalEventButtonInfo.FirstAppearEffect.NONE;
+			btnParam.eventType = (int)AdditionalEventButtonType.ViewMode;
+			btnParam.firstAppearEffect = 0;
 			m_uiViewButton = UI_AreaEventUIButton.Create(m_MapInfo.m_Buttons.gameObject, btnParam, null, OnCallbackEventAreaButton);
 		}
 

@@ -57,7 +57,7 @@ public class AdventureSnipeMode : ISnipeMode, ISnipeCameraUpdater {
 
     bool ISnipeMode.IsControllable() {
         return m_Player != null && m_Player.StateContext != null && m_Player.StateContext.CurrentState != null &&
-            m_Player.StateContext.CurrentState.GetID() != (int)Player.STATE.MOUNT;
+            m_Player.StateContext.CurrentState.GetID() != CharacterState.ID.MountedObject;
     }
 
     void ISnipeMode.HandleTouch(float xDiff, float yDiff) {
@@ -73,7 +73,7 @@ public class AdventureSnipeMode : ISnipeMode, ISnipeCameraUpdater {
 
     bool ISnipeMode.IsShootable() {
         IState currentState = m_Player.StateContext.CurrentState;
-        return currentState != null && currentState.GetID() == (int)Player.STATE.NORMAL;
+        return currentState != null && currentState.GetID() == CharacterState.ID.Idle;
     }
 
     void ISnipeMode.Shoot() {

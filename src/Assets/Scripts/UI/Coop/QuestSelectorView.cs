@@ -178,7 +178,7 @@ namespace CoopPortal
         private void OnCreateRoomEvent(ModelEventBase evBase)
         {
             CreateRoomStatusEvent createRoomEvent = (CreateRoomStatusEvent)evBase;
-            if (createRoomEvent.Status == CreateRoomEventModel.CreateRoomStatus.Success)
+            if (createRoomEvent.Status == CreateRoomStatusEvent.StatusType.End)
                 return;
             switch (createRoomEvent.Error)
             {

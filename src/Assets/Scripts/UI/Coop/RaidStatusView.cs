@@ -251,7 +251,7 @@ namespace CoopPortal
                 case ModelEventId.InvokeMatchEvent:
                     {
                         InvokeMatchEvent ev = (InvokeMatchEvent)evBase;
-                        if (ev.Status == InvokeMatchModel.MatchStatus.Success)
+                        if (ev.Status == InvokeMatchEvent.StatusType.Invoke)
                         {
                             TerminateUpdateStatus();
                             break;

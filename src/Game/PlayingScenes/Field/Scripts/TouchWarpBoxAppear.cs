@@ -135,7 +135,7 @@ public class TouchWarpBoxAppear : TouchWarpBox
 			if (this.m_CheckEnemyList == null)
 			{
 				List<InGameManager.Enemy> inGameEnemyList = Singleton<InGameManager>.I.GetEnemyDatasFromGroup(Singleton<StageManager>.I.CurrentStage.data.stageId, this.generateWarpDate.val1);
-				this.m_CheckEnemyList = inGameEnemyList.FindAll(o => (int)InGameManager.Enemy.GenerateType.Stay != o.data.appear);
+				this.m_CheckEnemyList = inGameEnemyList.FindAll(o => (int)Refer.SpawnTrigger.SpawnFromEnemy != o.data.appear);
 			}
 			
 			if (this.m_CheckEnemyList == null)

@@ -146,7 +146,7 @@ namespace CoopPortal
 				{
 					return;
 				}
-				if (asset == null || asset.Error != Error.Success)
+				if (asset == null || asset.Error != App.Network.Error.Success)
 				{
 					return;
 				}

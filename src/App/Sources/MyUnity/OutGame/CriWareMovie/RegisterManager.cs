@@ -215,7 +215,7 @@ public class RegisterManager : Singleton<RegisterManager> {
 					m_BAN = null;
 				}
 				GameObject ban = GameObject.Instantiate(Resources.Load("UI/Prefabs/BuiltIn/UI_BAN")) as GameObject;
-				ban.transform.parent = Singleton<UIManager>.I.CommonUI.m_ObjectLayer[(int)CommonUI.LayerDepth.Fade].transform;
+				ban.transform.parent = Singleton<UIManager>.I.CommonUI.m_ObjectLayer[(int)UI_Common.Layer.Overlay].transform;
 				ban.transform.localScale = Vector3.one;
 				ban.transform.localPosition = Vector3.zero;
 				m_BAN = ban.GetComponent<UI_BAN>();

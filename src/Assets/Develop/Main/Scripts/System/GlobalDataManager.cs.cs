@@ -2282,6 +2282,7 @@ public class GlobalDataManager : Singleton<GlobalDataManager>
 			public float				i;			// 爆発開始の間隔
 			public int					o;		// 爆発判定の番号
 			public float				l;		// エフェクトの生存時間
+			public int					bno = -1;	// 発射する弾の爆発定義の番号 -1なら弾を発射しない
 
 			public int					EffectId		{ get { return eid; } }
 			public string				SE				{ get { return se; } }
@@ -2292,6 +2293,8 @@ public class GlobalDataManager : Singleton<GlobalDataManager>
 			public float				Interval		{ get { return i; } }		// 爆発開始の間隔
 			public int					OrderId		{ get { return o; } }	// 爆発判定の番号
 			public float				LifeTime		{ get { return l; } }	// エフェクトの生存時間
+			public int					BurstNo			{ get { return bno; } }	// 発射する弾の爆発定義の番号
+			public float				WaitTime		{ get { return i; } }		// 爆発開始までの待ち
 		}
 		#endregion Bursts
 	}

@@ -430,7 +430,7 @@ public partial class Player : Character
 		if (hasSpecialActionAreaEffect && OnSpecialActionAreaEffect != null)
 		{
 			DeleteJustGuardAreaEffect();
-			m_JustGuardAreaEffect = Singleton<EffectManager>.I.Create(EffectManager.Effect.JustGuardAreaHealEffect, myTransform);
+			m_JustGuardAreaEffect = Singleton<EffectManager>.I.Create((int)EffectManager.InGameEffect.JustGuardAreaEffect, myTransform);
 			if (m_JustGuardAreaEffect != null)
 			{
 				m_JustGuardAreaEffect.Parent = myTransform;

@@ -638,7 +638,7 @@ namespace CoopPortal
 				return true;
 			}
 
-			if (quest.restrict.MainType <= RestrictCondition.Type.None)
+			if (quest.restrict.MainType <= QuestRestrict.RestrictMainType.NONE)
 			{
 				return true;
 			}

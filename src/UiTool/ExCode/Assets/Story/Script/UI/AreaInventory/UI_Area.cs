@@ -438,7 +438,7 @@ public partial class UI_Area : UIController
                     unitEditListOpened = false;
                 }
 
-                if (Singleton<GlobalDataManager>.I.m_CurrentLocation.IsWeaponEnhance && Singleton<GlobalDataManager>.I.m_CurrentLocation.weaponEnhanceGroup.Length > 1 && m_selectWeaponEnhanceGroup != null)
+                if (Singleton<GlobalDataManager>.I.m_CurrentLocation.IsWeaponEnhance && Singleton<GlobalDataManager>.I.m_CurrentLocation.weaponEnhanceGroup.Count > 1 && m_selectWeaponEnhanceGroup != null)
                 {
                     m_selectWeaponEnhanceGroup = null;
 
