@@ -83,6 +83,41 @@ public partial class Player : Character
 		}
 	}
 
+	/// <summary> 設置砲台に乗って射撃モードを開始（操作中のキャラのみ） </summary>
+	public void Mount(MountableCannon cannon)
+	{
+		UserController uc = controller as UserController;
+		if (uc == null || cannon == null || IsSnipeMode())
+		{
+			return;
+		}
+		if (m_SnipeModeController == null)
+		{
+			m_SnipeModeController = new SnipeModeController();
+		}
+		m_SnipeModeController.StartControl(uc, new MountableCannonSnipeMode(this, cannon));
+	}
+
+	/// <summary> ルーンドライブを用意する（カードのルーン情報と所持パッシブから） </summary>
+	public void InitRuneDrive()
+	{
+		if (unit == null || unit.Card == null)
+		{
+			return;
+		}
+		runeDriveController = new RuneDriveController(this, unit.Card.RuneDriveInfo);
+		runeDriveController.Init(PassiveSkills);
+	}
+
+	/// <summary> ルーンドライブのエネルギーを最大に戻す </summary>
+	public void ResetRuneDriveEnergy()
+	{
+		if (runeDriveController != null)
+		{
+			runeDriveController.ResetEnergy();
+		}
+	}
+
 	/// <summary> HPオーバーフローを強制終了 </summary>
 	public void ForceEndOverFlowHP()
 	{

@@ -66,7 +66,7 @@ public partial class EnemyAIController : AIControllerBase {
         }
         base.OnDamage(damage);
 
-        if (this.owner.StateContext.CurrentState.GetID() == (int)Character.StateID.Attack) {
+        if (this.owner.StateContext.CurrentState.GetID() == (int)Character.StateID.Action) {
             this.owner.Idle(false);
         }
     }

@@ -715,6 +715,7 @@ public class EffectManager : Singleton<EffectManager>
 		JetCannonTrajectory = 17410,
 		JetCannonTrajectoryRider = 17411,
 		JetCannonLand = 17412,
+		MikofireAreaExplosion = 459,	// フィールド弾消去の爆発 (Character.GetDeleteFieldBulletEffect の既定値)
 	}
 
 	public enum InGameEffect

@@ -1056,7 +1056,7 @@ public partial class Player : Character
 		enemyData.spawnId = -1;
 		enemyData.group = -1;
 		enemyData.smonId = -1;
-		enemyData.appear = (int)Refer.SPAWN_TYPE.CALL_ONLY;
+		enemyData.appear = (int)Refer.SpawnTrigger.SpawnFromEnemy;
 		enemyData.boss = 0;
 
 		InGameManager.Enemy enemy = new InGameManager.Enemy( setting, enemyData );
