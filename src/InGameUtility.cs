@@ -275,9 +275,9 @@ public static class InGameUtility
         if (hit == null) return false;
 
         if (
-           hit.effect == (int)Refer.HitEffectID.ShotEnemyFire ||
-           hit.effect == (int)Refer.HitEffectID.ShotEnemyWater ||
-           hit.effect == (int)Refer.HitEffectID.ShotEnemyThunder
+           hit.effect == (int)Refer.Status.SingleHit ||
+           hit.effect == (int)Refer.Status.CriticalSingleHit ||
+           hit.effect == (int)Refer.Status.SingleGiantKiller
            )
         {
             return true;

@@ -126,7 +126,7 @@ public class UI_UserGuildListItem : MonoBehaviour
         m_BpBg.SetActive(isShowPoint);
         m_EliteLabel.text = m_userGuildInfo.userStatus.elitePoint.ToString();
         m_BpLabel.text = userGuildInfo.guildInfo.rankingPoint.ToString("#,0");
-        m_RoleLabel.text = GuildInfoHelper.GetUserGuildRoleString((UserGuildInfoModel.UserGuildRole)userGuildInfo.guildInfo.role);
+        m_RoleLabel.text = GuildInfoHelper.GetUserGuildRoleString((UserGuildInfoModel.UserGuildRole)userGuildInfo.guildInfo.role, false);
         m_CommentLabel.text = userGuildInfo.userInfo.comment;
         m_DateLabel.text = userGuildInfo.userInfo.lastLogin;
 

@@ -25,7 +25,7 @@ public class UI_WeaponEnhanceGroupItem : MonoBehaviour
 		string fileName = string.Format("TexturesDL/Quest/WeaponEnhance/{0}.png", m_param.assetName);
 		
 		StartCoroutine(
-			Singleton< ResourceManager >.I.LoadAsync< AssetModel >( 
+			Singleton< ResourceManager >.I.LoadAsync( 
 				fileName
 				, this
 				, (AssetModel ret) =>

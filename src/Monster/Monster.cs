@@ -207,11 +207,11 @@ public partial class Monster : Character, ICatchable
 		bool range_query = false;
 		foreach (QuestGenerateModel.Monster data in quest.monsters)
 		{
-			if (!query_respawn && data.blockType == (int)Client.QuestConditionMonster.BlockType.QUERY_RESPAWN)
+			if (!query_respawn && data.blockType == (int)Refer.BlockType.Fat)
 			{
 				query_respawn = true;
 			}
-			if (!range_query && data.blockType == (int)Client.QuestConditionMonster.BlockType.RANGE_QUERY)
+			if (!range_query && data.blockType == (int)Refer.BlockType.SquareRoot)
 			{
 				range_query = true;
 			}

@@ -567,7 +567,7 @@ public class Monster_2058 : BossMonster
 
     private void PlaySkillBarrier()
     {
-        this.PlayEffect(EffectTable.ID.OBJ_9757, this.statusTransform, Vector3.zero);
+        this.PlayEffect((int)Monster.Effect.SkillBarrier, this.statusTransform, Vector3.zero);
     }
 
     public override void OnIdleStart()

@@ -308,7 +308,7 @@ public class UI_WeaponEnhanceDetail : MonoBehaviour
 				break;
 			}
 
-		}, loadInBackground: true, unloadAfterLoad: false);
+		});
 	}
 
 	public void Open()

@@ -725,13 +725,6 @@ public partial class UI_WeaponEditList : MonoBehaviour
 
 		Singleton<NetworkManager>.I.Request<DeckUpdateEquipmentSendParam, DeckUpdateEquipmentModel>(DeckUpdateEquipmentModel.URL, param, (result) =>
 		{
-			//装備解除
-			result.result.deck.userUnit.Attachment( null );
-			result.result.deck.userUnit.Weapon = ( null );
-
-			// 所持数理リストから上書き情報を取得
-			result.result.deck.userUnit = DeckUtil.FindUnitFromTotal(result.result.deck.userUnit.ueId);
-
 			foreach (BattleUnitDataCache cache in Singleton<CacheManager>.I.currentBattle.unitCaches)
 			{
 				if (cache.uwId == System.Convert.ToUInt64(lastWeapon.uwId))
@@ -739,21 +732,6 @@ public partial class UI_WeaponEditList : MonoBehaviour
 					cache.uwId = 0;
 					cache.weaponId = 0;
 					cache.weaponAtk = 0;
-					break;
-				}
-			}
-
-			//ユーザーロール系のデータ更新
-			foreach (DeckModel.Deck deck in Singleton<GlobalDataManager>.I.m_Player.decks)
-			{
-				if (result.result.deck.rarityCategoryType != 0 && ( deck.IsRarityDeck(result.result.deck.rarityCategoryType) == false )) continue;//レアデッキを考慮
-
-				foreach(var unit in deck.UserUnits)
-				{
-					if (result.result.deck.userUnit.ueId == unit.ueId)
-					{
-						unit.userWeapon = null;
-					}
 					break;
 				}
 			}
@@ -772,14 +750,19 @@ public partial class UI_WeaponEditList : MonoBehaviour
 				return;
 			}
 
+			//ユーザーロール系のデータ更新
+			Singleton<GlobalDataManager>.I.m_Player.SetStockCards(result.result.cards);
+			Singleton<GlobalDataManager>.I.m_Player.SetDecks(result.result.decks);
+			Singleton<GlobalDataManager>.I.m_Player.RefreshDecks();
+
 			if(this.mMode == MODE.EQUIPMENT ) {
-				if ( !Singleton<GlobalDataManager>.I.m_QuestInfo.IsTutorial ) {
-					m_EquipUnitItem.UpdateStatus( result.result.deck.userUnit );
+				if ( !Singleton<GlobalDataManager>.I.m_Tutorial.IsTutorial() ) {
+					UpdateUnitEquipIcons();
 				}
 			}
 
 			if ( listItem != null ) {
-				listItem.RefreshButton();
+				listItem.SetEquiped(false);
 			}
 
 			//Blocker解除

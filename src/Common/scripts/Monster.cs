@@ -161,7 +161,7 @@ public partial class Monster : Character, ICatchable {
 		EnemyAIController ai = controller as EnemyAIController;
 	
 		if( ai != null){
-			ai.IsActive = true;
+			ai.isStopThinking = false;
 		}
 	}
 
@@ -358,7 +358,7 @@ public partial class Monster : Character, ICatchable {
 
 		EnemyAIController ai = controller as EnemyAIController;
 		if( ai != null){
-			ai.IsActive = true;
+			ai.isStopThinking = false;
 		}
 
 		if( damage.Attacker == null){
@@ -389,7 +389,7 @@ public partial class Monster : Character, ICatchable {
 				if( chara_ai == null){
 					continue;
 				}
-				chara_ai.IsActive = true;
+				chara_ai.isStopThinking = false;
 				enemy.AddHate( chara, 0, 1);
 			}
 		}

@@ -599,6 +599,13 @@ public class CardModel : BaseModel {
 				public int type;	//!< [1 ~ ] アイテムのタイプ
 				public int id;      //!< アイテムID
 				public int num;	    //!< 必要数
+
+				//!< type の値（プレゼントのアイコン種別と同じ番号）
+				public enum Type
+				{
+					Item = 8,
+					Soul = 9,
+				}
 			}
 		}
 

@@ -152,7 +152,7 @@ public class UI_TextureDialog : MonoBehaviour
 				{
 					Close();
 				}
-			}, needRestriction: true, showErrorDialog: false );
+			} );
 
 		gameObject.SetActive( true );
 	}

@@ -137,7 +137,7 @@ public class StageRelayDirect
 					prevPlayer.ChaingeSubWeaponType(0);
 				// 2016/08/25 PlayerStatusの表示がおかしくなるのでリレーでプレイヤーを乗り換えるときにステータス類をすべて解除する.
 				prevPlayer.RemoveStatusAll();
-				prevPlayer.RemovePassiveSkill(SkillLvCapType.LvCaplimited);
+				prevPlayer.RemovePassiveSkill((int)PassiveSkill.ClearType.CharacterSwitching);
                 prevPlayer.TimerUpParam.ResetTimer(prevPlayer);
 				nextPlayer.SetActiveAllCharacterStatusEffect(false);
 			}

@@ -26,8 +26,8 @@ public partial class UI_WeaponEditList : MonoBehaviour
 		
 		if(mMode != MODE.EQUIPMENT)
 		{
-			if (FilterTypes.Contains ((ConfigModel.Param.FilterTypeWeapon)(w.WeaponType)) && w.WeaponType < WeaponModel.WEAPON_TYPE.ACCESSORY ||
-			    FilterTypes.Contains ((ConfigModel.Param.FilterTypeWeapon)((int)w.WeaponType - (int)WeaponModel.WEAPON_TYPE.ACCESSORY + ConfigModel.Param.ACCESSORY_FILTER_OFFSET)) && w.WeaponType >= WeaponModel.WEAPON_TYPE.ACCESSORY) {
+			if (FilterTypes.Contains ((ConfigModel.Param.FilterTypeWeapon)(w.WeaponType)) && w.WeaponType < Refer.WeaponType.RuneSaber ||
+			    FilterTypes.Contains ((ConfigModel.Param.FilterTypeWeapon)((int)w.WeaponType - (int)Refer.WeaponType.RuneSaber + (int)ConfigModel.Param.FilterTypeWeapon.RuneSaber)) && w.WeaponType >= Refer.WeaponType.RuneSaber) {
 				return false;
 			}
 		}

@@ -439,7 +439,7 @@ public partial class UI_Area : UIController
         }
 
         // 難易度最初のクエストでなければダメ
-        if (Singleton<GlobalDataManager>.I.m_CommonSaveData.LastQuestDifficulty != AreaModel.Param.Difficulty.level1)
+        if (Singleton<GlobalDataManager>.I.m_CommonSaveData.LastQuestDifficulty != AreaModel.Param.Difficulty.Normal)
         {
             return false;
         }

@@ -272,7 +272,7 @@ public class Monster_2163 : BossMonster {
 		CharacterStateAction state = this.StateContext.CurrentState as CharacterStateAction;
 		if (state != null)
 		{
-			StartCoroutine(SkipCurrentAction(state));
+			StartCoroutine(SkipCurrentAction(state, 0));
 		}
 	}
 

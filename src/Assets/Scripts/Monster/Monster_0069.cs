@@ -7,7 +7,7 @@ public class Monster_0069 : LowMonster {
 
 	private const string PARAM_KEY_ENABLE_RUN = "paramKey_EnableRun";			// ActionItem : モンスターパラメータ設定 設定キー
 
-	StageEvent moveTarget = null;				//	目的地
+	PlacementObject moveTarget = null;				//	目的地
 	int moveTargetIndex;						//	目的地配列のindex
 	int routeId;								//	ルートID
 	PlacementObjComp_Move.MoveType moveType;	//	動作モード

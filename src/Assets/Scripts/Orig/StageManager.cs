@@ -25,6 +25,7 @@ public partial class StageManager : Singleton<StageManager>
         PreResult,//リザルト遷移前演出
         BeforeStageClear,//ステージクリア前
         MissionComplete,//ミッション達成
+        STAGE_RETRY,//ステージリトライ
         Max
     }
     public enum ReviveType

@@ -40,7 +40,7 @@ public class UI_DailyBonusExtend : UI_DailyBonus
 
 	private void SetupCharacter(AssetsModel result)
 	{
-		if ((result.Error == UnityTools.AssetBundleLoadError.NONE))
+		if ((result.Error == App.Network.Error.NONE))
 		{
 			var modelUrl = CardModel.Param.GetModelPath(cardId,CardModel.Param.JobStyleScene.Inn);
 			var motionUrl = CardModel.Param.GetMotionPath(DAILY_BONUS_MOTION_PATH);

@@ -161,7 +161,7 @@ public class UI_ShareHouseAlbum : UI_ShareHouseSnsViewBase
 
 	private static void _RequestShareHouseAlbumImpl(ShareHouseAlbumModel ret, int buildingId, Action<ShareHouseAlbumModel.Param> onCompleted)
 	{
-		if (ret.Error != NetworkDefine.ReportErrorValue.API_ERROR_NONE)
+		if (ret.Error != App.Network.Error.None)
 		{
 			Singleton<UIManager>.I.CommonUI.OpenDialog(Dialog.Type.YesNo, ret.Error, (sel) =>
 				{

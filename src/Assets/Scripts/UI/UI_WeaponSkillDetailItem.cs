@@ -264,7 +264,7 @@ public class UI_WeaponSkillDetailItem : MonoBehaviour
 		if (PassiveSkillModel.PassiveSkillGroup.IsDemerit (m_Skill.MainGroup)) {
 			return m_Skill.GetAutoSkillDemeritGroupColor (dispAutoSkillColors [0]);
 		} else {
-			if (m_Skill.ColorType == (int)Pci.SKILL.SKILLCOLORTYPE.NONE) {
+			if (m_Skill.ColorType == 0) {
 				return dispAutoSkillColors [0];
 			} else {
 				return m_Skill.GetAutoSkillNameColor (dispAutoSkillColors [0]);

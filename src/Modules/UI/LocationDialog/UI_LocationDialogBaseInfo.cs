@@ -53,9 +53,6 @@ public class UI_LocationDialogBaseInfo : MonoBehaviour
 						m_Texture.mainTexture = asset.asset as Texture2D;
 					}
 				}
-				, isUpdateEvent: true
-				, isWaitingEvent: false
-				, isDestoryOtherScene: true
 				);
 		}
 	}

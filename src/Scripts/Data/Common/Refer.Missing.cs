@@ -105,6 +105,12 @@ public partial class Refer
 		Upper = (int)Status.Upper
 	}
 
+	/// <summary>床スイッチ感知パラメータ "TrgObj:id1:id2..." の並び（0 番目はキー）</summary>
+	public enum ParamFloorSwitchObjSenserForPlacementObjIdx
+	{
+		DEF_TRGOBJ_OBJID = 1
+	}
+
 	public enum PassiveSkillChangeParameterUpCategory
 	{
 		AtkUp,

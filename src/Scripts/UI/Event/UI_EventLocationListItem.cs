@@ -176,11 +176,7 @@ public class UI_EventLocationListItem : MonoBehaviour
             {
                 m_SpriteLock.gameObject.SetActive(m_EventLocation.IsLockedEvent);
             }
-        },
-        addUI: true,     // ロード処理をAddUIにする
-        isDeviceValue: false,   // デバイス保存ファイルを使用しない
-        isStreamingAssets: true // StreamingAssetsから読み込む
-        );
+        });
 
         ResourceManager.I.StartCoroutine(m_LoadBannerImageRoutine);
     }
@@ -233,11 +229,7 @@ public class UI_EventLocationListItem : MonoBehaviour
             m_Stamp = Instantiate(prefab) as GameObject;
             m_Stamp.transform.SetParent(m_stampRoot.transform, false);
             m_Stamp.transform.localPosition = Vector3.zero;
-        },
-        addUI: true,     // ロード処理をAddUIにする
-        isDeviceValue: false,   // デバイス保存ファイルを使用しない
-        isStreamingAssets: true // StreamingAssetsから読み込む
-       );
+        });
 
         ResourceManager.I.StartCoroutine(m_LoadStampPrefabRoutine);
     }
@@ -350,7 +342,7 @@ public class UI_EventLocationListItem : MonoBehaviour
         {
             // ロケーションに紐付くクエストを全取得
             var questList = GlobalDataManager.I.m_CurrentEvent.GetAllDifficultyQuestList(m_EventLocation.locationId);  // #12033
-            questStatus = m_EventLocation.GetStatus(questList);
+            questStatus = m_EventLocation.GetStatus();
             submissionComplete = questList.FindAll(q => q.IsSubMissionComplete).Count == questList.Count;
         }
 

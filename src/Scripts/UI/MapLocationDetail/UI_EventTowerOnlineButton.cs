@@ -36,7 +36,7 @@ public class UI_EventTowerOnlineButton : MonoBehaviour
 	private void OnButtonOnline()
 	{
 		//ラウンジにいるプレイヤーが存在するはずので、存在する値を雑に参照しておく。
-		Singleton<CoopManager>.I.OpenOnline(Singleton<CoopManager>.I.RoomInfo.userLobby.id, 1);
+		Singleton<CoopManager>.I.OpenOnline(Singleton<CoopManager>.I.RoomInfo.userLobby.id, 1, false);
 		m_onlineMode = CoopPortal.OnlineMode.Random;
 		SetupButton();
 	}

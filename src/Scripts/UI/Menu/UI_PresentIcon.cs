@@ -765,7 +765,7 @@ public class UI_PresentIcon : MonoBehaviour
 				m_TextureIcon.gameObject.SetActive(true);
 				this.m_TextureIcon.mainTexture = asset.asset as Texture2D;
 			}
-		} , createInstance:true, isCache:false);
+		});
 	}
 
 	// NGUI + event bombに対応した設定(icon用).

@@ -238,7 +238,7 @@ public class UI_UnitMenu : MonoBehaviour,EquipmentSet.IManagerObserver {
       resourcesOwner = outGameMng.CachedResourcesOwnerObject
     }, () =>
     {
-      m_equipmentSetManager.Open(parent:m_SetRoot,baseBg:m_SpriteBg.gameObject);
+      m_equipmentSetManager.Open(m_SetRoot, m_SpriteBg.gameObject);
     });
   }
 

@@ -964,7 +964,7 @@ public class UI_UnitDetail : MonoBehaviour
                 List<CardModel.Param.TalkEvent> storyList = m_Unit.Card.talkEvents;
                 if (storyIndex < storyList.Count)
                 {
-                    Singleton<UIManager>.I.CommonUI.OpenTalk(storyList[storyIndex].name, gameObject, null);
+                    Singleton<UIManager>.I.CommonUI.OpenTalk(storyList[storyIndex].name, gameObject);
                 }
             }
         }

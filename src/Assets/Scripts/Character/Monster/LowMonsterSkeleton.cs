@@ -129,7 +129,7 @@ public abstract class LowMonsterSkeleton : LowMonster
         if (StateContext.CurrentState is CharacterStateBreakAndResurrection)
             return;
 
-        currentAnimationName = GetMotionName(Refer.MotionName.Damage);
+        currentAnimationName = GetMotionName((int)DefaultMotionId.Damage);
         animation.CrossFade(currentAnimationName);
     }
 

@@ -478,7 +478,7 @@ public class UI_RuneDriver : UIController
 
 		AreaModel.Param prevAreaData = AreaList.Find(o => o.areaId == param.areaId - 1);
 		//情報画面のエリアに1つ前のエリアがある且つ 1つ前のエリアが全クリしてない かつ 情報画面のエリアが開封済み
-		if (prevAreaData != null && prevAreaData.AreaStatus < AreaModel.Param.Status.ClearedAll && param.AreaStatus <= AreaModel.Param.Status.Opened)
+		if (prevAreaData != null && prevAreaData.AreaStatus < AreaModel.Param.Status.Cleared && param.AreaStatus <= AreaModel.Param.Status.Normal)
 		{
 			string message = System.String.Format(Singleton<MessageManager>.I.GetMessage(Message.Common_msg.WORLD_AREA_NOT_CLEAR), prevAreaData.name, param.name);
 			Singleton<UIManager>.I.CommonUI.OpenDialog(Dialog.Type.YesNo, message, r =>

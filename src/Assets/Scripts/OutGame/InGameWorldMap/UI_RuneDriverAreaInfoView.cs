@@ -121,7 +121,7 @@ public class UI_RuneDriverAreaInfoView : UI_RuneDriverViewBase {
 		//初期化
 		DestroyRewardList();
 
-		List<AreaModel.Param.AreaModeParam> dataList = m_areaInfo.modeDataArray.FindAll(o => o.compRewardData != null && o.compRewardData.type != Const.PRIZEUNPACK.NO_PRIZE);
+		List<AreaModel.Param.AreaModeParam> dataList = m_areaInfo.modeDataArray.FindAll(o => o.compRewardData != null && o.compRewardData.type != (int)PresentModel.Param.TypeIndex.Nothing);
         int dataMax = dataList.Count;
 		float basePosX = 0;
 		float addPosX = 0;

@@ -464,7 +464,7 @@ public class UI_RuneDriverStoryListView : UI_RuneDriverViewBase
     void OpenCutScene(UI_Talk.OpenCutSceneRequest request)
     {
         // 再生するBGMの指定がない場合、BGMを停止
-        if(request.bgmIndex == SoundManager.BsgmManageType.BGM_NONE)
+        if(request.bgmIndex == SoundManager.BGM.None)
         {
             Singleton<SoundManager>.I.StopBGM(0f);
         }

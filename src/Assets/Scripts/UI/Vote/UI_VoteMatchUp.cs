@@ -662,7 +662,7 @@ public class UI_VoteMatchUp : UIController
 
         m_StagingAsset.SetAllInactive();
 
-        if (m_Work.CalcLastResultRoundType() == VoteTournamentModel.TournamentRoundType.Normal)
+        if (m_Work.CalcLastResultRoundType() == (int)VoteTournamentModel.MatchUpInfo.RoundType.None)
         {
             m_MatchUpResultView.SetDelegates(onEnd, OnSkipInResultStaging);
             ChangeView(ViewMode.Result);

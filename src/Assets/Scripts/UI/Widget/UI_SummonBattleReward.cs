@@ -176,7 +176,7 @@ public class UI_SummonBattleReward : MonoBehaviour
             resObj.transform.localPosition = new Vector3( 0, 80f - 230f * i, 0 );
 
 			var cmp = resObj.GetComponent<UI_PartyFixDungeonDeckListItem>();
-			cmp.Open(deck, m_CurrentData, null, gameObject, true);
+			cmp.Open(deck, m_CurrentData, null, gameObject, true, false);
 			cmp.SetTeamTitleAsset( m_dungeonDecksInfo.GetTeamAssetPath() );
 			cmp.SetDungeonPartyInfo(deckData, null, null);
 			cmp.SetEnableIconTap( false );

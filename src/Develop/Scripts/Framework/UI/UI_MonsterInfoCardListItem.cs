@@ -129,7 +129,7 @@ public class UI_MonsterInfoCardListItem : MonoBehaviour
             uiUnitListItem.SetTouchEnable(false);
         }
         
-        Util.SetLayerInChildren(uiUnitListItem.transform, GameDefine.LAYER_NAME_SYSTEM_GUI);
+        Util.SetLayerInChildren(uiUnitListItem.transform, "SystemGUI");
 
         return uiUnitListItem;
     }

@@ -19,15 +19,15 @@ public class UI_RuneDriverModeItem : MonoBehaviour
     {
         switch (param.mode)
         {
-            case (int)AreaModel.Mode.Normal:
+            case (int)AreaModel.Param.Difficulty.Normal:
                 m_LabelModeTitle.text = Singleton<MessageManager>.I.GetMessage(Message.Common_msg.AREA_TYPE_NORMAL);
                 m_SpriteModeBg.color = bgColors[0];
                 break;
-            case (int)AreaModel.Mode.Hard:
+            case (int)AreaModel.Param.Difficulty.Hard:
                 m_LabelModeTitle.text = Singleton<MessageManager>.I.GetMessage(Message.Common_msg.AREA_TYPE_HARD);
                 m_SpriteModeBg.color = bgColors[1];
                 break;
-            case (int)AreaModel.Mode.Nightmare:
+            case (int)AreaModel.Param.Difficulty.Nightmare:
                 m_LabelModeTitle.text = Singleton<MessageManager>.I.GetMessage(Message.Common_msg.AREA_TYPE_NIGHTMARE);
                 m_SpriteModeBg.color = bgColors[2];
                 break;

@@ -123,8 +123,8 @@ public partial class Character : StageObject
 					int weaponType = InGameUtility.GetWeaponType(skill.skillId);
 					switch (weaponType)
 					{
-						case (int)Refer.WeaponType.Arrow:
-						case (int)Refer.WeaponType.FakeMagic:
+						case (int)Refer.WeaponType.Bow:
+						case (int)Refer.WeaponType.Rod:
 							// 弓、付与魔法は突進してなかったらアニメ速度アップしない
 							notSpeedUpAttackAnimations.AddRange(list);
 							break;
@@ -290,7 +290,7 @@ public partial class Character : StageObject
 
 			pantsuEnabled |= (styleType >= 90000);
 
-			if (styleType == (int)Style.Normal && pantsuEnabled)
+			if (styleType == (int)Refer.StyleType.Normal && pantsuEnabled)
 			{
 				return -1;
 			}
@@ -938,8 +938,8 @@ public partial class Character : StageObject
 		InitAttenuatorMap();
 		InitBadStatusKiller();
 
-		MovePursuitTime = new float[(int)Table.PursuitClassData.MAX];
-		CounterPursuitTime = new float[(int)Table.CounterPursuitClass.MAX];
+		MovePursuitTime = new float[MovePursuitNum];
+		CounterPursuitTime = new float[CounterPursuitNum];
 
 		IsSpeedForceDefined = false;
 		currentSequenceIds.Clear();
@@ -1042,12 +1042,12 @@ public partial class Character : StageObject
 				JustTouchAttackTime = 0;
 				SetJustTouchTime(false);
 				JustTouchPursuitTime = 0;
-				for (int i = 0; i < (int)Table.PursuitClassData.MAX; i++)
+				for (int i = 0; i < MovePursuitNum; i++)
 				{
 					MovePursuitTime[i] = 0;
 				}
 
-				for (int i = 0; i < (int)Table.CounterPursuitClass.MAX; i++)
+				for (int i = 0; i < CounterPursuitNum; i++)
 				{
 					CounterPursuitTime[i] = 0;
 				}
@@ -1068,7 +1068,7 @@ public partial class Character : StageObject
 			JustTouchPursuitTime -= deltaTime;
 		}
 
-		for (int i = 0; i < (int)Table.PursuitClassData.MAX; i++)
+		for (int i = 0; i < MovePursuitNum; i++)
 		{
 			if (0 < MovePursuitTime[i])
 			{
@@ -1076,7 +1076,7 @@ public partial class Character : StageObject
 			}
 		}
 
-		for (int i = 0; i < (int)Table.CounterPursuitClass.MAX; i++)
+		for (int i = 0; i < CounterPursuitNum; i++)
 		{
 			if (0 < CounterPursuitTime[i])
 			{

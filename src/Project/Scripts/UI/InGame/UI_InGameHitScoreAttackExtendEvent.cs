@@ -196,7 +196,7 @@ public class UI_InGameHitScoreAttackExtendEvent : UI_InGameHitScoreAttack
 			
 			var sendData				= new Coop_Model_Bool();
 			sendData.Value				= true;
-			sendData.dest_object_id		= (int)brameren.Network.Coop_Model_Bool.DEST_OBJECT.HIT_EXTENT;
+			sendData.dest_object_id		= (int)Coop_Model_Base.DEST_OBJECT_ID.STAGE_QUEST_TYPE_EVENT_ID;
 			model = sendData;
 			
 			Singleton<CoopManager>.I.SendInGameEventPacketBroadcast(model);	

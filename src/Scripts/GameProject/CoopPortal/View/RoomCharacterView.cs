@@ -156,7 +156,7 @@ namespace CoopPortal
 		{
 			if (slot.IsEmpty)
 			{
-				m_Creater.Destroy();
+				m_Creater.Destroy(null);
 				DestroyCharacterInfo();
 				return true;
 			}

@@ -478,7 +478,7 @@ public class UI_DungeonPortalBase : UIController
 
         foreach( UnitModel.Param unit in deck.units )
         {
-            if(unit.order != (int)Unit.UnitGetOrder.NONE)
+            if(unit.order != -1)
             {
                 if (quest.restrict != null && quest.restrict.IsUnitRestricted(unit,deck))
                 {
@@ -653,7 +653,7 @@ public class UI_DungeonPortalBase : UIController
         bool isFieldUnit = false;
         foreach( UnitModel.Param unit in deck.units )
         {
-            if(unit.order != (int)Unit.UnitGetOrder.NONE)
+            if(unit.order != -1)
             {
                 isFieldUnit = true;
                 if( m_CurrentDungeonData.IsContinasLimitUnit(unit.ucId) == true)

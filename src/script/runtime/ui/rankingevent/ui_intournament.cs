@@ -220,7 +220,7 @@ public class UI_InGameTournament : MonoBehaviour
             return false;
         }
 
-        return Singleton<StageManager>.I.StateContext.CurrentState.GetID() == (int)StageStateType.InGame;
+        return Singleton<StageManager>.I.StateContext.CurrentState.GetID() == (int)StageManager.StateID.Playing;
     }
 
     bool IsNeedUpdateGhostFloor(Data data, float elapsedTime)
@@ -263,7 +263,7 @@ public class UI_InGameTournament : MonoBehaviour
             message = string.Format(baseMsg, data.info.UserName, data.currentFloor);
         }
 
-        Singleton<InGameManager>.I.AddLog(message, (int)LogPriority.LOG_MEDIUM);
+        Singleton<InGameManager>.I.InGameUI.AddEventLog(message);
 
         data.currentFloor = data.currentFloor + 1;
     }

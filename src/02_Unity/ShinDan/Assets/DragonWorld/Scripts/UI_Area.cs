@@ -86,7 +86,7 @@ public partial class UI_Area : UIController {
 		requestForm.qid = item.m_Quest.questId;
 		requestForm.baType = (item.m_Quest.afterTalkEventName == talkName) ? TalkReadLogModel.BaTypes.AfterBtlTalk : TalkReadLogModel.BaTypes.BeforeBtlTalk;
 		requestForm.hard = (m_IsEventMode) ? item.m_Quest.hard : GlobalDataManager.I.m_CommonSaveData.lastQuestDifficultyValue;
-		requestForm.skipFlg = hasSkipped ? TalkReadLogModel.BaSkipStates.Skipped : TalkReadLogModel.BaSkipStates.Normal;
+		requestForm.skipFlg = hasSkipped ? 1 : 0;
 		Singleton<NetworkManager>.I.Request<TalkReadLogModel.RequestLogSendForm, TalkReadLogModel>(TalkReadLogModel.addres, requestForm, (talkReadLog) => { }, String.Empty);
     }
 
@@ -137,7 +137,7 @@ public partial class UI_Area : UIController {
 							// 自動起動は初回のみでいいので、キーを保存して起動する
 							PlayerPrefs.SetInt (hasSeePaddockKey, 1);
 							PlayerPrefs.Save ();
-							OutGameManager.I.ChangeScene (OutGameManager.Scene.Paddock, enableCull: true);
+							OutGameManager.I.ChangeScene (OutGameManager.Scene.Paddock);
 						}
 					}
 				}
@@ -221,7 +221,7 @@ public partial class UI_Area : UIController {
 								UIManager.I.CommonUI.OpenDialog( Dialog.Type.OK , MessageManager.I.GetMessage( Message.Common_msg.VOTE_AREA_COLLECTING_TOTAL ) );
 								SetOverAll(false);
 							}else{
-								OutGameManager.I.ChangeScene (OutGameManager.Scene.Vote, enableCull: true);
+								OutGameManager.I.ChangeScene (OutGameManager.Scene.Vote);
 							}
 						};
 						break;
@@ -231,13 +231,13 @@ public partial class UI_Area : UIController {
 								UIManager.I.CommonUI.OpenDialog( Dialog.Type.OK , MessageManager.I.GetMessage( Message.Common_msg.VOTE_AREA_COLLECTING_TOTAL ) );
 								SetOverAll(false);
 							}else{
-								OutGameManager.I.ChangeScene (OutGameManager.Scene.VoteMatchUp, enableCull: true);
+								OutGameManager.I.ChangeScene (OutGameManager.Scene.VoteMatchUp);
 							}
 						};
 
 						break;
 					case QuestEventListModel.ExclusiveType.PADDOCK:
-						action = (item) => OutGameManager.I.ChangeScene(OutGameManager.Scene.Paddock, enableCull: true);
+						action = (item) => OutGameManager.I.ChangeScene(OutGameManager.Scene.Paddock);
 						break;
 					}
 
@@ -326,11 +326,11 @@ public partial class UI_Area : UIController {
 					if( questTalk.questId == item.m_Quest.questId ) {
 						// 事後
 						if( item.m_ItemType == UI_QuestListItem.ItemType.AfterTalk) {
-							questTalk.afterRead = QuestModel.Param.ReadStates.Read;
+							questTalk.afterRead = 1;
 						}
 						// 事前
 						if(item.m_ItemType == UI_QuestListItem.ItemType.BeforeTalk) {
-							questTalk.beforeRead = QuestModel.Param.ReadStates.Read;
+							questTalk.beforeRead = 1;
 						}
 					}
 
@@ -611,13 +611,13 @@ public partial class UI_Area : UIController {
 
 		if (isReloadArea) 
 		{
-			OutGameManager.I.ChangeScene (OutGameManager.Scene.Area, enableCull: true);
+			OutGameManager.I.ChangeScene (OutGameManager.Scene.Area);
             return;
 		}
 		else if (IsNeedReloadEventAreaInfo())
 		{
 			GlobalDataManager.I.m_NeedReloadAreaList = true;
-			OutGameManager.I.ChangeScene (OutGameManager.Scene.Area, enableCull: true);
+			OutGameManager.I.ChangeScene (OutGameManager.Scene.Area);
 			return;
 		}
 
@@ -627,7 +627,7 @@ public partial class UI_Area : UIController {
             if (item.IsNew && IsBackWorldByOpenDifficultModeAfterTalk(talkName))
             {
                 GlobalDataManager.I.nextNormalAreaId = GlobalDataManager.I.m_CurrentArea.areaId + 1;
-                OutGameManager.I.ChangeScene(OutGameManager.Scene.RuneDriver, enableCull: true);
+                OutGameManager.I.ChangeScene(OutGameManager.Scene.RuneDriver);
 			}
 			else if (item.IsNew)
 			{

@@ -308,7 +308,7 @@ public class UI_EventObjectEnhanceDialog : UI_EventLocationObject
                 if (ret.Error != App.Network.Error.NONE)
                 {
                     // 失敗
-                    Singleton<UIManager>.I.CommonUI.OpenDialog(Dialog.Type.YesNo, ret.Error, selectedAction: (sel) =>
+                    Singleton<UIManager>.I.CommonUI.OpenDialog(Dialog.Type.YesNo, ret.Error, onComplete: (sel) =>
                     {
                         if (sel == Dialog.Result.Yes)
                         {

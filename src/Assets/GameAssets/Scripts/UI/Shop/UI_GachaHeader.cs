@@ -79,7 +79,7 @@ public class UI_GachaHeader : MonoBehaviour
 					{
 						m_itemShopBanner.mainTexture = asset.asset as Texture2D;
 					}
-				}, bTemporary: true );
+				});
 			}
 		}
 		else

@@ -131,11 +131,11 @@ public class Monster_2014 : BossMonster
 	{
 		if (IsPtBoss())
 		{
-			OnMessageTrriger("MirrorSkill_" + num, null);
+			OnMessageTrriger("MirrorSkill_" + num);
 		}
 		else
 		{
-			Skill(GetEnemySkillId(num), null);
+			Skill(GetEnemySkillId(num));
 		}
 	}
 

@@ -247,7 +247,7 @@ public class UI_InGameDangerousTimeAttack : QuestTypeEventListener, IDangerousRi
 	float CalcDegreeOfRiscOf(QuestGenerateModel.Stage.EnemyParam param)
 	{
 		// ステージ設定長で危険度のパラメータ値を指定していなかったら1
-		if (param == null || param.scoreKey1 != Stage.GIMMICK.RISK)
+		if (param == null || (int)param.scoreKey1 != (int)Refer.QuestGameType.DangerousTimeAttack)
 		{
 			return 1.0f;
 		}

@@ -11,7 +11,11 @@ public class TreasureBox : PlacementObject
     public TreasureBoxSpawnPoint.SaveData CreateSaveData()
 	{
 		TreasureBoxSpawnPoint.SaveData data = new TreasureBoxSpawnPoint.SaveData();
-		data.SetParam(this);
+		data.name		= this.name;
+		data.eventID	= this.EventID;
+		data.position	= this.myTransform.position;
+		data.rotation	= this.myTransform.rotation;
+		data.scale		= this.myTransform.localScale;
         data.treasureId = this.treasureId;
 		return data;
 	}

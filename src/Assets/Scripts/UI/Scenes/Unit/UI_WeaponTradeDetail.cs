@@ -282,7 +282,7 @@ public class UI_WeaponTradeDetail : MonoBehaviour
 			UI_WeaponEditListItem icon = item.v.m_Icon;
 			if (icon != null)
 			{
-				icon.Open(cost, optimize: true);
+				icon.Open(cost, true);
 				icon.SetEquiped(false);
 				icon.LoadWeaponObject();
 			}

@@ -15,7 +15,7 @@ public partial class UI_Area : UIController
 	/// </summary>
 	void OpenCutScene(UI_Talk.OpenCutSceneRequest request)
 	{
-		if (request.bgmIndex == Refer.BGM.STOP_BGM_LOOP)
+		if (request.bgmIndex == SoundManager.BGM.None)
 		{
 			Singleton<SoundManager>.I.StopBGM();
 		}
@@ -140,14 +140,14 @@ public partial class UI_Area : UIController
 		Util.SafeInvoke(onClose);
 		onChangeScene = (System.Action onComplete) => {
 			m_ForceAction = onComplete;
-			m_UnitEditList.OnCancelEvent(invokeEvent: false);
+			m_UnitEditList.OnCancelEvent();
 		};
 	}
 
 	void OpenAccessoryEdit(UnitModel.Param unit, System.Action onClose, int index)
 	{
 		m_WeaponEditPlayerCamera.enabled = true;
-		ShowEquipmentEdit(unit, equipemntConfig: new ShowEquipmentEditConfig()
+		ShowEquipmentEdit(unit, config: new ShowEquipmentEditConfig()
 		{
 			equipmentType = ShowEquipmentEditConfig.EquipmentType.ACCESSORY,
 			accessoryIndex = index,
@@ -418,8 +418,8 @@ public partial class UI_Area : UIController
 					break;
 				case Error.None:
 					{
-						PlayerModel.StockCardModel[] cards = ret.result.cards;
-						PlayerModel.Deck[] decks = ret.result.decks;
+						List<CardModel.Param> cards = ret.result.cards;
+						List<DeckModel.Param> decks = ret.result.decks;
 						Singleton<GlobalDataManager>.I.m_Player.SetStockCards(cards);
 						Singleton<GlobalDataManager>.I.m_Player.SetDecks(decks);
 						Singleton<GlobalDataManager>.I.m_Player.RefreshDecks();
@@ -553,13 +553,13 @@ public partial class UI_Area : UIController
 			if (tradeShop != null)
 			{
 				tradeShop.Open(
-					plusMoney: 0,
+					buildingId: 0,
 					areaId: Singleton<GlobalDataManager>.I.m_CurrentArea.areaId,
 					onClose: () =>
 					{
 						GameObject.Destroy(tradeShop.gameObject);
 					},
-					onRequestStatus: (System.Action onComplete) =>
+					onTradeComplete: (System.Action onComplete) =>
 					{
 						this.RequestShareHouseStatus(onComplete);
 					},
@@ -627,7 +627,7 @@ public partial class UI_Area : UIController
 			else
 			{
 				var build = Singleton<OutGameManager>.I.Menu.OpenUI<UI_ShareHouseBuild>("UI/Prefabs/Area/ShareHouse/UI_ShareHouseBuild");
-				build.Open(modelId: mp.modelId);
+				build.Open(id: mp.modelId);
 			}
 		}
 		else if (mp.type == "ShareHouse_Sns" || mp.type == "ShareHouse_Sns2")
@@ -643,7 +643,7 @@ public partial class UI_Area : UIController
 		{
 			int groupId = int.Parse(mp.value);
 			LocationModel.EventTradeShop eventShop = new LocationModel.EventTradeShop() { groupId = groupId };
-			UI_TradeShop.ShowTradeShop(eventShop, _onChangedStatus: (LocationModel.EventStatusParam param) => { }, _onCloseMission: (HelperInfo help) => { }, _onChangeScene: null);
+			UI_TradeShop.ShowTradeShop(eventShop, (LocationModel.EventStatusParam param) => { }, (HelperInfo help) => { });
 		}
 	}
 

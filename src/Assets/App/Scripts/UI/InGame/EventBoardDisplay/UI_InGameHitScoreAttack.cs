@@ -872,7 +872,7 @@ public class UI_InGameHitScoreAttack : QuestTypeEventListener
 
         if (!string.IsNullOrEmpty(Info.feverBgm))
         {
-            m_bgm = StageManager.I.ChangeBGM(Info.feverBgm, StageManager.BgmObject.Priority.StageEvent, isLoop: true);
+            m_bgm = StageManager.I.ChangeBGM(Info.feverBgm, StageManager.BgmObject.Priority.StageEvent, loop: true);
         }
 
         if (CoopManager.IsSynchronize && Singleton<CoopManager>.I.IsRoomOwner())

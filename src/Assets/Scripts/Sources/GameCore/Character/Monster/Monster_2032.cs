@@ -560,7 +560,7 @@ public class Monster_2032 : BossMonster
         }
         else
         {
-            this.currentAnimationName = this.GetMotionName((int)Monster.Motion.IDLE);
+            this.currentAnimationName = this.GetMotionName((int)Monster.DefaultMotionId.Idle);
             Motion.CrossFade(this.animation, this.currentAnimationName, -1.0f);
         }
     }
@@ -578,7 +578,7 @@ public class Monster_2032 : BossMonster
         }
         else
         {
-            this.currentAnimationName = this.GetMotionName((int)Monster.Motion.RUN);
+            this.currentAnimationName = this.GetMotionName((int)Monster.DefaultMotionId.Run);
             Motion.CrossFade(this.animation, this.currentAnimationName, -1.0f);
         }
     }

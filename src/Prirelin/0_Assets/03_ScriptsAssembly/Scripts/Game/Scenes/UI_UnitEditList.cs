@@ -328,7 +328,7 @@ public class UI_UnitEditList : UI_UnitSelectList
         m_UnitMenu.m_OnClickExBoardChange = Resume;
         m_UnitMenu.m_OnClickCostumeChange = OnCompleteCostumeChange;
         m_UnitMenu.m_OnClose = closeEvent;
-        m_UnitMenu.Open(item.m_Unit, true, true, disableSoulAndWeapon: m_DisableSoulAndWeapon);
+        m_UnitMenu.Open(item.m_Unit, true, true, disableButton: m_DisableSoulAndWeapon);
         m_UnitMenu.m_OnCompleteAdvanceJob = RefreshView;
         m_UnitMenu.m_OnLoadEquipmentSet = u => {
             Singleton<GlobalDataManager>.I.IsInnCharaForceUpdate = true;

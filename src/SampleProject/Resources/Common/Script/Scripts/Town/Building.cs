@@ -2,7 +2,7 @@ using UnityEngine;
 using System.Collections;
 using System.Collections.Generic;
 
-public class Building : StageObject
+public partial class Building : StageObject
 {
 	public const int BUILD_TICKET_ENABLE_COUNT = 1;
 	public const int BUILD_TICKET_DISABLE_USE_LEVEL = 1;

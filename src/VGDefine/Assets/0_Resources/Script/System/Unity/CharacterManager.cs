@@ -95,11 +95,11 @@ public partial class CharacterManager : Singleton<CharacterManager>
 		CardModel.Param.JobStyleScene jscene;
 		if (isChange)
 		{
-			jscene = CardModel.Param.JobStyleScene.CostumeChange;
+			jscene = CardModel.Param.JobStyleScene.Costume;
 		}
 		else
 		{
-			jscene = CardModel.Param.JobStyleScene.CostumeMake;
+			jscene = CardModel.Param.JobStyleScene.Costume;
 		}
 
 		UnityEngine.Object prefab = LoadPlayerPrefab(unit.Card.GetModelId(), jscene);
@@ -465,7 +465,7 @@ public partial class CharacterManager : Singleton<CharacterManager>
 		player.ToonRenderers.Clear();
 
 		player.gameObject.AddComponent<NopController>();
-		player.SetTargetMode(TargetMoveModeType.WaitMode);
+		player.SetTargetMode((int)ControllerBase.TargetMode.Ignore);
 
 		return player;
 	}

@@ -119,7 +119,7 @@ public class UI_InfiniteRestrictItem : MonoBehaviour
 		UnityEngine.Object asset = m_BestConditionAsset;
 
 		//属性キャラかどうか.
-		if( m_Unit.Card.elementType != CardParameter.ElementType.NONE )
+		if( m_Unit.Card.elementType != 0 )
 		{
 			asset = m_BestConditionAttrAsset;
 		}

@@ -244,7 +244,7 @@ public class UI_ShareHouseBuild : MonoBehaviour
                 var e4 = new GlobalDataManager.CommonSaveData.ModelPositionEvent();
                 e4.modelId = modelId;
                 e4.type = GlobalDataManager.CommonSaveData.ModelPositionEvent.Type.Jingle;
-                e4.value = ((int)SoundManager.JINGLE.Build_lvup_message).ToString();
+                e4.value = ((int)SoundManager.JINGLE.Build_lvup).ToString();
                 Singleton<GlobalDataManager>.I.m_CommonSaveData.modelPositionEvents.Add(e3);
                 Singleton<GlobalDataManager>.I.m_CommonSaveData.modelPositionEvents.Add(e4);
                 Singleton<GlobalDataManager>.I.m_CommonSaveData.modelPositionEvents.Add(e2);

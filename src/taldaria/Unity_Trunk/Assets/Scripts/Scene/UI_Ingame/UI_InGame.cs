@@ -1868,12 +1868,12 @@ public class UI_InGame : UIController
 		}
 
 		if(CoopManager.I.IsGTSingle2p) {
-			if(StageManager.I.StateContext.CurrentState.GetID() != StageManagerState.State.PLAYING &&
-			   StageManager.I.StateContext.CurrentState.GetID() != StageManagerState.State.TALK_PLAYING) {
+			if(StageManager.I.StateContext.CurrentState.GetID() != (int)StageManager.StateID.Playing &&
+			   StageManager.I.StateContext.CurrentState.GetID() != (int)StageManager.StateID.Talking) {
 				return;
 			}
 		}
-		else if(StageManager.I.StateContext.CurrentState.GetID() != StageManagerState.State.PLAYING) {
+		else if(StageManager.I.StateContext.CurrentState.GetID() != (int)StageManager.StateID.Playing) {
 			return;
 		}
 		OnPauseImpl();
@@ -1989,7 +1989,7 @@ public class UI_InGame : UIController
 	}
 
 	public void OpenMonsterAdviceDialog() {
-		if (StageManager.I.StateContext.CurrentState.GetID() != StageManagerState.State.PLAYING || InGameManager.I.IsDuringPause)
+		if (StageManager.I.StateContext.CurrentState.GetID() != (int)StageManager.StateID.Playing || InGameManager.I.IsDuringPause)
 		{
 			return;
 		}
@@ -2011,7 +2011,7 @@ public class UI_InGame : UIController
 				Singleton<TimeManager>.I.ResetTimeScaleFromStop();
 				InGameManager.I.IsDuringPause = false;
 				InGameManager.I.virtualStick.gameObject.SetActive(true);
-				if(StageManager.I.StateContext.CurrentState.GetID() == StageManagerState.State.TALK_PLAYING) {
+				if(StageManager.I.StateContext.CurrentState.GetID() == (int)StageManager.StateID.Talking) {
 					Singleton<UIManager>.I.CommonUI.SetActiveLineDialog(true);
 				}
 				InGameManager.I.monsterAdvice.iconShowLastTime = Time.time;

@@ -990,7 +990,7 @@ public class UI_PartyFixDungeon : UI_DungeonPortalBase
 
         if (restrict.IsSelectRestrictType(QuestRestrict.RestrictMainType.DIFF_WEAPON_ATTRIBUTE))
         {
-            for (int attIndex = (int)RestrictDefine.EN_WEAPON_ATTRIBUTE.SWWORD; attIndex < (int)RestrictDefine.EN_WEAPON_ATTRIBUTE.DARK; attIndex++)
+            for (int attIndex = (int)Refer.WeaponAttribute.Slash; attIndex < (int)Refer.WeaponAttribute.Monster; attIndex++)
             {
                 var hasAttr = rentalUnits.FindIndex(o => { return attIndex == (int)o.Weapon.WeaponAttribute; });
                 if (hasAttr == -1)

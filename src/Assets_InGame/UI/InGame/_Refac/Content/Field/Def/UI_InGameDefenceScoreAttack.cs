@@ -46,7 +46,7 @@ public class UI_InGameDefenceScoreAttack : UI_InGameScoreAttackBase
 
 		if(Singleton<InGameManager>.IsValid() == true)
 		{
-			InGameManager.I.result.QuestGameType = GlobalDefine.QuestGameType.ScoreAttack_DefenceRoute;
+			InGameManager.I.result.QuestGameType = (XorInt)((int)Refer.QuestGameType.DefenceScoreAttack);
 
 			maxScore = Singleton<InGameManager>.I.generate.questGameVal2;
 		}
@@ -166,7 +166,7 @@ public class UI_InGameDefenceScoreAttack : UI_InGameScoreAttackBase
 				defenceTargetHpRate = 1;
 				backGroundBarRate = 1;
 
-                defenceTargetHpBar.color = Singleton<GlobalDataManager>.I.TeamColors[(int)StageObjectParameter.Faction.Player];
+                defenceTargetHpBar.color = Singleton<GlobalDataManager>.I.TeamColors[(int)TeamType.Player];
 
                 SetHpBar(defenceTargetHpBar, defenceTargetHpRate);
 

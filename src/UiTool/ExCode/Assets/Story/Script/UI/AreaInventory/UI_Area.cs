@@ -764,7 +764,7 @@ public partial class UI_Area : UIController
                                 _once = true;
                             }
 
-                        }, isBoardUpdate: true);
+                        });
                 });
             }
             Singleton<OutGameManager>.I.Menu.ScreenInItemAndMenu(0.0f);

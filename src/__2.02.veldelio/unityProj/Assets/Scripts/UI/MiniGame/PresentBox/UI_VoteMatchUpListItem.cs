@@ -355,7 +355,7 @@ public class UI_VoteMatchUpListItem : MonoBehaviour {
 		// 読み込む
 		Singleton< ResourceManager >.I.LoadAsyncRequest( m_LoadPaths, this, ( assets ) => {
 			// 画像データ取得時に通信エラーが起きていたら
-			if ( assets.Error != DbError.None ) {
+			if ( assets.Error != App.Network.Error.None ) {
 				// 再度試すかどうかの確認ダイアログを表示し
 				Singleton< UIManager >.I.CommonUI.OpenDialog( Dialog.Type.YesNo, assets.Error,
 					( sel ) => {

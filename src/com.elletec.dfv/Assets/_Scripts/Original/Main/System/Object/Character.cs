@@ -504,7 +504,7 @@ public partial class Character : StageObject
 		returnValue += GetAttackValueAtkUpTimes(hit);
 
 		// ENDSYS_ATK_BASED
-		if (hit.effect == (int)Refer.AttackEffect.DefBaseAtk)
+		if (hit.effect == (int)Refer.Status.DefPlusAtk)
 		{
 			float rate = 1f;
 
@@ -528,7 +528,7 @@ public partial class Character : StageObject
 		}
 
 		// ジョブ数依存追加大ダメージ(敵)
-		if (hit.effect == (int)Refer.AttackEffect.JobBaseLargeAtk)
+		if (hit.effect == (int)Refer.Status.JobNumPlusAtk)
 		{
 			Player player = this as Player;
 			if(player != null)
@@ -628,7 +628,7 @@ public partial class Character : StageObject
 		}
 		
 		// ロック率アップ効果1桁目は、かばう効果
-		if (hit.effect == (int)Refer.AttackEffect.GuardStatusInfo)
+		if (hit.effect == (int)Refer.Status.ForceTarget)
 		{
 			return false;
 		}
@@ -809,8 +809,8 @@ public partial class Character : StageObject
 			}
 
 			cachePlacementObjectList.Clear();
-			if (collision.hit.effect == (int)Refer.AttackEffect.TargetLimit ||
-			    collision.hit.effect == (int)Refer.AttackEffect.AtkUpTargetLimit)
+			if (collision.hit.effect == (int)Refer.Status.Divergence ||
+			    collision.hit.effect == (int)Refer.Status.SimultaneousAtkDamage)
 			{
 				includePlacementObject = true;
 			}
@@ -820,7 +820,7 @@ public partial class Character : StageObject
 			}
 
 			collision.SetDivergenceNumber(1);
-			if ( collision.hit.effect == (int)Refer.AttackEffect.TargetLimit )
+			if ( collision.hit.effect == (int)Refer.Status.Divergence )
 			{
 				if ( 0 < cacheCharaList.Count || 0 < cachePlacementObjectList.Count )
 				{
@@ -830,7 +830,7 @@ public partial class Character : StageObject
 			}
 
 			collision.SetSimultaneousAtkNumber(1);
-			if (collision.hit.effect == (int)Refer.AttackEffect.AtkUpTargetLimit)
+			if (collision.hit.effect == (int)Refer.Status.SimultaneousAtkDamage)
 			{
 				if (0 < cacheCharaList.Count)
 				{

@@ -169,7 +169,7 @@ public class Monster_2036 : BossMonster {
 
                 int hitDataIndex = this.damageFieldAttackTable.hitDatas[DAMAGE_FIELD_HIT_IDX].stat;
                 switch ( hitDataIndex ) {
-                case ( int )Refer.HitStat.special_freeze : {
+                case ( int )Refer.AbnormalState.Freeze : {
                     if ( null != chara.GetStatus( Refer.Status.Freeze ) ) {
                         continue;
                     }

@@ -601,8 +601,8 @@ public partial class UI_Area : UIController
 					: clearQuests.Count >= locQuestList.Count && notCompQuests.Count <= 0
 					? halfQuests.Count > 0
 					? QuestModel.Param.Status.ClearedHalfway
-						: QuestModel.Param.Status.Cleared
-						: QuestModel.Param.Status.Clearing
+						: QuestModel.Param.Status.ClearedComplete
+						: QuestModel.Param.Status.Normal
 					: QuestModel.Param.Status.Normal;
 
 			//狭間,課題表示ロケーションは常にopen

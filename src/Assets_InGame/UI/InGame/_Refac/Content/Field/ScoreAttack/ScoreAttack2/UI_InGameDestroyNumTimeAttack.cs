@@ -41,9 +41,9 @@ public class UI_InGameDestroyNumTimeAttack : UI_InGameScoreAttack
         if (character.stageEnemyData != null)
         {
             int score = 1;
-            if (character.CheckScoreValueType1(StageEnemyScoreValueModel.Param.ScoreProvisionType.QUEST_TIME_ATTACK))
+            if (character.CheckScoreValueType1((int)Refer.QuestGameType.TimeAttack))
             {
-                score = character.GetScoreValue1_1(StageEnemyScoreValueModel.Param.ScoreProvisionType.QUEST_TIME_ATTACK);
+                score = character.GetScoreValue1_1((int)Refer.QuestGameType.TimeAttack);
             }
 
             if (score > 0)

@@ -18,7 +18,7 @@ public partial class UI_WeaponEditList : MonoBehaviour
 		var items = m_WeaponListItems.Where(x => x.m_Weapon.uwId == weapon.uwId).ToList();
 		if(items != null && items.Count > 0) {
 			var item = items[0];
-			if( item.m_Weapon.mTradeType == WeaponModel.Param.TradeType.NotSale ) {
+			if( item.m_Weapon.mTradeType == WeaponModel.Param.TradeType.NotCovered ) {
 				var message = string.Format(Singleton<MessageManager>.I.GetMessage(Message.Common_msg.WEAPON_TRADE_WARN_COMMON));
 				Singleton<UIManager>.I.CommonUI.OpenDialog(Dialog.Type.OK, message);
 				return;

@@ -577,7 +577,7 @@ public class CharacterStatusDefenceChangeDamageBarrier : CharacterStatusAccumula
                 origin = owner.statusTransform;
             }
 
-            this.effect = monster.PlayEffect(id, origin);
+            this.effect = Singleton<EffectManager>.I.Create(id, origin);
         }
         else
         {
@@ -596,7 +596,7 @@ public class CharacterStatusDefenceChangeDamageBarrier : CharacterStatusAccumula
                 origin = owner.statusTransform;
             }
 
-            monster.PlayEffect(id, origin);
+            Singleton<EffectManager>.I.Create(id, origin);
         }
         else
         {
