@@ -818,21 +818,100 @@ public partial class TownManager : Singleton<TownManager>
 						if (building != null)
 						{
 							building.isStartup = true;
+							building.pressedLevelupButton = false;
 
-							Singleton<GlobalDataManager>.I.m_Player.stockItems = source.items;
+							Singleton<GlobalDataManager>.I.m_Player.stockItems = source.stockItems;
 							Singleton<GlobalDataManager>.I.m_Player.SetAdvancedJobItem(source.advancedJobItemInfo);
-
-							// レベルアップ演出
-							building.Level++;
-							building.Info.bLevel = building.Level;
-							building.CreateModelObjectAsync(building.GetModelId(), true, (go) =>
+							
+							var okCallback = new Action(() =>
 							{
-								building.OnIdle();
-								building.PlayCompleteEffect();
-								Complete_Imp(building, source);
+								if (building != null)
+								{
+									// レベルアップ演出
+									building.appealBalloon.PlayOff(null, true);
+									building.Level++;
+									source.eventID = 0;
+									building.UpdateData(source);
+									// キャンペーンチェック
+									building.CreateModelObjectAsync(building.GetModelId(), true, (go) =>
+									{
+										building.OnCheckCampaign();
+									});
+									building.PlayLevelupEffect();
+								}
+								Singleton<PathFindingManager>.I.Scan();
+								SetWaitRequest(false);
+
+								if (source.bId == 43)
+								{
+									if (source.evolvedLvList != null && source.evolvedLvList.Length > 0)
+									{        
+										foreach (int nextLv in source.evolvedLvList)
+										{
+											EquipAllEffectManager.Instance.PlayEvolvePlatinumBarrier(building.transform.position, nextLv);
+										}
+									}
+								}
+
 							});
-							Singleton<PathFindingManager>.I.Scan();
-							SetWaitRequest(false);
+
+							if (!String.IsNullOrEmpty(source.upgradeCharaName))
+							{
+								// キャラクターメッセージ[～のレベルが上がります]
+								var messageID = Message.Common_msg.TOWN_UPGRADE_MEDAL;
+								switch ((ItemCategory)source.rewardPoint.useItemCategory)
+								{
+									case ItemCategory.CHALLENGE:
+										messageID = Message.Common_msg.TOWN_UPGRADE_JEWEL;
+										break;
+								}
+								
+								var message = String.Format(Singleton<MessageManager>.I.GetMessage(messageID), source.upgradeCharaName);
+								SetWaitRequest(false);
+
+								Singleton<EffectManager>.I.PlayRequestEnd(() =>
+								{
+									Singleton<UIManager>.I.CommonUI.OpenDialog(Dialog.Type.YesNo, message, (sel) =>
+									{
+										switch (sel)
+										{
+											case Dialog.Result.Yes:
+												// キャラクターレベル演出
+												// キャラ画像
+												var charaImageObj = Resources.Load("UI/Common/CharacterDialog");
+												var obj = charaImageObj as GameObject;
+												var charaImage = (UI_CharaName)((GameObject)GameObject.Instantiate(obj)).GetComponentInChildren(typeof(UI_CharaName));
+												charaImage.transform.parent = building.transform;
+												charaImage.transform.localPosition = building.LoveSupportBalloonPosition + new Vector3(0, 0.3f, 0);
+												charaImage.transform.localScale = new Vector3(2.0f, 2.0f, 0f);
+												charaImage.UpdateData(source.upgradeCharaId);
+												foreach (UI_Widget item in charaImage.GetComponents<UI_Widget>())
+												{
+													item.callbackAnimeFinished -= charaImage.OnCallbackAnimeFinished;
+													// 演出終了後にぶら下げている自分(親)も削除するイベントを登録
+													item.callbackAnimeFinished += (widget)=> 
+													{ 
+														if (item.transform.parent != null)
+															DestroyImmediate(item.transform.parent.gameObject);
+														building.GetPointOnCharaLevelup(); 
+													};
+												}
+												break;
+											case Dialog.Result.No:
+												okCallback();
+												break;
+										}
+										return;
+									}, false);
+								}, building);
+							}
+							else
+							{
+								Singleton<EffectManager>.I.PlayRequestEnd(() =>
+								{
+									okCallback();
+								}, building);
+							}
 						}
 						break;
 					case App.Network.Error.ERR_TOWN_BOOST_CAMPAIGN_END:

@@ -1,4 +1,6 @@
 using System;
+using System.Collections;
+using System.Collections.Generic;
 using UnityEngine;
 
 /// <summary>
@@ -94,5 +96,115 @@ public partial class UI_Area : UIController
 		m_IsEventMode = false;
 		m_LocationInfo.m_Quests = Singleton<GlobalDataManager>.I.m_CurrentArea.questList.quests;
 		ChangePlace(Place.Location, null, false);
+	}
+
+	/// <summary>
+	/// Open の本体：クエスト一覧取得→アセット読み込み→マップ構築→表示
+	/// </summary>
+	IEnumerator Open_Impl(System.Action<bool> onComplete)
+	{
+		AreaModel.Param area = Singleton<GlobalDataManager>.I.m_CurrentArea;
+		int areaId = area.areaId;
+
+		// クエスト一覧の取得（失敗時は再試行か Fatal）
+		QuestListModel ret = null;
+		while (ret == null)
+		{
+			QuestListSendParam sendParam = new QuestListSendParam();
+			sendParam.wid = Singleton<GlobalDataManager>.I.m_CurrentWorld.worldId;
+			sendParam.aid = areaId;
+			int difficulty = Singleton<GlobalDataManager>.I.m_CommonSaveData.lastQuestDifficultyValue;
+			if (area.AreaStatus != AreaModel.Param.Status.Cleared)
+			{
+				difficulty = 0;
+			}
+			sendParam.hard = difficulty;
+			QuestListModel res = null;
+			yield return StartCoroutine(Singleton<NetworkManager>.I.RequestCoroutine<QuestListSendParam, QuestListModel>(QuestListModel.URL, sendParam, (QuestListModel r) => { res = r; }));
+			if (res != null && res.Error == App.Network.Error.SUCCESS)
+			{
+				ret = res;
+				break;
+			}
+			bool? retry = null;
+			Singleton<UIManager>.I.CommonUI.OpenDialog(Dialog.Type.YesNo, res != null ? res.Error : App.Network.Error.None, (Dialog.Result sel) => { retry = (sel == Dialog.Result.Yes); });
+			while (retry == null)
+			{
+				yield return null;
+			}
+			if (retry == false)
+			{
+				SceneManager.ChangeOutGame(OutGameManager.Scene.Fatal);
+				Util.SafeInvoke(onComplete, false);
+				yield break;
+			}
+		}
+		area.questList = ret.result;
+
+		// ローディング中のアニメーション
+		SetupLoadingAnimation();
+
+		// マップ・アイコン・バナー等のアセットをまとめて読み込む
+		string seaDepthPath = null, mapPath = null, horizonPath = null, bannerPath = null;
+		DateTime bannerEndDate = DateTime.MinValue;
+		List<string> assetPathList = GetQuestListAssetPaths(ret, areaId, area, ref seaDepthPath, ref mapPath, ref horizonPath, ref bannerPath, ref bannerEndDate);
+		assetPathList.Add(GetPreLoadAssetPathsExtendDataParam());
+		bool isLoading = true;
+		Singleton<ResourceManager>.I.LoadAsyncRequest(assetPathList, this, (AssetsModel assets) =>
+		{
+			m_Resources = assets;
+			isLoading = false;
+		});
+		while (isLoading)
+		{
+			yield return null;
+		}
+
+		// エリア拡張UIの事前読み込み
+		isLoading = true;
+		PreloadExtendUI(() => { isLoading = false; });
+		while (isLoading)
+		{
+			yield return null;
+		}
+
+		// 拡張データ・ロゴ・カメラ
+		ExtendDataParamLoad();
+		m_MapInfo.SetupAreaFrontLogo();
+		m_MapInfo.SetupCameraControl();
+
+		// バナー・ハンデ・イベントボタン
+		CreateBanner(ref bannerPath, ref bannerEndDate);
+		SetupHandicapMapButton();
+		yield return StartCoroutine(SetupEventUIButtonIfNeed());
+		ChceckFirstAppearEffect();
+
+		// エリアに立つNPC
+		PopAreaNpcCharacters(ret.result.modelPositions);
+
+		// 招待コードでのマルチ参加
+		bool isJoined = false;
+		yield return StartCoroutine(InviteToMultiForAreaOpen((joined) => { isJoined = joined; }));
+
+		if (isJoined)
+		{
+			ChangePlace(Place.Coop);
+		}
+		else
+		{
+			SetupMapInAnimationFirst();
+			ChangePlace(Place.Map);
+			if (m_CurrentLocationNo >= 0 && m_CurrentLocationNo < m_AreaLocations.Count)
+			{
+				isLoading = true;
+				MoveCameraToCurrentLocation(() => { isLoading = false; });
+				while (isLoading)
+				{
+					yield return null;
+				}
+			}
+		}
+
+		Util.SafeInvoke(onComplete, true);
 	}
 }
