@@ -1,7 +1,7 @@
 using UnityEngine;
 using System;
 
-public abstract class PassiveSkillStatusRateCondition
+public abstract partial class PassiveSkillStatusRateCondition
 {
     public float invokeValueRate = 0;	// 発動値と攻撃力が比例する場合に有効、％
     public float atkBoostRate = 0;

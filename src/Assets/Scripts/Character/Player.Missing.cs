@@ -480,4 +480,82 @@ public partial class Player : Character
 		HideReservePlayer();
 		currentReserveAnimSlotList.Clear();
 	}
+
+	// ---------------------------------------------
+	// 他のクラスから呼ばれる判定
+	// ---------------------------------------------
+
+	/// <summary> 召喚モンスターの位置から撃つ弾の撃ち方（SummonsMonsterPositionShoot の args[0]） </summary>
+	public enum eSummonsMonsterShootType
+	{
+		NO_CLIENT,	// 自分はクライアントにならない（値は src/ から不明）
+	}
+
+	/// <summary> 地面に立っているか（飛行中・打ち上げや飛翔ダウン・ワープ中でない） </summary>
+	public bool IsStandOnGround()
+	{
+		if (IsFlying())
+		{
+			return false;
+		}
+		if (StateContext == null || StateContext.CurrentState == null)
+		{
+			return true;
+		}
+		switch (StateContext.CurrentState.GetID())
+		{
+			case CharacterState.ID.DamageBlast:
+			case CharacterState.ID.DamageUpper:
+			case CharacterState.ID.ExtremeKnockDown:
+			case CharacterState.ID.Warp:
+			case CharacterState.ID.CannonWarp:
+			case CharacterState.ID.JumpWarp:
+			case CharacterState.ID.JetCannon:
+			case CharacterState.ID.FookShootMove:
+				return false;
+		}
+		return true;
+	}
+
+	/// <summary> ステージイベントに触れて発動させられるか（ゴースト・死亡中は不可） </summary>
+	public bool IsValidStageEvent()
+	{
+		return !IsGhost && !IsDead();
+	}
+
+	/// <summary> カリスマスキルの条件付きパッシブ（無ければ null） </summary>
+	public PassiveSkillStatusRateCondition GetCharismaPassiveSkill()
+	{
+		for (int i = 0; i < passiveSkillStatusRateConditions.Count; ++i)
+		{
+			if (passiveSkillStatusRateConditions[i].IsCharismaSkill)
+			{
+				return passiveSkillStatusRateConditions[i];
+			}
+		}
+		return null;
+	}
+
+	/// <summary> 武器の乗算色を変える（本体の StatusColor に合わせる時など） </summary>
+	public void SetWeaponColor(Color color)
+	{
+		if (EquipWeapon == null)
+		{
+			return;
+		}
+		if (EquipWeapon.model != null)
+		{
+			for (int i = 0; i < EquipWeapon.renderers.Count; ++i)
+			{
+				EquipWeapon.renderers[i].material.SetColor("_Color", color);
+			}
+		}
+		if (EquipWeapon.model2 != null)
+		{
+			for (int i = 0; i < EquipWeapon.renderers2.Count; ++i)
+			{
+				EquipWeapon.renderers2[i].material.SetColor("_Color", color);
+			}
+		}
+	}
 }

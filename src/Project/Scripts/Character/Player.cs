@@ -613,7 +613,7 @@ public partial class Player : Character
 		int finishId = GetSpecialAttackSkillIdFromType(Refer.SpecialActionType.AccumulationSkillFinish);
 		GaugeLoopFinish.TriggerType triggerType = GaugeLoopFinish.TriggerType.Charge;
 		int triggerTypeRaw = unit.Card.GetDefaultData(Refer.DefaultSettingOther.GaugeSkillTriggerType, CurrentWeaponSubType);
-		if (triggerTypeRaw >= 0 && triggerTypeRaw < (int)GaugeLoopFinish.TriggerType.End)
+		if (triggerTypeRaw >= 0 && triggerTypeRaw < (int)GaugeLoopFinish.TriggerType.Max)
 		{
 			triggerType = (GaugeLoopFinish.TriggerType)triggerTypeRaw;
 		}

@@ -472,12 +472,12 @@ public abstract class PassiveSkillParameterUpBase
 			}
 			if (isHp)
 			{
-				regen.effectId = isEffect? (int)StampData.Id.Heal1 : -1;
+				regen.effectId = isEffect? (int)EffectManager.Effect.Regen : -1;
 				hpRegen = new Player.HpSpRegenEx(regen, true);
 			}
 			else
 			{
-				regen.effectId = isEffect? (int)StampData.Id.Sp1 : -1;
+				regen.effectId = isEffect? (int)EffectManager.Effect.SpRegen : -1;
 				spRegen = new Player.HpSpRegenEx(regen, true);
 			}
 		}

@@ -3,7 +3,7 @@ using UnityEngine;
 /// <summary>
 /// HP回復情報データオブジェクト
 /// </summary>
-public class HealData
+public partial class HealData
 {
 	/// <summary>
 	/// 攻撃情報から作る. 回復量は攻撃力とヒット情報から計算し、回復アップ率・回復アップ値を加える.

@@ -1588,6 +1588,8 @@ public class SoundManager : Singleton<SoundManager> {
 		sensor_switch_valid,
 		sensor_switch_invalid,
 		jump_warp,
+		wep_combine_success,	// 値は src/ から不明
+		wep_combine_great,	// 値は src/ から不明
 
 	}
 

@@ -533,7 +533,7 @@ public partial class Player : Character
 										( IsAdvancedJob() );  }
 	
 	/// <summary> 武器が上級槍か判定 </summary>
-    public bool IsAdvancedLancer() { return ( GetWeaponType() == (int)Refer.WeaponType.Lancer ) &&
+    public bool IsAdvancedLancer() { return ( GetWeaponType() == (int)Refer.WeaponType.Spear ) &&
 											( IsAdvancedJob() );  }
 
 	/// <summary> SkillCharge入る </summary>
@@ -922,7 +922,7 @@ public partial class Player : Character
 			}
 		}
 		//弓兵でチャージ変更の影響がなく、かつ何らかの効果のチャージが有効な場合
-		if (unit.Card.weaponClass == (int)eClassType.Archer && HasReleaseChargeLevelForBow == false && type != Refer.SpecialActionType.None)
+		if (unit.Card.weaponClass == (int)Refer.WeaponType.Bow && HasReleaseChargeLevelForBow == false && type != Refer.SpecialActionType.None)
 		{
 			int typeBow = (int)type - 1;
 			if (typeBow >= (int)Refer.SpecialActionType.Attack1 && typeBow <= (int)Refer.SpecialActionType.Charge3)

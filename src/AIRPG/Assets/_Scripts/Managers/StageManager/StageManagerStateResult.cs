@@ -190,17 +190,17 @@ public class StageManagerStateResult : StageManagerStateBase, ITimeMeasurementLo
 							if (!Singleton<GlobalDataManager>.I.m_CurrentQuest.SubMissions[0].IsCleared
 								&& 0 <= ret.result.retRewards.subMissionRewards.clearIds.idx1.id)
 							{
-								Singleton<GlobalDataManager>.I.m_CurrentQuest.sm1Status = (int)GlobalDataModel.SUB_MISSION_CLEAR.ALREADY;
+								Singleton<GlobalDataManager>.I.m_CurrentQuest.sm1Status = (int)QuestModel.Param.Status.ClearedComplete;
 							}
 							if (!Singleton<GlobalDataManager>.I.m_CurrentQuest.SubMissions[1].IsCleared
 								&& 0 <= ret.result.retRewards.subMissionRewards.clearIds.idx2.id)
 							{
-								Singleton<GlobalDataManager>.I.m_CurrentQuest.sm2Status = (int)GlobalDataModel.SUB_MISSION_CLEAR.ALREADY;
+								Singleton<GlobalDataManager>.I.m_CurrentQuest.sm2Status = (int)QuestModel.Param.Status.ClearedComplete;
 							}
 							if (!Singleton<GlobalDataManager>.I.m_CurrentQuest.SubMissions[2].IsCleared
 								&& 0 <= ret.result.retRewards.subMissionRewards.clearIds.idx3.id)
 							{
-								Singleton<GlobalDataManager>.I.m_CurrentQuest.sm3Status = (int)GlobalDataModel.SUB_MISSION_CLEAR.ALREADY;
+								Singleton<GlobalDataManager>.I.m_CurrentQuest.sm3Status = (int)QuestModel.Param.Status.ClearedComplete;
 							}
 						}
                 		step = Step.FadeOut;

@@ -3,7 +3,7 @@ using System.Collections.Generic;
 using UnityEngine;
 
 // クエスト完了
-public class QuestCompleteModel : BaseModel
+public partial class QuestCompleteModel : BaseModel
 {
 	public static string URL = "ajax/quest/complete";
 
@@ -209,11 +209,11 @@ public class QuestCompleteModel : BaseModel
 		}
 	}
 
-	public class SubMissionReward
+	public partial class SubMissionReward
 	{
-		public class ClearIds
+		public partial class ClearIds
 		{
-			public class Info
+			public partial class Info
 			{
 				public bool IsValid { get { return rewardType != 0; } }
 				public string name;
@@ -233,11 +233,11 @@ public class QuestCompleteModel : BaseModel
 		}
 	}
 
-	public class UserCard
+	public partial class UserCard
 	{
 		public QuestCompleteModel.UserCard.LoveInfo after;
 		public QuestCompleteModel.UserCard.LoveInfo before;
-		public List<string> loveInfos = new List<string>();
+		public List<QuestCompleteModel.UserCard.LoveLevelInfo> loveInfos = new List<QuestCompleteModel.UserCard.LoveLevelInfo>();
 		public bool lvMaxUnlocked;
 
 		public class LoveInfo
@@ -270,7 +270,7 @@ public class QuestCompleteModel : BaseModel
 		public UserStatusModel.Param userStatus;
 	}
 
-	public class ResultReward
+	public partial class ResultReward
 	{
 		public QuestCompleteModel.AreaScoreAchieveRewards areaScoreAchieveRewards;
 		public QuestCompleteModel.Drop drops;

@@ -21,6 +21,7 @@ public class CharacterStateAction : CharacterState
         CHARA_ACTION_SKIL,                  // Character action skill
         WEAPON_ACTION_SKILL,                // Weapon limit skill
         ADVENTURE_SKILL,                    // Adventure skill
+        CHARA_ACTION_NORMAL,                // Character normal action (number not known from src/)
     }
 
     /// <summary>

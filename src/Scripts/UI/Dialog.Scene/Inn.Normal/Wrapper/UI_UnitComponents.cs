@@ -173,7 +173,7 @@ public class UI_UnitComponents : MonoBehaviour
         m_unitMenu = UI_Util.CreateUI<UI_UnitMenu>(m_uiRoot);
         m_unitMenu.gameObject.SetActive(false);
         m_unitEdit = UI_Util.CreateUI<UI_UnitEditList>(m_uiRoot);
-        m_unitEdit.Open(globalDataUnits, close: CloseUnitEdit, weaponChangeEnabled: false);
+        m_unitEdit.Open(globalDataUnits, disableSoulAndWeapon: true, onClose: CloseUnitEdit);
         m_unitEdit.m_OpenWeaponEdit = OpenWeaponEdit;
         m_unitEdit.m_OpenAccessoryEdit = OpenAccessoryEdit;
         m_unitEdit.m_OpenSoulTree = OpenEnhanceTree;

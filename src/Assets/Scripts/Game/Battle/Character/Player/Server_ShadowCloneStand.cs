@@ -1260,7 +1260,7 @@ public class ShadowCloneStand : MonoBehaviour {
 
             var burretId = atkData.projectileWeaponOne.burretId;
             var attackValue = owner.GetAttackValue(atkData.hitOne);
-            bulletControllerOne = owner.Shoot(atkData.hitOne, burretId, 0, 0, null, shootPos.localPosition, attackValue, owner.Hit, autoDestory: false);
+            bulletControllerOne = owner.Shoot(atkData.hitOne, burretId, 0, 0, null, shootPos.localPosition, attackValue, owner.Hit);
             if( Singleton<GlobalDataManager>.I.m_Player.info.IsShadowCloneGainSP == false ) {
                 bulletControllerOne.attackCollision.isForcedCutSpAdd = true;
             }
@@ -1277,7 +1277,7 @@ public class ShadowCloneStand : MonoBehaviour {
 
             var burretId = atkData.projectileWeaponTwo.burretId;
             var attackValue = owner.GetAttackValue(atkData.hitTwo);
-            bulletControllerTwo = owner.Shoot(atkData.hitTwo, burretId, 0, 0, null, shootPos.localPosition, attackValue, owner.Hit, autoDestory: false);
+            bulletControllerTwo = owner.Shoot(atkData.hitTwo, burretId, 0, 0, null, shootPos.localPosition, attackValue, owner.Hit);
            
             if( Singleton<GlobalDataManager>.I.m_Player.info.IsShadowCloneGainSP == false ) {
                 bulletControllerTwo.attackCollision.isForcedCutSpAdd = true;
@@ -1498,7 +1498,7 @@ public class ShadowCloneStand : MonoBehaviour {
                     var bulletData = atkData.projectileWeaponOne.Bullets[i];
                     var bulletController = owner.Shoot(atkData.hitOne, burretId, bulletData.Speed, bulletData.Rotate,
                                                        null, shootPos.localPosition + bulletData.Offset, attackValue,
-                                                       owner.Hit, autoDestory: false);
+                                                       owner.Hit);
 
                     if( Singleton<GlobalDataManager>.I.m_Player.info.IsShadowCloneGainSP == false ) {
                         bulletController.attackCollision.isForcedCutSpAdd = true;
@@ -1543,7 +1543,7 @@ public class ShadowCloneStand : MonoBehaviour {
                     var bulletData = atkData.projectileWeaponTwo.Bullets[i];
                     var bulletController = owner.Shoot(atkData.hitTwo, burretId, bulletData.Speed, bulletData.Rotate,
                                                        null, shootPos.localPosition + bulletData.Offset, attackValue,
-                                                       owner.Hit, autoDestory: false);
+                                                       owner.Hit);
 
                     if( Singleton<GlobalDataManager>.I.m_Player.info.IsShadowCloneGainSP == false ) {
                         bulletController.attackCollision.isForcedCutSpAdd = true;
