@@ -28,7 +28,7 @@ public class UI_CharaEvoluActing : MonoBehaviour {
 		frameTexture.mainTexture = frameTex;
 	}
 
-	private static GameObject LoadChara(GameObject prefab, GameObject root)
+	internal static GameObject LoadChara(GameObject prefab, GameObject root)
 	{
 		GameObject chara = GameObject.Instantiate(prefab, Vector3.zero, Quaternion.identity) as GameObject;
 		chara.transform.parent = root.transform;
@@ -38,7 +38,7 @@ public class UI_CharaEvoluActing : MonoBehaviour {
 		return chara;
 	}
 
-	private static void PlayMotion(GameObject chara, string beginClipName, string loopClipName)
+	internal static void PlayMotion(GameObject chara, string beginClipName, string loopClipName)
 	{
 		Animation anim = chara.GetComponent<Animation>();
 		anim.AddClip(Singleton<CharacterManager>.I.LoadCharacterAnimation(beginClipName), beginClipName);

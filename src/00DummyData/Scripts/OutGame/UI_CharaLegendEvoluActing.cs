@@ -19,35 +19,15 @@ public class UI_CharaLegendEvoluActing : MonoBehaviour {
 		//主人公とヒロインは主人公側の進化モーション
 		string heroBegin = playerCard.GetEvolHeroStartMotion(0, CardModel.Param.JobStyleScene.Evolu);
 		string heroLoop = playerCard.GetEvolHeroLoopMotion(0, CardModel.Param.JobStyleScene.Evolu);
-		PlayMotion(LoadChara(playerPrefab, playerRoot), heroBegin, heroLoop);
-		PlayMotion(LoadChara(heroinePrefab, heroineRoot), heroBegin, heroLoop);
+		UI_CharaEvoluActing.PlayMotion(UI_CharaEvoluActing.LoadChara(playerPrefab, playerRoot), heroBegin, heroLoop);
+		UI_CharaEvoluActing.PlayMotion(UI_CharaEvoluActing.LoadChara(heroinePrefab, heroineRoot), heroBegin, heroLoop);
 
 		//進化するキャラ
-		PlayMotion(LoadChara(charaPrefab, charaRoot),
+		UI_CharaEvoluActing.PlayMotion(UI_CharaEvoluActing.LoadChara(charaPrefab, charaRoot),
 			charaCard.GetEvolStartMotion(0, CardModel.Param.JobStyleScene.Evolu),
 			charaCard.GetEvolLoopMotion(0, CardModel.Param.JobStyleScene.Evolu));
 
 		charaTexture.mainTexture = charaTex;
 		frameTexture.mainTexture = frameTex;
-	}
-
-	private static GameObject LoadChara(GameObject prefab, GameObject root)
-	{
-		GameObject chara = GameObject.Instantiate(prefab, Vector3.zero, Quaternion.identity) as GameObject;
-		chara.transform.parent = root.transform;
-		chara.transform.localPosition = Vector3.zero;
-		chara.transform.localScale = Vector3.one;
-		chara.transform.localRotation = Quaternion.identity;
-		return chara;
-	}
-
-	private static void PlayMotion(GameObject chara, string beginClipName, string loopClipName)
-	{
-		Animation anim = chara.GetComponent<Animation>();
-		anim.AddClip(Singleton<CharacterManager>.I.LoadCharacterAnimation(beginClipName), beginClipName);
-		anim.AddClip(Singleton<CharacterManager>.I.LoadCharacterAnimation(loopClipName), loopClipName);
-		anim.Stop();
-		anim.Play(beginClipName);
-		anim.CrossFadeQueued(loopClipName);
 	}
 }

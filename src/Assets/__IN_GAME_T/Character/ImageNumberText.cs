@@ -38,7 +38,14 @@ public class ImageNumberText : MonoBehaviour
     protected void SetupNumbers(bool isPlus, int value, bool doAggregateDigit)
     {
         ReleaseNumbers();
+        PlaceNumbers(numbers, numbersParent, value, doAggregateDigit, digitWidth, groupSpace);
+    }
 
+    /// <summary>
+    /// value の数字画像を借りて parent の下に中央揃えで並べ、numbers に足す. 並べた幅を返す
+    /// </summary>
+    internal static float PlaceNumbers(List<ImageNumber> numbers, Transform parent, int value, bool doAggregateDigit, float digitWidth, float groupSpace)
+    {
         string digits = Mathf.Abs(value).ToString();
         float[] xs = new float[digits.Length];
         float x = 0f;
@@ -58,12 +65,13 @@ public class ImageNumberText : MonoBehaviour
         {
             CachedObject obj = Singleton<CachedObjectManager>.I.BorrowObject(Resources.Load(IMAGE_NUMBER_PATH) as GameObject);
             ImageNumber number = obj as ImageNumber;
-            number.transform.parent = numbersParent;
+            number.transform.parent = parent;
             number.transform.localScale = Vector3.one;
             number.transform.localPosition = new Vector3(xs[i] - offset, 0f, 0f);
             number.Setup(digits[i] - '0');
             numbers.Add(number);
         }
+        return x;
     }
 
     public void SetColor(Color color)

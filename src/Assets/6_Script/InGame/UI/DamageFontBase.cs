@@ -27,8 +27,6 @@ public class DamageFontBase : CachedObject
     public const float TWEEN_LENGTH_BAD = 0.6f;
     public const float TWEEN_LENGTH_REMOVE_BAD = 0.3f;
 
-    private const string IMAGE_NUMBER_PATH = "Common/Prefabs/ImageNumber";
-
     // 数字を並べる親
     [SerializeField]
     protected Transform numbersParent;
@@ -93,28 +91,7 @@ public class DamageFontBase : CachedObject
     {
         ReleaseNumbers();
 
-        string digits = Mathf.Abs(damage_value).ToString();
-        float[] xs = new float[digits.Length];
-        float x = 0f;
-        for (int i = 0; i < digits.Length; i++) {
-            xs[i] = x;
-            x += digitWidth;
-            int rest = digits.Length - 1 - i;
-            if (doAggregateDigit && rest > 0 && rest % 3 == 0) {
-                x += groupSpace;
-            }
-        }
-        width = x;
-        float offset = (x - digitWidth) * 0.5f;
-        for (int i = 0; i < digits.Length; i++) {
-            CachedObject obj = Singleton<CachedObjectManager>.I.BorrowObject(Resources.Load(IMAGE_NUMBER_PATH) as GameObject);
-            ImageNumber number = obj as ImageNumber;
-            number.transform.parent = numbersParent;
-            number.transform.localScale = Vector3.one;
-            number.transform.localPosition = new Vector3(xs[i] - offset, 0f, 0f);
-            number.Setup(digits[i] - '0');
-            numbers.Add(number);
-        }
+        width = ImageNumberText.PlaceNumbers(numbers, numbersParent, damage_value, doAggregateDigit, digitWidth, groupSpace);
     }
 
     protected void ReleaseNumbers()

@@ -195,6 +195,26 @@ public partial class UI_Gacha : UIController
 	}
 
 	/// <summary>
+	/// 前回の演出リソース（m_PathCharaEffect）を解放する
+	/// </summary>
+	private void ReleaseCharaEffectPaths()
+	{
+		if (m_PathCharaEffect != null)
+		{
+			if (m_PathCharaEffect.Count > 0)
+			{
+				Singleton<ResourceManager>.I.Unload(m_PathCharaEffect, this);
+				Util.GCCollect();
+			}
+			m_PathCharaEffect.Clear();
+		}
+		else
+		{
+			m_PathCharaEffect = new List<string>();
+		}
+	}
+
+	/// <summary>
 	/// 11連ガチャ演出：演出と出てきたキャラクターを読み込み、カット1・2（スキップ可）とキャラ出現を順に流して、結果「多連」画面へ
 	/// </summary>
 	IEnumerator OpenGachaMultiEffectPage_Impl()
@@ -217,19 +237,7 @@ public partial class UI_Gacha : UIController
 		Singleton<UIManager>.I.CommonUI.FrontalCollider = false;
 
 		// 前回の演出リソースを解放
-		if (m_PathCharaEffect != null)
-		{
-			if (m_PathCharaEffect.Count > 0)
-			{
-				Singleton<ResourceManager>.I.Unload(m_PathCharaEffect, this);
-				Util.GCCollect();
-			}
-			m_PathCharaEffect.Clear();
-		}
-		else
-		{
-			m_PathCharaEffect = new List<string>();
-		}
+		ReleaseCharaEffectPaths();
 
 		// 演出（11連のカット、レアリティロゴ、台座のテクスチャ）と、既に持っているキャラの代わりのルーン
 		string pathCut01 = "OutGame/CharacterGacha/Prefabs/CharacterGacha_eleven_Cut01.prefab";
@@ -312,19 +320,7 @@ public partial class UI_Gacha : UIController
 		m_ObjGachaBG.SetActive(false);
 		Singleton<UIManager>.I.CommonUI.FrontalCollider = false;
 
-		if (m_PathCharaEffect != null)
-		{
-			if (m_PathCharaEffect.Count > 0)
-			{
-				Singleton<ResourceManager>.I.Unload(m_PathCharaEffect, this);
-				Util.GCCollect();
-			}
-			m_PathCharaEffect.Clear();
-		}
-		else
-		{
-			m_PathCharaEffect = new List<string>();
-		}
+		ReleaseCharaEffectPaths();
 
 		GachaExeModel.OrderItem order = m_GachaResult.order[0];
 		bool isNewChara = !m_GachaResult.presentItems.Exists(o => o.iId == order.iId);

@@ -84,7 +84,7 @@ public class CharacterStatusSpPartyRegen : CharacterStatusSpaceTimeEffectBase
 	// 自分だけのSP再生：間隔ごとに自分を回復
 	public void SimpleUpdate()
 	{
-		if (IsAll == true || spHeal == null || intervalTime <= 0f)
+		if (IsAll == true)
 		{
 			return;
 		}
@@ -138,7 +138,7 @@ public class CharacterStatusSpPartyRegen : CharacterStatusSpaceTimeEffectBase
 
 	public int CalculateSPHealValue()
 	{
-		if (owner == null || spHeal == null)
+		if (owner == null)
 		{
 			return 0;
 		}
