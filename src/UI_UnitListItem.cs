@@ -309,8 +309,12 @@ public class UI_UnitListItem : MonoBehaviour
 		Open(u, paramShowType, isShowMark);
 	}
 
-	public void Open(UnitModel.Param unit, ParamShowType paramShowType = ParamShowType.None, bool isShowMark = false, bool isHideCharacter = false, bool isShowLimitBreakBar = false, bool isHideWeaponIcon = false, bool isHideRarityStars = false, bool isHideCharaDetail = false, List<UnitModel.Param> handUnits = null, QuestModel.Param.TrialNpcIconType trialNpcIconType = QuestModel.Param.TrialNpcIconType.NORMAL, bool isHideAttribute = false, int eliteRank = 0)
+	public void Open(UnitModel.Param unit, ParamShowType paramShowType = ParamShowType.None, bool isShowMark = false, bool isHideCharacter = false, bool isShowLimitBreakBar = false, bool isHideWeaponIcon = false, bool isHideRarityStars = false, bool isHideCharaDetail = false, List<UnitModel.Param> handUnits = null, QuestModel.Param.TrialNpcIconType trialNpcIconType = QuestModel.Param.TrialNpcIconType.NORMAL, bool isHideAttribute = false, int eliteRank = 0, bool doExSkillActiveCheck = true, UnitModel.Param[] activeUnitDic = null)
 	{
+		if (handUnits == null && activeUnitDic != null)
+		{
+			handUnits = activeUnitDic.Where(u => u != null).ToList();
+		}
 		if (handUnits == null)
 		{
 			handUnits = Singleton<GlobalDataManager>.I.m_Player.CurrentDeck.HandUnits;
@@ -327,7 +331,8 @@ public class UI_UnitListItem : MonoBehaviour
 					 isShowSecondEvol: false,
 					 trialNpcIconType: trialNpcIconType,
 					 isHideAttribute: isHideAttribute,
-					 eliteRank : eliteRank);
+					 eliteRank : eliteRank,
+					 isExSkillActiveCheck: doExSkillActiveCheck);
 	}
 
 	/// <summary>
@@ -548,7 +553,7 @@ public class UI_UnitListItem : MonoBehaviour
 	/// </summary>
 	/// <param name="unit"></param>
 	/// <param name="paramShowType"></param>
-	private void OpenInternal(UnitModel.Param unit, ParamShowType paramShowType, bool isShowMark, bool isHideCharacter, List<UnitModel.Param> handUnits, bool isShowLimitBreakBar, bool isShowSecondEvol, bool isHideWeaponIcon = false, bool isHideRarityStars = false, bool isHideCharaDetail= false, QuestModel.Param.TrialNpcIconType trialNpcIconType = QuestModel.Param.TrialNpcIconType.NORMAL, bool isHideAttribute = false, int eliteRank = 0)
+	private void OpenInternal(UnitModel.Param unit, ParamShowType paramShowType, bool isShowMark, bool isHideCharacter, List<UnitModel.Param> handUnits, bool isShowLimitBreakBar, bool isShowSecondEvol, bool isHideWeaponIcon = false, bool isHideRarityStars = false, bool isHideCharaDetail= false, QuestModel.Param.TrialNpcIconType trialNpcIconType = QuestModel.Param.TrialNpcIconType.NORMAL, bool isHideAttribute = false, int eliteRank = 0, bool isExSkillActiveCheck = true)
 	{
 		if(trialNpcIconType == QuestModel.Param.TrialNpcIconType.WEAPON_TYPE)
 		{
@@ -567,7 +572,7 @@ public class UI_UnitListItem : MonoBehaviour
 		m_Unit = unit;
         UpdateUnit();
 
-		m_Unit.SetupPassiveSkill(false);
+		m_Unit.SetupPassiveSkill(false, isExSkillActiveCheck);
 
 		// エリートランクを設定
 		m_EliteRank = eliteRank;

@@ -1632,13 +1632,13 @@ public partial class StageObject : MonoBehaviour
 		return myTransform;
 	}
 	public TransformCache transformCache = null;
-	public Transform SearchTransform(string name, bool includeInactive = false)
+	public Transform SearchTransform(string name, bool includeInactive = false, bool isForce = false)
 	{
 		if(transformCache == null)
 		{
 			transformCache = new TransformCache(myTransform);
 		}
-		return transformCache.SearchTransform(name, includeInactive);
+		return transformCache.SearchTransform(name, includeInactive, isForce);
 	}
 	//==================
 	public float GetWeakPointRadius()
@@ -2507,7 +2507,7 @@ public partial class StageObject : MonoBehaviour
 	}
 
 	//==================
-	public BulletController Shoot(AttackTable.HitData hitData, int type, float speed, Vector3 startPos, Quaternion startDirection, int attackValue, int hit, Transform startTransform, bool chaseFlag = false, float distanceDamageRate = 0, float choiceRadius = 10f, bool insideFlag = false, bool normalAttackFlag = false)
+	public BulletController Shoot(AttackTable.HitData hitData, int type, float speed, Vector3 startPos, Quaternion startDirection, int attackValue, int hit, Transform startTransform, bool chaseFlag = false, float distanceDamageRate = 0, float choiceRadius = 10f, bool insideFlag = false, bool normalAttackFlag = false, float ignoreCollisionTime = 0f)
 	{
 		GlobalDataManager.ProjectileWeapon weapon = Singleton<ProjectileWeaponManager>.I.GetProjectileWeapon(type);
 		if(weapon == null)
@@ -2640,6 +2640,12 @@ public partial class StageObject : MonoBehaviour
 		}
 
 		bulletCtrl.Setup(weapon, startTransform);
+
+		//発射からこの時間は当たり判定を切る
+		if(0f < ignoreCollisionTime)
+		{
+			bulletCtrl.IgnoreCollision(ignoreCollisionTime);
+		}
 
 		IsShoot = true;
 

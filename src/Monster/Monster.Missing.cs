@@ -14,6 +14,15 @@ public partial class Monster : Character, ICatchable
 		FIXED = 9,
 	}
 
+	/// <summary>
+	/// モーション（モンスター固有のモーション番号を足したもの。Motion.CrossFade などはそのまま使える）
+	/// </summary>
+	public class Motion : global::Motion
+	{
+		public const int ANGRY_RUN = (int)DefaultMotionId.Standing + 1;	// 怒り時の走り // 値は src/ から不明
+		public const int PEDIGREE_4 = ANGRY_RUN + 1;						// 値は src/ から不明
+	}
+
 	public const string ParameterKey_RandomSeed = "ParameterKey_RandomSeed";
 	public const string ParameterKey_ChoiceTarget = "ParameterKey_ChoiceTarget";
 	private const string POP_ENEMY_HP_RATE_PARAM_KEY = "PopEnemyHpRate";
@@ -287,5 +296,21 @@ public partial class Monster : Character, ICatchable
 	public void Down(float time)
 	{
 		StateContext.SetState(new MonsterStateDown(this, time));
+	}
+
+	protected override void Awake()
+	{
+		base.Awake();
+		SetInitialState();
+	}
+
+	/// <summary> 初期ステートの設定（ステート同期の仕方を変える時は派生側で差し替える） </summary>
+	protected virtual void SetInitialState()
+	{
+		if (Application.isPlaying)
+		{
+			this.StateContext = new MonsterStateContext();
+			this.StateContext.SetState(new CharacterStateIdle(this));
+		}
 	}
 }

@@ -76,7 +76,7 @@ public partial class Monster_2031 : BossMonster
 
 		Transform eyeTransform = StageObject.FindTransformInChildren(myTransform, "EyeL_pos");
 
-		zoneEyeEffect = Singleton<EffectManager>.I.Create((int)EffectManager.SystemEffectId.ZONE_EYE, eyeTransform);
+		zoneEyeEffect = Singleton<EffectManager>.I.Create((int)Monster.Effect.DagurasuZoonEye, eyeTransform);
 		zoneEyeEffect.Parent = eyeTransform;
 
 		Skill(GetEnemySkillId((int)ActionSkillId.ContinueMotionParent));

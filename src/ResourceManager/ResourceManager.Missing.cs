@@ -48,4 +48,19 @@ public partial class ResourceManager
 			Util.SafeInvoke(onComplete);
 		}
 	}
+
+	/// <summary>
+	/// パスリストをまとめて読み込み、結果を retAssets に入れる
+	/// </summary>
+	public IEnumerator LoadAllAsync(System.Collections.Generic.List<string> paths, UnityEngine.Object owner, AssetsModel retAssets)
+	{
+		yield return StartCoroutine(LoadAsync(paths, owner, (AssetsModel assets) =>
+		{
+			foreach (var result in assets.results)
+			{
+				retAssets.results[result.Key] = result.Value;
+			}
+			retAssets.Error = assets.Error;
+		}));
+	}
 }

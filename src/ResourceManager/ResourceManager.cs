@@ -12,6 +12,8 @@ public partial class ResourceManager : Singleton<ResourceManager>
 	private const int PARALLE_NUM = 5;
 	//プリロードの同時処理数
 	private const int PreloadMaxProc = 10;
+	//制限時間付き読み込みの制限時間(秒)
+	private const float LOAD_COUNTDOWN_TIME = 30f;
 
 	//------------------------------------------------------------------
 	// 構造体等
@@ -165,13 +167,29 @@ public partial class ResourceManager : Singleton<ResourceManager>
 	// 公開メソッド
 	//------------------------------------------------------------------
 	//多分パス一個版
-	public void LoadAsyncRequest(string path, UnityEngine.Object owner, System.Action<AssetModel> onComplete = null, bool isAssetLoad = true, bool isPreload = false, bool isRetry = true)
+	// is_caching:読み込んだアセットを保持する is_cache_clear:キャッシュを破棄して取り直す is_non_cache_load:キャッシュを使わず取得する isCountdown:制限時間付きで読む
+	public void LoadAsyncRequest(string path, UnityEngine.Object owner, System.Action<AssetModel> onComplete = null, bool isAssetLoad = true, bool isPreload = false, bool isRetry = true, bool is_caching = true, bool is_cache_clear = false, bool is_non_cache_load = false, bool isCountdown = false)
 	{
-		StartCoroutine(LoadAsync(path, owner, onComplete, isAssetLoad, isPreload, isRetry));
+		if (is_cache_clear)
+		{
+			NetworkManager.RemoveCache(path);
+			this.RemoveAsset(path);
+		}
+		if (!is_caching)
+		{
+			// 保持しない場合はコールバック後に所有を外す
+			System.Action<AssetModel> onLoaded = onComplete;
+			onComplete = (asset) =>
+			{
+				Util.SafeInvoke(onLoaded, asset);
+				this.Unload(path, owner);
+			};
+		}
+		StartCoroutine(LoadAsync(path, owner, onComplete, isAssetLoad, isPreload, isRetry, false, isCountdown, is_non_cache_load));
 	}
 
 	//多分パス一個版
-	public IEnumerator LoadAsync(string path, UnityEngine.Object owner, System.Action<AssetModel> onComplete = null, bool isAssetLoad = true, bool isPreload = false, bool isRetry = true, bool isCallCompleteBeforeFatal = false)
+	public IEnumerator LoadAsync(string path, UnityEngine.Object owner, System.Action<AssetModel> onComplete = null, bool isAssetLoad = true, bool isPreload = false, bool isRetry = true, bool isCallCompleteBeforeFatal = false, bool isCountDown = false, bool isNonCacheLoad = false)
 	{
 		List<string> paths = new List<string>();
 		paths.Add(path);
@@ -182,17 +200,44 @@ public partial class ResourceManager : Singleton<ResourceManager>
 			asset = !isPreload ? assets.results[path] : null;
 			Util.SafeInvoke(onComplete, asset);
 		}
-		, isAssetLoad, isPreload, isRetry, isCallCompleteBeforeFatal));
+		, isAssetLoad, isPreload, isRetry, isCallCompleteBeforeFatal, isCountDown, isNonCacheLoad));
 	}
 
 	//パスリスト版
-	public void LoadAsyncRequest(List<string> paths, UnityEngine.Object owner, System.Action<AssetsModel> onComplete = null, bool isAssetLoad = true, bool isPreload = false, bool isRetry = true)
+	// cache:読み込んだアセットを保持する persistent:所有者の破棄後も保持する bNextFrame:完了通知を次のフレームで行う
+	public void LoadAsyncRequest(List<string> paths, UnityEngine.Object owner, System.Action<AssetsModel> onComplete = null, bool isAssetLoad = true, bool isPreload = false, bool isRetry = true, bool cache = true, bool persistent = false, bool bNextFrame = false)
 	{
-		StartCoroutine(LoadAsync(paths, owner, onComplete, isAssetLoad, isPreload, isRetry));
+		System.Action<AssetsModel> onLoaded = onComplete;
+		StartCoroutine(LoadAsync(paths, owner, (assets) =>
+		{
+			if (persistent)
+			{
+				paths.ForEach(path => this.AddAssetOwner(path, this));
+			}
+			if (bNextFrame)
+			{
+				StartCoroutine(InvokeNextFrame(onLoaded, assets));
+			}
+			else
+			{
+				Util.SafeInvoke(onLoaded, assets);
+			}
+			if (!cache)
+			{
+				this.Unload(paths, owner);
+			}
+		}, isAssetLoad, isPreload, isRetry));
+	}
+
+	// 次のフレームで完了通知
+	private IEnumerator InvokeNextFrame(System.Action<AssetsModel> onComplete, AssetsModel assets)
+	{
+		yield return null;
+		Util.SafeInvoke(onComplete, assets);
 	}
 
 	//パスリスト版
-	public IEnumerator LoadAsync(List<string> paths, UnityEngine.Object owner, System.Action<AssetsModel> onComplete = null, bool isAssetLoad = true, bool isPreload = false, bool isRetry = true, bool isCallCompleteBeforeFatal = false)
+	public IEnumerator LoadAsync(List<string> paths, UnityEngine.Object owner, System.Action<AssetsModel> onComplete = null, bool isAssetLoad = true, bool isPreload = false, bool isRetry = true, bool isCallCompleteBeforeFatal = false, bool isCountDown = false, bool isNonCacheLoad = false)
 	{
 		if (!paths.Any())
 		{
@@ -215,10 +260,27 @@ public partial class ResourceManager : Singleton<ResourceManager>
 		this.LoadRequest(paths, owner, (retAsset)=>{
 			asset = retAsset;
 			isLoad = false;
-		}, isAssetLoad, isPreload, isRetry, isCallCompleteBeforeFatal);
+		}, isAssetLoad, isPreload, isRetry && !isCountDown, isCallCompleteBeforeFatal, isNonCacheLoad);
 
+		// 制限時間付きの場合は時間切れでエラーとして返す
+		float restTime = LOAD_COUNTDOWN_TIME;
 		while (isLoad)
 		{
+			if (isCountDown)
+			{
+				restTime -= Time.unscaledDeltaTime;
+				if (restTime <= 0f)
+				{
+					asset = new AssetsModel();
+					asset.Error = App.Network.Error.AssetLoadFailed;
+					foreach (string path in paths)
+					{
+						asset.results[path] = new AssetModel();
+						asset.results[path].Error = asset.Error;
+					}
+					break;
+				}
+			}
 			yield return new WaitForEndOfFrame();
 		}
 
@@ -724,7 +786,7 @@ public partial class ResourceManager : Singleton<ResourceManager>
 	}
 
 	//読み込みリクエスト本体
-	private void LoadRequest(List<string> paths, UnityEngine.Object owner, System.Action<AssetsModel> onComplete, bool isAssetLoad, bool isPreload, bool isRetry, bool isCallCompleteBeforeFatal = false)
+	private void LoadRequest(List<string> paths, UnityEngine.Object owner, System.Action<AssetsModel> onComplete, bool isAssetLoad, bool isPreload, bool isRetry, bool isCallCompleteBeforeFatal = false, bool isNonCacheLoad = false)
 	{
 		List<string> requests = paths.Distinct().ToList();
 		AssetsModel assets = new AssetsModel();
@@ -756,7 +818,7 @@ public partial class ResourceManager : Singleton<ResourceManager>
 						assets.results.Add(path, info.m_Asset);
 					}
 				}
-				else if (NetworkManager.IsVersionCached(url, version, out cachePath))
+				else if (!isNonCacheLoad && NetworkManager.IsVersionCached(url, version, out cachePath))
 				{
 					if (isPreload)
 					{
@@ -830,7 +892,7 @@ public partial class ResourceManager : Singleton<ResourceManager>
 				{
 					if (result == Dialog.Result.Yes)
 					{
-						this.LoadRequest(paths, owner, onComplete, isAssetLoad, false, true, isCallCompleteBeforeFatal);
+						this.LoadRequest(paths, owner, onComplete, isAssetLoad, false, true, isCallCompleteBeforeFatal, isNonCacheLoad);
 					}
 					else
 					{

@@ -5,7 +5,7 @@ using System.Collections.Generic;
 /// 武器.
 /// </summary>
 [ExecuteInEditMode]
-public class Weapon
+public partial class Weapon
 {
 	/// <summary>
 	/// 武器の最大保持数.

@@ -7,7 +7,7 @@ using UnityEngine;
 /// <summary>
 /// 弾丸制御クラス
 /// </summary>
-public class BulletController : MonoBehaviour
+public partial class BulletController : MonoBehaviour
 {
     public const int SameBulletMax = 3;
 

@@ -104,6 +104,7 @@ public partial class FieldCamera : MonoBehaviour
 	private Vector3 shakeDistance = Vector3.zero;
 	private bool isPositive = false;
 	private bool isAttenuation = false;
+	private bool isShakeLock = false; // 振動が終わるまで上書きさせない
 
 	private bool isForced = false;
 	private bool isForcedReturn = false;
@@ -115,7 +116,8 @@ public partial class FieldCamera : MonoBehaviour
 	private float forcedLerpTime = 0.0f;
 	private float forcedLerpTimer = 0.0f;
 
-	public float endFovY = 60f;
+	public static readonly float defaultFovY = 60f; // 既定の画角(endFovY の初期値).
+	public float endFovY = defaultFovY;
 	public float hitAttractionDistance = 0; // 引き寄せる距離.
 	public bool isAutoZoomOutForTarget = true;
 	public float targetSlideRate = defaultSlideRate;
@@ -326,6 +328,7 @@ public partial class FieldCamera : MonoBehaviour
 				shakeDistance = Vector3.zero;
 				shakeTime = 0.0f;
 				shakeTimer = 0.0f;
+				isShakeLock = false;
 			}
 		}
 		
@@ -595,10 +598,20 @@ public partial class FieldCamera : MonoBehaviour
 	/// <param name="time">総経過時間</param>
 	/// <param name="is_attenuation">徐々に減衰させるか</param>
 	/// <param name="is_ignoreFixStage">無視するか</param>
-	public void Shake(Vector3 distance, float time, bool is_attenuation = true, bool is_ignoreFixStage = false) {
+	/// <param name="isMultiplyFovRatio">振動距離に画角の比率(現在の画角 / 既定の画角)を掛けるか</param>
+	/// <param name="isLock">終わるまで他の振動で上書きさせないか</param>
+	public void Shake(Vector3 distance, float time, bool is_attenuation = true, bool is_ignoreFixStage = false, bool isMultiplyFovRatio = false, bool isLock = false) {
 		// 動かないカメラステージの時は実行しない
 		if (!is_ignoreFixStage && IsCameraFixStage()) {
 			return;
+		}
+		// ロック中の振動は上書きしない
+		if (isShakeLock && shakeTimer > 0.0f) {
+			return;
+		}
+		this.isShakeLock = isLock;
+		if (isMultiplyFovRatio) {
+			distance *= camera.fieldOfView / defaultFovY;
 		}
 
 		this.isAttenuation = is_attenuation;

@@ -1,7 +1,7 @@
 using System;
 using System.Collections.Generic;
 
-public class CardModel : BaseModel {
+public partial class CardModel : BaseModel {
 	public CardModel.Param result;
 
 	//--------------------------------------------------
@@ -220,7 +220,7 @@ public class CardModel : BaseModel {
 	// GetParam
 	// ---------------------------------------------------------------------------------------------
 	[System.Serializable]
-	public class Param
+	public partial class Param
 	{
 		// 展開可能ボード開放可能スロット数
 		public const int EX_BOARD_SLOT_NUM = 4;
@@ -3105,6 +3105,9 @@ public class CardModel : BaseModel {
 			Catra,
 			Raretta,
 			Fumnir,
+			Airis,	// 値は src/ から不明
+			Hunter,	// 値は src/ から不明
+			Admin,	// 値は src/ から不明
 		}
 
 		// 口調ページのキャラのIconパスを取得

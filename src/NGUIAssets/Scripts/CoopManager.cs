@@ -511,11 +511,22 @@ public partial class CoopManager : Singleton<CoopManager> {
 	public int SendInGameStatePacketBroadcast(Coop_Model_Base model, Type type, bool promise = true, Func<Coop_Model_ACK, bool> onReceiveAck = null) {
 		return SendInGamePacketBroadcast(model, type, promise, onReceiveAck);
 	}
-	public int SendInGameEventPacketBroadcast<T>(T model, bool promise = true, Func<Coop_Model_ACK, bool> onReceiveAck = null) where T : Coop_Model_Base
+	public int SendInGameEventPacketBroadcast<T>(T model, bool promise = true, Func<Coop_Model_ACK, bool> onReceiveAck = null, bool multiple_order = false) where T : Coop_Model_Base
 	{
-		return SendInGameEventPacketBroadcast(model, typeof(T), promise, onReceiveAck);
+		return SendInGameEventPacketBroadcast(model, typeof(T), promise, onReceiveAck, multiple_order);
 	}
-	public int SendInGameEventPacketBroadcast(Coop_Model_Base model, Type type, bool promise = true, Func<Coop_Model_ACK, bool> onReceiveAck = null) {
+	public int SendInGameEventPacketBroadcast(Coop_Model_Base model, Type type, bool promise = true, Func<Coop_Model_ACK, bool> onReceiveAck = null, bool multiple_order = false) {
+		if( multiple_order ) {
+			// 一斉送信ではなく、各クライアントへ順に個別送信する
+			int ret = -1;
+			foreach( SlotInfo slot in SlotList ) {
+				if( slot == null || slot.clientInfo == null || slot.clientInfo.accessId == GetLocalAccessId() ) {
+					continue;
+				}
+				ret = SendInGamePacketTo(slot.clientInfo.accessId, model, type, promise, onReceiveAck);
+			}
+			return ret;
+		}
 		return SendInGamePacketBroadcast(model, type, promise, onReceiveAck);
 	}
 	#endregion

@@ -1,7 +1,7 @@
 /// <summary>
 /// キャラクターのステートの基底. 各ステートでできる事（操作・スキル・被ダメージなど）を答える.
 /// </summary>
-public abstract class CharacterState : StateBase<Character>
+public abstract partial class CharacterState : StateBase<Character>
 {
     /// <summary>ステートID（GetID の値. Character.StateID と同じ並び）</summary>
     public static class ID

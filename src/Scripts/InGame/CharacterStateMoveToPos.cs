@@ -3,7 +3,7 @@ using UnityEngine;
 /// <summary>
 /// 指定座標に移動するステート. 着く（StopDistance 以内）か MoveTime を過ぎたら待機へ.
 /// </summary>
-public class CharacterStateMoveToPos : CharacterState
+public partial class CharacterStateMoveToPos : CharacterState
 {
     private const float DEFAULT_STOP_DISTANCE = 0.3f;
 
@@ -55,8 +55,12 @@ public class CharacterStateMoveToPos : CharacterState
             owner.Idle(false);
             return this;
         }
-        owner.TargetRotate = Util.LookRotation(diff);
-        owner.MoveDirection = diff.normalized;
+        this.repathTimer -= Singleton<TimeManager>.I.DeltaTime3D;
+        if (this.repathTimer <= 0f) {
+            this.repathTimer = RepathRate;
+            owner.TargetRotate = Util.LookRotation(diff);
+            owner.MoveDirection = diff.normalized;
+        }
         owner.MoveSpeed = IsForcedRun ? owner.GetRunSpeed() : owner.GetWalkSpeed();
         return this;
     }

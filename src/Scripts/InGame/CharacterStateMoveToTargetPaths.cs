@@ -4,7 +4,7 @@ using System.Collections.Generic;
 /// <summary>
 /// 渡された地点を順にたどって移動するステート. 最後の地点に着いたら onComplete（無ければ待機）.
 /// </summary>
-public class CharacterStateMoveToTargetPaths : CharacterState
+public partial class CharacterStateMoveToTargetPaths : CharacterState
 {
     private const float ARRIVE_DISTANCE = 0.3f;
 
@@ -39,7 +39,9 @@ public class CharacterStateMoveToTargetPaths : CharacterState
             Vector3 diff = this.paths[this.pathIndex] - owner.myTransform.position;
             diff.y = 0f;
             if (diff.magnitude > ARRIVE_DISTANCE) {
-                owner.TargetRotate = Util.LookRotation(diff);
+                Vector3 look = (LookTarget && owner.TargetObject != null) ? owner.TargetObject.myTransform.position - owner.myTransform.position : diff;
+                look.y = 0f;
+                owner.TargetRotate = Util.LookRotation(look);
                 owner.MoveDirection = diff.normalized;
                 owner.MoveSpeed = owner.GetWalkSpeed() * SpeedRate;
                 return this;

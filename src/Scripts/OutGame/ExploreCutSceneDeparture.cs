@@ -75,7 +75,7 @@ public class ExploreCutSceneDeparture : MonoBehaviour
     private IEnumerator PlayCutScene()
     {
         //パーティに合わせて段階的に遅延掛けて生成
-        foreach(var member in this.m_userExplore.party.SetUnitsWithIndex())
+        foreach(var member in this.m_userExplore.deck.SetUnitsWithIndex())
         {
             var unit = member.Item1;
             var index = member.Item2;
@@ -113,18 +113,18 @@ public class ExploreCutSceneDeparture : MonoBehaviour
             .Add(m_ShipPath)
             
             // 号砲リソースを追加ロードします(この地域限定)
-            .Add(PartyCutChange.GetLoadHugeCutNameLow(this.m_userExplore.areaId))
-            .Add(PartyCutChange.GetLoadHugeCutNameHigh(this.m_userExplore.areaId));
+            .Add(PartyCutChange.GetLoadHugeCutNameLow(this.m_userExplore.locInfo.areaId))
+            .Add(PartyCutChange.GetLoadHugeCutNameHigh(this.m_userExplore.locInfo.areaId));
 
-        foreach(var member in this.m_userExplore.party.SetUnitsWithIndex())
+        foreach(var member in this.m_userExplore.deck.SetUnitsWithIndex())
         {
             var unit = member.Item1;
             var jobStyleScene = unit.Card.GetJobStyleScene(isJobStyleChange: ProductValues.GetLimitBreakEnabled());
             var parameters = new[] {
                 unit.Card.GetAssetCharaPrefabBaseName(),
-                unit.Card.GetAssetCharaModelName(jobStyleScene),
+                unit.Card.GetModelPath(jobStyleScene),
                 unit.Card.GetAssetCharaAnimationName(jobStyleScene),
-                this.GetMotionName(unit, member.Item2),
+                unit.Card.GetMotionPathExploreDepature(member.Item2),
             };
             cacheAssets.Add(parameters);
         }

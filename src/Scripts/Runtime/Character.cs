@@ -616,7 +616,7 @@ public partial class Character : StageObject
     /// <param name="speed">移動速度(エディットしてないキャラは-1)</param>
     /// <param name="rotateY">生成位置の回転角度(エディットしてないキャラは0)</param>
     /// <param name="name">発射位置</param>
-    public BulletController Shoot(int hitId, int type, float speed, float rotateY, string name, Vector3 offset, bool chaseFlag = false, float distanceDamageRate = 0.0f, float choiceRadius = 10.0f, bool insideFlag = false, bool normalAttackFlag = false)
+    public BulletController Shoot(int hitId, int type, float speed = 0f, float rotateY = 0f, string name = "", Vector3 offset = default(Vector3), bool chaseFlag = false, float distanceDamageRate = 0.0f, float choiceRadius = 10.0f, bool insideFlag = false, bool normalAttackFlag = false)
     {
         if (currentAttack == null)
             return null;

@@ -70,7 +70,7 @@ public class UI_FooterMainButtonQuest : UI_FooterMainButton
 	protected override void OnMainButtonInTutorial()
 	{
 		//エリアに到達する前はしない。
-		if(Singleton<GlobalDataManager>.I.m_Tutorial.CurrentStep != Tutorual.Step.NotTutorial && Singleton<GlobalDataManager>.I.m_Tutorial.CurrentStep < Tutorual.Step.FAIRY_ENCOUNTER)
+		if(Singleton<GlobalDataManager>.I.m_Tutorial.CurrentStep != Tutorual.Step.NotTutorial && Singleton<GlobalDataManager>.I.m_Tutorial.CurrentStep < Tutorual.Step.World)
 		{
 			base.OnMainButtonInTutorial();
 			SceneManager.ChangeOutGame(OutGameManager.Scene.Area);

@@ -14,6 +14,7 @@ public class UI_IngameItemGauge : QuestTypeEventListener
   private float m_MaxGauge;                  // 最大值
   private float m_Gauge;                    // 当前值
   private float m_addValue;
+  private bool m_isGaugeMaxInvert;             // ゲージ表示を反転する（溜まるほど伸びる）
 
   private readonly IStateContext m_StateContext = new StateContext<UI_IngameItemGauge>();
 
@@ -55,8 +56,10 @@ public class UI_IngameItemGauge : QuestTypeEventListener
     return itemTargetObject;
   }
 
-  public void GaugeSetup(Action<Character> onGetItemAction, bool isEventController = false)
+  public void GaugeSetup(Action<Character> onGetItemAction, bool isEventController = false, bool isGaugeMaxInvert = false)
   {
+    m_isGaugeMaxInvert = isGaugeMaxInvert;
+
     if (isEventController == false)
       Setup(null);
 
@@ -163,7 +166,7 @@ public class UI_IngameItemGauge : QuestTypeEventListener
     // 残り割合を計算
     float gaugeRate = scoreBarCurve.Evaluate(m_Gauge / m_MaxGauge);
     if (scoreBar != null)
-      scoreBar.fillAmount = 1.0f - gaugeRate;
+      scoreBar.fillAmount = m_isGaugeMaxInvert ? gaugeRate : 1.0f - gaugeRate;
   }
 
   // アイテムを落とす( アイテムIDは値で表す　ゲージ達成度によって)

@@ -1,7 +1,7 @@
 using UnityEngine;
 using System.Collections.Generic;
 
-public static class CharacterUtility
+public static partial class CharacterUtility
 {
 	// 無効な補助当たり判定指定。
 	private const int INVALID_EXT_WEAK_POINT_INFO_INDEX = -1;

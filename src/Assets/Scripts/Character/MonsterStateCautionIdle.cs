@@ -1,6 +1,6 @@
 using UnityEngine;
 
-public class MonsterStateCautionIdle : CharacterState
+public partial class MonsterStateCautionIdle : CharacterState
 {
 	private float elapsedTime = 0.0f;
 	private float idleTime;

@@ -558,4 +558,65 @@ public partial class Player : Character
 			}
 		}
 	}
+
+	/// <summary> 「忌憚なき真実」のアクションスキル終了時: 発動時に上書きしたチャージ段階を発動前に戻す </summary>
+	private void MentalConcentrationLv2FinishCallBack()
+	{
+		chargeMode = m_prevChargeMode;
+	}
+
+	/// <summary> 通常攻撃のコンボを続ける（スキル発動でリセットされた段を直前の段に戻す） </summary>
+	public void NormalAttackComboContinue()
+	{
+		UserController uc = controller as UserController;
+		if (uc != null)
+		{
+			uc.NormalAttackIndex = uc.tmpNormalAttackIndex;
+		}
+	}
+
+	/// <summary> 友情コンボ（PumpkinBombFriendshipCombo の弾）を撃つアクションスキルを持つか </summary>
+	public bool HasFriendshipCombo()
+	{
+		if (!Singleton<GlobalDataManager>.IsValid() || !Singleton<CharacterManager>.IsValid())
+		{
+			return false;
+		}
+
+		// 友情コンボ弾のプレハブID
+		List<int> comboPrefabIds = new List<int>();
+		foreach (GlobalDataManager.ProjectileWeapon pw in Singleton<GlobalDataManager>.I.projectileWeapons)
+		{
+			if (pw.scriptName == typeof(PumpkinBombFriendshipCombo).Name)
+			{
+				comboPrefabIds.Add(pw.prefabId);
+			}
+		}
+		if (comboPrefabIds.Count == 0)
+		{
+			return false;
+		}
+
+		for (int slot = 0; slot < (int)ActionSkillTable.Slot.MAX; ++slot)
+		{
+			int skillId = GetSlotActionSkillId(slot);
+			if (!ActionSkillTable.Datas.ContainsKey(skillId))
+			{
+				continue;
+			}
+			foreach (int atkId in ActionSkillTable.Datas[skillId].attackIds)
+			{
+				if (!AttackTable.Datas.ContainsKey(atkId))
+				{
+					continue;
+				}
+				ActionObjectTable table = Singleton<CharacterManager>.I.LoadAction(AttackTable.Datas[atkId].actionId) as ActionObjectTable;
+				if (table != null && table.GetBulletPrefabIds().Exists(id => comboPrefabIds.Contains(id)))
+				{
+					return true;
+				}
+			}
+		}
+		return false;
+	}
 }

@@ -1,7 +1,7 @@
 /// <summary>
 /// エリア拡張情報決定クラス
 /// </summary>
-public class AreaExtendData : BaseModel 
+public partial class AreaExtendData : BaseModel 
 {
 	/// <summary>
 	/// 階層情報用フォルダ名
@@ -21,7 +21,7 @@ public class AreaExtendData : BaseModel
 	/// <summary>
 	/// 基本情報
 	/// </summary>
-	public class BasicParam
+	public partial class BasicParam
 	{
 		public class CameraDistanceScale
 		{
@@ -157,7 +157,7 @@ public class AreaExtendData : BaseModel
 		/// <summary>
 		/// UI環境効果
 		/// </summary>
-		public class UIEnvironmentScreenEffect
+		public partial class UIEnvironmentScreenEffect
 		{
 			/// <summary>場所ID</summary>
 			public int warpId;

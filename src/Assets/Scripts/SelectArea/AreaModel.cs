@@ -44,6 +44,8 @@ public class AreaModel : BaseModel
 			Normal = 0,
 			Hard,
 			Nightmare = 3,
+			Extra,		// 値は src/ から不明
+			Extreme,	// 値は src/ から不明
 		}
 
 		public enum NextType

@@ -1,6 +1,6 @@
 using UnityEngine;
 
-public class ShadowCloneGuardStand : ShadowCloneAutoStand {
+public partial class ShadowCloneGuardStand : ShadowCloneAutoStand {
 
     /// <summary> 再生アニメーションタイプ </summary>
     public enum eGuardAnimType

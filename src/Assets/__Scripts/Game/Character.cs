@@ -438,11 +438,20 @@ public partial class Character : StageObject
     //json無視で再生
     //skillIdじゃないので注意
     //プレイヤーキャラのアイドル変更とかで使う
-    public CharacterStateAction PlayActionPath(string skillPath, ActingActionMode actingActiong = ActingActionMode.Normal, bool isNoDamage = false, Action onComplete = null, bool isSync = true)
+    //controllable: 再生中もユーザー操作を受け付ける（終了時に戻す）
+    //pcStuckAction: PCの硬直アクション（硬直中は無敵）
+    public CharacterStateAction PlayActionPath(string skillPath, ActingActionMode actingActiong = ActingActionMode.Normal, bool isNoDamage = false, Action onComplete = null, bool isSync = true, bool controllable = false, bool pcStuckAction = false)
     {
         CharacterStateAction state = new CharacterStateAction(this);
         state.SetupSkillPath(skillPath, actingActiong, onComplete);
-        state.IsNoDamage = isNoDamage;
+        state.IsNoDamage = isNoDamage || pcStuckAction;
+
+        UserController uc = controller as UserController;
+        if (controllable && uc != null && !uc.CanControll)
+        {
+            uc.CanControll = true;
+            state.onCompleteAction += () => uc.CanControll = false;
+        }
 
         StateContext.SetState(state, isSync);
 

@@ -23,4 +23,12 @@ public partial class AttackTable {
 		CarveGround			= 261,	// 背後からの攻撃でダメージアップ、num2 のエフェクトを出す
 		SameEnemyHitChain	= 283,	// 同じ敵への連続ヒットでダメージアップ
 	}
+
+	/// <summary>
+	/// 攻撃の種類 (HitData.effect の値、Refer.Status と同じ番号)
+	/// </summary>
+	public enum Type {
+		REVENGE_INVALID		= Refer.StatusId.FrankTruth + 1,	// 吹き飛び・打ち上げ中にも当たる  値は src/ から不明（既知の番号の後に続けた）
+		PLAYER_MODE_TARGET,		// ヴァルキリー攻撃（無敵でも当たる）  値は src/ から不明
+	}
 }

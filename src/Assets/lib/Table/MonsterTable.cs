@@ -5,7 +5,7 @@ using UnityEngine;
 /// <summary>
 /// 敵テーブル.
 /// </summary>
-public static class MonsterTable 
+public static partial class MonsterTable 
 {
 	#region Public Methods.
 	/// <summary>

@@ -300,7 +300,7 @@ public partial class Player : Character
 			return;
 
 		// プレイしているキャラがレイズ以外の武器か死んでる時とゲージ表示中は処理しない
-		if(myPlayer == null || myPlayer.GetWeaponType() != (int)eWEAPON_TYPE.RevivalWeapon ||
+		if(myPlayer == null || myPlayer.GetWeaponType() != (int)Refer.WeaponType.Rod ||
 			!myPlayer.IsAlive() || !(myPlayer.controller as UserController)) {
 			if(raysGaugeUI.IsDisplay)
 				raysGaugeUI.SetDisplay(false);

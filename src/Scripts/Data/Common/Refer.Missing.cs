@@ -206,4 +206,34 @@ public partial class Refer
 		ajito,
 		roomSale
 	}
+
+	/// <summary>キャラクターのステート（GetID の値、CharacterState.ID と同じ番号）</summary>
+	public enum CharacterFSM
+	{
+		Poison = CharacterState.ID.Max	// 値は src/ から不明（既知のステートの後に続けた）
+	}
+
+	/// <summary>リトライの種類（RequestSendForm.retryType の値、0 は指定なし）</summary>
+	public enum RetryType
+	{
+		BOSS = 1	// 値は src/ から不明（全滅時のボスからのリトライ）
+	}
+
+	/// <summary>特殊攻撃のインデックス（GetSpecialAttackSkillIndex の値、SpecialActionType と同じ番号）</summary>
+	public enum SkillSpecialAttackIndex
+	{
+		StyleAbsolute = (int)SpecialActionType.Max	// 値は src/ から不明（既知の特殊攻撃の後に続けた）
+	}
+
+	/// <summary>ステータスID（CharacterStatus.RealStatausId の値、Status と同じ番号）</summary>
+	public static class StatusId
+	{
+		public const int FrankTruth = (int)Status.Max;	// 「忌憚なき真実」 値は src/ から不明（既知のステータスの後に続けた）
+	}
+
+	/// <summary>ヒットの種類（AttackTable.HitData.type と比べる）</summary>
+	public enum WeakType
+	{
+		DAMAGE,	// 値は src/ から不明
+	}
 }

@@ -467,7 +467,10 @@ public partial class Refer
 		Banzai,
 		HighFive,
 		Dogeza,
-		Distress
+		Distress,
+		Happy,	// 値は src/ から不明
+		Angry,	// 値は src/ から不明
+		Sad		// 値は src/ から不明
 	}
 
 	public enum EnemyStageParam
@@ -1668,7 +1671,8 @@ public partial class Refer
 		Orb,
 		Berserker,
 		RuneSaber,
-		MAX
+		MAX,
+		BigSword	// 値は src/ から不明（大剣）
 	}
 
 	public enum Weather

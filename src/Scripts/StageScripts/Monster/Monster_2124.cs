@@ -284,9 +284,9 @@ public partial class Monster_2124 : BossMonster {
     SatelliteBulletController ShootSatelliteBullet(float rotateY) {
         int bulletId = m_satelliteBulletsHitData.num0;
 
-        var bulletController = Shoot(type: 1, boID: bulletId, speed: 2f,
-                                     angle: 0f, bname: string.Empty, offset: Vector3.zero,
-                                     isTrace: false, traceSpeed: 0f);
+        var bulletController = Shoot(hitId: 1, type: bulletId, speed: 2f,
+                                     rotateY: 0f, name: string.Empty, offset: Vector3.zero,
+                                     chaseFlag: false, distanceDamageRate: 0f);
 
         var bullet = bulletController as SatelliteBulletController;
         if (null != bullet) {

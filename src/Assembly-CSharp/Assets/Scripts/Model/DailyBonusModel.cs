@@ -312,7 +312,8 @@ public partial class DailyBonusModel : BaseModel
 		public enum SceneType
 		{
 			None,
-			RuneDriver
+			RuneDriver,
+			NEW_STORY_AREA_OPEN_TUTORIAL, // 値は src/ から不明
 		}
 
 		public int sceneType = 0;

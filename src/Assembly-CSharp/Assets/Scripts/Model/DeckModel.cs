@@ -3,10 +3,10 @@ using System.Collections.Generic;
 using System.Linq;
 
 //カード編成: モデルクラス
-public class DeckModel : BaseModel
+public partial class DeckModel : BaseModel
 {
   [Serializable]
-  public class Param
+  public partial class Param
   {
     public List<UnitModel.Param> units = new List<UnitModel.Param>();
 

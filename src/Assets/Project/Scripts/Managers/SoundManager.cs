@@ -1861,11 +1861,14 @@ public class SoundManager : Singleton<SoundManager> {
 	}
 
 
-	public bool PlaySE( string seName, bool isLoop = false, float octa = 0f, bool forceSE = false, bool isJingle = false ) {
+	/// <param name="playOneShot">false なら SE 用 AudioSource のクリップとして再生する（重ねずに差し替える）</param>
+	/// <param name="fadeTime">SE 用 AudioSource の音量をこの秒数でフェードインする</param>
+	/// <param name="dontCut">ループ中の SE を止めない</param>
+	public bool PlaySE( string seName, bool isLoop = false, float octa = 0f, bool forceSE = false, bool isJingle = false, bool playOneShot = true, float fadeTime = 0f, bool dontCut = false ) {
 
 		float vol2 = Singleton<GlobalDataManager>.I.m_Config.volumeSe;
 
-		PlaySE( seName, vol2, ( seName == "cancel" ) || ( seName == "decide" ), isLoop, octa, 0, forceSE, isJingle );
+		PlaySE( seName, vol2, ( seName == "cancel" ) || ( seName == "decide" ), isLoop, octa, 0, forceSE, isJingle, false, playOneShot, fadeTime, dontCut );
 
 		return false;
 	}
@@ -1916,6 +1919,19 @@ public class SoundManager : Singleton<SoundManager> {
 		else {
 			StartCoroutine( "FadeOutBGM", time );
 		}
+	}
+
+	private IEnumerator FadeInSE(float duration) {
+
+		float currentTime = 0;
+		float lastVol = m_AudioSourceSE.volume;
+
+		while(duration > currentTime){
+			m_AudioSourceSE.volume = Mathf.Clamp01( lastVol * (currentTime / duration) );
+			currentTime += Time.deltaTime;
+			yield return null;
+		}
+		m_AudioSourceSE.volume = lastVol;
 	}
 
 	private IEnumerator FadeOutBGM(float duration) {
@@ -2488,7 +2504,7 @@ public class SoundManager : Singleton<SoundManager> {
 	/// SourceにAudioClipを再生リクエスト　シンプル版
 	/// </summary>
 	/// <param name="name">リソース名</param>
-	private GameObject PlaySE( string name, float volume, bool isLocal, bool isLoop, float octa = 0f, int overlapLimit = 0, bool forceSE = false, bool isJingle = false, bool isSplitSe = false ) {
+	private GameObject PlaySE( string name, float volume, bool isLocal, bool isLoop, float octa = 0f, int overlapLimit = 0, bool forceSE = false, bool isJingle = false, bool isSplitSe = false, bool playOneShot = true, float fadeTime = 0f, bool dontCut = false ) {
 
 		if ( volume <= 0f ) {
 			return null;
@@ -2541,7 +2557,7 @@ public class SoundManager : Singleton<SoundManager> {
 		} else {
 			#endregion
 
-			if ( m_AudioSourceSE.loop ) {
+			if ( m_AudioSourceSE.loop && !dontCut ) {
 				StopSELoop();
 			}
 
@@ -2554,8 +2570,18 @@ public class SoundManager : Singleton<SoundManager> {
 			}
 			else {
 				if ( source != null ) {
-					m_AudioSourceSE.PlayOneShot( source, volume );
+					if ( playOneShot ) {
+						m_AudioSourceSE.PlayOneShot( source, volume );
+					}
+					else {
+						m_AudioSourceSE.loop = false;
+						m_AudioSourceSE.clip = source;
+						m_AudioSourceSE.Play();
+					}
 				}
+			}
+			if ( 0f < fadeTime ) {
+				StartCoroutine( FadeInSE( fadeTime ) );
 			}
 		}
 

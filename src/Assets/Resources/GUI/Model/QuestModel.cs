@@ -4,7 +4,7 @@ using System.Collections.Generic;
 using System;
 using System.Linq;
 
-public class QuestModel : BaseModel
+public partial class QuestModel : BaseModel
 {
     public Param result = new Param();
 
@@ -32,7 +32,7 @@ public class QuestModel : BaseModel
     }
 
     [Serializable]
-    public class Param
+    public partial class Param
     {
         //任意イベント
         public enum EventCode

@@ -1,5 +1,5 @@
 using UnityEngine;
 using System.Collections.Generic;
-public class AssetsModel : BaseModel{
+public partial class AssetsModel : BaseModel{
 	public Dictionary<string, AssetModel> results = new Dictionary<string, AssetModel>();
 }

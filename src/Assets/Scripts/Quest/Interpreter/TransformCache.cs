@@ -13,12 +13,12 @@ public class TransformCache
 		//---
 		m_myTransform = transform;
 	}
-	//! transformを取得
-	public Transform SearchTransform(string name, bool includeInactive = false)
+	//! transformを取得（isForce ならキャッシュを使わず探し直す）
+	public Transform SearchTransform(string name, bool includeInactive = false, bool isForce = false)
 	{
 		int nameHash = name.GetHashCode();
 		//データベースが0
-		if(m_transforms.Count == 0 || !m_transforms.ContainsKey(nameHash)){
+		if(isForce || m_transforms.Count == 0 || !m_transforms.ContainsKey(nameHash)){
 			Transform ret = null;
 			//対象の子を探しこみする
 			Transform[] all = m_myTransform.GetComponentsInChildren<Transform>(includeInactive);

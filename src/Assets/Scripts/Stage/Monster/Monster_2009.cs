@@ -59,12 +59,12 @@ public class Monster_2009 : BossMonster
 		{
 			barrierMonsterData = stage.enemies.Find(o => o.data.group == stageEnemyData.data.group
 			                        && o.data.val1 == stageEnemyData.data.val1 + 1
-			                        && o.data.appear == (int)InGameManager.EnemyAppeared.ParentSelfDestroyed);
+			                        && o.data.appear == (int)Refer.SpawnTrigger.SpawnFromEnemy);
 			if (IsNormalAI)
 			{
 				InGameManager.Enemy popMonster = stage.enemies.Find(o => o.data.group == stageEnemyData.data.group
 		                                                        && o.data.val1 == stageEnemyData.data.val1 + 2
-		                                                        && o.data.appear == (int)InGameManager.EnemyAppeared.ParentSelfDestroyed);
+		                                                        && o.data.appear == (int)Refer.SpawnTrigger.SpawnFromEnemy);
 				popMonsterDatas.Add(popMonster);
 			}
 			else
@@ -114,7 +114,7 @@ public class Monster_2009 : BossMonster
 
 		return enemy.data.group == stageEnemyData.data.group
 			&& enemy.data.val1 == stageEnemyData.data.val1 + 2
-				&& enemy.data.appear == (int)InGameManager.EnemyAppeared.ParentSelfDestroyed;
+				&& enemy.data.appear == (int)Refer.SpawnTrigger.SpawnFromEnemy;
 	}
 
 	private string GetActionName(string actionName, int skillId)

@@ -2,7 +2,7 @@ using UnityEngine;
 
 // スペルルイン
 
-public class Monster_0017 : LowMonster
+public partial class Monster_0017 : LowMonster
 {
 	private static readonly int VANISH_MONSTER_AI = 1;
 

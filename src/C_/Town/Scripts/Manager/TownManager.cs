@@ -820,7 +820,7 @@ public partial class TownManager : Singleton<TownManager>
 							building.isStartup = true;
 							building.pressedLevelupButton = false;
 
-							Singleton<GlobalDataManager>.I.m_Player.stockItems = source.stockItems;
+							Singleton<GlobalDataManager>.I.m_Player.stockItems = source.items;
 							Singleton<GlobalDataManager>.I.m_Player.SetAdvancedJobItem(source.advancedJobItemInfo);
 							
 							var okCallback = new Action(() =>
@@ -842,7 +842,7 @@ public partial class TownManager : Singleton<TownManager>
 								Singleton<PathFindingManager>.I.Scan();
 								SetWaitRequest(false);
 
-								if (source.bId == 43)
+								if (target.bId == 43)
 								{
 									if (source.evolvedLvList != null && source.evolvedLvList.Length > 0)
 									{        

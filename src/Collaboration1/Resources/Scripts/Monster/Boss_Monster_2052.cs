@@ -226,7 +226,7 @@ public class Monster_2052 : BossMonster
         }
 
         // 포지셔닝시에 길찾기는 막는다.
-        if (StateContext.CurrentState.GetID() == ActState.REPELLING)
+        if (StateContext.CurrentState.GetID() == CharacterState.ID.MoveToTarget)
         {
             if (use_path_find == true)
             {

@@ -64,7 +64,7 @@ public class OutGameActionPlayer : MonoBehaviour
 		{
 			m_isLoading = false;
 
-			if (assets != null && assets.Error == ResourceLoadErrorType.NONE)
+			if (assets != null && assets.Error == App.Network.Error.None)
 			{
 				OnLoadComplete();
 			}

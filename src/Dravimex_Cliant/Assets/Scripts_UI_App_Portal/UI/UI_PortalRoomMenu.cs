@@ -107,7 +107,7 @@ public class UI_PortalRoomMenu : UI_PortalRoomBase {
     static string READ_FLG_ONLINE_MATCHING = "online_match_first";
 
     public UI_PortalPlayer[] Slots
-    { get { return (Singleton<CoopManager>.I.gameType == CoopConst.GameType.OFFLINE) ? this.slotObjects : this.partySlotObjects; } }
+    { get { return (Singleton<CoopManager>.I.gameType == CoopManager.GameType.Coop4) ? this.slotObjects : this.partySlotObjects; } }
 
     //--------------------------------------------
 

@@ -216,7 +216,7 @@ public class Monster_1011 : MiddleMonster
 		}
 		else
 		{
-			if (0 != SkillId)
+			if (0 != GetCurrentSkillId())
 			{
 				currentAnimationName	= GetMotionName((int)CharacterMotion.Attack4);
 			}
@@ -237,7 +237,7 @@ public class Monster_1011 : MiddleMonster
 		}
 		else
 		{
-			if (0 != SkillId)
+			if (0 != GetCurrentSkillId())
 			{
 				currentAnimationName	= GetMotionName((int)CharacterMotion.Attack4);
 			}
@@ -252,7 +252,7 @@ public class Monster_1011 : MiddleMonster
 
 	public override void PlayMotionDie()
 	{
-		if (0 != SkillId)
+		if (0 != GetCurrentSkillId())
 		{
 			currentAnimationName	= GetMotionName((int)CharacterMotion.Attack4);
 		}

@@ -197,7 +197,7 @@ public class Monster_1012 : MiddleMonster
 		}
 		else
 		{
-			if (0 != SkillId)
+			if (0 != GetCurrentSkillId())
 			{
 				currentAnimationName	= GetMotionName((int)CharacterMotion.Attack4);
 			}
@@ -218,7 +218,7 @@ public class Monster_1012 : MiddleMonster
 		}
 		else
 		{
-			if (0 != SkillId)
+			if (0 != GetCurrentSkillId())
 			{
 				currentAnimationName	= GetMotionName((int)CharacterMotion.Attack4);
 			}
@@ -233,7 +233,7 @@ public class Monster_1012 : MiddleMonster
 
 	public override void PlayMotionDie()
 	{
-		if (0 != SkillId)
+		if (0 != GetCurrentSkillId())
 		{
 			currentAnimationName	= GetMotionName((int)CharacterMotion.Attack4);
 		}

@@ -1049,7 +1049,7 @@ public partial class UI_UnitEnhanceTreeMenu : MonoBehaviour
 		CloseDetailAllSkill();
 
 		GameObject obj = (GameObject)Instantiate(Resources.Load("UI/Prefabs/SoulBoard/UI_UnitEnhanceDetailAllSkill"));
-		obj.transform.parent = UIManager.I.CommonUI.m_ObjectLayer[(int)CommonUI.Object.PANEL].transform;
+		obj.transform.parent = UIManager.I.CommonUI.m_ObjectLayer[(int)UI_Common.Layer.PriorityMiddle].transform;
 		obj.transform.localScale = Vector3.one;
 		obj.transform.localPosition = Vector3.zero;
 		

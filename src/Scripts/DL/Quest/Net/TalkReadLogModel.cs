@@ -1,4 +1,4 @@
-public class TalkReadLogModel : BaseModel
+public partial class TalkReadLogModel : BaseModel
 {
     #region - API -
 

@@ -1,7 +1,7 @@
 using System;
 using System.Collections.Generic;
 
-public class TalkReadModel : BaseModel
+public partial class TalkReadModel : BaseModel
 {
     #region - クラスープロパティ -
 

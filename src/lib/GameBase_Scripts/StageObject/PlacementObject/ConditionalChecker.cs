@@ -316,7 +316,7 @@ public class ConditionalChecker
             if (null != baseData)
             {
                 InGameManager.PlacementObject po = baseData as InGameManager.PlacementObject;
-                if (null != po.generateData && po.generateData.target == (int)InGameManager.HitTarget.Monster)
+                if (null != po.generateData && po.generateData.target == (int)HitTarget.Monster)
                 {
                     bIsMonsterTarget = true;
                 }
@@ -377,7 +377,7 @@ public class ConditionalChecker
             if (null != baseData)
             {
                 InGameManager.PlacementObject po = baseData as InGameManager.PlacementObject;
-                if (null != po.generateData && po.generateData.target == (int)InGameManager.HitTarget.Monster)
+                if (null != po.generateData && po.generateData.target == (int)HitTarget.Monster)
                 {
                     bIsMonsterTarget = true;
                 }

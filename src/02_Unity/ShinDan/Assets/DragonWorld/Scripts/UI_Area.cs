@@ -689,9 +689,9 @@ public partial class UI_Area : UIController {
 		questList.AddRange( GlobalDataManager.I.m_CurrentEvent.nmQuests.FindAll( q => q.questChallengeId == challengeId ) );
 		foreach( var q in questList ) {
             // 本来０にきてはいけないのだが、データの不正でこっちにはいることがあるので、０を渡す
-            if (q.eventCode == QuestModel.Param.EventCodes.None)
+            if (q.eventCode == (int)QuestModel.Param.EventCode.LOCKED)
             {
-                q.eventCode = QuestModel.Param.EventCodes.Common;
+                q.eventCode = (int)QuestModel.Param.EventCode.NORMAL;
             }
             
 		}

@@ -8,7 +8,7 @@ using UnityEngine;
 
 using static Refer;
 
-public class EffectManager : Singleton<EffectManager>
+public partial class EffectManager : Singleton<EffectManager>
 {	
 
 	private float[] lifeTimes = null;
@@ -720,6 +720,10 @@ public class EffectManager : Singleton<EffectManager>
 		JetCannonTrajectoryRider = 17411,
 		JetCannonLand = 17412,
 		MikofireAreaExplosion = 459,	// フィールド弾消去の爆発 (Character.GetDeleteFieldBulletEffect の既定値)
+		EnhanceEnemyATKBreak = JetCannonLand + 1,	// 敵強化(攻撃)の筒の破壊 // 値は src/ から不明
+		EnhanceEnemyDEFBreak,						// 敵強化(防御)の筒の破壊 // 値は src/ から不明
+		Hit_Volcano,								// ボルボロのヒット // 値は src/ から不明
+		Hit_LittleFire,								// リトルほのおのヒット // 値は src/ から不明
 	}
 
 	public enum InGameEffect

@@ -1,7 +1,7 @@
 using System;
 using UnityEngine;
 
-public class CharacterStatusGuardInStand : CharacterStatusShadowCloneAutoStand
+public partial class CharacterStatusGuardInStand : CharacterStatusShadowCloneAutoStand
 {
 	#region Enum
 	public enum EEffect : int

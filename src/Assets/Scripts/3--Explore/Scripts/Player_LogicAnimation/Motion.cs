@@ -4,7 +4,7 @@ using System;
 /// <summary>
 /// モーションクラス
 /// </summary>
-public class Motion
+public partial class Motion
 {
 	public const int MotionTypeNumericalPositionNo = 1000000;
 	public const int WeaponNumericalPositionNo = 10000;

@@ -62,7 +62,7 @@ public class UI_ResultBingoMission : MonoBehaviour
 		Util.SetLayerInChildren( m_bingoSheet.transform, gameObject.layer );
 
 		m_bingoSheet.SetButtonEnabled( false );
-		m_bingoSheet.SetAssets( m_assets, sheetInfo, isTitle: true );
+		m_bingoSheet.SetAssets( m_assets, sheetInfo, useAnimator: true );
 	}
 
 	private IEnumerator PlaySheet( BingoInfoModel.SheetInfo sheetInfo )

@@ -980,7 +980,7 @@ public class ControllerBase : MonoBehaviour
             }
             sub_monster = character as Monster_2013.SubMonster;
             if( sub_monster != null &&
-                sub_monster.ModeType != Monster_2013.SubMonster.ModeTypeID.HIT ) {
+                sub_monster.ModeType != Monster_2013.SubMonster.eModeType.DEFAULT ) {
                 continue;
             }
             if (character.TeamID != owner.TeamID) {

@@ -501,7 +501,7 @@ public partial class Monster_2098 : BossMonster
 		string effectNodeName = (string)args[0];
 		Vector3 position = (Vector3)args[1];
 		angryControlEffect = PlayEffect(
-			(int)EffectManager.AI_CONTROL.EXTRA_LARGE_TITAN_ANGRY,
+			(int)Monster.Effect.ExtraLargeTitanAngry,
 			effectNodeName,
 			position);
 		if (angryControlEffect != null)

@@ -129,7 +129,7 @@ public class Monster_2099 : BossMonster
         string effectNodeName = (string)args[0];
         Vector3 position = (Vector3)args[1];
         footFlameAreaControlEffect = PlayEffect(
-            (int)EffectManager.AI_CONTROL.EXRTA_LARGE_TITAN_FOOT_FLAME_AREA,
+            (int)Monster.Effect.FootFlameArea,
             effectNodeName,
             position);
 

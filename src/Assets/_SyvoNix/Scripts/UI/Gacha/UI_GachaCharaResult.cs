@@ -102,7 +102,7 @@ public class UI_GachaCharaResult : MonoBehaviour
 	/// </summary>
 	private UI_GachaItemPossession m_ItemPossesion = null;
 
-	private List<Player> charaList = new List<Player>();
+	private List<UnitModel.Param> charaList = new List<UnitModel.Param>();
 
 	private GachaExeModel.Param gachaResult;
 	private Action<bool> completeCallback;
@@ -115,6 +115,8 @@ public class UI_GachaCharaResult : MonoBehaviour
 		public int num;
 		public GameObject obj;
 		public float rotY;
+		public string name;
+		public string text;
 	}
 	
 	[SerializeField]
@@ -147,7 +149,7 @@ public class UI_GachaCharaResult : MonoBehaviour
 		gachaResult = param;
 		completeCallback = onComplete;
 
-		GachaMaster gachaMaster = Singleton<MstGachaDataListProvider>.I.GetMaster((int)param.masterId);
+		GachaMaster gachaMaster = Owner.CurrentGachaMaster;
 		GachaCostItem gachaCostItem = gachaMaster.costItem;
 
 		foreach (var item in charaPanelList)
@@ -164,15 +166,14 @@ public class UI_GachaCharaResult : MonoBehaviour
 		{
 			yield return StartCoroutine(RequestDeckCardDetailCoroutine(unit));
 
-			Player player = new Player(unit);
-			charaList.Add(player);
+			charaList.Add(unit);
 		}
 
 		{
 			IEnumerator<Tuple<UnitModel.Param, int>> enumerator = param.units.Select((v, i) => new Tuple<UnitModel.Param, int>(v, i)).GetEnumerator();
 			foreach (CharaInfo chara in charaPanelList)
 			{
-				Player player = null;
+				UnitModel.Param player = null;
 
 				if (enumerator.MoveNext())
 				{
@@ -180,48 +181,7 @@ public class UI_GachaCharaResult : MonoBehaviour
 
 					player = charaList[index];
 
-					Player.PassiveSkillInfo passive = player.passiveSkill.Find(o => o.type == PassiveSkill.LEADER_ALL || o.type == PassiveSkill.GUILD_LEADER);
-
-					string text = string.Empty;
-					if (passive != null)
-					{
-						if (Singleton<MstPassiveSkillDataListProvider>.I.IsTrait(passive.dataId))
-						{
-							MstTraitSkillData data = Singleton<MstPassiveSkillDataListProvider>.I.GetTraitMstSkillData(passive.dataId);
-
-							List<string> params1 = new List<string>();
-							if (data.param1 > 0)
-							{
-								int param1 = passive.trait1ViewValue;
-								params1.Add(param1.ToString());
-							}
-							params1.Add(data.text);
-
-							text = string.Join(" ", params1.ToArray());
-						}
-						else
-						{
-							Arithmetic.Model.ArithmeticDetailMasterManager.PassiveData data = Arithmetic.Model.ArithmeticDetailMasterManager.Instance.GetPassiveSkillParam(passive.dataId);
-
-							List<string> params1 = new List<string>();
-							//【属性名】
-							//{値}{攻撃タイプ} [{対象}] {スキル名} {効果}
-							//param1 param2 param3 param4 param5 param6
-							if (data.param1 > 0)
-							{
-								string param1 = passive.param1;
-								if (param1 == "-1" && data.param1ViewFlag)
-								{
-									param1 = passive.param1 = data.param1.ToString();
-								}
-								params1.Add(param1);
-							}
-							params1.Add(data.text);
-
-							text = string.Join(" ", params1.ToArray());
-						}
-					}
-					chara.leaderSkill.text = text;
+					chara.leaderSkill.text = player.Card.lsName;
 				}
 				else
 				{
@@ -232,12 +192,14 @@ public class UI_GachaCharaResult : MonoBehaviour
 				chara.obj.SetActive(true);
 
 				int rarity = 0;
-				UISprite weaponSprite = null;
-				UISprite attributeSprite = null;
-				UISprite elemSprite = null;
+				string weaponSprite = null;
+				string attributeSprite = null;
+				string elemSprite = null;
 				string name = string.Empty;
 				int hp = 0;
+				int hpMax = 0;
 				int sp = 0;
+				int spMax = 0;
 				int hitLow = 0;
 				int hitHigh = 0;
 				int atkLow = 0;
@@ -248,142 +210,33 @@ public class UI_GachaCharaResult : MonoBehaviour
 				int agiHigh = 0;
 				string elem = string.Empty;
 
-				if (player.card.type == Unit.Model.CardType.Chara)
 				{
-					Unit.Model.CharaCardParameter data = player.card as Unit.Model.CharaCardParameter;
+					CardModel.Param data = player.Card;
 
 					rarity = data.rarity;
-					weaponSprite = data.elementSprite;
-					attributeSprite = data.attribSprite;
+					weaponSprite = data.GetWeaponIconSpriteName();
+					attributeSprite = CardModel.GetAttributeSpriteName(data.elementType);
 					elemSprite = null;
 					name = data.name;
-					hp = data.hpStateData.now;
-					sp = data.totalSkillPoint;
-					hitLow = data.hpAtkDef[Unit.Model.CharaCardParameter.HIT_LOW];
-					hitHigh = data.hpAtkDef[Unit.Model.CharaCardParameter.HIT_HIGH];
-					atkLow = data.hpAtkDef[Unit.Model.CharaCardParameter.ATK_LOW];
-					atkHigh = data.hpAtkDef[Unit.Model.CharaCardParameter.ATK_HIGH];
-					defLow = data.hpAtkDef[Unit.Model.CharaCardParameter.DEF_LOW];
-					defHigh = data.hpAtkDef[Unit.Model.CharaCardParameter.DEF_HIGH];
-					agiLow = data.hpAtkDef[Unit.Model.CharaCardParameter.AGI_LOW];
-					agiHigh = data.hpAtkDef[Unit.Model.CharaCardParameter.AGI_HIGH];
-					elem = Unit.Model.CharaData.GetElementString(data.strike, data.shoot, data.technical);
-
-					{
-						Weapon.Type weaponType = (Weapon.Type)data.weapon;
-						weaponSprite.spriteName = Weapon.Model.Weapon.GetSpriteName(weaponType);
-					}
-
-					{
-						Attribute.Type attribType = (Attribute.Type)data.attribute;
-						attributeSprite.spriteName = Unit.Model.CharaData.GetAttributeSpriteName(attribType);
-					}
-				}
-				else if (player.card.type == Unit.Model.CardType.Item)
-				{
-					Unit.Model.ItemCardParameter data = player.card as Unit.Model.ItemCardParameter;
-
-					rarity = data.rarity;
-					weaponSprite = data.kindSprite;
-					attributeSprite = data.elementSprite;
-					elemSprite = null;
-					name = data.name;
-					hp = data.hpStateData.now;
-					sp = data.totalSkillPoint;
-					hitLow = data.hpAtkDef[Unit.Model.CharaCardParameter.HIT_LOW];
-					hitHigh = data.hpAtkDef[Unit.Model.CharaCardParameter.HIT_HIGH];
-					atkLow = data.hpAtkDef[Unit.Model.CharaCardParameter.ATK_LOW];
-					atkHigh = data.hpAtkDef[Unit.Model.CharaCardParameter.ATK_HIGH];
-					defLow = data.hpAtkDef[Unit.Model.CharaCardParameter.DEF_LOW];
-					defHigh = data.hpAtkDef[Unit.Model.CharaCardParameter.DEF_HIGH];
-					agiLow = data.hpAtkDef[Unit.Model.CharaCardParameter.AGI_LOW];
-					agiHigh = data.hpAtkDef[Unit.Model.CharaCardParameter.AGI_HIGH];
-					elem = Unit.Model.CharaData.GetElementString(data.strike, data.shoot, data.technical);
-
-					{
-						Weapon.Type weaponType = (Weapon.Type)data.weapon;
-						weaponSprite.spriteName = Weapon.Model.Weapon.GetSpriteName(weaponType);
-					}
-
-					{
-						Attribute.Type attribType = (Attribute.Type)data.attribute;
-						attributeSprite.spriteName = Unit.Model.CharaData.GetAttributeSpriteName(attribType);
-					}
-				}
-				else if (player.card.type == Unit.Model.CardType.Buki)
-				{
-					Unit.Model.BukiCardParameter data = player.card as Unit.Model.BukiCardParameter;
-
-					rarity = data.rarity;
-					weaponSprite = data.elementSprite;
-					attributeSprite = data.typeSprite;
-					name = data.name;
-					hp = 0;
-					sp = 0;
-					hitLow = data.hitLow;
-					hitHigh = data.hitHigh;
-					atkLow = data.atkLow;
-					atkHigh = data.atkHigh;
-					defLow = data.defLow;
-					defHigh = data.defHigh;
-					agiLow = data.avoidLow;
-					agiHigh = data.avoidHigh;
-					elem = Unit.Model.CharaData.GetElementString(data.strike, data.shoot, data.technical);
-
-					{
-						Weapon.Type weaponType = (Weapon.Type)data.weapon;
-						weaponSprite.spriteName = Weapon.Model.Weapon.GetSpriteName(weaponType);
-					}
-
-					//attributeSpriteは属性ではなく、武器のタイプに差し替える
-					{
-						//タイプは武器のelementを参照して、fire_wind_bukiなどに差し替える
-						Weapon.Type weaponType = (Weapon.Type)data.element;
-						string weaponName = Weapon.Model.Weapon.GetSpriteName(weaponType);
-						attributeSprite.spriteName += "_"+weaponName+"_buki";
-					}
-
-					{
-						if (chara.elemSprite != null)
-						{
-							chara.elemSprite.gameObject.SetActive(false);
-						}
-					}
-				}
-				else
-				{
-					Debug.LogError("unknown card or item type.");
-					continue;
+					hp = player.HP;
+					hpMax = player.SkilledHP;
+					sp = player.SP;
+					spMax = player.SkilledSP;
+					hitLow = player.Hit;
+					hitHigh = player.SkilledHit;
+					atkLow = player.Atk;
+					atkHigh = player.SkilledAtk;
+					defLow = player.Def;
+					defHigh = player.SkilledDef;
+					agiLow = player.Agi;
+					agiHigh = player.SkilledAgi;
+					elem = CardModel.GetElementTypeText((Refer.ElementType)data.elementType);
 				}
 
-				Player.AttackSkillInfo attackInfo = player.attackSkill.Find(o =>
-				{
-					return o.type == AttackSkill.ALL || o.type == AttackSkill.GUILD;
-				}
-				);
 				string attackText = string.Empty;
-				if (attackInfo != null)
+				if (player.Card.asId1 > 0)
 				{
-					MstAttackDataListProvider attackSkillDataProvider = Singleton<MstAttackDataListProvider>.I;
-					MstAttackSkillData attackData = attackSkillDataProvider.GetMstAttackSkillData(attackInfo.attackDataId);
-					if (attackData != null)
-					{
-						string damage = string.Empty;
-						if (attackData.atk_rate > 0)
-						{
-							damage = attackData.atk_rate + "%";
-						}
-						else if (attackData.atk_num > 0)
-						{
-							damage = attackData.atk_num + "CT";
-						}
-						if (string.IsNullOrEmpty(damage) == false)
-						{
-							damage = "(" + damage + ") ";
-						}
-
-						attackText = damage + attackData.text;
-					}
+					attackText = player.Card.asName1;
 				}
 				else
 				{
@@ -395,8 +248,8 @@ public class UI_GachaCharaResult : MonoBehaviour
 					star.Item1.gameObject.SetActive(star.Item2 < rarity);
 				}
 
-				chara.weaponSprite.spriteName = weaponSprite.spriteName;
-				chara.attributeSprite.spriteName = attributeSprite.spriteName;
+				chara.weaponSprite.spriteName = weaponSprite;
+				chara.attributeSprite.spriteName = attributeSprite;
 
 				if (chara.elemObj != null)
 				{
@@ -410,7 +263,7 @@ public class UI_GachaCharaResult : MonoBehaviour
 				{
 					if (elemSprite != null)
 					{
-						chara.elemSprite.spriteName = elemSprite.spriteName;
+						chara.elemSprite.spriteName = elemSprite;
 					}
 				}
 				else
@@ -421,8 +274,8 @@ public class UI_GachaCharaResult : MonoBehaviour
 					chara.name.text = name;
 					if (rarity >= 5)
 					{
-						chara.hp.text = hp.ToString() + "<b><color=#000><size=18> / " + Unit.Model.CharaData.GetMaxHpString(rarity) + "</size></color></b>";
-						chara.sp.text = sp.ToString() + "<b><color=#000><size=18> / " + Unit.Model.CharaData.GetMaxSpString(rarity) + "</size></color></b>";
+						chara.hp.text = hp.ToString() + "<b><color=#000><size=18> / " + hpMax + "</size></color></b>";
+						chara.sp.text = sp.ToString() + "<b><color=#000><size=18> / " + spMax + "</size></color></b>";
 						chara.hit.text = hitLow.ToString() + "<b><color=#000><size=18> / " + hitHigh.ToString() + "</size></color></b>";
 						chara.atk.text = atkLow.ToString() + "<b><color=#000><size=18> / " + atkHigh.ToString() + "</size></color></b>";
 						chara.def.text = defLow.ToString() + "<b><color=#000><size=18> / " + defHigh.ToString() + "</size></color></b>";
@@ -430,8 +283,8 @@ public class UI_GachaCharaResult : MonoBehaviour
 					}
 					else
 					{
-						chara.hp.text = hp.ToString() + "<b><color=#000><size=18> / " + Unit.Model.CharaData.GetMaxHpString(rarity) + "</size></color></b>";
-						chara.sp.text = sp.ToString() + "<b><color=#000><size=18> / " + Unit.Model.CharaData.GetMaxSpString(rarity) + "</size></color></b>";
+						chara.hp.text = hp.ToString() + "<b><color=#000><size=18> / " + hpMax + "</size></color></b>";
+						chara.sp.text = sp.ToString() + "<b><color=#000><size=18> / " + spMax + "</size></color></b>";
 						chara.hit.text = hitLow.ToString() + "<b><color=#000><size=18> / " + hitHigh.ToString() + "</size></color></b>";
 						chara.atk.text = atkLow.ToString() + "<b><color=#000><size=18> / " + atkHigh.ToString() + "</size></color></b>";
 						chara.def.text = defLow.ToString() + "<b><color=#000><size=18> / " + defHigh.ToString() + "</size></color></b>";
@@ -443,7 +296,7 @@ public class UI_GachaCharaResult : MonoBehaviour
 			}
 			
 			items.Clear();
-			foreach (App.GachaExeModel.PresentItem item in param.presentItems)
+			foreach (GachaExeModel.PresentItem item in param.presentItems)
 			{
 				if(item.iId == 1000000114 || item.iId == 1000000117 || item.iId == 1000000118 || item.iId == 1000000119 || item.iId == 1000000120 || item.iId == 1000000121 || item.iId == 1000000123)
 				{
@@ -451,30 +304,23 @@ public class UI_GachaCharaResult : MonoBehaviour
 				}
 				if (items.Exists(o => o.id == item.iId))
 				{
-					items.Find(o => o.id == item.iId).num += item.count;
+					items.Find(o => o.id == item.iId).num++;
 				}
 				else
 				{
-					items.Add(new GetItem() { id = item.iId, path = item.resourcePath, num = item.count });
+					items.Add(new GetItem() { id = item.iId, path = ItemModel.GetModelPath(item.iId), num = 1, name = item.name, text = item.text });
 				}
 			}
 
-			AssetsModel assets = new AssetsModel();
+			List<string> assets = new List<string>();
 			foreach (GetItem item in items)
 			{
-				AssetsModel.Param assetParam = new AssetsModel.Param();
-				assetParam.group = AssetsModel.AssetsType.ITEM.ToString();
-				assetParam.name = item.path;
-				assetParam.type = typeof(GameObject);
-				assetParam.isCache = false;
-				assets.Add(assetParam);
+				assets.Add(item.path);
 			}
 
 			if (assets.Count > 0)
 			{
-				AssetsLoader.Instance.AssetsModelClear();
-				AssetsLoader.Instance.AssetsModelSetup(assets);
-				AssetsLoader.Instance.LoadAssetsAsync(AssetsLoader.ResourceType.COMMON, "UIReceive_Item", assets, null, (result) =>
+				Singleton<ResourceManager>.I.LoadAsyncRequest(assets, this, (result) =>
 				{
 					AssetsModel assets2 = result as AssetsModel;
 					foreach (GetItem item in items)
@@ -556,13 +402,13 @@ public class UI_GachaCharaResult : MonoBehaviour
 					continue;
 				}
 				if (!string.IsNullOrEmpty(str)) str += "\n";
-				str += "「" + item.num + "" + item.obj.GetComponent<MstItemDataInScene>().item_name + "」獲得！\n";
-				str += item.obj.GetComponent<MstItemDataInScene>().item_text;
+				str += "「" + item.num + "" + item.name + "」獲得！\n";
+				str += item.text;
 			}
 			itemDescLabel.text = str;
 		}
 
-		yield return UIManager.Instance.Loading.Close();
+		Singleton<UIManager>.I.CommonUI.IsShowWaiting = false;
 
 		Action<Dialog.Result> onItemsDialogClosed = (s) =>
 		{
@@ -769,7 +615,7 @@ public class UI_GachaCharaResult : MonoBehaviour
 			string str = string.Empty;
 			foreach (GachaExeModel.OrderItem order in gachaResult.order)
 			{
-				App.GachaExeModel.PresentItem pi = gachaResult.presentItems.Find(o => o.iId == order.iId);
+				GachaExeModel.PresentItem pi = gachaResult.presentItems.Find(o => o.iId == order.iId);
 				str += string.Format(Singleton<MessageManager>.I.GetMessage(Message.Common_msg.GACHA_GET_ITEM), pi.name, pi.text);
 			}
 			Singleton<UIManager>.I.CommonUI.OpenDialog(

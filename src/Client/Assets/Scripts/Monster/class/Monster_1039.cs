@@ -87,7 +87,7 @@ public class Monster_1039 : MiddleMonster
 	/// </summary>
 	public override void PlayMotionRun()
 	{
-		bool is_escape = (StateContext.CurrentState.GetID() == (int)eCharacterState.EscapeFromTarget);
+		bool is_escape = (StateContext.CurrentState.GetID() == CharacterState.ID.MoveToPaths);
 		currentAnimationName = GetMotionName((is_escape) ? MonsterMotionType.BackRun : MonsterMotionType.Run);
 		Motion.CrossFade(this.animation, currentAnimationName, -1);
 	}

@@ -90,7 +90,7 @@ public class EnemyTube : MonitoringCameraObjectBase
 	{
 		List<InGameManager.Enemy> resultSpawnEnemyList = new List<InGameManager.Enemy>();
 		int targetSpawnId = EventID;
-		InGameManager.Enemy[] enemyArr = Singleton<StageManager>.I.CurrentStage.enemies.Where(p => p.data.spawnId == targetSpawnId && p.data.appear == InGameManager.Enemy.SkyActionType.Appear).ToArray();
+		InGameManager.Enemy[] enemyArr = Singleton<StageManager>.I.CurrentStage.enemies.Where(p => p.data.spawnId == targetSpawnId && p.data.appear == (int)Refer.SpawnTrigger.StageGimmick).ToArray();
 		foreach (var enemy in enemyArr)
 		{
 			enemy.questData.hp = enemy.questData.maxHp;

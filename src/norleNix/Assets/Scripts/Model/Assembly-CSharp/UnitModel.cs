@@ -1586,7 +1586,7 @@ public class UnitModel : BaseModel
 			return this.Card != null && this.Weapon != null && this.Card.cId > 0;
 		}
 
-		public void SetupPassiveSkill(bool isGhost = false)
+		public void SetupPassiveSkill(bool isGhost = false, bool isExSkillActiveCheck = true)
 		{
 			this.m_passiveSkills = new List<PassiveSkill>();
 			this.m_accessoryPassiveSkills = new List<PassiveSkill>();
@@ -1624,7 +1624,7 @@ public class UnitModel : BaseModel
 					PassiveSkill.Param param = this.Card.exPassiveSkills[i];
 					if (param != null)
 					{
-						if ((int)param.id != -1 && (int)param.advancedJobLevel <= level)
+						if ((int)param.id != -1 && (!isExSkillActiveCheck || (int)param.advancedJobLevel <= level))
 						{
 							this.m_passiveSkills.Add(new PassiveSkill(param));
 						}

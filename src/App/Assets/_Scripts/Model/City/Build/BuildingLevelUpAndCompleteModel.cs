@@ -4,7 +4,7 @@ using System.Collections.Generic;
 /// <summary>
 /// 建物レベルアップ＆建築完了データ取得用Model
 /// </summary>
-public class BuildingLevelUpAndCompleteModel : BaseModel
+public partial class BuildingLevelUpAndCompleteModel : BaseModel
 {
 	public BuildingLevelUpAndCompleteModel.Param result = new BuildingLevelUpAndCompleteModel.Param();
 
@@ -12,7 +12,7 @@ public class BuildingLevelUpAndCompleteModel : BaseModel
 	/// 建物レベルアップ＆建築完了データ受信用パラメータ
 	/// </summary>
 	[Serializable]
-	public class Param : BuildingCompleteModel.Param
+	public partial class Param : BuildingCompleteModel.Param
 	{
 		/// <summary>
 		/// 獲得したアイテム

@@ -366,6 +366,6 @@ public class ChainChaseBulletController : BulletController
         }
 
         SpHealData spHealData = new SpHealData(spHealValue, true, Refer.AttackTarget.Myself, player);
-        player.SpHeal(spHealData, false, true, bFeverCutIn: false);
+        player.SpHeal(spHealData, false, true, forceEvaluate: false);
     }
 }

@@ -475,6 +475,7 @@ public class TownModel : BaseModel
         
         Max,
         Unknown = -1,
+        BasementEntrance = 5, // 値は src/ から不明 (basement 番号は % 4 で Basement)
     }
 
     /// <summary>

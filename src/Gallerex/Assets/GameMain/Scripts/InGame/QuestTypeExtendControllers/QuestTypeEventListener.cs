@@ -7,8 +7,11 @@ public class QuestTypeEventListener : MonoBehaviour
 
 	public delegate void ChangeScoreEventHandler(int score);
 	public event ChangeScoreEventHandler ChangedScore;
+	/// <summary>最後に通知したスコア</summary>
+	public int LastScore { get; private set; }
 	public void OnChangedScore(int score)
 	{
+		LastScore = score;
 		var handler = ChangedScore;
 		if (handler != null)
 		{

@@ -271,7 +271,7 @@ public class Monster_2011 : BossMonster
 		state.IsForcedRun = forcedRun;
 		state.IsDizzy = true;
 		
-		StateContext.SetState(state, entered_events_also: true);
+		StateContext.SetState(state, isRequiredSync: true);
 		return state;
 	}
 
@@ -285,7 +285,7 @@ public class Monster_2011 : BossMonster
 		state.stepMove = true;
 		state.moveDirection = Quaternion.AngleAxis(Random.Range(0f, 360f), Vector3.up) * Vector3.forward;
 		state.moveDirection.y = 0;
-        StateContext.SetState(state, entered_events_also: true);
+        StateContext.SetState(state, isRequiredSync: true);
 	}
 
 	public override void OnWarpStartAnimationBegin()
@@ -511,8 +511,8 @@ public class Monster_2011 : BossMonster
             return;
 
         int effectId = IsPtBoss() ? 15561 : 1248;
-        Singleton<StageManager>.I.PrePuppetPlayer(slot: puppetTargetSlot,
-                                                  effectId: effectId, cancelable: true);
+        Singleton<StageManager>.I.PrePuppetPlayer(slotNo: puppetTargetSlot,
+                                                  effectId: effectId, isSync: true);
     }
 
     public void PuppetTarget()
@@ -524,9 +524,9 @@ public class Monster_2011 : BossMonster
             return;
 
         int effectId = IsPtBoss() ? 15560 : 1247;
-        Player player = Singleton<StageManager>.I.PuppetPlayer(slot: puppetTargetSlot,
-                                                               puppeterID: Singleton<StageManager>.I.GetStageObjectId(this),
-                                                               effectId: effectId, cancelable: true);
+        Player player = Singleton<StageManager>.I.PuppetPlayer(slotNo: puppetTargetSlot,
+                                                               ringleaderObjectId: Singleton<StageManager>.I.GetStageObjectId(this),
+                                                               effectId: effectId, isSync: true);
         if (null != player && null != isValidPuppetParameter)
         {
             isValidPuppetParameter.Value = false;

@@ -1054,8 +1054,13 @@ public class UI_Common : UIController
         @brief テキスト指定の表示
     */
     /*==========================================================================*/
-    public void OpenDialog(Dialog.Type type, string body, System.Action<Dialog.Result> onComplete = null, bool isEncoding = false)
+    public void OpenDialog(Dialog.Type type, string body, System.Action<Dialog.Result> onComplete = null, bool isEncoding = false, bool isFrontalCollider = true)
     {
+        // 前面コライダーを外してダイアログを操作できるようにする
+        if (!isFrontalCollider)
+        {
+            FrontalCollider = false;
+        }
         if (IsEnableOtherDialog())
         {	// 共通ダイアログが閉じたら表示する
             m_OtherDialog.m_CompleteHandle += (result) =>
