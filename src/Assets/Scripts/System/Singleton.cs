@@ -2,7 +2,7 @@ using UnityEngine;
 
 /// <summary>
 /// シーン上に1つだけ存在するマネージャの基底クラス
-/// Awakeで自身を登録し、OnDestroyで登録を外す
+/// Awakeで自身を登録し、OnDestroyで登録を外す（Awakeで登録しない派生はシーンから探す）
 /// </summary>
 public abstract class Singleton<T> : MonoBehaviour
 	where T : Singleton<T>
@@ -12,25 +12,32 @@ public abstract class Singleton<T> : MonoBehaviour
 	/// <summary>インスタンス</summary>
 	public static T I
 	{
-		get { return m_Instance; }
+		get
+		{
+			if (m_Instance == null)
+			{
+				m_Instance = FindObjectOfType<T>();
+			}
+			return m_Instance;
+		}
 	}
 
 	/// <summary>インスタンス（Iと同じ）</summary>
 	public static T Instance
 	{
-		get { return m_Instance; }
+		get { return I; }
 	}
 
 	/// <summary>インスタンスを取得</summary>
 	public static T GetInstance()
 	{
-		return m_Instance;
+		return I;
 	}
 
 	/// <summary>インスタンスが存在するか</summary>
 	public static bool IsValid()
 	{
-		return m_Instance != null;
+		return I != null;
 	}
 
 	protected virtual void Awake()
