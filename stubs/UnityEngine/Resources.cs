@@ -12,6 +12,9 @@ namespace UnityEngine
 	{
 		static readonly Dictionary<string, Object> s_loaded = new Dictionary<string, Object>();
 
+		/// <summary>Stand-in only: puts the scripts a prefab carries onto its blank placeholder (the start program knows them).</summary>
+		public static Action<GameObject> prefabBuilder;
+
 		public static Object Load(string path) { return Load(path, typeof(Object)); }
 		public static Object Load(string path, Type systemTypeInstance)
 		{
@@ -54,10 +57,12 @@ namespace UnityEngine
 				// プレハブ: シーンの外に置く (Awake されず Find にも出ない)
 				GameObject go = new GameObject(name, false);
 				go.m_asset = true;
+				if (prefabBuilder != null) prefabBuilder(go);
 				if (type == typeof(Object) || type == typeof(GameObject)) return go;
 				if (type == typeof(Transform)) return go.transform;
-				if (type.IsAbstract) return null;
-				Component c = (Component)Activator.CreateInstance(type, true);
+				Component c = go.GetComponent(type);
+				if (c != null || type.IsAbstract) return c;
+				c = (Component)Activator.CreateInstance(type, true);
 				c.m_gameObject = go;
 				go.m_components.Add(c);
 				if (c is MonoBehaviour mb) EngineLoop.Register(mb);

@@ -14,6 +14,7 @@ static class Program
 	//   (EmptyScene はこのオブジェクトを消して Common を読み直す)。NetworkManager は GlobalDataManager.Awake より先。
 	//   RegisterManager は登録確認のあと SceneManager.ChangeOutGame(Title) で OutGame へ移るので常駐させない。
 	// OutGame: OutGameManager（Awake で camera を触る）。InGame: インゲームのマネージャと InGameManager。
+	// "子/部品" はルートの下の子オブジェクトに付ける（UIManager は子の UIRoot を GetComponentInChildren で探す）。
 	static readonly Dictionary<string, string[][]> s_Scenes = new Dictionary<string, string[][]>
 	{
 		{ "Register", new[] { new[] { "BootSceneChecker" }, new[] { "Splash" } } },
@@ -21,12 +22,33 @@ static class Program
 			new[] { "SceneManager", "NetworkManager", "GlobalDataManager", "MessageManager", "TimeManager", "ResourceManager",
 				"SoundManager", "GraphicsManager", "CameraManager", "UIManager", "NotificationManager", "TransitionManager",
 				"EffectManager", "ProjectileWeaponManager", "CachedObjectManager", "CacheManager", "CharaIconManager",
-				"ExtendAtlasManager", "StampManager", "ValnetixWebSocket", "NativeReceiver", "ShopReceiver" },
+				"ExtendAtlasManager", "StampManager", "ValnetixWebSocket", "NativeReceiver", "ShopReceiver", "UI Root/UIRoot" },
 			new[] { "RegisterManager" } } },
 		{ "EmptyScene", new[] { new[] { "EmptyScene" } } },
 		{ "OutGame", new[] { new[] { "Camera", "OutGameManager" } } },
 		{ "InGame", new[] { new[] { "InGameEventObserver", "AttackTableManager", "PathFindingManager", "CharacterManager",
 			"StageManager", "CoopManager", "CutSceneManager", "LWTweenManager", "InGameManager" } } },
+	};
+
+	// プレハブ名 -> 付くクラス（無い名前は同名のゲームのクラスがあればそれ）。UI_Common は TransitionManager が UIPanel を取る。
+	static readonly Dictionary<string, string[]> s_Prefabs = new Dictionary<string, string[]>
+	{
+		{ "UI_Common", new[] { "UIPanel", "UI_Common" } },
+	};
+	// シリアライズされたリストの要素数（"クラス.フィールド" -> 添字に使う enum の Max）
+	static readonly Dictionary<string, string> s_ListSizes = new Dictionary<string, string>
+	{
+		{ "UI_Common.m_ObjectLayer", "UI_Common+Layer" },
+	};
+
+	// 参照先のオブジェクトに一緒に付く部品（"クラス.フィールド"、フィールド名、型名の順に引く）:
+	// ダイアログの m_AnchorObject は開く・閉じるの2つの Tween、NGUI のボタンはコライダーで押される、HPバーの親はパネル
+	static readonly Dictionary<string, string[]> s_With = new Dictionary<string, string[]>
+	{
+		{ "m_AnchorObject", new[] { "TweenScale", "TweenScale" } },
+		{ "UIButton", new[] { "BoxCollider" } },
+		{ "UIManager.uiHpBars", new[] { "UIPanel" } },
+		{ "UIManager.uiEnvironmentScreenEffect", new[] { "UIAnchor" } },
 	};
 
 	static Assembly s_Game;
@@ -50,6 +72,7 @@ static class Program
 		Screen.width = 720;
 		Screen.height = 1280;
 		Application.sceneLoader = LoadScene;
+		Resources.prefabBuilder = BuildPrefab;
 
 		// 起動シーン: BootSceneChecker.m_StartScene（無ければ Register）
 		string first = "Register";
@@ -57,12 +80,27 @@ static class Program
 		if (start != null) first = start.GetValue(null).ToString();
 		Log("boot: scene '" + first + "', " + frames + " frames, API host " + s_AppHost + ", asset host " + s_ImgHost);
 		Application.LoadLevel(first);
-		EngineLoop.RunFrames(frames);
+		// 端末と同じく1フレームは実時間で frameTime（通信などの裏の処理が進む）
+		System.Diagnostics.Stopwatch clock = System.Diagnostics.Stopwatch.StartNew();
+		for (int i = 0; i < frames; i++)
+		{
+			EngineLoop.RunFrame();
+			int ahead = (int)((i + 1) * EngineLoop.frameTime * 1000 - clock.ElapsedMilliseconds);
+			if (ahead > 0) System.Threading.Thread.Sleep(ahead);
+		}
 
+		// 画面に出ている文字（開いている画面・ダイアログ）
+		foreach (UILabel label in UnityEngine.Object.FindObjectsOfType<UILabel>())
+			if (label.isActiveAndEnabled && !string.IsNullOrEmpty(label.text))
+				Log("shown: " + PathOf(label.transform) + ": \"" + label.text.Replace("\n", "\\n") + "\"");
+		foreach (UIButton button in UnityEngine.Object.FindObjectsOfType<UIButton>())
+			if (button.isActiveAndEnabled) Log("shown: button " + PathOf(button.transform));
 		List<string> up = s_Made.Where(c => c != null).Select(c => c.GetType().Name).Distinct().ToList();
 		Log("end after " + frames + " frames (" + Time.time.ToString("F1") + " s): scene '" + Application.loadedLevelName + "'; up: " + string.Join(", ", up));
 		return 0;
 	}
+
+	static string PathOf(Transform t) { return t.parent == null ? t.name : PathOf(t.parent) + "/" + t.name; }
 
 	static void Log(string text) { Console.WriteLine("[player] " + text); }
 
@@ -76,6 +114,8 @@ static class Program
 			t = all.FirstOrDefault(x => x != null && x.Name == name && typeof(MonoBehaviour).IsAssignableFrom(x));
 		}
 		if (t == null) t = typeof(Component).Assembly.GetType("UnityEngine." + name);	// エンジンの部品（Camera など）
+		foreach (AssemblyName an in s_Game.GetReferencedAssemblies())	// 外のライブラリの部品（NGUI の UIRoot など）
+			if (t == null && !an.Name.StartsWith("System")) t = Assembly.Load(an).GetType(name);
 		return t != null && typeof(Component).IsAssignableFrom(t) && !t.IsAbstract ? t : null;
 	}
 
@@ -86,10 +126,14 @@ static class Program
 		List<string> made = new List<string>(), missing = new List<string>();
 		foreach (string[] names in roots)
 		{
-			GameObject go = new GameObject(names[0]);
-			go.SetActive(false);
-			foreach (string name in names)
+			GameObject root = new GameObject(names[0]);
+			root.SetActive(false);
+			foreach (string path in names)
 			{
+				int slash = path.LastIndexOf('/');
+				string name = path.Substring(slash + 1);
+				GameObject go = root;
+				if (slash > 0) (go = new GameObject(path.Substring(0, slash))).transform.parent = root.transform;
 				Type t = Find(name);
 				if (t == null) { missing.Add(name); continue; }
 				Component c;
@@ -100,30 +144,78 @@ static class Program
 				FillReferences(c);
 				if (name == "NetworkManager") SetHosts(c);
 			}
-			go.SetActive(true);
+			root.SetActive(true);
 		}
 		Log("scene '" + scene + "'" + (additive ? " (additive)" : "") + ": up " + (made.Count > 0 ? string.Join(", ", made) : "nothing")
 			+ (missing.Count > 0 ? "; not in the build: " + string.Join(", ", missing) : ""));
 	}
 
-	// シーンに置かれたときの参照（空の GameObject / 部品）を子オブジェクトで用意する
-	static void FillReferences(Component owner)
+	// プレハブの読み込み: 空の代わりに、プレハブの持つクラスを付けて参照を埋める（Awake は Instantiate されてから）
+	static void BuildPrefab(GameObject prefab)
 	{
-		for (Type t = owner.GetType(); t != null && t != typeof(MonoBehaviour); t = t.BaseType)
+		if (!s_Prefabs.TryGetValue(prefab.name, out string[] names)) names = new[] { prefab.name };
+		foreach (string name in names)
+		{
+			Type t = Find(name);
+			if (t == null || (!s_Prefabs.ContainsKey(prefab.name) && t.Assembly != s_Game)) continue;
+			try { FillReferences(prefab.AddComponent(t)); }
+			catch (Exception e) { Log("prefab " + prefab.name + ": " + (e.InnerException ?? e).Message); }
+		}
+	}
+
+	// シーンに置かれたときの参照（空の GameObject / 部品）を子オブジェクトで用意する。
+	// エンジンの読み込みと同じく、シリアライズされるクラスのフィールドは中身ごと、リストは空（表の要素数）で作る
+	static void FillReferences(Component owner) { FillFields(owner, owner.GetType(), owner, 0); }
+
+	static void FillFields(Component owner, Type type, object target, int depth)
+	{
+		for (Type t = type; t != null && t != typeof(MonoBehaviour) && t != typeof(object); t = t.BaseType)
 			foreach (FieldInfo f in t.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
 			{
 				bool serialized = (f.IsPublic && !f.IsNotSerialized) || f.IsDefined(typeof(SerializeField), true);
-				Type ft = f.FieldType;
-				if (!serialized || f.IsInitOnly || ft.IsAbstract || !(ft == typeof(GameObject) || typeof(Component).IsAssignableFrom(ft))) continue;
-				if (f.GetValue(owner) is UnityEngine.Object o && o != null) continue;
-				try
-				{
-					GameObject child = new GameObject(f.Name);
-					child.transform.parent = owner.transform;
-					f.SetValue(owner, ft == typeof(GameObject) ? child : ft == typeof(Transform) ? child.transform : (object)child.AddComponent(ft));
-				}
+				if (!serialized || f.IsInitOnly) continue;
+				try { Fill(owner, t, target, f, depth); }
 				catch (Exception e) { Log(owner.GetType().Name + "." + f.Name + ": " + (e.InnerException ?? e).Message); }
 			}
+	}
+
+	static bool IsReference(Type ft) { return !ft.IsAbstract && (ft == typeof(GameObject) || typeof(Component).IsAssignableFrom(ft)); }
+
+	static object NewReference(Component owner, string key, string name, Type ft)
+	{
+		GameObject child = new GameObject(name);
+		child.transform.parent = owner.transform;
+		object made = ft == typeof(GameObject) ? child : ft == typeof(Transform) ? child.transform : (object)child.AddComponent(ft);
+		if (s_With.TryGetValue(key, out string[] with) || s_With.TryGetValue(name, out with) || s_With.TryGetValue(ft.Name, out with))
+			foreach (string w in with) { Type wt = Find(w); if (wt != null) child.AddComponent(wt); }
+		return made;
+	}
+
+	static void Fill(Component owner, Type declaring, object target, FieldInfo f, int depth)
+	{
+		Type ft = f.FieldType;
+		object v = f.GetValue(target);
+		if (IsReference(ft))
+		{
+			if (!(v is UnityEngine.Object o && o != null)) f.SetValue(target, NewReference(owner, declaring.Name + "." + f.Name, f.Name, ft));
+		}
+		else if (ft.IsGenericType && ft.GetGenericTypeDefinition() == typeof(List<>) && v == null)
+		{
+			Type et = ft.GetGenericArguments()[0];
+			System.Collections.IList list = (System.Collections.IList)Activator.CreateInstance(ft);
+			if (IsReference(et) && s_ListSizes.TryGetValue(declaring.Name + "." + f.Name, out string sizeEnum))
+			{
+				int n = (int)Enum.Parse(s_Game.GetType(sizeEnum), "Max");
+				for (int i = 0; i < n; i++) list.Add(NewReference(owner, "", f.Name + i, et));
+			}
+			f.SetValue(target, list);
+		}
+		else if (ft.IsArray && v == null) f.SetValue(target, Array.CreateInstance(ft.GetElementType(), 0));
+		else if (depth < 2 && ft.IsClass && ft.IsSerializable && !ft.IsAbstract && ft.Assembly == s_Game && !typeof(Delegate).IsAssignableFrom(ft))
+		{
+			if (v == null) f.SetValue(target, v = Activator.CreateInstance(ft, true));
+			FillFields(owner, ft, v, depth + 1);
+		}
 	}
 
 	// API・アセットのサーバーはこのマシンを指す（src/ に固定のアドレスは無く、シーンの m_AppHost / m_ImgHost から取る）

@@ -9,6 +9,7 @@ public static class JSONSerializer
 {
 	private static readonly JsonSerializerOptions s_Options = new JsonSerializerOptions() {
 		IncludeFields = true,
+		IgnoreReadOnlyProperties = true,	// 計算で出す値（getのみ）は書かない
 		NumberHandling = JsonNumberHandling.AllowReadingFromString,
 		AllowTrailingCommas = true,
 		ReadCommentHandling = JsonCommentHandling.Skip,

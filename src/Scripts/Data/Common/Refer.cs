@@ -1502,6 +1502,7 @@ public partial class Refer
 		AttackInsideStepUpField,
 		SuperiorPoison,
 		ComboChargeAccelerator,
+		Max,	// 290: CharacterStatus/BadStatusKiller の配列の大きさ
 		AtkUpByEnemyHealthConverter_100,
 		SpeedUpByEnemyHealthConverter_100,
 		Avoidable,
@@ -1528,7 +1529,6 @@ public partial class Refer
 		SpCollapse,
 		SpCollapseAttack,
 		StopTime,
-		Max,
 		AbnormalAccumulationEnchant = AbnormalAcumulationGrant,
 		BHL = DamageBarrierHeal,
 		CBA = CounterAttackBuff,

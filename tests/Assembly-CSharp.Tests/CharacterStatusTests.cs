@@ -1,0 +1,50 @@
+using UnityEngine;
+using Xunit;
+
+// CharacterStatus on a monster: given through Character.SetupStatus, blocked by its resistances, ticking and running out.
+public class CharacterStatusTests : InGameBattleScene
+{
+	[Fact]
+	public void PoisonNeedsAnOpenResistanceThenTicksUntilItRunsOut()
+	{
+		Monster m = Pop(500, 10, 0);
+		Assert.Null(Afflict(m, Refer.Status.Poison, 70, 25));		// poison resistance 0: immune
+		m.defence.StatusAilmentsBlock.SetBlockValue(Refer.AbnormalState.Poison, 100);
+		m.defence.IsPreventStatusAilments = true;
+		Assert.Null(Afflict(m, Refer.Status.Poison, 70, 25));
+		Assert.False(m.HaveBadStatus());
+
+		m.defence.IsPreventStatusAilments = false;
+		CharacterStatus poison = Afflict(m, Refer.Status.Poison, 70, 25);	// 7 a second for 2.5 s
+		Assert.IsType<CharacterStatusPoison>(poison);
+		Assert.Same(poison, m.GetStatus(Refer.Status.Poison));
+		Assert.True(poison.IsBad());
+		Assert.True(m.HaveBadStatus());
+
+		EngineLoop.RunFrames(140);
+		Assert.Equal(486, m.Hp);
+		Assert.Same(poison, m.GetStatus(Refer.Status.Poison));
+		EngineLoop.RunFrames(20);
+		Assert.Null(m.GetStatus(Refer.Status.Poison));
+		Assert.False(m.HaveBadStatus());
+		Assert.Equal(486, m.Hp);
+	}
+
+	[Fact]
+	public void BuffIsNotBadAndGivingItAgainRestartsItsTime()
+	{
+		Monster m = Pop(500, 10, 0);
+		CharacterStatus up = Afflict(m, Refer.Status.AtkUp, 300, 50);	// no resistance asked for a buff
+		Assert.IsType<CharacterStatusAtkUp>(up);
+		Assert.False(up.IsBad());
+		Assert.False(m.HaveBadStatus());
+
+		EngineLoop.RunFrames(180);
+		Assert.Same(up, Afflict(m, Refer.Status.AtkUp, 300, 50));
+		EngineLoop.RunFrames(180);		// 6 s after the first: alive on the second's time
+		Assert.Same(up, m.GetStatus(Refer.Status.AtkUp));
+		EngineLoop.RunFrames(150);
+		Assert.Null(m.GetStatus(Refer.Status.AtkUp));
+		Assert.Empty(m.GetComponents<CharacterStatus>());
+	}
+}
