@@ -1,5 +1,5 @@
 // A stand-in for the Unity engine (not Unity itself): asynchronous operations and asset bundles. The art is
-// missing, so a bundle gives blank placeholders of the asked type.
+// missing, so a bundle gives blank placeholders of the asked type; a text asset (data) is the bundle's own bytes.
 using System;
 
 namespace UnityEngine
@@ -26,8 +26,12 @@ namespace UnityEngine
 
 		// 中身の一覧は無い (アートが無い): どの名前も仮の資産で答える
 		public bool Contains(string name) { return true; }
-		public Object Load(string name) { return Resources.Placeholder(name, typeof(Object)); }
-		public Object Load(string name, Type type) { return Resources.Placeholder(name, type); }
+		public Object Load(string name) { return Load(name, typeof(Object)); }
+		public Object Load(string name, Type type)
+		{
+			Object o = Resources.Placeholder(name, type);
+			return o is TextAsset && m_bytes != null ? new TextAsset(m_bytes) { name = o.name } : o;
+		}
 		public Object[] LoadAll() { return new Object[0]; }
 		public void Unload(bool unloadAllLoadedObjects) { m_bytes = null; }
 	}

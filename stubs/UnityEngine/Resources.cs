@@ -14,10 +14,13 @@ namespace UnityEngine
 
 		/// <summary>Stand-in only: puts the scripts a prefab carries onto its blank placeholder (the start program knows them).</summary>
 		public static Action<GameObject> prefabBuilder;
+		/// <summary>Stand-in only: the kind of asset kept at a path, for a load that names no type (the start program knows them; else a prefab).</summary>
+		public static readonly Dictionary<string, Type> assetTypes = new Dictionary<string, Type>();
 
 		public static Object Load(string path) { return Load(path, typeof(Object)); }
 		public static Object Load(string path, Type systemTypeInstance)
 		{
+			if (systemTypeInstance == typeof(Object) && path != null && assetTypes.TryGetValue(path, out Type kept)) systemTypeInstance = kept;
 			string key = systemTypeInstance.FullName + ":" + path;
 			if (s_loaded.TryGetValue(key, out Object o) && o) return o;
 			o = Placeholder(path, systemTypeInstance);
@@ -129,6 +132,7 @@ namespace UnityEngine
 		readonly byte[] m_bytes;
 		public TextAsset() : this("") { }
 		public TextAsset(string text) { m_bytes = System.Text.Encoding.UTF8.GetBytes(text ?? ""); }
+		internal TextAsset(byte[] bytes) { m_bytes = bytes; }
 		public string text { get { return System.Text.Encoding.UTF8.GetString(m_bytes); } }
 		public byte[] bytes { get { return m_bytes; } }
 		public override string ToString() { return text; }

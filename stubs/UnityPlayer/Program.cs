@@ -1,10 +1,12 @@
 // A stand-in for the Unity player (not Unity itself): boots the game's assembly on the engine stand-in, builds each scene's root managers by name and runs the frames.
-// Usage: UnityPlayer [frames=600] [--host=http://127.0.0.1:8080/] [--img-host=<same as --host>]
+// Usage: UnityPlayer [frames=600] [--host=http://127.0.0.1:8080/] [--img-host=<same as --host>] [--server (the server stand-in at --host)]
 using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Reflection;
 using UnityEngine;
+
+[assembly: System.Runtime.CompilerServices.InternalsVisibleTo("Assembly-CSharp.Tests")]
 
 static class Program
 {
@@ -15,13 +17,14 @@ static class Program
 	//   RegisterManager は登録確認のあと SceneManager.ChangeOutGame(Title) で OutGame へ移るので常駐させない。
 	// OutGame: OutGameManager（Awake で camera を触る）。InGame: インゲームのマネージャと InGameManager。
 	// "子/部品" はルートの下の子オブジェクトに付ける（UIManager は子の UIRoot を GetComponentInChildren で探す）。
+	//   EffectManager は子に置く（CleanUpQuestEffects が自分の子をすべて消す: 同じオブジェクトだと UI Root やカメラまで消える）。
 	static readonly Dictionary<string, string[][]> s_Scenes = new Dictionary<string, string[][]>
 	{
 		{ "Register", new[] { new[] { "BootSceneChecker" }, new[] { "Splash" } } },
 		{ "Common", new[] {
 			new[] { "SceneManager", "NetworkManager", "GlobalDataManager", "MessageManager", "TimeManager", "ResourceManager",
 				"SoundManager", "GraphicsManager", "CameraManager", "UIManager", "NotificationManager", "TransitionManager",
-				"EffectManager", "ProjectileWeaponManager", "CachedObjectManager", "CacheManager", "CharaIconManager",
+				"EffectManager/EffectManager", "ProjectileWeaponManager", "CachedObjectManager", "CacheManager", "CharaIconManager",
 				"ExtendAtlasManager", "StampManager", "ValnetixWebSocket", "NativeReceiver", "ShopReceiver", "UI Root/UIRoot" },
 			new[] { "RegisterManager" } } },
 		{ "EmptyScene", new[] { new[] { "EmptyScene" } } },
@@ -34,7 +37,10 @@ static class Program
 	static readonly Dictionary<string, string[]> s_Prefabs = new Dictionary<string, string[]>
 	{
 		{ "UI_Common", new[] { "UIPanel", "UI_Common" } },
+		{ "Titleback", new[] { "UI_TitleBack" } },
 	};
+	// Resources の文字データ（拡張子の無いパスで型を言わずに読まれる）。中身は src/ に無いので空の TextAsset
+	static readonly string[] s_TextAssets = { "UI/Data/ExtendAtlasList", "Register/FirstDownload" };
 	// シリアライズされたリストの要素数（"クラス.フィールド" -> 添字に使う enum の Max）
 	static readonly Dictionary<string, string> s_ListSizes = new Dictionary<string, string>
 	{
@@ -52,27 +58,28 @@ static class Program
 	};
 
 	static Assembly s_Game;
-	static string s_AppHost = "http://127.0.0.1:8080/", s_ImgHost;
+	static string s_AppHost, s_ImgHost;	// 無ければ（テスト）NetworkManager のホストはシーンのまま空: 通信は外へ出ずに失敗する
 	static readonly List<Component> s_Made = new List<Component>();
 
 	static int Main(string[] args)
 	{
 		int frames = 600;
+		s_AppHost = "http://127.0.0.1:8080/";
+		bool server = false;
 		foreach (string a in args)
 		{
-			if (a.StartsWith("--host=")) s_AppHost = a.Substring(7);
+			if (a == "--server") server = true;
+			else if (a.StartsWith("--host=")) s_AppHost = a.Substring(7);
 			else if (a.StartsWith("--img-host=")) s_ImgHost = a.Substring(11);
-			else if (!int.TryParse(a, out frames)) { Console.Error.WriteLine("usage: UnityPlayer [frames] [--host=URL] [--img-host=URL]"); return 2; }
+			else if (!int.TryParse(a, out frames)) { Console.Error.WriteLine("usage: UnityPlayer [frames] [--host=URL] [--img-host=URL] [--server]"); return 2; }
 		}
 		if (!s_AppHost.EndsWith("/")) s_AppHost += "/";	// 末尾は/
 		s_ImgHost = s_ImgHost ?? s_AppHost;
 		if (!s_ImgHost.EndsWith("/")) s_ImgHost += "/";
+		using GameServer gameServer = server ? new GameServer(s_AppHost) : null;	// ゲームのサーバーの代わり（このマシンの --host で待つ）
+		gameServer?.Start();
 
-		s_Game = Assembly.Load("Assembly-CSharp");
-		Screen.width = 720;
-		Screen.height = 1280;
-		Application.sceneLoader = LoadScene;
-		Resources.prefabBuilder = BuildPrefab;
+		Install();
 
 		// 起動シーン: BootSceneChecker.m_StartScene（無ければ Register）
 		string first = "Register";
@@ -100,6 +107,26 @@ static class Program
 		return 0;
 	}
 
+	// シーンとプレハブの組み立てをエンジンへ差し込む
+	static void Install()
+	{
+		s_Game = Assembly.Load("Assembly-CSharp");
+		Screen.width = 720;
+		Screen.height = 1280;
+		Application.sceneLoader = LoadScene;
+		Resources.prefabBuilder = BuildPrefab;
+		foreach (string path in s_TextAssets) Resources.assetTypes[path] = typeof(TextAsset);
+	}
+
+	/// <summary>テストの入口: 組み立てを差し込み、Common の常駐マネージャ（1つ目のルート）を今組む。API サーバーは置かず、
+	/// サーバーへの登録確認（RegisterManager）も組まない: 画面はゲームと同じく SceneManager.ChangeOutGame で開く。戻り値はそのルート</summary>
+	internal static GameObject StartCommon()
+	{
+		Install();
+		LoadScene("Common", true, 1);
+		return s_Made.Last(c => c != null && c.GetType().Name == "SceneManager").gameObject;
+	}
+
 	static string PathOf(Transform t) { return t.parent == null ? t.name : PathOf(t.parent) + "/" + t.name; }
 
 	static void Log(string text) { Console.WriteLine("[player] " + text); }
@@ -120,11 +147,12 @@ static class Program
 	}
 
 	// シーンを組む: ルートごとに非アクティブで部品を付け、シーンの持つ参照を埋めてからアクティブにする（Awake は値が入ってから）
-	static void LoadScene(string scene, bool additive)
+	static void LoadScene(string scene, bool additive) { LoadScene(scene, additive, int.MaxValue); }
+	static void LoadScene(string scene, bool additive, int rootCount)
 	{
 		if (!s_Scenes.TryGetValue(scene, out string[][] roots)) { Log("scene '" + scene + "': not in the table, empty"); return; }
 		List<string> made = new List<string>(), missing = new List<string>();
-		foreach (string[] names in roots)
+		foreach (string[] names in roots.Take(rootCount))
 		{
 			GameObject root = new GameObject(names[0]);
 			root.SetActive(false);
@@ -142,7 +170,7 @@ static class Program
 				s_Made.Add(c);
 				made.Add(name);
 				FillReferences(c);
-				if (name == "NetworkManager") SetHosts(c);
+				if (name == "NetworkManager" && s_AppHost != null) SetHosts(c);
 			}
 			root.SetActive(true);
 		}
@@ -158,8 +186,10 @@ static class Program
 		{
 			Type t = Find(name);
 			if (t == null || (!s_Prefabs.ContainsKey(prefab.name) && t.Assembly != s_Game)) continue;
+			s_Nesting = 1;
 			try { FillReferences(prefab.AddComponent(t)); }
 			catch (Exception e) { Log("prefab " + prefab.name + ": " + (e.InnerException ?? e).Message); }
+			finally { s_Nesting = 0; }
 		}
 	}
 
@@ -179,6 +209,8 @@ static class Program
 			}
 	}
 
+	static int s_Nesting;	// 0: シーン、1～: プレハブの中の参照の深さ
+
 	static bool IsReference(Type ft) { return !ft.IsAbstract && (ft == typeof(GameObject) || typeof(Component).IsAssignableFrom(ft)); }
 
 	static object NewReference(Component owner, string key, string name, Type ft)
@@ -188,6 +220,12 @@ static class Program
 		object made = ft == typeof(GameObject) ? child : ft == typeof(Transform) ? child.transform : (object)child.AddComponent(ft);
 		if (s_With.TryGetValue(key, out string[] with) || s_With.TryGetValue(name, out with) || s_With.TryGetValue(ft.Name, out with))
 			foreach (string w in with) { Type wt = Find(w); if (wt != null) child.AddComponent(wt); }
+		// プレハブの中では、参照先もゲームの部品ならその参照も同じく埋める（プレハブの中の部品は互いに繋がっている）
+		if (made is Component part && ft.Assembly == s_Game && s_Nesting > 0 && s_Nesting < 4)
+		{
+			s_Nesting++;
+			try { FillReferences(part); } finally { s_Nesting--; }
+		}
 		return made;
 	}
 
@@ -211,6 +249,12 @@ static class Program
 			f.SetValue(target, list);
 		}
 		else if (ft.IsArray && v == null) f.SetValue(target, Array.CreateInstance(ft.GetElementType(), 0));
+		else if (ft.IsArray && IsReference(ft.GetElementType()))	// 初期化子で要素数の決まった配列は、その数だけ参照を用意する
+		{
+			Array array = (Array)v;
+			for (int i = 0; i < array.Length; i++)
+				if (!(array.GetValue(i) is UnityEngine.Object e && e != null)) array.SetValue(NewReference(owner, "", f.Name + i, ft.GetElementType()), i);
+		}
 		else if (depth < 2 && ft.IsClass && ft.IsSerializable && !ft.IsAbstract && ft.Assembly == s_Game && !typeof(Delegate).IsAssignableFrom(ft))
 		{
 			if (v == null) f.SetValue(target, v = Activator.CreateInstance(ft, true));

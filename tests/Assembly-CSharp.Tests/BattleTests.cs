@@ -78,6 +78,7 @@ public abstract class InGameBattleScene : IDisposable
 	internal const int MonsterId = 1230;	// small size, no own Monster_0123 script: a LowMonster
 	internal const int AttackId = 900;
 	protected readonly GameObject m_Root = new GameObject("InGame");
+	readonly System.Collections.Generic.List<Monster> m_Popped = new System.Collections.Generic.List<Monster>();
 
 	protected InGameBattleScene()
 	{
@@ -107,6 +108,7 @@ public abstract class InGameBattleScene : IDisposable
 		MonsterTable.Datas.Remove(MonsterId);
 		AttackTable.Datas.Remove(AttackId);
 		UnityEngine.Object.Destroy(m_Root);
+		foreach (Monster m in m_Popped) if (m) UnityEngine.Object.Destroy(m.gameObject);	// popped at the scene's top
 		EngineLoop.RunFrame();
 	}
 
@@ -121,6 +123,7 @@ public abstract class InGameBattleScene : IDisposable
 			monsterId = (XorInt)MonsterId, hp = (XorInt)hp, atk = (XorInt)50, def = (XorInt)def, ai = (XorInt)(-1), scale = 1f };
 		InGameManager.Enemy enemy = new InGameManager.Enemy(param, new QuestGenerateModel.Stage.Enemy { id = 1 });
 		Monster m = (Monster)CharacterManager.I.PopEnemyMonsterCharacter(enemy, Vector3.zero, Quaternion.identity);
+		m_Popped.Add(m);
 		m.statusTransform = m.transform;	// set in the prefab
 		m.IsGravity = gravity;				// no ground here
 		EngineLoop.RunFrame();

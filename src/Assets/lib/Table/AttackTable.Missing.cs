@@ -28,7 +28,7 @@ public partial class AttackTable {
 	/// 攻撃の種類 (HitData.effect の値、Refer.Status と同じ番号)
 	/// </summary>
 	public enum Type {
-		REVENGE_INVALID		= Refer.StatusId.FrankTruth + 1,	// 吹き飛び・打ち上げ中にも当たる  値は src/ から不明（既知の番号の後に続けた）
+		REVENGE_INVALID		= (int)SkillInfo.SkillEffectData.SKILL_EFFECT_CODE.COMMON_DELETE_ATTACK + 1,	// 吹き飛び・打ち上げ中にも当たる  値は src/ から不明（Refer.Status と他の効果コードに重ならない値）
 		PLAYER_MODE_TARGET,		// ヴァルキリー攻撃（無敵でも当たる）  値は src/ から不明
 	}
 }

@@ -13,7 +13,7 @@ public class AttackHit
 	/// <summary>攻撃対象 (HitData.target の値、Refer.AttackTarget と同じ並び)</summary>
 	public static class Target
 	{
-		public const int AddEmplumentMonster = (int)Refer.AttackTarget.FriendAndReservesWithoutMyself + 1;	// 値は src/ から不明
+		public const int AddEmplumentMonster = HitTarget.Monster + 1;	// 値は src/ から不明（HitTarget.Monster と重ならない値）
 		public const int MonsterAndMonsterAddEmplument = AddEmplumentMonster + 1;						// 値は src/ から不明
 	}
 }

@@ -210,7 +210,7 @@ public partial class Refer
 	/// <summary>キャラクターのステート（GetID の値、CharacterState.ID と同じ番号）</summary>
 	public enum CharacterFSM
 	{
-		Poison = CharacterState.ID.Max	// 値は src/ から不明（既知のステートの後に続けた）
+		Poison = (int)CharacterState.PlayerStateType.CATCHED_RELEASE + 1	// 値は src/ から不明（ID.Max から始まるプレイヤー・モンスター固有のステートと重ならない値）
 	}
 
 	/// <summary>リトライの種類（RequestSendForm.retryType の値、0 は指定なし）</summary>

@@ -6,6 +6,6 @@ public class PlayerSkill
 	/// <summary>スキル種別 (ActionSkillTable.Data.type の値、Refer.ActionType と同じ並び)</summary>
 	public enum eType
 	{
-		sweep = (int)Refer.ActionType.AdventureAttack + 1,	// 値は src/ から不明
+		sweep = (int)ActionSkillTable.TYPE.DEFENSE + 1,	// 値は src/ から不明（ActionSkillTable.TYPE.DEFENSE と重ならない値）
 	}
 }
