@@ -12,8 +12,10 @@ namespace UnityEngine
 	{
 		static readonly Dictionary<string, Object> s_loaded = new Dictionary<string, Object>();
 
-		/// <summary>Stand-in only: puts the scripts a prefab carries onto its blank placeholder (the start program knows them).</summary>
-		public static Action<GameObject> prefabBuilder;
+		/// <summary>Stand-in only: puts the scripts a prefab carries onto its blank placeholder (the start program knows them).
+		/// Prefabs loaded before the builder changed are built again.</summary>
+		public static Action<GameObject> prefabBuilder { get { return s_prefabBuilder; } set { s_prefabBuilder = value; s_loaded.Clear(); } }
+		static Action<GameObject> s_prefabBuilder;
 		/// <summary>Stand-in only: the kind of asset kept at a path, for a load that names no type (the start program knows them; else a prefab).</summary>
 		public static readonly Dictionary<string, Type> assetTypes = new Dictionary<string, Type>();
 

@@ -215,6 +215,10 @@ static class Program
 
 	static object NewReference(Component owner, string key, string name, Type ft)
 	{
+		// プレハブの中の部品から上の部品への参照（持ち主など）は、新しく作らずその部品を指す
+		if (s_Nesting > 1 && ft.Assembly == s_Game)
+			for (Transform up = owner.transform; up != null; up = up.parent)
+				if (up.GetComponent(ft) is Component above) return above;
 		GameObject child = new GameObject(name);
 		child.transform.parent = owner.transform;
 		object made = ft == typeof(GameObject) ? child : ft == typeof(Transform) ? child.transform : (object)child.AddComponent(ft);

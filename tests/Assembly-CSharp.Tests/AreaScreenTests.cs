@@ -1,7 +1,7 @@
 using UnityEngine;
 using Xunit;
 
-// Area (quest map) screen: map locations the server's quest list opens, the saved difficulty, world-map pages and BGM, helper refresh errors.
+// Area (quest map) screen: opened the way the game opens it (up to its quest list request), map locations the server's quest list opens, the saved difficulty, world-map pages and BGM, helper refresh errors.
 public class AreaScreenTests : System.IDisposable
 {
 	readonly GameObject m_System = new GameObject("System");
@@ -23,6 +23,23 @@ public class AreaScreenTests : System.IDisposable
 		Object.Destroy(m_OutGame);
 		Object.Destroy(m_System);
 		EngineLoop.RunFrame();
+	}
+
+	[Fact]
+	public void AreaOpensThroughTheOutGameManagerAndAsksToRetryItsQuestList()
+	{
+		Dispose();	// the start builds its own managers
+		UI_Common common = TitleScreenTests.OpenOutGame(OutGameManager.Scene.Area, () => UIManager.I.CommonUI.IsOpenDialog());
+		try
+		{
+			UI_Area area = Object.FindObjectOfType<UI_Area>();
+			Assert.NotNull(area);
+			Assert.Same(area, OutGameManager.I.CurrentGroup);
+			Assert.Equal(OutGameManager.Scene.Area, OutGameManager.I.GetCurrentScene());
+			Assert.True(common.IsOpenDialog());		// no server: the quest list request fails and the game asks to retry
+			Assert.True(common.CurrentDialog.transform.Find("m_ButtonYes").gameObject.activeSelf);
+		}
+		finally { TitleScreenTests.CloseOutGame(); }
 	}
 
 	[Fact]

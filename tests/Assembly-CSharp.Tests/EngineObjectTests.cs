@@ -7,6 +7,7 @@ public class EngineObjectTests
 	[Fact]
 	public void SingletonFollowsTheLiveInstance()
 	{
+		TitleScreenTests.ClearScene();	// no manager left by another test
 		GameObject a = new GameObject("a");
 		CachedObjectManager first = a.AddComponent<CachedObjectManager>();
 		Assert.Same(first, CachedObjectManager.I);

@@ -3,7 +3,7 @@ using System.Reflection;
 using UnityEngine;
 using Xunit;
 
-// Inn screen: its top menu's buttons and banner by tutorial progress and deck info, when its weapon storage may be opened.
+// Inn screen: opened the way the game opens it (up to its deck info request), its top menu's buttons and banner by tutorial progress and deck info, when its weapon storage may be opened.
 public class InnScreenTests : System.IDisposable
 {
 	readonly GameObject m_System = new GameObject("System");
@@ -48,6 +48,24 @@ public class InnScreenTests : System.IDisposable
 		Assert.True(menu.ButtonDeckEdit.gameObject.activeSelf && menu.ButtonAgency.gameObject.activeSelf);
 		Assert.False(shown.gameObject.activeSelf);			// no banner in the deck info
 		Object.Destroy(menu.gameObject);
+	}
+
+	[Fact]
+	public void InnOpensThroughTheOutGameManagerAndAsksToRetryItsDeckInfo()
+	{
+		Dispose();	// the start builds its own managers
+		UI_Common common = TitleScreenTests.OpenOutGame(OutGameManager.Scene.Inn, () => UIManager.I.CommonUI.IsOpenDialog());
+		try
+		{
+			UI_Inn inn = OutGameManager.I.Inn;
+			Assert.NotNull(inn);
+			Assert.Same(inn, OutGameManager.I.CurrentGroup);
+			Assert.Equal(OutGameManager.Scene.Inn, OutGameManager.I.GetCurrentScene());
+			Assert.True(common.IsOpenDialog());		// no server: the deck info request fails and the game asks to retry
+			Assert.True(common.CurrentDialog.transform.Find("m_ButtonYes").gameObject.activeSelf);
+			Assert.False(inn.gameObject.activeSelf);	// not shown without its deck info
+		}
+		finally { TitleScreenTests.CloseOutGame(); }
 	}
 
 	[Fact]

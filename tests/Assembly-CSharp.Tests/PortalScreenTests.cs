@@ -3,7 +3,7 @@ using CoopPortal;
 using UnityEngine;
 using Xunit;
 
-// Co-op portal screen: its locations from the server's co-op quest list, the hold on a scene change, its "new" badge, the invite code.
+// Co-op portal screen: opened the way the game opens it (up to its quest list request), its locations from the server's co-op quest list, the hold on a scene change, its "new" badge, the invite code.
 public class PortalScreenTests : System.IDisposable
 {
 	readonly GameObject m_System = new GameObject("System");
@@ -54,6 +54,24 @@ public class PortalScreenTests : System.IDisposable
 		m_Global.m_CommonSaveData.AddUserDidDispNewCoopQuestList(quests[3].Param);
 		Assert.Equal(global::QuestModel.Param.Status.Normal, hill.GetStatus());	// new no more once shown
 		Object.Destroy(portal.gameObject);
+	}
+
+	[Fact]
+	public void PortalOpensThroughTheOutGameManagerAndAsksToRetryItsQuestList()
+	{
+		Dispose();	// the start builds its own managers
+		UI_Common common = TitleScreenTests.OpenOutGame(OutGameManager.Scene.Portal, () => UIManager.I.CommonUI.IsOpenDialog());
+		try
+		{
+			UI_Portal portal = Object.FindObjectOfType<UI_Portal>();
+			Assert.NotNull(portal);
+			Assert.Same(portal, OutGameManager.I.CurrentGroup);
+			Assert.Equal(OutGameManager.Scene.Portal, OutGameManager.I.GetCurrentScene());
+			Assert.NotNull(portal.GetComponentInChildren<ModelManager>());	// its model, view and controller built by Open
+			Assert.True(common.IsOpenDialog());		// no server: the request fails and the game asks to retry
+			Assert.True(common.CurrentDialog.transform.Find("m_ButtonYes").gameObject.activeSelf);
+		}
+		finally { TitleScreenTests.CloseOutGame(); }
 	}
 
 	[Fact]

@@ -2,9 +2,76 @@ using System.Reflection;
 using UnityEngine;
 using Xunit;
 
-// Title screen: its background telling it the intro animation ended, the Game Center sign-in and its time-out.
+// Title screen: opened the way the game opens it, its background telling it the intro animation ended, the Game Center sign-in and its time-out.
 public class TitleScreenTests
 {
+	[Fact]
+	public void TitleOpensThroughTheOutGameManagerWithItsButtonsAndVersion()
+	{
+		UI_Common common = OpenOutGame(OutGameManager.Scene.Title, () => Object.FindObjectOfType<UI_Title>() is UI_Title t && Get<UILabel>(t, "m_LabelVersion").gameObject.activeSelf);
+		try
+		{
+			UI_Title title = Object.FindObjectOfType<UI_Title>();
+			Assert.NotNull(title);
+			Assert.Same(title, OutGameManager.I.CurrentGroup);
+			Assert.Equal(OutGameManager.Scene.Title, OutGameManager.I.GetCurrentScene());
+			Assert.Same(UIManager.I.UIParent.transform, title.transform.parent);
+			Assert.Equal("Version " + NetworkNative.getNativeVersionName(), Get<UILabel>(title, "m_LabelVersion").text);
+			Assert.True(Get<UITexture>(title, "m_SpriteButtonStart").gameObject.activeSelf);	// shown once its background's animation ended
+			Assert.True(Get<UIButton>(title, "m_ButtonCacheClear").gameObject.activeSelf);
+			Assert.True(Get<UIButton>(title, "m_ButtonAdvanced").gameObject.activeSelf);		// not registered yet: the account take-over
+			Assert.False(common.IsOpenDialog());
+		}
+		finally { CloseOutGame(); }
+	}
+
+	static string s_CachedEffects;
+
+	// The resident managers of Common built by the start (stubs/UnityPlayer), then the screen opened as the game does
+	// (SceneManager.ChangeOutGame -> OutGame scene -> OutGameManager). No server: the masters and the effect table count as
+	// loaded before (the effect table an empty one in the game's asset cache). Runs frames until `until` or 600.
+	internal static UI_Common OpenOutGame(OutGameManager.Scene scene, System.Func<bool> until)
+	{
+		ClearScene();	// what other tests left behind
+		Program.StartCommon();
+		EngineLoop.RunFrame();
+		GlobalDataManager.I.m_PassiveSkillGroupMaster.initilaized = true;
+		GlobalDataManager.I.m_RaceNameMaster.initilaized = true;
+		string effects = AssetModel.Data.GetBytesAssetPath("Effect");
+		NetworkManager.IsVersionCached(NetworkManager.GetRequestURL(effects), NetworkManager.GetAssetVersion(effects), out s_CachedEffects);
+		System.IO.Directory.CreateDirectory(NetworkManager.CacheDirectory);
+		System.IO.File.WriteAllBytes(s_CachedEffects, new byte[0]);
+		SceneManager.ChangeOutGame(scene);
+		for (int i = 0; i < 600 && !until(); i++)
+		{
+			EngineLoop.RunFrame();
+		}
+		return UIManager.I.CommonUI;
+	}
+
+	internal static void CloseOutGame()
+	{
+		System.IO.File.Delete(s_CachedEffects);
+		ClearScene();
+		Application.sceneLoader = null;
+		Resources.prefabBuilder = null;
+	}
+
+	// every object of the scene destroyed, as a new scene load does
+	internal static void ClearScene()
+	{
+		foreach (Transform t in Object.FindObjectsOfType<Transform>())
+		{
+			if (t.parent == null) Object.Destroy(t.gameObject);
+		}
+		EngineLoop.RunFrame();
+	}
+
+	internal static T Get<T>(object target, string field)
+	{
+		return (T)target.GetType().GetField(field, BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.Public).GetValue(target);
+	}
+
 	[Fact]
 	public void BackgroundReportsTheEndOfItsAnimationOnce()
 	{
