@@ -1,46 +1,80 @@
 // A stand-in for the game's API and asset server (not the real server, which is not here): listens on this
-// machine and answers the requests the game's boot sends with the plainest answers its models read.
-// It keeps no accounts and sells nothing. The API gets a JSON POST and answers the model's JSON
-// (BaseModel: "error" 0 is success); assets are GETs under the same prefix. Anything else: 404, which the
-// game treats as a failed request (its own error dialog).
+// machine, keeps the accounts of a small data file (Accounts.json) and their state, and answers each request
+// the game sends with the plainest answer its model reads, changing the account as the request asks.
+// The API gets a JSON POST and answers the model's JSON (BaseModel: "error" 0 is success); the session token
+// goes out as "Set-Cookie: token=" and comes back as "Cookie: token=". Assets are GETs under the same prefix:
+// a file under Assets/ beside this file, or an [Asset] handler. Anything else: 404, which the game treats as
+// a failed request (its own error dialog).
+// The handlers stand in partial pieces of this class, one file a part of the game: each method marked [Api]
+// or [Asset] is found by its attribute.
 using System;
 using System.Collections.Generic;
 using System.IO;
+using System.Linq;
 using System.Net;
+using System.Reflection;
 using System.Text;
+using System.Text.Json;
+using System.Text.Json.Nodes;
 using System.Threading;
 
-public sealed class GameServer : IDisposable
+public sealed partial class GameServer : IDisposable
 {
-	// API (POST, JSON) -> answer. The shapes are those of the game's models (src/).
-	static readonly Dictionary<string, string> s_Api = new Dictionary<string, string>
+	/// <summary>Answers POST of the path (e.g. "ajax/quest/list") with the model's JSON: JsonNode Name(Call call).</summary>
+	[AttributeUsage(AttributeTargets.Method, AllowMultiple = true)]
+	sealed class ApiAttribute : Attribute
 	{
-		// CheckRegisterModel: no account is kept here, so the device is not registered (Error.ERR_AUTH_FAILED = 1004);
-		// RegisterManager then takes the player as new and goes on to the asset version
-		{ "ajax/regist/checkregister", "{\"error\":1004}" },
-		// AssetBundleVersionModel: no error and no assetVersion list: no bundle list to update
-		{ "ajax/assetbundle/version", "{}" },
-	};
+		public readonly string Path;
+		public ApiAttribute(string path) { Path = path; }
+	}
 
-	// Assets (GET) -> bytes. A data bundle is the packed data itself (the engine stand-in's bundle). The masters
-	// are MessagePack maps of the model's fields (GlobalDataManager: MsgPack ObjectPacker); an empty map (0x80)
-	// is a master with no rows (PassiveSkillModel.Param: no skill groups, RaceNameMasterModel.Param: no race names).
-	static readonly Dictionary<string, byte[]> s_Assets = new Dictionary<string, byte[]>
+	/// <summary>Answers GET of the path, or of every path under it when it ends with '/': byte[] Name(Call call).</summary>
+	[AttributeUsage(AttributeTargets.Method, AllowMultiple = true)]
+	sealed class AssetAttribute : Attribute
 	{
-		{ "Data/PassiveSkillGroup.bytes", new byte[] { 0x80 } },
-		{ "Data/RaceNameMaster.bytes", new byte[] { 0x80 } },
-	};
+		public readonly string Path;
+		public AssetAttribute(string path) { Path = path; }
+	}
+
+	/// <summary>One request.</summary>
+	sealed class Call
+	{
+		public string Path;
+		/// <summary>The JSON body of an API request (empty for a GET or no body).</summary>
+		public JsonObject Body;
+		/// <summary>The account of the request's token; null when it sent none or one that no account holds.</summary>
+		public JsonObject Account;
+		/// <summary>Set to give the device a session token (Set-Cookie: token=).</summary>
+		public string SetToken;
+	}
+
+	/// <summary>The game's JSON reads names as the models spell them; bools as true/false.</summary>
+	static readonly JsonSerializerOptions s_Json = new JsonSerializerOptions { IncludeFields = true };
 
 	readonly HttpListener m_Listener = new HttpListener();
 	readonly Action<string> m_Log;
 	readonly string m_Base;	// the prefix's path, e.g. "/"
+	readonly Dictionary<string, MethodInfo> m_Api = new Dictionary<string, MethodInfo>();
+	readonly List<KeyValuePair<string, MethodInfo>> m_Assets = new List<KeyValuePair<string, MethodInfo>>();
+	/// <summary>Requests and the relay's frames come on several threads: each takes this lock.</summary>
+	readonly object m_Lock = new object();
 
-	public GameServer(string prefix, Action<string> log = null)
+	/// <summary>Accounts.json: { "accounts": [ { "token", "email", "password", the account's state in the models' shapes ... } ] }</summary>
+	readonly JsonObject m_Data;
+
+	public GameServer(string prefix, Action<string> log = null, string dataFile = null)
 	{
 		if (!prefix.EndsWith("/")) prefix += "/";
 		m_Listener.Prefixes.Add(prefix);
 		m_Base = new Uri(prefix.Replace("*", "localhost").Replace("+", "localhost")).AbsolutePath;
 		m_Log = log ?? (s => Console.WriteLine("[server] " + s));
+		m_Data = JsonNode.Parse(File.ReadAllText(dataFile ?? Path.Combine(AppContext.BaseDirectory, "Accounts.json"))).AsObject();
+		foreach (MethodInfo m in typeof(GameServer).GetMethods(BindingFlags.Instance | BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic))
+		{
+			foreach (ApiAttribute a in m.GetCustomAttributes<ApiAttribute>()) m_Api[a.Path] = m;
+			foreach (AssetAttribute a in m.GetCustomAttributes<AssetAttribute>()) m_Assets.Add(new KeyValuePair<string, MethodInfo>(a.Path, m));
+		}
+		m_Assets.Sort((x, y) => y.Key.Length.CompareTo(x.Key.Length));	// the longest path first
 	}
 
 	public void Start()
@@ -55,6 +89,18 @@ public sealed class GameServer : IDisposable
 		m_Listener.Close();
 	}
 
+	IEnumerable<JsonObject> Accounts { get { return m_Data["accounts"].AsArray().Select(a => a.AsObject()); } }
+
+	JsonObject AccountOf(string token)
+	{
+		return string.IsNullOrEmpty(token) ? null : Accounts.FirstOrDefault(a => (string)a["token"] == token);
+	}
+
+	/// <summary>A copy of a part of the data, to put in an answer (a node has one parent).</summary>
+	static JsonNode Copy(JsonNode node) { return node?.DeepClone(); }
+
+	static JsonObject Error(int error) { return new JsonObject { ["error"] = error }; }
+
 	void Serve()
 	{
 		while (m_Listener.IsListening)
@@ -63,7 +109,7 @@ public sealed class GameServer : IDisposable
 			try { context = m_Listener.GetContext(); }
 			catch (Exception) { return; }	// stopped
 			try { Answer(context); }
-			catch (Exception e) { m_Log(context.Request.Url.AbsolutePath + ": " + e.Message); }
+			catch (Exception e) { m_Log(context.Request.Url.AbsolutePath + ": " + e); try { context.Response.Abort(); } catch (Exception) { } }
 		}
 	}
 
@@ -73,24 +119,55 @@ public sealed class GameServer : IDisposable
 		HttpListenerResponse response = context.Response;
 		string path = Uri.UnescapeDataString(request.Url.AbsolutePath);
 		path = path.StartsWith(m_Base) ? path.Substring(m_Base.Length) : path.TrimStart('/');
-		using (StreamReader reader = new StreamReader(request.InputStream, Encoding.UTF8)) reader.ReadToEnd();
+		string text;
+		using (StreamReader reader = new StreamReader(request.InputStream, Encoding.UTF8)) text = reader.ReadToEnd();
 
-		byte[] body = null;
-		if (request.HttpMethod == "POST" && s_Api.TryGetValue(path, out string json))
+		Call call = new Call { Path = path, Body = new JsonObject() };
+		if (!string.IsNullOrWhiteSpace(text) && JsonNode.Parse(text) is JsonObject body) call.Body = body;
+		byte[] answer = null;
+		string shown = "";
+		lock (m_Lock)
 		{
-			body = Encoding.UTF8.GetBytes(json);
-			response.ContentType = "application/json; charset=utf-8";
+			call.Account = AccountOf(request.Cookies["token"]?.Value);
+			if (request.HttpMethod == "POST" && m_Api.TryGetValue(path, out MethodInfo api))
+			{
+				JsonNode json = (JsonNode)Invoke(api, call);
+				if (json != null)
+				{
+					shown = json.ToJsonString(s_Json);
+					answer = Encoding.UTF8.GetBytes(shown);
+					response.ContentType = "application/json; charset=utf-8";
+				}
+			}
+			else if (request.HttpMethod == "GET")
+			{
+				string file = Path.Combine(AppContext.BaseDirectory, "Assets", path);
+				if (!path.Contains("..") && File.Exists(file)) answer = File.ReadAllBytes(file);
+				foreach (KeyValuePair<string, MethodInfo> asset in m_Assets)
+					if (answer == null && (asset.Key == path || (asset.Key.EndsWith("/") && path.StartsWith(asset.Key))))
+						answer = (byte[])Invoke(asset.Value, call);
+				if (answer != null) response.ContentType = "application/octet-stream";
+			}
 		}
-		else if (request.HttpMethod == "GET" && s_Assets.TryGetValue(path, out body))
-			response.ContentType = "application/octet-stream";
 
-		response.StatusCode = body != null ? 200 : 404;
-		m_Log(request.HttpMethod + " " + path + " -> " + response.StatusCode + (body != null && response.ContentType.StartsWith("application/json") ? " " + Encoding.UTF8.GetString(body) : ""));
-		if (body != null)
+		if (call.SetToken != null) response.Headers.Add("Set-Cookie", "token=" + call.SetToken + "; path=/");
+		response.StatusCode = answer != null ? 200 : 404;
+		m_Log(request.HttpMethod + " " + path + (text.Length > 2 ? " " + text : "") + " -> " + response.StatusCode + (shown.Length > 0 ? " " + (shown.Length > 300 ? shown.Substring(0, 300) + "..." : shown) : ""));
+		if (answer != null)
 		{
-			response.ContentLength64 = body.Length;
-			response.OutputStream.Write(body, 0, body.Length);
+			response.ContentLength64 = answer.Length;
+			response.OutputStream.Write(answer, 0, answer.Length);
 		}
 		response.Close();
 	}
+
+	object Invoke(MethodInfo m, Call call)
+	{
+		try { return m.Invoke(m.IsStatic ? null : this, new object[] { call }); }
+		catch (TargetInvocationException e) { throw e.InnerException; }
+	}
+
+	// AssetBundleVersionModel: no error and no assetVersion list: no bundle list to update
+	[Api("ajax/assetbundle/version")]
+	JsonNode AssetVersion(Call call) { return new JsonObject(); }
 }
