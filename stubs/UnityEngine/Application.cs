@@ -31,7 +31,8 @@ namespace UnityEngine
 			{
 				if (s_persistent == null)
 				{
-					s_persistent = Path.Combine(Path.GetTempPath(), "unity-standin", "persistent");
+					// 端末のアプリの保存先: UNITY_STANDIN_DATA（プレイヤーの --data=）、無ければ実行ファイルの横
+					s_persistent = Environment.GetEnvironmentVariable("UNITY_STANDIN_DATA") ?? Path.Combine(AppContext.BaseDirectory, "persistent");
 					Directory.CreateDirectory(s_persistent);
 				}
 				return s_persistent;

@@ -1,5 +1,5 @@
 // A stand-in for the Unity player (not Unity itself): boots the game's assembly on the engine stand-in, builds each scene's root managers by name and runs the frames.
-// Usage: UnityPlayer [frames=600] [--host=http://127.0.0.1:8080/] [--img-host=<same as --host>] [--server (the server stand-in at --host)]
+// Usage: UnityPlayer [frames=600] [--host=http://127.0.0.1:8080/] [--img-host=<same as --host>] [--data=<device save folder>] [--server (the server stand-in at --host)]
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -8,7 +8,7 @@ using UnityEngine;
 
 [assembly: System.Runtime.CompilerServices.InternalsVisibleTo("Assembly-CSharp.Tests")]
 
-static class Program
+static partial class Program
 {
 	// シーン名 -> ルートのオブジェクトごとに、そこへ付くゲームのクラス（src/ から割り出したもの）。
 	// Register: 起動シーン (BootSceneChecker.m_StartScene)。Splash が SceneManager の無いとき Common を追加で読む。
@@ -71,7 +71,8 @@ static class Program
 			if (a == "--server") server = true;
 			else if (a.StartsWith("--host=")) s_AppHost = a.Substring(7);
 			else if (a.StartsWith("--img-host=")) s_ImgHost = a.Substring(11);
-			else if (!int.TryParse(a, out frames)) { Console.Error.WriteLine("usage: UnityPlayer [frames] [--host=URL] [--img-host=URL] [--server]"); return 2; }
+			else if (a.StartsWith("--data=")) Environment.SetEnvironmentVariable("UNITY_STANDIN_DATA", System.IO.Path.GetFullPath(a.Substring(7)));	// 端末の保存先（2台並べるとき）
+			else if (!int.TryParse(a, out frames)) { Console.Error.WriteLine("usage: UnityPlayer [frames] [--host=URL] [--img-host=URL] [--data=DIR] [--server]"); return 2; }
 		}
 		if (!s_AppHost.EndsWith("/")) s_AppHost += "/";	// 末尾は/
 		s_ImgHost = s_ImgHost ?? s_AppHost;
