@@ -1,6 +1,11 @@
 // A stand-in for the Unity engine (not Unity itself): asynchronous operations and asset bundles. The art is
-// missing, so a bundle gives blank placeholders of the asked type; a text asset (data) is the bundle's own bytes.
+// missing, so a bundle gives blank placeholders of the asked type; a text asset (data) is the bundle's own bytes,
+// and a ScriptableObject asset (data) is its serialized fields as JSON, as Unity's JsonUtility writes them, its class
+// named by "m_Script".
 using System;
+using System.Collections;
+using System.Reflection;
+using System.Text.Json;
 
 namespace UnityEngine
 {
@@ -30,7 +35,50 @@ namespace UnityEngine
 		public Object Load(string name, Type type)
 		{
 			Object o = Resources.Placeholder(name, type);
+			if (o == null && m_bytes != null && m_bytes.Length > 0 && m_bytes[0] == '{') return FromJson(name, m_bytes);
 			return o is TextAsset && m_bytes != null ? new TextAsset(m_bytes) { name = o.name } : o;
+		}
+
+		static Object FromJson(string name, byte[] bytes)
+		{
+			using JsonDocument json = JsonDocument.Parse(bytes);
+			Type type = EngineLoop.FindType(json.RootElement.GetProperty("m_Script").GetString());
+			if (type == null || !typeof(ScriptableObject).IsAssignableFrom(type)) return null;
+			Object o = ScriptableObject.CreateInstance(type);
+			Fill(o, json.RootElement);
+			o.name = name.Substring(0, Math.Max(0, name.LastIndexOf('.')));
+			return o;
+		}
+
+		// シリアライズされるフィールド（public か [SerializeField]）に JSON の値を入れる
+		static void Fill(object target, JsonElement json)
+		{
+			for (Type t = target.GetType(); t != null && t != typeof(Object); t = t.BaseType)
+				foreach (FieldInfo f in t.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
+					if ((f.IsPublic || f.IsDefined(typeof(SerializeField), true)) && json.TryGetProperty(f.Name, out JsonElement v))
+						f.SetValue(target, Value(f.FieldType, v));
+		}
+
+		static object Value(Type type, JsonElement v)
+		{
+			if (type == typeof(string)) return v.GetString();
+			if (type == typeof(bool)) return v.GetBoolean();
+			if (type.IsEnum) return Enum.ToObject(type, v.GetInt32());
+			if (type.IsPrimitive) return Convert.ChangeType(v.GetDouble(), type, System.Globalization.CultureInfo.InvariantCulture);
+			if (type.IsArray || (type.IsGenericType && type.GetGenericTypeDefinition() == typeof(System.Collections.Generic.List<>)))
+			{
+				Type e = type.IsArray ? type.GetElementType() : type.GetGenericArguments()[0];
+				IList list = (IList)Activator.CreateInstance(typeof(System.Collections.Generic.List<>).MakeGenericType(e));
+				foreach (JsonElement item in v.EnumerateArray()) list.Add(Value(e, item));
+				if (!type.IsArray) return list;
+				Array array = Array.CreateInstance(e, list.Count);
+				list.CopyTo(array, 0);
+				return array;
+			}
+			if (typeof(Object).IsAssignableFrom(type)) return null;	// 他の資産への参照は無い
+			object o = Activator.CreateInstance(type, true);
+			Fill(o, v);
+			return o;
 		}
 		public Object[] LoadAll() { return new Object[0]; }
 		public void Unload(bool unloadAllLoadedObjects) { m_bytes = null; }

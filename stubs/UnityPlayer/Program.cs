@@ -25,26 +25,45 @@ static partial class Program
 			new[] { "SceneManager", "NetworkManager", "GlobalDataManager", "MessageManager", "TimeManager", "ResourceManager",
 				"SoundManager", "GraphicsManager", "CameraManager", "UIManager", "NotificationManager", "TransitionManager",
 				"EffectManager/EffectManager", "ProjectileWeaponManager", "CachedObjectManager", "CacheManager", "CharaIconManager",
-				"ExtendAtlasManager", "StampManager", "ValnetixWebSocket", "NativeReceiver", "ShopReceiver", "UI Root/UIRoot" },
+				"ExtendAtlasManager", "StampManager", "ValnetixWebSocket", "CoopManager", "NativeReceiver", "ShopReceiver", "UI Root/UIRoot" },
 			new[] { "RegisterManager" } } },
 		{ "EmptyScene", new[] { new[] { "EmptyScene" } } },
 		{ "OutGame", new[] { new[] { "Camera", "OutGameManager" } } },
-		{ "InGame", new[] { new[] { "InGameEventObserver", "AttackTableManager", "PathFindingManager", "CharacterManager",
-			"StageManager", "CoopManager", "CutSceneManager", "LWTweenManager", "InGameManager" } } },
+		{ "InGame", new[] { new[] { "AttackTableManager", "CutSceneManager", "LWTweenManager", "InGameManager" } } },
 	};
 
-	// プレハブ名 -> 付くクラス（無い名前は同名のゲームのクラスがあればそれ）。UI_Common は TransitionManager が UIPanel を取る。
+	// プレハブ名 -> 付くクラス（無い名前は同名のゲームのクラスがあればそれ。"子/部品" は子に付ける）。UI_Common は TransitionManager が
+	// UIPanel を取る。インゲームの UIManager は子の UIRoot を探す。
 	static readonly Dictionary<string, string[]> s_Prefabs = new Dictionary<string, string[]>
 	{
 		{ "UI_Common", new[] { "UIPanel", "UI_Common" } },
+		{ "UIManager", new[] { "UIManager", "UI Root/UIRoot" } },
+		{ "VirtualJoyStick", new[] { "VirtualStick" } },
+		{ "SpawnPoint", new[] { "EnemySpawnPoint" } },
+		{ "AngleArea", new[] { "AngleArea", "MeshRenderer" } },
+		{ "Shadow", new[] { "CircleShadow" } },
+		{ "UserPosCursor", new[] { "exSprite", "CharaPosCursor" } },
+		{ "EnemyPosCursor", new[] { "exSprite", "CharaPosCursor" } },
 		{ "Titleback", new[] { "UI_TitleBack" } },
 	};
 	// Resources の文字データ（拡張子の無いパスで型を言わずに読まれる）。中身は src/ に無いので空の TextAsset
 	static readonly string[] s_TextAssets = { "UI/Data/ExtendAtlasList", "Register/FirstDownload" };
-	// シリアライズされたリストの要素数（"クラス.フィールド" -> 添字に使う enum の Max）
+	// Resources のそれ以外の資産（型を言わずに読まれる）: ステージのイベントの AI（中身は src/ に無いので空）
+	static readonly Dictionary<string, string> s_Assets = new Dictionary<string, string>
+	{
+		{ "AISystem/StageEvent/Common", "AISystem.AIController" },
+	};
+	// シリアライズされたリスト・配列の要素数（"クラス.フィールド" -> 添字に使う enum の Max、または数）
 	static readonly Dictionary<string, string> s_ListSizes = new Dictionary<string, string>
 	{
 		{ "UI_Common.m_ObjectLayer", "UI_Common+Layer" },
+		{ "UI_EmotionMenu.buttons", "6" },
+		{ "UI_EmotionMenu.stampButtons", "6" },
+		{ "InGameManager.players", "8" },	// InGameManager.MaxPlayerNum
+		{ "UI_InGame.myCharaHpLabel", "5" },	// HP・SP の桁
+		{ "UI_InGame.myCharaMaxHpLabel", "5" },
+		{ "UI_InGame.myCharaSpLabel", "5" },
+		{ "UI_InGame.myCharaMaxSpLabel", "5" },
 	};
 
 	// 参照先のオブジェクトに一緒に付く部品（"クラス.フィールド"、フィールド名、型名の順に引く）:
@@ -55,7 +74,20 @@ static partial class Program
 		{ "UIButton", new[] { "BoxCollider" } },
 		{ "UIManager.uiHpBars", new[] { "UIPanel" } },
 		{ "UIManager.uiEnvironmentScreenEffect", new[] { "UIAnchor" } },
+		{ "FieldCamera", new[] { "Camera" } },
+		{ "MiniMap.tex", new[] { "MeshRenderer" } },
 	};
+	// シーンにもプレハブにも置かれず実行中に入る参照（型名か "クラス.フィールド"）は空のまま: キャラクターやステージの物、
+	// InGameManager が作ったインゲームの UI から取るもの
+	static readonly string[] s_RunTime = { "StageObject", "InGameManager.virtualStick", "InGameManager.cutin", "UI_InGame.snipe" };
+	// プレハブが指すアート（アトラス、描画部品のマテリアル）は無いので空の代わり
+	static readonly string[] s_Art = { "exAtlas", "Material" };
+	// マップチップのモデル（アート）の代わりは、キャラクターが立つ平らな地面の1マス（FieldModel.meter 四方）。
+	// その面はマップチップの当たりの部分（マテリアル HIT_allhit）
+	static readonly string[] s_Ground = { "mdl_bg_" };
+	// キャラクターのモデル（アート）の代わりは、骨格の根（Root）だけを持つ。モンスターの CharacterController は足元が原点
+	static readonly string[] s_Models = { "ply_", "mns_" };
+	static readonly string[] s_Standing = { "mns_" };
 
 	static Assembly s_Game;
 	static string s_AppHost, s_ImgHost;	// 無ければ（テスト）NetworkManager のホストはシーンのまま空: 通信は外へ出ずに失敗する
@@ -117,6 +149,7 @@ static partial class Program
 		Application.sceneLoader = LoadScene;
 		Resources.prefabBuilder = BuildPrefab;
 		foreach (string path in s_TextAssets) Resources.assetTypes[path] = typeof(TextAsset);
+		foreach (var (path, type) in s_Assets) Resources.assetTypes[path] = s_Game.GetType(type);
 	}
 
 	/// <summary>テストの入口: 組み立てを差し込み、Common の常駐マネージャ（1つ目のルート）を今組む。API サーバーは置かず、
@@ -182,13 +215,24 @@ static partial class Program
 	// プレハブの読み込み: 空の代わりに、プレハブの持つクラスを付けて参照を埋める（Awake は Instantiate されてから）
 	static void BuildPrefab(GameObject prefab)
 	{
-		if (!s_Prefabs.TryGetValue(prefab.name, out string[] names)) names = new[] { prefab.name };
-		foreach (string name in names)
+		if (s_Ground.Any(g => prefab.name.Contains(g)))
 		{
-			Type t = Find(name);
+			Mesh ground = new Mesh { vertices = new[] { new Vector3(-1, 0, -1), new Vector3(-1, 0, 1), new Vector3(1, 0, 1), new Vector3(1, 0, -1) }, triangles = new[] { 0, 1, 2, 0, 2, 3 } };
+			prefab.AddComponent<MeshFilter>().sharedMesh = ground;
+			prefab.AddComponent<MeshRenderer>().sharedMaterial = new Material(Shader.Find("Diffuse")) { name = "HIT_allhit" };
+		}
+		if (s_Models.Any(g => prefab.name.Contains(g))) new GameObject("Root").transform.parent = prefab.transform;
+		if (s_Standing.Any(g => prefab.name.Contains(g))) prefab.AddComponent<CharacterController>().center = Vector3.up;
+		if (!s_Prefabs.TryGetValue(prefab.name, out string[] names)) names = new[] { prefab.name };
+		foreach (string path in names)
+		{
+			int slash = path.LastIndexOf('/');
+			Type t = Find(path.Substring(slash + 1));
 			if (t == null || (!s_Prefabs.ContainsKey(prefab.name) && t.Assembly != s_Game)) continue;
+			GameObject go = prefab;
+			if (slash > 0) (go = new GameObject(path.Substring(0, slash))).transform.parent = prefab.transform;
 			s_Nesting = 1;
-			try { FillReferences(prefab.AddComponent(t)); }
+			try { Component c = go.AddComponent(t); if (c is Renderer r) r.sharedMaterial = (Material)Art(typeof(Material)); FillReferences(c); }
 			catch (Exception e) { Log("prefab " + prefab.name + ": " + (e.InnerException ?? e).Message); }
 			finally { s_Nesting = 0; }
 		}
@@ -212,7 +256,11 @@ static partial class Program
 
 	static int s_Nesting;	// 0: シーン、1～: プレハブの中の参照の深さ
 
-	static bool IsReference(Type ft) { return !ft.IsAbstract && (ft == typeof(GameObject) || typeof(Component).IsAssignableFrom(ft)); }
+	static bool IsReference(Type ft)
+	{
+		for (Type t = ft; t != null; t = t.BaseType) if (s_RunTime.Contains(t.Name)) return false;
+		return !ft.IsAbstract && (ft == typeof(GameObject) || typeof(Component).IsAssignableFrom(ft));
+	}
 
 	static object NewReference(Component owner, string key, string name, Type ft)
 	{
@@ -224,8 +272,10 @@ static partial class Program
 		child.transform.parent = owner.transform;
 		object made = ft == typeof(GameObject) ? child : ft == typeof(Transform) ? child.transform : (object)child.AddComponent(ft);
 		if (s_With.TryGetValue(key, out string[] with) || s_With.TryGetValue(name, out with) || s_With.TryGetValue(ft.Name, out with))
-			foreach (string w in with) { Type wt = Find(w); if (wt != null) child.AddComponent(wt); }
-		// プレハブの中では、参照先もゲームの部品ならその参照も同じく埋める（プレハブの中の部品は互いに繋がっている）
+			foreach (string w in with) { Type wt = Find(w); if (wt != null && child.AddComponent(wt) is Renderer r) r.sharedMaterial = (Material)Art(typeof(Material)); }
+		// プレハブの中では、参照先もゲームの部品ならその参照も同じく埋める（プレハブの中の部品は互いに繋がっている）。アートは空の代わり
+		foreach (FieldInfo f in ft.GetFields(BindingFlags.Instance | BindingFlags.Public))
+			if (s_Art.Contains(f.FieldType.Name) && made is Component c && f.GetValue(c) == null) f.SetValue(c, Art(f.FieldType));
 		if (made is Component part && ft.Assembly == s_Game && s_Nesting > 0 && s_Nesting < 4)
 		{
 			s_Nesting++;
@@ -234,11 +284,13 @@ static partial class Program
 		return made;
 	}
 
+	static object Art(Type t) { return t == typeof(Material) ? new Material(Shader.Find("Diffuse")) : ScriptableObject.CreateInstance(t); }
+
 	static void Fill(Component owner, Type declaring, object target, FieldInfo f, int depth)
 	{
 		Type ft = f.FieldType;
 		object v = f.GetValue(target);
-		if (IsReference(ft))
+		if (IsReference(ft) && !s_RunTime.Contains(declaring.Name + "." + f.Name))
 		{
 			if (!(v is UnityEngine.Object o && o != null)) f.SetValue(target, NewReference(owner, declaring.Name + "." + f.Name, f.Name, ft));
 		}
@@ -248,12 +300,14 @@ static partial class Program
 			System.Collections.IList list = (System.Collections.IList)Activator.CreateInstance(ft);
 			if (IsReference(et) && s_ListSizes.TryGetValue(declaring.Name + "." + f.Name, out string sizeEnum))
 			{
-				int n = (int)Enum.Parse(s_Game.GetType(sizeEnum), "Max");
+				if (!int.TryParse(sizeEnum, out int n)) n = (int)Enum.Parse(s_Game.GetType(sizeEnum), "Max");
 				for (int i = 0; i < n; i++) list.Add(NewReference(owner, "", f.Name + i, et));
 			}
 			f.SetValue(target, list);
 		}
-		else if (ft.IsArray && v == null) f.SetValue(target, Array.CreateInstance(ft.GetElementType(), 0));
+		else if (v == null && s_Art.Contains(ft.Name)) f.SetValue(target, Art(ft));
+		else if (ft.IsArray && v == null && !ft.GetElementType().IsArray)	// 配列の配列は保存されない
+			f.SetValue(target, Array.CreateInstance(ft.GetElementType(), s_ListSizes.TryGetValue(declaring.Name + "." + f.Name, out string size) ? int.Parse(size) : 0));
 		else if (ft.IsArray && IsReference(ft.GetElementType()))	// 初期化子で要素数の決まった配列は、その数だけ参照を用意する
 		{
 			Array array = (Array)v;

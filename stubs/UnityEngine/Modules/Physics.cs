@@ -79,7 +79,8 @@ namespace UnityEngine
 	[Flags]
 	public enum CollisionFlags { None = 0, Sides = 1, Above = 2, Below = 4 }
 
-	// 移動は変換をそのまま動かす (ぶつかる相手の計算はしない)
+	// 移動は変換をそのまま動かす。ぶつかる相手は下だけ: 下へ動くと、真下にあるステージのコライダー (ユーザー層 8 以上の、
+	// トリガーでもキャラクターでもないもの。当たらない層の組を除く) の上面に着いて止まる (接地)
 	public class CharacterController : Collider
 	{
 		public Vector3 center { get; set; }
@@ -94,10 +95,29 @@ namespace UnityEngine
 
 		public CollisionFlags Move(Vector3 motion)
 		{
+			CollisionFlags flags = CollisionFlags.None;
+			isGrounded = false;
+			if (motion.y < 0f)
+			{
+				Bounds me = bounds;
+				Ray down = new Ray(new Vector3(me.center.x + motion.x, me.min.y, me.center.z + motion.z), Vector3.down);
+				foreach (Object o in FindObjectsOfType(typeof(Collider)))
+				{
+					Collider c = (Collider)o;
+					RaycastHit hit;
+					if (c.isTrigger || !c.Live || c is CharacterController || c.gameObject.layer < 8 || Physics.GetIgnoreLayerCollision(gameObject.layer, c.gameObject.layer)) continue;
+					if (Physics.HitBounds(c, down, -motion.y, 0f, out hit))
+					{
+						motion.y = -hit.distance;
+						flags = CollisionFlags.Below;
+						isGrounded = true;
+					}
+				}
+			}
 			transform.position += motion;
 			float dt = Time.deltaTime;
 			velocity = dt > 0f ? motion / dt : Vector3.zero;
-			return CollisionFlags.None;
+			return flags;
 		}
 
 		public bool SimpleMove(Vector3 speed)
@@ -201,6 +221,10 @@ namespace UnityEngine
 			if (layer1 < 0 || layer1 > 31 || layer2 < 0 || layer2 > 31) return;
 			s_IgnoredLayers[layer1 * 32 + layer2] = ignore;
 			s_IgnoredLayers[layer2 * 32 + layer1] = ignore;
+		}
+		public static bool GetIgnoreLayerCollision(int layer1, int layer2)
+		{
+			return layer1 >= 0 && layer1 <= 31 && layer2 >= 0 && layer2 <= 31 && s_IgnoredLayers[layer1 * 32 + layer2];
 		}
 
 		static IEnumerable<Collider> Colliders(int layerMask)

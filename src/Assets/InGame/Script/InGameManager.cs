@@ -108,6 +108,51 @@ public partial class InGameManager : Singleton<InGameManager>
 
 	#region setup
 
+	// マネージャ・テーブル・UIを作り、マスターとステージのマップを読んでからステージの進行 (StageManagerStateFirstSetting) を始める
+	IEnumerator Start()
+	{
+		CreateManagers();
+		SetupTeamInfo();
+		if (!SetupTables())
+		{
+			SceneManager.ChangeOutGame(OutGameManager.Scene.Fatal);
+			yield break;
+		}
+		CreateInGameUI();
+		CreateObserver();
+		yield return StartCoroutine(SetupGlobalData());
+		foreach (var s in generate.stageDatas)
+		{
+			if (!stageMaps.ContainsKey(s.mapId))
+			{
+				yield return StartCoroutine(LoadAsyncStageMapData(s.mapId));
+				yield return StartCoroutine(Singleton<ResourceManager>.I.LoadAsync(AssetModel.FieldTable.GetAssetPath(stageMaps[s.mapId].MapChipID), this));
+			}
+			stages.Add(s.stageId, new Stage(s, stageMaps[s.mapId]));
+		}
+		CheckGimmickMotion();
+		if (Singleton<CoopManager>.I.IsCoop4)
+		{
+			yield return StartCoroutine(Singleton<CharacterManager>.I.LoadAsyncPortalUnit());
+		}
+		else if (Singleton<CoopManager>.I.IsCoop2p)
+		{
+			yield return StartCoroutine(Singleton<CharacterManager>.I.LoadAsyncCoop2pUnit());
+		}
+		else
+		{
+			yield return StartCoroutine(Singleton<CharacterManager>.I.LoadAsyncUnit());
+		}
+		PreCacheStageObject();
+		PreCacheCommonEffect();
+		yield return StartCoroutine(LoadAsyncActionImages(generate));
+		var cameraPaths = GetActionSkillCameraAnimation(generate);
+		cameraPaths.Add(StageInCameraPath);
+		yield return StartCoroutine(Singleton<ResourceManager>.I.LoadAsync(cameraPaths, this));
+		Singleton<StageManager>.I.IsUpdate = true;
+		isUpdate = true;
+	}
+
 	IEnumerator SetupGlobalData()
 	{
 		yield return StartCoroutine(Singleton<GlobalDataManager>.I.LoadPlacementObjectData(null));

@@ -160,6 +160,21 @@ public partial class CharacterManager : Singleton<CharacterManager>
 		return result;
 	}
 
+	// インゲームで使用するデッキのユニットとヘルパーのUnit情報、モデルを取ってくる
+	public IEnumerator LoadAsyncUnit()
+	{
+		var paths = new List<string>();
+
+		foreach(var unit in InGameManager.I.GetPlayerUnits())
+		{
+			yield return StartCoroutine(LoadCardDefaultData(unit.Card));
+			yield return StartCoroutine(LoadCardDefaultData(unit.Card, unit.Card.weaponSubId));
+			paths.AddRange(CreatePaths(unit));
+		}
+
+		yield return StartCoroutine(ResourceManager.I.LoadAsync(paths, this));
+	}
+
 	// インゲームで使用する四体分のUnit情報、モデルを取ってくる
 	public IEnumerator LoadAsyncPortalUnit()
 	{

@@ -1,0 +1,138 @@
+// A stand-in for the game's server (not the server itself): a solo quest. The quests it knows are in Quests.json
+// (each one's stage, monsters and attacks, in QuestGenerateModel's shapes); a generate answers the quest asked for,
+// a complete adds its rewards to the account, a retire ends it with nothing.
+using System;
+using System.IO;
+using System.Linq;
+using System.Text.Json.Nodes;
+
+public sealed partial class GameServer
+{
+	static readonly JsonObject s_Quests = JsonNode.Parse(File.ReadAllText(Path.Combine(AppContext.BaseDirectory, "Quests.json"))).AsObject();
+
+	/// <summary>The quest being played, by its token (qt): the quest's id.</summary>
+	readonly System.Collections.Generic.Dictionary<string, int> m_Playing = new System.Collections.Generic.Dictionary<string, int>();
+
+	// DeckUpdateDeck: the deck picked becomes the account's deck (userStatus.deckNo)
+	[Api("ajax/deck/updatedeck")]
+	JsonNode UpdateDeck(Call call)
+	{
+		if (call.Account == null) return Error(1004);
+		call.Account["state"]["userStatus"]["deckNo"] = (int?)call.Body["did"] ?? 0;
+		return new JsonObject();
+	}
+
+	// QuestGenerateModel: the quest's stage, monsters and attacks for the token the game made (qt)
+	[Api("ajax/quest/generate")]
+	JsonNode QuestGenerate(Call call)
+	{
+		if (call.Account == null) return Error(1004);
+		string qid = ((int?)call.Body["qid"] ?? 0).ToString();
+		if (!(s_Quests["quests"]?[qid] is JsonObject quest)) return Error(5017);	// ERR_QUEST_NOT_OPEN
+		string qt = (string)call.Body["qt"];
+		m_Playing[qt] = int.Parse(qid);
+		JsonObject result = Copy(quest).AsObject();
+		result["qt"] = qt;
+		return new JsonObject { ["result"] = result };
+	}
+
+	// QuestCompleteModel: the quest's rewards (what its monsters hold) added to the account
+	[Api("ajax/quest/complete")]
+	JsonNode QuestComplete(Call call)
+	{
+		if (call.Account == null) return Error(1004);
+		string qt = (string)call.Body["qt"];
+		if (qt == null || !m_Playing.Remove(qt, out int qid)) return Error(5017);
+		JsonObject status = call.Account["state"]["userStatus"].AsObject();
+		JsonObject before = Copy(status).AsObject();
+		int gold = 0, soul = 0;
+		foreach (JsonNode stage in s_Quests["quests"][qid.ToString()]["stageDatas"].AsArray())
+			foreach (JsonNode e in stage["stageEnemyParams"].AsArray())
+			{
+				gold += (int?)e["gold"] ?? 0;
+				soul += (int?)e["exp"] ?? 0;
+			}
+		status["money"] = ((int?)status["money"] ?? 0) + gold;
+		status["soul"] = ((int?)status["soul"] ?? 0) + soul;
+		return new JsonObject { ["result"] = new JsonObject {
+			["userStatus"] = new JsonObject { ["before"] = before, ["after"] = Copy(status) },
+			["gold"] = gold, ["soul"] = soul } };
+	}
+
+	// QuestRetireModel: the quest given up, the account as it was
+	[Api("ajax/quest/retire")]
+	JsonNode QuestRetire(Call call)
+	{
+		if (call.Account == null) return Error(1004);
+		m_Playing.Remove((string)call.Body["qt"] ?? "");
+		return new JsonObject { ["result"] = new JsonObject { ["userStatus"] = Copy(call.Account["state"]["userStatus"]) } };
+	}
+
+	// The in-game masters (GlobalDataManager's readers): placement objects as binary rows (grid y, grid x, script name,
+	// targetable, breakable, attackable), the only one a plain object at 0/0 (row 0 is read whole); no projectile weapons,
+	// no race killers.
+	[Asset("Data/PlacementObject.bytes")]
+	byte[] PlacementObjectMaster(Call call)
+	{
+		MemoryStream stream = new MemoryStream();
+		using (BinaryWriter w = new BinaryWriter(stream))
+		{
+			byte[] script = System.Text.Encoding.UTF8.GetBytes("PlacementObject");
+			w.Write(0); w.Write(0); w.Write(script.Length); w.Write(script);
+			w.Write(false); w.Write(false); w.Write(false);
+		}
+		return stream.ToArray();
+	}
+
+	// The battle's art (models, icons, map chips, stage objects, voices, camera motions): a blank bundle, the engine's placeholder
+	[Asset("Character/")]
+	[Asset("Card/")]
+	[Asset("Weapon/")]
+	[Asset("Sound/")]
+	[Asset("Stage/Camera/")]
+	[Asset("MapChip/")]
+	[Asset("StagePlacementObject/")]
+	[Asset("MapChip_3d_0001_common")]	// the common bundle of the map's chips (0001)
+	byte[] BattleArt(Call call) { return new byte[1]; }
+
+	// A monster's AI (an AIController asset): one with no states, the monster keeps still
+	[Asset("Data/AISystem/Monster/")]
+	byte[] MonsterAI(Call call) { return System.Text.Encoding.UTF8.GetBytes("{\"m_Script\":\"AISystem.AIController\"}"); }
+
+	// A card's default data (Data/Player/def_%05d.json, by motion type and weapon): how fast it walks and runs
+	[Asset("Data/Player/")]
+	byte[] CardDefaultData(Call call)
+	{
+		if (!call.Path.StartsWith("Data/Player/def_")) return null;
+		return System.Text.Encoding.UTF8.GetBytes("{\"walkSpeed\":2,\"runSpeed\":4,\"dashSpeed\":5,\"dashingTime\":1,\"sensorRadius\":1,\"chargeData\":{}}");
+	}
+
+	// A monster's motion list (Data/anim_%08d.bytes: the count, then each name): the motions are art, none listed
+	[Asset("Data/")]
+	byte[] MonsterMotions(Call call) { return call.Path.StartsWith("Data/anim_") ? new byte[4] : null; }
+
+	// Stage environments: one, plain white light under a grey sky (no screen effect, dome, fog or projector), the
+	// environment of every stage whose map names the first category, time zone and weather
+	[Asset("Data/Environment.bytes")]
+	byte[] EnvironmentMaster(Call call)
+	{
+		MemoryStream stream = new MemoryStream();
+		using (BinaryWriter w = new BinaryWriter(stream))
+		{
+			foreach (int c in new[] { 255, 255, 255, 128, 128, 128, 128, 128, 128 }) w.Write(c);	// mul, top, back (RGB)
+			w.Write(0);						// screen prefab name
+			w.Write(0);						// space effect
+			w.Write(false); w.Write(false); w.Write(false);	// sky dome, cloud dome, fog
+			w.Write(0);						// projector name
+			w.Write(0f);					// projector speed
+			foreach (int c in new[] { 0, 0, 0, 0 }) w.Write(c);	// projector colour
+		}
+		return stream.ToArray();
+	}
+
+	[Asset("Data/ProjectileWeapon.json")]
+	byte[] ProjectileWeaponMaster(Call call) { return System.Text.Encoding.UTF8.GetBytes("{\"pw\":[]}"); }
+
+	[Asset("Data/RaceKillerMaster.json")]
+	byte[] RaceKillerMaster(Call call) { return System.Text.Encoding.UTF8.GetBytes("{\"groups\":[]}"); }
+}
