@@ -1,7 +1,7 @@
 // A stand-in for the Unity engine (not Unity itself): asynchronous operations and asset bundles. The art is
 // missing, so a bundle gives blank placeholders of the asked type; a text asset (data) is the bundle's own bytes,
 // and a ScriptableObject asset (data) is its serialized fields as JSON, as Unity's JsonUtility writes them, its class
-// named by "m_Script".
+// named by "m_Script" (a bundle of several: one JSON object of them by their names).
 using System;
 using System.Collections;
 using System.Reflection;
@@ -42,11 +42,13 @@ namespace UnityEngine
 		static Object FromJson(string name, byte[] bytes)
 		{
 			using JsonDocument json = JsonDocument.Parse(bytes);
-			Type type = EngineLoop.FindType(json.RootElement.GetProperty("m_Script").GetString());
+			JsonElement root = json.RootElement, script;
+			if (!root.TryGetProperty("m_Script", out script) && (!root.TryGetProperty(name, out root) || !root.TryGetProperty("m_Script", out script))) return null;
+			Type type = EngineLoop.FindType(script.GetString());
 			if (type == null || !typeof(ScriptableObject).IsAssignableFrom(type)) return null;
 			Object o = ScriptableObject.CreateInstance(type);
-			Fill(o, json.RootElement);
-			o.name = name.Substring(0, Math.Max(0, name.LastIndexOf('.')));
+			Fill(o, root);
+			o.name = System.IO.Path.GetFileNameWithoutExtension(name);
 			return o;
 		}
 

@@ -34,6 +34,7 @@ namespace UnityEngine
 			foreach (Action a in pending) Guard(a);
 			RunStarts();
 			foreach (MonoBehaviour mb in Snapshot()) if (Runnable(mb)) Call(mb, "FixedUpdate");
+			Physics.StepTriggers();
 			StepCoroutines(1);
 			RunStarts();
 			foreach (MonoBehaviour mb in Snapshot()) if (Runnable(mb)) Call(mb, "Update");
@@ -42,6 +43,7 @@ namespace UnityEngine
 			foreach (MonoBehaviour mb in Snapshot()) if (Runnable(mb)) Call(mb, "LateUpdate");
 			StepCoroutines(2);
 			ProcessDestroys();
+			Input.EndFrame();
 		}
 
 		/// <summary>Runs an action at the start of the next frame (used for scene loads).</summary>

@@ -15,7 +15,9 @@ static partial class Program
 	// Common: SceneManager の Awake が DontDestroyOnLoad(gameObject) するので、常駐マネージャは同じオブジェクトに付ける
 	//   (EmptyScene はこのオブジェクトを消して Common を読み直す)。NetworkManager は GlobalDataManager.Awake より先。
 	//   RegisterManager は登録確認のあと SceneManager.ChangeOutGame(Title) で OutGame へ移るので常駐させない。
-	// OutGame: OutGameManager（Awake で camera を触る）。InGame: インゲームのマネージャと InGameManager。
+	//   GestureDetector（タッチのジェスチャーの検出、外のライブラリ）と CoopManager（アウトゲームの部屋からインゲームへ持ち越す）も常駐。
+	// OutGame: OutGameManager（Awake で camera を触る）。InGame: InGameManager（他のマネージャは InGameManager.CreateManagers が
+	//   プレハブから作る）と、それが作らないもの。
 	// "子/部品" はルートの下の子オブジェクトに付ける（UIManager は子の UIRoot を GetComponentInChildren で探す）。
 	//   EffectManager は子に置く（CleanUpQuestEffects が自分の子をすべて消す: 同じオブジェクトだと UI Root やカメラまで消える）。
 	static readonly Dictionary<string, string[][]> s_Scenes = new Dictionary<string, string[][]>
@@ -25,7 +27,7 @@ static partial class Program
 			new[] { "SceneManager", "NetworkManager", "GlobalDataManager", "MessageManager", "TimeManager", "ResourceManager",
 				"SoundManager", "GraphicsManager", "CameraManager", "UIManager", "NotificationManager", "TransitionManager",
 				"EffectManager/EffectManager", "ProjectileWeaponManager", "CachedObjectManager", "CacheManager", "CharaIconManager",
-				"ExtendAtlasManager", "StampManager", "ValnetixWebSocket", "CoopManager", "NativeReceiver", "ShopReceiver", "UI Root/UIRoot" },
+				"ExtendAtlasManager", "StampManager", "ValnetixWebSocket", "CoopManager", "NativeReceiver", "ShopReceiver", "GestureDetector", "UI Root/UIRoot" },
 			new[] { "RegisterManager" } } },
 		{ "EmptyScene", new[] { new[] { "EmptyScene" } } },
 		{ "OutGame", new[] { new[] { "Camera", "OutGameManager" } } },
@@ -42,16 +44,25 @@ static partial class Program
 		{ "SpawnPoint", new[] { "EnemySpawnPoint" } },
 		{ "AngleArea", new[] { "AngleArea", "MeshRenderer" } },
 		{ "Shadow", new[] { "CircleShadow" } },
+		{ "coins", new[] { "DropItem" } },	// 落ちる物（お金・ソウル・カード・回復）
+		{ "soul", new[] { "DropItem" } },
+		{ "cards", new[] { "DropItem" } },
+		{ "SphereSP", new[] { "DropItem" } },
+		{ "SphereHP", new[] { "DropItem" } },
+		{ "CharacterHit", new[] { "BoxCollider", "Rigidbody", "AttackCollision" } },	// 攻撃の当たり（トリガー）
+		{ "CharacterHitCapsule", new[] { "CapsuleCollider", "Rigidbody", "AttackCollision" } },
 		{ "UserPosCursor", new[] { "exSprite", "CharaPosCursor" } },
 		{ "EnemyPosCursor", new[] { "exSprite", "CharaPosCursor" } },
 		{ "Titleback", new[] { "UI_TitleBack" } },
 	};
 	// Resources の文字データ（拡張子の無いパスで型を言わずに読まれる）。中身は src/ に無いので空の TextAsset
 	static readonly string[] s_TextAssets = { "UI/Data/ExtendAtlasList", "Register/FirstDownload" };
-	// Resources のそれ以外の資産（型を言わずに読まれる）: ステージのイベントの AI（中身は src/ に無いので空）
+	// Resources のそれ以外の資産（型を言わずに読まれる。"/" で終わるのはそのフォルダの下）: ステージのイベントの AI（中身は
+	// src/ に無いので空）、ジングル
 	static readonly Dictionary<string, string> s_Assets = new Dictionary<string, string>
 	{
 		{ "AISystem/StageEvent/Common", "AISystem.AIController" },
+		{ "Sound/Jingle/", "UnityEngine.AudioClip" },
 	};
 	// シリアライズされたリスト・配列の要素数（"クラス.フィールド" -> 添字に使う enum の Max、または数）
 	static readonly Dictionary<string, string> s_ListSizes = new Dictionary<string, string>
@@ -75,11 +86,13 @@ static partial class Program
 		{ "UIManager.uiHpBars", new[] { "UIPanel" } },
 		{ "UIManager.uiEnvironmentScreenEffect", new[] { "UIAnchor" } },
 		{ "FieldCamera", new[] { "Camera" } },
+		{ "UICamera", new[] { "Camera" } },
+		{ "ChainLogo", new[] { "UISprite" } },
 		{ "MiniMap.tex", new[] { "MeshRenderer" } },
 	};
 	// シーンにもプレハブにも置かれず実行中に入る参照（型名か "クラス.フィールド"）は空のまま: キャラクターやステージの物、
 	// InGameManager が作ったインゲームの UI から取るもの
-	static readonly string[] s_RunTime = { "StageObject", "InGameManager.virtualStick", "InGameManager.cutin", "UI_InGame.snipe" };
+	static readonly string[] s_RunTime = { "StageObject", "InGameManager.virtualStick", "InGameManager.cutin", "UI_InGame.snipe", "AttackCollision.bulletComponent" };
 	// プレハブが指すアート（アトラス、描画部品のマテリアル）は無いので空の代わり
 	static readonly string[] s_Art = { "exAtlas", "Material" };
 	// マップチップのモデル（アート）の代わりは、キャラクターが立つ平らな地面の1マス（FieldModel.meter 四方）。
@@ -88,6 +101,8 @@ static partial class Program
 	// キャラクターのモデル（アート）の代わりは、骨格の根（Root）だけを持つ。モンスターの CharacterController は足元が原点
 	static readonly string[] s_Models = { "ply_", "mns_" };
 	static readonly string[] s_Standing = { "mns_" };
+	// コライダーがトリガーのプレハブ
+	static readonly string[] s_Triggers = { "CharacterHit", "CharacterHitCapsule" };
 
 	static Assembly s_Game;
 	static string s_AppHost, s_ImgHost;	// 無ければ（テスト）NetworkManager のホストはシーンのまま空: 通信は外へ出ずに失敗する
@@ -149,7 +164,7 @@ static partial class Program
 		Application.sceneLoader = LoadScene;
 		Resources.prefabBuilder = BuildPrefab;
 		foreach (string path in s_TextAssets) Resources.assetTypes[path] = typeof(TextAsset);
-		foreach (var (path, type) in s_Assets) Resources.assetTypes[path] = s_Game.GetType(type);
+		foreach (var (path, type) in s_Assets) Resources.assetTypes[path] = s_Game.GetType(type) ?? typeof(Component).Assembly.GetType(type);
 	}
 
 	/// <summary>テストの入口: 組み立てを差し込み、Common の常駐マネージャ（1つ目のルート）を今組む。API サーバーは置かず、
@@ -232,7 +247,13 @@ static partial class Program
 			GameObject go = prefab;
 			if (slash > 0) (go = new GameObject(path.Substring(0, slash))).transform.parent = prefab.transform;
 			s_Nesting = 1;
-			try { Component c = go.AddComponent(t); if (c is Renderer r) r.sharedMaterial = (Material)Art(typeof(Material)); FillReferences(c); }
+			try
+			{
+				Component c = go.AddComponent(t);
+				if (c is Renderer r) r.sharedMaterial = (Material)Art(typeof(Material));
+				if (c is Collider col) col.isTrigger = s_Triggers.Contains(prefab.name);
+				FillReferences(c);
+			}
 			catch (Exception e) { Log("prefab " + prefab.name + ": " + (e.InnerException ?? e).Message); }
 			finally { s_Nesting = 0; }
 		}

@@ -86,6 +86,12 @@ public class StageEventListener : MonoBehaviour
 		if( Singleton<StageManager>.I.StateContext.CurrentState is StageManagerStatePlaying )
 		{
 			aiRuntimeController.enabled = true;
+
+			// 共通の完了条件: クエストの敵をすべて倒した
+			if( IsDestroyQuestEnemyAll() )
+			{
+				Singleton<StageManager>.I.CompleteMission();
+			}
 		}
 		else
 		{

@@ -1,5 +1,7 @@
 // A stand-in for the Unity engine (not Unity itself): colliders and rigid bodies hold their shapes and
-// settings; Physics answers ray and shape queries from the colliders' world bounds. No simulation runs.
+// settings; Physics answers ray and shape queries from the colliders' world bounds. No simulation runs: once a
+// frame a trigger that starts, keeps or stops overlapping another collider (one of the two with a rigid body or a
+// character controller) sends OnTriggerEnter / Stay / Exit to both objects, as Unity does.
 using System;
 using System.Collections.Generic;
 
@@ -222,6 +224,37 @@ namespace UnityEngine
 			s_IgnoredLayers[layer1 * 32 + layer2] = ignore;
 			s_IgnoredLayers[layer2 * 32 + layer1] = ignore;
 		}
+		static HashSet<KeyValuePair<Collider, Collider>> s_Triggering = new HashSet<KeyValuePair<Collider, Collider>>();
+
+		// 1フレーム分のトリガー: 重なり始め・重なり中・離れたを両方のオブジェクトへ知らせる
+		internal static void StepTriggers()
+		{
+			List<Collider> all = new List<Collider>();
+			foreach (Object o in Object.FindObjectsOfType(typeof(Collider))) if (((Collider)o).Live) all.Add((Collider)o);
+			HashSet<KeyValuePair<Collider, Collider>> now = new HashSet<KeyValuePair<Collider, Collider>>();
+			foreach (Collider t in all)
+			{
+				if (!t.isTrigger) continue;
+				foreach (Collider c in all)
+				{
+					if (c.gameObject == t.gameObject || (c.isTrigger && now.Contains(new KeyValuePair<Collider, Collider>(c, t)))) continue;
+					if (t.attachedRigidbody == null && c.attachedRigidbody == null && !(c is CharacterController)) continue;
+					if (GetIgnoreLayerCollision(t.gameObject.layer, c.gameObject.layer) || !t.bounds.Intersects(c.bounds)) continue;
+					now.Add(new KeyValuePair<Collider, Collider>(t, c));
+				}
+			}
+			HashSet<KeyValuePair<Collider, Collider>> was = s_Triggering;
+			s_Triggering = now;
+			foreach (KeyValuePair<Collider, Collider> pair in now) Tell(pair, was.Contains(pair) ? "OnTriggerStay" : "OnTriggerEnter");
+			foreach (KeyValuePair<Collider, Collider> pair in was) if (!now.Contains(pair) && pair.Key && pair.Value) Tell(pair, "OnTriggerExit");
+		}
+
+		static void Tell(KeyValuePair<Collider, Collider> pair, string message)
+		{
+			if (pair.Key && pair.Value) pair.Key.gameObject.SendMessage(message, pair.Value, SendMessageOptions.DontRequireReceiver);
+			if (pair.Key && pair.Value) pair.Value.gameObject.SendMessage(message, pair.Key, SendMessageOptions.DontRequireReceiver);
+		}
+
 		public static bool GetIgnoreLayerCollision(int layer1, int layer2)
 		{
 			return layer1 >= 0 && layer1 <= 31 && layer2 >= 0 && layer2 <= 31 && s_IgnoredLayers[layer1 * 32 + layer2];

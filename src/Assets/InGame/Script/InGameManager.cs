@@ -121,6 +121,7 @@ public partial class InGameManager : Singleton<InGameManager>
 		CreateInGameUI();
 		CreateObserver();
 		yield return StartCoroutine(SetupGlobalData());
+		yield return StartCoroutine(Singleton<ResourceManager>.I.LoadAsync("Action", this, null, false));	// アクションの表のバンドル (CharacterManager.LoadAction)
 		foreach (var s in generate.stageDatas)
 		{
 			if (!stageMaps.ContainsKey(s.mapId))
@@ -145,6 +146,8 @@ public partial class InGameManager : Singleton<InGameManager>
 		}
 		PreCacheStageObject();
 		PreCacheCommonEffect();
+		yield return StartCoroutine(Singleton<ResourceManager>.I.LoadAsync(AssetModel.Sound.GetUnionAssetPath(), this, null, false));
+		Singleton<SoundManager>.I.PreCacheCommonSE();
 		yield return StartCoroutine(LoadAsyncActionImages(generate));
 		var cameraPaths = GetActionSkillCameraAnimation(generate);
 		cameraPaths.Add(StageInCameraPath);

@@ -29,15 +29,7 @@ public partial class Player : Character
 	/// <summary> 装備武器のスタイルID（-1:主武器未装備） </summary>
 	public int GetStyleId()
 	{
-		if (unit == null)
-		{
-			return -1;
-		}
-		if (unit.Weapon != null)
-		{
-			return unit.Weapon.styleId;
-		}
-		return unit.Card != null ? unit.Card.styleId : -1;
+		return unit != null ? unit.GetStyleId() : -1;
 	}
 
 	/// <summary> 有効なリーダースキル </summary>

@@ -1544,7 +1544,7 @@ public partial class Refer
 		ReduceChargeTime = ReduceChargeTimeBuff,
 		SPRegen = SimpleSPRegen,
 		NONE = None,
-		NoStatus = None,
+		NoStatus = -1,	// 値は src/ から不明: どの当たりも持たない値（None だと通常の当たりがすべて状態異常のみになる）
 		MAX = Max,
 		Invalid = Max
 	}

@@ -1,3 +1,4 @@
+// A stand-in for the touch gesture library (not its code): DragInfo, what a gesture event hands its listeners.
 using UnityEngine;
 
 // ドラッグ中の情報

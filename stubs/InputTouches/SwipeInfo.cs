@@ -1,3 +1,4 @@
+// A stand-in for the touch gesture library (not its code): SwipeInfo, what a gesture event hands its listeners.
 using UnityEngine;
 
 // スワイプ一回分の情報
