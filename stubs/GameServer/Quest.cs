@@ -36,27 +36,36 @@ public sealed partial class GameServer
 		return new JsonObject { ["result"] = result };
 	}
 
-	// QuestCompleteModel: the quest's rewards (what its monsters hold) added to the account
+	// QuestCompleteModel: the money and soul of the quest's enemies the player defeated (destroyEnemies: the stage enemy's
+	// id and how many times) added to the account; the account's status before and after and its stock, as the game
+	// replaces its own with them
 	[Api("ajax/quest/complete")]
 	JsonNode QuestComplete(Call call)
 	{
 		if (call.Account == null) return Error(1004);
 		string qt = (string)call.Body["qt"];
 		if (qt == null || !m_Playing.Remove(qt, out int qid)) return Error(5017);
-		JsonObject status = call.Account["state"]["userStatus"].AsObject();
+		JsonObject state = call.Account["state"].AsObject();
+		JsonObject status = state["userStatus"].AsObject();
 		JsonObject before = Copy(status).AsObject();
 		int gold = 0, soul = 0;
-		foreach (JsonNode stage in s_Quests["quests"][qid.ToString()]["stageDatas"].AsArray())
-			foreach (JsonNode e in stage["stageEnemyParams"].AsArray())
+		foreach (JsonNode defeated in call.Body["destroyEnemies"]?.AsArray() ?? new JsonArray())
+			foreach (JsonNode stage in s_Quests["quests"][qid.ToString()]["stageDatas"].AsArray())
 			{
-				gold += (int?)e["gold"] ?? 0;
-				soul += (int?)e["exp"] ?? 0;
+				JsonNode enemy = stage["stageEnemies"].AsArray().FirstOrDefault(e => (int)e["id"] == (int)defeated["id"]);
+				JsonNode param = enemy == null ? null : stage["stageEnemyParams"].AsArray().FirstOrDefault(p => (int)p["smonId"] == (int)enemy["smonId"]);
+				gold += ((int?)param?["gold"] ?? 0) * (int)defeated["value"];
+				soul += ((int?)param?["exp"] ?? 0) * (int)defeated["value"];
 			}
 		status["money"] = ((int?)status["money"] ?? 0) + gold;
 		status["soul"] = ((int?)status["soul"] ?? 0) + soul;
-		return new JsonObject { ["result"] = new JsonObject {
+		JsonObject result = new JsonObject {
 			["userStatus"] = new JsonObject { ["before"] = before, ["after"] = Copy(status) },
-			["gold"] = gold, ["soul"] = soul } };
+			["retRewards"] = new JsonObject { ["questRewards"] = new JsonObject { ["getMoney"] = gold, ["getSoul"] = soul,
+				["message"] = gold + " gold, " + soul + " soul" } } };
+		foreach (string stock in new[] { "items", "cards", "weapons", "accessories", "fragments", "decks" })
+			if (state[stock] != null) result[stock] = Copy(state[stock]);
+		return new JsonObject { ["result"] = result };
 	}
 
 	// QuestRetireModel: the quest given up, the account as it was
