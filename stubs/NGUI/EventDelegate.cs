@@ -1,14 +1,16 @@
 // A stand-in for the NGUI UI library (not NGUI itself): EventDelegate, a callback kept in a list and fired by widgets.
+// Like NGUI's, it is serialized (a prefab's target and method name are copied with it by Instantiate).
 using System.Collections.Generic;
 using System.Reflection;
 using UnityEngine;
 
+[System.Serializable]
 public class EventDelegate
 {
 	public delegate void Callback();
 
-	MonoBehaviour mTarget;
-	string mMethodName;
+	[SerializeField] MonoBehaviour mTarget;
+	[SerializeField] string mMethodName;
 	Callback mCachedCallback;
 
 	/// <summary>Removed from its list after it fires once.</summary>

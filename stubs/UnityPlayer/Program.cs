@@ -38,6 +38,16 @@ static partial class Program
 	{
 		{ "UI_Common", new[] { "UIPanel", "UI_Common" } },
 		{ "Titleback", new[] { "UI_TitleBack" } },
+		// 宿屋の武器・装飾品の画面（Title の GotoArea が作り直す）: 一つのクラスが名前の違う幾つものプレハブに付く
+		{ "UI_WeaponEditListEq", new[] { "UI_WeaponEditList" } },
+		{ "UI_WeaponEditList_v3", new[] { "UI_WeaponEditList" } },
+		{ "UI_WeaponEditList_v4", new[] { "UI_WeaponEditList" } },
+		{ "UI_WeaponEditListStorage", new[] { "UI_WeaponEditList" } },
+		{ "UI_WeaponEditTradeList", new[] { "UI_WeaponEditList" } },
+		{ "UI_WeaponCombineList", new[] { "UI_WeaponEditList" } },
+		{ "UI_AccessoryEditListStorage", new[] { "UI_AccessoryEditList" } },
+		{ "UI_AccessoryCustomListStorage", new[] { "UI_AccessoryCustomList" } },
+		{ "UI_AccessoriesEquipList", new[] { "UI_AccessoryEquipList" } },
 	};
 	// Resources の文字データ（拡張子の無いパスで型を言わずに読まれる）。中身は src/ に無いので空の TextAsset
 	static readonly string[] s_TextAssets = { "UI/Data/ExtendAtlasList", "Register/FirstDownload" };
@@ -55,7 +65,23 @@ static partial class Program
 		{ "UIButton", new[] { "BoxCollider" } },
 		{ "UIManager.uiHpBars", new[] { "UIPanel" } },
 		{ "UIManager.uiEnvironmentScreenEffect", new[] { "UIAnchor" } },
+		{ "MapInfo.m_3DCameraRenderTexture", new[] { "BlurEffect" } },	// エリアの地図をぼかすカメラ
+		{ "UI_AreaLocation.m_UISprite", new[] { "UIButton", "BoxCollider" } },	// 地図のロケーションボタン
 	};
+	// 参照先に付いた Tween の onFinished（プレハブで結ばれている）: 何番目の Tween が持ち主のどのメソッドを呼ぶか
+	// （ダイアログは開く Tween が OnOpenComplete、閉じる Tween が OnCloseComplete: 閉じ終えてから結果を返す）
+	static readonly Dictionary<string, string[]> s_Finished = new Dictionary<string, string[]>
+	{
+		{ "m_AnchorObject", new[] { "OnOpenComplete", "OnCloseComplete" } },
+	};
+
+	// プレハブ（資産）を指す Object 型の参照 -> そのプレハブの名前（付くクラスは同名）
+	static readonly Dictionary<string, string> s_PrefabAssets = new Dictionary<string, string>
+	{
+		{ "UI_Area.m_AreaMenuPreab", "UI_AreaMenu" },
+	};
+	// 参照を埋めない型: キャラクターは実行時に CharacterManager が出す（UI のプレハブの部品ではない）
+	static readonly HashSet<string> s_Unset = new HashSet<string> { "Player" };
 
 	static Assembly s_Game;
 	static string s_AppHost, s_ImgHost;	// 無ければ（テスト）NetworkManager のホストはシーンのまま空: 通信は外へ出ずに失敗する
@@ -119,10 +145,11 @@ static partial class Program
 		foreach (string path in s_TextAssets) Resources.assetTypes[path] = typeof(TextAsset);
 	}
 
-	/// <summary>テストの入口: 組み立てを差し込み、Common の常駐マネージャ（1つ目のルート）を今組む。API サーバーは置かず、
-	/// サーバーへの登録確認（RegisterManager）も組まない: 画面はゲームと同じく SceneManager.ChangeOutGame で開く。戻り値はそのルート</summary>
-	internal static GameObject StartCommon()
+	/// <summary>テストの入口: 組み立てを差し込み、Common の常駐マネージャ（1つ目のルート）を今組む。API サーバーは host（無ければ置かない）、
+	/// サーバーへの登録確認（RegisterManager）は組まない: 画面はゲームと同じく SceneManager.ChangeOutGame で開く。戻り値はそのルート</summary>
+	internal static GameObject StartCommon(string host = null)
 	{
+		s_AppHost = s_ImgHost = host;
 		Install();
 		LoadScene("Common", true, 1);
 		return s_Made.Last(c => c != null && c.GetType().Name == "SceneManager").gameObject;
@@ -216,6 +243,8 @@ static partial class Program
 
 	static object NewReference(Component owner, string key, string name, Type ft)
 	{
+		// 部品が自分と同じ型を指す参照（中のクラスの m_Owner など）はその部品自身
+		if (ft.IsInstanceOfType(owner)) return owner;
 		// プレハブの中の部品から上の部品への参照（持ち主など）は、新しく作らずその部品を指す
 		if (s_Nesting > 1 && ft.Assembly == s_Game)
 			for (Transform up = owner.transform; up != null; up = up.parent)
@@ -225,6 +254,13 @@ static partial class Program
 		object made = ft == typeof(GameObject) ? child : ft == typeof(Transform) ? child.transform : (object)child.AddComponent(ft);
 		if (s_With.TryGetValue(key, out string[] with) || s_With.TryGetValue(name, out with) || s_With.TryGetValue(ft.Name, out with))
 			foreach (string w in with) { Type wt = Find(w); if (wt != null) child.AddComponent(wt); }
+		if (s_Finished.TryGetValue(name, out string[] finished) && owner is MonoBehaviour target)
+		{
+			UITweener[] tweens = child.GetComponents<UITweener>();
+			for (int i = 0; i < tweens.Length && i < finished.Length; i++)
+				if (owner.GetType().GetMethod(finished[i], BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic) != null)
+					tweens[i].onFinished.Add(new EventDelegate(target, finished[i]));
+		}
 		// プレハブの中では、参照先もゲームの部品ならその参照も同じく埋める（プレハブの中の部品は互いに繋がっている）
 		if (made is Component part && ft.Assembly == s_Game && s_Nesting > 0 && s_Nesting < 4)
 		{
@@ -238,9 +274,10 @@ static partial class Program
 	{
 		Type ft = f.FieldType;
 		object v = f.GetValue(target);
-		if (IsReference(ft))
+		if (v == null && s_PrefabAssets.TryGetValue(declaring.Name + "." + f.Name, out string asset)) f.SetValue(target, Resources.Load(asset));
+		else if (IsReference(ft))
 		{
-			if (!(v is UnityEngine.Object o && o != null)) f.SetValue(target, NewReference(owner, declaring.Name + "." + f.Name, f.Name, ft));
+			if (!(v is UnityEngine.Object o && o != null) && !s_Unset.Contains(ft.Name)) f.SetValue(target, NewReference(owner, declaring.Name + "." + f.Name, f.Name, ft));
 		}
 		else if (ft.IsGenericType && ft.GetGenericTypeDefinition() == typeof(List<>) && v == null)
 		{

@@ -140,6 +140,7 @@ public partial class UI_Area : UIController
 			}
 		}
 		area.questList = ret.result;
+		Singleton<OutGameManager>.I.OnHelperInfoUpdated(ret.result.friends);
 
 		// ローディング中のアニメーション
 		SetupLoadingAnimation();
@@ -178,6 +179,9 @@ public partial class UI_Area : UIController
 		SetupHandicapMapButton();
 		yield return StartCoroutine(SetupEventUIButtonIfNeed());
 		ChceckFirstAppearEffect();
+
+		// マップ上のロケーションボタン
+		AreaLocationEventUpdate();
 
 		// エリアに立つNPC
 		PopAreaNpcCharacters(ret.result.modelPositions);

@@ -616,6 +616,8 @@ public partial class UI_Area : UIController
 
         //シーン変更時のコールバックを登録
         Singleton<OutGameManager>.I.m_OnChangeScene = OnChangeScene;
+        //ヘルパー一覧の更新を受け取る
+        Singleton<OutGameManager>.I.OnHelperInfoUpdated = helpers => m_FriendInfo.m_HelperInfos = helpers;
 
         locationWindowImageBGPosition = m_LocationInfo.m_WindowImageBG.transform.localPosition;
 
