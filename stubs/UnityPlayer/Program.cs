@@ -1,5 +1,5 @@
 // A stand-in for the Unity player (not Unity itself): boots the game's assembly on the engine stand-in, builds each scene's root managers by name and runs the frames.
-// Usage: UnityPlayer [frames=600] [--host=http://127.0.0.1:8080/] [--img-host=<same as --host>] [--data=<device save folder>] [--server (the server stand-in at --host)]
+// Usage: UnityPlayer [frames=600, before the steps of standard input (Input.cs)] [--host=http://127.0.0.1:8080/] [--img-host=<same as --host>] [--data=<device save folder>] [--server (the server stand-in at --host)]
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -89,22 +89,12 @@ static partial class Program
 		Log("boot: scene '" + first + "', " + frames + " frames, API host " + s_AppHost + ", asset host " + s_ImgHost);
 		Application.LoadLevel(first);
 		// 端末と同じく1フレームは実時間で frameTime（通信などの裏の処理が進む）
-		System.Diagnostics.Stopwatch clock = System.Diagnostics.Stopwatch.StartNew();
-		for (int i = 0; i < frames; i++)
-		{
-			EngineLoop.RunFrame();
-			int ahead = (int)((i + 1) * EngineLoop.frameTime * 1000 - clock.ElapsedMilliseconds);
-			if (ahead > 0) System.Threading.Thread.Sleep(ahead);
-		}
-
-		// 画面に出ている文字（開いている画面・ダイアログ）
-		foreach (UILabel label in UnityEngine.Object.FindObjectsOfType<UILabel>())
-			if (label.isActiveAndEnabled && !string.IsNullOrEmpty(label.text))
-				Log("shown: " + PathOf(label.transform) + ": \"" + label.text.Replace("\n", "\\n") + "\"");
-		foreach (UIButton button in UnityEngine.Object.FindObjectsOfType<UIButton>())
-			if (button.isActiveAndEnabled) Log("shown: button " + PathOf(button.transform));
+		Frames(frames, null);
+		// 画面に出ている文字（開いている画面・ダイアログ）、そのあとプレイヤーの操作（標準入力がリダイレクトされているとき、1行に1つ）
+		PrintScreen();
+		if (Console.IsInputRedirected) RunSteps(Console.In);
 		List<string> up = s_Made.Where(c => c != null).Select(c => c.GetType().Name).Distinct().ToList();
-		Log("end after " + frames + " frames (" + Time.time.ToString("F1") + " s): scene '" + Application.loadedLevelName + "'; up: " + string.Join(", ", up));
+		Log("end at " + Time.time.ToString("F1") + " s: scene '" + Application.loadedLevelName + "'; up: " + string.Join(", ", up));
 		return 0;
 	}
 

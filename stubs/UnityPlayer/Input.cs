@@ -1,0 +1,155 @@
+// A stand-in for the Unity player (not Unity itself): a player's input. Where the player hands a phone's touches to
+// NGUI's UICamera, this one reads a player's steps, one a line, from standard input when it is redirected:
+//   tap NAME                 the button on screen whose object name or path ends with NAME gets what UICamera sends on
+//                            a touch (OnPress true, OnPress false, OnClick): its UIButton.onClick and UIButtonMessage fire
+//   tap CLASS.METHOD NAME    METHOD sent to the open CLASS with its object named NAME (made under it if the prefab that
+//                            held it is missing), as the prefab's UIButtonMessage would
+//   type NAME TEXT           the UIInput NAME on screen gets TEXT as its value and is submitted
+//   wait N                   N frames
+// A step waits up to StepWaitFrames for its object to be on screen; a NAME that never shows is reported and skipped.
+// After each step the screen is printed (the texts and buttons shown, the scene).
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using UnityEngine;
+
+static partial class Program
+{
+	const int StepWaitFrames = 600;	// 10 s: how long a step waits for its object
+	const int StepSettleFrames = 60;	// 1 s after a step before the screen is printed (requests answered, tweens run)
+
+	static void RunSteps(TextReader input)
+	{
+		string line;
+		while ((line = input.ReadLine()) != null)
+		{
+			line = line.Trim();
+			if (line.Length == 0 || line.StartsWith("#")) continue;
+			Log("step: " + line);
+			int space = line.IndexOf(' ');
+			string verb = space < 0 ? line : line.Substring(0, space);
+			string rest = space < 0 ? "" : line.Substring(space + 1).Trim();
+			switch (verb)
+			{
+				case "tap": Tap(rest); break;
+				case "type": TypeText(rest); break;
+				case "wait":
+					if (int.TryParse(rest, out int n)) Frames(n, null);
+					else Log("wait: not a number of frames: " + rest);
+					break;
+				default: Log("unknown step '" + verb + "' (tap, type, wait)"); continue;
+			}
+			PrintScreen();
+		}
+	}
+
+	// 実時間で n フレーム（until が真になったら止める）。真で止まったら true
+	static bool Frames(int n, Func<bool> until)
+	{
+		System.Diagnostics.Stopwatch clock = System.Diagnostics.Stopwatch.StartNew();
+		for (int i = 0; i < n; i++)
+		{
+			if (until != null && until()) return true;
+			EngineLoop.RunFrame();
+			int ahead = (int)((i + 1) * EngineLoop.frameTime * 1000 - clock.ElapsedMilliseconds);
+			if (ahead > 0) System.Threading.Thread.Sleep(ahead);
+		}
+		return until != null && until();
+	}
+
+	static void Tap(string rest)
+	{
+		int space = rest.IndexOf(' ');
+		string first = space < 0 ? rest : rest.Substring(0, space);
+		int dot = first.IndexOf('.');
+		Type screen = dot > 0 ? Find(first.Substring(0, dot)) : null;
+		if (screen != null && space > 0)
+		{
+			TapThrough(screen, first.Substring(dot + 1), rest.Substring(space + 1).Trim());
+			return;
+		}
+		GameObject target = null;
+		if (!Frames(StepWaitFrames, () => (target = FindOnScreen(rest)) != null))
+		{
+			Log("tap: '" + rest + "' is not on screen; skipped");
+			return;
+		}
+		Log("tap: " + PathOf(target.transform));
+		UICamera.hoveredObject = target;
+		target.SendMessage("OnPress", true, SendMessageOptions.DontRequireReceiver);
+		target.SendMessage("OnPress", false, SendMessageOptions.DontRequireReceiver);
+		target.SendMessage("OnClick", SendMessageOptions.DontRequireReceiver);
+		Frames(StepSettleFrames, null);
+	}
+
+	// プレハブの UIButtonMessage の代わり: 開いている画面のクラスへ、押された名前のオブジェクトを渡す
+	static void TapThrough(Type screen, string method, string name)
+	{
+		Component open = null;
+		if (!Frames(StepWaitFrames, () => (open = UnityEngine.Object.FindObjectsOfType(screen).Cast<Component>().LastOrDefault()) != null))
+		{
+			Log("tap: no " + screen.Name + " is open; skipped");
+			return;
+		}
+		Transform button = FindChild(open.transform, name);
+		if (button == null)
+		{
+			button = new GameObject(name).transform;
+			button.parent = open.transform;
+		}
+		Log("tap: " + screen.Name + "." + method + "(" + PathOf(button) + ")");
+		open.gameObject.SendMessage(method, button.gameObject);
+		Frames(StepSettleFrames, null);
+	}
+
+	static void TypeText(string rest)
+	{
+		int space = rest.IndexOf(' ');
+		string name = space < 0 ? rest : rest.Substring(0, space);
+		string text = space < 0 ? "" : rest.Substring(space + 1);
+		UIInput input = null;
+		if (!Frames(StepWaitFrames, () => (input = UnityEngine.Object.FindObjectsOfType<UIInput>().FirstOrDefault(i => EndsWith(i.transform, name))) != null))
+		{
+			Log("type: no input '" + name + "' on screen; skipped");
+			return;
+		}
+		Log("type: " + PathOf(input.transform) + " <- \"" + text + "\"");
+		input.value = text;
+		input.gameObject.SendMessage("OnSubmit", SendMessageOptions.DontRequireReceiver);
+		Frames(StepSettleFrames, null);
+	}
+
+	static bool EndsWith(Transform t, string name) { return t.name == name || PathOf(t).EndsWith("/" + name, StringComparison.Ordinal); }
+
+	// 画面に出ている、名前（パスの末尾）の合うオブジェクト。ボタンを先に、次にコライダーのあるもの
+	static GameObject FindOnScreen(string name)
+	{
+		List<GameObject> found = UnityEngine.Object.FindObjectsOfType<Transform>().Where(t => EndsWith(t, name)).Select(t => t.gameObject).ToList();
+		return found.FirstOrDefault(g => g.GetComponent<UIButton>() is UIButton b && b.isEnabled)
+			?? found.FirstOrDefault(g => g.GetComponent<Collider>() != null)
+			?? found.FirstOrDefault();
+	}
+
+	static Transform FindChild(Transform t, string name)
+	{
+		for (int i = 0; i < t.childCount; i++)
+		{
+			Transform c = t.GetChild(i);
+			if (c.name == name) return c;
+			if (FindChild(c, name) is Transform deeper) return deeper;
+		}
+		return null;
+	}
+
+	// 画面に出ている文字とボタン、シーン
+	static void PrintScreen()
+	{
+		foreach (UILabel label in UnityEngine.Object.FindObjectsOfType<UILabel>())
+			if (label.isActiveAndEnabled && !string.IsNullOrEmpty(label.text))
+				Log("shown: " + PathOf(label.transform) + ": \"" + label.text.Replace("\n", "\\n") + "\"");
+		foreach (UIButton button in UnityEngine.Object.FindObjectsOfType<UIButton>())
+			if (button.isActiveAndEnabled) Log("shown: button " + PathOf(button.transform));
+		Log("scene '" + Application.loadedLevelName + "' at " + Time.time.ToString("F1") + " s");
+	}
+}
