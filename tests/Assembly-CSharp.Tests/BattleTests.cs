@@ -91,14 +91,15 @@ public abstract class InGameBattleScene : IDisposable
 		InGameManager igm = m_Root.AddComponent<InGameManager>();
 		gdm.m_CurrentGeneratedQuest = new QuestGenerateModel.Param();
 		gdm.m_CurrentArea = new AreaModel.Param();
-		gdm.m_Player.decks.Add(new DeckModel.Param());
-		gdm.m_Player.status = new UserStatusModel.Param();
-		gdm.m_Player.info = new UserInfoModel.Param();
 		GameObject ui = new GameObject("UI_InGame");	// the in-game UI without its damage font factory
 		ui.SetActive(false);
 		ui.transform.parent = m_Root.transform;
 		typeof(InGameManager).GetProperty("InGameUI").SetValue(igm, ui.AddComponent<UI_InGame>());
 		m_Root.SetActive(true);
+		// after the manager's Awake: on a device with no save yet it starts a new player (GlobalDataManager.CreateSaveData)
+		gdm.m_Player.decks.Add(new DeckModel.Param());
+		gdm.m_Player.status = new UserStatusModel.Param();
+		gdm.m_Player.info = new UserInfoModel.Param();
 		gdm.m_Config.volumeSe = 0f;		// SE off (no sound bundle)
 		EngineLoop.RunFrame();
 	}
