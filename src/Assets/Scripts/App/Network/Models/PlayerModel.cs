@@ -50,7 +50,7 @@ public class PlayerModel : BaseModel
 		public List<DeckModel.Param> decks = new List<DeckModel.Param>();
 		public UserStatusModel.GuildAddParam guildAddParam;
 		public UserStatusModel.GuildAddQuestBonus guildAddQuestBonus;
-		public UserInfoModel.Param info;
+		public UserInfoModel.Param info = new UserInfoModel.Param();
 		public bool IsEnableCardTrade;
 		public bool IsEnableWeaponSkill;
 		public bool IsEnableWeaponTrade;
