@@ -3,12 +3,14 @@ using System.Collections.Generic;
 using System.Reflection;
 using UnityEngine;
 
+// 一覧ごとプレハブに保存され、Instantiate で複製先の部品を指す（持ち主とメソッド名）
+[System.Serializable]
 public class EventDelegate
 {
 	public delegate void Callback();
 
-	MonoBehaviour mTarget;
-	string mMethodName;
+	[SerializeField] MonoBehaviour mTarget;
+	[SerializeField] string mMethodName;
 	Callback mCachedCallback;
 
 	/// <summary>Removed from its list after it fires once.</summary>

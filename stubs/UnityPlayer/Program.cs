@@ -33,12 +33,78 @@ static partial class Program
 			"StageManager", "CoopManager", "CutSceneManager", "LWTweenManager", "InGameManager" } } },
 	};
 
-	// プレハブ名 -> 付くクラス（無い名前は同名のゲームのクラスがあればそれ）。UI_Common は TransitionManager が UIPanel を取る。
-	static readonly Dictionary<string, string[]> s_Prefabs = new Dictionary<string, string[]>
+	// プレハブ名 -> 付くクラス（"プレハブ名 ... = クラス ..."。無い名前は同名のゲームのクラスがあればそれ）。UI_Common は TransitionManager が UIPanel を取る。
+	// 名前がクラスと違うプレハブ: src/ の読み込み（Resources.Load / UI_Util.CreateUI / OpenUI のパス）のあとで呼び出し側が GetComponent するクラス
+	static readonly Dictionary<string, string[]> s_Prefabs = PrefabTable(
+		"UI_Common = UIPanel UI_Common", "Titleback = UI_TitleBack",
+		"UI_WeaponEditListEq UI_WeaponEditList_v3 UI_WeaponEditList_v4 UI_WeaponEditListStorage UI_WeaponEditTradeList "
+			+ "UI_WeaponCombineList = UI_WeaponEditList",
+		"UI_AccessoryEditListStorage = UI_AccessoryEditList", "UI_AccessoryCustomListStorage = UI_AccessoryCustomList",
+		"UI_AccessoriesEquipList = UI_AccessoryEquipList", "WeaponShop = UI_WeaponShop", "UI_ItemList_v2 = UI_ItemList",
+		"UI_InnWeaponTopMenu = UI_InnWeaponTop", "UI_WeaponEvolutionDetail = UI_WeaponDetail", "UI_SimpleTalk_v2 = UI_SimpleTalk",
+		"UI_PageJumpDialog = UI_PresentPageJump", "UI_WeaponTicketTradeDetail UI_WeaponTradeDetail_v2 = UI_WeaponTradeDetail",
+		"UI_Finger3D = UI_Finger", "UI_UnitDetail_v3 = UI_UnitDetail", "UI_WeaponSkillDetail_CombineOpen = UI_WeaponSkillDetail",
+		"UI_WeaponAppearanceChangeMenu UI_WeaponElementChangeMenu = ChangeModelMenu", "UI_ExBoardList = UI_ExBoard",
+		"UI_TradeShopEventBanner = UI_TradeShop", "UI_TradeShopListItem_v2 = UI_TradeShopListItem",
+		"UI_DeckListItemRelay UI_DeckListItemNonPlayable = UI_DeckListItem",
+		"UI_TalkListItemMONOLOGUE UI_TalkListItemSTRONG UI_TalkListItemSHOUT UI_TalkListItemWHISPER "
+			+ "UI_TalkListItemPROLOGUE = UI_TalkListItem",
+		"UI_FourStarShortSelectList = UI_FourStarSelectList",
+		"UI_UnitListItemM UI_UnitListItemMM UI_UnitListItemMP UI_UnitListItemFourStar UI_UnitListItemMaterial "
+			+ "UI_UnitListItemTradePrize UI_TradeListItem = UI_UnitListItem",
+		"UI_FriendListItemQuest = UI_FriendListItem", "UI_FriendDetail = UI_FriendDetail UIPanel",
+		"UI_TutorialComicGuidance = UI_ComicGuidanceDialog", "UI_Countdown = UI_CountdownController",
+		"UI_AreaAnimationBalloon = UI_AreaBalloon", "UI_WeaponEnhanceDoor = UI_WeaponEnhanceLocationBg",
+		"HandicapBar HandicapMapButton = UI_HandicapBar", "UI_AreaMonsterModelView UI_AreaDeckBG LocationBG = UITexture",
+		"UI_LimitItemAlert_ItemName = UI_LimitItemAlertList", "UI_ShareHouseVisitorList = UI_ShareHouse2VisitorList",
+		"UI_ShareHouseInvite = UI_ShareHouse2Invite", "UI_ShareHouseInviteResult = UI_ShareHouse2InviteResult",
+		"UI_EventBoardQuestUpdateDialog = UI_EventBoardQuestMenu", "UI_RewardItemInfoList = UI_RewardItemQuestInfo",
+		"UI_ExploreDeckListItemQuest = UI_ExploreDeckListItem", "UI_SoulBoard = UI_UnitEnhanceTree",
+		"UnitEnhanceTree = UI_UnitEnhanceTreeMenu", "UI_PartyFixDungeonDeckListItemS = UI_PartyFixDungeonDeckListItem",
+		"UI_PartyFixDungeonInfoWindow = UI_InfiniteReward", "UI_SummonBattleFloorRewardItem = UI_InfiniteFloorRewardItem",
+		"UI_JetTravelEventLIstItem = UI_JetTravelEventListItem", "UI_JetTravelLocationItem = UI_JetTravelLocationListItem",
+		"UI_MonsterInfoView = UI_MonsterInfoListItem", "UI_TwinMonsterInfoView = UI_MonsterInfoListMonthly",
+		"EventQuestDetailDialog = QuestDetailDialog", "EventQuestChangeDetailDialog = QuestChangeDetailDialog",
+		"OpenOnlineShortDialog = OpenOnlineDialog", "PortalCommon = PortalCommonUI",
+		"UI_GachaWeaponResult_v2 UI_GachaWeaponResult_catora = UI_GachaWeaponResult",
+		"UI_GachaWeaponCrystal_v2 UI_GachaWeaponCrystal_catora = UI_GachaWeaponCrystal",
+		"UI_GachaCharaCrystal_catora = UI_GachaCharaCrystal", "UI_GachaCharaResult_catora = UI_GachaCharaResult",
+		"UI_GachaCharaResultMulti_catora = UI_GachaCharaResultMulti",
+		"UI_GachaItemPossession_List UI_GachaItemPossession_Result = UI_GachaItemPossession",
+		"UI_GachaRevivalDescriptionItem = UILabel", "UI_SpoilerAlert = UI_Dialog",
+		"UI_ResultGetTradingCardSpBox = UI_ResultGetSpBox", "UI_ScoutSendMessage = UI_Scout",
+		"logo_guildjoined logo_guildcreated = Logo LogoTrigger", "logo_party_join = LogoPartyJoin",
+		"logo_itemboost logo_itemkyoryokuboost logo_kyoryokuboost = LogoItemBoost",
+		"logo_s logo_ss logo_ssp logo_sss logo_TowerResult_AllClear logo_explore_Monster logo_explore_Failure "
+			+ "logo_explore_Success logo_explore_GreatSuccess = Animation",
+		"UI_SubMissionProgress = UI_SubmissionProgress", "UI_InGamePauseRetryMenu = UI_InGamePauseMenu",
+		"UI_InGameCannonSnipe = UI_InGameSnipe", "UI_InGameOverKillPlayingTimer = UI_InGamePlayingTimer",
+		"UI_InGameHpGaugeMonthlyBoss UI_InGameHpGaugeEndPoint UI_InGameHpGaugeEndPoint4 UI_InGameHpGaugeMultiGauge = "
+			+ "UI_InGameHpGauge",
+		"ScreenEffectPlaceEffectGasBlind = ScreenEffect_PlaceEffectGasBlind",
+		"ScreenEffectPlaceEffectGasDamage = ScreenEffect_PlaceEffectGasDamage", "TrialQuestNum = UISprite",
+		"JustTouchAttackIcon = JustTouchIcon", "UserPosCursor EnemyPosCursor = CharaPosCursor",
+		"WeakFont ResistFont = WeakResistFont", "VirtualJoyStick = VirtualStick", "Shadow = CircleShadow",
+		"SpawnPoint = EnemySpawnPoint", "CharacterHit = SphereCollider AttackCollision",
+		"CharacterHitCapsule = CapsuleCollider AttackCollision", "wep_blt_00000003 wep_blt_obj_00020012fire = BoxCollider",
+		"UI_TravelList = TravelListMenu", "UI_ShopList = ShopBuildingList", "UI_ShopTownBuildingList = ShopTownBuildingList",
+		"UI_TownTargetBalloon = TownTargetBalloon", "UI_CompleteLogo = CompleteLogo",
+		"UI_TownMissionBalloon = TownMissionBalloon", "UI_ExploreBalloon = ExploreBalloon",
+		"UI_TownCommonBalloon = TownBalloonBase", "UI_TradeBalloon = TradeBalloon",
+		"UI_ProductionValueIcon = ProductionValueIcon", "UI_ConstructionGauge = UISlider", "UI_JukeBoxMenu = UI_JukeBox",
+		"UI_BuildingInfo = BuildingInfoMenu", "UI_BuildingMenu = BuildingMenu", "CharacterDialog = UI_CharaName");
+
+	static Dictionary<string, string[]> PrefabTable(params string[] rows)
 	{
-		{ "UI_Common", new[] { "UIPanel", "UI_Common" } },
-		{ "Titleback", new[] { "UI_TitleBack" } },
-	};
+		Dictionary<string, string[]> table = new Dictionary<string, string[]>();
+		foreach (string row in rows)
+		{
+			string[] sides = row.Split('=');
+			foreach (string prefab in sides[0].Split(' ', StringSplitOptions.RemoveEmptyEntries))
+				table.Add(prefab, sides[1].Split(' ', StringSplitOptions.RemoveEmptyEntries));
+		}
+		return table;
+	}
 	// Resources の文字データ（拡張子の無いパスで型を言わずに読まれる）。中身は src/ に無いので空の TextAsset
 	static readonly string[] s_TextAssets = { "UI/Data/ExtendAtlasList", "Register/FirstDownload" };
 	// シリアライズされたリストの要素数（"クラス.フィールド" -> 添字に使う enum の Max）
@@ -56,6 +122,15 @@ static partial class Program
 		{ "UIManager.uiHpBars", new[] { "UIPanel" } },
 		{ "UIManager.uiEnvironmentScreenEffect", new[] { "UIAnchor" } },
 	};
+	// 一緒に付いた Tween の onFinished にプレハブが繋ぐ持ち主のメソッド（フィールド名 -> Tween の順に）。Tween は止めて置かれ、
+	// ダイアログが有効にして再生する: 閉じ終わりの OnCloseComplete が答えを呼び出し側へ返す（UI_Dialog.cs:254-274）
+	static readonly Dictionary<string, string[]> s_Finished = new Dictionary<string, string[]>
+	{
+		{ "m_AnchorObject", new[] { "OnOpenComplete", "OnCloseComplete" } },
+	};
+	// シーンに無く、ゲームが実行中に入れる参照（"クラス.フィールド"）: ソウルボードは開くときに UI_GuildShowInfo が作って入れる
+	// （UI_GuildShowInfo.cs:558-563）、クロスフェードの板はインゲームの UI のもの（TransitionManager.cs:436）
+	static readonly string[] s_SetAtRunTime = { "OutGameManager.m_GuildSkillTree", "TransitionManager.crossFadePlane" };
 
 	static Assembly s_Game;
 	static string s_AppHost, s_ImgHost;	// 無ければ（テスト）NetworkManager のホストはシーンのまま空: 通信は外へ出ずに失敗する
@@ -215,6 +290,16 @@ static partial class Program
 		object made = ft == typeof(GameObject) ? child : ft == typeof(Transform) ? child.transform : (object)child.AddComponent(ft);
 		if (s_With.TryGetValue(key, out string[] with) || s_With.TryGetValue(name, out with) || s_With.TryGetValue(ft.Name, out with))
 			foreach (string w in with) { Type wt = Find(w); if (wt != null) child.AddComponent(wt); }
+		if (s_Finished.TryGetValue(name, out string[] calls))
+		{
+			UITweener[] tweens = child.GetComponents<UITweener>();
+			for (int i = 0; i < tweens.Length; i++)
+			{
+				tweens[i].enabled = false;
+				if (i < calls.Length && owner.GetType().GetMethod(calls[i], Type.EmptyTypes) != null)
+					tweens[i].onFinished.Add(new EventDelegate((MonoBehaviour)owner, calls[i]));
+			}
+		}
 		// プレハブの中では、参照先もゲームの部品ならその参照も同じく埋める（プレハブの中の部品は互いに繋がっている）
 		if (made is Component part && ft.Assembly == s_Game && s_Nesting > 0 && s_Nesting < 4)
 		{
@@ -230,7 +315,7 @@ static partial class Program
 		object v = f.GetValue(target);
 		if (IsReference(ft))
 		{
-			if (!(v is UnityEngine.Object o && o != null)) f.SetValue(target, NewReference(owner, declaring.Name + "." + f.Name, f.Name, ft));
+			if (!(v is UnityEngine.Object o && o != null) && !s_SetAtRunTime.Contains(declaring.Name + "." + f.Name)) f.SetValue(target, NewReference(owner, declaring.Name + "." + f.Name, f.Name, ft));
 		}
 		else if (ft.IsGenericType && ft.GetGenericTypeDefinition() == typeof(List<>) && v == null)
 		{
