@@ -1,9 +1,9 @@
 // A stand-in for the NGUI UI library (not NGUI itself): EventDelegate, a callback kept in a list and fired by widgets.
-// Like NGUI's, it is serialized (a prefab's target and method name are copied with it by Instantiate).
 using System.Collections.Generic;
 using System.Reflection;
 using UnityEngine;
 
+// 一覧ごとプレハブに保存され、Instantiate で複製先の部品を指す（持ち主とメソッド名）
 [System.Serializable]
 public class EventDelegate
 {
