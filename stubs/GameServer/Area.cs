@@ -47,7 +47,10 @@ public sealed partial class GameServer
 	[Asset("Area/")]
 	byte[] AreaExtendData(Call call) { return call.Path.EndsWith(".json") ? System.Text.Encoding.UTF8.GetBytes("{}") : BlankArt(call); }
 
-	// Art: blank placeholders (the Area's map, sea, horizon and icons; the cards' pictures)
+	// Art: blank placeholders (the Area's map, sea, horizon and icons; the locations' atlases, pictures and separators;
+	// the cards' pictures)
 	[Asset("Card/")]
+	[Asset("Location/")]
+	[Asset("TexturesDL/Location/")]
 	byte[] BlankArt(Call call) { return new byte[0]; }
 }

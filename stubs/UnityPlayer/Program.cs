@@ -107,10 +107,19 @@ static partial class Program
 	}
 	// Resources の文字データ（拡張子の無いパスで型を言わずに読まれる）。中身は src/ に無いので空の TextAsset
 	static readonly string[] s_TextAssets = { "UI/Data/ExtendAtlasList", "Register/FirstDownload" };
-	// シリアライズされたリストの要素数（"クラス.フィールド" -> 添字に使う enum の Max）
+	// シリアライズされたリストの要素数（"クラス.フィールド" -> 添字に使う enum の Max、または数）
 	static readonly Dictionary<string, string> s_ListSizes = new Dictionary<string, string>
 	{
 		{ "UI_Common.m_ObjectLayer", "UI_Common+Layer" },
+		{ "UI_QuestListItem.m_SpriteSubMissions", "3" },	// クエストのサブミッション3つ（QuestModel.Param.SubMissions）
+		{ "UI_UnitListItem.m_Starts", "5" },	// レアリティの星
+		{ "UI_DeckListItem.m_HandUnitListItemParents", "4" },	// デッキの手札4枠（DeckModel.Param.HandUnits）
+		{ "UI_DeckListItem.m_HandUnitSpriteRestrictIcons", "4" },
+	};
+	// プレハブが値で持つ配列の要素数（"クラス.フィールド" -> 数）: クエスト一覧の行は説明の行数ごとの配置（1つ目を使う）
+	static readonly Dictionary<string, int> s_ArraySizes = new Dictionary<string, int>
+	{
+		{ "UI_QuestListItem.m_Layouts", 1 },
 	};
 
 	// 参照先のオブジェクトに一緒に付く部品（"クラス.フィールド"、フィールド名、型名の順に引く）:
@@ -123,6 +132,7 @@ static partial class Program
 		{ "UIManager.uiEnvironmentScreenEffect", new[] { "UIAnchor" } },
 		{ "MapInfo.m_3DCameraRenderTexture", new[] { "BlurEffect" } },	// エリアの地図をぼかすカメラ
 		{ "UI_AreaLocation.m_UISprite", new[] { "UIButton", "BoxCollider" } },	// 地図のロケーションボタン
+		{ "CommonBG", new[] { "UITexture", "UI_CommonBG" } },	// エリアのロケーション・ヘルパー・デッキの変形する共通背景
 	};
 	// 一緒に付いた Tween の onFinished にプレハブが繋ぐ持ち主のメソッド（フィールド名 -> Tween の順に）。Tween は止めて置かれ、
 	// ダイアログが有効にして再生する: 閉じ終わりの OnCloseComplete が答えを呼び出し側へ返す（UI_Dialog.cs:254-274）
@@ -135,6 +145,12 @@ static partial class Program
 	// エリアの地図・ロケーションのキャラクターは CharacterManager が出して入れる（UI_AreaPanel.cs:260-263）
 	static readonly string[] s_SetAtRunTime = { "OutGameManager.m_GuildSkillTree", "TransitionManager.crossFadePlane",
 		"MapInfo.m_Character", "LocationInfo.m_Character" };
+	// ボタンの UIButtonMessage がプレハブで送るメッセージ（"クラス.フィールド" -> 持ち主のメソッド）: 押すと持ち主へ届く
+	static readonly Dictionary<string, string> s_Messages = new Dictionary<string, string>
+	{
+		{ "UI_AreaLocation.m_UISprite", "OnButton" },	// 地図のロケーションボタン（UI_AreaLocation.cs:414）
+		{ "UI_QuestListItem.m_ButtonBG", "OnButton" },	// クエスト一覧の行（UI_QuestListItem.cs:872）
+	};
 	// プレハブ（資産）を指す Object 型の参照 -> そのプレハブの名前（付くクラスは同名）: エリアのメニューは Awake が複製する
 	static readonly Dictionary<string, string> s_PrefabAssets = new Dictionary<string, string>
 	{
@@ -262,10 +278,11 @@ static partial class Program
 		{
 			Type t = Find(name);
 			if (t == null || (!s_Prefabs.ContainsKey(prefab.name) && t.Assembly != s_Game)) continue;
+			int outer = s_Nesting;	// 別のプレハブを組む途中（そのプレハブを指す参照）からも呼ばれる
 			s_Nesting = 1;
 			try { FillReferences(prefab.AddComponent(t)); }
 			catch (Exception e) { Log("prefab " + prefab.name + ": " + (e.InnerException ?? e).Message); }
-			finally { s_Nesting = 0; }
+			finally { s_Nesting = outer; }
 		}
 	}
 
@@ -301,7 +318,23 @@ static partial class Program
 		child.transform.parent = owner.transform;
 		object made = ft == typeof(GameObject) ? child : ft == typeof(Transform) ? child.transform : (object)child.AddComponent(ft);
 		if (s_With.TryGetValue(key, out string[] with) || s_With.TryGetValue(name, out with) || s_With.TryGetValue(ft.Name, out with))
-			foreach (string w in with) { Type wt = Find(w); if (wt != null) child.AddComponent(wt); }
+			foreach (string w in with)
+			{
+				Type wt = Find(w);
+				if (wt == null) continue;
+				Component extra = child.AddComponent(wt);
+				if (wt.Assembly == s_Game && s_Nesting > 0 && s_Nesting < 4)	// ゲームの部品ならその参照も埋める
+				{
+					s_Nesting++;
+					try { FillReferences(extra); } finally { s_Nesting--; }
+				}
+			}
+		if (s_Messages.TryGetValue(key, out string message))
+		{
+			UIButtonMessage send = child.AddComponent<UIButtonMessage>();
+			send.target = owner.gameObject;
+			send.functionName = message;
+		}
 		if (s_Finished.TryGetValue(name, out string[] calls))
 		{
 			UITweener[] tweens = child.GetComponents<UITweener>();
@@ -330,18 +363,23 @@ static partial class Program
 		{
 			if (!(v is UnityEngine.Object o && o != null) && !s_SetAtRunTime.Contains(declaring.Name + "." + f.Name)) f.SetValue(target, NewReference(owner, declaring.Name + "." + f.Name, f.Name, ft));
 		}
-		else if (ft.IsGenericType && ft.GetGenericTypeDefinition() == typeof(List<>) && v == null)
+		else if (ft.IsGenericType && ft.GetGenericTypeDefinition() == typeof(List<>) && (v == null || s_ListSizes.ContainsKey(declaring.Name + "." + f.Name)))
 		{
 			Type et = ft.GetGenericArguments()[0];
 			System.Collections.IList list = (System.Collections.IList)Activator.CreateInstance(ft);
 			if (IsReference(et) && s_ListSizes.TryGetValue(declaring.Name + "." + f.Name, out string sizeEnum))
 			{
-				int n = (int)Enum.Parse(s_Game.GetType(sizeEnum), "Max");
+				int n = int.TryParse(sizeEnum, out int count) ? count : (int)Enum.Parse(s_Game.GetType(sizeEnum), "Max");
 				for (int i = 0; i < n; i++) list.Add(NewReference(owner, "", f.Name + i, et));
 			}
 			f.SetValue(target, list);
 		}
-		else if (ft.IsArray && v == null) f.SetValue(target, Array.CreateInstance(ft.GetElementType(), 0));
+		else if (ft.IsArray && v == null)
+		{
+			Array array = Array.CreateInstance(ft.GetElementType(), s_ArraySizes.TryGetValue(declaring.Name + "." + f.Name, out int size) ? size : 0);
+			for (int i = 0; i < array.Length; i++) array.SetValue(Activator.CreateInstance(ft.GetElementType(), true), i);
+			f.SetValue(target, array);
+		}
 		else if (ft.IsArray && IsReference(ft.GetElementType()))	// 初期化子で要素数の決まった配列は、その数だけ参照を用意する
 		{
 			Array array = (Array)v;

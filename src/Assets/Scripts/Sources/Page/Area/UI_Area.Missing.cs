@@ -18,7 +18,7 @@ public partial class UI_Area : UIController
 	}
 
 	/// <summary>
-	/// ロケーションのクエスト一覧（m_LocationInfo.m_Quests）を作り直す
+	/// ロケーションのクエスト一覧（m_LocationInfo.m_Quests のうち今のロケーションのもの）を作り直す
 	/// </summary>
 	void UpdateQuestList()
 	{
@@ -39,6 +39,10 @@ public partial class UI_Area : UIController
 		for (int i = 0; i < m_LocationInfo.m_Quests.Count; i++)
 		{
 			QuestModel.Param quest = m_LocationInfo.m_Quests[i];
+			if (quest.locationId != Singleton<GlobalDataManager>.I.m_CurrentLocation.locationId)
+			{
+				continue;	// エリアのクエストのうち、今のロケーションのものだけ
+			}
 			int height;
 			if (!String.IsNullOrEmpty(quest.beforeTalkEventName))
 			{
