@@ -48,8 +48,9 @@ public sealed partial class GameServer
 	byte[] AreaExtendData(Call call) { return call.Path.EndsWith(".json") ? System.Text.Encoding.UTF8.GetBytes("{}") : BlankArt(call); }
 
 	// Art: blank placeholders (the Area's map, sea, horizon and icons; the locations' atlases, pictures and separators;
-	// the cards' pictures)
+	// the cards' pictures; sounds such as the Area's music)
 	[Asset("Card/")]
+	[Asset("Sound/")]
 	[Asset("Location/")]
 	[Asset("TexturesDL/Location/")]
 	byte[] BlankArt(Call call) { return new byte[0]; }

@@ -49,6 +49,11 @@ public sealed partial class GameServer
 		return new JsonObject { ["error"] = 0, ["result"] = new JsonObject { ["weapons"] = Copy(m_Data["defaultWeapons"]) } };
 	}
 
+	// GraphicOptionLogModel (GraphicOptionLogSendParam: the device's graphic settings): a log the server keeps; the stand-in
+	// keeps none and answers that it was taken (the device then sends it no more)
+	[Api("ajax/optionlog/graphicoptionlog")]
+	JsonNode GraphicOptionLog(Call call) { return new JsonObject { ["error"] = 0 }; }
+
 	// The masters are MessagePack maps of the model's fields (GlobalDataManager: MsgPack ObjectPacker); an empty map (0x80)
 	// is a master with no rows (PassiveSkillModel.Param: no skill groups, RaceNameMasterModel.Param: no race names).
 	[Asset("Data/PassiveSkillGroup.bytes")]

@@ -1,34 +1,70 @@
+using System.Collections.Generic;
 using System.Linq;
 using UnityEngine;
 using Xunit;
 
-// The take-over login and the Area it leads to, through the game's own screens and its NetworkManager against the server's
-// stand-in (stubs/GameServer) on a free port of this machine.
+// The take-over login and the returning player, through the game's own screens and its NetworkManager against the server's
+// stand-in (stubs/GameServer) on a free port of this machine, up to the Area's locations and a location's quests.
 public class AccountLoginTests
 {
 	[Fact]
-	public void TakeOverLoginReachesTheAreaWithTheAccountsLocations()
+	public void TakeOverLoginRefusesAWrongPasswordThenReachesTheAreaWithTheAccount()
 	{
 		Run(() =>
 		{
+			SceneManager.ChangeOutGame(OutGameManager.Scene.Title);
 			UI_Title title = Wait(() => Object.FindObjectOfType<UI_Title>() is UI_Title t && TitleScreenTests.Get<UIButton>(t, "m_ButtonAdvanced").gameObject.activeSelf ? t : null);
 			Tap(title, "OnClick", "Button (btn_advanced)");
 			UI_AccountLogin login = Wait(() => Object.FindObjectOfType<UI_AccountLogin>());
 			Tap(login, "OnButton", "Button Menu Wcat");
 			TitleScreenTests.Get<UIInput>(login, "m_InputWcatEmail").value = "player1@example.com";
+			TitleScreenTests.Get<UIInput>(login, "m_InputWcatPassword").value = "wcat-pass-2";
+			Tap(login, "OnButton", "Button Wcat OK");
+			Tap(Wait(OpenDialog), "OnButton", "Button OK");	// the error of a wrong email or password
+			Wait(() => OpenDialog() == null ? login : null);
+			Assert.True(string.IsNullOrEmpty(GlobalDataManager.I.m_Account.token));
+
 			TitleScreenTests.Get<UIInput>(login, "m_InputWcatPassword").value = "wcat-pass-1";
 			Tap(login, "OnButton", "Button Wcat OK");
-			UI_Dialog ok = Wait(() => UIManager.I.CommonUI.IsOpenDialog() ? UIManager.I.CommonUI.CurrentDialog : null);
-			Tap(ok, "OnButton", "Button OK");
-			UI_AgreementPlay terms = Wait(() => Object.FindObjectOfType<UI_AgreementPlay>());
-			Tap(terms, "OnButton", "Toggle Agreement");
-			Tap(terms, "OnButton", "Button OK");
-			UI_Area area = Wait(() => Object.FindObjectOfType<UI_Area>() is UI_Area a && TitleScreenTests.Get<System.Collections.Generic.List<UI_AreaLocation>>(a, "m_AreaLocations").Count > 0 ? a : null);
-			Assert.Equal("Player1", GlobalDataManager.I.m_Player.info.name);
+			Tap(Wait(OpenDialog), "OnButton", "Button OK");
+			Wait(() => Locations().Count > 0 ? Locations() : null);
 			Assert.Equal("standin-token-0001", GlobalDataManager.I.m_Account.token);
+			Assert.Equal("Player1", GlobalDataManager.I.m_Player.info.name);
+			Assert.Equal(new[] { "1000011", "1000012" }, GlobalDataManager.I.m_Player.CurrentDeck.HandUnits.Select(u => u.Card.ucId));
 		});
 	}
 
+	[Fact]
+	public void ReturningPlayerReachesTheAreaWhereALocationListsItsOwnQuests()
+	{
+		Run(() =>
+		{
+			GlobalDataManager.I.m_Account.token = "standin-token-0002";	// what the device saved: the token, the Title seen
+			GlobalDataManager.I.m_CommonSaveData.read.titleSkipVersionName = NetworkNative.getNativeVersionName();
+			new GameObject("RegisterManager").AddComponent<RegisterManager>();	// the register check of the start
+			Tap(Wait(() => Object.FindObjectOfType<UI_AgreementPlay>()), "OnButton", "Toggle Agreement");	// this account's terms ask
+			Assert.True(GlobalDataManager.I.m_AlreadyRegistered);
+			Tap(Object.FindObjectOfType<UI_AgreementPlay>(), "OnButton", "Button OK");
+			List<UI_AreaLocation> locations = Wait(() => Locations().Count > 0 ? Locations() : null);
+			Assert.Equal(new[] { "Green Field", "Old Bridge", "Quiet Forest" }, locations.Select(l => l.LocationParam.name));
+
+			locations[0].SendMessage("OnButton", locations[0].gameObject);
+			UI_Area area = Object.FindObjectOfType<UI_Area>();
+			List<UI_QuestListItem> quests = Wait(() => area.m_LocationInfo.m_QuestListItems.Count > 0 ? area.m_LocationInfo.m_QuestListItems : null);
+			Assert.Equal(new[] { "Slime Hunt", "Wolf Pack" }, quests.Select(q => q.m_Quest.name));
+			Assert.Equal(new[] { "Player1" }, area.m_FriendInfo.m_HelperInfos.Select(h => h.userInfo.name));	// the list's other account
+		});
+	}
+
+	static List<UI_AreaLocation> Locations()
+	{
+		UI_Area area = Object.FindObjectOfType<UI_Area>();
+		return area == null ? new List<UI_AreaLocation>() : TitleScreenTests.Get<List<UI_AreaLocation>>(area, "m_AreaLocations");
+	}
+
+	static UI_Dialog OpenDialog() { return UIManager.I.CommonUI.IsOpenDialog() ? UIManager.I.CommonUI.CurrentDialog : null; }
+
+	// the start's resident managers against a server stand-in on a free port; the device's saved account and downloads removed after
 	static void Run(System.Action steps)
 	{
 		TitleScreenTests.ClearScene();
@@ -37,13 +73,13 @@ public class AccountLoginTests
 		int port = ((System.Net.IPEndPoint)free.LocalEndpoint).Port;
 		free.Stop();
 		string host = "http://127.0.0.1:" + port + "/";
-		using GameServer server = new GameServer(host, s => System.Console.WriteLine("[server] " + s));
+		using GameServer server = new GameServer(host, s => { });
 		server.Start();
+		string[] cached = System.IO.Directory.Exists(NetworkManager.CacheDirectory) ? System.IO.Directory.GetFiles(NetworkManager.CacheDirectory) : new string[0];
 		try
 		{
 			Program.StartCommon(host);
 			EngineLoop.RunFrame();
-			SceneManager.ChangeOutGame(OutGameManager.Scene.Title);
 			steps();
 		}
 		finally
@@ -51,12 +87,11 @@ public class AccountLoginTests
 			SaveData.DeleteKey(SaveData.Key.Account);
 			PlayerPrefs.Save();
 			TitleScreenTests.ClearScene();
+			foreach (string file in System.IO.Directory.GetFiles(NetworkManager.CacheDirectory).Except(cached)) System.IO.File.Delete(file);
 			Application.sceneLoader = null;
 			Resources.prefabBuilder = null;
 		}
 	}
-
-	static string PathOf(Transform t) { return t.parent == null ? t.name : PathOf(t.parent) + "/" + t.name; }
 
 	static T Wait<T>(System.Func<T> until) where T : class
 	{
@@ -67,8 +102,6 @@ public class AccountLoginTests
 			EngineLoop.RunFrame();
 			System.Threading.Thread.Sleep(2);
 		}
-		foreach (UILabel label in Object.FindObjectsOfType<UILabel>().Where(l => l.isActiveAndEnabled && !string.IsNullOrEmpty(l.text)))
-			System.Console.WriteLine("shown: " + label.name + ": " + label.text);
 		throw new System.TimeoutException(typeof(T).Name);
 	}
 
