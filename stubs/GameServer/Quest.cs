@@ -1,6 +1,7 @@
 // A stand-in for the game's server (not the server itself): a solo quest. The quests it knows are in Quests.json
-// (each one's stage, monsters and attacks, in QuestGenerateModel's shapes); a generate answers the quest asked for,
-// a complete adds its rewards to the account, a retire ends it with nothing.
+// (each one's stages and monsters, and the masters of the styles, action skills and attacks, in QuestGenerateModel's
+// shapes); a generate answers the quest asked for with the masters, a complete adds its rewards to the account, a
+// retire ends it with nothing.
 using System;
 using System.IO;
 using System.Linq;
@@ -32,6 +33,7 @@ public sealed partial class GameServer
 		string qt = (string)call.Body["qt"];
 		m_Playing[qt] = int.Parse(qid);
 		JsonObject result = Copy(quest).AsObject();
+		foreach (string table in new[] { "styles", "actionSkills", "attacks" }) result[table] = Copy(s_Quests[table]);	// the masters
 		result["qt"] = qt;
 		return new JsonObject { ["result"] = result };
 	}
@@ -93,11 +95,9 @@ public sealed partial class GameServer
 		return stream.ToArray();
 	}
 
-	// The battle's art (models, icons, map chips, stage objects, voices, camera motions): a blank bundle, the engine's placeholder
+	// The battle's art (models, weapons, map chips, stage objects, camera motions; the cards' icons and the sounds in Area.cs): a blank bundle, the engine's placeholder
 	[Asset("Character/")]
-	[Asset("Card/")]
 	[Asset("Weapon/")]
-	[Asset("Sound/")]
 	[Asset("Stage/Camera/")]
 	[Asset("MapChip/")]
 	[Asset("StagePlacementObject/")]

@@ -1,5 +1,5 @@
 // A stand-in for the Unity player (not Unity itself): boots the game's assembly on the engine stand-in, builds each scene's root managers by name and runs the frames.
-// Usage: UnityPlayer [frames=600] [--host=http://127.0.0.1:8080/] [--img-host=<same as --host>] [--data=<device save folder>] [--server (the server stand-in at --host)]
+// Usage: UnityPlayer [frames=600, before the steps of standard input (Input.cs)] [--host=http://127.0.0.1:8080/] [--img-host=<same as --host>] [--data=<device save folder>] [--server (the server stand-in at --host)]
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -34,47 +34,111 @@ static partial class Program
 		{ "InGame", new[] { new[] { "AttackTableManager", "CutSceneManager", "LWTweenManager", "InGameManager" } } },
 	};
 
-	// プレハブ名 -> 付くクラス（無い名前は同名のゲームのクラスがあればそれ。"子/部品" は子に付ける）。UI_Common は TransitionManager が
-	// UIPanel を取る。インゲームの UIManager は子の UIRoot を探す。
-	static readonly Dictionary<string, string[]> s_Prefabs = new Dictionary<string, string[]>
+	// プレハブ名 -> 付くクラス（"プレハブ名 ... = クラス ..."。無い名前は同名のゲームのクラスがあればそれ。"子/部品" は子に付ける）。
+	// UI_Common は TransitionManager が UIPanel を取る。インゲームの UIManager は子の UIRoot を探す。
+	// 名前がクラスと違うプレハブ: src/ の読み込み（Resources.Load / UI_Util.CreateUI / OpenUI のパス）のあとで呼び出し側が GetComponent するクラス
+	static readonly Dictionary<string, string[]> s_Prefabs = PrefabTable(
+		"UI_Common = UIPanel UI_Common", "Titleback = UI_TitleBack",
+		"UI_WeaponEditListEq UI_WeaponEditList_v3 UI_WeaponEditList_v4 UI_WeaponEditListStorage UI_WeaponEditTradeList "
+			+ "UI_WeaponCombineList = UI_WeaponEditList",
+		"UI_AccessoryEditListStorage = UI_AccessoryEditList", "UI_AccessoryCustomListStorage = UI_AccessoryCustomList",
+		"UI_AccessoriesEquipList = UI_AccessoryEquipList", "WeaponShop = UI_WeaponShop", "UI_ItemList_v2 = UI_ItemList",
+		"UI_InnWeaponTopMenu = UI_InnWeaponTop", "UI_WeaponEvolutionDetail = UI_WeaponDetail", "UI_SimpleTalk_v2 = UI_SimpleTalk",
+		"UI_PageJumpDialog = UI_PresentPageJump", "UI_WeaponTicketTradeDetail UI_WeaponTradeDetail_v2 = UI_WeaponTradeDetail",
+		"UI_Finger3D = UI_Finger", "UI_UnitDetail_v3 = UI_UnitDetail", "UI_WeaponSkillDetail_CombineOpen = UI_WeaponSkillDetail",
+		"UI_WeaponAppearanceChangeMenu UI_WeaponElementChangeMenu = ChangeModelMenu", "UI_ExBoardList = UI_ExBoard",
+		"UI_TradeShopEventBanner = UI_TradeShop", "UI_TradeShopListItem_v2 = UI_TradeShopListItem",
+		"UI_DeckListItemRelay UI_DeckListItemNonPlayable = UI_DeckListItem",
+		"UI_TalkListItemMONOLOGUE UI_TalkListItemSTRONG UI_TalkListItemSHOUT UI_TalkListItemWHISPER "
+			+ "UI_TalkListItemPROLOGUE = UI_TalkListItem",
+		"UI_FourStarShortSelectList = UI_FourStarSelectList",
+		"UI_UnitListItemM UI_UnitListItemMM UI_UnitListItemMP UI_UnitListItemFourStar UI_UnitListItemMaterial "
+			+ "UI_UnitListItemTradePrize UI_TradeListItem = UI_UnitListItem",
+		"UI_FriendListItemQuest = UI_FriendListItem", "UI_FriendDetail = UI_FriendDetail UIPanel",
+		"UI_TutorialComicGuidance = UI_ComicGuidanceDialog", "UI_Countdown = UI_CountdownController",
+		"UI_AreaAnimationBalloon = UI_AreaBalloon", "UI_WeaponEnhanceDoor = UI_WeaponEnhanceLocationBg",
+		"HandicapBar HandicapMapButton = UI_HandicapBar", "UI_AreaMonsterModelView UI_AreaDeckBG LocationBG = UITexture",
+		"UI_LimitItemAlert_ItemName = UI_LimitItemAlertList", "UI_ShareHouseVisitorList = UI_ShareHouse2VisitorList",
+		"UI_ShareHouseInvite = UI_ShareHouse2Invite", "UI_ShareHouseInviteResult = UI_ShareHouse2InviteResult",
+		"UI_EventBoardQuestUpdateDialog = UI_EventBoardQuestMenu", "UI_RewardItemInfoList = UI_RewardItemQuestInfo",
+		"UI_ExploreDeckListItemQuest = UI_ExploreDeckListItem", "UI_SoulBoard = UI_UnitEnhanceTree",
+		"UnitEnhanceTree = UI_UnitEnhanceTreeMenu", "UI_PartyFixDungeonDeckListItemS = UI_PartyFixDungeonDeckListItem",
+		"UI_PartyFixDungeonInfoWindow = UI_InfiniteReward", "UI_SummonBattleFloorRewardItem = UI_InfiniteFloorRewardItem",
+		"UI_JetTravelEventLIstItem = UI_JetTravelEventListItem", "UI_JetTravelLocationItem = UI_JetTravelLocationListItem",
+		"UI_MonsterInfoView = UI_MonsterInfoListItem", "UI_TwinMonsterInfoView = UI_MonsterInfoListMonthly",
+		"EventQuestDetailDialog = QuestDetailDialog", "EventQuestChangeDetailDialog = QuestChangeDetailDialog",
+		"OpenOnlineShortDialog = OpenOnlineDialog", "PortalCommon = PortalCommonUI",
+		"UI_GachaWeaponResult_v2 UI_GachaWeaponResult_catora = UI_GachaWeaponResult",
+		"UI_GachaWeaponCrystal_v2 UI_GachaWeaponCrystal_catora = UI_GachaWeaponCrystal",
+		"UI_GachaCharaCrystal_catora = UI_GachaCharaCrystal", "UI_GachaCharaResult_catora = UI_GachaCharaResult",
+		"UI_GachaCharaResultMulti_catora = UI_GachaCharaResultMulti",
+		"UI_GachaItemPossession_List UI_GachaItemPossession_Result = UI_GachaItemPossession",
+		"UI_GachaRevivalDescriptionItem = UILabel", "UI_SpoilerAlert = UI_Dialog",
+		"UI_ResultGetTradingCardSpBox = UI_ResultGetSpBox", "UI_ScoutSendMessage = UI_Scout",
+		"logo_guildjoined logo_guildcreated = Logo LogoTrigger", "logo_party_join = LogoPartyJoin",
+		"logo_itemboost logo_itemkyoryokuboost logo_kyoryokuboost = LogoItemBoost",
+		"logo_s logo_ss logo_ssp logo_sss logo_TowerResult_AllClear logo_explore_Monster logo_explore_Failure "
+			+ "logo_explore_Success logo_explore_GreatSuccess = Animation",
+		"UI_SubMissionProgress = UI_SubmissionProgress", "UI_InGamePauseRetryMenu = UI_InGamePauseMenu",
+		"UI_InGameCannonSnipe = UI_InGameSnipe", "UI_InGameOverKillPlayingTimer = UI_InGamePlayingTimer",
+		"UI_InGameHpGaugeMonthlyBoss UI_InGameHpGaugeEndPoint UI_InGameHpGaugeEndPoint4 UI_InGameHpGaugeMultiGauge = "
+			+ "UI_InGameHpGauge",
+		"ScreenEffectPlaceEffectGasBlind = ScreenEffect_PlaceEffectGasBlind",
+		"ScreenEffectPlaceEffectGasDamage = ScreenEffect_PlaceEffectGasDamage", "TrialQuestNum = UISprite",
+		"JustTouchAttackIcon = JustTouchIcon", "UserPosCursor EnemyPosCursor = exSprite CharaPosCursor",
+		"WeakFont ResistFont = WeakResistFont", "VirtualJoyStick = VirtualStick", "Shadow = CircleShadow",
+		"SpawnPoint = EnemySpawnPoint", "CharacterHit = SphereCollider Rigidbody AttackCollision",
+		"CharacterHitCapsule = CapsuleCollider Rigidbody AttackCollision", "wep_blt_00000003 wep_blt_obj_00020012fire = BoxCollider",
+		"UI_TravelList = TravelListMenu", "UI_ShopList = ShopBuildingList", "UI_ShopTownBuildingList = ShopTownBuildingList",
+		"UI_TownTargetBalloon = TownTargetBalloon", "UI_CompleteLogo = CompleteLogo",
+		"UI_TownMissionBalloon = TownMissionBalloon", "UI_ExploreBalloon = ExploreBalloon",
+		"UI_TownCommonBalloon = TownBalloonBase", "UI_TradeBalloon = TradeBalloon",
+		"UI_ProductionValueIcon = ProductionValueIcon", "UI_ConstructionGauge = UISlider", "UI_JukeBoxMenu = UI_JukeBox",
+		"UI_BuildingInfo = BuildingInfoMenu", "UI_BuildingMenu = BuildingMenu", "CharacterDialog = UI_CharaName",
+		"UIManager = UIManager UIRoot/UIRoot", "AngleArea = AngleArea MeshRenderer",
+		"coins soul cards SphereSP SphereHP = DropItem");	// 落ちる物（お金・ソウル・カード・回復）
+
+	static Dictionary<string, string[]> PrefabTable(params string[] rows)
 	{
-		{ "UI_Common", new[] { "UIPanel", "UI_Common" } },
-		{ "UIManager", new[] { "UIManager", "UI Root/UIRoot" } },
-		{ "VirtualJoyStick", new[] { "VirtualStick" } },
-		{ "SpawnPoint", new[] { "EnemySpawnPoint" } },
-		{ "AngleArea", new[] { "AngleArea", "MeshRenderer" } },
-		{ "Shadow", new[] { "CircleShadow" } },
-		{ "coins", new[] { "DropItem" } },	// 落ちる物（お金・ソウル・カード・回復）
-		{ "soul", new[] { "DropItem" } },
-		{ "cards", new[] { "DropItem" } },
-		{ "SphereSP", new[] { "DropItem" } },
-		{ "SphereHP", new[] { "DropItem" } },
-		{ "CharacterHit", new[] { "BoxCollider", "Rigidbody", "AttackCollision" } },	// 攻撃の当たり（トリガー）
-		{ "CharacterHitCapsule", new[] { "CapsuleCollider", "Rigidbody", "AttackCollision" } },
-		{ "UserPosCursor", new[] { "exSprite", "CharaPosCursor" } },
-		{ "EnemyPosCursor", new[] { "exSprite", "CharaPosCursor" } },
-		{ "Titleback", new[] { "UI_TitleBack" } },
-	};
+		Dictionary<string, string[]> table = new Dictionary<string, string[]>();
+		foreach (string row in rows)
+		{
+			string[] sides = row.Split('=');
+			foreach (string prefab in sides[0].Split(' ', StringSplitOptions.RemoveEmptyEntries))
+				table.Add(prefab, sides[1].Split(' ', StringSplitOptions.RemoveEmptyEntries));
+		}
+		return table;
+	}
 	// Resources の文字データ（拡張子の無いパスで型を言わずに読まれる）。中身は src/ に無いので空の TextAsset
 	static readonly string[] s_TextAssets = { "UI/Data/ExtendAtlasList", "Register/FirstDownload" };
 	// Resources のそれ以外の資産（型を言わずに読まれる。"/" で終わるのはそのフォルダの下）: ステージのイベントの AI（中身は
 	// src/ に無いので空）、ジングル
 	static readonly Dictionary<string, string> s_Assets = new Dictionary<string, string>
 	{
-		{ "AISystem/StageEvent/Common", "AISystem.AIController" },
+		{ "AISystem/StageEvent/", "AISystem.AIController" },
 		{ "Sound/Jingle/", "UnityEngine.AudioClip" },
 	};
-	// シリアライズされたリスト・配列の要素数（"クラス.フィールド" -> 添字に使う enum の Max、または数）
+	// シリアライズされたリストの要素数（"クラス.フィールド" -> 添字に使う enum の Max、または数）
 	static readonly Dictionary<string, string> s_ListSizes = new Dictionary<string, string>
 	{
 		{ "UI_Common.m_ObjectLayer", "UI_Common+Layer" },
-		{ "UI_EmotionMenu.buttons", "6" },
+		{ "UI_QuestListItem.m_SpriteSubMissions", "3" },	// クエストのサブミッション3つ（QuestModel.Param.SubMissions）
+		{ "UI_UnitListItem.m_Starts", "5" },	// レアリティの星
+		{ "UI_DeckListItem.m_HandUnitListItemParents", "4" },	// デッキの手札4枠（DeckModel.Param.HandUnits）
+		{ "UI_DeckListItem.m_HandUnitSpriteRestrictIcons", "4" },
+		{ "UI_EmotionMenu.buttons", "6" },	// エモーションの6つ
 		{ "UI_EmotionMenu.stampButtons", "6" },
-		{ "InGameManager.players", "8" },	// InGameManager.MaxPlayerNum
 		{ "UI_InGame.myCharaHpLabel", "5" },	// HP・SP の桁
 		{ "UI_InGame.myCharaMaxHpLabel", "5" },
 		{ "UI_InGame.myCharaSpLabel", "5" },
 		{ "UI_InGame.myCharaMaxSpLabel", "5" },
+	};
+	// プレハブが持つ配列の要素数（"クラス.フィールド" -> 数。実行中に入る物の参照は空）: クエスト一覧の行は説明の行数ごとの配置
+	// （1つ目を使う）、インゲームのプレイヤーの枠（InGameManager.MaxPlayerNum）
+	static readonly Dictionary<string, int> s_ArraySizes = new Dictionary<string, int>
+	{
+		{ "UI_QuestListItem.m_Layouts", 1 },
+		{ "InGameManager.players", 8 },
 	};
 
 	// 参照先のオブジェクトに一緒に付く部品（"クラス.フィールド"、フィールド名、型名の順に引く）:
@@ -89,10 +153,34 @@ static partial class Program
 		{ "UICamera", new[] { "Camera" } },
 		{ "ChainLogo", new[] { "UISprite" } },
 		{ "MiniMap.tex", new[] { "MeshRenderer" } },
+		{ "MapInfo.m_3DCameraRenderTexture", new[] { "BlurEffect" } },	// エリアの地図をぼかすカメラ
+		{ "UI_AreaLocation.m_UISprite", new[] { "UIButton", "BoxCollider" } },	// 地図のロケーションボタン
+		{ "CommonBG", new[] { "UITexture", "UI_CommonBG" } },	// エリアのロケーション・ヘルパー・デッキの変形する共通背景
 	};
-	// シーンにもプレハブにも置かれず実行中に入る参照（型名か "クラス.フィールド"）は空のまま: キャラクターやステージの物、
-	// InGameManager が作ったインゲームの UI から取るもの
-	static readonly string[] s_RunTime = { "StageObject", "InGameManager.virtualStick", "InGameManager.cutin", "UI_InGame.snipe", "AttackCollision.bulletComponent" };
+	// 一緒に付いた Tween の onFinished にプレハブが繋ぐ持ち主のメソッド（フィールド名 -> Tween の順に）。Tween は止めて置かれ、
+	// ダイアログが有効にして再生する: 閉じ終わりの OnCloseComplete が答えを呼び出し側へ返す（UI_Dialog.cs:254-274）
+	static readonly Dictionary<string, string[]> s_Finished = new Dictionary<string, string[]>
+	{
+		{ "m_AnchorObject", new[] { "OnOpenComplete", "OnCloseComplete" } },
+	};
+	// シーンに無く、ゲームが実行中に入れる参照（"クラス.フィールド"）: ソウルボードは開くときに UI_GuildShowInfo が作って入れる
+	// （UI_GuildShowInfo.cs:558-563）、クロスフェードの板はインゲームの UI のもの（TransitionManager.cs:436）、
+	// エリアの地図・ロケーションのキャラクターは CharacterManager が出して入れる（UI_AreaPanel.cs:260-263）
+	// キャラクターやステージの物（StageObject）と、InGameManager が作ったインゲームの UI から取るもの・弾も同じ
+	static readonly string[] s_SetAtRunTime = { "OutGameManager.m_GuildSkillTree", "TransitionManager.crossFadePlane",
+		"MapInfo.m_Character", "LocationInfo.m_Character", "StageObject", "InGameManager.virtualStick", "InGameManager.cutin",
+		"UI_InGame.snipe", "AttackCollision.bulletComponent" };
+	// ボタンの UIButtonMessage がプレハブで送るメッセージ（"クラス.フィールド" -> 持ち主のメソッド）: 押すと持ち主へ届く
+	static readonly Dictionary<string, string> s_Messages = new Dictionary<string, string>
+	{
+		{ "UI_AreaLocation.m_UISprite", "OnButton" },	// 地図のロケーションボタン（UI_AreaLocation.cs:414）
+		{ "UI_QuestListItem.m_ButtonBG", "OnButton" },	// クエスト一覧の行（UI_QuestListItem.cs:872）
+	};
+	// プレハブ（資産）を指す Object 型の参照 -> そのプレハブの名前（付くクラスは同名）: エリアのメニューは Awake が複製する
+	static readonly Dictionary<string, string> s_PrefabAssets = new Dictionary<string, string>
+	{
+		{ "UI_Area.m_AreaMenuPreab", "UI_AreaMenu" },
+	};
 	// プレハブが指すアート（アトラス、描画部品のマテリアル）は無いので空の代わり
 	static readonly string[] s_Art = { "exAtlas", "Material" };
 	// マップチップのモデル（アート）の代わりは、キャラクターが立つ平らな地面の1マス（FieldModel.meter 四方）。
@@ -136,22 +224,12 @@ static partial class Program
 		Log("boot: scene '" + first + "', " + frames + " frames, API host " + s_AppHost + ", asset host " + s_ImgHost);
 		Application.LoadLevel(first);
 		// 端末と同じく1フレームは実時間で frameTime（通信などの裏の処理が進む）
-		System.Diagnostics.Stopwatch clock = System.Diagnostics.Stopwatch.StartNew();
-		for (int i = 0; i < frames; i++)
-		{
-			EngineLoop.RunFrame();
-			int ahead = (int)((i + 1) * EngineLoop.frameTime * 1000 - clock.ElapsedMilliseconds);
-			if (ahead > 0) System.Threading.Thread.Sleep(ahead);
-		}
-
-		// 画面に出ている文字（開いている画面・ダイアログ）
-		foreach (UILabel label in UnityEngine.Object.FindObjectsOfType<UILabel>())
-			if (label.isActiveAndEnabled && !string.IsNullOrEmpty(label.text))
-				Log("shown: " + PathOf(label.transform) + ": \"" + label.text.Replace("\n", "\\n") + "\"");
-		foreach (UIButton button in UnityEngine.Object.FindObjectsOfType<UIButton>())
-			if (button.isActiveAndEnabled) Log("shown: button " + PathOf(button.transform));
+		Frames(frames, null);
+		// 画面に出ている文字（開いている画面・ダイアログ）、そのあとプレイヤーの操作（標準入力がリダイレクトされているとき、1行に1つ）
+		PrintScreen();
+		if (Console.IsInputRedirected) RunSteps(Console.In);
 		List<string> up = s_Made.Where(c => c != null).Select(c => c.GetType().Name).Distinct().ToList();
-		Log("end after " + frames + " frames (" + Time.time.ToString("F1") + " s): scene '" + Application.loadedLevelName + "'; up: " + string.Join(", ", up));
+		Log("end at " + Time.time.ToString("F1") + " s: scene '" + Application.loadedLevelName + "'; up: " + string.Join(", ", up));
 		return 0;
 	}
 
@@ -167,10 +245,11 @@ static partial class Program
 		foreach (var (path, type) in s_Assets) Resources.assetTypes[path] = s_Game.GetType(type) ?? typeof(Component).Assembly.GetType(type);
 	}
 
-	/// <summary>テストの入口: 組み立てを差し込み、Common の常駐マネージャ（1つ目のルート）を今組む。API サーバーは置かず、
-	/// サーバーへの登録確認（RegisterManager）も組まない: 画面はゲームと同じく SceneManager.ChangeOutGame で開く。戻り値はそのルート</summary>
-	internal static GameObject StartCommon()
+	/// <summary>テストの入口: 組み立てを差し込み、Common の常駐マネージャ（1つ目のルート）を今組む。API サーバーは host（無ければ置かない）、
+	/// サーバーへの登録確認（RegisterManager）は組まない: 画面はゲームと同じく SceneManager.ChangeOutGame で開く。戻り値はそのルート</summary>
+	internal static GameObject StartCommon(string host = null)
 	{
+		s_AppHost = s_ImgHost = host;
 		Install();
 		LoadScene("Common", true, 1);
 		return s_Made.Last(c => c != null && c.GetType().Name == "SceneManager").gameObject;
@@ -246,6 +325,7 @@ static partial class Program
 			if (t == null || (!s_Prefabs.ContainsKey(prefab.name) && t.Assembly != s_Game)) continue;
 			GameObject go = prefab;
 			if (slash > 0) (go = new GameObject(path.Substring(0, slash))).transform.parent = prefab.transform;
+			int outer = s_Nesting;	// 別のプレハブを組む途中（そのプレハブを指す参照）からも呼ばれる
 			s_Nesting = 1;
 			try
 			{
@@ -255,7 +335,7 @@ static partial class Program
 				FillReferences(c);
 			}
 			catch (Exception e) { Log("prefab " + prefab.name + ": " + (e.InnerException ?? e).Message); }
-			finally { s_Nesting = 0; }
+			finally { s_Nesting = outer; }
 		}
 	}
 
@@ -279,12 +359,14 @@ static partial class Program
 
 	static bool IsReference(Type ft)
 	{
-		for (Type t = ft; t != null; t = t.BaseType) if (s_RunTime.Contains(t.Name)) return false;
+		for (Type t = ft; t != null; t = t.BaseType) if (s_SetAtRunTime.Contains(t.Name)) return false;
 		return !ft.IsAbstract && (ft == typeof(GameObject) || typeof(Component).IsAssignableFrom(ft));
 	}
 
 	static object NewReference(Component owner, string key, string name, Type ft)
 	{
+		// 部品が自分と同じ型を指す参照（中のクラスの m_Owner など）はその部品自身
+		if (ft.IsInstanceOfType(owner)) return owner;
 		// プレハブの中の部品から上の部品への参照（持ち主など）は、新しく作らずその部品を指す
 		if (s_Nesting > 1 && ft.Assembly == s_Game)
 			for (Transform up = owner.transform; up != null; up = up.parent)
@@ -293,7 +375,34 @@ static partial class Program
 		child.transform.parent = owner.transform;
 		object made = ft == typeof(GameObject) ? child : ft == typeof(Transform) ? child.transform : (object)child.AddComponent(ft);
 		if (s_With.TryGetValue(key, out string[] with) || s_With.TryGetValue(name, out with) || s_With.TryGetValue(ft.Name, out with))
-			foreach (string w in with) { Type wt = Find(w); if (wt != null && child.AddComponent(wt) is Renderer r) r.sharedMaterial = (Material)Art(typeof(Material)); }
+			foreach (string w in with)
+			{
+				Type wt = Find(w);
+				if (wt == null) continue;
+				Component extra = child.AddComponent(wt);
+				if (extra is Renderer r) r.sharedMaterial = (Material)Art(typeof(Material));
+				if (wt.Assembly == s_Game && s_Nesting > 0 && s_Nesting < 4)	// ゲームの部品ならその参照も埋める
+				{
+					s_Nesting++;
+					try { FillReferences(extra); } finally { s_Nesting--; }
+				}
+			}
+		if (s_Messages.TryGetValue(key, out string message))
+		{
+			UIButtonMessage send = child.AddComponent<UIButtonMessage>();
+			send.target = owner.gameObject;
+			send.functionName = message;
+		}
+		if (s_Finished.TryGetValue(name, out string[] calls))
+		{
+			UITweener[] tweens = child.GetComponents<UITweener>();
+			for (int i = 0; i < tweens.Length; i++)
+			{
+				tweens[i].enabled = false;
+				if (i < calls.Length && owner.GetType().GetMethod(calls[i], Type.EmptyTypes) != null)
+					tweens[i].onFinished.Add(new EventDelegate((MonoBehaviour)owner, calls[i]));
+			}
+		}
 		// プレハブの中では、参照先もゲームの部品ならその参照も同じく埋める（プレハブの中の部品は互いに繋がっている）。アートは空の代わり
 		foreach (FieldInfo f in ft.GetFields(BindingFlags.Instance | BindingFlags.Public))
 			if (s_Art.Contains(f.FieldType.Name) && made is Component c && f.GetValue(c) == null) f.SetValue(c, Art(f.FieldType));
@@ -311,24 +420,30 @@ static partial class Program
 	{
 		Type ft = f.FieldType;
 		object v = f.GetValue(target);
-		if (IsReference(ft) && !s_RunTime.Contains(declaring.Name + "." + f.Name))
+		if (v == null && s_PrefabAssets.TryGetValue(declaring.Name + "." + f.Name, out string asset)) f.SetValue(target, Resources.Load(asset));
+		else if (IsReference(ft))
 		{
-			if (!(v is UnityEngine.Object o && o != null)) f.SetValue(target, NewReference(owner, declaring.Name + "." + f.Name, f.Name, ft));
+			if (!(v is UnityEngine.Object o && o != null) && !s_SetAtRunTime.Contains(declaring.Name + "." + f.Name)) f.SetValue(target, NewReference(owner, declaring.Name + "." + f.Name, f.Name, ft));
 		}
-		else if (ft.IsGenericType && ft.GetGenericTypeDefinition() == typeof(List<>) && v == null)
+		else if (ft.IsGenericType && ft.GetGenericTypeDefinition() == typeof(List<>) && (v == null || s_ListSizes.ContainsKey(declaring.Name + "." + f.Name)))
 		{
 			Type et = ft.GetGenericArguments()[0];
 			System.Collections.IList list = (System.Collections.IList)Activator.CreateInstance(ft);
 			if (IsReference(et) && s_ListSizes.TryGetValue(declaring.Name + "." + f.Name, out string sizeEnum))
 			{
-				if (!int.TryParse(sizeEnum, out int n)) n = (int)Enum.Parse(s_Game.GetType(sizeEnum), "Max");
+				int n = int.TryParse(sizeEnum, out int count) ? count : (int)Enum.Parse(s_Game.GetType(sizeEnum), "Max");
 				for (int i = 0; i < n; i++) list.Add(NewReference(owner, "", f.Name + i, et));
 			}
 			f.SetValue(target, list);
 		}
 		else if (v == null && s_Art.Contains(ft.Name)) f.SetValue(target, Art(ft));
 		else if (ft.IsArray && v == null && !ft.GetElementType().IsArray)	// 配列の配列は保存されない
-			f.SetValue(target, Array.CreateInstance(ft.GetElementType(), s_ListSizes.TryGetValue(declaring.Name + "." + f.Name, out string size) ? int.Parse(size) : 0));
+		{
+			Array array = Array.CreateInstance(ft.GetElementType(), s_ArraySizes.TryGetValue(declaring.Name + "." + f.Name, out int size) ? size : 0);
+			if (!typeof(UnityEngine.Object).IsAssignableFrom(ft.GetElementType()))
+				for (int i = 0; i < array.Length; i++) array.SetValue(Activator.CreateInstance(ft.GetElementType(), true), i);
+			f.SetValue(target, array);
+		}
 		else if (ft.IsArray && IsReference(ft.GetElementType()))	// 初期化子で要素数の決まった配列は、その数だけ参照を用意する
 		{
 			Array array = (Array)v;
