@@ -80,11 +80,13 @@ public sealed partial class GameServer : IDisposable
 	public void Start()
 	{
 		m_Listener.Start();
+		StartRelay();
 		new Thread(Serve) { IsBackground = true, Name = "GameServer" }.Start();
 	}
 
 	public void Dispose()
 	{
+		StopRelay();
 		if (m_Listener.IsListening) m_Listener.Stop();
 		m_Listener.Close();
 	}

@@ -17,6 +17,7 @@ static partial class Program
 	//   RegisterManager は登録確認のあと SceneManager.ChangeOutGame(Title) で OutGame へ移るので常駐させない。
 	// OutGame: OutGameManager（Awake で camera を触る）。InGame: インゲームのマネージャと InGameManager。
 	// "子/部品" はルートの下の子オブジェクトに付ける（UIManager は子の UIRoot を GetComponentInChildren で探す）。
+	//   CoopManager もここ: ルーム（ポータルで入る）を持ったままインゲームへ移り、終われば持ったままポータルへ戻る。
 	//   EffectManager は子に置く（CleanUpQuestEffects が自分の子をすべて消す: 同じオブジェクトだと UI Root やカメラまで消える）。
 	static readonly Dictionary<string, string[][]> s_Scenes = new Dictionary<string, string[][]>
 	{
@@ -25,12 +26,12 @@ static partial class Program
 			new[] { "SceneManager", "NetworkManager", "GlobalDataManager", "MessageManager", "TimeManager", "ResourceManager",
 				"SoundManager", "GraphicsManager", "CameraManager", "UIManager", "NotificationManager", "TransitionManager",
 				"EffectManager/EffectManager", "ProjectileWeaponManager", "CachedObjectManager", "CacheManager", "CharaIconManager",
-				"ExtendAtlasManager", "StampManager", "ValnetixWebSocket", "NativeReceiver", "ShopReceiver", "UI Root/UIRoot" },
+				"ExtendAtlasManager", "StampManager", "ValnetixWebSocket", "CoopManager", "NativeReceiver", "ShopReceiver", "UI Root/UIRoot" },
 			new[] { "RegisterManager" } } },
 		{ "EmptyScene", new[] { new[] { "EmptyScene" } } },
 		{ "OutGame", new[] { new[] { "Camera", "OutGameManager" } } },
 		{ "InGame", new[] { new[] { "InGameEventObserver", "AttackTableManager", "PathFindingManager", "CharacterManager",
-			"StageManager", "CoopManager", "CutSceneManager", "LWTweenManager", "InGameManager" } } },
+			"StageManager", "CutSceneManager", "LWTweenManager", "InGameManager" } } },
 	};
 
 	// プレハブ名 -> 付くクラス（無い名前は同名のゲームのクラスがあればそれ）。UI_Common は TransitionManager が UIPanel を取る。

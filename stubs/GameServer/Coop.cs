@@ -1,0 +1,287 @@
+// A stand-in for the game's server (not the server itself): the co-op portal's quest list and its rooms.
+// A room is kept here from its creation to its last member's leave: its number (the one a player types), its host and
+// its four slots; the room answers (RoomModel) point the members at the relay (Relay.cs) by userLobby.wsHost / wsPorts.
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using System.Text.Json.Nodes;
+
+public sealed partial class GameServer
+{
+	// App.Network.Error
+	const int ErrQuestNotOpen = 5017, ErrLobbyNotFound = 14001, ErrLobbyNotFoundTryCreate = 14004, ErrNoSlot = 14204;
+
+	sealed class Room
+	{
+		public string Id;			// userLobby.id
+		public string Number;		// userLobby.partyNumber: the room number a player types in
+		public int GameType;		// CoopManager.GameType
+		public int QuestId;
+		public bool Published;		// in the room list and open to a random join
+		public bool Started;		// the quest generated: no one joins any more
+		public int HostUserId;
+		public readonly Seat[] Slots = new Seat[4];	// null: waiting for a member
+		public string InviteCode { get { return GameType + Number; } }	// the game type first (StateSelectInviteRoom)
+	}
+
+	sealed class Seat
+	{
+		public JsonObject Account;
+		public string Token;			// the member's access id on the relay (32 characters)
+		public string ContinueToken;
+	}
+
+	readonly Dictionary<string, Room> m_Rooms = new Dictionary<string, Room>();
+	int m_NextRoomNumber = 10001;
+
+	static int UserIdOf(JsonObject account) { return (int)account["state"]["userInfo"]["id"]; }
+
+	static string NewToken() { return Guid.NewGuid().ToString("N"); }
+
+	// the co-op quests of the account (state.coopLists, state.coopQuests in CoopQuestModel's shapes)
+	static JsonObject CoopQuest(JsonObject account, int questId)
+	{
+		return account["state"]["coopQuests"]?.AsArray().Select(q => q.AsObject()).FirstOrDefault(q => (int)q["questId"] == questId);
+	}
+
+	static JsonObject CoopMission(JsonObject account, int locationId)
+	{
+		return account["state"]["coopLists"]?.AsArray().Select(l => l.AsObject()).FirstOrDefault(l => (int)l["locationId"] == locationId);
+	}
+
+	// CoopQuestModel: the account's locations and quests; the portal's online match and room list open
+	[Api("ajax/coop2/questlist")]
+	JsonNode CoopQuestList(Call call)
+	{
+		if (call.Account == null) return Error(1004);
+		JsonObject state = call.Account["state"].AsObject();
+		return new JsonObject
+		{
+			["error"] = 0,
+			["result"] = new JsonObject
+			{
+				["coopLists"] = Copy(state["coopLists"]) ?? new JsonArray(),
+				["coopQuests"] = Copy(state["coopQuests"]) ?? new JsonArray(),
+				["enableOnlineMatch"] = true,
+				["publishListOpen"] = true,
+			},
+		};
+	}
+
+	// RoomModel.RequestCreate: a new room of the quest with the account in its first slot, as host
+	[Api("ajax/room/create")]
+	JsonNode RoomCreate(Call call)
+	{
+		if (call.Account == null) return Error(1004);
+		int questId = (int)call.Body["questId"];
+		if (CoopQuest(call.Account, questId) == null) return Error(ErrQuestNotOpen);
+		LeaveRooms(call.Account);
+		Room room = new Room
+		{
+			Id = (m_NextRoomNumber - 10000).ToString(),
+			Number = (m_NextRoomNumber++).ToString(),
+			GameType = (int)call.Body["gameType"],
+			QuestId = questId,
+			Published = (bool?)call.Body["isPublished"] ?? false,
+			HostUserId = UserIdOf(call.Account),
+		};
+		room.Slots[0] = new Seat { Account = call.Account, Token = (string)call.Body["token"] ?? NewToken() };
+		m_Rooms[room.Id] = room;
+		return RoomAnswer(room);
+	}
+
+	// RoomModel.RequestJoinDirect: the room of the number typed in
+	[Api("ajax/room/joindirect")]
+	JsonNode RoomJoinDirect(Call call)
+	{
+		string number = (string)call.Body["partyNumber"];
+		return Join(call, m_Rooms.Values.FirstOrDefault(r => r.Number == number), ErrLobbyNotFound);
+	}
+
+	// RoomModel.RequestJoinWithCode: the room of the invite code (the room list's, an invitation's)
+	[Api("ajax/room/joinwithcode")]
+	JsonNode RoomJoinWithCode(Call call)
+	{
+		string code = (string)call.Body["inviteMultiCode"];
+		return Join(call, m_Rooms.Values.FirstOrDefault(r => r.InviteCode == code), ErrLobbyNotFound);
+	}
+
+	// RoomModel.RequestJoin: the room of the number, else an open room of the quest
+	[Api("ajax/room/join")]
+	JsonNode RoomJoin(Call call)
+	{
+		string number = (string)call.Body["partyNumber"];
+		int questId = (int?)call.Body["questId"] ?? 0;
+		Room room = string.IsNullOrEmpty(number)
+			? m_Rooms.Values.FirstOrDefault(r => r.QuestId == questId && IsOpen(r))
+			: m_Rooms.Values.FirstOrDefault(r => r.Number == number);
+		return Join(call, room, ErrLobbyNotFound);
+	}
+
+	// RoomModel.RequestJoinRandomQuest: a published room of the quest; none: the player may open one (TRY_CREATE)
+	[Api("ajax/room/joinrandomquest")]
+	JsonNode RoomJoinRandomQuest(Call call)
+	{
+		int questId = (int)call.Body["questId"];
+		return Join(call, m_Rooms.Values.FirstOrDefault(r => r.QuestId == questId && r.Published && IsOpen(r)), ErrLobbyNotFoundTryCreate);
+	}
+
+	static bool IsOpen(Room room) { return !room.Started && room.Slots.Any(s => s == null); }
+
+	JsonNode Join(Call call, Room room, int notFound)
+	{
+		if (call.Account == null) return Error(1004);
+		if (room == null || room.Started) return Error(notFound);
+		if (room.Slots.Any(s => s != null && s.Account == call.Account)) return RoomAnswer(room);
+		int slot = Array.IndexOf(room.Slots, null);
+		if (slot < 0) return Error(ErrNoSlot);
+		LeaveRooms(call.Account);
+		room.Slots[slot] = new Seat { Account = call.Account, Token = NewToken() };
+		return RoomAnswer(room);
+	}
+
+	// RoomModel.RequestRoomInfo: the room as it is now
+	[Api("ajax/room/info")]
+	JsonNode RoomInfo(Call call)
+	{
+		if (!m_Rooms.TryGetValue((string)call.Body["id"] ?? "", out Room room)) return Error(ErrLobbyNotFound);
+		return RoomAnswer(room);
+	}
+
+	// RoomModel.RequestLeave: the account's slot freed; the next member holds a room its host left; an empty room is gone
+	[Api("ajax/room/leave")]
+	JsonNode RoomLeave(Call call)
+	{
+		if (call.Account == null) return Error(1004);
+		if (!m_Rooms.ContainsKey((string)call.Body["id"] ?? "")) return Error(ErrLobbyNotFound);
+		LeaveRooms(call.Account);
+		return new JsonObject { ["error"] = 0 };
+	}
+
+	void LeaveRooms(JsonObject account)
+	{
+		foreach (Room room in m_Rooms.Values.ToList())
+		{
+			int slot = Array.FindIndex(room.Slots, s => s != null && s.Account == account);
+			if (slot < 0) continue;
+			room.Slots[slot] = null;
+			Seat next = room.Slots.FirstOrDefault(s => s != null);
+			if (next == null) m_Rooms.Remove(room.Id);
+			else if (room.HostUserId == UserIdOf(account)) room.HostUserId = UserIdOf(next.Account);
+		}
+	}
+
+	// PublicRoomListModel: the published rooms still open, of the quests (or the location) asked for
+	[Api("ajax/coop2/room-list")]
+	JsonNode CoopRoomList(Call call)
+	{
+		List<int> questIds = call.Body["questIds"] is JsonArray ids ? ids.Select(i => (int)i).ToList() : new List<int>();
+		int locationId = (int?)call.Body["locationId"] ?? 0;
+		JsonArray lobbies = new JsonArray();
+		foreach (Room room in m_Rooms.Values.Where(r => r.Published && IsOpen(r)))
+		{
+			Seat host = room.Slots.First(s => s != null && UserIdOf(s.Account) == room.HostUserId);
+			JsonObject quest = CoopQuest(host.Account, room.QuestId);
+			if (questIds.Count > 0 && !questIds.Contains(room.QuestId)) continue;
+			if (locationId != 0 && (int)quest["listId"] != locationId) continue;
+			JsonObject lobby = new JsonObject
+			{
+				["hostUserId"] = room.HostUserId,
+				["gameType"] = room.GameType,
+				["inviteCode"] = room.InviteCode,
+				["questInfo"] = new JsonObject { ["questId"] = room.QuestId, ["name"] = Copy(quest["name"]), ["difficulty"] = Copy(quest["difficulty"]) },
+				["locationInfo"] = new JsonObject { ["locationId"] = Copy(quest["listId"]), ["name"] = Copy(CoopMission(host.Account, (int)quest["listId"])?["name"]) },
+			};
+			Seat[] guests = room.Slots.Where(s => s != null && s != host).ToArray();
+			for (int i = 0; i < guests.Length; i++) lobby["guestUserId" + (i + 1)] = UserIdOf(guests[i].Account);
+			lobbies.Add(lobby);
+		}
+		return new JsonObject { ["error"] = 0, ["result"] = new JsonObject { ["lobbies"] = lobbies, ["friends"] = new JsonArray() } };
+	}
+
+	// RoomModel: the room, its members and where its relay is
+	JsonObject RoomAnswer(Room room)
+	{
+		Seat host = room.Slots.First(s => s != null && UserIdOf(s.Account) == room.HostUserId);
+		JsonObject quest = CoopQuest(host.Account, room.QuestId);
+		JsonArray slots = new JsonArray();
+		foreach (Seat seat in room.Slots)
+		{
+			slots.Add(seat == null
+				? new JsonObject { ["status"] = 1 }	// WAITING
+				: new JsonObject { ["status"] = 2, ["crdGrpEffct"] = new JsonObject { ["effectId"] = -1 }, ["userInfo"] = MemberInfo(seat) });	// APPLIED
+		}
+		return new JsonObject
+		{
+			["error"] = 0,
+			["result"] = new JsonObject
+			{
+				["gameType"] = room.GameType,
+				["coopQuestInfo"] = new JsonObject { ["coopList"] = Copy(CoopMission(host.Account, (int)quest["listId"])), ["coopQuest"] = Copy(quest) },
+				["userLobby"] = new JsonObject
+				{
+					["id"] = room.Id,
+					["partyNumber"] = room.Number,
+					["hostUserId"] = room.HostUserId,
+					["questId"] = room.QuestId,
+					["openRandom"] = room.Published ? 1 : 0,
+					["wsHost"] = m_RelayHost,
+					["wsPorts"] = new JsonArray(RelayPort),
+					["slotInfos"] = slots,
+				},
+			},
+		};
+	}
+
+	// RoomModel.UserInfo: a member as the others see him (the first card and weapon of the account's)
+	static JsonObject MemberInfo(Seat seat)
+	{
+		JsonObject state = seat.Account["state"].AsObject();
+		JsonNode card = state["cards"]?.AsArray().FirstOrDefault();
+		JsonNode weapon = state["weapons"]?.AsArray().FirstOrDefault();
+		JsonObject info = new JsonObject
+		{
+			["userId"] = UserIdOf(seat.Account),
+			["token"] = seat.Token,
+			["name"] = Copy(state["userInfo"]["name"]),
+			["level"] = Copy(state["userStatus"]?["level"]) ?? 1,
+			["card"] = Copy(card) ?? new JsonObject(),
+			["equipment"] = new JsonObject { ["ucid"] = Copy(card?["ucId"]), ["uwid"] = Copy(weapon?["uwId"]) },
+		};
+		if (weapon != null) info["weapon"] = Copy(weapon);
+		return info;
+	}
+
+	// QuestGenerateModel.RequestCoop: the room's quest for each member; the room takes no one more
+	[Api("ajax/coop2/coopgenerate")]
+	JsonNode CoopGenerate(Call call)
+	{
+		if (!m_Rooms.TryGetValue((string)call.Body["id"] ?? "", out Room room)) return Error(ErrLobbyNotFound);
+		room.Started = true;
+		JsonArray tokens = new JsonArray();
+		foreach (Seat seat in room.Slots.Where(s => s != null))
+		{
+			seat.ContinueToken ??= NewToken();
+			tokens.Add(new JsonObject { ["userId"] = UserIdOf(seat.Account), ["continueToken"] = seat.ContinueToken });
+		}
+		JsonObject result = new JsonObject
+		{
+			["qt"] = Copy(call.Body["questToken"]),
+			["slotInfo"] = Copy(RoomAnswer(room)["result"]["userLobby"]["slotInfos"]),
+			["userContinueTokens"] = tokens,
+		};
+		return new JsonObject { ["error"] = 0, ["result"] = result };
+	}
+
+	// QuestRetireModel: the account's status and items as they are (a retired quest gives nothing)
+	[Api("ajax/coop2/retire")]
+	JsonNode CoopRetire(Call call)
+	{
+		if (call.Account == null) return Error(1004);
+		JsonObject state = call.Account["state"].AsObject();
+		JsonObject result = new JsonObject();
+		if (state["userStatus"] != null) result["userStatus"] = Copy(state["userStatus"]);
+		if (state["items"] != null) result["items"] = Copy(state["items"]);
+		return new JsonObject { ["error"] = 0, ["result"] = result };
+	}
+}
