@@ -64,9 +64,21 @@ public sealed partial class GameServer
 				["coopQuests"] = Copy(state["coopQuests"]) ?? new JsonArray(),
 				["enableOnlineMatch"] = true,
 				["publishListOpen"] = true,
+				["townMissionAccessToken"] = "",	// none (the portal reads its length)
+				["footerData"] = new JsonObject(),	// no banners on the footer
 			},
 		};
 	}
+
+	// GraphicOptionLogModel: the portal reports the graphic option it opens with; nothing to answer
+	[Api("ajax/optionlog/graphicoptionlog")]
+	JsonNode GraphicOptionLog(Call call) { return new JsonObject(); }
+
+	// the portal's prefab bundle (StateLoadAsset): the art is missing, the engine's stand-in makes a blank of it
+	// and its sounds (the portal's and the room's BGM)
+	[Asset("OutGame/Portal/Portal_v2.prefab")]
+	[Asset("Sound/BGM/")]
+	byte[] PortalBundle(Call call) { return new byte[0]; }
 
 	// RoomModel.RequestCreate: a new room of the quest with the account in its first slot, as host
 	[Api("ajax/room/create")]
@@ -233,12 +245,14 @@ public sealed partial class GameServer
 		};
 	}
 
-	// RoomModel.UserInfo: a member as the others see him (the first card and weapon of the account's)
+	// RoomModel.UserInfo: a member as the others see him, with the leader of his deck (its card and weapon)
 	static JsonObject MemberInfo(Seat seat)
 	{
 		JsonObject state = seat.Account["state"].AsObject();
-		JsonNode card = state["cards"]?.AsArray().FirstOrDefault();
-		JsonNode weapon = state["weapons"]?.AsArray().FirstOrDefault();
+		int deckNo = (int?)state["userStatus"]?["deckNo"] ?? 0;
+		JsonNode leader = state["decks"]?[deckNo]?["units"]?.AsArray().FirstOrDefault();
+		JsonNode card = state["cards"]?.AsArray().FirstOrDefault(c => (string)c["ucId"] == (string)leader?["ucId"]);
+		JsonNode weapon = state["weapons"]?.AsArray().FirstOrDefault(w => (string)w["uwId"] == (string)leader?["uwId"]);
 		JsonObject info = new JsonObject
 		{
 			["userId"] = UserIdOf(seat.Account),
@@ -246,7 +260,7 @@ public sealed partial class GameServer
 			["name"] = Copy(state["userInfo"]["name"]),
 			["level"] = Copy(state["userStatus"]?["level"]) ?? 1,
 			["card"] = Copy(card) ?? new JsonObject(),
-			["equipment"] = new JsonObject { ["ucid"] = Copy(card?["ucId"]), ["uwid"] = Copy(weapon?["uwId"]) },
+			["equipment"] = new JsonObject { ["ucid"] = Copy(leader?["ucId"]), ["uwid"] = Copy(leader?["uwId"]) },
 		};
 		if (weapon != null) info["weapon"] = Copy(weapon);
 		return info;

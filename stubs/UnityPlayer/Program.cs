@@ -39,6 +39,8 @@ static partial class Program
 	{
 		{ "UI_Common", new[] { "UIPanel", "UI_Common" } },
 		{ "Titleback", new[] { "UI_TitleBack" } },
+		{ "OutGame_Portal_Portal_v2", new[] { "UI_PortalCounter" } },	// バンドル OutGame/Portal/Portal_v2.prefab（PortalBaseView）
+		{ "PortalCommon", new[] { "PortalCommonUI" } },
 	};
 	// Resources の文字データ（拡張子の無いパスで型を言わずに読まれる）。中身は src/ に無いので空の TextAsset
 	static readonly string[] s_TextAssets = { "UI/Data/ExtendAtlasList", "Register/FirstDownload" };
@@ -56,6 +58,8 @@ static partial class Program
 		{ "UIButton", new[] { "BoxCollider" } },
 		{ "UIManager.uiHpBars", new[] { "UIPanel" } },
 		{ "UIManager.uiEnvironmentScreenEffect", new[] { "UIAnchor" } },
+		{ "UI_PortalCounter.m_Camera", new[] { "BlurEffect" } },
+		{ "UI_QuestListItem.m_DescriptionLabelOriginal", new[] { "UISprite" } },	// 説明の行（見出しのスプライト）	// ポータルの背景カメラのぼかし（Blur3D）
 	};
 
 	static Assembly s_Game;

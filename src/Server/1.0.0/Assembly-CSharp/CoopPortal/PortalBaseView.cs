@@ -54,7 +54,7 @@ namespace CoopPortal
 			}
 
 			// 通常ポータルからの遷移時のみ
-			if (prev.GetID() == (int)CoopStateId.Start)
+			if (prev.GetID() == (int)CoopStateId.LoadAsset)	// the portal's prefab loaded (StateLoadAsset)
 			{
 				Initialize();
 			}

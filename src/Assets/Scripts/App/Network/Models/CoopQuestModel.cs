@@ -11,7 +11,7 @@ public class CoopQuestModel : BaseModel
 	public class Param
 	{
 		public AdvancedJobItemModel.Param advancedJobItemInfo;
-		public List<BingoInfoModel.SheetInfo> bingoInfo = new List<BingoInfoModel.SheetInfo>();
+		public List<BingoInfoModel.SheetInfo> bingoInfo;	// null: no bingo to show (GlobalDataManager.SetNewBingoInfo)
 		public List<CoopQuestModel.CoopCampaignBanner> campaignBannerList = new List<CoopQuestModel.CoopCampaignBanner>();
 		public List<string> campaignIconNames = new List<string>();
 		public List<LocationCategoryData> categoryDataList = new List<LocationCategoryData>();
