@@ -15,7 +15,7 @@ static partial class Program
 	// Common: SceneManager の Awake が DontDestroyOnLoad(gameObject) するので、常駐マネージャは同じオブジェクトに付ける
 	//   (EmptyScene はこのオブジェクトを消して Common を読み直す)。NetworkManager は GlobalDataManager.Awake より先。
 	//   RegisterManager は登録確認のあと SceneManager.ChangeOutGame(Title) で OutGame へ移るので常駐させない。
-	// OutGame: OutGameManager（Awake で camera を触る）。InGame: インゲームのマネージャと InGameManager。
+	// OutGame: OutGameManager（Awake で camera を触る）、CharacterManager（ポータルのルームのキャラクターを出す: RoomCharacterCreater）。InGame: インゲームのマネージャと InGameManager。
 	// "子/部品" はルートの下の子オブジェクトに付ける（UIManager は子の UIRoot を GetComponentInChildren で探す）。
 	//   CoopManager もここ: ルーム（ポータルで入る）を持ったままインゲームへ移り、終われば持ったままポータルへ戻る。
 	//   EffectManager は子に置く（CleanUpQuestEffects が自分の子をすべて消す: 同じオブジェクトだと UI Root やカメラまで消える）。
@@ -29,7 +29,7 @@ static partial class Program
 				"ExtendAtlasManager", "StampManager", "ValnetixWebSocket", "CoopManager", "NativeReceiver", "ShopReceiver", "UI Root/UIRoot" },
 			new[] { "RegisterManager" } } },
 		{ "EmptyScene", new[] { new[] { "EmptyScene" } } },
-		{ "OutGame", new[] { new[] { "Camera", "OutGameManager" } } },
+		{ "OutGame", new[] { new[] { "Camera", "OutGameManager" }, new[] { "CharacterManager" } } },
 		{ "InGame", new[] { new[] { "InGameEventObserver", "AttackTableManager", "PathFindingManager", "CharacterManager",
 			"StageManager", "CutSceneManager", "LWTweenManager", "InGameManager" } } },
 	};
@@ -134,6 +134,12 @@ static partial class Program
 	};
 	// シーンに無く、ゲームが実行中に入れる参照（"クラス.フィールド"）: ソウルボードは開くときに UI_GuildShowInfo が作って入れる
 	// （UI_GuildShowInfo.cs:558-563）、クロスフェードの板はインゲームの UI のもの（TransitionManager.cs:436）
+	// 名前で探される子（アートの一部、空の位置）: ポータルのルームの背景は4人の立ち位置とカメラの位置（RoomBackgroundView.ParseLocatorList）
+	static readonly Dictionary<string, string[]> s_Children = new Dictionary<string, string[]>
+	{
+		{ "OutGame_Portal_Room_Prefab_bg_portalroom", new[] { "location1", "location2", "location3", "location4",
+			"camera location1", "camera location2", "camera location3", "camera location4" } },
+	};
 	static readonly string[] s_SetAtRunTime = { "OutGameManager.m_GuildSkillTree", "TransitionManager.crossFadePlane" };
 
 	static Assembly s_Game;
@@ -251,6 +257,8 @@ static partial class Program
 	// プレハブの読み込み: 空の代わりに、プレハブの持つクラスを付けて参照を埋める（Awake は Instantiate されてから）
 	static void BuildPrefab(GameObject prefab)
 	{
+		if (s_Children.TryGetValue(prefab.name, out string[] children))
+			foreach (string child in children) new GameObject(child).transform.SetParent(prefab.transform, false);
 		if (!s_Prefabs.TryGetValue(prefab.name, out string[] names)) names = new[] { prefab.name };
 		foreach (string name in names)
 		{
