@@ -210,6 +210,7 @@ public sealed partial class GameServer
 		{
 			Seat host = room.Slots.First(s => s != null && UserIdOf(s.Account) == room.HostUserId);
 			JsonObject quest = CoopQuest(host.Account, room.QuestId);
+			JsonObject mission = CoopMission(host.Account, (int)quest["listId"]);
 			if (questIds.Count > 0 && !questIds.Contains(room.QuestId)) continue;
 			if (locationId != 0 && (int)quest["listId"] != locationId) continue;
 			JsonObject lobby = new JsonObject
@@ -218,7 +219,7 @@ public sealed partial class GameServer
 				["gameType"] = room.GameType,
 				["inviteCode"] = room.InviteCode,
 				["questInfo"] = new JsonObject { ["questId"] = room.QuestId, ["name"] = Copy(quest["name"]), ["difficulty"] = Copy(quest["difficulty"]) },
-				["locationInfo"] = new JsonObject { ["locationId"] = Copy(quest["listId"]), ["name"] = Copy(CoopMission(host.Account, (int)quest["listId"])?["name"]) },
+				["locationInfo"] = new JsonObject { ["locationId"] = Copy(quest["listId"]), ["name"] = Copy(mission?["name"]), ["bannerImg"] = Copy(mission?["bannerImg"]) },
 			};
 			Seat[] guests = room.Slots.Where(s => s != null && s != host).ToArray();
 			for (int i = 0; i < guests.Length; i++) lobby["guestUserId" + (i + 1)] = UserIdOf(guests[i].Account);

@@ -125,6 +125,7 @@ static partial class Program
 		{ "UIManager.uiEnvironmentScreenEffect", new[] { "UIAnchor" } },
 		{ "UI_PortalCounter.m_Camera", new[] { "BlurEffect" } },	// ポータルの背景カメラのぼかし（Blur3D）
 		{ "UI_QuestListItem.m_DescriptionLabelOriginal", new[] { "UISprite" } },	// 説明の行（見出しのスプライト）
+		{ "RoomList.m_ScrollPanel", new[] { "UIScrollView" } },	// 公開ルーム一覧のスクロール
 	};
 	// 一緒に付いた Tween の onFinished にプレハブが繋ぐ持ち主のメソッド（フィールド名 -> Tween の順に）。Tween は止めて置かれ、
 	// ダイアログが有効にして再生する: 閉じ終わりの OnCloseComplete が答えを呼び出し側へ返す（UI_Dialog.cs:254-274）
