@@ -123,6 +123,8 @@ static partial class Program
 		{ "UIButton", new[] { "BoxCollider" } },
 		{ "UIManager.uiHpBars", new[] { "UIPanel" } },
 		{ "UIManager.uiEnvironmentScreenEffect", new[] { "UIAnchor" } },
+		{ "MapInfo.m_3DCameraRenderTexture", new[] { "BlurEffect" } },	// エリアの地図をぼかすカメラ
+		{ "UI_AreaLocation.m_UISprite", new[] { "UIButton", "BoxCollider" } },	// 地図のロケーションボタン
 		{ "UI_PortalCounter.m_Camera", new[] { "BlurEffect" } },	// ポータルの背景カメラのぼかし（Blur3D）
 		{ "UI_QuestListItem.m_DescriptionLabelOriginal", new[] { "UISprite" } },	// 説明の行（見出しのスプライト）
 		{ "RoomList.m_ScrollPanel", new[] { "UIScrollView" } },	// 公開ルーム一覧のスクロール
@@ -134,14 +136,21 @@ static partial class Program
 		{ "m_AnchorObject", new[] { "OnOpenComplete", "OnCloseComplete" } },
 	};
 	// シーンに無く、ゲームが実行中に入れる参照（"クラス.フィールド"）: ソウルボードは開くときに UI_GuildShowInfo が作って入れる
-	// （UI_GuildShowInfo.cs:558-563）、クロスフェードの板はインゲームの UI のもの（TransitionManager.cs:436）
+	// （UI_GuildShowInfo.cs:558-563）、クロスフェードの板はインゲームの UI のもの（TransitionManager.cs:436）、
+	// エリアの地図・ロケーションのキャラクターは CharacterManager が出して入れる（UI_AreaPanel.cs:260-263）
+	static readonly string[] s_SetAtRunTime = { "OutGameManager.m_GuildSkillTree", "TransitionManager.crossFadePlane",
+		"MapInfo.m_Character", "LocationInfo.m_Character" };
+	// プレハブ（資産）を指す Object 型の参照 -> そのプレハブの名前（付くクラスは同名）: エリアのメニューは Awake が複製する
+	static readonly Dictionary<string, string> s_PrefabAssets = new Dictionary<string, string>
+	{
+		{ "UI_Area.m_AreaMenuPreab", "UI_AreaMenu" },
+	};
 	// 名前で探される子（アートの一部、空の位置）: ポータルのルームの背景は4人の立ち位置とカメラの位置（RoomBackgroundView.ParseLocatorList）
 	static readonly Dictionary<string, string[]> s_Children = new Dictionary<string, string[]>
 	{
 		{ "OutGame_Portal_Room_Prefab_bg_portalroom", new[] { "location1", "location2", "location3", "location4",
 			"camera location1", "camera location2", "camera location3", "camera location4" } },
 	};
-	static readonly string[] s_SetAtRunTime = { "OutGameManager.m_GuildSkillTree", "TransitionManager.crossFadePlane" };
 
 	static Assembly s_Game;
 	static string s_AppHost, s_ImgHost;	// 無ければ（テスト）NetworkManager のホストはシーンのまま空: 通信は外へ出ずに失敗する
@@ -195,10 +204,11 @@ static partial class Program
 		foreach (string path in s_TextAssets) Resources.assetTypes[path] = typeof(TextAsset);
 	}
 
-	/// <summary>テストの入口: 組み立てを差し込み、Common の常駐マネージャ（1つ目のルート）を今組む。API サーバーは置かず、
-	/// サーバーへの登録確認（RegisterManager）も組まない: 画面はゲームと同じく SceneManager.ChangeOutGame で開く。戻り値はそのルート</summary>
-	internal static GameObject StartCommon()
+	/// <summary>テストの入口: 組み立てを差し込み、Common の常駐マネージャ（1つ目のルート）を今組む。API サーバーは host（無ければ置かない）、
+	/// サーバーへの登録確認（RegisterManager）は組まない: 画面はゲームと同じく SceneManager.ChangeOutGame で開く。戻り値はそのルート</summary>
+	internal static GameObject StartCommon(string host = null)
 	{
+		s_AppHost = s_ImgHost = host;
 		Install();
 		LoadScene("Common", true, 1);
 		return s_Made.Last(c => c != null && c.GetType().Name == "SceneManager").gameObject;
@@ -294,6 +304,8 @@ static partial class Program
 
 	static object NewReference(Component owner, string key, string name, Type ft)
 	{
+		// 部品が自分と同じ型を指す参照（中のクラスの m_Owner など）はその部品自身
+		if (ft.IsInstanceOfType(owner)) return owner;
 		// プレハブの中の部品から上の部品への参照（持ち主など）は、新しく作らずその部品を指す
 		if (s_Nesting > 1 && ft.Assembly == s_Game)
 			for (Transform up = owner.transform; up != null; up = up.parent)
@@ -326,7 +338,8 @@ static partial class Program
 	{
 		Type ft = f.FieldType;
 		object v = f.GetValue(target);
-		if (IsReference(ft))
+		if (v == null && s_PrefabAssets.TryGetValue(declaring.Name + "." + f.Name, out string asset)) f.SetValue(target, Resources.Load(asset));
+		else if (IsReference(ft))
 		{
 			if (!(v is UnityEngine.Object o && o != null) && !s_SetAtRunTime.Contains(declaring.Name + "." + f.Name)) f.SetValue(target, NewReference(owner, declaring.Name + "." + f.Name, f.Name, ft));
 		}

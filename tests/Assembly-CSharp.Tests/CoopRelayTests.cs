@@ -6,7 +6,6 @@ using System.Net;
 using System.Net.Http;
 using System.Net.Sockets;
 using System.Net.WebSockets;
-using System.Reflection;
 using System.Text;
 using System.Text.Json.Nodes;
 using System.Threading;
@@ -49,8 +48,7 @@ public class CoopRelayTests : IDisposable
 
 		// player A: the start's resident managers at the server, logged in; the startup bundles downloaded before
 		TitleScreenTests.ClearScene();
-		SetHost(m_Host);
-		Program.StartCommon();
+		Program.StartCommon(m_Host);
 		EngineLoop.RunFrame();
 		NetworkManager.I.m_Token = TokenA;
 		GlobalDataManager.I.m_Player.info.id = UserA;
@@ -65,17 +63,11 @@ public class CoopRelayTests : IDisposable
 		if (ValnetixWebSocket.I != null && ValnetixWebSocket.I.IsConnected()) ValnetixWebSocket.I.Close();
 		EngineLoop.RunFrames(2);
 		TitleScreenTests.ClearScene();
-		SetHost(null);
 		Application.sceneLoader = null;
 		Resources.prefabBuilder = null;
 		m_Server.Dispose();
 		File.Delete(m_Accounts);
 		if (m_StartupList != null) File.Delete(m_StartupList);
-	}
-
-	static void SetHost(string host)
-	{
-		typeof(Program).GetField("s_AppHost", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, host);
 	}
 
 	// frames in real time (the requests and the socket answer on other threads) until done, 20 s at most
