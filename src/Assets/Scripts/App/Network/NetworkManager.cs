@@ -32,7 +32,8 @@ public class NetworkManager : Singleton<NetworkManager>
 	/// <summary>アセットバージョン一覧ファイルの置き場所</summary>
 	private const string ASSET_VERSION_DIR = "AssetVersion/";
 
-	private static readonly HttpClient s_Client = new HttpClient() { Timeout = TimeSpan.FromSeconds(30) };
+	// クッキー（トークン）は自分で送る: HttpClient の自動のクッキーは使わない（別のサーバーのトークンが混ざる）
+	private static readonly HttpClient s_Client = new HttpClient(new HttpClientHandler() { UseCookies = false }) { Timeout = TimeSpan.FromSeconds(30) };
 
 	private static readonly JsonSerializerOptions s_JsonOptions = new JsonSerializerOptions() {
 		IncludeFields = true,
