@@ -145,6 +145,12 @@ static partial class Program
 	{
 		{ "UI_Area.m_AreaMenuPreab", "UI_AreaMenu" },
 	};
+	// 配列の要素ごとに派生クラスの違う参照（"クラス.フィールド" -> 添字順のクラス）: フッターのボタンは FooterMainCategory の順
+	static readonly Dictionary<string, string[]> s_Elements = new Dictionary<string, string[]>
+	{
+		{ "UI_FooterMenu.m_mainButtons", new[] { "UI_FooterMainButtonQuest", "UI_FooterMainButtonTown", "UI_FooterMainButtonParty",
+			"UI_FooterMainButtonPortal", "UI_FooterMainButtonGacha" } },
+	};
 	// 名前で探される子（アートの一部、空の位置）: ポータルのルームの背景は4人の立ち位置とカメラの位置（RoomBackgroundView.ParseLocatorList）
 	static readonly Dictionary<string, string[]> s_Children = new Dictionary<string, string[]>
 	{
@@ -359,7 +365,8 @@ static partial class Program
 		{
 			Array array = (Array)v;
 			for (int i = 0; i < array.Length; i++)
-				if (!(array.GetValue(i) is UnityEngine.Object e && e != null)) array.SetValue(NewReference(owner, "", f.Name + i, ft.GetElementType()), i);
+				if (!(array.GetValue(i) is UnityEngine.Object e && e != null))
+					array.SetValue(NewReference(owner, "", f.Name + i, s_Elements.TryGetValue(declaring.Name + "." + f.Name, out string[] kinds) ? Find(kinds[i]) : ft.GetElementType()), i);
 		}
 		else if (depth < 2 && ft.IsClass && ft.IsSerializable && !ft.IsAbstract && ft.Assembly == s_Game && !typeof(Delegate).IsAssignableFrom(ft))
 		{
