@@ -70,16 +70,11 @@ public sealed partial class GameServer
 		};
 	}
 
-	// GraphicOptionLogModel: the portal reports the graphic option it opens with; nothing to answer
-	[Api("ajax/optionlog/graphicoptionlog")]
-	JsonNode GraphicOptionLog(Call call) { return new JsonObject(); }
-
 	// the portal's and its room's prefab bundles (StateLoadAsset, the room's background): the art is missing, the engine's stand-in makes blanks of them
-	// and their sounds and effects (the BGM, a member coming in or going out), the members' characters and weapons
+	// and their effects (a member coming in or going out), the members' characters and weapons (sounds: Area.cs)
 	[Asset("OutGame/Portal/")]
 	[Asset("Character/")]
 	[Asset("Weapon/")]
-	[Asset("Sound/")]
 	[Asset("Effect/")]
 	byte[] PortalBundle(Call call) { return new byte[0]; }
 

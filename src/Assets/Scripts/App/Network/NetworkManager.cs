@@ -32,7 +32,7 @@ public class NetworkManager : Singleton<NetworkManager>
 	/// <summary>アセットバージョン一覧ファイルの置き場所</summary>
 	private const string ASSET_VERSION_DIR = "AssetVersion/";
 
-	// クッキー（トークン）は自分で送る: HttpClient の自動のクッキーは使わない（別のサーバーのトークンが混ざる）
+	// トークンのクッキーは自分で送る（m_Token）: 受け取ったクッキーを溜めて送り直さない
 	private static readonly HttpClient s_Client = new HttpClient(new HttpClientHandler() { UseCookies = false }) { Timeout = TimeSpan.FromSeconds(30) };
 
 	private static readonly JsonSerializerOptions s_JsonOptions = new JsonSerializerOptions() {
