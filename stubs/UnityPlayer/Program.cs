@@ -117,6 +117,7 @@ static partial class Program
 		{ "UI_UnitListItem.m_Starts", "5" },	// レアリティの星
 		{ "UI_DeckListItem.m_HandUnitListItemParents", "4" },	// デッキの手札4枠（DeckModel.Param.HandUnits）
 		{ "UI_DeckListItem.m_HandUnitSpriteRestrictIcons", "4" },
+		{ "UI_FooterMainButton.m_subButtons", "1" },	// フッターのボタンの1つ目のサブボタン（ポータルはイベントの一覧、UI_FooterMainButtonPortal.SubCategory）
 	};
 	// プレハブが値で持つ配列の要素数（"クラス.フィールド" -> 数）: クエスト一覧の行は説明の行数ごとの配置（1つ目を使う）
 	static readonly Dictionary<string, int> s_ArraySizes = new Dictionary<string, int>

@@ -70,14 +70,16 @@ public class CoopRelayTests : IDisposable
 		if (m_StartupList != null) File.Delete(m_StartupList);
 	}
 
-	// frames in real time (the requests and the socket answer on other threads) until done, 20 s at most
+	// frames at the phone's pace (each frame its frameTime of real time: the requests and the socket answer on other
+	// threads, and the game's own time-outs count game time) until done, 20 s at most
 	static bool RunUntil(Func<bool> done)
 	{
 		Stopwatch clock = Stopwatch.StartNew();
-		while (!done() && clock.Elapsed.TotalSeconds < 20)
+		for (int i = 0; !done() && clock.Elapsed.TotalSeconds < 20; i++)
 		{
 			EngineLoop.RunFrame();
-			Thread.Sleep(5);
+			int ahead = (int)((i + 1) * EngineLoop.frameTime * 1000 - clock.ElapsedMilliseconds);
+			if (ahead > 0) Thread.Sleep(ahead);
 		}
 		return done();
 	}
