@@ -1,5 +1,7 @@
 // A stand-in for the Unity engine (not Unity itself): colliders and rigid bodies hold their shapes and
-// settings; Physics answers ray and shape queries from the colliders' world bounds. No simulation runs.
+// settings; Physics answers ray and shape queries from the colliders' world bounds. No simulation runs: once a
+// frame a trigger that starts, keeps or stops overlapping another collider (one of the two with a rigid body or a
+// character controller) sends OnTriggerEnter / Stay / Exit to both objects, as Unity does.
 using System;
 using System.Collections.Generic;
 
@@ -79,7 +81,8 @@ namespace UnityEngine
 	[Flags]
 	public enum CollisionFlags { None = 0, Sides = 1, Above = 2, Below = 4 }
 
-	// 移動は変換をそのまま動かす (ぶつかる相手の計算はしない)
+	// 移動は変換をそのまま動かす。ぶつかる相手は下だけ: 下へ動くと、真下にあるステージのコライダー (ユーザー層 8 以上の、
+	// トリガーでもキャラクターでもないもの。当たらない層の組を除く) の上面に着いて止まる (接地)
 	public class CharacterController : Collider
 	{
 		public Vector3 center { get; set; }
@@ -94,10 +97,29 @@ namespace UnityEngine
 
 		public CollisionFlags Move(Vector3 motion)
 		{
+			CollisionFlags flags = CollisionFlags.None;
+			isGrounded = false;
+			if (motion.y < 0f)
+			{
+				Bounds me = bounds;
+				Ray down = new Ray(new Vector3(me.center.x + motion.x, me.min.y, me.center.z + motion.z), Vector3.down);
+				foreach (Object o in FindObjectsOfType(typeof(Collider)))
+				{
+					Collider c = (Collider)o;
+					RaycastHit hit;
+					if (c.isTrigger || !c.Live || c is CharacterController || c.gameObject.layer < 8 || Physics.GetIgnoreLayerCollision(gameObject.layer, c.gameObject.layer)) continue;
+					if (Physics.HitBounds(c, down, -motion.y, 0f, out hit))
+					{
+						motion.y = -hit.distance;
+						flags = CollisionFlags.Below;
+						isGrounded = true;
+					}
+				}
+			}
 			transform.position += motion;
 			float dt = Time.deltaTime;
 			velocity = dt > 0f ? motion / dt : Vector3.zero;
-			return CollisionFlags.None;
+			return flags;
 		}
 
 		public bool SimpleMove(Vector3 speed)
@@ -201,6 +223,41 @@ namespace UnityEngine
 			if (layer1 < 0 || layer1 > 31 || layer2 < 0 || layer2 > 31) return;
 			s_IgnoredLayers[layer1 * 32 + layer2] = ignore;
 			s_IgnoredLayers[layer2 * 32 + layer1] = ignore;
+		}
+		static HashSet<KeyValuePair<Collider, Collider>> s_Triggering = new HashSet<KeyValuePair<Collider, Collider>>();
+
+		// 1フレーム分のトリガー: 重なり始め・重なり中・離れたを両方のオブジェクトへ知らせる
+		internal static void StepTriggers()
+		{
+			List<Collider> all = new List<Collider>();
+			foreach (Object o in Object.FindObjectsOfType(typeof(Collider))) if (((Collider)o).Live) all.Add((Collider)o);
+			HashSet<KeyValuePair<Collider, Collider>> now = new HashSet<KeyValuePair<Collider, Collider>>();
+			foreach (Collider t in all)
+			{
+				if (!t.isTrigger) continue;
+				foreach (Collider c in all)
+				{
+					if (c.gameObject == t.gameObject || (c.isTrigger && now.Contains(new KeyValuePair<Collider, Collider>(c, t)))) continue;
+					if (t.attachedRigidbody == null && c.attachedRigidbody == null && !(c is CharacterController)) continue;
+					if (GetIgnoreLayerCollision(t.gameObject.layer, c.gameObject.layer) || !t.bounds.Intersects(c.bounds)) continue;
+					now.Add(new KeyValuePair<Collider, Collider>(t, c));
+				}
+			}
+			HashSet<KeyValuePair<Collider, Collider>> was = s_Triggering;
+			s_Triggering = now;
+			foreach (KeyValuePair<Collider, Collider> pair in now) Tell(pair, was.Contains(pair) ? "OnTriggerStay" : "OnTriggerEnter");
+			foreach (KeyValuePair<Collider, Collider> pair in was) if (!now.Contains(pair) && pair.Key && pair.Value) Tell(pair, "OnTriggerExit");
+		}
+
+		static void Tell(KeyValuePair<Collider, Collider> pair, string message)
+		{
+			if (pair.Key && pair.Value) pair.Key.gameObject.SendMessage(message, pair.Value, SendMessageOptions.DontRequireReceiver);
+			if (pair.Key && pair.Value) pair.Value.gameObject.SendMessage(message, pair.Key, SendMessageOptions.DontRequireReceiver);
+		}
+
+		public static bool GetIgnoreLayerCollision(int layer1, int layer2)
+		{
+			return layer1 >= 0 && layer1 <= 31 && layer2 >= 0 && layer2 <= 31 && s_IgnoredLayers[layer1 * 32 + layer2];
 		}
 
 		static IEnumerable<Collider> Colliders(int layerMask)
