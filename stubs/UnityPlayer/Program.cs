@@ -16,7 +16,7 @@ static partial class Program
 	//   (EmptyScene はこのオブジェクトを消して Common を読み直す)。NetworkManager は GlobalDataManager.Awake より先。
 	//   RegisterManager は登録確認のあと SceneManager.ChangeOutGame(Title) で OutGame へ移るので常駐させない。
 	//   GestureDetector（タッチのジェスチャーの検出、外のライブラリ）と CoopManager（アウトゲームの部屋からインゲームへ持ち越す）も常駐。
-	// OutGame: OutGameManager（Awake で camera を触る）。InGame: InGameManager（他のマネージャは InGameManager.CreateManagers が
+	// OutGame: OutGameManager（Awake で camera を触る）、CharacterManager（ポータルのルームのキャラクターを出す: RoomCharacterCreater）。InGame: InGameManager（他のマネージャは InGameManager.CreateManagers が
 	//   プレハブから作る）と、それが作らないもの。
 	// "子/部品" はルートの下の子オブジェクトに付ける（UIManager は子の UIRoot を GetComponentInChildren で探す）。
 	//   EffectManager は子に置く（CleanUpQuestEffects が自分の子をすべて消す: 同じオブジェクトだと UI Root やカメラまで消える）。
@@ -30,7 +30,7 @@ static partial class Program
 				"ExtendAtlasManager", "StampManager", "ValnetixWebSocket", "CoopManager", "NativeReceiver", "ShopReceiver", "GestureDetector", "UI Root/UIRoot" },
 			new[] { "RegisterManager" } } },
 		{ "EmptyScene", new[] { new[] { "EmptyScene" } } },
-		{ "OutGame", new[] { new[] { "Camera", "OutGameManager" } } },
+		{ "OutGame", new[] { new[] { "Camera", "OutGameManager" }, new[] { "CharacterManager" } } },
 		{ "InGame", new[] { new[] { "AttackTableManager", "CutSceneManager", "LWTweenManager", "InGameManager" } } },
 	};
 
@@ -96,7 +96,8 @@ static partial class Program
 		"UI_ProductionValueIcon = ProductionValueIcon", "UI_ConstructionGauge = UISlider", "UI_JukeBoxMenu = UI_JukeBox",
 		"UI_BuildingInfo = BuildingInfoMenu", "UI_BuildingMenu = BuildingMenu", "CharacterDialog = UI_CharaName",
 		"UIManager = UIManager UIRoot/UIRoot", "AngleArea = AngleArea MeshRenderer",
-		"coins soul cards SphereSP SphereHP = DropItem");	// 落ちる物（お金・ソウル・カード・回復）
+		"coins soul cards SphereSP SphereHP = DropItem",	// 落ちる物（お金・ソウル・カード・回復）
+		"OutGame_Portal_Portal_v2 = UI_PortalCounter");	// バンドル OutGame/Portal/Portal_v2.prefab（PortalBaseView が読む）
 
 	static Dictionary<string, string[]> PrefabTable(params string[] rows)
 	{
@@ -132,6 +133,7 @@ static partial class Program
 		{ "UI_InGame.myCharaMaxHpLabel", "5" },
 		{ "UI_InGame.myCharaSpLabel", "5" },
 		{ "UI_InGame.myCharaMaxSpLabel", "5" },
+		{ "UI_FooterMainButton.m_subButtons", "1" },	// フッターのボタンの1つ目のサブボタン（ポータルはイベントの一覧、UI_FooterMainButtonPortal.SubCategory）
 	};
 	// プレハブが持つ配列の要素数（"クラス.フィールド" -> 数。実行中に入る物の参照は空）: クエスト一覧の行は説明の行数ごとの配置
 	// （1つ目を使う）、インゲームのプレイヤーの枠（InGameManager.MaxPlayerNum）
@@ -156,6 +158,9 @@ static partial class Program
 		{ "MapInfo.m_3DCameraRenderTexture", new[] { "BlurEffect" } },	// エリアの地図をぼかすカメラ
 		{ "UI_AreaLocation.m_UISprite", new[] { "UIButton", "BoxCollider" } },	// 地図のロケーションボタン
 		{ "CommonBG", new[] { "UITexture", "UI_CommonBG" } },	// エリアのロケーション・ヘルパー・デッキの変形する共通背景
+		{ "UI_PortalCounter.m_Camera", new[] { "BlurEffect" } },	// ポータルの背景カメラのぼかし（Blur3D）
+		{ "UI_QuestListItem.m_DescriptionLabelOriginal", new[] { "UISprite" } },	// 説明の行（見出しのスプライト）
+		{ "RoomList.m_ScrollPanel", new[] { "UIScrollView" } },	// 公開ルーム一覧のスクロール
 	};
 	// 一緒に付いた Tween の onFinished にプレハブが繋ぐ持ち主のメソッド（フィールド名 -> Tween の順に）。Tween は止めて置かれ、
 	// ダイアログが有効にして再生する: 閉じ終わりの OnCloseComplete が答えを呼び出し側へ返す（UI_Dialog.cs:254-274）
@@ -191,6 +196,18 @@ static partial class Program
 	static readonly string[] s_Standing = { "mns_" };
 	// コライダーがトリガーのプレハブ
 	static readonly string[] s_Triggers = { "CharacterHit", "CharacterHitCapsule" };
+	// 配列の要素ごとに派生クラスの違う参照（"クラス.フィールド" -> 添字順のクラス）: フッターのボタンは FooterMainCategory の順
+	static readonly Dictionary<string, string[]> s_Elements = new Dictionary<string, string[]>
+	{
+		{ "UI_FooterMenu.m_mainButtons", new[] { "UI_FooterMainButtonQuest", "UI_FooterMainButtonTown", "UI_FooterMainButtonParty",
+			"UI_FooterMainButtonPortal", "UI_FooterMainButtonGacha" } },
+	};
+	// 名前で探される子（アートの一部、空の位置）: ポータルのルームの背景は4人の立ち位置とカメラの位置（RoomBackgroundView.ParseLocatorList）
+	static readonly Dictionary<string, string[]> s_Children = new Dictionary<string, string[]>
+	{
+		{ "OutGame_Portal_Room_Prefab_bg_portalroom", new[] { "location1", "location2", "location3", "location4",
+			"camera location1", "camera location2", "camera location3", "camera location4" } },
+	};
 
 	static Assembly s_Game;
 	static string s_AppHost, s_ImgHost;	// 無ければ（テスト）NetworkManager のホストはシーンのまま空: 通信は外へ出ずに失敗する
@@ -309,6 +326,8 @@ static partial class Program
 	// プレハブの読み込み: 空の代わりに、プレハブの持つクラスを付けて参照を埋める（Awake は Instantiate されてから）
 	static void BuildPrefab(GameObject prefab)
 	{
+		if (s_Children.TryGetValue(prefab.name, out string[] children))
+			foreach (string child in children) new GameObject(child).transform.SetParent(prefab.transform, false);
 		if (s_Ground.Any(g => prefab.name.Contains(g)))
 		{
 			Mesh ground = new Mesh { vertices = new[] { new Vector3(-1, 0, -1), new Vector3(-1, 0, 1), new Vector3(1, 0, 1), new Vector3(1, 0, -1) }, triangles = new[] { 0, 1, 2, 0, 2, 3 } };
@@ -448,7 +467,8 @@ static partial class Program
 		{
 			Array array = (Array)v;
 			for (int i = 0; i < array.Length; i++)
-				if (!(array.GetValue(i) is UnityEngine.Object e && e != null)) array.SetValue(NewReference(owner, "", f.Name + i, ft.GetElementType()), i);
+				if (!(array.GetValue(i) is UnityEngine.Object e && e != null))
+					array.SetValue(NewReference(owner, "", f.Name + i, s_Elements.TryGetValue(declaring.Name + "." + f.Name, out string[] kinds) ? Find(kinds[i]) : ft.GetElementType()), i);
 		}
 		else if (depth < 2 && ft.IsClass && ft.IsSerializable && !ft.IsAbstract && ft.Assembly == s_Game && !typeof(Delegate).IsAssignableFrom(ft))
 		{
