@@ -5,6 +5,8 @@
 //   tap CLASS.METHOD NAME    METHOD sent to the open CLASS with its object named NAME (made under it if the prefab that
 //                            held it is missing), as the prefab's UIButtonMessage would
 //   type NAME TEXT           the UIInput NAME on screen gets TEXT as its value and is submitted
+//   touch X Y                a finger put down on the field at screen pixel (X, Y) and lifted a frame later (the battle)
+//   drag X1 Y1 X2 Y2         a finger put down at (X1, Y1), moved to (X2, Y2) over StepDragFrames frames and lifted
 //   wait N                   N frames
 // A step waits up to StepWaitFrames for its object to be on screen; a NAME that never shows is reported and skipped.
 // After each step the screen is printed (the texts and buttons shown, the scene).
@@ -18,6 +20,7 @@ static partial class Program
 {
 	const int StepWaitFrames = 600;	// 10 s: how long a step waits for its object
 	const int StepSettleFrames = 60;	// 1 s after a step before the screen is printed (requests answered, tweens run)
+	const int StepDragFrames = 10;	// a drag lasts 1/6 s: the touch library takes a quicker one for a swipe
 
 	static void RunSteps(TextReader input)
 	{
@@ -34,11 +37,15 @@ static partial class Program
 			{
 				case "tap": Tap(rest); break;
 				case "type": TypeText(rest); break;
+				case "touch":
+				case "drag":
+					if (!Touch(verb, rest)) { Log(verb + ": not screen pixels: " + rest); continue; }
+					break;
 				case "wait":
 					if (int.TryParse(rest, out int n)) Frames(n, null);
 					else Log("wait: not a number of frames: " + rest);
 					break;
-				default: Log("unknown step '" + verb + "' (tap, type, wait)"); continue;
+				default: Log("unknown step '" + verb + "' (tap, type, touch, drag, wait)"); continue;
 			}
 			PrintScreen();
 		}
@@ -118,6 +125,24 @@ static partial class Program
 		input.value = text;
 		input.gameObject.SendMessage("OnSubmit", SendMessageOptions.DontRequireReceiver);
 		Frames(StepSettleFrames, null);
+	}
+
+	// 端末の指の代わり: エンジンの Input へ指を置き、動かし、離す（1フレームずつ）
+	static bool Touch(string verb, string rest)
+	{
+		float[] p = rest.Split(' ', StringSplitOptions.RemoveEmptyEntries).Select(w => float.TryParse(w, System.Globalization.NumberStyles.Float, System.Globalization.CultureInfo.InvariantCulture, out float v) ? v : float.NaN).ToArray();
+		if (p.Length != (verb == "touch" ? 2 : 4) || p.Any(float.IsNaN)) return false;
+		Vector2 from = new Vector2(p[0], p[1]), to = verb == "touch" ? from : new Vector2(p[2], p[3]);
+		Input.SetTouch(0, from, TouchPhase.Began);
+		Frames(1, null);
+		for (int i = 1; verb == "drag" && i <= StepDragFrames; i++)
+		{
+			Input.SetTouch(0, Vector2.Lerp(from, to, (float)i / StepDragFrames), TouchPhase.Moved);
+			Frames(1, null);
+		}
+		Input.SetTouch(0, to, TouchPhase.Ended);
+		Frames(StepSettleFrames, null);
+		return true;
 	}
 
 	static bool EndsWith(Transform t, string name) { return t.name == name || PathOf(t).EndsWith("/" + name, StringComparison.Ordinal); }
