@@ -71,25 +71,10 @@ public sealed partial class GameServer
 	}
 
 	// the portal's and its room's prefab bundles (StateLoadAsset, the room's background): the art is missing, the engine's stand-in makes blanks of them
-	// and their effects (a member coming in or going out), the members' characters and weapons (sounds: Area.cs)
+	// and their effects (a member coming in or going out; the members' characters and weapons: Quest.cs, sounds: Area.cs)
 	[Asset("OutGame/Portal/")]
-	[Asset("Character/")]
-	[Asset("Weapon/")]
 	[Asset("Effect/")]
 	byte[] PortalBundle(Call call) { return new byte[0]; }
-
-	// a character's default data (CardModel.Param.DefaultDataJson of Data/Player/def_NNNNN.json: its speeds and the animation
-	// of each motion), read when the room shows its members: not here, the plainest is an animation of its own per motion
-	// (Refer.DefaultSettingMotion) and plain walk and run speeds
-	[Asset("Data/Player/")]
-	byte[] PlayerDefaultData(Call call)
-	{
-		string digits = new string(call.Path.Where(char.IsDigit).ToArray());
-		int id = digits.Length > 0 && digits.Length < 9 ? int.Parse(digits) : 0;
-		JsonArray motion = new JsonArray();
-		for (int k = 0; k < 64; k++) motion.Add(new JsonObject { ["Key"] = k, ["Value"] = id * 100 + k });
-		return System.Text.Encoding.UTF8.GetBytes(new JsonObject { ["walkSpeed"] = 2, ["runSpeed"] = 5, ["motion"] = motion }.ToJsonString());
-	}
 
 	// RoomModel.RequestCreate: a new room of the quest with the account in its first slot, as host
 	[Api("ajax/room/create")]

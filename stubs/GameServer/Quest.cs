@@ -108,12 +108,18 @@ public sealed partial class GameServer
 	[Asset("Data/AISystem/Monster/")]
 	byte[] MonsterAI(Call call) { return System.Text.Encoding.UTF8.GetBytes("{\"m_Script\":\"AISystem.AIController\"}"); }
 
-	// A card's default data (Data/Player/def_%05d.json, by motion type and weapon): how fast it walks and runs
+	// A card's default data (Data/Player/def_%05d.json, by motion type and weapon): how fast it walks and runs, and the
+	// animation of each motion (Refer.DefaultSettingMotion: one of its own per motion, the art is missing), read in the
+	// battle and in the portal's room
 	[Asset("Data/Player/")]
 	byte[] CardDefaultData(Call call)
 	{
 		if (!call.Path.StartsWith("Data/Player/def_")) return null;
-		return System.Text.Encoding.UTF8.GetBytes("{\"walkSpeed\":2,\"runSpeed\":4,\"dashSpeed\":5,\"dashingTime\":1,\"sensorRadius\":1,\"chargeData\":{}}");
+		int id = int.Parse(new string(call.Path.Where(char.IsDigit).ToArray()));
+		JsonArray motion = new JsonArray();
+		for (int k = 0; k < 64; k++) motion.Add(new JsonObject { ["Key"] = k, ["Value"] = id * 100 + k });
+		JsonObject data = new JsonObject { ["walkSpeed"] = 2, ["runSpeed"] = 4, ["dashSpeed"] = 5, ["dashingTime"] = 1, ["sensorRadius"] = 1, ["chargeData"] = new JsonObject(), ["motion"] = motion };
+		return System.Text.Encoding.UTF8.GetBytes(data.ToJsonString());
 	}
 
 	// A monster's motion list (Data/anim_%08d.bytes: the count, then each name): the motions are art, none listed

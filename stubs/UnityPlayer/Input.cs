@@ -94,7 +94,7 @@ static partial class Program
 	static void TapThrough(Type screen, string method, string name)
 	{
 		Component open = null;
-		if (!Frames(StepWaitFrames, () => (open = UnityEngine.Object.FindObjectsOfType(screen).Cast<Component>().LastOrDefault()) != null))
+		if (!Frames(StepWaitFrames, () => (open = OpenWith(screen, name)) != null))
 		{
 			Log("tap: no " + screen.Name + " is open; skipped");
 			return;
@@ -156,12 +156,19 @@ static partial class Program
 			?? found.FirstOrDefault();
 	}
 
+	// 開いている CLASS のうち、名前（パスの末尾）の合う子を持つもの（無ければ最後に開いたもの: 子はその下に作る）
+	static Component OpenWith(Type screen, string name)
+	{
+		Component[] open = UnityEngine.Object.FindObjectsOfType(screen).Cast<Component>().ToArray();
+		return open.LastOrDefault(c => FindChild(c.transform, name) != null) ?? open.LastOrDefault();
+	}
+
 	static Transform FindChild(Transform t, string name)
 	{
 		for (int i = 0; i < t.childCount; i++)
 		{
 			Transform c = t.GetChild(i);
-			if (c.name == name) return c;
+			if (EndsWith(c, name)) return c;
 			if (FindChild(c, name) is Transform deeper) return deeper;
 		}
 		return null;

@@ -171,10 +171,11 @@ static partial class Program
 	// シーンに無く、ゲームが実行中に入れる参照（"クラス.フィールド"）: ソウルボードは開くときに UI_GuildShowInfo が作って入れる
 	// （UI_GuildShowInfo.cs:558-563）、クロスフェードの板はインゲームの UI のもの（TransitionManager.cs:436）、
 	// エリアの地図・ロケーションのキャラクターは CharacterManager が出して入れる（UI_AreaPanel.cs:260-263）
-	// キャラクターやステージの物（StageObject）と、InGameManager が作ったインゲームの UI から取るもの・弾も同じ
+	// キャラクターやステージの物（StageObject）と、InGameManager が作ったインゲームの UI から取るもの・弾も同じ。
+	// エモーションのメニューのインゲームの UI はそれを持つ UI の外（ポータルのルームのメニューには無い）
 	static readonly string[] s_SetAtRunTime = { "OutGameManager.m_GuildSkillTree", "TransitionManager.crossFadePlane",
 		"MapInfo.m_Character", "LocationInfo.m_Character", "StageObject", "InGameManager.virtualStick", "InGameManager.cutin",
-		"UI_InGame.snipe", "AttackCollision.bulletComponent" };
+		"UI_InGame.snipe", "AttackCollision.bulletComponent", "UI_EmotionMenu.inGameUI" };
 	// ボタンの UIButtonMessage がプレハブで送るメッセージ（"クラス.フィールド" -> 持ち主のメソッド）: 押すと持ち主へ届く
 	static readonly Dictionary<string, string> s_Messages = new Dictionary<string, string>
 	{
