@@ -263,11 +263,14 @@ public sealed partial class GameServer
 		return info;
 	}
 
-	// QuestGenerateModel.RequestCoop: the room's quest for each member; the room takes no one more
+	// QuestGenerateModel.RequestCoop: the room's quest (its stages as a solo quest's, Quest.cs) for each member under his
+	// own token; the room takes no one more
 	[Api("ajax/coop2/coopgenerate")]
 	JsonNode CoopGenerate(Call call)
 	{
 		if (!m_Rooms.TryGetValue((string)call.Body["id"] ?? "", out Room room)) return Error(ErrLobbyNotFound);
+		JsonObject result = GeneratedQuest(room.QuestId, (string)call.Body["questToken"]);
+		if (result == null) return Error(ErrQuestNotOpen);
 		room.Started = true;
 		JsonArray tokens = new JsonArray();
 		foreach (Seat seat in room.Slots.Where(s => s != null))
@@ -275,12 +278,8 @@ public sealed partial class GameServer
 			seat.ContinueToken ??= NewToken();
 			tokens.Add(new JsonObject { ["userId"] = UserIdOf(seat.Account), ["continueToken"] = seat.ContinueToken });
 		}
-		JsonObject result = new JsonObject
-		{
-			["qt"] = Copy(call.Body["questToken"]),
-			["slotInfo"] = Copy(RoomAnswer(room)["result"]["userLobby"]["slotInfos"]),
-			["userContinueTokens"] = tokens,
-		};
+		result["slotInfo"] = Copy(RoomAnswer(room)["result"]["userLobby"]["slotInfos"]);
+		result["userContinueTokens"] = tokens;
 		return new JsonObject { ["error"] = 0, ["result"] = result };
 	}
 

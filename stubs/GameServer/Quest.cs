@@ -28,14 +28,20 @@ public sealed partial class GameServer
 	JsonNode QuestGenerate(Call call)
 	{
 		if (call.Account == null) return Error(1004);
-		string qid = ((int?)call.Body["qid"] ?? 0).ToString();
-		if (!(s_Quests["quests"]?[qid] is JsonObject quest)) return Error(5017);	// ERR_QUEST_NOT_OPEN
-		string qt = (string)call.Body["qt"];
-		m_Playing[qt] = int.Parse(qid);
+		JsonObject result = GeneratedQuest((int?)call.Body["qid"] ?? 0, (string)call.Body["qt"]);
+		return result == null ? Error(5017) : new JsonObject { ["result"] = result };	// ERR_QUEST_NOT_OPEN
+	}
+
+	// The quest's stage, monsters and attacks with the masters, played under the token qt (solo, or a co-op room's member);
+	// null: no such quest here
+	JsonObject GeneratedQuest(int qid, string qt)
+	{
+		if (!(s_Quests["quests"]?[qid.ToString()] is JsonObject quest)) return null;
+		m_Playing[qt] = qid;
 		JsonObject result = Copy(quest).AsObject();
 		foreach (string table in new[] { "styles", "actionSkills", "attacks" }) result[table] = Copy(s_Quests[table]);	// the masters
 		result["qt"] = qt;
-		return new JsonObject { ["result"] = result };
+		return result;
 	}
 
 	// QuestCompleteModel: the money and soul of the quest's enemies the player defeated (destroyEnemies: the stage enemy's
