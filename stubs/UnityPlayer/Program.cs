@@ -28,7 +28,7 @@ static partial class Program
 				"ExtendAtlasManager", "StampManager", "ValnetixWebSocket", "NativeReceiver", "ShopReceiver", "UI Root/UIRoot" },
 			new[] { "RegisterManager" } } },
 		{ "EmptyScene", new[] { new[] { "EmptyScene" } } },
-		{ "OutGame", new[] { new[] { "Camera", "OutGameManager" } } },
+		{ "OutGame", new[] { new[] { "Camera", "OutGameManager", "CharacterManager", "PathFindingManager" } } },
 		{ "InGame", new[] { new[] { "InGameEventObserver", "AttackTableManager", "PathFindingManager", "CharacterManager",
 			"StageManager", "CoopManager", "CutSceneManager", "LWTweenManager", "InGameManager" } } },
 	};
@@ -38,13 +38,32 @@ static partial class Program
 	{
 		{ "UI_Common", new[] { "UIPanel", "UI_Common" } },
 		{ "Titleback", new[] { "UI_TitleBack" } },
+		// 街: TownManager.InitializeTownPanel が子を名前で探す
+		{ "FieldPanel", new[] { "UIPanel" } },
+		{ "UI_TownPanel", new[] { "UIPanel", "MainMenu/TownMainMenu", "ChangeModel/ChangeModelMenu", "OdekakeMenu/OdekakeMenu",
+			"BuildingMoveMenu/BuildingMoveMenu", "UI_CarpenterMenu/CarpenterMenu", "GalleryHelpItem/GalleryHelpItem",
+			"UI_RegionUpgrade/UI_RegionUpgrade", "UI_BuildingCompose/UI_BuildingCompose", "BuildingSkipMenu/BuildingSkipMenu",
+			"MainMenu/Button Top Back/UIKeyBinding", "MainMenu/shopMenu/frameObject/Title/CloseButton/UIKeyBinding", "ChangeModel/Dialog/DetailInfo/Scroll View/UIScrollView" } },
+		{ "UI_BuildingMenu", new[] { "BuildingMenu" } },
+		{ "UI_BuildingInfo", new[] { "BuildingInfoMenu" } },
+		{ "UI_ConstructionGauge", new[] { "UISlider", "Label/UILabel" } },
+		{ "UI_ShopTownBuildingList", new[] { "ShopTownBuildingList" } },
+	};
+	// プレハブが空のまま持つ参照（実行中に入れられる: 開いたときの UI、注視するキャラなど）
+	static readonly HashSet<string> s_Empty = new HashSet<string>
+	{
+		"TownManager.MuseumUI", "TownManager.m_Talk", "TownManager.targetBalloonObject", "TownManager.targetBalloon", "TownManager.m_currentTarget",
+		"FieldCamera.lookTarget", "FieldCamera.ForcedLookTarget", "FieldCamera.ForceLookTargetObject", "BuildingMenu.targetBuilding",
+		"CharacterManager.helpers", "StageObject.FriendshipOwner", "StageObject.targetObject", "Defence.defencer",
 	};
 	// Resources の文字データ（拡張子の無いパスで型を言わずに読まれる）。中身は src/ に無いので空の TextAsset
 	static readonly string[] s_TextAssets = { "UI/Data/ExtendAtlasList", "Register/FirstDownload" };
-	// シリアライズされたリストの要素数（"クラス.フィールド" -> 添字に使う enum の Max）
+	// シリアライズされたリスト・配列の要素数（"クラス.フィールド" -> 添字に使う enum の Max、または数）
 	static readonly Dictionary<string, string> s_ListSizes = new Dictionary<string, string>
 	{
 		{ "UI_Common.m_ObjectLayer", "UI_Common+Layer" },
+		{ "BuildingMenu.allButtonArray", "BuildingMenu+BUTTON_INDEX" },
+		{ "ShopMenuTab.m_TabButtonList", "4" },	// ShopMenuTab.Type の Build..Strage
 	};
 
 	// 参照先のオブジェクトに一緒に付く部品（"クラス.フィールド"、フィールド名、型名の順に引く）:
@@ -55,6 +74,13 @@ static partial class Program
 		{ "UIButton", new[] { "BoxCollider" } },
 		{ "UIManager.uiHpBars", new[] { "UIPanel" } },
 		{ "UIManager.uiEnvironmentScreenEffect", new[] { "UIAnchor" } },
+		{ "TownManager.townCamera", new[] { "Camera" } },
+		// 街のショップ: カテゴリメニューのプレハブ
+		{ "ShopMenuBuild.m_CategoryMenuPrefab", new[] { "UI_ShopCategory" } },
+		{ "ShopMenuLevelUp.m_CategoryMenuPrefab", new[] { "UI_ShopCategory" } },
+		{ "ShopTownBuildingList.listItemPrefab", new[] { "ShopLevelUpListItem" } },
+		{ "ShopTownBuildingList.listPanel", new[] { "UIScrollView" } },
+		{ "UI_ShopCategory.decoObject", new[] { "UISprite", "UIButton", "BoxCollider" } },
 	};
 
 	static Assembly s_Game;
@@ -173,12 +199,22 @@ static partial class Program
 	static void BuildPrefab(GameObject prefab)
 	{
 		if (!s_Prefabs.TryGetValue(prefab.name, out string[] names)) names = new[] { prefab.name };
-		foreach (string name in names)
+		foreach (string path in names)
 		{
+			int slash = path.LastIndexOf('/');
+			string name = path.Substring(slash + 1);
 			Type t = Find(name);
 			if (t == null || (!s_Prefabs.ContainsKey(prefab.name) && t.Assembly != s_Game)) continue;
+			GameObject go = prefab;
+			if (slash > 0)
+				foreach (string part in path.Substring(0, slash).Split('/'))	// 子の子も名前で: 無ければ作る
+				{
+					Transform child = go.transform.Find(part);
+					if (child == null) (child = new GameObject(part).transform).parent = go.transform;
+					go = child.gameObject;
+				}
 			s_Nesting = 1;
-			try { FillReferences(prefab.AddComponent(t)); }
+			try { FillReferences(go.AddComponent(t)); }
 			catch (Exception e) { Log("prefab " + prefab.name + ": " + (e.InnerException ?? e).Message); }
 			finally { s_Nesting = 0; }
 		}
@@ -213,21 +249,29 @@ static partial class Program
 		GameObject child = new GameObject(name);
 		child.transform.parent = owner.transform;
 		object made = ft == typeof(GameObject) ? child : ft == typeof(Transform) ? child.transform : (object)child.AddComponent(ft);
+		if (made is UISprite sprite) sprite.atlas = Resources.Load<UIAtlas>("Atlas");	// プレハブのスプライトは絵のアトラスを持つ（絵は無いので空の仮のもの）
+		List<Component> parts = new List<Component>();
+		if (made is Component c) parts.Add(c);
 		if (s_With.TryGetValue(key, out string[] with) || s_With.TryGetValue(name, out with) || s_With.TryGetValue(ft.Name, out with))
-			foreach (string w in with) { Type wt = Find(w); if (wt != null) child.AddComponent(wt); }
+			foreach (string w in with) { Type wt = Find(w); if (wt != null) parts.Add(child.AddComponent(wt)); }
 		// プレハブの中では、参照先もゲームの部品ならその参照も同じく埋める（プレハブの中の部品は互いに繋がっている）
-		if (made is Component part && ft.Assembly == s_Game && s_Nesting > 0 && s_Nesting < 4)
-		{
-			s_Nesting++;
-			try { FillReferences(part); } finally { s_Nesting--; }
-		}
+		foreach (Component part in parts)
+			if (part.GetType().Assembly == s_Game && s_Nesting > 0 && s_Nesting < 4)
+			{
+				s_Nesting++;
+				try { FillReferences(part); } finally { s_Nesting--; }
+			}
 		return made;
 	}
+
+	// 表の要素数: 数、または添字の enum の Max
+	static int SizeOf(string size) { return int.TryParse(size, out int n) ? n : (int)Enum.Parse(s_Game.GetType(size), "Max", true); }
 
 	static void Fill(Component owner, Type declaring, object target, FieldInfo f, int depth)
 	{
 		Type ft = f.FieldType;
 		object v = f.GetValue(target);
+		if (s_Empty.Contains(declaring.Name + "." + f.Name)) return;
 		if (IsReference(ft))
 		{
 			if (!(v is UnityEngine.Object o && o != null)) f.SetValue(target, NewReference(owner, declaring.Name + "." + f.Name, f.Name, ft));
@@ -238,17 +282,19 @@ static partial class Program
 			System.Collections.IList list = (System.Collections.IList)Activator.CreateInstance(ft);
 			if (IsReference(et) && s_ListSizes.TryGetValue(declaring.Name + "." + f.Name, out string sizeEnum))
 			{
-				int n = (int)Enum.Parse(s_Game.GetType(sizeEnum), "Max");
-				for (int i = 0; i < n; i++) list.Add(NewReference(owner, "", f.Name + i, et));
+				for (int i = 0, n = SizeOf(sizeEnum); i < n; i++) list.Add(NewReference(owner, "", f.Name + i, et));
 			}
 			f.SetValue(target, list);
 		}
-		else if (ft.IsArray && v == null) f.SetValue(target, Array.CreateInstance(ft.GetElementType(), 0));
-		else if (ft.IsArray && IsReference(ft.GetElementType()))	// 初期化子で要素数の決まった配列は、その数だけ参照を用意する
+		else if (ft.IsArray)	// 初期化子で要素数の決まった配列（と表の配列）は、その数だけ参照を用意する
 		{
+			Type et = ft.GetElementType();
+			if (s_ListSizes.TryGetValue(declaring.Name + "." + f.Name, out string size) && (v == null || ((Array)v).Length == 0))
+				f.SetValue(target, v = Array.CreateInstance(et, SizeOf(size)));
+			else if (v == null) f.SetValue(target, v = Array.CreateInstance(et, 0));
 			Array array = (Array)v;
-			for (int i = 0; i < array.Length; i++)
-				if (!(array.GetValue(i) is UnityEngine.Object e && e != null)) array.SetValue(NewReference(owner, "", f.Name + i, ft.GetElementType()), i);
+			for (int i = 0; IsReference(et) && i < array.Length; i++)
+				if (!(array.GetValue(i) is UnityEngine.Object e && e != null)) array.SetValue(NewReference(owner, "", f.Name + i, et), i);
 		}
 		else if (depth < 2 && ft.IsClass && ft.IsSerializable && !ft.IsAbstract && ft.Assembly == s_Game && !typeof(Delegate).IsAssignableFrom(ft))
 		{
