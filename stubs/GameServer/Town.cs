@@ -55,6 +55,88 @@ public sealed partial class GameServer
 		return new JsonObject { ["error"] = 0, ["result"] = new JsonObject { ["bIds"] = bIds } };
 	}
 
+	static JsonObject BuiltBuilding(JsonObject account, int ubId)
+	{
+		return account["state"]["town"]["userCityBuildingArr"].AsArray().Select(b => b.AsObject()).FirstOrDefault(b => (int)b["ubId"] == ubId);
+	}
+
+	JsonObject LevelMaster(int bId, int level)
+	{
+		JsonNode building = TownMaster["cityBuildingMasterArr"].AsArray().FirstOrDefault(b => (int)b["bId"] == bId);
+		return building?["cityBuildlingLevelMasterArr"].AsArray().Select(l => l.AsObject()).FirstOrDefault(l => (int)l["bLevel"] == level);
+	}
+
+	// A level-up takes the next level's money (ERR_CITY_MONEY 12008 when short, ERR_CITY_BUILDING_NOTFOUND 12017 / ERR_CITY_LEVELUP
+	// 12005 for no such building or level); the building stands at the new level
+	JsonObject LevelUp(Call call, out JsonObject built, out JsonObject next)
+	{
+		built = next = null;
+		if (call.Account == null) return Error(1004);
+		built = BuiltBuilding(call.Account, (int)call.Body["ubId"]);
+		if (built == null) return Error(12017);
+		next = LevelMaster((int)built["bId"], (int)built["bLevel"] + 1);
+		if (next == null) return Error(12005);
+		JsonObject status = call.Account["state"]["userStatus"].AsObject();
+		int money = (int?)status["money"] ?? 0, cost = (int?)next["money"] ?? 0;
+		if (money < cost) return Error(12008);
+		status["money"] = money - cost;
+		built["bLevel"] = (int)next["bLevel"];
+		return null;
+	}
+
+	// BuildingLevelUpAndCompleteModel (city/levelupandcomplete, a level with no build time): built at once
+	[Api("ajax/city/levelupandcomplete")]
+	JsonNode CityLevelUpAndComplete(Call call)
+	{
+		JsonObject error = LevelUp(call, out JsonObject built, out JsonObject next);
+		if (error != null) return error;
+		built["buildRestTime"] = "00:00:00";
+		return new JsonObject { ["error"] = 0, ["result"] = new JsonObject {
+			["userStatus"] = Copy(call.Account["state"]["userStatus"]), ["regionId"] = Copy(call.Account["state"]["town"]["regionId"]),
+			["items"] = Copy(call.Account["state"]["items"]) ?? new JsonArray() } };
+	}
+
+	// BuiltBuildingModel (city/levelup): the building under construction at its new level for the level's time (status 0 + 10 * basement)
+	[Api("ajax/city/levelup")]
+	JsonNode CityLevelUp(Call call)
+	{
+		JsonObject error = LevelUp(call, out JsonObject built, out JsonObject next);
+		if (error != null) return error;
+		built["status"] = (int)built["status"] / 10 * 10;
+		built["buildRestTime"] = TimeSpan.FromSeconds((int?)next["time"] ?? 0).ToString();
+		built["useCarpenterNum"] = (int?)call.Body["useCarpenterNum"] ?? 1;
+		built["updatedTime"] = DateTime.Now;
+		JsonObject result = Copy(built).AsObject();
+		result["userStatus"] = Copy(call.Account["state"]["userStatus"]);
+		result["items"] = Copy(call.Account["state"]["items"]) ?? new JsonArray();
+		result["regionId"] = Copy(call.Account["state"]["town"]["regionId"]);
+		return new JsonObject { ["error"] = 0, ["result"] = result };
+	}
+
+	// BuildingCompleteModel (city/completeall): the buildings asked whose construction time has passed stand built
+	// (ERR_CITY_COMPLETE 12004 when one has not); the floor's and the basement's region
+	[Api("ajax/city/completeall")]
+	JsonNode CityCompleteAll(Call call)
+	{
+		if (call.Account == null) return Error(1004);
+		foreach (JsonNode ubId in call.Body["ubId"]?.AsArray() ?? new JsonArray())
+		{
+			JsonObject built = BuiltBuilding(call.Account, (int)ubId);
+			if (built == null) return Error(12017);
+			DateTime start = (DateTime?)built["updatedTime"] ?? DateTime.MinValue;
+			if ((int)built["status"] % 10 == 0 && start + TimeSpan.Parse((string)built["buildRestTime"] ?? "0") > DateTime.Now) return Error(12004);
+		}
+		foreach (JsonNode ubId in call.Body["ubId"]?.AsArray() ?? new JsonArray())
+		{
+			JsonObject built = BuiltBuilding(call.Account, (int)ubId);
+			built["status"] = (int)built["status"] / 10 * 10 + 1;
+			built["buildRestTime"] = "00:00:00";
+		}
+		JsonNode regionId = call.Account["state"]["town"]["regionId"];
+		return new JsonObject { ["error"] = 0, ["result"] = new JsonObject {
+			["userStatus"] = Copy(call.Account["state"]["userStatus"]), ["regionIds"] = new JsonArray(Copy(regionId), Copy(regionId)) } };
+	}
+
 	// A monster's motion table (GlobalDataManager.LoadMonsterMotions: int32 count, then each name as int32 length + UTF-8):
 	// the town's carpenter (monster 80) has no motion files here, so none
 	[Asset("Data/anim_00000080.bytes")]

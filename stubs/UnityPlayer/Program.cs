@@ -49,6 +49,13 @@ static partial class Program
 		{ "UI_ConstructionGauge", new[] { "UISlider", "Label/UILabel" } },
 		{ "UI_ShopTownBuildingList", new[] { "ShopTownBuildingList" } },
 	};
+	// 別のプレハブを指す参照（"クラス.フィールド" -> プレハブ名）: シーンに置かれない資産で、Instantiate されて使われる
+	static readonly Dictionary<string, string> s_PrefabRefs = new Dictionary<string, string>
+	{
+		{ "ShopMenuBuild.m_CategoryMenuPrefab", "UI_ShopCategory" },
+		{ "ShopMenuLevelUp.m_CategoryMenuPrefab", "UI_ShopCategory" },
+		{ "ShopTownBuildingList.listItemPrefab", "ShopLevelUpListItem" },
+	};
 	// プレハブが空のまま持つ参照（実行中に入れられる: 開いたときの UI、注視するキャラなど）
 	static readonly HashSet<string> s_Empty = new HashSet<string>
 	{
@@ -75,10 +82,6 @@ static partial class Program
 		{ "UIManager.uiHpBars", new[] { "UIPanel" } },
 		{ "UIManager.uiEnvironmentScreenEffect", new[] { "UIAnchor" } },
 		{ "TownManager.townCamera", new[] { "Camera" } },
-		// 街のショップ: カテゴリメニューのプレハブ
-		{ "ShopMenuBuild.m_CategoryMenuPrefab", new[] { "UI_ShopCategory" } },
-		{ "ShopMenuLevelUp.m_CategoryMenuPrefab", new[] { "UI_ShopCategory" } },
-		{ "ShopTownBuildingList.listItemPrefab", new[] { "ShopLevelUpListItem" } },
 		{ "ShopTownBuildingList.listPanel", new[] { "UIScrollView" } },
 		{ "UI_ShopCategory.decoObject", new[] { "UISprite", "UIButton", "BoxCollider" } },
 	};
@@ -213,10 +216,11 @@ static partial class Program
 					if (child == null) (child = new GameObject(part).transform).parent = go.transform;
 					go = child.gameObject;
 				}
+			int nesting = s_Nesting;	// 別のプレハブの参照から読まれたときは、その組み立ての途中
 			s_Nesting = 1;
 			try { FillReferences(go.AddComponent(t)); }
 			catch (Exception e) { Log("prefab " + prefab.name + ": " + (e.InnerException ?? e).Message); }
-			finally { s_Nesting = 0; }
+			finally { s_Nesting = nesting; }
 		}
 	}
 
@@ -274,7 +278,9 @@ static partial class Program
 		if (s_Empty.Contains(declaring.Name + "." + f.Name)) return;
 		if (IsReference(ft))
 		{
-			if (!(v is UnityEngine.Object o && o != null)) f.SetValue(target, NewReference(owner, declaring.Name + "." + f.Name, f.Name, ft));
+			if (v is UnityEngine.Object o && o != null) return;
+			if (s_PrefabRefs.TryGetValue(declaring.Name + "." + f.Name, out string prefab)) f.SetValue(target, Resources.Load(prefab, ft));
+			else f.SetValue(target, NewReference(owner, declaring.Name + "." + f.Name, f.Name, ft));
 		}
 		else if (ft.IsGenericType && ft.GetGenericTypeDefinition() == typeof(List<>) && v == null)
 		{

@@ -76,7 +76,7 @@ public class PlayerModel : BaseModel
 		public List<WeaponModel.Param> stockWeapons = new List<WeaponModel.Param>();
 		public List<AccessoryModel.Param> storageAccessories = new List<AccessoryModel.Param>();
 		public List<WeaponModel.Param> storageWeapons = new List<WeaponModel.Param>();
-		public TownModel.Param town;
+		public TownModel.Param town = new TownModel.Param();
 		public int WeaponWarehouseOpenLevel;
 
 		public List<UnitModel.Param> heroUnits = new List<UnitModel.Param>();
