@@ -35,6 +35,7 @@ public sealed partial class GameServer
 	[Asset("Building/")]
 	[Asset("Character/")]
 	[Asset("Sound/")]
+	[Asset("OutGame/")]
 	byte[] TownArt(Call call) { return call.Path.EndsWith(".json") ? Encoding.UTF8.GetBytes("{}") : new byte[0]; }
 
 	// TownModel (city/info): the account's town as it stands

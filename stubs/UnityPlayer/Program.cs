@@ -132,6 +132,7 @@ static partial class Program
 		{ "UI_Common.m_ObjectLayer", "UI_Common+Layer" },
 		{ "BuildingMenu.allButtonArray", "BuildingMenu+BUTTON_INDEX" },
 		{ "ShopMenuTab.m_TabButtonList", "4" },	// ShopMenuTab.Type の Build..Strage
+		{ "UI_TradingCardAlbumIcon.m_rarityIcons", "6" },	// レアリティ 1..6 (TradingCardDetailModel)
 	};
 
 	// 参照先のオブジェクトに一緒に付く部品（"クラス.フィールド"、フィールド名、型名の順に引く）:
