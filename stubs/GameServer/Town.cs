@@ -36,13 +36,19 @@ public sealed partial class GameServer
 	[Asset("Character/")]
 	[Asset("Sound/")]
 	[Asset("OutGame/")]
+	[Asset("TexturesDL/")]
+	[Asset("Area/Event/")]
 	byte[] TownArt(Call call) { return call.Path.EndsWith(".json") ? Encoding.UTF8.GetBytes("{}") : new byte[0]; }
 
-	// TownModel (city/info): the account's town as it stands
+	// TownModel (city/info): the account's town as it stands, on the floor (basement), room and theme the request asks
+	// (TownModel.ChangeTheme: -1 keeps the one it had)
 	[Api("ajax/city/info")]
 	JsonNode CityInfo(Call call)
 	{
 		if (call.Account == null) return Error(1004);
+		JsonObject town = call.Account["state"]["town"].AsObject();
+		foreach (string key in new[] { "basement", "roomNo", "shipThemeOrder" })
+			if ((int?)call.Body[key] >= 0) town[key] = (int)call.Body[key];
 		return new JsonObject { ["error"] = 0, ["result"] = Copy(call.Account["state"]["town"]) };
 	}
 

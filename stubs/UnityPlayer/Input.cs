@@ -3,7 +3,8 @@
 //   tap NAME                 the button on screen whose object name or path ends with NAME gets what UICamera sends on
 //                            a touch (OnPress true, OnPress false, OnClick): its UIButton.onClick and UIButtonMessage fire
 //   tap CLASS.METHOD NAME    METHOD sent to the open CLASS with its object named NAME (made under it if the prefab that
-//                            held it is missing), as the prefab's UIButtonMessage would
+//                            held it is missing), as the prefab's UIButtonMessage would; of several open, the one holding
+//                            NAME, else the one showing NAME (a text, a sprite or a picture of that name)
 //   type NAME TEXT           the UIInput NAME on screen gets TEXT as its value and is submitted
 //   wait N                   N frames
 // A step waits up to StepWaitFrames for its object to be on screen; a NAME that never shows is reported and skipped.
@@ -86,8 +87,15 @@ static partial class Program
 	// プレハブの UIButtonMessage の代わり: 開いている画面のクラスへ、押された名前のオブジェクトを渡す
 	static void TapThrough(Type screen, string method, string name)
 	{
+		// 同じ画面がいくつも開いているとき（リストの項目、建物の吹き出し）は、NAME の子を持つもの、次に NAME を見せている
+		// もの（文字、スプライト名、絵の名前）
 		Component open = null;
-		if (!Frames(StepWaitFrames, () => (open = UnityEngine.Object.FindObjectsOfType(screen).Cast<Component>().LastOrDefault()) != null))
+		Func<Component> pick = () =>
+		{
+			Component[] all = UnityEngine.Object.FindObjectsOfType(screen).Cast<Component>().ToArray();
+			return all.LastOrDefault(c => FindChild(c.transform, name) != null) ?? all.LastOrDefault(c => Shows(c.transform, name)) ?? all.LastOrDefault();
+		};
+		if (!Frames(StepWaitFrames, () => (open = pick()) != null))
 		{
 			Log("tap: no " + screen.Name + " is open; skipped");
 			return;
@@ -101,6 +109,12 @@ static partial class Program
 		Log("tap: " + screen.Name + "." + method + "(" + PathOf(button) + ")");
 		open.gameObject.SendMessage(method, button.gameObject);
 		Frames(StepSettleFrames, null);
+	}
+
+	static bool Shows(Transform t, string name)
+	{
+		return t.GetComponentsInChildren<UILabel>().Any(l => l.text == name) || t.GetComponentsInChildren<UISprite>().Any(sp => sp.spriteName == name)
+			|| t.GetComponentsInChildren<UITexture>().Any(tx => tx.mainTexture != null && tx.mainTexture.name == name);
 	}
 
 	static void TypeText(string rest)
