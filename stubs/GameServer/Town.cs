@@ -37,7 +37,6 @@ public sealed partial class GameServer
 	[Asset("Sound/")]
 	[Asset("OutGame/")]
 	[Asset("TexturesDL/")]
-	[Asset("Area/Event/")]
 	byte[] TownArt(Call call) { return call.Path.EndsWith(".json") ? Encoding.UTF8.GetBytes("{}") : new byte[0]; }
 
 	// TownModel (city/info): the account's town as it stands, on the floor (basement), room and theme the request asks
@@ -149,7 +148,4 @@ public sealed partial class GameServer
 	[Asset("Data/anim_00000080.bytes")]
 	byte[] MonsterMotions(Call call) { return new byte[4]; }
 
-	// TODO temporary: Data/Effect.bytes
-	[Asset("Data/Effect.bytes")]
-	byte[] EffectTable(Call call) { return new byte[0]; }
 }

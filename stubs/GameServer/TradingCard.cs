@@ -8,7 +8,7 @@ public sealed partial class GameServer
 	// The album's cards: which ones there are and who is on them (TradingCardDetailModel.Param); the account holds the ones it
 	// has collected (state.tradingCards: id, rarity, isNew, hasRentalCard)
 	static readonly JsonArray s_TradingCards = (JsonArray)JsonNode.Parse(@"[
-		{ ""tradingCardId"": 1, ""charaName"": ""アイリス"", ""rarity"": 5, ""elementType"": 5, ""evolveStep"": 1 },
+		{ ""tradingCardId"": 1, ""charaName"": ""アイリス"", ""rarity"": 5, ""cardId"": 10100010, ""elementType"": 5, ""weaponId"": 1, ""evolveStep"": 1 },
 		{ ""tradingCardId"": 2, ""charaName"": ""カモメ"", ""rarity"": 3, ""elementType"": 2, ""evolveStep"": 1 },
 		{ ""tradingCardId"": 3, ""charaName"": ""ヘレナ"", ""rarity"": 4, ""elementType"": 1, ""evolveStep"": 1 }
 	]");

@@ -117,13 +117,6 @@ static partial class Program
 			"ChangeModel/Dialog/DetailInfo/Scroll View/UIScrollView" } },
 		{ "UI_ConstructionGauge", new[] { "Label/UILabel" } },
 	};
-	// 別のプレハブを指す参照（"クラス.フィールド" -> プレハブ名）: シーンに置かれない資産で、Instantiate されて使われる
-	static readonly Dictionary<string, string> s_PrefabRefs = new Dictionary<string, string>
-	{
-		{ "ShopMenuBuild.m_CategoryMenuPrefab", "UI_ShopCategory" },
-		{ "ShopMenuLevelUp.m_CategoryMenuPrefab", "UI_ShopCategory" },
-		{ "ShopTownBuildingList.listItemPrefab", "ShopLevelUpListItem" },
-	};
 	// Resources の文字データ（拡張子の無いパスで型を言わずに読まれる）。中身は src/ に無いので空の TextAsset
 	static readonly string[] s_TextAssets = { "UI/Data/ExtendAtlasList", "Register/FirstDownload" };
 	// シリアライズされたリスト・配列の要素数（"クラス.フィールド" -> 添字に使う enum の Max、または数）
@@ -132,7 +125,20 @@ static partial class Program
 		{ "UI_Common.m_ObjectLayer", "UI_Common+Layer" },
 		{ "BuildingMenu.allButtonArray", "BuildingMenu+BUTTON_INDEX" },
 		{ "ShopMenuTab.m_TabButtonList", "4" },	// ShopMenuTab.Type の Build..Strage
-		{ "UI_TradingCardAlbumIcon.m_rarityIcons", "6" },	// レアリティ 1..6 (TradingCardDetailModel)
+		{ "UI_TradingCardAlbumIcon.m_rarityIcons", "6" },
+		{ "UI_FooterMainButton.m_subButtons", "1" },	// 各メインボタンの最初のサブボタン（街はへや FLOOR）	// レアリティ 1..6 (TradingCardDetailModel)
+	};
+
+	// 表のリストの要素が置かれる、同じ部品の別の参照（"クラス.フィールド" -> フィールド）: フッターのサブボタンは閉じているリストの下
+	static readonly Dictionary<string, string> s_ListParents = new Dictionary<string, string>
+	{
+		{ "UI_FooterMainButton.m_subButtons", "m_subButtonListRoot" },
+	};
+	// 要素ごとにクラスの違う配列（"クラス.フィールド" -> 添字の順のクラス）: フッターのメインボタンはカテゴリ（UI_FooterMenu.FooterMainCategory）ごと
+	static readonly Dictionary<string, string[]> s_ElementTypes = new Dictionary<string, string[]>
+	{
+		{ "UI_FooterMenu.m_mainButtons", new[] { "UI_FooterMainButtonQuest", "UI_FooterMainButtonTown", "UI_FooterMainButtonParty",
+			"UI_FooterMainButtonPortal", "UI_FooterMainButtonGacha" } },
 	};
 
 	// 参照先のオブジェクトに一緒に付く部品（"クラス.フィールド"、フィールド名、型名の順に引く）:
@@ -146,6 +152,8 @@ static partial class Program
 		{ "TownManager.townCamera", new[] { "Camera" } },
 		{ "ShopTownBuildingList.listPanel", new[] { "UIScrollView" } },
 		{ "UI_ShopCategory.decoObject", new[] { "UISprite", "UIButton", "BoxCollider" } },
+		{ "MapInfo.m_3DCameraRenderTexture", new[] { "BlurEffect" } },	// エリアの地図をぼかすカメラ
+		{ "UI_AreaLocation.m_UISprite", new[] { "UIButton", "BoxCollider" } },	// 地図のロケーションボタン
 	};
 	// 一緒に付いた Tween の onFinished にプレハブが繋ぐ持ち主のメソッド（フィールド名 -> Tween の順に）。Tween は止めて置かれ、
 	// ダイアログが有効にして再生する: 閉じ終わりの OnCloseComplete が答えを呼び出し側へ返す（UI_Dialog.cs:254-274）
@@ -154,12 +162,23 @@ static partial class Program
 		{ "m_AnchorObject", new[] { "OnOpenComplete", "OnCloseComplete" } },
 	};
 	// シーンに無く、ゲームが実行中に入れる参照（"クラス.フィールド"）: ソウルボードは開くときに UI_GuildShowInfo が作って入れる
-	// （UI_GuildShowInfo.cs:558-563）、クロスフェードの板はインゲームの UI のもの（TransitionManager.cs:436）
+	// （UI_GuildShowInfo.cs:558-563）、クロスフェードの板はインゲームの UI のもの（TransitionManager.cs:436）、
+	// エリアの地図・ロケーションのキャラクターは CharacterManager が出して入れる（UI_AreaPanel.cs:260-263）、
 	// 街: 開いたときの UI、注視するキャラ、選んだ建物、助っ人、戦いの相手は実行中に入る
 	static readonly string[] s_SetAtRunTime = { "OutGameManager.m_GuildSkillTree", "TransitionManager.crossFadePlane",
+		"MapInfo.m_Character", "LocationInfo.m_Character",
 		"TownManager.MuseumUI", "TownManager.m_Talk", "TownManager.targetBalloonObject", "TownManager.targetBalloon", "TownManager.m_currentTarget",
 		"FieldCamera.lookTarget", "FieldCamera.ForcedLookTarget", "FieldCamera.ForceLookTargetObject", "BuildingMenu.targetBuilding",
 		"CharacterManager.helpers", "StageObject.FriendshipOwner", "StageObject.targetObject", "Defence.defencer" };
+	// プレハブ（資産）を指す Object 型の参照 -> そのプレハブの名前（付くクラスは同名）: エリアのメニューは Awake が複製する、
+	// 街のショップのカテゴリメニューとリストの項目
+	static readonly Dictionary<string, string> s_PrefabAssets = new Dictionary<string, string>
+	{
+		{ "UI_Area.m_AreaMenuPreab", "UI_AreaMenu" },
+		{ "ShopMenuBuild.m_CategoryMenuPrefab", "UI_ShopCategory" },
+		{ "ShopMenuLevelUp.m_CategoryMenuPrefab", "UI_ShopCategory" },
+		{ "ShopTownBuildingList.listItemPrefab", "ShopLevelUpListItem" },
+	};
 
 	static Assembly s_Game;
 	static string s_AppHost, s_ImgHost;	// 無ければ（テスト）NetworkManager のホストはシーンのまま空: 通信は外へ出ずに失敗する
@@ -213,10 +232,11 @@ static partial class Program
 		foreach (string path in s_TextAssets) Resources.assetTypes[path] = typeof(TextAsset);
 	}
 
-	/// <summary>テストの入口: 組み立てを差し込み、Common の常駐マネージャ（1つ目のルート）を今組む。API サーバーは置かず、
-	/// サーバーへの登録確認（RegisterManager）も組まない: 画面はゲームと同じく SceneManager.ChangeOutGame で開く。戻り値はそのルート</summary>
-	internal static GameObject StartCommon()
+	/// <summary>テストの入口: 組み立てを差し込み、Common の常駐マネージャ（1つ目のルート）を今組む。API サーバーは host（無ければ置かない）、
+	/// サーバーへの登録確認（RegisterManager）は組まない: 画面はゲームと同じく SceneManager.ChangeOutGame で開く。戻り値はそのルート</summary>
+	internal static GameObject StartCommon(string host = null)
 	{
+		s_AppHost = s_ImgHost = host;
 		Install();
 		LoadScene("Common", true, 1);
 		return s_Made.Last(c => c != null && c.GetType().Name == "SceneManager").gameObject;
@@ -322,6 +342,8 @@ static partial class Program
 
 	static object NewReference(Component owner, string key, string name, Type ft)
 	{
+		// 部品が自分と同じ型を指す参照（中のクラスの m_Owner など）はその部品自身
+		if (ft.IsInstanceOfType(owner)) return owner;
 		// プレハブの中の部品から上の部品への参照（持ち主など）は、新しく作らずその部品を指す
 		if (s_Nesting > 1 && ft.Assembly == s_Game)
 			for (Transform up = owner.transform; up != null; up = up.parent)
@@ -362,19 +384,20 @@ static partial class Program
 		Type ft = f.FieldType;
 		object v = f.GetValue(target);
 		if (s_SetAtRunTime.Contains(declaring.Name + "." + f.Name)) return;
-		if (IsReference(ft))
+		if (v == null && s_PrefabAssets.TryGetValue(declaring.Name + "." + f.Name, out string asset)) f.SetValue(target, Resources.Load(asset));
+		else if (IsReference(ft))
 		{
-			if (v is UnityEngine.Object o && o != null) return;
-			if (s_PrefabRefs.TryGetValue(declaring.Name + "." + f.Name, out string prefab)) f.SetValue(target, Resources.Load(prefab, ft));
-			else f.SetValue(target, NewReference(owner, declaring.Name + "." + f.Name, f.Name, ft));
+			if (!(v is UnityEngine.Object o && o != null)) f.SetValue(target, NewReference(owner, declaring.Name + "." + f.Name, f.Name, ft));
 		}
-		else if (ft.IsGenericType && ft.GetGenericTypeDefinition() == typeof(List<>) && v == null)
+		else if (ft.IsGenericType && ft.GetGenericTypeDefinition() == typeof(List<>) && (v == null || ((System.Collections.IList)v).Count == 0))
 		{
 			Type et = ft.GetGenericArguments()[0];
-			System.Collections.IList list = (System.Collections.IList)Activator.CreateInstance(ft);
+			System.Collections.IList list = (System.Collections.IList)v ?? (System.Collections.IList)Activator.CreateInstance(ft);
 			if (IsReference(et) && s_ListSizes.TryGetValue(declaring.Name + "." + f.Name, out string sizeEnum))
 			{
 				for (int i = 0, n = SizeOf(sizeEnum); i < n; i++) list.Add(NewReference(owner, "", f.Name + i, et));
+				if (s_ListParents.TryGetValue(declaring.Name + "." + f.Name, out string parent) && declaring.GetField(parent, BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.Public)?.GetValue(target) is GameObject under)
+					foreach (Component c in list) c.transform.parent = under.transform;
 			}
 			f.SetValue(target, list);
 		}
@@ -385,8 +408,10 @@ static partial class Program
 				f.SetValue(target, v = Array.CreateInstance(et, SizeOf(size)));
 			else if (v == null) f.SetValue(target, v = Array.CreateInstance(et, 0));
 			Array array = (Array)v;
+			s_ElementTypes.TryGetValue(declaring.Name + "." + f.Name, out string[] types);
 			for (int i = 0; IsReference(et) && i < array.Length; i++)
-				if (!(array.GetValue(i) is UnityEngine.Object e && e != null)) array.SetValue(NewReference(owner, "", f.Name + i, et), i);
+				if (!(array.GetValue(i) is UnityEngine.Object e && e != null))
+					array.SetValue(NewReference(owner, "", f.Name + i, types != null && i < types.Length ? Find(types[i]) : et), i);
 		}
 		else if (depth < 2 && ft.IsClass && ft.IsSerializable && !ft.IsAbstract && ft.Assembly == s_Game && !typeof(Delegate).IsAssignableFrom(ft))
 		{
