@@ -114,7 +114,7 @@ static partial class Program
 	static bool Shows(Transform t, string name)
 	{
 		return t.GetComponentsInChildren<UILabel>().Any(l => l.text == name) || t.GetComponentsInChildren<UISprite>().Any(sp => sp.spriteName == name)
-			|| t.GetComponentsInChildren<UITexture>().Any(tx => tx.mainTexture != null && tx.mainTexture.name == name);
+			|| t.GetComponentsInChildren<UITexture>().Any(tx => tx.mainTexture != null && tx.mainTexture.name.EndsWith(name, StringComparison.Ordinal));	// 絵はバンドルのパス名
 	}
 
 	static void TypeText(string rest)

@@ -126,6 +126,7 @@ static partial class Program
 		{ "BuildingMenu.allButtonArray", "BuildingMenu+BUTTON_INDEX" },
 		{ "ShopMenuTab.m_TabButtonList", "4" },	// ShopMenuTab.Type の Build..Strage
 		{ "UI_TradingCardAlbumIcon.m_rarityIcons", "6" },
+		{ "UI_UnitListItem.m_Starts", "6" },	// レアリティの星 1..6
 		{ "UI_FooterMainButton.m_subButtons", "1" },	// 各メインボタンの最初のサブボタン（街はへや FLOOR）	// レアリティ 1..6 (TradingCardDetailModel)
 	};
 
