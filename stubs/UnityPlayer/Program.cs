@@ -152,6 +152,7 @@ static partial class Program
 		{ "UIManager.uiEnvironmentScreenEffect", new[] { "UIAnchor" } },
 		{ "TownManager.townCamera", new[] { "Camera" } },
 		{ "ShopTownBuildingList.listPanel", new[] { "UIScrollView" } },
+		{ "TownEvolMenu.m_ScrollView", new[] { "UIScrollView" } },
 		{ "UI_ShopCategory.decoObject", new[] { "UISprite", "UIButton", "BoxCollider" } },
 		{ "MapInfo.m_3DCameraRenderTexture", new[] { "BlurEffect" } },	// エリアの地図をぼかすカメラ
 		{ "UI_AreaLocation.m_UISprite", new[] { "UIButton", "BoxCollider" } },	// 地図のロケーションボタン
@@ -179,6 +180,7 @@ static partial class Program
 		{ "ShopMenuBuild.m_CategoryMenuPrefab", "UI_ShopCategory" },
 		{ "ShopMenuLevelUp.m_CategoryMenuPrefab", "UI_ShopCategory" },
 		{ "ShopTownBuildingList.listItemPrefab", "ShopLevelUpListItem" },
+		{ "TownEvolMenu.m_ItemPrefab", "TownEvolMenuItem" },
 	};
 
 	static Assembly s_Game;

@@ -79,11 +79,15 @@ public class PlayerModel : BaseModel
 		public TownModel.Param town = new TownModel.Param();
 		public int WeaponWarehouseOpenLevel;
 
-		public List<UnitModel.Param> heroUnits = new List<UnitModel.Param>();
-		// 主人公ユニット（1:主人公 2:ヒロイン）
+		// 主人公ユニット（1:主人公 2:ヒロイン）: デッキの中でカードの heroFlag がその番号のユニット（TownManager の住人の読み込みと同じ）
 		public UnitModel.Param GetHeroUnit(int heroNo)
 		{
-			return (heroNo >= 1 && heroNo <= heroUnits.Count) ? heroUnits[heroNo - 1] : null;
+			foreach (DeckModel.Param deck in decks)
+			{
+				UnitModel.Param unit = deck.units.Find(o => o.Card != null && o.Card.heroFlag == heroNo);
+				if (unit != null) return unit;
+			}
+			return null;
 		}
 
 		public int GetStockItemNum(int iId)
