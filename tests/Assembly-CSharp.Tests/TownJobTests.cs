@@ -1,0 +1,155 @@
+using System;
+using System.IO;
+using System.Linq;
+using System.Net;
+using System.Net.Sockets;
+using System.Reflection;
+using UnityEngine;
+using Xunit;
+
+// Town from the start's Common managers against the server stand-in: TownManager built from Town/Prefabs/TownManager reads the
+// masters and city/info; a level-up through the game's own request changes the account, read back by the next city/info; the
+// screens the Town opens: the museum overlay buys a story, the trading card album shows a card and returns to the Town.
+public class TownJobTests : IDisposable
+{
+	readonly GameServer m_Server;
+	readonly string m_Device = Path.Combine(Path.GetTempPath(), "town-job-" + Guid.NewGuid().ToString("N"));
+	readonly string m_OldDevice = Environment.GetEnvironmentVariable("UNITY_STANDIN_DATA");
+
+	public TownJobTests()
+	{
+		TcpListener free = new TcpListener(IPAddress.Loopback, 0);
+		free.Start();
+		int port = ((IPEndPoint)free.LocalEndpoint).Port;
+		free.Stop();
+		string host = "http://127.0.0.1:" + port + "/";
+		m_Server = new GameServer(host, s => System.IO.File.AppendAllText("/tmp/h19-srv.txt", s + "\n"));
+		m_Server.Start();
+		Environment.SetEnvironmentVariable("UNITY_STANDIN_DATA", m_Device);	// a device of its own: no asset cache of another run
+
+		TitleScreenTests.ClearScene();
+		Program.StartCommon();
+		foreach (string name in new[] { "APP_HOST", "IMG_HOST" }) typeof(NetworkManager).GetProperty(name).SetValue(null, host);
+		EngineLoop.RunFrame();
+		GlobalDataManager.I.m_PassiveSkillGroupMaster.initilaized = true;
+		GlobalDataManager.I.m_RaceNameMaster.initilaized = true;
+		Cookie.setCookieToken("standin-token-0001");	// the account of Accounts.json, as the login leaves it
+		CheckRegisterModel login = null;
+		NetworkManager.I.Request<CheckRegisterModel>(CheckRegisterModel.URL, ret => login = ret);
+		Until(() => login != null);
+		GlobalDataManager.I.m_Player.info = login.result.userInfo;
+		GlobalDataManager.I.m_Player.status = login.result.userStatus;
+		GlobalDataManager.I.m_Player.SetStockCards(login.result.cards);
+		GlobalDataManager.I.m_Player.stockWeapons = login.result.weapons;
+		GlobalDataManager.I.m_Player.stockItems = login.result.items;
+		DefaultWeaponModel weapons = null;
+		NetworkManager.I.Request<DefaultWeaponModel>(DefaultWeaponModel.URL, ret => weapons = ret);
+		Until(() => weapons != null);
+		GlobalDataManager.I.m_Environment.defaultWeapons = weapons.result;
+		GlobalDataManager.I.m_Player.SetDecks(login.result.decks);
+		GlobalDataManager.I.m_Player.RefreshDecks();	// as the Title does with the default weapons
+		bool loaded = false;	// the sound effects' bundle, as the startup download keeps it
+		ResourceManager.I.LoadAsyncRequest(new System.Collections.Generic.List<string> { AssetModel.Sound.GetUnionAssetPath() }, GlobalDataManager.I, a => loaded = true);
+		Until(() => loaded);
+	}
+
+	public void Dispose()
+	{
+		TitleScreenTests.ClearScene();
+		Application.sceneLoader = null;
+		Resources.prefabBuilder = null;
+		Cookie.setCookieToken(null);
+		m_Server.Dispose();
+		Environment.SetEnvironmentVariable("UNITY_STANDIN_DATA", m_OldDevice);
+		if (Directory.Exists(m_Device)) Directory.Delete(m_Device, true);
+	}
+
+	// frames at the phone's pace until `done` (the requests answer on other threads)
+	static void Until(Func<bool> done, int frames = 1200)
+	{
+		for (int i = 0; i < frames && !done(); i++)
+		{
+			EngineLoop.RunFrame();
+			System.Threading.Thread.Sleep(5);
+		}
+		Assert.True(done());
+	}
+
+	static bool TownUp()
+	{
+		return TownManager.IsValid() && TownManager.I.Data != null && TownManager.I.Buildings.Count > 0 && TownManager.I.State.CurrentState != null;
+	}
+
+	[Fact]
+	public void TownOpensWithTheAccountsTownAndALevelUpIsReadBack()
+	{
+		SceneManager.ChangeOutGame(OutGameManager.Scene.Town);
+		Until(TownUp);
+		Assert.Equal(40, GlobalDataManager.I.townMaster.fieldXMax);	// Data/TownMaster_v2.bytes
+		Assert.NotNull(GlobalDataManager.I.m_TribeMaster);			// Data/TribeMaster.json
+		Building inn = TownManager.I.Buildings.Single(b => b.Info.ubId == 2);
+		Assert.Equal("宿屋", inn.Data.name);
+		Assert.Equal(1, inn.Level);
+		int money = GlobalDataManager.I.m_Player.status.money;
+
+		TownManager.I.RequestServerLevelupBuilding(inn.Info, null);	// level 2 has no build time: city/levelupandcomplete
+		Until(() => GlobalDataManager.I.m_Player.status.money == money - 300 && inn.Level == 2);
+
+		TownManager.I.UpdateTownInfo();	// city/info again: the account keeps the level
+		Until(() => TownManager.I.Data.userCityBuildingArr.Single(b => b.ubId == 2).bLevel == 2 && !ReferenceEquals(TownManager.I.Data.userCityBuildingArr.Single(b => b.ubId == 2), inn.Info));
+	}
+
+	// what a player's tap on an object of the screen sends (the prefab's UIButtonMessage)
+	static void Tap(Component screen, string method, string button = "x")
+	{
+		GameObject pressed = new GameObject(button);
+		pressed.transform.parent = screen.transform;
+		screen.gameObject.SendMessage(method, pressed);
+		EngineLoop.RunFrames(5);
+	}
+
+	static T Open<T>(Func<T, bool> which = null) where T : Component
+	{
+		T found = null;
+		Until(() => (found = UnityEngine.Object.FindObjectsOfType<T>().LastOrDefault(c => which == null || which(c))) != null);
+		return found;
+	}
+
+	[Fact]
+	public void MuseumOverlayBuysAStoryWithTheAccountsMoney()
+	{
+		SceneManager.ChangeOutGame(OutGameManager.Scene.Town);
+		Until(TownUp);
+		int money = GlobalDataManager.I.m_Player.status.money;
+		TownManager.I.OpenMuseumUI();
+		Tap(Open<UI_MuseumStoryViewerCategoryListItem>(), "OnButton");	// the last category: the areas' stories
+		Tap(Open<UI_MuseumStoryViewerEventListItem>(), "OnButton");
+		Tap(Open<UI_MuseumStoryViewerTalkListItem>(i => i.LabelQuestTitle.text == "第1話"), "OnButton");
+		Tap(Open<UI_MuseumStoryViewerTalkBuy>(), "OnClickAction");
+		UI_Dialog confirm = UIManager.I.CommonUI.CurrentDialog;
+		confirm.OnButton(new GameObject("Button Yes"));	// the purchase confirmed
+		Until(() => !UIManager.I.CommonUI.IsOpenDialog());
+		Until(() => UIManager.I.CommonUI.IsOpenDialog());	// the purchase's end
+		UIManager.I.CommonUI.CurrentDialog.OnButton(new GameObject("Button OK"));	// bought
+		Until(() => GlobalDataManager.I.m_Player.status.money == money - 200);
+		Until(() => UnityEngine.Object.FindObjectsOfType<UI_MuseumStoryViewerTalkListItem>().Any(i => i.LabelQuestTitle.text == "第2話"));	// the next one to buy
+	}
+
+	[Fact]
+	public void TradingCardAlbumShowsACardAndReturnsToTheTown()
+	{
+		SceneManager.ChangeOutGame(OutGameManager.Scene.Town);
+		Until(TownUp);
+		TownManager.I.OpenTradingCardAlbumUI();
+		Until(() => OutGameManager.I.GetCurrentScene() == OutGameManager.Scene.TradingCardAlbum);
+		UI_TradingCardAlbumIcon icon = Open<UI_TradingCardAlbumIcon>(i => i.GetInfo() != null && !i.GetInfo().IsLock());
+		Assert.Equal(1, icon.GetInfo().id);
+		Assert.True(icon.GetInfo().IsNew());
+		Tap(icon, "OnButton");
+		Tap(Open<UI_TradingCardDetail>(), "OnButtonBack");
+		Tap(Open<UI_TradingCardAlbum>(), "OnButtonReturn");
+		Until(() => OutGameManager.I.GetCurrentScene() == OutGameManager.Scene.Town && TownUp());
+		TownManager.I.OpenTradingCardAlbumUI();	// the card is seen now
+		Until(() => UnityEngine.Object.FindObjectsOfType<UI_TradingCardAlbumIcon>().Any(i => i.GetInfo() != null && i.GetInfo().id == 1 && !i.GetInfo().IsNew()));
+	}
+}
