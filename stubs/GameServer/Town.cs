@@ -33,8 +33,6 @@ public sealed partial class GameServer
 	// theme colours, environment effects) an empty object: the code's defaults (white, no effect).
 	[Asset("Town/")]
 	[Asset("Building/")]
-	[Asset("Character/")]
-	[Asset("Sound/")]
 	[Asset("OutGame/")]
 	[Asset("TexturesDL/")]
 	byte[] TownArt(Call call) { return call.Path.EndsWith(".json") ? Encoding.UTF8.GetBytes("{}") : new byte[0]; }
@@ -143,9 +141,5 @@ public sealed partial class GameServer
 			["userStatus"] = Copy(call.Account["state"]["userStatus"]), ["regionIds"] = new JsonArray(Copy(regionId), Copy(regionId)) } };
 	}
 
-	// A monster's motion table (GlobalDataManager.LoadMonsterMotions: int32 count, then each name as int32 length + UTF-8):
-	// the town's carpenter (monster 80) has no motion files here, so none
-	[Asset("Data/anim_00000080.bytes")]
-	byte[] MonsterMotions(Call call) { return new byte[4]; }
 
 }

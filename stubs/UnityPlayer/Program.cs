@@ -15,7 +15,9 @@ static partial class Program
 	// Common: SceneManager の Awake が DontDestroyOnLoad(gameObject) するので、常駐マネージャは同じオブジェクトに付ける
 	//   (EmptyScene はこのオブジェクトを消して Common を読み直す)。NetworkManager は GlobalDataManager.Awake より先。
 	//   RegisterManager は登録確認のあと SceneManager.ChangeOutGame(Title) で OutGame へ移るので常駐させない。
-	// OutGame: OutGameManager（Awake で camera を触る）。InGame: インゲームのマネージャと InGameManager。
+	//   GestureDetector（タッチのジェスチャーの検出、外のライブラリ）と CoopManager（アウトゲームの部屋からインゲームへ持ち越す）も常駐。
+	// OutGame: OutGameManager（Awake で camera を触る）。InGame: InGameManager（他のマネージャは InGameManager.CreateManagers が
+	//   プレハブから作る）と、それが作らないもの。
 	// "子/部品" はルートの下の子オブジェクトに付ける（UIManager は子の UIRoot を GetComponentInChildren で探す）。
 	//   EffectManager は子に置く（CleanUpQuestEffects が自分の子をすべて消す: 同じオブジェクトだと UI Root やカメラまで消える）。
 	static readonly Dictionary<string, string[][]> s_Scenes = new Dictionary<string, string[][]>
@@ -25,15 +27,15 @@ static partial class Program
 			new[] { "SceneManager", "NetworkManager", "GlobalDataManager", "MessageManager", "TimeManager", "ResourceManager",
 				"SoundManager", "GraphicsManager", "CameraManager", "UIManager", "NotificationManager", "TransitionManager",
 				"EffectManager/EffectManager", "ProjectileWeaponManager", "CachedObjectManager", "CacheManager", "CharaIconManager",
-				"ExtendAtlasManager", "StampManager", "ValnetixWebSocket", "NativeReceiver", "ShopReceiver", "UI Root/UIRoot" },
+				"ExtendAtlasManager", "StampManager", "ValnetixWebSocket", "CoopManager", "NativeReceiver", "ShopReceiver", "GestureDetector", "UI Root/UIRoot" },
 			new[] { "RegisterManager" } } },
 		{ "EmptyScene", new[] { new[] { "EmptyScene" } } },
-		{ "OutGame", new[] { new[] { "Camera", "OutGameManager", "CharacterManager", "PathFindingManager" } } },
-		{ "InGame", new[] { new[] { "InGameEventObserver", "AttackTableManager", "PathFindingManager", "CharacterManager",
-			"StageManager", "CoopManager", "CutSceneManager", "LWTweenManager", "InGameManager" } } },
+		{ "OutGame", new[] { new[] { "Camera", "OutGameManager" }, new[] { "CharacterManager", "PathFindingManager" } } },
+		{ "InGame", new[] { new[] { "AttackTableManager", "CutSceneManager", "LWTweenManager", "InGameManager" } } },
 	};
 
-	// プレハブ名 -> 付くクラス（"プレハブ名 ... = クラス ..."。無い名前は同名のゲームのクラスがあればそれ）。UI_Common は TransitionManager が UIPanel を取る。
+	// プレハブ名 -> 付くクラス（"プレハブ名 ... = クラス ..."。無い名前は同名のゲームのクラスがあればそれ。"子/部品" は子に付ける）。
+	// UI_Common は TransitionManager が UIPanel を取る。インゲームの UIManager は子の UIRoot を探す。
 	// 名前がクラスと違うプレハブ: src/ の読み込み（Resources.Load / UI_Util.CreateUI / OpenUI のパス）のあとで呼び出し側が GetComponent するクラス
 	static readonly Dictionary<string, string[]> s_Prefabs = PrefabTable(
 		"UI_Common = UIPanel UI_Common", "Titleback = UI_TitleBack",
@@ -83,16 +85,18 @@ static partial class Program
 			+ "UI_InGameHpGauge",
 		"ScreenEffectPlaceEffectGasBlind = ScreenEffect_PlaceEffectGasBlind",
 		"ScreenEffectPlaceEffectGasDamage = ScreenEffect_PlaceEffectGasDamage", "TrialQuestNum = UISprite",
-		"JustTouchAttackIcon = JustTouchIcon", "UserPosCursor EnemyPosCursor = CharaPosCursor",
+		"JustTouchAttackIcon = JustTouchIcon", "UserPosCursor EnemyPosCursor = exSprite CharaPosCursor",
 		"WeakFont ResistFont = WeakResistFont", "VirtualJoyStick = VirtualStick", "Shadow = CircleShadow",
-		"SpawnPoint = EnemySpawnPoint", "CharacterHit = SphereCollider AttackCollision",
-		"CharacterHitCapsule = CapsuleCollider AttackCollision", "wep_blt_00000003 wep_blt_obj_00020012fire = BoxCollider",
+		"SpawnPoint = EnemySpawnPoint", "CharacterHit = SphereCollider Rigidbody AttackCollision",
+		"CharacterHitCapsule = CapsuleCollider Rigidbody AttackCollision", "wep_blt_00000003 wep_blt_obj_00020012fire = BoxCollider",
 		"UI_TravelList = TravelListMenu", "UI_ShopList = ShopBuildingList", "UI_ShopTownBuildingList = ShopTownBuildingList",
 		"UI_TownTargetBalloon = TownTargetBalloon", "UI_CompleteLogo = CompleteLogo",
 		"UI_TownMissionBalloon = TownMissionBalloon", "UI_ExploreBalloon = ExploreBalloon",
 		"UI_TownCommonBalloon = TownBalloonBase", "UI_TradeBalloon = TradeBalloon",
 		"UI_ProductionValueIcon = ProductionValueIcon", "UI_ConstructionGauge = UISlider", "UI_JukeBoxMenu = UI_JukeBox",
 		"UI_BuildingInfo = BuildingInfoMenu", "UI_BuildingMenu = BuildingMenu", "CharacterDialog = UI_CharaName",
+		"UIManager = UIManager UIRoot/UIRoot", "AngleArea = AngleArea MeshRenderer",
+		"coins soul cards SphereSP SphereHP = DropItem",	// 落ちる物（お金・ソウル・カード・回復）
 		"FieldPanel UI_TownPanel = UIPanel");
 
 	static Dictionary<string, string[]> PrefabTable(params string[] rows)
@@ -106,7 +110,7 @@ static partial class Program
 		}
 		return table;
 	}
-	// プレハブの中の子（"子/孫/クラス"、無い子は作る）: コードが名前で探す部品
+	// プレハブの中の子（"子/孫/クラス"、無い子は作る。名前に空白のあるもの）: コードが名前で探す部品
 	static readonly Dictionary<string, string[]> s_PrefabParts = new Dictionary<string, string[]>
 	{
 		// 街: TownManager.InitializeTownPanel と各メニューの Awake が子を名前で探す
@@ -119,15 +123,38 @@ static partial class Program
 	};
 	// Resources の文字データ（拡張子の無いパスで型を言わずに読まれる）。中身は src/ に無いので空の TextAsset
 	static readonly string[] s_TextAssets = { "UI/Data/ExtendAtlasList", "Register/FirstDownload" };
-	// シリアライズされたリスト・配列の要素数（"クラス.フィールド" -> 添字に使う enum の Max、または数）
+	// Resources のそれ以外の資産（型を言わずに読まれる。"/" で終わるのはそのフォルダの下）: ステージのイベントの AI（中身は
+	// src/ に無いので空）、ジングル
+	static readonly Dictionary<string, string> s_Assets = new Dictionary<string, string>
+	{
+		{ "AISystem/StageEvent/", "AISystem.AIController" },
+		{ "Sound/Jingle/", "UnityEngine.AudioClip" },
+	};
+	// シリアライズされたリストの要素数（"クラス.フィールド" -> 添字に使う enum の Max、または数）
 	static readonly Dictionary<string, string> s_ListSizes = new Dictionary<string, string>
 	{
 		{ "UI_Common.m_ObjectLayer", "UI_Common+Layer" },
-		{ "BuildingMenu.allButtonArray", "BuildingMenu+BUTTON_INDEX" },
-		{ "ShopMenuTab.m_TabButtonList", "4" },	// ShopMenuTab.Type の Build..Strage
-		{ "UI_TradingCardAlbumIcon.m_rarityIcons", "6" },
-		{ "UI_UnitListItem.m_Starts", "6" },	// レアリティの星 1..6
-		{ "UI_FooterMainButton.m_subButtons", "1" },	// 各メインボタンの最初のサブボタン（街はへや FLOOR）	// レアリティ 1..6 (TradingCardDetailModel)
+		{ "UI_QuestListItem.m_SpriteSubMissions", "3" },	// クエストのサブミッション3つ（QuestModel.Param.SubMissions）
+		{ "UI_UnitListItem.m_Starts", "5" },	// レアリティの星
+		{ "UI_DeckListItem.m_HandUnitListItemParents", "4" },	// デッキの手札4枠（DeckModel.Param.HandUnits）
+		{ "UI_DeckListItem.m_HandUnitSpriteRestrictIcons", "4" },
+		{ "UI_EmotionMenu.buttons", "6" },	// エモーションの6つ
+		{ "UI_EmotionMenu.stampButtons", "6" },
+		{ "UI_InGame.myCharaHpLabel", "5" },	// HP・SP の桁
+		{ "UI_InGame.myCharaMaxHpLabel", "5" },
+		{ "UI_InGame.myCharaSpLabel", "5" },
+		{ "UI_InGame.myCharaMaxSpLabel", "5" },
+		{ "UI_TradingCardAlbumIcon.m_rarityIcons", "6" },	// レアリティ 1..6 (TradingCardDetailModel)
+		{ "UI_FooterMainButton.m_subButtons", "1" },	// 各メインボタンの最初のサブボタン（街はへや FLOOR）
+		{ "BuildingMenu.allButtonArray", "BuildingMenu+BUTTON_INDEX" },	// 配列も: 建物メニューのボタン
+		{ "ShopMenuTab.m_TabButtonList", "4" },	// ShopMenuTab.Type の Build..Strage（初期化子は空の配列）
+	};
+	// プレハブが持つ配列の要素数（"クラス.フィールド" -> 数。実行中に入る物の参照は空）: クエスト一覧の行は説明の行数ごとの配置
+	// （1つ目を使う）、インゲームのプレイヤーの枠（InGameManager.MaxPlayerNum）
+	static readonly Dictionary<string, int> s_ArraySizes = new Dictionary<string, int>
+	{
+		{ "UI_QuestListItem.m_Layouts", 1 },
+		{ "InGameManager.players", 8 },
 	};
 
 	// 表のリストの要素が置かれる、同じ部品の別の参照（"クラス.フィールド" -> フィールド）: フッターのサブボタンは閉じているリストの下
@@ -150,12 +177,17 @@ static partial class Program
 		{ "UIButton", new[] { "BoxCollider" } },
 		{ "UIManager.uiHpBars", new[] { "UIPanel" } },
 		{ "UIManager.uiEnvironmentScreenEffect", new[] { "UIAnchor" } },
-		{ "TownManager.townCamera", new[] { "Camera" } },
-		{ "ShopTownBuildingList.listPanel", new[] { "UIScrollView" } },
-		{ "TownEvolMenu.m_ScrollView", new[] { "UIScrollView" } },
-		{ "UI_ShopCategory.decoObject", new[] { "UISprite", "UIButton", "BoxCollider" } },
+		{ "FieldCamera", new[] { "Camera" } },
+		{ "UICamera", new[] { "Camera" } },
+		{ "ChainLogo", new[] { "UISprite" } },
+		{ "MiniMap.tex", new[] { "MeshRenderer" } },
 		{ "MapInfo.m_3DCameraRenderTexture", new[] { "BlurEffect" } },	// エリアの地図をぼかすカメラ
 		{ "UI_AreaLocation.m_UISprite", new[] { "UIButton", "BoxCollider" } },	// 地図のロケーションボタン
+		{ "TownManager.townCamera", new[] { "Camera" } },	// 街のカメラ、ショップのリスト、カテゴリ、心の進化の一覧
+		{ "ShopTownBuildingList.listPanel", new[] { "UIScrollView" } },
+		{ "UI_ShopCategory.decoObject", new[] { "UISprite", "UIButton", "BoxCollider" } },
+		{ "TownEvolMenu.m_ScrollView", new[] { "UIScrollView" } },
+		{ "CommonBG", new[] { "UITexture", "UI_CommonBG" } },	// エリアのロケーション・ヘルパー・デッキの変形する共通背景
 	};
 	// 一緒に付いた Tween の onFinished にプレハブが繋ぐ持ち主のメソッド（フィールド名 -> Tween の順に）。Tween は止めて置かれ、
 	// ダイアログが有効にして再生する: 閉じ終わりの OnCloseComplete が答えを呼び出し側へ返す（UI_Dialog.cs:254-274）
@@ -165,23 +197,37 @@ static partial class Program
 	};
 	// シーンに無く、ゲームが実行中に入れる参照（"クラス.フィールド"）: ソウルボードは開くときに UI_GuildShowInfo が作って入れる
 	// （UI_GuildShowInfo.cs:558-563）、クロスフェードの板はインゲームの UI のもの（TransitionManager.cs:436）、
-	// エリアの地図・ロケーションのキャラクターは CharacterManager が出して入れる（UI_AreaPanel.cs:260-263）、
-	// 街: 開いたときの UI、注視するキャラ、選んだ建物、助っ人、戦いの相手は実行中に入る
+	// エリアの地図・ロケーションのキャラクターは CharacterManager が出して入れる（UI_AreaPanel.cs:260-263）
+	// キャラクターやステージの物（StageObject）と、InGameManager が作ったインゲームの UI から取るもの・弾も同じ
 	static readonly string[] s_SetAtRunTime = { "OutGameManager.m_GuildSkillTree", "TransitionManager.crossFadePlane",
-		"MapInfo.m_Character", "LocationInfo.m_Character",
-		"TownManager.MuseumUI", "TownManager.m_Talk", "TownManager.targetBalloonObject", "TownManager.targetBalloon", "TownManager.m_currentTarget",
-		"FieldCamera.lookTarget", "FieldCamera.ForcedLookTarget", "FieldCamera.ForceLookTargetObject", "BuildingMenu.targetBuilding",
-		"CharacterManager.helpers", "StageObject.FriendshipOwner", "StageObject.targetObject", "Defence.defencer" };
-	// プレハブ（資産）を指す Object 型の参照 -> そのプレハブの名前（付くクラスは同名）: エリアのメニューは Awake が複製する、
-	// 街のショップのカテゴリメニューとリストの項目
+		"MapInfo.m_Character", "LocationInfo.m_Character", "StageObject", "InGameManager.virtualStick", "InGameManager.cutin",
+		"UI_InGame.snipe", "AttackCollision.bulletComponent",
+		"TownManager.MuseumUI", "TownManager.m_Talk", "TownManager.targetBalloonObject", "TownManager.m_currentTarget" };	// 街: 開いた UI・会話・吹き出し
+	// ボタンの UIButtonMessage がプレハブで送るメッセージ（"クラス.フィールド" -> 持ち主のメソッド）: 押すと持ち主へ届く
+	static readonly Dictionary<string, string> s_Messages = new Dictionary<string, string>
+	{
+		{ "UI_AreaLocation.m_UISprite", "OnButton" },	// 地図のロケーションボタン（UI_AreaLocation.cs:414）
+		{ "UI_QuestListItem.m_ButtonBG", "OnButton" },	// クエスト一覧の行（UI_QuestListItem.cs:872）
+	};
+	// プレハブ（資産）を指す Object 型の参照 -> そのプレハブの名前（付くクラスは同名）: エリアのメニューは Awake が複製する
 	static readonly Dictionary<string, string> s_PrefabAssets = new Dictionary<string, string>
 	{
 		{ "UI_Area.m_AreaMenuPreab", "UI_AreaMenu" },
-		{ "ShopMenuBuild.m_CategoryMenuPrefab", "UI_ShopCategory" },
+		{ "ShopMenuBuild.m_CategoryMenuPrefab", "UI_ShopCategory" },	// 街のショップのカテゴリメニューとリストの項目、心の進化の一覧の項目
 		{ "ShopMenuLevelUp.m_CategoryMenuPrefab", "UI_ShopCategory" },
 		{ "ShopTownBuildingList.listItemPrefab", "ShopLevelUpListItem" },
 		{ "TownEvolMenu.m_ItemPrefab", "TownEvolMenuItem" },
 	};
+	// プレハブが指すアート（アトラス、描画部品のマテリアル）は無いので空の代わり
+	static readonly string[] s_Art = { "exAtlas", "Material" };
+	// マップチップのモデル（アート）の代わりは、キャラクターが立つ平らな地面の1マス（FieldModel.meter 四方）。
+	// その面はマップチップの当たりの部分（マテリアル HIT_allhit）
+	static readonly string[] s_Ground = { "mdl_bg_" };
+	// キャラクターのモデル（アート）の代わりは、骨格の根（Root）だけを持つ。モンスターの CharacterController は足元が原点
+	static readonly string[] s_Models = { "ply_", "mns_" };
+	static readonly string[] s_Standing = { "mns_" };
+	// コライダーがトリガーのプレハブ
+	static readonly string[] s_Triggers = { "CharacterHit", "CharacterHitCapsule" };
 
 	static Assembly s_Game;
 	static string s_AppHost, s_ImgHost;	// 無ければ（テスト）NetworkManager のホストはシーンのまま空: 通信は外へ出ずに失敗する
@@ -233,6 +279,7 @@ static partial class Program
 		Application.sceneLoader = LoadScene;
 		Resources.prefabBuilder = BuildPrefab;
 		foreach (string path in s_TextAssets) Resources.assetTypes[path] = typeof(TextAsset);
+		foreach (var (path, type) in s_Assets) Resources.assetTypes[path] = s_Game.GetType(type) ?? typeof(Component).Assembly.GetType(type);
 	}
 
 	/// <summary>テストの入口: 組み立てを差し込み、Common の常駐マネージャ（1つ目のルート）を今組む。API サーバーは host（無ければ置かない）、
@@ -299,13 +346,20 @@ static partial class Program
 	// プレハブの読み込み: 空の代わりに、プレハブの持つクラスを付けて参照を埋める（Awake は Instantiate されてから）
 	static void BuildPrefab(GameObject prefab)
 	{
+		if (s_Ground.Any(g => prefab.name.Contains(g)))
+		{
+			Mesh ground = new Mesh { vertices = new[] { new Vector3(-1, 0, -1), new Vector3(-1, 0, 1), new Vector3(1, 0, 1), new Vector3(1, 0, -1) }, triangles = new[] { 0, 1, 2, 0, 2, 3 } };
+			prefab.AddComponent<MeshFilter>().sharedMesh = ground;
+			prefab.AddComponent<MeshRenderer>().sharedMaterial = new Material(Shader.Find("Diffuse")) { name = "HIT_allhit" };
+		}
+		if (s_Models.Any(g => prefab.name.Contains(g))) new GameObject("Root").transform.parent = prefab.transform;
+		if (s_Standing.Any(g => prefab.name.Contains(g))) prefab.AddComponent<CharacterController>().center = Vector3.up;
 		if (!s_Prefabs.TryGetValue(prefab.name, out string[] names)) names = new[] { prefab.name };
 		if (s_PrefabParts.TryGetValue(prefab.name, out string[] parts)) names = names.Concat(parts).ToArray();
 		foreach (string path in names)
 		{
 			int slash = path.LastIndexOf('/');
-			string name = path.Substring(slash + 1);
-			Type t = Find(name);
+			Type t = Find(path.Substring(slash + 1));
 			if (t == null || (!s_Prefabs.ContainsKey(prefab.name) && slash < 0 && t.Assembly != s_Game)) continue;
 			GameObject go = prefab;
 			if (slash > 0)
@@ -315,11 +369,17 @@ static partial class Program
 					if (child == null) (child = new GameObject(part).transform).parent = go.transform;
 					go = child.gameObject;
 				}
-			int nesting = s_Nesting;	// 別のプレハブの参照から読まれたときは、その組み立ての途中
+			int outer = s_Nesting;	// 別のプレハブを組む途中（そのプレハブを指す参照）からも呼ばれる
 			s_Nesting = 1;
-			try { FillReferences(go.AddComponent(t)); }
+			try
+			{
+				Component c = go.AddComponent(t);
+				if (c is Renderer r) r.sharedMaterial = (Material)Art(typeof(Material));
+				if (c is Collider col) col.isTrigger = s_Triggers.Contains(prefab.name);
+				FillReferences(c);
+			}
 			catch (Exception e) { Log("prefab " + prefab.name + ": " + (e.InnerException ?? e).Message); }
-			finally { s_Nesting = nesting; }
+			finally { s_Nesting = outer; }
 		}
 	}
 
@@ -341,7 +401,11 @@ static partial class Program
 
 	static int s_Nesting;	// 0: シーン、1～: プレハブの中の参照の深さ
 
-	static bool IsReference(Type ft) { return !ft.IsAbstract && (ft == typeof(GameObject) || typeof(Component).IsAssignableFrom(ft)); }
+	static bool IsReference(Type ft)
+	{
+		for (Type t = ft; t != null; t = t.BaseType) if (s_SetAtRunTime.Contains(t.Name)) return false;
+		return !ft.IsAbstract && (ft == typeof(GameObject) || typeof(Component).IsAssignableFrom(ft));
+	}
 
 	static object NewReference(Component owner, string key, string name, Type ft)
 	{
@@ -355,10 +419,25 @@ static partial class Program
 		child.transform.parent = owner.transform;
 		object made = ft == typeof(GameObject) ? child : ft == typeof(Transform) ? child.transform : (object)child.AddComponent(ft);
 		if (made is UISprite sprite) sprite.atlas = Resources.Load<UIAtlas>("Atlas");	// プレハブのスプライトは絵のアトラスを持つ（絵は無いので空の仮のもの）
-		List<Component> parts = new List<Component>();
-		if (made is Component c) parts.Add(c);
 		if (s_With.TryGetValue(key, out string[] with) || s_With.TryGetValue(name, out with) || s_With.TryGetValue(ft.Name, out with))
-			foreach (string w in with) { Type wt = Find(w); if (wt != null) parts.Add(child.AddComponent(wt)); }
+			foreach (string w in with)
+			{
+				Type wt = Find(w);
+				if (wt == null) continue;
+				Component extra = child.AddComponent(wt);
+				if (extra is Renderer r) r.sharedMaterial = (Material)Art(typeof(Material));
+				if (wt.Assembly == s_Game && s_Nesting > 0 && s_Nesting < 4)	// ゲームの部品ならその参照も埋める
+				{
+					s_Nesting++;
+					try { FillReferences(extra); } finally { s_Nesting--; }
+				}
+			}
+		if (s_Messages.TryGetValue(key, out string message))
+		{
+			UIButtonMessage send = child.AddComponent<UIButtonMessage>();
+			send.target = owner.gameObject;
+			send.functionName = message;
+		}
 		if (s_Finished.TryGetValue(name, out string[] calls))
 		{
 			UITweener[] tweens = child.GetComponents<UITweener>();
@@ -369,52 +448,61 @@ static partial class Program
 					tweens[i].onFinished.Add(new EventDelegate((MonoBehaviour)owner, calls[i]));
 			}
 		}
-		// プレハブの中では、参照先もゲームの部品ならその参照も同じく埋める（プレハブの中の部品は互いに繋がっている）
-		foreach (Component part in parts)
-			if (part.GetType().Assembly == s_Game && s_Nesting > 0 && s_Nesting < 4)
-			{
-				s_Nesting++;
-				try { FillReferences(part); } finally { s_Nesting--; }
-			}
+		// プレハブの中では、参照先もゲームの部品ならその参照も同じく埋める（プレハブの中の部品は互いに繋がっている）。アートは空の代わり
+		foreach (FieldInfo f in ft.GetFields(BindingFlags.Instance | BindingFlags.Public))
+			if (s_Art.Contains(f.FieldType.Name) && made is Component c && f.GetValue(c) == null) f.SetValue(c, Art(f.FieldType));
+		if (made is Component part && ft.Assembly == s_Game && s_Nesting > 0 && s_Nesting < 4)
+		{
+			s_Nesting++;
+			try { FillReferences(part); } finally { s_Nesting--; }
+		}
 		return made;
 	}
 
-	// 表の要素数: 数、または添字の enum の Max
-	static int SizeOf(string size) { return int.TryParse(size, out int n) ? n : (int)Enum.Parse(s_Game.GetType(size), "Max", true); }
+	static object Art(Type t) { return t == typeof(Material) ? new Material(Shader.Find("Diffuse")) : ScriptableObject.CreateInstance(t); }
 
 	static void Fill(Component owner, Type declaring, object target, FieldInfo f, int depth)
 	{
 		Type ft = f.FieldType;
 		object v = f.GetValue(target);
-		if (s_SetAtRunTime.Contains(declaring.Name + "." + f.Name)) return;
 		if (v == null && s_PrefabAssets.TryGetValue(declaring.Name + "." + f.Name, out string asset)) f.SetValue(target, Resources.Load(asset));
 		else if (IsReference(ft))
 		{
-			if (!(v is UnityEngine.Object o && o != null)) f.SetValue(target, NewReference(owner, declaring.Name + "." + f.Name, f.Name, ft));
+			if (!(v is UnityEngine.Object o && o != null) && !s_SetAtRunTime.Contains(declaring.Name + "." + f.Name)) f.SetValue(target, NewReference(owner, declaring.Name + "." + f.Name, f.Name, ft));
 		}
-		else if (ft.IsGenericType && ft.GetGenericTypeDefinition() == typeof(List<>) && (v == null || ((System.Collections.IList)v).Count == 0))
+		else if (ft.IsGenericType && ft.GetGenericTypeDefinition() == typeof(List<>) && (v == null || s_ListSizes.ContainsKey(declaring.Name + "." + f.Name)))
 		{
 			Type et = ft.GetGenericArguments()[0];
-			System.Collections.IList list = (System.Collections.IList)v ?? (System.Collections.IList)Activator.CreateInstance(ft);
+			System.Collections.IList list = (System.Collections.IList)Activator.CreateInstance(ft);
 			if (IsReference(et) && s_ListSizes.TryGetValue(declaring.Name + "." + f.Name, out string sizeEnum))
 			{
-				for (int i = 0, n = SizeOf(sizeEnum); i < n; i++) list.Add(NewReference(owner, "", f.Name + i, et));
+				int n = int.TryParse(sizeEnum, out int count) ? count : (int)Enum.Parse(s_Game.GetType(sizeEnum), "Max");
+				for (int i = 0; i < n; i++) list.Add(NewReference(owner, "", f.Name + i, et));
 				if (s_ListParents.TryGetValue(declaring.Name + "." + f.Name, out string parent) && declaring.GetField(parent, BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.Public)?.GetValue(target) is GameObject under)
 					foreach (Component c in list) c.transform.parent = under.transform;
 			}
 			f.SetValue(target, list);
 		}
-		else if (ft.IsArray)	// 初期化子で要素数の決まった配列（と表の配列）は、その数だけ参照を用意する
+		else if (v == null && s_Art.Contains(ft.Name)) f.SetValue(target, Art(ft));
+		else if (ft.IsArray && (v == null || ((Array)v).Length == 0 && s_ListSizes.ContainsKey(declaring.Name + "." + f.Name)) && !ft.GetElementType().IsArray)	// 配列の配列は保存されない
 		{
 			Type et = ft.GetElementType();
-			if (s_ListSizes.TryGetValue(declaring.Name + "." + f.Name, out string size) && (v == null || ((Array)v).Length == 0))
-				f.SetValue(target, v = Array.CreateInstance(et, SizeOf(size)));
-			else if (v == null) f.SetValue(target, v = Array.CreateInstance(et, 0));
+			bool held = s_ListSizes.TryGetValue(declaring.Name + "." + f.Name, out string count);	// リストの表の配列は、プレハブが持つ参照ごと
+			int size = held ? (int.TryParse(count, out int n) ? n : (int)Enum.Parse(s_Game.GetType(count), "Max", true))
+				: s_ArraySizes.TryGetValue(declaring.Name + "." + f.Name, out int slots) ? slots : 0;
+			Array array = Array.CreateInstance(et, size);
+			for (int i = 0; i < array.Length; i++)
+				if (!typeof(UnityEngine.Object).IsAssignableFrom(et)) array.SetValue(Activator.CreateInstance(et, true), i);
+				else if (held && IsReference(et)) array.SetValue(NewReference(owner, "", f.Name + i, et), i);
+			f.SetValue(target, array);
+		}
+		else if (ft.IsArray && IsReference(ft.GetElementType()))	// 初期化子で要素数の決まった配列は、その数だけ参照を用意する
+		{
 			Array array = (Array)v;
 			s_ElementTypes.TryGetValue(declaring.Name + "." + f.Name, out string[] types);
-			for (int i = 0; IsReference(et) && i < array.Length; i++)
+			for (int i = 0; i < array.Length; i++)
 				if (!(array.GetValue(i) is UnityEngine.Object e && e != null))
-					array.SetValue(NewReference(owner, "", f.Name + i, types != null && i < types.Length ? Find(types[i]) : et), i);
+					array.SetValue(NewReference(owner, "", f.Name + i, types != null && i < types.Length ? Find(types[i]) : ft.GetElementType()), i);
 		}
 		else if (depth < 2 && ft.IsClass && ft.IsSerializable && !ft.IsAbstract && ft.Assembly == s_Game && !typeof(Delegate).IsAssignableFrom(ft))
 		{
