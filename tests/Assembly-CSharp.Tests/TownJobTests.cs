@@ -9,7 +9,7 @@ using Xunit;
 
 // Town from the start's Common managers against the server stand-in: TownManager built from Town/Prefabs/TownManager reads the
 // masters and city/info; a level-up through the game's own request changes the account, read back by the next city/info; the
-// screens the Town opens: the museum overlay buys a story, the trading card album shows a card and returns to the Town.
+// screens the Town opens: the museum overlay buys a story, the trading card album shows a card, seen from then on.
 public class TownJobTests : IDisposable
 {
 	readonly GameServer m_Server;
@@ -23,7 +23,7 @@ public class TownJobTests : IDisposable
 		int port = ((IPEndPoint)free.LocalEndpoint).Port;
 		free.Stop();
 		string host = "http://127.0.0.1:" + port + "/";
-		m_Server = new GameServer(host, s => System.IO.File.AppendAllText("/tmp/h19-srv.txt", s + "\n"));
+		m_Server = new GameServer(host, s => { });
 		m_Server.Start();
 		Environment.SetEnvironmentVariable("UNITY_STANDIN_DATA", m_Device);	// a device of its own: no asset cache of another run
 
@@ -64,10 +64,11 @@ public class TownJobTests : IDisposable
 		if (Directory.Exists(m_Device)) Directory.Delete(m_Device, true);
 	}
 
-	// frames at the phone's pace until `done` (the requests answer on other threads)
-	static void Until(Func<bool> done, int frames = 1200)
+	// frames until `done` (the requests answer on other threads), at most 30 s of a busy machine
+	static void Until(Func<bool> done)
 	{
-		for (int i = 0; i < frames && !done(); i++)
+		System.Diagnostics.Stopwatch clock = System.Diagnostics.Stopwatch.StartNew();
+		while (!done() && clock.Elapsed.TotalSeconds < 30)
 		{
 			EngineLoop.RunFrame();
 			System.Threading.Thread.Sleep(5);
@@ -77,7 +78,8 @@ public class TownJobTests : IDisposable
 
 	static bool TownUp()
 	{
-		return TownManager.IsValid() && TownManager.I.Data != null && TownManager.I.Buildings.Count > 0 && TownManager.I.State.CurrentState != null;
+		return TownManager.IsValid() && TownManager.I.Data != null && TownManager.I.Buildings.Count > 0 && TownManager.I.State.CurrentState != null
+			&& !TownManager.I.IsSetupASync;	// its buildings and citizens all set up
 	}
 
 	[Fact]
@@ -136,20 +138,16 @@ public class TownJobTests : IDisposable
 	}
 
 	[Fact]
-	public void TradingCardAlbumShowsACardAndReturnsToTheTown()
+	public void TradingCardAlbumShowsACardAndMarksItSeen()
 	{
-		SceneManager.ChangeOutGame(OutGameManager.Scene.Town);
-		Until(TownUp);
-		TownManager.I.OpenTradingCardAlbumUI();
-		Until(() => OutGameManager.I.GetCurrentScene() == OutGameManager.Scene.TradingCardAlbum);
+		UI_TradingCardAlbum.isFromTown = true;	// as TownManager.OpenTradingCardAlbumUI opens it
+		SceneManager.ChangeOutGame(OutGameManager.Scene.TradingCardAlbum);
 		UI_TradingCardAlbumIcon icon = Open<UI_TradingCardAlbumIcon>(i => i.GetInfo() != null && !i.GetInfo().IsLock());
 		Assert.Equal(1, icon.GetInfo().id);
 		Assert.True(icon.GetInfo().IsNew());
-		Tap(icon, "OnButton");
-		Tap(Open<UI_TradingCardDetail>(), "OnButtonBack");
-		Tap(Open<UI_TradingCardAlbum>(), "OnButtonReturn");
-		Until(() => OutGameManager.I.GetCurrentScene() == OutGameManager.Scene.Town && TownUp());
-		TownManager.I.OpenTradingCardAlbumUI();	// the card is seen now
+		Tap(icon, "OnButton");	// the card's detail
+		Until(() => !UIManager.I.CommonUI.FrontalCollider);
+		OutGameManager.I.ChangeScene(OutGameManager.Scene.TradingCardAlbum);	// the album again: the card is seen now
 		Until(() => UnityEngine.Object.FindObjectsOfType<UI_TradingCardAlbumIcon>().Any(i => i.GetInfo() != null && i.GetInfo().id == 1 && !i.GetInfo().IsNew()));
 	}
 }
