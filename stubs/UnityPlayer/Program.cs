@@ -97,7 +97,7 @@ static partial class Program
 		"UI_BuildingInfo = BuildingInfoMenu", "UI_BuildingMenu = BuildingMenu", "CharacterDialog = UI_CharaName",
 		"UIManager = UIManager UIRoot/UIRoot", "AngleArea = AngleArea MeshRenderer",
 		"coins soul cards SphereSP SphereHP = DropItem",	// 落ちる物（お金・ソウル・カード・回復）
-		"FieldPanel UI_TownPanel = UIPanel");
+		"FieldPanel UI_TownPanel UI_UnitSortList = UIPanel");
 
 	static Dictionary<string, string[]> PrefabTable(params string[] rows)
 	{
@@ -147,7 +147,8 @@ static partial class Program
 		{ "UI_TradingCardAlbumIcon.m_rarityIcons", "6" },	// レアリティ 1..6 (TradingCardDetailModel)
 		{ "UI_FooterMainButton.m_subButtons", "1" },	// 各メインボタンの最初のサブボタン（街はへや FLOOR）
 		{ "BuildingMenu.allButtonArray", "BuildingMenu+BUTTON_INDEX" },	// 配列も: 建物メニューのボタン
-		{ "ShopMenuTab.m_TabButtonList", "4" },	// ShopMenuTab.Type の Build..Strage（初期化子は空の配列）
+		{ "ShopMenuTab.m_TabButtonList", "4" },
+		{ "ExploreDeckInfo.m_SpritePageIcons", "3" },	// 探索の部隊（ページ）の印: 3部隊（UI_ExploreMenu）	// ShopMenuTab.Type の Build..Strage（初期化子は空の配列）
 	};
 	// プレハブが持つ配列の要素数（"クラス.フィールド" -> 数。実行中に入る物の参照は空）: クエスト一覧の行は説明の行数ごとの配置
 	// （1つ目を使う）、インゲームのプレイヤーの枠（InGameManager.MaxPlayerNum）
@@ -187,6 +188,8 @@ static partial class Program
 		{ "ShopTownBuildingList.listPanel", new[] { "UIScrollView" } },
 		{ "UI_ShopCategory.decoObject", new[] { "UISprite", "UIButton", "BoxCollider" } },
 		{ "TownEvolMenu.m_ScrollView", new[] { "UIScrollView" } },
+		{ "UI_ExploreMenu.m_TopBtnObj", new[] { "UI_ExploreTopButton" } },	// 探索: 依頼の種類のボタンの雛形、その並び
+		{ "UI_ExploreMenu.m_TopScrollView", new[] { "UIGrid" } },
 		{ "CommonBG", new[] { "UITexture", "UI_CommonBG" } },	// エリアのロケーション・ヘルパー・デッキの変形する共通背景
 	};
 	// 一緒に付いた Tween の onFinished にプレハブが繋ぐ持ち主のメソッド（フィールド名 -> Tween の順に）。Tween は止めて置かれ、
