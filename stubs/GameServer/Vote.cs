@@ -46,4 +46,32 @@ public sealed partial class GameServer
 		}
 		vote["topNpcIds"] = top;
 	}
+
+	// VoteTournamentModel: the tournament of the account ("voteTournament": voteId, isEventVote, sectionList[current, historyList, entryList])
+	[Api("ajax/ranking-tournament/top")]
+	JsonNode RankingTournamentTop(Call call)
+	{
+		JsonNode tournament = call.Account?["state"]?["voteTournament"];
+		if (tournament == null) return Error(29010);
+		return new JsonObject { ["error"] = 0, ["result"] = Copy(tournament) };
+	}
+
+	// VoteTournamentExecModel: a ticket's vote goes to the entry (no) in its match of the section's current round; the round keeps
+	// the entries voted for and one vote less to cast
+	[Api("ajax/ranking-tournament/ticket-exe-vote")]
+	JsonNode RankingTournamentVote(Call call)
+	{
+		JsonObject section = call.Account?["state"]?["voteTournament"]?["sectionList"]?.AsArray().Select(s => s.AsObject()).FirstOrDefault(s => (int)s["id"] == ((int?)call.Body["section"] ?? 0));
+		if (section == null) return Error(29010);
+		JsonObject current = section["current"].AsObject();
+		int no = (int?)call.Body["no"] ?? 0, use = (int?)call.Body["useNum"] ?? 1;
+		JsonObject chara = current["matchUpInfoList"].AsArray().SelectMany(m => m["matchUpCharaInfoList"].AsArray()).Select(c => c.AsObject()).FirstOrDefault(c => (int)c["no"] == no);
+		JsonArray voted = current["voteNoList"] as JsonArray ?? new JsonArray();
+		if (chara == null || (int)current["remainingNum"] < use || voted.Any(v => (int)v == no)) return Error(29006);
+		chara["votes"] = (int)chara["votes"] + use;
+		current["remainingNum"] = (int)current["remainingNum"] - use;
+		voted.Add(no);
+		current["voteNoList"] = voted;
+		return new JsonObject { ["error"] = 0, ["result"] = new JsonObject { ["current"] = Copy(current) } };
+	}
 }

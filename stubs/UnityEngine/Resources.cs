@@ -16,13 +16,15 @@ namespace UnityEngine
 		/// Prefabs loaded before the builder changed are built again.</summary>
 		public static Action<GameObject> prefabBuilder { get { return s_prefabBuilder; } set { s_prefabBuilder = value; s_loaded.Clear(); } }
 		static Action<GameObject> s_prefabBuilder;
-		/// <summary>Stand-in only: the kind of asset kept at a path, for a load that names no type (the start program knows them; else a prefab).</summary>
+		/// <summary>Stand-in only: the kind of asset kept at a path, or in a folder ("dir/"), for a load that names no type (the start
+		/// program knows them; else a prefab).</summary>
 		public static readonly Dictionary<string, Type> assetTypes = new Dictionary<string, Type>();
 
 		public static Object Load(string path) { return Load(path, typeof(Object)); }
 		public static Object Load(string path, Type systemTypeInstance)
 		{
-			if (systemTypeInstance == typeof(Object) && path != null && assetTypes.TryGetValue(path, out Type kept)) systemTypeInstance = kept;
+			if (systemTypeInstance == typeof(Object) && path != null && (assetTypes.TryGetValue(path, out Type kept) || assetTypes.TryGetValue(path.Substring(0, path.LastIndexOf('/') + 1), out kept)))
+				systemTypeInstance = kept;
 			string key = systemTypeInstance.FullName + ":" + path;
 			if (s_loaded.TryGetValue(key, out Object o) && o) return o;
 			o = Placeholder(path, systemTypeInstance);

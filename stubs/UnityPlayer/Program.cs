@@ -15,7 +15,7 @@ static partial class Program
 	// Common: SceneManager の Awake が DontDestroyOnLoad(gameObject) するので、常駐マネージャは同じオブジェクトに付ける
 	//   (EmptyScene はこのオブジェクトを消して Common を読み直す)。NetworkManager は GlobalDataManager.Awake より先。
 	//   RegisterManager は登録確認のあと SceneManager.ChangeOutGame(Title) で OutGame へ移るので常駐させない。
-	// OutGame: OutGameManager（Awake で camera を触る）。InGame: インゲームのマネージャと InGameManager。
+	// OutGame: OutGameManager（Awake で camera を触る）、画面のキャラを出す CharacterManager。InGame: インゲームのマネージャと InGameManager。
 	// "子/部品" はルートの下の子オブジェクトに付ける（UIManager は子の UIRoot を GetComponentInChildren で探す）。
 	//   EffectManager は子に置く（CleanUpQuestEffects が自分の子をすべて消す: 同じオブジェクトだと UI Root やカメラまで消える）。
 	static readonly Dictionary<string, string[][]> s_Scenes = new Dictionary<string, string[][]>
@@ -28,7 +28,7 @@ static partial class Program
 				"ExtendAtlasManager", "StampManager", "ValnetixWebSocket", "NativeReceiver", "ShopReceiver", "UI Root/UIRoot" },
 			new[] { "RegisterManager" } } },
 		{ "EmptyScene", new[] { new[] { "EmptyScene" } } },
-		{ "OutGame", new[] { new[] { "Camera", "OutGameManager" } } },
+		{ "OutGame", new[] { new[] { "Camera", "OutGameManager", "CharacterManager" } } },
 		{ "InGame", new[] { new[] { "InGameEventObserver", "AttackTableManager", "PathFindingManager", "CharacterManager",
 			"StageManager", "CoopManager", "CutSceneManager", "LWTweenManager", "InGameManager" } } },
 	};
@@ -41,10 +41,18 @@ static partial class Program
 	};
 	// Resources の文字データ（拡張子の無いパスで型を言わずに読まれる）。中身は src/ に無いので空の TextAsset
 	static readonly string[] s_TextAssets = { "UI/Data/ExtendAtlasList", "Register/FirstDownload" };
-	// シリアライズされたリストの要素数（"クラス.フィールド" -> 添字に使う enum の Max）
+	// Resources の音のフォルダ（型を言わずに読まれて AudioClip にキャストされる）
+	static readonly string[] s_AudioFolders = { "Sound/Jingle/" };
+	// シリアライズされたリストの要素数（"クラス.フィールド" -> 添字に使う enum の Max、またはプレハブの持つ数）
 	static readonly Dictionary<string, string> s_ListSizes = new Dictionary<string, string>
 	{
 		{ "UI_Common.m_ObjectLayer", "UI_Common+Layer" },
+		{ "UI_UnitListItem.m_Starts", "5" },	// レアリティの星
+		{ "UI_VoteTopView.m_UnitInfos", "3" },	// 上位3人
+		{ "UI_VoteMatchUpTopView.m_UnitInfo", "2" },	// 対戦の左右
+		{ "UI_VoteMatchUpTopView.m_UIButtons", "2" },
+		{ "UI_VoteMatchUpTopView.m_RestVoteLabels", "2" },	// セクションごとの残り票
+		{ "UI_TownMissionIcon.m_SpriteRarities", "5" },
 	};
 
 	// 参照先のオブジェクトに一緒に付く部品（"クラス.フィールド"、フィールド名、型名の順に引く）:
@@ -53,6 +61,7 @@ static partial class Program
 	{
 		{ "m_AnchorObject", new[] { "TweenScale", "TweenScale" } },
 		{ "UIButton", new[] { "BoxCollider" } },
+		{ "MissionNote.m_SpriteBG", new[] { "BoxCollider" } },	// ミッションの行は背景を押す
 		{ "UIManager.uiHpBars", new[] { "UIPanel" } },
 		{ "UIManager.uiEnvironmentScreenEffect", new[] { "UIAnchor" } },
 	};
@@ -107,6 +116,7 @@ static partial class Program
 		Application.sceneLoader = LoadScene;
 		Resources.prefabBuilder = BuildPrefab;
 		foreach (string path in s_TextAssets) Resources.assetTypes[path] = typeof(TextAsset);
+		foreach (string path in s_AudioFolders) Resources.assetTypes[path] = typeof(AudioClip);
 	}
 
 	/// <summary>テストの入口: 組み立てを差し込み、Common の常駐マネージャ（1つ目のルート）を今組む。API サーバーは置かず、
@@ -238,17 +248,31 @@ static partial class Program
 			System.Collections.IList list = (System.Collections.IList)Activator.CreateInstance(ft);
 			if (IsReference(et) && s_ListSizes.TryGetValue(declaring.Name + "." + f.Name, out string sizeEnum))
 			{
-				int n = (int)Enum.Parse(s_Game.GetType(sizeEnum), "Max");
+				int n = int.TryParse(sizeEnum, out int count) ? count : (int)Enum.Parse(s_Game.GetType(sizeEnum), "Max");
 				for (int i = 0; i < n; i++) list.Add(NewReference(owner, "", f.Name + i, et));
 			}
 			f.SetValue(target, list);
 		}
-		else if (ft.IsArray && v == null) f.SetValue(target, Array.CreateInstance(ft.GetElementType(), 0));
+		else if (ft.IsArray && v == null)	// 表にあればプレハブの持つ数の要素、無ければ空
+		{
+			s_ListSizes.TryGetValue(declaring.Name + "." + f.Name, out string size);
+			f.SetValue(target, Array.CreateInstance(ft.GetElementType(), size != null ? int.Parse(size) : 0));
+			if (size != null) Fill(owner, declaring, target, f, depth);
+		}
 		else if (ft.IsArray && IsReference(ft.GetElementType()))	// 初期化子で要素数の決まった配列は、その数だけ参照を用意する
 		{
 			Array array = (Array)v;
 			for (int i = 0; i < array.Length; i++)
 				if (!(array.GetValue(i) is UnityEngine.Object e && e != null)) array.SetValue(NewReference(owner, "", f.Name + i, ft.GetElementType()), i);
+		}
+		else if (ft.IsArray && depth < 2 && ft.GetElementType().IsSerializable && ft.GetElementType().Assembly == s_Game && !ft.GetElementType().IsValueType)
+		{
+			Array array = (Array)v;	// シリアライズされるクラスの配列は、要素ごと中身を埋める
+			for (int i = 0; i < array.Length; i++)
+			{
+				if (array.GetValue(i) == null) array.SetValue(Activator.CreateInstance(ft.GetElementType(), true), i);
+				FillFields(owner, ft.GetElementType(), array.GetValue(i), depth + 1);
+			}
 		}
 		else if (depth < 2 && ft.IsClass && ft.IsSerializable && !ft.IsAbstract && ft.Assembly == s_Game && !typeof(Delegate).IsAssignableFrom(ft))
 		{
