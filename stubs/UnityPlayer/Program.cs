@@ -15,7 +15,7 @@ static partial class Program
 	// Common: SceneManager の Awake が DontDestroyOnLoad(gameObject) するので、常駐マネージャは同じオブジェクトに付ける
 	//   (EmptyScene はこのオブジェクトを消して Common を読み直す)。NetworkManager は GlobalDataManager.Awake より先。
 	//   RegisterManager は登録確認のあと SceneManager.ChangeOutGame(Title) で OutGame へ移るので常駐させない。
-	// OutGame: OutGameManager（Awake で camera を触る）、画面のキャラを出す CharacterManager。InGame: インゲームのマネージャと InGameManager。
+	// OutGame: OutGameManager（Awake で camera を触る）、画面のキャラを出す CharacterManager、シーン切り替えのカットシーンを流す CutSceneManager。InGame: インゲームのマネージャと InGameManager。
 	// "子/部品" はルートの下の子オブジェクトに付ける（UIManager は子の UIRoot を GetComponentInChildren で探す）。
 	//   EffectManager は子に置く（CleanUpQuestEffects が自分の子をすべて消す: 同じオブジェクトだと UI Root やカメラまで消える）。
 	static readonly Dictionary<string, string[][]> s_Scenes = new Dictionary<string, string[][]>
@@ -28,7 +28,7 @@ static partial class Program
 				"ExtendAtlasManager", "StampManager", "ValnetixWebSocket", "NativeReceiver", "ShopReceiver", "UI Root/UIRoot" },
 			new[] { "RegisterManager" } } },
 		{ "EmptyScene", new[] { new[] { "EmptyScene" } } },
-		{ "OutGame", new[] { new[] { "Camera", "OutGameManager", "CharacterManager" } } },
+		{ "OutGame", new[] { new[] { "Camera", "OutGameManager", "CharacterManager", "CutSceneManager" } } },
 		{ "InGame", new[] { new[] { "InGameEventObserver", "AttackTableManager", "PathFindingManager", "CharacterManager",
 			"StageManager", "CoopManager", "CutSceneManager", "LWTweenManager", "InGameManager" } } },
 	};
@@ -38,11 +38,16 @@ static partial class Program
 	{
 		{ "UI_Common", new[] { "UIPanel", "UI_Common" } },
 		{ "Titleback", new[] { "UI_TitleBack" } },
+		{ "UI_JetTravelEventLIstItem", new[] { "UI_JetTravelEventListItem" } },
+		{ "UI_JetTravelLocationItem", new[] { "UI_JetTravelLocationListItem" } },
 	};
 	// Resources の文字データ（拡張子の無いパスで型を言わずに読まれる）。中身は src/ に無いので空の TextAsset
 	static readonly string[] s_TextAssets = { "UI/Data/ExtendAtlasList", "Register/FirstDownload" };
-	// Resources の音のフォルダ（型を言わずに読まれて AudioClip にキャストされる）
-	static readonly string[] s_AudioFolders = { "Sound/Jingle/" };
+	// Resources のフォルダごとの資産の種類（型を言わずに読まれてキャストされる）
+	static readonly Dictionary<string, Type> s_AssetFolders = new Dictionary<string, Type>
+	{
+		{ "Sound/Jingle/", typeof(AudioClip) }, { "Common/Textures/", typeof(Texture2D) },
+	};
 	// シリアライズされたリストの要素数（"クラス.フィールド" -> 添字に使う enum の Max、またはプレハブの持つ数）
 	static readonly Dictionary<string, string> s_ListSizes = new Dictionary<string, string>
 	{
@@ -116,7 +121,7 @@ static partial class Program
 		Application.sceneLoader = LoadScene;
 		Resources.prefabBuilder = BuildPrefab;
 		foreach (string path in s_TextAssets) Resources.assetTypes[path] = typeof(TextAsset);
-		foreach (string path in s_AudioFolders) Resources.assetTypes[path] = typeof(AudioClip);
+		foreach (KeyValuePair<string, Type> folder in s_AssetFolders) Resources.assetTypes[folder.Key] = folder.Value;
 	}
 
 	/// <summary>テストの入口: 組み立てを差し込み、Common の常駐マネージャ（1つ目のルート）を今組む。API サーバーは置かず、

@@ -1,0 +1,48 @@
+// A stand-in for the game's server (not the server itself): the Quest footer's MEMORY (UI_JetTravel, the trips back to past
+// events) and WORLD (UI_RuneDriver, the world map of areas). The account keeps its trips under "jetTravel" (the list's events,
+// groupData, and each trip's detail by its id, JetTravelLocationModel.JetTravelDetailInfo) and its worlds under "worlds".
+using System.Linq;
+using System.Text.Json.Nodes;
+
+public sealed partial class GameServer
+{
+	// JetTravelTopModel: the events and their trips
+	[Api("ajax/jet-travel/list")]
+	JsonNode JetTravelList(Call call)
+	{
+		JsonObject travel = call.Account?["state"]?["jetTravel"] as JsonObject;
+		if (travel == null) return Error(1);
+		return new JsonObject { ["error"] = 0, ["result"] = new JsonObject { ["helpLink"] = Copy(travel["helpLink"]), ["groupData"] = Copy(travel["groupData"]) } };
+	}
+
+	// JetTravelLocationModel: a trip's detail (eid)
+	[Api("ajax/jet-travel/show-event")]
+	JsonNode JetTravelShowEvent(Call call)
+	{
+		JsonNode trip = JetTravelTrip(call);
+		if (trip == null) return Error(1);
+		return new JsonObject { ["error"] = 0, ["result"] = new JsonObject { ["eventData"] = Copy(trip) } };
+	}
+
+	// JetTravelPurchaseModel: the trip bought with the account's gold (its price), open from then on
+	[Api("ajax/jet-travel/buy")]
+	JsonNode JetTravelBuy(Call call)
+	{
+		JsonNode trip = JetTravelTrip(call);
+		JsonObject status = call.Account?["state"]?["userStatus"] as JsonObject;
+		if (trip == null || status == null) return Error(1);
+		int price = (bool?)call.Body["isZeroPrice"] == true ? 0 : int.Parse((string)trip["price"]["val"]);
+		int gold = (int?)status["gold"] ?? 0;
+		if ((int)trip["buyStatus"] != 1 || gold < price) return Error(1);	// JetTravelBuyStatus.EnableBuy; the game checks the gold first
+		status["gold"] = gold - price;
+		trip["buyStatus"] = 2;	// AllreadyBuy
+		trip["limitTimeInfo"] = System.DateTime.Now.AddDays(7).ToString("yyyy/MM/dd HH:mm");	// open for a week
+		return new JsonObject { ["error"] = 0, ["result"] = new JsonObject {
+			["userData"] = new JsonObject { ["gold"] = gold - price }, ["eventData"] = Copy(trip) } };
+	}
+
+	JsonNode JetTravelTrip(Call call)
+	{
+		return (call.Account?["state"]?["jetTravel"]?["trips"] as JsonArray)?.FirstOrDefault(t => (int)t["id"] == ((int?)call.Body["eid"] ?? 0));
+	}
+}
