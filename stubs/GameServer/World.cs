@@ -45,4 +45,26 @@ public sealed partial class GameServer
 	{
 		return (call.Account?["state"]?["jetTravel"]?["trips"] as JsonArray)?.FirstOrDefault(t => (int)t["id"] == ((int?)call.Body["eid"] ?? 0));
 	}
+
+	// WorldListModel: the account's worlds ("worlds": id, worldId, areas)
+	[Api("ajax/world/list")]
+	JsonNode WorldList(Call call)
+	{
+		JsonArray worlds = call.Account?["state"]?["worlds"] as JsonArray;
+		if (worlds == null || worlds.Count == 0) return Error(1);
+		JsonArray list = new JsonArray();
+		foreach (JsonNode w in worlds) list.Add(new JsonObject { ["id"] = Copy(w["id"]), ["worldId"] = Copy(w["worldId"]) });
+		return new JsonObject { ["error"] = 0, ["result"] = new JsonObject { ["worlds"] = list } };
+	}
+
+	// RuneDriverModel: the areas of a world (wid) and the worlds either side of it (-1: none)
+	[Api("ajax/area/list")]
+	JsonNode AreaList(Call call)
+	{
+		JsonArray worlds = call.Account?["state"]?["worlds"] as JsonArray;
+		int index = worlds?.Select(w => (int)w["worldId"]).ToList().IndexOf((int?)call.Body["wid"] ?? 0) ?? -1;
+		if (index < 0) return Error(1);
+		return new JsonObject { ["error"] = 0, ["result"] = new JsonObject { ["areas"] = Copy(worlds[index]["areas"]),
+			["prevWorldId"] = index > 0 ? (int)worlds[index - 1]["id"] : -1, ["nextWorldId"] = index + 1 < worlds.Count ? (int)worlds[index + 1]["id"] : -1 } };
+	}
 }
