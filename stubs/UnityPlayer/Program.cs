@@ -58,6 +58,7 @@ static partial class Program
 		{ "UI_VoteMatchUpTopView.m_UIButtons", "2" },
 		{ "UI_VoteMatchUpTopView.m_RestVoteLabels", "2" },	// セクションごとの残り票
 		{ "UI_TownMissionIcon.m_SpriteRarities", "5" },
+		{ "UI_BidGame.m_difficulityIcons", "5" },	// 4つの難易度と合計
 	};
 
 	// 参照先のオブジェクトに一緒に付く部品（"クラス.フィールド"、フィールド名、型名の順に引く）:
@@ -69,6 +70,12 @@ static partial class Program
 		{ "MissionNote.m_SpriteBG", new[] { "BoxCollider" } },	// ミッションの行は背景を押す
 		{ "UIManager.uiHpBars", new[] { "UIPanel" } },
 		{ "UIManager.uiEnvironmentScreenEffect", new[] { "UIAnchor" } },
+	};
+
+	// 抽象型で参照される部品の、プレハブが持つ具体的な型
+	static readonly Dictionary<string, string> s_Concrete = new Dictionary<string, string>
+	{
+		{ "UITweener", "TweenAlpha" },
 	};
 
 	static Assembly s_Game;
@@ -228,6 +235,7 @@ static partial class Program
 		GameObject child = new GameObject(name);
 		child.transform.parent = owner.transform;
 		object made = ft == typeof(GameObject) ? child : ft == typeof(Transform) ? child.transform : (object)child.AddComponent(ft);
+		if (made is Renderer renderer) renderer.sharedMaterial = new Material((Shader)null);	// プレハブのレンダラーは自分のマテリアルを持つ
 		if (s_With.TryGetValue(key, out string[] with) || s_With.TryGetValue(name, out with) || s_With.TryGetValue(ft.Name, out with))
 			foreach (string w in with) { Type wt = Find(w); if (wt != null) child.AddComponent(wt); }
 		// プレハブの中では、参照先もゲームの部品ならその参照も同じく埋める（プレハブの中の部品は互いに繋がっている）
@@ -242,6 +250,7 @@ static partial class Program
 	static void Fill(Component owner, Type declaring, object target, FieldInfo f, int depth)
 	{
 		Type ft = f.FieldType;
+		if (ft.IsAbstract && s_Concrete.TryGetValue(ft.Name, out string concrete)) ft = Find(concrete);	// プレハブが持つ具体的な部品
 		object v = f.GetValue(target);
 		if (IsReference(ft))
 		{
