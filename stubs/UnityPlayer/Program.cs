@@ -40,6 +40,7 @@ static partial class Program
 		{ "Titleback", new[] { "UI_TitleBack" } },
 		{ "UI_JetTravelEventLIstItem", new[] { "UI_JetTravelEventListItem" } },
 		{ "UI_JetTravelLocationItem", new[] { "UI_JetTravelLocationListItem" } },
+		{ "Infinite_Location_infinite_loc", new[] { "Camera" } },	// ダンジョンの景色（アセット）は自分のカメラを持つ
 	};
 	// Resources の文字データ（拡張子の無いパスで型を言わずに読まれる）。中身は src/ に無いので空の TextAsset
 	static readonly string[] s_TextAssets = { "UI/Data/ExtendAtlasList", "Register/FirstDownload" };
@@ -68,6 +69,9 @@ static partial class Program
 		{ "m_AnchorObject", new[] { "TweenScale", "TweenScale" } },
 		{ "UIButton", new[] { "BoxCollider" } },
 		{ "MissionNote.m_SpriteBG", new[] { "BoxCollider" } },	// ミッションの行は背景を押す
+		{ "UI_DeckInfo.m_QuestRestrict", new[] { "TweenAlpha" } },	// 制限の文字は点滅する
+		{ "UI_InfinitePortal.m_RestrictLabel", new[] { "UIWidgetAnimationHelper", "Animation" } },
+		{ "UI_InfinitePortal.m_DisableSummon", new[] { "UIWidgetAnimationHelper" } },
 		{ "UIManager.uiHpBars", new[] { "UIPanel" } },
 		{ "UIManager.uiEnvironmentScreenEffect", new[] { "UIAnchor" } },
 	};
@@ -237,7 +241,16 @@ static partial class Program
 		object made = ft == typeof(GameObject) ? child : ft == typeof(Transform) ? child.transform : (object)child.AddComponent(ft);
 		if (made is Renderer renderer) renderer.sharedMaterial = new Material((Shader)null);	// プレハブのレンダラーは自分のマテリアルを持つ
 		if (s_With.TryGetValue(key, out string[] with) || s_With.TryGetValue(name, out with) || s_With.TryGetValue(ft.Name, out with))
-			foreach (string w in with) { Type wt = Find(w); if (wt != null) child.AddComponent(wt); }
+			foreach (string w in with)
+			{
+				Type wt = Find(w);
+				if (wt == null) continue;
+				Component withPart = child.AddComponent(wt);
+				// 一緒に付く部品の参照は、同じオブジェクトの部品を指す（UIWidgetAnimationHelper の m_targetWidget など）
+				foreach (FieldInfo pf in wt.GetFields(BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.Public))
+					if (typeof(Component).IsAssignableFrom(pf.FieldType) && pf.GetValue(withPart) == null && child.GetComponent(pf.FieldType) is Component own)
+						pf.SetValue(withPart, own);
+			}
 		// プレハブの中では、参照先もゲームの部品ならその参照も同じく埋める（プレハブの中の部品は互いに繋がっている）
 		if (made is Component part && ft.Assembly == s_Game && s_Nesting > 0 && s_Nesting < 4)
 		{

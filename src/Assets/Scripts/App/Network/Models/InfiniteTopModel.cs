@@ -72,14 +72,14 @@ public class InfiniteTopModel : BaseModel
 		public string bgAsset;
 		public string titleAsset;
 		public string locationAsset;
-		public string GetBGAssetPath() { return string.Format("TexturesDL/Infinite/{0}.png", bgAsset); }
+		public string GetBGAssetPath() { return string.IsNullOrEmpty(bgAsset) ? string.Empty : string.Format("TexturesDL/Infinite/{0}.png", bgAsset); }
 
 		public DeckModel.Param GetCurrentDeck()
 		{
 			return (currentDeckNo >= 0 && currentDeckNo < decks.Count) ? decks[currentDeckNo] : null;
 		}
 
-		public string GetLocationPath() { return string.Format("Infinite/Location/{0}.prefab", locationAsset); }
+		public string GetLocationPath() { return string.IsNullOrEmpty(locationAsset) ? string.Empty : string.Format("Infinite/Location/{0}.prefab", locationAsset); }
 
 		public List<StaminaInfo> staminaList = new List<StaminaInfo>();
 		public class StaminaInfo
@@ -99,7 +99,8 @@ public class InfiniteTopModel : BaseModel
 			return tradingCardSummonCardData.Find(x => x.cId == summonerCardId);
 		}
 
-		public string GetTitleAssetPath() { return string.Format("TexturesDL/Infinite/{0}.png", titleAsset); }
+		// 題目はプレハブ（呼び出し側が Instantiate して GameObject として置く）。無ければ空
+		public string GetTitleAssetPath() { return string.IsNullOrEmpty(titleAsset) ? string.Empty : string.Format("Infinite/Title/{0}.prefab", titleAsset); }
 
 		public List<int> challengeCardIds = new List<int>();
 		public bool IsChallengeCard(CardModel.Param card) { return card != null && challengeCardIds.Contains(card.cId); }
