@@ -34,4 +34,30 @@ public sealed partial class GameServer
 	{
 		return (account?["state"]?["dungeons"] as JsonArray)?.Select(d => d.AsObject()).FirstOrDefault(d => (int)d["locationId"] == locationId);
 	}
+
+	// DungeonDeckListModel: the fixed parties of the dungeon of the quest (qid), "parties" of the dungeon (eventDeckId, deck ...)
+	[Api("ajax/dungeon/challenge-deck-list")]
+	JsonNode DungeonChallengeDeckList(Call call)
+	{
+		JsonObject dungeon = DungeonOfQuest(call.Account, (int?)call.Body["qid"] ?? 0);
+		if (dungeon == null) return Error(1);
+		return new JsonObject { ["error"] = 0, ["result"] = new JsonObject {
+			["dungeonInfo"] = Copy(dungeon["parties"]) ?? new JsonArray(), ["cards"] = Copy(call.Account["state"]["cards"]) ?? new JsonArray(),
+			["rentalCardList"] = new JsonArray(), ["rentalWeaponList"] = new JsonArray(), ["helpButtonText"] = "Fixed parties" } };
+	}
+
+	// DungeonDeckDecideModel (a DeckUpdateDeck answer): the parties are fixed; the dungeon's top says so from now on
+	[Api("ajax/dungeon/decision-event-deck")]
+	JsonNode DungeonDecideDeck(Call call)
+	{
+		JsonObject dungeon = DungeonOfQuest(call.Account, (int?)call.Body["qid"] ?? 0);
+		if (dungeon == null) return Error(1);
+		dungeon["top"]["partyDecision"] = 1;
+		return new JsonObject { ["error"] = 0 };
+	}
+
+	static JsonObject DungeonOfQuest(JsonObject account, int questId)
+	{
+		return (account?["state"]?["dungeons"] as JsonArray)?.Select(d => d.AsObject()).FirstOrDefault(d => (int?)d["top"]["qid"] == questId);
+	}
 }

@@ -41,6 +41,7 @@ static partial class Program
 		{ "UI_JetTravelEventLIstItem", new[] { "UI_JetTravelEventListItem" } },
 		{ "UI_JetTravelLocationItem", new[] { "UI_JetTravelLocationListItem" } },
 		{ "Infinite_Location_infinite_loc", new[] { "Camera" } },	// ダンジョンの景色（アセット）は自分のカメラを持つ
+		{ "OutGame_Dungeon_dungeon_bb4_team_title", new[] { "UILabel" } },	// 固定パーティのチーム名の札
 	};
 	// Resources の文字データ（拡張子の無いパスで型を言わずに読まれる）。中身は src/ に無いので空の TextAsset
 	static readonly string[] s_TextAssets = { "UI/Data/ExtendAtlasList", "Register/FirstDownload" };
