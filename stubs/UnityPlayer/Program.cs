@@ -61,6 +61,7 @@ static partial class Program
 		{ "UI_VoteMatchUpTopView.m_RestVoteLabels", "2" },	// セクションごとの残り票
 		{ "UI_TownMissionIcon.m_SpriteRarities", "5" },
 		{ "UI_BidGame.m_difficulityIcons", "5" },	// 4つの難易度と合計
+		{ "UI_SummonBattleDeckListItem.m_HandUnitListItemParents", "4" },	// 手持ちユニットの置き場（プレハブのクラスで引く）
 	};
 
 	// 参照先のオブジェクトに一緒に付く部品（"クラス.フィールド"、フィールド名、型名の順に引く）:
@@ -73,6 +74,8 @@ static partial class Program
 		{ "UI_DeckInfo.m_QuestRestrict", new[] { "TweenAlpha" } },	// 制限の文字は点滅する
 		{ "UI_InfinitePortal.m_RestrictLabel", new[] { "UIWidgetAnimationHelper", "Animation" } },
 		{ "UI_InfinitePortal.m_DisableSummon", new[] { "UIWidgetAnimationHelper" } },
+		{ "UI_SummonBattle.m_RestrictLabel", new[] { "UIWidgetAnimationHelper", "Animation" } },
+		{ "UI_SummonBattle.m_DisableSummon", new[] { "UIWidgetAnimationHelper" } },
 		{ "UIManager.uiHpBars", new[] { "UIPanel" } },
 		{ "UIManager.uiEnvironmentScreenEffect", new[] { "UIAnchor" } },
 	};
@@ -274,7 +277,7 @@ static partial class Program
 		{
 			Type et = ft.GetGenericArguments()[0];
 			System.Collections.IList list = (System.Collections.IList)Activator.CreateInstance(ft);
-			if (IsReference(et) && s_ListSizes.TryGetValue(declaring.Name + "." + f.Name, out string sizeEnum))
+			if (IsReference(et) && (s_ListSizes.TryGetValue(owner.GetType().Name + "." + f.Name, out string sizeEnum) || s_ListSizes.TryGetValue(declaring.Name + "." + f.Name, out sizeEnum)))
 			{
 				int n = int.TryParse(sizeEnum, out int count) ? count : (int)Enum.Parse(s_Game.GetType(sizeEnum), "Max");
 				for (int i = 0; i < n; i++) list.Add(NewReference(owner, "", f.Name + i, et));
