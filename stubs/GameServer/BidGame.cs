@@ -26,7 +26,7 @@ public sealed partial class GameServer
 		JsonObject status = call.Account?["state"]?["userStatus"] as JsonObject;
 		if (board == null || status == null) return Error(1);
 		JsonObject info = board["gambleInfo"].AsObject();
-		status["gold"] = ((int?)status["gold"] ?? 0) + (int)info["currentReward"];
+		status["money"] = ((int?)status["money"] ?? 0) + (int)info["currentReward"];
 		int start = (int)board["startReward"];
 		info["status"] = 10;	// STATUS_REFRESHED
 		info["challengeCount"] = 1;

@@ -24,7 +24,7 @@ public sealed partial class GameServer
 		return new JsonObject { ["error"] = 0, ["result"] = new JsonObject { ["eventData"] = Copy(trip) } };
 	}
 
-	// JetTravelPurchaseModel: the trip bought with the account's gold (its price), open from then on
+	// JetTravelPurchaseModel: the trip bought with the account's money (gold, its price), open from then on
 	[Api("ajax/jet-travel/buy")]
 	JsonNode JetTravelBuy(Call call)
 	{
@@ -32,9 +32,9 @@ public sealed partial class GameServer
 		JsonObject status = call.Account?["state"]?["userStatus"] as JsonObject;
 		if (trip == null || status == null) return Error(1);
 		int price = (bool?)call.Body["isZeroPrice"] == true ? 0 : int.Parse((string)trip["price"]["val"]);
-		int gold = (int?)status["gold"] ?? 0;
+		int gold = (int?)status["money"] ?? 0;
 		if ((int)trip["buyStatus"] != 1 || gold < price) return Error(1);	// JetTravelBuyStatus.EnableBuy; the game checks the gold first
-		status["gold"] = gold - price;
+		status["money"] = gold - price;
 		trip["buyStatus"] = 2;	// AllreadyBuy
 		trip["limitTimeInfo"] = System.DateTime.Now.AddDays(7).ToString("yyyy/MM/dd HH:mm");	// open for a week
 		return new JsonObject { ["error"] = 0, ["result"] = new JsonObject {
