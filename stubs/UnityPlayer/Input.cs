@@ -3,7 +3,8 @@
 //   tap NAME                 the button on screen whose object name or path ends with NAME gets what UICamera sends on
 //                            a touch (OnPress true, OnPress false, OnClick): its UIButton.onClick and UIButtonMessage fire
 //   tap CLASS.METHOD NAME    METHOD sent to the open CLASS with its object named NAME (made under it if the prefab that
-//                            held it is missing), as the prefab's UIButtonMessage would
+//                            held it is missing), as the prefab's UIButtonMessage would; of several open (a list's rows),
+//                            the one holding NAME or showing it as a text
 //   type NAME TEXT           the UIInput NAME on screen gets TEXT as its value and is submitted
 //   wait N                   N frames
 // A step waits up to StepWaitFrames for its object to be on screen; a NAME that never shows is reported and skipped.
@@ -87,7 +88,10 @@ static partial class Program
 	static void TapThrough(Type screen, string method, string name)
 	{
 		Component open = null;
-		if (!Frames(StepWaitFrames, () => (open = UnityEngine.Object.FindObjectsOfType(screen).Cast<Component>().LastOrDefault()) != null))
+		// 同じクラスが幾つも開いている（一覧の行）ときは、NAME の子か NAME を見せている文字を持つもの
+		Func<Component, bool> named = c => FindChild(c.transform, name) != null || c.GetComponentsInChildren<UILabel>().Any(l => l.text == name);
+		if (!Frames(StepWaitFrames, () => (open = UnityEngine.Object.FindObjectsOfType(screen).Cast<Component>().LastOrDefault(named)
+			?? UnityEngine.Object.FindObjectsOfType(screen).Cast<Component>().LastOrDefault()) != null))
 		{
 			Log("tap: no " + screen.Name + " is open; skipped");
 			return;

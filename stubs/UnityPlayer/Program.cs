@@ -140,6 +140,7 @@ static partial class Program
 		{ "UI_InfinitePortal.m_DisableSummon", new[] { "UIWidgetAnimationHelper" } },
 		{ "UI_SummonBattle.m_RestrictLabel", new[] { "UIWidgetAnimationHelper", "Animation" } },
 		{ "UI_SummonBattle.m_DisableSummon", new[] { "UIWidgetAnimationHelper" } },
+		{ "LocationInfo.CommonBG", new[] { "UITexture", "UI_CommonBG" } },	// エリアの一覧の共通背景
 		{ "UIManager.uiHpBars", new[] { "UIPanel" } },
 		{ "UIManager.uiEnvironmentScreenEffect", new[] { "UIAnchor" } },
 		{ "MapInfo.m_3DCameraRenderTexture", new[] { "BlurEffect" } },	// エリアの地図をぼかすカメラ
@@ -290,10 +291,11 @@ static partial class Program
 		{
 			Type t = Find(name);
 			if (t == null || (!s_Prefabs.ContainsKey(prefab.name) && t.Assembly != s_Game)) continue;
+			int nesting = s_Nesting;	// 組み立ての中で読まれたプレハブ（m_AreaMenuPreab など）のあとも、外の深さに戻す
 			s_Nesting = 1;
 			try { FillReferences(prefab.AddComponent(t)); }
 			catch (Exception e) { Log("prefab " + prefab.name + ": " + (e.InnerException ?? e).Message); }
-			finally { s_Nesting = 0; }
+			finally { s_Nesting = nesting; }
 		}
 	}
 
@@ -339,6 +341,12 @@ static partial class Program
 				foreach (FieldInfo pf in wt.GetFields(BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.Public))
 					if (typeof(Component).IsAssignableFrom(pf.FieldType) && pf.GetValue(withPart) == null && child.GetComponent(pf.FieldType) is Component own)
 						pf.SetValue(withPart, own);
+				if (wt.Assembly == s_Game)	// ゲームの部品なら、その参照もプレハブの中と同じく埋める
+				{
+					int nesting = s_Nesting;
+					s_Nesting = Math.Max(1, nesting) + 1;
+					try { FillReferences(withPart); } finally { s_Nesting = nesting; }
+				}
 			}
 		if (s_Finished.TryGetValue(name, out string[] calls))
 		{

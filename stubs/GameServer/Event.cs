@@ -1,0 +1,17 @@
+// A stand-in for the game's server (not the server itself): the Area's event list (the Area menu's Event button, or a map
+// location with an eventListId). The account keeps its event locations under "events" in the shape of
+// QuestEventListModel.Param: the locations (LocationEventModel.Param: dungeons, the vote's location ...), their quests and
+// the exclusive items of a location (the vote, the vote tournament).
+using System.Text.Json.Nodes;
+
+public sealed partial class GameServer
+{
+	// QuestEventListModel (LocationEventListSendParam: eventListId, or none for every event): the account's events
+	[Api("ajax/quest/eventlist")]
+	JsonNode QuestEventList(Call call)
+	{
+		JsonNode events = call.Account?["state"]?["events"];
+		if (events == null) return Error(1);
+		return new JsonObject { ["error"] = 0, ["result"] = Copy(events) };
+	}
+}
