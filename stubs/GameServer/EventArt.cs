@@ -4,10 +4,7 @@
 public sealed partial class GameServer
 {
 	[Asset("Character/")][Asset("Monster/")][Asset("Sound/")][Asset("TexturesDL/")][Asset("OutGame/")][Asset("CutScene/")]
-	[Asset("Infinite/")][Asset("World/")][Asset("Logo/")]
-	// A card whose emotion motions come from its action table (missing art: none) asks for them at the empty path
-	// (UI_VoteBallotView.GetAssetPaths): a blank too
-	[Asset("")]
+	[Asset("Infinite/")][Asset("World/")][Asset("Logo/")][Asset("Location/")]
 	byte[] EventArt(Call call) { return BlankArt(call); }
 
 	// CardModel.Param.DefaultDataJson: the card's own defaults, none given (the model's initializers)

@@ -94,7 +94,10 @@ static partial class Program
 		"UI_ProductionValueIcon = ProductionValueIcon", "UI_ConstructionGauge = UISlider", "UI_JukeBoxMenu = UI_JukeBox",
 		"UI_BuildingInfo = BuildingInfoMenu", "UI_BuildingMenu = BuildingMenu", "CharacterDialog = UI_CharaName",
 		// アセットのプレハブ: ダンジョンの景色は自分のカメラを、固定パーティのチーム名の札は文字を持つ
-		"Infinite_Location_infinite_loc = Camera", "OutGame_Dungeon_dungeon_bb4_team_title = UILabel");
+		"Infinite_Location_infinite_loc = Camera", "OutGame_Dungeon_dungeon_bb4_team_title = UILabel",
+		// 人気投票の上位のキャラのモデル（アセット）はモーションを再生する
+		"Character_Prefabs_Player_ply_10200000 Character_Prefabs_Player_ply_10300000 Character_Prefabs_Player_ply_10400000 "
+			+ "Character_Prefabs_Player_ply_10500000 = Animation");
 
 	static Dictionary<string, string[]> PrefabTable(params string[] rows)
 	{

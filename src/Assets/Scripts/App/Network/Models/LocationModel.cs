@@ -83,7 +83,7 @@ public class LocationModel : BaseModel
 		public string newsUrlIcon;
 		public NewsUrlIconPosition newsUrlIconPosition;
 		public string notTouchableMsg;
-		public LocationModel.PassiveItemInfo passiveItemInfo;
+		public LocationModel.PassiveItemInfo passiveItemInfo = new LocationModel.PassiveItemInfo();	// 持ち物の無いロケーションは空（呼び出し側は IsEmpty を見る）
 
 		public float x;
 		public float y;
@@ -127,20 +127,21 @@ public class LocationModel : BaseModel
 
 		public string GetPrefabAssetPath() { return GetLocationPrefabAssetPath(iconName); }
 
+		// 以下のアセットのパスは、名前が無ければ空（呼び出し側が空を見て読み込まない）
 		public string questListBg;
-		public string GetQuestListBgImagePath() { return string.Format("TexturesDL/Location/QuestList/{0}.png", questListBg); }
+		public string GetQuestListBgImagePath() { return string.IsNullOrEmpty(questListBg) ? string.Empty : string.Format("TexturesDL/Location/QuestList/{0}.png", questListBg); }
 
 		public string separatorAtlas;
 		public string separatorPrefab;
-		public string GetSeparatorImageAtlasPath() { return string.Format("Location/Atlas/{0}.prefab", separatorAtlas); }
+		public string GetSeparatorImageAtlasPath() { return string.IsNullOrEmpty(separatorAtlas) ? string.Empty : string.Format("Location/Atlas/{0}.prefab", separatorAtlas); }
 
-		public string GetSeparatorPrefabPath() { return string.Format("Location/Prefab/{0}.prefab", separatorPrefab); }
+		public string GetSeparatorPrefabPath() { return string.IsNullOrEmpty(separatorPrefab) ? string.Empty : string.Format("Location/Prefab/{0}.prefab", separatorPrefab); }
 
 		public string talkItemAtlas;
 		public string talkItemSprite;
 		public string talkItemLabelColor;
 		public string talkItemStoryColor;
-		public string GetTalkItemImageAtlasPath() { return string.Format("Location/Atlas/{0}.prefab", talkItemAtlas); }
+		public string GetTalkItemImageAtlasPath() { return string.IsNullOrEmpty(talkItemAtlas) ? string.Empty : string.Format("Location/Atlas/{0}.prefab", talkItemAtlas); }
 
 		public Color? GetTalkItemLabelColor() { return ParseColor(talkItemLabelColor); }
 		public string GetTalkItemSpriteName() { return talkItemSprite; }

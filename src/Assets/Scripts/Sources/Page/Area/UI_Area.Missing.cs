@@ -22,6 +22,13 @@ public partial class UI_Area : UIController
 	/// </summary>
 	void UpdateQuestList()
 	{
+		// 限定クエスト（投票・トーナメント）を持つイベントロケーションは、その一覧（UpdateExclusiveQuestList）
+		if (m_IsEventMode && m_LocationInfo.m_ExclusiveQuest != null
+			&& m_LocationInfo.m_ExclusiveQuest.Exists(e => e.locationId == Singleton<GlobalDataManager>.I.m_CurrentLocation.locationId))
+		{
+			UpdateExclusiveQuestList();
+			return;
+		}
 		foreach (var item in m_LocationInfo.m_QuestListItems)
 		{
 			Destroy(item.gameObject);
