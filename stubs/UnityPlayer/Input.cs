@@ -4,7 +4,8 @@
 //                            a touch (OnPress true, OnPress false, OnClick): its UIButton.onClick and UIButtonMessage fire
 //   tap CLASS.METHOD NAME    METHOD sent to the open CLASS with its object named NAME (made under it if the prefab that
 //                            held it is missing), as the prefab's UIButtonMessage would; of several open (a list's rows),
-//                            the one holding NAME or showing it as a text
+//                            the one holding NAME or showing it as a text; CLASS#N.METHOD: the N-th open one (in the
+//                            order they were made)
 //   type NAME TEXT           the UIInput NAME on screen gets TEXT as its value and is submitted
 //   wait N                   N frames
 // A step waits up to StepWaitFrames for its object to be on screen; a NAME that never shows is reported and skipped.
@@ -64,10 +65,14 @@ static partial class Program
 		int space = rest.IndexOf(' ');
 		string first = space < 0 ? rest : rest.Substring(0, space);
 		int dot = first.IndexOf('.');
-		Type screen = dot > 0 ? Find(first.Substring(0, dot)) : null;
+		string screenName = dot > 0 ? first.Substring(0, dot) : null;
+		int row = 0;	// CLASS#N: the N-th open one (a list's rows, in the order they were made)
+		if (screenName != null && screenName.Contains('#') && int.TryParse(screenName.Substring(screenName.IndexOf('#') + 1), out row))
+			screenName = screenName.Substring(0, screenName.IndexOf('#'));
+		Type screen = screenName != null ? Find(screenName) : null;
 		if (screen != null && space > 0)
 		{
-			TapThrough(screen, first.Substring(dot + 1), rest.Substring(space + 1).Trim());
+			TapThrough(screen, first.Substring(dot + 1), rest.Substring(space + 1).Trim(), row);
 			return;
 		}
 		GameObject target = null;
@@ -85,13 +90,14 @@ static partial class Program
 	}
 
 	// プレハブの UIButtonMessage の代わり: 開いている画面のクラスへ、押された名前のオブジェクトを渡す
-	static void TapThrough(Type screen, string method, string name)
+	static void TapThrough(Type screen, string method, string name, int row = 0)
 	{
 		Component open = null;
-		// 同じクラスが幾つも開いている（一覧の行）ときは、NAME の子か NAME を見せている文字を持つもの
+		// 同じクラスが幾つも開いている（一覧の行）ときは、row 番目（1～、作られた順）、または NAME の子か NAME を見せている文字を持つもの
 		Func<Component, bool> named = c => FindChild(c.transform, name) != null || c.GetComponentsInChildren<UILabel>().Any(l => l.text == name);
-		if (!Frames(StepWaitFrames, () => (open = UnityEngine.Object.FindObjectsOfType(screen).Cast<Component>().LastOrDefault(named)
-			?? UnityEngine.Object.FindObjectsOfType(screen).Cast<Component>().LastOrDefault()) != null))
+		Func<Component[]> opens = () => UnityEngine.Object.FindObjectsOfType(screen).Cast<Component>().OrderBy(c => c.GetInstanceID()).ToArray();
+		if (!Frames(StepWaitFrames, () => (open = row > 0 ? opens().ElementAtOrDefault(row - 1)
+			: opens().LastOrDefault(named) ?? opens().LastOrDefault()) != null))
 		{
 			Log("tap: no " + screen.Name + " is open; skipped");
 			return;
