@@ -1,13 +1,8 @@
-// A stand-in for the game's server (not the server itself): the art and data files the Area's event screens download
-// (dungeons, votes, bid game, jet travel, world map, monster book). The art is missing: blank placeholders (a bundle of
-// any bytes gives a placeholder of the asked kind); a card's default data (Data/Player/def_*.json) has none of its own.
+// A stand-in for the game's server (not the server itself): the art files the Area's event screens download (dungeons,
+// votes, bid game, jet travel, world map, monster book) besides the characters, sounds and locations the other screens'
+// blanks answer. The art is missing: blank placeholders (a bundle of any bytes gives a placeholder of the asked kind).
 public sealed partial class GameServer
 {
-	[Asset("Character/")][Asset("Monster/")][Asset("Sound/")][Asset("TexturesDL/")][Asset("OutGame/")][Asset("CutScene/")]
-	[Asset("Infinite/")][Asset("World/")][Asset("Logo/")][Asset("Location/")]
+	[Asset("Monster/")][Asset("TexturesDL/")][Asset("OutGame/")][Asset("CutScene/")][Asset("Infinite/")][Asset("World/")][Asset("Logo/")]
 	byte[] EventArt(Call call) { return BlankArt(call); }
-
-	// CardModel.Param.DefaultDataJson: the card's own defaults, none given (the model's initializers)
-	[Asset("Data/Player/")]
-	byte[] CardDefaultData(Call call) { return System.Text.Encoding.UTF8.GetBytes("{}"); }
 }

@@ -15,7 +15,9 @@ static partial class Program
 	// Common: SceneManager の Awake が DontDestroyOnLoad(gameObject) するので、常駐マネージャは同じオブジェクトに付ける
 	//   (EmptyScene はこのオブジェクトを消して Common を読み直す)。NetworkManager は GlobalDataManager.Awake より先。
 	//   RegisterManager は登録確認のあと SceneManager.ChangeOutGame(Title) で OutGame へ移るので常駐させない。
-	// OutGame: OutGameManager（Awake で camera を触る）、画面のキャラを出す CharacterManager、シーン切り替えのカットシーンを流す CutSceneManager。InGame: インゲームのマネージャと InGameManager。
+	//   GestureDetector（タッチのジェスチャーの検出、外のライブラリ）と CoopManager（アウトゲームの部屋からインゲームへ持ち越す）も常駐。
+	// OutGame: OutGameManager（Awake で camera を触る）、CharacterManager（ポータルのルームのキャラクター、人気投票の上位のモデルを出す）、CutSceneManager（はじめて開く画面のカットシーン: ジェットトラベル）。InGame: InGameManager（他のマネージャは InGameManager.CreateManagers が
+	//   プレハブから作る）と、それが作らないもの。
 	// "子/部品" はルートの下の子オブジェクトに付ける（UIManager は子の UIRoot を GetComponentInChildren で探す）。
 	//   EffectManager は子に置く（CleanUpQuestEffects が自分の子をすべて消す: 同じオブジェクトだと UI Root やカメラまで消える）。
 	static readonly Dictionary<string, string[][]> s_Scenes = new Dictionary<string, string[][]>
@@ -25,15 +27,15 @@ static partial class Program
 			new[] { "SceneManager", "NetworkManager", "GlobalDataManager", "MessageManager", "TimeManager", "ResourceManager",
 				"SoundManager", "GraphicsManager", "CameraManager", "UIManager", "NotificationManager", "TransitionManager",
 				"EffectManager/EffectManager", "ProjectileWeaponManager", "CachedObjectManager", "CacheManager", "CharaIconManager",
-				"ExtendAtlasManager", "StampManager", "ValnetixWebSocket", "NativeReceiver", "ShopReceiver", "UI Root/UIRoot" },
+				"ExtendAtlasManager", "StampManager", "ValnetixWebSocket", "CoopManager", "NativeReceiver", "ShopReceiver", "GestureDetector", "UI Root/UIRoot" },
 			new[] { "RegisterManager" } } },
 		{ "EmptyScene", new[] { new[] { "EmptyScene" } } },
-		{ "OutGame", new[] { new[] { "Camera", "OutGameManager", "CharacterManager", "CutSceneManager" } } },
-		{ "InGame", new[] { new[] { "InGameEventObserver", "AttackTableManager", "PathFindingManager", "CharacterManager",
-			"StageManager", "CoopManager", "CutSceneManager", "LWTweenManager", "InGameManager" } } },
+		{ "OutGame", new[] { new[] { "Camera", "OutGameManager" }, new[] { "CharacterManager" }, new[] { "CutSceneManager" } } },
+		{ "InGame", new[] { new[] { "AttackTableManager", "CutSceneManager", "LWTweenManager", "InGameManager" } } },
 	};
 
-	// プレハブ名 -> 付くクラス（"プレハブ名 ... = クラス ..."。無い名前は同名のゲームのクラスがあればそれ）。UI_Common は TransitionManager が UIPanel を取る。
+	// プレハブ名 -> 付くクラス（"プレハブ名 ... = クラス ..."。無い名前は同名のゲームのクラスがあればそれ。"子/部品" は子に付ける）。
+	// UI_Common は TransitionManager が UIPanel を取る。インゲームの UIManager は子の UIRoot を探す。
 	// 名前がクラスと違うプレハブ: src/ の読み込み（Resources.Load / UI_Util.CreateUI / OpenUI のパス）のあとで呼び出し側が GetComponent するクラス
 	static readonly Dictionary<string, string[]> s_Prefabs = PrefabTable(
 		"UI_Common = UIPanel UI_Common", "Titleback = UI_TitleBack",
@@ -83,16 +85,19 @@ static partial class Program
 			+ "UI_InGameHpGauge",
 		"ScreenEffectPlaceEffectGasBlind = ScreenEffect_PlaceEffectGasBlind",
 		"ScreenEffectPlaceEffectGasDamage = ScreenEffect_PlaceEffectGasDamage", "TrialQuestNum = UISprite",
-		"JustTouchAttackIcon = JustTouchIcon", "UserPosCursor EnemyPosCursor = CharaPosCursor",
+		"JustTouchAttackIcon = JustTouchIcon", "UserPosCursor EnemyPosCursor = exSprite CharaPosCursor",
 		"WeakFont ResistFont = WeakResistFont", "VirtualJoyStick = VirtualStick", "Shadow = CircleShadow",
-		"SpawnPoint = EnemySpawnPoint", "CharacterHit = SphereCollider AttackCollision",
-		"CharacterHitCapsule = CapsuleCollider AttackCollision", "wep_blt_00000003 wep_blt_obj_00020012fire = BoxCollider",
+		"SpawnPoint = EnemySpawnPoint", "CharacterHit = SphereCollider Rigidbody AttackCollision",
+		"CharacterHitCapsule = CapsuleCollider Rigidbody AttackCollision", "wep_blt_00000003 wep_blt_obj_00020012fire = BoxCollider",
 		"UI_TravelList = TravelListMenu", "UI_ShopList = ShopBuildingList", "UI_ShopTownBuildingList = ShopTownBuildingList",
 		"UI_TownTargetBalloon = TownTargetBalloon", "UI_CompleteLogo = CompleteLogo",
 		"UI_TownMissionBalloon = TownMissionBalloon", "UI_ExploreBalloon = ExploreBalloon",
 		"UI_TownCommonBalloon = TownBalloonBase", "UI_TradeBalloon = TradeBalloon",
 		"UI_ProductionValueIcon = ProductionValueIcon", "UI_ConstructionGauge = UISlider", "UI_JukeBoxMenu = UI_JukeBox",
 		"UI_BuildingInfo = BuildingInfoMenu", "UI_BuildingMenu = BuildingMenu", "CharacterDialog = UI_CharaName",
+		"UIManager = UIManager UIRoot/UIRoot", "AngleArea = AngleArea MeshRenderer",
+		"coins soul cards SphereSP SphereHP = DropItem",	// 落ちる物（お金・ソウル・カード・回復）
+		"OutGame_Portal_Portal_v2 = UI_PortalCounter",	// バンドル OutGame/Portal/Portal_v2.prefab（PortalBaseView が読む）
 		// アセットのプレハブ: ダンジョンの景色は自分のカメラを、固定パーティのチーム名の札は文字を持つ
 		"Infinite_Location_infinite_loc = Camera", "OutGame_Dungeon_dungeon_bb4_team_title = UILabel",
 		// 人気投票の上位のキャラのモデル（アセット）はモーションを再生する
@@ -112,23 +117,46 @@ static partial class Program
 	}
 	// Resources の文字データ（拡張子の無いパスで型を言わずに読まれる）。中身は src/ に無いので空の TextAsset
 	static readonly string[] s_TextAssets = { "UI/Data/ExtendAtlasList", "Register/FirstDownload" };
-	// Resources のフォルダごとの資産の種類（型を言わずに読まれてキャストされる）
-	static readonly Dictionary<string, Type> s_AssetFolders = new Dictionary<string, Type>
+	// Resources のそれ以外の資産（型を言わずに読まれる。"/" で終わるのはそのフォルダの下）: ステージのイベントの AI（中身は
+	// src/ に無いので空）、ジングル
+	static readonly Dictionary<string, string> s_Assets = new Dictionary<string, string>
 	{
-		{ "Sound/Jingle/", typeof(AudioClip) }, { "Common/Textures/", typeof(Texture2D) },
+		{ "AISystem/StageEvent/", "AISystem.AIController" },
+		{ "Sound/Jingle/", "UnityEngine.AudioClip" },
+		{ "Common/Textures/", "UnityEngine.Texture2D" },	// 画面の共通のテクスチャ（ダンジョンの背景など）
 	};
-	// シリアライズされたリストの要素数（"クラス.フィールド" -> 添字に使う enum の Max、またはプレハブの持つ数）
+	// シリアライズされたリストの要素数（"クラス.フィールド" -> 添字に使う enum の Max、または数）
 	static readonly Dictionary<string, string> s_ListSizes = new Dictionary<string, string>
 	{
 		{ "UI_Common.m_ObjectLayer", "UI_Common+Layer" },
+		{ "UI_QuestListItem.m_SpriteSubMissions", "3" },	// クエストのサブミッション3つ（QuestModel.Param.SubMissions）
 		{ "UI_UnitListItem.m_Starts", "5" },	// レアリティの星
-		{ "UI_VoteTopView.m_UnitInfos", "3" },	// 上位3人
-		{ "UI_VoteMatchUpTopView.m_UnitInfo", "2" },	// 対戦の左右
-		{ "UI_VoteMatchUpTopView.m_UIButtons", "2" },
-		{ "UI_VoteMatchUpTopView.m_RestVoteLabels", "2" },	// セクションごとの残り票
-		{ "UI_TownMissionIcon.m_SpriteRarities", "5" },
-		{ "UI_BidGame.m_difficulityIcons", "5" },	// 4つの難易度と合計
-		{ "UI_SummonBattleDeckListItem.m_HandUnitListItemParents", "4" },	// 手持ちユニットの置き場（プレハブのクラスで引く）
+		{ "UI_DeckListItem.m_HandUnitListItemParents", "4" },	// デッキの手札4枠（DeckModel.Param.HandUnits）
+		{ "UI_DeckListItem.m_HandUnitSpriteRestrictIcons", "4" },
+		{ "UI_EmotionMenu.buttons", "6" },	// エモーションの6つ
+		{ "UI_EmotionMenu.stampButtons", "6" },
+		{ "UI_InGame.myCharaHpLabel", "5" },	// HP・SP の桁
+		{ "UI_InGame.myCharaMaxHpLabel", "5" },
+		{ "UI_InGame.myCharaSpLabel", "5" },
+		{ "UI_InGame.myCharaMaxSpLabel", "5" },
+		{ "UI_FooterMainButton.m_subButtons", "1" },	// フッターのボタンの1つ目のサブボタン（ポータルはイベントの一覧、UI_FooterMainButtonPortal.SubCategory）
+	};
+	// プレハブが持つ配列の要素数（"クラス.フィールド" -> 数。実行中に入る物の参照は空）: クエスト一覧の行は説明の行数ごとの配置
+	// （1つ目を使う）、インゲームのプレイヤーの枠（InGameManager.MaxPlayerNum）
+	static readonly Dictionary<string, int> s_ArraySizes = new Dictionary<string, int>
+	{
+		{ "UI_QuestListItem.m_Layouts", 1 },
+		{ "InGameManager.players", 8 },
+	};
+	// プレハブが持つ配列で、要素もプレハブの部品として埋めるもの（"クラス.フィールド" -> 数）
+	static readonly Dictionary<string, int> s_HeldArrays = new Dictionary<string, int>
+	{
+		{ "UI_VoteTopView.m_UnitInfos", 3 },	// 人気投票の上位3人
+		{ "UI_VoteMatchUpTopView.m_UnitInfo", 2 },	// 対戦の左右
+		{ "UI_VoteMatchUpTopView.m_UIButtons", 2 },
+		{ "UI_VoteMatchUpTopView.m_RestVoteLabels", 2 },	// セクションごとの残り票
+		{ "UI_TownMissionIcon.m_SpriteRarities", 5 },
+		{ "UI_BidGame.m_difficulityIcons", 5 },	// 4つの難易度と合計
 	};
 
 	// 参照先のオブジェクトに一緒に付く部品（"クラス.フィールド"、フィールド名、型名の順に引く）:
@@ -146,8 +174,16 @@ static partial class Program
 		{ "LocationInfo.CommonBG", new[] { "UITexture", "UI_CommonBG" } },	// エリアの一覧の共通背景
 		{ "UIManager.uiHpBars", new[] { "UIPanel" } },
 		{ "UIManager.uiEnvironmentScreenEffect", new[] { "UIAnchor" } },
+		{ "FieldCamera", new[] { "Camera" } },
+		{ "UICamera", new[] { "Camera" } },
+		{ "ChainLogo", new[] { "UISprite" } },
+		{ "MiniMap.tex", new[] { "MeshRenderer" } },
 		{ "MapInfo.m_3DCameraRenderTexture", new[] { "BlurEffect" } },	// エリアの地図をぼかすカメラ
 		{ "UI_AreaLocation.m_UISprite", new[] { "UIButton", "BoxCollider" } },	// 地図のロケーションボタン
+		{ "CommonBG", new[] { "UITexture", "UI_CommonBG" } },	// エリアのロケーション・ヘルパー・デッキの変形する共通背景
+		{ "UI_PortalCounter.m_Camera", new[] { "BlurEffect" } },	// ポータルの背景カメラのぼかし（Blur3D）
+		{ "UI_QuestListItem.m_DescriptionLabelOriginal", new[] { "UISprite" } },	// 説明の行（見出しのスプライト）
+		{ "RoomList.m_ScrollPanel", new[] { "UIScrollView" } },	// 公開ルーム一覧のスクロール
 	};
 	// 一緒に付いた Tween の onFinished にプレハブが繋ぐ持ち主のメソッド（フィールド名 -> Tween の順に）。Tween は止めて置かれ、
 	// ダイアログが有効にして再生する: 閉じ終わりの OnCloseComplete が答えを呼び出し側へ返す（UI_Dialog.cs:254-274）
@@ -158,12 +194,42 @@ static partial class Program
 	// シーンに無く、ゲームが実行中に入れる参照（"クラス.フィールド"）: ソウルボードは開くときに UI_GuildShowInfo が作って入れる
 	// （UI_GuildShowInfo.cs:558-563）、クロスフェードの板はインゲームの UI のもの（TransitionManager.cs:436）、
 	// エリアの地図・ロケーションのキャラクターは CharacterManager が出して入れる（UI_AreaPanel.cs:260-263）
+	// キャラクターやステージの物（StageObject）と、InGameManager が作ったインゲームの UI から取るもの・弾も同じ
 	static readonly string[] s_SetAtRunTime = { "OutGameManager.m_GuildSkillTree", "TransitionManager.crossFadePlane",
-		"MapInfo.m_Character", "LocationInfo.m_Character" };
+		"MapInfo.m_Character", "LocationInfo.m_Character", "StageObject", "InGameManager.virtualStick", "InGameManager.cutin",
+		"UI_InGame.snipe", "AttackCollision.bulletComponent" };
+	// ボタンの UIButtonMessage がプレハブで送るメッセージ（"クラス.フィールド" -> 持ち主のメソッド）: 押すと持ち主へ届く
+	static readonly Dictionary<string, string> s_Messages = new Dictionary<string, string>
+	{
+		{ "UI_AreaLocation.m_UISprite", "OnButton" },	// 地図のロケーションボタン（UI_AreaLocation.cs:414）
+		{ "UI_QuestListItem.m_ButtonBG", "OnButton" },	// クエスト一覧の行（UI_QuestListItem.cs:872）
+	};
 	// プレハブ（資産）を指す Object 型の参照 -> そのプレハブの名前（付くクラスは同名）: エリアのメニューは Awake が複製する
 	static readonly Dictionary<string, string> s_PrefabAssets = new Dictionary<string, string>
 	{
 		{ "UI_Area.m_AreaMenuPreab", "UI_AreaMenu" },
+	};
+	// プレハブが指すアート（アトラス、描画部品のマテリアル）は無いので空の代わり
+	static readonly string[] s_Art = { "exAtlas", "Material" };
+	// マップチップのモデル（アート）の代わりは、キャラクターが立つ平らな地面の1マス（FieldModel.meter 四方）。
+	// その面はマップチップの当たりの部分（マテリアル HIT_allhit）
+	static readonly string[] s_Ground = { "mdl_bg_" };
+	// キャラクターのモデル（アート）の代わりは、骨格の根（Root）だけを持つ。モンスターの CharacterController は足元が原点
+	static readonly string[] s_Models = { "ply_", "mns_" };
+	static readonly string[] s_Standing = { "mns_" };
+	// コライダーがトリガーのプレハブ
+	static readonly string[] s_Triggers = { "CharacterHit", "CharacterHitCapsule" };
+	// 配列の要素ごとに派生クラスの違う参照（"クラス.フィールド" -> 添字順のクラス）: フッターのボタンは FooterMainCategory の順
+	static readonly Dictionary<string, string[]> s_Elements = new Dictionary<string, string[]>
+	{
+		{ "UI_FooterMenu.m_mainButtons", new[] { "UI_FooterMainButtonQuest", "UI_FooterMainButtonTown", "UI_FooterMainButtonParty",
+			"UI_FooterMainButtonPortal", "UI_FooterMainButtonGacha" } },
+	};
+	// 名前で探される子（アートの一部、空の位置）: ポータルのルームの背景は4人の立ち位置とカメラの位置（RoomBackgroundView.ParseLocatorList）
+	static readonly Dictionary<string, string[]> s_Children = new Dictionary<string, string[]>
+	{
+		{ "OutGame_Portal_Room_Prefab_bg_portalroom", new[] { "location1", "location2", "location3", "location4",
+			"camera location1", "camera location2", "camera location3", "camera location4" } },
 	};
 
 	// 抽象型で参照される部品の、プレハブが持つ具体的な型
@@ -222,7 +288,7 @@ static partial class Program
 		Application.sceneLoader = LoadScene;
 		Resources.prefabBuilder = BuildPrefab;
 		foreach (string path in s_TextAssets) Resources.assetTypes[path] = typeof(TextAsset);
-		foreach (KeyValuePair<string, Type> folder in s_AssetFolders) Resources.assetTypes[folder.Key] = folder.Value;
+		foreach (var (path, type) in s_Assets) Resources.assetTypes[path] = s_Game.GetType(type) ?? typeof(Component).Assembly.GetType(type);
 	}
 
 	/// <summary>テストの入口: 組み立てを差し込み、Common の常駐マネージャ（1つ目のルート）を今組む。API サーバーは host（無ければ置かない）、
@@ -289,16 +355,35 @@ static partial class Program
 	// プレハブの読み込み: 空の代わりに、プレハブの持つクラスを付けて参照を埋める（Awake は Instantiate されてから）
 	static void BuildPrefab(GameObject prefab)
 	{
-		if (!s_Prefabs.TryGetValue(prefab.name, out string[] names)) names = new[] { prefab.name };
-		foreach (string name in names)
+		if (s_Children.TryGetValue(prefab.name, out string[] children))
+			foreach (string child in children) new GameObject(child).transform.SetParent(prefab.transform, false);
+		if (s_Ground.Any(g => prefab.name.Contains(g)))
 		{
-			Type t = Find(name);
+			Mesh ground = new Mesh { vertices = new[] { new Vector3(-1, 0, -1), new Vector3(-1, 0, 1), new Vector3(1, 0, 1), new Vector3(1, 0, -1) }, triangles = new[] { 0, 1, 2, 0, 2, 3 } };
+			prefab.AddComponent<MeshFilter>().sharedMesh = ground;
+			prefab.AddComponent<MeshRenderer>().sharedMaterial = new Material(Shader.Find("Diffuse")) { name = "HIT_allhit" };
+		}
+		if (s_Models.Any(g => prefab.name.Contains(g))) new GameObject("Root").transform.parent = prefab.transform;
+		if (s_Standing.Any(g => prefab.name.Contains(g))) prefab.AddComponent<CharacterController>().center = Vector3.up;
+		if (!s_Prefabs.TryGetValue(prefab.name, out string[] names)) names = new[] { prefab.name };
+		foreach (string path in names)
+		{
+			int slash = path.LastIndexOf('/');
+			Type t = Find(path.Substring(slash + 1));
 			if (t == null || (!s_Prefabs.ContainsKey(prefab.name) && t.Assembly != s_Game)) continue;
-			int nesting = s_Nesting;	// 組み立ての中で読まれたプレハブ（m_AreaMenuPreab など）のあとも、外の深さに戻す
+			GameObject go = prefab;
+			if (slash > 0) (go = new GameObject(path.Substring(0, slash))).transform.parent = prefab.transform;
+			int outer = s_Nesting;	// 別のプレハブを組む途中（そのプレハブを指す参照）からも呼ばれる
 			s_Nesting = 1;
-			try { FillReferences(prefab.AddComponent(t)); }
+			try
+			{
+				Component c = go.AddComponent(t);
+				if (c is Renderer r) r.sharedMaterial = (Material)Art(typeof(Material));
+				if (c is Collider col) col.isTrigger = s_Triggers.Contains(prefab.name);
+				FillReferences(c);
+			}
 			catch (Exception e) { Log("prefab " + prefab.name + ": " + (e.InnerException ?? e).Message); }
-			finally { s_Nesting = nesting; }
+			finally { s_Nesting = outer; }
 		}
 	}
 
@@ -320,7 +405,11 @@ static partial class Program
 
 	static int s_Nesting;	// 0: シーン、1～: プレハブの中の参照の深さ
 
-	static bool IsReference(Type ft) { return !ft.IsAbstract && (ft == typeof(GameObject) || typeof(Component).IsAssignableFrom(ft)); }
+	static bool IsReference(Type ft)
+	{
+		for (Type t = ft; t != null; t = t.BaseType) if (s_SetAtRunTime.Contains(t.Name)) return false;
+		return !ft.IsAbstract && (ft == typeof(GameObject) || typeof(Component).IsAssignableFrom(ft));
+	}
 
 	static object NewReference(Component owner, string key, string name, Type ft)
 	{
@@ -333,24 +422,31 @@ static partial class Program
 		GameObject child = new GameObject(name);
 		child.transform.parent = owner.transform;
 		object made = ft == typeof(GameObject) ? child : ft == typeof(Transform) ? child.transform : (object)child.AddComponent(ft);
-		if (made is Renderer renderer) renderer.sharedMaterial = new Material((Shader)null);	// プレハブのレンダラーは自分のマテリアルを持つ
+		if (made is Renderer renderer) renderer.sharedMaterial = (Material)Art(typeof(Material));	// プレハブのレンダラーは自分のマテリアルを持つ
 		if (s_With.TryGetValue(key, out string[] with) || s_With.TryGetValue(name, out with) || s_With.TryGetValue(ft.Name, out with))
 			foreach (string w in with)
 			{
 				Type wt = Find(w);
 				if (wt == null) continue;
-				Component withPart = child.AddComponent(wt);
+				Component extra = child.AddComponent(wt);
+				if (extra is Renderer r) r.sharedMaterial = (Material)Art(typeof(Material));
 				// 一緒に付く部品の参照は、同じオブジェクトの部品を指す（UIWidgetAnimationHelper の m_targetWidget など）
 				foreach (FieldInfo pf in wt.GetFields(BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.Public))
-					if (typeof(Component).IsAssignableFrom(pf.FieldType) && pf.GetValue(withPart) == null && child.GetComponent(pf.FieldType) is Component own)
-						pf.SetValue(withPart, own);
-				if (wt.Assembly == s_Game)	// ゲームの部品なら、その参照もプレハブの中と同じく埋める
+					if (typeof(Component).IsAssignableFrom(pf.FieldType) && pf.GetValue(extra) == null && child.GetComponent(pf.FieldType) is Component own)
+						pf.SetValue(extra, own);
+				if (wt.Assembly == s_Game && s_Nesting < 4)	// ゲームの部品ならその参照も埋める（プレハブの外で作る参照の部品も）
 				{
-					int nesting = s_Nesting;
-					s_Nesting = Math.Max(1, nesting) + 1;
-					try { FillReferences(withPart); } finally { s_Nesting = nesting; }
+					int outer = s_Nesting;
+					s_Nesting = Math.Max(1, outer) + 1;
+					try { FillReferences(extra); } finally { s_Nesting = outer; }
 				}
 			}
+		if (s_Messages.TryGetValue(key, out string message))
+		{
+			UIButtonMessage send = child.AddComponent<UIButtonMessage>();
+			send.target = owner.gameObject;
+			send.functionName = message;
+		}
 		if (s_Finished.TryGetValue(name, out string[] calls))
 		{
 			UITweener[] tweens = child.GetComponents<UITweener>();
@@ -361,7 +457,9 @@ static partial class Program
 					tweens[i].onFinished.Add(new EventDelegate((MonoBehaviour)owner, calls[i]));
 			}
 		}
-		// プレハブの中では、参照先もゲームの部品ならその参照も同じく埋める（プレハブの中の部品は互いに繋がっている）
+		// プレハブの中では、参照先もゲームの部品ならその参照も同じく埋める（プレハブの中の部品は互いに繋がっている）。アートは空の代わり
+		foreach (FieldInfo f in ft.GetFields(BindingFlags.Instance | BindingFlags.Public))
+			if (s_Art.Contains(f.FieldType.Name) && made is Component c && f.GetValue(c) == null) f.SetValue(c, Art(f.FieldType));
 		if (made is Component part && ft.Assembly == s_Game && s_Nesting > 0 && s_Nesting < 4)
 		{
 			s_Nesting++;
@@ -369,6 +467,8 @@ static partial class Program
 		}
 		return made;
 	}
+
+	static object Art(Type t) { return t == typeof(Material) ? new Material(Shader.Find("Diffuse")) : ScriptableObject.CreateInstance(t); }
 
 	static void Fill(Component owner, Type declaring, object target, FieldInfo f, int depth)
 	{
@@ -380,7 +480,7 @@ static partial class Program
 		{
 			if (!(v is UnityEngine.Object o && o != null) && !s_SetAtRunTime.Contains(declaring.Name + "." + f.Name)) f.SetValue(target, NewReference(owner, declaring.Name + "." + f.Name, f.Name, ft));
 		}
-		else if (ft.IsGenericType && ft.GetGenericTypeDefinition() == typeof(List<>) && v == null)
+		else if (ft.IsGenericType && ft.GetGenericTypeDefinition() == typeof(List<>) && (v == null || s_ListSizes.ContainsKey(declaring.Name + "." + f.Name)))
 		{
 			Type et = ft.GetGenericArguments()[0];
 			System.Collections.IList list = (System.Collections.IList)Activator.CreateInstance(ft);
@@ -391,17 +491,23 @@ static partial class Program
 			}
 			f.SetValue(target, list);
 		}
-		else if (ft.IsArray && v == null)	// 表にあればプレハブの持つ数の要素、無ければ空
+		else if (v == null && s_Art.Contains(ft.Name)) f.SetValue(target, Art(ft));
+		else if (ft.IsArray && v == null && !ft.GetElementType().IsArray)	// 配列の配列は保存されない
 		{
-			s_ListSizes.TryGetValue(declaring.Name + "." + f.Name, out string size);
-			f.SetValue(target, Array.CreateInstance(ft.GetElementType(), size != null ? int.Parse(size) : 0));
-			if (size != null) Fill(owner, declaring, target, f, depth);
+			string key = declaring.Name + "." + f.Name;
+			bool held = s_HeldArrays.TryGetValue(key, out int size) || s_ArraySizes.TryGetValue(key, out size);
+			Array array = Array.CreateInstance(ft.GetElementType(), held ? size : 0);
+			if (!typeof(UnityEngine.Object).IsAssignableFrom(ft.GetElementType()))
+				for (int i = 0; i < array.Length; i++) array.SetValue(Activator.CreateInstance(ft.GetElementType(), true), i);
+			f.SetValue(target, array);
+			if (s_HeldArrays.ContainsKey(key)) Fill(owner, declaring, target, f, depth);	// 要素をプレハブの部品として
 		}
 		else if (ft.IsArray && IsReference(ft.GetElementType()))	// 初期化子で要素数の決まった配列は、その数だけ参照を用意する
 		{
 			Array array = (Array)v;
 			for (int i = 0; i < array.Length; i++)
-				if (!(array.GetValue(i) is UnityEngine.Object e && e != null)) array.SetValue(NewReference(owner, "", f.Name + i, ft.GetElementType()), i);
+				if (!(array.GetValue(i) is UnityEngine.Object e && e != null))
+					array.SetValue(NewReference(owner, "", f.Name + i, s_Elements.TryGetValue(declaring.Name + "." + f.Name, out string[] kinds) ? Find(kinds[i]) : ft.GetElementType()), i);
 		}
 		else if (ft.IsArray && depth < 2 && ft.GetElementType().IsSerializable && ft.GetElementType().Assembly == s_Game && !ft.GetElementType().IsValueType)
 		{
