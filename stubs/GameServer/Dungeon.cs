@@ -1,7 +1,7 @@
 // A stand-in for the game's server (not the server itself): the dungeons of event locations (UI_InfinitePortal, and the
 // fixed-party and summon-battle kinds UI_PartyFixDungeon, UI_SummonBattle). The account keeps them under "dungeons", one a
-// location: its locationId and its top in the shape of InfiniteTopModel.Param (info, progress, talks ...); the parties shown
-// are the account's own decks and cards.
+// location: its locationId, its top in the shape of InfiniteTopModel.Param (info, progress, talks ...) and the battle of its
+// floor (a quest of Quests.json); the parties shown are the account's own decks and cards.
 using System.Linq;
 using System.Text.Json.Nodes;
 
@@ -54,6 +54,18 @@ public sealed partial class GameServer
 		if (dungeon == null) return Error(1);
 		dungeon["top"]["partyDecision"] = 1;
 		return new JsonObject { ["error"] = 0 };
+	}
+
+	// InfiniteQuestGenerateModel (QuestGenerateModel's shape): the floor's battle is a solo quest the server knows (the dungeon's
+	// "battle", a quest of Quests.json), generated as ajax/quest/generate does; its complete is the quest's
+	[Api("ajax/dungeon/generate")]
+	JsonNode DungeonGenerate(Call call)
+	{
+		JsonObject dungeon = DungeonOfQuest(call.Account, (int?)call.Body["qid"] ?? 0);
+		if (dungeon?["battle"] == null) return Error(5017);	// ERR_QUEST_NOT_OPEN
+		JsonObject body = Copy(call.Body).AsObject();
+		body["qid"] = (int)dungeon["battle"];
+		return QuestGenerate(new Call { Path = call.Path, Body = body, Account = call.Account });
 	}
 
 	static JsonObject DungeonOfQuest(JsonObject account, int questId)

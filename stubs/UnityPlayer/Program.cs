@@ -157,6 +157,7 @@ static partial class Program
 		{ "UI_VoteMatchUpTopView.m_RestVoteLabels", 2 },	// セクションごとの残り票
 		{ "UI_TownMissionIcon.m_SpriteRarities", 5 },
 		{ "UI_BidGame.m_difficulityIcons", 5 },	// 4つの難易度と合計
+		{ "UI_InfiniteRestrictItem.m_HeartSprits", 2 },	// スタミナのハート2つ
 	};
 
 	// 参照先のオブジェクトに一緒に付く部品（"クラス.フィールド"、フィールド名、型名の順に引く）:
@@ -230,6 +231,7 @@ static partial class Program
 	{
 		{ "OutGame_Portal_Room_Prefab_bg_portalroom", new[] { "location1", "location2", "location3", "location4",
 			"camera location1", "camera location2", "camera location3", "camera location4" } },
+		{ "UI_UnitListItem", new[] { "Root/Sprite elm:UISprite" } },	// 無限ダンジョンのデッキは属性の背景を名前で探す（UI_InfiniteDeckListItem）
 	};
 
 	// 抽象型で参照される部品の、プレハブが持つ具体的な型
@@ -356,7 +358,18 @@ static partial class Program
 	static void BuildPrefab(GameObject prefab)
 	{
 		if (s_Children.TryGetValue(prefab.name, out string[] children))
-			foreach (string child in children) new GameObject(child).transform.SetParent(prefab.transform, false);
+			foreach (string child in children)	// "子/孫:部品" は孫まで作り、部品を付ける
+			{
+				string[] named = child.Split(':');
+				Transform at = prefab.transform;
+				foreach (string part in named[0].Split('/'))
+				{
+					Transform found = at.Find(part);
+					if (found == null) (found = new GameObject(part).transform).SetParent(at, false);
+					at = found;
+				}
+				if (named.Length > 1 && Find(named[1]) is Type kind) at.gameObject.AddComponent(kind);
+			}
 		if (s_Ground.Any(g => prefab.name.Contains(g)))
 		{
 			Mesh ground = new Mesh { vertices = new[] { new Vector3(-1, 0, -1), new Vector3(-1, 0, 1), new Vector3(1, 0, 1), new Vector3(1, 0, -1) }, triangles = new[] { 0, 1, 2, 0, 2, 3 } };

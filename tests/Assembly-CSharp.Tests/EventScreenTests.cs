@@ -57,8 +57,8 @@ public class EventScreenTests
 	{
 		Run(OutGameManager.Scene.BidGame, () =>
 		{
-			GlobalDataManager.I.m_CurrentLocation = new LocationModel.Param { locationId = 104, isBidGame = 1 };
-			GlobalDataManager.I.m_CurrentQuest = new QuestModel.Param { questId = 9501, locationId = 104 };
+			GlobalDataManager.I.m_CurrentLocation = new LocationModel.Param { locationId = 202, isBidGame = 1 };
+			GlobalDataManager.I.m_CurrentQuest = new QuestModel.Param { questId = 9501, locationId = 202 };
 		}, () =>
 		{
 			UI_BidGame game = Wait(() => UnityEngine.Object.FindObjectOfType<UI_BidGame>() is UI_BidGame g && Label(g, "m_challengeName") == "Second Bid" ? g : null);
@@ -170,10 +170,7 @@ public class EventScreenTests
 		TitleScreenTests.Get<UIInput>(login, "m_InputWcatEmail").value = "player1@example.com";
 		TitleScreenTests.Get<UIInput>(login, "m_InputWcatPassword").value = "wcat-pass-1";
 		Tap(login, "OnButton", "Button Wcat OK");
-		Answer("Button OK");
-		UI_AgreementPlay terms = Wait(() => UnityEngine.Object.FindObjectOfType<UI_AgreementPlay>());
-		Tap(terms, "OnButton", "Toggle Agreement");
-		Tap(terms, "OnButton", "Button OK");
+		Answer("Button OK");	// the account's terms agreed already: the Area next
 	}
 
 	static void Trip(int id)
@@ -201,7 +198,7 @@ public class EventScreenTests
 		{
 			Program.StartCommon(host);
 			EngineLoop.RunFrame();
-			if (scene == OutGameManager.Scene.Title)	// the whole start: the title, the take-over login, the terms, the Area
+			if (scene == OutGameManager.Scene.Title)	// the whole start: the title, the take-over login, the Area
 			{
 				SceneManager.ChangeOutGame(scene);
 				steps();
