@@ -115,8 +115,8 @@ public sealed partial class GameServer
 	byte[] MonsterAI(Call call) { return System.Text.Encoding.UTF8.GetBytes("{\"m_Script\":\"AISystem.AIController\"}"); }
 
 	// A card's default data (Data/Player/def_%05d.json, by motion type and weapon): how fast it walks and runs, and the
-	// animation of each motion (Refer.DefaultSettingMotion: one of its own per motion, the art is missing), read in the
-	// battle and in the portal's room
+	// animation of each motion (Refer.DefaultSettingMotion: one of its own per motion, e.g. idleTown 35, walkTown 36, runTown 37:
+	// anm_%08d of Character/Animations/Player/, the art is missing), read in the battle, the portal's room and the Town
 	[Asset("Data/Player/")]
 	byte[] CardDefaultData(Call call)
 	{

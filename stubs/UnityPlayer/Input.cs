@@ -3,7 +3,9 @@
 //   tap NAME                 the button on screen whose object name or path ends with NAME gets what UICamera sends on
 //                            a touch (OnPress true, OnPress false, OnClick): its UIButton.onClick and UIButtonMessage fire
 //   tap CLASS.METHOD NAME    METHOD sent to the open CLASS with its object named NAME (made under it if the prefab that
-//                            held it is missing), as the prefab's UIButtonMessage would
+//                            held it is missing), as the prefab's UIButtonMessage would; of several open (a list's rows),
+//                            the one holding NAME, else the one showing NAME (a text, a sprite or a picture of that
+//                            name); CLASS#N.METHOD: the N-th open one (in the order they were made)
 //   type NAME TEXT           the UIInput NAME on screen gets TEXT as its value and is submitted
 //   touch X Y                a finger put down on the field at screen pixel (X, Y) and lifted a frame later (the battle)
 //   drag X1 Y1 X2 Y2         a finger put down at (X1, Y1), moved to (X2, Y2) over StepDragFrames frames and lifted
@@ -70,10 +72,14 @@ static partial class Program
 		int space = rest.IndexOf(' ');
 		string first = space < 0 ? rest : rest.Substring(0, space);
 		int dot = first.IndexOf('.');
-		Type screen = dot > 0 ? Find(first.Substring(0, dot)) : null;
+		string screenName = dot > 0 ? first.Substring(0, dot) : null;
+		int row = 0;	// CLASS#N: the N-th open one (a list's rows, in the order they were made)
+		if (screenName != null && screenName.Contains('#') && int.TryParse(screenName.Substring(screenName.IndexOf('#') + 1), out row))
+			screenName = screenName.Substring(0, screenName.IndexOf('#'));
+		Type screen = screenName != null ? Find(screenName) : null;
 		if (screen != null && space > 0)
 		{
-			TapThrough(screen, first.Substring(dot + 1), rest.Substring(space + 1).Trim());
+			TapThrough(screen, first.Substring(dot + 1), rest.Substring(space + 1).Trim(), row);
 			return;
 		}
 		GameObject target = null;
@@ -91,10 +97,18 @@ static partial class Program
 	}
 
 	// プレハブの UIButtonMessage の代わり: 開いている画面のクラスへ、押された名前のオブジェクトを渡す
-	static void TapThrough(Type screen, string method, string name)
+	static void TapThrough(Type screen, string method, string name, int row = 0)
 	{
 		Component open = null;
-		if (!Frames(StepWaitFrames, () => (open = OpenWith(screen, name)) != null))
+		// 同じ画面がいくつも開いているとき（リストの項目、建物の吹き出し）は、row 番目（1～、作られた順）、または NAME の子を
+		// 持つもの、次に NAME を見せているもの（文字、スプライト名、絵の名前）
+		Func<Component> pick = () =>
+		{
+			Component[] all = UnityEngine.Object.FindObjectsOfType(screen).Cast<Component>().ToArray();
+			return row > 0 ? all.ElementAtOrDefault(row - 1)
+				: all.LastOrDefault(c => FindChild(c.transform, name) != null) ?? all.LastOrDefault(c => Shows(c.transform, name)) ?? all.LastOrDefault();
+		};
+		if (!Frames(StepWaitFrames, () => (open = pick()) != null))
 		{
 			Log("tap: no " + screen.Name + " is open; skipped");
 			return;
@@ -108,6 +122,12 @@ static partial class Program
 		Log("tap: " + screen.Name + "." + method + "(" + PathOf(button) + ")");
 		open.gameObject.SendMessage(method, button.gameObject);
 		Frames(StepSettleFrames, null);
+	}
+
+	static bool Shows(Transform t, string name)
+	{
+		return t.GetComponentsInChildren<UILabel>().Any(l => l.text == name) || t.GetComponentsInChildren<UISprite>().Any(sp => sp.spriteName == name)
+			|| t.GetComponentsInChildren<UITexture>().Any(tx => tx.mainTexture != null && tx.mainTexture.name.EndsWith(name, StringComparison.Ordinal));	// 絵はバンドルのパス名
 	}
 
 	static void TypeText(string rest)
@@ -154,13 +174,6 @@ static partial class Program
 		return found.FirstOrDefault(g => g.GetComponent<UIButton>() is UIButton b && b.isEnabled)
 			?? found.FirstOrDefault(g => g.GetComponent<Collider>() != null)
 			?? found.FirstOrDefault();
-	}
-
-	// 開いている CLASS のうち、名前（パスの末尾）の合う子を持つもの（無ければ最後に開いたもの: 子はその下に作る）
-	static Component OpenWith(Type screen, string name)
-	{
-		Component[] open = UnityEngine.Object.FindObjectsOfType(screen).Cast<Component>().ToArray();
-		return open.LastOrDefault(c => FindChild(c.transform, name) != null) ?? open.LastOrDefault();
 	}
 
 	static Transform FindChild(Transform t, string name)

@@ -16,7 +16,7 @@ static partial class Program
 	//   (EmptyScene はこのオブジェクトを消して Common を読み直す)。NetworkManager は GlobalDataManager.Awake より先。
 	//   RegisterManager は登録確認のあと SceneManager.ChangeOutGame(Title) で OutGame へ移るので常駐させない。
 	//   GestureDetector（タッチのジェスチャーの検出、外のライブラリ）と CoopManager（アウトゲームの部屋からインゲームへ持ち越す）も常駐。
-	// OutGame: OutGameManager（Awake で camera を触る）、CharacterManager（ポータルのルームのキャラクターを出す: RoomCharacterCreater）。InGame: InGameManager（他のマネージャは InGameManager.CreateManagers が
+	// OutGame: OutGameManager（Awake で camera を触る）、CharacterManager（ポータルのルームのキャラクター、人気投票の上位のモデルを出す）、CutSceneManager（はじめて開く画面のカットシーン: ジェットトラベル）。InGame: InGameManager（他のマネージャは InGameManager.CreateManagers が
 	//   プレハブから作る）と、それが作らないもの。
 	// "子/部品" はルートの下の子オブジェクトに付ける（UIManager は子の UIRoot を GetComponentInChildren で探す）。
 	//   EffectManager は子に置く（CleanUpQuestEffects が自分の子をすべて消す: 同じオブジェクトだと UI Root やカメラまで消える）。
@@ -30,7 +30,7 @@ static partial class Program
 				"ExtendAtlasManager", "StampManager", "ValnetixWebSocket", "CoopManager", "NativeReceiver", "ShopReceiver", "GestureDetector", "UI Root/UIRoot" },
 			new[] { "RegisterManager" } } },
 		{ "EmptyScene", new[] { new[] { "EmptyScene" } } },
-		{ "OutGame", new[] { new[] { "Camera", "OutGameManager" }, new[] { "CharacterManager" } } },
+		{ "OutGame", new[] { new[] { "Camera", "OutGameManager" }, new[] { "CharacterManager", "PathFindingManager" }, new[] { "CutSceneManager" } } },
 		{ "InGame", new[] { new[] { "AttackTableManager", "CutSceneManager", "LWTweenManager", "InGameManager" } } },
 	};
 
@@ -97,7 +97,13 @@ static partial class Program
 		"UI_BuildingInfo = BuildingInfoMenu", "UI_BuildingMenu = BuildingMenu", "CharacterDialog = UI_CharaName",
 		"UIManager = UIManager UIRoot/UIRoot", "AngleArea = AngleArea MeshRenderer",
 		"coins soul cards SphereSP SphereHP = DropItem",	// 落ちる物（お金・ソウル・カード・回復）
-		"OutGame_Portal_Portal_v2 = UI_PortalCounter");	// バンドル OutGame/Portal/Portal_v2.prefab（PortalBaseView が読む）
+		"OutGame_Portal_Portal_v2 = UI_PortalCounter",	// バンドル OutGame/Portal/Portal_v2.prefab（PortalBaseView が読む）
+		"FieldPanel UI_TownPanel UI_UnitSortList = UIPanel",
+		// アセットのプレハブ: ダンジョンの景色は自分のカメラを、固定パーティのチーム名の札は文字を持つ
+		"Infinite_Location_infinite_loc = Camera", "OutGame_Dungeon_dungeon_bb4_team_title = UILabel",
+		// 人気投票の上位のキャラのモデル（アセット）はモーションを再生する
+		"Character_Prefabs_Player_ply_10200000 Character_Prefabs_Player_ply_10300000 Character_Prefabs_Player_ply_10400000 "
+			+ "Character_Prefabs_Player_ply_10500000 = Animation");
 
 	static Dictionary<string, string[]> PrefabTable(params string[] rows)
 	{
@@ -110,6 +116,17 @@ static partial class Program
 		}
 		return table;
 	}
+	// プレハブの中の子（"子/孫/クラス"、無い子は作る。名前に空白のあるもの）: コードが名前で探す部品
+	static readonly Dictionary<string, string[]> s_PrefabParts = new Dictionary<string, string[]>
+	{
+		// 街: TownManager.InitializeTownPanel と各メニューの Awake が子を名前で探す
+		{ "UI_TownPanel", new[] { "MainMenu/TownMainMenu", "ChangeModel/ChangeModelMenu", "OdekakeMenu/OdekakeMenu",
+			"BuildingMoveMenu/BuildingMoveMenu", "UI_CarpenterMenu/CarpenterMenu", "GalleryHelpItem/GalleryHelpItem",
+			"UI_RegionUpgrade/UI_RegionUpgrade", "UI_BuildingCompose/UI_BuildingCompose", "BuildingSkipMenu/BuildingSkipMenu",
+			"MainMenu/Button Top Back/UIKeyBinding", "MainMenu/shopMenu/frameObject/Title/CloseButton/UIKeyBinding",
+			"ChangeModel/Dialog/DetailInfo/Scroll View/UIScrollView" } },
+		{ "UI_ConstructionGauge", new[] { "Label/UILabel" } },
+	};
 	// Resources の文字データ（拡張子の無いパスで型を言わずに読まれる）。中身は src/ に無いので空の TextAsset
 	static readonly string[] s_TextAssets = { "UI/Data/ExtendAtlasList", "Register/FirstDownload" };
 	// Resources のそれ以外の資産（型を言わずに読まれる。"/" で終わるのはそのフォルダの下）: ステージのイベントの AI（中身は
@@ -118,6 +135,7 @@ static partial class Program
 	{
 		{ "AISystem/StageEvent/", "AISystem.AIController" },
 		{ "Sound/Jingle/", "UnityEngine.AudioClip" },
+		{ "Common/Textures/", "UnityEngine.Texture2D" },	// 画面の共通のテクスチャ（ダンジョンの背景など）
 	};
 	// シリアライズされたリストの要素数（"クラス.フィールド" -> 添字に使う enum の Max、または数）
 	static readonly Dictionary<string, string> s_ListSizes = new Dictionary<string, string>
@@ -134,6 +152,17 @@ static partial class Program
 		{ "UI_InGame.myCharaSpLabel", "5" },
 		{ "UI_InGame.myCharaMaxSpLabel", "5" },
 		{ "UI_FooterMainButton.m_subButtons", "1" },	// フッターのボタンの1つ目のサブボタン（ポータルはイベントの一覧、UI_FooterMainButtonPortal.SubCategory）
+		{ "UI_TradingCardAlbumIcon.m_rarityIcons", "6" },	// レアリティ 1..6 (TradingCardDetailModel)
+		{ "BuildingMenu.allButtonArray", "BuildingMenu+BUTTON_INDEX" },	// 配列も: 建物メニューのボタン
+		{ "ShopMenuTab.m_TabButtonList", "4" },	// ShopMenuTab.Type の Build..Strage（初期化子は空の配列）
+		{ "ExploreDeckInfo.m_SpritePageIcons", "3" },	// 探索の部隊（ページ）の印: 3部隊（UI_ExploreMenu）
+		{ "UI_VoteTopView.m_UnitInfos", "3" },	// 人気投票の上位3人
+		{ "UI_VoteMatchUpTopView.m_UnitInfo", "2" },	// 対戦の左右
+		{ "UI_VoteMatchUpTopView.m_UIButtons", "2" },
+		{ "UI_VoteMatchUpTopView.m_RestVoteLabels", "2" },	// セクションごとの残り票
+		{ "UI_TownMissionIcon.m_SpriteRarities", "5" },
+		{ "UI_BidGame.m_difficulityIcons", "5" },	// 4つの難易度と合計
+		{ "UI_InfiniteRestrictItem.m_HeartSprits", "2" },	// スタミナのハート2つ
 	};
 	// プレハブが持つ配列の要素数（"クラス.フィールド" -> 数。実行中に入る物の参照は空）: クエスト一覧の行は説明の行数ごとの配置
 	// （1つ目を使う）、インゲームのプレイヤーの枠（InGameManager.MaxPlayerNum）
@@ -143,12 +172,25 @@ static partial class Program
 		{ "InGameManager.players", 8 },
 	};
 
+	// 表のリストの要素が置かれる、同じ部品の別の参照（"クラス.フィールド" -> フィールド）: フッターのサブボタンは閉じているリストの下
+	static readonly Dictionary<string, string> s_ListParents = new Dictionary<string, string>
+	{
+		{ "UI_FooterMainButton.m_subButtons", "m_subButtonListRoot" },
+	};
+
 	// 参照先のオブジェクトに一緒に付く部品（"クラス.フィールド"、フィールド名、型名の順に引く）:
 	// ダイアログの m_AnchorObject は開く・閉じるの2つの Tween、NGUI のボタンはコライダーで押される、HPバーの親はパネル
 	static readonly Dictionary<string, string[]> s_With = new Dictionary<string, string[]>
 	{
 		{ "m_AnchorObject", new[] { "TweenScale", "TweenScale" } },
 		{ "UIButton", new[] { "BoxCollider" } },
+		{ "MissionNote.m_SpriteBG", new[] { "BoxCollider" } },	// ミッションの行は背景を押す
+		{ "UI_DeckInfo.m_QuestRestrict", new[] { "TweenAlpha" } },	// 制限の文字は点滅する
+		{ "UI_InfinitePortal.m_RestrictLabel", new[] { "UIWidgetAnimationHelper", "Animation" } },
+		{ "UI_InfinitePortal.m_DisableSummon", new[] { "UIWidgetAnimationHelper" } },
+		{ "UI_SummonBattle.m_RestrictLabel", new[] { "UIWidgetAnimationHelper", "Animation" } },
+		{ "UI_SummonBattle.m_DisableSummon", new[] { "UIWidgetAnimationHelper" } },
+		{ "LocationInfo.CommonBG", new[] { "UITexture", "UI_CommonBG" } },	// エリアの一覧の共通背景
 		{ "UIManager.uiHpBars", new[] { "UIPanel" } },
 		{ "UIManager.uiEnvironmentScreenEffect", new[] { "UIAnchor" } },
 		{ "FieldCamera", new[] { "Camera" } },
@@ -157,6 +199,12 @@ static partial class Program
 		{ "MiniMap.tex", new[] { "MeshRenderer" } },
 		{ "MapInfo.m_3DCameraRenderTexture", new[] { "BlurEffect" } },	// エリアの地図をぼかすカメラ
 		{ "UI_AreaLocation.m_UISprite", new[] { "UIButton", "BoxCollider" } },	// 地図のロケーションボタン
+		{ "TownManager.townCamera", new[] { "Camera" } },	// 街のカメラ、ショップのリスト、カテゴリ、心の進化の一覧
+		{ "ShopTownBuildingList.listPanel", new[] { "UIScrollView" } },
+		{ "UI_ShopCategory.decoObject", new[] { "UISprite", "UIButton", "BoxCollider" } },
+		{ "TownEvolMenu.m_ScrollView", new[] { "UIScrollView" } },
+		{ "UI_ExploreMenu.m_TopBtnObj", new[] { "UI_ExploreTopButton" } },	// 探索: 依頼の種類のボタンの雛形、その並び
+		{ "UI_ExploreMenu.m_TopScrollView", new[] { "UIGrid" } },
 		{ "CommonBG", new[] { "UITexture", "UI_CommonBG" } },	// エリアのロケーション・ヘルパー・デッキの変形する共通背景
 		{ "UI_PortalCounter.m_Camera", new[] { "BlurEffect" } },	// ポータルの背景カメラのぼかし（Blur3D）
 		{ "UI_QuestListItem.m_DescriptionLabelOriginal", new[] { "UISprite" } },	// 説明の行（見出しのスプライト）
@@ -175,7 +223,8 @@ static partial class Program
 	// エモーションのメニューのインゲームの UI はそれを持つ UI の外（ポータルのルームのメニューには無い）
 	static readonly string[] s_SetAtRunTime = { "OutGameManager.m_GuildSkillTree", "TransitionManager.crossFadePlane",
 		"MapInfo.m_Character", "LocationInfo.m_Character", "StageObject", "InGameManager.virtualStick", "InGameManager.cutin",
-		"UI_InGame.snipe", "AttackCollision.bulletComponent", "UI_EmotionMenu.inGameUI" };
+		"UI_InGame.snipe", "AttackCollision.bulletComponent", "UI_EmotionMenu.inGameUI",
+		"TownManager.MuseumUI", "TownManager.m_Talk", "TownManager.targetBalloonObject", "TownManager.m_currentTarget" };	// 街: 開いた UI・会話・吹き出し
 	// ボタンの UIButtonMessage がプレハブで送るメッセージ（"クラス.フィールド" -> 持ち主のメソッド）: 押すと持ち主へ届く
 	static readonly Dictionary<string, string> s_Messages = new Dictionary<string, string>
 	{
@@ -186,6 +235,10 @@ static partial class Program
 	static readonly Dictionary<string, string> s_PrefabAssets = new Dictionary<string, string>
 	{
 		{ "UI_Area.m_AreaMenuPreab", "UI_AreaMenu" },
+		{ "ShopMenuBuild.m_CategoryMenuPrefab", "UI_ShopCategory" },	// 街のショップのカテゴリメニューとリストの項目、心の進化の一覧の項目
+		{ "ShopMenuLevelUp.m_CategoryMenuPrefab", "UI_ShopCategory" },
+		{ "ShopTownBuildingList.listItemPrefab", "ShopLevelUpListItem" },
+		{ "TownEvolMenu.m_ItemPrefab", "TownEvolMenuItem" },
 	};
 	// プレハブが指すアート（アトラス、描画部品のマテリアル）は無いので空の代わり
 	static readonly string[] s_Art = { "exAtlas", "Material" };
@@ -208,6 +261,13 @@ static partial class Program
 	{
 		{ "OutGame_Portal_Room_Prefab_bg_portalroom", new[] { "location1", "location2", "location3", "location4",
 			"camera location1", "camera location2", "camera location3", "camera location4" } },
+		{ "UI_UnitListItem", new[] { "Root/Sprite elm:UISprite" } },	// 無限ダンジョンのデッキは属性の背景を名前で探す（UI_InfiniteDeckListItem）
+	};
+
+	// 抽象型で参照される部品の、プレハブが持つ具体的な型
+	static readonly Dictionary<string, string> s_Concrete = new Dictionary<string, string>
+	{
+		{ "UITweener", "TweenAlpha" },
 	};
 
 	static Assembly s_Game;
@@ -328,7 +388,18 @@ static partial class Program
 	static void BuildPrefab(GameObject prefab)
 	{
 		if (s_Children.TryGetValue(prefab.name, out string[] children))
-			foreach (string child in children) new GameObject(child).transform.SetParent(prefab.transform, false);
+			foreach (string child in children)	// "子/孫:部品" は孫まで作り、部品を付ける
+			{
+				string[] named = child.Split(':');
+				Transform at = prefab.transform;
+				foreach (string part in named[0].Split('/'))
+				{
+					Transform found = at.Find(part);
+					if (found == null) (found = new GameObject(part).transform).SetParent(at, false);
+					at = found;
+				}
+				if (named.Length > 1 && Find(named[1]) is Type kind) at.gameObject.AddComponent(kind);
+			}
 		if (s_Ground.Any(g => prefab.name.Contains(g)))
 		{
 			Mesh ground = new Mesh { vertices = new[] { new Vector3(-1, 0, -1), new Vector3(-1, 0, 1), new Vector3(1, 0, 1), new Vector3(1, 0, -1) }, triangles = new[] { 0, 1, 2, 0, 2, 3 } };
@@ -338,13 +409,20 @@ static partial class Program
 		if (s_Models.Any(g => prefab.name.Contains(g))) new GameObject("Root").transform.parent = prefab.transform;
 		if (s_Standing.Any(g => prefab.name.Contains(g))) prefab.AddComponent<CharacterController>().center = Vector3.up;
 		if (!s_Prefabs.TryGetValue(prefab.name, out string[] names)) names = new[] { prefab.name };
+		if (s_PrefabParts.TryGetValue(prefab.name, out string[] parts)) names = names.Concat(parts).ToArray();
 		foreach (string path in names)
 		{
 			int slash = path.LastIndexOf('/');
 			Type t = Find(path.Substring(slash + 1));
-			if (t == null || (!s_Prefabs.ContainsKey(prefab.name) && t.Assembly != s_Game)) continue;
+			if (t == null || (!s_Prefabs.ContainsKey(prefab.name) && slash < 0 && t.Assembly != s_Game)) continue;
 			GameObject go = prefab;
-			if (slash > 0) (go = new GameObject(path.Substring(0, slash))).transform.parent = prefab.transform;
+			if (slash > 0)
+				foreach (string part in path.Substring(0, slash).Split('/'))	// 子の子も名前で: 無ければ作る
+				{
+					Transform child = go.transform.Find(part);
+					if (child == null) (child = new GameObject(part).transform).parent = go.transform;
+					go = child.gameObject;
+				}
 			int outer = s_Nesting;	// 別のプレハブを組む途中（そのプレハブを指す参照）からも呼ばれる
 			s_Nesting = 1;
 			try
@@ -394,6 +472,8 @@ static partial class Program
 		GameObject child = new GameObject(name);
 		child.transform.parent = owner.transform;
 		object made = ft == typeof(GameObject) ? child : ft == typeof(Transform) ? child.transform : (object)child.AddComponent(ft);
+		if (made is UISprite sprite) sprite.atlas = Resources.Load<UIAtlas>("Atlas");	// プレハブのスプライトは絵のアトラスを持つ（絵は無いので空の仮のもの）
+		if (made is Renderer renderer) renderer.sharedMaterial = (Material)Art(typeof(Material));	// プレハブのレンダラーは自分のマテリアルを持つ
 		if (s_With.TryGetValue(key, out string[] with) || s_With.TryGetValue(name, out with) || s_With.TryGetValue(ft.Name, out with))
 			foreach (string w in with)
 			{
@@ -401,10 +481,15 @@ static partial class Program
 				if (wt == null) continue;
 				Component extra = child.AddComponent(wt);
 				if (extra is Renderer r) r.sharedMaterial = (Material)Art(typeof(Material));
-				if (wt.Assembly == s_Game && s_Nesting > 0 && s_Nesting < 4)	// ゲームの部品ならその参照も埋める
+				// 一緒に付く部品の参照は、同じオブジェクトの部品を指す（UIWidgetAnimationHelper の m_targetWidget など）
+				foreach (FieldInfo pf in wt.GetFields(BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.Public))
+					if (typeof(Component).IsAssignableFrom(pf.FieldType) && pf.GetValue(extra) == null && child.GetComponent(pf.FieldType) is Component own)
+						pf.SetValue(extra, own);
+				if (wt.Assembly == s_Game && s_Nesting < 4)	// ゲームの部品ならその参照も埋める（プレハブの外で作る参照の部品も）
 				{
-					s_Nesting++;
-					try { FillReferences(extra); } finally { s_Nesting--; }
+					int outer = s_Nesting;
+					s_Nesting = Math.Max(1, outer) + 1;
+					try { FillReferences(extra); } finally { s_Nesting = outer; }
 				}
 			}
 		if (s_Messages.TryGetValue(key, out string message))
@@ -439,6 +524,7 @@ static partial class Program
 	static void Fill(Component owner, Type declaring, object target, FieldInfo f, int depth)
 	{
 		Type ft = f.FieldType;
+		if (ft.IsAbstract && s_Concrete.TryGetValue(ft.Name, out string concrete)) ft = Find(concrete);	// プレハブが持つ具体的な部品
 		object v = f.GetValue(target);
 		if (v == null && s_PrefabAssets.TryGetValue(declaring.Name + "." + f.Name, out string asset)) f.SetValue(target, Resources.Load(asset));
 		else if (IsReference(ft))
@@ -449,20 +535,28 @@ static partial class Program
 		{
 			Type et = ft.GetGenericArguments()[0];
 			System.Collections.IList list = (System.Collections.IList)Activator.CreateInstance(ft);
-			if (IsReference(et) && s_ListSizes.TryGetValue(declaring.Name + "." + f.Name, out string sizeEnum))
+			if (IsReference(et) && (s_ListSizes.TryGetValue(owner.GetType().Name + "." + f.Name, out string sizeEnum) || s_ListSizes.TryGetValue(declaring.Name + "." + f.Name, out sizeEnum)))
 			{
 				int n = int.TryParse(sizeEnum, out int count) ? count : (int)Enum.Parse(s_Game.GetType(sizeEnum), "Max");
 				for (int i = 0; i < n; i++) list.Add(NewReference(owner, "", f.Name + i, et));
+				if (s_ListParents.TryGetValue(declaring.Name + "." + f.Name, out string parent) && declaring.GetField(parent, BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.Public)?.GetValue(target) is GameObject under)
+					foreach (Component c in list) c.transform.parent = under.transform;
 			}
 			f.SetValue(target, list);
 		}
 		else if (v == null && s_Art.Contains(ft.Name)) f.SetValue(target, Art(ft));
-		else if (ft.IsArray && v == null && !ft.GetElementType().IsArray)	// 配列の配列は保存されない
+		else if (ft.IsArray && (v == null || ((Array)v).Length == 0 && s_ListSizes.ContainsKey(declaring.Name + "." + f.Name)) && !ft.GetElementType().IsArray)	// 配列の配列は保存されない
 		{
-			Array array = Array.CreateInstance(ft.GetElementType(), s_ArraySizes.TryGetValue(declaring.Name + "." + f.Name, out int size) ? size : 0);
-			if (!typeof(UnityEngine.Object).IsAssignableFrom(ft.GetElementType()))
-				for (int i = 0; i < array.Length; i++) array.SetValue(Activator.CreateInstance(ft.GetElementType(), true), i);
+			Type et = ft.GetElementType();
+			bool held = s_ListSizes.TryGetValue(declaring.Name + "." + f.Name, out string count);	// リストの表の配列は、プレハブが持つ参照ごと
+			int size = held ? (int.TryParse(count, out int n) ? n : (int)Enum.Parse(s_Game.GetType(count), "Max", true))
+				: s_ArraySizes.TryGetValue(declaring.Name + "." + f.Name, out int slots) ? slots : 0;
+			Array array = Array.CreateInstance(et, size);
+			for (int i = 0; i < array.Length; i++)
+				if (!typeof(UnityEngine.Object).IsAssignableFrom(et)) array.SetValue(Activator.CreateInstance(et, true), i);
+				else if (held && IsReference(et)) array.SetValue(NewReference(owner, "", f.Name + i, et), i);
 			f.SetValue(target, array);
+			if (held && !typeof(UnityEngine.Object).IsAssignableFrom(et)) Fill(owner, declaring, target, f, depth);	// 要素をプレハブの部品として
 		}
 		else if (ft.IsArray && IsReference(ft.GetElementType()))	// 初期化子で要素数の決まった配列は、その数だけ参照を用意する
 		{
@@ -470,6 +564,15 @@ static partial class Program
 			for (int i = 0; i < array.Length; i++)
 				if (!(array.GetValue(i) is UnityEngine.Object e && e != null))
 					array.SetValue(NewReference(owner, "", f.Name + i, s_Elements.TryGetValue(declaring.Name + "." + f.Name, out string[] kinds) ? Find(kinds[i]) : ft.GetElementType()), i);
+		}
+		else if (ft.IsArray && depth < 2 && ft.GetElementType().IsSerializable && ft.GetElementType().Assembly == s_Game && !ft.GetElementType().IsValueType)
+		{
+			Array array = (Array)v;	// シリアライズされるクラスの配列は、要素ごと中身を埋める
+			for (int i = 0; i < array.Length; i++)
+			{
+				if (array.GetValue(i) == null) array.SetValue(Activator.CreateInstance(ft.GetElementType(), true), i);
+				FillFields(owner, ft.GetElementType(), array.GetValue(i), depth + 1);
+			}
 		}
 		else if (depth < 2 && ft.IsClass && ft.IsSerializable && !ft.IsAbstract && ft.Assembly == s_Game && !typeof(Delegate).IsAssignableFrom(ft))
 		{
