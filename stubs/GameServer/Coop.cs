@@ -234,6 +234,7 @@ public sealed partial class GameServer
 					["hostUserId"] = room.HostUserId,
 					["questId"] = room.QuestId,
 					["openRandom"] = room.Published ? 1 : 0,
+					["isQuestSync"] = true,	// the members end the quest together (the host's FailQuest reaches the guests)
 					["wsHost"] = m_RelayHost,
 					["wsPorts"] = new JsonArray(RelayPort),
 					["slotInfos"] = slots,

@@ -118,7 +118,8 @@ public sealed partial class GameServer
 				if (sends.Count == 0 && promise) sends.Add(new KeyValuePair<RelaySession, string>(session, RelayFrame(from, from, AckPayload(sequence, true))));
 			}
 		}
-		m_Log("relay " + Short(from) + " -> " + Short(to) + " " + (payload.Length > 120 ? payload.Substring(0, 120) + "..." : payload));
+		m_Log("relay " + Short(from) + " -> " + Short(to) + " c " + System.Text.RegularExpressions.Regex.Match(payload, "\"c\":(\\d+)").Groups[1].Value
+			+ " " + (payload.Length > 120 ? payload.Substring(0, 120) + "..." : payload));	// c: the packet's type (PACKET_TYPE)
 		foreach (KeyValuePair<RelaySession, string> send in sends) send.Key.SendFrame(send.Value);
 	}
 

@@ -152,4 +152,28 @@ public class CoopPacketHandlingTests : IDisposable
 		Assert.Equal(new[] { Error.ERR_COOP_CANCEL_ALREADY, Error.ERR_COOP_SEARCH_NOT_FOUND_LOBBY }, told);
 		Assert.Empty(coop.PacketReceiver.packets);
 	}
+
+	[Fact]
+	public void GuestSetsItselfUpThenFollowsTheHostsStage()
+	{
+		CoopManager coop = CoopRoomTests.Join(CoopRoomTests.RoomJson, 20);	// me: a guest
+		coop.RegisterPacketRecieveAction();
+		coop.IsCoop = true;
+		typeof(ValnetixWebSocket).GetField("m_IsConnect", BindingFlags.Instance | BindingFlags.NonPublic).SetValue(ValnetixWebSocket.I, true);	// unconnected, one is his own host
+		StageManager stage = new GameObject("stage").AddComponent<StageManager>();
+		try
+		{
+			stage.StateContext.SetState(new StageManagerStatePlaying(stage));
+			Assert.IsType<StageManagerStateFirstSetting>(stage.StateContext.CurrentState);	// a guest's own stage moves wait for the host
+
+			new StageManagerStateFirstSetting(stage).OnCompleteSetting();	// its stage data loaded
+			Assert.IsType<StageManagerStateSetting>(stage.StateContext.CurrentState);	// its own setting: then it tells the host
+
+			Receive(new Coop_Model_StageManagerPlaying { dest_object_id = 1001 }, "HOST");
+			EngineLoop.RunFrame();
+			Assert.IsType<StageManagerStatePlaying>(stage.StateContext.CurrentState);	// the host's state reached
+			Assert.Empty(coop.PacketReceiver.packets);
+		}
+		finally { UnityEngine.Object.Destroy(stage.gameObject); }
+	}
 }

@@ -780,7 +780,7 @@ public partial class CoopManager
                     if (Singleton<StageManager>.I.IsValidSequenceNo(model.ClientId, model.SendNo))
                     {
                         Singleton<StageManager>.I.SetSequenceNo(model.ClientId, model.SendNo);
-                        Singleton<StageManager>.I.StateContext.SetState(state);
+                        Singleton<StageManager>.I.StateContext.SetState(state, false);	// 受けたステートは送り返さない（ゲストはこれで進む）
                     }
                 }
                 return true;

@@ -9,6 +9,6 @@ public partial class Coop_Model_Base {
 
 	/// <summary>受け取り側の種別（dest_object_id）.</summary>
 	public enum ReciveType {
-		Common = 0,		// 特定のオブジェクト宛てでない
+		Common = 1000,	// 特定のオブジェクト宛てでない（CoopManager が自分で受ける共通のパケット: CoopManager.Update）
 	}
 }

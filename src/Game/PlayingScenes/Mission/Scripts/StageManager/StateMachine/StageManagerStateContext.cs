@@ -26,7 +26,7 @@ public class StageManagerStateContext : StateContext<StageManager>
 	protected override bool isSyncState(IState state)
 	{
 		switch(state.GetID()){
-		case (int)StageManager.StateID.Setting:
+		case (int)StageManager.StateID.StageIn:	// ホストの StageIn でゲストも入る（パケットのあるステート。Setting は各自が行う）
 		case (int)StageManager.StateID.Playing:
 		case (int)StageManager.StateID.BeforeStageClear:
 		case (int)StageManager.StateID.MissionComplete:
