@@ -185,7 +185,7 @@ public sealed partial class GameServer
 	{
 		List<int> questIds = call.Body["questIds"] is JsonArray ids ? ids.Select(i => (int)i).ToList() : new List<int>();
 		int locationId = (int?)call.Body["locationId"] ?? 0;
-		JsonArray lobbies = new JsonArray();
+		JsonArray lobbies = new JsonArray(), friends = new JsonArray();	// friends: the members (HelperInfo, Area.cs), their units on the list
 		foreach (Room room in m_Rooms.Values.Where(r => r.Published && IsOpen(r)))
 		{
 			Seat host = room.Slots.First(s => s != null && UserIdOf(s.Account) == room.HostUserId);
@@ -204,8 +204,9 @@ public sealed partial class GameServer
 			Seat[] guests = room.Slots.Where(s => s != null && s != host).ToArray();
 			for (int i = 0; i < guests.Length; i++) lobby["guestUserId" + (i + 1)] = UserIdOf(guests[i].Account);
 			lobbies.Add(lobby);
+			foreach (Seat seat in room.Slots.Where(s => s != null)) friends.Add(Helper(seat.Account["state"]));
 		}
-		return new JsonObject { ["error"] = 0, ["result"] = new JsonObject { ["lobbies"] = lobbies, ["friends"] = new JsonArray() } };
+		return new JsonObject { ["error"] = 0, ["result"] = new JsonObject { ["lobbies"] = lobbies, ["friends"] = friends } };
 	}
 
 	// RoomModel: the room, its members and where its relay is
