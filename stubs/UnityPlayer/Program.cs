@@ -41,10 +41,20 @@ static partial class Program
 	};
 	// Resources の文字データ（拡張子の無いパスで型を言わずに読まれる）。中身は src/ に無いので空の TextAsset
 	static readonly string[] s_TextAssets = { "UI/Data/ExtendAtlasList", "Register/FirstDownload" };
-	// シリアライズされたリストの要素数（"クラス.フィールド" -> 添字に使う enum の Max）
+	// シリアライズされたリストの要素数（"クラス.フィールド" -> 添字に使う enum の Max、または数）
 	static readonly Dictionary<string, string> s_ListSizes = new Dictionary<string, string>
 	{
 		{ "UI_Common.m_ObjectLayer", "UI_Common+Layer" },
+		{ "UI_UnitListItem.m_Starts", "5" },	// レア度の星（1～5）
+	};
+	// プレハブが持つ別のプレハブ（Instantiate の元。"クラス.フィールド" -> プレハブ名）: シーンの外の資産として組む
+	static readonly Dictionary<string, string> s_PrefabFields = new Dictionary<string, string>
+	{
+		{ "UI_Friend.m_FriendListPrefab", "UI_FriendList" },
+		{ "UI_Friend.m_FriendListSearchPrefab", "UI_FriendList" },
+		{ "UI_Friend.m_FriendDetailPrefab", "UI_FriendDetail" },
+		{ "UI_FriendList.m_ItemPrefab", "UI_FriendListItem" },
+		{ "UI_FriendList.m_ItemSearchPrefab", "UI_FriendListItem" },
 	};
 
 	// 参照先のオブジェクトに一緒に付く部品（"クラス.フィールド"、フィールド名、型名の順に引く）:
@@ -187,10 +197,11 @@ static partial class Program
 		{
 			Type t = Find(name);
 			if (t == null || (!s_Prefabs.ContainsKey(prefab.name) && t.Assembly != s_Game)) continue;
+			int outer = s_Nesting;	// 別のプレハブの参照を埋める途中でも組む
 			s_Nesting = 1;
 			try { FillReferences(prefab.AddComponent(t)); }
 			catch (Exception e) { Log("prefab " + prefab.name + ": " + (e.InnerException ?? e).Message); }
-			finally { s_Nesting = 0; }
+			finally { s_Nesting = outer; }
 		}
 	}
 
@@ -240,7 +251,10 @@ static partial class Program
 		object v = f.GetValue(target);
 		if (IsReference(ft))
 		{
-			if (!(v is UnityEngine.Object o && o != null)) f.SetValue(target, NewReference(owner, declaring.Name + "." + f.Name, f.Name, ft));
+			if (v is UnityEngine.Object o && o != null) return;
+			if (s_PrefabFields.TryGetValue(declaring.Name + "." + f.Name, out string prefab) && Resources.Load("UI/Prefabs/" + prefab) is GameObject asset)
+				f.SetValue(target, ft == typeof(GameObject) ? asset : asset.GetComponent(ft));
+			else f.SetValue(target, NewReference(owner, declaring.Name + "." + f.Name, f.Name, ft));
 		}
 		else if (ft.IsGenericType && ft.GetGenericTypeDefinition() == typeof(List<>) && v == null)
 		{
@@ -248,7 +262,7 @@ static partial class Program
 			System.Collections.IList list = (System.Collections.IList)Activator.CreateInstance(ft);
 			if (IsReference(et) && s_ListSizes.TryGetValue(declaring.Name + "." + f.Name, out string sizeEnum))
 			{
-				int n = (int)Enum.Parse(s_Game.GetType(sizeEnum), "Max");
+				int n = int.TryParse(sizeEnum, out int count) ? count : (int)Enum.Parse(s_Game.GetType(sizeEnum), "Max");
 				for (int i = 0; i < n; i++) list.Add(NewReference(owner, "", f.Name + i, et));
 			}
 			f.SetValue(target, list);
