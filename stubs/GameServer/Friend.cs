@@ -18,6 +18,10 @@ public sealed partial class GameServer
 		return state["follows"].AsArray();
 	}
 
+	// the friend screen's music is missing: a blank placeholder
+	[Asset("Sound/BGM/Menu.wav")]
+	byte[] FriendArt(Call call) { return new byte[0]; }
+
 	static bool Follows(JsonObject account, int userId) { return FollowsOf(account).Any(id => (int)id == userId); }
 
 	// FriendTopModel: the account's follow and follower counts and their limits

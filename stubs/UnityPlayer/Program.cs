@@ -28,7 +28,7 @@ static partial class Program
 				"ExtendAtlasManager", "StampManager", "ValnetixWebSocket", "NativeReceiver", "ShopReceiver", "UI Root/UIRoot" },
 			new[] { "RegisterManager" } } },
 		{ "EmptyScene", new[] { new[] { "EmptyScene" } } },
-		{ "OutGame", new[] { new[] { "Camera", "OutGameManager" } } },
+		{ "OutGame", new[] { new[] { "Camera", "OutGameManager", "CharacterManager" } } },
 		{ "InGame", new[] { new[] { "InGameEventObserver", "AttackTableManager", "PathFindingManager", "CharacterManager",
 			"StageManager", "CoopManager", "CutSceneManager", "LWTweenManager", "InGameManager" } } },
 	};
@@ -38,6 +38,7 @@ static partial class Program
 	{
 		{ "UI_Common", new[] { "UIPanel", "UI_Common" } },
 		{ "Titleback", new[] { "UI_TitleBack" } },
+		{ "OutGame_CharacterGacha_Prefabs_CharaGacha_BG", new[] { "Animation" } },	// ガチャの背景（アセットバンドルの中の名前）
 	};
 	// Resources の文字データ（拡張子の無いパスで型を言わずに読まれる）。中身は src/ に無いので空の TextAsset
 	static readonly string[] s_TextAssets = { "UI/Data/ExtendAtlasList", "Register/FirstDownload" };
@@ -65,6 +66,7 @@ static partial class Program
 		{ "UIButton", new[] { "BoxCollider" } },
 		{ "UIManager.uiHpBars", new[] { "UIPanel" } },
 		{ "UIManager.uiEnvironmentScreenEffect", new[] { "UIAnchor" } },
+		{ "UI_Gacha.m_PanelGacha", new[] { "UIScrollView" } },
 	};
 
 	static Assembly s_Game;
@@ -237,7 +239,7 @@ static partial class Program
 		if (s_With.TryGetValue(key, out string[] with) || s_With.TryGetValue(name, out with) || s_With.TryGetValue(ft.Name, out with))
 			foreach (string w in with) { Type wt = Find(w); if (wt != null) child.AddComponent(wt); }
 		// プレハブの中では、参照先もゲームの部品ならその参照も同じく埋める（プレハブの中の部品は互いに繋がっている）
-		if (made is Component part && ft.Assembly == s_Game && s_Nesting > 0 && s_Nesting < 4)
+		if (made is Component part && ft.Assembly == s_Game && s_Nesting > 0 && s_Nesting < 6)
 		{
 			s_Nesting++;
 			try { FillReferences(part); } finally { s_Nesting--; }
