@@ -44,8 +44,10 @@ public sealed partial class GameServer
 		card["ucId"] = NewId(state["cards"], "ucId");
 		card["cId"] = (int)ad["cId"];
 		state["cards"].AsArray().Add(card);
-		JsonObject unit = new JsonObject { ["ucId"] = (string)card["ucId"], ["odrNo"] = -1 };
-		foreach (JsonNode deck in state["decks"]?.AsArray() ?? new JsonArray()) deck["units"].AsArray().Add(Copy(unit));
+		JsonArray decks = state["decks"]?.AsArray() ?? new JsonArray();
+		JsonObject unit = new JsonObject { ["ueId"] = NewId(new JsonArray(decks.SelectMany(d => d["units"].AsArray()).Select(Copy).ToArray()), "ueId"),
+			["ucId"] = (string)card["ucId"], ["odrNo"] = -1 };
+		foreach (JsonNode deck in decks) deck["units"].AsArray().Add(Copy(unit));
 		return new JsonObject
 		{
 			["error"] = 0,
@@ -55,7 +57,7 @@ public sealed partial class GameServer
 				["presentNum"] = PresentsOf(call.Account).Count,
 				["userCards"] = new JsonArray(Copy(card)),
 				["units"] = new JsonArray(unit),
-				["order"] = new JsonArray(new JsonObject { ["cId"] = (int)card["cId"], ["elementType"] = (int?)card["elementType"] ?? 0 }),
+				["order"] = new JsonArray(new JsonObject { ["cId"] = (int)card["cId"], ["elementType"] = (int?)card["elementType"] ?? 0, ["card"] = Copy(card) }),
 			},
 		};
 	}
@@ -81,6 +83,7 @@ public sealed partial class GameServer
 	}
 
 	[Asset("Character/")]
+	[Asset("Action")]
 	[Asset("Sound/Voice/Player/")]
 	byte[] CharacterArt(Call call) { return new byte[0]; }
 }

@@ -93,7 +93,8 @@ static partial class Program
 		"UI_TownCommonBalloon = TownBalloonBase", "UI_TradeBalloon = TradeBalloon",
 		"UI_ProductionValueIcon = ProductionValueIcon", "UI_ConstructionGauge = UISlider", "UI_JukeBoxMenu = UI_JukeBox",
 		"UI_BuildingInfo = BuildingInfoMenu", "UI_BuildingMenu = BuildingMenu", "CharacterDialog = UI_CharaName",
-		"OutGame_CharacterGacha_Prefabs_CharaGacha_BG = Animation");	// ガチャの背景（アセットバンドルの中の名前）
+		"OutGame_CharacterGacha_Prefabs_CharaGacha_BG = Animation", "AngleArea = AngleArea MeshRenderer",
+		"ScalableRotateAngleArea = ScalableRotateAngleArea MeshRenderer");	// ガチャの背景（アセットバンドルの中の名前）
 
 	static Dictionary<string, string[]> PrefabTable(params string[] rows)
 	{
@@ -133,6 +134,8 @@ static partial class Program
 		{ "UIManager.uiHpBars", new[] { "UIPanel" } },
 		{ "UIManager.uiEnvironmentScreenEffect", new[] { "UIAnchor" } },
 		{ "UI_Gacha.m_PanelGacha", new[] { "UIScrollView" } },
+		{ "PagerInfo.m_ButtonPageP", new[] { "BoxCollider", "TweenPosition" } },	// UI_RuneTab のページ送り
+		{ "PagerInfo.m_ButtonPageM", new[] { "BoxCollider", "TweenPosition" } },
 	};
 	// 一緒に付いた Tween の onFinished にプレハブが繋ぐ持ち主のメソッド（フィールド名 -> Tween の順に）。Tween は止めて置かれ、
 	// ダイアログが有効にして再生する: 閉じ終わりの OnCloseComplete が答えを呼び出し側へ返す（UI_Dialog.cs:254-274）
@@ -142,7 +145,8 @@ static partial class Program
 	};
 	// シーンに無く、ゲームが実行中に入れる参照（"クラス.フィールド"）: ソウルボードは開くときに UI_GuildShowInfo が作って入れる
 	// （UI_GuildShowInfo.cs:558-563）、クロスフェードの板はインゲームの UI のもの（TransitionManager.cs:436）
-	static readonly string[] s_SetAtRunTime = { "OutGameManager.m_GuildSkillTree", "TransitionManager.crossFadePlane" };
+	static readonly string[] s_SetAtRunTime = { "OutGameManager.m_GuildSkillTree", "TransitionManager.crossFadePlane",
+		"Character.controller", "Character.CurrentMoveFloor" };
 
 	static Assembly s_Game;
 	static string s_AppHost, s_ImgHost;	// 無ければ（テスト）NetworkManager のホストはシーンのまま空: 通信は外へ出ずに失敗する
@@ -266,7 +270,12 @@ static partial class Program
 			if (t == null || (!s_Prefabs.ContainsKey(prefab.name) && t.Assembly != s_Game)) continue;
 			int outer = s_Nesting;	// 別のプレハブの参照を埋める途中でも組む
 			s_Nesting = 1;
-			try { FillReferences(prefab.AddComponent(t)); }
+			try
+			{
+				Component c = prefab.AddComponent(t);
+				if (c is Renderer renderer) renderer.sharedMaterial = new Material((Shader)null);	// プレハブのレンダラーは自分のマテリアルを持つ
+				FillReferences(c);
+			}
 			catch (Exception e) { Log("prefab " + prefab.name + ": " + (e.InnerException ?? e).Message); }
 			finally { s_Nesting = outer; }
 		}
