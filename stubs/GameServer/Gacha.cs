@@ -83,7 +83,12 @@ public sealed partial class GameServer
 	}
 
 	[Asset("Character/")]
-	[Asset("Action")]
 	[Asset("Sound/Voice/Player/")]
 	byte[] CharacterArt(Call call) { return new byte[0]; }
+
+	// the bundles the start-up list (Assets/List/BulkDownload/Startup_v6.txt) downloads and the game then takes its assets from:
+	// the characters' actions (CharacterManager.LoadAction) and the sound effects (SoundManager.GetSeAudioClip); blank
+	[Asset("Action")]
+	[Asset("Sound/SE_v2")]
+	byte[] StartupBundle(Call call) { return new byte[0]; }
 }

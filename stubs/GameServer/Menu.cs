@@ -216,7 +216,6 @@ public sealed partial class GameServer
 	// the art of the menu's screens is missing: a blank placeholder (the engine stand-in loads any bundle as blank assets)
 	[Asset("Item/")]
 	[Asset("TexturesDL/")]
-	[Asset("Card/")]
 	[Asset("Weapon/")]
 	byte[] MenuArt(Call call) { return new byte[0]; }
 }

@@ -93,8 +93,8 @@ static partial class Program
 		"UI_TownCommonBalloon = TownBalloonBase", "UI_TradeBalloon = TradeBalloon",
 		"UI_ProductionValueIcon = ProductionValueIcon", "UI_ConstructionGauge = UISlider", "UI_JukeBoxMenu = UI_JukeBox",
 		"UI_BuildingInfo = BuildingInfoMenu", "UI_BuildingMenu = BuildingMenu", "CharacterDialog = UI_CharaName",
-		"OutGame_CharacterGacha_Prefabs_CharaGacha_BG = Animation", "AngleArea = AngleArea MeshRenderer",
-		"ScalableRotateAngleArea = ScalableRotateAngleArea MeshRenderer");	// ガチャの背景（アセットバンドルの中の名前）
+		"OutGame_CharacterGacha_Prefabs_CharaGacha_BG = Animation",	// ガチャの背景（アセットバンドルの中の名前）
+		"AngleArea = AngleArea MeshRenderer", "ScalableRotateAngleArea = ScalableRotateAngleArea MeshRenderer");
 
 	static Dictionary<string, string[]> PrefabTable(params string[] rows)
 	{
@@ -115,15 +115,6 @@ static partial class Program
 		{ "UI_Common.m_ObjectLayer", "UI_Common+Layer" },
 		{ "UI_UnitListItem.m_Starts", "5" },	// レア度の星（1～5）
 	};
-	// プレハブが持つ別のプレハブ（Instantiate の元。"クラス.フィールド" -> プレハブ名）: シーンの外の資産として組む
-	static readonly Dictionary<string, string> s_PrefabFields = new Dictionary<string, string>
-	{
-		{ "UI_Friend.m_FriendListPrefab", "UI_FriendList" },
-		{ "UI_Friend.m_FriendListSearchPrefab", "UI_FriendList" },
-		{ "UI_Friend.m_FriendDetailPrefab", "UI_FriendDetail" },
-		{ "UI_FriendList.m_ItemPrefab", "UI_FriendListItem" },
-		{ "UI_FriendList.m_ItemSearchPrefab", "UI_FriendListItem" },
-	};
 
 	// 参照先のオブジェクトに一緒に付く部品（"クラス.フィールド"、フィールド名、型名の順に引く）:
 	// ダイアログの m_AnchorObject は開く・閉じるの2つの Tween、NGUI のボタンはコライダーで押される、HPバーの親はパネル
@@ -136,6 +127,8 @@ static partial class Program
 		{ "UI_Gacha.m_PanelGacha", new[] { "UIScrollView" } },
 		{ "PagerInfo.m_ButtonPageP", new[] { "BoxCollider", "TweenPosition" } },	// UI_RuneTab のページ送り
 		{ "PagerInfo.m_ButtonPageM", new[] { "BoxCollider", "TweenPosition" } },
+		{ "MapInfo.m_3DCameraRenderTexture", new[] { "BlurEffect" } },	// エリアの地図をぼかすカメラ
+		{ "UI_AreaLocation.m_UISprite", new[] { "UIButton", "BoxCollider" } },	// 地図のロケーションボタン
 	};
 	// 一緒に付いた Tween の onFinished にプレハブが繋ぐ持ち主のメソッド（フィールド名 -> Tween の順に）。Tween は止めて置かれ、
 	// ダイアログが有効にして再生する: 閉じ終わりの OnCloseComplete が答えを呼び出し側へ返す（UI_Dialog.cs:254-274）
@@ -144,9 +137,20 @@ static partial class Program
 		{ "m_AnchorObject", new[] { "OnOpenComplete", "OnCloseComplete" } },
 	};
 	// シーンに無く、ゲームが実行中に入れる参照（"クラス.フィールド"）: ソウルボードは開くときに UI_GuildShowInfo が作って入れる
-	// （UI_GuildShowInfo.cs:558-563）、クロスフェードの板はインゲームの UI のもの（TransitionManager.cs:436）
+	// （UI_GuildShowInfo.cs:558-563）、クロスフェードの板はインゲームの UI のもの（TransitionManager.cs:436）、
+	// エリアの地図・ロケーションのキャラクターは CharacterManager が出して入れる（UI_AreaPanel.cs:260-263）
 	static readonly string[] s_SetAtRunTime = { "OutGameManager.m_GuildSkillTree", "TransitionManager.crossFadePlane",
-		"Character.controller", "Character.CurrentMoveFloor" };
+		"MapInfo.m_Character", "LocationInfo.m_Character", "Character.controller", "Character.CurrentMoveFloor" };
+	// プレハブ（資産）を指す Object 型の参照 -> そのプレハブの名前（付くクラスは同名）: エリアのメニューは Awake が複製する
+	static readonly Dictionary<string, string> s_PrefabAssets = new Dictionary<string, string>
+	{
+		{ "UI_Area.m_AreaMenuPreab", "UI_AreaMenu" },
+		{ "UI_Friend.m_FriendListPrefab", "UI_FriendList" },	// フレンドのリストと項目、詳細のダイアログ（Instantiate の元）
+		{ "UI_Friend.m_FriendListSearchPrefab", "UI_FriendList" },
+		{ "UI_Friend.m_FriendDetailPrefab", "UI_FriendDetail" },
+		{ "UI_FriendList.m_ItemPrefab", "UI_FriendListItem" },
+		{ "UI_FriendList.m_ItemSearchPrefab", "UI_FriendListItem" },
+	};
 
 	static Assembly s_Game;
 	static string s_AppHost, s_ImgHost;	// 無ければ（テスト）NetworkManager のホストはシーンのまま空: 通信は外へ出ずに失敗する
@@ -200,10 +204,11 @@ static partial class Program
 		foreach (string path in s_TextAssets) Resources.assetTypes[path] = typeof(TextAsset);
 	}
 
-	/// <summary>テストの入口: 組み立てを差し込み、Common の常駐マネージャ（1つ目のルート）を今組む。API サーバーは置かず、
-	/// サーバーへの登録確認（RegisterManager）も組まない: 画面はゲームと同じく SceneManager.ChangeOutGame で開く。戻り値はそのルート</summary>
-	internal static GameObject StartCommon()
+	/// <summary>テストの入口: 組み立てを差し込み、Common の常駐マネージャ（1つ目のルート）を今組む。API サーバーは host（無ければ置かない）、
+	/// サーバーへの登録確認（RegisterManager）は組まない: 画面はゲームと同じく SceneManager.ChangeOutGame で開く。戻り値はそのルート</summary>
+	internal static GameObject StartCommon(string host = null)
 	{
+		s_AppHost = s_ImgHost = host;
 		Install();
 		LoadScene("Common", true, 1);
 		return s_Made.Last(c => c != null && c.GetType().Name == "SceneManager").gameObject;
@@ -303,6 +308,8 @@ static partial class Program
 
 	static object NewReference(Component owner, string key, string name, Type ft)
 	{
+		// 部品が自分と同じ型を指す参照（中のクラスの m_Owner など）はその部品自身
+		if (ft.IsInstanceOfType(owner)) return owner;
 		// プレハブの中の部品から上の部品への参照（持ち主など）は、新しく作らずその部品を指す
 		if (s_Nesting > 1 && ft.Assembly == s_Game)
 			for (Transform up = owner.transform; up != null; up = up.parent)
@@ -335,12 +342,10 @@ static partial class Program
 	{
 		Type ft = f.FieldType;
 		object v = f.GetValue(target);
-		if (IsReference(ft))
+		if (v == null && s_PrefabAssets.TryGetValue(declaring.Name + "." + f.Name, out string asset)) f.SetValue(target, Resources.Load(asset));
+		else if (IsReference(ft))
 		{
-			if (v is UnityEngine.Object o && o != null || s_SetAtRunTime.Contains(declaring.Name + "." + f.Name)) return;
-			if (s_PrefabFields.TryGetValue(declaring.Name + "." + f.Name, out string prefab) && Resources.Load("UI/Prefabs/" + prefab) is GameObject asset)
-				f.SetValue(target, ft == typeof(GameObject) ? asset : asset.GetComponent(ft));
-			else f.SetValue(target, NewReference(owner, declaring.Name + "." + f.Name, f.Name, ft));
+			if (!(v is UnityEngine.Object o && o != null) && !s_SetAtRunTime.Contains(declaring.Name + "." + f.Name)) f.SetValue(target, NewReference(owner, declaring.Name + "." + f.Name, f.Name, ft));
 		}
 		else if (ft.IsGenericType && ft.GetGenericTypeDefinition() == typeof(List<>) && v == null)
 		{
