@@ -68,8 +68,6 @@ public sealed partial class GameServer
 	[Asset("TexturesDL/Gacha/")]
 	[Asset("Effect/ef_00008397.prefab")]
 	[Asset("Effect/ef_00008398.prefab")]
-	[Asset("Sound/SE/dl_gacha_stamp_get.wav")]
-	[Asset("Sound/BGM/Gacha.wav")]
 	byte[] GachaArt(Call call) { return new byte[0]; }
 
 	// a character's default data (CardModel.Param.DefaultDataJson) is missing: one that names a motion (anm_<n>) for each of
@@ -83,12 +81,10 @@ public sealed partial class GameServer
 	}
 
 	[Asset("Character/")]
-	[Asset("Sound/Voice/Player/")]
 	byte[] CharacterArt(Call call) { return new byte[0]; }
 
-	// the bundles the start-up list (Assets/List/BulkDownload/Startup_v6.txt) downloads and the game then takes its assets from:
-	// the characters' actions (CharacterManager.LoadAction) and the sound effects (SoundManager.GetSeAudioClip); blank
+	// the characters' actions (CharacterManager.LoadAction), a bundle the start-up list (Assets/List/BulkDownload/Startup_v6.txt)
+	// downloads as it does the sound effects (SoundManager.GetSeAudioClip, Sound/SE_v2): blank
 	[Asset("Action")]
-	[Asset("Sound/SE_v2")]
 	byte[] StartupBundle(Call call) { return new byte[0]; }
 }
