@@ -62,10 +62,10 @@ public class AccountLoginTests
 		return area == null ? new List<UI_AreaLocation>() : TitleScreenTests.Get<List<UI_AreaLocation>>(area, "m_AreaLocations");
 	}
 
-	static UI_Dialog OpenDialog() { return UIManager.I.CommonUI.IsOpenDialog() ? UIManager.I.CommonUI.CurrentDialog : null; }
+	internal static UI_Dialog OpenDialog() { return UIManager.I.CommonUI.IsOpenDialog() ? UIManager.I.CommonUI.CurrentDialog : null; }
 
 	// the start's resident managers against a server stand-in on a free port; the device's saved account and downloads removed after
-	static void Run(System.Action steps)
+	internal static void Run(System.Action steps)
 	{
 		TitleScreenTests.ClearScene();
 		System.Net.Sockets.TcpListener free = new System.Net.Sockets.TcpListener(System.Net.IPAddress.Loopback, 0);
@@ -93,7 +93,7 @@ public class AccountLoginTests
 		}
 	}
 
-	static T Wait<T>(System.Func<T> until) where T : class
+	internal static T Wait<T>(System.Func<T> until) where T : class
 	{
 		for (int i = 0; i < 1200; i++)
 		{
@@ -106,7 +106,7 @@ public class AccountLoginTests
 	}
 
 	// a tap on the button NAME of the screen, as its UIButtonMessage sends it
-	static void Tap(Component screen, string method, string name)
+	internal static void Tap(Component screen, string method, string name)
 	{
 		GameObject button = new GameObject(name);
 		button.transform.parent = screen.transform;
