@@ -9,7 +9,7 @@ public class MenuScreenTests
 {
 	// the start with player 1's token saved, the Title and the graphics settings seen: the register check, the Area; then the
 	// steps from its menu. What the device saved is put back after
-	static void OnArea(System.Action<UI_Menu> steps)
+	internal static void OnArea(System.Action<UI_Menu> steps)
 	{
 		Run(() =>
 		{

@@ -15,6 +15,11 @@ public partial class UI_Inn : UIController {
 
 		public override void OnButton (GameObject buttonObj)
 		{
+			if (buttonObj == owner.MenuInnTop.ButtonDeckEdit.gameObject) {
+				owner.m_StateContext.ChangeState (State.InnCardEdit);
+			} else if (buttonObj == owner.MenuInnTop.ButtonWeapon.gameObject) {
+				owner.m_StateContext.ChangeState (State.WeaponEnter);
+			}
 			switch (buttonObj.name) {
 			case "Button Character Rotation L":
 				RotationCharacterPlacement (true);

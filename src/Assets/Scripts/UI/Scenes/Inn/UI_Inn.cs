@@ -395,6 +395,24 @@ public partial class UI_Inn : UIController {
 			m_TutorialFingers.Clear();
 			base.Close(nextState, onComplete);
 		}
+		// 武器屋トップのメニュー: 押したボタンの画面へ
+		public override void OnButton(GameObject buttonObj)
+		{
+			UI_InnWeaponTop menu = owner.MenuWeaponTop;
+			State next = buttonObj == menu.ButtonEnhance.gameObject ? State.WeaponEnhance
+				: buttonObj == menu.ButtonEvolve.gameObject ? State.WeaponEvolution
+				: buttonObj == menu.ButtonSell.gameObject ? State.WeaponSell
+				: buttonObj == menu.ButtonTrade.gameObject ? State.WeaponTrade
+				: buttonObj == menu.GetButtonTicketTradeObject() ? State.WeaponTicketTrade
+				: buttonObj == menu.ButtonCustom.gameObject ? State.WeaponCustom
+				: buttonObj == menu.ButtonCombine.gameObject ? State.WeaponCombine
+				: buttonObj == menu.ButtonStorage.gameObject ? State.WeaponStorage
+				: State.None;
+			if (next != State.None)
+			{
+				owner.m_StateContext.ChangeState(next);
+			}
+		}
 		void SetupTutorial()
 		{
 			if(GlobalDataManager.I.m_Tutorial.IsWeaponEnhanceTutorial())

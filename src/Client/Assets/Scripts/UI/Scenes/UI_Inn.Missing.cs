@@ -770,5 +770,35 @@ public partial class UI_Inn : UIController
 		/// <summary> チュートリアルの指（1つ／複数） </summary>
 		private GameObject m_TutorialFinger;
 		private List<GameObject> m_TutorialFingers = new List<GameObject>();
+
+		/// <summary> 宿屋トップ: 閉じるとき（CloseImp）に外へ出したメニューとユーザー情報を戻し、編成中のキャラを立たせる </summary>
+		public override void Open()
+		{
+			Singleton<OutGameManager>.I.Menu.ScreenInTopMenu();
+			Singleton<OutGameManager>.I.Menu.OpenTopMenu();
+			Singleton<OutGameManager>.I.Menu.OpenBottomMenu();
+			owner.m_PlaceInn.SetActive(true);
+			owner.m_PlaceInnTop.SetActive(true);
+			owner.m_PlaceWeapon.SetActive(false);
+			foreach (GameObject moved in new[] { owner.MenuInnTop.PivotButtonDeckEdit, owner.MenuInnTop.PivotButtonWeapon, owner.m_PlaceInnTopUserInfo })
+			{
+				if (moved != null)
+				{
+					iTween.MoveTo(moved, iTween.Hash("x", 0, "islocal", true, "time", 1.0f, "easetype", iTween.EaseType.easeOutQuad));
+				}
+			}
+			UpdateInnTopView();
+			TutorialSimpleTalk();
+			TutorialFinger();
+		}
+	}
+
+	/// <summary> 宿屋-入場: 宿屋トップへ </summary>
+	public class State_InnEnter : State_Base
+	{
+		public override void Open()
+		{
+			owner.m_StateContext.ChangeState(State.InnTop);
+		}
 	}
 }
