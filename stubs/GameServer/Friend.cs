@@ -9,8 +9,6 @@ public sealed partial class GameServer
 {
 	const int FollowerMax = 100;
 
-	static int UserIdOf(JsonObject account) { return (int)account["state"]["userInfo"]["id"]; }
-
 	static JsonArray FollowsOf(JsonObject account)
 	{
 		JsonObject state = account["state"].AsObject();

@@ -65,23 +65,7 @@ public sealed partial class GameServer
 	// the gacha screen's art is missing: a blank placeholder
 	[Asset("OutGame/CharacterGacha/")]
 	[Asset("OutGame/WeaponGacha/")]
-	[Asset("TexturesDL/Gacha/")]
-	[Asset("Effect/ef_00008397.prefab")]
-	[Asset("Effect/ef_00008398.prefab")]
 	byte[] GachaArt(Call call) { return new byte[0]; }
-
-	// a character's default data (CardModel.Param.DefaultDataJson) is missing: one that names a motion (anm_<n>) for each of
-	// the 80 kinds of Refer.DefaultSettingMotion, whose files (and the character's model and voice) are blank placeholders
-	[Asset("Data/Player/")]
-	byte[] CardDefaultData(Call call)
-	{
-		JsonArray motion = new JsonArray();
-		for (int i = 0; i < 80; i++) motion.Add(new JsonObject { ["Key"] = i, ["Value"] = i + 1 });
-		return System.Text.Encoding.UTF8.GetBytes(new JsonObject { ["motion"] = motion }.ToJsonString());
-	}
-
-	[Asset("Character/")]
-	byte[] CharacterArt(Call call) { return new byte[0]; }
 
 	// the characters' actions (CharacterManager.LoadAction), a bundle the start-up list (Assets/List/BulkDownload/Startup_v6.txt)
 	// downloads as it does the sound effects (SoundManager.GetSeAudioClip, Sound/SE_v2): blank

@@ -23,7 +23,7 @@ public sealed partial class GameServer
 		JsonNode deck = state["decks"]?.AsArray().ElementAtOrDefault(dn);
 		if (deck == null) return Error(6001);	// ERR_DECK_EMPTY_DECK_NO
 		string[] party = Enumerable.Range(0, 4).Select(i => (string)call.Body["ueid" + i]).ToArray();
-		foreach (JsonNode unit in deck["units"].AsArray()) unit["odrNo"] = System.Array.IndexOf(party, (string)unit["ueId"]);
+		foreach (JsonNode unit in deck["units"].AsArray().Where(u => u["ueId"] != null)) unit["odrNo"] = System.Array.IndexOf(party, (string)unit["ueId"]);
 		state["userStatus"]["deckNo"] = dn;
 		return new JsonObject { ["error"] = 0, ["result"] = StockOf(state) };
 	}

@@ -15,7 +15,9 @@ static partial class Program
 	// Common: SceneManager の Awake が DontDestroyOnLoad(gameObject) するので、常駐マネージャは同じオブジェクトに付ける
 	//   (EmptyScene はこのオブジェクトを消して Common を読み直す)。NetworkManager は GlobalDataManager.Awake より先。
 	//   RegisterManager は登録確認のあと SceneManager.ChangeOutGame(Title) で OutGame へ移るので常駐させない。
-	// OutGame: OutGameManager（Awake で camera を触る）。InGame: インゲームのマネージャと InGameManager。
+	//   GestureDetector（タッチのジェスチャーの検出、外のライブラリ）と CoopManager（アウトゲームの部屋からインゲームへ持ち越す）も常駐。
+	// OutGame: OutGameManager（Awake で camera を触る）、CharacterManager（ポータルのルームのキャラクターを出す: RoomCharacterCreater）。InGame: InGameManager（他のマネージャは InGameManager.CreateManagers が
+	//   プレハブから作る）と、それが作らないもの。
 	// "子/部品" はルートの下の子オブジェクトに付ける（UIManager は子の UIRoot を GetComponentInChildren で探す）。
 	//   EffectManager は子に置く（CleanUpQuestEffects が自分の子をすべて消す: 同じオブジェクトだと UI Root やカメラまで消える）。
 	static readonly Dictionary<string, string[][]> s_Scenes = new Dictionary<string, string[][]>
@@ -25,15 +27,15 @@ static partial class Program
 			new[] { "SceneManager", "NetworkManager", "GlobalDataManager", "MessageManager", "TimeManager", "ResourceManager",
 				"SoundManager", "GraphicsManager", "CameraManager", "UIManager", "NotificationManager", "TransitionManager",
 				"EffectManager/EffectManager", "ProjectileWeaponManager", "CachedObjectManager", "CacheManager", "CharaIconManager",
-				"ExtendAtlasManager", "StampManager", "ValnetixWebSocket", "NativeReceiver", "ShopReceiver", "UI Root/UIRoot" },
+				"ExtendAtlasManager", "StampManager", "ValnetixWebSocket", "CoopManager", "NativeReceiver", "ShopReceiver", "GestureDetector", "UI Root/UIRoot" },
 			new[] { "RegisterManager" } } },
 		{ "EmptyScene", new[] { new[] { "EmptyScene" } } },
-		{ "OutGame", new[] { new[] { "Camera", "OutGameManager", "CharacterManager" } } },
-		{ "InGame", new[] { new[] { "InGameEventObserver", "AttackTableManager", "PathFindingManager", "CharacterManager",
-			"StageManager", "CoopManager", "CutSceneManager", "LWTweenManager", "InGameManager" } } },
+		{ "OutGame", new[] { new[] { "Camera", "OutGameManager" }, new[] { "CharacterManager" } } },
+		{ "InGame", new[] { new[] { "AttackTableManager", "CutSceneManager", "LWTweenManager", "InGameManager" } } },
 	};
 
-	// プレハブ名 -> 付くクラス（"プレハブ名 ... = クラス ..."。無い名前は同名のゲームのクラスがあればそれ）。UI_Common は TransitionManager が UIPanel を取る。
+	// プレハブ名 -> 付くクラス（"プレハブ名 ... = クラス ..."。無い名前は同名のゲームのクラスがあればそれ。"子/部品" は子に付ける）。
+	// UI_Common は TransitionManager が UIPanel を取る。インゲームの UIManager は子の UIRoot を探す。
 	// 名前がクラスと違うプレハブ: src/ の読み込み（Resources.Load / UI_Util.CreateUI / OpenUI のパス）のあとで呼び出し側が GetComponent するクラス
 	static readonly Dictionary<string, string[]> s_Prefabs = PrefabTable(
 		"UI_Common = UIPanel UI_Common", "Titleback = UI_TitleBack",
@@ -83,18 +85,21 @@ static partial class Program
 			+ "UI_InGameHpGauge",
 		"ScreenEffectPlaceEffectGasBlind = ScreenEffect_PlaceEffectGasBlind",
 		"ScreenEffectPlaceEffectGasDamage = ScreenEffect_PlaceEffectGasDamage", "TrialQuestNum = UISprite",
-		"JustTouchAttackIcon = JustTouchIcon", "UserPosCursor EnemyPosCursor = CharaPosCursor",
+		"JustTouchAttackIcon = JustTouchIcon", "UserPosCursor EnemyPosCursor = exSprite CharaPosCursor",
 		"WeakFont ResistFont = WeakResistFont", "VirtualJoyStick = VirtualStick", "Shadow = CircleShadow",
-		"SpawnPoint = EnemySpawnPoint", "CharacterHit = SphereCollider AttackCollision",
-		"CharacterHitCapsule = CapsuleCollider AttackCollision", "wep_blt_00000003 wep_blt_obj_00020012fire = BoxCollider",
+		"SpawnPoint = EnemySpawnPoint", "CharacterHit = SphereCollider Rigidbody AttackCollision",
+		"CharacterHitCapsule = CapsuleCollider Rigidbody AttackCollision", "wep_blt_00000003 wep_blt_obj_00020012fire = BoxCollider",
 		"UI_TravelList = TravelListMenu", "UI_ShopList = ShopBuildingList", "UI_ShopTownBuildingList = ShopTownBuildingList",
 		"UI_TownTargetBalloon = TownTargetBalloon", "UI_CompleteLogo = CompleteLogo",
 		"UI_TownMissionBalloon = TownMissionBalloon", "UI_ExploreBalloon = ExploreBalloon",
 		"UI_TownCommonBalloon = TownBalloonBase", "UI_TradeBalloon = TradeBalloon",
 		"UI_ProductionValueIcon = ProductionValueIcon", "UI_ConstructionGauge = UISlider", "UI_JukeBoxMenu = UI_JukeBox",
 		"UI_BuildingInfo = BuildingInfoMenu", "UI_BuildingMenu = BuildingMenu", "CharacterDialog = UI_CharaName",
+		"UIManager = UIManager UIRoot/UIRoot", "AngleArea = AngleArea MeshRenderer",
+		"coins soul cards SphereSP SphereHP = DropItem",	// 落ちる物（お金・ソウル・カード・回復）
+		"OutGame_Portal_Portal_v2 = UI_PortalCounter",	// バンドル OutGame/Portal/Portal_v2.prefab（PortalBaseView が読む）
 		"OutGame_CharacterGacha_Prefabs_CharaGacha_BG = Animation",	// ガチャの背景（アセットバンドルの中の名前）
-		"AngleArea = AngleArea MeshRenderer", "ScalableRotateAngleArea = ScalableRotateAngleArea MeshRenderer");
+		"ScalableRotateAngleArea = ScalableRotateAngleArea MeshRenderer");
 
 	static Dictionary<string, string[]> PrefabTable(params string[] rows)
 	{
@@ -109,6 +114,13 @@ static partial class Program
 	}
 	// Resources の文字データ（拡張子の無いパスで型を言わずに読まれる）。中身は src/ に無いので空の TextAsset
 	static readonly string[] s_TextAssets = { "UI/Data/ExtendAtlasList", "Register/FirstDownload" };
+	// Resources のそれ以外の資産（型を言わずに読まれる。"/" で終わるのはそのフォルダの下）: ステージのイベントの AI（中身は
+	// src/ に無いので空）、ジングル
+	static readonly Dictionary<string, string> s_Assets = new Dictionary<string, string>
+	{
+		{ "AISystem/StageEvent/", "AISystem.AIController" },
+		{ "Sound/Jingle/", "UnityEngine.AudioClip" },
+	};
 	// シリアライズされたリストの要素数（"クラス.フィールド" -> 添字に使う enum の Max、または数）
 	static readonly Dictionary<string, string> s_ListSizes = new Dictionary<string, string>
 	{
@@ -117,11 +129,20 @@ static partial class Program
 		{ "UI_UnitListItem.m_Starts", "5" },	// レアリティの星
 		{ "UI_DeckListItem.m_HandUnitListItemParents", "4" },	// デッキの手札4枠（DeckModel.Param.HandUnits）
 		{ "UI_DeckListItem.m_HandUnitSpriteRestrictIcons", "4" },
+		{ "UI_EmotionMenu.buttons", "6" },	// エモーションの6つ
+		{ "UI_EmotionMenu.stampButtons", "6" },
+		{ "UI_InGame.myCharaHpLabel", "5" },	// HP・SP の桁
+		{ "UI_InGame.myCharaMaxHpLabel", "5" },
+		{ "UI_InGame.myCharaSpLabel", "5" },
+		{ "UI_InGame.myCharaMaxSpLabel", "5" },
+		{ "UI_FooterMainButton.m_subButtons", "1" },	// フッターのボタンの1つ目のサブボタン（ポータルはイベントの一覧、UI_FooterMainButtonPortal.SubCategory）
 	};
-	// プレハブが値で持つ配列の要素数（"クラス.フィールド" -> 数）: クエスト一覧の行は説明の行数ごとの配置（1つ目を使う）
+	// プレハブが持つ配列の要素数（"クラス.フィールド" -> 数。実行中に入る物の参照は空）: クエスト一覧の行は説明の行数ごとの配置
+	// （1つ目を使う）、インゲームのプレイヤーの枠（InGameManager.MaxPlayerNum）
 	static readonly Dictionary<string, int> s_ArraySizes = new Dictionary<string, int>
 	{
 		{ "UI_QuestListItem.m_Layouts", 1 },
+		{ "InGameManager.players", 8 },
 	};
 
 	// 参照先のオブジェクトに一緒に付く部品（"クラス.フィールド"、フィールド名、型名の順に引く）:
@@ -135,9 +156,16 @@ static partial class Program
 		{ "UI_Gacha.m_PanelGacha", new[] { "UIScrollView" } },
 		{ "PagerInfo.m_ButtonPageP", new[] { "BoxCollider", "TweenPosition" } },	// UI_RuneTab のページ送り
 		{ "PagerInfo.m_ButtonPageM", new[] { "BoxCollider", "TweenPosition" } },
+		{ "FieldCamera", new[] { "Camera" } },
+		{ "UICamera", new[] { "Camera" } },
+		{ "ChainLogo", new[] { "UISprite" } },
+		{ "MiniMap.tex", new[] { "MeshRenderer" } },
 		{ "MapInfo.m_3DCameraRenderTexture", new[] { "BlurEffect" } },	// エリアの地図をぼかすカメラ
 		{ "UI_AreaLocation.m_UISprite", new[] { "UIButton", "BoxCollider" } },	// 地図のロケーションボタン
 		{ "CommonBG", new[] { "UITexture", "UI_CommonBG" } },	// エリアのロケーション・ヘルパー・デッキの変形する共通背景
+		{ "UI_PortalCounter.m_Camera", new[] { "BlurEffect" } },	// ポータルの背景カメラのぼかし（Blur3D）
+		{ "UI_QuestListItem.m_DescriptionLabelOriginal", new[] { "UISprite" } },	// 説明の行（見出しのスプライト）
+		{ "RoomList.m_ScrollPanel", new[] { "UIScrollView" } },	// 公開ルーム一覧のスクロール
 	};
 	// 一緒に付いた Tween の onFinished にプレハブが繋ぐ持ち主のメソッド（フィールド名 -> Tween の順に）。Tween は止めて置かれ、
 	// ダイアログが有効にして再生する: 閉じ終わりの OnCloseComplete が答えを呼び出し側へ返す（UI_Dialog.cs:254-274）
@@ -148,8 +176,10 @@ static partial class Program
 	// シーンに無く、ゲームが実行中に入れる参照（"クラス.フィールド"）: ソウルボードは開くときに UI_GuildShowInfo が作って入れる
 	// （UI_GuildShowInfo.cs:558-563）、クロスフェードの板はインゲームの UI のもの（TransitionManager.cs:436）、
 	// エリアの地図・ロケーションのキャラクターは CharacterManager が出して入れる（UI_AreaPanel.cs:260-263）
+	// キャラクターやステージの物（StageObject）と、InGameManager が作ったインゲームの UI から取るもの・弾も同じ
 	static readonly string[] s_SetAtRunTime = { "OutGameManager.m_GuildSkillTree", "TransitionManager.crossFadePlane",
-		"MapInfo.m_Character", "LocationInfo.m_Character", "Character.controller", "Character.CurrentMoveFloor" };
+		"MapInfo.m_Character", "LocationInfo.m_Character", "StageObject", "InGameManager.virtualStick", "InGameManager.cutin",
+		"UI_InGame.snipe", "AttackCollision.bulletComponent", "Character.controller", "Character.CurrentMoveFloor" };
 	// ボタンの UIButtonMessage がプレハブで送るメッセージ（"クラス.フィールド" -> 持ち主のメソッド）: 押すと持ち主へ届く
 	static readonly Dictionary<string, string> s_Messages = new Dictionary<string, string>
 	{
@@ -165,6 +195,28 @@ static partial class Program
 		{ "UI_Friend.m_FriendDetailPrefab", "UI_FriendDetail" },
 		{ "UI_FriendList.m_ItemPrefab", "UI_FriendListItem" },
 		{ "UI_FriendList.m_ItemSearchPrefab", "UI_FriendListItem" },
+	};
+	// プレハブが指すアート（アトラス、描画部品のマテリアル）は無いので空の代わり
+	static readonly string[] s_Art = { "exAtlas", "Material" };
+	// マップチップのモデル（アート）の代わりは、キャラクターが立つ平らな地面の1マス（FieldModel.meter 四方）。
+	// その面はマップチップの当たりの部分（マテリアル HIT_allhit）
+	static readonly string[] s_Ground = { "mdl_bg_" };
+	// キャラクターのモデル（アート）の代わりは、骨格の根（Root）だけを持つ。モンスターの CharacterController は足元が原点
+	static readonly string[] s_Models = { "ply_", "mns_" };
+	static readonly string[] s_Standing = { "mns_" };
+	// コライダーがトリガーのプレハブ
+	static readonly string[] s_Triggers = { "CharacterHit", "CharacterHitCapsule" };
+	// 配列の要素ごとに派生クラスの違う参照（"クラス.フィールド" -> 添字順のクラス）: フッターのボタンは FooterMainCategory の順
+	static readonly Dictionary<string, string[]> s_Elements = new Dictionary<string, string[]>
+	{
+		{ "UI_FooterMenu.m_mainButtons", new[] { "UI_FooterMainButtonQuest", "UI_FooterMainButtonTown", "UI_FooterMainButtonParty",
+			"UI_FooterMainButtonPortal", "UI_FooterMainButtonGacha" } },
+	};
+	// 名前で探される子（アートの一部、空の位置）: ポータルのルームの背景は4人の立ち位置とカメラの位置（RoomBackgroundView.ParseLocatorList）
+	static readonly Dictionary<string, string[]> s_Children = new Dictionary<string, string[]>
+	{
+		{ "OutGame_Portal_Room_Prefab_bg_portalroom", new[] { "location1", "location2", "location3", "location4",
+			"camera location1", "camera location2", "camera location3", "camera location4" } },
 	};
 
 	static Assembly s_Game;
@@ -217,6 +269,7 @@ static partial class Program
 		Application.sceneLoader = LoadScene;
 		Resources.prefabBuilder = BuildPrefab;
 		foreach (string path in s_TextAssets) Resources.assetTypes[path] = typeof(TextAsset);
+		foreach (var (path, type) in s_Assets) Resources.assetTypes[path] = s_Game.GetType(type) ?? typeof(Component).Assembly.GetType(type);
 	}
 
 	/// <summary>テストの入口: 組み立てを差し込み、Common の常駐マネージャ（1つ目のルート）を今組む。API サーバーは host（無ければ置かない）、
@@ -283,17 +336,31 @@ static partial class Program
 	// プレハブの読み込み: 空の代わりに、プレハブの持つクラスを付けて参照を埋める（Awake は Instantiate されてから）
 	static void BuildPrefab(GameObject prefab)
 	{
-		if (!s_Prefabs.TryGetValue(prefab.name, out string[] names)) names = new[] { prefab.name };
-		foreach (string name in names)
+		if (s_Children.TryGetValue(prefab.name, out string[] children))
+			foreach (string child in children) new GameObject(child).transform.SetParent(prefab.transform, false);
+		if (s_Ground.Any(g => prefab.name.Contains(g)))
 		{
-			Type t = Find(name);
+			Mesh ground = new Mesh { vertices = new[] { new Vector3(-1, 0, -1), new Vector3(-1, 0, 1), new Vector3(1, 0, 1), new Vector3(1, 0, -1) }, triangles = new[] { 0, 1, 2, 0, 2, 3 } };
+			prefab.AddComponent<MeshFilter>().sharedMesh = ground;
+			prefab.AddComponent<MeshRenderer>().sharedMaterial = new Material(Shader.Find("Diffuse")) { name = "HIT_allhit" };
+		}
+		if (s_Models.Any(g => prefab.name.Contains(g))) new GameObject("Root").transform.parent = prefab.transform;
+		if (s_Standing.Any(g => prefab.name.Contains(g))) prefab.AddComponent<CharacterController>().center = Vector3.up;
+		if (!s_Prefabs.TryGetValue(prefab.name, out string[] names)) names = new[] { prefab.name };
+		foreach (string path in names)
+		{
+			int slash = path.LastIndexOf('/');
+			Type t = Find(path.Substring(slash + 1));
 			if (t == null || (!s_Prefabs.ContainsKey(prefab.name) && t.Assembly != s_Game)) continue;
+			GameObject go = prefab;
+			if (slash > 0) (go = new GameObject(path.Substring(0, slash))).transform.parent = prefab.transform;
 			int outer = s_Nesting;	// 別のプレハブを組む途中（そのプレハブを指す参照）からも呼ばれる
 			s_Nesting = 1;
 			try
 			{
-				Component c = prefab.AddComponent(t);
-				if (c is Renderer renderer) renderer.sharedMaterial = new Material((Shader)null);	// プレハブのレンダラーは自分のマテリアルを持つ
+				Component c = go.AddComponent(t);
+				if (c is Renderer r) r.sharedMaterial = (Material)Art(typeof(Material));
+				if (c is Collider col) col.isTrigger = s_Triggers.Contains(prefab.name);
 				FillReferences(c);
 			}
 			catch (Exception e) { Log("prefab " + prefab.name + ": " + (e.InnerException ?? e).Message); }
@@ -319,7 +386,11 @@ static partial class Program
 
 	static int s_Nesting;	// 0: シーン、1～: プレハブの中の参照の深さ
 
-	static bool IsReference(Type ft) { return !ft.IsAbstract && (ft == typeof(GameObject) || typeof(Component).IsAssignableFrom(ft)); }
+	static bool IsReference(Type ft)
+	{
+		for (Type t = ft; t != null; t = t.BaseType) if (s_SetAtRunTime.Contains(t.Name)) return false;
+		return !ft.IsAbstract && (ft == typeof(GameObject) || typeof(Component).IsAssignableFrom(ft));
+	}
 
 	static object NewReference(Component owner, string key, string name, Type ft)
 	{
@@ -338,6 +409,7 @@ static partial class Program
 				Type wt = Find(w);
 				if (wt == null) continue;
 				Component extra = child.AddComponent(wt);
+				if (extra is Renderer r) r.sharedMaterial = (Material)Art(typeof(Material));
 				if (wt.Assembly == s_Game && s_Nesting > 0 && s_Nesting < 4)	// ゲームの部品ならその参照も埋める
 				{
 					s_Nesting++;
@@ -360,7 +432,9 @@ static partial class Program
 					tweens[i].onFinished.Add(new EventDelegate((MonoBehaviour)owner, calls[i]));
 			}
 		}
-		// プレハブの中では、参照先もゲームの部品ならその参照も同じく埋める（プレハブの中の部品は互いに繋がっている）
+		// プレハブの中では、参照先もゲームの部品ならその参照も同じく埋める（プレハブの中の部品は互いに繋がっている）。アートは空の代わり
+		foreach (FieldInfo f in ft.GetFields(BindingFlags.Instance | BindingFlags.Public))
+			if (s_Art.Contains(f.FieldType.Name) && made is Component c && f.GetValue(c) == null) f.SetValue(c, Art(f.FieldType));
 		if (made is Component part && ft.Assembly == s_Game && s_Nesting > 0 && s_Nesting < 6)
 		{
 			s_Nesting++;
@@ -368,6 +442,8 @@ static partial class Program
 		}
 		return made;
 	}
+
+	static object Art(Type t) { return t == typeof(Material) ? new Material(Shader.Find("Diffuse")) : ScriptableObject.CreateInstance(t); }
 
 	static void Fill(Component owner, Type declaring, object target, FieldInfo f, int depth)
 	{
@@ -389,17 +465,20 @@ static partial class Program
 			}
 			f.SetValue(target, list);
 		}
-		else if (ft.IsArray && v == null)
+		else if (v == null && s_Art.Contains(ft.Name)) f.SetValue(target, Art(ft));
+		else if (ft.IsArray && v == null && !ft.GetElementType().IsArray)	// 配列の配列は保存されない
 		{
 			Array array = Array.CreateInstance(ft.GetElementType(), s_ArraySizes.TryGetValue(declaring.Name + "." + f.Name, out int size) ? size : 0);
-			for (int i = 0; i < array.Length; i++) array.SetValue(Activator.CreateInstance(ft.GetElementType(), true), i);
+			if (!typeof(UnityEngine.Object).IsAssignableFrom(ft.GetElementType()))
+				for (int i = 0; i < array.Length; i++) array.SetValue(Activator.CreateInstance(ft.GetElementType(), true), i);
 			f.SetValue(target, array);
 		}
 		else if (ft.IsArray && IsReference(ft.GetElementType()))	// 初期化子で要素数の決まった配列は、その数だけ参照を用意する
 		{
 			Array array = (Array)v;
 			for (int i = 0; i < array.Length; i++)
-				if (!(array.GetValue(i) is UnityEngine.Object e && e != null)) array.SetValue(NewReference(owner, "", f.Name + i, ft.GetElementType()), i);
+				if (!(array.GetValue(i) is UnityEngine.Object e && e != null))
+					array.SetValue(NewReference(owner, "", f.Name + i, s_Elements.TryGetValue(declaring.Name + "." + f.Name, out string[] kinds) ? Find(kinds[i]) : ft.GetElementType()), i);
 		}
 		else if (depth < 2 && ft.IsClass && ft.IsSerializable && !ft.IsAbstract && ft.Assembly == s_Game && !typeof(Delegate).IsAssignableFrom(ft))
 		{
