@@ -88,7 +88,8 @@ public sealed partial class GameServer
 		int id = digits.Length > 0 && digits.Length < 9 ? int.Parse(digits) : 0;
 		JsonArray motion = new JsonArray();
 		for (int k = 0; k < 64; k++) motion.Add(new JsonObject { ["Key"] = k, ["Value"] = id * 100 + k });
-		return System.Text.Encoding.UTF8.GetBytes(new JsonObject { ["walkSpeed"] = 2, ["runSpeed"] = 5, ["motion"] = motion }.ToJsonString());
+		return System.Text.Encoding.UTF8.GetBytes(new JsonObject { ["walkSpeed"] = 2, ["runSpeed"] = 5, ["dashSpeed"] = 5, ["dashingTime"] = 1,
+			["sensorRadius"] = 1, ["chargeData"] = new JsonObject(), ["motion"] = motion }.ToJsonString());	// the speeds the battle reads too (Quest.cs)
 	}
 
 	// RoomModel.RequestCreate: a new room of the quest with the account in its first slot, as host

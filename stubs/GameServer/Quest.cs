@@ -99,14 +99,6 @@ public sealed partial class GameServer
 	[Asset("Data/AISystem/Monster/")]
 	byte[] MonsterAI(Call call) { return System.Text.Encoding.UTF8.GetBytes("{\"m_Script\":\"AISystem.AIController\"}"); }
 
-	// A card's default data (Data/Player/def_%05d.json, by motion type and weapon): how fast it walks and runs
-	[Asset("Data/Player/")]
-	byte[] CardDefaultData(Call call)
-	{
-		if (!call.Path.StartsWith("Data/Player/def_")) return null;
-		return System.Text.Encoding.UTF8.GetBytes("{\"walkSpeed\":2,\"runSpeed\":4,\"dashSpeed\":5,\"dashingTime\":1,\"sensorRadius\":1,\"chargeData\":{}}");
-	}
-
 	// A monster's motion list (Data/anim_%08d.bytes: the count, then each name): the motions are art, none listed
 	[Asset("Data/")]
 	byte[] MonsterMotions(Call call) { return call.Path.StartsWith("Data/anim_") ? new byte[4] : null; }

@@ -98,7 +98,11 @@ static partial class Program
 		"UIManager = UIManager UIRoot/UIRoot", "AngleArea = AngleArea MeshRenderer",
 		"coins soul cards SphereSP SphereHP = DropItem",	// 落ちる物（お金・ソウル・カード・回復）
 		"OutGame_Portal_Portal_v2 = UI_PortalCounter",	// バンドル OutGame/Portal/Portal_v2.prefab（PortalBaseView が読む）
-		"OutGame_CharacterGacha_Prefabs_CharaGacha_BG = Animation",	// ガチャの背景（アセットバンドルの中の名前）
+		"InnBG = BGCamera/Camera PlayerCamera/Camera",	// 宿屋の背景の2つのカメラ（UI_Inn.LoadAsync が名前で探す）
+		"OutGame_CharacterGacha_Prefabs_CharaGacha_BG = Animation",	// ガチャの背景（アセットバンドルの中の名前）と演出のカット
+		"OutGame_CharacterGacha_Prefabs_CharacterGacha_Cut01 = ply_courtmodel/Animation",
+		"OutGame_CharacterGacha_Prefabs_CharacterGacha_Cut02 = ply_courtmodel/Animation ply_courtmodel/body/SkinnedMeshRenderer",
+		"OutGame_CharacterGacha_Prefabs_CharacterGacha_Cut03 = gacha_cut03_camera/Animation",
 		"ScalableRotateAngleArea = ScalableRotateAngleArea MeshRenderer");
 
 	static Dictionary<string, string[]> PrefabTable(params string[] rows)
@@ -217,6 +221,9 @@ static partial class Program
 	{
 		{ "OutGame_Portal_Room_Prefab_bg_portalroom", new[] { "location1", "location2", "location3", "location4",
 			"camera location1", "camera location2", "camera location3", "camera location4" } },
+		{ "OutGame_CharacterGacha_Prefabs_CharacterGacha_Cut03", new[] { "light_back_star02", "light_back_star03", "light_back_star04" } },
+		{ "OutGame_CharacterGacha_Prefabs_logo_rarity", new[] { "star_01", "star_02", "star_03", "star_04", "star_05", "rainbow_lune",
+			"rainbow_highlune", "raobow_starlune", "new", "get" } },	// ガチャのレアリティの演出（UI_Gacha.SetupEffectRarity が名前で探す）
 	};
 
 	static Assembly s_Game;
@@ -344,7 +351,11 @@ static partial class Program
 			prefab.AddComponent<MeshFilter>().sharedMesh = ground;
 			prefab.AddComponent<MeshRenderer>().sharedMaterial = new Material(Shader.Find("Diffuse")) { name = "HIT_allhit" };
 		}
-		if (s_Models.Any(g => prefab.name.Contains(g))) new GameObject("Root").transform.parent = prefab.transform;
+		if (s_Models.Any(g => prefab.name.Contains(g)))	// キャラのモデル: 骨の根とアニメーション（ガチャの演出はモデルのものにクリップを足す）
+		{
+			new GameObject("Root").transform.parent = prefab.transform;
+			prefab.AddComponent<Animation>();
+		}
 		if (s_Standing.Any(g => prefab.name.Contains(g))) prefab.AddComponent<CharacterController>().center = Vector3.up;
 		if (!s_Prefabs.TryGetValue(prefab.name, out string[] names)) names = new[] { prefab.name };
 		foreach (string path in names)
@@ -353,7 +364,13 @@ static partial class Program
 			Type t = Find(path.Substring(slash + 1));
 			if (t == null || (!s_Prefabs.ContainsKey(prefab.name) && t.Assembly != s_Game)) continue;
 			GameObject go = prefab;
-			if (slash > 0) (go = new GameObject(path.Substring(0, slash))).transform.parent = prefab.transform;
+			if (slash > 0)
+				foreach (string part in path.Substring(0, slash).Split('/'))	// 子の子も名前で: 無ければ作る
+				{
+					Transform child = go.transform.Find(part);
+					if (child == null) (child = new GameObject(part).transform).parent = go.transform;
+					go = child.gameObject;
+				}
 			int outer = s_Nesting;	// 別のプレハブを組む途中（そのプレハブを指す参照）からも呼ばれる
 			s_Nesting = 1;
 			try
