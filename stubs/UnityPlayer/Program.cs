@@ -30,7 +30,7 @@ static partial class Program
 				"ExtendAtlasManager", "StampManager", "ValnetixWebSocket", "CoopManager", "NativeReceiver", "ShopReceiver", "GestureDetector", "UI Root/UIRoot" },
 			new[] { "RegisterManager" } } },
 		{ "EmptyScene", new[] { new[] { "EmptyScene" } } },
-		{ "OutGame", new[] { new[] { "Camera", "OutGameManager" }, new[] { "CharacterManager" } } },
+		{ "OutGame", new[] { new[] { "Camera", "OutGameManager" }, new[] { "CharacterManager", "PathFindingManager" } } },
 		{ "InGame", new[] { new[] { "AttackTableManager", "CutSceneManager", "LWTweenManager", "InGameManager" } } },
 	};
 
@@ -103,7 +103,8 @@ static partial class Program
 		"OutGame_CharacterGacha_Prefabs_CharacterGacha_Cut01 = ply_courtmodel/Animation",
 		"OutGame_CharacterGacha_Prefabs_CharacterGacha_Cut02 = ply_courtmodel/Animation ply_courtmodel/body/SkinnedMeshRenderer",
 		"OutGame_CharacterGacha_Prefabs_CharacterGacha_Cut03 = gacha_cut03_camera/Animation",
-		"ScalableRotateAngleArea = ScalableRotateAngleArea MeshRenderer");
+		"ScalableRotateAngleArea = ScalableRotateAngleArea MeshRenderer",
+		"FieldPanel UI_TownPanel UI_UnitSortList = UIPanel");
 
 	static Dictionary<string, string[]> PrefabTable(params string[] rows)
 	{
@@ -116,6 +117,17 @@ static partial class Program
 		}
 		return table;
 	}
+	// プレハブの中の子（"子/孫/クラス"、無い子は作る。名前に空白のあるもの）: コードが名前で探す部品
+	static readonly Dictionary<string, string[]> s_PrefabParts = new Dictionary<string, string[]>
+	{
+		// 街: TownManager.InitializeTownPanel と各メニューの Awake が子を名前で探す
+		{ "UI_TownPanel", new[] { "MainMenu/TownMainMenu", "ChangeModel/ChangeModelMenu", "OdekakeMenu/OdekakeMenu",
+			"BuildingMoveMenu/BuildingMoveMenu", "UI_CarpenterMenu/CarpenterMenu", "GalleryHelpItem/GalleryHelpItem",
+			"UI_RegionUpgrade/UI_RegionUpgrade", "UI_BuildingCompose/UI_BuildingCompose", "BuildingSkipMenu/BuildingSkipMenu",
+			"MainMenu/Button Top Back/UIKeyBinding", "MainMenu/shopMenu/frameObject/Title/CloseButton/UIKeyBinding",
+			"ChangeModel/Dialog/DetailInfo/Scroll View/UIScrollView" } },
+		{ "UI_ConstructionGauge", new[] { "Label/UILabel" } },
+	};
 	// Resources の文字データ（拡張子の無いパスで型を言わずに読まれる）。中身は src/ に無いので空の TextAsset
 	static readonly string[] s_TextAssets = { "UI/Data/ExtendAtlasList", "Register/FirstDownload" };
 	// Resources のそれ以外の資産（型を言わずに読まれる。"/" で終わるのはそのフォルダの下）: ステージのイベントの AI（中身は
@@ -140,6 +152,10 @@ static partial class Program
 		{ "UI_InGame.myCharaSpLabel", "5" },
 		{ "UI_InGame.myCharaMaxSpLabel", "5" },
 		{ "UI_FooterMainButton.m_subButtons", "1" },	// フッターのボタンの1つ目のサブボタン（ポータルはイベントの一覧、UI_FooterMainButtonPortal.SubCategory）
+		{ "UI_TradingCardAlbumIcon.m_rarityIcons", "6" },	// レアリティ 1..6 (TradingCardDetailModel)
+		{ "BuildingMenu.allButtonArray", "BuildingMenu+BUTTON_INDEX" },	// 配列も: 建物メニューのボタン
+		{ "ShopMenuTab.m_TabButtonList", "4" },	// ShopMenuTab.Type の Build..Strage（初期化子は空の配列）
+		{ "ExploreDeckInfo.m_SpritePageIcons", "3" },	// 探索の部隊（ページ）の印: 3部隊（UI_ExploreMenu）
 	};
 	// プレハブが持つ配列の要素数（"クラス.フィールド" -> 数。実行中に入る物の参照は空）: クエスト一覧の行は説明の行数ごとの配置
 	// （1つ目を使う）、インゲームのプレイヤーの枠（InGameManager.MaxPlayerNum）
@@ -147,6 +163,12 @@ static partial class Program
 	{
 		{ "UI_QuestListItem.m_Layouts", 1 },
 		{ "InGameManager.players", 8 },
+	};
+
+	// 表のリストの要素が置かれる、同じ部品の別の参照（"クラス.フィールド" -> フィールド）: フッターのサブボタンは閉じているリストの下
+	static readonly Dictionary<string, string> s_ListParents = new Dictionary<string, string>
+	{
+		{ "UI_FooterMainButton.m_subButtons", "m_subButtonListRoot" },
 	};
 
 	// 参照先のオブジェクトに一緒に付く部品（"クラス.フィールド"、フィールド名、型名の順に引く）:
@@ -166,6 +188,12 @@ static partial class Program
 		{ "MiniMap.tex", new[] { "MeshRenderer" } },
 		{ "MapInfo.m_3DCameraRenderTexture", new[] { "BlurEffect" } },	// エリアの地図をぼかすカメラ
 		{ "UI_AreaLocation.m_UISprite", new[] { "UIButton", "BoxCollider" } },	// 地図のロケーションボタン
+		{ "TownManager.townCamera", new[] { "Camera" } },	// 街のカメラ、ショップのリスト、カテゴリ、心の進化の一覧
+		{ "ShopTownBuildingList.listPanel", new[] { "UIScrollView" } },
+		{ "UI_ShopCategory.decoObject", new[] { "UISprite", "UIButton", "BoxCollider" } },
+		{ "TownEvolMenu.m_ScrollView", new[] { "UIScrollView" } },
+		{ "UI_ExploreMenu.m_TopBtnObj", new[] { "UI_ExploreTopButton" } },	// 探索: 依頼の種類のボタンの雛形、その並び
+		{ "UI_ExploreMenu.m_TopScrollView", new[] { "UIGrid" } },
 		{ "CommonBG", new[] { "UITexture", "UI_CommonBG" } },	// エリアのロケーション・ヘルパー・デッキの変形する共通背景
 		{ "UI_PortalCounter.m_Camera", new[] { "BlurEffect" } },	// ポータルの背景カメラのぼかし（Blur3D）
 		{ "UI_QuestListItem.m_DescriptionLabelOriginal", new[] { "UISprite" } },	// 説明の行（見出しのスプライト）
@@ -183,7 +211,8 @@ static partial class Program
 	// キャラクターやステージの物（StageObject）と、InGameManager が作ったインゲームの UI から取るもの・弾も同じ
 	static readonly string[] s_SetAtRunTime = { "OutGameManager.m_GuildSkillTree", "TransitionManager.crossFadePlane",
 		"MapInfo.m_Character", "LocationInfo.m_Character", "StageObject", "InGameManager.virtualStick", "InGameManager.cutin",
-		"UI_InGame.snipe", "AttackCollision.bulletComponent", "Character.controller", "Character.CurrentMoveFloor" };
+		"UI_InGame.snipe", "AttackCollision.bulletComponent", "Character.controller", "Character.CurrentMoveFloor",
+		"TownManager.MuseumUI", "TownManager.m_Talk", "TownManager.targetBalloonObject", "TownManager.m_currentTarget" };	// 街: 開いた UI・会話・吹き出し
 	// ボタンの UIButtonMessage がプレハブで送るメッセージ（"クラス.フィールド" -> 持ち主のメソッド）: 押すと持ち主へ届く
 	static readonly Dictionary<string, string> s_Messages = new Dictionary<string, string>
 	{
@@ -199,6 +228,10 @@ static partial class Program
 		{ "UI_Friend.m_FriendDetailPrefab", "UI_FriendDetail" },
 		{ "UI_FriendList.m_ItemPrefab", "UI_FriendListItem" },
 		{ "UI_FriendList.m_ItemSearchPrefab", "UI_FriendListItem" },
+		{ "ShopMenuBuild.m_CategoryMenuPrefab", "UI_ShopCategory" },	// 街のショップのカテゴリメニューとリストの項目、心の進化の一覧の項目
+		{ "ShopMenuLevelUp.m_CategoryMenuPrefab", "UI_ShopCategory" },
+		{ "ShopTownBuildingList.listItemPrefab", "ShopLevelUpListItem" },
+		{ "TownEvolMenu.m_ItemPrefab", "TownEvolMenuItem" },
 	};
 	// プレハブが指すアート（アトラス、描画部品のマテリアル）は無いので空の代わり
 	static readonly string[] s_Art = { "exAtlas", "Material" };
@@ -358,11 +391,12 @@ static partial class Program
 		}
 		if (s_Standing.Any(g => prefab.name.Contains(g))) prefab.AddComponent<CharacterController>().center = Vector3.up;
 		if (!s_Prefabs.TryGetValue(prefab.name, out string[] names)) names = new[] { prefab.name };
+		if (s_PrefabParts.TryGetValue(prefab.name, out string[] parts)) names = names.Concat(parts).ToArray();
 		foreach (string path in names)
 		{
 			int slash = path.LastIndexOf('/');
 			Type t = Find(path.Substring(slash + 1));
-			if (t == null || (!s_Prefabs.ContainsKey(prefab.name) && t.Assembly != s_Game)) continue;
+			if (t == null || (!s_Prefabs.ContainsKey(prefab.name) && slash < 0 && t.Assembly != s_Game)) continue;
 			GameObject go = prefab;
 			if (slash > 0)
 				foreach (string part in path.Substring(0, slash).Split('/'))	// 子の子も名前で: 無ければ作る
@@ -420,6 +454,7 @@ static partial class Program
 		GameObject child = new GameObject(name);
 		child.transform.parent = owner.transform;
 		object made = ft == typeof(GameObject) ? child : ft == typeof(Transform) ? child.transform : (object)child.AddComponent(ft);
+		if (made is UISprite sprite) sprite.atlas = Resources.Load<UIAtlas>("Atlas");	// プレハブのスプライトは絵のアトラスを持つ（絵は無いので空の仮のもの）
 		if (s_With.TryGetValue(key, out string[] with) || s_With.TryGetValue(name, out with) || s_With.TryGetValue(ft.Name, out with))
 			foreach (string w in with)
 			{
@@ -479,15 +514,22 @@ static partial class Program
 			{
 				int n = int.TryParse(sizeEnum, out int count) ? count : (int)Enum.Parse(s_Game.GetType(sizeEnum), "Max");
 				for (int i = 0; i < n; i++) list.Add(NewReference(owner, "", f.Name + i, et));
+				if (s_ListParents.TryGetValue(declaring.Name + "." + f.Name, out string parent) && declaring.GetField(parent, BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.Public)?.GetValue(target) is GameObject under)
+					foreach (Component c in list) c.transform.parent = under.transform;
 			}
 			f.SetValue(target, list);
 		}
 		else if (v == null && s_Art.Contains(ft.Name)) f.SetValue(target, Art(ft));
-		else if (ft.IsArray && v == null && !ft.GetElementType().IsArray)	// 配列の配列は保存されない
+		else if (ft.IsArray && (v == null || ((Array)v).Length == 0 && s_ListSizes.ContainsKey(declaring.Name + "." + f.Name)) && !ft.GetElementType().IsArray)	// 配列の配列は保存されない
 		{
-			Array array = Array.CreateInstance(ft.GetElementType(), s_ArraySizes.TryGetValue(declaring.Name + "." + f.Name, out int size) ? size : 0);
-			if (!typeof(UnityEngine.Object).IsAssignableFrom(ft.GetElementType()))
-				for (int i = 0; i < array.Length; i++) array.SetValue(Activator.CreateInstance(ft.GetElementType(), true), i);
+			Type et = ft.GetElementType();
+			bool held = s_ListSizes.TryGetValue(declaring.Name + "." + f.Name, out string count);	// リストの表の配列は、プレハブが持つ参照ごと
+			int size = held ? (int.TryParse(count, out int n) ? n : (int)Enum.Parse(s_Game.GetType(count), "Max", true))
+				: s_ArraySizes.TryGetValue(declaring.Name + "." + f.Name, out int slots) ? slots : 0;
+			Array array = Array.CreateInstance(et, size);
+			for (int i = 0; i < array.Length; i++)
+				if (!typeof(UnityEngine.Object).IsAssignableFrom(et)) array.SetValue(Activator.CreateInstance(et, true), i);
+				else if (held && IsReference(et)) array.SetValue(NewReference(owner, "", f.Name + i, et), i);
 			f.SetValue(target, array);
 		}
 		else if (ft.IsArray && IsReference(ft.GetElementType()))	// 初期化子で要素数の決まった配列は、その数だけ参照を用意する
