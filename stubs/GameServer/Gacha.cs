@@ -62,6 +62,24 @@ public sealed partial class GameServer
 		};
 	}
 
+	// UserPurchaseItemListModel (UI_Purchase, opened when the crystals are too few): the crystals the store sells
+	// (Accounts.json "purchaseItems"). The purchase itself is the store's (Native.RequestPurchase): none here, so not
+	// purchased and nothing granted
+	[Api("ajax/gold/purchaseitemlist")]
+	JsonNode GoldPurchaseItemList(Call call)
+	{
+		if (call.Account == null) return Error(1004);
+		return new JsonObject { ["error"] = 0, ["result"] = new JsonObject { ["shopList"] = Copy(m_Data["purchaseItems"]) ?? new JsonArray() } };
+	}
+
+	// UserCanPurchaseModel: the account may buy the item (checked before the store is asked)
+	[Api("ajax/gold/canpurchase")]
+	JsonNode GoldCanPurchase(Call call)
+	{
+		if (call.Account == null) return Error(1004);
+		return new JsonObject { ["error"] = 0, ["result"] = new JsonObject() };
+	}
+
 	// the gacha screen's art is missing: a blank placeholder
 	[Asset("OutGame/CharacterGacha/")]
 	[Asset("OutGame/WeaponGacha/")]

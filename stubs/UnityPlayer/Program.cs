@@ -104,7 +104,7 @@ static partial class Program
 		"OutGame_CharacterGacha_Prefabs_CharacterGacha_Cut02 = ply_courtmodel/Animation ply_courtmodel/body/SkinnedMeshRenderer",
 		"OutGame_CharacterGacha_Prefabs_CharacterGacha_Cut03 = gacha_cut03_camera/Animation",
 		"ScalableRotateAngleArea = ScalableRotateAngleArea MeshRenderer",
-		"FieldPanel UI_TownPanel UI_UnitSortList = UIPanel");
+		"FieldPanel UI_TownPanel = UIPanel", "UI_UnitSortList = UI_UnitSortList UIPanel");	// 並べ替えの窓は自分のクラスも（UI_UnitSelectList.Awake）
 
 	static Dictionary<string, string[]> PrefabTable(params string[] rows)
 	{
@@ -156,6 +156,11 @@ static partial class Program
 		{ "BuildingMenu.allButtonArray", "BuildingMenu+BUTTON_INDEX" },	// 配列も: 建物メニューのボタン
 		{ "ShopMenuTab.m_TabButtonList", "4" },	// ShopMenuTab.Type の Build..Strage（初期化子は空の配列）
 		{ "ExploreDeckInfo.m_SpritePageIcons", "3" },	// 探索の部隊（ページ）の印: 3部隊（UI_ExploreMenu）
+		{ "UI_GachaCharaResult.charaPanelList", "1" },	// ガチャの結果のキャラの枠（1回引き）
+		{ "CharaInfo.rarity", "5" },	// その星
+		{ "UI_UnitSelectList.m_SlotUnits", "4" },	// パーティの4枠（枠のキャラ、項目、空きの印: UI_UnitEditList.Awake が項目を置く）
+		{ "UI_UnitSelectList.m_SlotItems", "4" },
+		{ "UI_UnitSelectList.m_SelectEmptyItems", "4" },
 	};
 	// プレハブが持つ配列の要素数（"クラス.フィールド" -> 数。実行中に入る物の参照は空）: クエスト一覧の行は説明の行数ごとの配置
 	// （1つ目を使う）、インゲームのプレイヤーの枠（InGameManager.MaxPlayerNum）
@@ -257,6 +262,13 @@ static partial class Program
 		{ "OutGame_CharacterGacha_Prefabs_CharacterGacha_Cut03", new[] { "light_back_star02", "light_back_star03", "light_back_star04" } },
 		{ "OutGame_CharacterGacha_Prefabs_logo_rarity", new[] { "star_01", "star_02", "star_03", "star_04", "star_05", "rainbow_lune",
 			"rainbow_highlune", "raobow_starlune", "new", "get" } },	// ガチャのレアリティの演出（UI_Gacha.SetupEffectRarity が名前で探す）
+	};
+
+	// 参照が置かれる子の子（"クラス.フィールド" -> 持ち主の下の道、無ければ作る）: コードが親の親を隠すもの
+	//（ガチャの結果のスキルの欄は、スキルの無いカードでは枠ごと隠れる）
+	static readonly Dictionary<string, string> s_Under = new Dictionary<string, string>
+	{
+		{ "CharaInfo.attackSkill", "attackSkillBox/window" },
 	};
 
 	static Assembly s_Game;
@@ -453,6 +465,13 @@ static partial class Program
 				if (up.GetComponent(ft) is Component above) return above;
 		GameObject child = new GameObject(name);
 		child.transform.parent = owner.transform;
+		if (s_Under.TryGetValue(key, out string under))
+			foreach (string step in under.Split('/'))
+			{
+				Transform box = child.transform.parent.Find(step);
+				if (box == null) (box = new GameObject(step).transform).parent = child.transform.parent;
+				child.transform.parent = box;
+			}
 		object made = ft == typeof(GameObject) ? child : ft == typeof(Transform) ? child.transform : (object)child.AddComponent(ft);
 		if (made is UISprite sprite) sprite.atlas = Resources.Load<UIAtlas>("Atlas");	// プレハブのスプライトは絵のアトラスを持つ（絵は無いので空の仮のもの）
 		if (s_With.TryGetValue(key, out string[] with) || s_With.TryGetValue(name, out with) || s_With.TryGetValue(ft.Name, out with))
@@ -517,6 +536,13 @@ static partial class Program
 				if (s_ListParents.TryGetValue(declaring.Name + "." + f.Name, out string parent) && declaring.GetField(parent, BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.Public)?.GetValue(target) is GameObject under)
 					foreach (Component c in list) c.transform.parent = under.transform;
 			}
+			else if (depth < 2 && et.IsClass && et.IsSerializable && et.Assembly == s_Game && s_ListSizes.TryGetValue(declaring.Name + "." + f.Name, out string size))
+				for (int i = 0; i < int.Parse(size); i++)	// ゲームのクラスの要素（パネルの部品の組など）は、その参照も埋める
+				{
+					object e = Activator.CreateInstance(et, true);
+					FillFields(owner, et, e, depth + 1);
+					list.Add(e);
+				}
 			f.SetValue(target, list);
 		}
 		else if (v == null && s_Art.Contains(ft.Name)) f.SetValue(target, Art(ft));
