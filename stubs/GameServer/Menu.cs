@@ -92,7 +92,10 @@ public sealed partial class GameServer
 				case 6:
 					for (int i = 0; i < num; i++)
 					{
-						JsonObject weapon = new JsonObject { ["uwId"] = NewId(state["weapons"], "uwId"), ["wId"] = (int)present["wId"], ["name"] = (string)present["name"] };
+						JsonObject weapon = Copy(present["weapon"]) as JsonObject ?? new JsonObject();	// the weapon's data as the present holds it
+						weapon["uwId"] = NewId(state["weapons"], "uwId");
+						weapon["wId"] = (int)present["wId"];
+						weapon["name"] = (string)present["name"];
 						state["weapons"].AsArray().Add(weapon);
 						weapons.Add(Copy(weapon));
 					}

@@ -161,6 +161,8 @@ static partial class Program
 		{ "UI_UnitSelectList.m_SlotUnits", "4" },	// パーティの4枠（枠のキャラ、項目、空きの印: UI_UnitEditList.Awake が項目を置く）
 		{ "UI_UnitSelectList.m_SlotItems", "4" },
 		{ "UI_UnitSelectList.m_SelectEmptyItems", "4" },
+		{ "UI_WeaponEditListItem.m_Starts", "5" },	// 武器の一覧の項目: レアリティの星、カスタムスキルの3枠（WeaponModel.Combine.SLOT_COUNT）
+		{ "UI_WeaponEditListItem.m_SpriteCustomIcons", "3" },
 	};
 	// プレハブが持つ配列の要素数（"クラス.フィールド" -> 数。実行中に入る物の参照は空）: クエスト一覧の行は説明の行数ごとの配置
 	// （1つ目を使う）、インゲームのプレイヤーの枠（InGameManager.MaxPlayerNum）
@@ -185,6 +187,7 @@ static partial class Program
 		{ "UIManager.uiHpBars", new[] { "UIPanel" } },
 		{ "UIManager.uiEnvironmentScreenEffect", new[] { "UIAnchor" } },
 		{ "UI_Gacha.m_PanelGacha", new[] { "UIScrollView" } },
+		{ "UI_WeaponEditList.m_WeaponList", new[] { "UIScrollView" } },	// 武器の一覧（UI_WeaponEditList.Open が取る）
 		{ "PagerInfo.m_ButtonPageP", new[] { "BoxCollider", "TweenPosition" } },	// UI_RuneTab のページ送り
 		{ "PagerInfo.m_ButtonPageM", new[] { "BoxCollider", "TweenPosition" } },
 		{ "FieldCamera", new[] { "Camera" } },
