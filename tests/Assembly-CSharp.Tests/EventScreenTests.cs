@@ -139,6 +139,7 @@ public class EventScreenTests
 	{
 		Run(OutGameManager.Scene.MonsterBook, null, () =>
 		{
+			int presents = GlobalDataManager.I.m_Player.status.presentNum;	// the account's presents before
 			UI_MonsterIcon goblin = Wait(() => UnityEngine.Object.FindObjectsOfType<UI_MonsterIcon>().FirstOrDefault(i => ((MonsterBook.MonsterInfo)i.GetMonsterInfo()).name == "Goblin"));
 			Tap(goblin, "OnButton", "m_Button");
 			Wait(() => Sent("ajax/picture-book/monster-detail", "1002") && Shown("A small raider with a club."));
@@ -147,7 +148,7 @@ public class EventScreenTests
 			Tap(done, "OnButton", "Sprite BG (Clear)");
 			Wait(() => Shown("1 reward(s) sent to the present box"));
 			Answer("Button OK");
-			Wait(() => GlobalDataManager.I.m_Player.status.presentNum == 1 && !Shown("Defeat 10 Slimes"));
+			Wait(() => GlobalDataManager.I.m_Player.status.presentNum == presents + 1 && !Shown("Defeat 10 Slimes"));
 		});
 	}
 
