@@ -154,6 +154,7 @@ public sealed partial class GameServer : IDisposable
 
 		if (call.SetToken != null) response.Headers.Add("Set-Cookie", "token=" + call.SetToken + "; path=/");
 		response.StatusCode = answer != null ? 200 : 404;
+		response.KeepAlive = false;	// 答えごとに接続を閉じる: 間の空いた次の要求が、聞き手の落とした接続を使って失敗しないように
 		m_Log(request.HttpMethod + " " + path + (text.Length > 2 ? " " + text : "") + " -> " + response.StatusCode + (shown.Length > 0 ? " " + (shown.Length > 300 ? shown.Substring(0, 300) + "..." : shown) : ""));
 		if (answer != null)
 		{
