@@ -219,7 +219,7 @@ public class EventScreenTests
 			player.RefreshDecks();
 			GlobalDataManager.I.monsterBookData = register.result.monsterBook;
 			bool loaded = false;
-			ResourceManager.I.LoadAsyncRequest(new List<string> { AssetModel.List.BulkDownload.GetStartupAssetPath(), AssetModel.Sound.GetUnionAssetPath() },
+			ResourceManager.I.LoadAsyncRequest(new List<string> { AssetModel.List.BulkDownload.GetStartupAssetPath(), AssetModel.Sound.GetUnionAssetPath(), "Action" },
 				GlobalDataManager.I, a => loaded = true);
 			Wait(() => loaded);
 			bool weapons = false;
