@@ -169,6 +169,8 @@ static partial class Program
 		{ "UI_UnitSelectList.m_SelectEmptyItems", "4" },
 		{ "UI_WeaponEditListItem.m_Starts", "5" },	// 武器の一覧の項目: レアリティの星、カスタムスキルの3枠（WeaponModel.Combine.SLOT_COUNT）
 		{ "UI_WeaponEditListItem.m_SpriteCustomIcons", "3" },
+		{ "UI_WeaponCombineListItem.m_Starts", "5" },	// 合成の確認の項目も同じ
+		{ "UI_WeaponCombineListItem.m_SpriteCustomIcons", "3" },
 		{ "UI_VoteTopView.m_UnitInfos", "3" },	// 人気投票の上位3人
 		{ "UI_VoteMatchUpTopView.m_UnitInfo", "2" },	// 対戦の左右
 		{ "UI_VoteMatchUpTopView.m_UIButtons", "2" },
@@ -277,6 +279,23 @@ static partial class Program
 		{ "UI_FooterMenu.m_mainButtons", new[] { "UI_FooterMainButtonQuest", "UI_FooterMainButtonTown", "UI_FooterMainButtonParty",
 			"UI_FooterMainButtonPortal", "UI_FooterMainButtonGacha" } },
 	};
+	// 装備品の一覧のプレハブの子（UI_AccessoryListBase.Awake が道の名前で探す札・ボタン・パネル）
+	static readonly string[] s_AccessoryListParts = { "Anchor AccessoryName/Sprite Name BG/Label Name:UILabel",
+			"Anchor AccessoryName/AccessorySkillDetail/AutoSkillLabelRoot/AutoSkill 1/Label Auto Skill Name:UILabel",
+			"Anchor AccessoryName/AccessorySkillDetail/AutoSkillLabelRoot/AutoSkill 1/Sprite Auto Skill Icon:UISprite",
+			"Anchor AccessoryName/AccessorySkillDetail/AutoSkillLabelRoot/AutoSkill 2/Label Auto Skill Name:UILabel",
+			"Anchor AccessoryName/AccessorySkillDetail/AutoSkillLabelRoot/AutoSkill 2/Sprite Auto Skill Icon:UISprite",
+			"Anchor AccessoryName/AccessorySkillDetail/AutoSkillLabelRoot/AutoSkill 3/Label Auto Skill Name:UILabel",
+			"Anchor AccessoryName/AccessorySkillDetail/AutoSkillLabelRoot/AutoSkill 3/Sprite Auto Skill Icon:UISprite",
+			"Anchor AccessoryName/Button Favorite:UIButton", "Anchor AccessoryName/Button UnFavorite:UIButton",
+			"Anchor Bottom/Sprite Footer BG 1/Sprite Frame Count/Label Count:UILabel", "Anchor Bottom/Sprite Footer BG 1/Button PageNum/Label PageNum:UILabel",
+			"Anchor Bottom/Sprite Footer BG 1/Sprite (bg_portalroom_ring)/Label Max:UILabel", "Anchor Bottom/Sprite Footer BG 1/Button Decide:UIButton",
+			"Anchor Bottom/Sprite Footer BG 1/Button Decide:UISprite", "Anchor Bottom/Sprite Footer BG 1/Button Decide:BoxCollider", "Anchor Bottom/Sprite Footer BG 1/Button Decide/Sprite (bg_basecolor01):UISprite",
+			"Anchor List/Sprite List BG/Panel AccessoryListItem:UIPanel", "Anchor List/Sprite List BG/Panel AccessoryListItem:UIScrollView", "Anchor List/Sprite List BG/Panel AccessoryListItem/Sprite Cursor", "Anchor Bottom/Sprite Footer BG 0/Scroll Bar:UIScrollBar",
+			"Anchor List/Sprite List BG/Label No Item:UILabel", "Anchor List/Sprite List BG/Panel/cursor_right", "Anchor List/Sprite List BG/Panel/cursor_left",
+			"Anchor Bottom/Button Rotation/Label Sort:UILabel", "Anchor AccessoryName/Sprite Name BG/Label Desc:UILabel",
+			"Anchor AccessoryName/Sprite Name BG/Label Count:UILabel", "Anchor Sprite/Accessory Sprite:UITexture", "Anchor Gold/Sprite Money/Sprite (fl_money)/Label Money:UILabel" };
+
 	// 名前で探される子（アートの一部、空の位置）: ポータルのルームの背景は4人の立ち位置とカメラの位置（RoomBackgroundView.ParseLocatorList）
 	static readonly Dictionary<string, string[]> s_Children = new Dictionary<string, string[]>
 	{
@@ -286,6 +305,8 @@ static partial class Program
 		{ "OutGame_CharacterGacha_Prefabs_logo_rarity", new[] { "star_01", "star_02", "star_03", "star_04", "star_05", "rainbow_lune",
 			"rainbow_highlune", "raobow_starlune", "new", "get" } },	// ガチャのレアリティの演出（UI_Gacha.SetupEffectRarity が名前で探す）
 		{ "UI_UnitListItem", new[] { "Root/Sprite elm:UISprite" } },	// 無限ダンジョンのデッキは属性の背景を名前で探す（UI_InfiniteDeckListItem）
+		{ "UI_AccessoriesEquipList", s_AccessoryListParts }, { "UI_AccessoryEditListStorage", s_AccessoryListParts },
+		{ "UI_AccessoryCustomListStorage", s_AccessoryListParts },
 	};
 
 	// 参照が置かれる子の子（"クラス.フィールド" -> 持ち主の下の道、無ければ作る）: コードが親の親を隠すもの
