@@ -76,6 +76,20 @@ public sealed partial class GameServer
 	[Asset("Effect/")]
 	byte[] PortalBundle(Call call) { return new byte[0]; }
 
+	// a character's default data (CardModel.Param.DefaultDataJson of Data/Player/def_NNNNN.json: its speeds and the animation
+	// of each motion), read when the room shows its members: not here, the plainest is an animation of its own per motion
+	// (Refer.DefaultSettingMotion) and plain walk and run speeds
+	[Asset("Data/Player/")]
+	byte[] PlayerDefaultData(Call call)
+	{
+		string digits = new string(call.Path.Where(char.IsDigit).ToArray());
+		int id = digits.Length > 0 && digits.Length < 9 ? int.Parse(digits) : 0;
+		JsonArray motion = new JsonArray();
+		for (int k = 0; k < 64; k++) motion.Add(new JsonObject { ["Key"] = k, ["Value"] = id * 100 + k });
+		return System.Text.Encoding.UTF8.GetBytes(new JsonObject { ["walkSpeed"] = 2, ["runSpeed"] = 5, ["dashSpeed"] = 5, ["dashingTime"] = 1,
+			["sensorRadius"] = 1, ["chargeData"] = new JsonObject(), ["motion"] = motion }.ToJsonString());	// the speeds the battle reads too (Quest.cs)
+	}
+
 	// RoomModel.RequestCreate: a new room of the quest with the account in its first slot, as host
 	[Api("ajax/room/create")]
 	JsonNode RoomCreate(Call call)

@@ -14,15 +14,6 @@ public sealed partial class GameServer
 	/// <summary>The quest being played, by its token (qt): the quest's id.</summary>
 	readonly System.Collections.Generic.Dictionary<string, int> m_Playing = new System.Collections.Generic.Dictionary<string, int>();
 
-	// DeckUpdateDeck: the deck picked becomes the account's deck (userStatus.deckNo)
-	[Api("ajax/deck/updatedeck")]
-	JsonNode UpdateDeck(Call call)
-	{
-		if (call.Account == null) return Error(1004);
-		call.Account["state"]["userStatus"]["deckNo"] = (int?)call.Body["did"] ?? 0;
-		return new JsonObject();
-	}
-
 	// QuestGenerateModel: the quest's stage, monsters and attacks for the token the game made (qt)
 	[Api("ajax/quest/generate")]
 	JsonNode QuestGenerate(Call call)
@@ -113,20 +104,6 @@ public sealed partial class GameServer
 	// A monster's AI (an AIController asset): one with no states, the monster keeps still
 	[Asset("Data/AISystem/Monster/")]
 	byte[] MonsterAI(Call call) { return System.Text.Encoding.UTF8.GetBytes("{\"m_Script\":\"AISystem.AIController\"}"); }
-
-	// A card's default data (Data/Player/def_%05d.json, by motion type and weapon): how fast it walks and runs, and the
-	// animation of each motion (Refer.DefaultSettingMotion: one of its own per motion, e.g. idleTown 35, walkTown 36, runTown 37:
-	// anm_%08d of Character/Animations/Player/, the art is missing), read in the battle, the portal's room and the Town
-	[Asset("Data/Player/")]
-	byte[] CardDefaultData(Call call)
-	{
-		if (!call.Path.StartsWith("Data/Player/def_")) return null;
-		int id = int.Parse(new string(call.Path.Where(char.IsDigit).ToArray()));
-		JsonArray motion = new JsonArray();
-		for (int k = 0; k < 64; k++) motion.Add(new JsonObject { ["Key"] = k, ["Value"] = id * 100 + k });
-		JsonObject data = new JsonObject { ["walkSpeed"] = 2, ["runSpeed"] = 4, ["dashSpeed"] = 5, ["dashingTime"] = 1, ["sensorRadius"] = 1, ["chargeData"] = new JsonObject(), ["motion"] = motion };
-		return System.Text.Encoding.UTF8.GetBytes(data.ToJsonString());
-	}
 
 	// A monster's motion list (Data/anim_%08d.bytes: the count, then each name): the motions are art, none listed
 	[Asset("Data/")]
