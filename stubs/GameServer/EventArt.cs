@@ -3,6 +3,6 @@
 // blanks answer. The art is missing: blank placeholders (a bundle of any bytes gives a placeholder of the asked kind).
 public sealed partial class GameServer
 {
-	[Asset("Monster/")][Asset("TexturesDL/")][Asset("OutGame/")][Asset("CutScene/")][Asset("Infinite/")][Asset("World/")][Asset("Logo/")]
+	[Asset("Monster/")][Asset("OutGame/")][Asset("CutScene/")][Asset("Infinite/")][Asset("World/")][Asset("Logo/")]
 	byte[] EventArt(Call call) { return BlankArt(call); }
 }

@@ -55,7 +55,7 @@ public sealed partial class GameServer : IDisposable
 	readonly Action<string> m_Log;
 	readonly string m_Base;	// the prefix's path, e.g. "/"
 	readonly Dictionary<string, MethodInfo> m_Api = new Dictionary<string, MethodInfo>();
-	readonly List<KeyValuePair<string, MethodInfo>> m_Assets = new List<KeyValuePair<string, MethodInfo>>();
+	List<KeyValuePair<string, MethodInfo>> m_Assets = new List<KeyValuePair<string, MethodInfo>>();
 	/// <summary>Requests and the relay's frames come on several threads: each takes this lock.</summary>
 	readonly object m_Lock = new object();
 
@@ -74,7 +74,7 @@ public sealed partial class GameServer : IDisposable
 			foreach (ApiAttribute a in m.GetCustomAttributes<ApiAttribute>()) m_Api[a.Path] = m;
 			foreach (AssetAttribute a in m.GetCustomAttributes<AssetAttribute>()) m_Assets.Add(new KeyValuePair<string, MethodInfo>(a.Path, m));
 		}
-		m_Assets.Sort((x, y) => y.Key.Length.CompareTo(x.Key.Length));	// the longest path first
+		m_Assets = m_Assets.OrderByDescending(a => a.Key.Length).ToList();	// the longest path first (a stable order)
 	}
 
 	public void Start()

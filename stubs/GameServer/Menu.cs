@@ -218,6 +218,5 @@ public sealed partial class GameServer
 
 	// the art of the menu's screens is missing: a blank placeholder (the engine stand-in loads any bundle as blank assets)
 	[Asset("Item/")]
-	[Asset("TexturesDL/")]
 	byte[] MenuArt(Call call) { return new byte[0]; }
 }
