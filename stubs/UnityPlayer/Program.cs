@@ -119,9 +119,22 @@ static partial class Program
 			"BuildingMoveMenu/BuildingMoveMenu", "UI_CarpenterMenu/CarpenterMenu", "GalleryHelpItem/GalleryHelpItem",
 			"UI_RegionUpgrade/UI_RegionUpgrade", "UI_BuildingCompose/UI_BuildingCompose", "BuildingSkipMenu/BuildingSkipMenu",
 			"MainMenu/Button Top Back/UIKeyBinding", "MainMenu/shopMenu/frameObject/Title/CloseButton/UIKeyBinding",
-			"ChangeModel/Dialog/DetailInfo/Scroll View/UIScrollView" } },
+			"ChangeModel/Dialog/DetailInfo/Scroll View/UIScrollView" }.Concat(ComposeParts()).ToArray() },
 		{ "UI_ConstructionGauge", new[] { "Label/UILabel" } },
 	};
+	// 建物の合成のダイアログ（UI_BuildingCompose.Awake が名前で探す）: 名前・説明・所持金・費用、パラメータ、素材のアイテム5つと建物10、ボタン
+	static IEnumerable<string> ComposeParts()
+	{
+		return new[] { "1_1_Title/Label Title/UILabel", "1_2_Info/Info/Comment/Label/UILabel", "1_2_Info/Info/Building/Texture/UITexture",
+			"2_2_Resource/Resources/1_Gold/ProcesseLabel/UILabel", "2_2_Resource/Resources/1_Gold/ProcesseValueLabel/UILabel",
+			"2_2_Resource/Resources/1_Gold/Label/UILabel", "1_3_Param/UI_BuildingConfirmParam", "2_3_Buildings/Buildings/UIScrollView",
+			"3_Button/BuildButton_Enable/UIButton", "3_Button/BuildButton_Disable/UIButton" }
+			.Concat(Enumerable.Range(1, 5).SelectMany(i => new[] { "Texture/UITexture", "NumLabel/UILabel", "PossessionLabel/UILabel",
+				"PossessionValueLabel/UILabel" }.Select(p => "2_1_Item/Items/" + i + "_Item/" + p)))
+			.Concat(Enumerable.Range(1, 10).SelectMany(i => new[] { "Building/UISprite", "Building/Texture/UITexture", "Building/LevelLabel/UILabel" }
+				.Select(p => "2_3_Buildings/Buildings/" + i + "_Building/" + p)))
+			.Select(p => "UI_BuildingCompose/Dialog/" + p);
+	}
 	// Resources の文字データ（拡張子の無いパスで型を言わずに読まれる）。中身は src/ に無いので空の TextAsset
 	static readonly string[] s_TextAssets = { "UI/Data/ExtendAtlasList", "Register/FirstDownload" };
 	// Resources のそれ以外の資産（型を言わずに読まれる。"/" で終わるのはそのフォルダの下）: ステージのイベントの AI（中身は
@@ -183,6 +196,7 @@ static partial class Program
 		{ "ShopTownBuildingList.listPanel", new[] { "UIScrollView" } },
 		{ "UI_ShopCategory.decoObject", new[] { "UISprite", "UIButton", "BoxCollider" } },
 		{ "TownEvolMenu.m_ScrollView", new[] { "UIScrollView" } },
+		{ "allButtonArray24", new[] { "BuildingMenuButtonController" } },	// 建物メニューの建設時間短縮チケットのボタン（BUTTON_INDEX.BUILD_TIME_TICKET）
 		{ "UI_ExploreMenu.m_TopBtnObj", new[] { "UI_ExploreTopButton" } },	// 探索: 依頼の種類のボタンの雛形、その並び
 		{ "UI_ExploreMenu.m_TopScrollView", new[] { "UIGrid" } },
 		{ "CommonBG", new[] { "UITexture", "UI_CommonBG" } },	// エリアのロケーション・ヘルパー・デッキの変形する共通背景
@@ -224,9 +238,16 @@ static partial class Program
 	// マップチップのモデル（アート）の代わりは、キャラクターが立つ平らな地面の1マス（FieldModel.meter 四方）。
 	// その面はマップチップの当たりの部分（マテリアル HIT_allhit）
 	static readonly string[] s_Ground = { "mdl_bg_" };
+	// 街のフィールドのモデル（アート）の代わりは、その床（当たりの部分）: レイヤー Stage の平らな箱（TownManager がタッチした
+	// 地面の位置から建物を探す）
+	static readonly string[] s_Floors = { "field_chips_" };
+	// 建物のモデルは当たりの箱を持つ（大工が跳び乗る屋根の高さ、完成のロゴの位置）
+	static readonly string[] s_Boxed = { "bld_" };
 	// キャラクターのモデル（アート）の代わりは、骨格の根（Root）だけを持つ。モンスターの CharacterController は足元が原点
 	static readonly string[] s_Models = { "ply_", "mns_" };
 	static readonly string[] s_Standing = { "mns_" };
+	// モンスターのモデルは自分のモーション（レガシーの Animation）を持つ: Monster は付いたオブジェクトの animation を鳴らす
+	static readonly string[] s_Animated = { "mns_" };
 	// コライダーがトリガーのプレハブ
 	static readonly string[] s_Triggers = { "CharacterHit", "CharacterHitCapsule" };
 	// 配列の要素ごとに派生クラスの違う参照（"クラス.フィールド" -> 添字順のクラス）: フッターのボタンは FooterMainCategory の順
@@ -367,8 +388,15 @@ static partial class Program
 			prefab.AddComponent<MeshFilter>().sharedMesh = ground;
 			prefab.AddComponent<MeshRenderer>().sharedMaterial = new Material(Shader.Find("Diffuse")) { name = "HIT_allhit" };
 		}
+		if (s_Floors.Any(g => prefab.name.Contains(g)))
+		{
+			prefab.AddComponent<BoxCollider>().size = new Vector3(200, 0, 200);
+			prefab.layer = LayerMask.NameToLayer("Stage");
+		}
+		if (s_Boxed.Any(g => prefab.name.Contains(g))) prefab.AddComponent<BoxCollider>();
 		if (s_Models.Any(g => prefab.name.Contains(g))) new GameObject("Root").transform.parent = prefab.transform;
 		if (s_Standing.Any(g => prefab.name.Contains(g))) prefab.AddComponent<CharacterController>().center = Vector3.up;
+		if (s_Animated.Any(g => prefab.name.Contains(g))) prefab.AddComponent<Animation>();
 		if (!s_Prefabs.TryGetValue(prefab.name, out string[] names)) names = new[] { prefab.name };
 		if (s_PrefabParts.TryGetValue(prefab.name, out string[] parts)) names = names.Concat(parts).ToArray();
 		foreach (string path in names)
