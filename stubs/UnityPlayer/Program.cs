@@ -98,6 +98,7 @@ static partial class Program
 		"UIManager = UIManager UIRoot/UIRoot", "AngleArea = AngleArea MeshRenderer",
 		"coins soul cards SphereSP SphereHP = DropItem",	// 落ちる物（お金・ソウル・カード・回復）
 		"OutGame_Portal_Portal_v2 = UI_PortalCounter",	// バンドル OutGame/Portal/Portal_v2.prefab（PortalBaseView が読む）
+		"OutGame_CharaEvolu_CharaEvolu = UI_CharaEvoluActing",	// バンドル OutGame/CharaEvolu/CharaEvolu.prefab（UI_CharaEvolu の進化の演出）
 		"FieldPanel UI_TownPanel UI_UnitSortList = UIPanel");
 
 	static Dictionary<string, string[]> PrefabTable(params string[] rows)
@@ -246,8 +247,9 @@ static partial class Program
 	// キャラクターのモデル（アート）の代わりは、骨格の根（Root）だけを持つ。モンスターの CharacterController は足元が原点
 	static readonly string[] s_Models = { "ply_", "mns_" };
 	static readonly string[] s_Standing = { "mns_" };
-	// モンスターのモデルは自分のモーション（レガシーの Animation）を持つ: Monster は付いたオブジェクトの animation を鳴らす
-	static readonly string[] s_Animated = { "mns_" };
+	// キャラクターのモデルは自分のモーション（レガシーの Animation）を持つ: Monster は付いたオブジェクトの animation を鳴らし、
+	// 進化の演出は複製したモデルの Animation にクリップを足す（UI_CharaEvoluActing.PlayMotion）
+	static readonly string[] s_Animated = { "ply_", "mns_" };
 	// コライダーがトリガーのプレハブ
 	static readonly string[] s_Triggers = { "CharacterHit", "CharacterHitCapsule" };
 	// 配列の要素ごとに派生クラスの違う参照（"クラス.フィールド" -> 添字順のクラス）: フッターのボタンは FooterMainCategory の順
