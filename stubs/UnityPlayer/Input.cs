@@ -3,8 +3,9 @@
 //   tap NAME                 the button on screen whose object name or path ends with NAME gets what UICamera sends on
 //                            a touch (OnPress true, OnPress false, OnClick): its UIButton.onClick and UIButtonMessage fire
 //   tap CLASS.METHOD NAME    METHOD sent to the open CLASS with its object named NAME (made under it if the prefab that
-//                            held it is missing), as the prefab's UIButtonMessage would; of several open, the one holding
-//                            NAME, else the one showing NAME (a text, a sprite or a picture of that name)
+//                            held it is missing), as the prefab's UIButtonMessage would; of several open (a list's rows),
+//                            the one holding NAME, else the one showing NAME (a text, a sprite or a picture of that
+//                            name); CLASS#N.METHOD: the N-th open one (in the order they were made)
 //   type NAME TEXT           the UIInput NAME on screen gets TEXT as its value and is submitted
 //   touch X Y                a finger put down on the field at screen pixel (X, Y) and lifted a frame later (the battle)
 //   drag X1 Y1 X2 Y2         a finger put down at (X1, Y1), moved to (X2, Y2) over StepDragFrames frames and lifted
@@ -71,10 +72,14 @@ static partial class Program
 		int space = rest.IndexOf(' ');
 		string first = space < 0 ? rest : rest.Substring(0, space);
 		int dot = first.IndexOf('.');
-		Type screen = dot > 0 ? Find(first.Substring(0, dot)) : null;
+		string screenName = dot > 0 ? first.Substring(0, dot) : null;
+		int row = 0;	// CLASS#N: the N-th open one (a list's rows, in the order they were made)
+		if (screenName != null && screenName.Contains('#') && int.TryParse(screenName.Substring(screenName.IndexOf('#') + 1), out row))
+			screenName = screenName.Substring(0, screenName.IndexOf('#'));
+		Type screen = screenName != null ? Find(screenName) : null;
 		if (screen != null && space > 0)
 		{
-			TapThrough(screen, first.Substring(dot + 1), rest.Substring(space + 1).Trim());
+			TapThrough(screen, first.Substring(dot + 1), rest.Substring(space + 1).Trim(), row);
 			return;
 		}
 		GameObject target = null;
@@ -92,15 +97,16 @@ static partial class Program
 	}
 
 	// プレハブの UIButtonMessage の代わり: 開いている画面のクラスへ、押された名前のオブジェクトを渡す
-	static void TapThrough(Type screen, string method, string name)
+	static void TapThrough(Type screen, string method, string name, int row = 0)
 	{
-		// 同じ画面がいくつも開いているとき（リストの項目、建物の吹き出し）は、NAME の子を持つもの、次に NAME を見せている
-		// もの（文字、スプライト名、絵の名前）
 		Component open = null;
+		// 同じ画面がいくつも開いているとき（リストの項目、建物の吹き出し）は、row 番目（1～、作られた順）、または NAME の子を
+		// 持つもの、次に NAME を見せているもの（文字、スプライト名、絵の名前）
 		Func<Component> pick = () =>
 		{
 			Component[] all = UnityEngine.Object.FindObjectsOfType(screen).Cast<Component>().ToArray();
-			return all.LastOrDefault(c => FindChild(c.transform, name) != null) ?? all.LastOrDefault(c => Shows(c.transform, name)) ?? all.LastOrDefault();
+			return row > 0 ? all.ElementAtOrDefault(row - 1)
+				: all.LastOrDefault(c => FindChild(c.transform, name) != null) ?? all.LastOrDefault(c => Shows(c.transform, name)) ?? all.LastOrDefault();
 		};
 		if (!Frames(StepWaitFrames, () => (open = pick()) != null))
 		{
