@@ -15,6 +15,7 @@ public sealed partial class GameServer
 			  ""reward"": { ""getMoney"": 3000, ""getSoul"": 100, ""item"": 2, ""num"": 1 } } ] }
 	]");
 	const int ExploreDecks = 3;			// the parties the account can send at once
+	const int ExploreDeckFirst = 100;	// the first party's number (CommonSaveData.exploreDeckNo starts there)
 	const int ExploreCrystalPerMinute = 1;	// a shortening's price (crystalPerSeconds, by the minute begun)
 
 	static JsonNode ExploreOffer(int id) { return s_Explores.SelectMany(e => e["explores"].AsArray()).FirstOrDefault(x => (int)x["id"] == id); }
@@ -27,7 +28,7 @@ public sealed partial class GameServer
 		if (state["userExplores"] == null)
 		{
 			JsonArray none = new JsonArray();
-			for (int i = 0; i < ExploreDecks; i++) none.Add(new JsonObject { ["deckNo"] = i, ["status"] = 0, ["deck"] = new JsonObject { ["units"] = new JsonArray() } });
+			for (int i = 0; i < ExploreDecks; i++) none.Add(new JsonObject { ["deckNo"] = ExploreDeckFirst + i, ["status"] = 0, ["deck"] = new JsonObject { ["units"] = new JsonArray() } });
 			state["userExplores"] = none;
 		}
 		JsonArray explores = state["userExplores"].AsArray();

@@ -99,7 +99,7 @@ static partial class Program
 		"coins soul cards SphereSP SphereHP = DropItem",	// 落ちる物（お金・ソウル・カード・回復）
 		"OutGame_Portal_Portal_v2 = UI_PortalCounter",	// バンドル OutGame/Portal/Portal_v2.prefab（PortalBaseView が読む）
 		"OutGame_CharaEvolu_CharaEvolu = UI_CharaEvoluActing",	// バンドル OutGame/CharaEvolu/CharaEvolu.prefab（UI_CharaEvolu の進化の演出）
-		"FieldPanel UI_TownPanel UI_UnitSortList = UIPanel",
+		"FieldPanel UI_TownPanel = UIPanel", "UI_UnitSortList = UI_UnitSortList UIPanel",
 		// アセットのプレハブ: ダンジョンの景色は自分のカメラを、固定パーティのチーム名の札は文字を持つ
 		// （人気投票の上位のキャラのモデルのモーションは s_Animated の ply_ が持たせる）
 		"Infinite_Location_infinite_loc = Camera", "OutGame_Dungeon_dungeon_bb4_team_title = UILabel");
