@@ -99,6 +99,7 @@ static partial class Program
 		"coins soul cards SphereSP SphereHP = DropItem",	// 落ちる物（お金・ソウル・カード・回復）
 		"OutGame_Portal_Portal_v2 = UI_PortalCounter",	// バンドル OutGame/Portal/Portal_v2.prefab（PortalBaseView が読む）
 		"OutGame_CharaEvolu_CharaEvolu = UI_CharaEvoluActing",	// バンドル OutGame/CharaEvolu/CharaEvolu.prefab（UI_CharaEvolu の進化の演出）
+		"OutGame_Explore_ExploreBG = UI_ExploreCounter",	// バンドル OutGame/Explore/ExploreBG.prefab（探索の背景のカメラの演出）
 		"FieldPanel UI_TownPanel = UIPanel", "UI_UnitSortList = UI_UnitSortList UIPanel",
 		// アセットのプレハブ: ダンジョンの景色は自分のカメラを、固定パーティのチーム名の札は文字を持つ
 		// （人気投票の上位のキャラのモデルのモーションは s_Animated の ply_ が持たせる）
@@ -218,8 +219,10 @@ static partial class Program
 		{ "allButtonArray24", new[] { "BuildingMenuButtonController" } },	// 建物メニューの建設時間短縮チケットのボタン（BUTTON_INDEX.BUILD_TIME_TICKET）
 		{ "UI_ExploreMenu.m_TopBtnObj", new[] { "UI_ExploreTopButton" } },	// 探索: 依頼の種類のボタンの雛形、その並び
 		{ "UI_ExploreMenu.m_TopScrollView", new[] { "UIGrid" } },
+		{ "UI_ExploreMenu.m_eventHeader", new[] { "UI_ExploreEventHeader" } },	// 探索の依頼の種類の見出し
 		{ "CommonBG", new[] { "UITexture", "UI_CommonBG" } },	// エリアのロケーション・ヘルパー・デッキの変形する共通背景
-		{ "UI_PortalCounter.m_Camera", new[] { "BlurEffect" } },	// ポータルの背景カメラのぼかし（Blur3D）
+		{ "UI_PortalCounter.m_Camera", new[] { "BlurEffect" } },
+		{ "UI_ExploreCounter.m_Camera", new[] { "BlurEffect" } },	// 探索の背景カメラのぼかし（Blur3D）	// ポータルの背景カメラのぼかし（Blur3D）
 		{ "UI_QuestListItem.m_DescriptionLabelOriginal", new[] { "UISprite" } },	// 説明の行（見出しのスプライト）
 		{ "RoomList.m_ScrollPanel", new[] { "UIScrollView" } },	// 公開ルーム一覧のスクロール
 	};
@@ -242,6 +245,12 @@ static partial class Program
 	{
 		{ "UI_AreaLocation.m_UISprite", "OnButton" },	// 地図のロケーションボタン（UI_AreaLocation.cs:414）
 		{ "UI_QuestListItem.m_ButtonBG", "OnButton" },	// クエスト一覧の行（UI_QuestListItem.cs:872）
+	};
+	// コードが名前で見分けるプレハブの中のオブジェクトの名前（"クラス.フィールド" -> 名前）: 探索の依頼の種類のボタンの雛形
+	// （複製は "TopBtn(Clone)"、UI_ExploreMenu.OnButton）
+	static readonly Dictionary<string, string> s_ObjectNames = new Dictionary<string, string>
+	{
+		{ "UI_ExploreMenu.m_TopBtnObj", "TopBtn" },
 	};
 	// プレハブ（資産）を指す Object 型の参照 -> そのプレハブの名前（付くクラスは同名）: エリアのメニューは Awake が複製する
 	static readonly Dictionary<string, string> s_PrefabAssets = new Dictionary<string, string>
@@ -496,7 +505,7 @@ static partial class Program
 		if (s_Nesting > 1 && ft.Assembly == s_Game)
 			for (Transform up = owner.transform; up != null; up = up.parent)
 				if (up.GetComponent(ft) is Component above) return above;
-		GameObject child = new GameObject(name);
+		GameObject child = new GameObject(s_ObjectNames.TryGetValue(key, out string named) ? named : name);
 		child.transform.parent = owner.transform;
 		object made = ft == typeof(GameObject) ? child : ft == typeof(Transform) ? child.transform : (object)child.AddComponent(ft);
 		if (made is UISprite sprite) sprite.atlas = Resources.Load<UIAtlas>("Atlas");	// プレハブのスプライトは絵のアトラスを持つ（絵は無いので空の仮のもの）

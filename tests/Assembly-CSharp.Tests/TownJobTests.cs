@@ -150,4 +150,30 @@ public class TownJobTests : IDisposable
 		OutGameManager.I.ChangeScene(OutGameManager.Scene.TradingCardAlbum);	// the album again: the card is seen now
 		Until(() => UnityEngine.Object.FindObjectsOfType<UI_TradingCardAlbumIcon>().Any(i => i.GetInfo() != null && i.GetInfo().id == 1 && !i.GetInfo().IsNew()));
 	}
+
+	[Fact]
+	public void CitizenAwakensForItsItemsAndTheEvolutionScreenShowsIt()
+	{
+		SceneManager.ChangeOutGame(OutGameManager.Scene.Town);
+		Until(TownUp);
+		TownManager.I.OpenTownEvolMenu();	// the heart tree's balloon: city/evolveidlist
+		Tap(Open<TownEvolMenuItem>(), "OnClickAwake");	// city/evolvecost
+		Tap(Open<UI_GiftMenu>(), "OnButtonOK");	// city/evolution, then the CharaEvolu screen (deck/usercarddetail)
+		Open<UI_CharaEvolu>();
+		Assert.Equal(1, (int)GlobalDataManager.I.m_Player.stockCards.Single(c => c.ucId == "1000012").evolveStep);
+		Assert.Equal(2, GlobalDataManager.I.m_Player.stockItems.Single(i => i.iId == 1).num);	// 5 potions less the 3 it cost
+	}
+
+	[Fact]
+	public void ExploreListsTheOffersAndOpensThePartyForOne()
+	{
+		SceneManager.ChangeOutGame(OutGameManager.Scene.Explore);	// as the Area menu's offer button opens it
+		UI_ExploreTopButton top = Open<UI_ExploreTopButton>(b => b.m_ListData != null);	// explore/list2
+		UI_ExploreMenu menu = Open<UI_ExploreMenu>();
+		menu.gameObject.SendMessage("OnButton", top.gameObject);
+		UI_ExploreListItem herbs = Open<UI_ExploreListItem>(i => i.GetComponentsInChildren<UILabel>().Any(l => l.text == "薬草探し"));
+		Assert.Equal(2, UnityEngine.Object.FindObjectsOfType<UI_ExploreListItem>().Length);
+		herbs.OnButton();	// the party for it: the offer's requester shown
+		Until(() => menu.GetComponentsInChildren<UILabel>().Any(l => l.text == "by村の薬師"));
+	}
 }
