@@ -108,15 +108,6 @@ public sealed partial class GameServer
 	[Asset("Data/AISystem/Monster/")]
 	byte[] MonsterAI(Call call) { return System.Text.Encoding.UTF8.GetBytes("{\"m_Script\":\"AISystem.AIController\"}"); }
 
-	// A card's default data (Data/Player/def_%05d.json, by motion type and weapon): how fast it walks and runs; the motions it
-	// walks the Town with (Refer.DefaultSettingMotion idleTown 35, walkTown 36, runTown 37: anm_%08d of Character/Animations/Player/)
-	[Asset("Data/Player/")]
-	byte[] CardDefaultData(Call call)
-	{
-		if (!call.Path.StartsWith("Data/Player/def_")) return null;
-		return System.Text.Encoding.UTF8.GetBytes("{\"walkSpeed\":2,\"runSpeed\":4,\"dashSpeed\":5,\"dashingTime\":1,\"sensorRadius\":1,\"chargeData\":{},\"motion\":[{\"Key\":35,\"Value\":1000},{\"Key\":36,\"Value\":1001},{\"Key\":37,\"Value\":1002}]}");
-	}
-
 	// A monster's motion list (Data/anim_%08d.bytes: the count, then each name): the motions are art, none listed
 	[Asset("Data/")]
 	byte[] MonsterMotions(Call call) { return call.Path.StartsWith("Data/anim_") ? new byte[4] : null; }

@@ -222,7 +222,8 @@ static partial class Program
 		{ "UI_ExploreMenu.m_eventHeader", new[] { "UI_ExploreEventHeader" } },	// 探索の依頼の種類の見出し
 		{ "CommonBG", new[] { "UITexture", "UI_CommonBG" } },	// エリアのロケーション・ヘルパー・デッキの変形する共通背景
 		{ "UI_PortalCounter.m_Camera", new[] { "BlurEffect" } },
-		{ "UI_ExploreCounter.m_Camera", new[] { "BlurEffect" } },	// 探索の背景カメラのぼかし（Blur3D）	// ポータルの背景カメラのぼかし（Blur3D）
+		{ "UI_ExploreCounter.m_Camera", new[] { "BlurEffect" } },	// 探索の背景カメラのぼかし（Blur3D）
+		{ "UI_Talk.m_SkipButton", new[] { "UIButton" } },	// 会話のスキップボタン	// ポータルの背景カメラのぼかし（Blur3D）
 		{ "UI_QuestListItem.m_DescriptionLabelOriginal", new[] { "UISprite" } },	// 説明の行（見出しのスプライト）
 		{ "RoomList.m_ScrollPanel", new[] { "UIScrollView" } },	// 公開ルーム一覧のスクロール
 	};
