@@ -14,15 +14,6 @@ public sealed partial class GameServer
 	/// <summary>The quest being played, by its token (qt): the quest's id.</summary>
 	readonly System.Collections.Generic.Dictionary<string, int> m_Playing = new System.Collections.Generic.Dictionary<string, int>();
 
-	// DeckUpdateDeck: the deck picked becomes the account's deck (userStatus.deckNo)
-	[Api("ajax/deck/updatedeck")]
-	JsonNode UpdateDeck(Call call)
-	{
-		if (call.Account == null) return Error(1004);
-		call.Account["state"]["userStatus"]["deckNo"] = (int?)call.Body["did"] ?? 0;
-		return new JsonObject();
-	}
-
 	// QuestGenerateModel: the quest's stage, monsters and attacks for the token the game made (qt)
 	[Api("ajax/quest/generate")]
 	JsonNode QuestGenerate(Call call)

@@ -100,9 +100,15 @@ static partial class Program
 		"OutGame_Portal_Portal_v2 = UI_PortalCounter",	// バンドル OutGame/Portal/Portal_v2.prefab（PortalBaseView が読む）
 		"OutGame_CharaEvolu_CharaEvolu = UI_CharaEvoluActing",	// バンドル OutGame/CharaEvolu/CharaEvolu.prefab（UI_CharaEvolu の進化の演出）
 		"OutGame_Explore_ExploreBG = UI_ExploreCounter",	// バンドル OutGame/Explore/ExploreBG.prefab（探索の背景のカメラの演出）
-		"FieldPanel UI_TownPanel = UIPanel", "UI_UnitSortList = UI_UnitSortList UIPanel",
+		"InnBG = BGCamera/Camera PlayerCamera/Camera",	// 宿屋の背景の2つのカメラ（UI_Inn.LoadAsync が名前で探す）
+		"OutGame_CharacterGacha_Prefabs_CharaGacha_BG = Animation",	// ガチャの背景（アセットバンドルの中の名前）と演出のカット
+		"OutGame_CharacterGacha_Prefabs_CharacterGacha_Cut01 = ply_courtmodel/Animation",
+		"OutGame_CharacterGacha_Prefabs_CharacterGacha_Cut02 = ply_courtmodel/Animation ply_courtmodel/body/SkinnedMeshRenderer",
+		"OutGame_CharacterGacha_Prefabs_CharacterGacha_Cut03 = gacha_cut03_camera/Animation",
+		"ScalableRotateAngleArea = ScalableRotateAngleArea MeshRenderer",
+		"FieldPanel UI_TownPanel = UIPanel", "UI_UnitSortList = UI_UnitSortList UIPanel",	// 並べ替えの窓は自分のクラスも（UI_UnitSelectList.Awake）
 		// アセットのプレハブ: ダンジョンの景色は自分のカメラを、固定パーティのチーム名の札は文字を持つ
-		// （人気投票の上位のキャラのモデルのモーションは s_Animated の ply_ が持たせる）
+		// （人気投票の上位のキャラのモデルのモーションは s_Models のモデルが持つ）
 		"Infinite_Location_infinite_loc = Camera", "OutGame_Dungeon_dungeon_bb4_team_title = UILabel");
 
 	static Dictionary<string, string[]> PrefabTable(params string[] rows)
@@ -169,6 +175,15 @@ static partial class Program
 		{ "BuildingMenu.allButtonArray", "BuildingMenu+BUTTON_INDEX" },	// 配列も: 建物メニューのボタン
 		{ "ShopMenuTab.m_TabButtonList", "4" },	// ShopMenuTab.Type の Build..Strage（初期化子は空の配列）
 		{ "ExploreDeckInfo.m_SpritePageIcons", "3" },	// 探索の部隊（ページ）の印: 3部隊（UI_ExploreMenu）
+		{ "UI_GachaCharaResult.charaPanelList", "1" },	// ガチャの結果のキャラの枠（1回引き）
+		{ "CharaInfo.rarity", "5" },	// その星
+		{ "UI_UnitSelectList.m_SlotUnits", "4" },	// パーティの4枠（枠のキャラ、項目、空きの印: UI_UnitEditList.Awake が項目を置く）
+		{ "UI_UnitSelectList.m_SlotItems", "4" },
+		{ "UI_UnitSelectList.m_SelectEmptyItems", "4" },
+		{ "UI_WeaponEditListItem.m_Starts", "5" },	// 武器の一覧の項目: レアリティの星、カスタムスキルの3枠（WeaponModel.Combine.SLOT_COUNT）
+		{ "UI_WeaponEditListItem.m_SpriteCustomIcons", "3" },
+		{ "UI_WeaponCombineListItem.m_Starts", "5" },	// 合成の確認の項目も同じ
+		{ "UI_WeaponCombineListItem.m_SpriteCustomIcons", "3" },
 		{ "UI_VoteTopView.m_UnitInfos", "3" },	// 人気投票の上位3人
 		{ "UI_VoteMatchUpTopView.m_UnitInfo", "2" },	// 対戦の左右
 		{ "UI_VoteMatchUpTopView.m_UIButtons", "2" },
@@ -206,6 +221,10 @@ static partial class Program
 		{ "LocationInfo.CommonBG", new[] { "UITexture", "UI_CommonBG" } },	// エリアの一覧の共通背景
 		{ "UIManager.uiHpBars", new[] { "UIPanel" } },
 		{ "UIManager.uiEnvironmentScreenEffect", new[] { "UIAnchor" } },
+		{ "UI_Gacha.m_PanelGacha", new[] { "UIScrollView" } },
+		{ "UI_WeaponEditList.m_WeaponList", new[] { "UIScrollView" } },	// 武器の一覧（UI_WeaponEditList.Open が取る）
+		{ "PagerInfo.m_ButtonPageP", new[] { "BoxCollider", "TweenPosition" } },	// UI_RuneTab のページ送り
+		{ "PagerInfo.m_ButtonPageM", new[] { "BoxCollider", "TweenPosition" } },
 		{ "FieldCamera", new[] { "Camera" } },
 		{ "UICamera", new[] { "Camera" } },
 		{ "ChainLogo", new[] { "UISprite" } },
@@ -221,9 +240,9 @@ static partial class Program
 		{ "UI_ExploreMenu.m_TopScrollView", new[] { "UIGrid" } },
 		{ "UI_ExploreMenu.m_eventHeader", new[] { "UI_ExploreEventHeader" } },	// 探索の依頼の種類の見出し
 		{ "CommonBG", new[] { "UITexture", "UI_CommonBG" } },	// エリアのロケーション・ヘルパー・デッキの変形する共通背景
-		{ "UI_PortalCounter.m_Camera", new[] { "BlurEffect" } },
+		{ "UI_PortalCounter.m_Camera", new[] { "BlurEffect" } },	// ポータルの背景カメラのぼかし（Blur3D）
 		{ "UI_ExploreCounter.m_Camera", new[] { "BlurEffect" } },	// 探索の背景カメラのぼかし（Blur3D）
-		{ "UI_Talk.m_SkipButton", new[] { "UIButton" } },	// 会話のスキップボタン	// ポータルの背景カメラのぼかし（Blur3D）
+		{ "UI_Talk.m_SkipButton", new[] { "UIButton" } },	// 会話のスキップボタン
 		{ "UI_QuestListItem.m_DescriptionLabelOriginal", new[] { "UISprite" } },	// 説明の行（見出しのスプライト）
 		{ "RoomList.m_ScrollPanel", new[] { "UIScrollView" } },	// 公開ルーム一覧のスクロール
 	};
@@ -239,7 +258,7 @@ static partial class Program
 	// キャラクターやステージの物（StageObject）と、InGameManager が作ったインゲームの UI から取るもの・弾も同じ
 	static readonly string[] s_SetAtRunTime = { "OutGameManager.m_GuildSkillTree", "TransitionManager.crossFadePlane",
 		"MapInfo.m_Character", "LocationInfo.m_Character", "StageObject", "InGameManager.virtualStick", "InGameManager.cutin",
-		"UI_InGame.snipe", "AttackCollision.bulletComponent",
+		"UI_InGame.snipe", "AttackCollision.bulletComponent", "Character.controller", "Character.CurrentMoveFloor",
 		"TownManager.MuseumUI", "TownManager.m_Talk", "TownManager.targetBalloonObject", "TownManager.m_currentTarget" };	// 街: 開いた UI・会話・吹き出し
 	// ボタンの UIButtonMessage がプレハブで送るメッセージ（"クラス.フィールド" -> 持ち主のメソッド）: 押すと持ち主へ届く
 	static readonly Dictionary<string, string> s_Messages = new Dictionary<string, string>
@@ -257,6 +276,11 @@ static partial class Program
 	static readonly Dictionary<string, string> s_PrefabAssets = new Dictionary<string, string>
 	{
 		{ "UI_Area.m_AreaMenuPreab", "UI_AreaMenu" },
+		{ "UI_Friend.m_FriendListPrefab", "UI_FriendList" },	// フレンドのリストと項目、詳細のダイアログ（Instantiate の元）
+		{ "UI_Friend.m_FriendListSearchPrefab", "UI_FriendList" },
+		{ "UI_Friend.m_FriendDetailPrefab", "UI_FriendDetail" },
+		{ "UI_FriendList.m_ItemPrefab", "UI_FriendListItem" },
+		{ "UI_FriendList.m_ItemSearchPrefab", "UI_FriendListItem" },
 		{ "ShopMenuBuild.m_CategoryMenuPrefab", "UI_ShopCategory" },	// 街のショップのカテゴリメニューとリストの項目、心の進化の一覧の項目
 		{ "ShopMenuLevelUp.m_CategoryMenuPrefab", "UI_ShopCategory" },
 		{ "ShopTownBuildingList.listItemPrefab", "ShopLevelUpListItem" },
@@ -275,9 +299,6 @@ static partial class Program
 	// キャラクターのモデル（アート）の代わりは、骨格の根（Root）だけを持つ。モンスターの CharacterController は足元が原点
 	static readonly string[] s_Models = { "ply_", "mns_" };
 	static readonly string[] s_Standing = { "mns_" };
-	// キャラクターのモデルは自分のモーション（レガシーの Animation）を持つ: Monster は付いたオブジェクトの animation を鳴らし、
-	// 進化の演出は複製したモデルの Animation にクリップを足す（UI_CharaEvoluActing.PlayMotion）
-	static readonly string[] s_Animated = { "ply_", "mns_" };
 	// コライダーがトリガーのプレハブ
 	static readonly string[] s_Triggers = { "CharacterHit", "CharacterHitCapsule" };
 	// 配列の要素ごとに派生クラスの違う参照（"クラス.フィールド" -> 添字順のクラス）: フッターのボタンは FooterMainCategory の順
@@ -286,12 +307,41 @@ static partial class Program
 		{ "UI_FooterMenu.m_mainButtons", new[] { "UI_FooterMainButtonQuest", "UI_FooterMainButtonTown", "UI_FooterMainButtonParty",
 			"UI_FooterMainButtonPortal", "UI_FooterMainButtonGacha" } },
 	};
+	// 装備品の一覧のプレハブの子（UI_AccessoryListBase.Awake が道の名前で探す札・ボタン・パネル）
+	static readonly string[] s_AccessoryListParts = { "Anchor AccessoryName/Sprite Name BG/Label Name:UILabel",
+			"Anchor AccessoryName/AccessorySkillDetail/AutoSkillLabelRoot/AutoSkill 1/Label Auto Skill Name:UILabel",
+			"Anchor AccessoryName/AccessorySkillDetail/AutoSkillLabelRoot/AutoSkill 1/Sprite Auto Skill Icon:UISprite",
+			"Anchor AccessoryName/AccessorySkillDetail/AutoSkillLabelRoot/AutoSkill 2/Label Auto Skill Name:UILabel",
+			"Anchor AccessoryName/AccessorySkillDetail/AutoSkillLabelRoot/AutoSkill 2/Sprite Auto Skill Icon:UISprite",
+			"Anchor AccessoryName/AccessorySkillDetail/AutoSkillLabelRoot/AutoSkill 3/Label Auto Skill Name:UILabel",
+			"Anchor AccessoryName/AccessorySkillDetail/AutoSkillLabelRoot/AutoSkill 3/Sprite Auto Skill Icon:UISprite",
+			"Anchor AccessoryName/Button Favorite:UIButton", "Anchor AccessoryName/Button UnFavorite:UIButton",
+			"Anchor Bottom/Sprite Footer BG 1/Sprite Frame Count/Label Count:UILabel", "Anchor Bottom/Sprite Footer BG 1/Button PageNum/Label PageNum:UILabel",
+			"Anchor Bottom/Sprite Footer BG 1/Sprite (bg_portalroom_ring)/Label Max:UILabel", "Anchor Bottom/Sprite Footer BG 1/Button Decide:UIButton",
+			"Anchor Bottom/Sprite Footer BG 1/Button Decide:UISprite", "Anchor Bottom/Sprite Footer BG 1/Button Decide:BoxCollider", "Anchor Bottom/Sprite Footer BG 1/Button Decide/Sprite (bg_basecolor01):UISprite",
+			"Anchor List/Sprite List BG/Panel AccessoryListItem:UIPanel", "Anchor List/Sprite List BG/Panel AccessoryListItem:UIScrollView", "Anchor List/Sprite List BG/Panel AccessoryListItem/Sprite Cursor", "Anchor Bottom/Sprite Footer BG 0/Scroll Bar:UIScrollBar",
+			"Anchor List/Sprite List BG/Label No Item:UILabel", "Anchor List/Sprite List BG/Panel/cursor_right", "Anchor List/Sprite List BG/Panel/cursor_left",
+			"Anchor Bottom/Button Rotation/Label Sort:UILabel", "Anchor AccessoryName/Sprite Name BG/Label Desc:UILabel",
+			"Anchor AccessoryName/Sprite Name BG/Label Count:UILabel", "Anchor Sprite/Accessory Sprite:UITexture", "Anchor Gold/Sprite Money/Sprite (fl_money)/Label Money:UILabel" };
+
 	// 名前で探される子（アートの一部、空の位置）: ポータルのルームの背景は4人の立ち位置とカメラの位置（RoomBackgroundView.ParseLocatorList）
 	static readonly Dictionary<string, string[]> s_Children = new Dictionary<string, string[]>
 	{
 		{ "OutGame_Portal_Room_Prefab_bg_portalroom", new[] { "location1", "location2", "location3", "location4",
 			"camera location1", "camera location2", "camera location3", "camera location4" } },
+		{ "OutGame_CharacterGacha_Prefabs_CharacterGacha_Cut03", new[] { "light_back_star02", "light_back_star03", "light_back_star04" } },
+		{ "OutGame_CharacterGacha_Prefabs_logo_rarity", new[] { "star_01", "star_02", "star_03", "star_04", "star_05", "rainbow_lune",
+			"rainbow_highlune", "raobow_starlune", "new", "get" } },	// ガチャのレアリティの演出（UI_Gacha.SetupEffectRarity が名前で探す）
 		{ "UI_UnitListItem", new[] { "Root/Sprite elm:UISprite" } },	// 無限ダンジョンのデッキは属性の背景を名前で探す（UI_InfiniteDeckListItem）
+		{ "UI_AccessoriesEquipList", s_AccessoryListParts }, { "UI_AccessoryEditListStorage", s_AccessoryListParts },
+		{ "UI_AccessoryCustomListStorage", s_AccessoryListParts },
+	};
+
+	// 参照が置かれる子の子（"クラス.フィールド" -> 持ち主の下の道、無ければ作る）: コードが親の親を隠すもの
+	//（ガチャの結果のスキルの欄は、スキルの無いカードでは枠ごと隠れる）
+	static readonly Dictionary<string, string> s_Under = new Dictionary<string, string>
+	{
+		{ "CharaInfo.attackSkill", "attackSkillBox/window" },
 	};
 
 	// 抽象型で参照される部品の、プレハブが持つ具体的な型
@@ -442,9 +492,12 @@ static partial class Program
 			prefab.layer = LayerMask.NameToLayer("Stage");
 		}
 		if (s_Boxed.Any(g => prefab.name.Contains(g))) prefab.AddComponent<BoxCollider>();
-		if (s_Models.Any(g => prefab.name.Contains(g))) new GameObject("Root").transform.parent = prefab.transform;
+		if (s_Models.Any(g => prefab.name.Contains(g)))	// キャラのモデル: 骨の根とアニメーション（ガチャの演出はモデルのものにクリップを足す）
+		{
+			new GameObject("Root").transform.parent = prefab.transform;
+			prefab.AddComponent<Animation>();
+		}
 		if (s_Standing.Any(g => prefab.name.Contains(g))) prefab.AddComponent<CharacterController>().center = Vector3.up;
-		if (s_Animated.Any(g => prefab.name.Contains(g))) prefab.AddComponent<Animation>();
 		if (!s_Prefabs.TryGetValue(prefab.name, out string[] names)) names = new[] { prefab.name };
 		if (s_PrefabParts.TryGetValue(prefab.name, out string[] parts)) names = names.Concat(parts).ToArray();
 		foreach (string path in names)
@@ -508,6 +561,13 @@ static partial class Program
 				if (up.GetComponent(ft) is Component above) return above;
 		GameObject child = new GameObject(s_ObjectNames.TryGetValue(key, out string named) ? named : name);
 		child.transform.parent = owner.transform;
+		if (s_Under.TryGetValue(key, out string under))
+			foreach (string step in under.Split('/'))
+			{
+				Transform box = child.transform.parent.Find(step);
+				if (box == null) (box = new GameObject(step).transform).parent = child.transform.parent;
+				child.transform.parent = box;
+			}
 		object made = ft == typeof(GameObject) ? child : ft == typeof(Transform) ? child.transform : (object)child.AddComponent(ft);
 		if (made is UISprite sprite) sprite.atlas = Resources.Load<UIAtlas>("Atlas");	// プレハブのスプライトは絵のアトラスを持つ（絵は無いので空の仮のもの）
 		if (made is Renderer renderer) renderer.sharedMaterial = (Material)Art(typeof(Material));	// プレハブのレンダラーは自分のマテリアルを持つ
@@ -548,7 +608,7 @@ static partial class Program
 		// プレハブの中では、参照先もゲームの部品ならその参照も同じく埋める（プレハブの中の部品は互いに繋がっている）。アートは空の代わり
 		foreach (FieldInfo f in ft.GetFields(BindingFlags.Instance | BindingFlags.Public))
 			if (s_Art.Contains(f.FieldType.Name) && made is Component c && f.GetValue(c) == null) f.SetValue(c, Art(f.FieldType));
-		if (made is Component part && ft.Assembly == s_Game && s_Nesting > 0 && s_Nesting < 4)
+		if (made is Component part && ft.Assembly == s_Game && s_Nesting > 0 && s_Nesting < 6)
 		{
 			s_Nesting++;
 			try { FillReferences(part); } finally { s_Nesting--; }
@@ -579,6 +639,13 @@ static partial class Program
 				if (s_ListParents.TryGetValue(declaring.Name + "." + f.Name, out string parent) && declaring.GetField(parent, BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.Public)?.GetValue(target) is GameObject under)
 					foreach (Component c in list) c.transform.parent = under.transform;
 			}
+			else if (depth < 2 && et.IsClass && et.IsSerializable && et.Assembly == s_Game && s_ListSizes.TryGetValue(declaring.Name + "." + f.Name, out string size))
+				for (int i = 0; i < int.Parse(size); i++)	// ゲームのクラスの要素（パネルの部品の組など）は、その参照も埋める
+				{
+					object e = Activator.CreateInstance(et, true);
+					FillFields(owner, et, e, depth + 1);
+					list.Add(e);
+				}
 			f.SetValue(target, list);
 		}
 		else if (v == null && s_Art.Contains(ft.Name)) f.SetValue(target, Art(ft));
