@@ -35,6 +35,18 @@ public sealed partial class GameServer
 		return new JsonObject { ["error"] = 0, ["result"] = new JsonObject { ["gambleInfo"] = Copy(info) } };
 	}
 
+	// a bid quest won (its complete): the board's next challenge, its reward grown by the rate
+	static void GambleBoardWon(JsonObject account, int questId)
+	{
+		JsonObject board = account["state"]?["gambleBoard"] as JsonObject;
+		if (board == null || (int)board["questId"] != questId) return;
+		JsonObject info = board["gambleInfo"].AsObject();
+		info["status"] = 30;	// STATUS_START
+		info["challengeCount"] = (int)info["challengeCount"] + 1;
+		info["currentReward"] = (int)info["nextReward"];
+		info["nextReward"] = (int)((int)info["nextReward"] * double.Parse((string)info["nextRewardRate"], System.Globalization.CultureInfo.InvariantCulture));
+	}
+
 	JsonObject GambleBoard(Call call)
 	{
 		JsonObject board = call.Account?["state"]?["gambleBoard"] as JsonObject;

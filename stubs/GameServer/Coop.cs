@@ -88,7 +88,9 @@ public sealed partial class GameServer
 		int id = digits.Length > 0 && digits.Length < 9 ? int.Parse(digits) : 0;
 		JsonArray motion = new JsonArray();
 		for (int k = 0; k < 64; k++) motion.Add(new JsonObject { ["Key"] = k, ["Value"] = id * 100 + k });
-		return System.Text.Encoding.UTF8.GetBytes(new JsonObject { ["walkSpeed"] = 2, ["runSpeed"] = 5, ["motion"] = motion }.ToJsonString());
+		// its greeting and bow (Refer.DefaultSettingAction emotion1 5, emotion2 6: act_%08d of the Action bundle)
+		JsonArray action = new JsonArray { new JsonObject { ["Key"] = 5, ["Value"] = 1 }, new JsonObject { ["Key"] = 6, ["Value"] = 2 } };
+		return System.Text.Encoding.UTF8.GetBytes(new JsonObject { ["walkSpeed"] = 2, ["runSpeed"] = 5, ["motion"] = motion, ["action"] = action }.ToJsonString());
 	}
 
 	// RoomModel.RequestCreate: a new room of the quest with the account in its first slot, as host

@@ -14,12 +14,18 @@ public sealed partial class GameServer
 	/// <summary>The quest being played, by its token (qt): the quest's id.</summary>
 	readonly System.Collections.Generic.Dictionary<string, int> m_Playing = new System.Collections.Generic.Dictionary<string, int>();
 
-	// DeckUpdateDeck: the deck picked becomes the account's deck (userStatus.deckNo)
+	// DeckUpdateDeck: the deck picked becomes the account's deck (userStatus.deckNo); the units sent become its units
 	[Api("ajax/deck/updatedeck")]
 	JsonNode UpdateDeck(Call call)
 	{
 		if (call.Account == null) return Error(1004);
 		call.Account["state"]["userStatus"]["deckNo"] = (int?)call.Body["did"] ?? 0;
+		// the deck's (dn) units in the order sent (ueid0..3: a unit's ueId, "-1" none)
+		if (call.Account["state"]["decks"]?[(int?)call.Body["dn"] ?? 0]?["units"] is JsonArray units)
+		{
+			JsonNode[] sent = Enumerable.Range(0, 4).Select(i => units.FirstOrDefault(u => u["ueId"] != null && (string)u["ueId"] == (string)call.Body["ueid" + i])).Where(u => u != null).Select(u => u.DeepClone()).ToArray();
+			if (sent.Length > 0) { units.Clear(); for (int i = 0; i < sent.Length; i++) { sent[i]["odrNo"] = i; units.Add(sent[i]); } }
+		}
 		return new JsonObject();
 	}
 
@@ -61,6 +67,7 @@ public sealed partial class GameServer
 			}
 		status["money"] = ((int?)status["money"] ?? 0) + gold;
 		status["soul"] = ((int?)status["soul"] ?? 0) + soul;
+		GambleBoardWon(call.Account, qid);
 		JsonObject result = new JsonObject {
 			["userStatus"] = new JsonObject { ["before"] = before, ["after"] = Copy(status) },
 			["retRewards"] = new JsonObject { ["questRewards"] = new JsonObject { ["getMoney"] = gold, ["getSoul"] = soul,
@@ -109,12 +116,13 @@ public sealed partial class GameServer
 	byte[] MonsterAI(Call call) { return System.Text.Encoding.UTF8.GetBytes("{\"m_Script\":\"AISystem.AIController\"}"); }
 
 	// A card's default data (Data/Player/def_%05d.json, by motion type and weapon): how fast it walks and runs; the motions it
-	// walks the Town with (Refer.DefaultSettingMotion idleTown 35, walkTown 36, runTown 37: anm_%08d of Character/Animations/Player/)
+	// walks the Town with (Refer.DefaultSettingMotion idleTown 35, walkTown 36, runTown 37: anm_%08d of Character/Animations/Player/);
+	// its greeting and bow (Refer.DefaultSettingAction emotion1 5, emotion2 6: act_%08d of the Action bundle)
 	[Asset("Data/Player/")]
 	byte[] CardDefaultData(Call call)
 	{
 		if (!call.Path.StartsWith("Data/Player/def_")) return null;
-		return System.Text.Encoding.UTF8.GetBytes("{\"walkSpeed\":2,\"runSpeed\":4,\"dashSpeed\":5,\"dashingTime\":1,\"sensorRadius\":1,\"chargeData\":{},\"motion\":[{\"Key\":35,\"Value\":1000},{\"Key\":36,\"Value\":1001},{\"Key\":37,\"Value\":1002}]}");
+		return System.Text.Encoding.UTF8.GetBytes("{\"walkSpeed\":2,\"runSpeed\":4,\"dashSpeed\":5,\"dashingTime\":1,\"sensorRadius\":1,\"chargeData\":{},\"motion\":[{\"Key\":35,\"Value\":1000},{\"Key\":36,\"Value\":1001},{\"Key\":37,\"Value\":1002}],\"action\":[{\"Key\":5,\"Value\":1},{\"Key\":6,\"Value\":2}]}");
 	}
 
 	// A monster's motion list (Data/anim_%08d.bytes: the count, then each name): the motions are art, none listed

@@ -70,7 +70,7 @@ public class EventScreenTests
 	}
 
 	[Fact]
-	public void VoteShowsTheTopThreeOfTheCount()
+	public void VoteShowsTheTopThreeOfTheCountAndTakesABallot()
 	{
 		Run(OutGameManager.Scene.Vote, () => GlobalDataManager.I.m_CurrentLocation = new LocationModel.Param { locationId = 9101, status = 1 }, () =>
 		{
@@ -78,6 +78,12 @@ public class EventScreenTests
 			Assert.Equal(new[] { 5001, 5002, 5003 }, top.m_CurrentData.topNpcIds);	// the most votes first
 			Tap(top, "OnButton", "Button");
 			Wait(() => Shown("Mira") && Shown("Kaito") && Shown("Luna") && Shown("Rex"));	// the candidates' list
+			Tap(UnityEngine.Object.FindObjectsOfType<UI_VoteListItem>().First(i => TitleScreenTests.Get<VoteTopModel.VoteCandicateInfo>(i, "m_CandicateInfo").userInfo.name == "Kaito"), "OnButton", "Kaito");
+			UI_VoteBallotView ballot = Wait(() => UnityEngine.Object.FindObjectOfType<UI_VoteBallotView>() is UI_VoteBallotView v && TitleScreenTests.Get<UITexture>(v, "m_CharaTexture").gameObject.activeSelf ? v : null);	// its motions and picture loaded
+			Tap(ballot, "OnButton", "Button Num +");
+			Tap(ballot, "OnButton", "Button Ballot");
+			Answer("Button Yes");
+			Wait(() => Sent("ajax/ranking/ballot", "\"hasTicketNum\":4"));
 		});
 	}
 

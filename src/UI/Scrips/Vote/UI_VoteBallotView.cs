@@ -68,6 +68,7 @@ public class UI_VoteBallotView : UI_VoteViewBase
 	private System.Collections.IEnumerator SetupCharacterImp()
 	{
         yield return StartCoroutine(Singleton<CharacterManager>.I.LoadCardDefaultData(m_SelectCharacter.card));
+        yield return StartCoroutine(Singleton<ResourceManager>.I.LoadAsync("Action", this, null, false));	// アクションの表のバンドル (CharacterManager.LoadAction)
 
         var paths = GetAssetPaths();
         RequestAssetBundle(paths);
