@@ -58,6 +58,7 @@ public sealed partial class GameServer
 			}
 		status["money"] = ((int?)status["money"] ?? 0) + gold;
 		status["soul"] = ((int?)status["soul"] ?? 0) + soul;
+		GambleBoardWon(call.Account, qid);
 		JsonObject result = new JsonObject {
 			["userStatus"] = new JsonObject { ["before"] = before, ["after"] = Copy(status) },
 			["retRewards"] = new JsonObject { ["questRewards"] = new JsonObject { ["getMoney"] = gold, ["getSoul"] = soul,
