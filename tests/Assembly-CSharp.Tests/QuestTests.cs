@@ -73,6 +73,7 @@ public class QuestTests
 	static void Run(System.Action steps)
 	{
 		TitleScreenTests.ClearScene();
+		PlayerPrefs.DeleteAll();	// a clean device save: what other tests saved is not this player's
 		System.Net.Sockets.TcpListener free = new System.Net.Sockets.TcpListener(System.Net.IPAddress.Loopback, 0);
 		free.Start();
 		int port = ((System.Net.IPEndPoint)free.LocalEndpoint).Port;
