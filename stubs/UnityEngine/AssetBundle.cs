@@ -1,7 +1,9 @@
 // A stand-in for the Unity engine (not Unity itself): asynchronous operations and asset bundles. The art is
 // missing, so a bundle gives blank placeholders of the asked type; a text asset (data) is the bundle's own bytes,
 // and a ScriptableObject asset (data) is its serialized fields as JSON, as Unity's JsonUtility writes them, its class
-// named by "m_Script" (a bundle of several: one JSON object of them by their names).
+// named by "m_Script" (a bundle of several: one JSON object of them by their names). An element of a list of an
+// abstract class or of assets (sub-assets such as an AI's parameters) names its own class by "m_Script" too, an
+// asset its name by "m_Name".
 using System;
 using System.Collections;
 using System.Reflection;
@@ -39,7 +41,7 @@ namespace UnityEngine
 			return o is TextAsset && m_bytes != null ? new TextAsset(m_bytes) { name = o.name } : o;
 		}
 
-		static Object FromJson(string name, byte[] bytes)
+		internal static Object FromJson(string name, byte[] bytes)
 		{
 			using JsonDocument json = JsonDocument.Parse(bytes);
 			JsonElement root = json.RootElement, script;
@@ -77,8 +79,18 @@ namespace UnityEngine
 				list.CopyTo(array, 0);
 				return array;
 			}
-			if (typeof(Object).IsAssignableFrom(type)) return null;	// 他の資産への参照は無い
-			object o = Activator.CreateInstance(type, true);
+			if ((type.IsAbstract || typeof(Object).IsAssignableFrom(type)) && v.ValueKind == JsonValueKind.Object && v.TryGetProperty("m_Script", out JsonElement script))
+				type = EngineLoop.FindType(script.GetString()) ?? type;	// 派生クラスの要素・資産の中の資産
+			if (typeof(ScriptableObject).IsAssignableFrom(type) && !type.IsAbstract)
+			{
+				Object asset = ScriptableObject.CreateInstance(type);
+				Fill(asset, v);
+				if (v.TryGetProperty("m_Name", out JsonElement n)) asset.name = n.GetString();
+				return asset;
+			}
+			if (typeof(Object).IsAssignableFrom(type) || type.IsAbstract) return null;	// 他の資産への参照は無い
+			object o = type.IsValueType || type.GetConstructor(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic, null, Type.EmptyTypes, null) != null
+				? Activator.CreateInstance(type, true) : System.Runtime.CompilerServices.RuntimeHelpers.GetUninitializedObject(type);	// 引数つきの構築子だけのクラスも読める
 			Fill(o, v);
 			return o;
 		}

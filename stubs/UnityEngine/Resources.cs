@@ -1,6 +1,7 @@
 // A stand-in for the Unity engine (not Unity itself): Resources. The game's art is missing, so a load gives a
 // blank placeholder of the asked type (a GameObject for a prefab, an empty TextAsset, a new Texture2D ...),
-// made once per path and type and kept like a loaded asset.
+// made once per path and type and kept like a loaded asset. A data asset the host keeps in its Resources folder
+// (path + ".asset", JSON as an asset bundle holds one, AssetBundle.cs) is read from there.
 using System;
 using System.Collections.Generic;
 using System.Reflection;
@@ -19,6 +20,8 @@ namespace UnityEngine
 		/// <summary>Stand-in only: the kind of asset kept at a path (or under a folder, a key ending with '/'), for a load that names
 		/// no type (the start program knows them; else a prefab).</summary>
 		public static readonly Dictionary<string, Type> assetTypes = new Dictionary<string, Type>();
+		/// <summary>Stand-in only: the host's folder of data assets (the build's Resources), or null.</summary>
+		public static string dataFolder;
 
 		public static Object Load(string path) { return Load(path, typeof(Object)); }
 		public static Object Load(string path, Type systemTypeInstance)
@@ -29,7 +32,10 @@ namespace UnityEngine
 					if (folder.Key.EndsWith("/") && path.StartsWith(folder.Key)) systemTypeInstance = folder.Value;
 			string key = systemTypeInstance.FullName + ":" + path;
 			if (s_loaded.TryGetValue(key, out Object o) && o) return o;
-			o = Placeholder(path, systemTypeInstance);
+			string file = dataFolder != null && path != null ? System.IO.Path.Combine(dataFolder, path + ".asset") : null;
+			if (file != null && System.IO.File.Exists(file)) o = AssetBundle.FromJson(path, System.IO.File.ReadAllBytes(file));
+			if (o != null && !systemTypeInstance.IsInstanceOfType(o)) o = null;
+			if (o == null) o = Placeholder(path, systemTypeInstance);
 			if (o != null) s_loaded[key] = o;
 			return o;
 		}

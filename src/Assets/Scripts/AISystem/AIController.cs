@@ -59,11 +59,17 @@ namespace AISystem
 			return states.Find(s => s.name == name);
 		}
 
-		/// <summary>実行用の複製を作る. パラメータは実行中に書き換わるので一つずつ複製する.</summary>
+		/// <summary>実行用の複製を作る. パラメータは実行中に書き換わるので一つずつ複製する.
+		/// アクションと条件も持ち主（キャラクター）ごとの状態を持つので、ステートごと複製する.</summary>
 		public AIController CreateRuntimeCopy()
 		{
 			var copy = Instantiate(this);
 			copy.name = name;
+			copy.states = states.ConvertAll(s => new State {
+				name = s.name,
+				actions = s.actions.ConvertAll(a => a.Clone()),
+				transitions = s.transitions.ConvertAll(t => new Transition { toState = t.toState, eventName = t.eventName, conditions = t.conditions.ConvertAll(c => c.Clone()) })
+			});
 			copy.parameters = new List<BaseParameter>();
 			foreach (var p in parameters) {
 				if (p == null) {

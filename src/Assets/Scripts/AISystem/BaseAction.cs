@@ -33,5 +33,11 @@ namespace AISystem
 			m_isFinished = false;
 			OnEnter();
 		}
+
+		/// <summary>実行用の複製（AIController.CreateRuntimeCopy）.</summary>
+		public BaseAction Clone()
+		{
+			return (BaseAction)MemberwiseClone();
+		}
 	}
 }

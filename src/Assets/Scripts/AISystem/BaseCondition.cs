@@ -15,5 +15,8 @@ namespace AISystem
 		public virtual void OnEnter() { }
 
 		public virtual bool Validate() { return false; }
+
+		/// <summary>実行用の複製（AIController.CreateRuntimeCopy）.</summary>
+		public BaseCondition Clone() { return (BaseCondition)MemberwiseClone(); }
 	}
 }

@@ -7,9 +7,10 @@ using AISystem;
 public class AIControllerBase : ControllerBase {
     public AIRuntimeController aiRuntimeController = null;
 
-    // AIアセットを読み込む
+    // AIアセットを読み込む（ダウンロードして読み込み済みのバンドル "Data/AISystem/..." か、アプリの Resources）
     protected AIController GetAIController(string path) {
-        return Resources.Load(path) as AIController;
+        AIController controller = Singleton<ResourceManager>.I.Load(path) as AIController;
+        return controller != null ? controller : Resources.Load(path) as AIController;
     }
 
     // AI設定（アセットのパス）
