@@ -64,7 +64,8 @@ public sealed partial class GameServer
 		JsonObject result = new JsonObject {
 			["userStatus"] = new JsonObject { ["before"] = before, ["after"] = Copy(status) },
 			["retRewards"] = new JsonObject { ["questRewards"] = new JsonObject { ["getMoney"] = gold, ["getSoul"] = soul,
-				["message"] = gold + " gold, " + soul + " soul" } } };
+				["message"] = gold + " gold, " + soul + " soul" } },
+			["monsterBook"] = new JsonObject() };	// the monster book: nothing new, no reward
 		foreach (string stock in new[] { "items", "cards", "weapons", "accessories", "fragments", "decks" })
 			if (state[stock] != null) result[stock] = Copy(state[stock]);
 		return new JsonObject { ["result"] = result };
@@ -113,7 +114,7 @@ public sealed partial class GameServer
 	byte[] CardDefaultData(Call call)
 	{
 		if (!call.Path.StartsWith("Data/Player/def_")) return null;
-		return System.Text.Encoding.UTF8.GetBytes("{\"walkSpeed\":2,\"runSpeed\":4,\"dashSpeed\":5,\"dashingTime\":1,\"sensorRadius\":1,\"chargeData\":{}}");
+		return System.Text.Encoding.UTF8.GetBytes("{\"walkSpeed\":2,\"runSpeed\":4,\"dashSpeed\":5,\"dashingTime\":1,\"sensorRadius\":4,\"chargeData\":{}}");
 	}
 
 	// A monster's motion list (Data/anim_%08d.bytes: the count, then each name): the motions are art, none listed

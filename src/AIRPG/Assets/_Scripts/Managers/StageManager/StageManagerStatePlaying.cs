@@ -193,6 +193,13 @@ public class StageManagerStatePlaying : StageManagerStateBase
 
         owner.UpdateEventTrigger(false);
 
+        // 自分のキャラクターが全員倒れたらコンティニュー（StageManagerStateStageRetry と同じ判定。協力プレイは CoopManager.OnCoopCharacterDeath）
+        if (!Singleton<CoopManager>.I.IsCoop && 0 >= Singleton<CharacterManager>.I.SearchAliveUserPlayers().Count)
+        {
+            owner.ContinueWithReviveAblePlayer();
+            return this;
+        }
+
         Singleton<InGameManager>.I.playingTimer += Singleton<TimeManager>.I.DeltaTime3D;
 
         // とある間隔に応じて強制的に実行
