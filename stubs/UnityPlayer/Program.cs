@@ -16,6 +16,7 @@ static partial class Program
 	//   (EmptyScene はこのオブジェクトを消して Common を読み直す)。NetworkManager は GlobalDataManager.Awake より先。
 	//   RegisterManager は登録確認のあと SceneManager.ChangeOutGame(Title) で OutGame へ移るので常駐させない。
 	//   GestureDetector（タッチのジェスチャーの検出、外のライブラリ）と CoopManager（アウトゲームの部屋からインゲームへ持ち越す）も常駐。
+	// EmptyScene: 常駐マネージャを消してからキャッシュを消す間のラベルの文言を読むので、自分の MessageManager を持つ（EmptyScene.cs:18-22, 95）。
 	// OutGame: OutGameManager（Awake で camera を触る）、CharacterManager（ポータルのルームのキャラクターを出す: RoomCharacterCreater）。InGame: InGameManager（他のマネージャは InGameManager.CreateManagers が
 	//   プレハブから作る）と、それが作らないもの。
 	// "子/部品" はルートの下の子オブジェクトに付ける（UIManager は子の UIRoot を GetComponentInChildren で探す）。
@@ -29,7 +30,7 @@ static partial class Program
 				"EffectManager/EffectManager", "ProjectileWeaponManager", "CachedObjectManager", "CacheManager", "CharaIconManager",
 				"ExtendAtlasManager", "StampManager", "ValnetixWebSocket", "CoopManager", "NativeReceiver", "ShopReceiver", "GestureDetector", "UI Root/UIRoot" },
 			new[] { "RegisterManager" } } },
-		{ "EmptyScene", new[] { new[] { "EmptyScene" } } },
+		{ "EmptyScene", new[] { new[] { "EmptyScene", "MessageManager" } } },
 		{ "OutGame", new[] { new[] { "Camera", "OutGameManager" }, new[] { "CharacterManager" } } },
 		{ "InGame", new[] { new[] { "AttackTableManager", "CutSceneManager", "LWTweenManager", "InGameManager" } } },
 	};
@@ -175,6 +176,10 @@ static partial class Program
 	static readonly string[] s_SetAtRunTime = { "OutGameManager.m_GuildSkillTree", "TransitionManager.crossFadePlane",
 		"MapInfo.m_Character", "LocationInfo.m_Character", "StageObject", "InGameManager.virtualStick", "InGameManager.cutin",
 		"UI_InGame.snipe", "AttackCollision.bulletComponent" };
+	// プレハブで閉じて（非アクティブで）置かれる参照（"クラス.フィールド"）と、持ち主の別の参照の下に置かれる参照（-> そのフィールド）:
+	// エリアの協力ルームの画面は ChangePlace(Coop) で開き、その感情メニューはルームに入ってから起きる（UI_Area_CoopInfo.cs:193-226）
+	static readonly string[] s_Inactive = { "UI_Area.m_PlaceCoop" };
+	static readonly Dictionary<string, string> s_Under = new Dictionary<string, string> { { "CoopInfo.emotionMenu", "m_PlaceCoop" } };
 	// ボタンの UIButtonMessage がプレハブで送るメッセージ（"クラス.フィールド" -> 持ち主のメソッド）: 押すと持ち主へ届く
 	static readonly Dictionary<string, string> s_Messages = new Dictionary<string, string>
 	{
@@ -202,11 +207,27 @@ static partial class Program
 		{ "UI_FooterMenu.m_mainButtons", new[] { "UI_FooterMainButtonQuest", "UI_FooterMainButtonTown", "UI_FooterMainButtonParty",
 			"UI_FooterMainButtonPortal", "UI_FooterMainButtonGacha" } },
 	};
-	// 名前で探される子（アートの一部、空の位置）: ポータルのルームの背景は4人の立ち位置とカメラの位置（RoomBackgroundView.ParseLocatorList）
+	// 名前で探される子（プレハブ名またはそのクラス（基底も） -> "子のパス = 付く部品"、{a,b} はそれぞれ）: ポータルのルームの背景は
+	// 4人の立ち位置とカメラの位置（RoomBackgroundView.ParseLocatorList）、アクセサリーの一覧は Awake が FindChild する部品
+	// （UI_AccessoryListBase.cs:245-304、UI_AccessoryEquipList.cs:136-164、UI_AccessoryEditList.cs:37-46、UI_AccessoryCustomList.cs:48-60）
 	static readonly Dictionary<string, string[]> s_Children = new Dictionary<string, string[]>
 	{
-		{ "OutGame_Portal_Room_Prefab_bg_portalroom", new[] { "location1", "location2", "location3", "location4",
-			"camera location1", "camera location2", "camera location3", "camera location4" } },
+		{ "OutGame_Portal_Room_Prefab_bg_portalroom", new[] { "location{1,2,3,4}", "camera location{1,2,3,4}" } },
+		{ "UI_AccessoryListBase", new[] { "Anchor AccessoryName/Sprite Name BG/Label {Name,Desc,Count} = UILabel",
+			"Anchor AccessoryName/AccessorySkillDetail/AutoSkillLabelRoot/AutoSkill {1,2,3}/Label Auto Skill Name = UILabel",
+			"Anchor AccessoryName/AccessorySkillDetail/AutoSkillLabelRoot/AutoSkill {1,2,3}/Sprite Auto Skill Icon = UISprite",
+			"Anchor AccessoryName/Button {Favorite,UnFavorite} = UIButton",
+			"Anchor Bottom/Sprite Footer BG 1/{Sprite Frame Count/Label Count,Button PageNum/Label PageNum,Sprite (bg_portalroom_ring)/Label Max} = UILabel",
+			"Anchor Bottom/Sprite Footer BG 1/Button Decide = UIButton UISprite", "Anchor Bottom/Sprite Footer BG 1/Button Decide/Sprite (bg_basecolor01) = UISprite",
+			"Anchor List/Sprite List BG/Panel AccessoryListItem = UIPanel UIScrollView", "Anchor Bottom/Sprite Footer BG 0/Scroll Bar = UIScrollBar",
+			"Anchor List/Sprite List BG/Label No Item = UILabel", "Anchor List/Sprite List BG/Panel/cursor_{right,left}",
+			"Anchor Bottom/Button Rotation/Label Sort = UILabel", "Anchor Sprite/Accessory Sprite = UITexture",
+			"Anchor Gold/Sprite Money/Sprite (fl_money)/Label Money = UILabel" } },
+		{ "UI_AccessoryEquipList", new[] { "Anchor UnitName/Sprite Status/{Sprite (base_name)/Label Name,Label LV/Label LV Value} = UILabel",
+			"Anchor UnitName/Sprite Status/Sprite Rarity 1{,/Sprite Rarity 2{,/Sprite Rarity 3{,/Sprite Rarity 4{,/Sprite Rarity 5}}}} = UISprite",
+			"Anchor UnitName/Sprite Status/Sprite (elm) = UISprite", "Anchor Model/ModelRoot", "Anchor UnitName/Sprite Status/Sprite Equip",
+			"Anchor UnitParam/Sprite Status BG/Scaler/Status {Hp/Sprite (pl_commonbg)/Label Hp,Sp/Sprite (pl_commonbg)/Label Sp,Atk/Sprite (pl_commonbg)/Label Atk,"
+				+ "Def/Sprite (pl_commonbg)/Label Def,Hit/Sprite (pl_commonbg)/Label Hit} {Chara Value,Value} = UILabel" } },
 	};
 
 	static Assembly s_Game;
@@ -258,6 +279,7 @@ static partial class Program
 		Screen.height = 1280;
 		Application.sceneLoader = LoadScene;
 		Resources.prefabBuilder = BuildPrefab;
+		Resources.dataFolder = System.IO.Path.Combine(AppContext.BaseDirectory, "Resources");	// ビルドの Resources の資産（ヘルパーの AI）
 		foreach (string path in s_TextAssets) Resources.assetTypes[path] = typeof(TextAsset);
 		foreach (var (path, type) in s_Assets) Resources.assetTypes[path] = s_Game.GetType(type) ?? typeof(Component).Assembly.GetType(type);
 	}
@@ -326,8 +348,7 @@ static partial class Program
 	// プレハブの読み込み: 空の代わりに、プレハブの持つクラスを付けて参照を埋める（Awake は Instantiate されてから）
 	static void BuildPrefab(GameObject prefab)
 	{
-		if (s_Children.TryGetValue(prefab.name, out string[] children))
-			foreach (string child in children) new GameObject(child).transform.SetParent(prefab.transform, false);
+		if (s_Children.TryGetValue(prefab.name, out string[] children)) AddChildren(prefab, children);
 		if (s_Ground.Any(g => prefab.name.Contains(g)))
 		{
 			Mesh ground = new Mesh { vertices = new[] { new Vector3(-1, 0, -1), new Vector3(-1, 0, 1), new Vector3(1, 0, 1), new Vector3(1, 0, -1) }, triangles = new[] { 0, 1, 2, 0, 2, 3 } };
@@ -352,9 +373,49 @@ static partial class Program
 				if (c is Renderer r) r.sharedMaterial = (Material)Art(typeof(Material));
 				if (c is Collider col) col.isTrigger = s_Triggers.Contains(prefab.name);
 				FillReferences(c);
+				for (Type k = t; k != null && k.Assembly == s_Game; k = k.BaseType)
+					if (s_Children.TryGetValue(k.Name, out children)) AddChildren(prefab, children);
 			}
 			catch (Exception e) { Log("prefab " + prefab.name + ": " + (e.InnerException ?? e).Message); }
 			finally { s_Nesting = outer; }
+		}
+	}
+
+	// 名前で探される子を（無ければ）作って部品を付ける
+	static void AddChildren(GameObject root, string[] rows)
+	{
+		foreach (string row in rows)
+			foreach (string path in Expand(row.Split('=')[0].Trim()))
+			{
+				Transform t = root.transform;
+				foreach (string part in path.Split('/'))
+				{
+					Transform next = t.Find(part);
+					if (next == null) (next = new GameObject(part).transform).SetParent(t, false);
+					t = next;
+				}
+				foreach (string name in row.Contains('=') ? row.Split('=')[1].Split(' ', StringSplitOptions.RemoveEmptyEntries) : new string[0])
+					if (Find(name) is Type ct && t.GetComponent(ct) == null) t.gameObject.AddComponent(ct);
+			}
+	}
+
+	// "a{b,c}d" -> "abd", "acd"（入れ子の {} も）
+	static IEnumerable<string> Expand(string text)
+	{
+		int open = text.IndexOf('{'), depth = 0, start = open + 1;
+		if (open < 0) { yield return text; yield break; }
+		List<string> parts = new List<string>();
+		for (int i = open; i < text.Length; i++)
+		{
+			if (text[i] == '{') depth++;
+			else if (text[i] == '}' && --depth == 0)
+			{
+				parts.Add(text.Substring(start, i - start));
+				foreach (string part in parts)
+					foreach (string done in Expand(text.Substring(0, open) + part + text.Substring(i + 1))) yield return done;
+				yield break;
+			}
+			else if (text[i] == ',' && depth == 1) { parts.Add(text.Substring(start, i - start)); start = i + 1; }
 		}
 	}
 
@@ -392,6 +453,9 @@ static partial class Program
 				if (up.GetComponent(ft) is Component above) return above;
 		GameObject child = new GameObject(name);
 		child.transform.parent = owner.transform;
+		if (s_Under.TryGetValue(key, out string under) && owner.GetType().GetField(under, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic)?.GetValue(owner) is GameObject place)
+			child.transform.parent = place.transform;
+		if (s_Inactive.Contains(key)) child.SetActive(false);
 		object made = ft == typeof(GameObject) ? child : ft == typeof(Transform) ? child.transform : (object)child.AddComponent(ft);
 		if (s_With.TryGetValue(key, out string[] with) || s_With.TryGetValue(name, out with) || s_With.TryGetValue(ft.Name, out with))
 			foreach (string w in with)

@@ -25,11 +25,12 @@ public class TitleScreenTests
 		finally { CloseOutGame(); }
 	}
 
-	static string s_CachedEffects;
+	static readonly System.Collections.Generic.List<string> s_Cached = new System.Collections.Generic.List<string>();
 
 	// The resident managers of Common built by the start (stubs/UnityPlayer), then the screen opened as the game does
-	// (SceneManager.ChangeOutGame -> OutGame scene -> OutGameManager). No server: the masters and the effect table count as
-	// loaded before (the effect table an empty one in the game's asset cache). Runs frames until `until` or 600.
+	// (SceneManager.ChangeOutGame -> OutGame scene -> OutGameManager). No server: the masters, the effect table, the
+	// action tables and the out-game effects count as loaded before (in the game's asset cache: the action tables the
+	// server stand-in's bundle, the others empty). Runs frames until `until` or 600.
 	internal static UI_Common OpenOutGame(OutGameManager.Scene scene, System.Func<bool> until)
 	{
 		ClearScene();	// what other tests left behind
@@ -37,10 +38,17 @@ public class TitleScreenTests
 		EngineLoop.RunFrame();
 		GlobalDataManager.I.m_PassiveSkillGroupMaster.initilaized = true;
 		GlobalDataManager.I.m_RaceNameMaster.initilaized = true;
-		string effects = AssetModel.Data.GetBytesAssetPath("Effect");
-		NetworkManager.IsVersionCached(NetworkManager.GetRequestURL(effects), NetworkManager.GetAssetVersion(effects), out s_CachedEffects);
 		System.IO.Directory.CreateDirectory(NetworkManager.CacheDirectory);
-		System.IO.File.WriteAllBytes(s_CachedEffects, new byte[0]);
+		var effects = new System.Collections.Generic.List<int>((int[])System.Enum.GetValues(typeof(EffectManager.OutGameEffect)));
+		effects.AddRange((int[])System.Enum.GetValues(typeof(EffectManager.Effect)));
+		var cached = new System.Collections.Generic.List<string>(EffectManager.EffectIdsToBundles(effects.ToArray())) { AssetModel.Data.GetBytesAssetPath("Effect"), "Action" };
+		foreach (string path in cached)
+		{
+			NetworkManager.IsVersionCached(NetworkManager.GetRequestURL(path), NetworkManager.GetAssetVersion(path), out string file);
+			if (path == "Action") System.IO.File.Copy(System.IO.Path.Combine(System.AppContext.BaseDirectory, "Assets", "Action"), file, true);
+			else System.IO.File.WriteAllBytes(file, new byte[0]);
+			s_Cached.Add(file);
+		}
 		SceneManager.ChangeOutGame(scene);
 		for (int i = 0; i < 600 && !until(); i++)
 		{
@@ -51,7 +59,8 @@ public class TitleScreenTests
 
 	internal static void CloseOutGame()
 	{
-		System.IO.File.Delete(s_CachedEffects);
+		s_Cached.ForEach(System.IO.File.Delete);
+		s_Cached.Clear();
 		ClearScene();
 		Application.sceneLoader = null;
 		Resources.prefabBuilder = null;

@@ -122,6 +122,8 @@ public partial class EffectManager : Singleton<EffectManager>
 		if( !IsLoadedData() )
 			yield return StartCoroutine( LoadDataAsync() );
 
+		// 先読みするアクションの表のバンドル (CharacterManager.LoadAction)
+		yield return StartCoroutine( Singleton<ResourceManager>.I.LoadAsync( "Action", this, null, false ) );
 		yield return StartCoroutine( LoadOutgameSplitBundle() );
 
 		yield return null;
