@@ -313,4 +313,17 @@ public partial class Monster : Character, ICatchable
 			this.StateContext.SetState(new CharacterStateIdle(this));
 		}
 	}
+
+	/// <summary>
+	/// 狙う相手を見つけるセンサーの範囲（Player.SetupSensorArea と同じく GetSensorRadius の円）。EnemySpawnPoint・LowMonster.Start が呼ぶ
+	/// </summary>
+	public override void SetupSensorArea()
+	{
+		float sensorRadius = GetSensorRadius();
+		if (sensorRadius <= 0f)
+		{
+			return;
+		}
+		SetupSensorArea(Relationship.Infos[1].color, 360f, sensorRadius);
+	}
 }

@@ -185,6 +185,8 @@ static partial class Program
 	{
 		{ "m_AnchorObject", new[] { "TweenScale", "TweenScale" } },
 		{ "UIButton", new[] { "BoxCollider" } },
+		{ "UI_Dialog.m_ButtonYes", new[] { "BoxCollider", "UISprite" } },	// ダイアログのボタンは絵を持つ（コンティニューが並べ直す: UI_ContinueDialog.SetupDialogState）
+		{ "UI_Dialog.m_ButtonNo", new[] { "BoxCollider", "UISprite" } },
 		{ "MissionNote.m_SpriteBG", new[] { "BoxCollider" } },	// ミッションの行は背景を押す
 		{ "UI_DeckInfo.m_QuestRestrict", new[] { "TweenAlpha" } },	// 制限の文字は点滅する
 		{ "UI_InfinitePortal.m_RestrictLabel", new[] { "UIWidgetAnimationHelper", "Animation" } },
@@ -249,7 +251,8 @@ static partial class Program
 	// マップチップのモデル（アート）の代わりは、キャラクターが立つ平らな地面の1マス（FieldModel.meter 四方）。
 	// その面はマップチップの当たりの部分（マテリアル HIT_allhit）
 	static readonly string[] s_Ground = { "mdl_bg_" };
-	// キャラクターのモデル（アート）の代わりは、骨格の根（Root）だけを持つ。モンスターの CharacterController は足元が原点
+	// キャラクターのモデル（アート）の代わりは、骨格の根（Root）だけを持つ。モンスターの CharacterController は足元が原点、
+	// モーションを再生する Animation はモンスターのプレハブが持つ（プレイヤーのは CharacterManager が付ける）
 	static readonly string[] s_Models = { "ply_", "mns_" };
 	static readonly string[] s_Standing = { "mns_" };
 	// コライダーがトリガーのプレハブ
@@ -417,7 +420,7 @@ static partial class Program
 			prefab.AddComponent<MeshRenderer>().sharedMaterial = new Material(Shader.Find("Diffuse")) { name = "HIT_allhit" };
 		}
 		if (s_Models.Any(g => prefab.name.Contains(g))) new GameObject("Root").transform.parent = prefab.transform;
-		if (s_Standing.Any(g => prefab.name.Contains(g))) prefab.AddComponent<CharacterController>().center = Vector3.up;
+		if (s_Standing.Any(g => prefab.name.Contains(g))) { prefab.AddComponent<CharacterController>().center = Vector3.up; prefab.AddComponent<Animation>(); }
 		if (!s_Prefabs.TryGetValue(prefab.name, out string[] names)) names = new[] { prefab.name };
 		if (s_PrefabParts.TryGetValue(prefab.name, out string[] parts)) names = names.Concat(parts).ToArray();
 		foreach (string path in names)

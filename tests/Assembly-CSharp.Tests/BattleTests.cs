@@ -35,7 +35,7 @@ public class BattleTests : InGameBattleScene
 		Assert.Equal(110, m.Damage(new DamageData(null, 120, 30)));
 		Assert.Equal(390, m.Hp);
 
-		EngineLoop.RunFrames(120);		// falls below StageObject.LOWER_LIMIT
+		for (int i = 0; i < 120 && m.Hp > 0; i++) EngineLoop.RunFrame();		// falls below StageObject.LOWER_LIMIT (then, dead, it is cleared)
 		Assert.True(m.transform.position.y < StageObject.LOWER_LIMIT);
 		Assert.Equal(0, m.Hp);
 		Assert.True(m.IsDead());

@@ -21,6 +21,11 @@ public class CharacterStateDead : CharacterState
 
     public override IState Update()
     {
+        // 倒れるモーションが終わったら死亡処理（Character.StateDeathExit -> OnCompleteDead: 入れ替え・コンティニュー）
+        if (!owner.IsCompleteDead && (owner.animation == null || !owner.animation.isPlaying))
+        {
+            owner.StateDeathExit();
+        }
         return this;
     }
 
