@@ -99,7 +99,13 @@ static partial class Program
 		"UIManager = UIManager UIRoot/UIRoot", "AngleArea = AngleArea MeshRenderer",
 		"coins soul cards SphereSP SphereHP = DropItem",	// 落ちる物（お金・ソウル・カード・回復）
 		"OutGame_Portal_Portal_v2 = UI_PortalCounter",	// バンドル OutGame/Portal/Portal_v2.prefab（PortalBaseView が読む）
-		"FieldPanel UI_TownPanel UI_UnitSortList = UIPanel",
+		"InnBG = BGCamera/Camera PlayerCamera/Camera",	// 宿屋の背景の2つのカメラ（UI_Inn.LoadAsync が名前で探す）
+		"OutGame_CharacterGacha_Prefabs_CharaGacha_BG = Animation",	// ガチャの背景（アセットバンドルの中の名前）と演出のカット
+		"OutGame_CharacterGacha_Prefabs_CharacterGacha_Cut01 = ply_courtmodel/Animation",
+		"OutGame_CharacterGacha_Prefabs_CharacterGacha_Cut02 = ply_courtmodel/Animation ply_courtmodel/body/SkinnedMeshRenderer",
+		"OutGame_CharacterGacha_Prefabs_CharacterGacha_Cut03 = gacha_cut03_camera/Animation",
+		"ScalableRotateAngleArea = ScalableRotateAngleArea MeshRenderer",
+		"FieldPanel UI_TownPanel = UIPanel", "UI_UnitSortList = UI_UnitSortList UIPanel",	// 並べ替えの窓は自分のクラスも（UI_UnitSelectList.Awake）
 		// アセットのプレハブ: ダンジョンの景色は自分のカメラを、固定パーティのチーム名の札は文字を持つ
 		"Infinite_Location_infinite_loc = Camera", "OutGame_Dungeon_dungeon_bb4_team_title = UILabel",
 		// 人気投票の上位のキャラのモデル（アセット）はモーションを再生する
@@ -157,6 +163,15 @@ static partial class Program
 		{ "BuildingMenu.allButtonArray", "BuildingMenu+BUTTON_INDEX" },	// 配列も: 建物メニューのボタン
 		{ "ShopMenuTab.m_TabButtonList", "4" },	// ShopMenuTab.Type の Build..Strage（初期化子は空の配列）
 		{ "ExploreDeckInfo.m_SpritePageIcons", "3" },	// 探索の部隊（ページ）の印: 3部隊（UI_ExploreMenu）
+		{ "UI_GachaCharaResult.charaPanelList", "1" },	// ガチャの結果のキャラの枠（1回引き）
+		{ "CharaInfo.rarity", "5" },	// その星
+		{ "UI_UnitSelectList.m_SlotUnits", "4" },	// パーティの4枠（枠のキャラ、項目、空きの印: UI_UnitEditList.Awake が項目を置く）
+		{ "UI_UnitSelectList.m_SlotItems", "4" },
+		{ "UI_UnitSelectList.m_SelectEmptyItems", "4" },
+		{ "UI_WeaponEditListItem.m_Starts", "5" },	// 武器の一覧の項目: レアリティの星、カスタムスキルの3枠（WeaponModel.Combine.SLOT_COUNT）
+		{ "UI_WeaponEditListItem.m_SpriteCustomIcons", "3" },
+		{ "UI_WeaponCombineListItem.m_Starts", "5" },	// 合成の確認の項目も同じ
+		{ "UI_WeaponCombineListItem.m_SpriteCustomIcons", "3" },
 		{ "UI_VoteTopView.m_UnitInfos", "3" },	// 人気投票の上位3人
 		{ "UI_VoteMatchUpTopView.m_UnitInfo", "2" },	// 対戦の左右
 		{ "UI_VoteMatchUpTopView.m_UIButtons", "2" },
@@ -196,6 +211,10 @@ static partial class Program
 		{ "LocationInfo.CommonBG", new[] { "UITexture", "UI_CommonBG" } },	// エリアの一覧の共通背景
 		{ "UIManager.uiHpBars", new[] { "UIPanel" } },
 		{ "UIManager.uiEnvironmentScreenEffect", new[] { "UIAnchor" } },
+		{ "UI_Gacha.m_PanelGacha", new[] { "UIScrollView" } },
+		{ "UI_WeaponEditList.m_WeaponList", new[] { "UIScrollView" } },	// 武器の一覧（UI_WeaponEditList.Open が取る）
+		{ "PagerInfo.m_ButtonPageP", new[] { "BoxCollider", "TweenPosition" } },	// UI_RuneTab のページ送り
+		{ "PagerInfo.m_ButtonPageM", new[] { "BoxCollider", "TweenPosition" } },
 		{ "FieldCamera", new[] { "Camera" } },
 		{ "UICamera", new[] { "Camera" } },
 		{ "ChainLogo", new[] { "UISprite" } },
@@ -225,12 +244,12 @@ static partial class Program
 	// キャラクターやステージの物（StageObject）と、InGameManager が作ったインゲームの UI から取るもの・弾も同じ
 	static readonly string[] s_SetAtRunTime = { "OutGameManager.m_GuildSkillTree", "TransitionManager.crossFadePlane",
 		"MapInfo.m_Character", "LocationInfo.m_Character", "StageObject", "InGameManager.virtualStick", "InGameManager.cutin",
-		"UI_InGame.snipe", "AttackCollision.bulletComponent",
+		"UI_InGame.snipe", "AttackCollision.bulletComponent", "Character.controller", "Character.CurrentMoveFloor",
 		"TownManager.MuseumUI", "TownManager.m_Talk", "TownManager.targetBalloonObject", "TownManager.m_currentTarget" };	// 街: 開いた UI・会話・吹き出し
 	// プレハブで閉じて（非アクティブで）置かれる参照（"クラス.フィールド"）と、持ち主の別の参照の下に置かれる参照（-> そのフィールド）:
 	// エリアの協力ルームの画面は ChangePlace(Coop) で開き、その感情メニューはルームに入ってから起きる（UI_Area_CoopInfo.cs:193-226）
 	static readonly string[] s_Inactive = { "UI_Area.m_PlaceCoop" };
-	static readonly Dictionary<string, string> s_Under = new Dictionary<string, string> { { "CoopInfo.emotionMenu", "m_PlaceCoop" } };
+	static readonly Dictionary<string, string> s_UnderField = new Dictionary<string, string> { { "CoopInfo.emotionMenu", "m_PlaceCoop" } };
 	// ボタンの UIButtonMessage がプレハブで送るメッセージ（"クラス.フィールド" -> 持ち主のメソッド）: 押すと持ち主へ届く
 	static readonly Dictionary<string, string> s_Messages = new Dictionary<string, string>
 	{
@@ -241,6 +260,11 @@ static partial class Program
 	static readonly Dictionary<string, string> s_PrefabAssets = new Dictionary<string, string>
 	{
 		{ "UI_Area.m_AreaMenuPreab", "UI_AreaMenu" },
+		{ "UI_Friend.m_FriendListPrefab", "UI_FriendList" },	// フレンドのリストと項目、詳細のダイアログ（Instantiate の元）
+		{ "UI_Friend.m_FriendListSearchPrefab", "UI_FriendList" },
+		{ "UI_Friend.m_FriendDetailPrefab", "UI_FriendDetail" },
+		{ "UI_FriendList.m_ItemPrefab", "UI_FriendListItem" },
+		{ "UI_FriendList.m_ItemSearchPrefab", "UI_FriendListItem" },
 		{ "ShopMenuBuild.m_CategoryMenuPrefab", "UI_ShopCategory" },	// 街のショップのカテゴリメニューとリストの項目、心の進化の一覧の項目
 		{ "ShopMenuLevelUp.m_CategoryMenuPrefab", "UI_ShopCategory" },
 		{ "ShopTownBuildingList.listItemPrefab", "ShopLevelUpListItem" },
@@ -251,8 +275,7 @@ static partial class Program
 	// マップチップのモデル（アート）の代わりは、キャラクターが立つ平らな地面の1マス（FieldModel.meter 四方）。
 	// その面はマップチップの当たりの部分（マテリアル HIT_allhit）
 	static readonly string[] s_Ground = { "mdl_bg_" };
-	// キャラクターのモデル（アート）の代わりは、骨格の根（Root）だけを持つ。モンスターの CharacterController は足元が原点、
-	// モーションを再生する Animation はモンスターのプレハブが持つ（プレイヤーのは CharacterManager が付ける）
+	// キャラクターのモデル（アート）の代わりは、骨格の根（Root）だけを持つ。モンスターの CharacterController は足元が原点
 	static readonly string[] s_Models = { "ply_", "mns_" };
 	static readonly string[] s_Standing = { "mns_" };
 	// コライダーがトリガーのプレハブ
@@ -263,29 +286,41 @@ static partial class Program
 		{ "UI_FooterMenu.m_mainButtons", new[] { "UI_FooterMainButtonQuest", "UI_FooterMainButtonTown", "UI_FooterMainButtonParty",
 			"UI_FooterMainButtonPortal", "UI_FooterMainButtonGacha" } },
 	};
-	// 名前で探される子（プレハブ名またはそのクラス（基底も） -> "子のパス:付く部品"、{a,b} はそれぞれ）: ポータルのルームの背景は
-	// 4人の立ち位置とカメラの位置（RoomBackgroundView.ParseLocatorList）、アクセサリーの一覧は Awake が FindChild する部品
-	// （UI_AccessoryListBase.cs:245-304、UI_AccessoryEquipList.cs:136-164、UI_AccessoryEditList.cs:37-46、UI_AccessoryCustomList.cs:48-60）
+	// 装備品の一覧のプレハブの子（UI_AccessoryListBase.Awake が道の名前で探す札・ボタン・パネル）
+	static readonly string[] s_AccessoryListParts = { "Anchor AccessoryName/Sprite Name BG/Label Name:UILabel",
+			"Anchor AccessoryName/AccessorySkillDetail/AutoSkillLabelRoot/AutoSkill 1/Label Auto Skill Name:UILabel",
+			"Anchor AccessoryName/AccessorySkillDetail/AutoSkillLabelRoot/AutoSkill 1/Sprite Auto Skill Icon:UISprite",
+			"Anchor AccessoryName/AccessorySkillDetail/AutoSkillLabelRoot/AutoSkill 2/Label Auto Skill Name:UILabel",
+			"Anchor AccessoryName/AccessorySkillDetail/AutoSkillLabelRoot/AutoSkill 2/Sprite Auto Skill Icon:UISprite",
+			"Anchor AccessoryName/AccessorySkillDetail/AutoSkillLabelRoot/AutoSkill 3/Label Auto Skill Name:UILabel",
+			"Anchor AccessoryName/AccessorySkillDetail/AutoSkillLabelRoot/AutoSkill 3/Sprite Auto Skill Icon:UISprite",
+			"Anchor AccessoryName/Button Favorite:UIButton", "Anchor AccessoryName/Button UnFavorite:UIButton",
+			"Anchor Bottom/Sprite Footer BG 1/Sprite Frame Count/Label Count:UILabel", "Anchor Bottom/Sprite Footer BG 1/Button PageNum/Label PageNum:UILabel",
+			"Anchor Bottom/Sprite Footer BG 1/Sprite (bg_portalroom_ring)/Label Max:UILabel", "Anchor Bottom/Sprite Footer BG 1/Button Decide:UIButton",
+			"Anchor Bottom/Sprite Footer BG 1/Button Decide:UISprite", "Anchor Bottom/Sprite Footer BG 1/Button Decide:BoxCollider", "Anchor Bottom/Sprite Footer BG 1/Button Decide/Sprite (bg_basecolor01):UISprite",
+			"Anchor List/Sprite List BG/Panel AccessoryListItem:UIPanel", "Anchor List/Sprite List BG/Panel AccessoryListItem:UIScrollView", "Anchor List/Sprite List BG/Panel AccessoryListItem/Sprite Cursor", "Anchor Bottom/Sprite Footer BG 0/Scroll Bar:UIScrollBar",
+			"Anchor List/Sprite List BG/Label No Item:UILabel", "Anchor List/Sprite List BG/Panel/cursor_right", "Anchor List/Sprite List BG/Panel/cursor_left",
+			"Anchor Bottom/Button Rotation/Label Sort:UILabel", "Anchor AccessoryName/Sprite Name BG/Label Desc:UILabel",
+			"Anchor AccessoryName/Sprite Name BG/Label Count:UILabel", "Anchor Sprite/Accessory Sprite:UITexture", "Anchor Gold/Sprite Money/Sprite (fl_money)/Label Money:UILabel" };
+
+	// 名前で探される子（アートの一部、空の位置）: ポータルのルームの背景は4人の立ち位置とカメラの位置（RoomBackgroundView.ParseLocatorList）
 	static readonly Dictionary<string, string[]> s_Children = new Dictionary<string, string[]>
 	{
 		{ "OutGame_Portal_Room_Prefab_bg_portalroom", new[] { "location1", "location2", "location3", "location4",
 			"camera location1", "camera location2", "camera location3", "camera location4" } },
-		{ "UI_AccessoryListBase", new[] { "Anchor AccessoryName/Sprite Name BG/Label {Name,Desc,Count}:UILabel",
-			"Anchor AccessoryName/AccessorySkillDetail/AutoSkillLabelRoot/AutoSkill {1,2,3}/Label Auto Skill Name:UILabel",
-			"Anchor AccessoryName/AccessorySkillDetail/AutoSkillLabelRoot/AutoSkill {1,2,3}/Sprite Auto Skill Icon:UISprite",
-			"Anchor AccessoryName/Button {Favorite,UnFavorite}:UIButton",
-			"Anchor Bottom/Sprite Footer BG 1/{Sprite Frame Count/Label Count,Button PageNum/Label PageNum,Sprite (bg_portalroom_ring)/Label Max}:UILabel",
-			"Anchor Bottom/Sprite Footer BG 1/Button Decide:UIButton UISprite", "Anchor Bottom/Sprite Footer BG 1/Button Decide/Sprite (bg_basecolor01):UISprite",
-			"Anchor List/Sprite List BG/Panel AccessoryListItem:UIPanel UIScrollView", "Anchor Bottom/Sprite Footer BG 0/Scroll Bar:UIScrollBar",
-			"Anchor List/Sprite List BG/Label No Item:UILabel", "Anchor List/Sprite List BG/Panel/cursor_{right,left}",
-			"Anchor Bottom/Button Rotation/Label Sort:UILabel", "Anchor Sprite/Accessory Sprite:UITexture",
-			"Anchor Gold/Sprite Money/Sprite (fl_money)/Label Money:UILabel" } },
-		{ "UI_AccessoryEquipList", new[] { "Anchor UnitName/Sprite Status/{Sprite (base_name)/Label Name,Label LV/Label LV Value}:UILabel",
-			"Anchor UnitName/Sprite Status/Sprite Rarity 1{,/Sprite Rarity 2{,/Sprite Rarity 3{,/Sprite Rarity 4{,/Sprite Rarity 5}}}}:UISprite",
-			"Anchor UnitName/Sprite Status/Sprite (elm):UISprite", "Anchor Model/ModelRoot", "Anchor UnitName/Sprite Status/Sprite Equip",
-			"Anchor UnitParam/Sprite Status BG/Scaler/Status {Hp/Sprite (pl_commonbg)/Label Hp,Sp/Sprite (pl_commonbg)/Label Sp,Atk/Sprite (pl_commonbg)/Label Atk,"
-				+ "Def/Sprite (pl_commonbg)/Label Def,Hit/Sprite (pl_commonbg)/Label Hit} {Chara Value,Value}:UILabel" } },
+		{ "OutGame_CharacterGacha_Prefabs_CharacterGacha_Cut03", new[] { "light_back_star02", "light_back_star03", "light_back_star04" } },
+		{ "OutGame_CharacterGacha_Prefabs_logo_rarity", new[] { "star_01", "star_02", "star_03", "star_04", "star_05", "rainbow_lune",
+			"rainbow_highlune", "raobow_starlune", "new", "get" } },	// ガチャのレアリティの演出（UI_Gacha.SetupEffectRarity が名前で探す）
 		{ "UI_UnitListItem", new[] { "Root/Sprite elm:UISprite" } },	// 無限ダンジョンのデッキは属性の背景を名前で探す（UI_InfiniteDeckListItem）
+		{ "UI_AccessoriesEquipList", s_AccessoryListParts }, { "UI_AccessoryEditListStorage", s_AccessoryListParts },
+		{ "UI_AccessoryCustomListStorage", s_AccessoryListParts },
+	};
+
+	// 参照が置かれる子の子（"クラス.フィールド" -> 持ち主の下の道、無ければ作る）: コードが親の親を隠すもの
+	//（ガチャの結果のスキルの欄は、スキルの無いカードでは枠ごと隠れる）
+	static readonly Dictionary<string, string> s_Under = new Dictionary<string, string>
+	{
+		{ "CharaInfo.attackSkill", "attackSkillBox/window" },
 	};
 
 	// 抽象型で参照される部品の、プレハブが持つ具体的な型
@@ -412,15 +447,31 @@ static partial class Program
 	// プレハブの読み込み: 空の代わりに、プレハブの持つクラスを付けて参照を埋める（Awake は Instantiate されてから）
 	static void BuildPrefab(GameObject prefab)
 	{
-		if (s_Children.TryGetValue(prefab.name, out string[] children)) AddChildren(prefab, children);
+		if (s_Children.TryGetValue(prefab.name, out string[] children))
+			foreach (string child in children)	// "子/孫:部品" は孫まで作り、部品を付ける
+			{
+				string[] named = child.Split(':');
+				Transform at = prefab.transform;
+				foreach (string part in named[0].Split('/'))
+				{
+					Transform found = at.Find(part);
+					if (found == null) (found = new GameObject(part).transform).SetParent(at, false);
+					at = found;
+				}
+				if (named.Length > 1 && Find(named[1]) is Type kind) at.gameObject.AddComponent(kind);
+			}
 		if (s_Ground.Any(g => prefab.name.Contains(g)))
 		{
 			Mesh ground = new Mesh { vertices = new[] { new Vector3(-1, 0, -1), new Vector3(-1, 0, 1), new Vector3(1, 0, 1), new Vector3(1, 0, -1) }, triangles = new[] { 0, 1, 2, 0, 2, 3 } };
 			prefab.AddComponent<MeshFilter>().sharedMesh = ground;
 			prefab.AddComponent<MeshRenderer>().sharedMaterial = new Material(Shader.Find("Diffuse")) { name = "HIT_allhit" };
 		}
-		if (s_Models.Any(g => prefab.name.Contains(g))) new GameObject("Root").transform.parent = prefab.transform;
-		if (s_Standing.Any(g => prefab.name.Contains(g))) { prefab.AddComponent<CharacterController>().center = Vector3.up; prefab.AddComponent<Animation>(); }
+		if (s_Models.Any(g => prefab.name.Contains(g)))	// キャラのモデル: 骨の根とアニメーション（ガチャの演出はモデルのものにクリップを足す）
+		{
+			new GameObject("Root").transform.parent = prefab.transform;
+			prefab.AddComponent<Animation>();
+		}
+		if (s_Standing.Any(g => prefab.name.Contains(g))) prefab.AddComponent<CharacterController>().center = Vector3.up;
 		if (!s_Prefabs.TryGetValue(prefab.name, out string[] names)) names = new[] { prefab.name };
 		if (s_PrefabParts.TryGetValue(prefab.name, out string[] parts)) names = names.Concat(parts).ToArray();
 		foreach (string path in names)
@@ -444,49 +495,9 @@ static partial class Program
 				if (c is Renderer r) r.sharedMaterial = (Material)Art(typeof(Material));
 				if (c is Collider col) col.isTrigger = s_Triggers.Contains(prefab.name);
 				FillReferences(c);
-				for (Type k = t; k != null && k.Assembly == s_Game; k = k.BaseType)
-					if (s_Children.TryGetValue(k.Name, out children)) AddChildren(prefab, children);
 			}
 			catch (Exception e) { Log("prefab " + prefab.name + ": " + (e.InnerException ?? e).Message); }
 			finally { s_Nesting = outer; }
-		}
-	}
-
-	// 名前で探される子を（無ければ）孫まで作って部品を付ける
-	static void AddChildren(GameObject root, string[] rows)
-	{
-		foreach (string row in rows)
-			foreach (string path in Expand(row.Split(':')[0]))
-			{
-				Transform t = root.transform;
-				foreach (string part in path.Split('/'))
-				{
-					Transform next = t.Find(part);
-					if (next == null) (next = new GameObject(part).transform).SetParent(t, false);
-					t = next;
-				}
-				foreach (string name in row.Contains(':') ? row.Split(':')[1].Split(' ', StringSplitOptions.RemoveEmptyEntries) : new string[0])
-					if (Find(name) is Type ct && t.GetComponent(ct) == null) t.gameObject.AddComponent(ct);
-			}
-	}
-
-	// "a{b,c}d" -> "abd", "acd"（入れ子の {} も）
-	static IEnumerable<string> Expand(string text)
-	{
-		int open = text.IndexOf('{'), depth = 0, start = open + 1;
-		if (open < 0) { yield return text; yield break; }
-		List<string> parts = new List<string>();
-		for (int i = open; i < text.Length; i++)
-		{
-			if (text[i] == '{') depth++;
-			else if (text[i] == '}' && --depth == 0)
-			{
-				parts.Add(text.Substring(start, i - start));
-				foreach (string part in parts)
-					foreach (string done in Expand(text.Substring(0, open) + part + text.Substring(i + 1))) yield return done;
-				yield break;
-			}
-			else if (text[i] == ',' && depth == 1) { parts.Add(text.Substring(start, i - start)); start = i + 1; }
 		}
 	}
 
@@ -524,9 +535,16 @@ static partial class Program
 				if (up.GetComponent(ft) is Component above) return above;
 		GameObject child = new GameObject(name);
 		child.transform.parent = owner.transform;
-		if (s_Under.TryGetValue(key, out string under) && owner.GetType().GetField(under, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic)?.GetValue(owner) is GameObject place)
+		if (s_UnderField.TryGetValue(key, out string field) && owner.GetType().GetField(field, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic)?.GetValue(owner) is GameObject place)
 			child.transform.parent = place.transform;
 		if (s_Inactive.Contains(key)) child.SetActive(false);
+		if (s_Under.TryGetValue(key, out string under))
+			foreach (string step in under.Split('/'))
+			{
+				Transform box = child.transform.parent.Find(step);
+				if (box == null) (box = new GameObject(step).transform).parent = child.transform.parent;
+				child.transform.parent = box;
+			}
 		object made = ft == typeof(GameObject) ? child : ft == typeof(Transform) ? child.transform : (object)child.AddComponent(ft);
 		if (made is UISprite sprite) sprite.atlas = Resources.Load<UIAtlas>("Atlas");	// プレハブのスプライトは絵のアトラスを持つ（絵は無いので空の仮のもの）
 		if (made is Renderer renderer) renderer.sharedMaterial = (Material)Art(typeof(Material));	// プレハブのレンダラーは自分のマテリアルを持つ
@@ -567,7 +585,7 @@ static partial class Program
 		// プレハブの中では、参照先もゲームの部品ならその参照も同じく埋める（プレハブの中の部品は互いに繋がっている）。アートは空の代わり
 		foreach (FieldInfo f in ft.GetFields(BindingFlags.Instance | BindingFlags.Public))
 			if (s_Art.Contains(f.FieldType.Name) && made is Component c && f.GetValue(c) == null) f.SetValue(c, Art(f.FieldType));
-		if (made is Component part && ft.Assembly == s_Game && s_Nesting > 0 && s_Nesting < 4)
+		if (made is Component part && ft.Assembly == s_Game && s_Nesting > 0 && s_Nesting < 6)
 		{
 			s_Nesting++;
 			try { FillReferences(part); } finally { s_Nesting--; }
@@ -598,6 +616,13 @@ static partial class Program
 				if (s_ListParents.TryGetValue(declaring.Name + "." + f.Name, out string parent) && declaring.GetField(parent, BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.Public)?.GetValue(target) is GameObject under)
 					foreach (Component c in list) c.transform.parent = under.transform;
 			}
+			else if (depth < 2 && et.IsClass && et.IsSerializable && et.Assembly == s_Game && s_ListSizes.TryGetValue(declaring.Name + "." + f.Name, out string size))
+				for (int i = 0; i < int.Parse(size); i++)	// ゲームのクラスの要素（パネルの部品の組など）は、その参照も埋める
+				{
+					object e = Activator.CreateInstance(et, true);
+					FillFields(owner, et, e, depth + 1);
+					list.Add(e);
+				}
 			f.SetValue(target, list);
 		}
 		else if (v == null && s_Art.Contains(ft.Name)) f.SetValue(target, Art(ft));
