@@ -84,9 +84,4 @@ public sealed partial class GameServer
 	[Asset("OutGame/CharacterGacha/")]
 	[Asset("OutGame/WeaponGacha/")]
 	byte[] GachaArt(Call call) { return new byte[0]; }
-
-	// the characters' actions (CharacterManager.LoadAction), a bundle the start-up list (Assets/List/BulkDownload/Startup_v6.txt)
-	// downloads as it does the sound effects (SoundManager.GetSeAudioClip, Sound/SE_v2): blank
-	[Asset("Action")]
-	byte[] StartupBundle(Call call) { return new byte[0]; }
 }
