@@ -303,6 +303,9 @@ static partial class Program
 			"Anchor Bottom/Button Rotation/Label Sort:UILabel", "Anchor AccessoryName/Sprite Name BG/Label Desc:UILabel",
 			"Anchor AccessoryName/Sprite Name BG/Label Count:UILabel", "Anchor Sprite/Accessory Sprite:UITexture", "Anchor Gold/Sprite Money/Sprite (fl_money)/Label Money:UILabel" };
 
+	// 装備する一覧のプレハブの子（UI_AccessoryEquipList.Awake が道の名前で探すキャラの名前・レアリティ・能力値の札）
+	static readonly string[] s_AccessoryEquipListParts = new[] { "Anchor UnitName/Sprite Status/Sprite (base_name)/Label Name:UILabel", "Anchor UnitName/Sprite Status/Label LV/Label LV Value:UILabel", "Anchor UnitName/Sprite Status/Sprite Rarity 1:UISprite", "Anchor UnitName/Sprite Status/Sprite Rarity 1/Sprite Rarity 2:UISprite", "Anchor UnitName/Sprite Status/Sprite Rarity 1/Sprite Rarity 2/Sprite Rarity 3:UISprite", "Anchor UnitName/Sprite Status/Sprite Rarity 1/Sprite Rarity 2/Sprite Rarity 3/Sprite Rarity 4:UISprite", "Anchor UnitName/Sprite Status/Sprite Rarity 1/Sprite Rarity 2/Sprite Rarity 3/Sprite Rarity 4/Sprite Rarity 5:UISprite", "Anchor UnitName/Sprite Status/Sprite (elm):UISprite", "Anchor Model/ModelRoot", "Anchor UnitName/Sprite Status/Sprite Equip", "Anchor UnitParam/Sprite Status BG/Scaler/Status Hp/Sprite (pl_commonbg)/Label Hp Chara Value:UILabel", "Anchor UnitParam/Sprite Status BG/Scaler/Status Hp/Sprite (pl_commonbg)/Label Hp Value:UILabel", "Anchor UnitParam/Sprite Status BG/Scaler/Status Sp/Sprite (pl_commonbg)/Label Sp Chara Value:UILabel", "Anchor UnitParam/Sprite Status BG/Scaler/Status Sp/Sprite (pl_commonbg)/Label Sp Value:UILabel", "Anchor UnitParam/Sprite Status BG/Scaler/Status Atk/Sprite (pl_commonbg)/Label Atk Chara Value:UILabel", "Anchor UnitParam/Sprite Status BG/Scaler/Status Atk/Sprite (pl_commonbg)/Label Atk Value:UILabel", "Anchor UnitParam/Sprite Status BG/Scaler/Status Def/Sprite (pl_commonbg)/Label Def Chara Value:UILabel", "Anchor UnitParam/Sprite Status BG/Scaler/Status Def/Sprite (pl_commonbg)/Label Def Value:UILabel", "Anchor UnitParam/Sprite Status BG/Scaler/Status Hit/Sprite (pl_commonbg)/Label Hit Chara Value:UILabel", "Anchor UnitParam/Sprite Status BG/Scaler/Status Hit/Sprite (pl_commonbg)/Label Hit Value:UILabel" };
+
 	// 名前で探される子（アートの一部、空の位置）: ポータルのルームの背景は4人の立ち位置とカメラの位置（RoomBackgroundView.ParseLocatorList）
 	static readonly Dictionary<string, string[]> s_Children = new Dictionary<string, string[]>
 	{
@@ -312,7 +315,7 @@ static partial class Program
 		{ "OutGame_CharacterGacha_Prefabs_logo_rarity", new[] { "star_01", "star_02", "star_03", "star_04", "star_05", "rainbow_lune",
 			"rainbow_highlune", "raobow_starlune", "new", "get" } },	// ガチャのレアリティの演出（UI_Gacha.SetupEffectRarity が名前で探す）
 		{ "UI_UnitListItem", new[] { "Root/Sprite elm:UISprite" } },	// 無限ダンジョンのデッキは属性の背景を名前で探す（UI_InfiniteDeckListItem）
-		{ "UI_AccessoriesEquipList", s_AccessoryListParts }, { "UI_AccessoryEditListStorage", s_AccessoryListParts },
+		{ "UI_AccessoriesEquipList", s_AccessoryListParts.Concat(s_AccessoryEquipListParts).ToArray() }, { "UI_AccessoryEditListStorage", s_AccessoryListParts },
 		{ "UI_AccessoryCustomListStorage", s_AccessoryListParts },
 	};
 
