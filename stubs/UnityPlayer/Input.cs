@@ -181,7 +181,7 @@ static partial class Program
 		for (int i = 0; i < t.childCount; i++)
 		{
 			Transform c = t.GetChild(i);
-			if (c.name == name) return c;
+			if (EndsWith(c, name)) return c;
 			if (FindChild(c, name) is Transform deeper) return deeper;
 		}
 		return null;

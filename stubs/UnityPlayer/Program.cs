@@ -99,6 +99,8 @@ static partial class Program
 		"UIManager = UIManager UIRoot/UIRoot", "AngleArea = AngleArea MeshRenderer",
 		"coins soul cards SphereSP SphereHP = DropItem",	// 落ちる物（お金・ソウル・カード・回復）
 		"OutGame_Portal_Portal_v2 = UI_PortalCounter",	// バンドル OutGame/Portal/Portal_v2.prefab（PortalBaseView が読む）
+		"OutGame_CharaEvolu_CharaEvolu = UI_CharaEvoluActing",	// バンドル OutGame/CharaEvolu/CharaEvolu.prefab（UI_CharaEvolu の進化の演出）
+		"OutGame_Explore_ExploreBG = UI_ExploreCounter",	// バンドル OutGame/Explore/ExploreBG.prefab（探索の背景のカメラの演出）
 		"InnBG = BGCamera/Camera PlayerCamera/Camera",	// 宿屋の背景の2つのカメラ（UI_Inn.LoadAsync が名前で探す）
 		"OutGame_CharacterGacha_Prefabs_CharaGacha_BG = Animation",	// ガチャの背景（アセットバンドルの中の名前）と演出のカット
 		"OutGame_CharacterGacha_Prefabs_CharacterGacha_Cut01 = ply_courtmodel/Animation",
@@ -107,10 +109,8 @@ static partial class Program
 		"ScalableRotateAngleArea = ScalableRotateAngleArea MeshRenderer",
 		"FieldPanel UI_TownPanel = UIPanel", "UI_UnitSortList = UI_UnitSortList UIPanel",	// 並べ替えの窓は自分のクラスも（UI_UnitSelectList.Awake）
 		// アセットのプレハブ: ダンジョンの景色は自分のカメラを、固定パーティのチーム名の札は文字を持つ
-		"Infinite_Location_infinite_loc = Camera", "OutGame_Dungeon_dungeon_bb4_team_title = UILabel",
-		// 人気投票の上位のキャラのモデル（アセット）はモーションを再生する
-		"Character_Prefabs_Player_ply_10200000 Character_Prefabs_Player_ply_10300000 Character_Prefabs_Player_ply_10400000 "
-			+ "Character_Prefabs_Player_ply_10500000 = Animation");
+		// （人気投票の上位のキャラのモデルのモーションは s_Models のモデルが持つ）
+		"Infinite_Location_infinite_loc = Camera", "OutGame_Dungeon_dungeon_bb4_team_title = UILabel");
 
 	static Dictionary<string, string[]> PrefabTable(params string[] rows)
 	{
@@ -131,9 +131,22 @@ static partial class Program
 			"BuildingMoveMenu/BuildingMoveMenu", "UI_CarpenterMenu/CarpenterMenu", "GalleryHelpItem/GalleryHelpItem",
 			"UI_RegionUpgrade/UI_RegionUpgrade", "UI_BuildingCompose/UI_BuildingCompose", "BuildingSkipMenu/BuildingSkipMenu",
 			"MainMenu/Button Top Back/UIKeyBinding", "MainMenu/shopMenu/frameObject/Title/CloseButton/UIKeyBinding",
-			"ChangeModel/Dialog/DetailInfo/Scroll View/UIScrollView" } },
+			"ChangeModel/Dialog/DetailInfo/Scroll View/UIScrollView" }.Concat(ComposeParts()).ToArray() },
 		{ "UI_ConstructionGauge", new[] { "Label/UILabel" } },
 	};
+	// 建物の合成のダイアログ（UI_BuildingCompose.Awake が名前で探す）: 名前・説明・所持金・費用、パラメータ、素材のアイテム5つと建物10、ボタン
+	static IEnumerable<string> ComposeParts()
+	{
+		return new[] { "1_1_Title/Label Title/UILabel", "1_2_Info/Info/Comment/Label/UILabel", "1_2_Info/Info/Building/Texture/UITexture",
+			"2_2_Resource/Resources/1_Gold/ProcesseLabel/UILabel", "2_2_Resource/Resources/1_Gold/ProcesseValueLabel/UILabel",
+			"2_2_Resource/Resources/1_Gold/Label/UILabel", "1_3_Param/UI_BuildingConfirmParam", "2_3_Buildings/Buildings/UIScrollView",
+			"3_Button/BuildButton_Enable/UIButton", "3_Button/BuildButton_Disable/UIButton" }
+			.Concat(Enumerable.Range(1, 5).SelectMany(i => new[] { "Texture/UITexture", "NumLabel/UILabel", "PossessionLabel/UILabel",
+				"PossessionValueLabel/UILabel" }.Select(p => "2_1_Item/Items/" + i + "_Item/" + p)))
+			.Concat(Enumerable.Range(1, 10).SelectMany(i => new[] { "Building/UISprite", "Building/Texture/UITexture", "Building/LevelLabel/UILabel" }
+				.Select(p => "2_3_Buildings/Buildings/" + i + "_Building/" + p)))
+			.Select(p => "UI_BuildingCompose/Dialog/" + p);
+	}
 	// Resources の文字データ（拡張子の無いパスで型を言わずに読まれる）。中身は src/ に無いので空の TextAsset
 	static readonly string[] s_TextAssets = { "UI/Data/ExtendAtlasList", "Register/FirstDownload" };
 	// Resources のそれ以外の資産（型を言わずに読まれる。"/" で終わるのはそのフォルダの下）: ステージのイベントの AI（中身は
@@ -225,10 +238,14 @@ static partial class Program
 		{ "ShopTownBuildingList.listPanel", new[] { "UIScrollView" } },
 		{ "UI_ShopCategory.decoObject", new[] { "UISprite", "UIButton", "BoxCollider" } },
 		{ "TownEvolMenu.m_ScrollView", new[] { "UIScrollView" } },
+		{ "allButtonArray24", new[] { "BuildingMenuButtonController" } },	// 建物メニューの建設時間短縮チケットのボタン（BUTTON_INDEX.BUILD_TIME_TICKET）
 		{ "UI_ExploreMenu.m_TopBtnObj", new[] { "UI_ExploreTopButton" } },	// 探索: 依頼の種類のボタンの雛形、その並び
 		{ "UI_ExploreMenu.m_TopScrollView", new[] { "UIGrid" } },
+		{ "UI_ExploreMenu.m_eventHeader", new[] { "UI_ExploreEventHeader" } },	// 探索の依頼の種類の見出し
 		{ "CommonBG", new[] { "UITexture", "UI_CommonBG" } },	// エリアのロケーション・ヘルパー・デッキの変形する共通背景
 		{ "UI_PortalCounter.m_Camera", new[] { "BlurEffect" } },	// ポータルの背景カメラのぼかし（Blur3D）
+		{ "UI_ExploreCounter.m_Camera", new[] { "BlurEffect" } },	// 探索の背景カメラのぼかし（Blur3D）
+		{ "UI_Talk.m_SkipButton", new[] { "UIButton" } },	// 会話のスキップボタン
 		{ "UI_QuestListItem.m_DescriptionLabelOriginal", new[] { "UISprite" } },	// 説明の行（見出しのスプライト）
 		{ "RoomList.m_ScrollPanel", new[] { "UIScrollView" } },	// 公開ルーム一覧のスクロール
 	};
@@ -241,10 +258,11 @@ static partial class Program
 	// シーンに無く、ゲームが実行中に入れる参照（"クラス.フィールド"）: ソウルボードは開くときに UI_GuildShowInfo が作って入れる
 	// （UI_GuildShowInfo.cs:558-563）、クロスフェードの板はインゲームの UI のもの（TransitionManager.cs:436）、
 	// エリアの地図・ロケーションのキャラクターは CharacterManager が出して入れる（UI_AreaPanel.cs:260-263）
-	// キャラクターやステージの物（StageObject）と、InGameManager が作ったインゲームの UI から取るもの・弾も同じ
+	// キャラクターやステージの物（StageObject）と、InGameManager が作ったインゲームの UI から取るもの・弾も同じ。
+	// エモーションのメニューのインゲームの UI はそれを持つ UI の外（ポータルのルームのメニューには無い）
 	static readonly string[] s_SetAtRunTime = { "OutGameManager.m_GuildSkillTree", "TransitionManager.crossFadePlane",
 		"MapInfo.m_Character", "LocationInfo.m_Character", "StageObject", "InGameManager.virtualStick", "InGameManager.cutin",
-		"UI_InGame.snipe", "AttackCollision.bulletComponent", "Character.controller", "Character.CurrentMoveFloor",
+		"UI_InGame.snipe", "AttackCollision.bulletComponent", "UI_EmotionMenu.inGameUI", "Character.controller", "Character.CurrentMoveFloor",
 		"TownManager.MuseumUI", "TownManager.m_Talk", "TownManager.targetBalloonObject", "TownManager.m_currentTarget" };	// 街: 開いた UI・会話・吹き出し
 	// プレハブで閉じて（非アクティブで）置かれる参照（"クラス.フィールド"）と、持ち主の別の参照の下に置かれる参照（-> そのフィールド）:
 	// エリアの協力ルームの画面は ChangePlace(Coop) で開き、その感情メニューはルームに入ってから起きる（UI_Area_CoopInfo.cs:193-226）
@@ -255,6 +273,12 @@ static partial class Program
 	{
 		{ "UI_AreaLocation.m_UISprite", "OnButton" },	// 地図のロケーションボタン（UI_AreaLocation.cs:414）
 		{ "UI_QuestListItem.m_ButtonBG", "OnButton" },	// クエスト一覧の行（UI_QuestListItem.cs:872）
+	};
+	// コードが名前で見分けるプレハブの中のオブジェクトの名前（"クラス.フィールド" -> 名前）: 探索の依頼の種類のボタンの雛形
+	// （複製は "TopBtn(Clone)"、UI_ExploreMenu.OnButton）
+	static readonly Dictionary<string, string> s_ObjectNames = new Dictionary<string, string>
+	{
+		{ "UI_ExploreMenu.m_TopBtnObj", "TopBtn" },
 	};
 	// プレハブ（資産）を指す Object 型の参照 -> そのプレハブの名前（付くクラスは同名）: エリアのメニューは Awake が複製する
 	static readonly Dictionary<string, string> s_PrefabAssets = new Dictionary<string, string>
@@ -275,6 +299,11 @@ static partial class Program
 	// マップチップのモデル（アート）の代わりは、キャラクターが立つ平らな地面の1マス（FieldModel.meter 四方）。
 	// その面はマップチップの当たりの部分（マテリアル HIT_allhit）
 	static readonly string[] s_Ground = { "mdl_bg_" };
+	// 街のフィールドのモデル（アート）の代わりは、その床（当たりの部分）: レイヤー Stage の平らな箱（TownManager がタッチした
+	// 地面の位置から建物を探す）
+	static readonly string[] s_Floors = { "field_chips_" };
+	// 建物のモデルは当たりの箱を持つ（大工が跳び乗る屋根の高さ、完成のロゴの位置）
+	static readonly string[] s_Boxed = { "bld_" };
 	// キャラクターのモデル（アート）の代わりは、骨格の根（Root）だけを持つ。モンスターの CharacterController は足元が原点
 	static readonly string[] s_Models = { "ply_", "mns_" };
 	static readonly string[] s_Standing = { "mns_" };
@@ -469,6 +498,12 @@ static partial class Program
 			prefab.AddComponent<MeshFilter>().sharedMesh = ground;
 			prefab.AddComponent<MeshRenderer>().sharedMaterial = new Material(Shader.Find("Diffuse")) { name = "HIT_allhit" };
 		}
+		if (s_Floors.Any(g => prefab.name.Contains(g)))
+		{
+			prefab.AddComponent<BoxCollider>().size = new Vector3(200, 0, 200);
+			prefab.layer = LayerMask.NameToLayer("Stage");
+		}
+		if (s_Boxed.Any(g => prefab.name.Contains(g))) prefab.AddComponent<BoxCollider>();
 		if (s_Models.Any(g => prefab.name.Contains(g)))	// キャラのモデル: 骨の根とアニメーション（ガチャの演出はモデルのものにクリップを足す）
 		{
 			new GameObject("Root").transform.parent = prefab.transform;
@@ -536,7 +571,7 @@ static partial class Program
 		if (s_Nesting > 1 && ft.Assembly == s_Game)
 			for (Transform up = owner.transform; up != null; up = up.parent)
 				if (up.GetComponent(ft) is Component above) return above;
-		GameObject child = new GameObject(name);
+		GameObject child = new GameObject(s_ObjectNames.TryGetValue(key, out string named) ? named : name);
 		child.transform.parent = owner.transform;
 		if (s_UnderField.TryGetValue(key, out string field) && owner.GetType().GetField(field, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic)?.GetValue(owner) is GameObject place)
 			child.transform.parent = place.transform;
