@@ -62,7 +62,8 @@ public sealed partial class GameServer
 		JsonObject result = new JsonObject {
 			["userStatus"] = new JsonObject { ["before"] = before, ["after"] = Copy(status) },
 			["retRewards"] = new JsonObject { ["questRewards"] = new JsonObject { ["getMoney"] = gold, ["getSoul"] = soul,
-				["message"] = gold + " gold, " + soul + " soul" } } };
+				["message"] = gold + " gold, " + soul + " soul" } },
+			["monsterBook"] = new JsonObject() };	// the monster book: nothing new, no reward
 		foreach (string stock in new[] { "items", "cards", "weapons", "accessories", "fragments", "decks" })
 			if (state[stock] != null) result[stock] = Copy(state[stock]);
 		return new JsonObject { ["result"] = result };
