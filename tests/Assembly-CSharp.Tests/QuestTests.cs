@@ -73,7 +73,6 @@ public class QuestTests
 	static void Run(System.Action steps)
 	{
 		TitleScreenTests.ClearScene();
-		PlayerPrefs.DeleteAll();	// a clean device save: what other tests saved is not this player's
 		System.Net.Sockets.TcpListener free = new System.Net.Sockets.TcpListener(System.Net.IPAddress.Loopback, 0);
 		free.Start();
 		int port = ((System.Net.IPEndPoint)free.LocalEndpoint).Port;
@@ -90,6 +89,7 @@ public class QuestTests
 			PlayerModel.Param player = GlobalDataManager.I.m_Player;
 			player.info = account.result.userInfo;
 			player.status = account.result.userStatus;
+			player.addParameter = account.result.addParameter;	// not left to the start's own register check, sent before the token
 			player.SetStockCards(account.result.cards);
 			player.stockWeapons = account.result.weapons;
 			player.SetDecks(account.result.decks);
