@@ -84,7 +84,7 @@ public class AccountLoginTests
 		}
 		finally
 		{
-			PlayerPrefs.DeleteAll();	// the device's save as a clean start has it: the next test reads none of this one's
+			SaveData.DeleteKey(SaveData.Key.Account);
 			PlayerPrefs.Save();
 			TitleScreenTests.ClearScene();
 			foreach (string file in System.IO.Directory.GetFiles(NetworkManager.CacheDirectory).Except(cached)) System.IO.File.Delete(file);

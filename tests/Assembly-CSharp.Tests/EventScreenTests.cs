@@ -225,7 +225,7 @@ public class EventScreenTests
 			player.RefreshDecks();
 			GlobalDataManager.I.monsterBookData = register.result.monsterBook;
 			bool loaded = false;
-			ResourceManager.I.LoadAsyncRequest(new List<string> { AssetModel.List.BulkDownload.GetStartupAssetPath(), AssetModel.Sound.GetUnionAssetPath(), "Action" },
+			ResourceManager.I.LoadAsyncRequest(new List<string> { AssetModel.List.BulkDownload.GetStartupAssetPath(), AssetModel.Sound.GetUnionAssetPath() },
 				GlobalDataManager.I, a => loaded = true);
 			Wait(() => loaded);
 			bool weapons = false;
