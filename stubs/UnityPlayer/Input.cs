@@ -9,6 +9,9 @@
 //   type NAME TEXT           the UIInput NAME on screen gets TEXT as its value and is submitted
 //   touch X Y                a finger put down on the field at screen pixel (X, Y) and lifted a frame later (the battle)
 //   drag X1 Y1 X2 Y2         a finger put down at (X1, Y1), moved to (X2, Y2) over StepDragFrames frames and lifted
+//   drag NAME to TARGET      a finger put down on the object NAME on screen (NAME#N: the N-th of that name), moved onto
+//                            TARGET and lifted: NAME gets what UICamera sends on a drag (OnPress true, OnDragStart, OnDrag,
+//                            OnDragOut, OnPress false, OnDragEnd), TARGET the OnDrop; the finger also goes through Input
 //   wait N                   N frames
 // A step waits up to StepWaitFrames for its object to be on screen; a NAME that never shows is reported and skipped.
 // After each step the screen is printed (the texts and buttons shown, the scene).
@@ -39,6 +42,7 @@ static partial class Program
 			{
 				case "tap": Tap(rest); break;
 				case "type": TypeText(rest); break;
+				case "drag" when rest.Contains(" to "): DragOnto(rest); break;
 				case "touch":
 				case "drag":
 					if (!Touch(verb, rest)) { Log(verb + ": not screen pixels: " + rest); continue; }
@@ -165,11 +169,50 @@ static partial class Program
 		return true;
 	}
 
+	// UICamera が画面の物のドラッグで送るもの。指はエンジンの Input にも置く（タッチのライブラリが位置を見る）
+	static void DragOnto(string rest)
+	{
+		string[] ends = rest.Split(" to ", 2);
+		GameObject from = null, to = null;
+		if (!Frames(StepWaitFrames, () => (from = FindOnScreen(ends[0])) != null && (to = FindOnScreen(ends[1])) != null))
+		{
+			Log("drag: '" + rest + "' is not on screen; skipped");
+			return;
+		}
+		Camera eye = from.GetComponentInParent<Camera>();
+		Vector2 a = eye.WorldToScreenPoint(from.transform.position), b = eye.WorldToScreenPoint(to.transform.position);
+		Log("drag: " + PathOf(from.transform) + " -> " + PathOf(to.transform));
+		UICamera.lastTouchPosition = a;
+		UICamera.hoveredObject = from;
+		Input.SetTouch(0, a, TouchPhase.Began);
+		from.SendMessage("OnPress", true, SendMessageOptions.DontRequireReceiver);
+		from.SendMessage("OnDragStart", SendMessageOptions.DontRequireReceiver);
+		Frames(1, null);
+		for (int i = 1; i <= StepDragFrames; i++)
+		{
+			Input.SetTouch(0, Vector2.Lerp(a, b, (float)i / StepDragFrames), TouchPhase.Moved);
+			from.SendMessage("OnDrag", (b - a) / StepDragFrames, SendMessageOptions.DontRequireReceiver);
+			if (i == 1) from.SendMessage("OnDragOut", to, SendMessageOptions.DontRequireReceiver);
+			Frames(1, null);
+		}
+		Input.SetTouch(0, b, TouchPhase.Ended);
+		Frames(1, null);
+		UICamera.lastTouchPosition = b;
+		UICamera.hoveredObject = to;
+		to.SendMessage("OnDrop", from, SendMessageOptions.DontRequireReceiver);
+		from.SendMessage("OnPress", false, SendMessageOptions.DontRequireReceiver);
+		from.SendMessage("OnDragEnd", SendMessageOptions.DontRequireReceiver);
+		Frames(StepSettleFrames, null);
+	}
+
 	static bool EndsWith(Transform t, string name) { return t.name == name || PathOf(t).EndsWith("/" + name, StringComparison.Ordinal); }
 
 	// 画面に出ている、名前（パスの末尾）の合うオブジェクト。ボタンを先に、次にコライダーのあるもの
 	static GameObject FindOnScreen(string name)
 	{
+		int hash = name.LastIndexOf('#');
+		if (hash > 0 && int.TryParse(name.Substring(hash + 1), out int nth))	// NAME#N: その名前の N 番目（作られた順）
+			return UnityEngine.Object.FindObjectsOfType<Transform>().Where(t => EndsWith(t, name.Substring(0, hash))).Select(t => t.gameObject).ElementAtOrDefault(nth - 1);
 		List<GameObject> found = UnityEngine.Object.FindObjectsOfType<Transform>().Where(t => EndsWith(t, name)).Select(t => t.gameObject).ToList();
 		return found.FirstOrDefault(g => g.GetComponent<UIButton>() is UIButton b && b.isEnabled)
 			?? found.FirstOrDefault(g => g.GetComponent<Collider>() != null)

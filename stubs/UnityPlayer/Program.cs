@@ -99,6 +99,9 @@ static partial class Program
 		"coins soul cards SphereSP SphereHP = DropItem",	// 落ちる物（お金・ソウル・カード・回復）
 		"OutGame_Portal_Portal_v2 = UI_PortalCounter",	// バンドル OutGame/Portal/Portal_v2.prefab（PortalBaseView が読む）
 		"InnBG = BGCamera/Camera PlayerCamera/Camera",	// 宿屋の背景の2つのカメラ（UI_Inn.LoadAsync が名前で探す）
+		"OutGame_WeaponShop_weapon_gousei = UI_WeaponCustomShop",	// 武器の合成の演出（UI_WeaponShop.PlaySlotOpen が取る）
+		"Logo_Prefabs_WeaponShop_logo_weaponshop_Success Logo_Prefabs_WeaponShop_logo_weaponshop_GreatSuccess "
+			+ "Logo_Prefabs_WeaponShop_logo_fullslot = Animation",	// その結果のロゴは動く（UI_WeaponSlotOpenResult が終わりを待つ）
 		"OutGame_CharacterGacha_Prefabs_CharaGacha_BG = Animation",	// ガチャの背景（アセットバンドルの中の名前）と演出のカット
 		"OutGame_CharacterGacha_Prefabs_CharacterGacha_Cut01 = ply_courtmodel/Animation",
 		"OutGame_CharacterGacha_Prefabs_CharacterGacha_Cut02 = ply_courtmodel/Animation ply_courtmodel/body/SkinnedMeshRenderer",
@@ -171,6 +174,9 @@ static partial class Program
 		{ "UI_WeaponEditListItem.m_SpriteCustomIcons", "3" },
 		{ "UI_WeaponCombineListItem.m_Starts", "5" },	// 合成の確認の項目も同じ
 		{ "UI_WeaponCombineListItem.m_SpriteCustomIcons", "3" },
+		{ "UI_WeaponShop.m_ParentOutputWeapons", "11" },	// 武器屋の出来上がりの置き場: 武器の種類ごと（Refer.WeaponType の Sword..RuneSaber）
+		{ "UI_WeaponSlotOpenResult.m_SliderGauges", "3" },	// 合成の結果: 合成レベルごとのゲージ、カスタムスキルの3枠
+		{ "UI_WeaponSlotOpenResult.m_SkillDetailItems", "3" },
 		{ "UI_VoteTopView.m_UnitInfos", "3" },	// 人気投票の上位3人
 		{ "UI_VoteMatchUpTopView.m_UnitInfo", "2" },	// 対戦の左右
 		{ "UI_VoteMatchUpTopView.m_UIButtons", "2" },
@@ -307,6 +313,18 @@ static partial class Program
 		{ "UI_UnitListItem", new[] { "Root/Sprite elm:UISprite" } },	// 無限ダンジョンのデッキは属性の背景を名前で探す（UI_InfiniteDeckListItem）
 		{ "UI_AccessoriesEquipList", s_AccessoryListParts }, { "UI_AccessoryEditListStorage", s_AccessoryListParts },
 		{ "UI_AccessoryCustomListStorage", s_AccessoryListParts },
+	};
+
+	// 根のコライダーが押されるプレハブ: その UIButtonMessage が押す・離すを持ち主へ送る（UI_UnitListItem の OnDragOut は根が受ける）
+	static readonly Dictionary<string, string[]> s_RootMessages = new Dictionary<string, string[]>
+	{
+		{ "UI_UnitListItem", new[] { "OnPressButton", "OnReleaseButton" } },
+	};
+	// 横に並ぶリストの要素（"クラス.フィールド" -> 名前の頭、空ならそのまま）: パーティの4枠は上に横並び、空きの印は枠に重なり
+	// ドロップを受ける（UI_UnitSelectList.OnDropItem が Empty0.. の名前で見分ける）
+	static readonly Dictionary<string, string> s_Rows = new Dictionary<string, string>
+	{
+		{ "UI_UnitSelectList.m_SlotUnits", "" }, { "UI_UnitSelectList.m_SelectEmptyItems", "Empty" },
 	};
 
 	// 参照が置かれる子の子（"クラス.フィールド" -> 持ち主の下の道、無ければ作る）: コードが親の親を隠すもの
@@ -452,6 +470,18 @@ static partial class Program
 				}
 				if (named.Length > 1 && Find(named[1]) is Type kind) at.gameObject.AddComponent(kind);
 			}
+		if (s_RootMessages.TryGetValue(prefab.name, out string[] sends))
+		{
+			prefab.AddComponent<BoxCollider>();
+			foreach (string send in sends)
+			{
+				UIButtonMessage m = prefab.AddComponent<UIButtonMessage>();
+				m.target = prefab;
+				m.functionName = send;
+				FieldInfo trigger = typeof(UIButtonMessage).GetField("trigger", BindingFlags.Instance | BindingFlags.NonPublic);
+				trigger.SetValue(m, Enum.Parse(trigger.FieldType, send.Contains("Press") ? "OnPress" : "OnRelease"));
+			}
+		}
 		if (s_Ground.Any(g => prefab.name.Contains(g)))
 		{
 			Mesh ground = new Mesh { vertices = new[] { new Vector3(-1, 0, -1), new Vector3(-1, 0, 1), new Vector3(1, 0, 1), new Vector3(1, 0, -1) }, triangles = new[] { 0, 1, 2, 0, 2, 3 } };
@@ -543,6 +573,13 @@ static partial class Program
 				Type wt = Find(w);
 				if (wt == null) continue;
 				Component extra = child.AddComponent(wt);
+				if (extra is Camera eye && made is UICamera)	// NGUI の UI カメラは正射影: UI の画素をそのまま映す（UI の奥行きの前後とも）
+				{
+					eye.orthographic = true;
+					eye.orthographicSize = Screen.height / 2f;
+					eye.nearClipPlane = -10f;
+					eye.farClipPlane = 10f;
+				}
 				if (extra is Renderer r) r.sharedMaterial = (Material)Art(typeof(Material));
 				// 一緒に付く部品の参照は、同じオブジェクトの部品を指す（UIWidgetAnimationHelper の m_targetWidget など）
 				foreach (FieldInfo pf in wt.GetFields(BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.Public))
@@ -602,6 +639,13 @@ static partial class Program
 			{
 				int n = int.TryParse(sizeEnum, out int count) ? count : (int)Enum.Parse(s_Game.GetType(sizeEnum), "Max");
 				for (int i = 0; i < n; i++) list.Add(NewReference(owner, "", f.Name + i, et));
+				if (s_Rows.TryGetValue(declaring.Name + "." + f.Name, out string row))
+					for (int i = 0; i < n; i++)
+					{
+						GameObject slot = (GameObject)list[i];
+						slot.transform.localPosition = new Vector3((i - (n - 1) / 2f) * 135f, 300f, 0f);
+						if (row.Length > 0) { slot.name = row + i; slot.AddComponent<BoxCollider>(); }
+					}
 				if (s_ListParents.TryGetValue(declaring.Name + "." + f.Name, out string parent) && declaring.GetField(parent, BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.Public)?.GetValue(target) is GameObject under)
 					foreach (Component c in list) c.transform.parent = under.transform;
 			}
