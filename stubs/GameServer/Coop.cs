@@ -71,10 +71,8 @@ public sealed partial class GameServer
 	}
 
 	// the portal's and its room's prefab bundles (StateLoadAsset, the room's background): the art is missing, the engine's stand-in makes blanks of them
-	// and their effects (a member coming in or going out), the members' characters and weapons (sounds: Area.cs)
+	// and their effects (a member coming in or going out; the members' characters and weapons: Quest.cs, sounds: Area.cs)
 	[Asset("OutGame/Portal/")]
-	[Asset("Character/")]
-	[Asset("Weapon/")]
 	[Asset("Effect/")]
 	byte[] PortalBundle(Call call) { return new byte[0]; }
 
@@ -201,7 +199,7 @@ public sealed partial class GameServer
 	{
 		List<int> questIds = call.Body["questIds"] is JsonArray ids ? ids.Select(i => (int)i).ToList() : new List<int>();
 		int locationId = (int?)call.Body["locationId"] ?? 0;
-		JsonArray lobbies = new JsonArray();
+		JsonArray lobbies = new JsonArray(), friends = new JsonArray();	// friends: the members (HelperInfo, Area.cs), their units on the list
 		foreach (Room room in m_Rooms.Values.Where(r => r.Published && IsOpen(r)))
 		{
 			Seat host = room.Slots.First(s => s != null && UserIdOf(s.Account) == room.HostUserId);
@@ -220,8 +218,9 @@ public sealed partial class GameServer
 			Seat[] guests = room.Slots.Where(s => s != null && s != host).ToArray();
 			for (int i = 0; i < guests.Length; i++) lobby["guestUserId" + (i + 1)] = UserIdOf(guests[i].Account);
 			lobbies.Add(lobby);
+			foreach (Seat seat in room.Slots.Where(s => s != null)) friends.Add(Helper(seat.Account["state"]));
 		}
-		return new JsonObject { ["error"] = 0, ["result"] = new JsonObject { ["lobbies"] = lobbies, ["friends"] = new JsonArray() } };
+		return new JsonObject { ["error"] = 0, ["result"] = new JsonObject { ["lobbies"] = lobbies, ["friends"] = friends } };
 	}
 
 	// RoomModel: the room, its members and where its relay is
@@ -250,6 +249,7 @@ public sealed partial class GameServer
 					["hostUserId"] = room.HostUserId,
 					["questId"] = room.QuestId,
 					["openRandom"] = room.Published ? 1 : 0,
+					["isQuestSync"] = true,	// the members end the quest together (the host's FailQuest reaches the guests)
 					["wsHost"] = m_RelayHost,
 					["wsPorts"] = new JsonArray(RelayPort),
 					["slotInfos"] = slots,
@@ -279,11 +279,14 @@ public sealed partial class GameServer
 		return info;
 	}
 
-	// QuestGenerateModel.RequestCoop: the room's quest for each member; the room takes no one more
+	// QuestGenerateModel.RequestCoop: the room's quest (its stages as a solo quest's, Quest.cs) for each member under his
+	// own token; the room takes no one more
 	[Api("ajax/coop2/coopgenerate")]
 	JsonNode CoopGenerate(Call call)
 	{
 		if (!m_Rooms.TryGetValue((string)call.Body["id"] ?? "", out Room room)) return Error(ErrLobbyNotFound);
+		JsonObject result = GeneratedQuest(room.QuestId, (string)call.Body["questToken"]);
+		if (result == null) return Error(ErrQuestNotOpen);
 		room.Started = true;
 		JsonArray tokens = new JsonArray();
 		foreach (Seat seat in room.Slots.Where(s => s != null))
@@ -291,12 +294,8 @@ public sealed partial class GameServer
 			seat.ContinueToken ??= NewToken();
 			tokens.Add(new JsonObject { ["userId"] = UserIdOf(seat.Account), ["continueToken"] = seat.ContinueToken });
 		}
-		JsonObject result = new JsonObject
-		{
-			["qt"] = Copy(call.Body["questToken"]),
-			["slotInfo"] = Copy(RoomAnswer(room)["result"]["userLobby"]["slotInfos"]),
-			["userContinueTokens"] = tokens,
-		};
+		result["slotInfo"] = Copy(RoomAnswer(room)["result"]["userLobby"]["slotInfos"]);
+		result["userContinueTokens"] = tokens;
 		return new JsonObject { ["error"] = 0, ["result"] = result };
 	}
 
