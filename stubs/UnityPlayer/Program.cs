@@ -608,12 +608,10 @@ static partial class Program
 				Type wt = Find(w);
 				if (wt == null) continue;
 				Component extra = child.AddComponent(wt);
-				if (extra is Camera eye && made is UICamera)	// NGUI の UI カメラは正射影: UI の画素をそのまま映す（UI の奥行きの前後とも）
+				if (extra is Camera eye && made is UICamera)	// NGUI の UI カメラは正射影: UI の画素をそのまま映す
 				{
 					eye.orthographic = true;
 					eye.orthographicSize = Screen.height / 2f;
-					eye.nearClipPlane = -10f;
-					eye.farClipPlane = 10f;
 				}
 				if (extra is Renderer r) r.sharedMaterial = (Material)Art(typeof(Material));
 				// 一緒に付く部品の参照は、同じオブジェクトの部品を指す（UIWidgetAnimationHelper の m_targetWidget など）
