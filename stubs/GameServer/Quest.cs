@@ -58,10 +58,12 @@ public sealed partial class GameServer
 			}
 		status["money"] = ((int?)status["money"] ?? 0) + gold;
 		status["soul"] = ((int?)status["soul"] ?? 0) + soul;
+		GambleBoardWon(call.Account, qid);
 		JsonObject result = new JsonObject {
 			["userStatus"] = new JsonObject { ["before"] = before, ["after"] = Copy(status) },
 			["retRewards"] = new JsonObject { ["questRewards"] = new JsonObject { ["getMoney"] = gold, ["getSoul"] = soul,
-				["message"] = gold + " gold, " + soul + " soul" } } };
+				["message"] = gold + " gold, " + soul + " soul" } },
+			["monsterBook"] = new JsonObject() };	// the monster book: nothing new, no reward
 		foreach (string stock in new[] { "items", "cards", "weapons", "accessories", "fragments", "decks" })
 			if (state[stock] != null) result[stock] = Copy(state[stock]);
 		return new JsonObject { ["result"] = result };

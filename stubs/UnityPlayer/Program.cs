@@ -16,6 +16,7 @@ static partial class Program
 	//   (EmptyScene はこのオブジェクトを消して Common を読み直す)。NetworkManager は GlobalDataManager.Awake より先。
 	//   RegisterManager は登録確認のあと SceneManager.ChangeOutGame(Title) で OutGame へ移るので常駐させない。
 	//   GestureDetector（タッチのジェスチャーの検出、外のライブラリ）と CoopManager（アウトゲームの部屋からインゲームへ持ち越す）も常駐。
+	// EmptyScene: 常駐マネージャを消してからキャッシュを消す間のラベルの文言を読むので、自分の MessageManager を持つ（EmptyScene.cs:18-22, 95）。
 	// OutGame: OutGameManager（Awake で camera を触る）、CharacterManager（ポータルのルームのキャラクター、人気投票の上位のモデルを出す）、CutSceneManager（はじめて開く画面のカットシーン: ジェットトラベル）。InGame: InGameManager（他のマネージャは InGameManager.CreateManagers が
 	//   プレハブから作る）と、それが作らないもの。
 	// "子/部品" はルートの下の子オブジェクトに付ける（UIManager は子の UIRoot を GetComponentInChildren で探す）。
@@ -29,7 +30,7 @@ static partial class Program
 				"EffectManager/EffectManager", "ProjectileWeaponManager", "CachedObjectManager", "CacheManager", "CharaIconManager",
 				"ExtendAtlasManager", "StampManager", "ValnetixWebSocket", "CoopManager", "NativeReceiver", "ShopReceiver", "GestureDetector", "UI Root/UIRoot" },
 			new[] { "RegisterManager" } } },
-		{ "EmptyScene", new[] { new[] { "EmptyScene" } } },
+		{ "EmptyScene", new[] { new[] { "EmptyScene", "MessageManager" } } },
 		{ "OutGame", new[] { new[] { "Camera", "OutGameManager" }, new[] { "CharacterManager", "PathFindingManager" }, new[] { "CutSceneManager" } } },
 		{ "InGame", new[] { new[] { "AttackTableManager", "CutSceneManager", "LWTweenManager", "InGameManager" } } },
 	};
@@ -218,6 +219,8 @@ static partial class Program
 	{
 		{ "m_AnchorObject", new[] { "TweenScale", "TweenScale" } },
 		{ "UIButton", new[] { "BoxCollider" } },
+		{ "UI_Dialog.m_ButtonYes", new[] { "BoxCollider", "UISprite" } },	// ダイアログのボタンは絵を持つ（コンティニューが並べ直す: UI_ContinueDialog.SetupDialogState）
+		{ "UI_Dialog.m_ButtonNo", new[] { "BoxCollider", "UISprite" } },
 		{ "MissionNote.m_SpriteBG", new[] { "BoxCollider" } },	// ミッションの行は背景を押す
 		{ "UI_DeckInfo.m_QuestRestrict", new[] { "TweenAlpha" } },	// 制限の文字は点滅する
 		{ "UI_InfinitePortal.m_RestrictLabel", new[] { "UIWidgetAnimationHelper", "Animation" } },
@@ -267,6 +270,10 @@ static partial class Program
 		"MapInfo.m_Character", "LocationInfo.m_Character", "StageObject", "InGameManager.virtualStick", "InGameManager.cutin",
 		"UI_InGame.snipe", "AttackCollision.bulletComponent", "UI_EmotionMenu.inGameUI", "Character.controller", "Character.CurrentMoveFloor",
 		"TownManager.MuseumUI", "TownManager.m_Talk", "TownManager.targetBalloonObject", "TownManager.m_currentTarget" };	// 街: 開いた UI・会話・吹き出し
+	// プレハブで閉じて（非アクティブで）置かれる参照（"クラス.フィールド"）と、持ち主の別の参照の下に置かれる参照（-> そのフィールド）:
+	// エリアの協力ルームの画面は ChangePlace(Coop) で開き、その感情メニューはルームに入ってから起きる（UI_Area_CoopInfo.cs:193-226）
+	static readonly string[] s_Inactive = { "UI_Area.m_PlaceCoop" };
+	static readonly Dictionary<string, string> s_UnderField = new Dictionary<string, string> { { "CoopInfo.emotionMenu", "m_PlaceCoop" } };
 	// ボタンの UIButtonMessage がプレハブで送るメッセージ（"クラス.フィールド" -> 持ち主のメソッド）: 押すと持ち主へ届く
 	static readonly Dictionary<string, string> s_Messages = new Dictionary<string, string>
 	{
@@ -331,6 +338,9 @@ static partial class Program
 			"Anchor Bottom/Button Rotation/Label Sort:UILabel", "Anchor AccessoryName/Sprite Name BG/Label Desc:UILabel",
 			"Anchor AccessoryName/Sprite Name BG/Label Count:UILabel", "Anchor Sprite/Accessory Sprite:UITexture", "Anchor Gold/Sprite Money/Sprite (fl_money)/Label Money:UILabel" };
 
+	// 装備する一覧のプレハブの子（UI_AccessoryEquipList.Awake が道の名前で探すキャラの名前・レアリティ・能力値の札）
+	static readonly string[] s_AccessoryEquipListParts = new[] { "Anchor UnitName/Sprite Status/Sprite (base_name)/Label Name:UILabel", "Anchor UnitName/Sprite Status/Label LV/Label LV Value:UILabel", "Anchor UnitName/Sprite Status/Sprite Rarity 1:UISprite", "Anchor UnitName/Sprite Status/Sprite Rarity 1/Sprite Rarity 2:UISprite", "Anchor UnitName/Sprite Status/Sprite Rarity 1/Sprite Rarity 2/Sprite Rarity 3:UISprite", "Anchor UnitName/Sprite Status/Sprite Rarity 1/Sprite Rarity 2/Sprite Rarity 3/Sprite Rarity 4:UISprite", "Anchor UnitName/Sprite Status/Sprite Rarity 1/Sprite Rarity 2/Sprite Rarity 3/Sprite Rarity 4/Sprite Rarity 5:UISprite", "Anchor UnitName/Sprite Status/Sprite (elm):UISprite", "Anchor Model/ModelRoot", "Anchor UnitName/Sprite Status/Sprite Equip", "Anchor UnitParam/Sprite Status BG/Scaler/Status Hp/Sprite (pl_commonbg)/Label Hp Chara Value:UILabel", "Anchor UnitParam/Sprite Status BG/Scaler/Status Hp/Sprite (pl_commonbg)/Label Hp Value:UILabel", "Anchor UnitParam/Sprite Status BG/Scaler/Status Sp/Sprite (pl_commonbg)/Label Sp Chara Value:UILabel", "Anchor UnitParam/Sprite Status BG/Scaler/Status Sp/Sprite (pl_commonbg)/Label Sp Value:UILabel", "Anchor UnitParam/Sprite Status BG/Scaler/Status Atk/Sprite (pl_commonbg)/Label Atk Chara Value:UILabel", "Anchor UnitParam/Sprite Status BG/Scaler/Status Atk/Sprite (pl_commonbg)/Label Atk Value:UILabel", "Anchor UnitParam/Sprite Status BG/Scaler/Status Def/Sprite (pl_commonbg)/Label Def Chara Value:UILabel", "Anchor UnitParam/Sprite Status BG/Scaler/Status Def/Sprite (pl_commonbg)/Label Def Value:UILabel", "Anchor UnitParam/Sprite Status BG/Scaler/Status Hit/Sprite (pl_commonbg)/Label Hit Chara Value:UILabel", "Anchor UnitParam/Sprite Status BG/Scaler/Status Hit/Sprite (pl_commonbg)/Label Hit Value:UILabel" };
+
 	// 名前で探される子（アートの一部、空の位置）: ポータルのルームの背景は4人の立ち位置とカメラの位置（RoomBackgroundView.ParseLocatorList）
 	static readonly Dictionary<string, string[]> s_Children = new Dictionary<string, string[]>
 	{
@@ -340,7 +350,7 @@ static partial class Program
 		{ "OutGame_CharacterGacha_Prefabs_logo_rarity", new[] { "star_01", "star_02", "star_03", "star_04", "star_05", "rainbow_lune",
 			"rainbow_highlune", "raobow_starlune", "new", "get" } },	// ガチャのレアリティの演出（UI_Gacha.SetupEffectRarity が名前で探す）
 		{ "UI_UnitListItem", new[] { "Root/Sprite elm:UISprite" } },	// 無限ダンジョンのデッキは属性の背景を名前で探す（UI_InfiniteDeckListItem）
-		{ "UI_AccessoriesEquipList", s_AccessoryListParts }, { "UI_AccessoryEditListStorage", s_AccessoryListParts },
+		{ "UI_AccessoriesEquipList", s_AccessoryListParts.Concat(s_AccessoryEquipListParts).ToArray() }, { "UI_AccessoryEditListStorage", s_AccessoryListParts },
 		{ "UI_AccessoryCustomListStorage", s_AccessoryListParts },
 	};
 
@@ -418,6 +428,7 @@ static partial class Program
 		Screen.height = 1280;
 		Application.sceneLoader = LoadScene;
 		Resources.prefabBuilder = BuildPrefab;
+		Resources.dataFolder = System.IO.Path.Combine(AppContext.BaseDirectory, "Resources");	// ビルドの Resources の資産（ヘルパーの AI）
 		foreach (string path in s_TextAssets) Resources.assetTypes[path] = typeof(TextAsset);
 		foreach (var (path, type) in s_Assets) Resources.assetTypes[path] = s_Game.GetType(type) ?? typeof(Component).Assembly.GetType(type);
 	}
@@ -592,6 +603,9 @@ static partial class Program
 				if (up.GetComponent(ft) is Component above) return above;
 		GameObject child = new GameObject(s_ObjectNames.TryGetValue(key, out string named) ? named : name);
 		child.transform.parent = owner.transform;
+		if (s_UnderField.TryGetValue(key, out string field) && owner.GetType().GetField(field, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic)?.GetValue(owner) is GameObject place)
+			child.transform.parent = place.transform;
+		if (s_Inactive.Contains(key)) child.SetActive(false);
 		if (s_Under.TryGetValue(key, out string under))
 			foreach (string step in under.Split('/'))
 			{

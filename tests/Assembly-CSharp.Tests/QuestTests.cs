@@ -89,6 +89,7 @@ public class QuestTests
 			PlayerModel.Param player = GlobalDataManager.I.m_Player;
 			player.info = account.result.userInfo;
 			player.status = account.result.userStatus;
+			player.addParameter = account.result.addParameter;	// not left to the start's own register check, sent before the token
 			player.SetStockCards(account.result.cards);
 			player.stockWeapons = account.result.weapons;
 			player.SetDecks(account.result.decks);
