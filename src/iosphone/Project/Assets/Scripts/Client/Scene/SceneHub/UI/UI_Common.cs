@@ -588,6 +588,9 @@ public class UI_Common : UIController
         savedlg.transform.localPosition = Vector3.zero;
         m_SaveDialog = savedlg;
 
+        CreateTalk(m_CurrentTalkMode);
+        m_Talk.gameObject.SetActive(false);
+
         // 通信TIPS表示情報
         m_DownloadingInfo.Clear();
     }
