@@ -77,7 +77,7 @@ public sealed partial class GameServer
 		return ExploreAnswer(call.Account, new JsonObject { ["listDatas"] = lists, ["crystalPerSeconds"] = ExploreCrystalPerMinute, ["weightLv"] = 1, ["weightRarity"] = 1 });
 	}
 
-	// ExploreStartModel (explore/start): an idle party (dn) of the account's cards (ueid0..3, "-1" none) sets out for the offer
+	// ExploreStartModel (explore/start): an idle party (dn) of the account's units (ueid0..3, "-1" none) sets out for the offer
 	// (exId) for its duration (ERR_INVALID_PARAMETER 31001 for a busy party, no card or no such offer)
 	[Api("ajax/explore/start")]
 	JsonNode ExploreStart(Call call)
@@ -85,18 +85,40 @@ public sealed partial class GameServer
 		if (call.Account == null) return Error(1004);
 		JsonObject party = ExploreOf(call);
 		JsonNode offer = ExploreOffer((int?)call.Body["exId"] ?? 0);
-		JsonArray units = new JsonArray();
-		for (int i = 0; i < 4; i++)
-		{
-			string ucId = (string)call.Body["ueid" + i];
-			if (ucId != null && ucId != "-1" && StockCard(call.Account, ucId) != null) units.Add(new JsonObject { ["ucId"] = ucId, ["odrNo"] = i });
-		}
+		JsonArray units = ExploreUnits(call);
 		if (party == null || offer == null || (int)party["status"] != 0 || units.Count == 0) return Error(31001);
 		party["status"] = 1;
 		party["exploreId"] = (int)offer["id"];
 		party["deck"] = new JsonObject { ["units"] = units };
 		party["endDate"] = DateTime.Now + TimeSpan.Parse((string)offer["duration"]);
 		return ExploreAnswer(call.Account, new JsonObject { ["decks"] = Copy(call.Account["state"]["decks"]) });
+	}
+
+	// the party's units the request names (ueid0..3: a unit of the account's decks, "-1" none), in its order
+	static JsonArray ExploreUnits(Call call)
+	{
+		JsonArray units = new JsonArray();
+		for (int i = 0; i < 4; i++)
+		{
+			string ueId = (string)call.Body["ueid" + i];
+			JsonNode unit = call.Account["state"]["decks"].AsArray().SelectMany(d => d["units"].AsArray()).FirstOrDefault(u => (string)u["ueId"] == ueId);
+			if (unit == null) continue;
+			JsonObject member = Copy(unit).AsObject();
+			member["odrNo"] = i;
+			units.Add(member);
+		}
+		return units;
+	}
+
+	// UpdateExploreDeck (explore/updatedeck): an idle party's (dn) units chosen (ERR_INVALID_PARAMETER 31001 for a busy party)
+	[Api("ajax/explore/updatedeck")]
+	JsonNode ExploreUpdateDeck(Call call)
+	{
+		if (call.Account == null) return Error(1004);
+		JsonObject party = ExploreOf(call);
+		if (party == null || (int)party["status"] != 0) return Error(31001);
+		party["deck"] = new JsonObject { ["units"] = ExploreUnits(call) };
+		return ExploreAnswer(call.Account, new JsonObject());
 	}
 
 	// ExploreShortenModel (explore/shorten): the party's time left bought with crystals (ERR_CRYSTAL_NOT_ENOUGH 1008 when short)

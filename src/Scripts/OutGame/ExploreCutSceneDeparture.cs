@@ -74,6 +74,9 @@ public class ExploreCutSceneDeparture : MonoBehaviour
 
     private IEnumerator PlayCutScene()
     {
+        this.m_Cut_Obj = Instantiate(this.m_Assets.results[m_CutScenePath].asset) as GameObject;
+        this.m_Cut_Obj.transform.parent = transform;
+
         //パーティに合わせて段階的に遅延掛けて生成
         foreach(var member in this.m_userExplore.deck.SetUnitsWithIndex())
         {
@@ -89,6 +92,14 @@ public class ExploreCutSceneDeparture : MonoBehaviour
         }
 
         this.m_EnableSkip = true;
+
+        // 再生し終わるかスキップされたら閉じる
+        var anim = this.m_Cut_Obj.GetComponent<Animation>();
+        while (anim != null && anim.isPlaying && this.m_CutSkipCount == 0)
+        {
+            yield return null;
+        }
+        this.Close();
     }
 
     // パーティメンバーのモーション番号を所得
