@@ -18,10 +18,15 @@ public partial class UI_ExploreMenu
         m_LabelNotFound.SetActive(m_ExploreListItems.Count == 0);
     }
 
-    // 一覧の探索を選んだ：編成画面へ
+    // 一覧の探索を選んだ：編成画面へ（帰ってきた部隊は成果へ）
     private void OnSelectExplore(ExploreModel.Param explore, UserExploreModel.Param userExplore)
     {
         currentExplore = explore;
+        if (userExplore != null && userExplore.CurrentStatus == UserExploreModel.Param.Status.Complete)
+        {
+            LoadExploreComplete(userExplore.deckNo, false, true);	// 帰ってきた部隊：成果を受け取る
+            return;
+        }
         if (userExplore != null)
         {
             Singleton<GlobalDataManager>.I.m_CommonSaveData.exploreDeckNo = userExplore.deckNo;
