@@ -100,6 +100,7 @@ static partial class Program
 		"OutGame_Portal_Portal_v2 = UI_PortalCounter",	// バンドル OutGame/Portal/Portal_v2.prefab（PortalBaseView が読む）
 		"OutGame_CharaEvolu_CharaEvolu = UI_CharaEvoluActing",	// バンドル OutGame/CharaEvolu/CharaEvolu.prefab（UI_CharaEvolu の進化の演出）
 		"OutGame_Explore_ExploreBG = UI_ExploreCounter",	// バンドル OutGame/Explore/ExploreBG.prefab（探索の背景のカメラの演出）
+		"UI_ResultDropItem = UI_ResultDropItem ItemBG/BoxCollider",	// 成果の品（UI_ExploreResult が ItemBG のコライダーを入れる）
 		"InnBG = BGCamera/Camera PlayerCamera/Camera",	// 宿屋の背景の2つのカメラ（UI_Inn.LoadAsync が名前で探す）
 		"OutGame_CharacterGacha_Prefabs_CharaGacha_BG = Animation",	// ガチャの背景（アセットバンドルの中の名前）と演出のカット
 		"OutGame_CharacterGacha_Prefabs_CharacterGacha_Cut01 = ply_courtmodel/Animation",
@@ -175,6 +176,7 @@ static partial class Program
 		{ "BuildingMenu.allButtonArray", "BuildingMenu+BUTTON_INDEX" },	// 配列も: 建物メニューのボタン
 		{ "ShopMenuTab.m_TabButtonList", "4" },	// ShopMenuTab.Type の Build..Strage（初期化子は空の配列）
 		{ "ExploreDeckInfo.m_SpritePageIcons", "3" },	// 探索の部隊（ページ）の印: 3部隊（UI_ExploreMenu）
+		{ "UI_ExploreResult.m_ResultLoveListItems", "4" },	// 探索の成果の部隊の4人
 		{ "UI_GachaCharaResult.charaPanelList", "1" },	// ガチャの結果のキャラの枠（1回引き）
 		{ "CharaInfo.rarity", "5" },	// その星
 		{ "UI_UnitSelectList.m_SlotUnits", "4" },	// パーティの4枠（枠のキャラ、項目、空きの印: UI_UnitEditList.Awake が項目を置く）
