@@ -277,7 +277,25 @@ static partial class Program
 	// プレハブで閉じて（非アクティブで）置かれる参照（"クラス.フィールド"）と、持ち主の別の参照の下に置かれる参照（-> そのフィールド）:
 	// エリアの協力ルームの画面は ChangePlace(Coop) で開き、その感情メニューはルームに入ってから起きる（UI_Area_CoopInfo.cs:193-226）
 	static readonly string[] s_Inactive = { "UI_Area.m_PlaceCoop" };
-	static readonly Dictionary<string, string> s_UnderField = new Dictionary<string, string> { { "CoopInfo.emotionMenu", "m_PlaceCoop" } };
+	static readonly Dictionary<string, string> s_UnderField = new Dictionary<string, string> { { "CoopInfo.emotionMenu", "m_PlaceCoop" },
+		// ギルドランキング: 一覧・残り時間・累積報酬は各ページの下、報酬の一覧はそのタブのページの下、一覧の行の文字はギルド情報／
+		// ギルド長（プレイヤー情報／プロフィール）の背景の下（表示切替で入れ替わる: UI_GuildRanking.ChangeRankingType, SwitchDisplayedInfo）
+		{ "UI_GuildRanking.m_ContentsObj", "m_RankingObj" }, { "UI_GuildRanking.m_GuildListObj", "m_ContentsObj" },
+		{ "UI_GuildRanking.m_PlayerListObj", "m_ContentsObj" }, { "UI_GuildRanking.m_RuleListObj", "m_ContentsObj" },
+		{ "UI_GuildRanking.m_GuildPanelItemList", "m_GuildListObj" }, { "UI_GuildRanking.m_PLayerPanelItemList", "m_PlayerListObj" },
+		{ "UI_GuildRanking.m_RulePanelItemList", "m_RuleListObj" }, { "UI_GuildRanking.m_RemainTitleLabel", "m_RemainTime" },
+		{ "UI_GuildRanking.m_RemainTimeLabel", "m_RemainTime" }, { "UI_GuildRanking.m_NextTotalPointLabel", "m_NextTotalRewardObj" },
+		{ "UI_GuildRanking.m_NextTotalRewardSlider", "m_NextTotalRewardObj" }, { "UI_GuildRanking.m_NextTotalRewardIconBgObj", "m_NextTotalRewardObj" },
+		{ "UI_GuildRankingReward.m_RankingRewardList", "m_RankingObj" },
+		{ "UI_GuildRankingReward.m_TotalRewardList", "m_TotalObj" }, { "UI_GuildRankingListItem.m_GuildLevelLabel", "m_GuildInfoBg" },
+		{ "UI_GuildRankingListItem.m_MemberNumLabel", "m_GuildInfoBg" }, { "UI_GuildRankingListItem.m_BpLabel", "m_GuildInfoBg" },
+		{ "UI_GuildRankingListItem.m_AcceptTypeLabel", "m_GuildInfoBg" }, { "UI_GuildRankingListItem.m_MasterNameLabel", "m_GuildMasterInfoBg" },
+		{ "UI_GuildRankingListItem.m_MasterRankLabel", "m_GuildMasterInfoBg" }, { "UI_GuildRankingListItem.m_MasterCommentLabel", "m_GuildMasterInfoBg" },
+		{ "UI_GuildRankingListItem.m_MasterDateLabel", "m_GuildMasterInfoBg" }, { "UI_UserGuildListItem.m_BpBg", "m_GuildInfoBg" },
+		{ "UI_UserGuildListItem.m_RoleLabel", "m_GuildInfoBg" }, { "UI_UserGuildListItem.m_BpLabel", "m_BpBg" },
+		{ "UI_UserGuildListItem.m_EliteBg", "m_ProfileInfoBg" }, { "UI_UserGuildListItem.m_EliteLabel", "m_EliteBg" },
+		{ "UI_UserGuildListItem.m_CommentLabel", "m_ProfileInfoBg" }, { "UI_UserGuildListItem.m_DateLabel", "m_ProfileInfoBg" },
+	};
 	// ボタンの UIButtonMessage がプレハブで送るメッセージ（"クラス.フィールド" -> 持ち主のメソッド）: 押すと持ち主へ届く
 	static readonly Dictionary<string, string> s_Messages = new Dictionary<string, string>
 	{
