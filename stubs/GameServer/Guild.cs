@@ -103,4 +103,46 @@ public sealed partial class GameServer
 		}
 		return new JsonObject { ["error"] = 0, ["result"] = result };
 	}
+
+	// GuildSearchModel: the guilds whose name holds the text asked for (all for an empty one)
+	[Api("ajax/guild/search")]
+	JsonNode GuildSearch(Call call)
+	{
+		if (call.Account == null) return Error(1004);
+		string name = ((string)call.Body["name"] ?? "").Trim();
+		JsonArray list = new JsonArray();
+		foreach (JsonObject guild in Guilds.Where(g => ((string)g["name"]).Contains(name, StringComparison.OrdinalIgnoreCase)))
+			list.Add(GuildInfoOf(guild));
+		return new JsonObject { ["error"] = 0, ["result"] = new JsonObject { ["eventStatus"] = (int)GuildData["eventStatus"], ["guildList"] = list } };
+	}
+
+	// GuildShowModel: one guild and its members (24003 ERR_GUILD_NOT_EXIST: no such guild)
+	[Api("ajax/guild/show")]
+	JsonNode GuildShow(Call call)
+	{
+		if (call.Account == null) return Error(1004);
+		JsonObject guild = GuildById((int?)call.Body["guildId"] ?? 0);
+		if (guild == null) return Error(24003);
+		return new JsonObject { ["error"] = 0, ["result"] = GuildShowOf(guild) };
+	}
+
+	// GuildJoinModel: the account joins an open guild as a member (Error: 24002 ERR_GUILD_ALREADY_JOINED, 24003
+	// ERR_GUILD_NOT_EXIST no such guild or not open to all, 24011 ERR_GUILD_MEMBER_MAX_OVER, 24012 ERR_GUILD_RANK_NOT_ENOUGH
+	// the account's rank under the guild's needRank)
+	[Api("ajax/guild/join")]
+	JsonNode GuildJoin(Call call)
+	{
+		if (call.Account == null) return Error(1004);
+		int me = UserIdOf(call.Account);
+		JsonObject guild = GuildById((int?)call.Body["guildId"] ?? 0);
+		if (GuildOfUser(me) != null) return Error(24002);
+		if (guild == null || (int)guild["acceptType"] != 0) return Error(24003);	// GuildAcceptType.Public
+		JsonArray members = guild["members"].AsArray();
+		if (members.Count >= (int)guild["maxMemberCount"]) return Error(24011);
+		JsonObject status = call.Account["state"]["userStatus"].AsObject();
+		if (((int?)status["level"] ?? 0) < (int)guild["needRank"]) return Error(24012);
+		members.Add(new JsonObject { ["userId"] = me, ["role"] = 0, ["ranking"] = members.Count + 1, ["rankingPoint"] = 0 });
+		status["guildId"] = (int)guild["id"];
+		return new JsonObject { ["error"] = 0, ["result"] = new JsonObject { ["guildInfo"] = GuildInfoOf(guild) } };
+	}
 }

@@ -137,6 +137,7 @@ static partial class Program
 			"MainMenu/Button Top Back/UIKeyBinding", "MainMenu/shopMenu/frameObject/Title/CloseButton/UIKeyBinding",
 			"ChangeModel/Dialog/DetailInfo/Scroll View/UIScrollView" }.Concat(ComposeParts()).ToArray() },
 		{ "UI_ConstructionGauge", new[] { "Label/UILabel" } },
+		{ "logo_guildjoined", new[] { "Animation" } },	// ギルド入会のロゴは動き、終わると LogoTrigger が完了を知らせる（UI_GuildShowInfo.ShowJoinGuildLogo）
 	};
 	// 建物の合成のダイアログ（UI_BuildingCompose.Awake が名前で探す）: 名前・説明・所持金・費用、パラメータ、素材のアイテム5つと建物10、ボタン
 	static IEnumerable<string> ComposeParts()
@@ -258,6 +259,7 @@ static partial class Program
 		{ "UI_QuestListItem.m_DescriptionLabelOriginal", new[] { "UISprite" } },	// 説明の行（見出しのスプライト）
 		{ "RoomList.m_ScrollPanel", new[] { "UIScrollView" } },	// 公開ルーム一覧のスクロール
 		{ "MapInfo.m_FunctionContainer_TW", new[] { "UI_FunctionBarMenu_TW" } },	// エリアの機能バー（ギルド・チャット。同じ _TW の入れ物）
+		{ "UI_GuildSearch.m_SearchInputLabel", new[] { "UIInput" } },	// ギルド検索の入力欄はその文字（m_SearchInputLabel）を持つ: 打った文字が検索に入る
 	};
 	// 一緒に付いた Tween の onFinished にプレハブが繋ぐ持ち主のメソッド（フィールド名 -> Tween の順に）。Tween は止めて置かれ、
 	// ダイアログが有効にして再生する: 閉じ終わりの OnCloseComplete が答えを呼び出し側へ返す（UI_Dialog.cs:254-274）
@@ -277,7 +279,11 @@ static partial class Program
 	// プレハブで閉じて（非アクティブで）置かれる参照（"クラス.フィールド"）と、持ち主の別の参照の下に置かれる参照（-> そのフィールド）:
 	// エリアの協力ルームの画面は ChangePlace(Coop) で開き、その感情メニューはルームに入ってから起きる（UI_Area_CoopInfo.cs:193-226）
 	static readonly string[] s_Inactive = { "UI_Area.m_PlaceCoop" };
-	static readonly Dictionary<string, string> s_UnderField = new Dictionary<string, string> { { "CoopInfo.emotionMenu", "m_PlaceCoop" } };
+	static readonly Dictionary<string, string> s_UnderField = new Dictionary<string, string> { { "CoopInfo.emotionMenu", "m_PlaceCoop" },
+		// ギルド検索の欄・ボタン・一覧は検索の側（m_SearchObj）にあり、ギルドの詳細を開くと隠れる（UI_GuildSearch.ChangeInfoType）
+		{ "UI_GuildSearch.m_SearchInputLabel", "m_SearchObj" }, { "UI_GuildSearch.m_SearchButton", "m_SearchObj" },
+		{ "UI_GuildSearch.m_SearchOptionButton", "m_SearchObj" }, { "UI_GuildSearch.m_PanelItemList", "m_SearchObj" },
+		{ "UI_GuildSearch.m_LabelNotFound", "m_SearchObj" } };
 	// ボタンの UIButtonMessage がプレハブで送るメッセージ（"クラス.フィールド" -> 持ち主のメソッド）: 押すと持ち主へ届く
 	static readonly Dictionary<string, string> s_Messages = new Dictionary<string, string>
 	{

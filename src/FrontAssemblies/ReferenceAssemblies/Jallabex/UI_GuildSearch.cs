@@ -256,6 +256,11 @@ public class UI_GuildSearch : MonoBehaviour
 	private void OnClickSearchButton(GameObject buttonObj)
 	{
 		string text = m_SearchInputLabel.text.Trim();
+		if (!GuildInfoHelper.CheckGuildSearch(text))
+		{
+			Singleton<UIManager>.I.CommonUI.OpenDialog(Dialog.Type.OK, Singleton<MessageManager>.I.GetMessage(Message.Common_msg.GUILD_SEARCH_INPUT_ERROR), null, false);
+			return;
+		}
 		RequestSearchGuild(false, delegate
 		{
 		});

@@ -151,6 +151,7 @@ public partial class UI_Area : UIController
 			}
 		}
 		area.questList = ret.result;
+		Singleton<GlobalDataManager>.I.m_Player.badgeStatus = ret.result.badgeStatus;
 		Singleton<OutGameManager>.I.OnHelperInfoUpdated(ret.result.friends);
 
 		// ローディング中のアニメーション
