@@ -15,7 +15,7 @@ public class GuildRankingTests
 		free.Start();
 		string host = "http://127.0.0.1:" + ((System.Net.IPEndPoint)free.LocalEndpoint).Port + "/";
 		free.Stop();
-		using GameServer server = new GameServer(host, s => Console.WriteLine("[srv] " + s));
+		using GameServer server = new GameServer(host, s => { });
 		server.Start();
 		try
 		{
