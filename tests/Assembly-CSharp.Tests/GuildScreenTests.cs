@@ -1,7 +1,9 @@
 using System;
+using System.Linq;
 using System.Reflection;
 using UnityEngine;
 using Xunit;
+using static AccountLoginTests;
 
 // Guild screens: creating a guild from the my-guild answer (UI_GuildCreate), its input checks, and UI_Guild's failed start.
 public class GuildScreenTests : IDisposable
@@ -114,5 +116,52 @@ public class GuildScreenTests : IDisposable
 		m_Game.Shown.onComplete(Dialog.Result.Yes);
 		EngineLoop.RunFrames(3);
 		Assert.Equal(2, m_Game.Shown.count);
+	}
+}
+
+// The guild button of the Area's function bar as player 1 (in no guild) uses it against the server stand-in: the guild list,
+// a search the game refuses and one it sends, a guild joined, and the button again showing that guild as the player's.
+public class GuildJoinTests
+{
+	static void Answer()
+	{
+		Tap(Wait(OpenDialog), "OnButton", "Button OK");
+		Wait(() => OpenDialog() == null ? "closed" : null);
+	}
+
+	static UI_GuildListItem[] Rows() { return UnityEngine.Object.FindObjectsOfType<UI_GuildListItem>().Where(r => r.gameObject.activeInHierarchy).ToArray(); }
+
+	[Fact]
+	public void PlayerInNoGuildSearchesOneJoinsItAndSeesItAsTheirs()
+	{
+		MenuScreenTests.OnArea(menu =>
+		{
+			UI_FunctionBarMenu_TW bar = Wait(() => UnityEngine.Object.FindObjectOfType<UI_FunctionBarMenu_TW>());
+			bar.SendMessage("OnButtonGuild");
+			UI_GuildSearch search = Wait(() => Rows().Length == 3 ? UnityEngine.Object.FindObjectOfType<UI_GuildSearch>() : null);	// the join tab: every guild
+			UILabel text = TitleScreenTests.Get<UILabel>(search, "m_SearchInputLabel");
+			text.text = "d";
+			Tap(search, "OnClickSearchButton", "m_SearchButton");
+			Answer();	// too short to search
+			Assert.Equal(3, Rows().Length);
+
+			text.text = "dawn";
+			Tap(search, "OnClickSearchButton", "m_SearchButton");
+			UI_GuildListItem dawn = Wait(() => Rows().Length == 1 ? Rows()[0] : null);
+			Assert.Equal("Dawn Knights", dawn.m_guildInfo.name);
+			Tap(dawn, "OnClickButton", "Dawn Knights");
+			UI_GuildShowInfo info = Wait(() => UnityEngine.Object.FindObjectOfType<UI_GuildShowInfo>());
+			Tap(info, "OnClickJoinButton", "m_GuildJoinButton");
+			Answer();	// joined: the guild screen closes
+			Wait(() => UnityEngine.Object.FindObjectOfType<UI_Guild>() == null ? "closed" : null);
+			Assert.Equal(1, GlobalDataManager.I.m_Player.status.guildId);
+
+			bar.SendMessage("OnButtonGuild");
+			UI_MyGuild mine = Wait(() => UnityEngine.Object.FindObjectOfType<UI_MyGuild>());
+			info = mine.GetComponentInChildren<UI_GuildShowInfo>();
+			Assert.Equal("Dawn Knights", TitleScreenTests.Get<UILabel>(info, "m_GuildNameLabel").text);
+			Assert.Equal("4/30", TitleScreenTests.Get<UILabel>(info, "m_GuildMemberLabel").text);
+			Assert.Contains(info.GetComponentsInChildren<UI_UserGuildListItem>(), m => m.m_userGuildInfo.userInfo.name == "Player1");
+		});
 	}
 }
