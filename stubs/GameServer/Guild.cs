@@ -2,7 +2,8 @@
 // shape, each with its "members": userId, role (UserGuildRole), ranking, rankingPoint), the players in them that are no
 // account here ("users": userInfo, userStatus), the countries and the cost of a new guild. A member is an account of
 // Accounts.json or one of those users; an account is in the guild whose members hold its user id.
-// The answers: the account's own guild (showmyguild), the guild list and a search by name, one guild's page and a join.
+// The answers: the account's own guild (showmyguild), the guild list and a search by name, one guild's page, a join and a
+// request to join (kept in the guild's "requests").
 using System;
 using System.IO;
 using System.Linq;
@@ -63,7 +64,7 @@ public sealed partial class GameServer
 	{
 		JsonObject info = new JsonObject();
 		foreach (var pair in guild)
-			if (pair.Key != "members") info[pair.Key] = Copy(pair.Value);
+			if (pair.Key != "members" && pair.Key != "requests") info[pair.Key] = Copy(pair.Value);
 		JsonArray members = guild["members"].AsArray();
 		info["memberCount"] = members.Count;
 		info["countryInfo"] = Copy(GuildData["countryInfoList"].AsArray().FirstOrDefault(c => (int)c["id"] == (int)guild["country"]))
@@ -144,5 +145,23 @@ public sealed partial class GameServer
 		members.Add(new JsonObject { ["userId"] = me, ["role"] = 0, ["ranking"] = members.Count + 1, ["rankingPoint"] = 0 });
 		status["guildId"] = (int)guild["id"];
 		return new JsonObject { ["error"] = 0, ["result"] = new JsonObject { ["guildInfo"] = GuildInfoOf(guild) } };
+	}
+
+	// GuildRequestJoinModel: the account asks to join a guild that approves its members; the request (its user id and message)
+	// waits in the guild's "requests" (Error: 24002 ERR_GUILD_ALREADY_JOINED, 24003 ERR_GUILD_NOT_EXIST no such guild or not
+	// one that approves)
+	[Api("ajax/guild/requestjoin")]
+	JsonNode GuildRequestJoin(Call call)
+	{
+		if (call.Account == null) return Error(1004);
+		int me = UserIdOf(call.Account);
+		JsonObject guild = GuildById((int?)call.Body["guildId"] ?? 0);
+		if (GuildOfUser(me) != null) return Error(24002);
+		if (guild == null || (int)guild["acceptType"] != 1) return Error(24003);	// GuildAcceptType.Approve
+		if (guild["requests"] == null) guild["requests"] = new JsonArray();
+		JsonArray requests = guild["requests"].AsArray();
+		foreach (JsonNode old in requests.Where(r => (int)r["userId"] == me).ToList()) requests.Remove(old);
+		requests.Add(new JsonObject { ["userId"] = me, ["message"] = (string)call.Body["message"] ?? "" });
+		return new JsonObject { ["error"] = 0, ["result"] = new JsonObject { ["success"] = 1 } };
 	}
 }
