@@ -16,7 +16,7 @@ public sealed partial class GameServer
 	]");
 	const int ExploreDecks = 3;			// the parties the account can send at once
 	const int ExploreDeckFirst = 100;	// the first party's number (CommonSaveData.exploreDeckNo starts there)
-	const int ExploreCrystalPerMinute = 1;	// a shortening's price (crystalPerSeconds, by the minute begun)
+	const int ExploreSecondsPerCrystal = 60;	// a shortening's price: a crystal a minute begun (crystalPerSeconds: ExploreSkipMenu divides the time left by it)
 
 	static JsonNode ExploreOffer(int id) { return s_Explores.SelectMany(e => e["explores"].AsArray()).FirstOrDefault(x => (int)x["id"] == id); }
 
@@ -74,7 +74,7 @@ public sealed partial class GameServer
 			}
 			lists.Add(new JsonObject { ["eventId"] = Copy(l["eventId"]), ["order"] = Copy(l["order"]), ["explores"] = explores });
 		}
-		return ExploreAnswer(call.Account, new JsonObject { ["listDatas"] = lists, ["crystalPerSeconds"] = ExploreCrystalPerMinute, ["weightLv"] = 1, ["weightRarity"] = 1 });
+		return ExploreAnswer(call.Account, new JsonObject { ["listDatas"] = lists, ["crystalPerSeconds"] = ExploreSecondsPerCrystal, ["weightLv"] = 1, ["weightRarity"] = 1 });
 	}
 
 	// ExploreStartModel (explore/start): an idle party (dn) of the account's units (ueid0..3, "-1" none) sets out for the offer
@@ -129,7 +129,7 @@ public sealed partial class GameServer
 		JsonObject party = ExploreOf(call);
 		if (party == null || (int)party["status"] != 1) return Error(31001);
 		JsonObject status = call.Account["state"]["userStatus"].AsObject();
-		int price = (int)Math.Ceiling(TimeSpan.Parse((string)party["restTime"]).TotalMinutes) * ExploreCrystalPerMinute;
+		int price = (int)Math.Ceiling(((DateTime)party["endDate"] - DateTime.Now).TotalSeconds / ExploreSecondsPerCrystal);
 		if ((int?)status["crystal"] < price) return Error(1008);
 		status["crystal"] = (int)status["crystal"] - price;
 		party["endDate"] = DateTime.Now;

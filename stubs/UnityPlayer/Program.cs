@@ -276,7 +276,8 @@ static partial class Program
 		"TownManager.MuseumUI", "TownManager.m_Talk", "TownManager.targetBalloonObject", "TownManager.m_currentTarget" };	// 街: 開いた UI・会話・吹き出し
 	// プレハブで閉じて（非アクティブで）置かれる参照（"クラス.フィールド"）と、持ち主の別の参照の下に置かれる参照（-> そのフィールド）:
 	// エリアの協力ルームの画面は ChangePlace(Coop) で開き、その感情メニューはルームに入ってから起きる（UI_Area_CoopInfo.cs:193-226）
-	static readonly string[] s_Inactive = { "UI_Area.m_PlaceCoop" };
+	// 探索の編成の一覧は編成を開くとき有効になる（UI_ExploreMenu.cs:454）
+	static readonly string[] s_Inactive = { "UI_Area.m_PlaceCoop", "UI_ExploreMenu.m_UI_ExploreDeckEditList" };
 	static readonly Dictionary<string, string> s_UnderField = new Dictionary<string, string> { { "CoopInfo.emotionMenu", "m_PlaceCoop" } };
 	// ボタンの UIButtonMessage がプレハブで送るメッセージ（"クラス.フィールド" -> 持ち主のメソッド）: 押すと持ち主へ届く
 	static readonly Dictionary<string, string> s_Messages = new Dictionary<string, string>

@@ -181,4 +181,24 @@ public class TownJobTests : IDisposable
 		Until(() => menu.GetComponentsInChildren<UILabel>().Any(l => l.text == "by村の薬師"));
 		Assert.False(menu.GetComponentsInChildren<UIButton>(true).Single(b => b.name == "m_ButtonChallenge").isEnabled);	// an empty party: no challenge
 	}
+
+	[Fact]
+	public void ExploreCalledBackFreesTheParty()
+	{
+		ExploreStartModel started = null;	// a party out on the herbs, as the challenge sends it
+		NetworkManager.I.Request<ExploreStartSendParam, ExploreStartModel>(ExploreStartModel.URL, new ExploreStartSendParam { dn = 100, exId = 101, ueid0 = "3000011" }, ret => started = ret);
+		Until(() => started != null);
+		SceneManager.ChangeOutGame(OutGameManager.Scene.Explore);
+		UI_ExploreTopButton top = Open<UI_ExploreTopButton>(b => b.m_ListData != null);
+		UI_ExploreMenu menu = Open<UI_ExploreMenu>();
+		menu.gameObject.SendMessage("OnButton", top.gameObject);
+		Open<UI_ExploreListItem>(i => i.GetComponentsInChildren<UILabel>().Any(l => l.text == "薬草探し")).OnButton();
+		UILabel progress = menu.GetComponentsInChildren<UILabel>(true).Single(l => l.name == "m_LabelProgressNum");
+		Until(() => progress.text == "1/3");
+		Tap(menu, "OnButton", "Button (btn_retire) Deck");	// the confirm's Yes: explore/cancel, then its end dialog
+		Until(() => UIManager.I.CommonUI.IsOpenDialog());
+		UIManager.I.CommonUI.CurrentDialog.OnButton(new GameObject("Button Yes"));
+		Until(() => progress.text == "0/3" && UIManager.I.CommonUI.IsOpenDialog());
+		Assert.False(menu.GetComponentsInChildren<UIButton>(true).Single(b => b.name == "m_ButtonRetire").gameObject.activeSelf);
+	}
 }
