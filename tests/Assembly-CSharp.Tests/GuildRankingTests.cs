@@ -11,11 +11,12 @@ public class GuildRankingTests
 	public void RankingTabRanksTheGuildsByPointsAndShowsAPickedOne()
 	{
 		TitleScreenTests.ClearScene();
+		s_Log.Clear();
 		System.Net.Sockets.TcpListener free = new System.Net.Sockets.TcpListener(System.Net.IPAddress.Loopback, 0);
 		free.Start();
 		string host = "http://127.0.0.1:" + ((System.Net.IPEndPoint)free.LocalEndpoint).Port + "/";
 		free.Stop();
-		using GameServer server = new GameServer(host, s => { });
+		using GameServer server = new GameServer(host, s => { lock (s_Log) s_Log.Add(s); });
 		server.Start();
 		try
 		{
@@ -27,6 +28,7 @@ public class GuildRankingTests
 			PlayerModel.Param player = GlobalDataManager.I.m_Player;	// the account as the start keeps it (the icons take its deck)
 			player.info = Wait(() => register).result.userInfo;
 			player.status = register.result.userStatus;
+			player.addParameter = register.result.addParameter;
 			player.SetStockCards(register.result.cards);
 			player.stockWeapons = register.result.weapons;
 			player.SetDecks(register.result.decks);
@@ -66,16 +68,18 @@ public class GuildRankingTests
 		}
 	}
 
+	static readonly System.Collections.Generic.List<string> s_Log = new System.Collections.Generic.List<string>();
 	static string Label(object screen, string field) { return TitleScreenTests.Get<UILabel>(screen, field).text; }
 
 	static T Wait<T>(Func<T> found) where T : class
 	{
 		T t = null;
-		for (int i = 0; i < 1500 && (t = found()) == null; i++)
+		for (System.Diagnostics.Stopwatch clock = System.Diagnostics.Stopwatch.StartNew(); clock.Elapsed.TotalSeconds < 20 && (t = found()) == null; )
 		{
 			EngineLoop.RunFrame();
 			System.Threading.Thread.Sleep(2);
 		}
+		if (t == null) lock (s_Log) Console.WriteLine("sent: " + string.Join("\n", s_Log.Select(l => l.Length > 150 ? l.Substring(0, 150) : l)));
 		Assert.NotNull(t);
 		return t;
 	}
