@@ -4,7 +4,6 @@
 // holds the running ranking: its id, banner, end, rule pictures and its rewards (by place, and by the player's points:
 // "loop" 1 gives the reward again every loopPoint past its point). The event's state is Guilds.json's "eventStatus".
 using System;
-using System.Collections.Generic;
 using System.Linq;
 using System.Text.Json.Nodes;
 
@@ -14,7 +13,7 @@ public sealed partial class GameServer
 
 	static int GuildPoints(JsonObject guild) { return guild["members"].AsArray().Sum(m => (int)m["rankingPoint"]); }
 
-	// GuildRankingListModel: the guilds by their points, the account's guild's members by theirs, its next total reward
+	// GuildRankingListModel: the guilds by their points, the account's guild's members by theirs, the account's next total reward
 	[Api("ajax/guild/rankinglist")]
 	JsonNode GuildRankingList(Call call)
 	{
