@@ -258,6 +258,7 @@ static partial class Program
 		{ "UI_QuestListItem.m_DescriptionLabelOriginal", new[] { "UISprite" } },	// 説明の行（見出しのスプライト）
 		{ "RoomList.m_ScrollPanel", new[] { "UIScrollView" } },	// 公開ルーム一覧のスクロール
 		{ "MapInfo.m_FunctionContainer_TW", new[] { "UI_FunctionBarMenu_TW" } },	// エリアの機能バー（ギルド・チャット。同じ _TW の入れ物）
+		{ "UI_GuildSkillTreeItem.openLight", new[] { "MeshRenderer" } },	// ギルドスキルツリーの習得済みの光（UI_GuildSkillTreeItem.Update が色を付ける）
 	};
 	// 一緒に付いた Tween の onFinished にプレハブが繋ぐ持ち主のメソッド（フィールド名 -> Tween の順に）。Tween は止めて置かれ、
 	// ダイアログが有効にして再生する: 閉じ終わりの OnCloseComplete が答えを呼び出し側へ返す（UI_Dialog.cs:254-274）
@@ -273,7 +274,12 @@ static partial class Program
 	static readonly string[] s_SetAtRunTime = { "OutGameManager.m_GuildSkillTree", "TransitionManager.crossFadePlane",
 		"MapInfo.m_Character", "LocationInfo.m_Character", "StageObject", "InGameManager.virtualStick", "InGameManager.cutin",
 		"UI_InGame.snipe", "AttackCollision.bulletComponent", "UI_EmotionMenu.inGameUI", "UI_FunctionBarMenu_TW.inGameUI", "Character.controller", "Character.CurrentMoveFloor",
-		"TownManager.MuseumUI", "TownManager.m_Talk", "TownManager.targetBalloonObject", "TownManager.m_currentTarget" };	// 街: 開いた UI・会話・吹き出し
+		"TownManager.MuseumUI", "TownManager.m_Talk", "TownManager.targetBalloonObject", "TownManager.m_currentTarget",	// 街: 開いた UI・会話・吹き出し
+		"UI_Area.m_AreaViewMode",
+		// ギルドスキルツリー: メニューと中心の宝石は開くときに作る、項目の宝石・前の項目・札・カメラは作るときに入れる（UI_GuildSkillTree.Open）
+		"UI_GuildSkillTree.m_Menu", "UI_GuildSkillTree.m_StartItem", "UI_GuildSkillTreeItem.m_Gem", "UI_GuildSkillTreeItem.m_GemStone",
+		"UI_GuildSkillTreeItem.m_PrevItem", "UI_GuildSkillTreeItem.m_ParentTree", "UI_GuildSkillTreeItem.m_Label", "UI_GuildSkillTreeItem.parentCamera",
+		"UI_GuildSkillTreeItemLabel.parent", "UI_GuildSkillTreeItemLabel.parentCamera" };	// エリアの表示モードは開くときに AddComponent される（UI_ShareHouse.cs:147、無いことが通常の表示: UI_Area.IsViewMode）
 	// プレハブで閉じて（非アクティブで）置かれる参照（"クラス.フィールド"）と、持ち主の別の参照の下に置かれる参照（-> そのフィールド）:
 	// エリアの協力ルームの画面は ChangePlace(Coop) で開き、その感情メニューはルームに入ってから起きる（UI_Area_CoopInfo.cs:193-226）
 	static readonly string[] s_Inactive = { "UI_Area.m_PlaceCoop" };
@@ -356,6 +362,11 @@ static partial class Program
 		{ "UI_UnitListItem", new[] { "Root/Sprite elm:UISprite" } },	// 無限ダンジョンのデッキは属性の背景を名前で探す（UI_InfiniteDeckListItem）
 		{ "UI_AccessoriesEquipList", s_AccessoryListParts.Concat(s_AccessoryEquipListParts).ToArray() }, { "UI_AccessoryEditListStorage", s_AccessoryListParts },
 		{ "UI_AccessoryCustomListStorage", s_AccessoryListParts },
+		// ソウルボードの宝石（アセットバンドル SoulBoard/Prefabs）は光る石の部分を名前で探す（GuildSoulBoardGem.Start が色を付ける）
+		{ "SoulBoard_Prefabs_AtkGem_v2", new[] { "lunerare:MeshRenderer" } }, { "SoulBoard_Prefabs_HitGem_v2", new[] { "lunerare:MeshRenderer" } },
+		{ "SoulBoard_Prefabs_AgiGem_v2", new[] { "lunerare:MeshRenderer" } }, { "SoulBoard_Prefabs_SPGem_v2", new[] { "lunerare:MeshRenderer" } },
+		{ "SoulBoard_Prefabs_HPGem_v2", new[] { "lunerare:MeshRenderer" } }, { "SoulBoard_Prefabs_DefGem_v2", new[] { "lunerare:MeshRenderer" } },
+		{ "SoulBoard_Prefabs_SkillGem_v2", new[] { "lunerare:MeshRenderer" } },
 	};
 
 	// 根のコライダーが押されるプレハブ: その UIButtonMessage が押す・離すを持ち主へ送る（UI_UnitListItem の OnDragOut は根が受ける）
@@ -722,6 +733,11 @@ static partial class Program
 				else if (held && IsReference(et)) array.SetValue(NewReference(owner, "", f.Name + i, et), i);
 			f.SetValue(target, array);
 			if (held && !typeof(UnityEngine.Object).IsAssignableFrom(et)) Fill(owner, declaring, target, f, depth);	// 要素をプレハブの部品として
+		}
+		else if (ft.IsArray && s_Art.Contains(ft.GetElementType().Name))	// 初期化子で要素数の決まったアートの配列（ソウルボードの宝石のマテリアル）も、その数だけ空の代わり
+		{
+			Array array = (Array)v;
+			for (int i = 0; i < array.Length; i++) if (array.GetValue(i) == null) array.SetValue(Art(ft.GetElementType()), i);
 		}
 		else if (ft.IsArray && IsReference(ft.GetElementType()))	// 初期化子で要素数の決まった配列は、その数だけ参照を用意する
 		{
