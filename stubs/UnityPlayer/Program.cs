@@ -283,7 +283,12 @@ static partial class Program
 	// プレハブで閉じて（非アクティブで）置かれる参照（"クラス.フィールド"）と、持ち主の別の参照の下に置かれる参照（-> そのフィールド）:
 	// エリアの協力ルームの画面は ChangePlace(Coop) で開き、その感情メニューはルームに入ってから起きる（UI_Area_CoopInfo.cs:193-226）
 	static readonly string[] s_Inactive = { "UI_Area.m_PlaceCoop" };
-	static readonly Dictionary<string, string> s_UnderField = new Dictionary<string, string> { { "CoopInfo.emotionMenu", "m_PlaceCoop" } };
+	static readonly Dictionary<string, string> s_UnderField = new Dictionary<string, string> { { "CoopInfo.emotionMenu", "m_PlaceCoop" },
+		// ギルドスキルツリーのメニューの詳細（種類・効果・費用・習得ボタン）は詳細の窓の中: 閉じると隠れる（UI_GuildSkillTreeMenu.CloseDetails）
+		{ "UI_GuildSkillTreeMenu.m_ParameterIcon", "m_DetailRoot" }, { "UI_GuildSkillTreeMenu.m_SkillIcon", "m_DetailRoot" },
+		{ "UI_GuildSkillTreeMenu.m_TypeNameLabel", "m_DetailRoot" }, { "UI_GuildSkillTreeMenu.m_EffectNameLabel", "m_DetailRoot" },
+		{ "UI_GuildSkillTreeMenu.m_EffectValueLabel", "m_DetailRoot" }, { "UI_GuildSkillTreeMenu.m_CostLabel", "m_DetailRoot" },
+		{ "UI_GuildSkillTreeMenu.m_LearnButton", "m_DetailRoot" } };
 	// ボタンの UIButtonMessage がプレハブで送るメッセージ（"クラス.フィールド" -> 持ち主のメソッド）: 押すと持ち主へ届く
 	static readonly Dictionary<string, string> s_Messages = new Dictionary<string, string>
 	{
