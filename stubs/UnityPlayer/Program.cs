@@ -275,11 +275,11 @@ static partial class Program
 		"MapInfo.m_Character", "LocationInfo.m_Character", "StageObject", "InGameManager.virtualStick", "InGameManager.cutin",
 		"UI_InGame.snipe", "AttackCollision.bulletComponent", "UI_EmotionMenu.inGameUI", "UI_FunctionBarMenu_TW.inGameUI", "Character.controller", "Character.CurrentMoveFloor",
 		"TownManager.MuseumUI", "TownManager.m_Talk", "TownManager.targetBalloonObject", "TownManager.m_currentTarget",	// 街: 開いた UI・会話・吹き出し
-		"UI_Area.m_AreaViewMode",
+		"UI_Area.m_AreaViewMode",	// エリアの表示モードは開くときに AddComponent される（UI_ShareHouse.cs:147、無いことが通常の表示: UI_Area.IsViewMode）
 		// ギルドスキルツリー: メニューと中心の宝石は開くときに作る、項目の宝石・前の項目・札・カメラは作るときに入れる（UI_GuildSkillTree.Open）
 		"UI_GuildSkillTree.m_Menu", "UI_GuildSkillTree.m_StartItem", "UI_GuildSkillTreeItem.m_Gem", "UI_GuildSkillTreeItem.m_GemStone",
 		"UI_GuildSkillTreeItem.m_PrevItem", "UI_GuildSkillTreeItem.m_ParentTree", "UI_GuildSkillTreeItem.m_Label", "UI_GuildSkillTreeItem.parentCamera",
-		"UI_GuildSkillTreeItemLabel.parent", "UI_GuildSkillTreeItemLabel.parentCamera" };	// エリアの表示モードは開くときに AddComponent される（UI_ShareHouse.cs:147、無いことが通常の表示: UI_Area.IsViewMode）
+		"UI_GuildSkillTreeItemLabel.parent", "UI_GuildSkillTreeItemLabel.parentCamera" };
 	// プレハブで閉じて（非アクティブで）置かれる参照（"クラス.フィールド"）と、持ち主の別の参照の下に置かれる参照（-> そのフィールド）:
 	// エリアの協力ルームの画面は ChangePlace(Coop) で開き、その感情メニューはルームに入ってから起きる（UI_Area_CoopInfo.cs:193-226）
 	static readonly string[] s_Inactive = { "UI_Area.m_PlaceCoop" };

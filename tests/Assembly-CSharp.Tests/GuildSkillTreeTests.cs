@@ -63,6 +63,8 @@ public class GuildSkillTreeTests
 			Assert.Equal(2, player.stockItems.First(i => i.iId == 2).num);	// of 3
 			Assert.Equal(3f, player.guildAddParam.atk);
 			Assert.False(learn.isEnabled);
+			Assert.True(node(1).openLight.activeSelf);	// the learned gem lights up
+			Assert.False(node(5).openLight.activeSelf);
 
 			Tap(tree.m_Menu, "OnClickClose");
 			Wait(() => OutGameManager.I.GetCurrentScene() == OutGameManager.Scene.Area && OutGameManager.I.CurrentGroup is UI_Area);
