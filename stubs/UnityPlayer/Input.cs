@@ -92,6 +92,7 @@ static partial class Program
 			Log("tap: '" + rest + "' is not on screen; skipped");
 			return;
 		}
+		if (Off(target)) return;
 		Log("tap: " + PathOf(target.transform));
 		UICamera.hoveredObject = target;
 		target.SendMessage("OnPress", true, SendMessageOptions.DontRequireReceiver);
@@ -123,9 +124,20 @@ static partial class Program
 			button = new GameObject(name).transform;
 			button.parent = open.transform;
 		}
+		if (Off(button.gameObject)) return;
 		Log("tap: " + screen.Name + "." + method + "(" + PathOf(button) + ")");
 		open.gameObject.SendMessage(method, button.gameObject);
 		Frames(StepSettleFrames, null);
+	}
+
+	// 切られたボタン（UIButton.isEnabled が偽: コライダーが切られている）は端末では押せない: 押さずに次へ
+	static bool Off(GameObject target)
+	{
+		UIButton button = target.GetComponent<UIButton>();
+		if (button == null || button.isEnabled) return false;
+		Log("tap: " + PathOf(target.transform) + " is off; not pressed");
+		Frames(StepSettleFrames, null);
+		return true;
 	}
 
 	static bool Shows(Transform t, string name)
