@@ -307,6 +307,7 @@ static partial class Program
 	static readonly Dictionary<string, string> s_ObjectNames = new Dictionary<string, string>
 	{
 		{ "UI_ExploreMenu.m_TopBtnObj", "TopBtn" },
+		{ "UI_ExploreMenu.m_ButtonChallenge", "Button (btn_challenge) Deck" },	// 探索の出発ボタン（UI_ExploreMenu.OnButton が名前で見分ける）
 	};
 	// プレハブ（資産）を指す Object 型の参照 -> そのプレハブの名前（付くクラスは同名）: エリアのメニューは Awake が複製する
 	static readonly Dictionary<string, string> s_PrefabAssets = new Dictionary<string, string>
