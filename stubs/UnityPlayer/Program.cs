@@ -260,6 +260,7 @@ static partial class Program
 		{ "RoomList.m_ScrollPanel", new[] { "UIScrollView" } },	// 公開ルーム一覧のスクロール
 		{ "MapInfo.m_FunctionContainer_TW", new[] { "UI_FunctionBarMenu_TW" } },	// エリアの機能バー（ギルド・チャット。同じ _TW の入れ物）
 		{ "UI_GuildSearch.m_SearchInputLabel", new[] { "UIInput" } },	// ギルド検索の入力欄はその文字（m_SearchInputLabel）を持つ: 打った文字が検索に入る
+		{ "UI_GuildSkillTreeItem.openLight", new[] { "MeshRenderer" } },	// ギルドスキルツリーの習得済みの光（UI_GuildSkillTreeItem.Update が色を付ける）
 	};
 	// 一緒に付いた Tween の onFinished にプレハブが繋ぐ持ち主のメソッド（フィールド名 -> Tween の順に）。Tween は止めて置かれ、
 	// ダイアログが有効にして再生する: 閉じ終わりの OnCloseComplete が答えを呼び出し側へ返す（UI_Dialog.cs:254-274）
@@ -275,12 +276,22 @@ static partial class Program
 	static readonly string[] s_SetAtRunTime = { "OutGameManager.m_GuildSkillTree", "TransitionManager.crossFadePlane",
 		"MapInfo.m_Character", "LocationInfo.m_Character", "StageObject", "InGameManager.virtualStick", "InGameManager.cutin",
 		"UI_InGame.snipe", "AttackCollision.bulletComponent", "UI_EmotionMenu.inGameUI", "UI_FunctionBarMenu_TW.inGameUI", "Character.controller", "Character.CurrentMoveFloor",
-		"TownManager.MuseumUI", "TownManager.m_Talk", "TownManager.targetBalloonObject", "TownManager.m_currentTarget" };	// 街: 開いた UI・会話・吹き出し
+		"TownManager.MuseumUI", "TownManager.m_Talk", "TownManager.targetBalloonObject", "TownManager.m_currentTarget",	// 街: 開いた UI・会話・吹き出し
+		"UI_Area.m_AreaViewMode",	// エリアの表示モードは開くときに AddComponent される（UI_ShareHouse.cs:147、無いことが通常の表示: UI_Area.IsViewMode）
+		// ギルドスキルツリー: メニューと中心の宝石は開くときに作る、項目の宝石・前の項目・札・カメラは作るときに入れる（UI_GuildSkillTree.Open）
+		"UI_GuildSkillTree.m_Menu", "UI_GuildSkillTree.m_StartItem", "UI_GuildSkillTreeItem.m_Gem", "UI_GuildSkillTreeItem.m_GemStone",
+		"UI_GuildSkillTreeItem.m_PrevItem", "UI_GuildSkillTreeItem.m_ParentTree", "UI_GuildSkillTreeItem.m_Label", "UI_GuildSkillTreeItem.parentCamera",
+		"UI_GuildSkillTreeItemLabel.parent", "UI_GuildSkillTreeItemLabel.parentCamera" };
 	// プレハブで閉じて（非アクティブで）置かれる参照（"クラス.フィールド"）と、持ち主の別の参照の下に置かれる参照（-> そのフィールド）:
 	// エリアの協力ルームの画面は ChangePlace(Coop) で開き、その感情メニューはルームに入ってから起きる（UI_Area_CoopInfo.cs:193-226）
 	// 探索の編成の一覧は編成を開くとき有効になる（UI_ExploreMenu.cs:454）
 	static readonly string[] s_Inactive = { "UI_Area.m_PlaceCoop", "UI_ExploreMenu.m_UI_ExploreDeckEditList" };
 	static readonly Dictionary<string, string> s_UnderField = new Dictionary<string, string> { { "CoopInfo.emotionMenu", "m_PlaceCoop" },
+		// ギルドスキルツリーのメニューの詳細（種類・効果・費用・習得ボタン）は詳細の窓の中: 閉じると隠れる（UI_GuildSkillTreeMenu.CloseDetails）
+		{ "UI_GuildSkillTreeMenu.m_ParameterIcon", "m_DetailRoot" }, { "UI_GuildSkillTreeMenu.m_SkillIcon", "m_DetailRoot" },
+		{ "UI_GuildSkillTreeMenu.m_TypeNameLabel", "m_DetailRoot" }, { "UI_GuildSkillTreeMenu.m_EffectNameLabel", "m_DetailRoot" },
+		{ "UI_GuildSkillTreeMenu.m_EffectValueLabel", "m_DetailRoot" }, { "UI_GuildSkillTreeMenu.m_CostLabel", "m_DetailRoot" },
+		{ "UI_GuildSkillTreeMenu.m_LearnButton", "m_DetailRoot" },
 		// ギルド検索の欄・ボタン・一覧は検索の側（m_SearchObj）にあり、ギルドの詳細を開くと隠れる（UI_GuildSearch.ChangeInfoType）
 		{ "UI_GuildSearch.m_SearchInputLabel", "m_SearchObj" }, { "UI_GuildSearch.m_SearchButton", "m_SearchObj" },
 		{ "UI_GuildSearch.m_SearchOptionButton", "m_SearchObj" }, { "UI_GuildSearch.m_PanelItemList", "m_SearchObj" },
@@ -314,6 +325,7 @@ static partial class Program
 	static readonly Dictionary<string, string> s_ObjectNames = new Dictionary<string, string>
 	{
 		{ "UI_ExploreMenu.m_TopBtnObj", "TopBtn" },
+		{ "UI_ExploreMenu.m_ButtonChallenge", "Button (btn_challenge) Deck" },	// 探索の出発ボタン（UI_ExploreMenu.OnButton が名前で見分ける）
 	};
 	// プレハブ（資産）を指す Object 型の参照 -> そのプレハブの名前（付くクラスは同名）: エリアのメニューは Awake が複製する
 	static readonly Dictionary<string, string> s_PrefabAssets = new Dictionary<string, string>
@@ -381,6 +393,11 @@ static partial class Program
 		{ "UI_UnitListItem", new[] { "Root/Sprite elm:UISprite" } },	// 無限ダンジョンのデッキは属性の背景を名前で探す（UI_InfiniteDeckListItem）
 		{ "UI_AccessoriesEquipList", s_AccessoryListParts.Concat(s_AccessoryEquipListParts).ToArray() }, { "UI_AccessoryEditListStorage", s_AccessoryListParts },
 		{ "UI_AccessoryCustomListStorage", s_AccessoryListParts },
+		// ソウルボードの宝石（アセットバンドル SoulBoard/Prefabs）は光る石の部分を名前で探す（GuildSoulBoardGem.Start が色を付ける）
+		{ "SoulBoard_Prefabs_AtkGem_v2", new[] { "lunerare:MeshRenderer" } }, { "SoulBoard_Prefabs_HitGem_v2", new[] { "lunerare:MeshRenderer" } },
+		{ "SoulBoard_Prefabs_AgiGem_v2", new[] { "lunerare:MeshRenderer" } }, { "SoulBoard_Prefabs_SPGem_v2", new[] { "lunerare:MeshRenderer" } },
+		{ "SoulBoard_Prefabs_HPGem_v2", new[] { "lunerare:MeshRenderer" } }, { "SoulBoard_Prefabs_DefGem_v2", new[] { "lunerare:MeshRenderer" } },
+		{ "SoulBoard_Prefabs_SkillGem_v2", new[] { "lunerare:MeshRenderer" } },
 	};
 
 	// 根のコライダーが押されるプレハブ: その UIButtonMessage が押す・離すを持ち主へ送る（UI_UnitListItem の OnDragOut は根が受ける）
@@ -747,6 +764,11 @@ static partial class Program
 				else if (held && IsReference(et)) array.SetValue(NewReference(owner, "", f.Name + i, et), i);
 			f.SetValue(target, array);
 			if (held && !typeof(UnityEngine.Object).IsAssignableFrom(et)) Fill(owner, declaring, target, f, depth);	// 要素をプレハブの部品として
+		}
+		else if (ft.IsArray && s_Art.Contains(ft.GetElementType().Name))	// 初期化子で要素数の決まったアートの配列（ソウルボードの宝石のマテリアル）も、その数だけ空の代わり
+		{
+			Array array = (Array)v;
+			for (int i = 0; i < array.Length; i++) if (array.GetValue(i) == null) array.SetValue(Art(ft.GetElementType()), i);
 		}
 		else if (ft.IsArray && IsReference(ft.GetElementType()))	// 初期化子で要素数の決まった配列は、その数だけ参照を用意する
 		{
