@@ -179,7 +179,7 @@ public class TownJobTests : IDisposable
 		Assert.Equal(2, UnityEngine.Object.FindObjectsOfType<UI_ExploreListItem>().Length);
 		herbs.OnButton();	// the party for it: the offer's requester shown
 		Until(() => menu.GetComponentsInChildren<UILabel>().Any(l => l.text == "by村の薬師"));
-		Assert.False(menu.GetComponentsInChildren<UIButton>(true).Single(b => b.name == "m_ButtonChallenge").isEnabled);	// an empty party: no challenge
+		Assert.False(menu.GetComponentsInChildren<UIButton>(true).Single(b => b.name == "Button (btn_challenge) Deck").isEnabled);	// an empty party: no challenge
 	}
 
 	[Fact]
