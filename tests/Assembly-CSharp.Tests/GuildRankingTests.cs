@@ -74,7 +74,7 @@ public class GuildRankingTests
 	static T Wait<T>(Func<T> found) where T : class
 	{
 		T t = null;
-		for (System.Diagnostics.Stopwatch clock = System.Diagnostics.Stopwatch.StartNew(); clock.Elapsed.TotalSeconds < 20 && (t = found()) == null; )
+		for (System.Diagnostics.Stopwatch clock = System.Diagnostics.Stopwatch.StartNew(); clock.Elapsed.TotalSeconds < 60 && (t = found()) == null; )
 		{
 			EngineLoop.RunFrame();
 			System.Threading.Thread.Sleep(2);

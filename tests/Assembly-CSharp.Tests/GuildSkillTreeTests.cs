@@ -91,7 +91,7 @@ public class GuildSkillTreeTests
 	static T Wait<T>(Func<T> found) where T : class
 	{
 		T t = null;
-		for (int i = 0; i < 1500 && (t = found()) == null; i++)
+		for (System.Diagnostics.Stopwatch clock = System.Diagnostics.Stopwatch.StartNew(); clock.Elapsed.TotalSeconds < 60 && (t = found()) == null; )	// at most 60 s of a busy machine
 		{
 			EngineLoop.RunFrame();
 			System.Threading.Thread.Sleep(2);

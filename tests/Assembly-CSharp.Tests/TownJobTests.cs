@@ -64,11 +64,11 @@ public class TownJobTests : IDisposable
 		if (Directory.Exists(m_Device)) Directory.Delete(m_Device, true);
 	}
 
-	// frames until `done` (the requests answer on other threads), at most 30 s of a busy machine
+	// frames until `done` (the requests answer on other threads), at most 90 s of a busy machine (the Town sets itself up in some 20 s)
 	static void Until(Func<bool> done)
 	{
 		System.Diagnostics.Stopwatch clock = System.Diagnostics.Stopwatch.StartNew();
-		while (!done() && clock.Elapsed.TotalSeconds < 30)
+		while (!done() && clock.Elapsed.TotalSeconds < 90)
 		{
 			EngineLoop.RunFrame();
 			System.Threading.Thread.Sleep(5);
