@@ -73,7 +73,7 @@ public class AccountLoginTests
 		int port = ((System.Net.IPEndPoint)free.LocalEndpoint).Port;
 		free.Stop();
 		string host = "http://127.0.0.1:" + port + "/";
-		using GameServer server = new GameServer(host, s => { });
+		using GameServer server = new GameServer(host, s => { }) { RelayPort = CoopRelayTests.FreePort() };
 		server.Start();
 		string[] cached = System.IO.Directory.Exists(NetworkManager.CacheDirectory) ? System.IO.Directory.GetFiles(NetworkManager.CacheDirectory) : new string[0];
 		try

@@ -24,7 +24,7 @@ public class CoopRelayTests : IDisposable
 	readonly string m_Host;
 	string m_StartupList;
 
-	static int FreePort()
+	internal static int FreePort()
 	{
 		TcpListener listener = new TcpListener(IPAddress.Loopback, 0);
 		listener.Start();

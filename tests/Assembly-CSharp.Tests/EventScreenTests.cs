@@ -199,7 +199,7 @@ public class EventScreenTests
 		int port = ((System.Net.IPEndPoint)free.LocalEndpoint).Port;
 		free.Stop();
 		string host = "http://127.0.0.1:" + port + "/";
-		using GameServer server = new GameServer(host, s => { lock (s_Log) s_Log.Add(s); });
+		using GameServer server = new GameServer(host, s => { lock (s_Log) s_Log.Add(s); }) { RelayPort = CoopRelayTests.FreePort() };
 		server.Start();
 		try
 		{

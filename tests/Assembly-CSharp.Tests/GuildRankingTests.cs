@@ -16,7 +16,7 @@ public class GuildRankingTests
 		free.Start();
 		string host = "http://127.0.0.1:" + ((System.Net.IPEndPoint)free.LocalEndpoint).Port + "/";
 		free.Stop();
-		using GameServer server = new GameServer(host, s => { lock (s_Log) s_Log.Add(s); });
+		using GameServer server = new GameServer(host, s => { lock (s_Log) s_Log.Add(s); }) { RelayPort = CoopRelayTests.FreePort() };
 		server.Start();
 		try
 		{

@@ -17,7 +17,7 @@ public class GuildSkillTreeTests
 		int port = ((System.Net.IPEndPoint)free.LocalEndpoint).Port;
 		free.Stop();
 		string host = "http://127.0.0.1:" + port + "/";
-		using GameServer server = new GameServer(host, s => { });
+		using GameServer server = new GameServer(host, s => { }) { RelayPort = CoopRelayTests.FreePort() };
 		server.Start();
 		try
 		{

@@ -77,7 +77,7 @@ public class QuestTests
 		free.Start();
 		int port = ((System.Net.IPEndPoint)free.LocalEndpoint).Port;
 		free.Stop();
-		using GameServer server = new GameServer("http://127.0.0.1:" + port + "/", s => { });
+		using GameServer server = new GameServer("http://127.0.0.1:" + port + "/", s => { }) { RelayPort = CoopRelayTests.FreePort() };
 		server.Start();
 		string[] cached = System.IO.Directory.Exists(NetworkManager.CacheDirectory) ? System.IO.Directory.GetFiles(NetworkManager.CacheDirectory) : new string[0];
 		try

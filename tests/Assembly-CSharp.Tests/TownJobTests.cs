@@ -23,7 +23,7 @@ public class TownJobTests : IDisposable
 		int port = ((IPEndPoint)free.LocalEndpoint).Port;
 		free.Stop();
 		string host = "http://127.0.0.1:" + port + "/";
-		m_Server = new GameServer(host, s => { });
+		m_Server = new GameServer(host, s => { }) { RelayPort = CoopRelayTests.FreePort() };
 		m_Server.Start();
 		Environment.SetEnvironmentVariable("UNITY_STANDIN_DATA", m_Device);	// a device of its own: no asset cache of another run
 
