@@ -59,7 +59,7 @@ public sealed partial class GameServer
 		return info;
 	}
 
-	// GuildInfoModel.Param: the guild's own keys, its member count, country and master
+	// GuildInfoModel.Param: the guild's own keys, its member count, ranking, country and master
 	JsonObject GuildInfoOf(JsonObject guild)
 	{
 		JsonObject info = new JsonObject();
@@ -67,6 +67,8 @@ public sealed partial class GameServer
 			if (pair.Key != "members" && pair.Key != "requests") info[pair.Key] = Copy(pair.Value);
 		JsonArray members = guild["members"].AsArray();
 		info["memberCount"] = members.Count;
+		info["currentRankingPoint"] = GuildPoints(guild);	// the running ranking's place and points, from the members' (GuildRanking.cs)
+		info["currentRanking"] = 1 + Guilds.Count(g => GuildPoints(g) > GuildPoints(guild));
 		info["countryInfo"] = Copy(GuildData["countryInfoList"].AsArray().FirstOrDefault(c => (int)c["id"] == (int)guild["country"]))
 			?? new JsonObject { ["id"] = (int)guild["country"], ["name"] = "" };
 		JsonNode master = members.FirstOrDefault(m => (int)m["role"] == (int)UserGuildRoleMaster);

@@ -20,20 +20,13 @@ public sealed partial class GameServer
 		if (call.Account == null) return Error(1004);
 		JsonObject ranking = GuildRankingData;
 		JsonArray guildList = new JsonArray();
-		int place = 0;
-		foreach (JsonObject guild in Guilds.OrderByDescending(GuildPoints))
-		{
-			JsonObject info = GuildInfoOf(guild);
-			info["currentRanking"] = ++place;
-			info["currentRankingPoint"] = GuildPoints(guild);
-			guildList.Add(info);
-		}
+		foreach (JsonObject guild in Guilds.OrderByDescending(GuildPoints)) guildList.Add(GuildInfoOf(guild));
 		JsonArray userGuildList = new JsonArray();
 		int me = UserIdOf(call.Account), myPoint = 0;
 		JsonObject myGuild = GuildOfUser(me);
 		if (myGuild != null)
 		{
-			place = 0;
+			int place = 0;
 			foreach (JsonNode member in myGuild["members"].AsArray().OrderByDescending(m => (int)m["rankingPoint"]))
 			{
 				JsonObject info = UserGuildInfoOf(myGuild, member);
