@@ -14,4 +14,9 @@ public sealed partial class GameServer
 		if (events == null) return Error(1);
 		return new JsonObject { ["error"] = 0, ["result"] = Copy(events) };
 	}
+
+	// EventListActionLogModel (its Request's data: the event list or a location's detail opened, from where): a log the
+	// server keeps; the model reads no answer (SkipResponse), the stand-in keeps none and answers that it was taken
+	[Api("ajax/quest/eventactionlog")]
+	JsonNode EventActionLog(Call call) { return new JsonObject { ["error"] = 0 }; }
 }
