@@ -278,6 +278,7 @@ static partial class Program
 		"UI_InGame.snipe", "AttackCollision.bulletComponent", "UI_EmotionMenu.inGameUI", "UI_FunctionBarMenu_TW.inGameUI", "Character.controller", "Character.CurrentMoveFloor",
 		"TownManager.MuseumUI", "TownManager.m_Talk", "TownManager.targetBalloonObject", "TownManager.m_currentTarget",	// 街: 開いた UI・会話・吹き出し
 		"UI_Area.m_AreaViewMode",	// エリアの表示モードは開くときに AddComponent される（UI_ShareHouse.cs:147、無いことが通常の表示: UI_Area.IsViewMode）
+		"MapInfo.m_AreaMenu",	// エリアのメニューは Awake がプレハブ（m_AreaMenuPreab）を複製して入れる（UI_Area.cs:601-604）
 		// ギルドスキルツリー: メニューと中心の宝石は開くときに作る、項目の宝石・前の項目・札・カメラは作るときに入れる（UI_GuildSkillTree.Open）
 		"UI_GuildSkillTree.m_Menu", "UI_GuildSkillTree.m_StartItem", "UI_GuildSkillTreeItem.m_Gem", "UI_GuildSkillTreeItem.m_GemStone",
 		"UI_GuildSkillTreeItem.m_PrevItem", "UI_GuildSkillTreeItem.m_ParentTree", "UI_GuildSkillTreeItem.m_Label", "UI_GuildSkillTreeItem.parentCamera",
