@@ -26,6 +26,38 @@ public class EventScreenTests
 	}
 
 	[Fact]
+	public void EventButtonOpensTheListAgainAfterTheSummonersRewardInfo()
+	{
+		Run(OutGameManager.Scene.Title, null, () =>
+		{
+			Login();
+			Wait(() => UnityEngine.Object.FindObjectOfType<UI_AreaMenu>());
+			EveryEventButton(1);
+			Wait(() => Sent("ajax/quest/eventactionlog", "-> 200"));	// the list's log taken
+			UI_EventLocationListItem arena = Wait(() => UnityEngine.Object.FindObjectsOfType<UI_EventLocationListItem>().FirstOrDefault(i => i.EventLocation.name == "Summoner's Arena"));
+			Tap(arena, "OnButton", "x");
+			UI_SummonBattle battle = Wait(() => UnityEngine.Object.FindObjectOfType<UI_SummonBattle>() is UI_SummonBattle b && Label(b, "m_QuestFloorLabel") == "Summon Arena 1" ? b : null);
+			Tap(battle, "OnButton", "Button (btn_info)");
+			UI_SummonBattleReward reward = Wait(() => UnityEngine.Object.FindObjectOfType<UI_SummonBattleReward>() is UI_SummonBattleReward r && Label(r, "m_FloorLabel") == "Summon Arena 1" ? r : null);	// its floors' rewards read first
+			Tap(reward, "OnButton", "Button Back");
+			Tap(battle, "OnButton", "Button (btn_back)");
+			Wait(() => UnityEngine.Object.FindObjectOfType<UI_SummonBattle>() == null && UnityEngine.Object.FindObjectOfType<UI_AreaMenu>() != null ? "" : null);
+			EveryEventButton(2);	// the Area's second visit
+		});
+	}
+
+	// each event button the Area shows, tapped, asks for the event list (the count-th time)
+	static void EveryEventButton(int count)
+	{
+		foreach (UI_AreaMenu menu in UnityEngine.Object.FindObjectsOfType<UI_AreaMenu>())
+		{
+			Tap(menu, "OnClickEvent", "eventButton");
+			Wait(() => { lock (s_Log) return s_Log.Count(l => l.StartsWith("POST ajax/quest/eventlist")) >= count ? "" : null; });
+			count++;
+		}
+	}
+
+	[Fact]
 	public void FixedPartiesAreDecidedBeforeTheDungeon()
 	{
 		Run(OutGameManager.Scene.PartyFixDungeon, () => Dungeon(9002, 90021, l => l.isChallengeDungeon = 1), () =>
