@@ -69,6 +69,7 @@ public partial class Building
 	{
 		this.Info.bLevel = this.Level;
 		this.Info.buildRestTime = System.TimeSpan.Zero.ToString();
+		this.isStartup = false;	// 完成したので建設中ではない（通信中に立てた印を下ろす）
 		this.ProductionValue = 0;
 		this.ResetProductionTime();
 
