@@ -258,6 +258,9 @@ static partial class Program
 		{ "UI_Talk.m_SkipButton", new[] { "UIButton" } },	// 会話のスキップボタン
 		{ "UI_QuestListItem.m_DescriptionLabelOriginal", new[] { "UISprite" } },	// 説明の行（見出しのスプライト）
 		{ "RoomList.m_ScrollPanel", new[] { "UIScrollView" } },	// 公開ルーム一覧のスクロール
+		{ "UI_NewIconController", new[] { "UISprite" } },	// NEW の印の持ち主は絵を持つ（UI_NewIconController.Create がその一番上の深さに印を重ねる）
+		{ "CompleteLogo.upgradeLogo", new[] { "Animation" } },	// 建物の完成・レベルアップのロゴは動く（CompleteLogo.PlayLogo がそのクリップの終わりを待つ）
+		{ "CompleteLogo.completeLogo", new[] { "Animation" } },
 		{ "MapInfo.m_FunctionContainer_TW", new[] { "UI_FunctionBarMenu_TW" } },	// エリアの機能バー（ギルド・チャット。同じ _TW の入れ物）
 		{ "UI_GuildSearch.m_SearchInputLabel", new[] { "UIInput" } },	// ギルド検索の入力欄はその文字（m_SearchInputLabel）を持つ: 打った文字が検索に入る
 		{ "UI_GuildSkillTreeItem.openLight", new[] { "MeshRenderer" } },	// ギルドスキルツリーの習得済みの光（UI_GuildSkillTreeItem.Update が色を付ける）
@@ -282,6 +285,8 @@ static partial class Program
 		"UI_GuildSkillTree.m_Menu", "UI_GuildSkillTree.m_StartItem", "UI_GuildSkillTreeItem.m_Gem", "UI_GuildSkillTreeItem.m_GemStone",
 		"UI_GuildSkillTreeItem.m_PrevItem", "UI_GuildSkillTreeItem.m_ParentTree", "UI_GuildSkillTreeItem.m_Label", "UI_GuildSkillTreeItem.parentCamera",
 		"UI_GuildSkillTreeItemLabel.parent", "UI_GuildSkillTreeItemLabel.parentCamera" };
+	// 一緒に付くアニメーションが自分のクリップ（その名前の、長さのない）を持つ参照（CompleteLogo.PlayLogo が clip.name を再生する）
+	static readonly string[] s_Clipped = { "CompleteLogo.upgradeLogo", "CompleteLogo.completeLogo" };
 	// プレハブで閉じて（非アクティブで）置かれる参照（"クラス.フィールド"）と、持ち主の別の参照の下に置かれる参照（-> そのフィールド）:
 	// エリアの協力ルームの画面は ChangePlace(Coop) で開き、その感情メニューはルームに入ってから起きる（UI_Area_CoopInfo.cs:193-226）
 	// 探索の編成の一覧は編成を開くとき有効になる（UI_ExploreMenu.cs:454）
@@ -674,6 +679,7 @@ static partial class Program
 					eye.orthographicSize = Screen.height / 2f;
 				}
 				if (extra is Renderer r) r.sharedMaterial = (Material)Art(typeof(Material));
+				if (extra is Animation moving && s_Clipped.Contains(key)) moving.clip = new AnimationClip { name = name };
 				// 一緒に付く部品の参照は、同じオブジェクトの部品を指す（UIWidgetAnimationHelper の m_targetWidget など）
 				foreach (FieldInfo pf in wt.GetFields(BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.Public))
 					if (typeof(Component).IsAssignableFrom(pf.FieldType) && pf.GetValue(extra) == null && child.GetComponent(pf.FieldType) is Component own)
