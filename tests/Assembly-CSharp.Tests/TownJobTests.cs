@@ -101,6 +101,23 @@ public class TownJobTests : IDisposable
 		Until(() => TownManager.I.Data.userCityBuildingArr.Single(b => b.ubId == 2).bLevel == 2 && !ReferenceEquals(TownManager.I.Data.userCityBuildingArr.Single(b => b.ubId == 2), inn.Info));
 	}
 
+	[Fact]
+	public void InnLevelledUpAtOnceStandsBuiltAndOffersItsNextLevel()
+	{
+		SceneManager.ChangeOutGame(OutGameManager.Scene.Town);
+		Until(TownUp);
+		Building inn = TownManager.I.Buildings.Single(b => b.Info.ubId == 2);
+		TownManager.I.RequestServerLevelupBuilding(inn.Info, null);	// city/levelupandcomplete, its effect, then the new level
+		Until(() => inn.Level == 2);
+		Assert.False(inn.IsConstruction());	// built: not left "under construction"
+
+		TownManager.I.SelectBuilding(inn);	// the player's touch on it: its menu
+		GameObject[] buttons = (GameObject[])typeof(BuildingMenu).GetField("allButtonArray", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(TownManager.I.BuildingMenu);
+		Assert.True(buttons[(int)BuildingMenu.BUTTON_INDEX.LEVEL_UP].activeSelf);	// level 3 offered
+		Assert.False(buttons[(int)BuildingMenu.BUTTON_INDEX.COMPLETE].activeSelf);
+		Assert.False(buttons[(int)BuildingMenu.BUTTON_INDEX.CANCEL].activeSelf);
+	}
+
 	// what a player's tap on an object of the screen sends (the prefab's UIButtonMessage)
 	static void Tap(Component screen, string method, string button = "x")
 	{
@@ -145,6 +162,8 @@ public class TownJobTests : IDisposable
 		UI_TradingCardAlbumIcon icon = Open<UI_TradingCardAlbumIcon>(i => i.GetInfo() != null && !i.GetInfo().IsLock());
 		Assert.Equal(1, icon.GetInfo().id);
 		Assert.True(icon.GetInfo().IsNew());
+		Until(() => UnityEngine.Object.FindObjectsOfType<UILabel>().Any(l => l.name == "m_PageLabel" && !string.IsNullOrEmpty(l.text)));	// set up to its end
+		Assert.Equal(3, UnityEngine.Object.FindObjectsOfType<UI_TradingCardAlbumIcon>().Length);	// the first opening: all three (the new card's icon too)
 		Tap(icon, "OnButton");	// the card's detail
 		Until(() => !UIManager.I.CommonUI.FrontalCollider);
 		OutGameManager.I.ChangeScene(OutGameManager.Scene.TradingCardAlbum);	// the album again: the card is seen now
