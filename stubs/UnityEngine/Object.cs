@@ -8,7 +8,7 @@ namespace UnityEngine
 	public partial class Object
 	{
 		static int s_nextId = 1;
-		internal static readonly HashSet<Object> s_all = new HashSet<Object>(ReferenceEqualityComparer.Instance);
+		internal static readonly SortedDictionary<int, Object> s_all = new SortedDictionary<int, Object>();	// 作られた順（id の順）: FindObjectsOfType もその順
 		int m_id;
 		internal bool m_destroyed;
 		string m_name = "";
@@ -17,7 +17,7 @@ namespace UnityEngine
 		internal void InitObject()
 		{
 			m_id = s_nextId++;
-			s_all.Add(this);
+			s_all.Add(m_id, this);
 		}
 
 		public virtual string name { get { return m_name; } set { m_name = value ?? ""; } }
@@ -47,7 +47,7 @@ namespace UnityEngine
 		public static void DontDestroyOnLoad(Object target) { EngineLoop.KeepOnLoad(target); }
 
 		// 破棄時の後始末 (派生で上書き)
-		internal virtual void OnDestroyObject() { s_all.Remove(this); m_destroyed = true; }
+		internal virtual void OnDestroyObject() { s_all.Remove(m_id); m_destroyed = true; }
 
 		public static Object Instantiate(Object original) { return Cloner.Clone(original, null, false); }
 		public static Object Instantiate(Object original, Transform parent) { return Cloner.Clone(original, parent, false); }
@@ -59,14 +59,14 @@ namespace UnityEngine
 		public static T FindObjectOfType<T>() where T : Object { return (T)FindObjectOfType(typeof(T)); }
 		public static Object FindObjectOfType(Type type)
 		{
-			foreach (Object o in s_all) if (Alive(o) && type.IsInstanceOfType(o) && Findable(o)) return o;
+			foreach (Object o in s_all.Values) if (Alive(o) && type.IsInstanceOfType(o) && Findable(o)) return o;
 			return null;
 		}
 		public static T[] FindObjectsOfType<T>() where T : Object { return Array.ConvertAll(FindObjectsOfType(typeof(T)), o => (T)o); }
 		public static Object[] FindObjectsOfType(Type type)
 		{
 			List<Object> list = new List<Object>();
-			foreach (Object o in s_all) if (Alive(o) && type.IsInstanceOfType(o) && Findable(o)) list.Add(o);
+			foreach (Object o in s_all.Values) if (Alive(o) && type.IsInstanceOfType(o) && Findable(o)) list.Add(o);
 			return list.ToArray();
 		}
 		static bool Findable(Object o)
