@@ -718,6 +718,7 @@ static partial class Program
 	{
 		Type ft = f.FieldType;
 		if (ft.IsAbstract && s_Concrete.TryGetValue(ft.Name, out string concrete)) ft = Find(concrete);	// プレハブが持つ具体的な部品
+		if (ft.IsArray && ft.GetElementType().IsArray) return;	// 配列の配列は保存されない: そのまま（空ならゲームが読んで作る）
 		object v = f.GetValue(target);
 		if (v == null && s_PrefabAssets.TryGetValue(declaring.Name + "." + f.Name, out string asset)) f.SetValue(target, Resources.Load(asset));
 		else if (IsReference(ft))
