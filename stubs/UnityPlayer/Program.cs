@@ -260,6 +260,7 @@ static partial class Program
 		{ "RoomList.m_ScrollPanel", new[] { "UIScrollView" } },	// 公開ルーム一覧のスクロール
 		{ "MapInfo.m_FunctionContainer_TW", new[] { "UI_FunctionBarMenu_TW" } },	// エリアの機能バー（ギルド・チャット。同じ _TW の入れ物）
 		{ "UI_GuildSearch.m_SearchInputLabel", new[] { "UIInput" } },	// ギルド検索の入力欄はその文字（m_SearchInputLabel）を持つ: 打った文字が検索に入る
+		{ "UI_Friend.m_SearchInput", new[] { "UIInput" } },	// フレンドの名前検索の入力欄も、その文字（m_SearchInput）を持つ
 		{ "UI_GuildSkillTreeItem.openLight", new[] { "MeshRenderer" } },	// ギルドスキルツリーの習得済みの光（UI_GuildSkillTreeItem.Update が色を付ける）
 	};
 	// 一緒に付いた Tween の onFinished にプレハブが繋ぐ持ち主のメソッド（フィールド名 -> Tween の順に）。Tween は止めて置かれ、

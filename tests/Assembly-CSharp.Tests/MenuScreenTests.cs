@@ -157,6 +157,30 @@ public class MenuScreenTests
 	}
 
 	[Fact]
+	public void FriendSearchedByNameListsThoseWhoseNameHoldsIt()
+	{
+		OnArea(menu =>
+		{
+			Tap(menu, "OnButton", "Button (Friend) CommonMenu");
+			UI_Friend friend = Wait(() => Object.FindObjectOfType<UI_Friend>() is UI_Friend f && Text(f, "m_LabelFollowNum") != "" ? f : null);
+			Tap(friend, "OpenSearchPage", "Button Search");
+			Tap(friend, "OpenSearchDialog", "Button Search Name");
+			UIInput input = TitleScreenTests.Get<UILabel>(friend, "m_SearchInput").GetComponent<UIInput>();	// the name's field holds the label the search reads
+			input.value = "Player2";
+			Tap(friend, "SearchByName", "Button Search Name OK");
+			UI_FriendListItem found = Wait(() => Object.FindObjectOfType<UI_FriendListItem>());
+			Assert.Equal("Player2", Text(found, "m_LabelName"));
+
+			Tap(friend, "OpenSearchDialog", "Button Search Name");
+			input.value = "Nobody Here";
+			Tap(friend, "SearchByName", "Button Search Name OK");
+			Wait(() => Object.FindObjectOfType<UI_FriendList>() is UI_FriendList l && l.m_ItemList.Count == 0
+				&& TitleScreenTests.Get<UILabel>(l, "m_LabelNoFriend").gameObject.activeSelf ? l : null);
+			Assert.Null(Object.FindObjectOfType<UI_FriendListItem>());
+		});
+	}
+
+	[Fact]
 	public void ItemSoldFromThePouchPaysItsPrice()
 	{
 		OnArea(menu =>
