@@ -56,6 +56,7 @@ public class MenuScreenTests
 			UI_UserStatus status = Wait(() => Object.FindObjectOfType<UI_UserStatus>());
 			Assert.Equal("Player1", Text(status, "m_LabelName"));
 			Assert.Equal("Hello", Text(status, "m_LabelComment"));
+			Assert.False(CoopManager.I.IsInLobby());	// in no room: the profile's emblem edit stays (UI_UserStatus.Open reads the empty room)
 
 			Tap(status, "OnButton", "Button Name Edit");
 			UI_UpdateName name = Wait(() => Object.FindObjectOfType<UI_UpdateName>());

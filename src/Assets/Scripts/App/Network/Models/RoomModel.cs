@@ -106,7 +106,7 @@ public class RoomModel : BaseModel
 		public CoopQuestModel.RaidBoss raidBoss;
 		public string roomAssetPath;
 		public SelfKick selfKick;
-		public RoomModel.UserLobby userLobby;
+		public RoomModel.UserLobby userLobby = new RoomModel.UserLobby();
 
 		public class CoopQuestInfo
 		{
