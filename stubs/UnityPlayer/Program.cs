@@ -263,6 +263,7 @@ static partial class Program
 		{ "CompleteLogo.completeLogo", new[] { "Animation" } },
 		{ "MapInfo.m_FunctionContainer_TW", new[] { "UI_FunctionBarMenu_TW" } },	// エリアの機能バー（ギルド・チャット。同じ _TW の入れ物）
 		{ "UI_GuildSearch.m_SearchInputLabel", new[] { "UIInput" } },	// ギルド検索の入力欄はその文字（m_SearchInputLabel）を持つ: 打った文字が検索に入る
+		{ "UI_Friend.m_SearchInput", new[] { "UIInput" } },	// フレンドの名前検索の入力欄も、その文字（m_SearchInput）を持つ
 		{ "UI_GuildSkillTreeItem.openLight", new[] { "MeshRenderer" } },	// ギルドスキルツリーの習得済みの光（UI_GuildSkillTreeItem.Update が色を付ける）
 	};
 	// 一緒に付いた Tween の onFinished にプレハブが繋ぐ持ち主のメソッド（フィールド名 -> Tween の順に）。Tween は止めて置かれ、
@@ -725,6 +726,7 @@ static partial class Program
 	{
 		Type ft = f.FieldType;
 		if (ft.IsAbstract && s_Concrete.TryGetValue(ft.Name, out string concrete)) ft = Find(concrete);	// プレハブが持つ具体的な部品
+		if (ft.IsArray && ft.GetElementType().IsArray) return;	// 配列の配列は保存されない: そのまま（空ならゲームが読んで作る）
 		object v = f.GetValue(target);
 		if (v == null && s_PrefabAssets.TryGetValue(declaring.Name + "." + f.Name, out string asset)) f.SetValue(target, Resources.Load(asset));
 		else if (IsReference(ft))

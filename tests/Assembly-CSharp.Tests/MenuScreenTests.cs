@@ -56,6 +56,7 @@ public class MenuScreenTests
 			UI_UserStatus status = Wait(() => Object.FindObjectOfType<UI_UserStatus>());
 			Assert.Equal("Player1", Text(status, "m_LabelName"));
 			Assert.Equal("Hello", Text(status, "m_LabelComment"));
+			Assert.False(CoopManager.I.IsInLobby());	// in no room: the profile's emblem edit stays (UI_UserStatus.Open reads the empty room)
 
 			Tap(status, "OnButton", "Button Name Edit");
 			UI_UpdateName name = Wait(() => Object.FindObjectOfType<UI_UpdateName>());
@@ -153,6 +154,30 @@ public class MenuScreenTests
 			UI_FriendList list = Wait(() => Object.FindObjectOfType<UI_FriendList>() is UI_FriendList l && l.m_DispType == UI_FriendList.DispType.FOLLOW
 				&& TitleScreenTests.Get<UILabel>(l, "m_LabelNoFriend").gameObject.activeSelf ? l : null);
 			Assert.Empty(list.m_ItemList);
+		});
+	}
+
+	[Fact]
+	public void FriendSearchedByNameListsThoseWhoseNameHoldsIt()
+	{
+		OnArea(menu =>
+		{
+			Tap(menu, "OnButton", "Button (Friend) CommonMenu");
+			UI_Friend friend = Wait(() => Object.FindObjectOfType<UI_Friend>() is UI_Friend f && Text(f, "m_LabelFollowNum") != "" ? f : null);
+			Tap(friend, "OpenSearchPage", "Button Search");
+			Tap(friend, "OpenSearchDialog", "Button Search Name");
+			UIInput input = TitleScreenTests.Get<UILabel>(friend, "m_SearchInput").GetComponent<UIInput>();	// the name's field holds the label the search reads
+			input.value = "Player2";
+			Tap(friend, "SearchByName", "Button Search Name OK");
+			UI_FriendListItem found = Wait(() => Object.FindObjectOfType<UI_FriendListItem>());
+			Assert.Equal("Player2", Text(found, "m_LabelName"));
+
+			Tap(friend, "OpenSearchDialog", "Button Search Name");
+			input.value = "Nobody Here";
+			Tap(friend, "SearchByName", "Button Search Name OK");
+			Wait(() => Object.FindObjectOfType<UI_FriendList>() is UI_FriendList l && l.m_ItemList.Count == 0
+				&& TitleScreenTests.Get<UILabel>(l, "m_LabelNoFriend").gameObject.activeSelf ? l : null);
+			Assert.Null(Object.FindObjectOfType<UI_FriendListItem>());
 		});
 	}
 
