@@ -208,6 +208,9 @@ public partial class UI_Area : UIController
 		}
 		else
 		{
+			// 画面制御（ロケーションのスポーン演出は閉じて、終了時に開き直す：PrepareLocationSpawn / OnAreaLocationSpawnEnd）
+			Singleton<OutGameManager>.I.Menu.OpenTopMenu();
+			Singleton<OutGameManager>.I.Menu.OpenBottomMenu();
 			SetupMapInAnimationFirst();
 			ChangePlace(Place.Map);
 			if (m_CurrentLocationNo >= 0 && m_CurrentLocationNo < m_AreaLocations.Count)
