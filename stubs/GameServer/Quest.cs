@@ -61,12 +61,29 @@ public sealed partial class GameServer
 		GambleBoardWon(call.Account, qid);
 		JsonObject result = new JsonObject {
 			["userStatus"] = new JsonObject { ["before"] = before, ["after"] = Copy(status) },
+			["addParameter"] = Copy(state["addParameter"]) ?? new JsonObject(),	// as the login's (the player's, replaced with it)
 			["retRewards"] = new JsonObject { ["questRewards"] = new JsonObject { ["getMoney"] = gold, ["getSoul"] = soul,
 				["message"] = gold + " gold, " + soul + " soul" } },
 			["monsterBook"] = new JsonObject() };	// the monster book: nothing new, no reward
 		foreach (string stock in new[] { "items", "cards", "weapons", "accessories", "fragments", "decks" })
 			if (state[stock] != null) result[stock] = Copy(state[stock]);
 		return new JsonObject { ["result"] = result };
+	}
+
+	// QuestContinueModel (QuestContinueSendParam: qt, ct): the quest being played continued once, its continueCostList.one
+	// crystals taken from the account (Error 1008 ERR_CRYSTAL_NOT_ENOUGH when short); the crystals left and the next
+	// continue's token (ct)
+	[Api("ajax/quest/continueone")]
+	JsonNode QuestContinueOne(Call call)
+	{
+		if (call.Account == null) return Error(1004);
+		if (!m_Playing.TryGetValue((string)call.Body["qt"] ?? "", out int qid)) return Error(5017);
+		JsonObject status = call.Account["state"]["userStatus"].AsObject();
+		int cost = (int?)s_Quests["quests"][qid.ToString()]["continueCostList"]?["one"] ?? 0;
+		if (((int?)status["crystal"] ?? 0) < cost) return Error(1008);
+		AddTo(status, "crystal", -cost);
+		return new JsonObject { ["result"] = new JsonObject { ["crystal"] = (int)status["crystal"], ["ct"] = Guid.NewGuid().ToString("N"),
+			["userContinueTokens"] = new JsonArray() } };
 	}
 
 	// QuestRetireModel: the quest given up, the account as it was
