@@ -285,7 +285,9 @@ static partial class Program
 	// プレハブで閉じて（非アクティブで）置かれる参照（"クラス.フィールド"）と、持ち主の別の参照の下に置かれる参照（-> そのフィールド）:
 	// エリアの協力ルームの画面は ChangePlace(Coop) で開き、その感情メニューはルームに入ってから起きる（UI_Area_CoopInfo.cs:193-226）
 	// 探索の編成の一覧は編成を開くとき有効になる（UI_ExploreMenu.cs:454）
-	static readonly string[] s_Inactive = { "UI_Area.m_PlaceCoop", "UI_ExploreMenu.m_UI_ExploreDeckEditList" };
+	static readonly string[] s_Inactive = { "UI_Area.m_PlaceCoop", "UI_ExploreMenu.m_UI_ExploreDeckEditList",
+		// ダイアログの OK・やめるは開くとき種類ごとに出し分ける（UI_Dialog.SetupButtons）: コンティニューは はい・いいえ・リトライだけ（UI_ContinueDialog.SetupButtons）
+		"UI_Dialog.m_ButtonOK", "UI_Dialog.m_Cancel" };
 	static readonly Dictionary<string, string> s_UnderField = new Dictionary<string, string> { { "CoopInfo.emotionMenu", "m_PlaceCoop" },
 		// ギルドスキルツリーのメニューの詳細（種類・効果・費用・習得ボタン）は詳細の窓の中: 閉じると隠れる（UI_GuildSkillTreeMenu.CloseDetails）
 		{ "UI_GuildSkillTreeMenu.m_ParameterIcon", "m_DetailRoot" }, { "UI_GuildSkillTreeMenu.m_SkillIcon", "m_DetailRoot" },
