@@ -168,7 +168,7 @@ public class EventScreenTests
 	}
 
 	// the take-over login of the account, as a player taps and types it
-	static void Login()
+	internal static void Login()
 	{
 		UI_Title title = Wait(() => UnityEngine.Object.FindObjectOfType<UI_Title>() is UI_Title t && TitleScreenTests.Get<UIButton>(t, "m_ButtonAdvanced").gameObject.activeSelf ? t : null);
 		Tap(title, "OnClick", "Button (btn_advanced)");

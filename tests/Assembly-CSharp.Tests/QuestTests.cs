@@ -8,39 +8,42 @@ using Xunit;
 public class QuestTests
 {
 	[Fact]
-	public void AQuestFromItsGenerateToTheResultAddsTheDefeatedEnemiesRewards()
+	public void AQuestFromTheAreaToTheResultAddsTheDefeatedEnemiesRewardsThatTheAreaShowsOnItsReturnTwice()
 	{
-		Run(() =>
+		AccountLoginTests.Run(() =>
 		{
-			int money = GlobalDataManager.I.m_Player.status.money, soul = GlobalDataManager.I.m_Player.status.soul;
-			QuestGenerateModel generated = Request<QuestGenerateModel.RequestSendForm, QuestGenerateModel>(QuestGenerateModel.addres,
-				new QuestGenerateModel.RequestSendForm { qt = QuestGenerateModel.CreateQuestToken(), qid = 1001 });
-			GlobalDataManager.I.m_CurrentGeneratedQuest = generated.result;	// as UI_Area.GotoInGame, then OutGameManager's GoToInGame
-			SceneManager.ChangeScene(SceneManager.Scene.InGame);
-
-			Wait(() => StageManager.IsValid() && StageManager.I.StateContext.CurrentState is StageManagerStatePlaying);
-			Character[] enemies = CharacterManager.I.GetEnemies().ToArray();
-			Assert.Equal(new[] { 300, 400 }, enemies.Select(e => e.Hp));
-			for (int i = 0; i < 60 && !(StageManager.I.StateContext.CurrentState is StageManagerStateStageClear); i++)
+			SceneManager.ChangeOutGame(OutGameManager.Scene.Title);
+			EventScreenTests.Login();	// the whole start: the take-over login, its start-up download, the Area
+			Wait(() => TopMenuGold() == "12,000");	// the top menu, opened with the map
+			for (int round = 1; round <= 2; round++)	// a second quest in the same run takes the first one's answer
 			{
-				Input.SetTouch(0, new Vector2(360, 640), TouchPhase.Began);	// a tap on the field: a normal attack
-				EngineLoop.RunFrame();
-				Input.SetTouch(0, new Vector2(360, 640), TouchPhase.Ended);
-				EngineLoop.RunFrames(30);
-			}
-			Assert.All(enemies, e => Assert.True(e.IsDead()));
-			Assert.IsType<StageManagerStateStageClear>(StageManager.I.StateContext.CurrentState);
+				Challenge(0, 0);	// Green Field's Slime Hunt
+				Wait(() => StageManager.IsValid() && StageManager.I.StateContext.CurrentState is StageManagerStatePlaying);
+				Character[] enemies = CharacterManager.I.GetEnemies().ToArray();
+				Assert.Equal(new[] { 300, 400 }, enemies.Select(e => e.Hp));
+				for (int i = 0; i < 60 && !(StageManager.I.StateContext.CurrentState is StageManagerStateStageClear); i++)
+				{
+					Input.SetTouch(0, new Vector2(360, 640), TouchPhase.Began);	// a tap on the field: a normal attack
+					EngineLoop.RunFrame();
+					Input.SetTouch(0, new Vector2(360, 640), TouchPhase.Ended);
+					EngineLoop.RunFrames(30);
+				}
+				Assert.All(enemies, e => Assert.True(e.IsDead()));
+				Assert.IsType<StageManagerStateStageClear>(StageManager.I.StateContext.CurrentState);
 
-			UI_ResultRewardDialog result = Wait(() => Object.FindObjectOfType<UI_ResultRewardDialog>());
-			Assert.Equal(money + 250, GlobalDataManager.I.m_Player.status.money);	// the account's, from the complete answer
-			Assert.Equal(soul + 50, GlobalDataManager.I.m_Player.status.soul);
-			Wait(() => result.GetComponentsInChildren<UILabel>().Any(l => l.text == "250 gold, 50 soul"));
-			Wait(() => ((UIButton)typeof(UI_ResultRewardDialog).GetField("m_ButtonOK", System.Reflection.BindingFlags.Instance
-				| System.Reflection.BindingFlags.NonPublic).GetValue(result)).isEnabled);
-			GameObject ok = new GameObject("Button OK");
-			ok.transform.parent = result.transform;
-			result.SendMessage("OnButton", ok);
-			Wait(() => OutGameManager.IsValid() && OutGameManager.I.GetCurrentScene() == OutGameManager.Scene.Area);
+				UI_ResultRewardDialog result = Wait(() => Object.FindObjectOfType<UI_ResultRewardDialog>());
+				Assert.Equal(12000 + 250 * round, GlobalDataManager.I.m_Player.status.money);	// the account's, from the complete answer
+				Assert.Equal(300 + 50 * round, GlobalDataManager.I.m_Player.status.soul);
+				Wait(() => result.GetComponentsInChildren<UILabel>().Any(l => l.text == "250 gold, 50 soul"));
+				Wait(() => ((UIButton)typeof(UI_ResultRewardDialog).GetField("m_ButtonOK", System.Reflection.BindingFlags.Instance
+					| System.Reflection.BindingFlags.NonPublic).GetValue(result)).isEnabled);
+				GameObject ok = new GameObject("Button OK");
+				ok.transform.parent = result.transform;
+				result.SendMessage("OnButton", ok);
+				string gold = (12000 + 250 * round).ToString("N0", System.Globalization.CultureInfo.InvariantCulture);
+				Wait(() => OutGameManager.IsValid() && OutGameManager.I.GetCurrentScene() == OutGameManager.Scene.Area && TopMenuGold() == gold);
+				Assert.True(OutGameManager.I.Menu.IsActiveBottomMenu());	// the footer too
+			}
 		});
 	}
 
@@ -67,6 +70,73 @@ public class QuestTests
 			UIManager.I.CommonUI.CurrentDialog.SendMessage("OnButton", new GameObject("Button OK"));
 			Wait(() => OutGameManager.IsValid() && OutGameManager.I.GetCurrentScene() == OutGameManager.Scene.Area);
 		});
+	}
+
+	[Fact]
+	public void APartyFelledContinuesForItsCrystalsWhileTheyLastThenTheGameSaysTheyAreTooFew()
+	{
+		AccountLoginTests.Run(() =>
+		{
+			SceneManager.ChangeOutGame(OutGameManager.Scene.Title);
+			EventScreenTests.Login();
+			Challenge(2, 0);	// Quiet Forest's Forest Path: a wolf that fells the party
+			Wait(() => StageManager.IsValid() && StageManager.I.StateContext.CurrentState is StageManagerStatePlaying);
+			Assert.Equal(50, GlobalDataManager.I.m_CurrentGeneratedQuest.continueCostList.one);
+			foreach (int left in new[] { 100, 50, 0 })	// 150 crystals: three continues
+			{
+				Continue();
+				Wait(() => GlobalDataManager.I.m_Player.status.crystal == left && StageManager.I.StateContext.CurrentState is StageManagerStatePlaying);	// the party back
+			}
+			Continue();
+			Wait(() => UIManager.I.CommonUI.IsOpenDialog());	// too few: the game's own answer, to buy crystals or not
+			Assert.Equal(0, GlobalDataManager.I.m_Player.status.crystal);
+			EngineLoop.RunFrames(30);
+			UIManager.I.CommonUI.CurrentDialog.SendMessage("OnButton", new GameObject("Button No"));
+			Wait(() => UIManager.I.CommonUI.ContinueDialog.IsEnable());	// not bought: the continue asked again
+			Assert.IsType<StageManagerStateContinue>(StageManager.I.StateContext.CurrentState);
+		});
+	}
+
+	// the continue dialog's Yes, then Yes to its cost
+	static void Continue()
+	{
+		for (System.Diagnostics.Stopwatch clock = System.Diagnostics.Stopwatch.StartNew(); clock.Elapsed.TotalSeconds < 60
+			&& !(StageManager.IsValid() && StageManager.I.StateContext.CurrentState is StageManagerStateContinue); )
+		{
+			Input.SetTouch(0, new Vector2(360, 640), TouchPhase.Began);	// attacking the wolf, which fells the party
+			EngineLoop.RunFrame();
+			Input.SetTouch(0, new Vector2(360, 640), TouchPhase.Ended);
+			EngineLoop.RunFrames(30);
+		}
+		Wait(() => StageManager.I.StateContext.CurrentState is StageManagerStateContinue && UIManager.I.CommonUI.ContinueDialog.IsEnable());
+		EngineLoop.RunFrames(30);
+		UIManager.I.CommonUI.ContinueDialog.SendMessage("OnButton", new GameObject("Button Yes"));
+		Wait(() => UIManager.I.CommonUI.IsOpenDialog());
+		EngineLoop.RunFrames(30);
+		UIManager.I.CommonUI.CurrentDialog.SendMessage("OnButton", new GameObject("Button Yes"));
+		Wait(() => !UIManager.I.CommonUI.IsOpenDialog());
+	}
+
+	// the Area's location, one of its quests, the helper listed first and the Deck's challenge, as the player taps them
+	static void Challenge(int location, int quest)
+	{
+		UI_Area area = Wait(() => Object.FindObjectOfType<UI_Area>() is UI_Area a && a.CurrentPlace == UI_Area.Place.Map
+			&& TitleScreenTests.Get<System.Collections.Generic.List<UI_AreaLocation>>(a, "m_AreaLocations").Count > location ? a : null);
+		UI_AreaLocation at = TitleScreenTests.Get<System.Collections.Generic.List<UI_AreaLocation>>(area, "m_AreaLocations")[location];
+		at.SendMessage("OnButton", at.gameObject);
+		UI_QuestListItem row = Wait(() => area.m_LocationInfo.m_QuestListItems.Count > quest ? area.m_LocationInfo.m_QuestListItems[quest] : null);
+		AccountLoginTests.Tap(row, "OnButton", "m_ButtonBG");
+		AccountLoginTests.Tap(Wait(() => Object.FindObjectOfType<UI_FriendListItem>()), "OnButton", "Button");
+		Wait(() => area.CurrentPlace == UI_Area.Place.Deck);
+		AccountLoginTests.Tap(area, "OnButton", "Button (btn_challenge) Deck");
+	}
+
+	// the gold the top menu shows (null while the menu is closed)
+	static string TopMenuGold()
+	{
+		UILabel gold = OutGameManager.IsValid() && OutGameManager.I.Menu != null
+			? OutGameManager.I.Menu.GetComponentsInChildren<UILabel>().FirstOrDefault(l => l.name == "m_LabelGold") : null;
+		return gold != null ? gold.text : null;
 	}
 
 	// the start's resident managers against a server stand-in on a free port, the player of its first account
@@ -124,7 +194,7 @@ public class QuestTests
 
 	static void Wait(System.Func<bool> until)
 	{
-		for (int i = 0; i < 3000 && !until(); i++)
+		for (System.Diagnostics.Stopwatch clock = System.Diagnostics.Stopwatch.StartNew(); clock.Elapsed.TotalSeconds < 60 && !until(); )	// at most 60 s of a busy machine
 		{
 			EngineLoop.RunFrame();
 			System.Threading.Thread.Sleep(1);
