@@ -159,8 +159,8 @@ public class TownJobTests : IDisposable
 	{
 		UI_TradingCardAlbum.isFromTown = true;	// as TownManager.OpenTradingCardAlbumUI opens it
 		SceneManager.ChangeOutGame(OutGameManager.Scene.TradingCardAlbum);
-		UI_TradingCardAlbumIcon icon = Open<UI_TradingCardAlbumIcon>(i => i.GetInfo() != null && !i.GetInfo().IsLock());
-		Assert.Equal(1, icon.GetInfo().id);
+		UI_TradingCardAlbumIcon icon = Open<UI_TradingCardAlbumIcon>(i => i.GetInfo() != null && i.GetInfo().id == 1);
+		Assert.False(icon.GetInfo().IsLock());
 		Assert.True(icon.GetInfo().IsNew());
 		Until(() => UnityEngine.Object.FindObjectsOfType<UILabel>().Any(l => l.name == "m_PageLabel" && !string.IsNullOrEmpty(l.text)));	// set up to its end
 		Assert.Equal(3, UnityEngine.Object.FindObjectsOfType<UI_TradingCardAlbumIcon>().Length);	// the first opening: all three (the new card's icon too)
