@@ -3,7 +3,7 @@ using CoopPortal;
 using UnityEngine;
 using Xunit;
 
-// Co-op portal screen: opened the way the game opens it (up to its quest list request), its locations from the server's co-op quest list, the hold on a scene change, its "new" badge, the invite code.
+// Co-op portal screen: opened the way the game opens it (up to its quest list request), its locations from the server's co-op quest list, the hold on a scene change, one top menu when the out-game scene comes back, its "new" badge, the invite code.
 public class PortalScreenTests : System.IDisposable
 {
 	readonly GameObject m_System = new GameObject("System");
@@ -70,6 +70,30 @@ public class PortalScreenTests : System.IDisposable
 			Assert.NotNull(portal.GetComponentInChildren<ModelManager>());	// its model, view and controller built by Open
 			Assert.True(common.IsOpenDialog());		// no server: the request fails and the game asks to retry
 			Assert.True(common.CurrentDialog.transform.Find("m_ButtonYes").gameObject.activeSelf);
+		}
+		finally { TitleScreenTests.CloseOutGame(); }
+	}
+
+	[Fact]
+	public void OutGameSceneLoadedAgainShowsOneTopMenu()
+	{
+		Dispose();	// the start builds its own managers
+		TitleScreenTests.OpenOutGame(OutGameManager.Scene.Title, () => OutGameManager.IsValid() && OutGameManager.I.Menu != null);
+		try
+		{
+			OutGameManager first = OutGameManager.I;
+			UI_Menu menu = first.Menu;
+			Assert.Same(UIManager.I.SystemGUIParent.transform, menu.transform.parent);	// under the resident UIManager
+
+			// the out-game scene left (for the battle) and loaded again (back at the Portal): its manager makes a menu again
+			SceneManager.ChangeScene(SceneManager.Scene.OutGame);
+			for (int i = 0; i < 600 && !(OutGameManager.IsValid() && OutGameManager.I != first && OutGameManager.I.Menu != null); i++)
+			{
+				EngineLoop.RunFrame();
+			}
+			Assert.NotSame(menu, OutGameManager.I.Menu);
+			Assert.True(menu == null);	// the old menu went with its scene
+			Assert.Single(Object.FindObjectsOfType<UI_Menu>());
 		}
 		finally { TitleScreenTests.CloseOutGame(); }
 	}

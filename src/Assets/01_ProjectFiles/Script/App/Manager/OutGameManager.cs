@@ -173,6 +173,14 @@ public class OutGameManager : Singleton<OutGameManager> {
             m_TownManager = null;
 		}
 
+		// シーンを跨いで残る UIManager の下に作ったメニューと宿屋は、このシーンと一緒に消す
+		if ( Menu != null ) {
+			Destroy( Menu.gameObject );
+		}
+		if ( m_GroupInn != null ) {
+			Destroy( m_GroupInn.gameObject );
+		}
+
 		if ( Singleton<GlobalDataManager>.IsValid() ) {
 			Singleton<GlobalDataManager>.I.ClearPassiveSkillGroupMaster();
 			Singleton<GlobalDataManager>.I.ClearRaceNameMaster();
