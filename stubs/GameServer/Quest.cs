@@ -18,7 +18,7 @@ public sealed partial class GameServer
 	[Api("ajax/quest/generate")]
 	JsonNode QuestGenerate(Call call)
 	{
-		if (call.Account == null) return Error(1004);
+		if (call.Account == null) return DreamGenerate(call);	// a new device's dream quest (Dream.cs)
 		JsonObject result = GeneratedQuest((int?)call.Body["qid"] ?? 0, (string)call.Body["qt"]);
 		return result == null ? Error(5017) : new JsonObject { ["result"] = result };	// ERR_QUEST_NOT_OPEN
 	}
@@ -41,7 +41,7 @@ public sealed partial class GameServer
 	[Api("ajax/quest/complete")]
 	JsonNode QuestComplete(Call call)
 	{
-		if (call.Account == null) return Error(1004);
+		if (call.Account == null) return DreamComplete(call);	// a new device's dream quest (Dream.cs)
 		string qt = (string)call.Body["qt"];
 		if (qt == null || !m_Playing.Remove(qt, out int qid)) return Error(5017);
 		JsonObject state = call.Account["state"].AsObject();

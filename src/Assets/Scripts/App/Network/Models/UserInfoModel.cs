@@ -86,8 +86,8 @@ public class UserInfoModel : BaseModel
         public List<float>  coc = new List<float>();        // クリティカル発生率の係数
         public List<float>  cdc = new List<float>();        // クリティカルダメージ率の係数
 
-        public CriticalRange cor;                           // クリティカル発生率の乗算係数有効値
-        public CriticalRange cdr;                           // クリティカルダメージ率の乗算係数有効値
+        public CriticalRange cor = new CriticalRange();    // クリティカル発生率の乗算係数有効値
+        public CriticalRange cdr = new CriticalRange();    // クリティカルダメージ率の乗算係数有効値
         public float    atkRateLimit = 999;                 // 攻撃力倍率上限値
         public float    defRateLimit = 999;                 // 防御力倍率上限値
         public float    hitRateLimit = 999;                 // 命中率倍率上限値
