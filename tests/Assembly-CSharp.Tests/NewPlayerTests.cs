@@ -18,13 +18,7 @@ public class NewPlayerTests
 			Assert.Equal(1000, GlobalDataManager.I.m_CurrentQuest.questId);
 			Assert.Equal("Swordsman", ((Player)CharacterManager.I.myChara).unit.Card.name);	// the dream's unit
 			Character[] enemies = CharacterManager.I.GetEnemies().ToArray();
-			for (int i = 0; i < 60 && !(StageManager.I.StateContext.CurrentState is StageManagerStateStageClear); i++)
-			{
-				Input.SetTouch(0, new Vector2(360, 640), TouchPhase.Began);	// a tap on the field: a normal attack
-				EngineLoop.RunFrame();
-				Input.SetTouch(0, new Vector2(360, 640), TouchPhase.Ended);
-				EngineLoop.RunFrames(30);
-			}
+			QuestTests.AttackUntilCleared();
 			Assert.All(enemies, e => Assert.True(e.IsDead()));
 			Assert.True(string.IsNullOrEmpty(GlobalDataManager.I.m_Account.token));	// not registered yet
 

@@ -21,13 +21,7 @@ public class QuestTests
 				Wait(() => StageManager.IsValid() && StageManager.I.StateContext.CurrentState is StageManagerStatePlaying);
 				Character[] enemies = CharacterManager.I.GetEnemies().ToArray();
 				Assert.Equal(new[] { 300, 400 }, enemies.Select(e => e.Hp));
-				for (int i = 0; i < 60 && !(StageManager.I.StateContext.CurrentState is StageManagerStateStageClear); i++)
-				{
-					Input.SetTouch(0, new Vector2(360, 640), TouchPhase.Began);	// a tap on the field: a normal attack
-					EngineLoop.RunFrame();
-					Input.SetTouch(0, new Vector2(360, 640), TouchPhase.Ended);
-					EngineLoop.RunFrames(30);
-				}
+				AttackUntilCleared();
 				Assert.All(enemies, e => Assert.True(e.IsDead()));
 				Assert.IsType<StageManagerStateStageClear>(StageManager.I.StateContext.CurrentState);
 
@@ -98,6 +92,18 @@ public class QuestTests
 	}
 
 	// the continue dialog's Yes, then Yes to its cost
+	// taps on the field (normal attacks) until the stage is cleared, a minute of play at the most
+	internal static void AttackUntilCleared()
+	{
+		for (int i = 0; i < 60 && !(StageManager.I.StateContext.CurrentState is StageManagerStateStageClear); i++)
+		{
+			Input.SetTouch(0, new Vector2(360, 640), TouchPhase.Began);	// a tap on the field: a normal attack
+			EngineLoop.RunFrame();
+			Input.SetTouch(0, new Vector2(360, 640), TouchPhase.Ended);
+			EngineLoop.RunFrames(30);
+		}
+	}
+
 	static void Continue()
 	{
 		for (System.Diagnostics.Stopwatch clock = System.Diagnostics.Stopwatch.StartNew(); clock.Elapsed.TotalSeconds < 60
