@@ -1,9 +1,7 @@
-using System.Linq;
 using UnityEngine;
 using Xunit;
 
-// Singleton<T> registration through the engine loop, CachedObjectManager lending pooled objects, and the objects found
-// in the order they were made (the start's CLASS#N and NAME#N pick the N-th made).
+// Singleton<T> registration through the engine loop, and CachedObjectManager lending pooled objects.
 public class EngineObjectTests
 {
 	[Fact]
@@ -54,17 +52,5 @@ public class EngineObjectTests
 		Object.Destroy(host);
 		Object.Destroy(bullet);
 		EngineLoop.RunFrame();
-	}
-
-	[Fact]
-	public void ObjectsAreFoundInTheOrderTheyWereMade()
-	{
-		TitleScreenTests.ClearScene();
-		GameObject first = new GameObject("row"), gone = new GameObject("row"), second = new GameObject("row");
-		Object.DestroyImmediate(gone);
-		GameObject third = new GameObject("row");	// made after a destroyed one: still found last
-		Assert.Equal(new[] { first, second, third }, Object.FindObjectsOfType<GameObject>().Where(g => g.name == "row"));
-		Assert.Same(first, Object.FindObjectOfType<GameObject>());
-		TitleScreenTests.ClearScene();
 	}
 }

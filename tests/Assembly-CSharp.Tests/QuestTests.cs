@@ -91,7 +91,6 @@ public class QuestTests
 		});
 	}
 
-	// the continue dialog's Yes, then Yes to its cost
 	// taps on the field (normal attacks) until the stage is cleared, a minute of play at the most
 	internal static void AttackUntilCleared()
 	{
@@ -104,6 +103,7 @@ public class QuestTests
 		}
 	}
 
+	// the continue dialog's Yes, then Yes to its cost
 	static void Continue()
 	{
 		for (System.Diagnostics.Stopwatch clock = System.Diagnostics.Stopwatch.StartNew(); clock.Elapsed.TotalSeconds < 60
