@@ -66,7 +66,7 @@ public sealed partial class GameServer
 	{
 		JsonNode dream = m_Data["dream"];
 		return new JsonObject {
-			["userInfo"] = new JsonObject { ["id"] = id, ["name"] = "Player" + id },
+			["userInfo"] = new JsonObject { ["id"] = id, ["name"] = "Player" + id, ["openEmblemFlag"] = 1 },	// the emblems are open (紋章実装状況)
 			["userStatus"] = Copy(dream["userStatus"]),
 			["cards"] = new JsonArray(Copy(dream["card"])),
 			["weapons"] = new JsonArray(Copy(dream["weapon"])),

@@ -14,7 +14,7 @@
 //                            OnDragOut, OnPress false, OnDragEnd), TARGET the OnDrop; the finger also goes through Input
 //   wait N                   N frames
 // A step waits up to StepWaitFrames for its object to be on screen; a NAME that never shows is reported and skipped.
-// After each step the screen is printed (the texts and buttons shown, the scene).
+// After each step the screen is printed (the texts, buttons and pictures shown, the scene).
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -250,6 +250,8 @@ static partial class Program
 				Log("shown: " + PathOf(label.transform) + ": \"" + label.text.Replace("\n", "\\n") + "\"");
 		foreach (UIButton button in UnityEngine.Object.FindObjectsOfType<UIButton>())
 			if (button.isActiveAndEnabled) Log("shown: button " + PathOf(button.transform));
+		foreach (UITexture picture in UnityEngine.Object.FindObjectsOfType<UITexture>())	// 読み込んだ絵（名前はバンドルのパス）
+			if (picture.isActiveAndEnabled && picture.mainTexture != null) Log("shown: picture " + PathOf(picture.transform) + ": \"" + picture.mainTexture.name + "\"");
 		Log("scene '" + Application.loadedLevelName + "' at " + Time.time.ToString("F1") + " s");
 	}
 }

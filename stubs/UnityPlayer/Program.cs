@@ -264,6 +264,8 @@ static partial class Program
 		{ "MapInfo.m_FunctionContainer_TW", new[] { "UI_FunctionBarMenu_TW" } },	// エリアの機能バー（ギルド・チャット。同じ _TW の入れ物）
 		{ "UI_GuildSearch.m_SearchInputLabel", new[] { "UIInput" } },	// ギルド検索の入力欄はその文字（m_SearchInputLabel）を持つ: 打った文字が検索に入る
 		{ "UI_Friend.m_SearchInput", new[] { "UIInput" } },	// フレンドの名前検索の入力欄も、その文字（m_SearchInput）を持つ
+		{ "UI_UserStatus.m_EmblemEditButton", new[] { "UIButton", "BoxCollider" } },	// プロフィールの紋章の編集ボタン（押せない方はダイアログを出す）
+		{ "UI_UserStatus.m_EmblemNotEditButton", new[] { "UIButton", "BoxCollider" } },
 		{ "UI_GuildSkillTreeItem.openLight", new[] { "MeshRenderer" } },	// ギルドスキルツリーの習得済みの光（UI_GuildSkillTreeItem.Update が色を付ける）
 	};
 	// 一緒に付いた Tween の onFinished にプレハブが繋ぐ持ち主のメソッド（フィールド名 -> Tween の順に）。Tween は止めて置かれ、
@@ -294,8 +296,13 @@ static partial class Program
 	// 探索の編成の一覧は編成を開くとき有効になる（UI_ExploreMenu.cs:454）
 	static readonly string[] s_Inactive = { "UI_Area.m_PlaceCoop", "UI_ExploreMenu.m_UI_ExploreDeckEditList",
 		// ダイアログの OK・やめるは開くとき種類ごとに出し分ける（UI_Dialog.SetupButtons）: コンティニューは はい・いいえ・リトライだけ（UI_ContinueDialog.SetupButtons）
-		"UI_Dialog.m_ButtonOK", "UI_Dialog.m_Cancel" };
+		"UI_Dialog.m_ButtonOK", "UI_Dialog.m_Cancel",
+		// プロフィールの紋章の押せない編集ボタン・「紋章なし」は開くとき出す（UI_UserStatus.Open）
+		"UI_UserStatus.m_EmblemNotEditButton", "UI_UserStatus.m_LabelNoEmblem" };
 	static readonly Dictionary<string, string> s_UnderField = new Dictionary<string, string> { { "CoopInfo.emotionMenu", "m_PlaceCoop" },
+		// プロフィールの紋章の絵・「紋章なし」・編集ボタンは紋章の欄の中: 紋章が開いていないと欄ごと隠れる（UI_UserStatus.Open）
+		{ "UI_UserStatus.m_TextureEmblem", "m_GroupEmblem" }, { "UI_UserStatus.m_LabelNoEmblem", "m_GroupEmblem" },
+		{ "UI_UserStatus.m_EmblemEditButton", "m_GroupEmblem" }, { "UI_UserStatus.m_EmblemNotEditButton", "m_GroupEmblem" },
 		// ギルドスキルツリーのメニューの詳細（種類・効果・費用・習得ボタン）は詳細の窓の中: 閉じると隠れる（UI_GuildSkillTreeMenu.CloseDetails）
 		{ "UI_GuildSkillTreeMenu.m_ParameterIcon", "m_DetailRoot" }, { "UI_GuildSkillTreeMenu.m_SkillIcon", "m_DetailRoot" },
 		{ "UI_GuildSkillTreeMenu.m_TypeNameLabel", "m_DetailRoot" }, { "UI_GuildSkillTreeMenu.m_EffectNameLabel", "m_DetailRoot" },
@@ -328,6 +335,8 @@ static partial class Program
 	{
 		{ "UI_AreaLocation.m_UISprite", "OnButton" },	// 地図のロケーションボタン（UI_AreaLocation.cs:414）
 		{ "UI_QuestListItem.m_ButtonBG", "OnButton" },	// クエスト一覧の行（UI_QuestListItem.cs:872）
+		{ "UI_UserStatus.m_EmblemEditButton", "OnButton" },	// プロフィールの紋章の編集ボタン（UI_UserStatus.OnButton が名前で見分ける）
+		{ "UI_UserStatus.m_EmblemNotEditButton", "OnButton" },
 	};
 	// コードが名前で見分けるプレハブの中のオブジェクトの名前（"クラス.フィールド" -> 名前）: 探索の依頼の種類のボタンの雛形
 	// （複製は "TopBtn(Clone)"、UI_ExploreMenu.OnButton）
@@ -335,6 +344,7 @@ static partial class Program
 	{
 		{ "UI_ExploreMenu.m_TopBtnObj", "TopBtn" },
 		{ "UI_ExploreMenu.m_ButtonChallenge", "Button (btn_challenge) Deck" },	// 探索の出発ボタン（UI_ExploreMenu.OnButton が名前で見分ける）
+		{ "UI_UserStatus.m_EmblemEditButton", "Button Emblem Edit" }, { "UI_UserStatus.m_EmblemNotEditButton", "Button Emblem Not Edit" },
 	};
 	// プレハブ（資産）を指す Object 型の参照 -> そのプレハブの名前（付くクラスは同名）: エリアのメニューは Awake が複製する
 	static readonly Dictionary<string, string> s_PrefabAssets = new Dictionary<string, string>
