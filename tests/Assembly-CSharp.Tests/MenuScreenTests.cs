@@ -82,6 +82,54 @@ public class MenuScreenTests
 		});
 	}
 
+	static bool Shown(Component screen, string part)
+	{
+		object shown = TitleScreenTests.Get<object>(screen, part);
+		return (shown as GameObject ?? ((Component)shown).gameObject).activeInHierarchy;
+	}
+
+	static string Emblem(UI_UserStatus status)
+	{
+		UITexture emblem = TitleScreenTests.Get<UITexture>(status, "m_TextureEmblem");
+		return emblem.gameObject.activeInHierarchy && emblem.mainTexture != null ? emblem.mainTexture.name : null;
+	}
+
+	[Fact]
+	public void ProfileEmblemPickedFromTheListIsSetAndReadBack()
+	{
+		OnArea(menu =>
+		{
+			Tap(menu, "OnButtonUserStatus", "Button Status");
+			UI_UserStatus status = Wait(() => Object.FindObjectOfType<UI_UserStatus>());
+			Assert.True(Shown(status, "m_LabelNoEmblem"));	// the emblems are open (openEmblemFlag 1) and none is set
+
+			Tap(status, "OnButton", "Button Emblem Edit");
+			UI_EmblemList list = Wait(() => Object.FindObjectOfType<UI_EmblemList>());
+			UI_EmblemListItem[] rows = Wait(() => list.GetComponentsInChildren<UI_EmblemListItem>() is var items && items.Length == 3 ? items : null);
+			Assert.Equal(new[] { "emblem_0001", "emblem_0002", "emblem_0003" }, rows.Select(r => Text(r, "m_LabelText")));
+			Tap(rows.Single(r => r.EmblemId == 2), "OnButton", "row");
+			Tap(list, "OnButton", "Button OK");
+			Wait(() => Emblem(status) is string name && name.EndsWith("emblem_0002_l") ? name : null);
+			Assert.False(Shown(status, "m_LabelNoEmblem"));
+			Assert.Equal("emblem_0002", GlobalDataManager.I.m_Player.info.emblemAsset);
+
+			// the profile opened again reads it; in the list it is the one picked, and picked again it is taken off: none is set
+			Tap(status, "OnButton", "Button Back");
+			Tap(OutGameManager.I.Menu, "OnButtonUserStatus", "Button Status");
+			status = Wait(() => Object.FindObjectOfType<UI_UserStatus>());
+			Wait(() => Emblem(status) is string name && name.EndsWith("emblem_0002_l") ? name : null);
+			Tap(status, "OnButton", "Button Emblem Edit");
+			list = Wait(() => Object.FindObjectOfType<UI_EmblemList>());
+			UI_EmblemListItem picked = Wait(() => list.GetComponentsInChildren<UI_EmblemListItem>().SingleOrDefault(r => r.EmblemId == 2));
+			Assert.True(Shown(picked, "m_SelectObject"));
+			Tap(picked, "OnButton", "row");
+			Tap(list, "OnButton", "Button OK");
+			UI_UserStatus shown = status;
+			Wait(() => Shown(shown, "m_LabelNoEmblem") ? shown : null);
+			Assert.Equal("", GlobalDataManager.I.m_Player.info.emblemAsset);
+		});
+	}
+
 	[Fact]
 	public void PresentsReceivedMoveIntoTheAccount()
 	{
