@@ -66,6 +66,35 @@ public class QuestTests
 		});
 	}
 
+	// The clear waits for the defeated enemies' drops: a co-op guest, which handles no hits once in StageClear, gets the
+	// host's last hits before the host's clear (sent in the frame of the last kill, it could come with them: the guest's
+	// enemies never fell, its complete sent gold 0).
+	[Fact]
+	public void TheClearComesOnceTheDefeatedEnemiesDropsAreCaught()
+	{
+		Run(() =>
+		{
+			GlobalDataManager.I.m_CurrentGeneratedQuest = Request<QuestGenerateModel.RequestSendForm, QuestGenerateModel>(QuestGenerateModel.addres,
+				new QuestGenerateModel.RequestSendForm { qt = QuestGenerateModel.CreateQuestToken(), qid = 1001 }).result;	// Slime Hunt
+			SceneManager.ChangeScene(SceneManager.Scene.InGame);
+			Wait(() => StageManager.IsValid() && StageManager.I.StateContext.CurrentState is StageManagerStatePlaying);
+			Character[] enemies = CharacterManager.I.GetEnemies().ToArray();
+			for (int i = 0; i < 60 && !enemies.All(e => e.IsDead()); i++)
+			{
+				Input.SetTouch(0, new Vector2(360, 640), TouchPhase.Began);
+				EngineLoop.RunFrame();
+				Input.SetTouch(0, new Vector2(360, 640), TouchPhase.Ended);
+				for (int f = 0; f < 30 && !enemies.All(e => e.IsDead()); f++) EngineLoop.RunFrame();
+			}
+			Assert.All(enemies, e => Assert.True(e.IsDead()));
+			EngineLoop.RunFrames(2);
+			Assert.NotEmpty(StageManager.I.dropItems);	// their gold and soul on the way
+			Assert.IsType<StageManagerStatePlaying>(StageManager.I.StateContext.CurrentState);
+			Wait(() => StageManager.I.StateContext.CurrentState is StageManagerStateStageClear);
+			Assert.Equal(250, (int)InGameManager.I.result.gold);
+		});
+	}
+
 	[Fact]
 	public void APartyFelledContinuesForItsCrystalsWhileTheyLastThenTheGameSaysTheyAreTooFew()
 	{

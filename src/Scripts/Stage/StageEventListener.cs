@@ -87,8 +87,9 @@ public class StageEventListener : MonoBehaviour
 		{
 			aiRuntimeController.enabled = true;
 
-			// 共通の完了条件: クエストの敵をすべて倒した
-			if( IsDestroyQuestEnemyAll() )
+			// 共通の完了条件: クエストの敵をすべて倒し、そのドロップを拾い終えた (StageManager.IsFinishDropEffect と同じ見方)
+			// 倒したフレームにクリアすると、ゲストにはクリアのパケットがとどめの当たりと同じフレームに届くことがあり、StageClear 中は当たりを処理しないので敵が倒れずドロップも出ない
+			if( IsDestroyQuestEnemyAll() && !Singleton<StageManager>.I.dropItems.Exists( o => null != o && o.isActiveAndEnabled ) )
 			{
 				Singleton<StageManager>.I.CompleteMission();
 			}
