@@ -9,7 +9,7 @@ using System.Text.Json.Nodes;
 public sealed partial class GameServer
 {
 	// App.Network.Error
-	const int ErrQuestNotOpen = 5017, ErrLobbyNotFound = 14001, ErrLobbyNotFoundTryCreate = 14004, ErrNoSlot = 14204;
+	const int ErrQuestNotOpen = 5017, ErrLobbyNotFound = 14001, ErrLobbyNotFoundTryCreate = 14004, ErrNoSlot = 14204, ErrCannotPlayUser = 14913;
 
 	sealed class Room
 	{
@@ -18,6 +18,8 @@ public sealed partial class GameServer
 		public int GameType;		// CoopManager.GameType
 		public int QuestId;
 		public bool Published;		// in the room list and open to a random join
+		public bool FollowersOnly;	// published to the members' mutual followers only (their room list, coop2/publishlist)
+		public int FilterTag;		// the room's tags (RoomTag bits) since it was published
 		public bool Started;		// the quest generated: no one joins any more
 		public int HostUserId;
 		public readonly Seat[] Slots = new Seat[4];	// null: waiting for a member
@@ -107,6 +109,7 @@ public sealed partial class GameServer
 			GameType = (int)call.Body["gameType"],
 			QuestId = questId,
 			Published = (bool?)call.Body["isPublished"] ?? false,
+			FilterTag = (int?)call.Body["filterTag"] ?? 0,
 			HostUserId = UserIdOf(call.Account),
 		};
 		room.Slots[0] = new Seat { Account = call.Account, Token = (string)call.Body["token"] ?? NewToken() };
@@ -147,7 +150,21 @@ public sealed partial class GameServer
 	JsonNode RoomJoinRandomQuest(Call call)
 	{
 		int questId = (int)call.Body["questId"];
-		return Join(call, m_Rooms.Values.FirstOrDefault(r => r.QuestId == questId && r.Published && IsOpen(r)), ErrLobbyNotFoundTryCreate);
+		return Join(call, m_Rooms.Values.FirstOrDefault(r => r.QuestId == questId && r.Published && !r.FollowersOnly && IsOpen(r)), ErrLobbyNotFoundTryCreate);
+	}
+
+	// RoomModel.RequestJoinRandomDifficulty (locationId, difficulty): a room open to all of a quest of that location and
+	// difficulty, with the quest (questInfo) the player joins for
+	[Api("ajax/room/joinrandomdifficulty")]
+	JsonNode RoomJoinRandomDifficulty(Call call)
+	{
+		if (call.Account == null) return Error(1004);
+		int locationId = (int?)call.Body["locationId"] ?? 0, difficulty = (int?)call.Body["difficulty"] ?? 0;
+		Room room = m_Rooms.Values.FirstOrDefault(r => r.Published && !r.FollowersOnly && IsOpen(r)
+			&& CoopQuest(HostOf(r).Account, r.QuestId) is JsonObject q && (int)q["listId"] == locationId && ((int?)q["difficulty"] ?? 0) == difficulty);
+		JsonNode joined = Join(call, room, ErrLobbyNotFound);
+		if ((int)joined["error"] == 0) joined["result"]["questInfo"] = Copy(CoopQuest(call.Account, room.QuestId));
+		return joined;
 	}
 
 	static bool IsOpen(Room room) { return !room.Started && room.Slots.Any(s => s == null); }
@@ -202,27 +219,94 @@ public sealed partial class GameServer
 		List<int> questIds = call.Body["questIds"] is JsonArray ids ? ids.Select(i => (int)i).ToList() : new List<int>();
 		int locationId = (int?)call.Body["locationId"] ?? 0;
 		JsonArray lobbies = new JsonArray(), friends = new JsonArray();	// friends: the members (HelperInfo, Area.cs), their units on the list
-		foreach (Room room in m_Rooms.Values.Where(r => r.Published && IsOpen(r)))
+		foreach (Room room in m_Rooms.Values.Where(r => r.Published && !r.FollowersOnly && IsOpen(r)))
 		{
-			Seat host = room.Slots.First(s => s != null && UserIdOf(s.Account) == room.HostUserId);
-			JsonObject quest = CoopQuest(host.Account, room.QuestId);
-			JsonObject mission = CoopMission(host.Account, (int)quest["listId"]);
+			JsonObject quest = CoopQuest(HostOf(room).Account, room.QuestId);
 			if (questIds.Count > 0 && !questIds.Contains(room.QuestId)) continue;
 			if (locationId != 0 && (int)quest["listId"] != locationId) continue;
-			JsonObject lobby = new JsonObject
-			{
-				["hostUserId"] = room.HostUserId,
-				["gameType"] = room.GameType,
-				["inviteCode"] = room.InviteCode,
-				["questInfo"] = new JsonObject { ["questId"] = room.QuestId, ["name"] = Copy(quest["name"]), ["difficulty"] = Copy(quest["difficulty"]) },
-				["locationInfo"] = new JsonObject { ["locationId"] = Copy(quest["listId"]), ["name"] = Copy(mission?["name"]), ["bannerImg"] = Copy(mission?["bannerImg"]) },
-			};
-			Seat[] guests = room.Slots.Where(s => s != null && s != host).ToArray();
-			for (int i = 0; i < guests.Length; i++) lobby["guestUserId" + (i + 1)] = UserIdOf(guests[i].Account);
-			lobbies.Add(lobby);
+			lobbies.Add(LobbyOf(room));
 			foreach (Seat seat in room.Slots.Where(s => s != null)) friends.Add(Helper(seat.Account["state"]));
 		}
 		return new JsonObject { ["error"] = 0, ["result"] = new JsonObject { ["lobbies"] = lobbies, ["friends"] = friends } };
+	}
+
+	// MutualFollowerRoomListModel: the published rooms still open that hold a player who follows the account and whom it follows
+	[Api("ajax/coop2/publishlist")]
+	JsonNode CoopPublishList(Call call)
+	{
+		if (call.Account == null) return Error(1004);
+		int me = UserIdOf(call.Account);
+		JsonArray lobbies = new JsonArray(), friends = new JsonArray();
+		foreach (Room room in m_Rooms.Values.Where(r => r.Published && IsOpen(r)))
+		{
+			Seat[] members = room.Slots.Where(s => s != null).ToArray();
+			if (members.Any(s => s.Account == call.Account)) continue;
+			if (!members.Any(s => Follows(s.Account, me) && Follows(call.Account, UserIdOf(s.Account)))) continue;
+			lobbies.Add(LobbyOf(room));
+			foreach (Seat seat in members) friends.Add(Helper(seat.Account["state"]));
+		}
+		return new JsonObject { ["error"] = 0, ["result"] = new JsonObject { ["lobbies"] = lobbies, ["friends"] = friends } };
+	}
+
+	Seat HostOf(Room room) { return room.Slots.First(s => s != null && UserIdOf(s.Account) == room.HostUserId); }
+
+	// LobbyInfo: a room as the room lists show it, its host and guests, its quest and location
+	JsonObject LobbyOf(Room room)
+	{
+		Seat host = HostOf(room);
+		JsonObject quest = CoopQuest(host.Account, room.QuestId);
+		JsonObject mission = CoopMission(host.Account, (int)quest["listId"]);
+		JsonObject lobby = new JsonObject
+		{
+			["hostUserId"] = room.HostUserId,
+			["gameType"] = room.GameType,
+			["inviteCode"] = room.InviteCode,
+			["questInfo"] = new JsonObject { ["questId"] = room.QuestId, ["name"] = Copy(quest["name"]), ["difficulty"] = Copy(quest["difficulty"]) },
+			["locationInfo"] = new JsonObject { ["locationId"] = Copy(quest["listId"]), ["name"] = Copy(mission?["name"]), ["bannerImg"] = Copy(mission?["bannerImg"]) },
+		};
+		Seat[] guests = room.Slots.Where(s => s != null && s != host).ToArray();
+		for (int i = 0; i < guests.Length; i++) lobby["guestUserId" + (i + 1)] = UserIdOf(guests[i].Account);
+		return lobby;
+	}
+
+	// CoopPublishModel (CoopPublish: lobbyId, isMutualFollow): the room opened to a random join and the room list, or to the
+	// members' mutual followers only; its free slots are open
+	[Api("ajax/coop2/publish")]
+	JsonNode CoopPublish(Call call)
+	{
+		if (!m_Rooms.TryGetValue((string)call.Body["lobbyId"] ?? "", out Room room)) return Error(ErrLobbyNotFound);
+		room.Published = true;
+		room.FollowersOnly = (bool?)call.Body["isMutualFollow"] ?? false;
+		room.FilterTag = (int?)call.Body["filterTag"] ?? room.FilterTag;
+		JsonObject info = new JsonObject { ["availableNum"] = room.Slots.Count(s => s == null) };
+		for (int i = 1; i < room.Slots.Length; i++) info["slotState" + i] = room.Slots[i] == null ? 1 : 0;
+		return new JsonObject { ["error"] = 0, ["result"] = new JsonObject { ["publishInfo"] = info } };
+	}
+
+	// CoopChangeQuestListModel (lobbyId): the quests the room's host may change it to, as the portal's quest list
+	[Api("ajax/coop2/change-quest-list")]
+	JsonNode CoopChangeQuestList(Call call)
+	{
+		if (!m_Rooms.TryGetValue((string)call.Body["lobbyId"] ?? "", out Room room)) return Error(ErrLobbyNotFound);
+		JsonObject state = HostOf(room).Account["state"].AsObject();
+		return new JsonObject { ["error"] = 0, ["result"] = new JsonObject
+		{
+			["coopLists"] = Copy(state["coopLists"]) ?? new JsonArray(),
+			["coopQuests"] = Copy(state["coopQuests"]) ?? new JsonArray(),
+			["enableOnlineMatch"] = true,
+		} };
+	}
+
+	// CoopChangeQuestModel (lobbyId, questId): the room's quest from now on; a member for whom it is not open keeps it
+	// (ERR_COOP_EXIST_CANNOT_PLAY_USER)
+	[Api("ajax/coop2/change-quest")]
+	JsonNode CoopChangeQuest(Call call)
+	{
+		if (!m_Rooms.TryGetValue((string)call.Body["lobbyId"] ?? "", out Room room)) return Error(ErrLobbyNotFound);
+		int questId = (int?)call.Body["questId"] ?? 0;
+		if (room.Slots.Any(s => s != null && CoopQuest(s.Account, questId) == null)) return Error(ErrCannotPlayUser);
+		room.QuestId = questId;
+		return new JsonObject { ["error"] = 0 };
 	}
 
 	// RoomModel: the room, its members and where its relay is
@@ -251,6 +335,7 @@ public sealed partial class GameServer
 					["hostUserId"] = room.HostUserId,
 					["questId"] = room.QuestId,
 					["openRandom"] = room.Published ? 1 : 0,
+					["filterTag"] = room.FilterTag,
 					["isQuestSync"] = true,	// the members end the quest together (the host's FailQuest reaches the guests)
 					["wsHost"] = m_RelayHost,
 					["wsPorts"] = new JsonArray(RelayPort),
@@ -260,12 +345,13 @@ public sealed partial class GameServer
 		};
 	}
 
-	// RoomModel.UserInfo: a member as the others see him, with the leader of his deck (its card and weapon)
-	static JsonObject MemberInfo(Seat seat)
+	// RoomModel.UserInfo: a member as the others see him, with the leader of his deck (its card and weapon) and his stamp decks
+	JsonObject MemberInfo(Seat seat)
 	{
 		JsonObject state = seat.Account["state"].AsObject();
 		int deckNo = (int?)state["userStatus"]?["deckNo"] ?? 0;
-		JsonNode leader = state["decks"]?[deckNo]?["units"]?.AsArray().FirstOrDefault();
+		JsonArray units = state["decks"]?[deckNo]?["units"]?.AsArray();	// the unit picked for co-op (coop/updatedeck), else the deck's first
+		JsonNode leader = units?.FirstOrDefault(u => (string)u["ueId"] == (string)state["coopUeId"]) ?? units?.FirstOrDefault();
 		JsonNode card = state["cards"]?.AsArray().FirstOrDefault(c => (string)c["ucId"] == (string)leader?["ucId"]);
 		JsonNode weapon = state["weapons"]?.AsArray().FirstOrDefault(w => (string)w["uwId"] == (string)leader?["uwId"]);
 		JsonObject info = new JsonObject
@@ -275,11 +361,47 @@ public sealed partial class GameServer
 			["name"] = Copy(state["userInfo"]["name"]),
 			["level"] = Copy(state["userStatus"]?["level"]) ?? 1,
 			["card"] = Copy(card) ?? new JsonObject(),
-			["equipment"] = new JsonObject { ["ucid"] = Copy(leader?["ucId"]), ["uwid"] = Copy(leader?["uwId"]) },
+			["equipment"] = new JsonObject { ["eid"] = Copy(leader?["ueId"]), ["ucid"] = Copy(leader?["ucId"]), ["uwid"] = Copy(leader?["uwId"]) },
 		};
 		if (weapon != null) info["weapon"] = Copy(weapon);
+		info["lobbyStampDeck"] = StampDeck(state, "stampDeck");
+		info["ingameStampDeck"] = StampDeck(state, "ingameStampDeck");
 		return info;
 	}
+
+	// The stamps (StampModel.StampReceiveParam: ustId, stId, img, se): Accounts.json's "stamps", which every account holds; an
+	// account's two decks (the room's and the battle's) are six stamp ids each
+	JsonArray StampDeck(JsonObject state, string deck)
+	{
+		JsonArray stamps = m_Data["stamps"]?.AsArray() ?? new JsonArray();
+		return new JsonArray(((state[deck] as JsonArray) ?? new JsonArray())
+			.Select(id => Copy(stamps.FirstOrDefault(st => (int)st["stId"] == (int)id))).Where(st => st != null).ToArray());
+	}
+
+	// StampModel (stamp/alllist): the stamps held and the two decks
+	[Api("ajax/stamp/alllist")]
+	JsonNode StampAllList(Call call)
+	{
+		if (call.Account == null) return Error(1004);
+		JsonObject state = call.Account["state"].AsObject();
+		return new JsonObject { ["error"] = 0, ["result"] = new JsonObject { ["stampList"] = Copy(m_Data["stamps"]) ?? new JsonArray(),
+			["stampDeck"] = StampDeck(state, "stampDeck"), ["ingameStampDeck"] = StampDeck(state, "ingameStampDeck") } };
+	}
+
+	// StampModel.StampSendParam (stamp/updatedeck: stIds, igStIds): the two decks set, read back by the room's next answer
+	[Api("ajax/stamp/updatedeck")]
+	JsonNode StampUpdateDeck(Call call)
+	{
+		if (call.Account == null) return Error(1004);
+		JsonObject state = call.Account["state"].AsObject();
+		foreach (var (sent, deck) in new[] { ("stIds", "stampDeck"), ("igStIds", "ingameStampDeck") })
+			if (call.Body[sent] is JsonArray ids) state[deck] = Copy(ids);
+		return new JsonObject { ["error"] = 0, ["result"] = new JsonObject() };
+	}
+
+	// a stamp's picture (StampMaker: Stamp/Icon/<img>.png): the art is missing, a blank
+	[Asset("Stamp/")]
+	byte[] StampArt(Call call) { return new byte[0]; }
 
 	// QuestGenerateModel.RequestCoop: the room's quest (its stages as a solo quest's, Quest.cs) for each member under his
 	// own token; the room takes no one more
@@ -299,6 +421,36 @@ public sealed partial class GameServer
 		result["slotInfo"] = Copy(RoomAnswer(room)["result"]["userLobby"]["slotInfos"]);
 		result["userContinueTokens"] = tokens;
 		return new JsonObject { ["error"] = 0, ["result"] = result };
+	}
+
+	// CoopUpdateDeck (ueid): the unit of the account's deck it plays in co-op rooms from now on, as the room's next answer
+	// shows it
+	[Api("ajax/coop/updatedeck")]
+	JsonNode CoopUpdateDeck(Call call)
+	{
+		if (call.Account == null) return Error(1004);
+		call.Account["state"]["coopUeId"] = (string)call.Body["ueid"];
+		return new JsonObject { ["error"] = 0 };
+	}
+
+	// QuestContinueModel (QuestContinueSendParam: qt, targetUserId): a fallen member of the room's battle continued for the
+	// quest's continueCostList.one crystals of the account (too few: ERR_CRYSTAL_NOT_ENOUGH); the crystals left, the
+	// continue token of the one continued (the battle carries it on)
+	[Api("ajax/coop2/continueone")]
+	JsonNode CoopContinueOne(Call call)
+	{
+		if (call.Account == null) return Error(1004);
+		Room room = m_Rooms.Values.FirstOrDefault(r => r.Started && r.Slots.Any(s => s != null && s.Account == call.Account));
+		if (room == null) return Error(ErrLobbyNotFound);
+		int target = (int?)call.Body["targetUserId"] ?? -1;
+		Seat seat = room.Slots.FirstOrDefault(s => s != null && UserIdOf(s.Account) == target) ?? room.Slots.First(s => s != null && s.Account == call.Account);
+		JsonObject status = call.Account["state"]["userStatus"].AsObject();
+		int cost = (int?)s_Quests["quests"][room.QuestId.ToString()]?["continueCostList"]?["one"] ?? 0;
+		if (((int?)status["crystal"] ?? 0) < cost) return Error(1008);
+		AddTo(status, "crystal", -cost);
+		seat.ContinueToken = NewToken();
+		return new JsonObject { ["error"] = 0, ["result"] = new JsonObject { ["crystal"] = (int)status["crystal"], ["ct"] = NewToken(),
+			["userContinueTokens"] = new JsonArray(new JsonObject { ["userId"] = UserIdOf(seat.Account), ["continueToken"] = seat.ContinueToken }) } };
 	}
 
 	// QuestRetireModel: the account's status and items as they are (a retired quest gives nothing)
