@@ -68,7 +68,9 @@ static partial class Program
 		"UI_JetTravelEventLIstItem = UI_JetTravelEventListItem", "UI_JetTravelLocationItem = UI_JetTravelLocationListItem",
 		"UI_MonsterInfoView = UI_MonsterInfoListItem", "UI_TwinMonsterInfoView = UI_MonsterInfoListMonthly",
 		"EventQuestDetailDialog = QuestDetailDialog", "EventQuestChangeDetailDialog = QuestChangeDetailDialog",
-		"OpenOnlineShortDialog = OpenOnlineDialog", "PortalCommon = PortalCommonUI",
+		"OpenOnlineShortDialog = OpenOnlineDialog", "QuestChanger = RoomQuestChangerView", "UI_StampObject = StampObject",
+		"UnitEditorView = UnitEditorView Camera/Camera",	// 協力ルームのキャラ変更は自分のカメラを持つ（UnitEditorView.Awake）
+		"PortalCommon = PortalCommonUI",
 		"UI_GachaWeaponResult_v2 UI_GachaWeaponResult_catora = UI_GachaWeaponResult",
 		"UI_GachaWeaponCrystal_v2 UI_GachaWeaponCrystal_catora = UI_GachaWeaponCrystal",
 		"UI_GachaCharaCrystal_catora = UI_GachaCharaCrystal", "UI_GachaCharaResult_catora = UI_GachaCharaResult",
@@ -201,6 +203,8 @@ static partial class Program
 		{ "UI_TownMissionIcon.m_SpriteRarities", "5" },
 		{ "UI_BidGame.m_difficulityIcons", "5" },	// 4つの難易度と合計
 		{ "UI_InfiniteRestrictItem.m_HeartSprits", "2" },	// スタミナのハート2つ
+		{ "SelectableButtonGroup.m_ButtonList", "1" },	// 協力ルームの公開の窓のタグのボタン（OpenOnlineDialog.Open が1つ目を選ぶ）
+		{ "UI_StampDeckMenu.equipStampItems", "6" },	// スタンプのデッキの6枠
 	};
 	// プレハブが持つ配列の要素数（"クラス.フィールド" -> 数。実行中に入る物の参照は空）: クエスト一覧の行は説明の行数ごとの配置
 	// （1つ目を使う）、インゲームのプレイヤーの枠（InGameManager.MaxPlayerNum）
@@ -267,6 +271,7 @@ static partial class Program
 		{ "UI_UserStatus.m_EmblemEditButton", new[] { "UIButton", "BoxCollider" } },	// プロフィールの紋章の編集ボタン（押せない方はダイアログを出す）
 		{ "UI_UserStatus.m_EmblemNotEditButton", new[] { "UIButton", "BoxCollider" } },
 		{ "UI_GuildSkillTreeItem.openLight", new[] { "MeshRenderer" } },	// ギルドスキルツリーの習得済みの光（UI_GuildSkillTreeItem.Update が色を付ける）
+		{ "UI_StampButton", new[] { "UITexture", "UIButton", "BoxCollider" } },	// スタンプのボタンはその絵を持つ（UI_EmotionMenu.SetStampButtons）
 	};
 	// 一緒に付いた Tween の onFinished にプレハブが繋ぐ持ち主のメソッド（フィールド名 -> Tween の順に）。Tween は止めて置かれ、
 	// ダイアログが有効にして再生する: 閉じ終わりの OnCloseComplete が答えを呼び出し側へ返す（UI_Dialog.cs:254-274）
@@ -337,6 +342,8 @@ static partial class Program
 		{ "UI_QuestListItem.m_ButtonBG", "OnButton" },	// クエスト一覧の行（UI_QuestListItem.cs:872）
 		{ "UI_UserStatus.m_EmblemEditButton", "OnButton" },	// プロフィールの紋章の編集ボタン（UI_UserStatus.OnButton が名前で見分ける）
 		{ "UI_UserStatus.m_EmblemNotEditButton", "OnButton" },
+		{ "RoomHeaderButtonControl.m_EditChara", "OnButtonCharaChange" },	// 協力ルームの編成ボタン（RoomHeaderButtonControl がそれぞれ受ける）
+		{ "RoomHeaderButtonControl.m_EditDeck", "OnButtonCardEdit" }, { "RoomHeaderButtonControl.m_Coop4OnlineButton", "OnButtonOpenOnline" },
 	};
 	// コードが名前で見分けるプレハブの中のオブジェクトの名前（"クラス.フィールド" -> 名前）: 探索の依頼の種類のボタンの雛形
 	// （複製は "TopBtn(Clone)"、UI_ExploreMenu.OnButton）
@@ -380,6 +387,7 @@ static partial class Program
 	{
 		{ "UI_FooterMenu.m_mainButtons", new[] { "UI_FooterMainButtonQuest", "UI_FooterMainButtonTown", "UI_FooterMainButtonParty",
 			"UI_FooterMainButtonPortal", "UI_FooterMainButtonGacha" } },
+		{ "SelectableButtonGroup.m_ButtonList", new[] { "SelectableRoomTagButton" } },	// 公開の窓のタグのボタン（OpenOnlineDialog.GetCurrentTagList）
 	};
 	// 装備品の一覧のプレハブの子（UI_AccessoryListBase.Awake が道の名前で探す札・ボタン・パネル）
 	static readonly string[] s_AccessoryListParts = { "Anchor AccessoryName/Sprite Name BG/Label Name:UILabel",
@@ -782,7 +790,7 @@ static partial class Program
 			Array array = Array.CreateInstance(et, size);
 			for (int i = 0; i < array.Length; i++)
 				if (!typeof(UnityEngine.Object).IsAssignableFrom(et)) array.SetValue(Activator.CreateInstance(et, true), i);
-				else if (held && IsReference(et)) array.SetValue(NewReference(owner, "", f.Name + i, et), i);
+				else if (held && IsReference(et)) array.SetValue(NewReference(owner, "", f.Name + i, s_Elements.TryGetValue(declaring.Name + "." + f.Name, out string[] kinds) ? Find(kinds[i]) : et), i);
 			f.SetValue(target, array);
 			if (held && !typeof(UnityEngine.Object).IsAssignableFrom(et)) Fill(owner, declaring, target, f, depth);	// 要素をプレハブの部品として
 		}
