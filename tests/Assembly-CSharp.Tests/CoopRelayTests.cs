@@ -72,7 +72,7 @@ public class CoopRelayTests : IDisposable
 
 	// frames at the phone's pace (each frame its frameTime of real time: the requests and the socket answer on other
 	// threads, and the game's own time-outs count game time) until done, 20 s at most
-	static bool RunUntil(Func<bool> done)
+	internal static bool RunUntil(Func<bool> done)
 	{
 		Stopwatch clock = Stopwatch.StartNew();
 		for (int i = 0; !done() && clock.Elapsed.TotalSeconds < 20; i++)
@@ -91,7 +91,7 @@ public class CoopRelayTests : IDisposable
 		return "00" + header.Length.ToString("X4") + header + json;
 	}
 
-	static JsonObject Post(string url, string token, string body)
+	internal static JsonObject Post(string url, string token, string body)
 	{
 		using HttpClient client = new HttpClient();
 		HttpRequestMessage request = new HttpRequestMessage(HttpMethod.Post, url) { Content = new StringContent(body, Encoding.UTF8, "application/json") };

@@ -1,0 +1,168 @@
+using System;
+using System.IO;
+using System.Linq;
+using System.Text.Json.Nodes;
+using UnityEngine;
+using Xunit;
+using Error = App.Network.Error;
+using static CoopRelayTests;
+
+// A co-op room's jobs against the server stand-in (its Accounts.json) and its relay: player 1 is the game (the start's
+// resident managers: its NetworkManager, CoopManager and StampManager), player 2 posts as its own device would. The
+// followers' room list, the quest changed in a room, the stamp decks a room hands on, a fallen member's continue, the
+// random join of a location's difficulty.
+public class CoopRoomJobTests : IDisposable
+{
+	const string Token1 = "standin-token-0001", Token2 = "standin-token-0002";
+	readonly GameServer m_Server;
+	readonly string m_Host;
+	string m_StartupList;
+
+	public CoopRoomJobTests()
+	{
+		m_Host = "http://127.0.0.1:" + FreePort() + "/";
+		m_Server = new GameServer(m_Host, s => { }) { RelayPort = FreePort() };
+		m_Server.Start();
+		TitleScreenTests.ClearScene();
+		Program.StartCommon(m_Host);
+		EngineLoop.RunFrame();
+		NetworkManager.I.m_Token = Token1;
+		GlobalDataManager.I.m_Player.info.id = 100001;
+		string list = AssetModel.List.BulkDownload.GetStartupAssetPath();	// the startup bundles downloaded before (CoopRelayTests)
+		NetworkManager.IsVersionCached(NetworkManager.GetRequestURL(list), NetworkManager.GetAssetVersion(list), out m_StartupList);
+		Directory.CreateDirectory(NetworkManager.CacheDirectory);
+		File.WriteAllBytes(m_StartupList, new byte[0]);
+	}
+
+	public void Dispose()
+	{
+		if (ValnetixWebSocket.I != null && ValnetixWebSocket.I.IsConnected()) ValnetixWebSocket.I.Close();
+		EngineLoop.RunFrames(2);
+		TitleScreenTests.ClearScene();
+		Application.sceneLoader = null;
+		Resources.prefabBuilder = null;
+		m_Server.Dispose();
+		if (m_StartupList != null) File.Delete(m_StartupList);
+	}
+
+	// the game's own request and model, answered
+	static TModel Request<TSend, TModel>(string url, TSend send) where TModel : BaseModel
+	{
+		TModel answer = null;
+		NetworkManager.I.Request<TSend, TModel>(url, send, m => answer = m);
+		Assert.True(RunUntil(() => answer != null));
+		return answer;
+	}
+
+	// player 2's room of the quest, its id
+	string Player2sRoom(int questId, bool published)
+	{
+		JsonObject room = Post(m_Host + "ajax/room/create", Token2, "{\"questId\":" + questId + ",\"gameType\":0,\"isPublished\":" + (published ? "true" : "false") + "}");
+		return (string)room["result"]["userLobby"]["id"];
+	}
+
+	static void CreateRoom(int questId)
+	{
+		bool? created = null;
+		CoopManager.I.CreateRoom(questId, ok => created = ok);
+		Assert.True(RunUntil(() => created.HasValue));
+		Assert.True(created.Value);
+	}
+
+	[Fact]
+	public void FollowersRoomListHoldsTheOpenRoomsOfMutualFollowersOnly()
+	{
+		string id = Player2sRoom(9001, false);
+		Post(m_Host + "ajax/coop2/publish", Token2, "{\"lobbyId\":\"" + id + "\",\"isMutualFollow\":true}");	// to its followers only
+		Assert.Empty(Request<string, MutualFollowerRoomListModel>(MutualFollowerRoomListModel.URL, string.Empty).result.lobbies);	// player 2 follows player 1, not back
+
+		Post(m_Host + "ajax/friend/follow", Token1, "{\"friendUserId\":100002}");
+		MutualFollowerRoomListModel.Param followers = Request<string, MutualFollowerRoomListModel>(MutualFollowerRoomListModel.URL, string.Empty).result;
+		LobbyInfo lobby = Assert.Single(followers.lobbies);
+		Assert.Equal(100002, lobby.hostUserId);
+		Assert.Equal("Forest Hunt", lobby.questInfo.name);
+		Assert.Equal("Player2", Assert.Single(followers.friends).userInfo.name);
+		Assert.Empty(Request<PublicRoomListModel.SendData, PublicRoomListModel>(PublicRoomListModel.URL, new PublicRoomListModel.SendData()).result.lobbies);	// not in the public list
+	}
+
+	[Fact]
+	public void RoomsQuestChangesToOneEveryMemberHasAndTheRoomReadsItBack()
+	{
+		CreateRoom(9001);
+		string id = CoopManager.I.GetRoomId();
+		Post(m_Host + "ajax/room/joindirect", Token2, "{\"partyNumber\":\"" + CoopManager.I.RoomInfo.userLobby.partyNumber + "\"}");
+		CoopQuestModel.Param choices = Request<CoopChangeQuestListModel.SendParam, CoopChangeQuestListModel>(CoopChangeQuestListModel.Path,
+			new CoopChangeQuestListModel.SendParam { lobbyId = id }).result;
+		Assert.Equal(new[] { "Forest Hunt", "Forest Boss", "Forest Wolf" }, choices.coopQuests.Select(q => q.name));
+
+		Assert.Equal(Error.ERR_COOP_EXIST_CANNOT_PLAY_USER, Request<CoopChangeQuestModel.SendParam, CoopChangeQuestModel>(CoopChangeQuestModel.Path,
+			new CoopChangeQuestModel.SendParam { lobbyId = id, questId = 9009 }).Error);	// no member has it
+		Assert.Equal(Error.None, Request<CoopChangeQuestModel.SendParam, CoopChangeQuestModel>(CoopChangeQuestModel.Path,
+			new CoopChangeQuestModel.SendParam { lobbyId = id, questId = 9002 }).Error);
+		bool? updated = null;
+		CoopManager.I.UpdateRoomInfo(ok => updated = ok);
+		Assert.True(RunUntil(() => updated.HasValue));
+		Assert.Equal(9002, CoopManager.I.RoomInfo.userLobby.questId);
+		Assert.Equal("Forest Boss", CoopManager.I.RoomInfo.coopQuestInfo.coopQuest.name);
+	}
+
+	[Fact]
+	public void RoomHandsOnTheStampDecksAndTheDeckSetIsTheNextRoomsDeck()
+	{
+		CreateRoom(9001);
+		Assert.Equal(new[] { 1, 2, 3, 4, 5, 6 }, StampManager.I.GetMyStampDeckIds(StampData.DeckType.Lobby));
+		Assert.NotNull(StampManager.I.GetStampTexture(3));	// its picture loaded: the emotion menu's stamp buttons show it
+
+		StampManager.I.SetStampDeck(StampManager.I.GetStampDeck(StampData.DeckType.Lobby).Reverse().ToArray(), StampData.DeckType.Ingame);
+		bool set = false;
+		StampManager.I.StartCoroutine(StampManager.I.RequestSetStampDeck(() => set = true));
+		Assert.True(RunUntil(() => set));
+		StampManager.I.SetStampDeck(StampManager.I.GetStampDeck(StampData.DeckType.Lobby), StampData.DeckType.Ingame);	// the device forgets
+		CoopManager.I.CreateStampData(CoopManager.I.RoomInfo.userLobby.slotInfos);
+		Assert.Equal(new[] { 1, 2, 3, 4, 5, 6 }, StampManager.I.GetMyStampDeckIds(StampData.DeckType.Ingame));	// the old answer's
+		bool? updated = null;
+		CoopManager.I.UpdateRoomInfo(ok => updated = ok);
+		Assert.True(RunUntil(() => updated.HasValue));
+		CoopManager.I.CreateStampData(CoopManager.I.RoomInfo.userLobby.slotInfos);
+		Assert.Equal(new[] { 6, 5, 4, 3, 2, 1 }, StampManager.I.GetMyStampDeckIds(StampData.DeckType.Ingame));
+	}
+
+	[Fact]
+	public void FallenMemberContinuesForTheQuestsCrystalsWhileTheyLast()
+	{
+		CreateRoom(9003);	// Forest Wolf: 50 crystals a continue
+		QuestGenerateModel generated = Request<QuestGenerateModel.RequestCoop, QuestGenerateModel>(QuestGenerateModel.RequestCoop.path,
+			new QuestGenerateModel.RequestCoop { id = CoopManager.I.GetRoomId(), questToken = QuestGenerateModel.CreateQuestToken() });
+		Assert.Equal(50, generated.result.continueCostList.one);
+		CoopManager.I.IsCoop = true;
+		Assert.Equal("ajax/coop2/continueone", QuestContinueModel.URL_ONE);
+		foreach (int left in new[] { 100, 50, 0 })
+		{
+			QuestContinueModel continued = Request<QuestContinueSendParam, QuestContinueModel>(QuestContinueModel.URL_ONE,
+				new QuestContinueSendParam { qt = generated.result.qt, targetUserId = 100001 });
+			Assert.Equal(left, continued.result.crystal);
+			Assert.Equal(100001, Assert.Single(continued.result.userContinueTokens).userId);
+		}
+		Assert.Equal(Error.ERR_CRYSTAL_NOT_ENOUGH, Request<QuestContinueSendParam, QuestContinueModel>(QuestContinueModel.URL_ONE,
+			new QuestContinueSendParam { qt = generated.result.qt, targetUserId = 100001 }).Error);
+	}
+
+	[Fact]
+	public void RandomJoinOfADifficultyFindsAnOpenRoomOfTheLocationAndItsQuest()
+	{
+		Error joined = Error.Unknown;
+		CoopManager.I.JoinRoomRandomDifficulty(1, 0, RoomModel.SlotInfo.Status.WAITING, e => joined = e);
+		Assert.True(RunUntil(() => UIManager.I.CommonUI.IsOpenDialog()));	// none open: the game's message
+		EngineLoop.RunFrames(30);
+		UIManager.I.CommonUI.CurrentDialog.SendMessage("OnButton", new GameObject("Button OK"));
+		Assert.True(RunUntil(() => joined == Error.ERR_COOP_SEARCH_NOT_FOUND_LOBBY));
+
+		Player2sRoom(9002, true);
+		joined = Error.Unknown;
+		CoopManager.I.JoinRoomRandomDifficulty(1, 0, RoomModel.SlotInfo.Status.WAITING, e => joined = e);
+		Assert.True(RunUntil(() => joined != Error.Unknown));
+		Assert.Equal(Error.None, joined);
+		Assert.Equal(100002, CoopManager.I.RoomInfo.userLobby.hostUserId);
+		Assert.Equal(9002, GlobalDataManager.I.m_CurrentQuest.questId);
+	}
+}
