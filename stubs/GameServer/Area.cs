@@ -6,8 +6,9 @@ using System.Text.Json.Nodes;
 public sealed partial class GameServer
 {
 	// QuestListModel (QuestListSendParam: wid, aid, hard): the area of "aid" (the first area when the device has none yet,
-	// aid -1) as the data file holds it (QuestListModel.Param: mapPath, locations, quests ...); each quest's questStatus as
-	// the account's "quests" keep it; the helpers (friends) are the other accounts, each with the leader of its deck
+	// aid -1) as the data file holds it (QuestListModel.Param: mapPath, locations, quests ...); each quest's questStatus and
+	// talks read as the account's "quests" keep them, a location's mode-open message as Talk.cs opens it; the helpers
+	// (friends) are the other accounts, each with the leader of its deck
 	[Api("ajax/quest/list")]
 	JsonNode QuestList(Call call)
 	{
@@ -19,8 +20,10 @@ public sealed partial class GameServer
 		foreach (JsonNode quest in result["quests"].AsArray())
 		{
 			JsonNode own = played.FirstOrDefault(q => (int)q["questId"] == (int)quest["questId"]);
-			if (own != null) quest["questStatus"] = (int)own["questStatus"];
+			if (own != null) foreach (var field in own.AsObject()) quest[field.Key] = Copy(field.Value);
 		}
+		foreach (JsonNode location in result["locations"].AsArray())
+			if (location["modeOpenMsg"] != null) location["hasModeOpenMsgFlg"] = ModeOpenPending(call.Account, location) ? 1 : 0;
 		result["friends"] = new JsonArray(Accounts.Where(a => a != call.Account).Select(a => (JsonNode)Helper(a["state"])).ToArray());
 		return new JsonObject { ["error"] = 0, ["result"] = result };
 	}

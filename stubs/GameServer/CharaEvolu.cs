@@ -63,10 +63,6 @@ public sealed partial class GameServer
 			["walkCard"] = new JsonObject { ["ucId"] = Copy(card["ucId"]), ["card"] = Copy(card) }, ["items"] = Copy(items) } };
 	}
 
-	// a talk's script (UI_Talk.Import: Event/<name>.txt, the awakened card's talkEventName5): the scripts are not in src/, so empty
-	[Asset("Event/")]
-	byte[] TalkScript(Call call) { return new byte[0]; }
-
 	// DeckUserCardDetailModel (deck/usercarddetail): the card's detail as the account holds it
 	[Api("ajax/deck/usercarddetail")]
 	JsonNode DeckUserCardDetail(Call call)

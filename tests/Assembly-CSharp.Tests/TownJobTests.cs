@@ -182,6 +182,7 @@ public class TownJobTests : IDisposable
 		Assert.Equal(1, (int)GlobalDataManager.I.m_Player.stockCards.Single(c => c.ucId == "1000012").evolveStep);
 		Assert.Equal(2, GlobalDataManager.I.m_Player.stockItems.Single(i => i.iId == 1).num);	// 5 potions less the 3 it cost
 		OutGameManager.I.ChangeScene(OutGameManager.Scene.Town);	// the screen's tap: the Town again, the card's talk, then its end dialog
+		Tap(Open<UI_Talk>(t => t.GetComponentsInChildren<UILabel>().Any(l => l.text.EndsWith("I feel a new strength."))), "OnButton", "Sprite Window BG");
 		Until(() => TownManager.IsValid() && UIManager.I.CommonUI.IsOpenDialog());
 		UIManager.I.CommonUI.CurrentDialog.OnButton(new GameObject("Button OK"));
 		Until(() => !TownManager.I.IsEvolu);
