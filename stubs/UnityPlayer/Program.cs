@@ -103,6 +103,7 @@ static partial class Program
 		"OutGame_Explore_ExploreBG = UI_ExploreCounter",	// バンドル OutGame/Explore/ExploreBG.prefab（探索の背景のカメラの演出）
 		"UI_ResultDropItem = UI_ResultDropItem ItemBG/BoxCollider",	// 成果の品（UI_ExploreResult が ItemBG のコライダーを入れる）
 		"InnBG = BGCamera/Camera PlayerCamera/Camera",	// 宿屋の背景の2つのカメラ（UI_Inn.LoadAsync が名前で探す）
+		"Location_Prefab_ = BGCamera/Camera",	// ロケーションの背景（iconName の無いロケーションの Location/Prefab/.prefab）のカメラ: その絵を待って一覧が開き終わる（UI_Area.SetLocationBGTexture、WaitLocationTextureLoad）
 		"OutGame_WeaponShop_weapon_gousei = UI_WeaponCustomShop",	// 武器の合成の演出（UI_WeaponShop.PlaySlotOpen が取る）
 		"Logo_Prefabs_WeaponShop_logo_weaponshop_Success Logo_Prefabs_WeaponShop_logo_weaponshop_GreatSuccess "
 			+ "Logo_Prefabs_WeaponShop_logo_fullslot = Animation",	// その結果のロゴは動く（UI_WeaponSlotOpenResult が終わりを待つ）
@@ -298,11 +299,15 @@ static partial class Program
 		// ダイアログの OK・やめるは開くとき種類ごとに出し分ける（UI_Dialog.SetupButtons）: コンティニューは はい・いいえ・リトライだけ（UI_ContinueDialog.SetupButtons）
 		"UI_Dialog.m_ButtonOK", "UI_Dialog.m_Cancel",
 		// プロフィールの紋章の押せない編集ボタン・「紋章なし」は開くとき出す（UI_UserStatus.Open）
-		"UI_UserStatus.m_EmblemNotEditButton", "UI_UserStatus.m_LabelNoEmblem" };
+		"UI_UserStatus.m_EmblemNotEditButton", "UI_UserStatus.m_LabelNoEmblem",
+		// ロケーションの会話の選択肢のボタンは選ぶときに出す（UI_LocationTalk.OpenSelector）
+		"UI_LocationTalk.m_SelectButton0", "UI_LocationTalk.m_SelectButton1" };
 	static readonly Dictionary<string, string> s_UnderField = new Dictionary<string, string> { { "CoopInfo.emotionMenu", "m_PlaceCoop" },
 		// プロフィールの紋章の絵・「紋章なし」・編集ボタンは紋章の欄の中: 紋章が開いていないと欄ごと隠れる（UI_UserStatus.Open）
 		{ "UI_UserStatus.m_TextureEmblem", "m_GroupEmblem" }, { "UI_UserStatus.m_LabelNoEmblem", "m_GroupEmblem" },
 		{ "UI_UserStatus.m_EmblemEditButton", "m_GroupEmblem" }, { "UI_UserStatus.m_EmblemNotEditButton", "m_GroupEmblem" },
+		// ロケーションの会話の選択肢の文字はそのボタンの上（選ぶと一緒に隠れる: UI_LocationTalk.CloseSelector）
+		{ "UI_LocationTalk.m_SelectLabel0", "m_SelectButton0" }, { "UI_LocationTalk.m_SelectLabel1", "m_SelectButton1" },
 		// ギルドスキルツリーのメニューの詳細（種類・効果・費用・習得ボタン）は詳細の窓の中: 閉じると隠れる（UI_GuildSkillTreeMenu.CloseDetails）
 		{ "UI_GuildSkillTreeMenu.m_ParameterIcon", "m_DetailRoot" }, { "UI_GuildSkillTreeMenu.m_SkillIcon", "m_DetailRoot" },
 		{ "UI_GuildSkillTreeMenu.m_TypeNameLabel", "m_DetailRoot" }, { "UI_GuildSkillTreeMenu.m_EffectNameLabel", "m_DetailRoot" },
@@ -409,6 +414,7 @@ static partial class Program
 		{ "OutGame_CharacterGacha_Prefabs_CharacterGacha_Cut03", new[] { "light_back_star02", "light_back_star03", "light_back_star04" } },
 		{ "OutGame_CharacterGacha_Prefabs_logo_rarity", new[] { "star_01", "star_02", "star_03", "star_04", "star_05", "rainbow_lune",
 			"rainbow_highlune", "raobow_starlune", "new", "get" } },	// ガチャのレアリティの演出（UI_Gacha.SetupEffectRarity が名前で探す）
+		{ "logo_missioncomplete_island", new[] { "logo_missioncomplete_island/base/posision" } },	// エリアクリアのロゴ（UI_AreaClear.OpenImp が報酬の置き場を名前で探す）
 		{ "UI_UnitListItem", new[] { "Root/Sprite elm:UISprite" } },	// 無限ダンジョンのデッキは属性の背景を名前で探す（UI_InfiniteDeckListItem）
 		{ "UI_AccessoriesEquipList", s_AccessoryListParts.Concat(s_AccessoryEquipListParts).ToArray() }, { "UI_AccessoryEditListStorage", s_AccessoryListParts },
 		{ "UI_AccessoryCustomListStorage", s_AccessoryListParts },

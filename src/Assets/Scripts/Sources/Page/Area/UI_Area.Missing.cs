@@ -51,23 +51,10 @@ public partial class UI_Area : UIController
 				continue;	// エリアのクエストのうち、今のロケーションのものだけ
 			}
 			int height;
-			if (!String.IsNullOrEmpty(quest.beforeTalkEventName))
+			if (!quest.IsReady)
 			{
-				// 事前会話があるクエストの事前会話表示
-				GameObject questListTalk = (GameObject)Instantiate(Resources.Load("UI/Prefabs/UI_QuestListTalkItem"));
-				questListTalk.transform.parent = m_LocationInfo.m_QuestList.transform;
-				questListTalk.transform.localPosition = yOffsetVec;
-				questListTalk.transform.localScale = Vector3.one;
-				var questListTalkItem = questListTalk.GetComponent<UI_QuestListTalkItem>();
-				questListTalkItem.Open(quest, quest.talkEventName, UI_QuestListItem.ItemType.BeforeTalk, OnClickTalkItem);
-				m_LocationInfo.m_QuestListItems.Add(questListTalkItem);
-
-				int diffrentHeight = Math.Max(0, questListTalkItem.GetHeight() - ListItemTalkHeight);
-				if (diffrentHeight > 0)
-				{
-					questListTalk.transform.AddLocalPositionY(-diffrentHeight);
-				}
-				height = ListItemSpace + 160 + diffrentHeight;
+				// 事前会話を読むまでは事前会話の行（読むとクエストの行に替わる: OnPostTalkEnd の UpdateQuestList）
+				height = AddQuestListTalkItem(quest, UI_QuestListItem.ItemType.BeforeTalk, yOffsetVec);
 			}
 			else
 			{
@@ -91,7 +78,33 @@ public partial class UI_Area : UIController
 				height = ListItemSpace + questList.GetHeight();
 			}
 			yOffsetVec += Vector3.down * height;
+			if (quest.IsCleared && !String.IsNullOrEmpty(quest.afterTalkEventName) && quest.afterRead == 0)
+			{
+				// クリア後、まだ読んでいない事後会話の行
+				yOffsetVec += Vector3.down * AddQuestListTalkItem(quest, UI_QuestListItem.ItemType.AfterTalk, yOffsetVec);
+			}
 		}
+	}
+
+	/// <summary>
+	/// クエストの会話（事前・事後）の行を置き、次の行までの高さを返す
+	/// </summary>
+	int AddQuestListTalkItem(QuestModel.Param quest, UI_QuestListItem.ItemType type, Vector3 position)
+	{
+		GameObject questListTalk = (GameObject)Instantiate(Resources.Load("UI/Prefabs/UI_QuestListTalkItem"));
+		questListTalk.transform.parent = m_LocationInfo.m_QuestList.transform;
+		questListTalk.transform.localPosition = position;
+		questListTalk.transform.localScale = Vector3.one;
+		var questListTalkItem = questListTalk.GetComponent<UI_QuestListTalkItem>();
+		questListTalkItem.Open(quest, quest.talkEventName, type, OnClickTalkItem);
+		m_LocationInfo.m_QuestListItems.Add(questListTalkItem);
+
+		int diffrentHeight = Math.Max(0, questListTalkItem.GetHeight() - ListItemTalkHeight);
+		if (diffrentHeight > 0)
+		{
+			questListTalk.transform.AddLocalPositionY(-diffrentHeight);
+		}
+		return ListItemSpace + 160 + diffrentHeight;
 	}
 
 	/// <summary>

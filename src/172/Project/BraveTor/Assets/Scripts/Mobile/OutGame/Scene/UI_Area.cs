@@ -429,6 +429,7 @@ public partial class UI_Area : UIController
 					m_isClearActing = true;
 				}
 				Singleton<UIManager>.I.CommonUI.OpenTalk(talkEventName, this.gameObject, (closeType) => {
+					Singleton<GlobalDataManager>.I.m_CommonSaveData.read.SetLocationTalk(talkEventName);	// 見たトーク演出は次から出さない（上の IsLocationTalk）
 					ShowAreaTalkEvent(++no, onComplete);
 				});
 			} else {
