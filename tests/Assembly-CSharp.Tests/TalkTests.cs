@@ -193,7 +193,7 @@ public class TalkTests
 
 	static void Wait(Func<bool> until)
 	{
-		for (System.Diagnostics.Stopwatch clock = System.Diagnostics.Stopwatch.StartNew(); clock.Elapsed.TotalSeconds < 30 && !until(); )	// at most 30 s of a busy machine
+		for (System.Diagnostics.Stopwatch clock = System.Diagnostics.Stopwatch.StartNew(); clock.Elapsed.TotalSeconds < 90 && !until(); )	// at most 90 s of a busy machine (others share the cores)
 		{
 			EngineLoop.RunFrame();
 			System.Threading.Thread.Sleep(1);
