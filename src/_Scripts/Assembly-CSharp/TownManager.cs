@@ -581,6 +581,28 @@ public partial class TownManager : Singleton<TownManager> {
 		if(mTargetBuilding != null) {
 			requestData.num    	= mTargetBuilding.num;
 		}
+
+		// 収納をサーバーへ（city/keep）: 持ちリストに加え、町の建物から外す
+		TownStorageModel stored = null;
+		yield return StartCoroutine(Singleton<NetworkManager>.I.RequestCoroutine<TownStorageModel.RequestStorageBuilding, TownStorageModel>(
+			TownStorageModel.RequestStorageBuilding.path, new TownStorageModel.RequestStorageBuilding { ubId = requestData.ubId }, (ret) => { stored = ret; }));
+		if (stored.Error != Error.None) {
+			Singleton<UIManager>.I.CommonUI.OpenDialog(Dialog.Type.YesNo, stored.Error, (sel) => {
+				SetWaitRequest(false);
+				IsStorageAction = false;
+				if (sel == Dialog.Result.Yes) {
+					RequestServerStorageBuilding(target);
+				} else {
+					SceneManager.ChangeOutGame(OutGameManager.Scene.Fatal);
+				}
+			});
+			yield break;
+		}
+		Singleton<GlobalDataManager>.I.m_Player.status = stored.result.userStatus;
+		AddKeepInfoList(target.Info.bId, target.Info.bLevel, target.Info.ubId);
+		Singleton<GlobalDataManager>.I.m_Player.town.userCityBuildingArr.RemoveAll(o => o.ubId == target.Info.ubId);
+		buildings.Remove(target);
+		RefreshTownInfo();
 		
 		target.ButtonObject.SetActive(false);
 	
