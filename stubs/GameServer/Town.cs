@@ -38,7 +38,7 @@ public sealed partial class GameServer
 	byte[] TownArt(Call call) { return call.Path.EndsWith(".json") ? Encoding.UTF8.GetBytes("{}") : new byte[0]; }
 
 	// TownModel (city/info): the account's town as it stands, on the floor (basement), room and theme the request asks
-	// (TownModel.ChangeTheme: -1 keeps the one it had)
+	// (TownModel.ChangeTheme: -1 keeps the one it had); a production building's spendTime the time since it was collected
 	[Api("ajax/city/info")]
 	JsonNode CityInfo(Call call)
 	{
@@ -46,6 +46,7 @@ public sealed partial class GameServer
 		JsonObject town = call.Account["state"]["town"].AsObject();
 		foreach (string key in new[] { "basement", "roomNo", "shipThemeOrder" })
 			if ((int?)call.Body[key] >= 0) town[key] = (int)call.Body[key];
+		foreach (JsonObject built in town["userCityBuildingArr"].AsArray().Select(b => b.AsObject())) Produced(built);	// the production buildings' time
 		return new JsonObject { ["error"] = 0, ["result"] = Copy(call.Account["state"]["town"]) };
 	}
 

@@ -92,6 +92,7 @@ static partial class Program
 		"CharacterHitCapsule = CapsuleCollider Rigidbody AttackCollision", "wep_blt_00000003 wep_blt_obj_00020012fire = BoxCollider",
 		"UI_TravelList = TravelListMenu", "UI_ShopList = ShopBuildingList", "UI_ShopTownBuildingList = ShopTownBuildingList",
 		"UI_TownTargetBalloon = TownTargetBalloon", "UI_CompleteLogo = CompleteLogo",
+		"RectArea = MeshRenderer",	// 街の建物を動かすときの置き場の枠（Building.OnMoving がそのマテリアルに色を付ける）
 		"UI_TownMissionBalloon = TownMissionBalloon", "UI_ExploreBalloon = ExploreBalloon",
 		"UI_TownCommonBalloon = TownBalloonBase", "UI_TradeBalloon = TradeBalloon",
 		"UI_ProductionValueIcon = ProductionValueIcon", "UI_ConstructionGauge = UISlider", "UI_JukeBoxMenu = UI_JukeBox",
@@ -137,6 +138,7 @@ static partial class Program
 			"MainMenu/Button Top Back/UIKeyBinding", "MainMenu/shopMenu/frameObject/Title/CloseButton/UIKeyBinding",
 			"ChangeModel/Dialog/DetailInfo/Scroll View/UIScrollView" }.Concat(ComposeParts()).ToArray() },
 		{ "UI_ConstructionGauge", new[] { "Label/UILabel" } },
+		{ "TownManager", new[] { "TownObjectRecycle/TownObjectRecycle" } },	// 街の収納した建物の置き場（TownManager.CoroutineRequestServerStorageBuilding）
 		{ "logo_guildjoined", new[] { "Animation" } },	// ギルド入会のロゴは動き、終わると LogoTrigger が完了を知らせる（UI_GuildShowInfo.ShowJoinGuildLogo）
 	};
 	// 建物の合成のダイアログ（UI_BuildingCompose.Awake が名前で探す）: 名前・説明・所持金・費用、パラメータ、素材のアイテム5つと建物10、ボタン
@@ -245,6 +247,9 @@ static partial class Program
 		{ "UI_AreaLocation.m_UISprite", new[] { "UIButton", "BoxCollider" } },	// 地図のロケーションボタン
 		{ "TownManager.townCamera", new[] { "Camera" } },	// 街のカメラ、ショップのリスト、カテゴリ、心の進化の一覧
 		{ "ShopTownBuildingList.listPanel", new[] { "UIScrollView" } },
+		{ "ShopBuildingList.listPanel", new[] { "UIScrollView" } },	// ショップの建てる・倉庫のリスト（ShopBuildingList.ResetScrollView）
+		{ "BuildingInfoMenu.originalWeaponStatusCell", new[] { "WeaponStatusCell" } },	// 建物の情報の能力の上がり幅の欄の雛形
+		{ "UI_TownStorage.m_ListRoot", new[] { "UIScrollView" } },	// 倉庫のタブの一覧
 		{ "UI_ShopCategory.decoObject", new[] { "UISprite", "UIButton", "BoxCollider" } },
 		{ "TownEvolMenu.m_ScrollView", new[] { "UIScrollView" } },
 		{ "allButtonArray24", new[] { "BuildingMenuButtonController" } },	// 建物メニューの建設時間短縮チケットのボタン（BUTTON_INDEX.BUILD_TIME_TICKET）
@@ -358,6 +363,9 @@ static partial class Program
 		{ "ShopMenuBuild.m_CategoryMenuPrefab", "UI_ShopCategory" },	// 街のショップのカテゴリメニューとリストの項目、心の進化の一覧の項目
 		{ "ShopMenuLevelUp.m_CategoryMenuPrefab", "UI_ShopCategory" },
 		{ "ShopTownBuildingList.listItemPrefab", "ShopLevelUpListItem" },
+		{ "ShopBuildingList.listItemPrefab", "ShopBuildingListItem" },	// ショップの建てる・倉庫のリストの項目、お出かけのフレンドの項目
+		{ "TravelListMenu.itemPrefab", "TravelListItem" },
+		{ "ShopMenuStorage.m_StoragePrefab", "UI_TownStorage" },	// ショップの倉庫のタブ（一括で収納する建物の一覧）
 		{ "TownEvolMenu.m_ItemPrefab", "TownEvolMenuItem" },
 	};
 	// プレハブが指すアート（アトラス、描画部品のマテリアル）は無いので空の代わり
