@@ -65,11 +65,11 @@ public class TownActionTests : IClassFixture<TownActionTests.Town>
 
 	public TownActionTests(Town town) { }
 
-	// frames until `done` (the requests answer on other threads), at most 30 s of a busy machine
+	// frames until `done` (the requests answer on other threads), at most 90 s of a busy machine (the Town sets itself up in some 10-20 s)
 	static void Until(Func<bool> done)
 	{
 		System.Diagnostics.Stopwatch clock = System.Diagnostics.Stopwatch.StartNew();
-		while (!done() && clock.Elapsed.TotalSeconds < 30)
+		while (!done() && clock.Elapsed.TotalSeconds < 90)
 		{
 			EngineLoop.RunFrame();
 			System.Threading.Thread.Sleep(5);
