@@ -89,7 +89,8 @@ public sealed partial class GameServer
 		// its greeting and bow (Refer.DefaultSettingAction emotion1 5, emotion2 6: act_%08d of the Action bundle)
 		JsonArray action = new JsonArray { new JsonObject { ["Key"] = 5, ["Value"] = 1 }, new JsonObject { ["Key"] = 6, ["Value"] = 2 } };
 		return System.Text.Encoding.UTF8.GetBytes(new JsonObject { ["walkSpeed"] = 2, ["runSpeed"] = 5, ["dashSpeed"] = 5, ["dashingTime"] = 1,
-			["sensorRadius"] = 1, ["chargeData"] = new JsonObject(), ["motion"] = motion, ["action"] = action }.ToJsonString());	// the speeds the battle reads too (Quest.cs)
+			["sensorRadius"] = 4, ["chargeData"] = new JsonObject(), ["motion"] = motion, ["action"] = action,
+			["attack"] = new JsonObject { ["SpecialAttackTime"] = new JsonArray(0, 0.5), ["SpecialAttackCancelTime"] = new JsonArray(0, 0.6) } }.ToJsonString());	// the speeds the battle reads too (Quest.cs), a charge's first level 0.5 s in (ChargeAttack1)
 	}
 
 	// RoomModel.RequestCreate: a new room of the quest with the account in its first slot, as host

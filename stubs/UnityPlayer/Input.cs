@@ -8,6 +8,9 @@
 //                            name); CLASS#N.METHOD: the N-th open one (in the order they were made)
 //   type NAME TEXT           the UIInput NAME on screen gets TEXT as its value and is submitted
 //   touch X Y                a finger put down on the field at screen pixel (X, Y) and lifted a frame later (the battle)
+//   hold X Y N [NAME]        a finger put down on the field at (X, Y), held still N frames and lifted (the battle's charge);
+//                            with NAME, after the N frames slid onto the object NAME on screen (a skill icon of the charge,
+//                            Skill1..Skill4) and lifted there: UICamera.lastHit is NAME's collider as the finger lifts
 //   drag X1 Y1 X2 Y2         a finger put down at (X1, Y1), moved to (X2, Y2) over StepDragFrames frames and lifted
 //   drag NAME to TARGET      a finger put down on the object NAME on screen (NAME#N: the N-th of that name), moved onto
 //                            TARGET and lifted: NAME gets what UICamera sends on a drag (OnPress true, OnDragStart, OnDrag,
@@ -43,6 +46,9 @@ static partial class Program
 				case "tap": Tap(rest); break;
 				case "type": TypeText(rest); break;
 				case "drag" when rest.Contains(" to "): DragOnto(rest); break;
+				case "hold":
+					if (!Hold(rest)) { Log("hold: not screen pixels and frames: " + rest); continue; }
+					break;
 				case "touch":
 				case "drag":
 					if (!Touch(verb, rest)) { Log(verb + ": not screen pixels: " + rest); continue; }
@@ -51,7 +57,7 @@ static partial class Program
 					if (int.TryParse(rest, out int n)) Frames(n, null);
 					else Log("wait: not a number of frames: " + rest);
 					break;
-				default: Log("unknown step '" + verb + "' (tap, type, touch, drag, wait)"); continue;
+				default: Log("unknown step '" + verb + "' (tap, type, touch, drag, hold, wait)"); continue;
 			}
 			PrintScreen();
 		}
@@ -98,6 +104,7 @@ static partial class Program
 		target.SendMessage("OnPress", true, SendMessageOptions.DontRequireReceiver);
 		target.SendMessage("OnPress", false, SendMessageOptions.DontRequireReceiver);
 		target.SendMessage("OnClick", SendMessageOptions.DontRequireReceiver);
+		UICamera.hoveredObject = null;	// 指が離れると何も指していない（端末と同じ）
 		Frames(StepSettleFrames, null);
 	}
 
@@ -164,7 +171,7 @@ static partial class Program
 	}
 
 	// 端末の指の代わり: エンジンの Input へ指を置き、動かし、離す（1フレームずつ）
-	static bool Touch(string verb, string rest)
+	internal static bool Touch(string verb, string rest)
 	{
 		float[] p = rest.Split(' ', StringSplitOptions.RemoveEmptyEntries).Select(w => float.TryParse(w, System.Globalization.NumberStyles.Float, System.Globalization.CultureInfo.InvariantCulture, out float v) ? v : float.NaN).ToArray();
 		if (p.Length != (verb == "touch" ? 2 : 4) || p.Any(float.IsNaN)) return false;
@@ -177,6 +184,41 @@ static partial class Program
 			Frames(1, null);
 		}
 		Input.SetTouch(0, to, TouchPhase.Ended);
+		Frames(StepSettleFrames, null);
+		return true;
+	}
+
+	// 長押し: 指を置いたまま n フレーム（溜め）、離す。NAME があれば、そのあと指を NAME（溜めで出るスキルのアイコン）へ滑らせて
+	// そこで離す: 離すとき UICamera のレイが当たるのは NAME のコライダー（UICamera.lastHit）。フィールドに置いた指には何も当たらない
+	internal static bool Hold(string rest)
+	{
+		string[] w = rest.Split(' ', 4, StringSplitOptions.RemoveEmptyEntries);
+		if (w.Length < 3 || !float.TryParse(w[0], System.Globalization.NumberStyles.Float, System.Globalization.CultureInfo.InvariantCulture, out float x)
+			|| !float.TryParse(w[1], System.Globalization.NumberStyles.Float, System.Globalization.CultureInfo.InvariantCulture, out float y)
+			|| !int.TryParse(w[2], out int n)) return false;
+		Vector2 at = new Vector2(x, y), to = at;
+		UICamera.lastHit = new RaycastHit();
+		Input.SetTouch(0, at, TouchPhase.Began);
+		Frames(n, null);
+		GameObject icon = w.Length > 3 ? FindOnScreen(w[3]) : null;
+		if (w.Length > 3 && icon == null) Log("hold: '" + w[3] + "' is not on screen; lifted where it is");
+		Collider hit = icon != null ? icon.GetComponent<Collider>() : null;
+		if (icon != null)
+		{
+			Camera eye = icon.GetComponentInParent<Camera>();
+			if (eye != null) to = eye.WorldToScreenPoint(icon.transform.position);
+			for (int i = 1; i <= StepDragFrames; i++)
+			{
+				Input.SetTouch(0, Vector2.Lerp(at, to, (float)i / StepDragFrames), TouchPhase.Moved);
+				Frames(1, null);
+			}
+			Ray ray = eye != null ? eye.ScreenPointToRay(to) : new Ray(icon.transform.position - Vector3.forward, Vector3.forward);
+			if (hit != null && hit.Raycast(ray, out RaycastHit found, Mathf.Infinity)) UICamera.lastHit = found;
+			Log("hold: lifted over " + PathOf(icon.transform) + (UICamera.lastHit.collider != null ? "" : " (no collider hit)"));
+		}
+		Input.SetTouch(0, to, TouchPhase.Ended);
+		Frames(1, null);
+		UICamera.lastHit = new RaycastHit();
 		Frames(StepSettleFrames, null);
 		return true;
 	}
@@ -214,6 +256,7 @@ static partial class Program
 		to.SendMessage("OnDrop", from, SendMessageOptions.DontRequireReceiver);
 		from.SendMessage("OnPress", false, SendMessageOptions.DontRequireReceiver);
 		from.SendMessage("OnDragEnd", SendMessageOptions.DontRequireReceiver);
+		UICamera.hoveredObject = null;
 		Frames(StepSettleFrames, null);
 	}
 

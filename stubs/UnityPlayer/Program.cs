@@ -417,6 +417,8 @@ static partial class Program
 		{ "SoulBoard_Prefabs_AgiGem_v2", new[] { "lunerare:MeshRenderer" } }, { "SoulBoard_Prefabs_SPGem_v2", new[] { "lunerare:MeshRenderer" } },
 		{ "SoulBoard_Prefabs_HPGem_v2", new[] { "lunerare:MeshRenderer" } }, { "SoulBoard_Prefabs_DefGem_v2", new[] { "lunerare:MeshRenderer" } },
 		{ "SoulBoard_Prefabs_SkillGem_v2", new[] { "lunerare:MeshRenderer" } },
+		// ぷにコン: 溜めで出るスキルのアイコンは、指を離したところのコライダーの名前で見分ける（UserController.ControlInvokeSkill: UICamera.lastHit）
+		{ "VirtualJoyStick", new[] { "Skill1:BoxCollider", "Skill2:BoxCollider", "Skill3:BoxCollider", "Skill4:BoxCollider" } },
 	};
 
 	// 根のコライダーが押されるプレハブ: その UIButtonMessage が押す・離すを持ち主へ送る（UI_UnitListItem の OnDragOut は根が受ける）
