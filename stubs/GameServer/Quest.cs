@@ -1,7 +1,7 @@
 // A stand-in for the game's server (not the server itself): a solo quest. The quests it knows are in Quests.json
 // (each one's stages and monsters, and the masters of the styles, action skills and attacks, in QuestGenerateModel's
-// shapes); a generate answers the quest asked for with the masters, a complete adds its rewards to the account, a
-// retire ends it with nothing.
+// shapes); a generate answers the quest asked for with the masters, a complete adds its rewards (the defeated enemies',
+// the opened treasure boxes') to the account, a retire ends it with nothing.
 using System;
 using System.IO;
 using System.Linq;
@@ -20,6 +20,7 @@ public sealed partial class GameServer
 	{
 		if (call.Account == null) return DreamGenerate(call);	// a new device's dream quest (Dream.cs)
 		JsonObject result = GeneratedQuest((int?)call.Body["qid"] ?? 0, (string)call.Body["qt"]);
+		if (result != null) result["retryInfo"] = new JsonObject { ["enable"] = 1, ["blankTime"] = 0 };	// a solo quest may be retried from the pause at once
 		return result == null ? Error(5017) : new JsonObject { ["result"] = result };	// ERR_QUEST_NOT_OPEN
 	}
 
@@ -56,6 +57,14 @@ public sealed partial class GameServer
 				gold += ((int?)param?["gold"] ?? 0) * (int)defeated["value"];
 				soul += ((int?)param?["exp"] ?? 0) * (int)defeated["value"];
 			}
+		foreach (JsonNode opened in call.Body["openTreasureIds"]?.AsArray() ?? new JsonArray())	// the treasure boxes opened: their gold (Refer.ItemType 2) and soul (3)
+			foreach (JsonNode stage in s_Quests["quests"][qid.ToString()]["stageDatas"].AsArray())
+				foreach (JsonNode box in stage["stageTreasures"]?.AsArray() ?? new JsonArray())
+					foreach (JsonNode inside in box["treasureDatas"].AsArray().Where(t => (int)t["id"] == (int)opened))
+					{
+						if ((int)inside["dropId"] == 2) gold += (int)inside["dropNum"];
+						if ((int)inside["dropId"] == 3) soul += (int)inside["dropNum"];
+					}
 		status["money"] = ((int?)status["money"] ?? 0) + gold;
 		status["soul"] = ((int?)status["soul"] ?? 0) + soul;
 		GambleBoardWon(call.Account, qid);
@@ -86,6 +95,10 @@ public sealed partial class GameServer
 			["userContinueTokens"] = new JsonArray() } };
 	}
 
+	// PingModel (the next stage's ping, StageManagerStateStageChange): nothing read back
+	[Api("ajax/regist/ping")]
+	JsonNode Ping(Call call) { return new JsonObject(); }
+
 	// QuestRetireModel: the quest given up, the account as it was
 	[Api("ajax/quest/retire")]
 	JsonNode QuestRetire(Call call)
@@ -96,17 +109,20 @@ public sealed partial class GameServer
 	}
 
 	// The in-game masters (GlobalDataManager's readers): placement objects as binary rows (grid y, grid x, script name,
-	// targetable, breakable, attackable), the only one a plain object at 0/0 (row 0 is read whole); no projectile weapons,
-	// no race killers.
+	// targetable, breakable, attackable): a plain object at 0/0 (row 0 is read whole) and the treasure box of rarity 0 at 0/1
+	// (TreasureBoxSpawnPoint pops rarity + 1), which attacks open; no projectile weapons, no race killers.
 	[Asset("Data/PlacementObject.bytes")]
 	byte[] PlacementObjectMaster(Call call)
 	{
 		MemoryStream stream = new MemoryStream();
 		using (BinaryWriter w = new BinaryWriter(stream))
 		{
-			byte[] script = System.Text.Encoding.UTF8.GetBytes("PlacementObject");
-			w.Write(0); w.Write(0); w.Write(script.Length); w.Write(script);
-			w.Write(false); w.Write(false); w.Write(false);
+			foreach ((int x, string name, bool hit) in new[] { (0, "PlacementObject", false), (1, "TreasureBox", true) })
+			{
+				byte[] script = System.Text.Encoding.UTF8.GetBytes(name);
+				w.Write(0); w.Write(x); w.Write(script.Length); w.Write(script);
+				w.Write(hit); w.Write(hit); w.Write(hit);
+			}
 		}
 		return stream.ToArray();
 	}

@@ -11,6 +11,7 @@ namespace UnityEngine
 		internal static readonly SortedDictionary<int, Object> s_all = new SortedDictionary<int, Object>();	// 作られた順（id の順）: FindObjectsOfType もその順
 		int m_id;
 		internal bool m_destroyed;
+		internal bool m_assetPart;	// プレハブ（資産）の持つメッシュ: Unity と同じく Destroy では消えない（資産は消せない）
 		string m_name = "";
 
 		public Object() { InitObject(); }
@@ -39,7 +40,7 @@ namespace UnityEngine
 		public static implicit operator bool(Object o) { return Alive(o); }
 
 		public static void Destroy(Object obj) { Destroy(obj, 0f); }
-		public static void Destroy(Object obj, float t) { if (Alive(obj)) EngineLoop.ScheduleDestroy(obj, t); }
+		public static void Destroy(Object obj, float t) { if (Alive(obj) && !obj.m_assetPart) EngineLoop.ScheduleDestroy(obj, t); }
 		public static void DestroyImmediate(Object obj) { if (Alive(obj)) EngineLoop.DestroyNow(obj); }
 		public static void DestroyImmediate(Object obj, bool allowDestroyingAssets) { DestroyImmediate(obj); }
 		public static void DestroyObject(Object obj) { Destroy(obj); }

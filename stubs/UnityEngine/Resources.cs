@@ -73,6 +73,7 @@ namespace UnityEngine
 				GameObject go = new GameObject(name, false);
 				go.m_asset = true;
 				if (prefabBuilder != null) prefabBuilder(go);
+				foreach (MeshFilter f in go.GetComponentsInChildren<MeshFilter>(true)) if (f.sharedMesh != null) f.sharedMesh.m_assetPart = true;
 				if (type == typeof(Object) || type == typeof(GameObject)) return go;
 				if (type == typeof(Transform)) return go.transform;
 				Component c = go.GetComponent(type);

@@ -114,7 +114,10 @@ static partial class Program
 		"FieldPanel UI_TownPanel = UIPanel", "UI_UnitSortList = UI_UnitSortList UIPanel",	// 並べ替えの窓は自分のクラスも（UI_UnitSelectList.Awake）
 		// アセットのプレハブ: ダンジョンの景色は自分のカメラを、固定パーティのチーム名の札は文字を持つ
 		// （人気投票の上位のキャラのモデルのモーションは s_Models のモデルが持つ）
-		"Infinite_Location_infinite_loc = Camera", "OutGame_Dungeon_dungeon_bb4_team_title = UILabel");
+		"Infinite_Location_infinite_loc = Camera", "OutGame_Dungeon_dungeon_bb4_team_title = UILabel",
+		// ステージの宝箱（配置物 1、TreasureBoxSpawnPoint が出す）は当たりの箱と開くアニメーションを持つ（TreasureBoxStateCrush）、
+		// ワープの箱は触れるトリガー（TouchWarpBox.OnTriggerEnter）
+		"StagePlacementObject_0000_Prefabs_obj_00000001 = BoxCollider Animation", "TouchWarpBox = TouchWarpBox BoxCollider");
 
 	static Dictionary<string, string[]> PrefabTable(params string[] rows)
 	{
@@ -239,6 +242,7 @@ static partial class Program
 		{ "PagerInfo.m_ButtonPageM", new[] { "BoxCollider", "TweenPosition" } },
 		{ "FieldCamera", new[] { "Camera" } },
 		{ "UICamera", new[] { "Camera" } },
+		{ "UIManager.m_UICamera", new[] { "Camera", "UIPanel" } },	// UI カメラはパネルも持つ（ボス出現のログがその幅で入ってくる: InGameManager.AddBossAppearLog）
 		{ "ChainLogo", new[] { "UISprite" } },
 		{ "MiniMap.tex", new[] { "MeshRenderer" } },
 		{ "MapInfo.m_3DCameraRenderTexture", new[] { "BlurEffect" } },	// エリアの地図をぼかすカメラ
@@ -374,7 +378,7 @@ static partial class Program
 	static readonly string[] s_Models = { "ply_", "mns_" };
 	static readonly string[] s_Standing = { "mns_" };
 	// コライダーがトリガーのプレハブ
-	static readonly string[] s_Triggers = { "CharacterHit", "CharacterHitCapsule" };
+	static readonly string[] s_Triggers = { "CharacterHit", "CharacterHitCapsule", "TouchWarpBox" };
 	// 配列の要素ごとに派生クラスの違う参照（"クラス.フィールド" -> 添字順のクラス）: フッターのボタンは FooterMainCategory の順
 	static readonly Dictionary<string, string[]> s_Elements = new Dictionary<string, string[]>
 	{

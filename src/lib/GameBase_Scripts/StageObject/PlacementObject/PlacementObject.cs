@@ -196,6 +196,7 @@ public partial class PlacementObject : StageObject
 	/// <summary>アイテム登録（壊れる時、落とす前）</summary>
 	protected virtual void SetupItems()
 	{
+		SetupItems(0, 0);
 	}
 
 	/// <summary>HP・SP回復アイテムを登録する</summary>
