@@ -153,7 +153,7 @@ public class QuestTests
 	}
 
 	// the Area's location, one of its quests, the helper listed first and the Deck's challenge, as the player taps them
-	internal static void Challenge(int location, int quest)
+	static void Challenge(int location, int quest)
 	{
 		UI_Area area = Wait(() => Object.FindObjectOfType<UI_Area>() is UI_Area a && a.CurrentPlace == UI_Area.Place.Map
 			&& TitleScreenTests.Get<System.Collections.Generic.List<UI_AreaLocation>>(a, "m_AreaLocations").Count > location ? a : null);
@@ -175,14 +175,14 @@ public class QuestTests
 	}
 
 	// the start's resident managers against a server stand-in on a free port, the player of its first account
-	internal static void Run(System.Action steps, System.Action<string> serverLog = null)
+	static void Run(System.Action steps)
 	{
 		TitleScreenTests.ClearScene();
 		System.Net.Sockets.TcpListener free = new System.Net.Sockets.TcpListener(System.Net.IPAddress.Loopback, 0);
 		free.Start();
 		int port = ((System.Net.IPEndPoint)free.LocalEndpoint).Port;
 		free.Stop();
-		using GameServer server = new GameServer("http://127.0.0.1:" + port + "/", serverLog ?? (s => { })) { RelayPort = CoopRelayTests.FreePort() };
+		using GameServer server = new GameServer("http://127.0.0.1:" + port + "/", s => { }) { RelayPort = CoopRelayTests.FreePort() };
 		server.Start();
 		string[] cached = System.IO.Directory.Exists(NetworkManager.CacheDirectory) ? System.IO.Directory.GetFiles(NetworkManager.CacheDirectory) : new string[0];
 		try
