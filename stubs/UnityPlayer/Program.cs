@@ -118,7 +118,10 @@ static partial class Program
 		"FieldPanel UI_TownPanel = UIPanel", "UI_UnitSortList = UI_UnitSortList UIPanel",	// 並べ替えの窓は自分のクラスも（UI_UnitSelectList.Awake）
 		// アセットのプレハブ: ダンジョンの景色は自分のカメラを、固定パーティのチーム名の札は文字を持つ
 		// （人気投票の上位のキャラのモデルのモーションは s_Models のモデルが持つ）
-		"Infinite_Location_infinite_loc = Camera", "OutGame_Dungeon_dungeon_bb4_team_title = UILabel");
+		"Infinite_Location_infinite_loc = Camera", "OutGame_Dungeon_dungeon_bb4_team_title = UILabel",
+		// ステージの宝箱（配置物 1、TreasureBoxSpawnPoint が出す）は当たりの箱と開くアニメーションを持つ（TreasureBoxStateCrush）、
+		// ワープの箱は触れるトリガー（TouchWarpBox.OnTriggerEnter）
+		"StagePlacementObject_0000_Prefabs_obj_00000001 = BoxCollider Animation", "TouchWarpBox = TouchWarpBox BoxCollider");
 
 	static Dictionary<string, string[]> PrefabTable(params string[] rows)
 	{
@@ -246,6 +249,7 @@ static partial class Program
 		{ "PagerInfo.m_ButtonPageM", new[] { "BoxCollider", "TweenPosition" } },
 		{ "FieldCamera", new[] { "Camera" } },
 		{ "UICamera", new[] { "Camera" } },
+		{ "UIManager.m_UICamera", new[] { "Camera", "UIPanel" } },	// UI カメラはパネルも持つ（ボス出現のログがその幅で入ってくる: InGameManager.AddBossAppearLog）
 		{ "ChainLogo", new[] { "UISprite" } },
 		{ "MiniMap.tex", new[] { "MeshRenderer" } },
 		{ "MapInfo.m_3DCameraRenderTexture", new[] { "BlurEffect" } },	// エリアの地図をぼかすカメラ
@@ -394,7 +398,7 @@ static partial class Program
 	static readonly string[] s_Models = { "ply_", "mns_" };
 	static readonly string[] s_Standing = { "mns_" };
 	// コライダーがトリガーのプレハブ
-	static readonly string[] s_Triggers = { "CharacterHit", "CharacterHitCapsule" };
+	static readonly string[] s_Triggers = { "CharacterHit", "CharacterHitCapsule", "TouchWarpBox" };
 	// 配列の要素ごとに派生クラスの違う参照（"クラス.フィールド" -> 添字順のクラス）: フッターのボタンは FooterMainCategory の順
 	static readonly Dictionary<string, string[]> s_Elements = new Dictionary<string, string[]>
 	{
@@ -439,6 +443,8 @@ static partial class Program
 		{ "SoulBoard_Prefabs_AgiGem_v2", new[] { "lunerare:MeshRenderer" } }, { "SoulBoard_Prefabs_SPGem_v2", new[] { "lunerare:MeshRenderer" } },
 		{ "SoulBoard_Prefabs_HPGem_v2", new[] { "lunerare:MeshRenderer" } }, { "SoulBoard_Prefabs_DefGem_v2", new[] { "lunerare:MeshRenderer" } },
 		{ "SoulBoard_Prefabs_SkillGem_v2", new[] { "lunerare:MeshRenderer" } },
+		// ぷにコン: 溜めで出るスキルのアイコンは、指を離したところのコライダーの名前で見分ける（UserController.ControlInvokeSkill: UICamera.lastHit）
+		{ "VirtualJoyStick", new[] { "Skill1:BoxCollider", "Skill2:BoxCollider", "Skill3:BoxCollider", "Skill4:BoxCollider" } },
 	};
 
 	// 根のコライダーが押されるプレハブ: その UIButtonMessage が押す・離すを持ち主へ送る（UI_UnitListItem の OnDragOut は根が受ける）
