@@ -35,6 +35,10 @@ static partial class Program
 		{ "InGame", new[] { new[] { "AttackTableManager", "CutSceneManager", "LWTweenManager", "InGameManager" } } },
 	};
 
+	// シーンを読み替えても残るルート: Splash は OutGame の読み込みを越えて OutGameManager を待ち（Splash.cs:106）、自分のフェード
+	// （UI_Title.cs:190、OutGameManager.cs:581）で自分を消す。その絵の読み込みの間は ResourceManager の読み込みを1つ占める（ResourceManager.cs:204-234）
+	static readonly string[] s_KeptRoots = { "Splash" };
+
 	// プレハブ名 -> 付くクラス（"プレハブ名 ... = クラス ..."。無い名前は同名のゲームのクラスがあればそれ。"子/部品" は子に付ける）。
 	// UI_Common は TransitionManager が UIPanel を取る。インゲームの UIManager は子の UIRoot を探す。
 	// 名前がクラスと違うプレハブ: src/ の読み込み（Resources.Load / UI_Util.CreateUI / OpenUI のパス）のあとで呼び出し側が GetComponent するクラス
@@ -528,12 +532,19 @@ static partial class Program
 	}
 
 	// シーンを組む: ルートごとに非アクティブで部品を付け、シーンの持つ参照を埋めてからアクティブにする（Awake は値が入ってから）
-	static void LoadScene(string scene, bool additive) { LoadScene(scene, additive, int.MaxValue); }
-	static void LoadScene(string scene, bool additive, int rootCount)
+	static void LoadScene(string scene, bool additive)
+	{
+		// タイトルへ戻る（Register の読み直し、UI_Menu の Title）: 常駐の SceneManager があると Splash は Common を読まないので、
+		// Common の常駐しないルート（登録確認の RegisterManager）は Register と一緒に組む
+		bool again = scene == "Register" && s_Made.Any(c => c != null && c.GetType().Name == "SceneManager");
+		LoadScene(scene, additive, int.MaxValue);
+		if (again) LoadScene("Common", true, int.MaxValue, 1);
+	}
+	static void LoadScene(string scene, bool additive, int rootCount, int firstRoot = 0)
 	{
 		if (!s_Scenes.TryGetValue(scene, out string[][] roots)) { Log("scene '" + scene + "': not in the table, empty"); return; }
 		List<string> made = new List<string>(), missing = new List<string>();
-		foreach (string[] names in roots.Take(rootCount))
+		foreach (string[] names in roots.Skip(firstRoot).Take(rootCount))
 		{
 			GameObject root = new GameObject(names[0]);
 			root.SetActive(false);
@@ -553,6 +564,7 @@ static partial class Program
 				FillReferences(c);
 				if (name == "NetworkManager" && s_AppHost != null) SetHosts(c);
 			}
+			if (s_KeptRoots.Contains(names[0])) UnityEngine.Object.DontDestroyOnLoad(root);
 			root.SetActive(true);
 		}
 		Log("scene '" + scene + "'" + (additive ? " (additive)" : "") + ": up " + (made.Count > 0 ? string.Join(", ", made) : "nothing")

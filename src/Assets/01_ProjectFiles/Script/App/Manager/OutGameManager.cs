@@ -173,12 +173,15 @@ public class OutGameManager : Singleton<OutGameManager> {
             m_TownManager = null;
 		}
 
-		// シーンを跨いで残る UIManager の下に作ったメニューと宿屋は、このシーンと一緒に消す
+		// シーンを跨いで残る UIManager の下に作ったメニューと宿屋、開いている画面は、このシーンと一緒に消す（タイトルへ戻るとき）
 		if ( Menu != null ) {
 			Destroy( Menu.gameObject );
 		}
 		if ( m_GroupInn != null ) {
 			Destroy( m_GroupInn.gameObject );
+		}
+		if ( m_CurrentGroup != null && m_CurrentGroup != m_GroupInn ) {
+			Destroy( m_CurrentGroup.gameObject );
 		}
 
 		if ( Singleton<GlobalDataManager>.IsValid() ) {
