@@ -216,6 +216,39 @@ public sealed partial class GameServer
 		};
 	}
 
+	// ItemUseModel: one of the item used from the pouch's consumption tab (Error: 16001 no such item, 16004 ERR_ITEM_NOT_USE
+	// none left); the account's status and items after
+	[Api("ajax/item/useboost")]
+	JsonNode UseItem(Call call)
+	{
+		if (call.Account == null) return Error(1004);
+		JsonObject state = call.Account["state"].AsObject();
+		JsonArray items = state["items"].AsArray();
+		JsonNode item = items.FirstOrDefault(x => (int)x["iId"] == (int?)call.Body["iId"]);
+		if (item == null) return Error(16001);
+		if ((int)item["num"] <= 0) return Error(16004);
+		AddTo(item, "num", -1);
+		if ((int)item["num"] <= 0) items.Remove(item);
+		return new JsonObject
+		{
+			["error"] = 0,
+			["result"] = new JsonObject { ["userStatus"] = Copy(state["userStatus"]), ["items"] = Copy(items) },
+		};
+	}
+
+	// SplashVersionModel: the splash image of the Register scene loaded again (the top menu's Title): the default one
+	[Api("ajax/regist/get-splash-image")]
+	JsonNode SplashImage(Call call) { return new JsonObject { ["error"] = 0, ["splash"] = "default" }; }
+
+	// NotificationImportantNewsModel: when the important news were last updated (the top menu's News); the news pages are the
+	// web view's, which loads none here
+	[Api("ajax/news/news-info")]
+	JsonNode NewsInfo(Call call) { return new JsonObject { ["error"] = 0, ["result"] = new JsonObject { ["importantLastUpdate"] = "" } }; }
+
+	// NotificationOperationModel: the news' use counted on the server; nothing to keep here
+	[Api("ajax/web-analyze/send")]
+	JsonNode WebAnalyze(Call call) { return new JsonObject { ["error"] = 0 }; }
+
 	// the art of the menu's screens is missing: a blank placeholder (the engine stand-in loads any bundle as blank assets)
 	[Asset("Item/")]
 	byte[] MenuArt(Call call) { return new byte[0]; }
