@@ -106,4 +106,18 @@ public sealed partial class GameServer
 		}
 		return new JsonObject { ["error"] = 0, ["result"] = new JsonObject() };
 	}
+
+	// FriendDeleteFollowModel: the player of friendUserId follows the account no more (a follower removed; Error: 13001
+	// ERR_FRIEND_VALIDATION_FALSE no such player)
+	[Api("ajax/friend/deletefollower")]
+	JsonNode FriendDeleteFollower(Call call)
+	{
+		if (call.Account == null) return Error(1004);
+		int me = UserIdOf(call.Account);
+		JsonObject other = Accounts.FirstOrDefault(a => a != call.Account && UserIdOf(a) == ((int?)call.Body["friendUserId"] ?? 0));
+		if (other == null) return Error(13001);
+		JsonArray follows = FollowsOf(other);
+		foreach (JsonNode id in follows.Where(id => (int)id == me).ToList()) follows.Remove(id);
+		return new JsonObject { ["error"] = 0, ["result"] = new JsonObject() };
+	}
 }
