@@ -3,7 +3,8 @@
 // account here ("users": userInfo, userStatus), the countries and the cost of a new guild. A member is an account of
 // Accounts.json or one of those users; an account is in the guild whose members hold its user id.
 // The answers: the account's own guild (showmyguild), the guild list and a search by name, one guild's page, a join and a
-// request to join (kept in the guild's "requests").
+// request to join (kept in the guild's "requests"); a new guild (its cost in crystals taken), the master's or a submaster's
+// edit, a member leaving or dismissed, the guild disbanded, the master's place handed on, submasters appointed and removed.
 using System;
 using System.IO;
 using System.Linq;
@@ -164,6 +165,146 @@ public sealed partial class GameServer
 		JsonArray requests = guild["requests"].AsArray();
 		foreach (JsonNode old in requests.Where(r => (int)r["userId"] == me).ToList()) requests.Remove(old);
 		requests.Add(new JsonObject { ["userId"] = me, ["message"] = (string)call.Body["message"] ?? "" });
+		return new JsonObject { ["error"] = 0, ["result"] = new JsonObject { ["success"] = 1 } };
+	}
+
+	const int UserGuildRoleMember = 0, UserGuildRoleSubMaster = 2;	// UserGuildInfoModel.UserGuildRole
+
+	static JsonNode MemberOf(JsonObject guild, int userId)
+	{
+		return guild["members"].AsArray().FirstOrDefault(m => (int)m["userId"] == userId);
+	}
+
+	// the account of a user id keeps the id of its guild (0: none) in its status
+	void SetGuildOfAccount(int userId, int guildId)
+	{
+		JsonObject account = Accounts.FirstOrDefault(a => UserIdOf(a) == userId);
+		if (account != null) account["state"]["userStatus"]["guildId"] = guildId;
+	}
+
+	// GuildCreateModel: the account's new guild, of which it is the master; its cost taken from the account's crystals (Error:
+	// 24002 ERR_GUILD_ALREADY_JOINED, 24018 ERR_GUILD_ALREADY_EXIST a guild of that name, 1008 ERR_CRYSTAL_NOT_ENOUGH)
+	[Api("ajax/guild/create")]
+	JsonNode GuildCreate(Call call)
+	{
+		if (call.Account == null) return Error(1004);
+		int me = UserIdOf(call.Account);
+		string name = ((string)call.Body["name"] ?? "").Trim();
+		if (GuildOfUser(me) != null) return Error(24002);
+		if (Guilds.Any(g => string.Equals((string)g["name"], name, StringComparison.OrdinalIgnoreCase))) return Error(24018);
+		JsonObject status = call.Account["state"]["userStatus"].AsObject();
+		int cost = (int)GuildData["jewelNumForCreate"];
+		if (((int?)status["crystal"] ?? 0) < cost) return Error(1008);
+		AddTo(status, "crystal", -cost);
+		JsonObject guild = new JsonObject
+		{
+			["id"] = Guilds.Select(g => (int)g["id"]).DefaultIfEmpty(0).Max() + 1, ["name"] = name, ["level"] = 1, ["exp"] = 0,
+			["description"] = ((string)call.Body["description"] ?? "").Trim(), ["maxMemberCount"] = 30, ["isActive"] = 1,
+			["previousRanking"] = 0, ["previousRankingPoint"] = 0,
+			["members"] = new JsonArray(new JsonObject { ["userId"] = me, ["role"] = UserGuildRoleMaster, ["ranking"] = 1, ["rankingPoint"] = 0 }),
+		};
+		foreach (string key in new[] { "acceptType", "needRank", "country", "flagColor", "flagDesign", "flagAccessory" })
+			guild[key] = (int?)call.Body[key] ?? 0;
+		guild["minRank"] = (int)guild["needRank"];
+		GuildData["guilds"].AsArray().Add(guild);
+		status["guildId"] = (int)guild["id"];
+		return new JsonObject
+		{
+			["error"] = 0,
+			["result"] = new JsonObject { ["crystal"] = (int)status["crystal"], ["success"] = 1, ["guildInfo"] = GuildInfoOf(guild) },
+		};
+	}
+
+	// the account's guild of the request's guildId and the account's role in it; null when it is not in that guild
+	JsonObject MyGuild(Call call, out int role)
+	{
+		JsonObject guild = GuildById((int?)call.Body["guildId"] ?? 0);
+		JsonNode me = guild == null ? null : MemberOf(guild, UserIdOf(call.Account));
+		role = me == null ? -1 : (int)me["role"];
+		return me == null ? null : guild;
+	}
+
+	// GuildEditModel: the guild's description, joining, country and flag changed by its master or a submaster (Error: 24004
+	// ERR_GUILD_NOT_JOIN, 24005 ERR_GUILD_PERMISSION_DENIED)
+	[Api("ajax/guild/edit")]
+	JsonNode GuildEdit(Call call)
+	{
+		if (call.Account == null) return Error(1004);
+		JsonObject guild = MyGuild(call, out int role);
+		if (guild == null) return Error(24004);
+		if (role != UserGuildRoleMaster && role != UserGuildRoleSubMaster) return Error(24005);
+		guild["description"] = ((string)call.Body["description"] ?? "").Trim();
+		foreach (string key in new[] { "acceptType", "needRank", "country", "flagColor", "flagDesign", "flagAccessory" })
+			guild[key] = (int?)call.Body[key] ?? 0;
+		return new JsonObject { ["error"] = 0, ["result"] = new JsonObject { ["success"] = 1, ["guildInfo"] = GuildInfoOf(guild) } };
+	}
+
+	// GuildWithdrawModel: the account leaves its guild (targetUserId its own id; the master cannot), or its master or a
+	// submaster dismisses a member (Error: 24004 ERR_GUILD_NOT_JOIN, 24005 ERR_GUILD_PERMISSION_DENIED, 24015
+	// ERR_GUILD_NOT_MEMBER)
+	[Api("ajax/guild/withdraw")]
+	JsonNode GuildWithdraw(Call call)
+	{
+		if (call.Account == null) return Error(1004);
+		JsonObject guild = MyGuild(call, out int role);
+		if (guild == null) return Error(24004);
+		int target = (int?)call.Body["targetUserId"] ?? 0;
+		JsonNode member = MemberOf(guild, target);
+		if (member == null) return Error(24015);
+		bool self = target == UserIdOf(call.Account);
+		if (self ? role == UserGuildRoleMaster : (role != UserGuildRoleMaster && role != UserGuildRoleSubMaster) || (int)member["role"] == UserGuildRoleMaster)
+			return Error(24005);
+		guild["members"].AsArray().Remove(member);
+		SetGuildOfAccount(target, 0);
+		return new JsonObject { ["error"] = 0, ["result"] = new JsonObject { ["success"] = 1 } };
+	}
+
+	// GuildDisbandModel: the master's guild is no more; its members are in none (Error: 24004 ERR_GUILD_NOT_JOIN, 24005
+	// ERR_GUILD_PERMISSION_DENIED)
+	[Api("ajax/guild/disband")]
+	JsonNode GuildDisband(Call call)
+	{
+		if (call.Account == null) return Error(1004);
+		JsonObject guild = MyGuild(call, out int role);
+		if (guild == null) return Error(24004);
+		if (role != UserGuildRoleMaster) return Error(24005);
+		foreach (JsonNode member in guild["members"].AsArray()) SetGuildOfAccount((int)member["userId"], 0);
+		GuildData["guilds"].AsArray().Remove(guild);
+		return new JsonObject { ["error"] = 0, ["result"] = new JsonObject { ["success"] = 1 } };
+	}
+
+	// GuildDelegateGuildMasterModel, GuildDelegateGuildSubMasterModel, GuildRemoveGuildSubMasterModel: the master makes a member
+	// the master (and is then a member), a member a submaster, a submaster a member again (Error: 24004 ERR_GUILD_NOT_JOIN,
+	// 24005 ERR_GUILD_PERMISSION_DENIED, 24015 ERR_GUILD_NOT_MEMBER, 24007 ERR_GUILD_ALREADY_MASTER, 24009
+	// ERR_GUILD_SUBMASTER_PARAM_INVALID the role is not one to change so)
+	[Api("ajax/guild/delegatemaster")]
+	[Api("ajax/guild/delegatesubmaster")]
+	[Api("ajax/guild/removesubmaster")]
+	JsonNode GuildRole(Call call)
+	{
+		if (call.Account == null) return Error(1004);
+		JsonObject guild = MyGuild(call, out int role);
+		if (guild == null) return Error(24004);
+		if (role != UserGuildRoleMaster) return Error(24005);
+		JsonNode member = MemberOf(guild, (int?)call.Body["targetUserId"] ?? 0);
+		if (member == null) return Error(24015);
+		int was = (int)member["role"];
+		if (was == UserGuildRoleMaster) return Error(24007);
+		switch (call.Path)
+		{
+			case "ajax/guild/delegatemaster":
+				MemberOf(guild, UserIdOf(call.Account))["role"] = UserGuildRoleMember;
+				member["role"] = UserGuildRoleMaster;
+				break;
+			case "ajax/guild/delegatesubmaster":
+				if (was != UserGuildRoleMember) return Error(24009);
+				member["role"] = UserGuildRoleSubMaster;
+				break;
+			default:
+				if (was != UserGuildRoleSubMaster) return Error(24009);
+				member["role"] = UserGuildRoleMember;
+				break;
+		}
 		return new JsonObject { ["error"] = 0, ["result"] = new JsonObject { ["success"] = 1 } };
 	}
 }
