@@ -142,6 +142,7 @@ static partial class Program
 			"ChangeModel/Dialog/DetailInfo/Scroll View/UIScrollView" }.Concat(ComposeParts()).ToArray() },
 		{ "UI_ConstructionGauge", new[] { "Label/UILabel" } },
 		{ "logo_guildjoined", new[] { "Animation" } },	// ギルド入会のロゴは動き、終わると LogoTrigger が完了を知らせる（UI_GuildShowInfo.ShowJoinGuildLogo）
+		{ "logo_guildcreated", new[] { "Animation" } },	// ギルド作成のロゴも（UI_GuildCreate.ShowCreateGuildLogo）
 	};
 	// 建物の合成のダイアログ（UI_BuildingCompose.Awake が名前で探す）: 名前・説明・所持金・費用、パラメータ、素材のアイテム5つと建物10、ボタン
 	static IEnumerable<string> ComposeParts()
@@ -268,6 +269,8 @@ static partial class Program
 		{ "MapInfo.m_FunctionContainer_TW", new[] { "UI_FunctionBarMenu_TW" } },	// エリアの機能バー（ギルド・チャット。同じ _TW の入れ物）
 		{ "UI_GuildSearch.m_SearchInputLabel", new[] { "UIInput" } },	// ギルド検索の入力欄はその文字（m_SearchInputLabel）を持つ: 打った文字が検索に入る
 		{ "UI_Friend.m_SearchInput", new[] { "UIInput" } },	// フレンドの名前検索の入力欄も、その文字（m_SearchInput）を持つ
+		{ "UI_GuildCreate.m_CreateNameLabel", new[] { "UIInput" } },	// ギルド作成の名前・説明、ギルド編集の説明の入力欄も、その文字を持つ
+		{ "UI_GuildCreate.m_CreateDescriptionLabel", new[] { "UIInput" } }, { "UI_EditGuild.m_DescriptionLabel", new[] { "UIInput" } },
 		{ "UI_UserStatus.m_EmblemEditButton", new[] { "UIButton", "BoxCollider" } },	// プロフィールの紋章の編集ボタン（押せない方はダイアログを出す）
 		{ "UI_UserStatus.m_EmblemNotEditButton", new[] { "UIButton", "BoxCollider" } },
 		{ "UI_GuildSkillTreeItem.openLight", new[] { "MeshRenderer" } },	// ギルドスキルツリーの習得済みの光（UI_GuildSkillTreeItem.Update が色を付ける）
