@@ -120,7 +120,8 @@ public class GuildScreenTests : IDisposable
 }
 
 // The guild button of the Area's function bar as player 1 (in no guild) uses it against the server stand-in: the guild list,
-// a search the game refuses and one it sends, a guild joined, and the button again showing that guild as the player's.
+// a search the game refuses and one it sends, a guild joined, and the button again showing that guild as the player's, then
+// left; a guild made and disbanded. As player 2, Dawn Knights' master: its text edited, its members' places changed.
 public class GuildJoinTests
 {
 	static void Answer()
@@ -162,6 +163,127 @@ public class GuildJoinTests
 			Assert.Equal("Dawn Knights", TitleScreenTests.Get<UILabel>(info, "m_GuildNameLabel").text);
 			Assert.Equal("4/30", TitleScreenTests.Get<UILabel>(info, "m_GuildMemberLabel").text);
 			Assert.Contains(info.GetComponentsInChildren<UI_UserGuildListItem>(), m => m.m_userGuildInfo.userInfo.name == "Player1");
+
+			// and leaves it from the edit hub: the guild button again offers to join or make one
+			Tap(info, "OnClickGuildEditButton", "m_GuildEditButton");
+			Tap(Wait(() => UnityEngine.Object.FindObjectOfType<UI_EditGuild>()), "OnClickLeaveButton", "x");
+			Done();
+			Assert.Equal(0, GlobalDataManager.I.m_Player.status.guildId);
+			bar.SendMessage("OnButtonGuild");
+			Wait(() => UnityEngine.Object.FindObjectOfType<UI_NewGuild>());
 		});
+	}
+
+	static void Answer(string button)
+	{
+		Tap(Wait(OpenDialog), "OnButton", button);
+		Wait(() => OpenDialog() == null ? "closed" : null);
+	}
+
+	// the confirmation's Yes, the completion's OK: the guild screen closes
+	static void Done()
+	{
+		Answer("Button Yes");
+		Answer("Button OK");
+		Wait(() => UnityEngine.Object.FindObjectOfType<UI_Guild>() == null ? "closed" : null);
+	}
+
+	// the guild button, the player's own guild, its edit hub
+	static UI_GuildShowInfo OpenMine(UI_FunctionBarMenu_TW bar)
+	{
+		bar.SendMessage("OnButtonGuild");
+		return Wait(() => UnityEngine.Object.FindObjectOfType<UI_MyGuild>() is UI_MyGuild mine ? mine.GetComponentInChildren<UI_GuildShowInfo>() : null);
+	}
+
+	static UI_EditGuild OpenEdit(UI_FunctionBarMenu_TW bar)
+	{
+		Tap(OpenMine(bar), "OnClickGuildEditButton", "m_GuildEditButton");
+		return Wait(() => UnityEngine.Object.FindObjectOfType<UI_EditGuild>());
+	}
+
+	static UI_FunctionBarMenu_TW Bar() { return Wait(() => UnityEngine.Object.FindObjectOfType<UI_FunctionBarMenu_TW>()); }
+
+	static string Label(Component owner, string label) { return TitleScreenTests.Get<UILabel>(owner, label).text; }
+
+	[Fact]
+	public void PlayerMakesAGuildForItsCostSeesItAsTheirsAndDisbandsIt()
+	{
+		MenuScreenTests.OnArea(menu =>
+		{
+			UI_FunctionBarMenu_TW bar = Bar();
+			bar.SendMessage("OnButtonGuild");
+			Tap(Wait(() => UnityEngine.Object.FindObjectOfType<UI_NewGuild>()), "OnClickTabCreateButton", "m_TabCreateButton");
+			UI_GuildCreate create = Wait(() => UnityEngine.Object.FindObjectOfType<UI_GuildCreate>());
+			Assert.Equal("50", Label(create, "m_CostValueLabel"));
+			Tap(create, "OnCreateButton", "x");
+			Answer("Button OK");	// no name: refused, nothing sent
+			TitleScreenTests.Get<UILabel>(create, "m_CreateNameLabel").GetComponent<UIInput>().value = "Cat Club";
+			Tap(create, "OnCreateButton", "x");
+			Done();
+			Assert.Equal(100, GlobalDataManager.I.m_Player.status.crystal);	// 150 less its cost
+
+			UI_GuildShowInfo info = OpenMine(bar);
+			Assert.Equal("Cat Club", Label(info, "m_GuildNameLabel"));
+			Assert.Equal("1/30", Label(info, "m_GuildMemberLabel"));
+			Tap(info, "OnClickGuildEditButton", "m_GuildEditButton");
+			Tap(Wait(() => UnityEngine.Object.FindObjectOfType<UI_EditGuild>()), "OnClickDisbandButton", "x");	// its master disbands it
+			Done();
+			Assert.Equal(0, GlobalDataManager.I.m_Player.status.guildId);
+			bar.SendMessage("OnButtonGuild");
+			Wait(() => UnityEngine.Object.FindObjectOfType<UI_NewGuild>());
+		});
+	}
+
+	[Fact]
+	public void MasterEditsTheGuildsTextAndCannotLeaveIt()
+	{
+		MenuScreenTests.OnArea(menu =>
+		{
+			UI_FunctionBarMenu_TW bar = Bar();
+			UI_EditGuild edit = OpenEdit(bar);
+			Tap(edit, "OnClickLeaveButton", "x");
+			Answer("Button OK");	// the master cannot leave: nothing sent
+			Assert.Equal(1, GlobalDataManager.I.m_Player.status.guildId);
+			TitleScreenTests.Get<UILabel>(edit, "m_DescriptionLabel").GetComponent<UIInput>().value = "Weekly quests and a chat on Fridays.";
+			Tap(edit, "OnEditButton", "x");
+			Done();
+			Assert.Equal("Weekly quests and a chat on Fridays.", Label(OpenMine(bar), "m_GuildDescriptionLabel"));
+		}, "standin-token-0002");
+	}
+
+	// the member of that name picked from the edit hub's member list for the action of the button
+	static void PickMember(UI_FunctionBarMenu_TW bar, string button, string name)
+	{
+		UI_EditGuild edit = OpenEdit(bar);
+		Tap(edit, button, "x");
+		UI_UserGuildListItem row = Wait(() => TitleScreenTests.Get<UI_EditGuildMember>(edit, "m_EditMember").GetComponentsInChildren<UI_UserGuildListItem>()
+			.FirstOrDefault(r => r.m_userGuildInfo.userInfo.name == name));
+		Tap(row, "OnButton", "ButtonBg");
+		Done();
+	}
+
+	static int RoleOf(UI_GuildShowInfo info, string name)
+	{
+		return info.GetComponentsInChildren<UI_UserGuildListItem>().Single(r => r.m_userGuildInfo.userInfo.name == name).m_userGuildInfo.guildInfo.role;
+	}
+
+	[Fact]
+	public void MasterRemovesASubmasterDismissesAMemberAndHandsOnItsPlace()
+	{
+		MenuScreenTests.OnArea(menu =>
+		{
+			UI_FunctionBarMenu_TW bar = Bar();
+			PickMember(bar, "OnClickAppointSubMasterButton", "Aria");	// Aria, a submaster: removed
+			PickMember(bar, "OnClickDismissMembersButton", "Bram");
+			UI_GuildShowInfo info = OpenMine(bar);
+			Assert.Equal("2/30", Label(info, "m_GuildMemberLabel"));
+			Assert.Equal((int)UserGuildInfoModel.UserGuildRole.Member, RoleOf(info, "Aria"));
+			Tap(UnityEngine.Object.FindObjectOfType<UI_Guild>(), "OnButton", "Button Close");
+
+			PickMember(bar, "OnClickAppointMasterButton", "Aria");
+			info = OpenMine(bar);
+			Assert.Equal((int)UserGuildInfoModel.UserGuildRole.Master, RoleOf(info, "Aria"));
+			Assert.Equal((int)UserGuildInfoModel.UserGuildRole.Member, RoleOf(info, "Player2"));
+		}, "standin-token-0002");
 	}
 }

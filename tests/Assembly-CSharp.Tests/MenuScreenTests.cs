@@ -7,9 +7,9 @@ using static AccountLoginTests;
 // server stand-in: each shows what the server answers for the account, and each action's change comes back on the next screen.
 public class MenuScreenTests
 {
-	// the start with player 1's token saved, the Title and the graphics settings seen: the register check, the Area; then the
-	// steps from its menu. What the device saved is put back after
-	internal static void OnArea(System.Action<UI_Menu> steps)
+	// the start with player 1's token (or another's) saved, the Title and the graphics settings seen: the register check, the
+	// terms agreed if the account's are asked, the Area; then the steps from its menu. What the device saved is put back after
+	internal static void OnArea(System.Action<UI_Menu> steps, string token = "standin-token-0001")
 	{
 		Run(() =>
 		{
@@ -18,11 +18,21 @@ public class MenuScreenTests
 			bool graphics = save.isGraphicsRecommended;
 			try
 			{
-				GlobalDataManager.I.m_Account.token = "standin-token-0001";
+				GlobalDataManager.I.m_Account.token = token;
 				save.read.titleSkipVersionName = NetworkNative.getNativeVersionName();
 				save.isGraphicsRecommended = true;
 				new GameObject("RegisterManager").AddComponent<RegisterManager>();
-				Wait(() => Object.FindObjectOfType<UI_Area>() is UI_Area area && TitleScreenTests.Get<System.Collections.IList>(area, "m_AreaLocations").Count > 0 ? area : null);
+				bool agreed = false;
+				Wait(() =>
+				{
+					if (!agreed && Object.FindObjectOfType<UI_AgreementPlay>() is UI_AgreementPlay terms)
+					{
+						Tap(terms, "OnButton", "Toggle Agreement");
+						Tap(terms, "OnButton", "Button OK");
+						agreed = true;
+					}
+					return Object.FindObjectOfType<UI_Area>() is UI_Area area && TitleScreenTests.Get<System.Collections.IList>(area, "m_AreaLocations").Count > 0 ? area : null;
+				});
 				steps(OutGameManager.I.Menu);
 			}
 			finally
@@ -296,6 +306,100 @@ public class MenuScreenTests
 				GlobalDataManager.I.m_Config.handednessType = was;
 				GlobalDataManager.I.SaveApplicationData();
 			}
+		});
+	}
+
+	[Fact]
+	public void TitleFromTheMenuGoesBackToTheTitleAndATapThereToTheArea()
+	{
+		OnArea(menu =>
+		{
+			Tap(menu, "OnButton", "Button (Title) CommonMenu");
+			Answer("Button No");	// stays on the Area
+			Tap(menu, "OnButton", "Button (Title) CommonMenu");
+			Answer("Button Yes");
+			// the Register scene again: its register check, then the Title alone (the Area went with its scene)
+			UI_Title title = Wait(() => Object.FindObjectOfType<UI_Title>() is UI_Title t && TitleScreenTests.Get<bool>(t, "m_IsAlreadyRegister") ? t : null);
+			Assert.Null(Object.FindObjectOfType<UI_Area>());
+			Tap(title, "OnClick", "m_SpriteButtonStart");
+			Wait(() => Object.FindObjectOfType<UI_Area>() is UI_Area area && TitleScreenTests.Get<System.Collections.IList>(area, "m_AreaLocations").Count > 0 ? area : null);
+			Assert.Single(Object.FindObjectsOfType<UI_Area>());
+			Assert.Equal("Player1", GlobalDataManager.I.m_Player.info.name);
+		});
+	}
+
+	static string[] Balloons(UI_Board board)
+	{
+		return board.GetComponentsInChildren<UI_BoardTextBalloon>().Select(b => TitleScreenTests.Get<UI_FlexibleTextField>(b, "m_MessageTextField").text).ToArray();
+	}
+
+	static void ChangeTab(UI_Board board, string tab) { board.SendMessage("OnClickTab", TitleScreenTests.Get<UIButton>(board, tab).gameObject); }
+
+	[Fact]
+	public void ChatMessagesPostedAreReadBackInTheirOwnTab()
+	{
+		OnArea(menu =>
+		{
+			Object.FindObjectOfType<UI_FunctionBarMenu_TW>().SendMessage("OnButtonChat");
+			UI_Board board = Wait(() => Object.FindObjectOfType<UI_Board>());
+			UIInput input = TitleScreenTests.Get<UIInput>(board, "m_MessageInput");
+			Tap(board, "OnClickSend", "m_SendButton");	// nothing typed: nothing posted
+			input.value = "Hello everyone";
+			Tap(board, "OnClickSend", "m_SendButton");
+			Wait(() => Balloons(board).SequenceEqual(new[] { "Hello everyone" }) ? board : null);
+
+			ChangeTab(board, "m_GuildTabButton");	// player2's guild, Dawn Knights: none yet
+			Wait(() => Balloons(board).Length == 0 && TitleScreenTests.Get<UILabel>(board, "m_LabelNoMessage").gameObject.activeSelf ? board : null);
+			input.value = "Guild meeting tonight";
+			Tap(board, "OnClickSend", "m_SendButton");
+			Wait(() => Balloons(board).SequenceEqual(new[] { "Guild meeting tonight" }) ? board : null);
+			ChangeTab(board, "m_GlobalTabButton");
+			Wait(() => Balloons(board).SequenceEqual(new[] { "Hello everyone" }) ? board : null);
+		}, "standin-token-0002");
+	}
+
+	[Fact]
+	public void FollowerRemovedFromItsDetailFollowsNoMore()
+	{
+		OnArea(menu =>
+		{
+			Tap(menu, "OnButton", "Button (Friend) CommonMenu");
+			UI_Friend friend = Wait(() => Object.FindObjectOfType<UI_Friend>() is UI_Friend f && Text(f, "m_LabelFollowNum") != "" ? f : null);
+			Assert.Equal("1", Text(friend, "m_LabelFollowerNum"));	// player 2 follows player 1
+			Tap(friend, "OpenFollowerPage", "Button Follower");
+			UI_FriendListItem follower = Wait(() => Object.FindObjectOfType<UI_FriendListItem>());
+			Assert.Equal("Player2", Text(follower, "m_LabelName"));
+			Tap(follower, "OnButton", "Root");
+			Tap(Wait(() => Object.FindObjectOfType<UI_FriendDetail>()), "OnButton", "DeleteFollow Button");
+			Wait(() => Object.FindObjectOfType<UI_FriendDetail>() == null && Object.FindObjectOfType<UI_FriendListItem>() == null ? friend : null);
+
+			Tap(friend, "OnButton", "Button Top Back");	// the friend screen opened again reads the server's count
+			Wait(() => Object.FindObjectOfType<UI_Friend>() == null ? menu : null);
+			Tap(menu, "OnButton", "Button (Friend) CommonMenu");
+			friend = Wait(() => Object.FindObjectOfType<UI_Friend>() is UI_Friend f && Text(f, "m_LabelFollowNum") != "" ? f : null);
+			Assert.Equal("0", Text(friend, "m_LabelFollowerNum"));
+		});
+	}
+
+	[Fact]
+	public void PotionUsedFromTheConsumptionTabIsOneLess()
+	{
+		OnArea(menu =>
+		{
+			Tap(menu, "OnButtonPouch", "Button Pouch");
+			UI_ItemList pouch = Wait(() => Object.FindObjectOfType<UI_ItemList>());
+			Tap(pouch, "OnButton", "Button Consumption");
+			UI_ItemListItemButton potion = Wait(() => Object.FindObjectOfType<UI_ConsumptionItemTab>()?.GetComponentInChildren<UI_ItemListItemButton>());
+			Assert.Equal("Potion", potion.GetItem().name);	// the tab's one consumption item
+			Tap(potion, "OnButton", "Button Item");
+			UI_ItemUse use = Wait(() => Object.FindObjectOfType<UI_ItemUse>());
+			Tap(use, "OnButton", "Button Use");
+			Answer("Button No");	// not used
+			Assert.Equal(5, GlobalDataManager.I.m_Player.GetStockItemNum(1));
+			Tap(use, "OnButton", "Button Use");
+			Answer("Button Yes");
+			Answer("Button OK");
+			Assert.Equal(4, GlobalDataManager.I.m_Player.GetStockItemNum(1));
 		});
 	}
 }
