@@ -76,7 +76,7 @@ public sealed partial class GameServer
 			["follower"] = Follows(other, UserIdOf(account)),
 		};
 		JsonNode deck = state["decks"]?.AsArray().ElementAtOrDefault((int?)state["userStatus"]["deckNo"] ?? 0);
-		JsonNode leader = deck?["units"]?.AsArray().FirstOrDefault(u => (int?)u["order"] == 0);
+		JsonNode leader = deck?["units"]?.AsArray().FirstOrDefault(u => (int?)u["odrNo"] == 0);
 		JsonNode card = leader == null ? null : state["cards"]?.AsArray().FirstOrDefault(c => (string)c["ucId"] == (string)leader["ucId"]);
 		JsonNode weapon = leader == null ? null : state["weapons"]?.AsArray().FirstOrDefault(w => (string)w["uwId"] == (string)leader["uwId"]);
 		if (card != null) info["card"] = Copy(card);
