@@ -75,6 +75,8 @@ static partial class Program
 		"UI_GachaCharaResultMulti_catora = UI_GachaCharaResultMulti",
 		"UI_GachaItemPossession_List UI_GachaItemPossession_Result = UI_GachaItemPossession",
 		"UI_GachaRevivalDescriptionItem = UILabel", "UI_SpoilerAlert = UI_Dialog",
+		"UI_GachaTermsWeapon = UI_GachaTermsRune",	// 武器ガチャの規約（UI_Gacha.OpenGachaWeaponTopPage が UI_GachaTermsRune を取る）
+		"UI_GachaRevivalListDialog = UI_GachaRevivalListDialog TweenScale TweenScale",	// 復刻・チケットのガチャの一覧は開く・閉じるの Tween を持つ（その Awake が取る）
 		"UI_ResultGetTradingCardSpBox = UI_ResultGetSpBox", "UI_ScoutSendMessage = UI_Scout",
 		"logo_guildjoined logo_guildcreated = Logo LogoTrigger", "logo_party_join = LogoPartyJoin",
 		"logo_itemboost logo_itemkyoryokuboost logo_kyoryokuboost = LogoItemBoost",
@@ -110,6 +112,7 @@ static partial class Program
 		"OutGame_CharacterGacha_Prefabs_CharacterGacha_Cut01 = ply_courtmodel/Animation",
 		"OutGame_CharacterGacha_Prefabs_CharacterGacha_Cut02 = ply_courtmodel/Animation ply_courtmodel/body/SkinnedMeshRenderer",
 		"OutGame_CharacterGacha_Prefabs_CharacterGacha_Cut03 = gacha_cut03_camera/Animation",
+		"OutGame_WeaponGacha_Prefabs_WeaponGacha_v4 = WeaponGacha",	// 武器ガチャの演出（UI_Gacha.OpenGachaWeaponEffectPage_Impl が取る）
 		"ScalableRotateAngleArea = ScalableRotateAngleArea MeshRenderer",
 		"FieldPanel UI_TownPanel = UIPanel", "UI_UnitSortList = UI_UnitSortList UIPanel",	// 並べ替えの窓は自分のクラスも（UI_UnitSelectList.Awake）
 		// アセットのプレハブ: ダンジョンの景色は自分のカメラを、固定パーティのチーム名の札は文字を持つ
@@ -183,6 +186,13 @@ static partial class Program
 		{ "ExploreDeckInfo.m_SpritePageIcons", "3" },	// 探索の部隊（ページ）の印: 3部隊（UI_ExploreMenu）
 		{ "UI_ExploreResult.m_ResultLoveListItems", "4" },	// 探索の成果の部隊の4人
 		{ "UI_GachaCharaResult.charaPanelList", "1" },	// ガチャの結果のキャラの枠（1回引き）
+		{ "WeaponGacha.m_ObjPivots", "11" },	// 武器ガチャの演出の武器の置き場: 武器の種類ごと（Refer.WeaponType の Sword..RuneSaber）
+		{ "WeaponGacha.m_ObjSubPivots", "11" },
+		{ "UI_GachaWeaponResult.weaponPanelList", "1" },	// 武器ガチャの結果の武器の枠（1回引き）と武器の種類ごとの置き場、その星、武器スキル4つ
+		{ "UI_GachaWeaponResult.weaponModelParents", "11" },
+		{ "UI_GachaWeaponResult.weaponModelSubParents", "11" },
+		{ "WeaponInfo.rarity", "5" },
+		{ "WeaponInfo.weaponSkillNameList", "4" },
 		{ "CharaInfo.rarity", "5" },	// その星
 		{ "UI_UnitSelectList.m_SlotUnits", "4" },	// パーティの4枠（枠のキャラ、項目、空きの印: UI_UnitEditList.Awake が項目を置く）
 		{ "UI_UnitSelectList.m_SlotItems", "4" },
@@ -234,6 +244,7 @@ static partial class Program
 		{ "UIManager.uiHpBars", new[] { "UIPanel" } },
 		{ "UIManager.uiEnvironmentScreenEffect", new[] { "UIAnchor" } },
 		{ "UI_Gacha.m_PanelGacha", new[] { "UIScrollView" } },
+		{ "WeaponInfo.obj", new[] { "BoxCollider" } },	// 武器ガチャの結果の武器の枠は押せる（UI_GachaWeaponResult.PutWeaponInfo が切る）
 		{ "UI_WeaponEditList.m_WeaponList", new[] { "UIScrollView" } },	// 武器の一覧（UI_WeaponEditList.Open が取る）
 		{ "PagerInfo.m_ButtonPageP", new[] { "BoxCollider", "TweenPosition" } },	// UI_RuneTab のページ送り
 		{ "PagerInfo.m_ButtonPageM", new[] { "BoxCollider", "TweenPosition" } },

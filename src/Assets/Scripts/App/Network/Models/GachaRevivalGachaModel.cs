@@ -18,12 +18,11 @@ public class GachaRevivalGachaModel : BaseModel, UI_GachaEventBanner.IGachaBanne
 	public string PathRevivalImg { get { return string.Format("TexturesDL/Gacha/Revival/{0}.png", revivalImg); } }
 
 	// バナー表示用（UI_GachaEventBanner.IGachaBannerModel）
-	public string bannerImg;
 	public int linkType;
 	public string newsLinkUrl;
 	public string term;
 	public string caution;
-	public string PathBannerImg { get { return string.Format("TexturesDL/Gacha/Banner/{0}.png", bannerImg); } }
+	public string PathBannerImg { get { return PathRevivalImg; } }	// 一覧の項目のバナーは復刻の画像（一覧はそれだけを読む: UI_GachaRevivalListDialog.CreateBanner）
 	public GachaMaster.LINK_TYPE LinkType { get { return (GachaMaster.LINK_TYPE)linkType; } }
 	public string NewsLinkUrl { get { return newsLinkUrl; } }
 	public string Term { get { return term; } }
