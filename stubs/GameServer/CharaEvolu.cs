@@ -67,12 +67,16 @@ public sealed partial class GameServer
 	[Asset("Event/")]
 	byte[] TalkScript(Call call) { return new byte[0]; }
 
-	// DeckUserCardDetailModel (deck/usercarddetail): the card's detail as the account holds it
+	// DeckUserCardDetailModel (deck/usercarddetail): the card's detail as the account holds it, or another player's (a helper
+	// or friend row's unit), or a quest's helper (npc 1)
 	[Api("ajax/deck/usercarddetail")]
 	JsonNode DeckUserCardDetail(Call call)
 	{
 		if (call.Account == null) return Error(1004);
-		JsonObject card = StockCard(call.Account, (string)call.Body["ucId"]);
+		string ucId = (string)call.Body["ucId"];
+		JsonObject card = StockCard(call.Account, ucId) ?? Accounts.Select(a => StockCard(a, ucId)).FirstOrDefault(c => c != null)
+			?? m_Data["areas"]?.AsArray().SelectMany(a => a["quests"].AsArray()).SelectMany(q => q["npc"]?.AsArray() ?? new JsonArray())
+				.Select(n => n["card"] as JsonObject).FirstOrDefault(c => c != null && (string)c["ucId"] == ucId);
 		if (card == null) return Error(31001);
 		return new JsonObject { ["error"] = 0, ["result"] = new JsonObject { ["cardDetail"] = new JsonObject { ["cId"] = Copy(card["cId"]),
 			["text"] = Copy(card["name"]) } } };

@@ -30,6 +30,11 @@ public sealed partial class GameServer
 		return new JsonObject { ["error"] = 0, ["result"] = Copy(account["state"]) };
 	}
 
+	// RegistAuthWcatModel from RegistAuthGoolgeModel.URL (RegistAuthGoolgeSendParam: account, password): there is no Google
+	// here, so no account is known by a Google account: ERR_REGISTER_GOOGLE_VALIDATION_FALSE (3101), the game's own dialog
+	[Api("ajax/regist/authgoogle")]
+	JsonNode AuthGoogle(Call call) { return Error(3101); }
+
 	// UpdateTosVersionModel (PostParameter: tosVersion): the account has agreed to that version of the terms; the next login
 	// does not ask again (tos.showDialog false)
 	[Api("ajax/user/update-tos-version")]

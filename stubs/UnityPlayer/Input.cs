@@ -7,6 +7,7 @@
 //                            the one holding NAME, else the one showing NAME (a text, a sprite or a picture of that
 //                            name); CLASS#N.METHOD: the N-th open one (in the order they were made)
 //   type NAME TEXT           the UIInput NAME on screen gets TEXT as its value and is submitted
+//   choose NAME ITEM         the UIPopupList NAME on screen: its item ITEM chosen (as the opened list's item is tapped)
 //   touch X Y                a finger put down on the field at screen pixel (X, Y) and lifted a frame later (the battle)
 //   drag X1 Y1 X2 Y2         a finger put down at (X1, Y1), moved to (X2, Y2) over StepDragFrames frames and lifted
 //   drag NAME to TARGET      a finger put down on the object NAME on screen (NAME#N: the N-th of that name), moved onto
@@ -42,6 +43,7 @@ static partial class Program
 			{
 				case "tap": Tap(rest); break;
 				case "type": TypeText(rest); break;
+				case "choose": Choose(rest); break;
 				case "drag" when rest.Contains(" to "): DragOnto(rest); break;
 				case "touch":
 				case "drag":
@@ -51,7 +53,7 @@ static partial class Program
 					if (int.TryParse(rest, out int n)) Frames(n, null);
 					else Log("wait: not a number of frames: " + rest);
 					break;
-				default: Log("unknown step '" + verb + "' (tap, type, touch, drag, wait)"); continue;
+				default: Log("unknown step '" + verb + "' (tap, type, choose, touch, drag, wait)"); continue;
 			}
 			PrintScreen();
 		}
@@ -130,11 +132,12 @@ static partial class Program
 		Frames(StepSettleFrames, null);
 	}
 
-	// 切られたボタン（UIButton.isEnabled が偽: コライダーが切られている）は端末では押せない: 押さずに次へ
+	// 切られたボタン（UIButton.isEnabled が偽: コライダーが切られている）、切られたコライダーは端末では押せない: 押さずに次へ
 	static bool Off(GameObject target)
 	{
 		UIButton button = target.GetComponent<UIButton>();
-		if (button == null || button.isEnabled) return false;
+		Collider hit = target.GetComponent<Collider>();
+		if ((button == null || button.isEnabled) && (hit == null || hit.enabled)) return false;
 		Log("tap: " + PathOf(target.transform) + " is off; not pressed");
 		Frames(StepSettleFrames, null);
 		return true;
@@ -160,6 +163,28 @@ static partial class Program
 		Log("type: " + PathOf(input.transform) + " <- \"" + text + "\"");
 		input.value = text;
 		input.gameObject.SendMessage("OnSubmit", SendMessageOptions.DontRequireReceiver);
+		Frames(StepSettleFrames, null);
+	}
+
+	// ポップアップリストの項目を選ぶ（開いたリストの項目を押したのと同じく value が変わり onChange が走る）
+	static void Choose(string rest)
+	{
+		int space = rest.IndexOf(' ');
+		string name = space < 0 ? rest : rest.Substring(0, space);
+		string item = space < 0 ? "" : rest.Substring(space + 1);
+		UIPopupList list = null;
+		if (!Frames(StepWaitFrames, () => (list = UnityEngine.Object.FindObjectsOfType<UIPopupList>().FirstOrDefault(p => EndsWith(p.transform, name))) != null))
+		{
+			Log("choose: no list '" + name + "' on screen; skipped");
+			return;
+		}
+		if (!list.items.Contains(item))
+		{
+			Log("choose: '" + item + "' is not an item of " + PathOf(list.transform) + " (" + string.Join(", ", list.items) + "); skipped");
+			return;
+		}
+		Log("choose: " + PathOf(list.transform) + " <- \"" + item + "\"");
+		list.value = item;
 		Frames(StepSettleFrames, null);
 	}
 

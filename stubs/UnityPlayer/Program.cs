@@ -188,6 +188,9 @@ static partial class Program
 		{ "UI_GachaCharaResult.charaPanelList", "1" },	// ガチャの結果のキャラの枠（1回引き）
 		{ "WeaponGacha.m_ObjPivots", "11" },	// 武器ガチャの演出の武器の置き場: 武器の種類ごと（Refer.WeaponType の Sword..RuneSaber）
 		{ "WeaponGacha.m_ObjSubPivots", "11" },
+		{ "UI_UnitDetail.m_SpritePageIcons", "4" },	// ユニットの詳細のページの印（UI_UnitDetail.Page の Param..Record）
+		{ "DeckInfo.m_Crown", "3" }, { "DeckInfo.m_CrownShine", "3" }, { "DeckInfo.m_CrownDetail", "3" },	// デッキのクエスト情報のサブミッション3つ（QuestModel.Param.SubMissions）
+		{ "DeckInfo.m_CrownDetailShaines", "3" }, { "DeckInfo.m_LabelSubMissions", "3" },
 		{ "UI_GachaWeaponResult.weaponPanelList", "1" },	// 武器ガチャの結果の武器の枠（1回引き）と武器の種類ごとの置き場、その星、武器スキル4つ
 		{ "UI_GachaWeaponResult.weaponModelParents", "11" },
 		{ "UI_GachaWeaponResult.weaponModelSubParents", "11" },
@@ -224,6 +227,16 @@ static partial class Program
 	static readonly Dictionary<string, string> s_ListParents = new Dictionary<string, string>
 	{
 		{ "UI_FooterMainButton.m_subButtons", "m_subButtonListRoot" },
+		// デッキのクエスト情報の王冠は情報の窓に、詳細の王冠とサブミッションの名前は詳細の窓に（UI_Area.DeckInfo.ShowQuestDetail が入れ替える）
+		{ "DeckInfo.m_Crown", "m_QuestInfoWindow" }, { "DeckInfo.m_CrownShine", "m_QuestInfoWindow" },
+		{ "DeckInfo.m_CrownDetail", "m_QuestInfoDetailWindow" }, { "DeckInfo.m_CrownDetailShaines", "m_QuestInfoDetailWindow" },
+		{ "DeckInfo.m_LabelSubMissions", "m_QuestInfoDetailWindow" },
+	};
+	// 参照先のオブジェクトの子のボタン（"クラス.フィールド" -> ボタンの名前）: コライダーと、持ち主の OnButton へ送る UIButtonMessage を持つ。
+	// デッキのクエスト情報の窓・その詳細の窓を押すと入れ替わる（UI_Area.OnButton、クエストにサブミッションが無いと情報の窓のは押せない: UI_Area.DeckInfo.SetQuestInfo）
+	static readonly Dictionary<string, string> s_Buttons = new Dictionary<string, string>
+	{
+		{ "DeckInfo.m_QuestInfoWindow", "DeckSelect QuestInfo" }, { "DeckInfo.m_QuestInfoDetailWindow", "DeckSelect QuestInfo Detail" },
 	};
 
 	// 参照先のオブジェクトに一緒に付く部品（"クラス.フィールド"、フィールド名、型名の順に引く）:
@@ -244,6 +257,9 @@ static partial class Program
 		{ "UIManager.uiHpBars", new[] { "UIPanel" } },
 		{ "UIManager.uiEnvironmentScreenEffect", new[] { "UIAnchor" } },
 		{ "UI_Gacha.m_PanelGacha", new[] { "UIScrollView" } },
+		{ "UI_AccountLogin.m_PlaceReminder", new[] { "UI_AccountReminder" } },
+		{ "UI_UnitDetail.parameterWindow", new[] { "UIDragScrollView" } },	// ユニットの詳細の能力値のページはめくれる（UI_UnitDetail.OpenImmediate）
+		{ "UI_UnitDetail.m_UICenterOfChild", new[] { "UIPanel", "UIScrollView" } },	// そのページはスクロールビューの中で真ん中に寄る	// 引き継ぎの問い合わせの画面（UI_AccountLogin.ChangeState(Remind) が取る）
 		{ "WeaponInfo.obj", new[] { "BoxCollider" } },	// 武器ガチャの結果の武器の枠は押せる（UI_GachaWeaponResult.PutWeaponInfo が切る）
 		{ "UI_WeaponEditList.m_WeaponList", new[] { "UIScrollView" } },	// 武器の一覧（UI_WeaponEditList.Open が取る）
 		{ "PagerInfo.m_ButtonPageP", new[] { "BoxCollider", "TweenPosition" } },	// UI_RuneTab のページ送り
@@ -296,6 +312,7 @@ static partial class Program
 		"TownManager.MuseumUI", "TownManager.m_Talk", "TownManager.targetBalloonObject", "TownManager.m_currentTarget",	// 街: 開いた UI・会話・吹き出し
 		"UI_Area.m_AreaViewMode",	// エリアの表示モードは開くときに AddComponent される（UI_ShareHouse.cs:147、無いことが通常の表示: UI_Area.IsViewMode）
 		"MapInfo.m_AreaMenu",	// エリアのメニューは Awake がプレハブ（m_AreaMenuPreab）を複製して入れる（UI_Area.cs:601-604）
+		"HelperViewInfo.nextDeckInfo",	// ヘルパー選択の次のデッキの情報は Awake がエリアのデッキの情報を入れる（別の窓やボタンを作らない: UI_Area.cs:592）
 		// ギルドスキルツリー: メニューと中心の宝石は開くときに作る、項目の宝石・前の項目・札・カメラは作るときに入れる（UI_GuildSkillTree.Open）
 		"UI_GuildSkillTree.m_Menu", "UI_GuildSkillTree.m_StartItem", "UI_GuildSkillTreeItem.m_Gem", "UI_GuildSkillTreeItem.m_GemStone",
 		"UI_GuildSkillTreeItem.m_PrevItem", "UI_GuildSkillTreeItem.m_ParentTree", "UI_GuildSkillTreeItem.m_Label", "UI_GuildSkillTreeItem.parentCamera",
@@ -309,11 +326,18 @@ static partial class Program
 		// ダイアログの OK・やめるは開くとき種類ごとに出し分ける（UI_Dialog.SetupButtons）: コンティニューは はい・いいえ・リトライだけ（UI_ContinueDialog.SetupButtons）
 		"UI_Dialog.m_ButtonOK", "UI_Dialog.m_Cancel",
 		// プロフィールの紋章の押せない編集ボタン・「紋章なし」は開くとき出す（UI_UserStatus.Open）
-		"UI_UserStatus.m_EmblemNotEditButton", "UI_UserStatus.m_LabelNoEmblem" };
+		"UI_UserStatus.m_EmblemNotEditButton", "UI_UserStatus.m_LabelNoEmblem",
+		"DeckInfo.m_QuestInfoDetailWindow" };	// デッキのクエスト情報の詳細の窓は押して開く
 	static readonly Dictionary<string, string> s_UnderField = new Dictionary<string, string> { { "CoopInfo.emotionMenu", "m_PlaceCoop" },
 		// プロフィールの紋章の絵・「紋章なし」・編集ボタンは紋章の欄の中: 紋章が開いていないと欄ごと隠れる（UI_UserStatus.Open）
 		{ "UI_UserStatus.m_TextureEmblem", "m_GroupEmblem" }, { "UI_UserStatus.m_LabelNoEmblem", "m_GroupEmblem" },
 		{ "UI_UserStatus.m_EmblemEditButton", "m_GroupEmblem" }, { "UI_UserStatus.m_EmblemNotEditButton", "m_GroupEmblem" },
+		// ユニットの詳細のページは真ん中に寄せる部品（m_UICenterOfChild）の子
+		{ "UI_UnitDetail.parameterWindow", "m_UICenterOfChild" }, { "UI_UnitDetail.skillWindow", "m_UICenterOfChild" },
+		{ "UI_UnitDetail.descriptionWindow", "m_UICenterOfChild" }, { "UI_UnitDetail.recordWindow", "m_UICenterOfChild" },
+		// デッキのクエストの番号・名前・クリア条件はクエスト情報の窓の中（詳細を開くと隠れる）
+		{ "DeckInfo.m_QuestLabel", "m_QuestInfoWindow" }, { "DeckInfo.m_QuestTitle", "m_QuestInfoWindow" },
+		{ "DeckInfo.m_QuestClearCondition", "m_QuestInfoWindow" },
 		// ギルドスキルツリーのメニューの詳細（種類・効果・費用・習得ボタン）は詳細の窓の中: 閉じると隠れる（UI_GuildSkillTreeMenu.CloseDetails）
 		{ "UI_GuildSkillTreeMenu.m_ParameterIcon", "m_DetailRoot" }, { "UI_GuildSkillTreeMenu.m_SkillIcon", "m_DetailRoot" },
 		{ "UI_GuildSkillTreeMenu.m_TypeNameLabel", "m_DetailRoot" }, { "UI_GuildSkillTreeMenu.m_EffectNameLabel", "m_DetailRoot" },
@@ -356,6 +380,9 @@ static partial class Program
 		{ "UI_ExploreMenu.m_TopBtnObj", "TopBtn" },
 		{ "UI_ExploreMenu.m_ButtonChallenge", "Button (btn_challenge) Deck" },	// 探索の出発ボタン（UI_ExploreMenu.OnButton が名前で見分ける）
 		{ "UI_UserStatus.m_EmblemEditButton", "Button Emblem Edit" }, { "UI_UserStatus.m_EmblemNotEditButton", "Button Emblem Not Edit" },
+		// ユニットの詳細のページ（UI_UnitDetail.OnCenterOfChild が真ん中のページの名前の "Page " のあとを UI_UnitDetail.Page として読む）
+		{ "UI_UnitDetail.parameterWindow", "Page Param" }, { "UI_UnitDetail.skillWindow", "Page Skill" },
+		{ "UI_UnitDetail.descriptionWindow", "Page Description" }, { "UI_UnitDetail.recordWindow", "Page Record" },
 	};
 	// プレハブ（資産）を指す Object 型の参照 -> そのプレハブの名前（付くクラスは同名）: エリアのメニューは Awake が複製する
 	static readonly Dictionary<string, string> s_PrefabAssets = new Dictionary<string, string>
@@ -430,10 +457,11 @@ static partial class Program
 		{ "SoulBoard_Prefabs_SkillGem_v2", new[] { "lunerare:MeshRenderer" } },
 	};
 
-	// 根のコライダーが押されるプレハブ: その UIButtonMessage が押す・離すを持ち主へ送る（UI_UnitListItem の OnDragOut は根が受ける）
+	// 根のコライダーが押されるプレハブ: その UIButtonMessage が押す・離す・クリックを持ち主へ送る（UI_UnitListItem の OnDragOut は根が受ける。
+	// クリックの OnButton は押したときの OnPressButton のあとで m_OnClick を呼ぶ: デッキ・宿屋・ヘルパーのユニットの詳細）
 	static readonly Dictionary<string, string[]> s_RootMessages = new Dictionary<string, string[]>
 	{
-		{ "UI_UnitListItem", new[] { "OnPressButton", "OnReleaseButton" } },
+		{ "UI_UnitListItem", new[] { "OnPressButton", "OnReleaseButton", "OnButton" } },
 	};
 	// 横に並ぶリストの要素（"クラス.フィールド" -> 名前の頭、空ならそのまま）: パーティの4枠は上に横並び、空きの印は枠に重なり
 	// ドロップを受ける（UI_UnitSelectList.OnDropItem が Empty0.. の名前で見分ける）
@@ -595,7 +623,7 @@ static partial class Program
 				m.target = prefab;
 				m.functionName = send;
 				FieldInfo trigger = typeof(UIButtonMessage).GetField("trigger", BindingFlags.Instance | BindingFlags.NonPublic);
-				trigger.SetValue(m, Enum.Parse(trigger.FieldType, send.Contains("Press") ? "OnPress" : "OnRelease"));
+				trigger.SetValue(m, Enum.Parse(trigger.FieldType, send.Contains("Press") ? "OnPress" : send.Contains("Release") ? "OnRelease" : "OnClick"));
 			}
 		}
 		if (s_Ground.Any(g => prefab.name.Contains(g)))
@@ -669,7 +697,7 @@ static partial class Program
 		return !ft.IsAbstract && (ft == typeof(GameObject) || typeof(Component).IsAssignableFrom(ft));
 	}
 
-	static object NewReference(Component owner, string key, string name, Type ft)
+	static object NewReference(Component owner, string key, string name, Type ft, object holder = null)
 	{
 		// 部品が自分と同じ型を指す参照（中のクラスの m_Owner など）はその部品自身
 		if (ft.IsInstanceOfType(owner)) return owner;
@@ -679,9 +707,19 @@ static partial class Program
 				if (up.GetComponent(ft) is Component above) return above;
 		GameObject child = new GameObject(s_ObjectNames.TryGetValue(key, out string named) ? named : name);
 		child.transform.parent = owner.transform;
-		if (s_UnderField.TryGetValue(key, out string field) && owner.GetType().GetField(field, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic)?.GetValue(owner) is GameObject place)
+		if (s_UnderField.TryGetValue(key, out string field) && (holder ?? owner).GetType().GetField(field, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic)?.GetValue(holder ?? owner) is object held
+			&& (held as GameObject ?? (held as Component)?.gameObject) is GameObject place)
 			child.transform.parent = place.transform;
 		if (s_Inactive.Contains(key)) child.SetActive(false);
+		if (s_Buttons.TryGetValue(key, out string button))
+		{
+			GameObject pressed = new GameObject(button);
+			pressed.transform.parent = child.transform;
+			pressed.AddComponent<BoxCollider>();
+			UIButtonMessage send = pressed.AddComponent<UIButtonMessage>();
+			send.target = owner.gameObject;
+			send.functionName = "OnButton";
+		}
 		if (s_Under.TryGetValue(key, out string under))
 			foreach (string step in under.Split('/'))
 			{
@@ -754,7 +792,7 @@ static partial class Program
 		if (v == null && s_PrefabAssets.TryGetValue(declaring.Name + "." + f.Name, out string asset)) f.SetValue(target, Resources.Load(asset));
 		else if (IsReference(ft))
 		{
-			if (!(v is UnityEngine.Object o && o != null) && !s_SetAtRunTime.Contains(declaring.Name + "." + f.Name)) f.SetValue(target, NewReference(owner, declaring.Name + "." + f.Name, f.Name, ft));
+			if (!(v is UnityEngine.Object o && o != null) && !s_SetAtRunTime.Contains(declaring.Name + "." + f.Name)) f.SetValue(target, NewReference(owner, declaring.Name + "." + f.Name, f.Name, ft, target));
 		}
 		else if (ft.IsGenericType && ft.GetGenericTypeDefinition() == typeof(List<>) && (v == null || s_ListSizes.ContainsKey(declaring.Name + "." + f.Name)))
 		{
@@ -818,7 +856,7 @@ static partial class Program
 				FillFields(owner, ft.GetElementType(), array.GetValue(i), depth + 1);
 			}
 		}
-		else if (depth < 2 && ft.IsClass && ft.IsSerializable && !ft.IsAbstract && ft.Assembly == s_Game && !typeof(Delegate).IsAssignableFrom(ft))
+		else if (depth < 2 && ft.IsClass && ft.IsSerializable && !ft.IsAbstract && ft.Assembly == s_Game && !typeof(Delegate).IsAssignableFrom(ft) && !s_SetAtRunTime.Contains(declaring.Name + "." + f.Name))
 		{
 			if (v == null) f.SetValue(target, v = Activator.CreateInstance(ft, true));
 			FillFields(owner, ft, v, depth + 1);

@@ -56,6 +56,66 @@ public class AccountLoginTests
 		});
 	}
 
+	// the Title's take-over button: the take-over dialog
+	static UI_AccountLogin OpenTakeOver()
+	{
+		SceneManager.ChangeOutGame(OutGameManager.Scene.Title);
+		UI_Title title = Wait(() => Object.FindObjectOfType<UI_Title>() is UI_Title t && TitleScreenTests.Get<UIButton>(t, "m_ButtonAdvanced").gameObject.activeSelf ? t : null);
+		Tap(title, "OnClick", "Button (btn_advanced)");
+		return Wait(() => Object.FindObjectOfType<UI_AccountLogin>());
+	}
+
+	[Fact]
+	public void RemindOpensItsScreenWhoseOKHandsTheFilledMailToTheDevice()
+	{
+		Run(() =>
+		{
+			UI_AccountLogin login = OpenTakeOver();
+			Tap(login, "OnButton", "Button Menu Remind");
+			UI_AccountReminder remind = Wait(() => Object.FindObjectOfType<UI_AccountReminder>());
+			List<string> opened = new List<string>();
+			Application.RegisterLogCallback((text, stack, type) => { if (text.StartsWith("Application.OpenURL: ")) opened.Add(text); });
+			try
+			{
+				Tap(remind, "OnButton", "Button Reminder OK");	// no account type chosen: the game's notice, no mail
+				Tap(Wait(OpenDialog), "OnButton", "Button OK");
+				Wait(() => OpenDialog() == null ? remind : null);
+				UIPopupList type = TitleScreenTests.Get<UIPopupList>(remind, "mPopupListAccountType");
+				type.value = type.items[0];
+				foreach (var (input, text) in new[] { ("mInputMail", "player1@example.com"), ("mInputSecretAnswer", "Blue"), ("mInputCharacterName", "Player1"), ("mInputTownRank", "12") })
+					TitleScreenTests.Get<UIInput>(remind, input).value = text;
+				Assert.Empty(opened);
+				Tap(remind, "OnButton", "Button Reminder OK");
+				Assert.StartsWith("Application.OpenURL: mailto:", Assert.Single(opened));
+				Assert.False(remind.gameObject.activeSelf);	// back to the take-over's menu
+				Assert.True(TitleScreenTests.Get<GameObject>(login, "m_PlaceMenu").activeSelf);
+			}
+			finally { Application.RegisterLogCallback(null); }
+		});
+	}
+
+	[Fact]
+	public void GoogleLoginOfAnAccountTheServerDoesNotKnowGetsTheGamesDialog()
+	{
+		Run(() =>
+		{
+			UI_AccountLogin login = OpenTakeOver();
+			Tap(login, "OnButton", "Button Menu Google");
+			TitleScreenTests.Get<UIInput>(login, "m_InputGoogle_iOSEmail").value = "player1@gmail.example";
+			Tap(login, "OnButton", "Button Google iOS OK");	// no password: the game's own notice
+			Tap(Wait(OpenDialog), "OnButton", "Button OK");
+			Wait(() => OpenDialog() == null ? login : null);
+			TitleScreenTests.Get<UIInput>(login, "m_InputGoogle_iOSPassword").value = "google-pass";
+			Tap(login, "OnButton", "Button Google iOS OK");
+			UI_Dialog refused = Wait(OpenDialog);	// ERR_REGISTER_GOOGLE_VALIDATION_FALSE: an OK, not the retry's Yes/No
+			Assert.True(refused.transform.Find("m_ButtonOK").gameObject.activeSelf);
+			Tap(refused, "OnButton", "Button OK");
+			Wait(() => OpenDialog() == null ? login : null);
+			Assert.True(string.IsNullOrEmpty(GlobalDataManager.I.m_Account.token));
+			Assert.NotNull(Object.FindObjectOfType<UI_AccountLogin>());
+		});
+	}
+
 	static List<UI_AreaLocation> Locations()
 	{
 		UI_Area area = Object.FindObjectOfType<UI_Area>();
