@@ -9,7 +9,7 @@ using System.Text.Json.Nodes;
 public sealed partial class GameServer
 {
 	// App.Network.Error
-	const int ErrQuestNotOpen = 5017, ErrLobbyNotFound = 14001, ErrLobbyNotFoundTryCreate = 14004, ErrNoSlot = 14204, ErrCannotPlayUser = 14913;
+	const int ErrQuestNotOpen = 5017, ErrLobbyNotFound = 14001, ErrLobbyNotFoundTryCreate = 14004, ErrNoSlot = 14204, ErrRaiseFailed = 14912, ErrCannotPlayUser = 14913;
 
 	sealed class Room
 	{
@@ -92,7 +92,8 @@ public sealed partial class GameServer
 		JsonArray action = new JsonArray { new JsonObject { ["Key"] = 5, ["Value"] = 1 }, new JsonObject { ["Key"] = 6, ["Value"] = 2 } };
 		return System.Text.Encoding.UTF8.GetBytes(new JsonObject { ["walkSpeed"] = 2, ["runSpeed"] = 5, ["dashSpeed"] = 5, ["dashingTime"] = 1,
 			["sensorRadius"] = 4, ["chargeData"] = new JsonObject(), ["motion"] = motion, ["action"] = action,
-			["attack"] = new JsonObject { ["SpecialAttackTime"] = new JsonArray(0, 0.5), ["SpecialAttackCancelTime"] = new JsonArray(0, 0.6) } }.ToJsonString());	// the speeds the battle reads too (Quest.cs), a charge's first level 0.5 s in (ChargeAttack1)
+			["attack"] = new JsonObject { ["SpecialAttackTime"] = new JsonArray(0, 0.5), ["SpecialAttackCancelTime"] = id / 100 % 100 == 6
+				? new JsonArray(0, 0.6, 0, 0, 0, 0, 0, 0, 0, 0, 0.6) : new JsonArray(0, 0.6) } }.ToJsonString());	// the speeds the battle reads too (Quest.cs), a charge's first level 0.5 s in (ChargeAttack1); a rod's (def id motion*10000 + weapon 6 * 100) charge also opens its field (InSkillChargeAttack, 11th)
 	}
 
 	// RoomModel.RequestCreate: a new room of the quest with the account in its first slot, as host
@@ -284,7 +285,8 @@ public sealed partial class GameServer
 		return new JsonObject { ["error"] = 0, ["result"] = new JsonObject { ["publishInfo"] = info } };
 	}
 
-	// CoopChangeQuestListModel (lobbyId): the quests the room's host may change it to, as the portal's quest list
+	// CoopChangeQuestListModel (lobbyId): the quests the room's host may change it to, as the portal's quest list (less its
+	// talk rows: a talk is no quest a room plays)
 	[Api("ajax/coop2/change-quest-list")]
 	JsonNode CoopChangeQuestList(Call call)
 	{
@@ -293,7 +295,7 @@ public sealed partial class GameServer
 		return new JsonObject { ["error"] = 0, ["result"] = new JsonObject
 		{
 			["coopLists"] = Copy(state["coopLists"]) ?? new JsonArray(),
-			["coopQuests"] = Copy(state["coopQuests"]) ?? new JsonArray(),
+			["coopQuests"] = new JsonArray((state["coopQuests"] as JsonArray ?? new JsonArray()).Where(q => (int?)q["talk"] != 1).Select(Copy).ToArray()),
 			["enableOnlineMatch"] = true,
 		} };
 	}
@@ -452,6 +454,29 @@ public sealed partial class GameServer
 		seat.ContinueToken = NewToken();
 		return new JsonObject { ["error"] = 0, ["result"] = new JsonObject { ["crystal"] = (int)status["crystal"], ["ct"] = NewToken(),
 			["userContinueTokens"] = new JsonArray(new JsonObject { ["userId"] = UserIdOf(seat.Account), ["continueToken"] = seat.ContinueToken }) } };
+	}
+
+	// QuestContinueModel (QuestActionContinueSendParam: qt, ct, targetUserIds, targetCts): fallen members raised by a rod
+	// wielder's field, for no crystals; a member whose continue token is not the one sent (continued or raised since) is
+	// not raised again, and none raised is ERR_COOP_RAISE_FAILED; the new continue tokens of those raised
+	[Api("ajax/coop2/raise")]
+	JsonNode CoopRaise(Call call)
+	{
+		if (call.Account == null) return Error(1004);
+		Room room = m_Rooms.Values.FirstOrDefault(r => r.Started && r.Slots.Any(s => s != null && s.Account == call.Account));
+		if (room == null) return Error(ErrLobbyNotFound);
+		JsonArray ids = call.Body["targetUserIds"] as JsonArray ?? new JsonArray(), cts = call.Body["targetCts"] as JsonArray ?? new JsonArray();
+		JsonArray tokens = new JsonArray();
+		for (int i = 0; i < ids.Count && i < cts.Count; i++)
+		{
+			Seat seat = room.Slots.FirstOrDefault(s => s != null && UserIdOf(s.Account) == (int)ids[i]);
+			if (seat == null || seat.ContinueToken != (string)cts[i]) continue;
+			seat.ContinueToken = NewToken();
+			tokens.Add(new JsonObject { ["userId"] = UserIdOf(seat.Account), ["continueToken"] = seat.ContinueToken });
+		}
+		if (tokens.Count == 0) return Error(ErrRaiseFailed);
+		return new JsonObject { ["error"] = 0, ["result"] = new JsonObject { ["crystal"] = Copy(call.Account["state"]["userStatus"]["crystal"]),
+			["ct"] = NewToken(), ["userContinueTokens"] = tokens } };
 	}
 
 	// QuestRetireModel: the account's status and items as they are (a retired quest gives nothing)

@@ -102,7 +102,23 @@ public sealed partial class GameServer
 	// a stage's talk in the battle): logs the server keeps; the models read no answer (SkipResponse), the stand-in keeps none
 	[Api("ajax/quest/logtalkread")]
 	[Api("ajax/quest/logstagetalk")]
+	[Api("ajax/coop/logtalkread")]
 	JsonNode TalkReadLog(Call call) { return new JsonObject { ["error"] = 0 }; }
+
+	// CoopTalkReadModel (coop/talkread: qid): a talk row of the account's co-op quest list (talk 1, its talkEventName) read the
+	// first time (ERR_QUEST_NOT_OPEN: no such talk, ERR_QUEST_READED: read already): no longer new (questStatus 4), as the
+	// portal's next quest list reads it, and the portal shows its quest list again (resultViewMode SelectQuest); no reward
+	[Api("ajax/coop/talkread")]
+	JsonNode CoopTalkRead(Call call)
+	{
+		if (call.Account == null) return Error(1004);
+		JsonObject talk = CoopQuest(call.Account, (int?)call.Body["qid"] ?? 0);
+		if (talk == null || (int?)talk["talk"] != 1) return Error(5017);
+		if ((int?)talk["questStatus"] != 1) return Error(5023);
+		talk["questStatus"] = 4;
+		return new JsonObject { ["error"] = 0, ["result"] = new JsonObject { ["resultViewMode"] = 3, ["presentNum"] = PresentsOf(call.Account).Count,
+			["reward"] = new JsonObject(), ["missionStatus"] = new JsonObject() } };
+	}
 
 	// ReadRouteTalkSendParam (route-talk/read-route-talk: talkId, route): the event location's route talk read with the route
 	// chosen; it is the account's (routeTalkRoutes) and the location's talk is gone from the next event list

@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using System.Text.Json.Nodes;
@@ -10,7 +11,7 @@ using static CoopRelayTests;
 // A co-op room's jobs against the server stand-in (its Accounts.json) and its relay: player 1 is the game (the start's
 // resident managers: its NetworkManager, CoopManager and StampManager), player 2 posts as its own device would. The
 // followers' room list, the quest changed in a room, the stamp decks a room hands on, a fallen member's continue, the
-// random join of a location's difficulty.
+// random join of a location's difficulty, a fallen member raised by a rod wielder, a talk row of the co-op quest list.
 public class CoopRoomJobTests : IDisposable
 {
 	const string Token1 = "standin-token-0001", Token2 = "standin-token-0002";
@@ -145,6 +146,59 @@ public class CoopRoomJobTests : IDisposable
 		}
 		Assert.Equal(Error.ERR_CRYSTAL_NOT_ENOUGH, Request<QuestContinueSendParam, QuestContinueModel>(QuestContinueModel.URL_ONE,
 			new QuestContinueSendParam { qt = generated.result.qt, targetUserId = 100001 }).Error);
+	}
+
+	// A rod wielder's field raises a fallen member as its end sends it (InGameManager.RequestQuestContinueRod, coop2/raise):
+	// the member's continue token of the room's generate is taken for a new one, for no crystals; the spent token sent
+	// again (raised already) raises no one, ERR_COOP_RAISE_FAILED, which the game takes as done
+	[Fact]
+	public void AFallenMemberIsRaisedForItsContinueTokenOnceAndForNoCrystals()
+	{
+		CreateRoom(9003);
+		Post(m_Host + "ajax/room/joindirect", Token2, "{\"partyNumber\":\"" + CoopManager.I.RoomInfo.userLobby.partyNumber + "\"}");
+		bool? started = null;
+		CoopManager.I.StartMatch(new QuestGenerateModel.RequestCoop { id = CoopManager.I.GetRoomId(), questToken = QuestGenerateModel.CreateQuestToken() }, ok => started = ok);
+		Assert.True(RunUntil(() => started.HasValue) && started.Value);
+		CoopManager.I.IsCoop = true;
+		GlobalDataManager.I.m_CurrentGeneratedQuest = CoopManager.I.QuestData;
+		new GameObject("InGameManager").AddComponent<InGameManager>();
+		string fallen = CoopManager.I.SlotList[1].continueToken;	// player 2, in the second slot
+
+		List<QuestGenerateModel.UserContinueToken> raised = null;
+		InGameManager.I.RequestQuestContinueRod(new List<int> { 1 }, (ok, tokens) => raised = tokens);
+		Assert.True(RunUntil(() => raised != null));
+		QuestGenerateModel.UserContinueToken token = Assert.Single(raised);
+		Assert.Equal(100002, token.userId);
+		Assert.NotEqual(fallen, token.continueToken);
+		Assert.Equal(150, Request<QuestContinueSendParam, QuestContinueModel>(QuestContinueModel.URL_ONE,
+			new QuestContinueSendParam { targetUserId = 100001 }).result.crystal + 50);	// none taken by the raise: a continue takes the first 50
+
+		raised = null;
+		InGameManager.I.RequestQuestContinueRod(new List<int> { 1 }, (ok, tokens) => raised = tokens);	// the slot still holds the spent token
+		Assert.True(RunUntil(() => raised != null));
+		Assert.Empty(raised);
+		Assert.False(UIManager.I.CommonUI.IsOpenDialog());
+	}
+
+	// A talk row of the co-op quest list (talk 1, its talkEventName), as the portal's TalkEventView ends it: its log
+	// (coop/logtalkread) and, read the first time, coop/talkread: the portal shows its quest list again and the next quest
+	// list reads the talk as no longer new; read again it is refused (ERR_QUEST_READED)
+	[Fact]
+	public void ACoopTalkRowReadIsNoLongerNewAndNotReadTwice()
+	{
+		CoopQuestModel.Quest Talk() => Request<CoopQuestModelSendParam, CoopQuestModel>("ajax/coop2/questlist", new CoopQuestModelSendParam())
+			.result.coopQuests.Single(q => q.IsTalk);
+		Assert.Equal("talk_coop_9004", Talk().talkEventName);
+		Assert.True(Talk().IsNew);
+		Assert.Equal(Error.None, Request<CoopTalkReadLogModel.CoopTalkReadLogPostParameter, CoopTalkReadModel>(CoopTalkReadLogModel.URL,
+			new CoopTalkReadLogModel.CoopTalkReadLogPostParameter { qid = 9004 }).Error);
+		CoopTalkReadModel read = Request<CoopTalkReadModel.CoopTalkReadPostParameter, CoopTalkReadModel>(CoopTalkReadModel.URL,
+			new CoopTalkReadModel.CoopTalkReadPostParameter { qid = 9004 });
+		Assert.Equal(CoopTalkReadModel.ResultViewMode.SelectQuest, read.result.ResultViewMode);
+		Assert.NotNull(read.result.reward);	// the reward dialog reads it
+		Assert.False(Talk().IsNew);
+		Assert.Equal(Error.ERR_QUEST_READED, Request<CoopTalkReadModel.CoopTalkReadPostParameter, CoopTalkReadModel>(CoopTalkReadModel.URL,
+			new CoopTalkReadModel.CoopTalkReadPostParameter { qid = 9004 }).Error);
 	}
 
 	[Fact]
