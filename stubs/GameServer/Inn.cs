@@ -1,4 +1,5 @@
-// A stand-in for the game's server (not the server itself): the inn (UI_Inn): its top's info and the party edited.
+// A stand-in for the game's server (not the server itself): the inn (UI_Inn): its top's info, the party edited, a unit's weapon
+// changed and its soul board (the card's "skillTree", in SkillTreeListModel.Skill's shape).
 using System.Linq;
 using System.Text.Json.Nodes;
 
@@ -28,13 +29,14 @@ public sealed partial class GameServer
 		return new JsonObject { ["error"] = 0, ["result"] = StockOf(state) };
 	}
 
-	// WeaponCustomListModel (the weapon shop's combine, its list): the account's weapons; no accessories, no rune costs
+	// WeaponCustomListModel (the weapon shop's combine and custom, their list): the account's weapons; no accessories; the custom's
+	// costs (Accounts.json "combineCosts")
 	[Api("ajax/deck/combineweaponlist")]
 	JsonNode CombineWeaponList(Call call)
 	{
 		if (call.Account == null) return Error(1004);
 		return new JsonObject { ["error"] = 0, ["result"] = new JsonObject { ["weapons"] = Copy(call.Account["state"]["weapons"]) ?? new JsonArray(),
-			["accessories"] = new JsonArray(), ["costs"] = new JsonArray(), ["maxLockable"] = 1 } };
+			["accessories"] = new JsonArray(), ["costs"] = Copy(m_Data["combineCosts"]) ?? new JsonArray(), ["maxLockable"] = 1 } };
 	}
 
 	// DeckCombineWeaponModel: the base weapon uwId takes in the material weapons cwIds (they leave the account): its combine
@@ -57,5 +59,66 @@ public sealed partial class GameServer
 		AddTo(baseWeapon["combine"], "exp", used.Sum(w => (int?)w["giveExp"] ?? 0));
 		return new JsonObject { ["error"] = 0, ["result"] = new JsonObject { ["money"] = (int)state["userStatus"]["money"], ["weapons"] = Copy(weapons),
 			["isExpUp"] = false, ["warehouseList"] = new JsonArray() } };
+	}
+
+	// DeckUpdateEquipmentModel (ueid, uwid): the deck unit ueid holds the weapon uwid. The answer: the account's stock
+	// (DeckAllListModel.Param). No such unit or weapon: ERR_DECK_NO_SET_WEAPON
+	[Api("ajax/deck/updateequipment")]
+	JsonNode UpdateEquipment(Call call)
+	{
+		if (call.Account == null) return Error(1004);
+		JsonObject state = call.Account["state"].AsObject();
+		string uwId = (string)call.Body["uwid"];
+		JsonNode[] units = state["decks"].AsArray().SelectMany(d => d["units"].AsArray()).Where(u => (string)u["ueId"] == (string)call.Body["ueid"]).ToArray();
+		if (units.Length == 0 || (uwId != "0" && WeaponOf(state, uwId) == null)) return Error(6005);	// ERR_DECK_NO_SET_WEAPON
+		foreach (JsonNode unit in units) unit["uwId"] = uwId;
+		return new JsonObject { ["error"] = 0, ["result"] = StockOf(state) };
+	}
+
+	static readonly string[] s_SoulBoardParams = { null, "atk", "hit", "agi", "sp", "hp", "def" };
+
+	static JsonNode CardOf(JsonNode state, string ucId) { return state["cards"].AsArray().FirstOrDefault(c => (string)c["ucId"] == ucId); }
+
+	// SkillTreeListModel (ucId): the card's soul board, its nodes learned (2) or not yet (1)
+	[Api("ajax/skilltree/list")]
+	JsonNode SkillTreeList(Call call)
+	{
+		if (call.Account == null) return Error(1004);
+		JsonNode card = CardOf(call.Account["state"], (string)call.Body["ucId"]);
+		if (card == null) return Error(17001);	// ERR_SKILL_NOT_FOUND_CARD
+		return new JsonObject { ["error"] = 0, ["result"] = new JsonObject { ["skillTree"] = Copy(card["skillTree"]) ?? new JsonArray() } };
+	}
+
+	// SkillTreeLearnSkillModel (no, ucId): the card's node no learned, with the nodes before it (prevNo) not yet learned, as
+	// UI_UnitEnhanceTreeMenu learns them, for their learnCost (soul and items): each one's parameter (type 1: effectType 1..6
+	// atk, hit, agi, sp, hp, def) grows by its baseVal. The answer: the board, the items, the cards and the user's status.
+	// Learned already: ERR_SKILL_LEARN_SKILL; too little soul or too few items: ERR_SKILL_NOT_ENOUGH_SOUL /
+	// ERR_SKILL_NOT_ENOUGH_ITEM (the game checks them before it asks)
+	[Api("ajax/skilltree/learnskill")]
+	JsonNode SkillTreeLearnSkill(Call call)
+	{
+		if (call.Account == null) return Error(1004);
+		JsonNode state = call.Account["state"];
+		JsonNode card = CardOf(state, (string)call.Body["ucId"]);
+		if (card == null) return Error(17001);	// ERR_SKILL_NOT_FOUND_CARD
+		JsonArray tree = card["skillTree"]?.AsArray() ?? new JsonArray();
+		System.Collections.Generic.List<JsonNode> chain = new System.Collections.Generic.List<JsonNode>();
+		for (JsonNode n = tree.FirstOrDefault(x => (int)x["no"] == ((int?)call.Body["no"] ?? 0)); n != null && (int)n["learnStatus"] != 2;
+			n = tree.FirstOrDefault(x => (int)x["no"] == (int)n["prevNo"])) chain.Add(n);
+		if (chain.Count == 0) return Error(17003);	// ERR_SKILL_LEARN_SKILL
+		JsonArray items = state["items"].AsArray();
+		int soul = chain.Sum(n => (int?)n["learnCost"]?["soul"] ?? 0);
+		var itemCost = chain.SelectMany(n => n["learnCost"]?["itemCost"]?.AsArray() ?? new JsonArray()).GroupBy(c => (int)c["iId"]).Select(g => new { iId = g.Key, num = g.Sum(c => (int)c["num"]) }).ToArray();
+		if (((int?)state["userStatus"]["soul"] ?? 0) < soul) return Error(17005);	// ERR_SKILL_NOT_ENOUGH_SOUL
+		if (!itemCost.All(c => items.Any(i => (int)i["iId"] == c.iId && (int)i["num"] >= c.num))) return Error(17006);	// ERR_SKILL_NOT_ENOUGH_ITEM
+		AddTo(state["userStatus"], "soul", -soul);
+		foreach (var c in itemCost) AddTo(items.First(i => (int)i["iId"] == c.iId), "num", -c.num);
+		foreach (JsonNode n in chain)
+		{
+			n["learnStatus"] = 2;
+			if ((int?)n["type"] == 1) AddTo(card, s_SoulBoardParams[(int)n["effectType"]], (int?)n["baseVal"] ?? 0);
+		}
+		return new JsonObject { ["error"] = 0, ["result"] = new JsonObject { ["skillTree"] = Copy(tree), ["items"] = Copy(items),
+			["cards"] = Copy(state["cards"]), ["userStatus"] = Copy(state["userStatus"]) } };
 	}
 }

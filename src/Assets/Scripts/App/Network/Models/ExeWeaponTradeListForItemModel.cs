@@ -5,7 +5,7 @@ using UnityEngine;
 // アイテムで武器と交換
 public class ExeWeaponTradeListForItemModel : BaseModel
 {
-	public static string URL = "ajax/weapon/exetradelistforitem";
+	public static string URL = "ajax/deck/exe-weapon-trade-for-item";
 
 	public Param result = new Param();
 
