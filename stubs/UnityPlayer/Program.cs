@@ -201,6 +201,10 @@ static partial class Program
 		{ "UI_TownMissionIcon.m_SpriteRarities", "5" },
 		{ "UI_BidGame.m_difficulityIcons", "5" },	// 4つの難易度と合計
 		{ "UI_InfiniteRestrictItem.m_HeartSprits", "2" },	// スタミナのハート2つ
+		{ "UI_UnitEnhanceTree.bgTextures", "1" },	// ソウルボードの背景の円の絵（進化段階ごと: UI_UnitEnhanceTree.SetupBGCircles、1つなら全段階がそれ）
+		{ "UI_WeaponCustomDetail.m_SkillDetailItems", "3" },	// 武器のカスタムの詳細とその結果: カスタムスキルの3枠（WeaponModel.Combine.SLOT_COUNT）
+		{ "UI_WeaponSkillCustomResult.m_SkillDetailItems", "3" },
+		{ "UI_WeaponSkillCustomResult.m_ObjSlotOpenAnim", "3" },
 	};
 	// プレハブが持つ配列の要素数（"クラス.フィールド" -> 数。実行中に入る物の参照は空）: クエスト一覧の行は説明の行数ごとの配置
 	// （1つ目を使う）、インゲームのプレイヤーの枠（InGameManager.MaxPlayerNum）
@@ -235,6 +239,11 @@ static partial class Program
 		{ "UIManager.uiEnvironmentScreenEffect", new[] { "UIAnchor" } },
 		{ "UI_Gacha.m_PanelGacha", new[] { "UIScrollView" } },
 		{ "UI_WeaponEditList.m_WeaponList", new[] { "UIScrollView" } },	// 武器の一覧（UI_WeaponEditList.Open が取る）
+		{ "UI_UnitEnhanceDetail.listPanel", new[] { "UIScrollView" } },	// ソウルボードの習得の詳細の素材の一覧（UI_UnitEnhanceDetail.ResetScrollView が取る）
+		{ "UI_WeaponCustomMaterialDetail.m_ListPanel", new[] { "UIScrollView" } },	// 武器のカスタムの素材の一覧（ResetScrollView が取る）
+		{ "UI_WeaponCustomDetailItem.m_ObjSkillIcon", new[] { "UISprite" } },	// カスタムスキルの枠のアイコン（SetupUI がその絵を取る）
+		{ "UI_UnitEnhanceTreeItem.openLight", new[] { "MeshRenderer" } },	// ソウルボードの習得済みの光（UI_UnitEnhanceTreeItem.Update が色を付ける）
+		{ "UI_UnitEnhanceDetail.m_ButtonOKCrystal", new[] { "BoxCollider" } },	// その水晶で習得するボタンは押される（UI_UnitEnhanceDetail.Setup がコライダーを切り替える）
 		{ "PagerInfo.m_ButtonPageP", new[] { "BoxCollider", "TweenPosition" } },	// UI_RuneTab のページ送り
 		{ "PagerInfo.m_ButtonPageM", new[] { "BoxCollider", "TweenPosition" } },
 		{ "FieldCamera", new[] { "Camera" } },
@@ -288,9 +297,22 @@ static partial class Program
 		// ギルドスキルツリー: メニューと中心の宝石は開くときに作る、項目の宝石・前の項目・札・カメラは作るときに入れる（UI_GuildSkillTree.Open）
 		"UI_GuildSkillTree.m_Menu", "UI_GuildSkillTree.m_StartItem", "UI_GuildSkillTreeItem.m_Gem", "UI_GuildSkillTreeItem.m_GemStone",
 		"UI_GuildSkillTreeItem.m_PrevItem", "UI_GuildSkillTreeItem.m_ParentTree", "UI_GuildSkillTreeItem.m_Label", "UI_GuildSkillTreeItem.parentCamera",
-		"UI_GuildSkillTreeItemLabel.parent", "UI_GuildSkillTreeItemLabel.parentCamera" };
+		"UI_GuildSkillTreeItemLabel.parent", "UI_GuildSkillTreeItemLabel.parentCamera",
+		// 宿屋のソウルボードも同じ: メニュー・中心の宝石・メニューのキャラと詳細は開くときに作る、項目の宝石・前の項目・札・カメラは作るときに入れる
+		// （UI_UnitEnhanceTree.Open, UI_UnitEnhanceTreeMenu.Open/OpenDetail, UI_UnitEnhanceTreeItem.Setup）
+		"UI_UnitEnhanceTree.m_Menu", "UI_UnitEnhanceTree.m_StartItem", "UI_UnitEnhanceTreeMenu.m_Character", "UI_UnitEnhanceTreeMenu.m_UI_UnitEnhanceDetail",
+		"UI_UnitEnhanceTreeMenu.m_UI_UnitEnhanceExBoardDetail", "UI_UnitEnhanceDetail.treeItem", "UI_UnitEnhanceExBoardDetail.treeItem",
+		"UI_UnitEnhanceTreeItem.m_Gem", "UI_UnitEnhanceTreeItem.m_GemStone", "UI_UnitEnhanceTreeItem.m_PrevItem", "UI_UnitEnhanceTreeItem.m_ParentTree",
+		"UI_UnitEnhanceTreeItem.m_Label", "UI_UnitEnhanceTreeItem.parentCamera", "UI_UnitEnhanceTreeItemLabel.parent", "UI_UnitEnhanceTreeItemLabel.parentCamera" };
 	// 一緒に付くアニメーションが自分のクリップ（その名前の、長さのない）を持つ参照（CompleteLogo.PlayLogo が clip.name を再生する）
 	static readonly string[] s_Clipped = { "CompleteLogo.upgradeLogo", "CompleteLogo.completeLogo" };
+	// プレハブのアニメーションが持つクリップ（長さのない、"_loop" で終わるものは繰り返す）: 武器のカスタムの演出は繰り返しのクリップの
+	// 終わりを待ってまた再生する（UI_WeaponCustomShop.PlayGingaLoopAnim, PlaySkillChangeOutLoopAnim）
+	static readonly Dictionary<string, string[]> s_Clips = new Dictionary<string, string[]>
+	{
+		{ "UI_WeaponCustomShop.m_AnimationGinga", new[] { "weaponshop_skillchange_ginga", "weaponshop_skillchange_ginga_loop" } },
+		{ "UI_WeaponCustomShop.m_AnimationSkillChange", new[] { "weapon_skillchange", "weapon_out", "weapon_out_loop" } },
+	};
 	// プレハブで閉じて（非アクティブで）置かれる参照（"クラス.フィールド"）と、持ち主の別の参照の下に置かれる参照（-> そのフィールド）:
 	// エリアの協力ルームの画面は ChangePlace(Coop) で開き、その感情メニューはルームに入ってから起きる（UI_Area_CoopInfo.cs:193-226）
 	// 探索の編成の一覧は編成を開くとき有効になる（UI_ExploreMenu.cs:454）
@@ -345,6 +367,7 @@ static partial class Program
 		{ "UI_ExploreMenu.m_TopBtnObj", "TopBtn" },
 		{ "UI_ExploreMenu.m_ButtonChallenge", "Button (btn_challenge) Deck" },	// 探索の出発ボタン（UI_ExploreMenu.OnButton が名前で見分ける）
 		{ "UI_UserStatus.m_EmblemEditButton", "Button Emblem Edit" }, { "UI_UserStatus.m_EmblemNotEditButton", "Button Emblem Not Edit" },
+		{ "UI_UnitEnhanceDetail.m_ButtonOKNormal", "Button OK Normal" },	// ソウルボードの習得ボタン（UI_UnitEnhanceDetail.OnButton が名前で見分ける）
 	};
 	// プレハブ（資産）を指す Object 型の参照 -> そのプレハブの名前（付くクラスは同名）: エリアのメニューは Awake が複製する
 	static readonly Dictionary<string, string> s_PrefabAssets = new Dictionary<string, string>
@@ -359,9 +382,13 @@ static partial class Program
 		{ "ShopMenuLevelUp.m_CategoryMenuPrefab", "UI_ShopCategory" },
 		{ "ShopTownBuildingList.listItemPrefab", "ShopLevelUpListItem" },
 		{ "TownEvolMenu.m_ItemPrefab", "TownEvolMenuItem" },
+		{ "UI_WeaponCustomMaterialDetail.m_ListItemPrefab", "UI_WeaponCustomMaterialDetailRune" },	// 武器のカスタムの素材の項目
 	};
 	// プレハブが指すアート（アトラス、描画部品のマテリアル）は無いので空の代わり
 	static readonly string[] s_Art = { "exAtlas", "Material" };
+	// シーンが指すシェーダー（アート: 名前だけの空のもの）: キャラクターの輪郭のシェーダー（Character.SetupDefaultShader がマテリアルに
+	// 入れ、複製されたキャラクター（宿屋のソウルボードのメニューのキャラ）の Start がその名前を読む）
+	static readonly string[] s_Shaders = { "CharacterManager.outlineShader", "CharacterManager.outlineShaderZTest" };
 	// マップチップのモデル（アート）の代わりは、キャラクターが立つ平らな地面の1マス（FieldModel.meter 四方）。
 	// その面はマップチップの当たりの部分（マテリアル HIT_allhit）
 	static readonly string[] s_Ground = { "mdl_bg_" };
@@ -744,6 +771,8 @@ static partial class Program
 		else if (IsReference(ft))
 		{
 			if (!(v is UnityEngine.Object o && o != null) && !s_SetAtRunTime.Contains(declaring.Name + "." + f.Name)) f.SetValue(target, NewReference(owner, declaring.Name + "." + f.Name, f.Name, ft));
+			if (f.GetValue(target) is Animation clipped && s_Clips.TryGetValue(declaring.Name + "." + f.Name, out string[] clips))
+				foreach (string c in clips) clipped.AddClip(new AnimationClip { name = c, wrapMode = c.EndsWith("_loop") ? WrapMode.Loop : WrapMode.Once }, c);
 		}
 		else if (ft.IsGenericType && ft.GetGenericTypeDefinition() == typeof(List<>) && (v == null || s_ListSizes.ContainsKey(declaring.Name + "." + f.Name)))
 		{
@@ -763,6 +792,8 @@ static partial class Program
 				if (s_ListParents.TryGetValue(declaring.Name + "." + f.Name, out string parent) && declaring.GetField(parent, BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.Public)?.GetValue(target) is GameObject under)
 					foreach (Component c in list) c.transform.parent = under.transform;
 			}
+			else if (et == typeof(Texture2D) && s_ListSizes.TryGetValue(declaring.Name + "." + f.Name, out string pictures))
+				for (int i = 0; i < int.Parse(pictures); i++) list.Add(new Texture2D(4, 4));	// 絵のリストは、その数だけ空の絵
 			else if (depth < 2 && et.IsClass && et.IsSerializable && et.Assembly == s_Game && s_ListSizes.TryGetValue(declaring.Name + "." + f.Name, out string size))
 				for (int i = 0; i < int.Parse(size); i++)	// ゲームのクラスの要素（パネルの部品の組など）は、その参照も埋める
 				{
@@ -772,6 +803,7 @@ static partial class Program
 				}
 			f.SetValue(target, list);
 		}
+		else if (v == null && ft == typeof(Shader) && s_Shaders.Contains(declaring.Name + "." + f.Name)) f.SetValue(target, Shader.Find(f.Name));
 		else if (v == null && s_Art.Contains(ft.Name)) f.SetValue(target, Art(ft));
 		else if (ft.IsArray && (v == null || ((Array)v).Length == 0 && s_ListSizes.ContainsKey(declaring.Name + "." + f.Name)) && !ft.GetElementType().IsArray)	// 配列の配列は保存されない
 		{
