@@ -205,6 +205,7 @@ static partial class Program
 		{ "UI_InfiniteRestrictItem.m_HeartSprits", "2" },	// スタミナのハート2つ
 		{ "SelectableButtonGroup.m_ButtonList", "1" },	// 協力ルームの公開の窓のタグのボタン（OpenOnlineDialog.Open が1つ目を選ぶ）
 		{ "UI_StampDeckMenu.equipStampItems", "6" },	// スタンプのデッキの6枠
+		{ "UI_EliteInfo.rankLocators", "1" }, { "RewardInfoLocator.iconLocators", "2" },	// エリートの報酬: ランクごとの欄（EliteRank）とその報酬の置き場
 	};
 	// プレハブが持つ配列の要素数（"クラス.フィールド" -> 数。実行中に入る物の参照は空）: クエスト一覧の行は説明の行数ごとの配置
 	// （1つ目を使う）、インゲームのプレイヤーの枠（InGameManager.MaxPlayerNum）
@@ -272,6 +273,14 @@ static partial class Program
 		{ "UI_UserStatus.m_EmblemNotEditButton", new[] { "UIButton", "BoxCollider" } },
 		{ "UI_GuildSkillTreeItem.openLight", new[] { "MeshRenderer" } },	// ギルドスキルツリーの習得済みの光（UI_GuildSkillTreeItem.Update が色を付ける）
 		{ "UI_StampButton", new[] { "UITexture", "UIButton", "BoxCollider" } },	// スタンプのボタンはその絵を持つ（UI_EmotionMenu.SetStampButtons）
+		{ "UI_Friend.m_MessageDetailInputLabel", new[] { "UIInput" } },	// メッセージの入力欄はその文字（m_MessageDetailInputLabel）を持つ: 打った文字が送られる
+		{ "UI_InputBirthday.m_LabelYear", new[] { "UI_NumSelector" } },	// 誕生日の年・月の文字はその選択（UI_NumSelector）の表示: 選んだ値が送られる
+		{ "UI_InputBirthday.m_LabelMonth", new[] { "UI_NumSelector" } },
+	};
+	// 別の参照の物に一緒に付いた部品を指す参照（"クラス.フィールド" -> 持ち主のそのフィールド）: 誕生日の年・月の選択は、その文字の選択
+	static readonly Dictionary<string, string> s_OnFieldOf = new Dictionary<string, string>
+	{
+		{ "UI_InputBirthday.m_YearSelector", "m_LabelYear" }, { "UI_InputBirthday.m_MonthSelector", "m_LabelMonth" },
 	};
 	// 一緒に付いた Tween の onFinished にプレハブが繋ぐ持ち主のメソッド（フィールド名 -> Tween の順に）。Tween は止めて置かれ、
 	// ダイアログが有効にして再生する: 閉じ終わりの OnCloseComplete が答えを呼び出し側へ返す（UI_Dialog.cs:254-274）
@@ -334,6 +343,12 @@ static partial class Program
 		{ "UI_UserGuildListItem.m_RoleLabel", "m_GuildInfoBg" }, { "UI_UserGuildListItem.m_BpLabel", "m_BpBg" },
 		{ "UI_UserGuildListItem.m_EliteBg", "m_ProfileInfoBg" }, { "UI_UserGuildListItem.m_EliteLabel", "m_EliteBg" },
 		{ "UI_UserGuildListItem.m_CommentLabel", "m_ProfileInfoBg" }, { "UI_UserGuildListItem.m_DateLabel", "m_ProfileInfoBg" },
+		// フレンドのメッセージ: 送る相手の一覧・並べ替えはメッセージのページ、履歴・送信ボタンは履歴のページ、その入口はトップのページの中
+		// （ページを切り替えると隠れる: UI_Friend.disableAllPages）。入力の文字は一覧の全員へ送るときも使う（ExeSendMessageAll）
+		{ "UI_Friend.m_TopMessageButton", "m_TopPage" }, { "UI_Friend.m_MessagePlaceFriendList", "m_MessagePage" },
+		{ "UI_Friend.m_messageFriendSortButtonLabel", "m_MessagePage" }, { "UI_Friend.m_messageFriendSortButton", "m_MessagePage" },
+		{ "UI_Friend.m_MessageDetailInput", "m_MessageDetailPage" }, { "UI_Friend.m_MessageDetailSendButton", "m_MessageDetailPage" },
+		{ "UI_Friend.m_MessageDetailPlaceMessageList", "m_MessageDetailPage" },
 	};
 	// ボタンの UIButtonMessage がプレハブで送るメッセージ（"クラス.フィールド" -> 持ち主のメソッド）: 押すと持ち主へ届く
 	static readonly Dictionary<string, string> s_Messages = new Dictionary<string, string>
@@ -362,6 +377,8 @@ static partial class Program
 		{ "UI_Friend.m_FriendDetailPrefab", "UI_FriendDetail" },
 		{ "UI_FriendList.m_ItemPrefab", "UI_FriendListItem" },
 		{ "UI_FriendList.m_ItemSearchPrefab", "UI_FriendListItem" },
+		{ "UI_Friend.m_FriendMessageListPrefab", "UI_FriendMessageList" },	// メッセージの履歴と、その自分・相手の吹き出し
+		{ "UI_FriendMessageList.m_ItemPrefab", "UI_FriendMessageListItem" }, { "UI_FriendMessageList.m_FriendItemPrefab", "UI_FriendMessageListItem" },
 		{ "ShopMenuBuild.m_CategoryMenuPrefab", "UI_ShopCategory" },	// 街のショップのカテゴリメニューとリストの項目、心の進化の一覧の項目
 		{ "ShopMenuLevelUp.m_CategoryMenuPrefab", "UI_ShopCategory" },
 		{ "ShopTownBuildingList.listItemPrefab", "ShopLevelUpListItem" },
@@ -670,6 +687,7 @@ static partial class Program
 	{
 		// 部品が自分と同じ型を指す参照（中のクラスの m_Owner など）はその部品自身
 		if (ft.IsInstanceOfType(owner)) return owner;
+		if (s_OnFieldOf.TryGetValue(key, out string of) && owner.GetType().GetField(of, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic)?.GetValue(owner) is Component on && on.GetComponent(ft) is Component same) return same;
 		// プレハブの中の部品から上の部品への参照（持ち主など）は、新しく作らずその部品を指す
 		if (s_Nesting > 1 && ft.Assembly == s_Game)
 			for (Transform up = owner.transform; up != null; up = up.parent)

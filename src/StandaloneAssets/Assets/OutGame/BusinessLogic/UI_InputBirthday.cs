@@ -58,7 +58,9 @@ public class UI_InputBirthday : MonoBehaviour
 
 	public void Setup()
 	{
-		
+		// 年・月の選択の範囲（送信前の簡易バリデーションと同じ）
+		m_YearSelector.SetRange( 1900, 2050 );
+		m_MonthSelector.SetRange( 1, 12 );
 	}
 
 	void RequestUpdateBirthday()
