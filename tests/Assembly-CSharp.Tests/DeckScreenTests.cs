@@ -16,6 +16,13 @@ public class DeckScreenTests
 		UI_AreaLocation at = TitleScreenTests.Get<System.Collections.Generic.List<UI_AreaLocation>>(area, "m_AreaLocations")[0];
 		at.SendMessage("OnButton", at.gameObject);
 		UI_QuestListItem row = Wait(() => area.m_LocationInfo.m_QuestListItems.Count > quest ? area.m_LocationInfo.m_QuestListItems[quest] : null);
+		if (row is UI_QuestListTalkItem)	// the quest's talk before it first (Wolf Pack's), tapped through: then the quest's own row
+		{
+			Tap(row, "OnButton", "m_ButtonBG");
+			UI_Talk talk = Wait(() => Object.FindObjectOfType<UI_Talk>());
+			while (talk != null && talk.gameObject.activeInHierarchy) { Tap(talk, "OnButton", "Sprite Window BG"); EngineLoop.RunFrames(30); }
+			row = Wait(() => area.m_LocationInfo.m_QuestListItems.Count > quest && !(area.m_LocationInfo.m_QuestListItems[quest] is UI_QuestListTalkItem) ? area.m_LocationInfo.m_QuestListItems[quest] : null);
+		}
 		Tap(row, "OnButton", "m_ButtonBG");
 		Tap(Wait(() => Object.FindObjectOfType<UI_FriendListItem>()), "OnButton", "Button");
 		return Wait(() => area.CurrentPlace == UI_Area.Place.Deck ? area : null);
