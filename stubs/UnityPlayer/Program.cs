@@ -229,6 +229,11 @@ static partial class Program
 		{ "UI_InfiniteRestrictItem.m_HeartSprits", "2" },	// スタミナのハート2つ
 		{ "SelectableButtonGroup.m_ButtonList", "1" },	// 協力ルームの公開の窓のタグのボタン（OpenOnlineDialog.Open が1つ目を選ぶ）
 		{ "UI_StampDeckMenu.equipStampItems", "6" },	// スタンプのデッキの6枠
+		{ "UI_UnitEnhanceTree.bgTextures", "1" },	// ソウルボードの背景の円の絵（進化段階ごと: UI_UnitEnhanceTree.SetupBGCircles、1つなら全段階がそれ）
+		{ "UI_WeaponCustomDetail.m_SkillDetailItems", "3" },	// 武器のカスタムの詳細とその結果: カスタムスキルの3枠（WeaponModel.Combine.SLOT_COUNT）
+		{ "UI_WeaponSkillCustomResult.m_SkillDetailItems", "3" },
+		{ "UI_WeaponSkillCustomResult.m_ObjSlotOpenAnim", "3" },
+		{ "UI_EliteInfo.rankLocators", "1" }, { "RewardInfoLocator.iconLocators", "2" },	// エリートの報酬: ランクごとの欄（EliteRank）とその報酬の置き場
 	};
 	// プレハブが持つ配列の要素数（"クラス.フィールド" -> 数。実行中に入る物の参照は空）: クエスト一覧の行は説明の行数ごとの配置
 	// （1つ目を使う）、インゲームのプレイヤーの枠（InGameManager.MaxPlayerNum）
@@ -277,6 +282,11 @@ static partial class Program
 		{ "UI_UnitDetail.m_UICenterOfChild", new[] { "UIPanel", "UIScrollView" } },	// そのページはスクロールビューの中で真ん中に寄る	// 引き継ぎの問い合わせの画面（UI_AccountLogin.ChangeState(Remind) が取る）
 		{ "WeaponInfo.obj", new[] { "BoxCollider" } },	// 武器ガチャの結果の武器の枠は押せる（UI_GachaWeaponResult.PutWeaponInfo が切る）
 		{ "UI_WeaponEditList.m_WeaponList", new[] { "UIScrollView" } },	// 武器の一覧（UI_WeaponEditList.Open が取る）
+		{ "UI_UnitEnhanceDetail.listPanel", new[] { "UIScrollView" } },	// ソウルボードの習得の詳細の素材の一覧（UI_UnitEnhanceDetail.ResetScrollView が取る）
+		{ "UI_WeaponCustomMaterialDetail.m_ListPanel", new[] { "UIScrollView" } },	// 武器のカスタムの素材の一覧（ResetScrollView が取る）
+		{ "UI_WeaponCustomDetailItem.m_ObjSkillIcon", new[] { "UISprite" } },	// カスタムスキルの枠のアイコン（SetupUI がその絵を取る）
+		{ "UI_UnitEnhanceTreeItem.openLight", new[] { "MeshRenderer" } },	// ソウルボードの習得済みの光（UI_UnitEnhanceTreeItem.Update が色を付ける）
+		{ "UI_UnitEnhanceDetail.m_ButtonOKCrystal", new[] { "BoxCollider" } },	// その水晶で習得するボタンは押される（UI_UnitEnhanceDetail.Setup がコライダーを切り替える）
 		{ "PagerInfo.m_ButtonPageP", new[] { "BoxCollider", "TweenPosition" } },	// UI_RuneTab のページ送り
 		{ "PagerInfo.m_ButtonPageM", new[] { "BoxCollider", "TweenPosition" } },
 		{ "FieldCamera", new[] { "Camera" } },
@@ -316,6 +326,14 @@ static partial class Program
 		{ "UI_UserStatus.m_EmblemNotEditButton", new[] { "UIButton", "BoxCollider" } },
 		{ "UI_GuildSkillTreeItem.openLight", new[] { "MeshRenderer" } },	// ギルドスキルツリーの習得済みの光（UI_GuildSkillTreeItem.Update が色を付ける）
 		{ "UI_StampButton", new[] { "UITexture", "UIButton", "BoxCollider" } },	// スタンプのボタンはその絵を持つ（UI_EmotionMenu.SetStampButtons）
+		{ "UI_Friend.m_MessageDetailInputLabel", new[] { "UIInput" } },	// メッセージの入力欄はその文字（m_MessageDetailInputLabel）を持つ: 打った文字が送られる
+		{ "UI_InputBirthday.m_LabelYear", new[] { "UI_NumSelector" } },	// 誕生日の年・月の文字はその選択（UI_NumSelector）の表示: 選んだ値が送られる
+		{ "UI_InputBirthday.m_LabelMonth", new[] { "UI_NumSelector" } },
+	};
+	// 別の参照の物に一緒に付いた部品を指す参照（"クラス.フィールド" -> 持ち主のそのフィールド）: 誕生日の年・月の選択は、その文字の選択
+	static readonly Dictionary<string, string> s_OnFieldOf = new Dictionary<string, string>
+	{
+		{ "UI_InputBirthday.m_YearSelector", "m_LabelYear" }, { "UI_InputBirthday.m_MonthSelector", "m_LabelMonth" },
 	};
 	// 一緒に付いた Tween の onFinished にプレハブが繋ぐ持ち主のメソッド（フィールド名 -> Tween の順に）。Tween は止めて置かれ、
 	// ダイアログが有効にして再生する: 閉じ終わりの OnCloseComplete が答えを呼び出し側へ返す（UI_Dialog.cs:254-274）
@@ -338,9 +356,22 @@ static partial class Program
 		// ギルドスキルツリー: メニューと中心の宝石は開くときに作る、項目の宝石・前の項目・札・カメラは作るときに入れる（UI_GuildSkillTree.Open）
 		"UI_GuildSkillTree.m_Menu", "UI_GuildSkillTree.m_StartItem", "UI_GuildSkillTreeItem.m_Gem", "UI_GuildSkillTreeItem.m_GemStone",
 		"UI_GuildSkillTreeItem.m_PrevItem", "UI_GuildSkillTreeItem.m_ParentTree", "UI_GuildSkillTreeItem.m_Label", "UI_GuildSkillTreeItem.parentCamera",
-		"UI_GuildSkillTreeItemLabel.parent", "UI_GuildSkillTreeItemLabel.parentCamera" };
+		"UI_GuildSkillTreeItemLabel.parent", "UI_GuildSkillTreeItemLabel.parentCamera",
+		// 宿屋のソウルボードも同じ: メニュー・中心の宝石・メニューのキャラと詳細は開くときに作る、項目の宝石・前の項目・札・カメラは作るときに入れる
+		// （UI_UnitEnhanceTree.Open, UI_UnitEnhanceTreeMenu.Open/OpenDetail, UI_UnitEnhanceTreeItem.Setup）
+		"UI_UnitEnhanceTree.m_Menu", "UI_UnitEnhanceTree.m_StartItem", "UI_UnitEnhanceTreeMenu.m_Character", "UI_UnitEnhanceTreeMenu.m_UI_UnitEnhanceDetail",
+		"UI_UnitEnhanceTreeMenu.m_UI_UnitEnhanceExBoardDetail", "UI_UnitEnhanceDetail.treeItem", "UI_UnitEnhanceExBoardDetail.treeItem",
+		"UI_UnitEnhanceTreeItem.m_Gem", "UI_UnitEnhanceTreeItem.m_GemStone", "UI_UnitEnhanceTreeItem.m_PrevItem", "UI_UnitEnhanceTreeItem.m_ParentTree",
+		"UI_UnitEnhanceTreeItem.m_Label", "UI_UnitEnhanceTreeItem.parentCamera", "UI_UnitEnhanceTreeItemLabel.parent", "UI_UnitEnhanceTreeItemLabel.parentCamera" };
 	// 一緒に付くアニメーションが自分のクリップ（その名前の、長さのない）を持つ参照（CompleteLogo.PlayLogo が clip.name を再生する）
 	static readonly string[] s_Clipped = { "CompleteLogo.upgradeLogo", "CompleteLogo.completeLogo" };
+	// プレハブのアニメーションが持つクリップ（長さのない、"_loop" で終わるものは繰り返す）: 武器のカスタムの演出は繰り返しのクリップの
+	// 終わりを待ってまた再生する（UI_WeaponCustomShop.PlayGingaLoopAnim, PlaySkillChangeOutLoopAnim）
+	static readonly Dictionary<string, string[]> s_Clips = new Dictionary<string, string[]>
+	{
+		{ "UI_WeaponCustomShop.m_AnimationGinga", new[] { "weaponshop_skillchange_ginga", "weaponshop_skillchange_ginga_loop" } },
+		{ "UI_WeaponCustomShop.m_AnimationSkillChange", new[] { "weapon_skillchange", "weapon_out", "weapon_out_loop" } },
+	};
 	// プレハブで閉じて（非アクティブで）置かれる参照（"クラス.フィールド"）と、持ち主の別の参照の下に置かれる参照（-> そのフィールド）:
 	// エリアの協力ルームの画面は ChangePlace(Coop) で開き、その感情メニューはルームに入ってから起きる（UI_Area_CoopInfo.cs:193-226）
 	// 探索の編成の一覧は編成を開くとき有効になる（UI_ExploreMenu.cs:454）
@@ -391,6 +422,12 @@ static partial class Program
 		{ "UI_UserGuildListItem.m_RoleLabel", "m_GuildInfoBg" }, { "UI_UserGuildListItem.m_BpLabel", "m_BpBg" },
 		{ "UI_UserGuildListItem.m_EliteBg", "m_ProfileInfoBg" }, { "UI_UserGuildListItem.m_EliteLabel", "m_EliteBg" },
 		{ "UI_UserGuildListItem.m_CommentLabel", "m_ProfileInfoBg" }, { "UI_UserGuildListItem.m_DateLabel", "m_ProfileInfoBg" },
+		// フレンドのメッセージ: 送る相手の一覧・並べ替えはメッセージのページ、履歴・送信ボタンは履歴のページ、その入口はトップのページの中
+		// （ページを切り替えると隠れる: UI_Friend.disableAllPages）。入力の文字は一覧の全員へ送るときも使う（ExeSendMessageAll）
+		{ "UI_Friend.m_TopMessageButton", "m_TopPage" }, { "UI_Friend.m_MessagePlaceFriendList", "m_MessagePage" },
+		{ "UI_Friend.m_messageFriendSortButtonLabel", "m_MessagePage" }, { "UI_Friend.m_messageFriendSortButton", "m_MessagePage" },
+		{ "UI_Friend.m_MessageDetailInput", "m_MessageDetailPage" }, { "UI_Friend.m_MessageDetailSendButton", "m_MessageDetailPage" },
+		{ "UI_Friend.m_MessageDetailPlaceMessageList", "m_MessageDetailPage" },
 	};
 	// ボタンの UIButtonMessage がプレハブで送るメッセージ（"クラス.フィールド" -> 持ち主のメソッド）: 押すと持ち主へ届く
 	static readonly Dictionary<string, string> s_Messages = new Dictionary<string, string>
@@ -412,6 +449,7 @@ static partial class Program
 		// ユニットの詳細のページ（UI_UnitDetail.OnCenterOfChild が真ん中のページの名前の "Page " のあとを UI_UnitDetail.Page として読む）
 		{ "UI_UnitDetail.parameterWindow", "Page Param" }, { "UI_UnitDetail.skillWindow", "Page Skill" },
 		{ "UI_UnitDetail.descriptionWindow", "Page Description" }, { "UI_UnitDetail.recordWindow", "Page Record" },
+		{ "UI_UnitEnhanceDetail.m_ButtonOKNormal", "Button OK Normal" },	// ソウルボードの習得ボタン（UI_UnitEnhanceDetail.OnButton が名前で見分ける）
 	};
 	// プレハブ（資産）を指す Object 型の参照 -> そのプレハブの名前（付くクラスは同名）: エリアのメニューは Awake が複製する
 	static readonly Dictionary<string, string> s_PrefabAssets = new Dictionary<string, string>
@@ -422,6 +460,8 @@ static partial class Program
 		{ "UI_Friend.m_FriendDetailPrefab", "UI_FriendDetail" },
 		{ "UI_FriendList.m_ItemPrefab", "UI_FriendListItem" },
 		{ "UI_FriendList.m_ItemSearchPrefab", "UI_FriendListItem" },
+		{ "UI_Friend.m_FriendMessageListPrefab", "UI_FriendMessageList" },	// メッセージの履歴と、その自分・相手の吹き出し
+		{ "UI_FriendMessageList.m_ItemPrefab", "UI_FriendMessageListItem" }, { "UI_FriendMessageList.m_FriendItemPrefab", "UI_FriendMessageListItem" },
 		{ "ShopMenuBuild.m_CategoryMenuPrefab", "UI_ShopCategory" },	// 街のショップのカテゴリメニューとリストの項目、心の進化の一覧の項目
 		{ "ShopMenuLevelUp.m_CategoryMenuPrefab", "UI_ShopCategory" },
 		{ "ShopTownBuildingList.listItemPrefab", "ShopLevelUpListItem" },
@@ -429,9 +469,13 @@ static partial class Program
 		{ "TravelListMenu.itemPrefab", "TravelListItem" },
 		{ "ShopMenuStorage.m_StoragePrefab", "UI_TownStorage" },	// ショップの倉庫のタブ（一括で収納する建物の一覧）
 		{ "TownEvolMenu.m_ItemPrefab", "TownEvolMenuItem" },
+		{ "UI_WeaponCustomMaterialDetail.m_ListItemPrefab", "UI_WeaponCustomMaterialDetailRune" },	// 武器のカスタムの素材の項目
 	};
 	// プレハブが指すアート（アトラス、描画部品のマテリアル）は無いので空の代わり
 	static readonly string[] s_Art = { "exAtlas", "Material" };
+	// シーンが指すシェーダー（アート: 名前だけの空のもの）: キャラクターの輪郭のシェーダー（Character.SetupDefaultShader がマテリアルに
+	// 入れ、複製されたキャラクター（宿屋のソウルボードのメニューのキャラ）の Start がその名前を読む）
+	static readonly string[] s_Shaders = { "CharacterManager.outlineShader", "CharacterManager.outlineShaderZTest" };
 	// マップチップのモデル（アート）の代わりは、キャラクターが立つ平らな地面の1マス（FieldModel.meter 四方）。
 	// その面はマップチップの当たりの部分（マテリアル HIT_allhit）
 	static readonly string[] s_Ground = { "mdl_bg_" };
@@ -745,6 +789,7 @@ static partial class Program
 	{
 		// 部品が自分と同じ型を指す参照（中のクラスの m_Owner など）はその部品自身
 		if (ft.IsInstanceOfType(owner)) return owner;
+		if (s_OnFieldOf.TryGetValue(key, out string of) && owner.GetType().GetField(of, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic)?.GetValue(owner) is Component on && on.GetComponent(ft) is Component same) return same;
 		// プレハブの中の部品から上の部品への参照（持ち主など）は、新しく作らずその部品を指す
 		if (s_Nesting > 1 && ft.Assembly == s_Game)
 			for (Transform up = owner.transform; up != null; up = up.parent)
@@ -837,6 +882,8 @@ static partial class Program
 		else if (IsReference(ft))
 		{
 			if (!(v is UnityEngine.Object o && o != null) && !s_SetAtRunTime.Contains(declaring.Name + "." + f.Name)) f.SetValue(target, NewReference(owner, declaring.Name + "." + f.Name, f.Name, ft, target));
+			if (f.GetValue(target) is Animation clipped && s_Clips.TryGetValue(declaring.Name + "." + f.Name, out string[] clips))
+				foreach (string c in clips) clipped.AddClip(new AnimationClip { name = c, wrapMode = c.EndsWith("_loop") ? WrapMode.Loop : WrapMode.Once }, c);
 		}
 		else if (ft.IsGenericType && ft.GetGenericTypeDefinition() == typeof(List<>) && (v == null || s_ListSizes.ContainsKey(declaring.Name + "." + f.Name)))
 		{
@@ -856,6 +903,8 @@ static partial class Program
 				if (s_ListParents.TryGetValue(declaring.Name + "." + f.Name, out string parent) && declaring.GetField(parent, BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.Public)?.GetValue(target) is GameObject under)
 					foreach (Component c in list) c.transform.parent = under.transform;
 			}
+			else if (et == typeof(Texture2D) && s_ListSizes.TryGetValue(declaring.Name + "." + f.Name, out string pictures))
+				for (int i = 0; i < int.Parse(pictures); i++) list.Add(new Texture2D(4, 4));	// 絵のリストは、その数だけ空の絵
 			else if (depth < 2 && et.IsClass && et.IsSerializable && et.Assembly == s_Game && s_ListSizes.TryGetValue(declaring.Name + "." + f.Name, out string size))
 				for (int i = 0; i < int.Parse(size); i++)	// ゲームのクラスの要素（パネルの部品の組など）は、その参照も埋める
 				{
@@ -865,6 +914,7 @@ static partial class Program
 				}
 			f.SetValue(target, list);
 		}
+		else if (v == null && ft == typeof(Shader) && s_Shaders.Contains(declaring.Name + "." + f.Name)) f.SetValue(target, Shader.Find(f.Name));
 		else if (v == null && s_Art.Contains(ft.Name)) f.SetValue(target, Art(ft));
 		else if (ft.IsArray && (v == null || ((Array)v).Length == 0 && s_ListSizes.ContainsKey(declaring.Name + "." + f.Name)) && !ft.GetElementType().IsArray)	// 配列の配列は保存されない
 		{
