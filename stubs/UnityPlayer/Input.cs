@@ -73,15 +73,11 @@ static partial class Program
 		{
 			if (until != null && until()) return true;
 			EngineLoop.RunFrame();
-			if (Environment.GetEnvironmentVariable("COOP2_DEBUG") != null && Time.frameCount % 30 == 0 && CharacterManager.IsValid())	// TEMP
-				foreach (Character c in CharacterManager.I.GetCharas()) if (c != null) Log("DBG " + c.name + " pos=" + c.transform.position + " hp=" + c.Hp + " dead=" + c.IsDead() + " act=" + c.gameObject.activeInHierarchy + " ctl=" + (c.controller == null ? "-" : c.controller.GetType().Name) + (c is Player pl ? " rf=" + (pl.RevivalField != null) + " rfa=" + (pl.RevivalField?.IsRevivalFieldActive()) + " uc=" + ((pl.controller as UserController)?.isChargeDone) + " ca=" + Dbg(pl.controller, "isChargeAttack") + " ci=" + Dbg(pl.controller, "chargeAttackIndex") + " act=" + pl.ActingAction + " st=" + pl.StateContext?.CurrentState?.GetType().Name + " skp=" + pl.IsSkillPlaying : ""));
 			int ahead = (int)((i + 1) * EngineLoop.frameTime * 1000 - clock.ElapsedMilliseconds);
 			if (ahead > 0) System.Threading.Thread.Sleep(ahead);
 		}
 		return until != null && until();
 	}
-
-	static object Dbg(object o, string f) { return o?.GetType().GetField(f, System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Public)?.GetValue(o); }	// TEMP
 
 	static void Tap(string rest)
 	{
