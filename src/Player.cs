@@ -816,7 +816,7 @@ public partial class Player : Character
                 {
                     if(sk_charge_model.isEnter)
                     {
-                        OnSkillChargeEnter();
+                        OnSkillChargeEnter(false);
                     }
                     else
                     {
