@@ -20,7 +20,7 @@ namespace UnityEngine
 		static readonly List<KeyValuePair<Object, float>> s_destroyQueue = new List<KeyValuePair<Object, float>>();
 		static readonly HashSet<GameObject> s_kept = new HashSet<GameObject>();
 		static readonly List<Action> s_nextFrame = new List<Action>();
-		static readonly Dictionary<string, MethodInfo> s_methods = new Dictionary<string, MethodInfo>();
+		static readonly Dictionary<(Type, string, int, Type), MethodInfo> s_methods = new Dictionary<(Type, string, int, Type), MethodInfo>();
 
 		sealed class InvokeEntry { public MonoBehaviour owner; public string name; public float time; public float rate; }
 
@@ -98,6 +98,24 @@ namespace UnityEngine
 			if (c is Behaviour b && c.m_gameObject.activeInHierarchy) Activate(b);
 		}
 		internal static void Register(MonoBehaviour mb) { s_behaviours.Add(mb); }
+		/// <summary>A prefab's placeholder (an asset: never awake, run or found) leaves the scene's lists, so that the frames
+		/// and the finds do not walk the prefabs loaded so far.</summary>
+		internal static void Release(GameObject asset)
+		{
+			HashSet<MonoBehaviour> gone = new HashSet<MonoBehaviour>();
+			Release(asset, gone);
+			s_behaviours.RemoveAll(gone.Contains);
+		}
+		static void Release(GameObject g, HashSet<MonoBehaviour> gone)
+		{
+			g.Unlist();
+			foreach (Component c in g.m_components)
+			{
+				c.Unlist();
+				if (c is MonoBehaviour mb) gone.Add(mb);
+			}
+			foreach (Transform ch in g.m_transform.m_children) Release(ch.m_gameObject, gone);
+		}
 
 		static void Activate(Behaviour b)
 		{
@@ -198,7 +216,7 @@ namespace UnityEngine
 		internal static MethodInfo FindMethod(Type type, string name, int argCount) { return FindMethod(type, name, argCount, typeof(MonoBehaviour)); }
 		internal static MethodInfo FindMethod(Type type, string name, int argCount, Type stopAt)
 		{
-			string key = type.FullName + ":" + name + ":" + argCount;
+			(Type, string, int, Type) key = (type, name, argCount, stopAt);
 			if (s_methods.TryGetValue(key, out MethodInfo found)) return found;
 			found = null;
 			for (Type t = type; t != null && t != stopAt && found == null; t = t.BaseType)

@@ -8,7 +8,9 @@ namespace UnityEngine
 	public partial class Object
 	{
 		static int s_nextId = 1;
-		internal static readonly SortedDictionary<int, Object> s_all = new SortedDictionary<int, Object>();	// 作られた順（id の順）: FindObjectsOfType もその順
+		// シーンの物を型ごとに作られた順（id の順）で: FindObjectsOfType もその順。探す型に当たる型の表は型が増えるまで覚えておく
+		static readonly Dictionary<Type, SortedDictionary<int, Object>> s_byType = new Dictionary<Type, SortedDictionary<int, Object>>();
+		static readonly Dictionary<Type, SortedDictionary<int, Object>[]> s_matching = new Dictionary<Type, SortedDictionary<int, Object>[]>();
 		int m_id;
 		internal bool m_destroyed;
 		internal bool m_assetPart;	// プレハブ（資産）の持つメッシュ: Unity と同じく Destroy では消えない（資産は消せない）
@@ -18,7 +20,24 @@ namespace UnityEngine
 		internal void InitObject()
 		{
 			m_id = s_nextId++;
-			s_all.Add(m_id, this);
+			if (!(this is GameObject || this is Component)) return;	// 探されるのはシーンの物だけ: テクスチャ等の資産は載せない
+			if (!s_byType.TryGetValue(GetType(), out SortedDictionary<int, Object> list))
+			{
+				s_byType.Add(GetType(), list = new SortedDictionary<int, Object>());
+				s_matching.Clear();
+			}
+			list.Add(m_id, this);
+		}
+		internal void Unlist() { if (s_byType.TryGetValue(GetType(), out SortedDictionary<int, Object> list)) list.Remove(m_id); }
+		static SortedDictionary<int, Object>[] Matching(Type type)
+		{
+			if (!s_matching.TryGetValue(type, out SortedDictionary<int, Object>[] lists))
+			{
+				List<SortedDictionary<int, Object>> found = new List<SortedDictionary<int, Object>>();
+				foreach (KeyValuePair<Type, SortedDictionary<int, Object>> kv in s_byType) if (type.IsAssignableFrom(kv.Key)) found.Add(kv.Value);
+				s_matching.Add(type, lists = found.ToArray());
+			}
+			return lists;
 		}
 
 		public virtual string name { get { return m_name; } set { m_name = value ?? ""; } }
@@ -48,7 +67,7 @@ namespace UnityEngine
 		public static void DontDestroyOnLoad(Object target) { EngineLoop.KeepOnLoad(target); }
 
 		// 破棄時の後始末 (派生で上書き)
-		internal virtual void OnDestroyObject() { s_all.Remove(m_id); m_destroyed = true; }
+		internal virtual void OnDestroyObject() { Unlist(); m_destroyed = true; }
 
 		public static Object Instantiate(Object original) { return Cloner.Clone(original, null, false); }
 		public static Object Instantiate(Object original, Transform parent) { return Cloner.Clone(original, parent, false); }
@@ -60,14 +79,22 @@ namespace UnityEngine
 		public static T FindObjectOfType<T>() where T : Object { return (T)FindObjectOfType(typeof(T)); }
 		public static Object FindObjectOfType(Type type)
 		{
-			foreach (Object o in s_all.Values) if (Alive(o) && type.IsInstanceOfType(o) && Findable(o)) return o;
-			return null;
+			Object first = null;
+			foreach (SortedDictionary<int, Object> list in Matching(type))
+				foreach (Object o in list.Values)
+				{
+					if (first != null && o.m_id > first.m_id) break;
+					if (Alive(o) && Findable(o)) { first = o; break; }
+				}
+			return first;
 		}
 		public static T[] FindObjectsOfType<T>() where T : Object { return Array.ConvertAll(FindObjectsOfType(typeof(T)), o => (T)o); }
 		public static Object[] FindObjectsOfType(Type type)
 		{
 			List<Object> list = new List<Object>();
-			foreach (Object o in s_all.Values) if (Alive(o) && type.IsInstanceOfType(o) && Findable(o)) list.Add(o);
+			foreach (SortedDictionary<int, Object> of in Matching(type))
+				foreach (Object o in of.Values) if (Alive(o) && Findable(o)) list.Add(o);
+			list.Sort((a, b) => a.m_id.CompareTo(b.m_id));
 			return list.ToArray();
 		}
 		static bool Findable(Object o)

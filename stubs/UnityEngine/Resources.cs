@@ -73,6 +73,7 @@ namespace UnityEngine
 				GameObject go = new GameObject(name, false);
 				go.m_asset = true;
 				if (prefabBuilder != null) prefabBuilder(go);
+				EngineLoop.Release(go);
 				foreach (MeshFilter f in go.GetComponentsInChildren<MeshFilter>(true)) if (f.sharedMesh != null) f.sharedMesh.m_assetPart = true;
 				if (type == typeof(Object) || type == typeof(GameObject)) return go;
 				if (type == typeof(Transform)) return go.transform;
@@ -81,7 +82,7 @@ namespace UnityEngine
 				c = (Component)Activator.CreateInstance(type, true);
 				c.m_gameObject = go;
 				go.m_components.Add(c);
-				if (c is MonoBehaviour mb) EngineLoop.Register(mb);
+				EngineLoop.Release(go);
 				return c;
 			}
 			if (type.IsAbstract) type = Concrete(type);

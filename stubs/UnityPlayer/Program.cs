@@ -631,7 +631,13 @@ static partial class Program
 
 	static void Log(string text) { Console.WriteLine("[player] " + text); }
 
+	static readonly Dictionary<string, Type> s_Found = new Dictionary<string, Type>();	// 名前から引いた型（引くたびに全部の型を並べない）
 	static Type Find(string name)
+	{
+		if (!s_Found.TryGetValue(name, out Type found)) s_Found[name] = found = FindType(name);
+		return found;
+	}
+	static Type FindType(string name)
 	{
 		Type t = s_Game.GetType(name);
 		if (t == null)

@@ -51,9 +51,9 @@ public class GachaDrawTests
 					top.SendMessage("OnButton", top.ButtonWeapon.gameObject);
 					shop.SendMessage("OnButton", shop.ButtonSell.gameObject);
 				}
-				return Object.FindObjectsOfType<UI_WeaponEditListItem>() is var items && items.Length == 3 ? items : null;
+				return Object.FindObjectsOfType<UI_WeaponEditListItem>() is var items && items.Any(i => i.m_Weapon.name == "Steel Sword") ? items : null;
 			});
-			Assert.Equal(new[] { "Bronze Sword", "Hand Axe", "Steel Sword" }, rows.Select(r => r.m_Weapon.name).OrderBy(n => n));
+			Assert.Equal(new[] { "Bronze Sword", "Hand Axe", "Old Spear", "Short Sword", "Steel Sword" }, rows.Select(r => r.m_Weapon.name).OrderBy(n => n));
 		});
 	}
 
