@@ -8,14 +8,14 @@ public sealed partial class GameServer
 	// QuestListModel (QuestListSendParam: wid, aid, hard): the area of "aid" (the first area when the device has none yet,
 	// aid -1) as the data file holds it (QuestListModel.Param: mapPath, locations, quests ...); each quest's questStatus and
 	// talks read as the account's "quests" keep them, a location's mode-open message as Talk.cs opens it; the helpers
-	// (friends) are the other accounts, each with the leader of its deck
+	// (friends) are the other accounts, each with the leader of its deck. The tutorial's island while the account plays it.
 	[Api("ajax/quest/list")]
 	JsonNode QuestList(Call call)
 	{
 		if (call.Account == null) return Error(1004);
 		JsonArray areas = m_Data["areas"].AsArray();
 		int aid = (int?)call.Body["aid"] ?? -1;
-		JsonObject result = Copy(areas.FirstOrDefault(a => (int)a["areaId"] == aid) ?? areas[0]).AsObject();
+		JsonObject result = Copy(TutorialArea(call.Account, aid) ?? areas.FirstOrDefault(a => (int)a["areaId"] == aid) ?? areas[0]).AsObject();
 		JsonArray played = call.Account["state"]["quests"].AsArray();
 		foreach (JsonNode quest in result["quests"].AsArray())
 		{

@@ -1,7 +1,9 @@
 // A stand-in for the game's server (not the server itself): a new device. Before it has an account it plays the dream quest
-// (Accounts.json "dream": the quest, the card and weapon that play it, the new player's status and terms), then the Intro
-// registers it: a new account kept in memory for the server's run, with its own token. The tutorial steps it sends
-// (BaseModel's "tutorial", Tutorual.Step): the dream quest (10) until the account is made, then the name entry (20).
+// (Accounts.json "dream": the quest, the card and weapon that play it, the new player's status, terms, town and worlds, the
+// tutorial's island), then the Intro registers it: a new account kept in memory for the server's run, with its own token,
+// named with the game's unnamed mark until the name entry names it. The tutorial steps it sends (BaseModel's "tutorial",
+// Tutorual.Step): the dream quest (10) until the account is made, then the name entry (20), where the account's tutorial
+// begins (Tutorial.cs).
 using System.Linq;
 using System.Text.Json.Nodes;
 
@@ -9,6 +11,7 @@ public sealed partial class GameServer
 {
 	const int TutorialQuestDream = 10;		// Tutorual.Step.QuestDream
 	const int TutorialUpdateUserName = 20;	// Tutorual.Step.UpdateUserName
+	const string UnnamedMark = "/brarovik_wcat";	// UserInfoModel.SYS_DEFAULT_NAME: the name entry opens (IsModiedName false)
 
 	int DreamQuestId { get { return (int)m_Data["dream"]["quest"]["questId"]; } }
 
@@ -45,13 +48,13 @@ public sealed partial class GameServer
 		return new JsonObject { ["result"] = result };
 	}
 
-	// UserRegisterModel (UserRegisterSendParam: d, the device): a new account with a new player id, a default name, and
+	// UserRegisterModel (UserRegisterSendParam: d, the device): a new account with a new player id, no name yet, and
 	// the dream's card and weapon as its party; its token as the cookie. The account is at the name entry.
 	[Api("ajax/regist/create")]
 	JsonNode RegistCreate(Call call)
 	{
 		int id = Accounts.Max(a => (int)a["state"]["userInfo"]["id"]) + 1;
-		JsonObject account = new JsonObject { ["token"] = "standin-token-" + id, ["state"] = NewPlayerState(id) };
+		JsonObject account = new JsonObject { ["token"] = "standin-token-" + id, ["tutorial"] = TutorialUpdateUserName, ["state"] = NewPlayerState(id) };
 		m_Data["accounts"].AsArray().Add(account);
 		call.SetToken = (string)account["token"];
 		JsonObject result = Copy(account["state"]).AsObject();
@@ -61,12 +64,13 @@ public sealed partial class GameServer
 		return new JsonObject { ["error"] = 0, ["tutorial"] = TutorialUpdateUserName, ["result"] = result };
 	}
 
-	// A new player's state (CheckRegisterModel.Param's shape): the dream's card and weapon, one party of it, no items
+	// A new player's state (CheckRegisterModel.Param's shape): the dream's card and weapon, one party of it, no items; the
+	// dream's town (its base) and worlds
 	JsonObject NewPlayerState(int id)
 	{
 		JsonNode dream = m_Data["dream"];
 		return new JsonObject {
-			["userInfo"] = new JsonObject { ["id"] = id, ["name"] = "Player" + id, ["openEmblemFlag"] = 1 },	// the emblems are open (紋章実装状況)
+			["userInfo"] = new JsonObject { ["id"] = id, ["name"] = UnnamedMark, ["openEmblemFlag"] = 1 },	// the emblems are open (紋章実装状況)
 			["userStatus"] = Copy(dream["userStatus"]),
 			["cards"] = new JsonArray(Copy(dream["card"])),
 			["weapons"] = new JsonArray(Copy(dream["weapon"])),
@@ -74,6 +78,7 @@ public sealed partial class GameServer
 			["decks"] = new JsonArray(new JsonObject { ["units"] = new JsonArray(new JsonObject {
 				["ueId"] = "1", ["ucId"] = Copy(dream["card"]["ucId"]), ["uwId"] = Copy(dream["weapon"]["uwId"]), ["odrNo"] = 0 }) }),
 			["tos"] = Copy(dream["tos"]),
-			["quests"] = new JsonArray() };
+			["quests"] = new JsonArray(),
+			["town"] = Copy(dream["town"]), ["worlds"] = Copy(dream["worlds"]) };	// the Town and the World of the tutorial's end
 	}
 }

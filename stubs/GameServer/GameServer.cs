@@ -134,6 +134,7 @@ public sealed partial class GameServer : IDisposable
 			if (request.HttpMethod == "POST" && m_Api.TryGetValue(path, out MethodInfo api))
 			{
 				JsonNode json = (JsonNode)Invoke(api, call);
+				TutorialAnswer(call, json);	// a new player's tutorial step (Tutorial.cs)
 				if (json != null)
 				{
 					shown = json.ToJsonString(s_Json);

@@ -11,10 +11,10 @@ public sealed partial class GameServer
 	// TalkReadModel.BaTypes: the talk after the battle (else the one before it)
 	const int AfterBtlTalk = 1;
 
-	// The quest's data: an Area's quest (with its area) or one of the account's event quests
+	// The quest's data: an Area's quest (with its area; the tutorial's island's, Tutorial.cs) or one of the account's event quests
 	JsonObject QuestData(JsonObject account, int qid, out JsonObject area)
 	{
-		area = m_Data["areas"].AsArray().Select(a => a.AsObject()).FirstOrDefault(a => a["quests"].AsArray().Any(q => (int)q["questId"] == qid));
+		area = m_Data["areas"].AsArray().Append(m_Data["dream"]["area"]).Select(a => a.AsObject()).FirstOrDefault(a => a["quests"].AsArray().Any(q => (int)q["questId"] == qid));
 		if (area != null) return area["quests"].AsArray().Select(q => q.AsObject()).First(q => (int)q["questId"] == qid);
 		return (account["state"]["events"]?["quests"] as JsonArray)?.Select(q => q.AsObject()).FirstOrDefault(q => (int)q["questId"] == qid);
 	}

@@ -14,7 +14,7 @@
 //                            OnDragOut, OnPress false, OnDragEnd), TARGET the OnDrop; the finger also goes through Input
 //   wait N                   N frames
 // A step waits up to StepWaitFrames for its object to be on screen; a NAME that never shows is reported and skipped.
-// After each step the screen is printed (the texts, buttons and pictures shown, the scene).
+// After each step the screen is printed (the texts, buttons and pictures shown, the tutorial's fingers, the scene).
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -252,6 +252,9 @@ static partial class Program
 			if (button.isActiveAndEnabled) Log("shown: button " + PathOf(button.transform));
 		foreach (UITexture picture in UnityEngine.Object.FindObjectsOfType<UITexture>())	// 読み込んだ絵（名前はバンドルのパス）
 			if (picture.isActiveAndEnabled && picture.mainTexture != null) Log("shown: picture " + PathOf(picture.transform) + ": \"" + picture.mainTexture.name + "\"");
+		foreach (UI_Finger finger in UnityEngine.Object.FindObjectsOfType<UI_Finger>())	// チュートリアルの指（指す物、無ければ付いた所）
+			if (finger.isActiveAndEnabled) Log("shown: finger at " + PathOf(finger.m_ConstTarget != null && finger.m_ConstTarget.transform.parent != finger.transform
+				? finger.m_ConstTarget.transform : finger.transform.parent ?? finger.transform));
 		Log("scene '" + Application.loadedLevelName + "' at " + Time.time.ToString("F1") + " s");
 	}
 }
