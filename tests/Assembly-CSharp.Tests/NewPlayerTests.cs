@@ -34,7 +34,7 @@ public class NewPlayerTests
 			Assert.Equal(token, SaveData.GetData<GlobalDataManager.Account>(SaveData.Key.Account).token);
 			Assert.Equal(Tutorual.Step.UpdateUserName, GlobalDataManager.I.m_Tutorial.CurrentStep);
 			Assert.False(GlobalDataManager.I.m_Tutorial.IsQuestDream());
-			Assert.Equal("Player" + GlobalDataManager.I.m_Player.info.id, GlobalDataManager.I.m_Player.info.name);
+			Assert.False(GlobalDataManager.I.m_Player.info.IsModiedName);	// unnamed: the name entry comes in the tutorial
 			Assert.Equal(new[] { "Swordsman" }, GlobalDataManager.I.m_Player.CurrentDeck.HandUnits.Select(u => u.Card.name));
 			Assert.Equal(OutGameManager.Scene.Area, OutGameManager.I.GetCurrentScene());
 		});

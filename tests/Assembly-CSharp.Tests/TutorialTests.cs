@@ -1,0 +1,189 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using System.Net.Http;
+using System.Text.Json.Nodes;
+using UnityEngine;
+using Xunit;
+
+// A new player's tutorial (Tutorual.Step) as the game plays it against the server's stand-in (stubs/GameServer) on a free
+// port: a new account (regist/create) on a device that starts with its token, as a second start of a new device does. The
+// name entry of the first quest's talk (UI_Area.InputUserName, UI_InputUserName); the steps moved on by the answers to the
+// requests their guides wait for, and the footer's screens the game unlocks by them.
+public class TutorialTests
+{
+	[Fact]
+	public void TheFirstQuestsTalkOpensTheNameEntryWhichWarnsAnEmptyNameThenSendsTheName()
+	{
+		Run(null, area =>
+		{
+			Assert.Equal(Tutorual.Step.UpdateUserName, GlobalDataManager.I.m_Tutorial.CurrentStep);	// from the register check
+			Wait(() => TopMenuName() == "???");	// unnamed yet
+			UI_AreaLocation location = TitleScreenTests.Get<List<UI_AreaLocation>>(area, "m_AreaLocations").Last();
+			Wait(() => Fingers().Contains(location.gameObject));	// the map's finger: the last location
+			location.SendMessage("OnButton", location.gameObject);
+			UI_QuestListItem talkRow = Wait(() => area.m_LocationInfo.m_QuestListItems.FirstOrDefault());
+			Assert.IsType<UI_QuestListTalkItem>(talkRow);	// its first quest's talk before it
+			Wait(() => Fingers().Contains(talkRow.gameObject));
+			AccountLoginTests.Tap(talkRow, "OnButton", "m_ButtonBG");
+			UI_Talk talk = TapThrough("Welcome to the island.", "Tell me your name.");	// then EVENT,InputUserName
+
+			UI_InputUserName entry = Wait(() => UnityEngine.Object.FindObjectOfType<UI_InputUserName>());
+			AccountLoginTests.Tap(entry, "OnButton", "Toggle Agreement");
+			TitleScreenTests.Get<UIInput>(entry, "m_InputName").value = "  ";
+			AccountLoginTests.Tap(entry, "OnButton", "Button OK");
+			AccountLoginTests.Tap(Wait(AccountLoginTests.OpenDialog), "OnButton", "Button OK");	// the empty name's warning
+			Wait(() => AccountLoginTests.OpenDialog() == null);
+			Assert.False(Sent("ajax/user/updatename", ""));
+
+			TitleScreenTests.Get<UIInput>(entry, "m_InputName").value = "Hana";
+			AccountLoginTests.Tap(entry, "OnButton", "Button OK");
+			Wait(() => TopMenuName() == "Hana" && UnityEngine.Object.FindObjectOfType<UI_InputUserName>() == null);
+			Assert.True(Sent("ajax/user/updatename", "{\"name\":\"Hana\"}"));
+			Assert.Equal(Tutorual.Step.LocationSelect, GlobalDataManager.I.m_Tutorial.CurrentStep);	// the name's answer moved it on
+			TapThrough("Nice to meet you Hana!");	// the talk goes on with the name
+			Wait(() => !talk.gameObject.activeInHierarchy);
+			Wait(() => Sent("ajax/quest/talkread", "{\"qid\":1,\"baType\":0"));
+			Wait(() => area.m_LocationInfo.m_QuestListItems.FirstOrDefault() is UI_QuestListItem row && !(row is UI_QuestListTalkItem) && row.m_Quest.questId == 1);
+		});
+	}
+
+	[Fact]
+	public void TheCharacterGachaAndThePartyEditMoveTheStepOnAndThePortalOpensAfterThem()
+	{
+		Run(step: 155, steps: area =>	// GachaChara: the step the register check carries
+		{
+			Assert.Equal(Tutorual.Step.GachaChara, GlobalDataManager.I.m_Tutorial.CurrentStep);
+			Wait(() => UnityEngine.Object.FindObjectOfType<UI_SimpleTalk>() != null);	// the map's guide to the character gacha
+			Assert.True(Footer<UI_FooterMainButtonGacha>().IsNeedTutorialFinger());
+			Assert.False(FooterOn<UI_FooterMainButtonPortal>());	// the Portal from 165
+
+			Footer<UI_FooterMainButtonGacha>().SendMessage("OnMainButton");	// the tutorial's footer goes straight to the Gacha
+			UI_Gacha gacha = Wait(() => UnityEngine.Object.FindObjectOfType<UI_Gacha>());
+			UI_GachaCharaCrystal offer = Wait(() => UnityEngine.Object.FindObjectsOfType<UI_GachaCharaCrystal>().LastOrDefault());
+			AccountLoginTests.Tap(offer, "OnButton", "Gacha Single Button");
+			AccountLoginTests.Tap(Wait(AccountLoginTests.OpenDialog), "OnButton", "Button Yes");
+			Wait(() => GlobalDataManager.I.m_Tutorial.CurrentStep == Tutorual.Step.DeckEdit);	// the draw's answer
+			Assert.True(Footer<UI_FooterMainButtonParty>().IsNeedTutorialFinger());	// on to the Inn's party edit
+
+			SceneManager.ChangeOutGame(OutGameManager.Scene.Inn);
+			UI_InnTopMenu top = Wait(() => UnityEngine.Object.FindObjectOfType<UI_InnTopMenu>());
+			int frame = 0;
+			UI_UnitEditList edit = Wait(() =>
+			{
+				if (frame++ % 60 == 59) top.SendMessage("OnButton", top.ButtonDeckEdit.gameObject);
+				return UnityEngine.Object.FindObjectOfType<UI_UnitEditList>() is UI_UnitEditList e && e.StockUnitListItems.Count(i => i.m_Unit != null) == 2 ? e : null;
+			});
+			UI_UnitListItem drawn = edit.StockUnitListItems.First(i => i.m_Unit != null && i.m_Unit.Card.name == "Knight");
+			typeof(UI_UnitSelectList).GetMethod("SetSelectUnit", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic).Invoke(edit, new object[] { 1, drawn });
+			AccountLoginTests.Tap(edit, "OnButton", "Button Decide");
+			Wait(() => GlobalDataManager.I.m_Tutorial.CurrentStep == Tutorual.Step.Portal);	// the party's answer
+			Assert.Equal(new[] { "Swordsman", "Knight" }, GlobalDataManager.I.m_Player.CurrentDeck.HandUnits.Where(u => u != null).Select(u => u.Card.name));
+			Assert.True(GlobalDataManager.I.m_Tutorial.IsEnablePortal());
+			Wait(() => UnityEngine.Object.FindObjectOfType<UI_SimpleTalk>() != null);
+		});
+	}
+
+	static T Footer<T>() where T : UI_FooterMainButton { return Wait(() => UnityEngine.Object.FindObjectOfType<T>()); }
+
+	// the footer's button is on (UI_FooterMainButton.SetupMainButton: the tutorial's unlock)
+	static bool FooterOn<T>() where T : UI_FooterMainButton
+	{
+		return ((UIButton)typeof(UI_FooterMainButton).GetField("m_button", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic).GetValue(Footer<T>())).isEnabled;
+	}
+
+	// the player's name on the top menu (null while it is closed)
+	static string TopMenuName()
+	{
+		return OutGameManager.I.Menu.GetComponentsInChildren<UILabel>().FirstOrDefault(l => l.name == "m_LabelName")?.text;
+	}
+
+	// what the tutorial's fingers point at (a finger made by a prefab's hand holds its place's object)
+	static List<GameObject> Fingers()
+	{
+		return UnityEngine.Object.FindObjectsOfType<UI_Finger>().Where(f => f.isActiveAndEnabled)
+			.Select(f => f.m_ConstTarget != null && f.m_ConstTarget.transform.parent != f.transform ? f.m_ConstTarget : f.transform.parent.gameObject).ToList();
+	}
+
+	// the talk's lines, each tapped on once it is shown whole; the talk
+	static UI_Talk TapThrough(params string[] lines)
+	{
+		UI_Talk talk = null;
+		foreach (string line in lines)
+		{
+			talk = Wait(() => UnityEngine.Object.FindObjectsOfType<UILabel>().Any(l => l.isActiveAndEnabled && l.text.EndsWith(line))
+				? UnityEngine.Object.FindObjectsOfType<UI_Talk>().FirstOrDefault(t => t.gameObject.activeInHierarchy) : null);
+			AccountLoginTests.Tap(talk, "OnButton", "Sprite Window BG");
+		}
+		return talk;
+	}
+
+	static readonly List<string> s_Log = new List<string>();
+
+	static bool Sent(string api, string text)
+	{
+		lock (s_Log) return s_Log.Any(l => l.StartsWith("POST " + api) && l.Contains(text));
+	}
+
+	// The server's stand-in on a free port; a new account made (regist/create, named Hana and put at `step` on the server when
+	// one is given); a device that starts with its token; the steps on the Area's map. The device's save and downloads removed after
+	static void Run(int? step, Action<UI_Area> steps)
+	{
+		TitleScreenTests.ClearScene();
+		s_Log.Clear();
+		System.Net.Sockets.TcpListener free = new System.Net.Sockets.TcpListener(System.Net.IPAddress.Loopback, 0);
+		free.Start();
+		string host = "http://127.0.0.1:" + ((System.Net.IPEndPoint)free.LocalEndpoint).Port + "/";
+		free.Stop();
+		using GameServer server = new GameServer(host, s => { lock (s_Log) s_Log.Add(s); }) { RelayPort = CoopRelayTests.FreePort() };
+		server.Start();
+		try
+		{
+			using HttpClient client = new HttpClient();
+			HttpResponseMessage made = client.PostAsync(host + "ajax/regist/create", new StringContent("{}")).Result;
+			string token = made.Headers.GetValues("Set-Cookie").First().Split(';')[0].Substring("token=".Length);
+			if (step != null)
+			{
+				HttpRequestMessage name = new HttpRequestMessage(HttpMethod.Post, host + "ajax/user/updatename") { Content = new StringContent("{\"name\":\"Hana\"}") };
+				name.Headers.Add("Cookie", "token=" + token);
+				client.Send(name);
+				JsonObject data = (JsonObject)typeof(GameServer).GetField("m_Data", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic).GetValue(server);
+				data["accounts"].AsArray().Single(a => (string)a["token"] == token)["tutorial"] = step;	// the account's step, set on the server
+			}
+			Program.StartCommon(host);
+			EngineLoop.RunFrame();
+			GlobalDataManager.I.m_Account.token = token;	// what the device saved at its first start: the token, the Title seen
+			GlobalDataManager.I.m_CommonSaveData.read.titleSkipVersionName = NetworkNative.getNativeVersionName();
+			GlobalDataManager.I.m_CommonSaveData.isGraphicsRecommended = true;	// the Area's graphics offer answered then
+			new GameObject("RegisterManager").AddComponent<RegisterManager>();	// the register check of the start
+			steps(Wait(() => UnityEngine.Object.FindObjectOfType<UI_Area>() is UI_Area a && a.CurrentPlace == UI_Area.Place.Map
+				&& TitleScreenTests.Get<List<UI_AreaLocation>>(a, "m_AreaLocations").Count > 0 ? a : null));
+		}
+		finally
+		{
+			if (System.IO.Directory.Exists(NetworkManager.CacheDirectory)) System.IO.Directory.Delete(NetworkManager.CacheDirectory, true);
+			SaveData.DeleteKey(SaveData.Key.Account);
+			PlayerPrefs.DeleteAll();
+			TitleScreenTests.ClearScene();
+			Application.sceneLoader = null;
+			Resources.prefabBuilder = null;
+		}
+	}
+
+	static T Wait<T>(Func<T> until) where T : class
+	{
+		T found = null;
+		Wait(() => (found = until()) != null);
+		return found;
+	}
+
+	static void Wait(Func<bool> until)
+	{
+		for (System.Diagnostics.Stopwatch clock = System.Diagnostics.Stopwatch.StartNew(); clock.Elapsed.TotalSeconds < 90 && !until(); )	// at most 90 s of a busy machine
+		{
+			EngineLoop.RunFrame();
+			System.Threading.Thread.Sleep(1);
+		}
+		Assert.True(until());
+	}
+}
