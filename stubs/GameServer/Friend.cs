@@ -76,7 +76,7 @@ public sealed partial class GameServer
 			["follower"] = Follows(other, UserIdOf(account)),
 		};
 		JsonNode deck = state["decks"]?.AsArray().ElementAtOrDefault((int?)state["userStatus"]["deckNo"] ?? 0);
-		JsonNode leader = deck?["units"]?.AsArray().FirstOrDefault(u => (int?)u["order"] == 0);
+		JsonNode leader = deck?["units"]?.AsArray().FirstOrDefault(u => (int?)u["odrNo"] == 0);
 		JsonNode card = leader == null ? null : state["cards"]?.AsArray().FirstOrDefault(c => (string)c["ucId"] == (string)leader["ucId"]);
 		JsonNode weapon = leader == null ? null : state["weapons"]?.AsArray().FirstOrDefault(w => (string)w["uwId"] == (string)leader["uwId"]);
 		if (card != null) info["card"] = Copy(card);
@@ -104,6 +104,20 @@ public sealed partial class GameServer
 			if (follows.Count >= ((int?)call.Account["state"]["userStatus"]["maxFollow"] ?? 0)) return Error(13009);
 			follows.Add(friend);
 		}
+		return new JsonObject { ["error"] = 0, ["result"] = new JsonObject() };
+	}
+
+	// FriendDeleteFollowModel: the player of friendUserId follows the account no more (a follower removed; Error: 13001
+	// ERR_FRIEND_VALIDATION_FALSE no such player)
+	[Api("ajax/friend/deletefollower")]
+	JsonNode FriendDeleteFollower(Call call)
+	{
+		if (call.Account == null) return Error(1004);
+		int me = UserIdOf(call.Account);
+		JsonObject other = Accounts.FirstOrDefault(a => a != call.Account && UserIdOf(a) == ((int?)call.Body["friendUserId"] ?? 0));
+		if (other == null) return Error(13001);
+		JsonArray follows = FollowsOf(other);
+		foreach (JsonNode id in follows.Where(id => (int)id == me).ToList()) follows.Remove(id);
 		return new JsonObject { ["error"] = 0, ["result"] = new JsonObject() };
 	}
 }
