@@ -54,9 +54,16 @@ public sealed partial class GameServer
 			if (row.Step == step && row.Url == call.Path && (row.Quest == 0 || ((int?)OwnQuest(account, row.Quest, false)["questStatus"] ?? 0) >= 3))
 			{
 				account["tutorial"] = step = row.Next;
-				json["tutorial"] = step;
+				Carry(json, step);
 				break;
 			}
-		if (call.Path == "ajax/regist/checkregister" || call.Path == "ajax/regist/authwcat") json["tutorial"] = step;
+		if (call.Path == "ajax/regist/checkregister" || call.Path == "ajax/regist/authwcat") Carry(json, step);
+	}
+
+	// the answer's "tutorial", first (the server's log shows an answer's start)
+	static void Carry(JsonObject answer, int step)
+	{
+		answer.Remove("tutorial");
+		answer.Insert(0, "tutorial", step);
 	}
 }
