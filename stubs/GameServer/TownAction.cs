@@ -224,11 +224,12 @@ public sealed partial class GameServer
 		return new JsonObject { ["error"] = 0, ["result"] = new JsonObject { ["userStatus"] = Copy(status) } };
 	}
 
-	// JewelGeneratorInfoModel (city/jewel-generator-info): the town has no jewel generator (JewelGenerator.UserStatus.None)
+	// JewelGeneratorInfoModel (city/jewel-generator-info): none when the town has no jewel generator (JewelGenerator.UserStatus.None),
+	// else ready or cooling down (ShareHouse.cs)
 	[Api("ajax/city/jewel-generator-info")]
 	JsonNode CityJewelGeneratorInfo(Call call)
 	{
 		if (call.Account == null) return Error(1004);
-		return new JsonObject { ["error"] = 0, ["result"] = new JsonObject { ["userStatus"] = 0 } };
+		return new JsonObject { ["error"] = 0, ["result"] = JewelGeneratorStatus(call.Account) };
 	}
 }

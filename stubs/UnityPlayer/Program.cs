@@ -166,6 +166,7 @@ static partial class Program
 		{ "AISystem/StageEvent/", "AISystem.AIController" },
 		{ "Sound/Jingle/", "UnityEngine.AudioClip" },
 		{ "Common/Textures/", "UnityEngine.Texture2D" },	// 画面の共通のテクスチャ（ダンジョンの背景など）
+		{ "Building/Shaders/", "UnityEngine.Shader" },	// 動く建物（ExtBuilding.Awake）のシェーダー
 	};
 	// シリアライズされたリストの要素数（"クラス.フィールド" -> 添字に使う enum の Max、または数）
 	static readonly Dictionary<string, string> s_ListSizes = new Dictionary<string, string>
@@ -204,6 +205,8 @@ static partial class Program
 		{ "UI_VoteMatchUpTopView.m_UIButtons", "2" },
 		{ "UI_VoteMatchUpTopView.m_RestVoteLabels", "2" },	// セクションごとの残り票
 		{ "UI_TownMissionIcon.m_SpriteRarities", "5" },
+		{ "UI_TownMission.m_CategoryNew", "3" },	// 街ミッションのタブ（デイリー・イベント・通常）ごとの NEW・達成・初心者の印
+		{ "UI_TownMission.m_CategoryClear", "3" }, { "UI_TownMission.m_CategoryBeginner", "3" },
 		{ "UI_BidGame.m_difficulityIcons", "5" },	// 4つの難易度と合計
 		{ "UI_InfiniteRestrictItem.m_HeartSprits", "2" },	// スタミナのハート2つ
 		{ "SelectableButtonGroup.m_ButtonList", "1" },	// 協力ルームの公開の窓のタグのボタン（OpenOnlineDialog.Open が1つ目を選ぶ）
@@ -278,6 +281,9 @@ static partial class Program
 		{ "UI_UserStatus.m_EmblemNotEditButton", new[] { "UIButton", "BoxCollider" } },
 		{ "UI_GuildSkillTreeItem.openLight", new[] { "MeshRenderer" } },	// ギルドスキルツリーの習得済みの光（UI_GuildSkillTreeItem.Update が色を付ける）
 		{ "UI_StampButton", new[] { "UITexture", "UIButton", "BoxCollider" } },	// スタンプのボタンはその絵を持つ（UI_EmotionMenu.SetStampButtons）
+		{ "AlbumList.m_Grid", new[] { "UICenterOnChild" } },	// ジュークボックスのアルバムの並びは中央に寄せる（AlbumList.Open_Imp が取る）
+		{ "UI_ShareHouseAlbumMain.m_OriginItem", new[] { "UI_ShareHouseAlbumMainListItem" } },	// アルバムの写真の項目の雛形、その詳細の並びの項目の雛形
+		{ "UI_ShareHouseAlbumDetailList.m_OriginItem", new[] { "UI_ShareHouseAlbumDetailListItem" } },
 	};
 	// 一緒に付いた Tween の onFinished にプレハブが繋ぐ持ち主のメソッド（フィールド名 -> Tween の順に）。Tween は止めて置かれ、
 	// ダイアログが有効にして再生する: 閉じ終わりの OnCloseComplete が答えを呼び出し側へ返す（UI_Dialog.cs:254-274）
@@ -311,7 +317,9 @@ static partial class Program
 		// プロフィールの紋章の押せない編集ボタン・「紋章なし」は開くとき出す（UI_UserStatus.Open）
 		"UI_UserStatus.m_EmblemNotEditButton", "UI_UserStatus.m_LabelNoEmblem",
 		// ロケーションの会話の選択肢のボタンは選ぶときに出す（UI_LocationTalk.OpenSelector）
-		"UI_LocationTalk.m_SelectButton0", "UI_LocationTalk.m_SelectButton1" };
+		"UI_LocationTalk.m_SelectButton0", "UI_LocationTalk.m_SelectButton1",
+		// ジュークボックス: 曲の並びと購入の窓はアルバム・曲を選ぶと開き、項目の雛形は複製が有効になる（MusicList.Open, CreateItems）
+		"AlbumList.m_MusicList", "MusicList.m_PurchaseUI", "AlbumList.m_ItemPrefab", "MusicList.m_ItemPrefab" };
 	static readonly Dictionary<string, string> s_UnderField = new Dictionary<string, string> { { "CoopInfo.emotionMenu", "m_PlaceCoop" },
 		// プロフィールの紋章の絵・「紋章なし」・編集ボタンは紋章の欄の中: 紋章が開いていないと欄ごと隠れる（UI_UserStatus.Open）
 		{ "UI_UserStatus.m_TextureEmblem", "m_GroupEmblem" }, { "UI_UserStatus.m_LabelNoEmblem", "m_GroupEmblem" },
@@ -354,6 +362,9 @@ static partial class Program
 		{ "UI_UserStatus.m_EmblemNotEditButton", "OnButton" },
 		{ "RoomHeaderButtonControl.m_EditChara", "OnButtonCharaChange" },	// 協力ルームの編成ボタン（RoomHeaderButtonControl がそれぞれ受ける）
 		{ "RoomHeaderButtonControl.m_EditDeck", "OnButtonCardEdit" }, { "RoomHeaderButtonControl.m_Coop4OnlineButton", "OnButtonOpenOnline" },
+		{ "UI_PurchaseWithResources.m_ButtonPurchase", "OnPurchase" },	// ジュークボックスの曲の購入の窓のボタン、町のBGMに設定するボタン
+		{ "UI_PurchaseWithResources.m_ButtonPurchaseDisable", "OnPurchaseDisable" }, { "UI_PurchaseWithResources.m_ButotnCancel", "OnReturn" },
+		{ "MusicList.m_MusicSelectButton", "OnMusicSelect" },
 	};
 	// コードが名前で見分けるプレハブの中のオブジェクトの名前（"クラス.フィールド" -> 名前）: 探索の依頼の種類のボタンの雛形
 	// （複製は "TopBtn(Clone)"、UI_ExploreMenu.OnButton）
@@ -379,6 +390,7 @@ static partial class Program
 		{ "TravelListMenu.itemPrefab", "TravelListItem" },
 		{ "ShopMenuStorage.m_StoragePrefab", "UI_TownStorage" },	// ショップの倉庫のタブ（一括で収納する建物の一覧）
 		{ "TownEvolMenu.m_ItemPrefab", "TownEvolMenuItem" },
+		{ "UI_PurchaseWithResources.m_ResourceItemPrefab", "UI_PurchaseWithResourcesItem" },	// 曲の購入に要る資材の項目
 	};
 	// プレハブが指すアート（アトラス、描画部品のマテリアル）は無いので空の代わり
 	static readonly string[] s_Art = { "exAtlas", "Material" };
@@ -458,6 +470,20 @@ static partial class Program
 	static readonly Dictionary<string, string> s_Under = new Dictionary<string, string>
 	{
 		{ "CharaInfo.attackSkill", "attackSkillBox/window" },
+	};
+
+	// プレハブが持つ数の値（"クラス.フィールド" -> 値）: ジュークボックスのアルバムの並びは5枚、中央の1枚（位置の差が
+	// m_DispPosLarge の m_CenteringDig 倍まで）が押せる（AlbumList.UpdateItemConditions）
+	static readonly Dictionary<string, object> s_Values = new Dictionary<string, object>
+	{
+		{ "AlbumList.m_ItemNumMax", 5 }, { "AlbumList.m_DispPosLarge", 200f }, { "AlbumList.m_CenteringDig", 0.5f },
+	};
+
+	// プレハブの中で横に並ぶ部品どうしの参照（"クラス.フィールド" -> 持ち主のフィールドの道）: 先に作った部品が指す同じ部品
+	// （ジュークボックスのアルバムの並び・曲の並び・購入の窓は互いを指す）
+	static readonly Dictionary<string, string> s_Shared = new Dictionary<string, string>
+	{
+		{ "UI_JukeBox.m_MusicList", "m_AlbumList.m_MusicList" }, { "UI_JukeBox.m_PurchaseUI", "m_MusicList.m_PurchaseUI" },
 	};
 
 	// 抽象型で参照される部品の、プレハブが持つ具体的な型
@@ -754,6 +780,15 @@ static partial class Program
 		return made;
 	}
 
+	// 持ち主のフィールドの道（"a.b"）の先の部品
+	static object Shared(Component owner, string path)
+	{
+		object at = owner;
+		foreach (string step in path.Split('.'))
+			at = at?.GetType().GetField(step, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic)?.GetValue(at);
+		return at;
+	}
+
 	static object Art(Type t) { return t == typeof(Material) ? new Material(Shader.Find("Diffuse")) : ScriptableObject.CreateInstance(t); }
 
 	static void Fill(Component owner, Type declaring, object target, FieldInfo f, int depth)
@@ -762,6 +797,13 @@ static partial class Program
 		if (ft.IsAbstract && s_Concrete.TryGetValue(ft.Name, out string concrete)) ft = Find(concrete);	// プレハブが持つ具体的な部品
 		if (ft.IsArray && ft.GetElementType().IsArray) return;	// 配列の配列は保存されない: そのまま（空ならゲームが読んで作る）
 		object v = f.GetValue(target);
+		if (s_Values.TryGetValue(declaring.Name + "." + f.Name, out object value)) { f.SetValue(target, value); return; }
+		if (v == null && s_Shared.TryGetValue(declaring.Name + "." + f.Name, out string path) && Shared(owner, path) is Component shared)
+		{
+			shared.transform.parent = owner.transform;	// 横並びの部品: 先に作った部品の下から持ち主の下へ
+			f.SetValue(target, ft == typeof(GameObject) ? shared.gameObject : shared);
+			return;
+		}
 		if (v == null && s_PrefabAssets.TryGetValue(declaring.Name + "." + f.Name, out string asset)) f.SetValue(target, Resources.Load(asset));
 		else if (IsReference(ft))
 		{

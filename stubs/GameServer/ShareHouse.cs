@@ -1,0 +1,218 @@
+// A stand-in for the game's server (not the server itself): the Town's missions (ajax/citymission/...), its jukebox
+// (ajax/jukebox/...), the album and illustration buildings (ajax/sharehouse/albumlist, ajax/illust/list) and the jewel
+// generator (ajax/town/jewelgenerator/generate).
+using System;
+using System.Linq;
+using System.Text.Json.Nodes;
+
+public sealed partial class GameServer
+{
+	const int MissionsAPage = 10;
+
+	// The account's missions (state.townMissions: TownMissionModel.Param and its category, 1 daily, 2 event, 3 normal); the
+	// list's tab shows those not received yet (isAchieved 0), the log those received
+	static JsonArray MissionsOf(JsonObject account)
+	{
+		JsonObject state = account["state"].AsObject();
+		if (state["townMissions"] == null) state["townMissions"] = new JsonArray();
+		return state["townMissions"].AsArray();
+	}
+
+	static JsonObject[] MissionsShown(JsonObject account, int category, bool log)
+	{
+		return MissionsOf(account).Select(m => m.AsObject())
+			.Where(m => (category == 0 || (int)m["category"] == category) && ((int?)m["isAchieved"] == 1) == log).ToArray();
+	}
+
+	// the page's missions, their count and pages, and the counts of each tab (CategorizedData: daily, event, normal)
+	static void MissionPage(JsonObject account, JsonObject result, int category, bool log, int page)
+	{
+		JsonObject[] shown = MissionsShown(account, category, log);
+		JsonArray missions = new JsonArray();
+		foreach (JsonObject m in shown.Skip(page * MissionsAPage).Take(MissionsAPage)) missions.Add(Copy(m));
+		JsonArray categories = new JsonArray();
+		for (int c = 1; c <= 3; c++)
+		{
+			JsonObject[] open = MissionsShown(account, c, false);
+			categories.Add(new JsonObject { ["num"] = open.Length, ["newNum"] = open.Count(m => (int?)m["isNew"] == 1),
+				["clearNum"] = open.Count(m => (int?)m["isCleared"] == 1), ["beginnerNum"] = open.Count(m => (int?)m["beginnerFlag"] == 1) });
+		}
+		result["userTownMissions"] = missions;
+		result["userTownMissionNum"] = shown.Length;
+		result["pageNumMax"] = (shown.Length + MissionsAPage - 1) / MissionsAPage;
+		result["userTownCategorizedData"] = categories;
+	}
+
+	// TownMissionListModel (citymission/list): a tab's page, or the log of those received; the account's flags of missions open,
+	// new and cleared (read by the Town's mission board's balloon)
+	[Api("ajax/citymission/list")]
+	JsonNode CityMissionList(Call call)
+	{
+		if (call.Account == null) return Error(1004);
+		bool log = (bool?)call.Body["isLog"] ?? false;
+		JsonObject result = new JsonObject { ["isLog"] = log, ["logWarn"] = "" };
+		MissionPage(call.Account, result, (int?)call.Body["category"] ?? 0, log, (int?)call.Body["page"] ?? 0);
+		JsonObject flags = MissionFlags(call.Account);
+		foreach (var (key, value) in flags) result[key] = Copy(value);
+		foreach (JsonObject m in MissionsShown(call.Account, 0, false)) m["isNew"] = 0;	// seen
+		return new JsonObject { ["error"] = 0, ["result"] = result };
+	}
+
+	// the flags of missions open, new and cleared, kept in the town (city/info's TownModel carries them to the mission board's
+	// balloon) and read again by the list
+	static JsonObject MissionFlags(JsonObject account)
+	{
+		JsonObject[] open = MissionsShown(account, 0, false);
+		JsonObject town = account["state"]["town"].AsObject();
+		town["hasTownMission"] = open.Length > 0 ? 1 : 0;
+		town["hasTownMissionNew"] = open.Any(m => (int?)m["isNew"] == 1) ? 1 : 0;
+		town["hasTownMissionClear"] = open.Any(m => (int?)m["isCleared"] == 1) ? 1 : 0;
+		return new JsonObject { ["hasTownMission"] = (int)town["hasTownMission"], ["hasTownMissionNew"] = (int)town["hasTownMissionNew"],
+			["hasTownMissionClear"] = (int)town["hasTownMissionClear"], ["townMissionClearExpire"] = new JsonObject { ["date"] = "" },
+			["townMissionNewExpire"] = new JsonObject { ["date"] = "" } };
+	}
+
+	// a reward (PresentModel.Param.TypeIndex: 2 gold, 5 crystals, 8 an item "iId,num") given to the account
+	static void GiveReward(JsonObject state, int type, string val)
+	{
+		JsonObject status = state["userStatus"].AsObject();
+		string[] parts = (val ?? "0").Split(',');
+		switch (type)
+		{
+			case 2: AddTo(status, "money", int.Parse(parts[0])); break;
+			case 5: AddTo(status, "crystal", int.Parse(parts[0])); break;
+			case 8:
+				JsonNode item = state["items"].AsArray().FirstOrDefault(i => (int)i["iId"] == int.Parse(parts[0]));
+				if (item != null) AddTo(item, "num", int.Parse(parts[1]));
+				else state["items"].AsArray().Add(new JsonObject { ["iId"] = int.Parse(parts[0]), ["num"] = int.Parse(parts[1]) });
+				break;
+		}
+	}
+
+	// TownMissionCompleteModel (citymission/complete): the cleared missions asked are received: their rewards given, moved to
+	// the log; the tab's page again. ERR_TOWN_MISSION_COMPLETE_RECEIVED 23001: one of them received already (or not cleared)
+	[Api("ajax/citymission/complete")]
+	JsonNode CityMissionComplete(Call call)
+	{
+		if (call.Account == null) return Error(1004);
+		JsonObject state = call.Account["state"].AsObject();
+		JsonObject[] asked = (call.Body["ids"]?.AsArray() ?? new JsonArray())
+			.Select(id => MissionsOf(call.Account).Select(m => m.AsObject()).FirstOrDefault(m => (string)m["id"] == (string)id)).ToArray();
+		if (asked.Length == 0 || asked.Any(m => m == null || (int?)m["isCleared"] != 1 || (int?)m["isAchieved"] == 1)) return Error(23001);
+		foreach (JsonObject m in asked)
+		{
+			GiveReward(state, (int?)m["type"] ?? 0, (string)m["val"]);
+			m["isAchieved"] = 1;
+		}
+		JsonObject result = new JsonObject { ["completeTownMissionNum"] = asked.Length };
+		MissionPage(call.Account, result, (int?)call.Body["category"] ?? 0, false, (int?)call.Body["page"] ?? 0);
+		JsonObject flags = MissionFlags(call.Account), status = Copy(state["userStatus"]).AsObject();
+		foreach (string key in new[] { "hasTownMission", "hasTownMissionNew", "hasTownMissionClear" }) status[key] = Copy(flags[key]);
+		result["userStatus"] = status;
+		return new JsonObject { ["error"] = 0, ["result"] = result };
+	}
+
+	// The jukebox's albums and their music (state.jukebox: JukeBoxAlbumListModel.Album with its musicList of
+	// JukeBoxMusicListModel.Music, status 0 new, 1 locked until bought with its cost's items, 2 open). An album is locked (0)
+	// when all its music is, complete (3) when none is, else not complete (2)
+	static JsonArray JukeboxOf(JsonObject account) { return account["state"]["jukebox"]?.AsArray() ?? new JsonArray(); }
+
+	// JukeBoxAlbumListModel (jukebox/albumlist)
+	[Api("ajax/jukebox/albumlist")]
+	JsonNode JukeboxAlbumList(Call call)
+	{
+		if (call.Account == null) return Error(1004);
+		JsonArray albums = new JsonArray();
+		foreach (JsonNode a in JukeboxOf(call.Account))
+		{
+			JsonArray musics = a["musicList"].AsArray();
+			int locked = musics.Count(m => (int)m["status"] == 1);
+			albums.Add(new JsonObject { ["albumId"] = (int)a["albumId"], ["name"] = (string)a["name"], ["jacketImg"] = (string)a["jacketImg"],
+				["status"] = locked == musics.Count ? 0 : locked == 0 ? 3 : 2 });
+		}
+		return new JsonObject { ["error"] = 0, ["result"] = new JsonObject { ["albumList"] = albums } };
+	}
+
+	// JukeBoxMusicListModel (jukebox/musiclist): the album's music
+	[Api("ajax/jukebox/musiclist")]
+	JsonNode JukeboxMusicList(Call call)
+	{
+		if (call.Account == null) return Error(1004);
+		JsonNode album = JukeboxOf(call.Account).FirstOrDefault(a => (int)a["albumId"] == (int?)call.Body["albumId"]);
+		if (album == null) return Error(12031);
+		return new JsonObject { ["error"] = 0, ["result"] = new JsonObject { ["albumId"] = (int)album["albumId"], ["musicList"] = Copy(album["musicList"]) } };
+	}
+
+	// JukeBoxBuyMusicModel (jukebox/buymusic): a locked piece of music bought with its cost's items (then new, 0).
+	// ERR_TRADE_ITEM_NOT_ENOUGH 12031: not locked, or too few of the items
+	[Api("ajax/jukebox/buymusic")]
+	JsonNode JukeboxBuyMusic(Call call)
+	{
+		if (call.Account == null) return Error(1004);
+		JsonObject state = call.Account["state"].AsObject();
+		JsonObject music = JukeboxOf(call.Account).SelectMany(a => a["musicList"].AsArray()).Select(m => m.AsObject())
+			.FirstOrDefault(m => (int)m["musicId"] == (int?)call.Body["musicId"]);
+		if (music == null || (int)music["status"] != 1) return Error(12031);
+		JsonArray costs = music["cost"]?["itemList"]?.AsArray() ?? new JsonArray();
+		JsonNode ItemOf(JsonNode cost) => state["items"].AsArray().FirstOrDefault(i => (int)i["iId"] == (int)cost["iId"]);
+		if (costs.Any(c => ((int?)ItemOf(c)?["num"] ?? 0) < (int)c["num"])) return Error(12031);
+		foreach (JsonNode c in costs) AddTo(ItemOf(c), "num", -(int)c["num"]);
+		music["status"] = 0;
+		return new JsonObject { ["error"] = 0, ["result"] = new JsonObject { ["userStatus"] = Copy(state["userStatus"]), ["itemList"] = Copy(state["items"]) } };
+	}
+
+	// ShareHouseAlbumModel (sharehouse/albumlist): the stills of the album building asked (buildingId) or of the share house of
+	// the area asked (areaId), as the account keeps them (state.shareHouseAlbums: buildingId or areaId, stillList)
+	[Api("ajax/sharehouse/albumlist")]
+	JsonNode ShareHouseAlbumList(Call call)
+	{
+		if (call.Account == null) return Error(1004);
+		JsonNode album = (call.Account["state"]["shareHouseAlbums"]?.AsArray() ?? new JsonArray()).FirstOrDefault(a =>
+			call.Body["buildingId"] != null ? (int?)a["buildingId"] == (int)call.Body["buildingId"] : (int?)a["areaId"] == (int?)call.Body["areaId"]);
+		return new JsonObject { ["error"] = 0, ["result"] = new JsonObject { ["stillList"] = Copy(album?["stillList"]) ?? new JsonArray() } };
+	}
+
+	// DivaIllustrationGalleryModel (illust/list): the illustrations the building asked shows (state.illustrations: buildingId,
+	// illustList of IllustrationGalleryModel.Illust)
+	[Api("ajax/illust/list")]
+	JsonNode IllustList(Call call)
+	{
+		if (call.Account == null) return Error(1004);
+		JsonNode gallery = (call.Account["state"]["illustrations"]?.AsArray() ?? new JsonArray()).FirstOrDefault(g => (int)g["buildingId"] == (int?)call.Body["buildingId"]);
+		return new JsonObject { ["error"] = 0, ["result"] = new JsonObject { ["illustList"] = Copy(gallery?["illustList"]) ?? new JsonArray() } };
+	}
+
+	// The jewel generator (a town's building 158) makes its jewels (state.jewelGenerator.jewelNum) once every 12 hours
+	static readonly TimeSpan s_JewelCoolTime = TimeSpan.FromHours(12);
+
+	static TimeSpan JewelCoolRest(JsonObject account)
+	{
+		DateTime? made = (DateTime?)account["state"]["jewelGenerator"]?["generatedAt"];
+		return made == null ? TimeSpan.Zero : s_JewelCoolTime - (DateTime.Now - made.Value);
+	}
+
+	// JewelGeneratorInfoModel.Param: JewelGenerator.UserStatus 0 no generator in the town, 2 ready, 3 cooling down until
+	// coolEndTime (the time left)
+	static JsonObject JewelGeneratorStatus(JsonObject account)
+	{
+		if (!account["state"]["town"]["userCityBuildingArr"].AsArray().Any(b => (int)b["bId"] == 158)) return new JsonObject { ["userStatus"] = 0 };
+		TimeSpan rest = JewelCoolRest(account);
+		return rest > TimeSpan.Zero ? new JsonObject { ["userStatus"] = 3, ["coolEndTime"] = rest.ToString(@"hh\:mm\:ss") } : new JsonObject { ["userStatus"] = 2 };
+	}
+
+	// JewelGeneratorGenerateModel (town/jewelgenerator/generate): the generator's jewels sent to the present box (crystals);
+	// ERR_JEWEL_GENERATOR_NOT_AVAILABLE 12040: no generator, or cooling down
+	[Api("ajax/town/jewelgenerator/generate")]
+	JsonNode JewelGeneratorGenerate(Call call)
+	{
+		if (call.Account == null) return Error(1004);
+		if ((int)JewelGeneratorStatus(call.Account)["userStatus"] != 2) return Error(12040);
+		JsonObject state = call.Account["state"].AsObject(), generator = state["jewelGenerator"].AsObject();
+		int jewels = (int)generator["jewelNum"];
+		generator["generatedAt"] = DateTime.Now;
+		JsonArray presents = PresentsOf(call.Account);
+		presents.Add(new JsonObject { ["id"] = "jewel" + DateTime.Now.Ticks, ["type"] = 5, ["num"] = jewels, ["name"] = "Crystal x" + jewels, ["comment"] = "Jewel generator" });
+		state["userStatus"]["presentNum"] = presents.Count;
+		return new JsonObject { ["error"] = 0, ["result"] = new JsonObject { ["jewelNum"] = jewels, ["presentNum"] = presents.Count, ["userBoostStatus"] = 0, ["dialogText"] = "" } };
+	}
+}
