@@ -59,7 +59,8 @@ public sealed partial class GameServer
 	}
 
 	// the flags of missions open, new and cleared, kept in the town (city/info's TownModel carries them to the mission board's
-	// balloon) and read again by the list
+	// balloon) and in the user's status (each answer's userStatus replaces the player's, UI_PurchaseWithResources.cs:175),
+	// read again by the list
 	static JsonObject MissionFlags(JsonObject account)
 	{
 		JsonObject[] open = MissionsShown(account, 0, false);
@@ -67,6 +68,7 @@ public sealed partial class GameServer
 		town["hasTownMission"] = open.Length > 0 ? 1 : 0;
 		town["hasTownMissionNew"] = open.Any(m => (int?)m["isNew"] == 1) ? 1 : 0;
 		town["hasTownMissionClear"] = open.Any(m => (int?)m["isCleared"] == 1) ? 1 : 0;
+		foreach (string key in new[] { "hasTownMission", "hasTownMissionNew", "hasTownMissionClear" }) account["state"]["userStatus"][key] = (int)town[key];
 		return new JsonObject { ["hasTownMission"] = (int)town["hasTownMission"], ["hasTownMissionNew"] = (int)town["hasTownMissionNew"],
 			["hasTownMissionClear"] = (int)town["hasTownMissionClear"], ["townMissionClearExpire"] = new JsonObject { ["date"] = "" },
 			["townMissionNewExpire"] = new JsonObject { ["date"] = "" } };
@@ -106,9 +108,8 @@ public sealed partial class GameServer
 		}
 		JsonObject result = new JsonObject { ["completeTownMissionNum"] = asked.Length };
 		MissionPage(call.Account, result, (int?)call.Body["category"] ?? 0, false, (int?)call.Body["page"] ?? 0);
-		JsonObject flags = MissionFlags(call.Account), status = Copy(state["userStatus"]).AsObject();
-		foreach (string key in new[] { "hasTownMission", "hasTownMissionNew", "hasTownMissionClear" }) status[key] = Copy(flags[key]);
-		result["userStatus"] = status;
+		MissionFlags(call.Account);
+		result["userStatus"] = Copy(state["userStatus"]);
 		return new JsonObject { ["error"] = 0, ["result"] = result };
 	}
 

@@ -138,7 +138,7 @@ public class TownMissionTests : IClassFixture<TownMissionTests.Town>
 	public void JukeboxMusicBoughtWithItemsIsSetForTheTown()
 	{
 		Balloon(126);	// jukebox/albumlist
-		Tap(Open<AlbumListItem>(), "OnSelect");	// the first album, in the middle: jukebox/musiclist
+		Tap(Open<AlbumListItem>(i => i.GetComponentsInChildren<UITexture>().Any(t => t.mainTexture != null && t.mainTexture.name.EndsWith("jacket_001"))), "OnSelect");	// the first album: jukebox/musiclist
 		MusicListItem cave = Open<MusicListItem>(i => Shows(i, "Deep Cave"));
 		Tap(cave, "OnClick");	// locked: the purchase's 2 Rune Stones, 3 held
 		UI_PurchaseWithResources purchase = Open<UI_PurchaseWithResources>();
