@@ -1,19 +1,24 @@
 // A stand-in for the game's server (not the server itself): the exploration (ajax/explore/...): a party of the account's cards
-// sent on one of the offers for its time, shortened with crystals, called back, or completed for its reward.
+// sent on one of the offers for its time, shortened with crystals, called back, or completed for its reward; the offers of a
+// kind drawn again for gold (resetseed).
 using System;
 using System.Linq;
 using System.Text.Json.Nodes;
 
 public sealed partial class GameServer
 {
-	// The offers (ExploreListModel.Param.ListData with its ExploreModel.Param) and what each brings back
+	// The offers (ExploreListModel.Param.ListData with its ExploreModel.Param) and what each brings back; a kind's offers come in
+	// sets ("set"), the account's draw of the kind (state.exploreSeeds, its eventId's count of resets) shows one of them
 	static readonly JsonArray s_Explores = (JsonArray)JsonNode.Parse(@"[
-		{ ""eventId"": 1, ""order"": 1, ""explores"": [
-			{ ""id"": 101, ""name"": ""薬草探し"", ""duration"": ""00:00:20"", ""description"": ""森で薬草を集める"", ""requester"": ""村の薬師"", ""difficulty"": 1,
+		{ ""eventId"": 1, ""order"": 1, ""sets"": 2, ""explores"": [
+			{ ""id"": 101, ""set"": 0, ""name"": ""薬草探し"", ""duration"": ""00:00:20"", ""description"": ""森で薬草を集める"", ""requester"": ""村の薬師"", ""difficulty"": 1,
 			  ""reward"": { ""getMoney"": 500, ""getSoul"": 20, ""item"": 1, ""num"": 1 } },
-			{ ""id"": 102, ""name"": ""古城の調査"", ""duration"": ""01:00:00"", ""description"": ""古城の奥を調べる"", ""requester"": ""ギルド"", ""difficulty"": 3,
-			  ""reward"": { ""getMoney"": 3000, ""getSoul"": 100, ""item"": 2, ""num"": 1 } } ] }
+			{ ""id"": 102, ""set"": 0, ""name"": ""古城の調査"", ""duration"": ""01:00:00"", ""description"": ""古城の奥を調べる"", ""requester"": ""ギルド"", ""difficulty"": 3,
+			  ""reward"": { ""getMoney"": 3000, ""getSoul"": 100, ""item"": 2, ""num"": 1 } },
+			{ ""id"": 103, ""set"": 1, ""name"": ""鉱石集め"", ""duration"": ""00:00:30"", ""description"": ""洞窟で鉱石を集める"", ""requester"": ""鍛冶屋"", ""difficulty"": 2,
+			  ""reward"": { ""getMoney"": 800, ""getSoul"": 30, ""item"": 2, ""num"": 1 } } ] }
 	]");
+	const int ExploreResetCost = 5000;	// the gold a kind's offers drawn again cost (ExploreListModel.Param.resetCost)
 	const int ExploreDecks = 3;			// the parties the account can send at once
 	const int ExploreDeckFirst = 100;	// the first party's number (CommonSaveData.exploreDeckNo starts there)
 	const int ExploreSecondsPerCrystal = 60;	// a shortening's price: a crystal a minute begun (crystalPerSeconds: ExploreSkipMenu divides the time left by it)
@@ -57,24 +62,46 @@ public sealed partial class GameServer
 		return new JsonObject { ["error"] = 0, ["result"] = result };
 	}
 
-	// ExploreListModel (explore/list2): the offers and the account's parties
+	// ExploreListModel (explore/list2): the offers (of each kind the set the account drew, and those a party is out on) and the
+	// account's parties; the offers can be drawn again for gold
 	[Api("ajax/explore/list2")]
 	JsonNode ExploreList(Call call)
 	{
 		if (call.Account == null) return Error(1004);
+		JsonArray parties = UserExplores(call.Account);
 		JsonArray lists = new JsonArray();
 		foreach (JsonNode l in s_Explores)
 		{
+			int set = ((int?)call.Account["state"]["exploreSeeds"]?[((int)l["eventId"]).ToString()] ?? 0) % (int)l["sets"];
 			JsonArray explores = new JsonArray();
 			foreach (JsonNode x in l["explores"].AsArray())
 			{
+				if ((int)x["set"] != set && !parties.Any(p => (int)p["status"] != 0 && (int?)p["exploreId"] == (int)x["id"])) continue;
 				JsonObject offer = Copy(x).AsObject();
 				offer.Remove("reward");
+				offer.Remove("set");
 				explores.Add(offer);
 			}
 			lists.Add(new JsonObject { ["eventId"] = Copy(l["eventId"]), ["order"] = Copy(l["order"]), ["explores"] = explores });
 		}
-		return ExploreAnswer(call.Account, new JsonObject { ["listDatas"] = lists, ["crystalPerSeconds"] = ExploreSecondsPerCrystal, ["weightLv"] = 1, ["weightRarity"] = 1 });
+		return ExploreAnswer(call.Account, new JsonObject { ["listDatas"] = lists, ["crystalPerSeconds"] = ExploreSecondsPerCrystal, ["weightLv"] = 1, ["weightRarity"] = 1,
+			["hasListReset"] = true, ["resetCost"] = ExploreResetCost });
+	}
+
+	// ExploreListModel.RequestResetOffer (explore/resetseed: eventId): the kind's offers drawn again (its next set) for the reset's
+	// gold; the answer is the list again (ERR_INVALID_PARAMETER 31001: no such kind, or too little gold)
+	[Api("ajax/explore/resetseed")]
+	JsonNode ExploreResetSeed(Call call)
+	{
+		if (call.Account == null) return Error(1004);
+		int eventId = (int?)call.Body["eventId"] ?? 0;
+		JsonObject state = call.Account["state"].AsObject();
+		JsonObject status = state["userStatus"].AsObject();
+		if (!s_Explores.Any(l => (int)l["eventId"] == eventId) || ((int?)status["money"] ?? 0) < ExploreResetCost) return Error(31001);
+		status["money"] = (int)status["money"] - ExploreResetCost;
+		if (state["exploreSeeds"] == null) state["exploreSeeds"] = new JsonObject();
+		state["exploreSeeds"][eventId.ToString()] = ((int?)state["exploreSeeds"][eventId.ToString()] ?? 0) + 1;
+		return ExploreList(call);
 	}
 
 	// ExploreStartModel (explore/start): an idle party (dn) of the account's units (ueid0..3, "-1" none) sets out for the offer

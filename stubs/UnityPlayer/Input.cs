@@ -271,7 +271,7 @@ static partial class Program
 		{
 			Input.SetTouch(0, Vector2.Lerp(a, b, (float)i / StepDragFrames), TouchPhase.Moved);
 			from.SendMessage("OnDrag", (b - a) / StepDragFrames, SendMessageOptions.DontRequireReceiver);
-			if (i == 1) from.SendMessage("OnDragOut", to, SendMessageOptions.DontRequireReceiver);
+			if (i == StepDragFrames / 2) from.SendMessage("OnDragOut", to, SendMessageOptions.DontRequireReceiver);	// 指が物の外へ出たところ（半ば）: それまでの動きはジェスチャーに届いている
 			Frames(1, null);
 		}
 		Input.SetTouch(0, b, TouchPhase.Ended);

@@ -213,6 +213,9 @@ static partial class Program
 		{ "UI_UnitSelectList.m_SlotUnits", "4" },	// パーティの4枠（枠のキャラ、項目、空きの印: UI_UnitEditList.Awake が項目を置く）
 		{ "UI_UnitSelectList.m_SlotItems", "4" },
 		{ "UI_UnitSelectList.m_SelectEmptyItems", "4" },
+		{ "UI_UnitSelectList.m_anchorWeaponAttributes", "4" },	// その武器属性の印の置き場（召喚バトルのカード編成が枠ごとにレアの印を置く: UI_RentalUnitSelectList.Awake）
+		{ "UI_LeaderUnitSelectList.m_SlotUnits", "1" }, { "UI_LeaderUnitSelectList.m_SlotItems", "1" },	// 召喚バトルのリーダーの編成は1枠（UI_LeaderUnitSelectList.Awake）
+		{ "UI_LeaderUnitSelectList.m_SelectEmptyItems", "1" }, { "UI_LeaderUnitSelectList.m_anchorWeaponAttributes", "1" },
 		{ "UI_WeaponEditListItem.m_Starts", "5" },	// 武器の一覧の項目: レアリティの星、カスタムスキルの3枠（WeaponModel.Combine.SLOT_COUNT）
 		{ "UI_WeaponEditListItem.m_SpriteCustomIcons", "3" },
 		{ "UI_WeaponCombineListItem.m_Starts", "5" },	// 合成の確認の項目も同じ
@@ -268,6 +271,10 @@ static partial class Program
 		{ "UI_InfinitePortal.m_DisableSummon", new[] { "UIWidgetAnimationHelper" } },
 		{ "UI_SummonBattle.m_RestrictLabel", new[] { "UIWidgetAnimationHelper", "Animation" } },
 		{ "UI_SummonBattle.m_DisableSummon", new[] { "UIWidgetAnimationHelper" } },
+		{ "UI_InfinitePortal.m_DiaryButton", new[] { "UITexture", "BoxCollider" } },	// ダンジョンの日記のボタンは絵（UpdateDiaryButtonState）、押すと読んだ会話の一覧
+		{ "UI_SummonBattle.m_DiaryButton", new[] { "UITexture", "BoxCollider" } },
+		{ "UI_ExploreMenu.m_ExploreResetButton", new[] { "BoxCollider" } },	// 探索の依頼の引き直しボタンと、その窓の OK（お金が足りないと押せない方）
+		{ "UI_ExploreResetMenu.m_ButtonOkNormal", new[] { "BoxCollider" } }, { "UI_ExploreResetMenu.m_ButtonOkDisable", new[] { "BoxCollider" } },
 		{ "LocationInfo.CommonBG", new[] { "UITexture", "UI_CommonBG" } },	// エリアの一覧の共通背景
 		{ "UIManager.uiHpBars", new[] { "UIPanel" } },
 		{ "UIManager.uiEnvironmentScreenEffect", new[] { "UIAnchor" } },
@@ -351,6 +358,8 @@ static partial class Program
 		"UI_UserStatus.m_EmblemNotEditButton", "UI_UserStatus.m_LabelNoEmblem",
 		// ロケーションの会話の選択肢のボタンは選ぶときに出す（UI_LocationTalk.OpenSelector）
 		"UI_LocationTalk.m_SelectButton0", "UI_LocationTalk.m_SelectButton1",
+		// 探索の依頼の引き直しの窓は引き直しボタンで開く（UI_ExploreResetMenu.Open）
+		"UI_ExploreMenu.m_ExploreResetMenu",
 
 		"DeckInfo.m_QuestInfoDetailWindow" };	// デッキのクエスト情報の詳細の窓は押して開く
 	static readonly Dictionary<string, string> s_UnderField = new Dictionary<string, string> { { "CoopInfo.emotionMenu", "m_PlaceCoop" },
@@ -401,6 +410,9 @@ static partial class Program
 		{ "UI_UserStatus.m_EmblemNotEditButton", "OnButton" },
 		{ "RoomHeaderButtonControl.m_EditChara", "OnButtonCharaChange" },	// 協力ルームの編成ボタン（RoomHeaderButtonControl がそれぞれ受ける）
 		{ "RoomHeaderButtonControl.m_EditDeck", "OnButtonCardEdit" }, { "RoomHeaderButtonControl.m_Coop4OnlineButton", "OnButtonOpenOnline" },
+		{ "UI_InfinitePortal.m_DiaryButton", "OnButton" }, { "UI_SummonBattle.m_DiaryButton", "OnButton" },	// ダンジョンの日記のボタン（OnButton が名前で見分ける）
+		{ "UI_ExploreMenu.m_ExploreResetButton", "OnButton" }, { "UI_ExploreResetMenu.m_ButtonOkNormal", "OnButton" },	// 探索の依頼の引き直し（名前で見分ける）
+		{ "UI_ExploreResetMenu.m_ButtonOkDisable", "OnButton" },
 	};
 	// コードが名前で見分けるプレハブの中のオブジェクトの名前（"クラス.フィールド" -> 名前）: 探索の依頼の種類のボタンの雛形
 	// （複製は "TopBtn(Clone)"、UI_ExploreMenu.OnButton）
@@ -409,6 +421,9 @@ static partial class Program
 		{ "UI_ExploreMenu.m_TopBtnObj", "TopBtn" },
 		{ "UI_ExploreMenu.m_ButtonChallenge", "Button (btn_challenge) Deck" },	// 探索の出発ボタン（UI_ExploreMenu.OnButton が名前で見分ける）
 		{ "UI_UserStatus.m_EmblemEditButton", "Button Emblem Edit" }, { "UI_UserStatus.m_EmblemNotEditButton", "Button Emblem Not Edit" },
+		{ "UI_InfinitePortal.m_DiaryButton", "Button (btn_story)" }, { "UI_SummonBattle.m_DiaryButton", "Button (btn_story)" },	// ダンジョンの日記のボタン
+		{ "UI_ExploreMenu.m_ExploreResetButton", "ButtonReset" }, { "UI_ExploreResetMenu.m_ButtonOkNormal", "Button OK" },	// 探索の依頼の引き直し
+		{ "UI_ExploreResetMenu.m_ButtonOkDisable", "Button OK Disable" },
 		// ユニットの詳細のページ（UI_UnitDetail.OnCenterOfChild が真ん中のページの名前の "Page " のあとを UI_UnitDetail.Page として読む）
 		{ "UI_UnitDetail.parameterWindow", "Page Param" }, { "UI_UnitDetail.skillWindow", "Page Skill" },
 		{ "UI_UnitDetail.descriptionWindow", "Page Description" }, { "UI_UnitDetail.recordWindow", "Page Record" },
@@ -498,6 +513,8 @@ static partial class Program
 	static readonly Dictionary<string, string[]> s_RootMessages = new Dictionary<string, string[]>
 	{
 		{ "UI_UnitListItem", new[] { "OnPressButton", "OnReleaseButton", "OnButton" } },
+		{ "UI_UnitListItemM", new[] { "OnPressButton", "OnReleaseButton", "OnButton" } },	// パーティの枠の項目も（下へ払うと枠から外れる: UI_UnitSelectList.OnDragOut）
+		{ "UI_UnitListItemMM", new[] { "OnPressButton", "OnReleaseButton", "OnButton" } },
 	};
 	// 横に並ぶリストの要素（"クラス.フィールド" -> 名前の頭、空ならそのまま）: パーティの4枠は上に横並び、空きの印は枠に重なり
 	// ドロップを受ける（UI_UnitSelectList.OnDropItem が Empty0.. の名前で見分ける）
