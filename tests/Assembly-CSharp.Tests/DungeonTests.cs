@@ -203,7 +203,7 @@ public class DungeonTests : IClassFixture<DungeonTests.Start>
 	{
 		T t = null;
 		System.Diagnostics.Stopwatch clock = System.Diagnostics.Stopwatch.StartNew();
-		while ((t = found()) == null && clock.Elapsed.TotalSeconds < 30)
+		while ((t = found()) == null && clock.Elapsed.TotalSeconds < 90)	// bounded by real time: a loaded machine opens a dungeon in some 10-20 s
 		{
 			EngineLoop.RunFrame();
 			System.Threading.Thread.Sleep(2);
