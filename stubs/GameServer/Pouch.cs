@@ -1,5 +1,5 @@
 // A stand-in for the game's server (not the server itself): the pouch's other screens (UI_ItemList's consumption tab):
-// the Catora shop's list and a lucky bag opened.
+// the Catora shop's list and a lucky bag opened; and the Inn's costume change (UI_ChangeCostumeMenu): its photo studio and a costume worn.
 using System.Linq;
 using System.Text.Json.Nodes;
 
@@ -41,5 +41,38 @@ public sealed partial class GameServer
 				break;
 		}
 		return new JsonObject { ["error"] = 0, ["result"] = Copy(result) };
+	}
+
+	// PhotoStudioInfoModel (cId): the costume change's photo studio for the card (UI_ChangeCostumeMenu.Open): the card's
+	// "photoStudio" (isActive, actionList), none when it has no such entry
+	[Api("ajax/photo-studio/info")]
+	JsonNode PhotoStudioInfo(Call call)
+	{
+		if (call.Account == null) return Error(1004);
+		JsonNode card = call.Account["state"]["cards"].AsArray().FirstOrDefault(c => (int)c["cId"] == (int?)call.Body["cId"]);
+		return new JsonObject { ["error"] = 0, ["result"] = Copy(card?["photoStudio"]) ?? new JsonObject() };
+	}
+
+	// DeckCardChangeModel (ucId, cId): the card dressed in one of its costumes (its "changeCardInfo": the costume's cardId
+	// and modelId become the card's); the card comes back and the decks are left to the game (RefreshDecks).
+	// A costume the card does not hold or one still locked: 6030 ERR_DECK_NOT_CHANGE_CARD
+	[Api("ajax/deck/change-card")]
+	JsonNode DeckChangeCard(Call call)
+	{
+		if (call.Account == null) return Error(1004);
+		JsonNode card = call.Account["state"]["cards"].AsArray().FirstOrDefault(c => (string)c["ucId"] == (string)call.Body["ucId"]);
+		int cId = int.TryParse((string)call.Body["cId"], out int id) ? id : 0;
+		JsonNode costume = card?["changeCardInfo"]?.AsArray().FirstOrDefault(c => (int)c["cardId"] == cId);
+		if (costume == null || ((int?)costume["isLocked"] ?? 0) != 0) return Error(6030);
+		card["cId"] = cId;
+		card["modelId"] = (int)costume["modelId"];
+		return new JsonObject { ["error"] = 0, ["result"] = new JsonObject { ["card"] = Copy(card) } };
+	}
+
+	// ChangeCardLockModel (ucId, cId): why a locked costume cannot be worn yet (the dialog's text)
+	[Api("ajax/deck/change-card-lock-text")]
+	JsonNode DeckChangeCardLockText(Call call)
+	{
+		return new JsonObject { ["error"] = 0, ["result"] = new JsonObject { ["lockText"] = "Not yet unlocked." } };
 	}
 }

@@ -66,4 +66,35 @@ public class PouchTests
 			Assert.Equal(7, GlobalDataManager.I.m_Player.GetStockItemNum(3));
 		});
 	}
+
+	// the Inn's unit bar: the costume change opens on the photo studio's answer with the card's three costumes; the locked
+	// one is refused with the server's reason, another is worn and read back
+	[Fact]
+	public void CostumeChangeOpensOnThePhotoStudiosAnswerAndWearsACostume()
+	{
+		MenuScreenTests.OnArea(menu =>
+		{
+			SceneManager.ChangeOutGame(OutGameManager.Scene.Inn);
+			UI_UnitBar bar = Wait(() => Object.FindObjectOfType<UI_Inn>() is UI_Inn inn && inn.gameObject.activeInHierarchy
+				&& TitleScreenTests.Get<UI_UnitBar>(inn, "m_InnUnitBar") is UI_UnitBar b && b.m_Unit != null ? b : null);
+			EngineLoop.RunFrames(60);
+			Tap(bar, "OnButton", "Button Costume Change");
+			UI_ChangeCostumeMenu costume = Wait(() => Object.FindObjectOfType<UI_ChangeCostumeMenu>() is UI_ChangeCostumeMenu c
+				&& TitleScreenTests.Get<System.Collections.IList>(c, "m_UnitCostumeList").Count == 3 ? c : null);
+			Wait(() => costume.IsLoading ? null : costume);
+			List<UI_UnitListItem> rows = TitleScreenTests.Get<List<UI_UnitListItem>>(costume, "m_UnitCostumeList");
+			// the locked costume: the server's reason, nothing worn
+			Tap(rows[2], "OnPressButton", "btn");
+			Tap(rows[2], "OnButton", "btn");
+			Tap(Wait(OpenDialog), "OnButton", "Button OK");
+			Wait(() => OpenDialog() == null ? "closed" : null);
+			Tap(rows[1], "OnPressButton", "btn");
+			Tap(rows[1], "OnButton", "btn");
+			Wait(() => costume.IsLoading ? null : costume);
+			Tap(costume, "OnButton", "Button Ok");
+			// worn: the card the game keeps and the unit bar read the costume's card back
+			Wait(() => GlobalDataManager.I.m_Player.stockCards.First(c => c.ucId == "1000011").cId == 10100011 ? "worn" : null);
+			Wait(() => bar.m_Unit.Card.cId == 10100011 ? bar : null);
+		});
+	}
 }
