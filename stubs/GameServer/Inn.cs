@@ -79,14 +79,16 @@ public sealed partial class GameServer
 
 	static JsonNode CardOf(JsonNode state, string ucId) { return state["cards"].AsArray().FirstOrDefault(c => (string)c["ucId"] == ucId); }
 
-	// SkillTreeListModel (ucId): the card's soul board, its nodes learned (2) or not yet (1)
+	// SkillTreeListModel (ucId): the card's soul board, its nodes learned (2) or not yet (1); the EX boards' state (Boards.cs)
 	[Api("ajax/skilltree/list")]
 	JsonNode SkillTreeList(Call call)
 	{
 		if (call.Account == null) return Error(1004);
 		JsonNode card = CardOf(call.Account["state"], (string)call.Body["ucId"]);
 		if (card == null) return Error(17001);	// ERR_SKILL_NOT_FOUND_CARD
-		return new JsonObject { ["error"] = 0, ["result"] = new JsonObject { ["skillTree"] = Copy(card["skillTree"]) ?? new JsonArray() } };
+		int openExBoard = (int?)call.Account["state"]["userInfo"]["openExBoard"] ?? 0;	// the EX boards open to the account: the card's are released (3)
+		return new JsonObject { ["error"] = 0, ["result"] = new JsonObject { ["skillTree"] = Copy(card["skillTree"]) ?? new JsonArray(),
+			["openExBoard"] = openExBoard, ["exBoardState"] = openExBoard == 1 ? 3 : 0 } };
 	}
 
 	// SkillTreeLearnSkillModel (no, ucId): the card's node no learned, with the nodes before it (prevNo) not yet learned, as
