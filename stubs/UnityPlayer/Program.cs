@@ -230,6 +230,10 @@ static partial class Program
 		{ "SelectableButtonGroup.m_ButtonList", "1" },	// 協力ルームの公開の窓のタグのボタン（OpenOnlineDialog.Open が1つ目を選ぶ）
 		{ "UI_StampDeckMenu.equipStampItems", "6" },	// スタンプのデッキの6枠
 		{ "UI_UnitEnhanceTree.bgTextures", "1" },	// ソウルボードの背景の円の絵（進化段階ごと: UI_UnitEnhanceTree.SetupBGCircles、1つなら全段階がそれ）
+		{ "UI_UnitEnhanceTreeMenu.menus", "UI_UnitEnhanceTreeMenu+MenuType" },	// ソウルボードのメニューの窓（s_Concrete）
+		// EXソウルボードの4枠（右上・左上・右下・左下: UI_UnitEnhanceTree.OnExBoardEdit）の背景・ボード・選択の絵、エフェクトと魔球の置き場
+		{ "UI_UnitEnhanceTree.m_TextureExBGs", "4" }, { "UI_UnitEnhanceTree.m_TextureExBoards", "4" }, { "UI_UnitEnhanceTree.m_TextureSelects", "4" },
+		{ "UI_UnitEnhanceTree.m_ExBoardEffectParents", "4" }, { "UI_UnitEnhanceTree.m_ExBoardModelParents", "4" },
 		{ "UI_WeaponCustomDetail.m_SkillDetailItems", "3" },	// 武器のカスタムの詳細とその結果: カスタムスキルの3枠（WeaponModel.Combine.SLOT_COUNT）
 		{ "UI_WeaponSkillCustomResult.m_SkillDetailItems", "3" },
 		{ "UI_WeaponSkillCustomResult.m_ObjSlotOpenAnim", "3" },
@@ -450,6 +454,9 @@ static partial class Program
 		{ "UI_UnitDetail.parameterWindow", "Page Param" }, { "UI_UnitDetail.skillWindow", "Page Skill" },
 		{ "UI_UnitDetail.descriptionWindow", "Page Description" }, { "UI_UnitDetail.recordWindow", "Page Record" },
 		{ "UI_UnitEnhanceDetail.m_ButtonOKNormal", "Button OK Normal" },	// ソウルボードの習得ボタン（UI_UnitEnhanceDetail.OnButton が名前で見分ける）
+		// EXソウルボードの枠のボード（UI_UnitEnhanceTree.OnExBoardEdit が名前で枠を見分ける）
+		{ "UI_UnitEnhanceTree.m_TextureExBoards0", "Texture ExBoard UR" }, { "UI_UnitEnhanceTree.m_TextureExBoards1", "Texture ExBoard UL" },
+		{ "UI_UnitEnhanceTree.m_TextureExBoards2", "Texture ExBoard DR" }, { "UI_UnitEnhanceTree.m_TextureExBoards3", "Texture ExBoard DL" },
 	};
 	// プレハブ（資産）を指す Object 型の参照 -> そのプレハブの名前（付くクラスは同名）: エリアのメニューは Awake が複製する
 	static readonly Dictionary<string, string> s_PrefabAssets = new Dictionary<string, string>
@@ -561,6 +568,10 @@ static partial class Program
 	static readonly Dictionary<string, string> s_Concrete = new Dictionary<string, string>
 	{
 		{ "UITweener", "TweenAlpha" },
+		// ソウルボードのメニューの窓（UI_UnitEnhanceTreeMenu.MenuType の順: ChangeDispMenu がその番号で引く）
+		{ "UI_UnitEnhanceTreeMenu.menus0", "UI_UnitEnhanceTreeMenuParameterWindow" }, { "UI_UnitEnhanceTreeMenu.menus1", "UI_UnitEnhanceTreeMenuStatusBlockWindow" },
+		{ "UI_UnitEnhanceTreeMenu.menus2", "UI_UnitEnhanceTreeMenuSkillWindow" }, { "UI_UnitEnhanceTreeMenu.menus3", "UI_UnitEnhanceTreeMenuExBoardWindow" },
+		{ "UI_UnitEnhanceTreeMenu.menus4", "UI_UnitEnhanceTreeMenuExBoardSkillWindow" },
 	};
 
 	static Assembly s_Game;
@@ -789,6 +800,7 @@ static partial class Program
 	{
 		// 部品が自分と同じ型を指す参照（中のクラスの m_Owner など）はその部品自身
 		if (ft.IsInstanceOfType(owner)) return owner;
+		if (ft.IsAbstract && s_Concrete.TryGetValue(key, out string concrete)) ft = Find(concrete);	// 抽象型のリストの要素: その位置の具体的な部品
 		if (s_OnFieldOf.TryGetValue(key, out string of) && owner.GetType().GetField(of, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic)?.GetValue(owner) is Component on && on.GetComponent(ft) is Component same) return same;
 		// プレハブの中の部品から上の部品への参照（持ち主など）は、新しく作らずその部品を指す
 		if (s_Nesting > 1 && ft.Assembly == s_Game)
@@ -892,7 +904,7 @@ static partial class Program
 			if (IsReference(et) && (s_ListSizes.TryGetValue(owner.GetType().Name + "." + f.Name, out string sizeEnum) || s_ListSizes.TryGetValue(declaring.Name + "." + f.Name, out sizeEnum)))
 			{
 				int n = int.TryParse(sizeEnum, out int count) ? count : (int)Enum.Parse(s_Game.GetType(sizeEnum), "Max");
-				for (int i = 0; i < n; i++) list.Add(NewReference(owner, "", f.Name + i, et));
+				for (int i = 0; i < n; i++) list.Add(NewReference(owner, declaring.Name + "." + f.Name + i, f.Name + i, et));
 				if (s_Rows.TryGetValue(declaring.Name + "." + f.Name, out string row))
 					for (int i = 0; i < n; i++)
 					{
