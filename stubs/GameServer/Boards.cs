@@ -27,16 +27,53 @@ public sealed partial class GameServer
 		JsonNode state = call.Account["state"];
 		JsonNode card = CardOf(state, (string)call.Body["ucId"]);
 		if (card == null) return Error(17001);	// ERR_SKILL_NOT_FOUND_CARD
-		JsonObject board = new JsonObject(), result = new JsonObject { ["board"] = board, ["userCard"] = Copy(card) };
+		JsonObject result = new JsonObject { ["board"] = FragmentBoard(state, card), ["userCard"] = Copy(card) };
+		for (int slot = 1; slot <= 4; slot++)
+			result["slotOpenItem" + slot] = new JsonArray(new JsonObject { ["setId"] = 1, ["slotNo"] = slot, ["soul"] = 0, ["itemCost"] = new JsonArray() });
+		return new JsonObject { ["error"] = 0, ["result"] = result };
+	}
+
+	// ExBoardTreeListModel.Board: each slot of the card with the board set in it and that board's nodes
+	static JsonObject FragmentBoard(JsonNode state, JsonNode card)
+	{
+		JsonObject board = new JsonObject();
 		for (int slot = 1; slot <= 4; slot++)
 		{
 			JsonNode fragment = FragmentOf(state, (string)card["fSlot" + slot] ?? "0");
 			JsonArray tree = Copy(fragment?["skillTree"])?.AsArray() ?? new JsonArray();
 			board["slot" + slot] = new JsonObject { ["userFragment"] = fragment == null ? new JsonObject() : FragmentParam(fragment),
 				["skillTree"] = tree, ["skillCnt"] = tree.Count };
-			result["slotOpenItem" + slot] = new JsonArray(new JsonObject { ["setId"] = 1, ["slotNo"] = slot, ["soul"] = 0, ["itemCost"] = new JsonArray() });
 		}
-		return new JsonObject { ["error"] = 0, ["result"] = result };
+		return board;
+	}
+
+	// DeckUpdateExBoardModel (ucId, slot, ufId, isOpenSlot): the board ufId set in the card's slot (the one there before and
+	// the board's own slot before emptied), "0" the slot emptied; isOpenSlot "1": the slot opened (its opening costs nothing
+	// here). The answer: the card, the items, the boards, the card's board and the user's status
+	[Api("ajax/deck/updatefragment")]
+	JsonNode DeckUpdateFragment(Call call)
+	{
+		if (call.Account == null) return Error(1004);
+		JsonNode state = call.Account["state"];
+		JsonNode card = CardOf(state, (string)call.Body["ucId"]);
+		string slot = "fSlot" + (string)call.Body["slot"], ufId = (string)call.Body["ufId"] ?? "0";
+		JsonNode fragment = FragmentOf(state, ufId);
+		if (card == null || (ufId != "0" && fragment == null)) return Error(6002);	// ERR_DECK_NOT_UPDATE
+		if ((string)call.Body["isOpenSlot"] == "1") card[slot] = "0";
+		else
+		{
+			foreach (JsonNode held in state["fragments"].AsArray().Where(f => (string)f["ufId"] == (string)card[slot] || f == fragment))
+			{
+				JsonNode holder = CardOf(state, (string)held["eqUcId"]);
+				if (holder != null) foreach (string s in new[] { "fSlot1", "fSlot2", "fSlot3", "fSlot4" }) if ((string)holder[s] == (string)held["ufId"]) holder[s] = "0";
+				held["eqUcId"] = "0";
+			}
+			card[slot] = ufId;
+			if (fragment != null) fragment["eqUcId"] = (string)card["ucId"];
+		}
+		return new JsonObject { ["error"] = 0, ["result"] = new JsonObject { ["afterCards"] = Copy(state["cards"]),
+			["afterItems"] = Copy(state["items"]), ["fragments"] = new JsonArray(state["fragments"].AsArray().Select(f => (JsonNode)FragmentParam(f)).ToArray()),
+			["board"] = FragmentBoard(state, card), ["userStatus"] = Copy(state["userStatus"]) } };
 	}
 
 	// ExBoardInfoModel (ufId): the board's nodes
