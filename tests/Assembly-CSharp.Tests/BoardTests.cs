@@ -5,7 +5,7 @@ using static AccountLoginTests;
 
 // The soul board's EX boards (fragments) as player 1 reaches them from the Inn's unit bar (its soul board, the EX button), against
 // the server stand-in: the Swordsman's Flame Board in its first slot, its nodes learned one by one or all at once, and the
-// board list's level-up of the Wind Board; the soul each takes and the boards' levels read back.
+// board list's level-up of the Wind Board, then the board set in the slot; the soul each takes and the boards' levels read back.
 public class BoardTests
 {
 	// a tap, then half a second for the screen to settle (the soul board's frames are slow: its tests stay short)
@@ -75,7 +75,7 @@ public class BoardTests
 	}
 
 	[Fact]
-	public void BoardListLevelsUpABoardByItsNodes()
+	public void BoardListLevelsUpABoardByItsNodesAndSetsItInTheSlot()
 	{
 		MenuScreenTests.OnArea(menu =>
 		{
@@ -90,6 +90,14 @@ public class BoardTests
 			Answer("Button OK");	// the board's level-up
 			Assert.Contains(Object.FindObjectsOfType<UI_ExBoardListItem>(), r => TitleScreenTests.Get<UILabel>(r, "m_ExBoardName").text == "Wind Board"
 				&& TitleScreenTests.Get<UILabel>(r, "m_ExBoardLv").text.EndsWith("3"));	// the list read again
+
+			row = Object.FindObjectsOfType<UI_ExBoardListItem>().First(r => TitleScreenTests.Get<UILabel>(r, "m_ExBoardName").text == "Wind Board");
+			Tap(row, "OnButtonEquip", "x");	// set in the Flame Board's slot (deck/updatefragment)
+			Answer("Button Yes");
+			UI_UnitEnhanceTree tree = Wait(() => UI_UnitEnhanceTree.m_instance.m_ExBoard.slot1.userFragment.name == "Wind Board" ? UI_UnitEnhanceTree.m_instance : null);
+			Assert.Equal(3, tree.m_ExBoard.slot1.userFragment.lv);
+			Assert.Equal("4000012", GlobalDataManager.I.m_Player.stockCards.Single(c => c.name == "Swordsman").fSlot1);
+			Assert.False(Board("Flame Board").isEquip);
 		});
 	}
 }
