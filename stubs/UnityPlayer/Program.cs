@@ -286,7 +286,8 @@ static partial class Program
 		{ "UI_UnitDetail.m_UICenterOfChild", new[] { "UIPanel", "UIScrollView" } },	// そのページはスクロールビューの中で真ん中に寄る	// 引き継ぎの問い合わせの画面（UI_AccountLogin.ChangeState(Remind) が取る）
 		{ "WeaponInfo.obj", new[] { "BoxCollider" } },	// 武器ガチャの結果の武器の枠は押せる（UI_GachaWeaponResult.PutWeaponInfo が切る）
 		{ "UI_WeaponEditList.m_WeaponList", new[] { "UIScrollView" } },	// 武器の一覧（UI_WeaponEditList.Open が取る）
-		{ "UI_UnitEnhanceDetail.listPanel", new[] { "UIScrollView" } },	// ソウルボードの習得の詳細の素材の一覧（UI_UnitEnhanceDetail.ResetScrollView が取る）
+		{ "UI_UnitEnhanceDetail.listPanel", new[] { "UIScrollView" } },
+		{ "UI_UnitEnhanceTree.m_ExBoardList", new[] { "UIScrollView" } },	// EXソウルボードの盤はスクロールする（UI_UnitEnhanceTree.ReleseExBoard が解放の間止める）	// ソウルボードの習得の詳細の素材の一覧（UI_UnitEnhanceDetail.ResetScrollView が取る）
 		{ "UI_WeaponCustomMaterialDetail.m_ListPanel", new[] { "UIScrollView" } },	// 武器のカスタムの素材の一覧（ResetScrollView が取る）
 		{ "UI_WeaponCustomDetailItem.m_ObjSkillIcon", new[] { "UISprite" } },	// カスタムスキルの枠のアイコン（SetupUI がその絵を取る）
 		{ "UI_UnitEnhanceTreeItem.openLight", new[] { "MeshRenderer" } },	// ソウルボードの習得済みの光（UI_UnitEnhanceTreeItem.Update が色を付ける）
