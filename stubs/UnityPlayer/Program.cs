@@ -57,6 +57,7 @@ static partial class Program
 			+ "UI_UnitListItemTradePrize UI_TradeListItem = UI_UnitListItem",
 		"UI_FriendListItemQuest = UI_FriendListItem", "UI_FriendDetail = UI_FriendDetail UIPanel",
 		"UI_TutorialComicGuidance = UI_ComicGuidanceDialog", "UI_Countdown = UI_CountdownController",
+		"Roulette_Models_roulette_1 = UI_Roulette Camera",	// ログインボーナスのドカーン（バンドル Roulette/Models/roulette_1.prefab、自分のカメラを持つ）
 		"UI_AreaAnimationBalloon = UI_AreaBalloon", "UI_WeaponEnhanceDoor = UI_WeaponEnhanceLocationBg",
 		"HandicapBar HandicapMapButton = UI_HandicapBar", "UI_AreaMonsterModelView UI_AreaDeckBG LocationBG = UITexture",
 		"UI_LimitItemAlert_ItemName = UI_LimitItemAlertList", "UI_ShareHouseVisitorList = UI_ShareHouse2VisitorList",
@@ -138,6 +139,8 @@ static partial class Program
 			"ChangeModel/Dialog/DetailInfo/Scroll View/UIScrollView" }.Concat(ComposeParts()).ToArray() },
 		{ "UI_ConstructionGauge", new[] { "Label/UILabel" } },
 		{ "logo_guildjoined", new[] { "Animation" } },	// ギルド入会のロゴは動き、終わると LogoTrigger が完了を知らせる（UI_GuildShowInfo.ShowJoinGuildLogo）
+		// ドカーンの板（UI_Roulette.Setup が m_Root の下から集め、順に光らせる: 絵のレンダラーを持つ）
+		{ "Roulette_Models_roulette_1", new[] { 1, 2, 3 }.SelectMany(i => new[] { "m_Root/board" + i + "/MeshRenderer", "m_Root/board" + i + "/UI_RouletteSection" }).ToArray() },
 	};
 	// 建物の合成のダイアログ（UI_BuildingCompose.Awake が名前で探す）: 名前・説明・所持金・費用、パラメータ、素材のアイテム5つと建物10、ボタン
 	static IEnumerable<string> ComposeParts()
@@ -243,6 +246,7 @@ static partial class Program
 		{ "MiniMap.tex", new[] { "MeshRenderer" } },
 		{ "MapInfo.m_3DCameraRenderTexture", new[] { "BlurEffect" } },	// エリアの地図をぼかすカメラ
 		{ "UI_AreaLocation.m_UISprite", new[] { "UIButton", "BoxCollider" } },	// 地図のロケーションボタン
+		{ "UI_AreaLocation.m_UITexture", new[] { "UIButton", "BoxCollider" } },	// 絵のあるロケーションは絵が押される（UI_AreaLocation.SetEnableCollider）
 		{ "TownManager.townCamera", new[] { "Camera" } },	// 街のカメラ、ショップのリスト、カテゴリ、心の進化の一覧
 		{ "ShopTownBuildingList.listPanel", new[] { "UIScrollView" } },
 		{ "UI_ShopCategory.decoObject", new[] { "UISprite", "UIButton", "BoxCollider" } },
@@ -283,6 +287,7 @@ static partial class Program
 		"MapInfo.m_Character", "LocationInfo.m_Character", "StageObject", "InGameManager.virtualStick", "InGameManager.cutin",
 		"UI_InGame.snipe", "AttackCollision.bulletComponent", "UI_EmotionMenu.inGameUI", "UI_FunctionBarMenu_TW.inGameUI", "Character.controller", "Character.CurrentMoveFloor",
 		"TownManager.MuseumUI", "TownManager.m_Talk", "TownManager.targetBalloonObject", "TownManager.m_currentTarget",	// 街: 開いた UI・会話・吹き出し
+		"LocationInfo.m_BtnUpdate",	// イベントボードの更新ボタンはボードのロケーションに入るとき作る（UI_Area.SetupEventBoardQuestObjects）
 		"UI_Area.m_AreaViewMode",	// エリアの表示モードは開くときに AddComponent される（UI_ShareHouse.cs:147、無いことが通常の表示: UI_Area.IsViewMode）
 		"MapInfo.m_AreaMenu",	// エリアのメニューは Awake がプレハブ（m_AreaMenuPreab）を複製して入れる（UI_Area.cs:601-604）
 		// ギルドスキルツリー: メニューと中心の宝石は開くときに作る、項目の宝石・前の項目・札・カメラは作るときに入れる（UI_GuildSkillTree.Open）
@@ -303,6 +308,8 @@ static partial class Program
 		// プロフィールの紋章の絵・「紋章なし」・編集ボタンは紋章の欄の中: 紋章が開いていないと欄ごと隠れる（UI_UserStatus.Open）
 		{ "UI_UserStatus.m_TextureEmblem", "m_GroupEmblem" }, { "UI_UserStatus.m_LabelNoEmblem", "m_GroupEmblem" },
 		{ "UI_UserStatus.m_EmblemEditButton", "m_GroupEmblem" }, { "UI_UserStatus.m_EmblemNotEditButton", "m_GroupEmblem" },
+		// ドカーンのログイン日数は板の根の下: 報酬を閉じると一緒に隠れる（UI_Roulette.Play）
+		{ "UI_Roulette.m_LoginCountLabel", "m_Root" },
 		// ギルドスキルツリーのメニューの詳細（種類・効果・費用・習得ボタン）は詳細の窓の中: 閉じると隠れる（UI_GuildSkillTreeMenu.CloseDetails）
 		{ "UI_GuildSkillTreeMenu.m_ParameterIcon", "m_DetailRoot" }, { "UI_GuildSkillTreeMenu.m_SkillIcon", "m_DetailRoot" },
 		{ "UI_GuildSkillTreeMenu.m_TypeNameLabel", "m_DetailRoot" }, { "UI_GuildSkillTreeMenu.m_EffectNameLabel", "m_DetailRoot" },
@@ -334,6 +341,7 @@ static partial class Program
 	static readonly Dictionary<string, string> s_Messages = new Dictionary<string, string>
 	{
 		{ "UI_AreaLocation.m_UISprite", "OnButton" },	// 地図のロケーションボタン（UI_AreaLocation.cs:414）
+		{ "UI_AreaLocation.m_UITexture", "OnButton" },
 		{ "UI_QuestListItem.m_ButtonBG", "OnButton" },	// クエスト一覧の行（UI_QuestListItem.cs:872）
 		{ "UI_UserStatus.m_EmblemEditButton", "OnButton" },	// プロフィールの紋章の編集ボタン（UI_UserStatus.OnButton が名前で見分ける）
 		{ "UI_UserStatus.m_EmblemNotEditButton", "OnButton" },
@@ -409,6 +417,8 @@ static partial class Program
 		{ "OutGame_CharacterGacha_Prefabs_CharacterGacha_Cut03", new[] { "light_back_star02", "light_back_star03", "light_back_star04" } },
 		{ "OutGame_CharacterGacha_Prefabs_logo_rarity", new[] { "star_01", "star_02", "star_03", "star_04", "star_05", "rainbow_lune",
 			"rainbow_highlune", "raobow_starlune", "new", "get" } },	// ガチャのレアリティの演出（UI_Gacha.SetupEffectRarity が名前で探す）
+		// ロケーションの景色（アセットバンドル Location/Prefab/<iconName>）は自分の背景カメラを持つ: ロケーションの絵はその描く先（UI_Area.SetLocationBGTexture）
+		{ "Location_Prefab_board", new[] { "BGCamera:Camera" } }, { "Location_Prefab_tower", new[] { "BGCamera:Camera" } },
 		{ "UI_UnitListItem", new[] { "Root/Sprite elm:UISprite" } },	// 無限ダンジョンのデッキは属性の背景を名前で探す（UI_InfiniteDeckListItem）
 		{ "UI_AccessoriesEquipList", s_AccessoryListParts.Concat(s_AccessoryEquipListParts).ToArray() }, { "UI_AccessoryEditListStorage", s_AccessoryListParts },
 		{ "UI_AccessoryCustomListStorage", s_AccessoryListParts },
@@ -423,6 +433,7 @@ static partial class Program
 	static readonly Dictionary<string, string[]> s_RootMessages = new Dictionary<string, string[]>
 	{
 		{ "UI_UnitListItem", new[] { "OnPressButton", "OnReleaseButton" } },
+		{ "UI_EventBoardQuestListUpdateButton", new[] { "OnButton" } },	// イベントボードの更新ボタン: 押すとエリアの OnButton へ（送り先はエリアが入れる）
 	};
 	// 横に並ぶリストの要素（"クラス.フィールド" -> 名前の頭、空ならそのまま）: パーティの4枠は上に横並び、空きの印は枠に重なり
 	// ドロップを受ける（UI_UnitSelectList.OnDropItem が Empty0.. の名前で見分ける）

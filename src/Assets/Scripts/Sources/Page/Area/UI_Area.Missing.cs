@@ -198,6 +198,9 @@ public partial class UI_Area : UIController
 		// エリアに立つNPC
 		PopAreaNpcCharacters(ret.result.modelPositions);
 
+		// ログインボーナス（マップに着いたときの ShowDailyBobus が見る。チュートリアル中・端末の時計で同じ時間なら聞かずに無し）
+		yield return StartCoroutine(RequestDailyBonus((DailyBonusModel.Param bonus) => { m_DailyBonus = bonus; }));
+
 		// 招待コードでのマルチ参加
 		bool isJoined = false;
 		yield return StartCoroutine(InviteToMultiForAreaOpen((joined) => { isJoined = joined; }));

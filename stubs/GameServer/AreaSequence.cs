@@ -1,0 +1,82 @@
+// A stand-in for the game's server (not the server itself): the Area map's opening sequence and the Area's own requests:
+// the daily login bonus (the account's "loginBonus": the day's roulette, RouletteModel.Param; its reward goes to the present
+// box once a day) and blank art for the roulette; the event board of a location (the account's "eventBoard": its quest sets,
+// one posted at a time, and what posting the next costs in gold) and the event tower's floors (the account's "eventTower").
+using System;
+using System.Linq;
+using System.Text.Json.Nodes;
+
+public sealed partial class GameServer
+{
+	// DailyBonusModel: the first ask of the day of an account that has a login bonus gets the day's roulette (rouletteReward,
+	// the section hit: hitId) and the hit's reward in its present box; any other ask, and an account without one, no bonus
+	// (the model's initializers: no roulette, no login events)
+	[Api("ajax/user/loginbonus")]
+	JsonNode LoginBonus(Call call)
+	{
+		if (call.Account == null) return Error(1004);
+		JsonObject state = call.Account["state"].AsObject();
+		JsonObject bonus = state["loginBonus"] as JsonObject;
+		string today = DateTime.Now.ToString("yyyy-MM-dd");
+		if (bonus == null || (string)bonus["day"] == today) return new JsonObject { ["error"] = 0, ["result"] = new JsonObject() };
+
+		JsonObject roulette = bonus["roulette"].AsObject();
+		JsonNode reward = roulette["sections"].AsArray().First(s => (int)s["id"] == (int)roulette["hitId"])["reward"];
+		int count = ((int?)bonus["totalLoginCount"] ?? 0) + 1;
+		bonus["day"] = today;
+		bonus["totalLoginCount"] = count;
+		JsonArray presents = PresentsOf(call.Account);
+		JsonObject present = new JsonObject { ["id"] = "lb" + count, ["type"] = (int)reward["rewardType"], ["num"] = (int)reward["rewardNum"],
+			["name"] = (string)reward["name"], ["comment"] = "Login bonus" };
+		if ((int)reward["rewardType"] == 8) present["iId"] = (int)reward["rewardId"];	// PresentModel.Param.TypeIndex: 8 an item
+		presents.Add(present);
+		state["userStatus"]["presentNum"] = presents.Count;
+		return new JsonObject { ["error"] = 0, ["result"] = new JsonObject {
+			["rouletteReward"] = Copy(roulette), ["totalLoginCount"] = count, ["presentNum"] = presents.Count } };
+	}
+
+	// EventBoardListModel (EventBoardListSendParam: lid): the board's posted quests, the account's status (the game reads its
+	// gold from it), the board's name, rank, texts and what posting new quests costs
+	[Api("ajax/event-board/list")]
+	JsonNode EventBoardList(Call call)
+	{
+		JsonObject board = call.Account?["state"]?["eventBoard"] as JsonObject;
+		if (board == null || (int)board["locationId"] != ((int?)call.Body["lid"] ?? 0)) return Error(1);
+		return EventBoardAnswer(call.Account, board);
+	}
+
+	// the same after the board's next quests are posted (reset-seed): their cost taken from the account's gold (the game
+	// checks the gold first; ERR_CITY_MONEY, 12008, when short)
+	[Api("ajax/event-board/reset-seed")]
+	JsonNode EventBoardReset(Call call)
+	{
+		JsonObject board = call.Account?["state"]?["eventBoard"] as JsonObject;
+		if (board == null || (int)board["locationId"] != ((int?)call.Body["lid"] ?? 0)) return Error(1);
+		JsonObject status = call.Account["state"]["userStatus"].AsObject();
+		int cost = (int)board["resetMoney"];
+		if ((int)status["money"] < cost) return Error(12008);
+		status["money"] = (int)status["money"] - cost;
+		board["seed"] = ((int)board["seed"] + 1) % board["sets"].AsArray().Count;
+		return EventBoardAnswer(call.Account, board);
+	}
+
+	JsonNode EventBoardAnswer(JsonObject account, JsonObject board)
+	{
+		JsonObject result = new JsonObject { ["quests"] = Copy(board["sets"][(int)board["seed"]]), ["userStatus"] = Copy(account["state"]["userStatus"]) };
+		foreach (string field in new[] { "boardName", "resetMoney", "userEventBoardRank", "eventBoardText" }) result[field] = Copy(board[field]);
+		return new JsonObject { ["error"] = 0, ["result"] = result };
+	}
+
+	// EventTowerModel (SendParam: locationId, mode): the tower's floors, its quests
+	[Api("ajax/event-board/tower")]
+	JsonNode EventTower(Call call)
+	{
+		JsonObject tower = call.Account?["state"]?["eventTower"] as JsonObject;
+		if (tower == null || (int)tower["locationId"] != ((int?)call.Body["locationId"] ?? 0)) return Error(1);
+		return new JsonObject { ["error"] = 0, ["result"] = new JsonObject { ["questList"] = Copy(tower["questList"]) } };
+	}
+
+	// The roulette's model, its back and the rewards' models (Roulette/Models/*.prefab): blank placeholders
+	[Asset("Roulette/")]
+	byte[] RouletteArt(Call call) { return new byte[0]; }
+}
