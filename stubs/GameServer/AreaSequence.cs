@@ -1,7 +1,8 @@
 // A stand-in for the game's server (not the server itself): the Area map's opening sequence and the Area's own requests:
 // the daily login bonus (the account's "loginBonus": the day's roulette, RouletteModel.Param; its reward goes to the present
 // box once a day) and blank art for the roulette; the event board of a location (the account's "eventBoard": its quest sets,
-// one posted at a time, and what posting the next costs in gold) and the event tower's floors (the account's "eventTower").
+// one posted at a time, and what posting the next costs in gold), the event tower's floors (the account's "eventTower") and
+// the series events' pages (Accounts.json "seriesEvents", the list an area's entry button names).
 using System;
 using System.Linq;
 using System.Text.Json.Nodes;
@@ -74,6 +75,16 @@ public sealed partial class GameServer
 		JsonObject tower = call.Account?["state"]?["eventTower"] as JsonObject;
 		if (tower == null || (int)tower["locationId"] != ((int?)call.Body["locationId"] ?? 0)) return Error(1);
 		return new JsonObject { ["error"] = 0, ["result"] = new JsonObject { ["questList"] = Copy(tower["questList"]) } };
+	}
+
+	// SeriesEventModel (SendParam: listId): the series' pages (Accounts.json "seriesEvents": its news pages and the events
+	// each links to)
+	[Api("ajax/package-event/list")]
+	JsonNode SeriesEventList(Call call)
+	{
+		JsonNode series = (m_Data["seriesEvents"] as JsonArray)?.FirstOrDefault(e => (int)e["id"] == ((int?)call.Body["listId"] ?? 0));
+		if (series == null) return Error(1);
+		return new JsonObject { ["error"] = 0, ["result"] = Copy(series) };
 	}
 
 	// The roulette's model, its back and the rewards' models (Roulette/Models/*.prefab): blank placeholders

@@ -58,6 +58,7 @@ static partial class Program
 		"UI_FriendListItemQuest = UI_FriendListItem", "UI_FriendDetail = UI_FriendDetail UIPanel",
 		"UI_TutorialComicGuidance = UI_ComicGuidanceDialog", "UI_Countdown = UI_CountdownController",
 		"Roulette_Models_roulette_1 = UI_Roulette Camera",	// ログインボーナスのドカーン（バンドル Roulette/Models/roulette_1.prefab、自分のカメラを持つ）
+		"OutGame_SeriesEvent_EntryButton_series = UI_SeriesEventButton", "OutGame_SeriesEvent_Atlas_series = UIAtlas",	// シリーズイベントの入口ボタンとアトラス（バンドル）
 		"UI_AreaAnimationBalloon = UI_AreaBalloon", "UI_WeaponEnhanceDoor = UI_WeaponEnhanceLocationBg",
 		"HandicapBar HandicapMapButton = UI_HandicapBar", "UI_AreaMonsterModelView UI_AreaDeckBG LocationBG = UITexture",
 		"UI_LimitItemAlert_ItemName = UI_LimitItemAlertList", "UI_ShareHouseVisitorList = UI_ShareHouse2VisitorList",
@@ -287,6 +288,7 @@ static partial class Program
 		"MapInfo.m_Character", "LocationInfo.m_Character", "StageObject", "InGameManager.virtualStick", "InGameManager.cutin",
 		"UI_InGame.snipe", "AttackCollision.bulletComponent", "UI_EmotionMenu.inGameUI", "UI_FunctionBarMenu_TW.inGameUI", "Character.controller", "Character.CurrentMoveFloor",
 		"TownManager.MuseumUI", "TownManager.m_Talk", "TownManager.targetBalloonObject", "TownManager.m_currentTarget",	// 街: 開いた UI・会話・吹き出し
+		"MapInfo.m_SeriesEventButton",	// シリーズイベントの入口ボタンはクエスト一覧が名前を出すとき作る（UI_Area.CreateSeriesEventListEntryButton）
 		"LocationInfo.m_BtnUpdate",	// イベントボードの更新ボタンはボードのロケーションに入るとき作る（UI_Area.SetupEventBoardQuestObjects）
 		"UI_Area.m_AreaViewMode",	// エリアの表示モードは開くときに AddComponent される（UI_ShareHouse.cs:147、無いことが通常の表示: UI_Area.IsViewMode）
 		"MapInfo.m_AreaMenu",	// エリアのメニューは Awake がプレハブ（m_AreaMenuPreab）を複製して入れる（UI_Area.cs:601-604）
@@ -434,6 +436,7 @@ static partial class Program
 	{
 		{ "UI_UnitListItem", new[] { "OnPressButton", "OnReleaseButton" } },
 		{ "UI_EventBoardQuestListUpdateButton", new[] { "OnButton" } },	// イベントボードの更新ボタン: 押すとエリアの OnButton へ（送り先はエリアが入れる）
+		{ "OutGame_SeriesEvent_EntryButton_series", new[] { "OnButton" } },	// シリーズイベントの入口ボタン（UI_SeriesEventButton.OnButton）
 	};
 	// 横に並ぶリストの要素（"クラス.フィールド" -> 名前の頭、空ならそのまま）: パーティの4枠は上に横並び、空きの印は枠に重なり
 	// ドロップを受ける（UI_UnitSelectList.OnDropItem が Empty0.. の名前で見分ける）

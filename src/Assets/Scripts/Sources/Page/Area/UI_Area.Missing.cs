@@ -114,6 +114,15 @@ public partial class UI_Area : UIController
 	/// </summary>
 	IEnumerator Open_Impl(System.Action<bool> onComplete)
 	{
+		// エリア切替（ロケーション・シリーズイベントなどが入れたエリアID）: 今のワールドのそのエリアへ
+		int changeAreaId = Singleton<GlobalDataManager>.I.m_ChangeAreaId;
+		if (changeAreaId > 0)
+		{
+			WorldModel.Param world = Singleton<GlobalDataManager>.I.m_CurrentWorld;
+			AreaModel.Param changed = (world != null) ? world.areas.Find(a => a.areaId == changeAreaId) : null;
+			Singleton<GlobalDataManager>.I.m_CurrentArea = changed ?? new AreaModel.Param { areaId = changeAreaId };
+			Singleton<GlobalDataManager>.I.m_ChangeAreaId = -1;
+		}
 		AreaModel.Param area = Singleton<GlobalDataManager>.I.m_CurrentArea;
 		int areaId = area.areaId;
 
@@ -162,6 +171,10 @@ public partial class UI_Area : UIController
 		DateTime bannerEndDate = DateTime.MinValue;
 		List<string> assetPathList = GetQuestListAssetPaths(ret, areaId, area, ref seaDepthPath, ref mapPath, ref horizonPath, ref bannerPath, ref bannerEndDate);
 		assetPathList.Add(GetPreLoadAssetPathsExtendDataParam());
+		if (ret.result.eventListEntryBtn != null)
+		{
+			assetPathList.AddRange(ret.result.eventListEntryBtn.GetAssetPaths());	// シリーズイベントの入口ボタン
+		}
 		bool isLoading = true;
 		Singleton<ResourceManager>.I.LoadAsyncRequest(assetPathList, this, (AssetsModel assets) =>
 		{
@@ -188,6 +201,10 @@ public partial class UI_Area : UIController
 
 		// バナー・ハンデ・イベントボタン
 		CreateBanner(ref bannerPath, ref bannerEndDate);
+		if (ret.result.eventListEntryBtn != null)
+		{
+			CreateSeriesEventListEntryButton(ret.result.eventListEntryBtn);	// マップに着いたら出す（OpenSeriesEventMenuEntryButton）
+		}
 		SetupHandicapMapButton();
 		yield return StartCoroutine(SetupEventUIButtonIfNeed());
 		ChceckFirstAppearEffect();
