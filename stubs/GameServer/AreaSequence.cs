@@ -2,7 +2,8 @@
 // the daily login bonus (the account's "loginBonus": the day's roulette, RouletteModel.Param; its reward goes to the present
 // box once a day) and blank art for the roulette; the event board of a location (the account's "eventBoard": its quest sets,
 // one posted at a time, and what posting the next costs in gold), the event tower's floors (the account's "eventTower") and
-// the series events' pages (Accounts.json "seriesEvents", the list an area's entry button names).
+// the series events' pages (Accounts.json "seriesEvents", the list an area's entry button names); the random drop rewards
+// and the weapon enhancement the register check hands the Area (the account's "randomDropRewards", "weaponEnhance").
 using System;
 using System.Linq;
 using System.Text.Json.Nodes;
@@ -87,7 +88,71 @@ public sealed partial class GameServer
 		return new JsonObject { ["error"] = 0, ["result"] = Copy(series) };
 	}
 
-	// The roulette's model, its back and the rewards' models (Roulette/Models/*.prefab): blank placeholders
+	// RandomDropRewardModel.Receive (SendParam: rewardType, randomDropGroupId, rewardId): the accessory picked from the group's
+	// drops (the account's "randomDropRewards", which the register check hands the game) joins the account's accessories, and
+	// the drops are gone; the account's status, decks and accessories
+	[Api("ajax/random-drop-reward/receive")]
+	JsonNode RandomDropReceive(Call call)
+	{
+		JsonObject state = call.Account?["state"] as JsonObject;
+		JsonArray drops = RandomDropsOf(state, (int?)call.Body["randomDropGroupId"] ?? 0);
+		JsonNode drop = drops?.FirstOrDefault(d => (int)d["aId"] == ((int?)call.Body["rewardId"] ?? 0));
+		if (drop == null) return Error(1);
+		if (state["accessories"] == null) state["accessories"] = new JsonArray();
+		JsonArray accessories = state["accessories"].AsArray();
+		JsonObject accessory = Copy(drop).AsObject();
+		accessory["uaId"] = (accessories.Count + 1).ToString();
+		accessories.Add(accessory);
+		return RandomDropsTaken(state, drops);
+	}
+
+	// RandomDropRewardModel.Sell (SendParam: rewardType, randomDropGroupId): all the group's drops sold, their price (sMoney)
+	// added to the account's gold, and the drops are gone
+	[Api("ajax/random-drop-reward/sell-all")]
+	JsonNode RandomDropSellAll(Call call)
+	{
+		JsonObject state = call.Account?["state"] as JsonObject;
+		JsonArray drops = RandomDropsOf(state, (int?)call.Body["randomDropGroupId"] ?? 0);
+		if (drops == null) return Error(1);
+		state["userStatus"]["money"] = (int)state["userStatus"]["money"] + drops.Sum(d => (int?)d["sMoney"] ?? 0);
+		return RandomDropsTaken(state, drops);
+	}
+
+	// the drops of the group (one of the account's random drop rewards' accessory groups); null: none
+	static JsonArray RandomDropsOf(JsonObject state, int group)
+	{
+		return (state?["randomDropRewards"]?["accessory"] as JsonArray)?.Select(a => a["drops"] as JsonArray)
+			.FirstOrDefault(d => d != null && d.Any(x => (int)x["randomDropGroupId"] == group));
+	}
+
+	JsonNode RandomDropsTaken(JsonObject state, JsonArray drops)
+	{
+		JsonArray groups = state["randomDropRewards"]["accessory"].AsArray();
+		groups.Remove(groups.First(g => g["drops"] == drops));
+		return new JsonObject { ["error"] = 0, ["result"] = new JsonObject { ["userStatus"] = Copy(state["userStatus"]),
+			["decks"] = Copy(state["decks"]), ["accessories"] = Copy(state["accessories"]) } };
+	}
+
+	// WeaponEnhanceModel (SendExecParam: isUpdate): the account's pending weapon enhancement (its "weaponEnhance", which the
+	// register check hands the game) decided: 1 takes the new values (getParam) in place of the ones the weapon holds
+	// (prevParam), 0 keeps them; the enhancement is no longer pending. The weapon as it is now
+	[Api("ajax/weapon-enhance/exec")]
+	JsonNode WeaponEnhanceExec(Call call)
+	{
+		JsonObject state = call.Account?["state"] as JsonObject;
+		JsonObject enhance = state?["weaponEnhance"] as JsonObject;
+		JsonObject weapon = enhance == null ? null : state["weapons"].AsArray().FirstOrDefault(w => (string)w["uwId"] == (string)enhance["uwId"]) as JsonObject;
+		if (weapon == null) return Error(1);
+		if ((int?)call.Body["isUpdate"] == 1)
+			foreach (string stat in new[] { "atk", "def", "hit", "elemAtk" })
+				weapon[stat] = ((int?)weapon[stat] ?? 0) - ((int?)enhance["prevParam"]?[stat]?["value"] ?? 0) + ((int?)enhance["getParam"][stat]["value"] ?? 0);
+		state.Remove("weaponEnhance");
+		return new JsonObject { ["error"] = 0, ["result"] = new JsonObject { ["weapon"] = Copy(weapon) } };
+	}
+
+	// The roulette's model, its back and the rewards' models (Roulette/Models/*.prefab), the accessories' pictures
+	// (Accessory/Textures/...): blank placeholders
 	[Asset("Roulette/")]
+	[Asset("Accessory/")]
 	byte[] RouletteArt(Call call) { return new byte[0]; }
 }

@@ -59,6 +59,10 @@ static partial class Program
 		"UI_TutorialComicGuidance = UI_ComicGuidanceDialog", "UI_Countdown = UI_CountdownController",
 		"Roulette_Models_roulette_1 = UI_Roulette Camera",	// ログインボーナスのドカーン（バンドル Roulette/Models/roulette_1.prefab、自分のカメラを持つ）
 		"OutGame_SeriesEvent_EntryButton_series = UI_SeriesEventButton", "OutGame_SeriesEvent_Atlas_series = UIAtlas",	// シリーズイベントの入口ボタンとアトラス（バンドル）
+		"Event_RandomAccessory_Prefab_UI_SelectRandomAccessory = UI_SelectRandomAccessory",	// ランダムドロップのアクセサリの選択（バンドル）と、その項目・報酬・結果
+		"Event_RandomAccessory_Prefab_UI_SelectRandomAccessoryItem = UI_SelectRandomAccessoryItem",
+		"Event_RandomAccessory_Prefab_UI_SelectRandomAccessoryReward = UI_SelectRandomAccessoryReward",
+		"Event_RandomAccessory_Prefab_UI_SelectRandomAccessoryResultDialog = UI_SelectRandomAccessoryResultDialog",
 		"UI_AreaAnimationBalloon = UI_AreaBalloon", "UI_WeaponEnhanceDoor = UI_WeaponEnhanceLocationBg",
 		"HandicapBar HandicapMapButton = UI_HandicapBar", "UI_AreaMonsterModelView UI_AreaDeckBG LocationBG = UITexture",
 		"UI_LimitItemAlert_ItemName = UI_LimitItemAlertList", "UI_ShareHouseVisitorList = UI_ShareHouse2VisitorList",
@@ -141,6 +145,12 @@ static partial class Program
 		{ "UI_ConstructionGauge", new[] { "Label/UILabel" } },
 		{ "logo_guildjoined", new[] { "Animation" } },	// ギルド入会のロゴは動き、終わると LogoTrigger が完了を知らせる（UI_GuildShowInfo.ShowJoinGuildLogo）
 		// ドカーンの板（UI_Roulette.Setup が m_Root の下から集め、順に光らせる: 絵のレンダラーを持つ）
+		{ "UI_SelectWeaponEnhanceDialog", new[] { "m_decideWindow/Decide Button/UIButton", "elementFrame/UISprite" } },	// 武器強化の決める窓の決定ボタン、属性の枠
+		// ランダムドロップの受け取りの結果（UI_ResultAccessoryDialog.Awake が道の名前で探す）
+		{ "Event_RandomAccessory_Prefab_UI_SelectRandomAccessoryResultDialog", new[] { "Sprite BG Collider Dialog/UISprite", "Anchor/Sprite Accessory/UITexture",
+			"Anchor/Anchor Dialog/Accessory Name/Boarder/Label Name/UILabel", "Anchor/Anchor Dialog/Sale Gold Counter/Sprite Sale Gold BG/Label Sale Gold Title/Label Sale Gold Value/UILabel",
+			"Anchor/Anchor Dialog/ItemsRoot/Passive Skill 1/UI_WeaponSkillDetailItem", "Anchor/Anchor Dialog/ItemsRoot/Passive Skill 2/UI_WeaponSkillDetailItem",
+			"Anchor/Anchor Dialog/ItemsRoot/Passive Skill 3/UI_WeaponSkillDetailItem" } },
 		{ "Roulette_Models_roulette_1", new[] { 1, 2, 3 }.SelectMany(i => new[] { "m_Root/board" + i + "/MeshRenderer", "m_Root/board" + i + "/UI_RouletteSection" }).ToArray() },
 	};
 	// 建物の合成のダイアログ（UI_BuildingCompose.Awake が名前で探す）: 名前・説明・所持金・費用、パラメータ、素材のアイテム5つと建物10、ボタン
@@ -205,6 +215,11 @@ static partial class Program
 		{ "UI_TownMissionIcon.m_SpriteRarities", "5" },
 		{ "UI_BidGame.m_difficulityIcons", "5" },	// 4つの難易度と合計
 		{ "UI_InfiniteRestrictItem.m_HeartSprits", "2" },	// スタミナのハート2つ
+		{ "UI_SelectRandomAccessory.rewardTransforms", "3" },	// ランダムドロップの報酬の枠
+		{ "UI_SelectRandomAccessoryItem.autoSkillTexts", "3" },	// その項目のオートスキル3つ（AccessoryModel.Param の sName1..3）
+		{ "UI_SelectRandomAccessoryItem.autoSkillIcons", "3" },
+		{ "UI_SelectWeaponEnhanceDialog.weaponStatusUI", "2" },	// 武器強化の今と新しい値（Order の Old, New）、確かめる窓のも
+		{ "UI_SelectWeaponEnhanceDialog.confirmWeaponStatusUI", "2" },
 	};
 	// プレハブが持つ配列の要素数（"クラス.フィールド" -> 数。実行中に入る物の参照は空）: クエスト一覧の行は説明の行数ごとの配置
 	// （1つ目を使う）、インゲームのプレイヤーの枠（InGameManager.MaxPlayerNum）
@@ -272,6 +287,7 @@ static partial class Program
 		{ "UI_UserStatus.m_EmblemEditButton", new[] { "UIButton", "BoxCollider" } },	// プロフィールの紋章の編集ボタン（押せない方はダイアログを出す）
 		{ "UI_UserStatus.m_EmblemNotEditButton", new[] { "UIButton", "BoxCollider" } },
 		{ "UI_GuildSkillTreeItem.openLight", new[] { "MeshRenderer" } },	// ギルドスキルツリーの習得済みの光（UI_GuildSkillTreeItem.Update が色を付ける）
+		{ "UI_WeaponStatus.rootObj", new[] { "UIButtonScale" } },	// 武器強化の値の枠は押すと縮む（初めての強化では止める: UI_SelectWeaponEnhanceDialog.Init）
 	};
 	// 一緒に付いた Tween の onFinished にプレハブが繋ぐ持ち主のメソッド（フィールド名 -> Tween の順に）。Tween は止めて置かれ、
 	// ダイアログが有効にして再生する: 閉じ終わりの OnCloseComplete が答えを呼び出し側へ返す（UI_Dialog.cs:254-274）
@@ -302,6 +318,7 @@ static partial class Program
 	// エリアの協力ルームの画面は ChangePlace(Coop) で開き、その感情メニューはルームに入ってから起きる（UI_Area_CoopInfo.cs:193-226）
 	// 探索の編成の一覧は編成を開くとき有効になる（UI_ExploreMenu.cs:454）
 	static readonly string[] s_Inactive = { "UI_Area.m_PlaceCoop", "UI_ExploreMenu.m_UI_ExploreDeckEditList",
+		"UI_SelectWeaponEnhanceDialog.m_decideWindow",	// 武器強化の決める窓は値を選ぶと開く
 		// ダイアログの OK・やめるは開くとき種類ごとに出し分ける（UI_Dialog.SetupButtons）: コンティニューは はい・いいえ・リトライだけ（UI_ContinueDialog.SetupButtons）
 		"UI_Dialog.m_ButtonOK", "UI_Dialog.m_Cancel",
 		// プロフィールの紋章の押せない編集ボタン・「紋章なし」は開くとき出す（UI_UserStatus.Open）
@@ -354,6 +371,7 @@ static partial class Program
 	{
 		{ "UI_ExploreMenu.m_TopBtnObj", "TopBtn" },
 		{ "UI_ExploreMenu.m_ButtonChallenge", "Button (btn_challenge) Deck" },	// 探索の出発ボタン（UI_ExploreMenu.OnButton が名前で見分ける）
+		{ "UI_SelectWeaponEnhanceDialog.m_okButton", "OK Button" }, { "UI_SelectWeaponEnhanceDialog.m_backButton", "Back Button" },	// 武器強化のボタン（OnButton が名前で見分ける）
 		{ "UI_UserStatus.m_EmblemEditButton", "Button Emblem Edit" }, { "UI_UserStatus.m_EmblemNotEditButton", "Button Emblem Not Edit" },
 	};
 	// プレハブ（資産）を指す Object 型の参照 -> そのプレハブの名前（付くクラスは同名）: エリアのメニューは Awake が複製する
@@ -450,6 +468,7 @@ static partial class Program
 	static readonly Dictionary<string, string> s_Under = new Dictionary<string, string>
 	{
 		{ "CharaInfo.attackSkill", "attackSkillBox/window" },
+		{ "UI_WeaponStatus.elementLangSprite", "elementFrame" },	// 武器強化の属性の文字は枠の中（属性の無い武器では枠ごと消す: UI_SelectWeaponEnhanceDialog.SetWeaponStatusUI）
 	};
 
 	// 抽象型で参照される部品の、プレハブが持つ具体的な型
