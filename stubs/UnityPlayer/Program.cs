@@ -319,6 +319,7 @@ static partial class Program
 	// 探索の編成の一覧は編成を開くとき有効になる（UI_ExploreMenu.cs:454）
 	static readonly string[] s_Inactive = { "UI_Area.m_PlaceCoop", "UI_ExploreMenu.m_UI_ExploreDeckEditList",
 		"UI_SelectWeaponEnhanceDialog.m_decideWindow",	// 武器強化の決める窓は値を選ぶと開く
+		"UI_Roulette.m_RewardDialog",	// ドカーンの報酬は当たりで開く（UI_RouletteRewardDialog.Open）
 		// ダイアログの OK・やめるは開くとき種類ごとに出し分ける（UI_Dialog.SetupButtons）: コンティニューは はい・いいえ・リトライだけ（UI_ContinueDialog.SetupButtons）
 		"UI_Dialog.m_ButtonOK", "UI_Dialog.m_Cancel",
 		// プロフィールの紋章の押せない編集ボタン・「紋章なし」は開くとき出す（UI_UserStatus.Open）

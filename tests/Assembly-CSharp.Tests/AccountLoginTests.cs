@@ -52,7 +52,7 @@ public class AccountLoginTests
 			UI_Area area = Object.FindObjectOfType<UI_Area>();
 			List<UI_QuestListItem> quests = Wait(() => area.m_LocationInfo.m_QuestListItems.Count > 0 ? area.m_LocationInfo.m_QuestListItems : null);
 			Assert.Equal(new[] { "Slime Hunt", "Wolf Pack" }, quests.Select(q => q.m_Quest.name));
-			Assert.Equal(new[] { "Player1" }, area.m_FriendInfo.m_HelperInfos.Select(h => h.userInfo.name));	// the list's other account
+			Assert.Equal(new[] { "Player1", "Player3" }, area.m_FriendInfo.m_HelperInfos.Select(h => h.userInfo.name));	// the list's other accounts
 		});
 	}
 
