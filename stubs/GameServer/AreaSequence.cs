@@ -3,7 +3,8 @@
 // box once a day) and blank art for the roulette; the event board of a location (the account's "eventBoard": its quest sets,
 // one posted at a time, and what posting the next costs in gold), the event tower's floors (the account's "eventTower") and
 // the series events' pages (Accounts.json "seriesEvents", the list an area's entry button names); the random drop rewards
-// and the weapon enhancement the register check hands the Area (the account's "randomDropRewards", "weaponEnhance").
+// and the weapon enhancement the register check hands the Area (the account's "randomDropRewards", "weaponEnhance"); the
+// news page's log.
 using System;
 using System.Linq;
 using System.Text.Json.Nodes;
@@ -149,6 +150,15 @@ public sealed partial class GameServer
 		state.Remove("weaponEnhance");
 		return new JsonObject { ["error"] = 0, ["result"] = new JsonObject { ["weapon"] = Copy(weapon) } };
 	}
+
+	// NotificationImportantNewsModel: when the important news were last updated (none here: empty)
+	[Api("ajax/news/news-info")]
+	JsonNode NewsInfo(Call call) { return new JsonObject { ["error"] = 0, ["result"] = new JsonObject { ["importantLastUpdate"] = "" } }; }
+
+	// NotificationOperationModel (SendParam: the news opened or closed, when): a log the server keeps; the stand-in keeps none
+	// and answers that it was taken
+	[Api("ajax/web-analyze/send")]
+	JsonNode WebAnalyze(Call call) { return new JsonObject { ["error"] = 0 }; }
 
 	// The roulette's model, its back and the rewards' models (Roulette/Models/*.prefab), the accessories' pictures
 	// (Accessory/Textures/...): blank placeholders
