@@ -4,7 +4,7 @@
 // one posted at a time, and what posting the next costs in gold), the event tower's floors (the account's "eventTower") and
 // the series events' pages (Accounts.json "seriesEvents", the list an area's entry button names); the random drop rewards
 // and the weapon enhancement the register check hands the Area (the account's "randomDropRewards", "weaponEnhance"); the
-// news page's log.
+// news page's log; an area's stories (the world map's area info).
 using System;
 using System.Linq;
 using System.Text.Json.Nodes;
@@ -149,6 +149,15 @@ public sealed partial class GameServer
 				weapon[stat] = ((int?)weapon[stat] ?? 0) - ((int?)enhance["prevParam"]?[stat]?["value"] ?? 0) + ((int?)enhance["getParam"][stat]["value"] ?? 0);
 		state.Remove("weaponEnhance");
 		return new JsonObject { ["error"] = 0, ["result"] = new JsonObject { ["weapon"] = Copy(weapon) } };
+	}
+
+	// AreaTalkModel (AreaTalkListSendParam: aid): the area's stories, by difficulty (the area's "talkList" in Accounts.json;
+	// an area without one has none)
+	[Api("ajax/area/talklist")]
+	JsonNode AreaTalkList(Call call)
+	{
+		JsonNode area = m_Data["areas"].AsArray().FirstOrDefault(a => (int)a["areaId"] == ((int?)call.Body["aid"] ?? 0));
+		return new JsonObject { ["error"] = 0, ["result"] = Copy(area?["talkList"]) ?? new JsonObject() };
 	}
 
 	// NotificationImportantNewsModel: when the important news were last updated (none here: empty)

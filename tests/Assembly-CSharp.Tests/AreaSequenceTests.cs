@@ -95,6 +95,23 @@ public class AreaSequenceTests
 	}
 
 	[Fact]
+	public void AreaStoriesAreListedFromTheWorldMapsAreaInfo()
+	{
+		Run(() =>
+		{
+			Login();
+			CloseRoulette();
+			OutGameManager.I.ChangeScene(OutGameManager.Scene.RuneDriver);	// the Area menu's world button
+			UI_RuneDriverAreaSelectItem flowers = Wait(() => UnityEngine.Object.FindObjectsOfType<UI_RuneDriverAreaSelectItem>().FirstOrDefault(i => TitleScreenTests.Get<AreaModel.Param>(i, "m_areaInfo").areaId == 1));
+			Tap(flowers, "OnButton", "BG");
+			Tap(Wait(() => UnityEngine.Object.FindObjectOfType<UI_RuneDriverAreaInfoView>()), "OnButton", "Button Story");
+			Wait(() => Sent("ajax/area/talklist", "\"aid\":1"));
+			UI_RuneDriverStoryListView stories = Wait(() => UnityEngine.Object.FindObjectOfType<UI_RuneDriverStoryListView>());
+			Wait(() => stories.GetComponentsInChildren<UI_QuestListTalkItem>().Select(t => TitleScreenTests.Get<UILabel>(t, "m_LabelName").text).SequenceEqual(new[] { "Arrival", "The Old Bridge" }));
+		});
+	}
+
+	[Fact]
 	public void RandomDropsReceivedAndSoldAndTheWeaponsNewValuesTakenAreTheAccountsOnItsNextStart()
 	{
 		Run(() =>
