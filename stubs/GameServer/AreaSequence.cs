@@ -4,7 +4,7 @@
 // one posted at a time, and what posting the next costs in gold), the event tower's floors (the account's "eventTower") and
 // the series events' pages (Accounts.json "seriesEvents", the list an area's entry button names); the random drop rewards
 // and the weapon enhancement the register check hands the Area (the account's "randomDropRewards", "weaponEnhance"); the
-// news page's log; an area's stories (the world map's area info).
+// news page's log; an area's stories (the world map's area info); a trip's completion reward (jet travel).
 using System;
 using System.Linq;
 using System.Text.Json.Nodes;
@@ -158,6 +158,25 @@ public sealed partial class GameServer
 	{
 		JsonNode area = m_Data["areas"].AsArray().FirstOrDefault(a => (int)a["areaId"] == ((int?)call.Body["aid"] ?? 0));
 		return new JsonObject { ["error"] = 0, ["result"] = Copy(area?["talkList"]) ?? new JsonObject() };
+	}
+
+	// JetTravelGetRewardModel (PostParameter: eid, qm): a trip's completion reward of the mode (0 normal, 1 hard, 2 nightmare)
+	// received once it can be (rewardGetStatus 1, then 2): it goes to the present box; the presents' count
+	[Api("ajax/jet-travel/get-complete-reward")]
+	JsonNode JetTravelCompleteReward(Call call)
+	{
+		JsonNode trip = JetTravelTrip(call);
+		string mode = new[] { "normalCompData", "hardCompData", "nightmareCompData" }.ElementAtOrDefault((int?)call.Body["qm"] ?? -1);
+		JsonObject done = mode == null ? null : trip?[mode] as JsonObject;
+		if (done == null || (int)done["rewardGetStatus"] != 1 || done["rewardData"] == null) return Error(1);
+		done["rewardGetStatus"] = 2;
+		JsonArray presents = PresentsOf(call.Account);
+		JsonObject present = Copy(done["rewardData"]).AsObject();
+		present["id"] = "jt" + (int)trip["id"] + "_" + (int)call.Body["qm"];
+		present["comment"] = "Trip reward";
+		presents.Add(present);
+		call.Account["state"]["userStatus"]["presentNum"] = presents.Count;
+		return new JsonObject { ["error"] = 0, ["result"] = new JsonObject { ["presentNum"] = presents.Count } };
 	}
 
 	// NotificationImportantNewsModel: when the important news were last updated (none here: empty)

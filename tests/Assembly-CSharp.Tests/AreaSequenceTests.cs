@@ -112,6 +112,25 @@ public class AreaSequenceTests
 	}
 
 	[Fact]
+	public void TripsCompletionRewardGoesToThePresentsOnce()
+	{
+		Run(() =>
+		{
+			Login();
+			CloseRoulette();
+			OutGameManager.I.ChangeSceneToJetTravel();	// the Area's rune memory button
+			Wait(() => UnityEngine.Object.FindObjectOfType<UI_JetTravelEventListItem>()).OnButton();
+			Tap(Wait(() => UnityEngine.Object.FindObjectOfType<UI_JetTravelLocationListItem>()), "OnButton", "Button");
+			UI_JetTravelDifficultyInfo normal = Wait(() => UnityEngine.Object.FindObjectsOfType<UI_JetTravelDifficultyInfo>().FirstOrDefault(i => TitleScreenTests.Get<UILabel>(i, "m_RewardNameLabel").text == "Crystal x30"));
+			Tap(normal, "OnButton", "x");
+			Answer("Button OK");
+			Assert.Equal(2, GlobalDataManager.I.m_Player.status.presentNum);	// the day's bonus and the trip's reward
+			Tap(normal, "OnButton", "x");	// received: the game asks no more
+			Assert.Equal(1, Count("ajax/jet-travel/get-complete-reward"));
+		});
+	}
+
+	[Fact]
 	public void RandomDropsReceivedAndSoldAndTheWeaponsNewValuesTakenAreTheAccountsOnItsNextStart()
 	{
 		Run(() =>
