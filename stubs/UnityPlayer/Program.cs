@@ -35,6 +35,10 @@ static partial class Program
 		{ "InGame", new[] { new[] { "AttackTableManager", "CutSceneManager", "LWTweenManager", "InGameManager" } } },
 	};
 
+	// シーンを読み替えても残るルート: Splash は OutGame の読み込みを越えて OutGameManager を待ち（Splash.cs:106）、自分のフェード
+	// （UI_Title.cs:190、OutGameManager.cs:581）で自分を消す。その絵の読み込みの間は ResourceManager の読み込みを1つ占める（ResourceManager.cs:204-234）
+	static readonly string[] s_KeptRoots = { "Splash" };
+
 	// プレハブ名 -> 付くクラス（"プレハブ名 ... = クラス ..."。無い名前は同名のゲームのクラスがあればそれ。"子/部品" は子に付ける）。
 	// UI_Common は TransitionManager が UIPanel を取る。インゲームの UIManager は子の UIRoot を探す。
 	// 名前がクラスと違うプレハブ: src/ の読み込み（Resources.Load / UI_Util.CreateUI / OpenUI のパス）のあとで呼び出し側が GetComponent するクラス
@@ -74,13 +78,17 @@ static partial class Program
 		"UI_JetTravelEventLIstItem = UI_JetTravelEventListItem", "UI_JetTravelLocationItem = UI_JetTravelLocationListItem",
 		"UI_MonsterInfoView = UI_MonsterInfoListItem", "UI_TwinMonsterInfoView = UI_MonsterInfoListMonthly",
 		"EventQuestDetailDialog = QuestDetailDialog", "EventQuestChangeDetailDialog = QuestChangeDetailDialog",
-		"OpenOnlineShortDialog = OpenOnlineDialog", "PortalCommon = PortalCommonUI",
+		"OpenOnlineShortDialog = OpenOnlineDialog", "QuestChanger = RoomQuestChangerView", "UI_StampObject = StampObject",
+		"UnitEditorView = UnitEditorView Camera/Camera",	// 協力ルームのキャラ変更は自分のカメラを持つ（UnitEditorView.Awake）
+		"PortalCommon = PortalCommonUI",
 		"UI_GachaWeaponResult_v2 UI_GachaWeaponResult_catora = UI_GachaWeaponResult",
 		"UI_GachaWeaponCrystal_v2 UI_GachaWeaponCrystal_catora = UI_GachaWeaponCrystal",
 		"UI_GachaCharaCrystal_catora = UI_GachaCharaCrystal", "UI_GachaCharaResult_catora = UI_GachaCharaResult",
 		"UI_GachaCharaResultMulti_catora = UI_GachaCharaResultMulti",
 		"UI_GachaItemPossession_List UI_GachaItemPossession_Result = UI_GachaItemPossession",
 		"UI_GachaRevivalDescriptionItem = UILabel", "UI_SpoilerAlert = UI_Dialog",
+		"UI_GachaTermsWeapon = UI_GachaTermsRune",	// 武器ガチャの規約（UI_Gacha.OpenGachaWeaponTopPage が UI_GachaTermsRune を取る）
+		"UI_GachaRevivalListDialog = UI_GachaRevivalListDialog TweenScale TweenScale",	// 復刻・チケットのガチャの一覧は開く・閉じるの Tween を持つ（その Awake が取る）
 		"UI_ResultGetTradingCardSpBox = UI_ResultGetSpBox", "UI_ScoutSendMessage = UI_Scout",
 		"logo_guildjoined logo_guildcreated = Logo LogoTrigger", "logo_party_join = LogoPartyJoin",
 		"logo_itemboost logo_itemkyoryokuboost logo_kyoryokuboost = LogoItemBoost",
@@ -98,6 +106,7 @@ static partial class Program
 		"CharacterHitCapsule = CapsuleCollider Rigidbody AttackCollision", "wep_blt_00000003 wep_blt_obj_00020012fire = BoxCollider",
 		"UI_TravelList = TravelListMenu", "UI_ShopList = ShopBuildingList", "UI_ShopTownBuildingList = ShopTownBuildingList",
 		"UI_TownTargetBalloon = TownTargetBalloon", "UI_CompleteLogo = CompleteLogo",
+		"RectArea = MeshRenderer",	// 街の建物を動かすときの置き場の枠（Building.OnMoving がそのマテリアルに色を付ける）
 		"UI_TownMissionBalloon = TownMissionBalloon", "UI_ExploreBalloon = ExploreBalloon",
 		"UI_TownCommonBalloon = TownBalloonBase", "UI_TradeBalloon = TradeBalloon",
 		"UI_ProductionValueIcon = ProductionValueIcon", "UI_ConstructionGauge = UISlider", "UI_JukeBoxMenu = UI_JukeBox",
@@ -109,6 +118,7 @@ static partial class Program
 		"OutGame_Explore_ExploreBG = UI_ExploreCounter",	// バンドル OutGame/Explore/ExploreBG.prefab（探索の背景のカメラの演出）
 		"UI_ResultDropItem = UI_ResultDropItem ItemBG/BoxCollider",	// 成果の品（UI_ExploreResult が ItemBG のコライダーを入れる）
 		"InnBG = BGCamera/Camera PlayerCamera/Camera",	// 宿屋の背景の2つのカメラ（UI_Inn.LoadAsync が名前で探す）
+		"Location_Prefab_ = BGCamera/Camera",	// ロケーションの背景（iconName の無いロケーションの Location/Prefab/.prefab）のカメラ: その絵を待って一覧が開き終わる（UI_Area.SetLocationBGTexture、WaitLocationTextureLoad）
 		"OutGame_WeaponShop_weapon_gousei = UI_WeaponCustomShop",	// 武器の合成の演出（UI_WeaponShop.PlaySlotOpen が取る）
 		"Logo_Prefabs_WeaponShop_logo_weaponshop_Success Logo_Prefabs_WeaponShop_logo_weaponshop_GreatSuccess "
 			+ "Logo_Prefabs_WeaponShop_logo_fullslot = Animation",	// その結果のロゴは動く（UI_WeaponSlotOpenResult が終わりを待つ）
@@ -116,11 +126,15 @@ static partial class Program
 		"OutGame_CharacterGacha_Prefabs_CharacterGacha_Cut01 = ply_courtmodel/Animation",
 		"OutGame_CharacterGacha_Prefabs_CharacterGacha_Cut02 = ply_courtmodel/Animation ply_courtmodel/body/SkinnedMeshRenderer",
 		"OutGame_CharacterGacha_Prefabs_CharacterGacha_Cut03 = gacha_cut03_camera/Animation",
+		"OutGame_WeaponGacha_Prefabs_WeaponGacha_v4 = WeaponGacha",	// 武器ガチャの演出（UI_Gacha.OpenGachaWeaponEffectPage_Impl が取る）
 		"ScalableRotateAngleArea = ScalableRotateAngleArea MeshRenderer",
 		"FieldPanel UI_TownPanel = UIPanel", "UI_UnitSortList = UI_UnitSortList UIPanel",	// 並べ替えの窓は自分のクラスも（UI_UnitSelectList.Awake）
 		// アセットのプレハブ: ダンジョンの景色は自分のカメラを、固定パーティのチーム名の札は文字を持つ
 		// （人気投票の上位のキャラのモデルのモーションは s_Models のモデルが持つ）
-		"Infinite_Location_infinite_loc = Camera", "OutGame_Dungeon_dungeon_bb4_team_title = UILabel");
+		"Infinite_Location_infinite_loc = Camera", "OutGame_Dungeon_dungeon_bb4_team_title = UILabel",
+		// ステージの宝箱（配置物 1、TreasureBoxSpawnPoint が出す）は当たりの箱と開くアニメーションを持つ（TreasureBoxStateCrush）、
+		// ワープの箱は触れるトリガー（TouchWarpBox.OnTriggerEnter）
+		"StagePlacementObject_0000_Prefabs_obj_00000001 = BoxCollider Animation", "TouchWarpBox = TouchWarpBox BoxCollider");
 
 	static Dictionary<string, string[]> PrefabTable(params string[] rows)
 	{
@@ -143,6 +157,7 @@ static partial class Program
 			"MainMenu/Button Top Back/UIKeyBinding", "MainMenu/shopMenu/frameObject/Title/CloseButton/UIKeyBinding",
 			"ChangeModel/Dialog/DetailInfo/Scroll View/UIScrollView" }.Concat(ComposeParts()).ToArray() },
 		{ "UI_ConstructionGauge", new[] { "Label/UILabel" } },
+		{ "TownManager", new[] { "TownObjectRecycle/TownObjectRecycle" } },	// 街の収納した建物の置き場（TownManager.CoroutineRequestServerStorageBuilding）
 		{ "logo_guildjoined", new[] { "Animation" } },	// ギルド入会のロゴは動き、終わると LogoTrigger が完了を知らせる（UI_GuildShowInfo.ShowJoinGuildLogo）
 		// ドカーンの板（UI_Roulette.Setup が m_Root の下から集め、順に光らせる: 絵のレンダラーを持つ）
 		{ "UI_SelectWeaponEnhanceDialog", new[] { "m_decideWindow/Decide Button/UIButton", "elementFrame/UISprite" } },	// 武器強化の決める窓の決定ボタン、属性の枠
@@ -152,6 +167,7 @@ static partial class Program
 			"Anchor/Anchor Dialog/ItemsRoot/Passive Skill 1/UI_WeaponSkillDetailItem", "Anchor/Anchor Dialog/ItemsRoot/Passive Skill 2/UI_WeaponSkillDetailItem",
 			"Anchor/Anchor Dialog/ItemsRoot/Passive Skill 3/UI_WeaponSkillDetailItem" } },
 		{ "Roulette_Models_roulette_1", new[] { 1, 2, 3 }.SelectMany(i => new[] { "m_Root/board" + i + "/MeshRenderer", "m_Root/board" + i + "/UI_RouletteSection" }).ToArray() },
+		{ "logo_guildcreated", new[] { "Animation" } },	// ギルド作成のロゴも（UI_GuildCreate.ShowCreateGuildLogo）
 	};
 	// 建物の合成のダイアログ（UI_BuildingCompose.Awake が名前で探す）: 名前・説明・所持金・費用、パラメータ、素材のアイテム5つと建物10、ボタン
 	static IEnumerable<string> ComposeParts()
@@ -197,6 +213,16 @@ static partial class Program
 		{ "ExploreDeckInfo.m_SpritePageIcons", "3" },	// 探索の部隊（ページ）の印: 3部隊（UI_ExploreMenu）
 		{ "UI_ExploreResult.m_ResultLoveListItems", "4" },	// 探索の成果の部隊の4人
 		{ "UI_GachaCharaResult.charaPanelList", "1" },	// ガチャの結果のキャラの枠（1回引き）
+		{ "WeaponGacha.m_ObjPivots", "11" },	// 武器ガチャの演出の武器の置き場: 武器の種類ごと（Refer.WeaponType の Sword..RuneSaber）
+		{ "WeaponGacha.m_ObjSubPivots", "11" },
+		{ "UI_UnitDetail.m_SpritePageIcons", "4" },	// ユニットの詳細のページの印（UI_UnitDetail.Page の Param..Record）
+		{ "DeckInfo.m_Crown", "3" }, { "DeckInfo.m_CrownShine", "3" }, { "DeckInfo.m_CrownDetail", "3" },	// デッキのクエスト情報のサブミッション3つ（QuestModel.Param.SubMissions）
+		{ "DeckInfo.m_CrownDetailShaines", "3" }, { "DeckInfo.m_LabelSubMissions", "3" },
+		{ "UI_GachaWeaponResult.weaponPanelList", "1" },	// 武器ガチャの結果の武器の枠（1回引き）と武器の種類ごとの置き場、その星、武器スキル4つ
+		{ "UI_GachaWeaponResult.weaponModelParents", "11" },
+		{ "UI_GachaWeaponResult.weaponModelSubParents", "11" },
+		{ "WeaponInfo.rarity", "5" },
+		{ "WeaponInfo.weaponSkillNameList", "4" },
 		{ "CharaInfo.rarity", "5" },	// その星
 		{ "UI_UnitSelectList.m_SlotUnits", "4" },	// パーティの4枠（枠のキャラ、項目、空きの印: UI_UnitEditList.Awake が項目を置く）
 		{ "UI_UnitSelectList.m_SlotItems", "4" },
@@ -220,6 +246,13 @@ static partial class Program
 		{ "UI_SelectRandomAccessoryItem.autoSkillIcons", "3" },
 		{ "UI_SelectWeaponEnhanceDialog.weaponStatusUI", "2" },	// 武器強化の今と新しい値（Order の Old, New）、確かめる窓のも
 		{ "UI_SelectWeaponEnhanceDialog.confirmWeaponStatusUI", "2" },
+		{ "SelectableButtonGroup.m_ButtonList", "1" },	// 協力ルームの公開の窓のタグのボタン（OpenOnlineDialog.Open が1つ目を選ぶ）
+		{ "UI_StampDeckMenu.equipStampItems", "6" },	// スタンプのデッキの6枠
+		{ "UI_UnitEnhanceTree.bgTextures", "1" },	// ソウルボードの背景の円の絵（進化段階ごと: UI_UnitEnhanceTree.SetupBGCircles、1つなら全段階がそれ）
+		{ "UI_WeaponCustomDetail.m_SkillDetailItems", "3" },	// 武器のカスタムの詳細とその結果: カスタムスキルの3枠（WeaponModel.Combine.SLOT_COUNT）
+		{ "UI_WeaponSkillCustomResult.m_SkillDetailItems", "3" },
+		{ "UI_WeaponSkillCustomResult.m_ObjSlotOpenAnim", "3" },
+		{ "UI_EliteInfo.rankLocators", "1" }, { "RewardInfoLocator.iconLocators", "2" },	// エリートの報酬: ランクごとの欄（EliteRank）とその報酬の置き場
 	};
 	// プレハブが持つ配列の要素数（"クラス.フィールド" -> 数。実行中に入る物の参照は空）: クエスト一覧の行は説明の行数ごとの配置
 	// （1つ目を使う）、インゲームのプレイヤーの枠（InGameManager.MaxPlayerNum）
@@ -233,6 +266,16 @@ static partial class Program
 	static readonly Dictionary<string, string> s_ListParents = new Dictionary<string, string>
 	{
 		{ "UI_FooterMainButton.m_subButtons", "m_subButtonListRoot" },
+		// デッキのクエスト情報の王冠は情報の窓に、詳細の王冠とサブミッションの名前は詳細の窓に（UI_Area.DeckInfo.ShowQuestDetail が入れ替える）
+		{ "DeckInfo.m_Crown", "m_QuestInfoWindow" }, { "DeckInfo.m_CrownShine", "m_QuestInfoWindow" },
+		{ "DeckInfo.m_CrownDetail", "m_QuestInfoDetailWindow" }, { "DeckInfo.m_CrownDetailShaines", "m_QuestInfoDetailWindow" },
+		{ "DeckInfo.m_LabelSubMissions", "m_QuestInfoDetailWindow" },
+	};
+	// 参照先のオブジェクトの子のボタン（"クラス.フィールド" -> ボタンの名前）: コライダーと、持ち主の OnButton へ送る UIButtonMessage を持つ。
+	// デッキのクエスト情報の窓・その詳細の窓を押すと入れ替わる（UI_Area.OnButton、クエストにサブミッションが無いと情報の窓のは押せない: UI_Area.DeckInfo.SetQuestInfo）
+	static readonly Dictionary<string, string> s_Buttons = new Dictionary<string, string>
+	{
+		{ "DeckInfo.m_QuestInfoWindow", "DeckSelect QuestInfo" }, { "DeckInfo.m_QuestInfoDetailWindow", "DeckSelect QuestInfo Detail" },
 	};
 
 	// 参照先のオブジェクトに一緒に付く部品（"クラス.フィールド"、フィールド名、型名の順に引く）:
@@ -253,11 +296,21 @@ static partial class Program
 		{ "UIManager.uiHpBars", new[] { "UIPanel" } },
 		{ "UIManager.uiEnvironmentScreenEffect", new[] { "UIAnchor" } },
 		{ "UI_Gacha.m_PanelGacha", new[] { "UIScrollView" } },
+		{ "UI_AccountLogin.m_PlaceReminder", new[] { "UI_AccountReminder" } },
+		{ "UI_UnitDetail.parameterWindow", new[] { "UIDragScrollView" } },	// ユニットの詳細の能力値のページはめくれる（UI_UnitDetail.OpenImmediate）
+		{ "UI_UnitDetail.m_UICenterOfChild", new[] { "UIPanel", "UIScrollView" } },	// そのページはスクロールビューの中で真ん中に寄る	// 引き継ぎの問い合わせの画面（UI_AccountLogin.ChangeState(Remind) が取る）
+		{ "WeaponInfo.obj", new[] { "BoxCollider" } },	// 武器ガチャの結果の武器の枠は押せる（UI_GachaWeaponResult.PutWeaponInfo が切る）
 		{ "UI_WeaponEditList.m_WeaponList", new[] { "UIScrollView" } },	// 武器の一覧（UI_WeaponEditList.Open が取る）
+		{ "UI_UnitEnhanceDetail.listPanel", new[] { "UIScrollView" } },	// ソウルボードの習得の詳細の素材の一覧（UI_UnitEnhanceDetail.ResetScrollView が取る）
+		{ "UI_WeaponCustomMaterialDetail.m_ListPanel", new[] { "UIScrollView" } },	// 武器のカスタムの素材の一覧（ResetScrollView が取る）
+		{ "UI_WeaponCustomDetailItem.m_ObjSkillIcon", new[] { "UISprite" } },	// カスタムスキルの枠のアイコン（SetupUI がその絵を取る）
+		{ "UI_UnitEnhanceTreeItem.openLight", new[] { "MeshRenderer" } },	// ソウルボードの習得済みの光（UI_UnitEnhanceTreeItem.Update が色を付ける）
+		{ "UI_UnitEnhanceDetail.m_ButtonOKCrystal", new[] { "BoxCollider" } },	// その水晶で習得するボタンは押される（UI_UnitEnhanceDetail.Setup がコライダーを切り替える）
 		{ "PagerInfo.m_ButtonPageP", new[] { "BoxCollider", "TweenPosition" } },	// UI_RuneTab のページ送り
 		{ "PagerInfo.m_ButtonPageM", new[] { "BoxCollider", "TweenPosition" } },
 		{ "FieldCamera", new[] { "Camera" } },
 		{ "UICamera", new[] { "Camera" } },
+		{ "UIManager.m_UICamera", new[] { "Camera", "UIPanel" } },	// UI カメラはパネルも持つ（ボス出現のログがその幅で入ってくる: InGameManager.AddBossAppearLog）
 		{ "ChainLogo", new[] { "UISprite" } },
 		{ "MiniMap.tex", new[] { "MeshRenderer" } },
 		{ "MapInfo.m_3DCameraRenderTexture", new[] { "BlurEffect" } },	// エリアの地図をぼかすカメラ
@@ -265,6 +318,9 @@ static partial class Program
 		{ "UI_AreaLocation.m_UITexture", new[] { "UIButton", "BoxCollider" } },	// 絵のあるロケーションは絵が押される（UI_AreaLocation.SetEnableCollider）
 		{ "TownManager.townCamera", new[] { "Camera" } },	// 街のカメラ、ショップのリスト、カテゴリ、心の進化の一覧
 		{ "ShopTownBuildingList.listPanel", new[] { "UIScrollView" } },
+		{ "ShopBuildingList.listPanel", new[] { "UIScrollView" } },	// ショップの建てる・倉庫のリスト（ShopBuildingList.ResetScrollView）
+		{ "BuildingInfoMenu.originalWeaponStatusCell", new[] { "WeaponStatusCell" } },	// 建物の情報の能力の上がり幅の欄の雛形
+		{ "UI_TownStorage.m_ListRoot", new[] { "UIScrollView" } },	// 倉庫のタブの一覧
 		{ "UI_ShopCategory.decoObject", new[] { "UISprite", "UIButton", "BoxCollider" } },
 		{ "TownEvolMenu.m_ScrollView", new[] { "UIScrollView" } },
 		{ "allButtonArray24", new[] { "BuildingMenuButtonController" } },	// 建物メニューの建設時間短縮チケットのボタン（BUTTON_INDEX.BUILD_TIME_TICKET）
@@ -284,10 +340,21 @@ static partial class Program
 		{ "MapInfo.m_FunctionContainer_TW", new[] { "UI_FunctionBarMenu_TW" } },	// エリアの機能バー（ギルド・チャット。同じ _TW の入れ物）
 		{ "UI_GuildSearch.m_SearchInputLabel", new[] { "UIInput" } },	// ギルド検索の入力欄はその文字（m_SearchInputLabel）を持つ: 打った文字が検索に入る
 		{ "UI_Friend.m_SearchInput", new[] { "UIInput" } },	// フレンドの名前検索の入力欄も、その文字（m_SearchInput）を持つ
+		{ "UI_GuildCreate.m_CreateNameLabel", new[] { "UIInput" } },	// ギルド作成の名前・説明、ギルド編集の説明の入力欄も、その文字を持つ
+		{ "UI_GuildCreate.m_CreateDescriptionLabel", new[] { "UIInput" } }, { "UI_EditGuild.m_DescriptionLabel", new[] { "UIInput" } },
 		{ "UI_UserStatus.m_EmblemEditButton", new[] { "UIButton", "BoxCollider" } },	// プロフィールの紋章の編集ボタン（押せない方はダイアログを出す）
 		{ "UI_UserStatus.m_EmblemNotEditButton", new[] { "UIButton", "BoxCollider" } },
 		{ "UI_GuildSkillTreeItem.openLight", new[] { "MeshRenderer" } },	// ギルドスキルツリーの習得済みの光（UI_GuildSkillTreeItem.Update が色を付ける）
 		{ "UI_WeaponStatus.rootObj", new[] { "UIButtonScale" } },	// 武器強化の値の枠は押すと縮む（初めての強化では止める: UI_SelectWeaponEnhanceDialog.Init）
+		{ "UI_StampButton", new[] { "UITexture", "UIButton", "BoxCollider" } },	// スタンプのボタンはその絵を持つ（UI_EmotionMenu.SetStampButtons）
+		{ "UI_Friend.m_MessageDetailInputLabel", new[] { "UIInput" } },	// メッセージの入力欄はその文字（m_MessageDetailInputLabel）を持つ: 打った文字が送られる
+		{ "UI_InputBirthday.m_LabelYear", new[] { "UI_NumSelector" } },	// 誕生日の年・月の文字はその選択（UI_NumSelector）の表示: 選んだ値が送られる
+		{ "UI_InputBirthday.m_LabelMonth", new[] { "UI_NumSelector" } },
+	};
+	// 別の参照の物に一緒に付いた部品を指す参照（"クラス.フィールド" -> 持ち主のそのフィールド）: 誕生日の年・月の選択は、その文字の選択
+	static readonly Dictionary<string, string> s_OnFieldOf = new Dictionary<string, string>
+	{
+		{ "UI_InputBirthday.m_YearSelector", "m_LabelYear" }, { "UI_InputBirthday.m_MonthSelector", "m_LabelMonth" },
 	};
 	// 一緒に付いた Tween の onFinished にプレハブが繋ぐ持ち主のメソッド（フィールド名 -> Tween の順に）。Tween は止めて置かれ、
 	// ダイアログが有効にして再生する: 閉じ終わりの OnCloseComplete が答えを呼び出し側へ返す（UI_Dialog.cs:254-274）
@@ -308,12 +375,26 @@ static partial class Program
 		"LocationInfo.m_BtnUpdate",	// イベントボードの更新ボタンはボードのロケーションに入るとき作る（UI_Area.SetupEventBoardQuestObjects）
 		"UI_Area.m_AreaViewMode",	// エリアの表示モードは開くときに AddComponent される（UI_ShareHouse.cs:147、無いことが通常の表示: UI_Area.IsViewMode）
 		"MapInfo.m_AreaMenu",	// エリアのメニューは Awake がプレハブ（m_AreaMenuPreab）を複製して入れる（UI_Area.cs:601-604）
+		"HelperViewInfo.nextDeckInfo",	// ヘルパー選択の次のデッキの情報は Awake がエリアのデッキの情報を入れる（別の窓やボタンを作らない: UI_Area.cs:592）
 		// ギルドスキルツリー: メニューと中心の宝石は開くときに作る、項目の宝石・前の項目・札・カメラは作るときに入れる（UI_GuildSkillTree.Open）
 		"UI_GuildSkillTree.m_Menu", "UI_GuildSkillTree.m_StartItem", "UI_GuildSkillTreeItem.m_Gem", "UI_GuildSkillTreeItem.m_GemStone",
 		"UI_GuildSkillTreeItem.m_PrevItem", "UI_GuildSkillTreeItem.m_ParentTree", "UI_GuildSkillTreeItem.m_Label", "UI_GuildSkillTreeItem.parentCamera",
-		"UI_GuildSkillTreeItemLabel.parent", "UI_GuildSkillTreeItemLabel.parentCamera" };
+		"UI_GuildSkillTreeItemLabel.parent", "UI_GuildSkillTreeItemLabel.parentCamera",
+		// 宿屋のソウルボードも同じ: メニュー・中心の宝石・メニューのキャラと詳細は開くときに作る、項目の宝石・前の項目・札・カメラは作るときに入れる
+		// （UI_UnitEnhanceTree.Open, UI_UnitEnhanceTreeMenu.Open/OpenDetail, UI_UnitEnhanceTreeItem.Setup）
+		"UI_UnitEnhanceTree.m_Menu", "UI_UnitEnhanceTree.m_StartItem", "UI_UnitEnhanceTreeMenu.m_Character", "UI_UnitEnhanceTreeMenu.m_UI_UnitEnhanceDetail",
+		"UI_UnitEnhanceTreeMenu.m_UI_UnitEnhanceExBoardDetail", "UI_UnitEnhanceDetail.treeItem", "UI_UnitEnhanceExBoardDetail.treeItem",
+		"UI_UnitEnhanceTreeItem.m_Gem", "UI_UnitEnhanceTreeItem.m_GemStone", "UI_UnitEnhanceTreeItem.m_PrevItem", "UI_UnitEnhanceTreeItem.m_ParentTree",
+		"UI_UnitEnhanceTreeItem.m_Label", "UI_UnitEnhanceTreeItem.parentCamera", "UI_UnitEnhanceTreeItemLabel.parent", "UI_UnitEnhanceTreeItemLabel.parentCamera" };
 	// 一緒に付くアニメーションが自分のクリップ（その名前の、長さのない）を持つ参照（CompleteLogo.PlayLogo が clip.name を再生する）
 	static readonly string[] s_Clipped = { "CompleteLogo.upgradeLogo", "CompleteLogo.completeLogo" };
+	// プレハブのアニメーションが持つクリップ（長さのない、"_loop" で終わるものは繰り返す）: 武器のカスタムの演出は繰り返しのクリップの
+	// 終わりを待ってまた再生する（UI_WeaponCustomShop.PlayGingaLoopAnim, PlaySkillChangeOutLoopAnim）
+	static readonly Dictionary<string, string[]> s_Clips = new Dictionary<string, string[]>
+	{
+		{ "UI_WeaponCustomShop.m_AnimationGinga", new[] { "weaponshop_skillchange_ginga", "weaponshop_skillchange_ginga_loop" } },
+		{ "UI_WeaponCustomShop.m_AnimationSkillChange", new[] { "weapon_skillchange", "weapon_out", "weapon_out_loop" } },
+	};
 	// プレハブで閉じて（非アクティブで）置かれる参照（"クラス.フィールド"）と、持ち主の別の参照の下に置かれる参照（-> そのフィールド）:
 	// エリアの協力ルームの画面は ChangePlace(Coop) で開き、その感情メニューはルームに入ってから起きる（UI_Area_CoopInfo.cs:193-226）
 	// 探索の編成の一覧は編成を開くとき有効になる（UI_ExploreMenu.cs:454）
@@ -323,13 +404,25 @@ static partial class Program
 		// ダイアログの OK・やめるは開くとき種類ごとに出し分ける（UI_Dialog.SetupButtons）: コンティニューは はい・いいえ・リトライだけ（UI_ContinueDialog.SetupButtons）
 		"UI_Dialog.m_ButtonOK", "UI_Dialog.m_Cancel",
 		// プロフィールの紋章の押せない編集ボタン・「紋章なし」は開くとき出す（UI_UserStatus.Open）
-		"UI_UserStatus.m_EmblemNotEditButton", "UI_UserStatus.m_LabelNoEmblem" };
+		"UI_UserStatus.m_EmblemNotEditButton", "UI_UserStatus.m_LabelNoEmblem",
+		// ロケーションの会話の選択肢のボタンは選ぶときに出す（UI_LocationTalk.OpenSelector）
+		"UI_LocationTalk.m_SelectButton0", "UI_LocationTalk.m_SelectButton1",
+
+		"DeckInfo.m_QuestInfoDetailWindow" };	// デッキのクエスト情報の詳細の窓は押して開く
 	static readonly Dictionary<string, string> s_UnderField = new Dictionary<string, string> { { "CoopInfo.emotionMenu", "m_PlaceCoop" },
 		// プロフィールの紋章の絵・「紋章なし」・編集ボタンは紋章の欄の中: 紋章が開いていないと欄ごと隠れる（UI_UserStatus.Open）
 		{ "UI_UserStatus.m_TextureEmblem", "m_GroupEmblem" }, { "UI_UserStatus.m_LabelNoEmblem", "m_GroupEmblem" },
 		{ "UI_UserStatus.m_EmblemEditButton", "m_GroupEmblem" }, { "UI_UserStatus.m_EmblemNotEditButton", "m_GroupEmblem" },
 		// ドカーンのログイン日数は板の根の下: 報酬を閉じると一緒に隠れる（UI_Roulette.Play）
 		{ "UI_Roulette.m_LoginCountLabel", "m_Root" },
+		// ロケーションの会話の選択肢の文字はそのボタンの上（選ぶと一緒に隠れる: UI_LocationTalk.CloseSelector）
+		{ "UI_LocationTalk.m_SelectLabel0", "m_SelectButton0" }, { "UI_LocationTalk.m_SelectLabel1", "m_SelectButton1" },
+		// ユニットの詳細のページは真ん中に寄せる部品（m_UICenterOfChild）の子
+		{ "UI_UnitDetail.parameterWindow", "m_UICenterOfChild" }, { "UI_UnitDetail.skillWindow", "m_UICenterOfChild" },
+		{ "UI_UnitDetail.descriptionWindow", "m_UICenterOfChild" }, { "UI_UnitDetail.recordWindow", "m_UICenterOfChild" },
+		// デッキのクエストの番号・名前・クリア条件はクエスト情報の窓の中（詳細を開くと隠れる）
+		{ "DeckInfo.m_QuestLabel", "m_QuestInfoWindow" }, { "DeckInfo.m_QuestTitle", "m_QuestInfoWindow" },
+		{ "DeckInfo.m_QuestClearCondition", "m_QuestInfoWindow" },
 		// ギルドスキルツリーのメニューの詳細（種類・効果・費用・習得ボタン）は詳細の窓の中: 閉じると隠れる（UI_GuildSkillTreeMenu.CloseDetails）
 		{ "UI_GuildSkillTreeMenu.m_ParameterIcon", "m_DetailRoot" }, { "UI_GuildSkillTreeMenu.m_SkillIcon", "m_DetailRoot" },
 		{ "UI_GuildSkillTreeMenu.m_TypeNameLabel", "m_DetailRoot" }, { "UI_GuildSkillTreeMenu.m_EffectNameLabel", "m_DetailRoot" },
@@ -356,6 +449,12 @@ static partial class Program
 		{ "UI_UserGuildListItem.m_RoleLabel", "m_GuildInfoBg" }, { "UI_UserGuildListItem.m_BpLabel", "m_BpBg" },
 		{ "UI_UserGuildListItem.m_EliteBg", "m_ProfileInfoBg" }, { "UI_UserGuildListItem.m_EliteLabel", "m_EliteBg" },
 		{ "UI_UserGuildListItem.m_CommentLabel", "m_ProfileInfoBg" }, { "UI_UserGuildListItem.m_DateLabel", "m_ProfileInfoBg" },
+		// フレンドのメッセージ: 送る相手の一覧・並べ替えはメッセージのページ、履歴・送信ボタンは履歴のページ、その入口はトップのページの中
+		// （ページを切り替えると隠れる: UI_Friend.disableAllPages）。入力の文字は一覧の全員へ送るときも使う（ExeSendMessageAll）
+		{ "UI_Friend.m_TopMessageButton", "m_TopPage" }, { "UI_Friend.m_MessagePlaceFriendList", "m_MessagePage" },
+		{ "UI_Friend.m_messageFriendSortButtonLabel", "m_MessagePage" }, { "UI_Friend.m_messageFriendSortButton", "m_MessagePage" },
+		{ "UI_Friend.m_MessageDetailInput", "m_MessageDetailPage" }, { "UI_Friend.m_MessageDetailSendButton", "m_MessageDetailPage" },
+		{ "UI_Friend.m_MessageDetailPlaceMessageList", "m_MessageDetailPage" },
 	};
 	// ボタンの UIButtonMessage がプレハブで送るメッセージ（"クラス.フィールド" -> 持ち主のメソッド）: 押すと持ち主へ届く
 	static readonly Dictionary<string, string> s_Messages = new Dictionary<string, string>
@@ -365,6 +464,8 @@ static partial class Program
 		{ "UI_QuestListItem.m_ButtonBG", "OnButton" },	// クエスト一覧の行（UI_QuestListItem.cs:872）
 		{ "UI_UserStatus.m_EmblemEditButton", "OnButton" },	// プロフィールの紋章の編集ボタン（UI_UserStatus.OnButton が名前で見分ける）
 		{ "UI_UserStatus.m_EmblemNotEditButton", "OnButton" },
+		{ "RoomHeaderButtonControl.m_EditChara", "OnButtonCharaChange" },	// 協力ルームの編成ボタン（RoomHeaderButtonControl がそれぞれ受ける）
+		{ "RoomHeaderButtonControl.m_EditDeck", "OnButtonCardEdit" }, { "RoomHeaderButtonControl.m_Coop4OnlineButton", "OnButtonOpenOnline" },
 	};
 	// コードが名前で見分けるプレハブの中のオブジェクトの名前（"クラス.フィールド" -> 名前）: 探索の依頼の種類のボタンの雛形
 	// （複製は "TopBtn(Clone)"、UI_ExploreMenu.OnButton）
@@ -374,6 +475,10 @@ static partial class Program
 		{ "UI_ExploreMenu.m_ButtonChallenge", "Button (btn_challenge) Deck" },	// 探索の出発ボタン（UI_ExploreMenu.OnButton が名前で見分ける）
 		{ "UI_SelectWeaponEnhanceDialog.m_okButton", "OK Button" }, { "UI_SelectWeaponEnhanceDialog.m_backButton", "Back Button" },	// 武器強化のボタン（OnButton が名前で見分ける）
 		{ "UI_UserStatus.m_EmblemEditButton", "Button Emblem Edit" }, { "UI_UserStatus.m_EmblemNotEditButton", "Button Emblem Not Edit" },
+		// ユニットの詳細のページ（UI_UnitDetail.OnCenterOfChild が真ん中のページの名前の "Page " のあとを UI_UnitDetail.Page として読む）
+		{ "UI_UnitDetail.parameterWindow", "Page Param" }, { "UI_UnitDetail.skillWindow", "Page Skill" },
+		{ "UI_UnitDetail.descriptionWindow", "Page Description" }, { "UI_UnitDetail.recordWindow", "Page Record" },
+		{ "UI_UnitEnhanceDetail.m_ButtonOKNormal", "Button OK Normal" },	// ソウルボードの習得ボタン（UI_UnitEnhanceDetail.OnButton が名前で見分ける）
 	};
 	// プレハブ（資産）を指す Object 型の参照 -> そのプレハブの名前（付くクラスは同名）: エリアのメニューは Awake が複製する
 	static readonly Dictionary<string, string> s_PrefabAssets = new Dictionary<string, string>
@@ -384,13 +489,22 @@ static partial class Program
 		{ "UI_Friend.m_FriendDetailPrefab", "UI_FriendDetail" },
 		{ "UI_FriendList.m_ItemPrefab", "UI_FriendListItem" },
 		{ "UI_FriendList.m_ItemSearchPrefab", "UI_FriendListItem" },
+		{ "UI_Friend.m_FriendMessageListPrefab", "UI_FriendMessageList" },	// メッセージの履歴と、その自分・相手の吹き出し
+		{ "UI_FriendMessageList.m_ItemPrefab", "UI_FriendMessageListItem" }, { "UI_FriendMessageList.m_FriendItemPrefab", "UI_FriendMessageListItem" },
 		{ "ShopMenuBuild.m_CategoryMenuPrefab", "UI_ShopCategory" },	// 街のショップのカテゴリメニューとリストの項目、心の進化の一覧の項目
 		{ "ShopMenuLevelUp.m_CategoryMenuPrefab", "UI_ShopCategory" },
 		{ "ShopTownBuildingList.listItemPrefab", "ShopLevelUpListItem" },
+		{ "ShopBuildingList.listItemPrefab", "ShopBuildingListItem" },	// ショップの建てる・倉庫のリストの項目、お出かけのフレンドの項目
+		{ "TravelListMenu.itemPrefab", "TravelListItem" },
+		{ "ShopMenuStorage.m_StoragePrefab", "UI_TownStorage" },	// ショップの倉庫のタブ（一括で収納する建物の一覧）
 		{ "TownEvolMenu.m_ItemPrefab", "TownEvolMenuItem" },
+		{ "UI_WeaponCustomMaterialDetail.m_ListItemPrefab", "UI_WeaponCustomMaterialDetailRune" },	// 武器のカスタムの素材の項目
 	};
 	// プレハブが指すアート（アトラス、描画部品のマテリアル）は無いので空の代わり
 	static readonly string[] s_Art = { "exAtlas", "Material" };
+	// シーンが指すシェーダー（アート: 名前だけの空のもの）: キャラクターの輪郭のシェーダー（Character.SetupDefaultShader がマテリアルに
+	// 入れ、複製されたキャラクター（宿屋のソウルボードのメニューのキャラ）の Start がその名前を読む）
+	static readonly string[] s_Shaders = { "CharacterManager.outlineShader", "CharacterManager.outlineShaderZTest" };
 	// マップチップのモデル（アート）の代わりは、キャラクターが立つ平らな地面の1マス（FieldModel.meter 四方）。
 	// その面はマップチップの当たりの部分（マテリアル HIT_allhit）
 	static readonly string[] s_Ground = { "mdl_bg_" };
@@ -403,12 +517,13 @@ static partial class Program
 	static readonly string[] s_Models = { "ply_", "mns_" };
 	static readonly string[] s_Standing = { "mns_" };
 	// コライダーがトリガーのプレハブ
-	static readonly string[] s_Triggers = { "CharacterHit", "CharacterHitCapsule" };
+	static readonly string[] s_Triggers = { "CharacterHit", "CharacterHitCapsule", "TouchWarpBox" };
 	// 配列の要素ごとに派生クラスの違う参照（"クラス.フィールド" -> 添字順のクラス）: フッターのボタンは FooterMainCategory の順
 	static readonly Dictionary<string, string[]> s_Elements = new Dictionary<string, string[]>
 	{
 		{ "UI_FooterMenu.m_mainButtons", new[] { "UI_FooterMainButtonQuest", "UI_FooterMainButtonTown", "UI_FooterMainButtonParty",
 			"UI_FooterMainButtonPortal", "UI_FooterMainButtonGacha" } },
+		{ "SelectableButtonGroup.m_ButtonList", new[] { "SelectableRoomTagButton" } },	// 公開の窓のタグのボタン（OpenOnlineDialog.GetCurrentTagList）
 	};
 	// 装備品の一覧のプレハブの子（UI_AccessoryListBase.Awake が道の名前で探す札・ボタン・パネル）
 	static readonly string[] s_AccessoryListParts = { "Anchor AccessoryName/Sprite Name BG/Label Name:UILabel",
@@ -440,6 +555,7 @@ static partial class Program
 			"rainbow_highlune", "raobow_starlune", "new", "get" } },	// ガチャのレアリティの演出（UI_Gacha.SetupEffectRarity が名前で探す）
 		// ロケーションの景色（アセットバンドル Location/Prefab/<iconName>）は自分の背景カメラを持つ: ロケーションの絵はその描く先（UI_Area.SetLocationBGTexture）
 		{ "Location_Prefab_board", new[] { "BGCamera:Camera" } }, { "Location_Prefab_tower", new[] { "BGCamera:Camera" } },
+		{ "logo_missioncomplete_island", new[] { "logo_missioncomplete_island/base/posision" } },	// エリアクリアのロゴ（UI_AreaClear.OpenImp が報酬の置き場を名前で探す）
 		{ "UI_UnitListItem", new[] { "Root/Sprite elm:UISprite" } },	// 無限ダンジョンのデッキは属性の背景を名前で探す（UI_InfiniteDeckListItem）
 		{ "UI_AccessoriesEquipList", s_AccessoryListParts.Concat(s_AccessoryEquipListParts).ToArray() }, { "UI_AccessoryEditListStorage", s_AccessoryListParts },
 		{ "UI_AccessoryCustomListStorage", s_AccessoryListParts },
@@ -448,14 +564,18 @@ static partial class Program
 		{ "SoulBoard_Prefabs_AgiGem_v2", new[] { "lunerare:MeshRenderer" } }, { "SoulBoard_Prefabs_SPGem_v2", new[] { "lunerare:MeshRenderer" } },
 		{ "SoulBoard_Prefabs_HPGem_v2", new[] { "lunerare:MeshRenderer" } }, { "SoulBoard_Prefabs_DefGem_v2", new[] { "lunerare:MeshRenderer" } },
 		{ "SoulBoard_Prefabs_SkillGem_v2", new[] { "lunerare:MeshRenderer" } },
+		// ぷにコン: 溜めで出るスキルのアイコンは、指を離したところのコライダーの名前で見分ける（UserController.ControlInvokeSkill: UICamera.lastHit）
+		{ "VirtualJoyStick", new[] { "Skill1:BoxCollider", "Skill2:BoxCollider", "Skill3:BoxCollider", "Skill4:BoxCollider" } },
 	};
 
-	// 根のコライダーが押されるプレハブ: その UIButtonMessage が押す・離すを持ち主へ送る（UI_UnitListItem の OnDragOut は根が受ける）
+	// 根のコライダーが押されるプレハブ: その UIButtonMessage が押す・離す・クリックを持ち主へ送る（UI_UnitListItem の OnDragOut は根が受ける。
+	// クリックの OnButton は押したときの OnPressButton のあとで m_OnClick を呼ぶ: デッキ・宿屋・ヘルパーのユニットの詳細）
 	static readonly Dictionary<string, string[]> s_RootMessages = new Dictionary<string, string[]>
 	{
 		{ "UI_UnitListItem", new[] { "OnPressButton", "OnReleaseButton" } },
 		{ "UI_EventBoardQuestListUpdateButton", new[] { "OnButton" } },	// イベントボードの更新ボタン: 押すとエリアの OnButton へ（送り先はエリアが入れる）
 		{ "OutGame_SeriesEvent_EntryButton_series", new[] { "OnButton" } },	// シリーズイベントの入口ボタン（UI_SeriesEventButton.OnButton）
+		{ "UI_UnitListItem", new[] { "OnPressButton", "OnReleaseButton", "OnButton" } },
 	};
 	// 横に並ぶリストの要素（"クラス.フィールド" -> 名前の頭、空ならそのまま）: パーティの4枠は上に横並び、空きの印は枠に重なり
 	// ドロップを受ける（UI_UnitSelectList.OnDropItem が Empty0.. の名前で見分ける）
@@ -562,12 +682,19 @@ static partial class Program
 	}
 
 	// シーンを組む: ルートごとに非アクティブで部品を付け、シーンの持つ参照を埋めてからアクティブにする（Awake は値が入ってから）
-	static void LoadScene(string scene, bool additive) { LoadScene(scene, additive, int.MaxValue); }
-	static void LoadScene(string scene, bool additive, int rootCount)
+	static void LoadScene(string scene, bool additive)
+	{
+		// タイトルへ戻る（Register の読み直し、UI_Menu の Title）: 常駐の SceneManager があると Splash は Common を読まないので、
+		// Common の常駐しないルート（登録確認の RegisterManager）は Register と一緒に組む
+		bool again = scene == "Register" && s_Made.Any(c => c != null && c.GetType().Name == "SceneManager");
+		LoadScene(scene, additive, int.MaxValue);
+		if (again) LoadScene("Common", true, int.MaxValue, 1);
+	}
+	static void LoadScene(string scene, bool additive, int rootCount, int firstRoot = 0)
 	{
 		if (!s_Scenes.TryGetValue(scene, out string[][] roots)) { Log("scene '" + scene + "': not in the table, empty"); return; }
 		List<string> made = new List<string>(), missing = new List<string>();
-		foreach (string[] names in roots.Take(rootCount))
+		foreach (string[] names in roots.Skip(firstRoot).Take(rootCount))
 		{
 			GameObject root = new GameObject(names[0]);
 			root.SetActive(false);
@@ -587,6 +714,7 @@ static partial class Program
 				FillReferences(c);
 				if (name == "NetworkManager" && s_AppHost != null) SetHosts(c);
 			}
+			if (s_KeptRoots.Contains(names[0])) UnityEngine.Object.DontDestroyOnLoad(root);
 			root.SetActive(true);
 		}
 		Log("scene '" + scene + "'" + (additive ? " (additive)" : "") + ": up " + (made.Count > 0 ? string.Join(", ", made) : "nothing")
@@ -618,7 +746,7 @@ static partial class Program
 				m.target = prefab;
 				m.functionName = send;
 				FieldInfo trigger = typeof(UIButtonMessage).GetField("trigger", BindingFlags.Instance | BindingFlags.NonPublic);
-				trigger.SetValue(m, Enum.Parse(trigger.FieldType, send.Contains("Press") ? "OnPress" : "OnRelease"));
+				trigger.SetValue(m, Enum.Parse(trigger.FieldType, send.Contains("Press") ? "OnPress" : send.Contains("Release") ? "OnRelease" : "OnClick"));
 			}
 		}
 		if (s_Ground.Any(g => prefab.name.Contains(g)))
@@ -692,19 +820,30 @@ static partial class Program
 		return !ft.IsAbstract && (ft == typeof(GameObject) || typeof(Component).IsAssignableFrom(ft));
 	}
 
-	static object NewReference(Component owner, string key, string name, Type ft)
+	static object NewReference(Component owner, string key, string name, Type ft, object holder = null)
 	{
 		// 部品が自分と同じ型を指す参照（中のクラスの m_Owner など）はその部品自身
 		if (ft.IsInstanceOfType(owner)) return owner;
+		if (s_OnFieldOf.TryGetValue(key, out string of) && owner.GetType().GetField(of, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic)?.GetValue(owner) is Component on && on.GetComponent(ft) is Component same) return same;
 		// プレハブの中の部品から上の部品への参照（持ち主など）は、新しく作らずその部品を指す
 		if (s_Nesting > 1 && ft.Assembly == s_Game)
 			for (Transform up = owner.transform; up != null; up = up.parent)
 				if (up.GetComponent(ft) is Component above) return above;
 		GameObject child = new GameObject(s_ObjectNames.TryGetValue(key, out string named) ? named : name);
 		child.transform.parent = owner.transform;
-		if (s_UnderField.TryGetValue(key, out string field) && owner.GetType().GetField(field, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic)?.GetValue(owner) is GameObject place)
+		if (s_UnderField.TryGetValue(key, out string field) && (holder ?? owner).GetType().GetField(field, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic)?.GetValue(holder ?? owner) is object held
+			&& (held as GameObject ?? (held as Component)?.gameObject) is GameObject place)
 			child.transform.parent = place.transform;
 		if (s_Inactive.Contains(key)) child.SetActive(false);
+		if (s_Buttons.TryGetValue(key, out string button))
+		{
+			GameObject pressed = new GameObject(button);
+			pressed.transform.parent = child.transform;
+			pressed.AddComponent<BoxCollider>();
+			UIButtonMessage send = pressed.AddComponent<UIButtonMessage>();
+			send.target = owner.gameObject;
+			send.functionName = "OnButton";
+		}
 		if (s_Under.TryGetValue(key, out string under))
 			foreach (string step in under.Split('/'))
 			{
@@ -777,7 +916,9 @@ static partial class Program
 		if (v == null && s_PrefabAssets.TryGetValue(declaring.Name + "." + f.Name, out string asset)) f.SetValue(target, Resources.Load(asset));
 		else if (IsReference(ft))
 		{
-			if (!(v is UnityEngine.Object o && o != null) && !s_SetAtRunTime.Contains(declaring.Name + "." + f.Name)) f.SetValue(target, NewReference(owner, declaring.Name + "." + f.Name, f.Name, ft));
+			if (!(v is UnityEngine.Object o && o != null) && !s_SetAtRunTime.Contains(declaring.Name + "." + f.Name)) f.SetValue(target, NewReference(owner, declaring.Name + "." + f.Name, f.Name, ft, target));
+			if (f.GetValue(target) is Animation clipped && s_Clips.TryGetValue(declaring.Name + "." + f.Name, out string[] clips))
+				foreach (string c in clips) clipped.AddClip(new AnimationClip { name = c, wrapMode = c.EndsWith("_loop") ? WrapMode.Loop : WrapMode.Once }, c);
 		}
 		else if (ft.IsGenericType && ft.GetGenericTypeDefinition() == typeof(List<>) && (v == null || s_ListSizes.ContainsKey(declaring.Name + "." + f.Name)))
 		{
@@ -797,6 +938,8 @@ static partial class Program
 				if (s_ListParents.TryGetValue(declaring.Name + "." + f.Name, out string parent) && declaring.GetField(parent, BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.Public)?.GetValue(target) is GameObject under)
 					foreach (Component c in list) c.transform.parent = under.transform;
 			}
+			else if (et == typeof(Texture2D) && s_ListSizes.TryGetValue(declaring.Name + "." + f.Name, out string pictures))
+				for (int i = 0; i < int.Parse(pictures); i++) list.Add(new Texture2D(4, 4));	// 絵のリストは、その数だけ空の絵
 			else if (depth < 2 && et.IsClass && et.IsSerializable && et.Assembly == s_Game && s_ListSizes.TryGetValue(declaring.Name + "." + f.Name, out string size))
 				for (int i = 0; i < int.Parse(size); i++)	// ゲームのクラスの要素（パネルの部品の組など）は、その参照も埋める
 				{
@@ -806,6 +949,7 @@ static partial class Program
 				}
 			f.SetValue(target, list);
 		}
+		else if (v == null && ft == typeof(Shader) && s_Shaders.Contains(declaring.Name + "." + f.Name)) f.SetValue(target, Shader.Find(f.Name));
 		else if (v == null && s_Art.Contains(ft.Name)) f.SetValue(target, Art(ft));
 		else if (ft.IsArray && (v == null || ((Array)v).Length == 0 && s_ListSizes.ContainsKey(declaring.Name + "." + f.Name)) && !ft.GetElementType().IsArray)	// 配列の配列は保存されない
 		{
@@ -816,7 +960,7 @@ static partial class Program
 			Array array = Array.CreateInstance(et, size);
 			for (int i = 0; i < array.Length; i++)
 				if (!typeof(UnityEngine.Object).IsAssignableFrom(et)) array.SetValue(Activator.CreateInstance(et, true), i);
-				else if (held && IsReference(et)) array.SetValue(NewReference(owner, "", f.Name + i, et), i);
+				else if (held && IsReference(et)) array.SetValue(NewReference(owner, "", f.Name + i, s_Elements.TryGetValue(declaring.Name + "." + f.Name, out string[] kinds) ? Find(kinds[i]) : et), i);
 			f.SetValue(target, array);
 			if (held && !typeof(UnityEngine.Object).IsAssignableFrom(et)) Fill(owner, declaring, target, f, depth);	// 要素をプレハブの部品として
 		}
@@ -841,7 +985,7 @@ static partial class Program
 				FillFields(owner, ft.GetElementType(), array.GetValue(i), depth + 1);
 			}
 		}
-		else if (depth < 2 && ft.IsClass && ft.IsSerializable && !ft.IsAbstract && ft.Assembly == s_Game && !typeof(Delegate).IsAssignableFrom(ft))
+		else if (depth < 2 && ft.IsClass && ft.IsSerializable && !ft.IsAbstract && ft.Assembly == s_Game && !typeof(Delegate).IsAssignableFrom(ft) && !s_SetAtRunTime.Contains(declaring.Name + "." + f.Name))
 		{
 			if (v == null) f.SetValue(target, v = Activator.CreateInstance(ft, true));
 			FillFields(owner, ft, v, depth + 1);

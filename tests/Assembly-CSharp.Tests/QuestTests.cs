@@ -211,7 +211,7 @@ public class QuestTests
 		}
 	}
 
-	static TModel Request<TSend, TModel>(string url, TSend send) where TModel : BaseModel
+	internal static TModel Request<TSend, TModel>(string url, TSend send) where TModel : BaseModel
 	{
 		TModel answer = null;
 		NetworkManager.I.Request<TSend, TModel>(url, send, m => answer = m);
@@ -220,14 +220,14 @@ public class QuestTests
 		return answer;
 	}
 
-	static T Wait<T>(System.Func<T> until) where T : class
+	internal static T Wait<T>(System.Func<T> until) where T : class
 	{
 		T found = null;
 		Wait(() => (found = until()) != null);
 		return found;
 	}
 
-	static void Wait(System.Func<bool> until)
+	internal static void Wait(System.Func<bool> until)
 	{
 		for (System.Diagnostics.Stopwatch clock = System.Diagnostics.Stopwatch.StartNew(); clock.Elapsed.TotalSeconds < 60 && !until(); )	// at most 60 s of a busy machine
 		{
