@@ -180,8 +180,9 @@ public sealed partial class GameServer
 	}
 
 	// The roulette's model, its back and the rewards' models (Roulette/Models/*.prefab), the accessories' pictures
-	// (Accessory/Textures/...): blank placeholders
+	// (Accessory/Textures/...), the random drops' screen, its items and result (Event/RandomAccessory/Prefab/...): blank placeholders
 	[Asset("Roulette/")]
 	[Asset("Accessory/")]
+	[Asset("Event/RandomAccessory/")]
 	byte[] RouletteArt(Call call) { return new byte[0]; }
 }

@@ -572,10 +572,9 @@ static partial class Program
 	// クリックの OnButton は押したときの OnPressButton のあとで m_OnClick を呼ぶ: デッキ・宿屋・ヘルパーのユニットの詳細）
 	static readonly Dictionary<string, string[]> s_RootMessages = new Dictionary<string, string[]>
 	{
-		{ "UI_UnitListItem", new[] { "OnPressButton", "OnReleaseButton" } },
+		{ "UI_UnitListItem", new[] { "OnPressButton", "OnReleaseButton", "OnButton" } },
 		{ "UI_EventBoardQuestListUpdateButton", new[] { "OnButton" } },	// イベントボードの更新ボタン: 押すとエリアの OnButton へ（送り先はエリアが入れる）
 		{ "OutGame_SeriesEvent_EntryButton_series", new[] { "OnButton" } },	// シリーズイベントの入口ボタン（UI_SeriesEventButton.OnButton）
-		{ "UI_UnitListItem", new[] { "OnPressButton", "OnReleaseButton", "OnButton" } },
 	};
 	// 横に並ぶリストの要素（"クラス.フィールド" -> 名前の頭、空ならそのまま）: パーティの4枠は上に横並び、空きの印は枠に重なり
 	// ドロップを受ける（UI_UnitSelectList.OnDropItem が Empty0.. の名前で見分ける）
