@@ -159,13 +159,13 @@ static partial class Program
 		{ "UI_ConstructionGauge", new[] { "Label/UILabel" } },
 		{ "TownManager", new[] { "TownObjectRecycle/TownObjectRecycle" } },	// 街の収納した建物の置き場（TownManager.CoroutineRequestServerStorageBuilding）
 		{ "logo_guildjoined", new[] { "Animation" } },	// ギルド入会のロゴは動き、終わると LogoTrigger が完了を知らせる（UI_GuildShowInfo.ShowJoinGuildLogo）
-		// ドカーンの板（UI_Roulette.Setup が m_Root の下から集め、順に光らせる: 絵のレンダラーを持つ）
 		{ "UI_SelectWeaponEnhanceDialog", new[] { "m_decideWindow/Decide Button/UIButton", "elementFrame/UISprite" } },	// 武器強化の決める窓の決定ボタン、属性の枠
 		// ランダムドロップの受け取りの結果（UI_ResultAccessoryDialog.Awake が道の名前で探す）
 		{ "Event_RandomAccessory_Prefab_UI_SelectRandomAccessoryResultDialog", new[] { "Sprite BG Collider Dialog/UISprite", "Anchor/Sprite Accessory/UITexture",
 			"Anchor/Anchor Dialog/Accessory Name/Boarder/Label Name/UILabel", "Anchor/Anchor Dialog/Sale Gold Counter/Sprite Sale Gold BG/Label Sale Gold Title/Label Sale Gold Value/UILabel",
 			"Anchor/Anchor Dialog/ItemsRoot/Passive Skill 1/UI_WeaponSkillDetailItem", "Anchor/Anchor Dialog/ItemsRoot/Passive Skill 2/UI_WeaponSkillDetailItem",
 			"Anchor/Anchor Dialog/ItemsRoot/Passive Skill 3/UI_WeaponSkillDetailItem" } },
+		// ドカーンの板（UI_Roulette.Setup が m_Root の下から集め、順に光らせる: 絵のレンダラーを持つ）
 		{ "Roulette_Models_roulette_1", new[] { 1, 2, 3 }.SelectMany(i => new[] { "m_Root/board" + i + "/MeshRenderer", "m_Root/board" + i + "/UI_RouletteSection" }).ToArray() },
 		{ "logo_guildcreated", new[] { "Animation" } },	// ギルド作成のロゴも（UI_GuildCreate.ShowCreateGuildLogo）
 	};

@@ -21,14 +21,24 @@ public class AreaSequenceTests : IClassFixture<AreaSequenceTests.Player3>
 		public Player3()
 		{
 			TitleScreenTests.ClearScene();
+			SaveData.DeleteKey(SaveData.Key.Account);	// a device of no account: the saves an earlier test left (its bonus clock) gone
+			PlayerPrefs.DeleteAll();
 			string host = "http://127.0.0.1:" + CoopRelayTests.FreePort() + "/";
 			m_Server = new GameServer(host, s => { lock (s_Log) s_Log.Add(s); }) { RelayPort = CoopRelayTests.FreePort() };
 			m_Server.Start();
-			Program.StartCommon(host);
-			EngineLoop.RunFrame();
-			Login();
-			UI_RouletteRewardDialog reward = CloseRoulette();
-			Reward = TitleScreenTests.Get<UILabel>(reward, "m_RewardLabel").text;
+			try
+			{
+				Program.StartCommon(host);
+				EngineLoop.RunFrame();
+				Login();
+				UI_RouletteRewardDialog reward = CloseRoulette();
+				Reward = TitleScreenTests.Get<UILabel>(reward, "m_RewardLabel").text;
+			}
+			catch
+			{
+				Dispose();	// xunit disposes no fixture whose constructor threw
+				throw;
+			}
 		}
 
 		public void Dispose()
