@@ -61,6 +61,12 @@ static partial class Program
 			+ "UI_UnitListItemTradePrize UI_TradeListItem = UI_UnitListItem",
 		"UI_FriendListItemQuest = UI_FriendListItem", "UI_FriendDetail = UI_FriendDetail UIPanel",
 		"UI_TutorialComicGuidance = UI_ComicGuidanceDialog", "UI_Countdown = UI_CountdownController",
+		"Roulette_Models_roulette_1 = UI_Roulette Camera",	// ログインボーナスのドカーン（バンドル Roulette/Models/roulette_1.prefab、自分のカメラを持つ）
+		"OutGame_SeriesEvent_EntryButton_series = UI_SeriesEventButton", "OutGame_SeriesEvent_Atlas_series = UIAtlas",	// シリーズイベントの入口ボタンとアトラス（バンドル）
+		"Event_RandomAccessory_Prefab_UI_SelectRandomAccessory = UI_SelectRandomAccessory",	// ランダムドロップのアクセサリの選択（バンドル）と、その項目・報酬・結果
+		"Event_RandomAccessory_Prefab_UI_SelectRandomAccessoryItem = UI_SelectRandomAccessoryItem",
+		"Event_RandomAccessory_Prefab_UI_SelectRandomAccessoryReward = UI_SelectRandomAccessoryReward",
+		"Event_RandomAccessory_Prefab_UI_SelectRandomAccessoryResultDialog = UI_SelectRandomAccessoryResultDialog",
 		"UI_AreaAnimationBalloon = UI_AreaBalloon", "UI_WeaponEnhanceDoor = UI_WeaponEnhanceLocationBg",
 		"HandicapBar HandicapMapButton = UI_HandicapBar", "UI_AreaMonsterModelView UI_AreaDeckBG LocationBG = UITexture",
 		"UI_LimitItemAlert_ItemName = UI_LimitItemAlertList", "UI_ShareHouseVisitorList = UI_ShareHouse2VisitorList",
@@ -153,6 +159,14 @@ static partial class Program
 		{ "UI_ConstructionGauge", new[] { "Label/UILabel" } },
 		{ "TownManager", new[] { "TownObjectRecycle/TownObjectRecycle" } },	// 街の収納した建物の置き場（TownManager.CoroutineRequestServerStorageBuilding）
 		{ "logo_guildjoined", new[] { "Animation" } },	// ギルド入会のロゴは動き、終わると LogoTrigger が完了を知らせる（UI_GuildShowInfo.ShowJoinGuildLogo）
+		{ "UI_SelectWeaponEnhanceDialog", new[] { "m_decideWindow/Decide Button/UIButton", "elementFrame/UISprite" } },	// 武器強化の決める窓の決定ボタン、属性の枠
+		// ランダムドロップの受け取りの結果（UI_ResultAccessoryDialog.Awake が道の名前で探す）
+		{ "Event_RandomAccessory_Prefab_UI_SelectRandomAccessoryResultDialog", new[] { "Sprite BG Collider Dialog/UISprite", "Anchor/Sprite Accessory/UITexture",
+			"Anchor/Anchor Dialog/Accessory Name/Boarder/Label Name/UILabel", "Anchor/Anchor Dialog/Sale Gold Counter/Sprite Sale Gold BG/Label Sale Gold Title/Label Sale Gold Value/UILabel",
+			"Anchor/Anchor Dialog/ItemsRoot/Passive Skill 1/UI_WeaponSkillDetailItem", "Anchor/Anchor Dialog/ItemsRoot/Passive Skill 2/UI_WeaponSkillDetailItem",
+			"Anchor/Anchor Dialog/ItemsRoot/Passive Skill 3/UI_WeaponSkillDetailItem" } },
+		// ドカーンの板（UI_Roulette.Setup が m_Root の下から集め、順に光らせる: 絵のレンダラーを持つ）
+		{ "Roulette_Models_roulette_1", new[] { 1, 2, 3 }.SelectMany(i => new[] { "m_Root/board" + i + "/MeshRenderer", "m_Root/board" + i + "/UI_RouletteSection" }).ToArray() },
 		{ "logo_guildcreated", new[] { "Animation" } },	// ギルド作成のロゴも（UI_GuildCreate.ShowCreateGuildLogo）
 	};
 	// 建物の合成のダイアログ（UI_BuildingCompose.Awake が名前で探す）: 名前・説明・所持金・費用、パラメータ、素材のアイテム5つと建物10、ボタン
@@ -233,6 +247,11 @@ static partial class Program
 		{ "UI_TownMission.m_CategoryClear", "3" }, { "UI_TownMission.m_CategoryBeginner", "3" },
 		{ "UI_BidGame.m_difficulityIcons", "5" },	// 4つの難易度と合計
 		{ "UI_InfiniteRestrictItem.m_HeartSprits", "2" },	// スタミナのハート2つ
+		{ "UI_SelectRandomAccessory.rewardTransforms", "3" },	// ランダムドロップの報酬の枠
+		{ "UI_SelectRandomAccessoryItem.autoSkillTexts", "3" },	// その項目のオートスキル3つ（AccessoryModel.Param の sName1..3）
+		{ "UI_SelectRandomAccessoryItem.autoSkillIcons", "3" },
+		{ "UI_SelectWeaponEnhanceDialog.weaponStatusUI", "2" },	// 武器強化の今と新しい値（Order の Old, New）、確かめる窓のも
+		{ "UI_SelectWeaponEnhanceDialog.confirmWeaponStatusUI", "2" },
 		{ "SelectableButtonGroup.m_ButtonList", "1" },	// 協力ルームの公開の窓のタグのボタン（OpenOnlineDialog.Open が1つ目を選ぶ）
 		{ "UI_StampDeckMenu.equipStampItems", "6" },	// スタンプのデッキの6枠
 		{ "UI_UnitEnhanceTree.bgTextures", "1" },	// ソウルボードの背景の円の絵（進化段階ごと: UI_UnitEnhanceTree.SetupBGCircles、1つなら全段階がそれ）
@@ -312,6 +331,7 @@ static partial class Program
 		{ "MiniMap.tex", new[] { "MeshRenderer" } },
 		{ "MapInfo.m_3DCameraRenderTexture", new[] { "BlurEffect" } },	// エリアの地図をぼかすカメラ
 		{ "UI_AreaLocation.m_UISprite", new[] { "UIButton", "BoxCollider" } },	// 地図のロケーションボタン
+		{ "UI_AreaLocation.m_UITexture", new[] { "UIButton", "BoxCollider" } },	// 絵のあるロケーションは絵が押される（UI_AreaLocation.SetEnableCollider）
 		{ "TownManager.townCamera", new[] { "Camera" } },	// 街のカメラ、ショップのリスト、カテゴリ、心の進化の一覧
 		{ "ShopTownBuildingList.listPanel", new[] { "UIScrollView" } },
 		{ "ShopBuildingList.listPanel", new[] { "UIScrollView" } },	// ショップの建てる・倉庫のリスト（ShopBuildingList.ResetScrollView）
@@ -341,6 +361,7 @@ static partial class Program
 		{ "UI_UserStatus.m_EmblemEditButton", new[] { "UIButton", "BoxCollider" } },	// プロフィールの紋章の編集ボタン（押せない方はダイアログを出す）
 		{ "UI_UserStatus.m_EmblemNotEditButton", new[] { "UIButton", "BoxCollider" } },
 		{ "UI_GuildSkillTreeItem.openLight", new[] { "MeshRenderer" } },	// ギルドスキルツリーの習得済みの光（UI_GuildSkillTreeItem.Update が色を付ける）
+		{ "UI_WeaponStatus.rootObj", new[] { "UIButtonScale" } },	// 武器強化の値の枠は押すと縮む（初めての強化では止める: UI_SelectWeaponEnhanceDialog.Init）
 		{ "UI_StampButton", new[] { "UITexture", "UIButton", "BoxCollider" } },	// スタンプのボタンはその絵を持つ（UI_EmotionMenu.SetStampButtons）
 		{ "AlbumList.m_Grid", new[] { "UICenterOnChild" } },	// ジュークボックスのアルバムの並びは中央に寄せる（AlbumList.Open_Imp が取る）
 		{ "UI_ShareHouseAlbumMain.m_OriginItem", new[] { "UI_ShareHouseAlbumMainListItem" } },	// アルバムの写真の項目の雛形、その詳細の並びの項目の雛形
@@ -369,6 +390,8 @@ static partial class Program
 		"MapInfo.m_Character", "LocationInfo.m_Character", "StageObject", "InGameManager.virtualStick", "InGameManager.cutin",
 		"UI_InGame.snipe", "AttackCollision.bulletComponent", "UI_EmotionMenu.inGameUI", "UI_FunctionBarMenu_TW.inGameUI", "Character.controller", "Character.CurrentMoveFloor",
 		"TownManager.MuseumUI", "TownManager.m_Talk", "TownManager.targetBalloonObject", "TownManager.m_currentTarget",	// 街: 開いた UI・会話・吹き出し
+		"MapInfo.m_SeriesEventButton",	// シリーズイベントの入口ボタンはクエスト一覧が名前を出すとき作る（UI_Area.CreateSeriesEventListEntryButton）
+		"LocationInfo.m_BtnUpdate",	// イベントボードの更新ボタンはボードのロケーションに入るとき作る（UI_Area.SetupEventBoardQuestObjects）
 		"UI_Area.m_AreaViewMode",	// エリアの表示モードは開くときに AddComponent される（UI_ShareHouse.cs:147、無いことが通常の表示: UI_Area.IsViewMode）
 		"MapInfo.m_AreaMenu",	// エリアのメニューは Awake がプレハブ（m_AreaMenuPreab）を複製して入れる（UI_Area.cs:601-604）
 		"HelperViewInfo.nextDeckInfo",	// ヘルパー選択の次のデッキの情報は Awake がエリアのデッキの情報を入れる（別の窓やボタンを作らない: UI_Area.cs:592）
@@ -395,6 +418,8 @@ static partial class Program
 	// エリアの協力ルームの画面は ChangePlace(Coop) で開き、その感情メニューはルームに入ってから起きる（UI_Area_CoopInfo.cs:193-226）
 	// 探索の編成の一覧は編成を開くとき有効になる（UI_ExploreMenu.cs:454）
 	static readonly string[] s_Inactive = { "UI_Area.m_PlaceCoop", "UI_ExploreMenu.m_UI_ExploreDeckEditList",
+		"UI_SelectWeaponEnhanceDialog.m_decideWindow",	// 武器強化の決める窓は値を選ぶと開く
+		"UI_Roulette.m_RewardDialog",	// ドカーンの報酬は当たりで開く（UI_RouletteRewardDialog.Open）
 		// ダイアログの OK・やめるは開くとき種類ごとに出し分ける（UI_Dialog.SetupButtons）: コンティニューは はい・いいえ・リトライだけ（UI_ContinueDialog.SetupButtons）
 		"UI_Dialog.m_ButtonOK", "UI_Dialog.m_Cancel",
 		// プロフィールの紋章の押せない編集ボタン・「紋章なし」は開くとき出す（UI_UserStatus.Open）
@@ -411,6 +436,8 @@ static partial class Program
 		// プロフィールの紋章の絵・「紋章なし」・編集ボタンは紋章の欄の中: 紋章が開いていないと欄ごと隠れる（UI_UserStatus.Open）
 		{ "UI_UserStatus.m_TextureEmblem", "m_GroupEmblem" }, { "UI_UserStatus.m_LabelNoEmblem", "m_GroupEmblem" },
 		{ "UI_UserStatus.m_EmblemEditButton", "m_GroupEmblem" }, { "UI_UserStatus.m_EmblemNotEditButton", "m_GroupEmblem" },
+		// ドカーンのログイン日数は板の根の下: 報酬を閉じると一緒に隠れる（UI_Roulette.Play）
+		{ "UI_Roulette.m_LoginCountLabel", "m_Root" },
 		// ロケーションの会話の選択肢の文字はそのボタンの上（選ぶと一緒に隠れる: UI_LocationTalk.CloseSelector）
 		{ "UI_LocationTalk.m_SelectLabel0", "m_SelectButton0" }, { "UI_LocationTalk.m_SelectLabel1", "m_SelectButton1" },
 		// ユニットの詳細のページは真ん中に寄せる部品（m_UICenterOfChild）の子
@@ -456,6 +483,7 @@ static partial class Program
 	static readonly Dictionary<string, string> s_Messages = new Dictionary<string, string>
 	{
 		{ "UI_AreaLocation.m_UISprite", "OnButton" },	// 地図のロケーションボタン（UI_AreaLocation.cs:414）
+		{ "UI_AreaLocation.m_UITexture", "OnButton" },
 		{ "UI_QuestListItem.m_ButtonBG", "OnButton" },	// クエスト一覧の行（UI_QuestListItem.cs:872）
 		{ "UI_UserStatus.m_EmblemEditButton", "OnButton" },	// プロフィールの紋章の編集ボタン（UI_UserStatus.OnButton が名前で見分ける）
 		{ "UI_UserStatus.m_EmblemNotEditButton", "OnButton" },
@@ -474,6 +502,7 @@ static partial class Program
 	{
 		{ "UI_ExploreMenu.m_TopBtnObj", "TopBtn" },
 		{ "UI_ExploreMenu.m_ButtonChallenge", "Button (btn_challenge) Deck" },	// 探索の出発ボタン（UI_ExploreMenu.OnButton が名前で見分ける）
+		{ "UI_SelectWeaponEnhanceDialog.m_okButton", "OK Button" }, { "UI_SelectWeaponEnhanceDialog.m_backButton", "Back Button" },	// 武器強化のボタン（OnButton が名前で見分ける）
 		{ "UI_UserStatus.m_EmblemEditButton", "Button Emblem Edit" }, { "UI_UserStatus.m_EmblemNotEditButton", "Button Emblem Not Edit" },
 		{ "UI_InfinitePortal.m_DiaryButton", "Button (btn_story)" }, { "UI_SummonBattle.m_DiaryButton", "Button (btn_story)" },	// ダンジョンの日記のボタン
 		{ "UI_ExploreMenu.m_ExploreResetButton", "ButtonReset" }, { "UI_ExploreResetMenu.m_ButtonOkNormal", "Button OK" },	// 探索の依頼の引き直し
@@ -560,6 +589,8 @@ static partial class Program
 		{ "OutGame_CharacterGacha_Prefabs_CharacterGacha_Cut03", new[] { "light_back_star02", "light_back_star03", "light_back_star04" } },
 		{ "OutGame_CharacterGacha_Prefabs_logo_rarity", new[] { "star_01", "star_02", "star_03", "star_04", "star_05", "rainbow_lune",
 			"rainbow_highlune", "raobow_starlune", "new", "get" } },	// ガチャのレアリティの演出（UI_Gacha.SetupEffectRarity が名前で探す）
+		// ロケーションの景色（アセットバンドル Location/Prefab/<iconName>）は自分の背景カメラを持つ: ロケーションの絵はその描く先（UI_Area.SetLocationBGTexture）
+		{ "Location_Prefab_board", new[] { "BGCamera:Camera" } }, { "Location_Prefab_tower", new[] { "BGCamera:Camera" } },
 		{ "logo_missioncomplete_island", new[] { "logo_missioncomplete_island/base/posision" } },	// エリアクリアのロゴ（UI_AreaClear.OpenImp が報酬の置き場を名前で探す）
 		{ "UI_UnitListItem", new[] { "Root/Sprite elm:UISprite" } },	// 無限ダンジョンのデッキは属性の背景を名前で探す（UI_InfiniteDeckListItem）
 		{ "UI_AccessoriesEquipList", s_AccessoryListParts.Concat(s_AccessoryEquipListParts).ToArray() }, { "UI_AccessoryEditListStorage", s_AccessoryListParts },
@@ -580,6 +611,8 @@ static partial class Program
 		{ "UI_UnitListItem", new[] { "OnPressButton", "OnReleaseButton", "OnButton" } },
 		{ "UI_UnitListItemM", new[] { "OnPressButton", "OnReleaseButton", "OnButton" } },	// パーティの枠の項目も（下へ払うと枠から外れる: UI_UnitSelectList.OnDragOut）
 		{ "UI_UnitListItemMM", new[] { "OnPressButton", "OnReleaseButton", "OnButton" } },
+		{ "UI_EventBoardQuestListUpdateButton", new[] { "OnButton" } },	// イベントボードの更新ボタン: 押すとエリアの OnButton へ（送り先はエリアが入れる）
+		{ "OutGame_SeriesEvent_EntryButton_series", new[] { "OnButton" } },	// シリーズイベントの入口ボタン（UI_SeriesEventButton.OnButton）
 	};
 	// 横に並ぶリストの要素（"クラス.フィールド" -> 名前の頭、空ならそのまま）: パーティの4枠は上に横並び、空きの印は枠に重なり
 	// ドロップを受ける（UI_UnitSelectList.OnDropItem が Empty0.. の名前で見分ける）
@@ -593,6 +626,7 @@ static partial class Program
 	static readonly Dictionary<string, string> s_Under = new Dictionary<string, string>
 	{
 		{ "CharaInfo.attackSkill", "attackSkillBox/window" },
+		{ "UI_WeaponStatus.elementLangSprite", "elementFrame" },	// 武器強化の属性の文字は枠の中（属性の無い武器では枠ごと消す: UI_SelectWeaponEnhanceDialog.SetWeaponStatusUI）
 	};
 
 	// プレハブが持つ数の値（"クラス.フィールド" -> 値）: ジュークボックスのアルバムの並びは5枚、中央の1枚（位置の差が

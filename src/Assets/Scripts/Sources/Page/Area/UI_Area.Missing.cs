@@ -127,6 +127,15 @@ public partial class UI_Area : UIController
 	/// </summary>
 	IEnumerator Open_Impl(System.Action<bool> onComplete)
 	{
+		// エリア切替（ロケーション・シリーズイベントなどが入れたエリアID）: 今のワールドのそのエリアへ
+		int changeAreaId = Singleton<GlobalDataManager>.I.m_ChangeAreaId;
+		if (changeAreaId > 0)
+		{
+			WorldModel.Param world = Singleton<GlobalDataManager>.I.m_CurrentWorld;
+			AreaModel.Param changed = (world != null) ? world.areas.Find(a => a.areaId == changeAreaId) : null;
+			Singleton<GlobalDataManager>.I.m_CurrentArea = changed ?? new AreaModel.Param { areaId = changeAreaId };
+			Singleton<GlobalDataManager>.I.m_ChangeAreaId = -1;
+		}
 		AreaModel.Param area = Singleton<GlobalDataManager>.I.m_CurrentArea;
 		int areaId = area.areaId;
 
@@ -175,6 +184,10 @@ public partial class UI_Area : UIController
 		DateTime bannerEndDate = DateTime.MinValue;
 		List<string> assetPathList = GetQuestListAssetPaths(ret, areaId, area, ref seaDepthPath, ref mapPath, ref horizonPath, ref bannerPath, ref bannerEndDate);
 		assetPathList.Add(GetPreLoadAssetPathsExtendDataParam());
+		if (ret.result.eventListEntryBtn != null)
+		{
+			assetPathList.AddRange(ret.result.eventListEntryBtn.GetAssetPaths());	// シリーズイベントの入口ボタン
+		}
 		bool isLoading = true;
 		Singleton<ResourceManager>.I.LoadAsyncRequest(assetPathList, this, (AssetsModel assets) =>
 		{
@@ -201,6 +214,10 @@ public partial class UI_Area : UIController
 
 		// バナー・ハンデ・イベントボタン
 		CreateBanner(ref bannerPath, ref bannerEndDate);
+		if (ret.result.eventListEntryBtn != null)
+		{
+			CreateSeriesEventListEntryButton(ret.result.eventListEntryBtn);	// マップに着いたら出す（OpenSeriesEventMenuEntryButton）
+		}
 		SetupHandicapMapButton();
 		yield return StartCoroutine(SetupEventUIButtonIfNeed());
 		ChceckFirstAppearEffect();
@@ -210,6 +227,9 @@ public partial class UI_Area : UIController
 
 		// エリアに立つNPC
 		PopAreaNpcCharacters(ret.result.modelPositions);
+
+		// ログインボーナス（マップに着いたときの ShowDailyBobus が見る。チュートリアル中・端末の時計で同じ時間なら聞かずに無し）
+		yield return StartCoroutine(RequestDailyBonus((DailyBonusModel.Param bonus) => { m_DailyBonus = bonus; }));
 
 		// 招待コードでのマルチ参加
 		bool isJoined = false;
