@@ -176,6 +176,10 @@ public partial class UI_Area : UIController
 		Singleton<GlobalDataManager>.I.m_Player.badgeStatus = ret.result.badgeStatus;
 		Singleton<OutGameManager>.I.OnHelperInfoUpdated(ret.result.friends);
 
+		// ログインボーナス（マップに着いたときの ShowDailyBobus が見る。チュートリアル中・端末の時計で同じ時間なら聞かずに無し）:
+		// ロケーションが並ぶ前に聞いておく
+		yield return StartCoroutine(RequestDailyBonus((DailyBonusModel.Param bonus) => { m_DailyBonus = bonus; }));
+
 		// ローディング中のアニメーション
 		SetupLoadingAnimation();
 
@@ -227,9 +231,6 @@ public partial class UI_Area : UIController
 
 		// エリアに立つNPC
 		PopAreaNpcCharacters(ret.result.modelPositions);
-
-		// ログインボーナス（マップに着いたときの ShowDailyBobus が見る。チュートリアル中・端末の時計で同じ時間なら聞かずに無し）
-		yield return StartCoroutine(RequestDailyBonus((DailyBonusModel.Param bonus) => { m_DailyBonus = bonus; }));
 
 		// 招待コードでのマルチ参加
 		bool isJoined = false;
