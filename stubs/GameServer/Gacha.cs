@@ -1,6 +1,7 @@
 // A stand-in for the game's server (not the server itself): the character and weapon gachas (UI_Gacha): the gachas on offer
 // (Accounts.json "gachaMasterList", GachaMaster's shape; "weaponGachaMasterList") and a draw, which takes its crystals (a
-// ticket gacha its tickets) and adds the card or weapon drawn to the account.
+// ticket gacha its tickets, a prism-stone gacha, isCrystalGacha false, its prism stones) and adds the card or weapon drawn to the
+// account.
 using System.Linq;
 using System.Text.Json.Nodes;
 
@@ -49,16 +50,7 @@ public sealed partial class GameServer
 		if (ticket)
 		{
 			int[] kinds = gacha["costItem"]?["iIds"]?.AsArray().Select(i => (int)i).ToArray() ?? new int[0];
-			JsonNode[] tickets = state["items"].AsArray().Where(i => kinds.Contains((int)i["iId"])).ToArray();
-			int need = (int?)gacha["costItem"]?["num"] ?? 1;
-			if (tickets.Sum(i => (int)i["num"]) < need) return Error(39001);
-			foreach (JsonNode item in tickets)
-			{
-				int used = System.Math.Min(need, (int)item["num"]);
-				AddTo(item, "num", -used);
-				need -= used;
-				if ((int)item["num"] == 0) state["items"].AsArray().Remove(item);
-			}
+			if (!TakeItems(state, kinds, (int?)gacha["costItem"]?["num"] ?? 1)) return Error(39001);
 		}
 		else
 		{
@@ -67,17 +59,7 @@ public sealed partial class GameServer
 			AddTo(status, "crystal", -cost);
 		}
 
-		int draws = (int?)state["gachaDraws"] ?? 0;
-		state["gachaDraws"] = draws + 1;
-		JsonNode ad = ads[draws % ads.Count];
-		JsonObject card = Copy(ad["card"]) as JsonObject ?? new JsonObject();
-		card["ucId"] = NewId(state["cards"], "ucId");
-		card["cId"] = (int)ad["cId"];
-		state["cards"].AsArray().Add(card);
-		JsonArray decks = state["decks"]?.AsArray() ?? new JsonArray();
-		JsonObject unit = new JsonObject { ["ueId"] = NewId(new JsonArray(decks.SelectMany(d => d["units"].AsArray()).Select(Copy).ToArray()), "ueId"),
-			["ucId"] = (string)card["ucId"], ["odrNo"] = -1 };
-		foreach (JsonNode deck in decks) deck["units"].AsArray().Add(Copy(unit));
+		JsonObject card = DrawCard(state, ads, out JsonObject unit);
 		return new JsonObject
 		{
 			["error"] = 0,
@@ -86,6 +68,68 @@ public sealed partial class GameServer
 				["crystal"] = (int)status["crystal"],
 				["presentNum"] = PresentsOf(call.Account).Count,
 				["items"] = Copy(state["items"]),
+				["userCards"] = new JsonArray(Copy(card)),
+				["units"] = new JsonArray(unit),
+				["order"] = new JsonArray(new JsonObject { ["cId"] = (int)card["cId"], ["elementType"] = (int?)card["elementType"] ?? 0, ["card"] = Copy(card) }),
+			},
+		};
+	}
+
+	// the card of the gacha's cardAds in turn (one a draw, the account's count of draws) joins the account's cards and, as a unit
+	// out of the party, each of its decks
+	JsonObject DrawCard(JsonObject state, JsonArray ads, out JsonObject unit)
+	{
+		int draws = (int?)state["gachaDraws"] ?? 0;
+		state["gachaDraws"] = draws + 1;
+		JsonNode ad = ads[draws % ads.Count];
+		JsonObject card = Copy(ad["card"]) as JsonObject ?? new JsonObject();
+		card["ucId"] = NewId(state["cards"], "ucId");
+		card["cId"] = (int)ad["cId"];
+		state["cards"].AsArray().Add(card);
+		JsonArray decks = state["decks"]?.AsArray() ?? new JsonArray();
+		unit = new JsonObject { ["ueId"] = NewId(new JsonArray(decks.SelectMany(d => d["units"].AsArray()).Select(Copy).ToArray()), "ueId"),
+			["ucId"] = (string)card["ucId"], ["odrNo"] = -1 };
+		foreach (JsonNode deck in decks) deck["units"].AsArray().Add(Copy(unit));
+		return card;
+	}
+
+	// need of the pouch's items of those kinds taken (an item used up leaves the pouch); false, and nothing taken, when short
+	static bool TakeItems(JsonObject state, int[] kinds, int need)
+	{
+		JsonNode[] items = state["items"].AsArray().Where(i => kinds.Contains((int)i["iId"])).ToArray();
+		if (items.Sum(i => (int)i["num"]) < need) return false;
+		foreach (JsonNode item in items)
+		{
+			int used = System.Math.Min(need, (int)item["num"]);
+			AddTo(item, "num", -used);
+			need -= used;
+			if ((int)item["num"] == 0) state["items"].AsArray().Remove(item);
+		}
+		return true;
+	}
+
+	// GachaExeModel from UI_Gacha.RequestExeCatoraGacha (a gacha whose isCrystalGacha is false, GachaExeSendParam's id): its
+	// crystalNum of prism stones (item 10000010, UI_Gacha.GetCharaPrismStone) taken from the pouch (Error 1008
+	// ERR_CRYSTAL_NOT_ENOUGH when short), the card drawn as the crystal gachas draw it; the pouch after it (userItemList, which
+	// the game takes as its items)
+	[Api("ajax/catoragacha/exe")]
+	JsonNode CatoraGachaExe(Call call)
+	{
+		if (call.Account == null) return Error(1004);
+		JsonNode gacha = m_Data["gachaMasterList"]?.AsArray().FirstOrDefault(g => (int)g["id"] == (int?)call.Body["id"] && (bool?)g["isCrystalGacha"] == false);
+		JsonArray ads = gacha?["cardAds"]?.AsArray();
+		if (ads == null || ads.Count == 0) return Error(7001);
+		JsonObject state = call.Account["state"].AsObject();
+		if (!TakeItems(state, new[] { 10000010 }, (int?)gacha["crystalNum"] ?? 0)) return Error(1008);
+		JsonObject card = DrawCard(state, ads, out JsonObject unit);
+		return new JsonObject
+		{
+			["error"] = 0,
+			["result"] = new JsonObject
+			{
+				["crystal"] = (int)state["userStatus"]["crystal"],
+				["presentNum"] = PresentsOf(call.Account).Count,
+				["userItemList"] = Copy(state["items"]),
 				["userCards"] = new JsonArray(Copy(card)),
 				["units"] = new JsonArray(unit),
 				["order"] = new JsonArray(new JsonObject { ["cId"] = (int)card["cId"], ["elementType"] = (int?)card["elementType"] ?? 0, ["card"] = Copy(card) }),
@@ -113,6 +157,22 @@ public sealed partial class GameServer
 		if (((int?)status["crystal"] ?? 0) < cost) return Error(1008);
 		AddTo(status, "crystal", -cost);
 
+		JsonObject weapon = DrawWeapon(state, ads);
+		return new JsonObject
+		{
+			["error"] = 0,
+			["result"] = new JsonObject
+			{
+				["crystal"] = (int)status["crystal"],
+				["presentNum"] = PresentsOf(call.Account).Count,
+				["weapons"] = new JsonArray(Copy(weapon)),
+			},
+		};
+	}
+
+	// the weapon of the gacha's weaponAds in turn (one a draw, the ad's "weapon" its data) joins the account's weapons
+	static JsonObject DrawWeapon(JsonObject state, JsonArray ads)
+	{
 		int draws = (int?)state["weaponGachaDraws"] ?? 0;
 		state["weaponGachaDraws"] = draws + 1;
 		JsonNode ad = ads[draws % ads.Count];
@@ -122,13 +182,30 @@ public sealed partial class GameServer
 		weapon["name"] = (string)ad["name"];
 		weapon["rar"] = (int)ad["rar"];
 		state["weapons"].AsArray().Add(weapon);
+		return weapon;
+	}
+
+	// GachaWeaponExeModel from UI_Gacha.RequestExeCatoraGachaWeapon (a weapon gacha whose isCrystalGacha is false,
+	// GachaWeaponExeSendParam's gId): its crystalNum of weapon prism stones (item 10000011, UI_Gacha.GetWeaponPrismStone) taken
+	// from the pouch (Error 1008 when short), the weapon drawn as the crystal gacha draws it; the pouch after it (userItemList)
+	[Api("ajax/catoragacha/weaponexe")]
+	JsonNode CatoraGachaWeaponExe(Call call)
+	{
+		if (call.Account == null) return Error(1004);
+		JsonNode gacha = m_Data["weaponGachaMasterList"]?.AsArray().FirstOrDefault(g => (int)g["id"] == (int?)call.Body["gId"] && (bool?)g["isCrystalGacha"] == false);
+		JsonArray ads = gacha?["weaponAds"]?.AsArray();
+		if (ads == null || ads.Count == 0) return Error(7001);
+		JsonObject state = call.Account["state"].AsObject();
+		if (!TakeItems(state, new[] { 10000011 }, (int?)gacha["crystalNum"] ?? 0)) return Error(1008);
+		JsonObject weapon = DrawWeapon(state, ads);
 		return new JsonObject
 		{
 			["error"] = 0,
 			["result"] = new JsonObject
 			{
-				["crystal"] = (int)status["crystal"],
+				["crystal"] = (int)state["userStatus"]["crystal"],
 				["presentNum"] = PresentsOf(call.Account).Count,
+				["userItemList"] = Copy(state["items"]),
 				["weapons"] = new JsonArray(Copy(weapon)),
 			},
 		};

@@ -5,7 +5,8 @@ using static AccountLoginTests;
 
 // The weapon gacha and the gacha's revival and ticket tabs as player 1 reaches them from the Area (MenuScreenTests.OnArea),
 // against the server stand-in: a weapon drawn takes its crystals and the Inn's weapon list shows it; the revival tab lists its
-// gacha, which opens its own page; a ticket draw takes its ticket from the pouch and with none left is refused.
+// gacha, which opens its own page; a ticket draw takes its ticket from the pouch and with none left is refused; the prism-stone
+// gachas (isCrystalGacha false: catoragacha/exe, catoragacha/weaponexe) take their prism stones from the pouch, not crystals.
 public class GachaDrawTests
 {
 	static UI_Gacha OpenGacha()
@@ -32,7 +33,7 @@ public class GachaDrawTests
 		{
 			UI_Gacha gacha = OpenGacha();
 			Tap(gacha, "OnButton", "Button Switch Weapon Gacha");
-			UI_GachaWeaponCrystal offer = Wait(() => Object.FindObjectOfType<UI_GachaWeaponCrystal>());
+			UI_GachaWeaponCrystal offer = Wait(() => Object.FindObjectsOfType<UI_GachaWeaponCrystal>().LastOrDefault());	// the crystal gacha, after the prism one
 			Tap(offer, "OnButton", "Button Gacha 1");
 			Tap(Wait(OpenDialog), "OnButton", "Button Yes");
 			Wait(() => GlobalDataManager.I.m_Player.status.crystal == 100 ? gacha : null);	// 150 less the gacha's 50
@@ -87,6 +88,54 @@ public class GachaDrawTests
 			Wait(() => OpenDialog() == null && !UIManager.I.CommonUI.FrontalCollider ? gacha : null);	// the page opened again
 			offer = Wait(() => Object.FindObjectsOfType<UI_GachaCharaCrystal>().LastOrDefault(c => c.GetComponentsInChildren<UILabel>().Any(l => l.text == "An Archer for a ticket")));
 			Tap(offer, "OnButton", "Gacha Single Button");	// no ticket left: the game's own notice, nothing sent
+			Assert.True(Wait(OpenDialog).transform.Find("m_ButtonOK").gameObject.activeSelf);
+		});
+	}
+
+	static int Stones(int iId) { return GlobalDataManager.I.m_Player.stockItems.Where(i => i.iId == iId).Sum(i => i.num); }
+
+	[Fact]
+	public void PrismGachaDrawTakesItsPrismStonesAndTheCardJoinsTheUnits()
+	{
+		MenuScreenTests.OnArea(menu =>
+		{
+			UI_Gacha gacha = OpenGacha();
+			UI_GachaCharaCrystal offer = Wait(() => Object.FindObjectsOfType<UI_GachaCharaCrystal>().FirstOrDefault(c => c.GetComponentsInChildren<UILabel>().Any(l => l.text == "A Cleric for prism stones")));
+			Tap(offer, "OnButton", "Gacha Single Button");
+			Tap(Wait(OpenDialog), "OnButton", "Button Yes");
+			Wait(() => Stones(10000010) == 5 ? gacha : null);	// 10 less the gacha's 5, as the answer's pouch has it
+			Assert.Equal(150, GlobalDataManager.I.m_Player.status.crystal);
+			SkipToResult(gacha, "Cleric");
+			PlayerModel.Param player = GlobalDataManager.I.m_Player;
+			CardModel.Param cleric = player.stockCards.Single(c => c.name == "Cleric");
+			Assert.Contains(player.decks[0].units, u => u.ucId == cleric.ucId);	// a unit out of the party, for the Inn's lists
+		});
+	}
+
+	[Fact]
+	public void PrismWeaponDrawsTakeTheirStonesUntilTooFewAreLeft()
+	{
+		MenuScreenTests.OnArea(menu =>
+		{
+			UI_Gacha gacha = OpenGacha();
+			Tap(gacha, "OnButton", "Button Switch Weapon Gacha");
+			foreach (int left in new[] { 3, 0 })
+			{
+				UI_GachaWeaponCrystal offer = Wait(() => Object.FindObjectsOfType<UI_GachaWeaponCrystal>().LastOrDefault(c => c.GetComponentsInChildren<UILabel>().Any(l => l.text == "A rod for prism stones")));
+				Tap(offer, "OnButton", "Button Gacha 1");
+				Tap(Wait(OpenDialog), "OnButton", "Button Yes");
+				Wait(() => Stones(10000011) == left ? gacha : null);	// 6 less the gacha's 3 a draw
+				SkipToResult(gacha, "Ash Staff");
+				Tap(Wait(OpenDialog), "OnButton", "Button OK");	// the weapon got
+				Wait(() => OpenDialog() == null ? gacha : null);
+				Tap(Wait(() => Object.FindObjectOfType<UI_GachaWeaponResult>()), "OnButtonBack", "m_ButtonBack");
+				Wait(() => Object.FindObjectOfType<UI_GachaWeaponResult>() == null && !UIManager.I.CommonUI.FrontalCollider ? gacha : null);
+			}
+			Assert.Equal(2, GlobalDataManager.I.m_Player.stockWeapons.Count(w => w.name == "Ash Staff"));
+			Assert.Equal(150, GlobalDataManager.I.m_Player.status.crystal);
+
+			UI_GachaWeaponCrystal last = Wait(() => Object.FindObjectsOfType<UI_GachaWeaponCrystal>().LastOrDefault(c => c.GetComponentsInChildren<UILabel>().Any(l => l.text == "A rod for prism stones")));
+			Tap(last, "OnButton", "Button Gacha 1");	// none left: the game's own notice, nothing sent
 			Assert.True(Wait(OpenDialog).transform.Find("m_ButtonOK").gameObject.activeSelf);
 		});
 	}
