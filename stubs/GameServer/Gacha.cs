@@ -211,6 +211,16 @@ public sealed partial class GameServer
 		};
 	}
 
+	// MenuFooterDataModel (the footer's data again, asked when the gacha footer's PRESENT page, UI_FooterMainButtonGacha.OnSubButton,
+	// closes): the account's "footerData" (BaseModel.FooterData: presentUrl, the page on this host the PRESENT button opens), as
+	// the register check and the take-over login give it
+	[Api("ajax/footer/list")]
+	JsonNode FooterList(Call call)
+	{
+		if (call.Account == null) return Error(1004);
+		return new JsonObject { ["error"] = 0, ["result"] = Copy(call.Account["state"]["footerData"]) ?? new JsonObject() };
+	}
+
 	// UserPurchaseItemListModel (UI_Purchase, opened when the crystals are too few): the crystals the store sells
 	// (Accounts.json "purchaseItems"). The purchase itself is the store's (Native.RequestPurchase): none here, so not
 	// purchased and nothing granted

@@ -208,6 +208,7 @@ static partial class Program
 		{ "UI_InGame.myCharaSpLabel", "5" },
 		{ "UI_InGame.myCharaMaxSpLabel", "5" },
 		{ "UI_FooterMainButton.m_subButtons", "1" },	// フッターのボタンの1つ目のサブボタン（ポータルはイベントの一覧、UI_FooterMainButtonPortal.SubCategory）
+		{ "UI_FooterMainButtonGacha.m_subButtons", "6" },	// ガチャのボタンはサブボタン6つ（UI_FooterMainButtonGacha.SubCategory の CHARA..JEWEL）
 		{ "UI_TradingCardAlbumIcon.m_rarityIcons", "6" },	// レアリティ 1..6 (TradingCardDetailModel)
 		{ "BuildingMenu.allButtonArray", "BuildingMenu+BUTTON_INDEX" },	// 配列も: 建物メニューのボタン
 		{ "ShopMenuTab.m_TabButtonList", "4" },	// ShopMenuTab.Type の Build..Strage（初期化子は空の配列）
@@ -271,6 +272,12 @@ static partial class Program
 	{
 		{ "UI_QuestListItem.m_Layouts", 1 },
 		{ "InGameManager.players", 8 },
+	};
+
+	// リストの要素が持つ自分の添字（"持ち主のクラス.フィールド" -> 要素のフィールド）: ガチャのサブボタンの種類（m_subCategoryIndex）
+	static readonly Dictionary<string, string> s_ListIndices = new Dictionary<string, string>
+	{
+		{ "UI_FooterMainButtonGacha.m_subButtons", "m_subCategoryIndex" },
 	};
 
 	// 表のリストの要素が置かれる、同じ部品の別の参照（"クラス.フィールド" -> フィールド）: フッターのサブボタンは閉じているリストの下
@@ -1006,6 +1013,8 @@ static partial class Program
 			{
 				int n = int.TryParse(sizeEnum, out int count) ? count : (int)Enum.Parse(s_Game.GetType(sizeEnum), "Max");
 				for (int i = 0; i < n; i++) list.Add(NewReference(owner, declaring.Name + "." + f.Name + i, f.Name + i, et));
+				if (s_ListIndices.TryGetValue(owner.GetType().Name + "." + f.Name, out string indexField))
+					for (int i = 0; i < n; i++) et.GetField(indexField, BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.Public).SetValue(list[i], i);
 				if (s_Rows.TryGetValue(declaring.Name + "." + f.Name, out string row))
 					for (int i = 0; i < n; i++)
 					{

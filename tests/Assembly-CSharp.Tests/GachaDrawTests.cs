@@ -6,7 +6,8 @@ using static AccountLoginTests;
 // The weapon gacha and the gacha's revival and ticket tabs as player 1 reaches them from the Area (MenuScreenTests.OnArea),
 // against the server stand-in: a weapon drawn takes its crystals and the Inn's weapon list shows it; the revival tab lists its
 // gacha, which opens its own page; a ticket draw takes its ticket from the pouch and with none left is refused; the prism-stone
-// gachas (isCrystalGacha false: catoragacha/exe, catoragacha/weaponexe) take their prism stones from the pouch, not crystals.
+// gachas (isCrystalGacha false: catoragacha/exe, catoragacha/weaponexe) take their prism stones from the pouch, not crystals;
+// the gacha footer's PRESENT page (shown for the register check's footerData.presentUrl) asks the footer's data again on closing.
 public class GachaDrawTests
 {
 	static UI_Gacha OpenGacha()
@@ -137,6 +138,25 @@ public class GachaDrawTests
 			UI_GachaWeaponCrystal last = Wait(() => Object.FindObjectsOfType<UI_GachaWeaponCrystal>().LastOrDefault(c => c.GetComponentsInChildren<UILabel>().Any(l => l.text == "A rod for prism stones")));
 			Tap(last, "OnButton", "Button Gacha 1");	// none left: the game's own notice, nothing sent
 			Assert.True(Wait(OpenDialog).transform.Find("m_ButtonOK").gameObject.activeSelf);
+		});
+	}
+
+	[Fact]
+	public void GachaFootersPresentPageAsksTheFooterAgainWhenClosed()
+	{
+		MenuScreenTests.OnArea(menu =>
+		{
+			BaseModel.FooterData registered = GlobalDataManager.I.m_FooterData;
+			Assert.Equal("gacha/present", registered.presentUrl);	// the register check's
+			Wait(() => Object.FindObjectOfType<UI_FooterMainButtonGacha>()).SendMessage("OnMainButton");
+			UI_FooterSubButton present = Wait(() => Object.FindObjectsOfType<UI_FooterSubButton>().FirstOrDefault(b =>
+				b.Subcategory == (int)UI_FooterMainButtonGacha.SubCategory.PRESENT && b.gameObject.activeInHierarchy));
+			present.SendMessage("OnButton");
+			NotificationManager page = Wait(() => NotificationManager.I.IsOpen ? NotificationManager.I : null);
+			Tap(page, "OnButton", "Button (btn_back) Notification");
+			Assert.False(page.IsOpen);
+			Wait(() => GlobalDataManager.I.m_FooterData != registered ? GlobalDataManager.I.m_FooterData : null);	// footer/list's answer
+			Assert.Equal("gacha/present", GlobalDataManager.I.m_FooterData.presentUrl);
 		});
 	}
 }
