@@ -241,6 +241,7 @@ static partial class Program
 		{ "UI_WeaponSkillCustomResult.m_ObjSlotOpenAnim", "3" },
 		{ "UI_EliteInfo.rankLocators", "1" }, { "RewardInfoLocator.iconLocators", "2" },	// エリートの報酬: ランクごとの欄（EliteRank）とその報酬の置き場
 		{ "UI_AreaTalkReadReward.m_itemList", "1" },	// 会話を読んだ報酬の行（UI_AreaTalkReadReward.NextItems が1つずつ出す）
+		{ "UI_AreaMenu.m_RowList", "1" },	// エリアのメニューの1段目（イベントボタンのリストがその動きを受ける: UI_AreaEventUIList.Setup）
 	};
 	// プレハブが持つ配列の要素数（"クラス.フィールド" -> 数。実行中に入る物の参照は空）: クエスト一覧の行は説明の行数ごとの配置
 	// （1つ目を使う）、インゲームのプレイヤーの枠（InGameManager.MaxPlayerNum）
