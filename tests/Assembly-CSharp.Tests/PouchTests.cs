@@ -10,8 +10,12 @@ public class PouchTests
 {
 	static UI_ConsumptionItemTab ConsumptionTab(UI_Menu menu)
 	{
-		Tap(menu, "OnButtonPouch", "Button Pouch");
-		UI_ItemList pouch = Wait(() => Object.FindObjectOfType<UI_ItemList>());
+		int frame = 0;
+		UI_ItemList pouch = Wait(() =>	// tapped again while the Area's opening still holds the menu (a roulette or drops reserved)
+		{
+			if (frame++ % 60 == 0) Tap(menu, "OnButtonPouch", "Button Pouch");
+			return Object.FindObjectOfType<UI_ItemList>();
+		});
 		Tap(pouch, "OnButton", "Button Consumption");
 		return Wait(() => Object.FindObjectOfType<UI_ConsumptionItemTab>());
 	}
