@@ -71,8 +71,12 @@ public class UI_Intro : UIController {
 			GlobalDataManager.I.SetItemShopBannerData(ret.result.itemShopBannerData);
 			GlobalDataManager.I.UpdateTermsOfService(ret.result.tos);
 
-			UIManager.I.CommonUI.FrontalCollider = false;
-			OutGameManager.I.ChangeScene(OutGameManager.Scene.Area);
+			// デフォルト武器を取得してエリアへ (UI_Title.GotoArea と同じく)
+			NetworkManager.I.Request<DefaultWeaponModel>(DefaultWeaponModel.URL, (weaponRet) => {
+				GlobalDataManager.I.m_Environment.defaultWeapons = weaponRet.result;
+				UIManager.I.CommonUI.FrontalCollider = false;
+				OutGameManager.I.ChangeScene(OutGameManager.Scene.Area);
+			});
 		}, string.Empty);
 	}
 	#endregion
