@@ -84,6 +84,48 @@ public class TutorialTests
 		});
 	}
 
+	[Fact]
+	public void TheInnsWeaponChangeAndEnhanceMoveTheStepOnWithTheGachasSword()
+	{
+		Run(step: 120, drawWeapon: true, steps: area =>	// the weapon gacha's Steel Sword drawn: WeaponEquip
+		{
+			Assert.Equal(Tutorual.Step.WeaponEquip, GlobalDataManager.I.m_Tutorial.CurrentStep);
+			SceneManager.ChangeOutGame(OutGameManager.Scene.Inn);
+			UI_Inn inn = Wait(() => UnityEngine.Object.FindObjectOfType<UI_Inn>() is UI_Inn i && i.gameObject.activeInHierarchy
+				&& TitleScreenTests.Get<UI_UnitBar>(i, "m_InnUnitBar").m_Unit != null ? i : null);
+			UI_UnitBar bar = TitleScreenTests.Get<UI_UnitBar>(inn, "m_InnUnitBar");
+			Wait(() => Fingers().Contains(bar.m_ButtonChangeWeapon.gameObject));
+			AccountLoginTests.Tap(bar, "OnButton", "Button Weapon Change");	// the new player's card read by the list's unit info
+			UI_WeaponEditList list = TitleScreenTests.Get<UI_WeaponEditList>(inn, "m_InnWeaponEditList");
+			Pick(list, "Steel Sword");
+			AccountLoginTests.Tap(list, "OnButton", "Button Decide");
+			Wait(() => GlobalDataManager.I.m_Tutorial.CurrentStep == Tutorual.Step.WeaponEnhance && bar.m_Unit.Weapon.name == "Steel Sword");
+
+			Wait(() => Fingers().Contains(inn.MenuInnTop.ButtonWeapon.gameObject));	// the guide to the weapon shop's enhance
+			inn.MenuInnTop.SendMessage("OnButton", inn.MenuInnTop.ButtonWeapon.gameObject);
+			Wait(() => Fingers().Contains(inn.MenuWeaponTop.ButtonEnhance.gameObject));
+			inn.MenuWeaponTop.SendMessage("OnButton", inn.MenuWeaponTop.ButtonEnhance.gameObject);
+			list = TitleScreenTests.Get<UI_WeaponEditList>(inn, "m_WeaponEnhanceList");
+			Pick(list, "Steel Sword");
+			AccountLoginTests.Tap(list, "OnButton", "Button Decide");
+			UI_WeaponEnhanceDetail detail = Wait(() => UnityEngine.Object.FindObjectOfType<UI_WeaponEnhanceDetail>());
+			Assert.Equal("0", TitleScreenTests.Get<UILabel>(detail, "m_LabelCostGold").text);	// the tutorial's enhance is free
+			AccountLoginTests.Tap(detail, "OnButton", "Button OK");
+			AccountLoginTests.Tap(Wait(AccountLoginTests.OpenDialog), "OnButton", "Button Yes");
+			Wait(() => GlobalDataManager.I.m_Tutorial.CurrentStep == Tutorual.Step.Quest5th);
+			Assert.Equal(2, GlobalDataManager.I.m_Player.stockWeapons.Single(w => w.name == "Steel Sword").level);
+		});
+	}
+
+	// a weapon's row of the list tapped, once the list shows it
+	static void Pick(UI_WeaponEditList list, string weapon)
+	{
+		UI_WeaponEditListItem row = Wait(() => list.GetComponentsInChildren<UI_WeaponEditListItem>().FirstOrDefault(i => i.m_Weapon != null && i.m_Weapon.name == weapon));
+		EngineLoop.RunFrames(60);
+		row.SendMessage("OnButton", row.gameObject);
+		EngineLoop.RunFrames(60);
+	}
+
 	static T Footer<T>() where T : UI_FooterMainButton { return Wait(() => UnityEngine.Object.FindObjectOfType<T>()); }
 
 	// the footer's button is on (UI_FooterMainButton.SetupMainButton: the tutorial's unlock)
@@ -126,8 +168,9 @@ public class TutorialTests
 	}
 
 	// The server's stand-in on a free port; a new account made (regist/create, named Hana and put at `step` on the server when
-	// one is given); a device that starts with its token; the steps on the Area's map. The device's save and downloads removed after
-	static void Run(int? step, Action<UI_Area> steps)
+	// one is given, then its weapon gacha drawn when `drawWeapon`); a device that starts with its token; the steps on the Area's map. The
+	// device's save and downloads removed after
+	static void Run(int? step, Action<UI_Area> steps, bool drawWeapon = false)
 	{
 		TitleScreenTests.ClearScene();
 		s_Log.Clear();
@@ -149,6 +192,12 @@ public class TutorialTests
 				client.Send(name);
 				JsonObject data = (JsonObject)typeof(GameServer).GetField("m_Data", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic).GetValue(server);
 				data["accounts"].AsArray().Single(a => (string)a["token"] == token)["tutorial"] = step;	// the account's step, set on the server
+				if (drawWeapon)
+				{
+					HttpRequestMessage drawn = new HttpRequestMessage(HttpMethod.Post, host + "ajax/gacha/weaponexe") { Content = new StringContent("{\"gId\":201}") };
+					drawn.Headers.Add("Cookie", "token=" + token);
+					client.Send(drawn);
+				}
 			}
 			Program.StartCommon(host);
 			EngineLoop.RunFrame();
