@@ -1,6 +1,7 @@
 // A stand-in for the game's server (not the server itself): the Town's missions (ajax/citymission/...), its jukebox
 // (ajax/jukebox/...), the album and illustration buildings (ajax/sharehouse/albumlist, ajax/illust/list) and the jewel
-// generator (ajax/town/jewelgenerator/generate).
+// generator (ajax/town/jewelgenerator/generate); the share house of an Area (ajax/sharehouse/getstatus, buildinglevelup,
+// buildingboost).
 using System;
 using System.Linq;
 using System.Text.Json.Nodes;
@@ -215,5 +216,76 @@ public sealed partial class GameServer
 		presents.Add(new JsonObject { ["id"] = "jewel" + DateTime.Now.Ticks, ["type"] = 5, ["num"] = jewels, ["name"] = "Crystal x" + jewels, ["comment"] = "Jewel generator" });
 		state["userStatus"]["presentNum"] = presents.Count;
 		return new JsonObject { ["error"] = 0, ["result"] = new JsonObject { ["jewelNum"] = jewels, ["presentNum"] = presents.Count, ["userBoostStatus"] = 0, ["dialogText"] = "" } };
+	}
+
+	// The share house of an area (ShareHouseStatusModel.Param, state.shareHouses: areaId and the status): its building's
+	// level-up is under way until building.buildEndsAt, the time left answered as buildingRestTime
+	static JsonObject ShareHouseOf(JsonObject account, Func<JsonObject, bool> which)
+	{
+		return (account["state"]["shareHouses"]?.AsArray() ?? new JsonArray()).Select(h => h.AsObject()).FirstOrDefault(which);
+	}
+
+	static TimeSpan BuildRest(JsonObject house)
+	{
+		DateTime? ends = (DateTime?)house["building"]["buildEndsAt"];
+		return ends == null || ends.Value <= DateTime.Now ? TimeSpan.Zero : ends.Value - DateTime.Now;
+	}
+
+	static JsonObject ShareHouseStatus(JsonObject house)
+	{
+		JsonObject status = Copy(house).AsObject();
+		status["building"]["buildingRestTime"] = BuildRest(house).ToString(@"hh\:mm\:ss");
+		status["building"].AsObject().Remove("buildEndsAt");
+		return status;
+	}
+
+	// the status of the area's share house, in quest/list's answer (GlobalDataManager.ShareHouseStatus reads it)
+	static void AddShareHouseStatus(JsonObject account, JsonObject area)
+	{
+		JsonObject house = ShareHouseOf(account, h => (int)h["areaId"] == (int)area["areaId"]);
+		if (house != null) area["shareHouseStatus"] = ShareHouseStatus(house);
+	}
+
+	// ShareHouseStatusModel (sharehouse/getstatus): the status of the area asked's share house
+	[Api("ajax/sharehouse/getstatus")]
+	JsonNode ShareHouseGetStatus(Call call)
+	{
+		if (call.Account == null) return Error(1004);
+		JsonObject house = ShareHouseOf(call.Account, h => (int)h["areaId"] == (int?)call.Body["areaId"]);
+		if (house == null) return Error(12031);
+		return new JsonObject { ["error"] = 0, ["result"] = ShareHouseStatus(house) };
+	}
+
+	// ShareHouseLevelupBuildModel (sharehouse/buildinglevelup): the building of the share house at the level before nextLevel
+	// starts its level-up for its event money (useMoney, the level's levelupNeedMoney); it stands built after buildingTime
+	[Api("ajax/sharehouse/buildinglevelup")]
+	JsonNode ShareHouseBuildingLevelUp(Call call)
+	{
+		if (call.Account == null) return Error(1004);
+		int next = (int?)call.Body["nextLevel"] ?? 0;
+		JsonObject house = ShareHouseOf(call.Account, h => (int)h["building"]["level"] + 1 == next && BuildRest(h) == TimeSpan.Zero);
+		if (house == null) return Error(12031);
+		JsonObject building = house["building"].AsObject();
+		int need = (int)building["levelupNeedMoney"];
+		if (next > (int)building["maxLevel"] || (int?)call.Body["useMoney"] != need || (int)house["eventMoney"] < need) return Error(12031);
+		house["eventMoney"] = (int)house["eventMoney"] - need;
+		building["level"] = next;
+		building["buildEndsAt"] = DateTime.Now + TimeSpan.Parse((string)building["buildingTime"]);
+		return new JsonObject { ["error"] = 0, ["result"] = new JsonObject { ["dialogText"] = "" } };
+	}
+
+	// ShareHouseSkipBuildModel (sharehouse/buildingboost): the level-up under way finished at once for skipEventMoneyPerHour an
+	// hour left (useMoney); the answer is the share house's status
+	[Api("ajax/sharehouse/buildingboost")]
+	JsonNode ShareHouseBuildingBoost(Call call)
+	{
+		if (call.Account == null) return Error(1004);
+		JsonObject house = ShareHouseOf(call.Account, h => BuildRest(h) > TimeSpan.Zero);
+		if (house == null) return Error(12031);
+		int need = (int)house["building"]["skipEventMoneyPerHour"] * (int)Math.Ceiling(BuildRest(house).TotalHours);
+		if ((int?)call.Body["useMoney"] != need || (int)house["eventMoney"] < need) return Error(12031);
+		house["eventMoney"] = (int)house["eventMoney"] - need;
+		house["building"].AsObject().Remove("buildEndsAt");
+		return new JsonObject { ["error"] = 0, ["result"] = ShareHouseStatus(house) };
 	}
 }

@@ -93,7 +93,7 @@ static partial class Program
 		"logo_guildjoined logo_guildcreated = Logo LogoTrigger", "logo_party_join = LogoPartyJoin",
 		"logo_itemboost logo_itemkyoryokuboost logo_kyoryokuboost = LogoItemBoost",
 		"logo_s logo_ss logo_ssp logo_sss logo_TowerResult_AllClear logo_explore_Monster logo_explore_Failure "
-			+ "logo_explore_Success logo_explore_GreatSuccess = Animation",
+			+ "logo_explore_Success logo_explore_GreatSuccess logo_upgrade = Animation",	// logo_upgrade: シェアハウスの建物のレベルアップ（UI_AreaObject.PlayEvent が動きの終わりを待つ）
 		"UI_SubMissionProgress = UI_SubmissionProgress", "UI_InGamePauseRetryMenu = UI_InGamePauseMenu",
 		"UI_InGameCannonSnipe = UI_InGameSnipe", "UI_InGameOverKillPlayingTimer = UI_InGamePlayingTimer",
 		"UI_InGameHpGaugeMonthlyBoss UI_InGameHpGaugeEndPoint UI_InGameHpGaugeEndPoint4 UI_InGameHpGaugeMultiGauge = "
@@ -264,6 +264,8 @@ static partial class Program
 		{ "UI_WeaponSkillCustomResult.m_ObjSlotOpenAnim", "3" },
 		{ "UI_EliteInfo.rankLocators", "1" }, { "RewardInfoLocator.iconLocators", "2" },	// エリートの報酬: ランクごとの欄（EliteRank）とその報酬の置き場
 		{ "UI_AreaTalkReadReward.m_itemList", "1" },	// 会話を読んだ報酬の行（UI_AreaTalkReadReward.NextItems が1つずつ出す）
+		{ "UI_ShareHouseStatus.m_status", "2" }, { "UI_ShareHouseStatus.m_StatusIcon", "2" }, { "UI_ShareHouseStatus.m_statusMax", "2" },	// シェアハウスの全体ステータスの欄（ShareHouseStatusModel.Param.playerStatus）
+		{ "UI_ShareHouseStatus.m_charaHartBar", "1" }, { "UI_ShareHouseStatus.charaHartMax", "1" }, { "UI_ShareHouseStatus.charaImages", "1" },	// キャラクターの親愛度の欄（characters）
 	};
 	// プレハブが持つ配列の要素数（"クラス.フィールド" -> 数。実行中に入る物の参照は空）: クエスト一覧の行は説明の行数ごとの配置
 	// （1つ目を使う）、インゲームのプレイヤーの枠（InGameManager.MaxPlayerNum）
@@ -915,7 +917,7 @@ static partial class Program
 			}
 		object made = ft == typeof(GameObject) ? child : ft == typeof(Transform) ? child.transform : (object)child.AddComponent(ft);
 		if (made is UISprite sprite) sprite.atlas = Resources.Load<UIAtlas>("Atlas");	// プレハブのスプライトは絵のアトラスを持つ（絵は無いので空の仮のもの）
-		if (made is Renderer renderer) renderer.sharedMaterial = (Material)Art(typeof(Material));	// プレハブのレンダラーは自分のマテリアルを持つ
+		if ((made as Component)?.GetComponent<Renderer>() is Renderer renderer) renderer.sharedMaterial = (Material)Art(typeof(Material));	// プレハブのレンダラーは自分のマテリアルを持つ（部品が求めて付いたものも: StatusGraph）
 		if (s_With.TryGetValue(key, out string[] with) || s_With.TryGetValue(name, out with) || s_With.TryGetValue(ft.Name, out with))
 			foreach (string w in with)
 			{

@@ -184,6 +184,10 @@ public partial class UI_Area : UIController
 		DateTime bannerEndDate = DateTime.MinValue;
 		List<string> assetPathList = GetQuestListAssetPaths(ret, areaId, area, ref seaDepthPath, ref mapPath, ref horizonPath, ref bannerPath, ref bannerEndDate);
 		assetPathList.Add(GetPreLoadAssetPathsExtendDataParam());
+		foreach (QuestListModel.ModelPosition mp in ret.result.modelPositions)
+		{
+			if (!string.IsNullOrEmpty(mp.modelName)) assetPathList.Add(mp.modelName);	// エリアに立つモデル（UI_AreaModel.CreateModel は読み込み済みから取る）
+		}
 		if (ret.result.eventListEntryBtn != null)
 		{
 			assetPathList.AddRange(ret.result.eventListEntryBtn.GetAssetPaths());	// シリーズイベントの入口ボタン

@@ -545,7 +545,7 @@ public partial class UI_Area : UIController
 		}
 		else if (mp.type == "ShareHouse_Status")
 		{
-			Singleton<OutGameManager>.I.Menu.OpenUI<UI_ShareHouseStatus>("UI/Prefabs/Area/ShareHouse/UI_ShareHouseStatus");
+			Singleton<OutGameManager>.I.Menu.OpenUI<UI_ShareHouseStatus>("UI/Prefabs/Area/ShareHouse/UI_ShareHouseStatus").Open(() => Singleton<OutGameManager>.I.Menu.CloseUI());
 		}
 		else if (mp.type == "ShareHouse_Trade")
 		{
