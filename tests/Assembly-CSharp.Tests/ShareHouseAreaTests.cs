@@ -1,0 +1,159 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using UnityEngine;
+using Xunit;
+
+// The share house on an Area map (Stone Valley, area 2: quest/list's modelPositions stand its status board and its building,
+// shareHouseStatus carries player 1's share house there), from the start's managers against the server's stand-in on a free
+// port: the status screen from its balloon (sharehouse/getstatus), the building's level-up and boost for the house's event
+// money. Player 1 logs in once for the class; the tests share the account.
+public class ShareHouseAreaTests : IClassFixture<ShareHouseAreaTests.Player1>
+{
+	public sealed class Player1 : IDisposable
+	{
+		readonly GameServer m_Server;
+
+		public Player1()
+		{
+			TitleScreenTests.ClearScene();
+			SaveData.DeleteKey(SaveData.Key.Account);
+			PlayerPrefs.DeleteAll();
+			string host = "http://127.0.0.1:" + CoopRelayTests.FreePort() + "/";
+			m_Server = new GameServer(host, s => { lock (s_Log) s_Log.Add(s); }) { RelayPort = CoopRelayTests.FreePort() };
+			m_Server.Start();
+			try
+			{
+				Program.StartCommon(host);
+				EngineLoop.RunFrame();
+				SceneManager.ChangeOutGame(OutGameManager.Scene.Title);
+				UI_Title title = Wait(() => UnityEngine.Object.FindObjectOfType<UI_Title>() is UI_Title t && TitleScreenTests.Get<UIButton>(t, "m_ButtonAdvanced").gameObject.activeSelf ? t : null);
+				Tap(title, "OnClick", "Button (btn_advanced)");
+				UI_AccountLogin login = Wait(() => UnityEngine.Object.FindObjectOfType<UI_AccountLogin>());
+				Tap(login, "OnButton", "Button Menu Wcat");
+				TitleScreenTests.Get<UIInput>(login, "m_InputWcatEmail").value = "player1@example.com";
+				TitleScreenTests.Get<UIInput>(login, "m_InputWcatPassword").value = "wcat-pass-1";
+				Tap(login, "OnButton", "Button Wcat OK");
+				Answer("Button OK");
+				Wait(() => UnityEngine.Object.FindObjectOfType<UI_AreaMenu>());
+			}
+			catch
+			{
+				Dispose();	// xunit disposes no fixture whose constructor threw
+				throw;
+			}
+		}
+
+		public void Dispose()
+		{
+			if (System.IO.Directory.Exists(NetworkManager.CacheDirectory)) System.IO.Directory.Delete(NetworkManager.CacheDirectory, true);
+			SaveData.DeleteKey(SaveData.Key.Account);
+			PlayerPrefs.DeleteAll();
+			TitleScreenTests.ClearScene();
+			Application.sceneLoader = null;
+			Resources.prefabBuilder = null;
+			m_Server.Dispose();
+		}
+	}
+
+	public ShareHouseAreaTests(Player1 player) { }
+
+	[Fact]
+	public void StatusBoardsBalloonOpensTheShareHousesStatusAsTheServerKeepsIt()
+	{
+		StoneValley();
+		int asked = Count("ajax/sharehouse/getstatus");
+		Balloon(b => !(b is UI_ShareHouseBuildingBalloon));
+		UI_ShareHouseStatus status = Wait(() => UnityEngine.Object.FindObjectOfType<UI_ShareHouseStatus>() is UI_ShareHouseStatus s
+			&& TitleScreenTests.Get<UILabel[]>(s, "m_status")[1].text == "60" ? s : null);
+		Assert.Equal(asked + 1, Count("ajax/sharehouse/getstatus"));
+		Assert.True(Sent("ajax/sharehouse/getstatus", "\"areaId\":2"));
+		Assert.Equal("/100", TitleScreenTests.Get<UILabel[]>(status, "m_statusMax")[0].text);
+	}
+
+	[Fact]
+	public void BuildingLevelsUpForItsMoneyIsBoostedAndIsRefusedWhenTheMoneyRunsShort()
+	{
+		StoneValley();
+		ShareHouseStatusModel.Param house = GlobalDataManager.I.ShareHouseStatus;
+		Assert.Equal(new[] { 1, 300 }, new[] { house.building.level, house.eventMoney });
+		int listed = Count("ajax/quest/list");
+		Balloon(b => b is UI_ShareHouseBuildingBalloon);
+		Tap(Wait(() => UnityEngine.Object.FindObjectOfType<UI_ShareHouseBuild>()), "OnButtonOK", "x");
+		Wait(() => Sent("ajax/sharehouse/buildinglevelup", "\"nextLevel\":2") && Count("ajax/quest/list") > listed);
+		Answer("Button OK");	// the level-up's message, on the Area opened again
+		Wait(() => GlobalDataManager.I.ShareHouseStatus is var s && s.building.level == 2 && s.eventMoney == 100 && s.building.GetRemainingTime().TotalSeconds > 0 ? s : null);
+
+		// the build under way finished at once for 50 an hour left
+		Balloon(b => b is UI_ShareHouseBuildingBalloon);
+		Tap(Wait(() => UnityEngine.Object.FindObjectOfType<UI_ShareHouseBuild>()), "OnButtonOK", "x");
+		Wait(() => GlobalDataManager.I.ShareHouseStatus is var s && s.eventMoney == 50 && s.building.GetRemainingTime().TotalSeconds <= 0 ? s : null);
+
+		// level 3 costs 200: the game's own check refuses it and sends nothing
+		Balloon(b => b is UI_ShareHouseBuildingBalloon);
+		UI_ShareHouseBuild build = Wait(() => UnityEngine.Object.FindObjectOfType<UI_ShareHouseBuild>());
+		Assert.Equal("Lv 3", TitleScreenTests.Get<UILabel>(build, "nextLevel").text);
+		Tap(build, "OnButtonOK", "x");
+		Answer("Button OK");
+		Assert.Equal(1, Count("ajax/sharehouse/buildinglevelup"));
+		Assert.Equal(1, Count("ajax/sharehouse/buildingboost"));
+		Tap(build, "OnButtonCancel", "x");
+	}
+
+	// Stone Valley as the world map's Go opens it, its two locations shown and its two models standing
+	static void StoneValley()
+	{
+		int listed = Count("ajax/quest/list");
+		GlobalDataManager.I.m_CurrentArea = new AreaModel.Param { areaId = 2 };
+		OutGameManager.I.ChangeScene(OutGameManager.Scene.Area);
+		Wait(() => Count("ajax/quest/list") > listed && UnityEngine.Object.FindObjectOfType<UI_AreaMenu>() != null && UnityEngine.Object.FindObjectOfType<UI_Area>() is UI_Area a
+			&& TitleScreenTests.Get<List<UI_AreaLocation>>(a, "m_AreaLocations").Count == 2 && a.m_modelObjects.Count == 2 ? a : null);
+	}
+
+	// a model's balloon on the map touched (a balloon takes one touch a second)
+	static void Balloon(Func<UI_AreaBalloon, bool> which)
+	{
+		for (int i = 0; i < 70; i++) EngineLoop.RunFrame();
+		Tap(Wait(() => UnityEngine.Object.FindObjectsOfType<UI_AreaBalloon>().FirstOrDefault(which)), "OnButton", "x");
+	}
+
+	static readonly List<string> s_Log = new List<string>();
+
+	static bool Sent(string api, string text) { lock (s_Log) return s_Log.Any(l => l.StartsWith("POST " + api) && l.Contains(text)); }
+
+	static int Count(string api) { lock (s_Log) return s_Log.Count(l => l.StartsWith("POST " + api)); }
+
+	// bounded by real time: 40 s at most (the machine is shared)
+	static T Wait<T>(Func<T> found) where T : class
+	{
+		T t = null;
+		System.Diagnostics.Stopwatch clock = System.Diagnostics.Stopwatch.StartNew();
+		while ((t = found()) == null && clock.ElapsedMilliseconds < 40000)
+		{
+			EngineLoop.RunFrame();
+			System.Threading.Thread.Sleep(2);
+		}
+		if (t == null) lock (s_Log) Console.WriteLine("sent: " + string.Join("\n", s_Log.Select(l => l.Length > 200 ? l.Substring(0, 200) : l)));
+		Assert.NotNull(t);
+		return t;
+	}
+
+	static void Wait(Func<bool> done) { Wait(() => done() ? "" : null); }
+
+	// what the prefab's UIButtonMessage sends on a tap: the handler gets the tapped object
+	static void Tap(Component screen, string method, string button)
+	{
+		GameObject tapped = new GameObject(button);
+		tapped.transform.parent = screen.transform;
+		screen.SendMessage(method, tapped);
+		for (int i = 0; i < 30; i++) EngineLoop.RunFrame();
+	}
+
+	static void Answer(string button)
+	{
+		UI_Dialog dialog = Wait(() => UIManager.I.CommonUI.IsOpenDialog() ? UIManager.I.CommonUI.CurrentDialog : null);
+		for (int i = 0; i < 30; i++) EngineLoop.RunFrame();	// opened
+		Tap(dialog, "OnButton", button);
+		Wait(() => !dialog.gameObject.activeSelf || !UIManager.I.CommonUI.IsOpenDialog());
+	}
+}
