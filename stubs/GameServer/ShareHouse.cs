@@ -1,7 +1,7 @@
 // A stand-in for the game's server (not the server itself): the Town's missions (ajax/citymission/...), its jukebox
 // (ajax/jukebox/...), the album and illustration buildings (ajax/sharehouse/albumlist, ajax/illust/list) and the jewel
 // generator (ajax/town/jewelgenerator/generate); the share house of an Area (ajax/sharehouse/getstatus, buildinglevelup,
-// buildingboost).
+// buildingboost, inviteinfo, inviteboost).
 using System;
 using System.Linq;
 using System.Text.Json.Nodes;
@@ -287,5 +287,32 @@ public sealed partial class GameServer
 		house["eventMoney"] = (int)house["eventMoney"] - need;
 		house["building"].AsObject().Remove("buildEndsAt");
 		return new JsonObject { ["error"] = 0, ["result"] = ShareHouseStatus(house) };
+	}
+
+	// ShareHouseInviteInfoModel (sharehouse/inviteinfo): the invites of the area asked's share house (invite: its people, the
+	// times left to the next invite and premium invite, and its renovation)
+	[Api("ajax/sharehouse/inviteinfo")]
+	JsonNode ShareHouseInviteInfo(Call call)
+	{
+		if (call.Account == null) return Error(1004);
+		JsonObject house = ShareHouseOf(call.Account, h => (int)h["areaId"] == (int?)call.Body["areaId"] && h["invite"] != null);
+		if (house == null) return Error(12031);
+		return new JsonObject { ["error"] = 0, ["result"] = Copy(house["invite"]) };
+	}
+
+	// ShareHouseInviteBoostModel (sharehouse/inviteboost): the premium invite's wait skipped for premiumSkipMoneyPerHour an hour
+	// left (useMoney) of the house's event money; the answer is the invites again
+	[Api("ajax/sharehouse/inviteboost")]
+	JsonNode ShareHouseInviteBoost(Call call)
+	{
+		if (call.Account == null) return Error(1004);
+		JsonObject house = ShareHouseOf(call.Account, h => (int)h["areaId"] == (int?)call.Body["areaId"] && h["invite"] != null);
+		if (house == null) return Error(12031);
+		JsonObject people = house["invite"]["people"].AsObject();
+		int need = (int)people["premiumSkipMoneyPerHour"] * (int)Math.Ceiling(TimeSpan.Parse((string)people["premiumInviteRestTime"]).TotalHours);
+		if (need <= 0 || (int?)call.Body["useMoney"] != need || (int)house["eventMoney"] < need) return Error(12031);
+		house["eventMoney"] = (int)house["eventMoney"] - need;
+		people["premiumInviteRestTime"] = "00:00:00";
+		return new JsonObject { ["error"] = 0, ["result"] = Copy(house["invite"]) };
 	}
 }

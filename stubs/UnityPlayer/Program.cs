@@ -265,6 +265,7 @@ static partial class Program
 		{ "UI_EliteInfo.rankLocators", "1" }, { "RewardInfoLocator.iconLocators", "2" },	// エリートの報酬: ランクごとの欄（EliteRank）とその報酬の置き場
 		{ "UI_AreaTalkReadReward.m_itemList", "1" },	// 会話を読んだ報酬の行（UI_AreaTalkReadReward.NextItems が1つずつ出す）
 		{ "UI_ShareHouseStatus.m_status", "2" }, { "UI_ShareHouseStatus.m_StatusIcon", "2" }, { "UI_ShareHouseStatus.m_statusMax", "2" },	// シェアハウスの全体ステータスの欄（ShareHouseStatusModel.Param.playerStatus）
+		{ "UI_ShareHouseMessageBox.m_dialogs", "6" }, { "UI_ShareHouseMessageBox.m_titleText", "1" }, { "UI_ShareHouseMessageBox.m_messageText", "1" }, { "UI_ShareHouseMessageBox.m_costText", "1" },	// シェアハウスの窓（UI_ShareHouseMessageBox.Type の None の前まで）
 		{ "UI_ShareHouseStatus.m_charaHartBar", "1" }, { "UI_ShareHouseStatus.charaHartMax", "1" }, { "UI_ShareHouseStatus.charaImages", "1" },	// キャラクターの親愛度の欄（characters）
 	};
 	// プレハブが持つ配列の要素数（"クラス.フィールド" -> 数。実行中に入る物の参照は空）: クエスト一覧の行は説明の行数ごとの配置

@@ -63,7 +63,7 @@ public class ShareHouseAreaTests : IClassFixture<ShareHouseAreaTests.Player1>
 	{
 		StoneValley();
 		int asked = Count("ajax/sharehouse/getstatus");
-		Balloon(b => !(b is UI_ShareHouseBuildingBalloon));
+		Balloon(1);
 		UI_ShareHouseStatus status = Wait(() => UnityEngine.Object.FindObjectOfType<UI_ShareHouseStatus>() is UI_ShareHouseStatus s
 			&& TitleScreenTests.Get<UILabel[]>(s, "m_status")[1].text == "60" ? s : null);
 		Assert.Equal(asked + 1, Count("ajax/sharehouse/getstatus"));
@@ -76,21 +76,22 @@ public class ShareHouseAreaTests : IClassFixture<ShareHouseAreaTests.Player1>
 	{
 		StoneValley();
 		ShareHouseStatusModel.Param house = GlobalDataManager.I.ShareHouseStatus;
-		Assert.Equal(new[] { 1, 300 }, new[] { house.building.level, house.eventMoney });
+		int money = house.eventMoney;	// 300, less the invite's boost when that test ran first
+		Assert.Equal(1, house.building.level);
 		int listed = Count("ajax/quest/list");
-		Balloon(b => b is UI_ShareHouseBuildingBalloon);
+		Balloon(2);
 		Tap(Wait(() => UnityEngine.Object.FindObjectOfType<UI_ShareHouseBuild>()), "OnButtonOK", "x");
 		Wait(() => Sent("ajax/sharehouse/buildinglevelup", "\"nextLevel\":2") && Count("ajax/quest/list") > listed);
 		Answer("Button OK");	// the level-up's message, on the Area opened again
-		Wait(() => GlobalDataManager.I.ShareHouseStatus is var s && s.building.level == 2 && s.eventMoney == 100 && s.building.GetRemainingTime().TotalSeconds > 0 ? s : null);
+		Wait(() => GlobalDataManager.I.ShareHouseStatus is var s && s.building.level == 2 && s.eventMoney == money - 200 && s.building.GetRemainingTime().TotalSeconds > 0 ? s : null);
 
 		// the build under way finished at once for 50 an hour left
-		Balloon(b => b is UI_ShareHouseBuildingBalloon);
+		Balloon(2);
 		Tap(Wait(() => UnityEngine.Object.FindObjectOfType<UI_ShareHouseBuild>()), "OnButtonOK", "x");
-		Wait(() => GlobalDataManager.I.ShareHouseStatus is var s && s.eventMoney == 50 && s.building.GetRemainingTime().TotalSeconds <= 0 ? s : null);
+		Wait(() => GlobalDataManager.I.ShareHouseStatus is var s && s.eventMoney == money - 250 && s.building.GetRemainingTime().TotalSeconds <= 0 ? s : null);
 
 		// level 3 costs 200: the game's own check refuses it and sends nothing
-		Balloon(b => b is UI_ShareHouseBuildingBalloon);
+		Balloon(2);
 		UI_ShareHouseBuild build = Wait(() => UnityEngine.Object.FindObjectOfType<UI_ShareHouseBuild>());
 		Assert.Equal("Lv 3", TitleScreenTests.Get<UILabel>(build, "nextLevel").text);
 		Tap(build, "OnButtonOK", "x");
@@ -100,21 +101,47 @@ public class ShareHouseAreaTests : IClassFixture<ShareHouseAreaTests.Player1>
 		Tap(build, "OnButtonCancel", "x");
 	}
 
-	// Stone Valley as the world map's Go opens it, its two locations shown and its two models standing
+	[Fact]
+	public void InvitesPremiumIsRefusedWithoutItsLayoutAndItsWaitIsBoostedForTheHousesMoney()
+	{
+		StoneValley();
+		int money = GlobalDataManager.I.ShareHouseStatus.eventMoney;
+		Balloon(3);
+		UI_ShareHouse2Invite invite = Wait(() => UnityEngine.Object.FindObjectOfType<UI_ShareHouse2Invite>() is UI_ShareHouse2Invite i
+			&& TitleScreenTests.Get<GameObject>(i, "m_premiumBoostButton").activeSelf ? i : null);
+		Assert.True(Sent("ajax/sharehouse/inviteinfo", "\"areaId\":2"));
+
+		// the premium invite asks for a layout the player has not: only the game's message box, nothing sent
+		Tap(invite, "OnButtonInvitePremium", "x");
+		Tap(Wait(() => UnityEngine.Object.FindObjectOfType<UI_ShareHouseMessageBox>()), "OnButtonOK", "x");
+		Assert.Equal(0, Count("ajax/sharehouse/invite "));	// (not inviteinfo)
+
+		// its two hours' wait skipped for 20 an hour: the invite screen reads the money left, the premium invite is open
+		Tap(invite, "OnButtonBoost", "x");
+		UI_ShareHouseMessageBox boost = Wait(() => UnityEngine.Object.FindObjectOfType<UI_ShareHouseMessageBox>());
+		Assert.Equal("40", TitleScreenTests.Get<UILabel[]>(boost, "m_costText")[0].text);
+		Tap(boost, "OnButtonOK", "x");
+		Wait(() => TitleScreenTests.Get<UILabel>(invite, "m_eventMoney").text == (money - 40).ToString("#,0") && TitleScreenTests.Get<GameObject>(invite, "m_premiumInviteButton").activeSelf);
+		Tap(Wait(() => UnityEngine.Object.FindObjectOfType<UI_ShareHouseMessageBox>()), "OnButtonOK", "x");
+		Tap(invite, "OnButtonCancel", "x");
+	}
+
+	// Stone Valley as the world map's Go opens it, its two locations shown and its three models standing
 	static void StoneValley()
 	{
 		int listed = Count("ajax/quest/list");
 		GlobalDataManager.I.m_CurrentArea = new AreaModel.Param { areaId = 2 };
 		OutGameManager.I.ChangeScene(OutGameManager.Scene.Area);
 		Wait(() => Count("ajax/quest/list") > listed && UnityEngine.Object.FindObjectOfType<UI_AreaMenu>() != null && UnityEngine.Object.FindObjectOfType<UI_Area>() is UI_Area a
-			&& TitleScreenTests.Get<List<UI_AreaLocation>>(a, "m_AreaLocations").Count == 2 && a.m_modelObjects.Count == 2 ? a : null);
+			&& TitleScreenTests.Get<List<UI_AreaLocation>>(a, "m_AreaLocations").Count == 2 && a.m_modelObjects.Count == 3 ? a : null);
 	}
 
-	// a model's balloon on the map touched (a balloon takes one touch a second)
-	static void Balloon(Func<UI_AreaBalloon, bool> which)
+	// a model's balloon on the map touched (UI_AreaObject.OnTap, as the balloon's button; a balloon takes one touch a second)
+	static void Balloon(int modelId)
 	{
 		for (int i = 0; i < 70; i++) EngineLoop.RunFrame();
-		Tap(Wait(() => UnityEngine.Object.FindObjectsOfType<UI_AreaBalloon>().FirstOrDefault(which)), "OnButton", "x");
+		UnityEngine.Object.FindObjectOfType<UI_Area>().m_modelObjects[modelId].OnTap();
+		for (int i = 0; i < 30; i++) EngineLoop.RunFrame();
 	}
 
 	static readonly List<string> s_Log = new List<string>();
