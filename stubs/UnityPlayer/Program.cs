@@ -90,6 +90,7 @@ static partial class Program
 		"UI_GachaTermsWeapon = UI_GachaTermsRune",	// 武器ガチャの規約（UI_Gacha.OpenGachaWeaponTopPage が UI_GachaTermsRune を取る）
 		"UI_GachaRevivalListDialog = UI_GachaRevivalListDialog TweenScale TweenScale",	// 復刻・チケットのガチャの一覧は開く・閉じるの Tween を持つ（その Awake が取る）
 		"UI_ResultGetTradingCardSpBox = UI_ResultGetSpBox", "UI_ScoutSendMessage = UI_Scout",
+		"UI_ShareHouseHart3 = UI_ShareHouseLocationFriendPoint2",	// シェアハウスの住人の親愛度（ロケーションを開くと出る: UI_Area.SetCurrentLocationAsset）
 		"logo_guildjoined logo_guildcreated = Logo LogoTrigger", "logo_party_join = LogoPartyJoin",
 		"logo_itemboost logo_itemkyoryokuboost logo_kyoryokuboost = LogoItemBoost",
 		"logo_s logo_ss logo_ssp logo_sss logo_TowerResult_AllClear logo_explore_Monster logo_explore_Failure "
