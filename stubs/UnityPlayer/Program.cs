@@ -90,10 +90,11 @@ static partial class Program
 		"UI_GachaTermsWeapon = UI_GachaTermsRune",	// 武器ガチャの規約（UI_Gacha.OpenGachaWeaponTopPage が UI_GachaTermsRune を取る）
 		"UI_GachaRevivalListDialog = UI_GachaRevivalListDialog TweenScale TweenScale",	// 復刻・チケットのガチャの一覧は開く・閉じるの Tween を持つ（その Awake が取る）
 		"UI_ResultGetTradingCardSpBox = UI_ResultGetSpBox", "UI_ScoutSendMessage = UI_Scout",
+		"UI_ShareHouseHart3 = UI_ShareHouseLocationFriendPoint2",	// シェアハウスの住人の親愛度（ロケーションを開くと出る: UI_Area.SetCurrentLocationAsset）
 		"logo_guildjoined logo_guildcreated = Logo LogoTrigger", "logo_party_join = LogoPartyJoin",
 		"logo_itemboost logo_itemkyoryokuboost logo_kyoryokuboost = LogoItemBoost",
 		"logo_s logo_ss logo_ssp logo_sss logo_TowerResult_AllClear logo_explore_Monster logo_explore_Failure "
-			+ "logo_explore_Success logo_explore_GreatSuccess = Animation",
+			+ "logo_explore_Success logo_explore_GreatSuccess logo_upgrade = Animation",	// logo_upgrade: シェアハウスの建物のレベルアップ（UI_AreaObject.PlayEvent が動きの終わりを待つ）
 		"UI_SubMissionProgress = UI_SubmissionProgress", "UI_InGamePauseRetryMenu = UI_InGamePauseMenu",
 		"UI_InGameCannonSnipe = UI_InGameSnipe", "UI_InGameOverKillPlayingTimer = UI_InGamePlayingTimer",
 		"UI_InGameHpGaugeMonthlyBoss UI_InGameHpGaugeEndPoint UI_InGameHpGaugeEndPoint4 UI_InGameHpGaugeMultiGauge = "
@@ -266,6 +267,9 @@ static partial class Program
 		{ "UI_EliteInfo.rankLocators", "1" }, { "RewardInfoLocator.iconLocators", "2" },	// エリートの報酬: ランクごとの欄（EliteRank）とその報酬の置き場
 		{ "UI_AreaTalkReadReward.m_itemList", "1" },	// 会話を読んだ報酬の行（UI_AreaTalkReadReward.NextItems が1つずつ出す）
 		{ "UI_AreaMenu.m_RowList", "1" },	// エリアのメニューの1段目（イベントボタンのリストがその動きを受ける: UI_AreaEventUIList.Setup）
+		{ "UI_ShareHouseStatus.m_status", "2" }, { "UI_ShareHouseStatus.m_StatusIcon", "2" }, { "UI_ShareHouseStatus.m_statusMax", "2" },	// シェアハウスの全体ステータスの欄（ShareHouseStatusModel.Param.playerStatus）
+		{ "UI_ShareHouseMessageBox.m_dialogs", "6" }, { "UI_ShareHouseMessageBox.m_titleText", "1" }, { "UI_ShareHouseMessageBox.m_messageText", "1" }, { "UI_ShareHouseMessageBox.m_costText", "1" },	// シェアハウスの窓（UI_ShareHouseMessageBox.Type の None の前まで）
+		{ "UI_ShareHouseStatus.m_charaHartBar", "1" }, { "UI_ShareHouseStatus.charaHartMax", "1" }, { "UI_ShareHouseStatus.charaImages", "1" },	// キャラクターの親愛度の欄（characters）
 	};
 	// プレハブが持つ配列の要素数（"クラス.フィールド" -> 数。実行中に入る物の参照は空）: クエスト一覧の行は説明の行数ごとの配置
 	// （1つ目を使う）、インゲームのプレイヤーの枠（InGameManager.MaxPlayerNum）
@@ -923,7 +927,7 @@ static partial class Program
 			}
 		object made = ft == typeof(GameObject) ? child : ft == typeof(Transform) ? child.transform : (object)child.AddComponent(ft);
 		if (made is UISprite sprite) sprite.atlas = Resources.Load<UIAtlas>("Atlas");	// プレハブのスプライトは絵のアトラスを持つ（絵は無いので空の仮のもの）
-		if (made is Renderer renderer) renderer.sharedMaterial = (Material)Art(typeof(Material));	// プレハブのレンダラーは自分のマテリアルを持つ
+		if ((made as Component)?.GetComponent<Renderer>() is Renderer renderer) renderer.sharedMaterial = (Material)Art(typeof(Material));	// プレハブのレンダラーは自分のマテリアルを持つ（部品が求めて付いたものも: StatusGraph）
 		if (s_With.TryGetValue(key, out string[] with) || s_With.TryGetValue(name, out with) || s_With.TryGetValue(ft.Name, out with))
 			foreach (string w in with)
 			{
