@@ -9,14 +9,19 @@ using Xunit;
 // leaves the Town idle. What the server keeps is read back as the Town opened again reads it (city/info).
 public class TownActionTests : IClassFixture<TownActionTests.Town>
 {
-	public sealed class Town : IDisposable
+	public class Town : IDisposable
 	{
 		readonly GameServer m_Server;
-		readonly string m_Device = Path.Combine(Path.GetTempPath(), "town-action-" + Guid.NewGuid().ToString("N"));
+		readonly string m_Device;
 		readonly string m_OldDevice = Environment.GetEnvironmentVariable("UNITY_STANDIN_DATA");
 
-		public Town()
+		public Town() : this("standin-token-0001", "town-action-",	// player1, as the login leaves it; set up, its menu in (a tap on it waits for that)
+			() => TownManager.I.Buildings.Count > 0 && TownManager.I.State.CurrentState != null) { }
+
+		// the account of the token, its town set up once `ready` holds too
+		protected Town(string token, string device, Func<bool> ready)
 		{
+			m_Device = Path.Combine(Path.GetTempPath(), device + Guid.NewGuid().ToString("N"));
 			string host = "http://127.0.0.1:" + CoopRelayTests.FreePort() + "/";
 			m_Server = new GameServer(host, s => { }) { RelayPort = CoopRelayTests.FreePort() };
 			m_Server.Start();
@@ -28,7 +33,7 @@ public class TownActionTests : IClassFixture<TownActionTests.Town>
 			EngineLoop.RunFrame();
 			GlobalDataManager.I.m_PassiveSkillGroupMaster.initilaized = true;
 			GlobalDataManager.I.m_RaceNameMaster.initilaized = true;
-			Cookie.setCookieToken("standin-token-0001");	// player1, as the login leaves it
+			Cookie.setCookieToken(token);
 			CheckRegisterModel login = null;
 			NetworkManager.I.Request<CheckRegisterModel>(CheckRegisterModel.URL, ret => login = ret);
 			Until(() => login != null);
@@ -47,8 +52,7 @@ public class TownActionTests : IClassFixture<TownActionTests.Town>
 			ResourceManager.I.LoadAsyncRequest(new System.Collections.Generic.List<string> { AssetModel.Sound.GetUnionAssetPath() }, GlobalDataManager.I, a => loaded = true);
 			Until(() => loaded);
 			SceneManager.ChangeOutGame(OutGameManager.Scene.Town);
-			Until(() => TownManager.IsValid() && TownManager.I.Data != null && TownManager.I.Buildings.Count > 0 && TownManager.I.State.CurrentState != null
-				&& !TownManager.I.IsSetupASync && !TownManager.I.MainMenu.SliderMenu.IsMoving);	// set up, its menu in (a tap on it waits for that)
+			Until(() => TownManager.IsValid() && TownManager.I.Data != null && ready() && !TownManager.I.IsSetupASync && !TownManager.I.MainMenu.SliderMenu.IsMoving);
 		}
 
 		public void Dispose()
@@ -66,7 +70,7 @@ public class TownActionTests : IClassFixture<TownActionTests.Town>
 	public TownActionTests(Town town) { }
 
 	// frames until `done` (the requests answer on other threads), at most 90 s of a busy machine (the Town sets itself up in some 10-20 s)
-	static void Until(Func<bool> done)
+	internal static void Until(Func<bool> done)
 	{
 		System.Diagnostics.Stopwatch clock = System.Diagnostics.Stopwatch.StartNew();
 		while (!done() && clock.Elapsed.TotalSeconds < 90)
@@ -78,7 +82,7 @@ public class TownActionTests : IClassFixture<TownActionTests.Town>
 	}
 
 	// what a player's tap on an object of the screen sends (the prefab's UIButtonMessage)
-	static void Tap(Component screen, string method, string button = "x")
+	internal static void Tap(Component screen, string method, string button = "x")
 	{
 		GameObject pressed = new GameObject(button);
 		pressed.transform.parent = screen.transform;
@@ -86,7 +90,7 @@ public class TownActionTests : IClassFixture<TownActionTests.Town>
 		EngineLoop.RunFrames(5);
 	}
 
-	static T Open<T>(Func<T, bool> which = null) where T : Component
+	internal static T Open<T>(Func<T, bool> which = null) where T : Component
 	{
 		T found = null;
 		Until(() => (found = UnityEngine.Object.FindObjectsOfType<T>().LastOrDefault(c => which == null || which(c))) != null);
@@ -94,7 +98,7 @@ public class TownActionTests : IClassFixture<TownActionTests.Town>
 	}
 
 	// the dialog's answer, handed on once it has closed
-	static void Answer(string button)
+	internal static void Answer(string button)
 	{
 		Until(() => UIManager.I.CommonUI.IsOpenDialog());
 		UIManager.I.CommonUI.CurrentDialog.OnButton(new GameObject(button));

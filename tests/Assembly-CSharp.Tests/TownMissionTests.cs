@@ -3,103 +3,21 @@ using System.IO;
 using System.Linq;
 using UnityEngine;
 using Xunit;
+using static TownActionTests;
 
 // The Town's mission board, jukebox, album and illustration houses and jewel generator (player2's town) from the start's
 // Common managers against the server stand-in, the Town set up once for the class: each test uses a building of its own and
 // leaves the Town idle. What the server keeps is read back as the screens read it again.
 public class TownMissionTests : IClassFixture<TownMissionTests.Town>
 {
-	public sealed class Town : IDisposable
+	public sealed class Town : TownActionTests.Town
 	{
-		readonly GameServer m_Server;
-		readonly string m_Device = Path.Combine(Path.GetTempPath(), "town-mission-" + Guid.NewGuid().ToString("N"));
-		readonly string m_OldDevice = Environment.GetEnvironmentVariable("UNITY_STANDIN_DATA");
-
-		public Town()
-		{
-			string host = "http://127.0.0.1:" + CoopRelayTests.FreePort() + "/";
-			m_Server = new GameServer(host, s => { }) { RelayPort = CoopRelayTests.FreePort() };
-			m_Server.Start();
-			Environment.SetEnvironmentVariable("UNITY_STANDIN_DATA", m_Device);	// a device of its own: no asset cache of another run
-
-			TitleScreenTests.ClearScene();
-			Program.StartCommon();
-			foreach (string name in new[] { "APP_HOST", "IMG_HOST" }) typeof(NetworkManager).GetProperty(name).SetValue(null, host);
-			EngineLoop.RunFrame();
-			GlobalDataManager.I.m_PassiveSkillGroupMaster.initilaized = true;
-			GlobalDataManager.I.m_RaceNameMaster.initilaized = true;
-			Cookie.setCookieToken("standin-token-0002");	// player2, as the login leaves it
-			CheckRegisterModel login = null;
-			NetworkManager.I.Request<CheckRegisterModel>(CheckRegisterModel.URL, ret => login = ret);
-			Until(() => login != null);
-			GlobalDataManager.I.m_Player.info = login.result.userInfo;
-			GlobalDataManager.I.m_Player.status = login.result.userStatus;
-			GlobalDataManager.I.m_Player.SetStockCards(login.result.cards);
-			GlobalDataManager.I.m_Player.stockItems = login.result.items;
-			DefaultWeaponModel weapons = null;
-			NetworkManager.I.Request<DefaultWeaponModel>(DefaultWeaponModel.URL, ret => weapons = ret);
-			Until(() => weapons != null);
-			GlobalDataManager.I.m_Environment.defaultWeapons = weapons.result;
-			GlobalDataManager.I.m_Player.stockWeapons = login.result.weapons;
-			GlobalDataManager.I.m_Player.SetDecks(login.result.decks);
-			GlobalDataManager.I.m_Player.RefreshDecks();
-			bool loaded = false;	// the sound effects' bundle, as the startup download keeps it
-			ResourceManager.I.LoadAsyncRequest(new System.Collections.Generic.List<string> { AssetModel.Sound.GetUnionAssetPath() }, GlobalDataManager.I, a => loaded = true);
-			Until(() => loaded);
-			SceneManager.ChangeOutGame(OutGameManager.Scene.Town);
-			Until(() => TownManager.IsValid() && TownManager.I.Data != null && TownManager.I.Buildings.Count >= 8 && TownManager.I.State.CurrentState?.GetID() == (int)TownManager.StateID.Idle
-				&& !TownManager.I.IsSetupASync && !TownManager.I.MainMenu.SliderMenu.IsMoving && TownManager.I.JewelGeneratorParam != null);
-		}
-
-		public void Dispose()
-		{
-			TitleScreenTests.ClearScene();
-			Application.sceneLoader = null;
-			Resources.prefabBuilder = null;
-			Cookie.setCookieToken(null);
-			m_Server.Dispose();
-			Environment.SetEnvironmentVariable("UNITY_STANDIN_DATA", m_OldDevice);
-			if (Directory.Exists(m_Device)) Directory.Delete(m_Device, true);
-		}
+		public Town() : base("standin-token-0002", "town-mission-",	// player2, idle, all its buildings and the jewel generator's info in
+			() => TownManager.I.Buildings.Count >= 8 && TownManager.I.State.CurrentState?.GetID() == (int)TownManager.StateID.Idle
+				&& TownManager.I.JewelGeneratorParam != null) { }
 	}
 
 	public TownMissionTests(Town town) { }
-
-	// frames until `done` (the requests answer on other threads), at most 90 s of a busy machine
-	static void Until(Func<bool> done)
-	{
-		System.Diagnostics.Stopwatch clock = System.Diagnostics.Stopwatch.StartNew();
-		while (!done() && clock.Elapsed.TotalSeconds < 90)
-		{
-			EngineLoop.RunFrame();
-			System.Threading.Thread.Sleep(5);
-		}
-		Assert.True(done());
-	}
-
-	// what a player's tap on an object of the screen sends (the prefab's UIButtonMessage)
-	static void Tap(Component screen, string method, string button = "x")
-	{
-		GameObject pressed = new GameObject(button);
-		pressed.transform.parent = screen.transform;
-		screen.gameObject.SendMessage(method, pressed);
-		EngineLoop.RunFrames(5);
-	}
-
-	static T Open<T>(Func<T, bool> which = null) where T : Component
-	{
-		T found = null;
-		Until(() => (found = UnityEngine.Object.FindObjectsOfType<T>().LastOrDefault(c => c.gameObject.activeInHierarchy && (which == null || which(c)))) != null);
-		return found;
-	}
-
-	// the dialog's answer, handed on once it has closed
-	static void Answer(string button)
-	{
-		Until(() => UIManager.I.CommonUI.IsOpenDialog());
-		UIManager.I.CommonUI.CurrentDialog.OnButton(new GameObject(button));
-		Until(() => !UIManager.I.CommonUI.IsOpenDialog());
-	}
 
 	static bool Shows(Component c, string text) { return c.GetComponentsInChildren<UILabel>().Any(l => l.text == text); }
 
