@@ -50,6 +50,7 @@ public sealed partial class GameServer
 	JsonNode CityMissionList(Call call)
 	{
 		if (call.Account == null) return Error(1004);
+		if (((int?)call.Body["areaId"] ?? 0) > 0) return ShareHouseMissionList(call);	// an Area's share house (ShareHouseSns.cs)
 		bool log = (bool?)call.Body["isLog"] ?? false;
 		JsonObject result = new JsonObject { ["isLog"] = log, ["logWarn"] = "" };
 		MissionPage(call.Account, result, (int?)call.Body["category"] ?? 0, log, (int?)call.Body["page"] ?? 0);

@@ -269,6 +269,7 @@ static partial class Program
 		{ "UI_AreaMenu.m_RowList", "1" },	// エリアのメニューの1段目（イベントボタンのリストがその動きを受ける: UI_AreaEventUIList.Setup）
 		{ "UI_ShareHouseStatus.m_status", "2" }, { "UI_ShareHouseStatus.m_StatusIcon", "2" }, { "UI_ShareHouseStatus.m_statusMax", "2" },	// シェアハウスの全体ステータスの欄（ShareHouseStatusModel.Param.playerStatus）
 		{ "UI_ShareHouseMessageBox.m_dialogs", "6" }, { "UI_ShareHouseMessageBox.m_titleText", "1" }, { "UI_ShareHouseMessageBox.m_messageText", "1" }, { "UI_ShareHouseMessageBox.m_costText", "1" },	// シェアハウスの窓（UI_ShareHouseMessageBox.Type の None の前まで）
+		{ "UI_ShareHouseSns.m_Buttons", "1" },	// シェアハウスの SNS のフッターのボタン（ミッション: 未読の数を出す）
 		{ "UI_ShareHouseStatus.m_charaHartBar", "1" }, { "UI_ShareHouseStatus.charaHartMax", "1" }, { "UI_ShareHouseStatus.charaImages", "1" },	// キャラクターの親愛度の欄（characters）
 	};
 	// プレハブが持つ配列の要素数（"クラス.フィールド" -> 数。実行中に入る物の参照は空）: クエスト一覧の行は説明の行数ごとの配置
@@ -378,6 +379,8 @@ static partial class Program
 		{ "AlbumList.m_Grid", new[] { "UICenterOnChild" } },	// ジュークボックスのアルバムの並びは中央に寄せる（AlbumList.Open_Imp が取る）
 		{ "UI_ShareHouseAlbumMain.m_OriginItem", new[] { "UI_ShareHouseAlbumMainListItem" } },	// アルバムの写真の項目の雛形、その詳細の並びの項目の雛形
 		{ "UI_ShareHouseAlbumDetailList.m_OriginItem", new[] { "UI_ShareHouseAlbumDetailListItem" } },
+		{ "UI_ShareHouseMissionList.m_OriginItem", new[] { "UI_ShareHouseMissionListItem" } },	// シェアハウスのミッションの行の雛形、その会話の左右の吹き出しの雛形
+		{ "UI_ShareHouseMissionMsgList.m_OriginLeftItem", new[] { "UI_ShareHouseMissionMsgItem" } }, { "UI_ShareHouseMissionMsgList.m_OriginRightItem", new[] { "UI_ShareHouseMissionMsgItem" } },
 		{ "UI_Friend.m_MessageDetailInputLabel", new[] { "UIInput" } },	// メッセージの入力欄はその文字（m_MessageDetailInputLabel）を持つ: 打った文字が送られる
 		{ "UI_InputBirthday.m_LabelYear", new[] { "UI_NumSelector" } },	// 誕生日の年・月の文字はその選択（UI_NumSelector）の表示: 選んだ値が送られる
 		{ "UI_InputBirthday.m_LabelMonth", new[] { "UI_NumSelector" } },
@@ -639,6 +642,7 @@ static partial class Program
 	{
 		{ "CharaInfo.attackSkill", "attackSkillBox/window" },
 		{ "UI_WeaponStatus.elementLangSprite", "elementFrame" },	// 武器強化の属性の文字は枠の中（属性の無い武器では枠ごと消す: UI_SelectWeaponEnhanceDialog.SetWeaponStatusUI）
+		{ "UI_ShareHouseMissionMsgItem.m_EmotionSprite", "Emotion" },	// 会話の吹き出しの表情はその枠の中（文字の吹き出しでは枠ごと隠す: UI_ShareHouseMissionMsgItem.SetupMessage）
 	};
 
 	// プレハブが持つ数の値（"クラス.フィールド" -> 値）: ジュークボックスのアルバムの並びは5枚、中央の1枚（位置の差が
