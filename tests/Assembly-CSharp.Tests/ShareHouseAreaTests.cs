@@ -59,6 +59,52 @@ public class ShareHouseAreaTests : IClassFixture<ShareHouseAreaTests.Player1>
 	public ShareHouseAreaTests(Player1 player) { }
 
 	[Fact]
+	public void MissionTalksAreReadOnceAndTheSnsOpenedAgainReadsThemReadFromTheServer()
+	{
+		StoneValley();
+		Balloon(4);	// the SNS post (ShareHouse_Sns): its prefab from the area's extended data (share_house_param.snsPrefab)
+		UI_ShareHouseSns sns = Wait(() => UnityEngine.Object.FindObjectOfType<UI_ShareHouseSns>());
+		Wait(() => Talks().Length == 2);
+		Assert.True(Sent("ajax/citymission/list", "\"areaId\":2"));
+		UILabel unread = Unread(sns);
+		Assert.Equal("2", unread.text);
+		int read = Count("ajax/sharehouse/talkread");
+
+		// each unread talk played to its end: sent read once, its row no longer new, the footer's unread count down
+		foreach (var (chara, id, left) in new[] { ("Gatekeeper", "2001", "1"), ("Miner", "2002", "0") })
+		{
+			Tap(TalkOf(chara), "OnClick", chara);
+			Wait(() => Sent("ajax/sharehouse/talkread", "\"id\":\"" + id + "\",\"abType\":0,\"areaId\":2") && TitleScreenTests.Get<GameObject>(TalkOf(chara), "m_StatusNonRead").activeSelf == false);
+			Assert.Equal(++read, Count("ajax/sharehouse/talkread"));
+			Assert.Equal(left, unread.text);
+			Tap(UnityEngine.Object.FindObjectOfType<UI_ShareHouseMissionMsg>(), "OnClickBack", "x");
+		}
+
+		// a talk read already plays again and sends nothing
+		Tap(TalkOf("Gatekeeper"), "OnClick", "Gatekeeper");
+		Wait(() => UnityEngine.Object.FindObjectsOfType<UI_ShareHouseMissionMsgItem>().Count(i => TitleScreenTests.Get<UILabel>(i, "m_Message").text == "Can you clear Stone Gate?") == 1);
+		for (int i = 0; i < 120; i++) EngineLoop.RunFrame();
+		Assert.Equal(read, Count("ajax/sharehouse/talkread"));
+		Tap(UnityEngine.Object.FindObjectOfType<UI_ShareHouseMissionMsg>(), "OnClickBack", "x");
+
+		// closed and opened again: the list as the server keeps it, both talks read
+		int listed = Count("ajax/citymission/list");
+		Tap(UnityEngine.Object.FindObjectOfType<UI_ShareHouseMissionList>(), "OnClickClose", "x");
+		Wait(() => UnityEngine.Object.FindObjectOfType<UI_ShareHouseSns>() == null);
+		Balloon(4);
+		Wait(() => Count("ajax/citymission/list") > listed && Talks().Length == 2);
+		Assert.All(Talks(), t => Assert.True(t.Data.sharehouseData.IsBeforeRead && !TitleScreenTests.Get<GameObject>(t, "m_StatusNonRead").activeSelf));
+		Assert.False(Unread(UnityEngine.Object.FindObjectOfType<UI_ShareHouseSns>()).gameObject.activeSelf);
+		Tap(UnityEngine.Object.FindObjectOfType<UI_ShareHouseMissionList>(), "OnClickClose", "x");
+	}
+
+	static UI_ShareHouseMissionListItem[] Talks() { return UnityEngine.Object.FindObjectsOfType<UI_ShareHouseMissionListItem>().Where(t => t.Data != null).ToArray(); }
+
+	static UILabel Unread(UI_ShareHouseSns sns) { return TitleScreenTests.Get<UILabel>(TitleScreenTests.Get<UI_ShareHouseSnsFooterButton[]>(sns, "m_Buttons")[0], "m_NewCountLabel"); }
+
+	static UI_ShareHouseMissionListItem TalkOf(string chara) { return Talks().Single(t => t.Data.sharehouseData.charaName == chara); }
+
+	[Fact]
 	public void StatusBoardsBalloonOpensTheShareHousesStatusAsTheServerKeepsIt()
 	{
 		StoneValley();
@@ -126,14 +172,14 @@ public class ShareHouseAreaTests : IClassFixture<ShareHouseAreaTests.Player1>
 		Tap(invite, "OnButtonCancel", "x");
 	}
 
-	// Stone Valley as the world map's Go opens it, its two locations shown and its three models standing
+	// Stone Valley as the world map's Go opens it, its two locations shown and its four models standing
 	static void StoneValley()
 	{
 		int listed = Count("ajax/quest/list");
 		GlobalDataManager.I.m_CurrentArea = new AreaModel.Param { areaId = 2 };
 		OutGameManager.I.ChangeScene(OutGameManager.Scene.Area);
 		Wait(() => Count("ajax/quest/list") > listed && UnityEngine.Object.FindObjectOfType<UI_AreaMenu>() != null && UnityEngine.Object.FindObjectOfType<UI_Area>() is UI_Area a
-			&& TitleScreenTests.Get<List<UI_AreaLocation>>(a, "m_AreaLocations").Count == 2 && a.m_modelObjects.Count == 3 ? a : null);
+			&& TitleScreenTests.Get<List<UI_AreaLocation>>(a, "m_AreaLocations").Count == 2 && a.m_modelObjects.Count == 4 ? a : null);
 	}
 
 	// a model's balloon on the map touched (UI_AreaObject.OnTap, as the balloon's button; a balloon takes one touch a second)
