@@ -1,7 +1,7 @@
 // A stand-in for the game's server (not the server itself): the Town's missions (ajax/citymission/...), its jukebox
 // (ajax/jukebox/...), the album and illustration buildings (ajax/sharehouse/albumlist, ajax/illust/list) and the jewel
 // generator (ajax/town/jewelgenerator/generate); the share house of an Area (ajax/sharehouse/getstatus, buildinglevelup,
-// buildingboost, inviteinfo, inviteboost).
+// buildingboost, inviteinfo, inviteboost, invite).
 using System;
 using System.Linq;
 using System.Text.Json.Nodes;
@@ -314,5 +314,33 @@ public sealed partial class GameServer
 		house["eventMoney"] = (int)house["eventMoney"] - need;
 		people["premiumInviteRestTime"] = "00:00:00";
 		return new JsonObject { ["error"] = 0, ["result"] = Copy(house["invite"]) };
+	}
+
+	// ShareHouseInviteModel (sharehouse/invite): a visitor invited for the house's event money (useMoney: inviteNeedMoney, or
+	// invitePremiumNeedMoney for the premium invite, type 1, open only when enablePremiumInvite and its wait is over). The
+	// visitor is the first of the invite's people (items) not met yet (the random invite brings the first again when all have
+	// come: no new resident); met, it is kept (have) and counted in the house's people. The answer is ShareHouseInviteModel.Param:
+	// the visitor's name, model and scene (the item's own), the people before and added; the Area stays (areaReload 0)
+	[Api("ajax/sharehouse/invite")]
+	JsonNode ShareHouseInvite(Call call)
+	{
+		if (call.Account == null) return Error(1004);
+		JsonObject house = ShareHouseOf(call.Account, h => (int)h["areaId"] == (int?)call.Body["areaId"] && h["invite"] != null);
+		if (house == null) return Error(12031);
+		JsonObject people = house["invite"]["people"].AsObject();
+		bool premium = (int?)call.Body["type"] == 1;
+		int need = (int)people[premium ? "invitePremiumNeedMoney" : "inviteNeedMoney"];
+		if ((premium && !(bool)people["enablePremiumInvite"]) || TimeSpan.Parse((string)people[premium ? "premiumInviteRestTime" : "inviteRestTime"]) > TimeSpan.Zero
+			|| (int?)call.Body["useMoney"] != need || (int)house["eventMoney"] < need) return Error(12031);
+		JsonObject[] items = people["items"].AsArray().Select(i => i.AsObject()).ToArray();
+		JsonObject visitor = items.FirstOrDefault(i => !(bool)i["have"]) ?? (premium ? null : items.FirstOrDefault());
+		if (visitor == null) return Error(12031);
+		bool isNew = !(bool)visitor["have"];
+		int now = (int?)house["eventPeople"] ?? 0;
+		house["eventMoney"] = (int)house["eventMoney"] - need;
+		house["eventPeople"] = now + (isNew ? 1 : 0);
+		visitor["have"] = true;
+		return new JsonObject { ["error"] = 0, ["result"] = new JsonObject { ["name"] = (string)visitor["name"], ["modelPosition"] = Copy(visitor["modelPosition"]),
+			["nowPeople"] = now, ["addPeople"] = isNew ? 1 : 0, ["isNew"] = isNew, ["sceneAsset"] = (string)visitor["sceneAsset"], ["areaReload"] = 0 } };
 	}
 }

@@ -378,6 +378,8 @@ static partial class Program
 		{ "AlbumList.m_Grid", new[] { "UICenterOnChild" } },	// ジュークボックスのアルバムの並びは中央に寄せる（AlbumList.Open_Imp が取る）
 		{ "UI_ShareHouseAlbumMain.m_OriginItem", new[] { "UI_ShareHouseAlbumMainListItem" } },	// アルバムの写真の項目の雛形、その詳細の並びの項目の雛形
 		{ "UI_ShareHouseAlbumDetailList.m_OriginItem", new[] { "UI_ShareHouseAlbumDetailListItem" } },
+		{ "UI_ShareHouse2InviteResult.m_peopleOldText", new[] { "TweenAlpha" } },	// 招待の結果の行き来と人数の文字は順に出る（UI_ShareHouse2InviteResult._OpenImpl の tweens[0], [1]）
+		{ "UI_ShareHouse2InviteResult.m_peopleNewText", new[] { "TweenAlpha" } },
 		{ "UI_Friend.m_MessageDetailInputLabel", new[] { "UIInput" } },	// メッセージの入力欄はその文字（m_MessageDetailInputLabel）を持つ: 打った文字が送られる
 		{ "UI_InputBirthday.m_LabelYear", new[] { "UI_NumSelector" } },	// 誕生日の年・月の文字はその選択（UI_NumSelector）の表示: 選んだ値が送られる
 		{ "UI_InputBirthday.m_LabelMonth", new[] { "UI_NumSelector" } },

@@ -112,9 +112,10 @@ public class ShareHouseAreaTests : IClassFixture<ShareHouseAreaTests.Player1>
 		Assert.True(Sent("ajax/sharehouse/inviteinfo", "\"areaId\":2"));
 
 		// the premium invite asks for a layout the player has not: only the game's message box, nothing sent
+		int invited = Count("ajax/sharehouse/invite ");
 		Tap(invite, "OnButtonInvitePremium", "x");
 		Tap(Wait(() => UnityEngine.Object.FindObjectOfType<UI_ShareHouseMessageBox>()), "OnButtonOK", "x");
-		Assert.Equal(0, Count("ajax/sharehouse/invite "));	// (not inviteinfo)
+		Assert.Equal(invited, Count("ajax/sharehouse/invite "));	// (not inviteinfo)
 
 		// its two hours' wait skipped for 20 an hour: the invite screen reads the money left, the premium invite is open
 		Tap(invite, "OnButtonBoost", "x");
@@ -182,5 +183,39 @@ public class ShareHouseAreaTests : IClassFixture<ShareHouseAreaTests.Player1>
 		for (int i = 0; i < 30; i++) EngineLoop.RunFrame();	// opened
 		Tap(dialog, "OnButton", button);
 		Wait(() => !dialog.gameObject.activeSelf || !UIManager.I.CommonUI.IsOpenDialog());
+	}
+
+	[Fact]
+	public void RandomInviteBringsAVisitorWhoseResultShowsAndTheHouseKeepsThemForItsMoney()
+	{
+		StoneValley();
+		int money = GlobalDataManager.I.ShareHouseStatus.eventMoney, people = GlobalDataManager.I.ShareHouseStatus.eventPeople;
+		Balloon(3);
+		UI_ShareHouse2Invite invite = Wait(() => UnityEngine.Object.FindObjectOfType<UI_ShareHouse2Invite>() is UI_ShareHouse2Invite i
+			&& TitleScreenTests.Get<GameObject>(i, "m_randomInviteButton").activeSelf ? i : null);
+		int asked = Count("ajax/sharehouse/inviteinfo");
+		Tap(invite, "OnButtonInviteRandom", "x");
+		UI_ShareHouseMessageBox box = Wait(() => UnityEngine.Object.FindObjectOfType<UI_ShareHouseMessageBox>());
+		Assert.Equal("30", TitleScreenTests.Get<UILabel[]>(box, "m_costText")[0].text);
+		Tap(box, "OnButtonOK", "x");
+
+		// the result: the visitor's scene, its people before and after, closed when its animations end; the invites opened again
+		UI_ShareHouse2InviteResult result = Wait(() => UnityEngine.Object.FindObjectOfType<UI_ShareHouse2InviteResult>());
+		Assert.Equal(people.ToString(), result.m_peopleOldText.text);
+		Assert.Equal((people + 1).ToString(), result.m_peopleNewText.text);
+		Assert.True(Sent("ajax/sharehouse/invite ", "\"useMoney\":30"));
+		invite = Wait(() => result == null && UnityEngine.Object.FindObjectOfType<UI_ShareHouse2Invite>() is UI_ShareHouse2Invite i
+			&& TitleScreenTests.Get<ShareHouseInviteInfoModel.Param>(i, "m_param") != null ? i : null);
+		Assert.Equal(asked + 1, Count("ajax/sharehouse/inviteinfo"));
+		Assert.Equal((money - 30).ToString("#,0"), TitleScreenTests.Get<UILabel>(invite, "m_eventMoney").text);
+		Assert.True(TitleScreenTests.Get<ShareHouseInviteInfoModel.Param>(invite, "m_param").people.items[0].have);	// the visitor met, kept
+		Tap(invite, "OnButtonCancel", "x");
+
+		// the status read again: the house's people and money as the server keeps them
+		GlobalDataManager.I.ShareHouseStatus.eventPeople = -1;
+		Balloon(1);
+		UI_ShareHouseStatus status = Wait(() => UnityEngine.Object.FindObjectOfType<UI_ShareHouseStatus>());
+		Wait(() => GlobalDataManager.I.ShareHouseStatus.eventPeople == people + 1 && GlobalDataManager.I.ShareHouseStatus.eventMoney == money - 30);
+		Tap(status, "OnClose", "x");
 	}
 }
