@@ -1,7 +1,7 @@
 // A stand-in for the game's server (not the server itself): the Town's missions (ajax/citymission/...), its jukebox
 // (ajax/jukebox/...), the album and illustration buildings (ajax/sharehouse/albumlist, ajax/illust/list) and the jewel
 // generator (ajax/town/jewelgenerator/generate); the share house of an Area (ajax/sharehouse/getstatus, buildinglevelup,
-// buildingboost, inviteinfo, inviteboost, invite).
+// buildingboost, inviteinfo, inviteboost, invite, buyrenovationitem, renovation).
 using System;
 using System.Linq;
 using System.Text.Json.Nodes;
@@ -342,5 +342,40 @@ public sealed partial class GameServer
 		visitor["have"] = true;
 		return new JsonObject { ["error"] = 0, ["result"] = new JsonObject { ["name"] = (string)visitor["name"], ["modelPosition"] = Copy(visitor["modelPosition"]),
 			["nowPeople"] = now, ["addPeople"] = isNew ? 1 : 0, ["isNew"] = isNew, ["sceneAsset"] = (string)visitor["sceneAsset"], ["areaReload"] = 0 } };
+	}
+
+	// the house's renovation item asked (RenobationItemModel: its row is its type, Wall, Floor or Furniture)
+	static JsonObject RenovationItem(JsonObject house, int id)
+	{
+		return house["invite"]["renovation"]["items"].AsArray().Select(i => i.AsObject()).FirstOrDefault(i => (int)i["id"] == id);
+	}
+
+	// ShareHouseBuyRenovationItemModel (sharehouse/buyrenovationitem): a renovation item not had yet bought for its money (the
+	// house's event money); ERR 12031: had already, or too little money
+	[Api("ajax/sharehouse/buyrenovationitem")]
+	JsonNode ShareHouseBuyRenovationItem(Call call)
+	{
+		if (call.Account == null) return Error(1004);
+		JsonObject house = ShareHouseOf(call.Account, h => (int)h["areaId"] == (int?)call.Body["areaId"] && h["invite"] != null);
+		JsonObject item = house == null ? null : RenovationItem(house, (int?)call.Body["itemId"] ?? 0);
+		if (item == null || (bool)item["have"] || (int)house["eventMoney"] < (int)item["money"]) return Error(12031);
+		house["eventMoney"] = (int)house["eventMoney"] - (int)item["money"];
+		item["have"] = true;
+		return new JsonObject { ["error"] = 0, ["result"] = new JsonObject() };
+	}
+
+	// ShareHouseRenovationModel (sharehouse/renovation): the items asked (one a row) are shown, the others of their rows no
+	// longer; ERR 12031: an item not had, or two of one row
+	[Api("ajax/sharehouse/renovation")]
+	JsonNode ShareHouseRenovation(Call call)
+	{
+		if (call.Account == null) return Error(1004);
+		JsonObject house = ShareHouseOf(call.Account, h => (int)h["areaId"] == (int?)call.Body["areaId"] && h["invite"] != null);
+		if (house == null) return Error(12031);
+		JsonObject[] chosen = (call.Body["items"]?.AsArray() ?? new JsonArray()).Select(id => RenovationItem(house, (int)id)).ToArray();
+		if (chosen.Length == 0 || chosen.Any(i => i == null || !(bool)i["have"]) || chosen.Select(i => (string)i["type"]).Distinct().Count() != chosen.Length) return Error(12031);
+		foreach (JsonObject item in house["invite"]["renovation"]["items"].AsArray().Select(i => i.AsObject()))
+			if (chosen.Any(c => (string)c["type"] == (string)item["type"])) item["show"] = chosen.Contains(item);
+		return new JsonObject { ["error"] = 0, ["result"] = new JsonObject() };
 	}
 }

@@ -71,6 +71,7 @@ static partial class Program
 		"HandicapBar HandicapMapButton = UI_HandicapBar", "UI_AreaMonsterModelView UI_AreaDeckBG LocationBG = UITexture",
 		"UI_LimitItemAlert_ItemName = UI_LimitItemAlertList", "UI_ShareHouseVisitorList = UI_ShareHouse2VisitorList",
 		"UI_ShareHouseInvite = UI_ShareHouse2Invite", "UI_ShareHouseInviteResult = UI_ShareHouse2InviteResult",
+		"UI_ShareHouseRenovation = UI_ShareHouse2Renovation",	// シェアハウスの内装（UI_ShareHouse2Invite.OnButtonRenovation が開く）
 		"UI_EventBoardQuestUpdateDialog = UI_EventBoardQuestMenu", "UI_RewardItemInfoList = UI_RewardItemQuestInfo",
 		"UI_ExploreDeckListItemQuest = UI_ExploreDeckListItem", "UI_SoulBoard = UI_UnitEnhanceTree",
 		"UnitEnhanceTree = UI_UnitEnhanceTreeMenu", "UI_PartyFixDungeonDeckListItemS = UI_PartyFixDungeonDeckListItem",
@@ -492,6 +493,7 @@ static partial class Program
 		{ "UI_Friend.m_messageFriendSortButtonLabel", "m_MessagePage" }, { "UI_Friend.m_messageFriendSortButton", "m_MessagePage" },
 		{ "UI_Friend.m_MessageDetailInput", "m_MessageDetailPage" }, { "UI_Friend.m_MessageDetailSendButton", "m_MessageDetailPage" },
 		{ "UI_Friend.m_MessageDetailPlaceMessageList", "m_MessageDetailPage" },
+		{ "UI_ShareHouse2RenovationItem.m_costText", "m_costFrame" },	// シェアハウスの内装の品の値段は値段の枠の中（持っている品では隠れる: UpdateModel）
 	};
 	// ボタンの UIButtonMessage がプレハブで送るメッセージ（"クラス.フィールド" -> 持ち主のメソッド）: 押すと持ち主へ届く
 	static readonly Dictionary<string, string> s_Messages = new Dictionary<string, string>

@@ -218,4 +218,53 @@ public class ShareHouseAreaTests : IClassFixture<ShareHouseAreaTests.Player1>
 		Wait(() => GlobalDataManager.I.ShareHouseStatus.eventPeople == people + 1 && GlobalDataManager.I.ShareHouseStatus.eventMoney == money - 30);
 		Tap(status, "OnClose", "x");
 	}
+
+	[Fact]
+	public void RenovationRefusesAnItemTooDearBuysOneAndShowsTheChosenRowsAsTheServerKeepsThem()
+	{
+		StoneValley();
+		int money = GlobalDataManager.I.ShareHouseStatus.eventMoney;
+		Balloon(3);
+		Tap(Wait(() => UnityEngine.Object.FindObjectOfType<UI_ShareHouse2Invite>()), "OnButtonRenovation", "x");
+		UI_ShareHouse2Renovation renovation = Wait(() => UnityEngine.Object.FindObjectOfType<UI_ShareHouse2Renovation>() is UI_ShareHouse2Renovation r && Item(r, "Wall 5") != null ? r : null);
+
+		// Wall 5 costs 800, more than the house has: the game's own box, nothing bought
+		Tap(Item(renovation, "Wall 5"), "OnButtonSelect", "x");
+		Tap(Wait(() => UnityEngine.Object.FindObjectOfType<UI_ShareHouseMessageBox>()), "OnButtonOK", "x");
+		Tap(Wait(() => UnityEngine.Object.FindObjectOfType<UI_ShareHouseMessageBox>()), "OnButtonOK", "x");
+		Assert.Equal(0, Count("ajax/sharehouse/buyrenovationitem"));
+
+		// Wall 3 bought for 50, then it and Floor 2 chosen and set (Furniture 1 stays)
+		Tap(Item(renovation, "Wall 3"), "OnButtonSelect", "x");
+		Tap(Wait(() => UnityEngine.Object.FindObjectOfType<UI_ShareHouseMessageBox>()), "OnButtonOK", "x");
+		Tap(Wait(() => UnityEngine.Object.FindObjectOfType<UI_ShareHouseMessageBox>()), "OnButtonOK", "x");
+		Wait(() => TitleScreenTests.Get<UILabel>(renovation, "m_eventMoney").text == (money - 50).ToString("#,0") && Item(renovation, "Wall 3").Model.have);
+		Assert.True(Sent("ajax/sharehouse/buyrenovationitem", "\"itemId\":3"));
+		foreach (string name in new[] { "Wall 3", "Floor 2" })
+		{
+			Tap(Item(renovation, name), "OnButtonSelect", "x");
+			Wait(() => !TitleScreenTests.Get<bool>(renovation, "m_loading"));
+		}
+		Tap(renovation, "OnButtonSet", "x");
+		Tap(Wait(() => UnityEngine.Object.FindObjectOfType<UI_ShareHouseMessageBox>()), "OnButtonOK", "x");
+		Assert.True(Sent("ajax/sharehouse/renovation", "\"items\":[3,7,11]"));
+
+		// opened again from the invites (asked again): the rows show what the server keeps
+		int asked = Count("ajax/sharehouse/inviteinfo");
+		Tap(renovation, "OnButtonCancel", "x");
+		UI_ShareHouse2Invite invite = Wait(() => Count("ajax/sharehouse/inviteinfo") > asked && UnityEngine.Object.FindObjectOfType<UI_ShareHouse2Invite>() is UI_ShareHouse2Invite i
+			&& TitleScreenTests.Get<ShareHouseInviteInfoModel.Param>(i, "m_param") != null ? i : null);
+		Tap(invite, "OnButtonRenovation", "x");
+		renovation = Wait(() => UnityEngine.Object.FindObjectOfType<UI_ShareHouse2Renovation>() is UI_ShareHouse2Renovation r && Item(r, "Wall 3") != null ? r : null);
+		Assert.Equal(new[] { "Wall 3", "Floor 2", "Furniture 1" }, TitleScreenTests.Get<List<UI_ShareHouse2RenovationItem>>(renovation, "m_items")
+			.Where(i => TitleScreenTests.Get<GameObject>(i, "m_usingFramge").activeSelf).Select(i => i.Model.name));
+		Tap(renovation, "OnButtonCancel", "x");
+		Tap(Wait(() => UnityEngine.Object.FindObjectOfType<UI_ShareHouse2Invite>()), "OnButtonCancel", "x");
+	}
+
+	// a renovation item's row by its name (null while the rows are made)
+	static UI_ShareHouse2RenovationItem Item(UI_ShareHouse2Renovation renovation, string name)
+	{
+		return TitleScreenTests.Get<List<UI_ShareHouse2RenovationItem>>(renovation, "m_items").FirstOrDefault(i => i != null && i.Model?.name == name);
+	}
 }
