@@ -71,6 +71,7 @@ static partial class Program
 		"HandicapBar HandicapMapButton = UI_HandicapBar", "UI_AreaMonsterModelView UI_AreaDeckBG LocationBG = UITexture",
 		"UI_LimitItemAlert_ItemName = UI_LimitItemAlertList", "UI_ShareHouseVisitorList = UI_ShareHouse2VisitorList",
 		"UI_ShareHouseInvite = UI_ShareHouse2Invite", "UI_ShareHouseInviteResult = UI_ShareHouse2InviteResult",
+		"UI_ShareHouseRenovation = UI_ShareHouse2Renovation",	// シェアハウスの内装（UI_ShareHouse2Invite.OnButtonRenovation が開く）
 		"UI_EventBoardQuestUpdateDialog = UI_EventBoardQuestMenu", "UI_RewardItemInfoList = UI_RewardItemQuestInfo",
 		"UI_ExploreDeckListItemQuest = UI_ExploreDeckListItem", "UI_SoulBoard = UI_UnitEnhanceTree",
 		"UnitEnhanceTree = UI_UnitEnhanceTreeMenu", "UI_PartyFixDungeonDeckListItemS = UI_PartyFixDungeonDeckListItem",
@@ -381,6 +382,8 @@ static partial class Program
 		{ "UI_ShareHouseAlbumDetailList.m_OriginItem", new[] { "UI_ShareHouseAlbumDetailListItem" } },
 		{ "UI_ShareHouseMissionList.m_OriginItem", new[] { "UI_ShareHouseMissionListItem" } },	// シェアハウスのミッションの行の雛形、その会話の左右の吹き出しの雛形
 		{ "UI_ShareHouseMissionMsgList.m_OriginLeftItem", new[] { "UI_ShareHouseMissionMsgItem" } }, { "UI_ShareHouseMissionMsgList.m_OriginRightItem", new[] { "UI_ShareHouseMissionMsgItem" } },
+		{ "UI_ShareHouse2InviteResult.m_peopleOldText", new[] { "TweenAlpha" } },	// 招待の結果の行き来と人数の文字は順に出る（UI_ShareHouse2InviteResult._OpenImpl の tweens[0], [1]）
+		{ "UI_ShareHouse2InviteResult.m_peopleNewText", new[] { "TweenAlpha" } },
 		{ "UI_Friend.m_MessageDetailInputLabel", new[] { "UIInput" } },	// メッセージの入力欄はその文字（m_MessageDetailInputLabel）を持つ: 打った文字が送られる
 		{ "UI_InputBirthday.m_LabelYear", new[] { "UI_NumSelector" } },	// 誕生日の年・月の文字はその選択（UI_NumSelector）の表示: 選んだ値が送られる
 		{ "UI_InputBirthday.m_LabelMonth", new[] { "UI_NumSelector" } },
@@ -493,6 +496,7 @@ static partial class Program
 		{ "UI_Friend.m_messageFriendSortButtonLabel", "m_MessagePage" }, { "UI_Friend.m_messageFriendSortButton", "m_MessagePage" },
 		{ "UI_Friend.m_MessageDetailInput", "m_MessageDetailPage" }, { "UI_Friend.m_MessageDetailSendButton", "m_MessageDetailPage" },
 		{ "UI_Friend.m_MessageDetailPlaceMessageList", "m_MessageDetailPage" },
+		{ "UI_ShareHouse2RenovationItem.m_costText", "m_costFrame" },	// シェアハウスの内装の品の値段は値段の枠の中（持っている品では隠れる: UpdateModel）
 	};
 	// ボタンの UIButtonMessage がプレハブで送るメッセージ（"クラス.フィールド" -> 持ち主のメソッド）: 押すと持ち主へ届く
 	static readonly Dictionary<string, string> s_Messages = new Dictionary<string, string>

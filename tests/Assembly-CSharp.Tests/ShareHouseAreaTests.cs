@@ -158,9 +158,10 @@ public class ShareHouseAreaTests : IClassFixture<ShareHouseAreaTests.Player1>
 		Assert.True(Sent("ajax/sharehouse/inviteinfo", "\"areaId\":2"));
 
 		// the premium invite asks for a layout the player has not: only the game's message box, nothing sent
+		int invited = Count("ajax/sharehouse/invite ");
 		Tap(invite, "OnButtonInvitePremium", "x");
 		Tap(Wait(() => UnityEngine.Object.FindObjectOfType<UI_ShareHouseMessageBox>()), "OnButtonOK", "x");
-		Assert.Equal(0, Count("ajax/sharehouse/invite "));	// (not inviteinfo)
+		Assert.Equal(invited, Count("ajax/sharehouse/invite "));	// (not inviteinfo)
 
 		// its two hours' wait skipped for 20 an hour: the invite screen reads the money left, the premium invite is open
 		Tap(invite, "OnButtonBoost", "x");
@@ -228,5 +229,88 @@ public class ShareHouseAreaTests : IClassFixture<ShareHouseAreaTests.Player1>
 		for (int i = 0; i < 30; i++) EngineLoop.RunFrame();	// opened
 		Tap(dialog, "OnButton", button);
 		Wait(() => !dialog.gameObject.activeSelf || !UIManager.I.CommonUI.IsOpenDialog());
+	}
+
+	[Fact]
+	public void RandomInviteBringsAVisitorWhoseResultShowsAndTheHouseKeepsThemForItsMoney()
+	{
+		StoneValley();
+		int money = GlobalDataManager.I.ShareHouseStatus.eventMoney, people = GlobalDataManager.I.ShareHouseStatus.eventPeople;
+		Balloon(3);
+		UI_ShareHouse2Invite invite = Wait(() => UnityEngine.Object.FindObjectOfType<UI_ShareHouse2Invite>() is UI_ShareHouse2Invite i
+			&& TitleScreenTests.Get<GameObject>(i, "m_randomInviteButton").activeSelf ? i : null);
+		int asked = Count("ajax/sharehouse/inviteinfo");
+		Tap(invite, "OnButtonInviteRandom", "x");
+		UI_ShareHouseMessageBox box = Wait(() => UnityEngine.Object.FindObjectOfType<UI_ShareHouseMessageBox>());
+		Assert.Equal("30", TitleScreenTests.Get<UILabel[]>(box, "m_costText")[0].text);
+		Tap(box, "OnButtonOK", "x");
+
+		// the result: the visitor's scene, its people before and after, closed when its animations end; the invites opened again
+		UI_ShareHouse2InviteResult result = Wait(() => UnityEngine.Object.FindObjectOfType<UI_ShareHouse2InviteResult>());
+		Assert.Equal(people.ToString(), result.m_peopleOldText.text);
+		Assert.Equal((people + 1).ToString(), result.m_peopleNewText.text);
+		Assert.True(Sent("ajax/sharehouse/invite ", "\"useMoney\":30"));
+		invite = Wait(() => result == null && UnityEngine.Object.FindObjectOfType<UI_ShareHouse2Invite>() is UI_ShareHouse2Invite i
+			&& TitleScreenTests.Get<ShareHouseInviteInfoModel.Param>(i, "m_param") != null ? i : null);
+		Assert.Equal(asked + 1, Count("ajax/sharehouse/inviteinfo"));
+		Assert.Equal((money - 30).ToString("#,0"), TitleScreenTests.Get<UILabel>(invite, "m_eventMoney").text);
+		Assert.True(TitleScreenTests.Get<ShareHouseInviteInfoModel.Param>(invite, "m_param").people.items[0].have);	// the visitor met, kept
+		Tap(invite, "OnButtonCancel", "x");
+
+		// the status read again: the house's people and money as the server keeps them
+		GlobalDataManager.I.ShareHouseStatus.eventPeople = -1;
+		Balloon(1);
+		UI_ShareHouseStatus status = Wait(() => UnityEngine.Object.FindObjectOfType<UI_ShareHouseStatus>());
+		Wait(() => GlobalDataManager.I.ShareHouseStatus.eventPeople == people + 1 && GlobalDataManager.I.ShareHouseStatus.eventMoney == money - 30);
+		Tap(status, "OnClose", "x");
+	}
+
+	[Fact]
+	public void RenovationRefusesAnItemTooDearBuysOneAndShowsTheChosenRowsAsTheServerKeepsThem()
+	{
+		StoneValley();
+		int money = GlobalDataManager.I.ShareHouseStatus.eventMoney;
+		Balloon(3);
+		Tap(Wait(() => UnityEngine.Object.FindObjectOfType<UI_ShareHouse2Invite>()), "OnButtonRenovation", "x");
+		UI_ShareHouse2Renovation renovation = Wait(() => UnityEngine.Object.FindObjectOfType<UI_ShareHouse2Renovation>() is UI_ShareHouse2Renovation r && Item(r, "Wall 5") != null ? r : null);
+
+		// Wall 5 costs 800, more than the house has: the game's own box, nothing bought
+		Tap(Item(renovation, "Wall 5"), "OnButtonSelect", "x");
+		Tap(Wait(() => UnityEngine.Object.FindObjectOfType<UI_ShareHouseMessageBox>()), "OnButtonOK", "x");
+		Tap(Wait(() => UnityEngine.Object.FindObjectOfType<UI_ShareHouseMessageBox>()), "OnButtonOK", "x");
+		Assert.Equal(0, Count("ajax/sharehouse/buyrenovationitem"));
+
+		// Wall 3 bought for 50, then it and Floor 2 chosen and set (Furniture 1 stays)
+		Tap(Item(renovation, "Wall 3"), "OnButtonSelect", "x");
+		Tap(Wait(() => UnityEngine.Object.FindObjectOfType<UI_ShareHouseMessageBox>()), "OnButtonOK", "x");
+		Tap(Wait(() => UnityEngine.Object.FindObjectOfType<UI_ShareHouseMessageBox>()), "OnButtonOK", "x");
+		Wait(() => TitleScreenTests.Get<UILabel>(renovation, "m_eventMoney").text == (money - 50).ToString("#,0") && Item(renovation, "Wall 3").Model.have);
+		Assert.True(Sent("ajax/sharehouse/buyrenovationitem", "\"itemId\":3"));
+		foreach (string name in new[] { "Wall 3", "Floor 2" })
+		{
+			Tap(Item(renovation, name), "OnButtonSelect", "x");
+			Wait(() => !TitleScreenTests.Get<bool>(renovation, "m_loading"));
+		}
+		Tap(renovation, "OnButtonSet", "x");
+		Tap(Wait(() => UnityEngine.Object.FindObjectOfType<UI_ShareHouseMessageBox>()), "OnButtonOK", "x");
+		Assert.True(Sent("ajax/sharehouse/renovation", "\"items\":[3,7,11]"));
+
+		// opened again from the invites (asked again): the rows show what the server keeps
+		int asked = Count("ajax/sharehouse/inviteinfo");
+		Tap(renovation, "OnButtonCancel", "x");
+		UI_ShareHouse2Invite invite = Wait(() => Count("ajax/sharehouse/inviteinfo") > asked && UnityEngine.Object.FindObjectOfType<UI_ShareHouse2Invite>() is UI_ShareHouse2Invite i
+			&& TitleScreenTests.Get<ShareHouseInviteInfoModel.Param>(i, "m_param") != null ? i : null);
+		Tap(invite, "OnButtonRenovation", "x");
+		renovation = Wait(() => UnityEngine.Object.FindObjectOfType<UI_ShareHouse2Renovation>() is UI_ShareHouse2Renovation r && Item(r, "Wall 3") != null ? r : null);
+		Assert.Equal(new[] { "Wall 3", "Floor 2", "Furniture 1" }, TitleScreenTests.Get<List<UI_ShareHouse2RenovationItem>>(renovation, "m_items")
+			.Where(i => TitleScreenTests.Get<GameObject>(i, "m_usingFramge").activeSelf).Select(i => i.Model.name));
+		Tap(renovation, "OnButtonCancel", "x");
+		Tap(Wait(() => UnityEngine.Object.FindObjectOfType<UI_ShareHouse2Invite>()), "OnButtonCancel", "x");
+	}
+
+	// a renovation item's row by its name (null while the rows are made)
+	static UI_ShareHouse2RenovationItem Item(UI_ShareHouse2Renovation renovation, string name)
+	{
+		return TitleScreenTests.Get<List<UI_ShareHouse2RenovationItem>>(renovation, "m_items").FirstOrDefault(i => i != null && i.Model?.name == name);
 	}
 }
