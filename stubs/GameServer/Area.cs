@@ -26,6 +26,7 @@ public sealed partial class GameServer
 			if (location["modeOpenMsg"] != null) location["hasModeOpenMsgFlg"] = ModeOpenPending(call.Account, location) ? 1 : 0;
 		result["friends"] = new JsonArray(Accounts.Where(a => a != call.Account).Select(a => (JsonNode)Helper(a["state"])).ToArray());
 		AddShareHouseStatus(call.Account, result);
+		AddObjectLevels(call.Account, result);
 		return new JsonObject { ["error"] = 0, ["result"] = result };
 	}
 

@@ -136,7 +136,10 @@ static partial class Program
 		"Infinite_Location_infinite_loc = Camera", "OutGame_Dungeon_dungeon_bb4_team_title = UILabel",
 		// ステージの宝箱（配置物 1、TreasureBoxSpawnPoint が出す）は当たりの箱と開くアニメーションを持つ（TreasureBoxStateCrush）、
 		// ワープの箱は触れるトリガー（TouchWarpBox.OnTriggerEnter）
-		"StagePlacementObject_0000_Prefabs_obj_00000001 = BoxCollider Animation", "TouchWarpBox = TouchWarpBox BoxCollider");
+		"StagePlacementObject_0000_Prefabs_obj_00000001 = BoxCollider Animation", "TouchWarpBox = TouchWarpBox BoxCollider",
+		// エリアのオブジェクトのロケーション（locationDialogParam の AssetName）、触れて開くメニュー（touchOpenAsset）とその強化の窓
+		"Area_2_UI_AreaLocation = UI_AreaLocation", "Area_2_UI_EventLocationMenu = UI_EventLocationMenu",
+		"Area_2_UI_UseItemEnhanceDialog = UI_UseItemEnhanceDialog");
 
 	static Dictionary<string, string[]> PrefabTable(params string[] rows)
 	{
@@ -272,6 +275,10 @@ static partial class Program
 		{ "UI_ShareHouseMessageBox.m_dialogs", "6" }, { "UI_ShareHouseMessageBox.m_titleText", "1" }, { "UI_ShareHouseMessageBox.m_messageText", "1" }, { "UI_ShareHouseMessageBox.m_costText", "1" },	// シェアハウスの窓（UI_ShareHouseMessageBox.Type の None の前まで）
 		{ "UI_ShareHouseSns.m_Buttons", "1" },	// シェアハウスの SNS のフッターのボタン（ミッション: 未読の数を出す）
 		{ "UI_ShareHouseStatus.m_charaHartBar", "1" }, { "UI_ShareHouseStatus.charaHartMax", "1" }, { "UI_ShareHouseStatus.charaImages", "1" },	// キャラクターの親愛度の欄（characters）
+		// エリアのオブジェクトの強化のメニュー: 強化する項目のボタンとその強化度・値の欄（objectLevelInfo）、強化の窓の素材の3枠
+		{ "UI_EventLocationMenu.buttons", "1" }, { "UI_EventLocationMenu.statusLevelLabels", "1" }, { "UI_EventLocationMenu.statusMaxLevelLabels", "1" },
+		{ "UI_EventLocationMenu.statusBgSprites", "1" }, { "UI_EventLocationMenu.statusLanguageSprites", "1" }, { "UI_EventLocationMenu.statusVolLabels", "1" },
+		{ "UI_EventObjectEnhanceDialog.m_ViewCostItems", "3" },
 	};
 	// プレハブが持つ配列の要素数（"クラス.フィールド" -> 数。実行中に入る物の参照は空）: クエスト一覧の行は説明の行数ごとの配置
 	// （1つ目を使う）、インゲームのプレイヤーの枠（InGameManager.MaxPlayerNum）
@@ -514,6 +521,10 @@ static partial class Program
 		{ "UI_InfinitePortal.m_DiaryButton", "OnButton" }, { "UI_SummonBattle.m_DiaryButton", "OnButton" },	// ダンジョンの日記のボタン（OnButton が名前で見分ける）
 		{ "UI_ExploreMenu.m_ExploreResetButton", "OnButton" }, { "UI_ExploreResetMenu.m_ButtonOkNormal", "OnButton" },	// 探索の依頼の引き直し（名前で見分ける）
 		{ "UI_ExploreResetMenu.m_ButtonOkDisable", "OnButton" },
+		{ "UI_EventLocationMenu.buttons0", "OnButton" },	// エリアのオブジェクトのメニューと強化の窓のボタン（OnButton が名前で見分ける）
+		{ "UI_EventObjectEnhanceDialog.m_ButtonOK", "OnButton" }, { "UI_EventObjectEnhanceDialog.m_ButtonLevelP", "OnButton" },
+		{ "UI_EventObjectEnhanceDialog.m_ButtonLevelM", "OnButton" }, { "UI_EventObjectEnhanceDialog.m_ButtonBack", "OnButton" },
+		{ "UI_EventObjectEnhanceDialog.m_ButtonBackArrow", "OnButton" },
 	};
 	// コードが名前で見分けるプレハブの中のオブジェクトの名前（"クラス.フィールド" -> 名前）: 探索の依頼の種類のボタンの雛形
 	// （複製は "TopBtn(Clone)"、UI_ExploreMenu.OnButton）
@@ -526,6 +537,10 @@ static partial class Program
 		{ "UI_InfinitePortal.m_DiaryButton", "Button (btn_story)" }, { "UI_SummonBattle.m_DiaryButton", "Button (btn_story)" },	// ダンジョンの日記のボタン
 		{ "UI_ExploreMenu.m_ExploreResetButton", "ButtonReset" }, { "UI_ExploreResetMenu.m_ButtonOkNormal", "Button OK" },	// 探索の依頼の引き直し
 		{ "UI_ExploreResetMenu.m_ButtonOkDisable", "Button OK Disable" },
+		{ "UI_EventLocationMenu.buttons0", "Button 1" },	// エリアのオブジェクトのメニューと強化の窓のボタン
+		{ "UI_EventObjectEnhanceDialog.m_ButtonOK", "Button OK" }, { "UI_EventObjectEnhanceDialog.m_ButtonOKDisable", "Button OK Disable" },
+		{ "UI_EventObjectEnhanceDialog.m_ButtonLevelP", "Button Count +" }, { "UI_EventObjectEnhanceDialog.m_ButtonLevelM", "Button Count -" },
+		{ "UI_EventObjectEnhanceDialog.m_ButtonBack", "Button Back" }, { "UI_EventObjectEnhanceDialog.m_ButtonBackArrow", "Button Back Arrow" },
 		// ユニットの詳細のページ（UI_UnitDetail.OnCenterOfChild が真ん中のページの名前の "Page " のあとを UI_UnitDetail.Page として読む）
 		{ "UI_UnitDetail.parameterWindow", "Page Param" }, { "UI_UnitDetail.skillWindow", "Page Skill" },
 		{ "UI_UnitDetail.descriptionWindow", "Page Description" }, { "UI_UnitDetail.recordWindow", "Page Record" },
@@ -654,6 +669,7 @@ static partial class Program
 	static readonly Dictionary<string, object> s_Values = new Dictionary<string, object>
 	{
 		{ "AlbumList.m_ItemNumMax", 5 }, { "AlbumList.m_DispPosLarge", 200f }, { "AlbumList.m_CenteringDig", 0.5f },
+		{ "UI_EventLocationMenu.decidePrefabPath", new List<string> { "Area/2/UI_UseItemEnhanceDialog" } },	// エリアのオブジェクトのメニューのボタン1が開く強化の窓
 	};
 
 	// プレハブの中で横に並ぶ部品どうしの参照（"クラス.フィールド" -> 持ち主のフィールドの道）: 先に作った部品が指す同じ部品

@@ -173,14 +173,14 @@ public class ShareHouseAreaTests : IClassFixture<ShareHouseAreaTests.Player1>
 		Tap(invite, "OnButtonCancel", "x");
 	}
 
-	// Stone Valley as the world map's Go opens it, its two locations shown and its four models standing
+	// Stone Valley as the world map's Go opens it, its three locations shown and its four models standing
 	static void StoneValley()
 	{
 		int listed = Count("ajax/quest/list");
 		GlobalDataManager.I.m_CurrentArea = new AreaModel.Param { areaId = 2 };
 		OutGameManager.I.ChangeScene(OutGameManager.Scene.Area);
 		Wait(() => Count("ajax/quest/list") > listed && UnityEngine.Object.FindObjectOfType<UI_AreaMenu>() != null && UnityEngine.Object.FindObjectOfType<UI_Area>() is UI_Area a
-			&& TitleScreenTests.Get<List<UI_AreaLocation>>(a, "m_AreaLocations").Count == 2 && a.m_modelObjects.Count == 4 ? a : null);
+			&& TitleScreenTests.Get<List<UI_AreaLocation>>(a, "m_AreaLocations").Count == 3 && a.m_modelObjects.Count == 4 ? a : null);
 	}
 
 	// a model's balloon on the map touched (UI_AreaObject.OnTap, as the balloon's button; a balloon takes one touch a second)
