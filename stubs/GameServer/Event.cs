@@ -6,12 +6,13 @@ using System.Text.Json.Nodes;
 
 public sealed partial class GameServer
 {
-	// QuestEventListModel (LocationEventListSendParam: eventListId, or none for every event): the account's events
+	// QuestEventListModel (LocationEventListSendParam: eventListId, or none for every event): the account's events; an
+	// account without any (the Area menu's Event button shows for every player past the tutorial) gets an empty list
 	[Api("ajax/quest/eventlist")]
 	JsonNode QuestEventList(Call call)
 	{
 		JsonNode events = call.Account?["state"]?["events"];
-		if (events == null) return Error(1);
+		if (events == null) return new JsonObject { ["error"] = 0, ["result"] = new JsonObject() };
 		return new JsonObject { ["error"] = 0, ["result"] = Copy(events) };
 	}
 
