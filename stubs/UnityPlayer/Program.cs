@@ -210,6 +210,7 @@ static partial class Program
 		{ "UI_InGame.myCharaMaxSpLabel", "5" },
 		{ "UI_FooterMainButton.m_subButtons", "1" },	// フッターのボタンの1つ目のサブボタン（ポータルはイベントの一覧、UI_FooterMainButtonPortal.SubCategory）
 		{ "UI_FooterMainButtonGacha.m_subButtons", "6" },	// ガチャのボタンはサブボタン6つ（UI_FooterMainButtonGacha.SubCategory の CHARA..JEWEL）
+		{ "UI_FooterMainButtonQuest.m_subButtons", "4" },	// クエストのボタンはサブボタン4つ（UI_FooterMainButtonQuest.SubCategory の TOP..MEMORY: チュートリアルの World はその3つ目）
 		{ "UI_TradingCardAlbumIcon.m_rarityIcons", "6" },	// レアリティ 1..6 (TradingCardDetailModel)
 		{ "BuildingMenu.allButtonArray", "BuildingMenu+BUTTON_INDEX" },	// 配列も: 建物メニューのボタン
 		{ "ShopMenuTab.m_TabButtonList", "4" },	// ShopMenuTab.Type の Build..Strage（初期化子は空の配列）
@@ -283,6 +284,7 @@ static partial class Program
 	static readonly Dictionary<string, string> s_ListIndices = new Dictionary<string, string>
 	{
 		{ "UI_FooterMainButtonGacha.m_subButtons", "m_subCategoryIndex" },
+		{ "UI_FooterMainButtonQuest.m_subButtons", "m_subCategoryIndex" },
 	};
 
 	// 表のリストの要素が置かれる、同じ部品の別の参照（"クラス.フィールド" -> フィールド）: フッターのサブボタンは閉じているリストの下
