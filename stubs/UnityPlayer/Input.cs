@@ -322,7 +322,17 @@ static partial class Program
 			if (picture.isActiveAndEnabled && picture.mainTexture != null) Log("shown: picture " + PathOf(picture.transform) + ": \"" + picture.mainTexture.name + "\"");
 		foreach (UI_Finger finger in UnityEngine.Object.FindObjectsOfType<UI_Finger>())	// チュートリアルの指（指す物、無ければ付いた所）
 			if (finger.isActiveAndEnabled) Log("shown: finger at " + PathOf(finger.m_ConstTarget != null && finger.m_ConstTarget.transform.parent != finger.transform
-				? finger.m_ConstTarget.transform : finger.transform.parent ?? finger.transform));
+				? finger.m_ConstTarget.transform : finger.transform.parent ?? finger.transform)
+				+ ScreenAt(finger));
 		Log("scene '" + Application.loadedLevelName + "' at " + Time.time.ToString("F1") + " s");
+	}
+
+	// 場の物（街の建物）を指す指: その物の画面の位置、場の指が触るカメラ（CameraManager.root3D）から（touch X Y で触る所）
+	static string ScreenAt(UI_Finger finger)
+	{
+		Camera field = CameraManager.IsValid() ? CameraManager.I.root3D : null;
+		if (finger.m_ConstTarget == null || finger.m_ConstTarget.transform.parent == finger.transform || finger.m_ConstTargetCamera == null || field == null) return "";
+		Vector3 at = field.WorldToScreenPoint(finger.m_ConstTarget.transform.position);
+		return " (touch " + Mathf.RoundToInt(at.x) + " " + Mathf.RoundToInt(at.y) + ")";
 	}
 }
