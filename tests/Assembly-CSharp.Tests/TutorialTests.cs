@@ -117,6 +117,37 @@ public class TutorialTests
 		});
 	}
 
+	[Fact]
+	public void TheQuestFootersWorldOpensTheWorldMapAndEndsTheTutorial()
+	{
+		Run(step: 220, steps: area =>	// World: the gold mine built; the step the register check carries
+		{
+			Assert.Equal(Tutorual.Step.World, GlobalDataManager.I.m_Tutorial.CurrentStep);
+			UI_FooterMainButtonQuest quest = Footer<UI_FooterMainButtonQuest>();
+			Wait(() => Fingers().Contains(quest.gameObject));
+			quest.SendMessage("OnMainButton");	// its sub-menu shows the World alone, the finger on it
+			UI_FooterSubButton world = Wait(() => SubButtons(quest).SingleOrDefault());
+			Assert.Equal((int)UI_FooterMainButtonQuest.SubCategory.WORLD, world.Subcategory);
+			Wait(() => Fingers().Contains(world.gameObject));
+
+			world.SendMessage("OnButton");
+			Wait(() => UnityEngine.Object.FindObjectOfType<UI_RuneDriver>() != null && !GlobalDataManager.I.m_Tutorial.IsTutorial());	// world/list's answer: 230
+			Assert.True(Sent("ajax/world/list", ""));
+			Assert.Equal(Tutorual.Step.Complete, (Tutorual.Step)GlobalDataManager.I.m_Tutorial.step);
+			Wait(() => UnityEngine.Object.FindObjectOfType<UI_SimpleTalk>() != null);	// Helena on the world map
+			Footer<UI_FooterMainButtonParty>().SendMessage("OnMainButton");	// the footer's sub-menus open, no longer the tutorial's way
+			Wait(() => SubButtons(Footer<UI_FooterMainButtonParty>()).Any());
+			quest.SendMessage("OnMainButton");
+			Wait(() => SubButtons(quest).Count() == 4);	// Home, Event, World, Memory
+		});
+	}
+
+	// the footer button's sub-buttons shown
+	static IEnumerable<UI_FooterSubButton> SubButtons(UI_FooterMainButton main)
+	{
+		return main.GetComponentsInChildren<UI_FooterSubButton>(true).Where(b => b.gameObject.activeInHierarchy);
+	}
+
 	// a weapon's row of the list tapped, once the list shows it
 	static void Pick(UI_WeaponEditList list, string weapon)
 	{
