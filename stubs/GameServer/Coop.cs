@@ -46,6 +46,13 @@ public sealed partial class GameServer
 		return account["state"]["coopQuests"]?.AsArray().Select(q => q.AsObject()).FirstOrDefault(q => (int)q["questId"] == questId);
 	}
 
+	// a floor of the account's event tower (state.eventTower, AreaSequence.cs): the Area's tower makes its rooms from its deck
+	// (UI_Area.CreateCoopRoom), the room answers it as its quest (questInfo: no co-op quest's coopQuestInfo)
+	static JsonObject TowerQuest(JsonObject account, int questId)
+	{
+		return account["state"]["eventTower"]?["questList"]?.AsArray().Select(q => q.AsObject()).FirstOrDefault(q => (int)q["questId"] == questId);
+	}
+
 	static JsonObject CoopMission(JsonObject account, int locationId)
 	{
 		return account["state"]["coopLists"]?.AsArray().Select(l => l.AsObject()).FirstOrDefault(l => (int)l["locationId"] == locationId);
@@ -102,7 +109,7 @@ public sealed partial class GameServer
 	{
 		if (call.Account == null) return Error(1004);
 		int questId = (int)call.Body["questId"];
-		if (CoopQuest(call.Account, questId) == null) return Error(ErrQuestNotOpen);
+		if (CoopQuest(call.Account, questId) == null && TowerQuest(call.Account, questId) == null) return Error(ErrQuestNotOpen);
 		LeaveRooms(call.Account);
 		Room room = new Room
 		{
@@ -330,7 +337,8 @@ public sealed partial class GameServer
 			["result"] = new JsonObject
 			{
 				["gameType"] = room.GameType,
-				["coopQuestInfo"] = new JsonObject { ["coopList"] = Copy(CoopMission(host.Account, (int)quest["listId"])), ["coopQuest"] = Copy(quest) },
+				["coopQuestInfo"] = quest == null ? null : new JsonObject { ["coopList"] = Copy(CoopMission(host.Account, (int)quest["listId"])), ["coopQuest"] = Copy(quest) },
+				["questInfo"] = quest == null ? Copy(TowerQuest(host.Account, room.QuestId)) : null,
 				["userLobby"] = new JsonObject
 				{
 					["id"] = room.Id,
@@ -367,6 +375,13 @@ public sealed partial class GameServer
 			["equipment"] = new JsonObject { ["eid"] = Copy(leader?["ueId"]), ["ucid"] = Copy(leader?["ucId"]), ["uwid"] = Copy(leader?["uwId"]) },
 		};
 		if (weapon != null) info["weapon"] = Copy(weapon);
+		// his party in a two-player room (the Area's: CoopManager.UpdateClientInfo reads its first, the one who plays, and its cards and weapons)
+		info["equipments"] = new JsonArray((units ?? new JsonArray()).OrderBy(u => u != leader).Select(u => (JsonNode)new JsonObject
+			{ ["eid"] = Copy(u["ueId"]), ["ucid"] = Copy(u["ucId"]), ["uwid"] = Copy(u["uwId"]) }).ToArray());
+		info["cards"] = Copy(state["cards"]);
+		info["weapons"] = Copy(state["weapons"]);
+		info["emblem"] = Copy(EmblemsOf(seat.Account).FirstOrDefault(e => (string)e["asset"] == (string)state["userInfo"]["emblemAsset"]))
+			?? new JsonObject { ["emblemId"] = 0, ["asset"] = "" };	// the emblem he has set (Emblem.cs), shown on his place in the room
 		info["lobbyStampDeck"] = StampDeck(state, "stampDeck");
 		info["ingameStampDeck"] = StampDeck(state, "ingameStampDeck");
 		return info;

@@ -202,6 +202,10 @@ static partial class Program
 		{ "UI_UnitListItem.m_Starts", "5" },	// レアリティの星
 		{ "UI_DeckListItem.m_HandUnitListItemParents", "4" },	// デッキの手札4枠（DeckModel.Param.HandUnits）
 		{ "UI_DeckListItem.m_HandUnitSpriteRestrictIcons", "4" },
+		{ "CoopInfo.partySlotObjects", "2" },	// エリアの協力ルーム（2人: CoopManager.GameType.Single2p）の参加者の枠と、そのレアリティの星
+		{ "UI_PortalLobbyPlayerItem.starSprites", "5" },
+		// 塔のクエスト情報の階数（3つ）・武器（4つ）・種族の文字（2つ: UI_EventTowerListItem.Open）
+		{ "UI_EventTowerListItem.m_LabelFloors", "3" }, { "UI_EventTowerListItem.m_SpriteWeaponIcons", "4" }, { "UI_EventTowerListItem.m_LabelTribes", "2" },
 		{ "UI_EmotionMenu.buttons", "6" },	// エモーションの6つ
 		{ "UI_EmotionMenu.stampButtons", "6" },
 		{ "UI_InGame.myCharaHpLabel", "5" },	// HP・SP の桁
@@ -445,6 +449,13 @@ static partial class Program
 
 		"DeckInfo.m_QuestInfoDetailWindow" };	// デッキのクエスト情報の詳細の窓は押して開く
 	static readonly Dictionary<string, string> s_UnderField = new Dictionary<string, string> { { "CoopInfo.emotionMenu", "m_PlaceCoop" },
+		// エリアの協力ルームのボタンはルームの画面（m_PlaceCoop）の中: 地図やデッキでは隠れている（ChangePlace(Coop) で開く）
+		{ "CoopInfo.decideButton", "m_PlaceCoop" }, { "CoopInfo.inviteButton", "m_PlaceCoop" }, { "CoopInfo.changeButton", "m_PlaceCoop" },
+		{ "CoopInfo.changeButtonRestricted", "m_PlaceCoop" }, { "SearchNumInfo.m_SearchNum", "m_PlaceSearchNum" },	// 部屋番号の入力も自分の画面の中
+		// ルームの番号とクエスト情報（その窓の番号・名前・クリア条件）もルームの画面の中
+		{ "CoopInfo.partyNumberLabel", "m_PlaceCoop" }, { "CoopInfo.m_QuestInfo", "m_PlaceCoop" }, { "CoopInfo.m_QuestInfoWindow", "m_QuestInfo" },
+		{ "CoopInfo.m_QuestInfoDetailWindow", "m_QuestInfo" }, { "CoopInfo.m_QuestLabel", "m_QuestInfoWindow" },
+		{ "CoopInfo.m_QuestTitle", "m_QuestInfoWindow" }, { "CoopInfo.m_QuestClearCondition", "m_QuestInfoWindow" },
 		// プロフィールの紋章の絵・「紋章なし」・編集ボタンは紋章の欄の中: 紋章が開いていないと欄ごと隠れる（UI_UserStatus.Open）
 		{ "UI_UserStatus.m_TextureEmblem", "m_GroupEmblem" }, { "UI_UserStatus.m_LabelNoEmblem", "m_GroupEmblem" },
 		{ "UI_UserStatus.m_EmblemEditButton", "m_GroupEmblem" }, { "UI_UserStatus.m_EmblemNotEditButton", "m_GroupEmblem" },
@@ -639,6 +650,8 @@ static partial class Program
 	{
 		{ "CharaInfo.attackSkill", "attackSkillBox/window" },
 		{ "UI_WeaponStatus.elementLangSprite", "elementFrame" },	// 武器強化の属性の文字は枠の中（属性の無い武器では枠ごと消す: UI_SelectWeaponEnhanceDialog.SetWeaponStatusUI）
+		{ "CoopInfo.m_QuestInfoWindow", "QuestInfo" },	// 塔のルームのクエスト情報はルームのクエスト情報の QuestInfo の中に出す（UI_Area_CoopInfo.cs:262-272）
+		{ "DeckInfo.m_LocationNameLabel", "LocationNamePanel" },	// デッキのロケーション名は自分のパネルの中（モンスターのモデルを出すとパネルごと隠す: DeckInfo.SetActiveLocationName）
 	};
 
 	// プレハブが持つ数の値（"クラス.フィールド" -> 値）: ジュークボックスのアルバムの並びは5枚、中央の1枚（位置の差が
@@ -905,7 +918,8 @@ static partial class Program
 				if (up.GetComponent(ft) is Component above) return above;
 		GameObject child = new GameObject(s_ObjectNames.TryGetValue(key, out string named) ? named : name);
 		child.transform.parent = owner.transform;
-		if (s_UnderField.TryGetValue(key, out string field) && (holder ?? owner).GetType().GetField(field, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic)?.GetValue(holder ?? owner) is object held
+		if (s_UnderField.TryGetValue(key, out string field) && ((holder ?? owner).GetType().GetField(field, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic)?.GetValue(holder ?? owner)
+			?? owner.GetType().GetField(field, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic)?.GetValue(owner)) is object held	// 中のクラスに無ければ持ち主の参照
 			&& (held as GameObject ?? (held as Component)?.gameObject) is GameObject place)
 			child.transform.parent = place.transform;
 		if (s_Inactive.Contains(key)) child.SetActive(false);

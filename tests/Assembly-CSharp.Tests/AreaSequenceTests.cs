@@ -110,6 +110,31 @@ public class AreaSequenceTests : IClassFixture<AreaSequenceTests.Player3>
 		Wait(() => tower.GetComponentsInChildren<UI_QuestListItem>().Select(q => q.m_Quest.name).SequenceEqual(new[] { "Tower Floor 1", "Tower Floor 2" }));
 	}
 
+	// the tower's Multi (its help dialog) after a floor was picked: the co-op deck with its buttons (the Area stays: the deck hides
+	// only its location name's panel), a room of the floor made (room/create), shown with its number and its member, and left
+	[Fact]
+	public void EventTowersMultiMakesARoomOfTheFloorShownWithItsMemberAndLeavesIt()
+	{
+		UI_Area area = EventSquare();
+		Tap(Location(area, "Trial Tower"), "OnButton", "m_UITexture");
+		UI_EventTower tower = Wait(() => UnityEngine.Object.FindObjectOfType<UI_EventTower>());
+		UI_QuestListItem floor = Wait(() => tower.GetComponentsInChildren<UI_QuestListItem>().FirstOrDefault(q => q.m_Quest.name == "Tower Floor 1" && TitleScreenTests.Get<bool>(q, "m_IsAssetLoadCompleted")));
+		Tap(floor, "OnButton", "m_ButtonBG");
+		Tap(area, "OnButton", "Button (btn_back) Friend");
+		Tap(tower, "OnButtonHelp", "x");
+		Tap(Wait(() => UnityEngine.Object.FindObjectOfType<UI_EventTowerDialog>()), "OnButtonMulti", "x");
+		UI_EventTowerCoopButtons coop = Wait(() => UnityEngine.Object.FindObjectOfType<UI_EventTowerCoopButtons>() is UI_EventTowerCoopButtons b && b.gameObject.activeInHierarchy ? b : null);
+
+		Tap(coop, "OnButtonCreateRoom", "x");
+		UI_Area.CoopInfo room = area.m_CoopInfo;
+		Wait(() => Sent("ajax/room/create", "\"questId\":1001") && CoopManager.I.RoomInfo?.userLobby is RoomModel.UserLobby lobby
+			&& room.partyNumberLabel.text == lobby.partyNumber && room.decideButton.gameObject.activeInHierarchy);
+		Assert.Contains(room.partySlotObjects[0].GetComponentsInChildren<UILabel>(), l => l.text == "Player3" && l.gameObject.activeInHierarchy);
+
+		Tap(area, "OnButton", "Button (btn_coop_no)");
+		Wait(() => Count("ajax/room/leave") == 1 && !room.decideButton.gameObject.activeInHierarchy && coop.gameObject.activeInHierarchy);
+	}
+
 	[Fact]
 	public void SeriesEventsPageLeadsToTheAreaItNames()
 	{
