@@ -339,6 +339,8 @@ public sealed partial class GameServer
 				["gameType"] = room.GameType,
 				["coopQuestInfo"] = quest == null ? null : new JsonObject { ["coopList"] = Copy(CoopMission(host.Account, (int)quest["listId"])), ["coopQuest"] = Copy(quest) },
 				["questInfo"] = quest == null ? Copy(TowerQuest(host.Account, room.QuestId)) : null,
+				["locationInfo"] = quest == null ? Copy(m_Data["areas"].AsArray().SelectMany(a => a["locations"].AsArray())	// the tower, which a member joining by number enters
+					.FirstOrDefault(l => (int)l["locationId"] == (int)TowerQuest(host.Account, room.QuestId)["locationId"])) : null,
 				["userLobby"] = new JsonObject
 				{
 					["id"] = room.Id,
