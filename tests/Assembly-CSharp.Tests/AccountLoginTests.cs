@@ -155,7 +155,7 @@ public class AccountLoginTests
 
 	internal static T Wait<T>(System.Func<T> until) where T : class
 	{
-		for (int i = 0; i < 1200; i++)
+		for (System.Diagnostics.Stopwatch clock = System.Diagnostics.Stopwatch.StartNew(); clock.Elapsed.TotalSeconds < 60; )	// by real time: the answers come on other threads
 		{
 			T found = until();
 			if (found != null) return found;

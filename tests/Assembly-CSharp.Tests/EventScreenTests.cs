@@ -289,7 +289,7 @@ public class EventScreenTests
 	static T Wait<T>(Func<T> found) where T : class
 	{
 		T t = null;
-		for (int i = 0; i < 1500 && (t = found()) == null; i++)
+		for (System.Diagnostics.Stopwatch clock = System.Diagnostics.Stopwatch.StartNew(); clock.Elapsed.TotalSeconds < 60 && (t = found()) == null; )	// by real time: the answers come on other threads
 		{
 			EngineLoop.RunFrame();
 			System.Threading.Thread.Sleep(2);

@@ -151,6 +151,7 @@ public class TownActionTests : IClassFixture<TownActionTests.Town>
 	{
 		int money = Money;
 		TownMainMenu menu = TownManager.I.MainMenu;
+		Until(() => !menu.SliderMenu.IsMoving);	// a tap while the menu slides is refused (TownMainMenu.IsValidClick)
 		Tap(menu, "OnClickShop");
 		Tap(Open<UI_ShopCategory>(), "OnButtonTraining");
 		Tap(Open<ShopBuildingListItem>(i => i.BuildingId == 2), "OnButtonBuild");
@@ -202,6 +203,7 @@ public class TownActionTests : IClassFixture<TownActionTests.Town>
 		Assert.Equal((2, 2, 1), (town.keepList.Single().bId, town.keepList.Single().bLevel, town.keepList.Single().num));
 
 		TownMainMenu menu = TownManager.I.MainMenu;	// the shop's storage: the bed placed again
+		Until(() => !menu.SliderMenu.IsMoving);
 		Tap(menu, "OnClickShop");
 		Tap(Open<UI_ShopCategory>(), "OnButtonStorage");
 		Tap(Open<ShopBuildingListItem>(i => i.Category == ShopMenu.Category.Storage && i.BuildingId == 2), "OnButtonBuild");
