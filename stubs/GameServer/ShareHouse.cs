@@ -99,6 +99,7 @@ public sealed partial class GameServer
 	JsonNode CityMissionComplete(Call call)
 	{
 		if (call.Account == null) return Error(1004);
+		if (((int?)call.Body["areaId"] ?? 0) > 0) return ShareHouseMissionComplete(call);	// an Area's share house (ShareHouseSns.cs)
 		JsonObject state = call.Account["state"].AsObject();
 		JsonObject[] asked = (call.Body["ids"]?.AsArray() ?? new JsonArray())
 			.Select(id => MissionsOf(call.Account).Select(m => m.AsObject()).FirstOrDefault(m => (string)m["id"] == (string)id)).ToArray();

@@ -1,5 +1,5 @@
 // A stand-in for the game's server (not the server itself): the mission talks of an Area's share house (its SNS screen's
-// missions: ajax/citymission/list with the area asked, ajax/sharehouse/talkread).
+// missions: ajax/citymission/list with the area asked, ajax/sharehouse/talkread, ajax/citymission/complete with the area).
 using System.Linq;
 using System.Text.Json.Nodes;
 
@@ -30,5 +30,27 @@ public sealed partial class GameServer
 		else if ((int?)talk["beforeRead"] != 1) { talk["beforeRead"] = 1; mission["isNew"] = 0; }
 		else talk["afterRead"] = 1;
 		return new JsonObject { ["error"] = 0, ["result"] = new JsonObject() };
+	}
+
+	// TownMissionCompleteModel (citymission/complete with an areaId: UI_ShareHouseMission.RequestGetTownMission, once a cleared
+	// mission's after-talk is read): the house's cleared missions asked are received, their rewards given (as the Town's are)
+	// and each kept in the list achieved (its row 合格済み); the house's missions and the user's status again.
+	// ERR_TOWN_MISSION_COMPLETE_RECEIVED 23001: one of them received already (or not cleared)
+	JsonNode ShareHouseMissionComplete(Call call)
+	{
+		JsonObject house = ShareHouseOf(call.Account, h => (int)h["areaId"] == (int?)call.Body["areaId"]);
+		if (house == null) return Error(12031);
+		JsonObject state = call.Account["state"].AsObject();
+		JsonObject[] asked = (call.Body["ids"]?.AsArray() ?? new JsonArray())
+			.Select(id => (house["mission"]?.AsArray() ?? new JsonArray()).Select(m => m.AsObject()).FirstOrDefault(m => (string)m["id"] == (string)id)).ToArray();
+		if (asked.Length == 0 || asked.Any(m => m == null || (int?)m["isCleared"] != 1 || (int?)m["isAchieved"] == 1)) return Error(23001);
+		foreach (JsonObject m in asked)
+		{
+			GiveReward(state, (int?)m["type"] ?? 0, (string)m["val"]);
+			m["isAchieved"] = 1;
+		}
+		JsonArray missions = Copy(house["mission"]).AsArray();
+		return new JsonObject { ["error"] = 0, ["result"] = new JsonObject { ["completeTownMissionNum"] = asked.Length, ["userTownMissions"] = missions,
+			["userTownMissionNum"] = missions.Count, ["pageNumMax"] = 1, ["userStatus"] = Copy(state["userStatus"]) } };
 	}
 }

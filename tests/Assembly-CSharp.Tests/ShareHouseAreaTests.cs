@@ -64,19 +64,20 @@ public class ShareHouseAreaTests : IClassFixture<ShareHouseAreaTests.Player1>
 		StoneValley();
 		Balloon(4);	// the SNS post (ShareHouse_Sns): its prefab from the area's extended data (share_house_param.snsPrefab)
 		UI_ShareHouseSns sns = Wait(() => UnityEngine.Object.FindObjectOfType<UI_ShareHouseSns>());
-		Wait(() => Talks().Length == 2);
+		Wait(() => Talks().Length == 3);
 		Assert.True(Sent("ajax/citymission/list", "\"areaId\":2"));
 		UILabel unread = Unread(sns);
-		Assert.Equal("2", unread.text);
+		int cleared = Talks().Count(t => t.Data.IsCleared && !t.Data.IsAchieved);	// the Scout's, unless its test has received it
+		Assert.Equal((2 + cleared).ToString(), unread.text);
 		int read = Count("ajax/sharehouse/talkread");
 
 		// each unread talk played to its end: sent read once, its row no longer new, the footer's unread count down
-		foreach (var (chara, id, left) in new[] { ("Gatekeeper", "2001", "1"), ("Miner", "2002", "0") })
+		foreach (var (chara, id, left) in new[] { ("Gatekeeper", "2001", 1), ("Miner", "2002", 0) })
 		{
 			Tap(TalkOf(chara), "OnClick", chara);
 			Wait(() => Sent("ajax/sharehouse/talkread", "\"id\":\"" + id + "\",\"abType\":0,\"areaId\":2") && TitleScreenTests.Get<GameObject>(TalkOf(chara), "m_StatusNonRead").activeSelf == false);
 			Assert.Equal(++read, Count("ajax/sharehouse/talkread"));
-			Assert.Equal(left, unread.text);
+			Assert.Equal((left + cleared).ToString(), unread.text);
 			Tap(UnityEngine.Object.FindObjectOfType<UI_ShareHouseMissionMsg>(), "OnClickBack", "x");
 		}
 
@@ -92,9 +93,35 @@ public class ShareHouseAreaTests : IClassFixture<ShareHouseAreaTests.Player1>
 		Tap(UnityEngine.Object.FindObjectOfType<UI_ShareHouseMissionList>(), "OnClickClose", "x");
 		Wait(() => UnityEngine.Object.FindObjectOfType<UI_ShareHouseSns>() == null);
 		Balloon(4);
-		Wait(() => Count("ajax/citymission/list") > listed && Talks().Length == 2);
+		Wait(() => Count("ajax/citymission/list") > listed && Talks().Length == 3);
 		Assert.All(Talks(), t => Assert.True(t.Data.sharehouseData.IsBeforeRead && !TitleScreenTests.Get<GameObject>(t, "m_StatusNonRead").activeSelf));
-		Assert.False(Unread(UnityEngine.Object.FindObjectOfType<UI_ShareHouseSns>()).gameObject.activeSelf);
+		Assert.Equal(cleared > 0, Unread(UnityEngine.Object.FindObjectOfType<UI_ShareHouseSns>()).gameObject.activeSelf);
+		Tap(UnityEngine.Object.FindObjectOfType<UI_ShareHouseMissionList>(), "OnClickClose", "x");
+	}
+
+	[Fact]
+	public void ClearedMissionsAfterTalkReceivesItsRewardForTheAreaAndItsRowReadsAchieved()
+	{
+		StoneValley();
+		Balloon(4);
+		Wait(() => UnityEngine.Object.FindObjectOfType<UI_ShareHouseSns>() != null && Talks().Length == 3);
+		int crystal = GlobalDataManager.I.m_Player.status.crystal;
+		int completed = Count("ajax/citymission/complete");
+
+		// its after-talk played to its end: read (abType 1), then received with the area: the reward's dialog, the crystals, the row achieved
+		Tap(TalkOf("Scout"), "OnClick", "Scout");
+		Wait(() => Sent("ajax/sharehouse/talkread", "\"id\":\"2003\",\"abType\":1,\"areaId\":2") && Count("ajax/citymission/complete") > completed);
+		Assert.True(Sent("ajax/citymission/complete", "{\"ids\":[\"2003\"],\"page\":0,\"category\":2,\"questChallengeId\":0,\"areaId\":2}"));
+		Answer("Button OK");
+		Wait(() => TalkOf("Scout").Data.IsAchieved && TitleScreenTests.Get<UI_ShareHouseMissionListItemStatus>(TalkOf("Scout"), "m_ArchivedStatus").gameObject.activeSelf);
+		Assert.Equal(crystal + 30, GlobalDataManager.I.m_Player.status.crystal);
+
+		// received once: its talk plays again and sends nothing
+		Tap(TalkOf("Scout"), "OnClick", "Scout");
+		Wait(() => UnityEngine.Object.FindObjectsOfType<UI_ShareHouseMissionMsgItem>().Any(i => TitleScreenTests.Get<UILabel>(i, "m_Message").text == "The valley is safe. Thank you."));
+		for (int i = 0; i < 120; i++) EngineLoop.RunFrame();
+		Assert.Equal(completed + 1, Count("ajax/citymission/complete"));
+		Tap(UnityEngine.Object.FindObjectOfType<UI_ShareHouseMissionMsg>(), "OnClickBack", "x");
 		Tap(UnityEngine.Object.FindObjectOfType<UI_ShareHouseMissionList>(), "OnClickClose", "x");
 	}
 
