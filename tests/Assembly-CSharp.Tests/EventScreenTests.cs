@@ -202,7 +202,7 @@ public class EventScreenTests
 	// the take-over login of the account, as a player taps and types it
 	internal static void Login()
 	{
-		UI_Title title = Wait(() => UnityEngine.Object.FindObjectOfType<UI_Title>() is UI_Title t && TitleScreenTests.Get<UIButton>(t, "m_ButtonAdvanced").gameObject.activeSelf ? t : null);
+		UI_Title title = Wait(() => UnityEngine.Object.FindObjectsOfType<UI_Title>().FirstOrDefault(t => TitleScreenTests.Get<UIButton>(t, "m_ButtonAdvanced").gameObject.activeSelf));	// the Title that shows its button
 		Tap(title, "OnClick", "Button (btn_advanced)");
 		UI_AccountLogin login = Wait(() => UnityEngine.Object.FindObjectOfType<UI_AccountLogin>());
 		Tap(login, "OnButton", "Button Menu Wcat");
