@@ -1,5 +1,6 @@
 // A stand-in for the Unity engine (not Unity itself): Input. There is no device: the host program puts the screen's
-// touches (SetTouch, stand-in only); no keys, no mouse buttons; the mouse rests at the origin. Location services are off.
+// touches (SetTouch, stand-in only); a touch put down is also the mouse's left button going down, as Unity simulates
+// the mouse with touches; no keys, no other mouse buttons; the mouse rests at the origin. Location services are off.
 using System.Collections.Generic;
 
 namespace UnityEngine
@@ -42,7 +43,8 @@ namespace UnityEngine
 		}
 		public static Vector3 mousePosition { get { return Vector3.zero; } }
 		public static bool GetMouseButton(int button) { return false; }
-		public static bool GetMouseButtonDown(int button) { return false; }
+		// タッチはマウスのボタンにもなる（Unity の simulateMouseWithTouches）: 指を置いたフレームは左ボタンが押された
+		public static bool GetMouseButtonDown(int button) { return button == 0 && s_touches.Exists(t => t.phase == TouchPhase.Began); }
 		public static bool GetMouseButtonUp(int button) { return false; }
 		public static bool GetKeyDown(KeyCode key) { return false; }
 		public static LocationService location { get { return s_location; } }

@@ -173,6 +173,8 @@ static partial class Program
 		// ドカーンの板（UI_Roulette.Setup が m_Root の下から集め、順に光らせる: 絵のレンダラーを持つ）
 		{ "Roulette_Models_roulette_1", new[] { 1, 2, 3 }.SelectMany(i => new[] { "m_Root/board" + i + "/MeshRenderer", "m_Root/board" + i + "/UI_RouletteSection" }).ToArray() },
 		{ "logo_guildcreated", new[] { "Animation" } },	// ギルド作成のロゴも（UI_GuildCreate.ShowCreateGuildLogo）
+		// ランキングクエストの結果のカットシーンの背景: 上位と自分の順位の札が出る4つの場所（TournamentStateResult.OnCompletePlay）
+		{ "CutScene_Tournament_bg_tournament_result", new[] { "location1/Transform", "location2/Transform", "location3/Transform", "location4/Transform" } },
 	};
 	// 建物の合成のダイアログ（UI_BuildingCompose.Awake が名前で探す）: 名前・説明・所持金・費用、パラメータ、素材のアイテム5つと建物10、ボタン
 	static IEnumerable<string> ComposeParts()
@@ -284,6 +286,7 @@ static partial class Program
 		{ "UI_EventLocationMenu.buttons", "1" }, { "UI_EventLocationMenu.statusLevelLabels", "1" }, { "UI_EventLocationMenu.statusMaxLevelLabels", "1" },
 		{ "UI_EventLocationMenu.statusBgSprites", "1" }, { "UI_EventLocationMenu.statusLanguageSprites", "1" }, { "UI_EventLocationMenu.statusVolLabels", "1" },
 		{ "UI_EventObjectEnhanceDialog.m_ViewCostItems", "3" },
+		{ "UI_FaceIconStatus.m_StartList", "5" },	// 顔アイコンのレアリティの星（ランキングクエストの結果の順位の行）
 	};
 	// プレハブが持つ配列の要素数（"クラス.フィールド" -> 数。実行中に入る物の参照は空）: クエスト一覧の行は説明の行数ごとの配置
 	// （1つ目を使う）、インゲームのプレイヤーの枠（InGameManager.MaxPlayerNum）
@@ -400,6 +403,12 @@ static partial class Program
 		{ "UI_Friend.m_MessageDetailInputLabel", new[] { "UIInput" } },	// メッセージの入力欄はその文字（m_MessageDetailInputLabel）を持つ: 打った文字が送られる
 		{ "UI_InputBirthday.m_LabelYear", new[] { "UI_NumSelector" } },	// 誕生日の年・月の文字はその選択（UI_NumSelector）の表示: 選んだ値が送られる
 		{ "UI_InputBirthday.m_LabelMonth", new[] { "UI_NumSelector" } },
+		{ "UI_InGameTournamentMember.m_OriginalItem", new[] { "UI_InGameTournamentMemberListItem" } },	// ランキングクエストの順位の行の雛形（ゴーストと自分）
+		{ "UI_InGameTournamentMember.m_OriginalSelfItem", new[] { "UI_InGameTournamentMemberListItem" } },
+		{ "UI_InGameTournamentResult.m_OriginalRankInfo", new[] { "UI_InGameTournamentResultRankInfo" } },	// その結果の上位と自分の札、順位の一覧の行の雛形
+		{ "UI_InGameTournamentResult.m_OriginalMyRankInfo", new[] { "UI_InGameTournamentResultRankInfo" } },
+		{ "UI_InGameTournamentResultRankList.m_OriginalItem", new[] { "UI_InGameTournamentResultRankListItem" } },
+		{ "UI_InGameTournamentResultRankList.m_OriginalSelfItem", new[] { "UI_InGameTournamentResultRankListItem" } },
 	};
 	// 別の参照の物に一緒に付いた部品を指す参照（"クラス.フィールド" -> 持ち主のそのフィールド）: 誕生日の年・月の選択は、その文字の選択
 	static readonly Dictionary<string, string> s_OnFieldOf = new Dictionary<string, string>
@@ -461,6 +470,10 @@ static partial class Program
 		"AlbumList.m_MusicList", "MusicList.m_PurchaseUI", "AlbumList.m_ItemPrefab", "MusicList.m_ItemPrefab",
 		// 探索の依頼の引き直しの窓は引き直しボタンで開く（UI_ExploreResetMenu.Open）
 		"UI_ExploreMenu.m_ExploreResetMenu",
+		// ランキングクエストの順位の行の雛形は複製が有効になる（UI_InGameTournamentMember.Setup）
+		"UI_InGameTournamentMember.m_OriginalItem", "UI_InGameTournamentMember.m_OriginalSelfItem",
+		"UI_InGameTournamentResult.m_OriginalRankInfo", "UI_InGameTournamentResult.m_OriginalMyRankInfo",
+		"UI_InGameTournamentResultRankList.m_OriginalItem", "UI_InGameTournamentResultRankList.m_OriginalSelfItem",
 
 		"DeckInfo.m_QuestInfoDetailWindow" };	// デッキのクエスト情報の詳細の窓は押して開く
 	static readonly Dictionary<string, string> s_UnderField = new Dictionary<string, string> { { "CoopInfo.emotionMenu", "m_PlaceCoop" },

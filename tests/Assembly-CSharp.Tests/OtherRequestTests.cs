@@ -7,7 +7,8 @@ using static AccountLoginTests;
 // The game's other requests a player reaches, from the start's managers against the server's stand-in: the Area menu's
 // Event button of an account without events (quest/eventlist), and Stone Valley's Stone Wall, an object of the map raised
 // with items (its location's locationDialogParam opens UI_EventLocationMenu, its button the enhance dialog
-// UI_UseItemEnhanceDialog: object-level/displayobjectstatus, object-level/tradeitem).
+// UI_UseItemEnhanceDialog: object-level/displayobjectstatus, object-level/tradeitem), and a ranking quest's result
+// (TournamentEventObserver's result state: quest/ranking).
 public class OtherRequestTests
 {
 	// player 2 has no events: the list opens empty on the Area (no error dialog)
@@ -65,5 +66,46 @@ public class OtherRequestTests
 		Tap(menu, "OnButton", "Button 1");
 		return Wait(() => Object.FindObjectOfType<UI_UseItemEnhanceDialog>() is UI_UseItemEnhanceDialog d
 			&& Field<UILabel>(d, "m_LabelLevel").text == level && Field<UIButton>(d, "m_ButtonBack").gameObject.activeSelf ? d : null);
+	}
+
+	// a ranking quest (relayFlag and rankingFlag 1: Slime Race) played to its result: quest/ranking with the floor's clear
+	// time, the ranked players shown with the player's time in its place, a tap on to the list, its OK to the complete; the
+	// account keeps the best time, which the next ranking reads back (a slower run is no new record)
+	[Fact]
+	public void ARankingQuestsResultShowsThePlayersPlaceAndTheAccountKeepsItsBestTime()
+	{
+		QuestTests.Run(() =>
+		{
+			GlobalDataManager.I.m_CurrentGeneratedQuest = GenerateSlimeRace();
+			SceneManager.ChangeScene(SceneManager.Scene.InGame);
+			QuestTests.Wait(() => StageManager.IsValid() && StageManager.I.StateContext.CurrentState is StageManagerStatePlaying);
+			Assert.NotNull(Object.FindObjectOfType<TournamentEventObserver>());
+			QuestTests.AttackUntilCleared();
+			UI_InGameTournamentResultRankInfo mine = Wait(() => Object.FindObjectsOfType<UI_InGameTournamentResultRankInfo>()
+				.FirstOrDefault(i => i.RankingInfo.userInfo.id == 100001));
+			int time = InGameManager.I.tornamentInfo.GetResultRapTime().Sum();
+			Assert.Equal(time, mine.RankingInfo.time);
+			Assert.Equal(1 + new[] { 2500, 12000, 45000 }.Count(t => t <= time), mine.RankingInfo.rank);	// among Quests.json's three
+
+			QuestTests.Wait(() =>	// taps (once its cut scene plays, on to the ranking list) and the list's OK once it has played: the complete
+			{
+				Input.SetTouch(0, new Vector2(360, 640), TouchPhase.Began);
+				EngineLoop.RunFrame();
+				Input.SetTouch(0, new Vector2(360, 640), TouchPhase.Ended);
+				if (Object.FindObjectOfType<UI_InGameTournamentResultRankList>() is UI_InGameTournamentResultRankList list) list.SendMessage("OnClickOK", list.gameObject);
+				return Object.FindObjectOfType<UI_ResultRewardDialog>() != null;
+			});
+
+			QuestRankingModel next = QuestTests.Request<QuestRankingModel.SendParam, QuestRankingModel>(QuestRankingModel.addres,
+				new QuestRankingModel.SendParam { qt = GenerateSlimeRace().qt, stageClearTimes = new[] { time + 1000 } });
+			Assert.Equal(0, next.result.isNewRecord);
+			Assert.Equal(time, next.result.ranking.Single(r => r.userInfo.id == 100001).time);
+		});
+	}
+
+	static QuestGenerateModel.Param GenerateSlimeRace()
+	{
+		return QuestTests.Request<QuestGenerateModel.RequestSendForm, QuestGenerateModel>(QuestGenerateModel.addres,
+			new QuestGenerateModel.RequestSendForm { qt = QuestGenerateModel.CreateQuestToken(), qid = 93011 }).result;
 	}
 }

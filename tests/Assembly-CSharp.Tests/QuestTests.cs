@@ -175,7 +175,7 @@ public class QuestTests
 	}
 
 	// the start's resident managers against a server stand-in on a free port, the player of its first account
-	static void Run(System.Action steps)
+	internal static void Run(System.Action steps)
 	{
 		TitleScreenTests.ClearScene();
 		System.Net.Sockets.TcpListener free = new System.Net.Sockets.TcpListener(System.Net.IPAddress.Loopback, 0);

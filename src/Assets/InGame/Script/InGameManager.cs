@@ -152,6 +152,11 @@ public partial class InGameManager : Singleton<InGameManager>
 		var cameraPaths = GetActionSkillCameraAnimation(generate);
 		cameraPaths.Add(StageInCameraPath);
 		yield return StartCoroutine(Singleton<ResourceManager>.I.LoadAsync(cameraPaths, this));
+		if (Singleton<InGameEventObserver>.IsValid())	// リレー: 観測者のリソース読み込みとUIのセットアップを待つ
+		{
+			Singleton<InGameEventObserver>.I.NotifyEvent(new InGameEventInGameStart());
+			while (!Singleton<InGameEventObserver>.I.IsAllObserverIdle()) yield return null;
+		}
 		Singleton<StageManager>.I.IsUpdate = true;
 		isUpdate = true;
 	}
