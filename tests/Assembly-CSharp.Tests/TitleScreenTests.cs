@@ -66,14 +66,21 @@ public class TitleScreenTests
 		Resources.prefabBuilder = null;
 	}
 
-	// every object of the scene destroyed, as a new scene load does
+	// every object of the scene destroyed, as a new scene load does; again while the frames after build new ones: a scene load
+	// left pending (Application.LoadLevel loads on the next frame: the InGame a quest's answer asked for as the test ended, or
+	// the Fatal its failing loads ask for then) would otherwise run on into the next test and open its OutGame on Fatal, not the Title
 	internal static void ClearScene()
 	{
-		foreach (Transform t in Object.FindObjectsOfType<Transform>())
+		for (int pass = 0; pass < 5; pass++)
 		{
-			if (t.parent == null) Object.Destroy(t.gameObject);
+			foreach (Transform t in Object.FindObjectsOfType<Transform>())
+			{
+				if (t.parent == null) Object.Destroy(t.gameObject);
+			}
+			EngineLoop.RunFrame();
+			EngineLoop.RunFrame();	// a load asked for in the last frame of the destroyed
+			if (!System.Array.Exists(Object.FindObjectsOfType<Transform>(), t => t.parent == null)) break;
 		}
-		EngineLoop.RunFrame();
 	}
 
 	internal static T Get<T>(object target, string field)
