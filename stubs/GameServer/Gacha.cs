@@ -18,12 +18,15 @@ public sealed partial class GameServer
 	{
 		if (call.Account == null) return Error(1004);
 		int list = (int?)call.Body["id"] ?? 0;
+		// in the tutorial the guides point at the list's first gacha (UI_Gacha.TutorialGachaCharaTop, TutorialGachaWeaponTop:
+		// m_ObjectListItems[0]), drawn for crystals: the prism-stone gachas (isCrystalGacha false) are not offered then
+		bool tutorial = ((int?)call.Account["tutorial"] ?? TutorialComplete) < TutorialComplete;
 		return new JsonObject
 		{
 			["error"] = 0,
 			["result"] = new JsonObject
 			{
-				["gachaMasterList"] = new JsonArray(m_Data[masters]?.AsArray().Where(g => ((int?)g["listId"] ?? 0) == list).Select(Copy).ToArray() ?? new JsonNode[0]),
+				["gachaMasterList"] = new JsonArray(m_Data[masters]?.AsArray().Where(g => ((int?)g["listId"] ?? 0) == list && !(tutorial && (bool?)g["isCrystalGacha"] == false)).Select(Copy).ToArray() ?? new JsonNode[0]),
 				["items"] = Copy(call.Account["state"]["items"]),
 				["revivalGachaInfo"] = Copy(m_Data["revivalGachaInfo"]),
 				["ticketGachaInfo"] = Copy(m_Data["ticketGachaInfo"]),

@@ -60,7 +60,7 @@ public class TutorialTests
 
 			Footer<UI_FooterMainButtonGacha>().SendMessage("OnMainButton");	// the tutorial's footer goes straight to the Gacha
 			UI_Gacha gacha = Wait(() => UnityEngine.Object.FindObjectOfType<UI_Gacha>());
-			UI_GachaCharaCrystal offer = Wait(() => UnityEngine.Object.FindObjectsOfType<UI_GachaCharaCrystal>().LastOrDefault());
+			UI_GachaCharaCrystal offer = Wait(() => Fingers().Select(f => f.GetComponentInParent<UI_GachaCharaCrystal>()).FirstOrDefault(c => c != null));	// the gacha its finger is on
 			AccountLoginTests.Tap(offer, "OnButton", "Gacha Single Button");
 			AccountLoginTests.Tap(Wait(AccountLoginTests.OpenDialog), "OnButton", "Button Yes");
 			Wait(() => GlobalDataManager.I.m_Tutorial.CurrentStep == Tutorual.Step.DeckEdit);	// the draw's answer
