@@ -1,6 +1,6 @@
 // A stand-in for the game's server (not the server itself): the Quest footer's MEMORY (UI_JetTravel, the trips back to past
 // events) and WORLD (UI_RuneDriver, the world map of areas). The account keeps its trips under "jetTravel" (the list's events,
-// groupData, and each trip's detail by its id, JetTravelLocationModel.JetTravelDetailInfo) and its worlds under "worlds".
+// groupData, and each trip's detail by its id, JetTravelLocationModel.JetTravelDetailInfo; none: an empty list) and its worlds under "worlds".
 using System.Linq;
 using System.Text.Json.Nodes;
 
@@ -11,7 +11,7 @@ public sealed partial class GameServer
 	JsonNode JetTravelList(Call call)
 	{
 		JsonObject travel = call.Account?["state"]?["jetTravel"] as JsonObject;
-		if (travel == null) return Error(1);
+		if (travel == null) return new JsonObject { ["error"] = 0, ["result"] = new JsonObject { ["groupData"] = new JsonArray() } };	// no trips: the empty list
 		return new JsonObject { ["error"] = 0, ["result"] = new JsonObject { ["helpLink"] = Copy(travel["helpLink"]), ["groupData"] = Copy(travel["groupData"]) } };
 	}
 

@@ -158,6 +158,19 @@ public class EventScreenTests
 	}
 
 	[Fact]
+	public void JetTravelShowsNothingToAnAccountWithNoTrips()
+	{
+		Run(OutGameManager.Scene.MonsterBook, null, () =>	// player2: no "jetTravel" (and no monsters in its book)
+		{
+			Wait(() => Sent("ajax/picture-book/monster-list", ""));
+			OutGameManager.I.ChangeSceneToJetTravel();
+			UI_JetTravelEventSelectView list = Wait(() => UnityEngine.Object.FindObjectOfType<UI_JetTravelEventSelectView>());
+			Assert.True(TitleScreenTests.Get<Transform>(list, "m_NothingRoot").gameObject.activeSelf);	// the list's "nothing", no error dialog
+			Assert.Null(AccountLoginTests.OpenDialog());
+		}, "standin-token-0002");
+	}
+
+	[Fact]
 	public void WorldMapOpensThePickedArea()
 	{
 		Run(OutGameManager.Scene.RuneDriver, null, () =>
@@ -220,9 +233,9 @@ public class EventScreenTests
 
 	static readonly List<string> s_Log = new List<string>();
 
-	// The server's stand-in on a free port; the device holds the account's token and the register check's answer as
+	// The server's stand-in on a free port; the device holds the account's token (player1's unless given) and the register check's answer as
 	// RegisterManager keeps it, the startup list and its sound bundle as the start downloads them; then the scene
-	static void Run(OutGameManager.Scene scene, Action setup, Action steps)
+	static void Run(OutGameManager.Scene scene, Action setup, Action steps, string token = "standin-token-0001")
 	{
 		TitleScreenTests.ClearScene();
 		s_Log.Clear();
@@ -243,7 +256,7 @@ public class EventScreenTests
 				steps();
 				return;
 			}
-			GlobalDataManager.I.m_Account.token = "standin-token-0001";
+			GlobalDataManager.I.m_Account.token = token;
 			CheckRegisterModel register = null;
 			NetworkManager.I.Request<CheckRegisterModel>(CheckRegisterModel.URL, r => register = r);
 			Wait(() => register);
