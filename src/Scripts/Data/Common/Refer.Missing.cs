@@ -199,12 +199,12 @@ public partial class Refer
 		SELF = (int)AttackTarget.Myself
 	}
 
-	/// <summary>建築数の種別（roomSale + 2*部屋番号 で各部屋）</summary>
+	/// <summary>建築数の種別: 建設中の建物の status（BuiltBuildingModel.GetStatusInteger: Construct + 10*地下、部屋は roomSale + 2*部屋番号）</summary>
 	public enum TownStatusType
 	{
-		town,
-		ajito,
-		roomSale
+		town = 0,
+		ajito = 10,
+		roomSale = 30
 	}
 
 	/// <summary>キャラクターのステート（GetID の値、CharacterState.ID と同じ番号）</summary>
