@@ -282,7 +282,7 @@ public class TownActionTests : IClassFixture<TownActionTests.Town>
 		TownMainMenu menu = TownManager.I.MainMenu;
 		Tap(menu, "OnClickOdekake");	// city/friendlist: player1 follows no one
 		TravelListMenu list = Open<TravelListMenu>();
-		Until(() => list.GetComponentsInChildren<UILabel>().Any(l => l.name == "m_LabelNoFriend"));
+		Until(() => list.GetComponentsInChildren<UILabel>().Any(l => l.name == "m_LabelNoFriend" && !string.IsNullOrEmpty(l.text)));	// the answer's (closed sooner, the menu's request is left unfinished)
 		Assert.Empty(list.m_ItemList);
 		Tap(list, "OnClickClose");
 
