@@ -152,10 +152,9 @@ public partial class InGameManager : Singleton<InGameManager>
 		var cameraPaths = GetActionSkillCameraAnimation(generate);
 		cameraPaths.Add(StageInCameraPath);
 		yield return StartCoroutine(Singleton<ResourceManager>.I.LoadAsync(cameraPaths, this));
-		if (Singleton<InGameEventObserver>.IsValid())	// リレー: 観測者のリソース読み込みとUIのセットアップを待つ
+		if (Singleton<InGameEventObserver>.IsValid())	// リレー: 観測者に開始を知らせる（ステージインが観測者の待機を待つ）
 		{
 			Singleton<InGameEventObserver>.I.NotifyEvent(new InGameEventInGameStart());
-			while (!Singleton<InGameEventObserver>.I.IsAllObserverIdle()) yield return null;
 		}
 		Singleton<StageManager>.I.IsUpdate = true;
 		isUpdate = true;
