@@ -69,6 +69,7 @@ public sealed partial class GameServer
 		status["soul"] = ((int?)status["soul"] ?? 0) + soul;
 		GambleBoardWon(call.Account, qid);
 		QuestCleared(call.Account, qid);	// its record cleared: the list shows it, its talk after the battle (Talk.cs)
+		AreaCleared(call.Account, qid);	// an area's last quest: the area cleared on the World (World.cs)
 		JsonObject result = new JsonObject {
 			["userStatus"] = new JsonObject { ["before"] = before, ["after"] = Copy(status) },
 			["addParameter"] = Copy(state["addParameter"]) ?? new JsonObject(),	// as the login's (the player's, replaced with it)

@@ -67,4 +67,13 @@ public sealed partial class GameServer
 		return new JsonObject { ["error"] = 0, ["result"] = new JsonObject { ["areas"] = Copy(worlds[index]["areas"]),
 			["prevWorldId"] = index > 0 ? (int)worlds[index - 1]["id"] : -1, ["nextWorldId"] = index + 1 < worlds.Count ? (int)worlds[index + 1]["id"] : -1 } };
 	}
+
+	// an area's last quest (its areaEndFlag) cleared (quest/complete): the area cleared in the account's worlds
+	// (AreaModel.Param.Status.Cleared, 3: hasAreaCleard, the World's mark), as area/list answers it from then on
+	void AreaCleared(JsonObject account, int qid)
+	{
+		if ((int?)QuestData(account, qid, out JsonObject area)?["areaEndFlag"] != 1 || area == null) return;
+		foreach (JsonNode a in (account["state"]["worlds"] as JsonArray ?? new JsonArray()).SelectMany(w => w["areas"].AsArray()))
+			if ((int)a["areaId"] == (int)area["areaId"] && ((int?)a["areaStatus"] ?? 0) < 3) a["areaStatus"] = 3;
+	}
 }

@@ -45,6 +45,19 @@ public class TalkTests
 	}
 
 	[Fact]
+	public void AnAreaClearedByItsLastQuestShowsClearedOnTheWorld()
+	{
+		Run(() => Play(2001), area =>	// Stone Valley's Rock Golem (areaEndFlag) cleared before the start
+		{
+			OutGameManager.I.ChangeScene(OutGameManager.Scene.RuneDriver);
+			Func<int, UISprite> mark = id => UnityEngine.Object.FindObjectsOfType<UI_RuneDriverAreaSelectItem>().Where(i => TitleScreenTests.Get<AreaModel.Param>(i, "m_areaInfo")?.areaId == id)
+				.Select(i => TitleScreenTests.Get<UISprite>(i, "m_SpriteClear")).FirstOrDefault();
+			Wait(() => mark(2)?.gameObject.activeSelf == true);	// area/list reads it cleared (AreaModel.Param.Status.Cleared)
+			Assert.False(mark(4).gameObject.activeSelf);	// Event Square: not cleared
+		});
+	}
+
+	[Fact]
 	public void TheBattleWaitsForItsStartTalkAndGoesOnAfterIt()
 	{
 		Run(() => Post("ajax/quest/talkread", "{\"qid\":1002,\"baType\":0}"), area =>	// Wolf Pack's talk before it read
