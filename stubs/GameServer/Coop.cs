@@ -259,7 +259,7 @@ public sealed partial class GameServer
 
 	Seat HostOf(Room room) { return room.Slots.First(s => s != null && UserIdOf(s.Account) == room.HostUserId); }
 
-	// LobbyInfo: a room as the room lists show it, its host and guests, its quest and location
+	// LobbyInfo: a room as the room lists show it, its host and guests, its tags (filterTag), its quest and location
 	JsonObject LobbyOf(Room room)
 	{
 		Seat host = HostOf(room);
@@ -270,6 +270,7 @@ public sealed partial class GameServer
 			["hostUserId"] = room.HostUserId,
 			["gameType"] = room.GameType,
 			["inviteCode"] = room.InviteCode,
+			["filterTag"] = room.FilterTag,
 			["questInfo"] = new JsonObject { ["questId"] = room.QuestId, ["name"] = Copy(quest["name"]), ["difficulty"] = Copy(quest["difficulty"]) },
 			["locationInfo"] = new JsonObject { ["locationId"] = Copy(quest["listId"]), ["name"] = Copy(mission?["name"]), ["bannerImg"] = Copy(mission?["bannerImg"]) },
 		};

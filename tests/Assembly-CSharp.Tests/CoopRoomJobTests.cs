@@ -219,4 +219,27 @@ public class CoopRoomJobTests : IDisposable
 		Assert.Equal(100002, CoopManager.I.RoomInfo.userLobby.hostUserId);
 		Assert.Equal(9002, GlobalDataManager.I.m_CurrentQuest.questId);
 	}
+
+	// A published room as the random match opens it (filterTag 1), joined from its row of the room list (its invite code,
+	// StateSelectInviteRoom): the row reads the room's tag, and the room shows it (RoomView.OnRefreshRoomInfo, every frame) in
+	// the tag slots of its prefab as the start builds it
+	[Fact]
+	public void PublishedRoomJoinedFromTheListShowsItsTag()
+	{
+		Post(m_Host + "ajax/room/create", Token2, "{\"questId\":9001,\"gameType\":0,\"isPublished\":true,\"filterTag\":1}");
+		PublicRoomListModel.Param list = Request<PublicRoomListModel.SendData, PublicRoomListModel>(PublicRoomListModel.URL, new PublicRoomListModel.SendData { filterTag = 1 }).result;
+		CoopPortal.PublicRoomModel row = new CoopPortal.PublicRoomModel(null, Assert.Single(list.lobbies), list.friends.ToArray());
+		Assert.Equal(new[] { CoopPortal.RoomTag.Free }, row.RoomTagList);
+
+		Error joined = Error.Unknown;
+		CoopManager.I.JoinRoomWithCode(row.InviteCode, true, false, false, RoomModel.SlotInfo.Status.WAITING, e => joined = e);
+		Assert.True(RunUntil(() => joined != Error.Unknown));
+		Assert.Equal(Error.None, joined);
+		Assert.Equal(100002, CoopManager.I.RoomInfo.userLobby.hostUserId);
+		CoopPortal.RoomQuestInfo info = TitleScreenTests.Get<CoopPortal.RoomQuestInfo>(
+			((GameObject)UnityEngine.Object.Instantiate(Resources.Load("UI/Prefabs/Coop/RoomView"))).GetComponent<CoopPortal.RoomView>(), "m_QuestInfo");
+		info.SetupTag(CoopPortal.RoomFilterModel.IntToArray(CoopManager.I.RoomInfo.userLobby.filterTag));	// RoomModel.RoomTagList
+		Assert.Equal(new[] { CoopPortal.RoomTag.Free }, TitleScreenTests.Get<CoopPortal.RoomQuestInfo.Tag[]>(info, "m_TagList")
+			.Where(t => t.IsActive).Select(t => t.CurrentTag));
+	}
 }
