@@ -219,4 +219,27 @@ public class CoopRoomJobTests : IDisposable
 		Assert.Equal(100002, CoopManager.I.RoomInfo.userLobby.hostUserId);
 		Assert.Equal(9002, GlobalDataManager.I.m_CurrentQuest.questId);
 	}
+
+	// The room's owner alone once its member has left, the quest changed: its frames lag (a frame a second: its 5-s status
+	// requests count its game time), the socket's answers to its pings (every 3 s) keep the game's 10-s watch from taking
+	// the socket as lost and the room as dissolved (ERR_COOP_CANCEL_ALREADY: the owner left, its room read as none)
+	[Fact]
+	public void OwnerLeftAloneKeepsItsRoomOfTheNewQuestWhileItsFramesLag()
+	{
+		CreateRoom(9001);
+		string id = CoopManager.I.GetRoomId();
+		Post(m_Host + "ajax/room/joindirect", Token2, "{\"partyNumber\":\"" + CoopManager.I.RoomInfo.userLobby.partyNumber + "\"}");
+		Assert.Equal(Error.None, Request<CoopChangeQuestModel.SendParam, CoopChangeQuestModel>(CoopChangeQuestModel.Path,
+			new CoopChangeQuestModel.SendParam { lobbyId = id, questId = 9002 }).Error);
+		Post(m_Host + "ajax/room/leave", Token2, "{\"id\":\"" + id + "\"}");
+		List<Error> told = new List<Error>();
+		CoopManager.I.IsCoop = true;
+		CoopManager.I.StartRefreshRoomInfo(told.Add);
+		for (int i = 0; i < 12; i++) { System.Threading.Thread.Sleep(1000); EngineLoop.RunFrame(); }
+		EngineLoop.RunFrames(10);
+		Assert.Equal(new[] { Error.None }, told);
+		Assert.Equal(9002, CoopManager.I.RoomInfo.userLobby.questId);
+		Assert.Null(CoopManager.I.RoomInfo.userLobby.slotInfos[1].userInfo);	// the member gone
+		CoopManager.I.StopRefreshRoomInfo();
+	}
 }

@@ -91,6 +91,7 @@ namespace BestHTTP.WebSocket
 			{
 				await m_Socket.ConnectAsync(m_Uri, CancellationToken.None).ConfigureAwait(false);
 				Post(() => { if (OnOpen != null) OnOpen(this); });
+				if (StartPingThread) _ = Pong();
 
 				byte[] buffer = new byte[8192];
 				List<byte> message = new List<byte>();
@@ -120,6 +121,16 @@ namespace BestHTTP.WebSocket
 			finally
 			{
 				m_Finished = true;
+			}
+		}
+
+		/// <summary>確認（ping）の答え（pong）: ClientWebSocket は pong を知らせないので、確認の間隔ごとにソケットがまだ開いていれば答えとする</summary>
+		private async Task Pong()
+		{
+			while (m_Socket.State == WebSocketState.Open)
+			{
+				await Task.Delay(PingFrequency).ConfigureAwait(false);
+				if (m_Socket.State == WebSocketState.Open) Post(() => { if (OnPong != null) OnPong(this, new byte[0]); });
 			}
 		}
 
