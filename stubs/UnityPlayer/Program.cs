@@ -267,6 +267,7 @@ static partial class Program
 		{ "UI_SelectWeaponEnhanceDialog.confirmWeaponStatusUI", "2" },
 		{ "SelectableButtonGroup.m_ButtonList", "1" },	// 協力ルームの公開の窓のタグのボタン（OpenOnlineDialog.Open が1つ目を選ぶ）
 		{ "RoomQuestInfo.m_TagList", "3" }, { "RoomListItem.m_TagList", "3" },	// 協力ルームとルーム一覧の行のタグの枠: ルームが持つタグは3つまで（公開の窓の m_TagButtonGroup.Setup(1, 3, ...)）
+		{ "QuestDetailDialog.m_RoomTagList", "3" },	// ルームのクエストの詳細（RoomQuestInfo.OnChangePage が開く）もそのタグを出す
 		{ "UI_StampDeckMenu.equipStampItems", "6" },	// スタンプのデッキの6枠
 		{ "UI_UnitEnhanceTree.bgTextures", "1" },	// ソウルボードの背景の円の絵（進化段階ごと: UI_UnitEnhanceTree.SetupBGCircles、1つなら全段階がそれ）
 		{ "UI_UnitEnhanceTreeMenu.menus", "UI_UnitEnhanceTreeMenu+MenuType" },	// ソウルボードのメニューの窓（s_Concrete）

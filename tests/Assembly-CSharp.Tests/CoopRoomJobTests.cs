@@ -11,7 +11,8 @@ using static CoopRelayTests;
 // A co-op room's jobs against the server stand-in (its Accounts.json) and its relay: player 1 is the game (the start's
 // resident managers: its NetworkManager, CoopManager and StampManager), player 2 posts as its own device would. The
 // followers' room list, the quest changed in a room, the stamp decks a room hands on, a fallen member's continue, the
-// random join of a location's difficulty, a fallen member raised by a rod wielder, a talk row of the co-op quest list.
+// random join of a location's difficulty, a fallen member raised by a rod wielder, a talk row of the co-op quest list, the
+// room's quest detail.
 public class CoopRoomJobTests : IDisposable
 {
 	const string Token1 = "standin-token-0001", Token2 = "standin-token-0002";
@@ -241,5 +242,40 @@ public class CoopRoomJobTests : IDisposable
 		info.SetupTag(CoopPortal.RoomFilterModel.IntToArray(CoopManager.I.RoomInfo.userLobby.filterTag));	// RoomModel.RoomTagList
 		Assert.Equal(new[] { CoopPortal.RoomTag.Free }, TitleScreenTests.Get<CoopPortal.RoomQuestInfo.Tag[]>(info, "m_TagList")
 			.Where(t => t.IsActive).Select(t => t.CurrentTag));
+	}
+
+	// The room's quest detail on the member who joined a published room from the portal's room list: the portal's own states
+	// join it (StateSelectPublicRoom, StateSelectInviteRoom: the room's location and quest from its answer), its quest info is
+	// set up as RoomView.Setup does, and its tap (RoomQuestInfo.OnChangePage) opens QuestDetailDialog with the quest, the host
+	// and the room's tag, in the tag slots of the dialog as the start builds it; its close takes it away
+	[Fact]
+	public void RoomsQuestDetailOpensOnTheMemberWhoJoinedWithItsTag()
+	{
+		Post(m_Host + "ajax/room/create", Token2, "{\"questId\":9001,\"gameType\":0,\"isPublished\":true,\"filterTag\":1}");
+		GameObject outGame = new GameObject("OutGame", typeof(Camera));
+		outGame.AddComponent<OutGameManager>().enabled = false;	// its change-scene hook only (PortalScreenTests)
+		GlobalDataManager.I.m_Player.decks.Add(new DeckModel.Param());	// the portal's user model reads the party
+		CoopPortal.ModelManager portal = new GameObject("CoopModelManager").AddComponent<CoopPortal.ModelManager>();
+		portal.StartPortal(CoopPortal.SceneChangeListener.Create(new GameObject("UI_Portal").transform));
+		Assert.True(RunUntil(() => portal.Portal.CurrentStateId == CoopPortal.CoopStateId.SelectLocation));
+		portal.Portal.SelectJoinMode(CoopPortal.PortalModel.JoinMode.PublicRoomNoQuest);	// the room list (PortalController.OnSelectJoinMode)
+		portal.SetPublicRoomList(null);	// its refresh as it opens (RoomController.OnRequestRefreshPublicRoomList)
+		Assert.True(RunUntil(() => portal.HasPublicRoomList));
+		portal.Portal.SetInviteCode(Assert.Single(portal.PublicRoomList).InviteCode);	// its row (OnSelectJoinRoom)
+		Assert.True(RunUntil(() => portal.HasRoom));
+
+		CoopPortal.RoomModel room = portal.Room;
+		CoopPortal.RoomQuestInfo info = TitleScreenTests.Get<CoopPortal.RoomQuestInfo>(
+			((GameObject)UnityEngine.Object.Instantiate(Resources.Load("UI/Prefabs/Coop/RoomView"))).GetComponent<CoopPortal.RoomView>(), "m_QuestInfo");
+		info.Setup(room.Location, room.Quest, room.RoomTagList, room.GetLeaderSlot(), room.CampaignStampPath);	// RoomView.Setup
+		info.SendMessage("OnChangePage", info.gameObject);
+		CoopPortal.QuestDetailDialog detail = UIManager.I.SystemGUIParent.GetComponentInChildren<CoopPortal.QuestDetailDialog>();
+		Assert.Equal("Forest Hunt", TitleScreenTests.Get<UILabel>(detail, "m_QuestName").text);
+		Assert.Equal("Player2", TitleScreenTests.Get<UILabel>(detail, "m_UserName").text);
+		Assert.Equal(new[] { CoopPortal.RoomTag.Free }, TitleScreenTests.Get<CoopPortal.RoomQuestInfo.Tag[]>(detail, "m_RoomTagList")
+			.Where(t => t.IsActive).Select(t => t.CurrentTag));
+		detail.SendMessage("OnClickClose", detail.gameObject);
+		EngineLoop.RunFrame();
+		Assert.True(detail == null);
 	}
 }
