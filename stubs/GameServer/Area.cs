@@ -7,8 +7,10 @@ public sealed partial class GameServer
 {
 	// QuestListModel (QuestListSendParam: wid, aid, hard): the area of "aid" (the first area when the device has none yet,
 	// aid -1) as the data file holds it (QuestListModel.Param: mapPath, locations, quests ...); each quest's questStatus and
-	// talks read as the account's "quests" keep them, a location's mode-open message as Talk.cs opens it; the helpers
-	// (friends) are the other accounts, each with the leader of its deck. The tutorial's island while the account plays it.
+	// talks read as the account's "quests" keep them, only the quests the account has opened (Talk.cs: "appear"), in the data
+	// file's order (the island's: the latest first, the one to play next, as the tutorial's guides take the list's first), a
+	// location's mode-open message as Talk.cs opens it; the helpers (friends) are the other accounts, each with the leader of
+	// its deck. The tutorial's island while the account plays it.
 	[Api("ajax/quest/list")]
 	JsonNode QuestList(Call call)
 	{
@@ -22,6 +24,7 @@ public sealed partial class GameServer
 			JsonNode own = played.FirstOrDefault(q => (int)q["questId"] == (int)quest["questId"]);
 			if (own != null) foreach (var field in own.AsObject()) quest[field.Key] = Copy(field.Value);
 		}
+		foreach (JsonNode quest in result["quests"].AsArray().Where(q => !QuestOpens(call.Account, result, q)).ToList()) result["quests"].AsArray().Remove(quest);
 		foreach (JsonNode location in result["locations"].AsArray())
 			if (location["modeOpenMsg"] != null) location["hasModeOpenMsgFlg"] = ModeOpenPending(call.Account, location) ? 1 : 0;
 		result["friends"] = new JsonArray(Accounts.Where(a => a != call.Account).Select(a => (JsonNode)Helper(a["state"])).ToArray());

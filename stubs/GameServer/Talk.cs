@@ -42,6 +42,14 @@ public sealed partial class GameServer
 			&& (string.IsNullOrEmpty((string)quest["afterTalkEventName"]) || (int?)own["afterRead"] == 1);
 	}
 
+	// A quest with "appear" opens once the quest it names is complete (GlobalDataManager.IsAppearQuest: cleared, its talk after
+	// it read); the lists show only the opened quests
+	static bool QuestOpens(JsonObject account, JsonNode area, JsonNode quest)
+	{
+		JsonNode appear = area["quests"].AsArray().FirstOrDefault(q => (int)q["questId"] == ((int?)quest["appear"] ?? 0));
+		return appear == null || QuestComplete(account, appear.AsObject());
+	}
+
 	// A location with a mode-open message (its data's modeOpenMsg) that the account has not seen (open-location): the list
 	// shows its hasModeOpenMsgFlg 1
 	static bool ModeOpenPending(JsonObject account, JsonNode location)
@@ -59,7 +67,7 @@ public sealed partial class GameServer
 
 	// TalkReadModel (RequestSendForm: qid, baType, hard): the quest's talk read (ERR_QUEST_NOT_OPEN 5017: no such quest,
 	// ERR_QUEST_NOT_OPEN_TALK 5022: it has no such talk or, after the battle, is not cleared yet, ERR_QUEST_READED 5023: read
-	// already); no reward, no new quests; the Area is reloaded when the read opens its location
+	// already); no reward; the quests the read opens (nextQuestIds); the Area is reloaded when it opens quests or its location
 	[Api("ajax/quest/talkread")]
 	JsonNode QuestTalkRead(Call call)
 	{
@@ -74,8 +82,9 @@ public sealed partial class GameServer
 		string read = after ? "afterRead" : "beforeRead";
 		if ((int?)own[read] == 1) return Error(5023);
 		own[read] = 1;
-		bool opens = area != null && LocationOpens(call.Account, area, (int)quest["locationId"]);
-		return new JsonObject { ["error"] = 0, ["result"] = new JsonObject { ["nextQuestIds"] = new JsonArray(), ["areaReloadFlg"] = opens ? 1 : 0,
+		JsonNode[] next = area?["quests"].AsArray().Where(q => (int?)q["appear"] == qid && QuestOpens(call.Account, area, q)).Select(q => (JsonNode)(int)q["questId"]).ToArray() ?? new JsonNode[0];
+		bool opens = area != null && (LocationOpens(call.Account, area, (int)quest["locationId"]) || next.Length > 0);
+		return new JsonObject { ["error"] = 0, ["result"] = new JsonObject { ["nextQuestIds"] = new JsonArray(next), ["areaReloadFlg"] = opens ? 1 : 0,
 			["missionStatus"] = new JsonObject() } };
 	}
 

@@ -35,8 +35,8 @@ public class TalkTests
 			AccountLoginTests.Tap(Wait(() => UnityEngine.Object.FindObjectOfType<UI_RuneDriverAreaInfoView>()), "OnButton", "Button Go");
 			area = Wait(() => UnityEngine.Object.FindObjectOfType<UI_Area>() is UI_Area a && GlobalDataManager.I.m_CurrentArea.areaId == 2 && a.CurrentPlace == UI_Area.Place.Map
 				&& TitleScreenTests.Get<List<UI_AreaLocation>>(a, "m_AreaLocations").Count > 0 ? a : null);
-			Assert.Equal(new[] { "UI_QuestListItem Rock Golem", "UI_QuestListTalkItem Rock Golem" }, Rows(OpenLocation(area, 0)));	// Stone Gate: the talk after it
-			AccountLoginTests.Tap(area.m_LocationInfo.m_QuestListItems[1], "OnButton", "m_ButtonBG");
+			Assert.Equal(new[] { "UI_QuestListTalkItem Rock Golem", "UI_QuestListItem Rock Golem" }, Rows(OpenLocation(area, 0)));	// Stone Gate: the talk after it, above it
+			AccountLoginTests.Tap(area.m_LocationInfo.m_QuestListItems[0], "OnButton", "m_ButtonBG");
 			TapThrough("The golem has fallen.");
 			TapThrough("The valley is free.");	// back on the map: the area-clear talk, then UI_AreaClear
 			Wait(() => OutGameManager.I.GetCurrentScene() == OutGameManager.Scene.RuneDriver);
@@ -87,8 +87,8 @@ public class TalkTests
 		{
 			List<UI_QuestListItem> rows = OpenLocation(area, 0);
 			Wait(() => Sent("ajax/quest/open-location", "\"modeOpenMsg\":\"\""));	// on the way in: nothing opens yet
-			Assert.Equal(new[] { "UI_QuestListItem Slime Hunt", "UI_QuestListItem Wolf Pack", "UI_QuestListTalkItem Wolf Pack" }, Rows(rows));
-			AccountLoginTests.Tap(rows[2], "OnButton", "m_ButtonBG");
+			Assert.Equal(new[] { "UI_QuestListItem Slime Hunt", "UI_QuestListTalkItem Wolf Pack", "UI_QuestListItem Wolf Pack" }, Rows(rows));	// the talk after it above it
+			AccountLoginTests.Tap(rows[1], "OnButton", "m_ButtonBG");
 			TapThrough("The field is safe again.");
 			Wait(() => UIManager.I.CommonUI.IsOpenDialog() && Shown("Green Field is cleared"));	// the location's last talk read: it opens
 			EngineLoop.RunFrames(30);

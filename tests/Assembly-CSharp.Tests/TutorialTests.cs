@@ -49,6 +49,23 @@ public class TutorialTests
 	}
 
 	[Fact]
+	public void AfterTheFirstQuestTheFingersLeadThroughKylesTalkToTheSecondQuestsRow()
+	{
+		Run(step: 30, posts: new[] { ("ajax/quest/talkread", "{\"qid\":1,\"baType\":0}"), ("ajax/quest/generate", "{\"qid\":1,\"qt\":\"q1\"}"),
+			("ajax/quest/complete", "{\"qt\":\"q1\"}") }, steps: area =>	// quest 1 played
+		{
+			UI_QuestListItem row = FingeredRow(area);
+			Assert.True(row is UI_QuestListTalkItem && row.m_Quest.questId == 1);	// Kyle's talk after it, the list's first
+			AccountLoginTests.Tap(row, "OnButton", "m_ButtonBG");
+			TapThrough("Pick the next place on the map.");
+			Wait(() => { lock (s_Log) return s_Log.Count(l => l.StartsWith("POST ajax/quest/list")) >= 2; });	// its read opens quest 2: the Area again
+			area = Wait(() => UnityEngine.Object.FindObjectOfType<UI_Area>() is UI_Area a && a.CurrentPlace == UI_Area.Place.Map
+				&& TitleScreenTests.Get<List<UI_AreaLocation>>(a, "m_AreaLocations").Count > 0 ? a : null);
+			Assert.Equal(2, FingeredRow(area).m_Quest.questId);	// quest 2's row (Helena's talk before it), not quest 1's
+		});
+	}
+
+	[Fact]
 	public void TheCharacterGachaAndThePartyEditMoveTheStepOnAndThePortalOpensAfterThem()
 	{
 		Run(step: 155, steps: area =>	// GachaChara: the step the register check carries
@@ -87,7 +104,7 @@ public class TutorialTests
 	[Fact]
 	public void TheInnsWeaponChangeAndEnhanceMoveTheStepOnWithTheGachasSword()
 	{
-		Run(step: 120, drawWeapon: true, steps: area =>	// the weapon gacha's Steel Sword drawn: WeaponEquip
+		Run(step: 120, posts: new[] { ("ajax/gacha/weaponexe", "{\"gId\":201}") }, steps: area =>	// the weapon gacha's Steel Sword drawn: WeaponEquip
 		{
 			Assert.Equal(Tutorual.Step.WeaponEquip, GlobalDataManager.I.m_Tutorial.CurrentStep);
 			SceneManager.ChangeOutGame(OutGameManager.Scene.Inn);
@@ -140,6 +157,15 @@ public class TutorialTests
 			quest.SendMessage("OnMainButton");
 			Wait(() => SubButtons(quest).Count() == 4);	// Home, Event, World, Memory
 		});
+	}
+
+	// the map's finger on the location, the location tapped: the list's row the finger is on
+	static UI_QuestListItem FingeredRow(UI_Area area)
+	{
+		UI_AreaLocation location = TitleScreenTests.Get<List<UI_AreaLocation>>(area, "m_AreaLocations").Last();
+		Wait(() => Fingers().Contains(location.gameObject));
+		location.SendMessage("OnButton", location.gameObject);
+		return Wait(() => area.m_LocationInfo.m_QuestListItems.FirstOrDefault(r => Fingers().Contains(r.gameObject)));
 	}
 
 	// the footer button's sub-buttons shown
@@ -199,11 +225,13 @@ public class TutorialTests
 	}
 
 	// The server's stand-in on a free port; a new account made (regist/create, named Hana and put at `step` on the server when
-	// one is given, then its weapon gacha drawn when `drawWeapon`); a device that starts with its token; the steps on the Area's map. The
-	// device's save and downloads removed after
-	static void Run(int? step, Action<UI_Area> steps, bool drawWeapon = false)
+	// one is given, then the requests `posts` made for it: a weapon gacha drawn, a quest played); a device that starts with its token; the
+	// steps on the Area's map. The device's save removed before (an earlier test's last area is not the island) and, with its
+	// downloads, after
+	static void Run(int? step, Action<UI_Area> steps, (string Api, string Body)[] posts = null)
 	{
 		TitleScreenTests.ClearScene();
+		PlayerPrefs.DeleteAll();
 		s_Log.Clear();
 		System.Net.Sockets.TcpListener free = new System.Net.Sockets.TcpListener(System.Net.IPAddress.Loopback, 0);
 		free.Start();
@@ -223,11 +251,11 @@ public class TutorialTests
 				client.Send(name);
 				JsonObject data = (JsonObject)typeof(GameServer).GetField("m_Data", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic).GetValue(server);
 				data["accounts"].AsArray().Single(a => (string)a["token"] == token)["tutorial"] = step;	// the account's step, set on the server
-				if (drawWeapon)
+				foreach (var (api, body) in posts ?? new (string, string)[0])
 				{
-					HttpRequestMessage drawn = new HttpRequestMessage(HttpMethod.Post, host + "ajax/gacha/weaponexe") { Content = new StringContent("{\"gId\":201}") };
-					drawn.Headers.Add("Cookie", "token=" + token);
-					client.Send(drawn);
+					HttpRequestMessage post = new HttpRequestMessage(HttpMethod.Post, host + api) { Content = new StringContent(body) };
+					post.Headers.Add("Cookie", "token=" + token);
+					client.Send(post);
 				}
 			}
 			Program.StartCommon(host);

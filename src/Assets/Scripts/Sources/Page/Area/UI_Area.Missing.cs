@@ -50,6 +50,11 @@ public partial class UI_Area : UIController
 			{
 				continue;	// エリアのクエストのうち、今のロケーションのものだけ
 			}
+			if (quest.IsCleared && !String.IsNullOrEmpty(quest.afterTalkEventName) && quest.afterRead == 0)
+			{
+				// クリア後、まだ読んでいない事後会話の行（クエストの行の上: 一覧は次に進むものから。チュートリアルの指は一覧の先頭）
+				yOffsetVec += Vector3.down * AddQuestListTalkItem(quest, UI_QuestListItem.ItemType.AfterTalk, yOffsetVec);
+			}
 			int height;
 			if (!quest.IsReady)
 			{
@@ -78,11 +83,6 @@ public partial class UI_Area : UIController
 				height = ListItemSpace + questList.GetHeight();
 			}
 			yOffsetVec += Vector3.down * height;
-			if (quest.IsCleared && !String.IsNullOrEmpty(quest.afterTalkEventName) && quest.afterRead == 0)
-			{
-				// クリア後、まだ読んでいない事後会話の行
-				yOffsetVec += Vector3.down * AddQuestListTalkItem(quest, UI_QuestListItem.ItemType.AfterTalk, yOffsetVec);
-			}
 		}
 	}
 
