@@ -128,6 +128,24 @@ public class CoopRoomJobTests : IDisposable
 		Assert.Equal(new[] { 6, 5, 4, 3, 2, 1 }, StampManager.I.GetMyStampDeckIds(StampData.DeckType.Ingame));
 	}
 
+	// The battle's stamp buttons (UI_InGame's emotion menu) hold the battle's deck: its UI is made before the stage-in
+	// sets the co-op status to PLAY_INGAME, so the menu's Awake alone took the room's
+	[Fact]
+	public void TheBattlesStampButtonsHoldTheBattlesDeck()
+	{
+		Post(m_Host + "ajax/stamp/updatedeck", Token1, "{\"stIds\":[1,2,3,4,5,6],\"igStIds\":[6,5,4,3,2,1]}");
+		QuestTests.LoadPlayer();	// its party
+		CreateRoom(9001);
+		bool? started = null;
+		CoopManager.I.StartMatch(new QuestGenerateModel.RequestCoop { id = CoopManager.I.GetRoomId(), questToken = QuestGenerateModel.CreateQuestToken() }, ok => started = ok);
+		Assert.True(RunUntil(() => started.HasValue) && started.Value);
+		CoopManager.I.IsCoop = true;
+		GlobalDataManager.I.m_CurrentGeneratedQuest = CoopManager.I.QuestData;
+		SceneManager.ChangeScene(SceneManager.Scene.InGame);
+		QuestTests.Wait(() => StageManager.IsValid() && StageManager.I.StateContext.CurrentState is StageManagerStatePlaying);
+		Assert.Equal(new[] { 6, 5, 4, 3, 2, 1 }, InGameManager.I.InGameUI.emotionMenu.stampButtons.Select(b => b.stampId));
+	}
+
 	[Fact]
 	public void FallenMemberContinuesForTheQuestsCrystalsWhileTheyLast()
 	{

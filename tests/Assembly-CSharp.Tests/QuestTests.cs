@@ -190,16 +190,7 @@ public class QuestTests
 			Program.StartCommon("http://127.0.0.1:" + port + "/");
 			EngineLoop.RunFrame();
 			NetworkManager.I.m_Token = "standin-token-0001";
-			CheckRegisterModel account = Request<object, CheckRegisterModel>(CheckRegisterModel.URL, null);	// as RegisterManager keeps it
-			PlayerModel.Param player = GlobalDataManager.I.m_Player;
-			player.info = account.result.userInfo;
-			player.status = account.result.userStatus;
-			player.addParameter = account.result.addParameter;	// not left to the start's own register check, sent before the token
-			player.SetStockCards(account.result.cards);
-			player.stockWeapons = account.result.weapons;
-			player.SetDecks(account.result.decks);
-			player.RefreshDecks();
-			GlobalDataManager.I.ResetHelperInfo();	// played alone
+			LoadPlayer();
 			steps();
 		}
 		finally
@@ -209,6 +200,21 @@ public class QuestTests
 			Application.sceneLoader = null;
 			Resources.prefabBuilder = null;
 		}
+	}
+
+	// the token's account as the player, as RegisterManager keeps it, played alone
+	internal static void LoadPlayer()
+	{
+		CheckRegisterModel account = Request<object, CheckRegisterModel>(CheckRegisterModel.URL, null);
+		PlayerModel.Param player = GlobalDataManager.I.m_Player;
+		player.info = account.result.userInfo;
+		player.status = account.result.userStatus;
+		player.addParameter = account.result.addParameter;	// not left to the start's own register check, sent before the token
+		player.SetStockCards(account.result.cards);
+		player.stockWeapons = account.result.weapons;
+		player.SetDecks(account.result.decks);
+		player.RefreshDecks();
+		GlobalDataManager.I.ResetHelperInfo();	// played alone
 	}
 
 	internal static TModel Request<TSend, TModel>(string url, TSend send) where TModel : BaseModel

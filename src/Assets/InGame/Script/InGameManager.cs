@@ -119,6 +119,7 @@ public partial class InGameManager : Singleton<InGameManager>
 			yield break;
 		}
 		CreateInGameUI();
+		InGameUI.emotionMenu.SetStampButtons(StampData.DeckType.Ingame);	// スタンプはゲーム中のデッキ（UIはステージインの PLAY_INGAME より前に作るので、感情メニューの Awake はルームのデッキを選んでいる）
 		CreateObserver();
 		yield return StartCoroutine(SetupGlobalData());
 		yield return StartCoroutine(Singleton<ResourceManager>.I.LoadAsync("Action", this, null, false));	// アクションの表のバンドル (CharacterManager.LoadAction)
