@@ -9,7 +9,7 @@ using System.Text.Json.Nodes;
 public sealed partial class GameServer
 {
 	// App.Network.Error
-	const int ErrQuestNotOpen = 5017, ErrLobbyNotFound = 14001, ErrLobbyNotFoundTryCreate = 14004, ErrNoSlot = 14204, ErrRaiseFailed = 14912, ErrCannotPlayUser = 14913;
+	const int ErrQuestNotOpen = 5017, ErrLobbyNotFound = 14001, ErrLobbyNotFoundTryCreate = 14004, ErrCancelAlready = 14104, ErrNoSlot = 14204, ErrRaiseFailed = 14912, ErrCannotPlayUser = 14913;
 
 	sealed class Room
 	{
@@ -34,6 +34,7 @@ public sealed partial class GameServer
 	}
 
 	readonly Dictionary<string, Room> m_Rooms = new Dictionary<string, Room>();
+	readonly HashSet<string> m_DissolvedRooms = new HashSet<string>();	// the rooms their hosts left (ERR_COOP_CANCEL_ALREADY)
 	int m_NextRoomNumber = 10001;
 
 	static int UserIdOf(JsonObject account) { return (int)account["state"]["userInfo"]["id"]; }
@@ -190,15 +191,16 @@ public sealed partial class GameServer
 		return RoomAnswer(room);
 	}
 
-	// RoomModel.RequestRoomInfo: the room as it is now
+	// RoomModel.RequestRoomInfo: the room as it is now; a room its host left is dissolved (the members' dialog, back to the portal)
 	[Api("ajax/room/info")]
 	JsonNode RoomInfo(Call call)
 	{
-		if (!m_Rooms.TryGetValue((string)call.Body["id"] ?? "", out Room room)) return Error(ErrLobbyNotFound);
+		string id = (string)call.Body["id"] ?? "";
+		if (!m_Rooms.TryGetValue(id, out Room room)) return Error(m_DissolvedRooms.Contains(id) ? ErrCancelAlready : ErrLobbyNotFound);
 		return RoomAnswer(room);
 	}
 
-	// RoomModel.RequestLeave: the account's slot freed; the next member holds a room its host left; an empty room is gone
+	// RoomModel.RequestLeave: the account's slot freed; the host's leave dissolves the room (its slot 0 is the leader's, RoomSlotModel.IsLeader)
 	[Api("ajax/room/leave")]
 	JsonNode RoomLeave(Call call)
 	{
@@ -215,9 +217,9 @@ public sealed partial class GameServer
 			int slot = Array.FindIndex(room.Slots, s => s != null && s.Account == account);
 			if (slot < 0) continue;
 			room.Slots[slot] = null;
-			Seat next = room.Slots.FirstOrDefault(s => s != null);
-			if (next == null) m_Rooms.Remove(room.Id);
-			else if (room.HostUserId == UserIdOf(account)) room.HostUserId = UserIdOf(next.Account);
+			if (room.HostUserId != UserIdOf(account)) continue;
+			m_Rooms.Remove(room.Id);
+			m_DissolvedRooms.Add(room.Id);
 		}
 	}
 

@@ -301,4 +301,24 @@ public class CoopRoomJobTests : IDisposable
 		EngineLoop.RunFrame();
 		Assert.True(detail == null);
 	}
+
+	// The host's leave dissolves its room (the room's leader is slot 0, RoomSlotModel.IsLeader): the member's refresh reads it as
+	// cancelled (ERR_COOP_CANCEL_ALREADY: the portal's dissolution dialog, RoomModel.OnAutoRefreshedRoomInfo), not as a room
+	// whose slot 0 is empty (RoomPlayerInfoList.SetupLeaderSkill threw on it)
+	[Fact]
+	public void HostsLeaveDissolvesTheRoomOfTheMemberLeftInIt()
+	{
+		string number = (string)Post(m_Host + "ajax/room/create", Token2, "{\"questId\":9001,\"gameType\":0}")["result"]["userLobby"]["partyNumber"];
+		Error joined = Error.Unknown;
+		CoopManager.I.JoinRoomDirect(number, RoomModel.SlotInfo.Status.WAITING, e => joined = e);
+		Assert.True(RunUntil(() => joined != Error.Unknown));
+		Assert.Equal(Error.None, joined);
+		Post(m_Host + "ajax/room/leave", Token2, "{\"id\":\"" + CoopManager.I.GetRoomId() + "\"}");
+		List<Error> told = new List<Error>();
+		CoopManager.I.IsCoop = true;
+		CoopManager.I.StartRefreshRoomInfo(told.Add);
+		Assert.True(RunUntil(() => told.Count > 0));
+		CoopManager.I.StopRefreshRoomInfo();
+		Assert.Equal(Error.ERR_COOP_CANCEL_ALREADY, told[0]);
+	}
 }
