@@ -12,7 +12,8 @@ using static CoopRelayTests;
 // resident managers: its NetworkManager, CoopManager and StampManager), player 2 posts as its own device would. The
 // followers' room list, the quest changed in a room, the stamp decks a room hands on, a fallen member's continue, the
 // random join of a location's difficulty, a fallen member raised by a rod wielder, a talk row of the co-op quest list, the
-// room's quest detail.
+// battle's stamp buttons, a published room's tag, the owner left alone while its frames lag, the room's quest detail, the
+// host's leave.
 public class CoopRoomJobTests : IDisposable
 {
 	const string Token1 = "standin-token-0001", Token2 = "standin-token-0002";
