@@ -208,6 +208,7 @@ public class UI_ChangeCostumeSliderMenu : MonoBehaviour {
 	public void OnUpdateSaturation(float s)
 	{
 		var hsv = ColorConverter.RGB2HSV(m_CurrentColor);
+		hsv.H = m_Hue.value;
 		hsv.S = s;
 		m_CurrentColor = ColorConverter.HSV2RGB(hsv);
 		Util.SafeInvoke(ColorCallBack, m_CurrentColor);
@@ -217,6 +218,8 @@ public class UI_ChangeCostumeSliderMenu : MonoBehaviour {
 	public void OnUpdateValue(float v)
 	{
 		var hsv = ColorConverter.RGB2HSV(m_CurrentColor);
+		hsv.H = m_Hue.value;
+		hsv.S = m_Saturation.value;
 		hsv.V = v;
 		m_CurrentColor = ColorConverter.HSV2RGB(hsv);
 		Util.SafeInvoke(ColorCallBack, m_CurrentColor);
