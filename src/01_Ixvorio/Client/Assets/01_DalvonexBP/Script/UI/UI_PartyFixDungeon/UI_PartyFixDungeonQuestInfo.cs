@@ -107,6 +107,7 @@ public class UI_PartyFixDungeonQuestInfo : MonoBehaviour
 			if( _info.extraAddParamsInfo.defInfo != null ){
 				m_defInfo.SetEffectInfo( _info.extraAddParamsInfo.defInfo );
 			}
+			m_rootQuestEffect.gameObject.SetActive( true );
 			m_spriteBase.height += ADD_HEIGHT_QUEST_EFFECT;
 		}
 		else
