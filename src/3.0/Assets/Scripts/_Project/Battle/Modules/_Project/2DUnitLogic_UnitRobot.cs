@@ -201,6 +201,7 @@ public class UI_TownMissionIcon : MonoBehaviour
 				if(info.cardModel != null) {
 					var itemObj = GameObject.Instantiate(Resources.Load("UI/Prefabs/UI_UnitListItem")) as GameObject;
 					itemObj.transform.parent = m_PlaceUnitListItem.transform;
+					this.m_PlaceUnitListItem.gameObject.SetActive( true );
 					itemObj.transform.localScale = Vector3.one;
 					itemObj.transform.localPosition = Vector3.zero;
 					UI_UnitListItem item = itemObj.GetComponent<UI_UnitListItem>();
