@@ -697,7 +697,7 @@ public static partial class ActionSkillTable
 								{
 									asData.ManualTapSkillCameraKeys = new Dictionary<int, List<string>>(aTable.TouchActionLength);
 								}
-								asData.ManualTapSkillCameraKeys.Add(tapActionIndex, list);
+								asData.ManualTapSkillCameraKeys[tapActionIndex] = list;
 							}
 						}
 					}
