@@ -315,8 +315,8 @@ public class UI_GuildShowInfo : MonoBehaviour
     {
         m_TopPage--;
 
-        // 未所持のメンバーを表示するかどうか.
-        bool showUnpossessedMember = true;
+        // ギルド合戦中かどうか.
+        bool showUnpossessedMember = m_EventStatus == (int)GuildInfoHelper.GuildEventStatus.Open;
 
         int startIndex = (m_TopPage * m_MaxNumPageItems);
         int endIndex = ((m_TopPage * m_MaxNumPageItems) + m_MaxNumPageItems) <= m_UserGuildInfoList.Count ? ((m_TopPage * m_MaxNumPageItems) + m_MaxNumPageItems) : m_UserGuildInfoList.Count;
@@ -356,8 +356,8 @@ public class UI_GuildShowInfo : MonoBehaviour
     {
         m_BottomPage++;
 
-        // 未所持のメンバーを表示するかどうか.
-        bool showUnpossessedMember = true;
+        // ギルド合戦中かどうか.
+        bool showUnpossessedMember = m_EventStatus == (int)GuildInfoHelper.GuildEventStatus.Open;
 
         int startIndex = (m_BottomPage * m_MaxNumPageItems);
         int endIndex = ((m_BottomPage * m_MaxNumPageItems) + m_MaxNumPageItems) <= m_UserGuildInfoList.Count ? ((m_BottomPage * m_MaxNumPageItems) + m_MaxNumPageItems) : m_UserGuildInfoList.Count;
