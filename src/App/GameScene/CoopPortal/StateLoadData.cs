@@ -28,13 +28,13 @@ namespace CoopPortal
 
         protected override IState GetNextState()
         {
-            if( !m_Owner.HasLocation )
-            {
-                return this;
-            }
             if( m_HasError )
             {
                 return new StateError(m_Owner);
+            }
+            if( !m_Owner.HasLocation )
+            {
+                return this;
             }
 
             return new StateLoadAsset(m_Owner);
@@ -67,6 +67,11 @@ namespace CoopPortal
 
         void OnCompleteRequestCoopQuestData(bool isSucess , CoopQuestModel.Param coopQuestData )
         {
+            if( !isSucess )
+            {
+                m_HasError = true;
+                return;
+            }
             InitializeGlobalData(coopQuestData);
             InitializeCoopManager(coopQuestData);
         }
