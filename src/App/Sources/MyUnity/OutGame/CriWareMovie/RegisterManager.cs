@@ -333,7 +333,7 @@ public class RegisterManager : Singleton<RegisterManager> {
 		// タイトルBGMはリストから除外しておく
 		if(!string.IsNullOrEmpty(Singleton<GlobalDataManager>.I.titleBgm))
 		{
-			pathList.Remove(Singleton<GlobalDataManager>.I.titleBgm);
+			pathList.Remove(SoundManager.GetAssetPathBGM(Singleton<GlobalDataManager>.I.titleBgm));
 		}
 		
 		if(Singleton<GlobalDataManager>.I.m_byteShowPopup <= downloadSize)
