@@ -254,6 +254,7 @@ namespace CoopPortal
         void CreateQuestItemFromLocationId( int locationId )
         {
             var locationModel = GetLocationModel(locationId);
+            if (locationModel == null) return;
 
             foreach ( var quest in locationModel.GetQuestList(true))
             {
