@@ -113,7 +113,7 @@ public class UI_MuseumStoryViewerTalkBuy : MonoBehaviour
 				sendParam.hard = this.list_param.hard;
 				sendParam.talkType = this.item_param.talkType;
 				sendParam.questId = this.item_param.questId;
-				sendParam.nowMoney = Singleton<GlobalDataManager>.I.m_Player.status.gold;
+				sendParam.nowMoney = Singleton<GlobalDataManager>.I.m_Player.status.money;
 				Singleton<NetworkManager>.I.Request<MuseumStoryViewerTalkBuyStoryModel.SendParam, MuseumStoryViewerTalkBuyStoryModel>("ajax/theater/buystory", sendParam, (MuseumStoryViewerTalkBuyStoryModel ret) => {
 					if(ret.Error != global::App.Network.Error.None)
 					{
