@@ -106,7 +106,7 @@ public class CharacterStatusTreasureHunting : CharacterStatus {
 					}
 		
 					TreasureBoxSpawnPoint treasurePos = Singleton<StageManager>.I.GetTreasureBoxSpawnPoint( treasureBoxs[loopCount].data.spawnId );
-					if( treasurePos == null || treasurePos.myTransform == null || allowEffect.myTransform == null ){
+					if( treasurePos == null || treasurePos.myTransform == null || allowEffect == null || allowEffect.myTransform == null ){
 						continue;
 					}
 					
