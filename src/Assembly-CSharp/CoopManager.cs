@@ -671,6 +671,7 @@ public partial class CoopManager : Singleton<CoopManager>
 				selfKickDisconnectTime = resultData.result.selfKick.disconnect;
 				selfKickWarningTime = resultData.result.selfKick.alert;
 			}
+			Singleton<ValnetixWebSocket>.I.useMsgPack = RoomInfo.isUseMessagePack;
 			SetPubishInfo(resultData.result.publishInfo, true);
 			UpdateClientInfo();
 
