@@ -1147,6 +1147,7 @@ public class DamageData
 		{
 			this.DamageValue = hitData.value;
 			this.ElementDamageValue = this.ElementAttack;
+			return;
 		}
 		if (num4 < 2147483647L)
 		{
@@ -1702,7 +1703,7 @@ public class DamageData
 	public void Setup(AttackCollision.Attack attack, StageObject attacker, int skillId, StageObject.Defence defence, AttackTable.HitData hitData, bool isBackAttack, bool isSlipDamage, bool isForcedCutSpAdd, DamageFontBase.ColorType fontColorType = DamageFontBase.ColorType.ToEnemy, bool isDistanceAttenator = true, StageObject badStatusDamageAttacker = null)
 	{
 		this.BadStatusDamageAttacker = badStatusDamageAttacker;
-		if (attacker != null && attacker.IsAdvancedJob() && !this.IsSlipDamage)
+		if (attacker != null && attacker.IsAdvancedJob() && !isSlipDamage)
 		{
 			this.SetupAdvancedJobDamage(attack, attacker, skillId, defence, hitData, isBackAttack, isSlipDamage, isForcedCutSpAdd, fontColorType, isDistanceAttenator);
 			return;
