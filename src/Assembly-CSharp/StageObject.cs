@@ -2051,10 +2051,10 @@ public partial class StageObject : MonoBehaviour
 
 				// キャッシュ参照パフォーマンス上げる対策
 				bool extDropEffect = true;
-				bool addCashExtDropEffect = false;
+				bool addCashExtDropEffect = true;
 				if (Singleton<StageManager>.I.CasheExtDropEffectCheck.ContainsKey(item.id))
 				{
-					addCashExtDropEffect = true;
+					addCashExtDropEffect = false;
 					extDropEffect = Singleton<StageManager>.I.CasheExtDropEffectCheck[item.id];
 				}
 
@@ -2278,6 +2278,15 @@ public partial class StageObject : MonoBehaviour
 				Vector3 size = boxC.size;
 				size.y = 0;
 				_radius = size.magnitude * 0.5f;
+			}
+			else if(type == typeof(CharacterController))
+			{
+				CharacterController controller = collider as CharacterController;
+				_radius = controller.radius;
+			}
+			else
+			{
+				_radius = 0f;
 			}
 			return _radius;
 		}
@@ -2600,6 +2609,13 @@ public partial class StageObject : MonoBehaviour
 					listener.Setup(chaseStageObject, bulletCtrl, isDestroyOwnerDead);
 				}
 			}
+		}
+
+		if (bulletCtrl == null)
+		{
+			bullets.Remove(bullet);
+			Destroy(bullet);
+			return null;
 		}
 
 		bulletCtrl.SkillId = GetCurrentSkillId();
