@@ -223,9 +223,9 @@ public class AntLion : BreakableObjectBase
 		if( !player.controller.enabled ) {return;}
 		if( player.IsNoDamage ) {return;}
 		if( player.IsSkillPlaying ){ return; } // スキル中は強制的に無敵
-		if( IsContainedBlastedPlayer( player ) ) { return; }	// 吹っ飛んでる最中か
+		if( IsContainedBlastedPlayer( player ) || hitPlayers.Contains( player ) ) { return; }	// 吹っ飛んでる最中か
 		if( Singleton< CoopManager >.I.IsCoop && player.controller is NetworkController ) { return; }	// ネットワーク系は無視
-		if(animator.GetCurrentAnimatorStateInfo(0).IsName("Base Layer.Hide") ) {
+		if(animator != null && animator.GetCurrentAnimatorStateInfo(0).IsName("Base Layer.Hide") ) {
 			return;
 		}
 
@@ -240,7 +240,9 @@ public class AntLion : BreakableObjectBase
 	// 撃破判定
 	public override void Death()
 	{
-		animator.speed = 0;
+		if( animator != null ) {
+			animator.speed = 0;
+		}
 		if(correspondedQuickSand != null) {
 			correspondedQuickSand.StopAnimation();
 		}
