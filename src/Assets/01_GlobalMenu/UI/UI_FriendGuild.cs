@@ -106,6 +106,7 @@ public class UI_FriendGuild : MonoBehaviour
 	{
 		m_TabType					= TabType.None;
 		m_FriendGuildShowInfo		= guild;
+		m_GuildObj					= guildObj;
 		ChangeTab( TabType.MyGuild );
 	}
 
