@@ -658,7 +658,7 @@ public partial class Player : Character
                             jobSet.Add(param.Card.WeaponType);
                         }
                     }
-                    else
+                    else if (Singleton<CoopManager>.I.buddyInfo != null)
                     {
                         foreach (UnitModel.Param param in Singleton<CoopManager>.I.buddyInfo.UnitParams)
                         {
