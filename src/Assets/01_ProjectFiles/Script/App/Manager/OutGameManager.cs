@@ -554,6 +554,13 @@ public class OutGameManager : Singleton<OutGameManager> {
 			break;
 		case Scene.GuildSkillTree:
 			m_CurrentGroup = m_GuildSkillTree;
+			m_CloseGroup = () => {
+				if ( m_CurrentGroup != null ) {
+					m_CurrentGroup.Close();
+					m_CurrentGroup.gameObject.SetActive( false );
+					m_CurrentGroup = null;
+				}
+			};
 			break;
 		default:
 			CreateUIController( m_CurrentScene );
