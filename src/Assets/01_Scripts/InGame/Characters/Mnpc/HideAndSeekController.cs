@@ -359,6 +359,11 @@ public class HideAndSeekController : PlacementObject
 
         public override bool Update( float time )
         {
+            if( !Check() )
+            {
+                return false;
+            }
+
             countDownTimer -= time;
 
             return countDownTimer <= 0.0f;
