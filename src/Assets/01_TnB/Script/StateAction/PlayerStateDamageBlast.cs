@@ -92,7 +92,7 @@ public class PlayerStateDamageBlast : CharacterStateDamageBlast
 		layerMask |= 1 << (LayerMask.NameToLayer("BreakableStageObject") & 0x1f); // がれき
 		layerMask |= 1 << (LayerMask.NameToLayer("StageCharaHit")        & 0x1f); // キャラすり抜け地形
 		layerMask |= 1 << (LayerMask.NameToLayer("HitStageOnly")		 & 0x1f); // ステージの常駐ヒット(壁配慮なし)
-		if (!Physics.Raycast(new Ray(pos, owner.MoveDirection), owner.MoveSpeed + 0.5f, layerMask)) {
+		if (Physics.Raycast(new Ray(pos, owner.MoveDirection), owner.MoveSpeed + 0.5f, layerMask)) {
 			return false;
 		}
 
