@@ -48,7 +48,7 @@ namespace CoopPortal
 		{
 			bool info = true;
 			info &= locations.Length <= 0;
-			info &= eventData != null && eventData.HasCampaignBanner == false;
+			info &= eventData == null || eventData.HasCampaignBanner == false;
 			return info;
 		}
 
