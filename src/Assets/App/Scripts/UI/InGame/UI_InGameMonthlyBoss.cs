@@ -170,7 +170,7 @@ namespace Assets.App.Scripts.UI.InGame
             if(m_GaugeType == GaugeType.Any 
                 && m_AnyHpBars == null)
             {
-                m_AnyHpBars = m_AnyHpbar.gameObject.GetComponents<UISlider>();
+                m_AnyHpBars = m_AnyHpbar.gameObject.GetComponentsInChildren<UISlider>(true);
             }
         }
 
@@ -263,7 +263,7 @@ namespace Assets.App.Scripts.UI.InGame
             
 
             // 色設定
-            if( !string.IsNullOrEmpty( m.stageEnemyData.data.colorCode ) )
+            if( m.stageEnemyData != null && !string.IsNullOrEmpty( m.stageEnemyData.data.colorCode ) )
             {
                 m_ColorList.Add( m.stageEnemyData.data.colorCode );
             }
