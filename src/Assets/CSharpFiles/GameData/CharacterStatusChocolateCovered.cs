@@ -115,7 +115,7 @@ public class CharacterStatusChocolateCovered : CharacterStatusSpaceTimeEffectBas
 			}
 
 			//引き寄せる対象が自分をFocusしてない場合注目度を設定する
-			if( enemy.targetObject != null && (enemy.ContainsHateMap(owner) == false) )
+			if( distanceFlag && enemy.targetObject != null && (enemy.ContainsHateMap(owner) == false) )
 			{
 				enemy.HateMap.Add( new Character.HateWrapper(owner, new Hate { Accumulation = hateAccumulation, Volatilization = 0f }) );
 			}
