@@ -145,6 +145,8 @@ public class UI_PartyFixDungeon : UI_DungeonPortalBase
     {
         yield return StartCoroutine(RequestInfiniteDungeonTopRoutine());
         yield return StartCoroutine(RequestDungeonDeckListRoutine());
+        while (m_dungeonDecksInfo == null)
+        { yield return null; }
         yield return StartCoroutine(RequestAssetBundleRoputine());
 
         if (m_CurrentDungeonData.IsPartyDecision)
