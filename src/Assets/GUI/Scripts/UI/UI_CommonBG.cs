@@ -136,7 +136,7 @@ public class UI_CommonBG : MonoBehaviour{
         var v = 1 - ((float)heightGap) / heightTextureLocationImage;
         
         Rect rect = m_TextureLocation.uvRect;
-        m_Texture.uvRect = new Rect(rect.xMin, v, rect.width, rect.height);
+        m_TextureLocation.uvRect = new Rect(rect.xMin, v, rect.width, rect.height);
 
 
         //バーをスプライトの底に持ってくる
