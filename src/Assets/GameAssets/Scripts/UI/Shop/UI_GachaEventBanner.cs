@@ -103,9 +103,10 @@ public class UI_GachaEventBanner : MonoBehaviour
 
 	public void SetActiveTimeIndicator(bool flg)
 	{
-		this.m_termWithCaution.gameObject.TrySetActive(flg);
-		this.m_termWithoutCaution.gameObject.TrySetActive(flg);
-		this.m_caution.gameObject.SetActive(flg);
+		var hasCaution = this.model != null && !string.IsNullOrEmpty(this.model.Caution);
+		this.m_termWithCaution.gameObject.TrySetActive(flg && hasCaution);
+		this.m_termWithoutCaution.gameObject.TrySetActive(flg && !hasCaution);
+		this.m_caution.gameObject.SetActive(flg && hasCaution);
 	}
 
 	private void OnButton(GameObject buttonObj)
