@@ -219,6 +219,7 @@ public class UI_ShareHouse2 : MonoBehaviour
                   if (sel == Dialog.Result.Yes)
                   {
                     RequestInviteBoost(post, onComplete);
+                    return;
                   }
                   else
                   {
@@ -254,6 +255,7 @@ public class UI_ShareHouse2 : MonoBehaviour
               if (sel == Dialog.Result.Yes)
               {
                 RequestBuyRenobationItem(post, onComplete);
+                return;
               }
               else
               {
@@ -290,6 +292,7 @@ public class UI_ShareHouse2 : MonoBehaviour
               if (sel == Dialog.Result.Yes)
               {
                 RequestSetRenobationItem(post, onComplete);
+                return;
               }
               else
               {
@@ -325,6 +328,7 @@ public class UI_ShareHouse2 : MonoBehaviour
               if (sel == Dialog.Result.Yes)
               {
                 RequestInvite(post, onComplete);
+                return;
               }
               else
               {
@@ -368,6 +372,7 @@ public class UI_ShareHouse2 : MonoBehaviour
                 if (sel == Dialog.Result.Yes)
                 {
                   RequestVisitorList(post, onComplete);
+                  return;
                 }
                 else
                 {
