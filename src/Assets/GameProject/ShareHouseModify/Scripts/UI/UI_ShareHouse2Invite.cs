@@ -228,13 +228,18 @@ public class UI_ShareHouse2Invite : MonoBehaviour
 
       var waitBox = UI_ShareHouseMessageBox.Open(UI_ShareHouseMessageBox.Type.None, null,null);
 
+      var prevParam = m_param;
       m_param = null;
 
       UI_ShareHouse2.RequestInvite(post, ret => 
       {
         Destroy(waitBox.gameObject);
 
-        if(ret == null) return;
+        if(ret == null)
+        {
+          m_param = prevParam;
+          return;
+        }
 
         status.eventMoney -= money;
         status.eventPeople = ret.nowPeople + ret.addPeople;
