@@ -13,6 +13,7 @@ public class UI_SimpleHitScoreResultRank : UI_SimpleHitScoreResultSin2
 
         if (score.rankInfo == null)
         {
+            m_onClose = onClose;
             Close();
             return;
         }
