@@ -243,7 +243,7 @@ public class UnitStatusEditController : MonoBehaviour
 			{
 				weaponEditList.m_OnClose = selectedWeapon =>
 				{
-                    bool isNeedServerConnection = (selectedWeapon != null && selectedWeapon.uwId != editUnit.Weapon.uwId) || weaponEditList.m_IsWeaponAppearanceChanged;
+                    bool isNeedServerConnection = selectedWeapon != null && (selectedWeapon.uwId != editUnit.Weapon.uwId || weaponEditList.m_IsWeaponAppearanceChanged);
 					if (isNeedServerConnection)
 					{
 						OutGameManager.I.RequestCardUpdateFavorite(() =>
@@ -378,9 +378,7 @@ public class UnitStatusEditController : MonoBehaviour
 						{
 							if (unit.Card.cId != m_EquipmentInfo.UnitParam.Card.cId)
 							{
-								m_EquipmentInfo.UnitParam = unit;
-								m_EquipmentInfo.WeaponParam = unit.Weapon;
-								LoadCharacterWeapon(m_EquipmentInfo);
+								LoadCharacterWeapon(new EquipmentEditInfo { UnitParam = unit, WeaponParam = unit.Weapon });
 							}
 						}
 					}
