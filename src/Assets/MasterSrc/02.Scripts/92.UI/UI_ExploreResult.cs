@@ -507,6 +507,9 @@ public class UI_ExploreResult : UI_ResultGameTypeBase
 			DropEffect (i, m_ResultDropItems [i], m_DropItemInfos [i]);
 		}
 		DropScrollViewEffect (countDropEffect);
+		if (countDropEffect <= 0) {
+			m_State++;
+		}
 		while (m_State == State.Drop) {
 			yield return new WaitForEndOfFrame ();
 		}
