@@ -145,7 +145,7 @@ public class CameraAnimePlayer : MonoBehaviour
 
         // アニメーション終了後に自動破棄設定であれば、オブジェクトを開放する.
         if (this.isAutoDestroy) {
-            if(currentData.animation.isPlaying == false) {
+            if(this.IsPlaying() == false) {
 				Destroy(this);
 			}
         }
