@@ -452,6 +452,7 @@ public class UI_Present : MonoBehaviour
 			else
 			{
 				Singleton<GlobalDataManager>.I.m_Player.status = ret.result.userStatus;
+				Singleton<GlobalDataManager>.I.m_Player.addParameter = ret.result.addParameter;
 				Singleton<GlobalDataManager>.I.m_Player.stockCards.AddRange(ret.result.userCards);
 				Singleton<GlobalDataManager>.I.m_Player.stockWeapons.AddRange(ret.result.userWeapons);
 				Singleton<GlobalDataManager>.I.m_Player.stockAccessories.AddRange(ret.result.userAccessories);
