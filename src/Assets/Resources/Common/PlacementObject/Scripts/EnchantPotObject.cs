@@ -87,8 +87,6 @@ public class EnchantPotObject : BreakableObjectBase
 		}
 		SetupParamater(objData.generateData);
 
-		attackData.hitDatas[0].statVal2 = effectTime;
-
 		CreateRoundEffect();
 	}
 
@@ -135,10 +133,13 @@ public class EnchantPotObject : BreakableObjectBase
 		if (attackData == null) return;
 
 		// 攻撃に当たった時の振る舞いで指定してある攻撃データに基づいてコリジョンを生成
+		var baseStatVal2 = attackData.hitDatas[0].statVal2;
+		attackData.hitDatas[0].statVal2 = effectTime;
 		var ac = AttackCollision.CreateAttackBoxCollision(this, chara.gameObject, attackData, 0, Vector3.zero, Vector3.zero, string.Empty, 1f);
 		ac.attack.IsSurehit = true;
 		ac.attack.IsStatusOnly = true;
 		chara.BeHurt(gameObject, ac);
+		attackData.hitDatas[0].statVal2 = baseStatVal2;
 	}
 
 	public override void Death()
