@@ -130,7 +130,7 @@ public class LeaderSkill
 	public List<int> SpUpTribeTypes { get { return Tribes(IsSp); } }
 	public float SpUpTribeRate { get { return Rate(IsSp, Is(Refer.LeaderSkillCategory.BaseParamUp) ? m_Num2 : m_Num1); } }
 	public List<int> AtkUpTribeTypes { get { return Tribes(IsAtk); } }
-	public float AtkUpTribeRate { get { return Rate(IsAtk, m_Num1); } }
+	public float AtkUpTribeRate { get { return Rate(IsAtk, Is(Refer.LeaderSkillCategory.ExpUpAndAttackUp) ? m_Num2 : m_Num1); } }
 	public List<int> DefUpTribeTypes { get { return Tribes(IsDef); } }
 	public float DefUpTribeRate { get { return Rate(IsDef, m_Num1); } }
 	public List<int> HitUpTribeTypes { get { return Tribes(IsHit); } }
