@@ -32,7 +32,7 @@ public class CharacterStatusCarryingStyleChange : CharacterStatusCarrying
 
 		owner.CarryingStyleId = carryingStyleId;
 
-		if (player.EquipWeapon.type == Refer.WeaponType.RiderLance)
+		if (player != null && player.EquipWeapon.type == Refer.WeaponType.RiderLance)
 		{
 			this.styleId = this.carryingStyleId + 1000;
 		}
@@ -53,6 +53,7 @@ public class CharacterStatusCarryingStyleChange : CharacterStatusCarrying
 		if (this.player != null)
 		{
 			this.beforeMaxCombo = this.player.ComboNum;
+			this.styleStarted = true;
 			this.player.ComboNum = this.player.GetMaxNormalCombo(this.styleId);
 			this.player.HideWeapon();
 		}
@@ -62,11 +63,15 @@ public class CharacterStatusCarryingStyleChange : CharacterStatusCarrying
 	{
 		if (this.player != null)
 		{
-			this.player.ComboNum = this.beforeMaxCombo;
+			if (this.styleStarted)
+			{
+				this.player.ComboNum = this.beforeMaxCombo;
+			}
 			this.player.ShowWeapon();
 		}
 	}
 
 	private int carryingStyleId;
 	private int beforeMaxCombo;
+	private bool styleStarted;
 }
