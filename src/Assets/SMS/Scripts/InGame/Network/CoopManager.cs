@@ -206,13 +206,13 @@ public partial class CoopManager : Singleton<CoopManager>
 			refreshRoomInfoSpan = span;
 		}
 
-		StartCoroutine( RefreshRoomInfo() );
+		StartCoroutine( "RefreshRoomInfo" );
 	}
 
 	public void StopRefreshRoomInfo()
 	{
 		bAutoRefreshRoomInfo = false;
-		StopCoroutine( RefreshRoomInfo() );
+		StopCoroutine( "RefreshRoomInfo" );
 		refreshCallback = null;
 	}
 
@@ -929,7 +929,7 @@ public partial class CoopManager : Singleton<CoopManager>
 		
 		if( IsCoop && bAutoRefreshRoomInfo )
 		{
-			StartCoroutine( RefreshRoomInfo() );
+			StartCoroutine( "RefreshRoomInfo" );
 		}
 	}
 
