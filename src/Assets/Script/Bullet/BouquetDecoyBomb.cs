@@ -114,7 +114,7 @@ public class BouquetDecoyBomb : DecoyBomb
         if (burstLimitTime > 0 && burstLimitTime < timer)
         {
             // 爆破まで経過しているなら即爆破
-            base.OnHit(collider);
+            base.OnHit(colliHitOther);
         }
     }
 
