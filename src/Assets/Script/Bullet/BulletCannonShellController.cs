@@ -44,7 +44,7 @@ public class BulletCannonShellController : BulletController
         // 水平方向のベクトルを取る
         Vector3 flat = new Vector3(E.x, 0, E.z);
 
-        flat /= Mathf.Sqrt(2f / gravity * H) + Mathf.Sqrt(2f / gravity * h);
+        flat /= Mathf.Sqrt(2f / gravity * H) + Mathf.Sqrt(2f / gravity * (H + h));
 
         // 水平方向のベクトルを使用して垂直方向のベクトルを求める
         Vector3 upper = new Vector3(0, gravity * Mathf.Sqrt(2f / gravity * H), 0);
