@@ -332,7 +332,7 @@ public class Tutorual
 
 	public bool IsSoulBoradEnd()
 	{
-		if( (CurrentStep & (Tutorual.Step)TUTORIAL_LEARN_SKILL_END) == (Tutorual.Step)TUTORIAL_LEARN_SKILL_END )
+		if( !IsTutorial() || CurrentStep > Step.UnitEnhance )
 			return true;
 		
 		return false;
