@@ -590,6 +590,7 @@ public class Door : PlacementObject
 			} 
 		}
 
+		isSameSymbol = isSameSymbol && _multiplePuzzleSwitches.Select(sw => sw.Symbol).Distinct().Count() == _multiplePuzzleSwitches.Count;
 		if (isSameSymbol) {
 			if (isOpen) {
 				Open (true);
