@@ -186,7 +186,7 @@ public partial class Motion
 	/// </summary>
 	private static bool IsExcludeSpecialAttackMotion(int motionNo)
 	{
-		int weaponNo = motionNo / WeaponNumericalPositionNo;
+		int weaponNo = motionNo % MotionTypeNumericalPositionNo / WeaponNumericalPositionNo;
 		int motionType = motionNo % 1000;
 		Refer.WeaponType weaponType = (Refer.WeaponType)weaponNo;
 		switch (weaponType)
