@@ -110,6 +110,9 @@ public class UI_TownStorage : MonoBehaviour
 				case TownModel.BasementType.Gallery:   //      ギャラリー 
 					m_currentBasement = 3;
 					break;
+				default:   //      地上
+					m_currentBasement = 0;
+					break;
 			}
 		}
 
