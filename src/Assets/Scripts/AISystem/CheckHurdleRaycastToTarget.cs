@@ -32,6 +32,7 @@ namespace AISystem
 		private UnityEngine.Transform targetTransform = null;
 		
 		public float rayLength;
+		private float scaledRayLength;
 		public bool  equals;
 		
 		public float checkTime;
@@ -44,8 +45,9 @@ namespace AISystem
 		public override void OnEnter()
 		{
 			Character character = owner.gameObject.GetComponent<Character>();
+			scaledRayLength = rayLength;
 			if (character != null) {
-				rayLength *= character.baseScale;
+				scaledRayLength *= character.baseScale;
 			}
 			UnityEngine.GameObject targetGO = (!string.IsNullOrEmpty(target)? ((GameObjectParameter) owner.GetParameter(target)).Value: null);
 			if (targetGO != null) {
@@ -69,14 +71,14 @@ namespace AISystem
 			
 			if (targetTransform != null) {
 				direction = targetTransform.position - owner.transform.position;
-				if (0.0f < rayLength && rayLength * rayLength < direction.sqrMagnitude) {
-					direction = direction.normalized * rayLength;
+				if (0.0f < scaledRayLength && scaledRayLength * scaledRayLength < direction.sqrMagnitude) {
+					direction = direction.normalized * scaledRayLength;
 				}
 			}
 			else {
 				direction = owner.transform.forward;
-				if (0.0f < rayLength) {
-					direction *= rayLength;
+				if (0.0f < scaledRayLength) {
+					direction *= scaledRayLength;
 				}
 			}
 
