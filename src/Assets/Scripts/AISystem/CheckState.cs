@@ -32,7 +32,7 @@ namespace AISystem
 		public override void OnEnter() 
 		{
 			UnityEngine.GameObject gameObject = ("Owner" == who || string.IsNullOrEmpty(who)? ((UnityEngine.Component) this.owner).gameObject: ((GameObjectParameter) this.owner.GetParameter(who)).Value);
-			this.mTarget = gameObject.GetComponent<Character>();
+			this.mTarget = gameObject != null ? gameObject.GetComponent<Character>() : null;
 		}
 		
 		public override bool Validate()
