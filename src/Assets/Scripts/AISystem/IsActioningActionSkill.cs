@@ -38,13 +38,13 @@ namespace AISystem
 			}
 			
 			if (mTarget.ActingAction == Character.ActingActionMode.None) {
-				return false;
+				return !isActing;
 			}
 			
 			CharacterStateAction actingAction = mTarget.StateContext.CurrentState as CharacterStateAction;
 			if( actingAction == null )
 			{
-				return false;
+				return !isActing;
 			}
 			
 			bool result = InGameUtility.IsActionSkillIgnoreAllUnit( actingAction.SkillId );
