@@ -31,7 +31,7 @@ namespace AISystem
 				owner.gameObject: 
 				((GameObjectParameter)owner.GetParameter(who)).Value);
 			
-			this.mTarget = target.GetComponent<Character>();
+			this.mTarget = (null == target)? null: target.GetComponent<Character>();
 			this.skillId = ("Value" == actionSkillId || string.IsNullOrEmpty(actionSkillId)? 
 				value: 
 				((IntParameter)owner.GetParameter(actionSkillId)).Value);
