@@ -276,7 +276,7 @@ public class SnapPullVine : BreakableObjectBase
 	protected void look_at( Vector3 posLookAt, float rate )
 	{
 		posLookAt.y = transform.position.y;
-		var dir = posLookAt - base.transform.position; dir.y = base.transform.position.y;
+		var dir = posLookAt - base.transform.position; dir.y = 0f;
 		var eulerY = Vector3.Angle(base.transform.forward, dir.normalized);
 		var side = Vector3.Cross(base.transform.forward, dir.normalized);
 		var eulerAddY = eulerY * Singleton<TimeManager>.I.DeltaTime3D * rate * (side.y > 0 ? 1f : -1f);
