@@ -60,7 +60,12 @@ public class UserExploreModel : BaseModel
         public float GetRestTimeRatio()
         {
             System.TimeSpan restTime = GetRestTime();
-            System.TimeSpan spendTime = System.TimeSpan.Parse(this.spendTime) + System.TimeSpan.Parse(this.restTime);
+            System.TimeSpan spendTime = (string.IsNullOrEmpty(this.spendTime) ? System.TimeSpan.Zero : System.TimeSpan.Parse(this.spendTime))
+                + (string.IsNullOrEmpty(this.restTime) ? System.TimeSpan.Zero : System.TimeSpan.Parse(this.restTime));
+            if (spendTime.Ticks == 0)
+            {
+                return 1f;
+            }
 
             float restRatio = 1f - (float)restTime.Ticks / (float)spendTime.Ticks;
             return restRatio;
