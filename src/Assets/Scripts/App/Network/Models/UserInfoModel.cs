@@ -236,7 +236,7 @@ public class UserInfoModel : BaseModel
 		{
 			var name = this.name;
 			name = name.Replace("[", "［");
-			name = name.Replace("]", "］"+"\t");
+			name = name.Replace("]", "］");
 			return name;
 		}
 
