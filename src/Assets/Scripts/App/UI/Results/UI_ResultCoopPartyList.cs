@@ -149,7 +149,7 @@ public class UI_ResultCoopPartyList : MonoBehaviour
 
 				//エラーはあるけど続行するパターン
 				case Error.ERR_FRIEND_UNFOLLOW_SET_DB_ERROR:
-					Singleton<UIManager>.I.CommonUI.OpenDialog( Dialog.Type.OK, ret.Error, null );
+					Singleton<UIManager>.I.CommonUI.OpenDialog( Dialog.Type.OK, ret.Error, ( Dialog.Result res ) => { Singleton<UIManager>.I.CommonUI.FrontalCollider = false; } );
 					break;
 
 				default:
