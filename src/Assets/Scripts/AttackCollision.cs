@@ -460,19 +460,21 @@ public class AttackCollision : CachedObject
 
         statusData.IsStatusKnockBack = this.isStatusKnockBack;
 
+        AttackTable.HitData statusHit = hit;
+
         if(999 == hit.stat)
         {
 			var ailmentsBlock = defence.StatusAilmentsBlock;
 			var character = defence.defencer as Character;
-			hit = StatusAilments.GetWeakAbnormalStateHitData(hit, ailmentsBlock, character);
+			statusHit = StatusAilments.GetWeakAbnormalStateHitData(hit, ailmentsBlock, character);
 		}
 		else if(9999 == hit.stat)
 		{
 			var debuffBlock = defence.StatusDebuffBlock;
-			hit = StatusAilments.GetWeakDebuffStateHitData(hit, debuffBlock);
+			statusHit = StatusAilments.GetWeakDebuffStateHitData(hit, debuffBlock);
 		}
 
-		statusData.Setup(attack, hit);
+		statusData.Setup(attack, statusHit);
 
 		return statusData;
 	}
