@@ -40,17 +40,18 @@ namespace AISystem.Actions
 			Monster m = gameObject.GetComponent<Monster>();
 			if( m != null )
 			{
+				float moveSpeed = speed;
 				if( isWalkSpeed )
 				{
-					speed = m.GetWalkSpeed();
+					moveSpeed = m.GetWalkSpeed();
 				}
 				else if( isRunSpeed )
 				{
-					speed = m.GetRunSpeed();
+					moveSpeed = m.GetRunSpeed();
 				}
 				else
 				{
-					speed *= m.GetMoveSpeedRate();
+					moveSpeed *= m.GetMoveSpeedRate();
 				}
 
 				if( isTimeRandom )
@@ -71,7 +72,7 @@ namespace AISystem.Actions
 				
 				mcParam.Owner = m;
 				mcParam.MoveTime = moveTime;
-				mcParam.MoveSpeed = speed;
+				mcParam.MoveSpeed = moveSpeed;
 				mcParam.IsRight = isRight;
 				mcParam.IsRotationSlerp = isRotationSlerp;
 				mcParam.Radius = radius;
