@@ -304,7 +304,7 @@ public class Monster_2025 : BossMonster
 	protected void UpdateMonster()
 	{
 		List<Character> enemiesFromGroup = Singleton<CharacterManager>.I.GetEnemiesFromGroup(base.GroupID);
-		if (fireMonster == null)
+		if (fireMonster == null && popFireEnemy != null)
 		{
 			fireMonster = (enemiesFromGroup.Find((Character o) => o.stageEnemyData.data.val1 == popFireEnemy.data.val1 && o.stageEnemyData.data.appear == popFireEnemy.data.appear) as Monster);
 		}
@@ -313,7 +313,7 @@ public class Monster_2025 : BossMonster
 		{
 			isValidFireParameter.Value = isValidFire;
 		}
-		if (iceMonster == null)
+		if (iceMonster == null && popIceEnemy != null)
 		{
 			iceMonster = (enemiesFromGroup.Find((Character o) => o.stageEnemyData.data.val1 == popIceEnemy.data.val1 && o.stageEnemyData.data.appear == popIceEnemy.data.appear) as Monster);
 		}
@@ -322,7 +322,7 @@ public class Monster_2025 : BossMonster
 		{
 			isValidIceParameter.Value = isValidIce;
 		}
-		if (thunderMonster == null)
+		if (thunderMonster == null && popThunderEnemy != null)
 		{
 			thunderMonster = (enemiesFromGroup.Find((Character o) => o.stageEnemyData.data.val1 == popThunderEnemy.data.val1 && o.stageEnemyData.data.appear == popThunderEnemy.data.appear) as Monster);
 		}
