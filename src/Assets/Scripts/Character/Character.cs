@@ -408,7 +408,7 @@ public partial class Character : StageObject
 				// 多段フック用処理
 				if (IsMultiHookShotAttackCollision(ac.hit.effect))
 				{
-					HookShotMultipleBulletController controller = ac.transform.parent.GetComponent<HookShotMultipleBulletController>();
+					HookShotMultipleBulletController controller = ac.transform.parent != null ? ac.transform.parent.GetComponent<HookShotMultipleBulletController>() : null;
 					if (controller == null)
 					{
 						controller = ac.transform.GetComponent<HookShotMultipleBulletController>();
