@@ -116,7 +116,7 @@ public class CharacterStatusInfect : CharacterStatusSpaceTimeEffectBase
 
 		playSe = !(1000f <= effectTime);
 
-		timer = (effectTime) * (1f + badStatusTimeUpRate);
+		timer = (effectTime % 1000f) * (1f + badStatusTimeUpRate);
 	}
 
 	void SetDamageValue(int val)
