@@ -141,7 +141,7 @@ public class CharacterStatusLevelupAttackRect : CharacterStatusTouchSkill
 				if(owner.IsAdvancedJob())
 				{
 					//【上級職】技発動時のSP消費倍率
-					val = (val * Singleton<GlobalDataManager>.I.m_Player.info.advancedJobCalcInfo.spRate) / 100;
+					val = Mathf.FloorToInt((val * Singleton<GlobalDataManager>.I.m_Player.info.advancedJobCalcInfo.spRate) / 100.0f);
 				}
 				player.AddSp(val, true, false);
 				if(CoopManager.IsSynchronize)
