@@ -1761,7 +1761,7 @@ public class Monster_2013 : BossMonster
         // return.
         if (0 < list.Count)
         {
-            return list.OrderBy(i => System.Guid.NewGuid()).Take(subMonsterSummonCnt).ToArray();
+            return list.OrderBy(i => System.Guid.NewGuid()).Take(subMonsterSummonCnt - total).ToArray();
         }
         return null;
     }
