@@ -61,18 +61,21 @@ public partial class StageManager : Singleton<StageManager>
 		{
 			Shader.SetGlobalVector("_FieldSizeInfo", new Vector4(FieldModel.mapChipXSize * 2 * 0.5f, FieldModel.mapChipZSize * 2 * 0.5f, (FieldModel.mapChipXSize + FieldModel.outsideSize * 2) * 2 * 0.5f, (FieldModel.mapChipZSize + FieldModel.outsideSize * 2) * 2 * 0.5f));
 		}
-		if (environmentScreenEffect != null && environmentScreenEffect.name == env.screenPrefabName)
+		if (environmentScreenEffect != null && environmentScreenEffect.name != env.screenPrefabName)
 		{
 			UnityEngine.Object.Destroy(environmentScreenEffect);
 			environmentScreenEffect = null;
 		}
 		if (!string.IsNullOrEmpty(env.screenPrefabName) && flag)
 		{
-			environmentScreenEffect = (GameObject)UnityEngine.Object.Instantiate(Resources.Load("Common/Prefabs/EnvironmentScreenEffect/" + env.screenPrefabName));
-			environmentScreenEffect.name = Util.GetWithoutClone(environmentScreenEffect.name);
-			environmentScreenEffect.transform.parent = Singleton<UIManager>.I.UIEnvironmentScreenEffect.transform;
-			environmentScreenEffect.transform.localPosition = new Vector3(0f, 0f, 3f);
-			environmentScreenEffect.transform.localScale = Vector3.one;
+			if (environmentScreenEffect == null)
+			{
+				environmentScreenEffect = (GameObject)UnityEngine.Object.Instantiate(Resources.Load("Common/Prefabs/EnvironmentScreenEffect/" + env.screenPrefabName));
+				environmentScreenEffect.name = Util.GetWithoutClone(environmentScreenEffect.name);
+				environmentScreenEffect.transform.parent = Singleton<UIManager>.I.UIEnvironmentScreenEffect.transform;
+				environmentScreenEffect.transform.localPosition = new Vector3(0f, 0f, 3f);
+				environmentScreenEffect.transform.localScale = Vector3.one;
+			}
 		}
 		else if (environmentScreenEffect != null)
 		{
