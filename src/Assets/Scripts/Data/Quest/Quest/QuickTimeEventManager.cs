@@ -325,7 +325,7 @@ public class QuickTimeEventManager : MonoBehaviour
 		IconOff();
 		int nextIndex = m_commandIndex + 1;
 		QuestGenerateModel.QuickTimeEventInfo.CommandInfo commandInfo = m_currentCommands[m_commandIndex];
-		if (IsEndCommand() || (commandInfo.isContinue == 0 && !m_IsSuccess))
+		if ((IsEndCommand() && !(nextIndex < m_currentCommands.Count && nextIndex < m_eventIconList.Length)) || (commandInfo.isContinue == 0 && !m_IsSuccess))
 		{
 			m_IsInputEnd = true;
 			if (m_InputComplete != null && m_isAlwaysSendJudge)
@@ -545,7 +545,7 @@ public class QuickTimeEventManager : MonoBehaviour
 
 	public void ShuffleCommands()
 	{
-		if (m_eventInfo != null && m_eventInfo.commands.Count <= 1)
+		if (m_eventInfo != null && m_eventInfo.commands.Count > 1)
 		{
 			Util.Shuffle(m_eventInfo.commands);
 		}
