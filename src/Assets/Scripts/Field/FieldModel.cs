@@ -508,6 +508,7 @@ public class FieldModel : MonoBehaviour
 					{
 						string mapChipPath = GetMapChipPath(chipTextureNo[xCnt]);
 						GameObject mapChip = CreateMapChip(Singleton<StageManager>.I.chips, mapChipPath, xCnt, zCnt);
+						if (mapChip == null) continue;
 						mapChip.transform.parent = outSideObj.transform;
 						combineObjs.Add(mapChip);
 					}
@@ -515,6 +516,7 @@ public class FieldModel : MonoBehaviour
 					{
 						string mapChipPath = GetMapChipPath(chipTextureNo[mapChipXSize - 1]);
 						GameObject mapChip = CreateMapChip(Singleton<StageManager>.I.chips, mapChipPath, xCnt, zCnt);
+						if (mapChip == null) continue;
 						mapChip.transform.parent = outSideObj.transform;
 						combineObjs.Add(mapChip);
 					}
@@ -549,6 +551,7 @@ public class FieldModel : MonoBehaviour
 					{
 						string mapChipPath = GetMapChipPath(chipTextureNo[mapChipXSize * (mapChipZSize - 1)]);
 						GameObject mapChip = CreateMapChip(Singleton<StageManager>.I.chips, mapChipPath, xCnt, zCnt);
+						if (mapChip == null) continue;
 						mapChip.transform.parent = outSideObj.transform;
 						combineObjs.Add(mapChip);
 					}
@@ -556,6 +559,7 @@ public class FieldModel : MonoBehaviour
 					{
 						string mapChipPath = GetMapChipPath(chipTextureNo[mapChipXSize * (mapChipZSize - 1) + xCnt]);
 						GameObject mapChip = CreateMapChip(Singleton<StageManager>.I.chips, mapChipPath, xCnt, zCnt);
+						if (mapChip == null) continue;
 						mapChip.transform.parent = outSideObj.transform;
 						combineObjs.Add(mapChip);
 					}
@@ -563,6 +567,7 @@ public class FieldModel : MonoBehaviour
 					{
 						string mapChipPath = GetMapChipPath(chipTextureNo[(mapChipXSize) * (mapChipZSize) - 1]);
 						GameObject mapChip = CreateMapChip(Singleton<StageManager>.I.chips, mapChipPath, xCnt, zCnt);
+						if (mapChip == null) continue;
 						mapChip.transform.parent = outSideObj.transform;
 						combineObjs.Add(mapChip);
 					}
@@ -629,7 +634,7 @@ public class FieldModel : MonoBehaviour
 				if(obj2.GetComponent<MeshFilter>() != null)
 				{
 					Mesh sharedMesh = obj2.GetComponent<MeshFilter>().sharedMesh;
-					UnityEngine.GameObject.DestroyImmediate(sharedMesh, true);
+					if(sharedMesh != null) obj2.GetComponent<MeshFilter>().sharedMesh = null;
 				}
 				UnityEngine.GameObject.DestroyImmediate(obj2);
 			};
