@@ -809,7 +809,7 @@ public class ShadowCloneStand : MonoBehaviour {
     /// <returns></returns>
     protected virtual bool IsBerserkerLoopAction( int checkSpecialAttack ) {
         if( this.owner == null || checkSpecialAttack == INVALID_SP_ACTION_DATA || specialActionData == null ||
-            specialActionData[checkSpecialAttack] == null ) {
+            checkSpecialAttack >= specialActionData.Length || specialActionData[checkSpecialAttack] == null ) {
             return false;
         }
         return ( specialActionData[checkSpecialAttack].specialActionIndex == ( int )Refer.SpecialActionType.Berserker_Active );
@@ -1052,11 +1052,11 @@ public class ShadowCloneStand : MonoBehaviour {
             {
                 if (bulletcontroller != null)
                 {
-                    if (attackData.projectileWeaponOne != null && attackData.hitOne.attackId == attackId && attackData.projectileWeaponOne.Bursts[0].OrderId == orderId)
+                    if (attackData.projectileWeaponOne != null && attackData.hitOne.attackId == attackId && attackData.projectileWeaponOne.Bursts.Count > 0 && attackData.projectileWeaponOne.Bursts[0].OrderId == orderId)
                     {
                         return true;
                     }
-                    if (bulletcontroller != null && attackData.projectileWeaponTwo != null && attackData.hitTwo.attackId == attackId && attackData.projectileWeaponTwo.Bursts[0].OrderId == orderId)
+                    if (bulletcontroller != null && attackData.projectileWeaponTwo != null && attackData.hitTwo.attackId == attackId && attackData.projectileWeaponTwo.Bursts.Count > 0 && attackData.projectileWeaponTwo.Bursts[0].OrderId == orderId)
                     {
                         return true;
                     }
@@ -1064,10 +1064,10 @@ public class ShadowCloneStand : MonoBehaviour {
             }
         }
         else {
-            if( bulletControllerOne != null && attackData.hitOne.attackId == attackId && attackData.projectileWeaponOne.Bursts[0].OrderId == orderId ) {
+            if( bulletControllerOne != null && attackData.hitOne.attackId == attackId && attackData.projectileWeaponOne.Bursts.Count > 0 && attackData.projectileWeaponOne.Bursts[0].OrderId == orderId ) {
                 return true;
             }
-            if( bulletControllerTwo != null && attackData.hitTwo.attackId == attackId && attackData.projectileWeaponTwo.Bursts[0].OrderId == orderId ) {
+            if( bulletControllerTwo != null && attackData.hitTwo.attackId == attackId && attackData.projectileWeaponTwo.Bursts.Count > 0 && attackData.projectileWeaponTwo.Bursts[0].OrderId == orderId ) {
                 return true;
             }
         }
