@@ -197,6 +197,7 @@ public class UI_TradingCardAlbum : UIController {
 		if (eventLocationId > 0) {
 			Singleton<OutGameManager>.I.ChangeSceneToEventLocation(eventLocationId);
 			eventLocationId = -1;
+			return;
 		}
 		Singleton<OutGameManager>.I.ChangeScene(OutGameManager.Scene.Area, true);
 	}
