@@ -26,7 +26,7 @@ public class QuestListItem : UI_QuestListItem
 			bool topInfoActive = (mode != UI_QuestListItem.ViewMode.RewardInfo);
 
 			//補助アイコンの切り替え
-			if (m_TopInfoRoot.activeInHierarchy != topInfoActive) {
+			if (m_TopInfoRoot.activeSelf != topInfoActive) {
 				m_TopInfoRoot.SetActive(topInfoActive);
 			}
 
