@@ -61,6 +61,9 @@ public class CharacterStatusSleep : CharacterStatus
 
     public void Setup(Character owner, float heal, float time)
     {
+        effectTime = time;
+        timer = time;
+
         base.Setup(owner, hit, 24);
 
         statusId = 2;
