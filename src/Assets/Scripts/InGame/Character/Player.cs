@@ -180,6 +180,7 @@ public partial class Player : Character
         Character targetCharacter = CharacterManager.I.SummonPlayer;
         if (targetCharacter == null)
         {
+            GameObject.Destroy(playerArea.gameObject);
             return;
         }
 
@@ -187,6 +188,7 @@ public partial class Player : Character
         SummonPlayerController summonPlayerController = targetCharacter.gameObject.GetComponent<SummonPlayerController>();
         if (summonPlayerController == null)
         {
+            GameObject.Destroy(playerArea.gameObject);
             return;
         }
 
@@ -196,7 +198,7 @@ public partial class Player : Character
         summonPlayerController.AddStatus(playerAttackCollision.hit.effect);
 
         // 攻撃判定削除
-        GameObject.Destroy(playerArea);
+        GameObject.Destroy(playerArea.gameObject);
     }
 
     public void SummonPlayerUI(float limit_time)
