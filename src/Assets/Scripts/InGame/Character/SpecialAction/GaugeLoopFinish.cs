@@ -317,7 +317,14 @@ public class GaugeLoopFinish : SpecialAction
                 if (finishSkillId > 0)
                 {
                     CharacterStateAction playerStateAction = owner.Skill(finishSkillId);
-                    playerStateAction.onCompleteAction += () => { isPlayingFinish = false; };
+                    if (null != playerStateAction)
+                    {
+                        playerStateAction.onCompleteAction += () => { isPlayingFinish = false; };
+                    }
+                    else
+                    {
+                        isPlayingFinish = false;
+                    }
                     if (owner.animation != null)	// strikes団用
                     {
                         owner.animation.cullingType = AnimationCullingType.AlwaysAnimate;
