@@ -588,6 +588,10 @@ public class MultiLockOn : SpecialAction
     public override void HandleCoopEvent(Coop_Model_SpecialAction model)
     {
         StageObject target = Singleton<StageManager>.I.GetStageObject(model.Val);
+        if (target == null)
+        {
+            return;
+        }
         CreateEffect(target.myTransform, model.val2);
     }
 
