@@ -158,11 +158,15 @@ public class WobblingObject : BreakableObjectBase {
 			angleX = maxAngleX;
 		}else if (360-maxAngleX > angleX && angleX > 180) {
 			angleX = 360-maxAngleX;
+		}else if (angleX < -maxAngleX) {
+			angleX = -maxAngleX;
 		}
 		if (maxAngleZ < angleZ && angleZ < 180) {
 			angleZ = maxAngleZ;
 		}else if (360-maxAngleZ > angleZ && angleZ > 180) {
 			angleZ = 360-maxAngleZ;
+		}else if (angleZ < -maxAngleZ) {
+			angleZ = -maxAngleZ;
 		}
 		transformObject.transform.localRotation = Quaternion.Euler(angleX,angleY,angleZ);
 	}
