@@ -379,11 +379,16 @@ public class UI_PortalQuestListMenu : MonoBehaviour
 																							isRewardClose = true;
 																						}
 																					}
+																					else
+																					{
+																						// 報酬ウィンドウなし
+																						isRewardClose = true;
+																					}
 																				}
 																				else
 																				{
 																					// ConfirmDelegate
-																					Singleton<UIManager>.I.CommonUI.OpenDialog( Dialog.Type.YesNo, r.Error, ( ret ) =>
+																					Singleton<UIManager>.I.CommonUI.OpenDialog( Dialog.Type.YesNo, ( r != null ) ? r.Error : App.Network.Error.None, ( ret ) =>
 																					{
 																						if ( ret == Dialog.Result.Yes )
 																						{
