@@ -56,7 +56,7 @@ public partial class StageManager : Singleton<StageManager>
 		}
 
 
-		return this.maxStageObjextsId;
+		return this.GetStageObjectId(obj);
 	}
 	
 	/*!
@@ -75,7 +75,7 @@ public partial class StageManager : Singleton<StageManager>
 			this.IdMapForStageObjects.Add(this.maxStandaloneStageObjectId, obj);
 		}
 		
-		return this.maxStandaloneStageObjectId;
+		return this.GetStageObjectId(obj);
 	}
 	
 	/*!
