@@ -247,7 +247,7 @@ public class MoveFloor : PlacementObject
         // 待機位置.
         m_WaitTime      = ( m_CurrentTarget.WaitTime >= 0f ) ? m_CurrentTarget.WaitTime : m_MyWaitTime;
 
-        if( wasStartPoint )
+        if( wasStartPoint && m_TargetIdList.Count > 1 )
         {
             MoveImmediate();
             MoveToNextTarget();
@@ -825,7 +825,7 @@ public class MoveFloor : PlacementObject
                     }
                     else
                     {
-                        ImportVariable(dataparam[0], dataparam[1]);
+                        ImportVariable(dataparam[0], dataparam.Length > 1 ? dataparam[1] : string.Empty);
                     }
                 }
             }
