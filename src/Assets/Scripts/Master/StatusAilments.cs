@@ -670,6 +670,9 @@ public class StatusAilments
 			case Refer.Status.DebuffParamDown:
 				type = StatusAilmentsType.debuffParamDown;
 				break;
+			case Refer.Status.DebuffHealEnhanceBlock:
+				type = StatusAilmentsType.debuffHealEnhanceBlock;
+				break;
 			case Refer.Status.DebuffWeakBlockDown:
 				type = StatusAilmentsType.debuffWeakBlockDown;
 				break;
