@@ -454,6 +454,14 @@ public class BuildingInfoMenu : MonoBehaviour
 					localRoom.y = posy;
 					maxStatusObject.GalleryRoomObject.transform.localPosition = localRoom;
 					break;
+				case MaxStatusType.Explore:
+					maxStatusObject.ExploreObject.SetActive(true);
+					maxStatusObject.ExploreTimeValueLabel.text = info.durationRate.ToString() + "%";
+					maxStatusObject.ExploreDeckValueLabel.text = string.Format("{0}(+{1})", (3 + info.exploreDeckUp), info.exploreDeckUp.ToString());
+					var localExplore = maxStatusObject.ExploreObject.transform.localPosition;
+					localExplore.y = posy;
+					maxStatusObject.ExploreObject.transform.localPosition = localExplore;
+					break;
 				}
 			}
 		}
