@@ -1908,7 +1908,7 @@ public partial class UI_UnitSelectList : MonoBehaviour
 		int dstIndex = Array.FindIndex(m_SelectUnits, o => { return null != o && o.UeId == dst.m_Unit.UeId; });
 
 		// 主人公の交代はNG
-		if( dstIndex == 0 && !Singleton<GlobalDataManager>.I.m_Tutorial.IsEnableInnLeaderChange() )
+		if( ( dstIndex == 0 || srcIndex == 0 ) && !Singleton<GlobalDataManager>.I.m_Tutorial.IsEnableInnLeaderChange() )
 		{
 			return Error.TutorialLeaderChange;
 		}
