@@ -48,7 +48,8 @@ public class MoveCirculateParam : MonoBehaviour
 			Owner.TargetRotate = Quaternion.LookRotation (direction);
 		}
 		Vector3 centerWorldPosition = centerPos + ( -direction.normalized * this.Radius );
-		Vector3 goalDirection = direction + centerWorldPosition;
+		Vector3 goalDirection = centerWorldPosition - Owner.myTransform.position;
+		goalDirection.y = 0;
 
 		if (this.IsRight) 
 		{// 右回転
