@@ -209,7 +209,7 @@ public class PopEnemyParam : MonoBehaviour
 			if( popDiff == 0 )
 				continue;
 
-			for( int i = 0; i < popOnce; ++i )
+			for( int i = 0; i < Mathf.Min( popOnce, popDiff ); ++i )
 			{
 				popEnemies.Add( data );
 			}
