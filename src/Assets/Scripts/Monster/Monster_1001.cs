@@ -101,7 +101,8 @@ public class Monster_1001 : MiddleMonster
 
 	public void DestroySlowArea()
 	{
-		Destroy(slowArea);
+		if (slowArea != null)
+			EraseAngleArea(slowArea, 0.0f);
 		slowArea = null;
 	}
 
