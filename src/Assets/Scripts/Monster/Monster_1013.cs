@@ -198,7 +198,7 @@ public class Monster_1013 : MiddleMonster
 		}
 		
 		MonsterStateModeChange state = new MonsterStateModeChange(this);
-		state.Setup(mode, strwType, bodyMonster.myTransform.rotation.eulerAngles.y);
+		state.Setup(mode, strwType, (null != bodyMonster) ? bodyMonster.myTransform.rotation.eulerAngles.y : myTransform.rotation.eulerAngles.y);
 		StateContext.SetState(state);
 	}
 	
