@@ -1164,7 +1164,7 @@ public partial class Monster_2104 : BossMonster, IItemGaugeEventListner
         velocity = Quaternion.Euler(0f, this.GetRandom().Next(-20, 25), 0f) * velocity;
 
         var target = Singleton<CharacterManager>.I.GetFriends()[0];
-        var targetPos = (this.m_NormalHitTrans != null) ? this.m_NormalHitTrans.localPosition : this.myTransform.localPosition;
+        var targetPos = (this.m_NormalHitTrans != null) ? this.m_NormalHitTrans.position : this.myTransform.position;
         var initPos = (this.m_ShootTransform != null) ? this.m_ShootTransform.position : this.myTransform.position;
         initPos.y -= 4;// この距離からスタート
 
