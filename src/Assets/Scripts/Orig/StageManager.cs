@@ -554,6 +554,10 @@ public partial class StageManager : Singleton<StageManager>
         foreach (var saveData in data.puzzleswitchs)
         {
             var popped = PopPuzzleSwitch(saveData.mapData);
+            if (popped == null)
+            {
+                continue;
+            }
             popped.SetupQuestData(saveData);
             puzzleswitchs.Add(popped);
         }
@@ -595,6 +599,10 @@ public partial class StageManager : Singleton<StageManager>
         foreach (var saveData in data.switchs)
         {
             var popped = PopSwitch(saveData.mapData);
+            if (popped == null)
+            {
+                continue;
+            }
             popped.SetupQuestData(saveData);
             switchs.Add(popped);
         }
@@ -636,6 +644,10 @@ public partial class StageManager : Singleton<StageManager>
         foreach (var fsr in data.flowerSpRecoveries)
         {
             var popped = PopFlowerSpRecovery(fsr.mapData);
+            if (popped == null)
+            {
+                continue;
+            }
             popped.SetupQuestData(fsr);
             flowerSpRecoveries.Add(popped);
         }
@@ -673,6 +685,10 @@ public partial class StageManager : Singleton<StageManager>
         foreach (var mcData in data.monitoringCameraObjects)
         {
             var popped = PopMonitoringCameraObject(mcData.mapData);
+            if (popped == null)
+            {
+                continue;
+            }
             popped.SetupQuestData(mcData);
             monitoringCameraObjects.Add(popped);
         }
@@ -704,6 +720,10 @@ public partial class StageManager : Singleton<StageManager>
         foreach (var quickSand in data.quickSands)
         {
             var popped = PopQuickSand(quickSand.mapData);
+            if (popped == null)
+            {
+                continue;
+            }
             popped.SetupQuestData(quickSand);
             this.quickSands.Add(popped);
         }
@@ -735,6 +755,10 @@ public partial class StageManager : Singleton<StageManager>
         foreach (var moveObject in data.moveObjects)
         {
             var popped = PopMoveObject(moveObject.mapData);
+            if (popped == null)
+            {
+                continue;
+            }
             popped.SetupQuestData(moveObject);
             this.moveObjects.Add(popped);
         }
@@ -868,6 +892,10 @@ public partial class StageManager : Singleton<StageManager>
         foreach (var saveData in data.doors)
         {
             var popped = PopDoor(saveData.mapData);
+            if (popped == null)
+            {
+                continue;
+            }
             popped.SetupQuestData(saveData);
             this.doors.Add(popped);
         }
@@ -882,6 +910,10 @@ public partial class StageManager : Singleton<StageManager>
         foreach (var saveData in map.Doors)
         {
             var popped = PopDoor(saveData);
+            if (popped == null)
+            {
+                continue;
+            }
             if (popped.isDefaultOpen)
             {
                 popped.Open(false);
