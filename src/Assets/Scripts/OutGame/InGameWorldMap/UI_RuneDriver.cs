@@ -532,9 +532,9 @@ public class UI_RuneDriver : UIController
 		// 判別処理でし。
 		if( bgImgPath.Contains("a_bg_eq") )
 		{	// 動画の場合は
-			m_locationPath = LocationModel.Param.GetLocationImageAssetPath( bgImgPath );
+			string locationPath = LocationModel.Param.GetLocationImageAssetPath( bgImgPath );
 
-			Singleton<ResourceManager>.I.LoadAsyncRequest( m_locationPath, this,
+			Singleton<ResourceManager>.I.LoadAsyncRequest( locationPath, this,
 			( asset ) =>
 			{
 				// 画像読み込み失敗はあり得ない。失敗が起こるのはEditorでビルドして画像を入れ忘れているか、画像のパスを修正せずにコードを修正したか。
@@ -544,6 +544,7 @@ public class UI_RuneDriver : UIController
 
 					// ビュー変更は画像の読み込みが成功したら行う。
 					ChangeView(ViewType.StoryList, areaInfo);
+					m_locationPath = locationPath;
 
 					UI_RuneDriverStoryListView storyListView = m_currentViewObject as UI_RuneDriverStoryListView;
 					if( storyListView != null )
@@ -555,9 +556,9 @@ public class UI_RuneDriver : UIController
 		}
 		else
 		{
-			m_locationPath = LocationModel.Param.GetLocationPrefabAssetPath( bgImgPath );
+			string locationPath = LocationModel.Param.GetLocationPrefabAssetPath( bgImgPath );
 
-			Singleton<ResourceManager>.I.LoadAsyncRequest( m_locationPath, this,
+			Singleton<ResourceManager>.I.LoadAsyncRequest( locationPath, this,
 			( asset ) =>
 			{
 				// 画像読み込み失敗はあり得ない。失敗が起こるのはEditorでビルドして画像を入れ忘れているか、画像のパスを修正せずにコードを修正したか。
@@ -567,6 +568,7 @@ public class UI_RuneDriver : UIController
 
 					// ビュー変更は画像の読み込みが成功したら行う。
 					ChangeView(ViewType.StoryList, areaInfo);
+					m_locationPath = locationPath;
 
 					UI_RuneDriverStoryListView storyListView = m_currentViewObject as UI_RuneDriverStoryListView;
 					if( storyListView != null )
