@@ -632,6 +632,13 @@ public class UI_QuestListItem : MonoBehaviour
 	{
 		m_StampTextureImage.alpha = 1f;
 
+		if (m_StampCoroutine != null)
+		{
+			StopCoroutine(m_StampCoroutine);
+			m_StampCoroutine = null;
+		}
+		m_QuestStampDatas.Clear();
+
 		string[] stampPaths = new string[questStampList.Count];
 		for (int i = 0; i < questStampList.Count; i++)
 		{
@@ -854,7 +861,7 @@ public class UI_QuestListItem : MonoBehaviour
 
 		var isSeenThrough =
 			m_CurrentLayout.isNeedQuestTitleInRewardPage || !(mode == ViewMode.RewardInfo);
-		if (m_TopInfoRoot.activeInHierarchy != isSeenThrough)
+		if (m_TopInfoRoot.activeSelf != isSeenThrough)
 		{
 			m_TopInfoRoot.SetActive(isSeenThrough);
 		}
@@ -928,6 +935,13 @@ public class UI_QuestListItem : MonoBehaviour
 		}
 
 		// リストクリア
+		foreach (var oldDesc in m_DescriptList)
+		{
+			if (oldDesc != null && oldDesc.sprite != null)
+			{
+				Destroy(oldDesc.sprite.gameObject);
+			}
+		}
 		m_DescriptList.Clear();
 
 		// とくきじこう
