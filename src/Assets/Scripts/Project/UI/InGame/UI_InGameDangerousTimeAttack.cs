@@ -286,7 +286,7 @@ public class UI_InGameDangerousTimeAttack : QuestTypeEventListener, IDangerousRi
 	{
 		this.m_SliderRisk.value = riskRate;
 
-		string[] risk = (riskRate * MAX_DEGREE_OF_RISK).ToString("##0.0").Split('.');
+		string[] risk = (riskRate * MAX_DEGREE_OF_RISK).ToString("##0.0", System.Globalization.CultureInfo.InvariantCulture).Split('.');
 		m_LabelRisk.text		= string.Format("{0}.", risk[0]);
 		m_LabelRiskDecimal.text	= string.Format(MessageManager.I.GetMessage(Message.Common_msg.CMN_PERCENTAGE), risk[1]);
 	}
