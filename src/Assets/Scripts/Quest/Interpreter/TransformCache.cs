@@ -20,6 +20,9 @@ public class TransformCache
 		//データベースが0
 		if(isForce || m_transforms.Count == 0 || !m_transforms.ContainsKey(nameHash)){
 			Transform ret = null;
+			if(isForce){
+				m_transforms.Remove(nameHash);
+			}
 			//対象の子を探しこみする
 			Transform[] all = m_myTransform.GetComponentsInChildren<Transform>(includeInactive);
 			foreach(Transform child in all){
