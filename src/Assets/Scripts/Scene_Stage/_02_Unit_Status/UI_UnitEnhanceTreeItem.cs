@@ -87,7 +87,7 @@ public class UI_UnitEnhanceTreeItem : MonoBehaviour
 	{
 		m_PrevItem = prevItem;
 		SetPrevPoint( prevItem.transform );
-		m_Gem.SetPrev( m_PrevItem.m_Skill );
+		if( m_Gem != null ) m_Gem.SetPrev( m_PrevItem.m_Skill );
 
 		UpdateView ();
 	}
@@ -216,7 +216,7 @@ public class UI_UnitEnhanceTreeItem : MonoBehaviour
 		float r = Mathf.Abs(dis - rate) / 512 ;
 		palseBlight = r * 0.2f;
 
-		m_Gem.SetPalse( r );
+		if( m_Gem != null ) m_Gem.SetPalse( r );
 	}
 
 	//タッチを有効にするか設定
