@@ -191,7 +191,7 @@ public class ShadowCloneLongAtkStand : ShadowCloneStand
             {
                 continue;
             }
-            if (data.projectileWeaponOne != null && data.hitOne.attackId == attackId && data.projectileWeaponOne.Bursts[0].OrderId == orderId)
+            if (data.projectileWeaponOne != null && data.hitOne.attackId == attackId && data.projectileWeaponOne.Bursts.Count > 0 && data.projectileWeaponOne.Bursts[0].OrderId == orderId)
             {
                 return true;
             }
