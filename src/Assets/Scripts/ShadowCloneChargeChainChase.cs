@@ -74,7 +74,7 @@ public class ShadowCloneChargeChainChase : ShadowCloneChainChaseStand {
 	private void UpdateAttackType() {
 		AttackType	newType = ( IsChargeAtUserController() ? AttackType.Auto : AttackType.Operated );
 
-		warpToOwner = attackType != AttackType.None && newType == AttackType.Operated;
+		warpToOwner = attackType != AttackType.None && attackType != newType && newType == AttackType.Operated;
 
 		// 攻撃方法変更時
 		if( newType != attackType ) {
