@@ -929,7 +929,7 @@ public partial class Character : StageObject
 		foreach (Renderer renderer in toonRenderers)
 		{
 			if (renderer == null) continue;
-			renderer.material.SetColor("_ Color", Color.red);
+			renderer.material.SetColor("_OutlineColor", Color.red);
 		}
 	}
 }
