@@ -550,6 +550,7 @@ public class CarryableObjectBase : BreakableObjectBase
                     var state = m.ToState();
                     m_touchPlayerId = m.touchPlayerId;
                     StateContext.SetState(state, false);
+                    currentStateId = StateID.Carryed;
                 }
 			break;
 		default:
