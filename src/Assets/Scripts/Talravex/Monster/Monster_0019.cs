@@ -89,9 +89,10 @@ public class Monster_0019 : LowMonster
 
 	private IEnumerator FireDamage(int attackID, float spaceTime)
 	{
+		AngleArea area = fireBreathArea;
 		yield return new WaitForSeconds(spaceTime * 0.5f);
 		// 持続ダメージ中にインスタンス消えちゃったらエラーになるので
-		if (null != fireBreathArea)
+		if (null != fireBreathArea && area == fireBreathArea)
 		{
 			List<Character> charas = fireBreathArea.GetCharactersInside(fireBreathArea.FilterOwner);
 			List<StageObject> objs = fireBreathArea.GetStageObjectsInside(fireBreathArea.FilterOtherTeamId);
@@ -120,7 +121,7 @@ public class Monster_0019 : LowMonster
 
 			// 次回ダメージ予約
 			yield return new WaitForSeconds(spaceTime * 0.5f);
-			StartCoroutine(FireDamage(attackID, spaceTime));
+			if (area == fireBreathArea) StartCoroutine(FireDamage(attackID, spaceTime));
 		}
 	}
 
