@@ -195,6 +195,14 @@ public class Monster_2126 : BossMonster
 			}
 
 			float dotTankRayLen		= Mathf.Sqrt( crossResult.sqrMagnitude / tankRight.sqrMagnitude );
+			float sideLen			= Mathf.Abs( Vector3.Dot( tankRight.normalized, tankRayVec ) );
+
+			// タンクの幅の外側や本体より後ろにいる場合は押し出さない
+			if ( sideLen > GetRadius() || dotTankRayLen > GetRadius() * 2.0f )
+			{
+				continue;
+			}
+
 			chara.characterController.Move( myTransform.forward * dotTankRayLen );
 			continue;
 
