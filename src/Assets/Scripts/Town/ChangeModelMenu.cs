@@ -272,6 +272,11 @@ public class ChangeModelMenu : MonoBehaviour
                         iTween.Hash("scale", Vector3.one, "time", 0.5f, "islocal", true,
                             "easetype", iTween.EaseType.easeOutBack));
 
+                    if (this.completeCallback != null)
+                    {
+                        this.completeCallback(true);
+                    }
+                    this.completeCallback = null;
                     Close();
                 });
     }
@@ -329,6 +334,8 @@ public class ChangeModelMenu : MonoBehaviour
                  this.completeCallbackWeaponElementChange(true,changedWeaponParam);
              }
              
+             this.completeCallback = null;
+             this.completeCallbackWeaponElementChange = null;
              Close();
          });
     }
