@@ -116,7 +116,7 @@ public class TownCamera : FieldCamera
 		var data = Singleton<GlobalDataManager>.I.m_CommonSaveData.GetTownCameraSaveData(type);
 		if (data == null)
 		{
-			DistanceCache = 0;
+			DistanceCache = defaultDistance;
 			DragEndPos = Vector3.zero;
 			return;
 		}
