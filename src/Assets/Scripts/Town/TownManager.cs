@@ -289,7 +289,7 @@ public partial class TownManager: Singleton<TownManager>
 			}
 
 			if( Singleton<GlobalDataManager>.I.m_CurrentBasementType != TownModel.BasementType.MuseumPortal 
-			||  Singleton<GlobalDataManager>.I.m_CurrentBasementType != TownModel.BasementType.Gallery ) {
+			&&  Singleton<GlobalDataManager>.I.m_CurrentBasementType != TownModel.BasementType.Gallery ) {
 				Singleton<GlobalDataManager>.I.m_LastBasementPosition = Vector3.zero;
 			}
 
