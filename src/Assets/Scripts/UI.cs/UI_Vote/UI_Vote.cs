@@ -495,7 +495,13 @@ public class UI_Vote : UIController
            temporaryList[index] = candidates[i];
         }
 
-        returnList.AddRange(temporaryList);
+        for (int i = 0; i < temporaryList.Length; i++)
+        {
+            if (temporaryList[i] != null)
+            {
+                returnList.Add(temporaryList[i]);
+            }
+        }
 
         return returnList;
     }
