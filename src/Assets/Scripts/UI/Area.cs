@@ -372,6 +372,12 @@ public partial class UI_Area : UIController
         {
             if (m_MonsterModelView != null)
             {
+                RenderTexture tex = m_MonsterModelView.mainTexture as RenderTexture;
+                if (tex != null)
+                {
+                    tex.Release();
+                    Destroy(tex);
+                }
                 DestroyImmediate(m_MonsterModelView.gameObject);
                 m_MonsterModelView = null;
             }
