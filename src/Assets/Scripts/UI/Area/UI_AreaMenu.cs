@@ -237,7 +237,7 @@ public class UI_AreaMenu : MonoBehaviour
 			m_ShowHideCoroutine = null;
 
 			//途中で止まった場合に備えて戻しておく
-			SetButtonEnable(false);
+			SetButtonEnable(true);
 		}
 	}
 
