@@ -150,7 +150,7 @@ public class UI_CampaignLoginBonusViewToday : UI_CampaignLoginBonusViewBase
 		Vector3 one = new Vector3(m_IconWidget.width + IconMargin, 0f, 0f);
 		Vector3 row = new Vector3(0f, -m_IconWidget.height - IconMargin, 0f);
 		int rows = (count / ColumnMax) + ((count % ColumnMax > 0) ? 1 : 0);
-		int columnMax = (rows > 1) ? (count / 2) : count;
+		int columnMax = (rows > 2) ? ColumnMax : (rows > 1) ? (count / 2) : count;
 
 		Vector3 startPos = new Vector3(0f, -(rows - 1) * 0.5f * row.y, 0f);
 
@@ -159,7 +159,7 @@ public class UI_CampaignLoginBonusViewToday : UI_CampaignLoginBonusViewBase
 		m_Icons = new GameObject[count];
 		for (int iRow = 0; iRow < rows; iRow++)
 		{
-			int columnCount = (iRow == 0) ? columnMax : count - columnMax;
+			int columnCount = (iRow < rows - 1) ? columnMax : count - iconIndex;
 			Vector3 rowPos = startPos + row * iRow - (columnCount - 1) * 0.5f * one;
 
 			for (int i = 0; i < columnCount; i++)
