@@ -143,7 +143,7 @@ public class UI_WeaponCustomShop : MonoBehaviour
 		{
 			m_AnimationSkillChange.gameObject.SetActive(true);
 			PlayAnimation(m_AnimationSkillChange, "weapon_out_loop", () => {
-				PlaySkillChangeOutLoopAnim();
+				if(m_AnimationSkillChange != null && m_AnimationSkillChange.gameObject.activeSelf) PlaySkillChangeOutLoopAnim();
 			} );
 		}
 	}
@@ -258,7 +258,7 @@ public class UI_WeaponCustomShop : MonoBehaviour
 		if(m_AnimationGinga != null)
 		{
 			m_AnimationGinga.gameObject.SetActive(true);
-			PlayAnimation(m_AnimationGinga, "weaponshop_skillchange_ginga", () => {PlayGingaLoopAnim();} );
+			PlayAnimation(m_AnimationGinga, "weaponshop_skillchange_ginga", () => {if(m_AnimationGinga != null && m_AnimationGinga.gameObject.activeSelf) PlayGingaLoopAnim();} );
 		}
 	}
 
@@ -267,7 +267,7 @@ public class UI_WeaponCustomShop : MonoBehaviour
 		if(m_AnimationGinga != null)
 		{
 			m_AnimationGinga.gameObject.SetActive(true);
-			PlayAnimation(m_AnimationGinga, "weaponshop_skillchange_ginga_loop", () => {PlayGingaLoopAnim ();} );
+			PlayAnimation(m_AnimationGinga, "weaponshop_skillchange_ginga_loop", () => {if(m_AnimationGinga != null && m_AnimationGinga.gameObject.activeSelf) PlayGingaLoopAnim ();} );
 		}
 	}
 
