@@ -63,6 +63,7 @@ namespace CoopPortal
 				yield return StartCoroutine(LoadAndSetupLocationBg(location));
 			}
 
+			DestroyMonsters();
 			if (monthly.Data.bosses != null) {
 				m_monsters = new GameObject[monthly.Data.bosses.Length];
 				for (int i = 0; i < monthly.Data.bosses.Length; i++) {
@@ -89,7 +90,20 @@ namespace CoopPortal
 			if (m_locationPrefab) {
 				Destroy(m_locationPrefab);
 			}
+			DestroyMonsters();
 			yield return StartCoroutine(base.Hide());
+		}
+
+		private void DestroyMonsters() {
+			if (m_monsters == null) {
+				return;
+			}
+			foreach (var monster in m_monsters) {
+				if (monster) {
+					Destroy(monster);
+				}
+			}
+			m_monsters = null;
 		}
 
 		public override void Destroy() {
@@ -99,6 +113,7 @@ namespace CoopPortal
 			if (m_locationPrefab) {
 				Destroy(m_locationPrefab);
 			}
+			DestroyMonsters();
 			base.Destroy();
 		}
 
