@@ -198,6 +198,7 @@ namespace CoopPortal
         private void ChangeQuestViewMode(UI_QuestListItem.ViewMode viewMode)
         {
             m_QuestList.ChangeQuestViewMode(viewMode);
+            m_QuestListDisableRandomMatch.ChangeQuestViewMode(viewMode);
         }
     }
 }
