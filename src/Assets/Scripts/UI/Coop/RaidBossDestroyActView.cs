@@ -39,6 +39,7 @@ namespace CoopPortal
             List<string> assetList = new List<string>() { destroyActAssetPath, SEAssetPath };
             RequestAssetData(assetList, result =>
             {
+                if (result == null) return;
                 m_destroyActAsset = (GameObject)Instantiate(result.results[destroyActAssetPath].asset);
 
                 m_destroyActAsset.transform.SetParent(transform, false);
