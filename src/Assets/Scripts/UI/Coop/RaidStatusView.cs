@@ -153,6 +153,12 @@ namespace CoopPortal
 
             RequestAssetData(assetList, result =>
             {
+                if (result == null)
+                {
+                    Util.SafeInvoke(onComplete);
+                    return;
+                }
+
                 if (IsValidAsset(iconPath, result))
                 {
                     SetIconImg(result.results[iconPath].asset as Texture);
@@ -164,6 +170,10 @@ namespace CoopPortal
 
                 if (IsValidAsset(campaignImgPath, result))
                 {
+                    if (campaignTextureObj != null)
+                    {
+                        Destroy(campaignTextureObj);
+                    }
                     campaignTextureObj = (GameObject)Instantiate(result.results[campaignImgPath].asset);
                     campaignTextureObj.transform.SetParent(this.transform);
                     campaignTextureObj.transform.localPosition = Vector3.zero;
