@@ -144,6 +144,10 @@ namespace CoopPortal
             }
 
             //Initialize
+            if (m_CurrentEffect != null && Singleton<EffectManager>.IsValid())
+            {
+                Singleton<EffectManager>.I.Destroy(m_CurrentEffect, true);
+            }
             m_CurrentEffect = Singleton<EffectManager>.I.Create(m_CurrentEffectId, transform);
             m_CurrentEffect.Parent = transform;
             m_CurrentEffect.LocalPosition = Vector3.zero;
