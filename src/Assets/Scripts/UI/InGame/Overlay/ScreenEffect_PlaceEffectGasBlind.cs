@@ -90,8 +90,8 @@ public class ScreenEffect_PlaceEffectGasBlind : MonoBehaviour
 	{
 		Color topColor = plateTop.renderer.sharedMaterial.GetColor("_TintColor");
 		topColor.a = alpha;
-		plateTop.renderer.sharedMaterial.color = topColor;
-		plateCenter.renderer.sharedMaterial.color = topColor;
+		plateTop.renderer.sharedMaterial.SetColor("_TintColor", topColor);
+		plateCenter.renderer.sharedMaterial.SetColor("_TintColor", topColor);
 	}
 
 	public void SetColor(Color color, bool bSetAlpha = false)
