@@ -49,8 +49,9 @@ public class UI_AreaModel : UI_AreaObject
 
     public override void SetSelect(bool select)
     {
-        m_animator.SetBool("isSelected", select);
-        needPlayVoice = select && m_voice != null;
+        if (m_animator != null)
+            m_animator.SetBool("isSelected", select);
+        needPlayVoice = select && m_voice != null && m_animator != null;
     }
 
     #endregion
@@ -126,7 +127,7 @@ public class UI_AreaModel : UI_AreaObject
             animationObject.transform.localScale = Vector3.one * modelPosition.scale;
             animationObject.transform.rotation = rotation;
 
-            if (modelPosition.posX > 0 || modelPosition.posY > 0 || modelPosition.posZ > 0)
+            if (modelPosition.posX != 0 || modelPosition.posY != 0 || modelPosition.posZ != 0)
             {
                 animationObject.transform.localPosition = new Vector3(modelPosition.posX / localScale.x, modelPosition.posY / localScale.y, modelPosition.posZ / localScale.z);
             }
