@@ -132,7 +132,7 @@ public class UI_AreaLinkToWebList : MonoBehaviour
         isShow = false;
         if (currentMoveCoroutine != null)
         {
-            StopCoroutine(currentMoveCoroutine);
+            Singleton<ResourceManager>.I.StopCoroutine(currentMoveCoroutine);
             currentMoveCoroutine = null;
         }
         iTween.MoveTo(gameObject, iTween.Hash(
@@ -161,7 +161,7 @@ public class UI_AreaLinkToWebList : MonoBehaviour
     {
         if (currentMoveCoroutine != null)
         {
-            StopCoroutine(currentMoveCoroutine);
+            Singleton<ResourceManager>.I.StopCoroutine(currentMoveCoroutine);
             currentMoveCoroutine = null;
         }
         currentMoveCoroutine = Singleton<ResourceManager>.I.StartCoroutine(_OnAreaMenuMove());
@@ -205,7 +205,10 @@ public class UI_AreaLinkToWebList : MonoBehaviour
 
         if (currentMoveCoroutine != null)
         {
-            StopCoroutine(currentMoveCoroutine);
+            if (Singleton<ResourceManager>.IsValid())
+            {
+                Singleton<ResourceManager>.I.StopCoroutine(currentMoveCoroutine);
+            }
             currentMoveCoroutine = null;
         }
 
@@ -216,6 +219,14 @@ public class UI_AreaLinkToWebList : MonoBehaviour
         else
         {
             HideImmediate();
+        }
+    }
+
+    private void OnEnable()
+    {
+        if (isAreaMenuPlaying && currentMoveCoroutine == null && uiAreaMenu != null && uiAreaMenu.FirstRow != null)
+        {
+            currentMoveCoroutine = Singleton<ResourceManager>.I.StartCoroutine(_OnAreaMenuMove());
         }
     }
 
