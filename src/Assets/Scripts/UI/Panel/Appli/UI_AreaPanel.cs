@@ -384,6 +384,9 @@ public partial class UI_Area : UIController {
                 };
 
                 Action actionDefault = () => { };
+                if ( m_FriendListItems.Count < 1 ) {
+                    actionWaitComplete();
+                }
                 // リスト
                 foreach ( var item in m_FriendListItems.Select( (v, i) => new { v, i } ) ) {
                     iTween.MoveTo(item.v.GetGameObject(), iTween.Hash(
@@ -443,6 +446,9 @@ public partial class UI_Area : UIController {
             // リスト
             Vector3 moveToter = Vector3.left * m_EaseListItemLeft;
             Action actionDefault = () => { };
+            if ( m_FriendListItems.Count < 1 ) {
+                onComplete();
+            }
             foreach ( var item in m_FriendListItems.Select( (v, i) => new { v, i } ) ) {
                 float xpos = item.v.GetGameObject().transform.localPosition.x + moveToter.x;
                 iTween.MoveTo(item.v.GetGameObject(), iTween.Hash(
