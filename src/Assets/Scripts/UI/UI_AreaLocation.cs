@@ -143,7 +143,7 @@ public class UI_AreaLocation : MonoBehaviour
 		}
 
 		if( m_CameraDistanceScale != null ) {
-			if( m_CameraDistanceScale.m_Camera != null ) {
+			if( m_CameraDistanceScale.m_Camera != null && mapinfo != null ) {
 				m_CameraDistanceScale.m_Camera = mapinfo.UseCameraDistanceScale ? cam : null;
 			}
 		}
