@@ -49,6 +49,8 @@ public class UI_RouletteRewardDialog : MonoBehaviour
 
     private List<UI_TownMissionListItem> m_MissionItems = new List<UI_TownMissionListItem>(VIEW_MISSION_MAX);
 
+    private int m_WindowImageBaseHeight = -1;
+
 
 	public void Open(string title, RouletteModel.Section section, List<TownMissionModel.Param> missions, Action<UI_TownMissionListItem> onButton, Action<UI_TownMissionListItem> onButtonChallenge, System.Action onCloseButton)
 	{
@@ -61,6 +63,14 @@ public class UI_RouletteRewardDialog : MonoBehaviour
 
 		if (m_MissionItems != null)
 		{
+			foreach (UI_TownMissionListItem oldItem in m_MissionItems)
+			{
+				if (oldItem != null)
+				{
+					oldItem.transform.parent = null;
+					Destroy(oldItem.gameObject);
+				}
+			}
 			m_MissionItems.Clear();
 		}
 		if (onCloseButton != null)
@@ -130,7 +140,11 @@ public class UI_RouletteRewardDialog : MonoBehaviour
 
 			if(m_WindowImage != null)
 			{
-				int windowImageHeight = m_WindowImage.height;
+				if (m_WindowImageBaseHeight < 0)
+				{
+					m_WindowImageBaseHeight = m_WindowImage.height;
+				}
+				int windowImageHeight = m_WindowImageBaseHeight;
 				windowImageHeight += missionsHeight;
 				m_WindowImage.height = windowImageHeight;
 			}
