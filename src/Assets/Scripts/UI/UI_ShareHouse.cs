@@ -118,7 +118,7 @@ public class UI_ShareHouse : MonoBehaviour
 		}
 
 		// ヘルプボタンを隠す
-		if ( m_area.AreaWVBtn != null ) {
+		if ( m_area && m_area.AreaWVBtn != null ) {
 			m_area.AreaWVBtn.SetHideFlag( true );
 		}
 	}
