@@ -48,6 +48,7 @@ public class UI_ShareHouseAlbumDetail : MonoBehaviour
 	public void Setup(List<ShareHouseAlbumModel.StillData> dataList, int currentIndex, System.Action onUpdateNewCount, System.Action onClose)
 	{
 		m_OnUpdateNewCount		= onUpdateNewCount;
+		m_OnClose				= onClose;
 		m_DataList				= dataList;
 
 		m_DetailList.Setup(m_DataList, currentIndex, OnChangeCurrentStill, OnClickStill);
