@@ -76,6 +76,8 @@ public class UI_ShareHouseAlbumDetailCloseup : MonoBehaviour
 
 		m_Texture.transform.localPosition = m_StartTexturePosition;
 		m_Texture.transform.localScale = Vector3.one;
+		m_ZoomMagnitude = MinZoom;
+		m_IsReset = false;
 
 		// テクスチャをスムーズに解放したいわけではないので、こりでOK
 		m_Texture.mainTexture	= null;
