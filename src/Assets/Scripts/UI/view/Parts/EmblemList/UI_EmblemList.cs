@@ -309,7 +309,15 @@ public class UI_EmblemList : MonoBehaviour
 			}
 			else
 			{
-				RequestUpdateEmblem();
+				Singleton<UIManager>.I.CommonUI.OpenDialog(Dialog.Type.YesNo, ret.Error,
+					inputId =>
+				{
+					if (inputId == Dialog.Result.Yes)
+					{
+						RequestUpdateEmblem();
+					}
+				}
+				);
 			}
 		}, string.Empty);
 	}
