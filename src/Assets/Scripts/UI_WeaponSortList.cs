@@ -138,7 +138,7 @@ public class UI_WeaponSortList : MonoBehaviour {
             if( m_OnClose != null )
             {
                 Param param;
-                param = new Param( m_SortType, m_SortOrder, m_FilterTypes, m_OptionToggleTrade.IsValid, m_OptionToggleMaterial.IsValid );
+                param = new Param( m_SortType, m_SortOrder, m_FilterTypes, m_OptionToggleTrade != null && m_OptionToggleTrade.IsValid, m_OptionToggleMaterial != null && m_OptionToggleMaterial.IsValid );
                 m_OnClose( param );
             }
             return;
