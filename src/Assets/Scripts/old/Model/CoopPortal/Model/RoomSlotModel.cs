@@ -516,7 +516,7 @@ namespace CoopPortal
 				return null;
 			}
 
-			if (this.Param.clientInfo == null)
+			if (this.Param == null || this.Param.clientInfo == null)
 			{
 				return null;
 			}
