@@ -258,9 +258,9 @@ public class CatoraShopItemModel : BaseModel
             {
                 get
                 {
-                    if (delimiter.Length > 1)
+                    var strs = value.Split(delimiter.ToCharArray());
+                    if (strs.Length > 1)
                     {
-                        var strs = value.Split(delimiter.ToCharArray());
                         return int.Parse(strs[1]);
                     }
                     
