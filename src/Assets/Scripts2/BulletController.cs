@@ -786,6 +786,7 @@ this.choiceRadius = choiceRadius;
 
         if (weaponData.Bursts.Any())
         {
+            isBursted = true;
             StartCoroutine("BurstMulti");
 		}
 		else
