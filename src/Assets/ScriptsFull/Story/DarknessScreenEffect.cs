@@ -76,10 +76,10 @@ public class DarknessScreenEffect : MonoBehaviour
 			centerPos.y = centerPos.y * (panelHeight / 2);
 
 			Vector3 tempPos = Singleton<CameraManager>.I.root2D.ScreenToWorldPoint(Singleton<CameraManager>.I.root3D.WorldToScreenPoint(visibleStartPos));
-			tempPos.x = tempPos.x * panelWidth;
-			tempPos.y = tempPos.y * panelHeight;
+			tempPos.x = tempPos.x * (panelWidth / 2);
+			tempPos.y = tempPos.y * (panelHeight / 2);
 			tempPos.z = centerPos.z;
-			circleSize = Vector3.Distance(centerPos, tempPos);
+			circleSize = Vector3.Distance(centerPos, tempPos) * 2;
 		}
 
 		// サイズ補正。
