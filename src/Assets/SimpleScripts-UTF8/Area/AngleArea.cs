@@ -131,7 +131,12 @@ public class AngleArea : AreaBase
 		}
 		if (vector.sqrMagnitude < num * num && vector.sqrMagnitude >= num2 * num2)
 		{
-			float num3 = Vector3.Dot(owner.myTransform.forward, vector.normalized);
+			if (degree >= 360f)
+			{
+				return true;
+			}
+			Vector3 myForward = (owner == null) ? (Quaternion.Euler(0f, degree * 0.5f + offsetDegree, 0f) * myTransform.forward) : (Quaternion.Euler(0f, offsetDegree, 0f) * owner.myTransform.forward);
+			float num3 = Vector3.Dot(myForward, vector.normalized);
 			float num4 = Mathf.Cos(Mathf.Deg2Rad * degree * 0.5f);
 			num3 = (float)Math.Round(num3, 3, MidpointRounding.AwayFromZero);
 			num4 = (float)Math.Round(num4, 3, MidpointRounding.AwayFromZero);
