@@ -93,6 +93,11 @@ public class CharacterStatusSpPartyRegen : CharacterStatusSpaceTimeEffectBase
 		while (restTime <= 0f)
 		{
 			owner.SpHeal(spHeal);
+			if (intervalTime <= 0f)
+			{
+				restTime = 0f;
+				break;
+			}
 			restTime += intervalTime;
 		}
 	}
