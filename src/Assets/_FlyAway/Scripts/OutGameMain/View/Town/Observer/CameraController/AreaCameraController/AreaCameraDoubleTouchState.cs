@@ -158,6 +158,7 @@ public class AreaCameraDoubleTouchState : AreaCameraTouchState, IAreaCameraDoubl
 
 		// 回転軸を重心、原点でそのまま
 		float rotate = Quaternion.FromToRotation(m_current.direction, m_last.direction).eulerAngles.z;
+		if (rotate > 180f) rotate -= 360f;
 		Rotate(hit, rotate * owner.RotateValue);
 	}
 }
