@@ -528,10 +528,13 @@ public class CharacterRevivalField
             }
 
             //自キャラゲージ更新
-            targetPlayer.SetActiveReviveActionCharacter(
-                        reviveChargeParam.currentTime, reviveChargeParam.raysChargeTime,
-                        player.PlayerSlotNo, reviveChargeParam.raysCount,
-                        reviveChargeParam.limitCount, reviveChargeParam.isEnabale, m_actionEffectId, false);
+            if (reviveChargeParam != null)
+            {
+                targetPlayer.SetActiveReviveActionCharacter(
+                            reviveChargeParam.currentTime, reviveChargeParam.raysChargeTime,
+                            player.PlayerSlotNo, reviveChargeParam.raysCount,
+                            reviveChargeParam.limitCount, reviveChargeParam.isEnabale, m_actionEffectId, false);
+            }
 
             m_isCanReviveMyChara = IsCanReviveAction(targetPlayer.PlayerSlotNo);
         }
