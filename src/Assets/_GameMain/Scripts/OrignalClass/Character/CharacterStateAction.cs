@@ -1185,6 +1185,8 @@ public class CharacterStateAction : CharacterState
 				}
                 start_time = end_time;
             }
+            if (Timer < end_time)
+                break;
         }
 
         //スキップ実行
@@ -1203,12 +1205,15 @@ public class CharacterStateAction : CharacterState
         float end_time = 0.0f;
         foreach (var i in actions)
         {
-            for(int j = 0; j < actionIndex; j++)
+            int count = (i == actions[nowPlayingActionId]) ? Mathf.Min(actionIndex, i.aot.ActionObjects.Count()) : i.aot.ActionObjects.Count();
+            for(int j = 0; j < count; j++)
             {
                 var actionObj = i.aot.ActionObjects[j];
                 end_time = start_time + actionObj.time;
                 start_time = end_time;
             }
+            if (i == actions[nowPlayingActionId])
+                break;
         }
 
         //スキップ実行
@@ -1528,7 +1533,7 @@ public class CharacterStateAction : CharacterState
         }
         // When it is an action skill
         // Forcibly execute the function after converting to the action of the object.
-        else if (IsAbsolutePlay && actions != null && actions[this.nowPlayingActionId] != null)
+        else if (IsAbsolutePlay && actions != null && this.nowPlayingActionId < actions.Count && actions[this.nowPlayingActionId] != null)
         {
             owner.ForceExecActionSkillId = SkillId;
 
