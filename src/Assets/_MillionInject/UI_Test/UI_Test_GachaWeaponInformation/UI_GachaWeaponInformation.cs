@@ -41,7 +41,7 @@ public class UI_GachaWeaponInformation : MonoBehaviour
 	private void OnUpdateOpen(float value)
 	{
 		this.modelView.uvRect = new Rect(0f, 0f, 1f, Mathf.Lerp(1E-05f, 1f, value));
-		this.modelView.color = Color.Lerp(new Color(1f, 1f, 1f, 0f), new Color(0f, 0f, 0f, 1f), value);
+		this.modelView.color = Color.Lerp(new Color(1f, 1f, 1f, 0f), new Color(1f, 1f, 1f, 1f), value);
 	}
 
 	public void Close(Action onComplete)
