@@ -83,6 +83,7 @@ public class UI_BoardUnitListItem : MonoBehaviour {
 						{
 							if (sel == Dialog.Result.Yes)
 							{
+								m_iconCardId = 0;
 								IconUpdate(board);
 							}
 							else
