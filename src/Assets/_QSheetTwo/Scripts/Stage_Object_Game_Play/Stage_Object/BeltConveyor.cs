@@ -58,6 +58,7 @@ public class BeltConveyor : PlacementObject
 				//フライ中、死亡中のキャラはベルトコンベアが動かさない
 				if(player.IsFlying() || chara.IsDead()) continue;
 			}
+			else ++i;
 			//右に流れるコンベアならばthis.transform.right
 			chara.PushVelocity += transform.forward * speed;
 		}
