@@ -475,6 +475,10 @@ public class ControllerBase : MonoBehaviour
             return GetAdvantageousEnemy();
         case TargetMode.PlayerPriority:
         case TargetMode.EnemyPriority:
+            if(m_hateFilter == null)
+            {
+                SetupFilter(m_targetMode);
+            }
             StageObject priorityTarget = GetCharacterWithHighestHate(m_hateFilter.Evaluate);
             if(priorityTarget == null)
             {
