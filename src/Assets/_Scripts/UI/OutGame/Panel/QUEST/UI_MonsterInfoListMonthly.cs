@@ -20,7 +20,7 @@ public class UI_MonsterInfoListMonthly : UI_MonsterInfoListItem
                 UI_MonsterInfoListItemIcon icon = m_MonsterInfo[i].m_weakIconList[j];
                 if (icon != null)
                 {
-                    Destroy(icon);
+                    Destroy(icon.gameObject);
                 }
             }
 
@@ -29,7 +29,7 @@ public class UI_MonsterInfoListMonthly : UI_MonsterInfoListItem
                 UI_MonsterInfoListItemIcon icon = m_MonsterInfo[i].m_blockIconList[k];
                 if (icon != null)
                 {
-                    Destroy(icon);
+                    Destroy(icon.gameObject);
                 }
             }
             m_MonsterInfo[i].m_weakIconList.Clear();
@@ -43,6 +43,9 @@ public class UI_MonsterInfoListMonthly : UI_MonsterInfoListItem
         RaceNameMasterModel.Param raceMaster = Singleton<GlobalDataManager>.I.m_RaceNameMaster;
         m_infos = info;
         m_ShowStatus = true;
+
+        //一旦全部消す
+        DestroyIcon();
 
         for (int i = 0; i < info.Length; i++)
         {
@@ -87,15 +90,12 @@ public class UI_MonsterInfoListMonthly : UI_MonsterInfoListItem
                 m_MonsterInfo[i].m_LabelName.color = new Color32(0x65, 0x45, 0x31, 0xff);
             }
 
-            //一旦全部消す
-            DestroyIcon();
-
             //必要な属性だけ表示
             WeaponAttributeBlock weaponBlock = info[i].WeaponBlock;
             AttributeBlock elementBlock = info[i].ElementBlock;
 
-            int registCount = weaponBlock.GetResistanceList(30).Count;
-            int resistCount = elementBlock.GetResistanceList(30).Count;
+            int registCount = weaponBlock != null ? weaponBlock.GetResistanceList(30).Count : 0;
+            int resistCount = elementBlock != null ? elementBlock.GetResistanceList(30).Count : 0;
 
             bool isOver8 = (registCount + resistCount) >= 8;
             int iconOver8Walue = 0;
@@ -163,7 +163,7 @@ public class UI_MonsterInfoListMonthly : UI_MonsterInfoListItem
     //アイコンロード
     private IEnumerator LoadMonsterIcon()
     {
-        for (int i = 0; i < m_infos.Length; i++)
+        for (int i = 0; i < m_infos.Length && i < m_MonsterInfo.Length; i++)
         {
             if (m_infos[i].isSecret)
             {
