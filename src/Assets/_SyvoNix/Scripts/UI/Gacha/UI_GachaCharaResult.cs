@@ -616,6 +616,7 @@ public class UI_GachaCharaResult : MonoBehaviour
 			foreach (GachaExeModel.OrderItem order in gachaResult.order)
 			{
 				GachaExeModel.PresentItem pi = gachaResult.presentItems.Find(o => o.iId == order.iId);
+				if (pi == null) continue;
 				str += string.Format(Singleton<MessageManager>.I.GetMessage(Message.Common_msg.GACHA_GET_ITEM), pi.name, pi.text);
 			}
 			Singleton<UIManager>.I.CommonUI.OpenDialog(
