@@ -40,7 +40,7 @@ public class UVAnimationForParticle : MonoBehaviour
 
         vOffset = 1.0f / vSize; // vのオフセット量をあらかじめ計算.
 
-        timeForTile = duration / (uSize + vSize); // テクスチャの切り替え時間.
+        timeForTile = duration / (uSize * vSize); // テクスチャの切り替え時間.
 
         timeSinceStart = 0.0f; // スタートしてからの時間.
 
@@ -56,7 +56,7 @@ public class UVAnimationForParticle : MonoBehaviour
         timeSinceStart += Time.deltaTime;
 
         // アニメーションが次のフレームに入る瞬間か.
-        if (timeSinceStart >= timeForTile * (currentUIndex * currentVIndex + 1))
+        if (timeSinceStart >= timeForTile * (currentVIndex * uSize + currentUIndex + 1))
         {
             // 現在の列数を１つ増やす.
             currentUIndex++;
@@ -76,6 +76,7 @@ public class UVAnimationForParticle : MonoBehaviour
                     else
                     {
                         currentVIndex = vSize - 1;
+                        currentUIndex = uSize - 1;
                     }
                 }
             }
