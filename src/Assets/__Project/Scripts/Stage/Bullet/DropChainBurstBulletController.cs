@@ -90,7 +90,7 @@ public class DropChainBurstBulletController : BulletDropFixedBurstController
         else
         {
             AttackCollision attackCollision = InGameSkillUtillty.CreateAttackColision(this.firstBurstHitData, this.shooterCharacter, this.SkillId);
-            this.OnBurst(this.shooterCharacter, attackCollision, burst);
+            this.OnBurst(null, attackCollision, burst);
             this.IsBurstStart = true;
         }
     }
@@ -169,9 +169,10 @@ public class DropChainBurstBulletController : BulletDropFixedBurstController
         }
 
         var hitRange = burst.Range;
+        var burstPosition = (hitObj != null) ? hitObj.transform.position : this.transform.position;
 
         // 範囲内にいる全キャラクターに ATTACK判定を掛ける
-        var hitCharacters = InGameSkillUtillty.GetCharactersInside(hitObj.transform.position, this.Shooter.TeamID, hitRange);
+        var hitCharacters = InGameSkillUtillty.GetCharactersInside(burstPosition, this.Shooter.TeamID, hitRange);
 
         if (hitCharacters != null)
         {
@@ -200,7 +201,7 @@ public class DropChainBurstBulletController : BulletDropFixedBurstController
             }
         }
 
-        this.PlayEffect(burst, hitObj.transform.position);
+        this.PlayEffect(burst, burstPosition);
 
         this.waitTimer = burst.Interval;
     }
