@@ -144,9 +144,13 @@ public partial class Player : Character {
         }
         if (tmpJustTouchTimeUpRateFromPassiveSkill > 0f) {
             justTouchAttackLimit = justTouchAttackLimitDefault * (1f + JustTouchTimeUpRate + tmpJustTouchTimeUpRateFromPassiveSkill);
+        } else {
+            justTouchAttackLimit = justTouchAttackLimitDefault * (1f + JustTouchTimeUpRate);
         }
         if (tmpJustDodgeColliderSizeUpRateFromPassiveSkill > 0f) {
             JustDodgeColliderSizeUpRate = JustDodgeColliderSizeUpRateDefault + tmpJustDodgeColliderSizeUpRateFromPassiveSkill;
+        } else {
+            JustDodgeColliderSizeUpRate = JustDodgeColliderSizeUpRateDefault;
         }
 
         // SPゲージの量による効果
