@@ -199,9 +199,9 @@ public partial class Character : StageObject
         //GroundCheck
         //Stage/StageObject/CharaHit
         //HitAreaはたぶん取らないので、ここででこの楽ちんな方法が使えるぜ
-        int layerMask = LayerMask.NameToLayer("Stage");
-        layerMask |= LayerMask.NameToLayer("StageObject");
-        layerMask |= LayerMask.NameToLayer("StageCharaHit");
+        int layerMask = 1 << LayerMask.NameToLayer("Stage");
+        layerMask |= 1 << LayerMask.NameToLayer("StageObject");
+        layerMask |= 1 << LayerMask.NameToLayer("StageCharaHit");
         layerMask = ~layerMask;
         
         RaycastHit hit;
