@@ -1,4 +1,5 @@
 using System.Collections.Generic;
+using System.Globalization;
 using System.Linq;
 using UnityEngine;
 
@@ -228,16 +229,16 @@ public class PushableCarryableObjectPaintPen : PushableCarryableObjectDispModel
 					this.paramPenName = keyValue[1];
 					continue;
 				case "colR":    // 色 R
-					this.currentColor.r = float.Parse(keyValue[1]);
+					this.currentColor.r = float.Parse(keyValue[1], CultureInfo.InvariantCulture);
 					continue;
 				case "colG":    // 色 G
-					this.currentColor.g = float.Parse(keyValue[1]);
+					this.currentColor.g = float.Parse(keyValue[1], CultureInfo.InvariantCulture);
 					continue;
 				case "colB":    // 色 B
-					this.currentColor.b = float.Parse(keyValue[1]);
+					this.currentColor.b = float.Parse(keyValue[1], CultureInfo.InvariantCulture);
 					continue;
 				case "colA":    // 色 A
-					this.currentColor.a = float.Parse(keyValue[1]);
+					this.currentColor.a = float.Parse(keyValue[1], CultureInfo.InvariantCulture);
 					continue;
 			}
 
