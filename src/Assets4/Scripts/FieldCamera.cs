@@ -282,7 +282,7 @@ public partial class FieldCamera : MonoBehaviour
 			}
 		}
 		
-		this.lookPosition = lookOffset + Vector3.Lerp(this.lookPosition, this.lookPositionEnd, posLerpTime);
+		this.lookPosition = Vector3.Lerp(this.lookPosition, lookOffset + this.lookPositionEnd, posLerpTime);
 		
       	if (isVerticalAvoidance) {
 			if (endPolar.d > 0f) {
@@ -298,13 +298,13 @@ public partial class FieldCamera : MonoBehaviour
 					Vector3 dir = hitPos - lookPosition;
 					
 					dirVertical = dir.normalized;
-					polar.v = SmoothDampAngle(polar.v, Mathf.Atan2(Mathf.Sqrt(dirVertical.x * dirVertical.x + dirVertical.z * dirVertical.z), dirVertical.y), ref currentVelV, rotateVLeapTime);
+					polar.v = SmoothDampAngleV(polar.v, Mathf.Rad2Deg * Mathf.Atan2(Mathf.Sqrt(dirVertical.x * dirVertical.x + dirVertical.z * dirVertical.z), dirVertical.y), ref currentVelV, rotateVLeapTime);
 				} else {
-					polar.v = SmoothDampAngle(polar.v, endPolar.v, ref currentVelV, rotateVLeapTime);
+					polar.v = SmoothDampAngleV(polar.v, endPolar.v, ref currentVelV, rotateVLeapTime);
 				}
 			}
 		} else  {
-			polar.v = SmoothDampAngle(polar.v, endPolar.v, ref currentVelV, rotateVLeapTime);
+			polar.v = SmoothDampAngleV(polar.v, endPolar.v, ref currentVelV, rotateVLeapTime);
 		}
 
 		transform.position = lookPosition + GetPolarPos();
@@ -413,6 +413,17 @@ public partial class FieldCamera : MonoBehaviour
 		} else {
 			return start;
 		}
+	}
+
+	private float SmoothDampAngleV(float start, float end, ref float vel, float time)
+	{
+		if (start == end) return start;
+		if (Singleton<TimeManager>.I.TimeScale > 0f) {
+			float value = Mathf.SmoothDampAngle(start, end, ref vel, time);
+			if (float.IsNaN(vel)) vel = 0;
+			return value;
+		}
+		return start;
 	}
 
 	private bool IsValidScreenPos(Vector3 pos)
