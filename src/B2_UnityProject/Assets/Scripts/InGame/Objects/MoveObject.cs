@@ -148,8 +148,8 @@ public class MoveObject : PlacementObject
             case StateID.Reset:
             {
                 var next = new MoveObjectStateReset( this );
-                StateContext.SetState( next, true );
                 currentStateId = nextStateId;
+                StateContext.SetState( next, true );
                 break;
             }
         }
@@ -666,8 +666,9 @@ public class MoveObject : PlacementObject
     void ResetPosition()
     {
         SetAttackable( false );														// 攻撃を受けられない
-        MoveEnd();																	// 移動に関する終了処理
         CurrentPos = DefaultPos;
+        gameObject.transform.position = CurrentPos;
+        MoveEnd();																	// 移動に関する終了処理
 	}
 	
 	public void PositionCheck(Vector3 pos)
