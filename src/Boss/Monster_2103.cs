@@ -462,7 +462,7 @@ public class Monster_2103 : BossMonster , IGaugeExtendEventListner
 	private IEnumerator DownActionGauge()
 	{
 		// ゲージUIを非表示にしています
-		int itweenWait = 1;
+		int itweenWait = (m_GaugeObj != null) ? 1 : 0;
 		if (m_GaugeObj != null)
 		{
 			iTween.ScaleTo(m_GaugeObj , iTween.Hash("x", 0 , "time" , 1.0f , "islocal" , true , "delay" , 0.0f , "oncomplete" , (System.Action<Vector3>)( v => {
