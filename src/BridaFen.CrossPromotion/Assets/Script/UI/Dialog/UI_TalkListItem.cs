@@ -1082,6 +1082,17 @@ public class UI_TalkListItem : MonoBehaviour
             sb.Append(plainText[i]);
         }
 
+        if (length >= plainText.Length)
+        {
+            foreach (var color in colorIndex)
+            {
+                if (color.Value == plainText.Length)
+                {
+                    sb.Append(color.Key);
+                }
+            }
+        }
+
         var label = this.m_labels[line];
         label.text = this.m_tags + sb;
 
