@@ -43,10 +43,8 @@ public class UI_RuneDriveSkillDetail
         // どうせ見ないので、ClearしてAddでファイル名(拡張子なし)で挿入する.
         foreach (var i in preloadList)
         {
-            m_loadTextures.Add(
-                Path.GetFileNameWithoutExtension(i),
-                (loadAssets.ContainsKey(i) ? loadAssets[i].asset as Texture2D : null)
-            );
+            m_loadTextures[Path.GetFileNameWithoutExtension(i)] =
+                (loadAssets.ContainsKey(i) ? loadAssets[i].asset as Texture2D : null);
         }
     }
 
@@ -87,6 +85,7 @@ public class UI_RuneDriveSkillDetail
                 iSlotGameObj.SetActive(false);
                 continue;
             }
+            iSlotGameObj.SetActive(true);
 
             // ルーンのテクスチャをセットする.
             if (prm.setupIcon)
