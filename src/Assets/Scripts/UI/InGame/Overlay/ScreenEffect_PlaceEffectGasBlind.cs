@@ -51,10 +51,10 @@ public class ScreenEffect_PlaceEffectGasBlind : MonoBehaviour
 			pos.x = pos.x * (panelWidth / 2);
 			pos.y = pos.y * (panelHeight / 2);
 			var left = Singleton<CameraManager>.I.root2D.ScreenToWorldPoint(Singleton<CameraManager>.I.root3D.WorldToScreenPoint(test));
-			left.x = left.x * panelWidth;
-			left.y = left.y * panelHeight;
+			left.x = left.x * (panelWidth / 2);
+			left.y = left.y * (panelHeight / 2);
 			left.z = pos.z;
-			sightLength = Vector3.Distance(pos, left);
+			sightLength = Vector3.Distance(pos, left) * 2;
 		}
 
 		plateCenter.transform.localScale = new Vector3((int)(sightLength * 1.05f), (int)(sightLength * 1.05f), plateCenter.transform.localScale.z);
