@@ -145,6 +145,10 @@ public class UI_PortalLobbyPlayerItemBGEffect : MonoBehaviour
             }
         }
 
+        if (m_CurrentEffect != null)
+        {
+            Singleton<EffectManager>.I.Destroy(m_CurrentEffect, true);
+        }
         m_CurrentEffect = Singleton<EffectManager>.I.Create(m_CurrentEffectId, transform);
         m_CurrentEffect.Parent = transform;
         m_CurrentEffect.LocalPosition = Vector3.zero;
