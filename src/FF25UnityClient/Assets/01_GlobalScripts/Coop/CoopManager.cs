@@ -161,6 +161,7 @@ public partial class CoopManager : Singleton<CoopManager> {
 					this.selfKickDisconnectTime = resultData.result.selfKick.disconnect;
 					this.selfKickWarningTime = resultData.result.selfKick.alert;
 				}
+				Singleton<ValnetixWebSocket>.I.useMsgPack = this.RoomInfo.isUseMessagePack;
 				SetPubishInfo(resultData.result.publishInfo, true);
 				UpdateClientInfo();
 
