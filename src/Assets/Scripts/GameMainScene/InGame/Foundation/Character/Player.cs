@@ -49,6 +49,10 @@ public partial class Player : Character
                     return num;
                 }
             }
+            if (Singleton<CoopManager>.I.buddyInfo == null)
+            {
+                return num;
+            }
             foreach (UnitModel.Param param2 in Singleton<CoopManager>.I.buddyInfo.UnitParams)
             {
                 if (param2.Card.IsTribe(CharacterType))
@@ -116,7 +120,7 @@ public partial class Player : Character
             }
             else
             {
-                flag = (Singleton<CoopManager>.I.buddyInfo.UnitParams.Length == 1);
+                flag = (Singleton<CoopManager>.I.buddyInfo != null && Singleton<CoopManager>.I.buddyInfo.UnitParams.Length == 1);
             }
         }
         else if (Singleton<CoopManager>.IsValid() && Singleton<CoopManager>.I.IsCoop4)
