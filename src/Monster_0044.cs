@@ -65,8 +65,9 @@ public partial class Monster_0044 : LowMonster
     /// </summary>
     IEnumerator FireDamage(int attackID, float spaceTime)
     {
+        AngleArea area = fireBreathArea;
         yield return new WaitForSeconds(spaceTime * 0.5f);
-        if (null != fireBreathArea)
+        if (null != fireBreathArea && area == fireBreathArea)
         {
             var charas = fireBreathArea.GetCharactersInside(fireBreathArea.FilterOwner);
             var objs = fireBreathArea.GetStageObjectsInside(fireBreathArea.FilterOtherTeamId);
@@ -94,7 +95,7 @@ public partial class Monster_0044 : LowMonster
             }
         
             yield return new WaitForSeconds(spaceTime * 0.5f);
-            StartCoroutine(FireDamage(attackID, spaceTime));
+            if (area == fireBreathArea) StartCoroutine(FireDamage(attackID, spaceTime));
         }
     }
 
