@@ -251,9 +251,10 @@ public class Monster_0028 : LowMonster
 
     private IEnumerator FireDamage( float spaceTime )
     {
+        AngleArea area = fireBreathArea;
         yield return new WaitForSeconds( spaceTime * 0.5f );
 
-        if ( null != fireBreathArea )
+        if ( null != fireBreathArea && area == fireBreathArea )
         {
             var charas = fireBreathArea.GetCharactersInside( fireBreathArea.FilterOwner );
 
@@ -264,7 +265,7 @@ public class Monster_0028 : LowMonster
 
             yield return new WaitForSeconds( spaceTime * 0.5f );
 
-            StartCoroutine( FireDamage( spaceTime ) );
+            if ( area == fireBreathArea ) StartCoroutine( FireDamage( spaceTime ) );
         }
     }
 
