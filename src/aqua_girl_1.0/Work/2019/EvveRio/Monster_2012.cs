@@ -466,9 +466,10 @@ public class Monster_2012
 	 */
 	private IEnumerator FireDamage(int attackID, float spaceTime)
 	{
+		AngleArea area = this.fireBreathArea;
 		yield return new UnityEngine.WaitForSeconds(spaceTime * 0.5f);
 
-		if (this.fireBreathArea != null)
+		if (this.fireBreathArea != null && area == this.fireBreathArea)
 		{
 			List<Character> charas = fireBreathArea.GetCharactersInside(fireBreathArea.FilterOwner);
 			List<StageObject> objs = fireBreathArea.GetStageObjectsInside(fireBreathArea.FilterOtherTeamId);
@@ -501,7 +502,7 @@ public class Monster_2012
 
 			yield return new UnityEngine.WaitForSeconds(spaceTime * 0.5f);
 
-			StartCoroutine(FireDamage(attackID, spaceTime));
+			if (area == this.fireBreathArea) StartCoroutine(FireDamage(attackID, spaceTime));
 		}
 	}
 
