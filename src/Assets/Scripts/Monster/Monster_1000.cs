@@ -346,9 +346,10 @@ public class Monster_1000 : MiddleMonster
 
 	IEnumerator FireDamage(int attackID, float spaceTime)
 	{
+		AngleArea area = this.fireBreathArea;
 		yield return new WaitForSeconds(spaceTime * 0.5f);
 
-		if(this.fireBreathArea == null)
+		if(this.fireBreathArea == null || area != this.fireBreathArea)
 			yield break;
 
 		List<Character> charas = this.fireBreathArea.GetCharactersInside(this.fireBreathArea.FilterOwner);
@@ -375,7 +376,8 @@ public class Monster_1000 : MiddleMonster
 		}
 
 		yield return new WaitForSeconds(spaceTime * 0.5f);
-		this.StartCoroutine(this.FireDamage(attackID, spaceTime));
+		if(area == this.fireBreathArea)
+			this.StartCoroutine(this.FireDamage(attackID, spaceTime));
 	}
 
 	public override void OnCompleteDead()
