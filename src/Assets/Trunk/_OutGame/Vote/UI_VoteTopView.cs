@@ -31,6 +31,10 @@ public class UI_VoteTopView : UI_VoteViewBase
             }
 
             var candicate = candidates[i];
+            if (candicate == null)
+            {
+                continue;
+            }
 
             m_UnitInfos[i].SetupCharacter(candicate,m_CurrentData.GetRankInfo(candicate.userInfo.id));
 
