@@ -115,7 +115,7 @@ public partial class UI_Area : UIController
                 {
                     weaponEditList.m_OnClose = (weapon) =>
                         {
-                            bool updateWeapon = weapon != null && weapon.uwId != editUnit.Weapon.uwId || weaponEditList.m_IsWeaponAppearanceChanged;
+                            bool updateWeapon = weapon != null && (weapon.uwId != editUnit.Weapon.uwId || weaponEditList.m_IsWeaponAppearanceChanged);
                             if (updateWeapon)
                             {
                                 Singleton<OutGameManager>.I.RequestCardUpdateFavorite(() =>
