@@ -154,6 +154,22 @@ public class CoopPacketHandlingTests : IDisposable
 	}
 
 	[Fact]
+	public void RefreshStoppedAndStartedAgainKeepsOneLoop()
+	{
+		CoopManager coop = CoopRoomTests.Join(CoopRoomTests.RoomJson, 20);
+		coop.IsCoop = true;
+		List<Error> told = new List<Error>();
+		coop.StartRefreshRoomInfo(told.Add, 1f);
+		EngineLoop.RunFrames(5);
+		coop.StopRefreshRoomInfo();	// the party edit opened in the room, then closed before the next refresh
+		coop.StartRefreshRoomInfo(told.Add, 1f);
+		EngineLoop.RunFrames(5);
+		told.Clear();
+		EngineLoop.RunFrames(70);	// one span
+		Assert.Equal(new[] { Error.InvalidURL }, told);	// one refresh, not one of the stopped loop too
+	}
+
+	[Fact]
 	public void GuestSetsItselfUpThenFollowsTheHostsStage()
 	{
 		CoopManager coop = CoopRoomTests.Join(CoopRoomTests.RoomJson, 20);	// me: a guest
