@@ -95,7 +95,7 @@ namespace CoopPortal
 				{
 					if (r == null || r.Error != 0)
 					{
-						Singleton<UIManager>.I.CommonUI.OpenDialog(Dialog.Type.YesNo, r.Error, delegate (Dialog.Result sel)
+						Singleton<UIManager>.I.CommonUI.OpenDialog(Dialog.Type.YesNo, (r != null) ? r.Error : App.Network.Error.None, delegate (Dialog.Result sel)
 						{
 							if (sel == Dialog.Result.Yes)
 							{
