@@ -1481,9 +1481,9 @@ public class UI_SummonBattle : UI_DungeonPortalBase
 
                         //指定データに戻す
                         m_CurrentDungeonData.talkScriptInfo = r.result.talkScriptInfo;
-
-                        finish = true;
                     }
+
+                    finish = true;
                 }
                 else
                 {
