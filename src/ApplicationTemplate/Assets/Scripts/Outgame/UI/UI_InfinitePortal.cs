@@ -1702,8 +1702,8 @@ public class UI_InfinitePortal : UI_DungeonPortalBase
 			                }
 
 							this.m_CurrentDungeonData.talkScriptInfo = r.result.talkScriptInfo;
-							finish = true;
 		                }
+						finish = true;
 					}
 					else
 					{
