@@ -305,7 +305,7 @@ public class UI_UserGuildListItem : MonoBehaviour
                             onComplete(friendInfo);
                             break;
                         case Error.ERR_FRIEND_UNFOLLOW_SET_DB_ERROR:
-                            Singleton<UIManager>.I.CommonUI.OpenDialog(Dialog.Type.OK, ret.Error, null);
+                            Singleton<UIManager>.I.CommonUI.OpenDialog(Dialog.Type.OK, ret.Error, res => { Singleton<UIManager>.I.CommonUI.FrontalCollider = false; });
                             break;
                         default:
                             Singleton<UIManager>.I.CommonUI.OpenDialog(Dialog.Type.YesNo, ret.Error, delegate (Dialog.Result sel)
