@@ -35,4 +35,23 @@ public class AIConditionTests : InGameBattleScene
 		m.Damage(new DamageData(null, 500, 0));
 		Assert.True(dead.Validate());
 	}
+
+	[Fact]
+	public void ConditionOnATargetNotYetFoundWaitsForIt()
+	{
+		Monster m = Pop(400, 10, 100);
+		AIRuntimeController ai = m.gameObject.AddComponent<AIRuntimeController>();
+		ai.controller = UnityEngine.ScriptableObject.CreateInstance<AIController>();
+		GameObjectParameter target = UnityEngine.ScriptableObject.CreateInstance<GameObjectParameter>();
+		target.name = "Target";
+		ai.controller.parameters.Add(target);
+		CheckState idle = new CheckState { who = "Target", state = Character.StateID.Idle, owner = ai };
+
+		idle.OnEnter();		// no target yet
+		Assert.False(idle.Validate());
+
+		target.Value = m.gameObject;
+		idle.OnEnter();
+		Assert.True(idle.Validate());
+	}
 }
