@@ -826,7 +826,7 @@ public class Monster_1061 : MiddleMonster
 
 		int nextCommandIndex = m_commandIndex+1;
 		QuestGenerateModel.QuickTimeEventInfo.CommandInfo currentCommand = m_currentCommands [m_commandIndex];
-		if ( IsEndCommand() || ( currentCommand.isContinue == 0 && !m_IsSuccess ) ) {
+		if ( ( IsEndCommand() && !( nextCommandIndex < m_currentCommands.Count && nextCommandIndex < m_eventIconList.Length ) ) || ( currentCommand.isContinue == 0 && !m_IsSuccess ) ) {
 			// QTE 0~1 が来るので
 			if ( IsDeathCatchCharacter() ) {
 				// プレイヤーが死んだ場合は殺す
