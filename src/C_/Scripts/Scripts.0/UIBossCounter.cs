@@ -48,7 +48,7 @@ public class BossCounter : TargetCounterBase
             count++;
         }
 
-        this.currentCount = targets.Count;
+        this.currentCount = count;
         this.label.text = count.ToString();
 	}
 }
