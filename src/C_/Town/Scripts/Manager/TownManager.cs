@@ -896,6 +896,7 @@ public partial class TownManager : Singleton<TownManager>
 														building.GetPointOnCharaLevelup(); 
 													};
 												}
+												okCallback();
 												break;
 											case Dialog.Result.No:
 												okCallback();
