@@ -137,6 +137,7 @@ namespace AISystem.Actions {
 		//使用可能な行動スキルのスキルリスト取得
 		protected List<FriendThinkingNextAttackId.ActionSkill> GetEnableActionSkillList(List<CheckActionSkillData> skillList) {
 			List<FriendThinkingNextAttackId.ActionSkill> enableList = new List<FriendThinkingNextAttackId.ActionSkill>();
+			isSupport = false;
 
 			// 回復系をリストアップ
 			if(CheckHpHealSkill(skillList, ref enableList)) {	
