@@ -26,6 +26,10 @@ public class Monster_1044 : Monster_1036
 		{
 			Hp = 1;
 		}
+		else
+		{
+			base.Death();
+		}
 	}
 
 	public override bool IsDead()
