@@ -87,7 +87,10 @@ public class EffectViewer : MonoBehaviour
 			if (num > border)
 			{
 				group.end = i - 1;
-				this.groups.Add(group);
+				if (group.effects.Count > 0)
+				{
+					this.groups.Add(group);
+				}
 				group = new EffectGroup() { begin = i };
 				border = (num / 1000) * 1000 + 999;
 			}
@@ -186,6 +189,7 @@ public class EffectViewer : MonoBehaviour
 		        if (prevRange != this.selectedRange)
 		        {
 		            this.selectedEffect = 0;
+		            this.prevSelectEffect = -1;
 		            this.scrollPosition = Vector2.zero;
 		        }
 		        GUILayout.EndScrollView();
@@ -214,6 +218,7 @@ public class EffectViewer : MonoBehaviour
 		{
 			this.SearchAllEffect();
 			this.loopMode = false;
+			this.prevSelectEffect = -1;
 			this.selectedEffect = 0;
 			this.scrollPosition = Vector2.zero;
 		}
@@ -221,6 +226,7 @@ public class EffectViewer : MonoBehaviour
 		{
 		    this.SearchLoopEffect();
 			this.loopMode = true;
+			this.prevSelectEffect = -1;
 			this.selectedEffect = 0;
 			this.scrollPosition = Vector2.zero;
 		}
