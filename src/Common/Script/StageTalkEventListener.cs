@@ -245,7 +245,7 @@ public class StageTalkEventListener {
 
 				if(action.SkillId != stageTalkEventData.skillId)
 				{
-					return false;
+					continue;
 				}
 				else 
 				{
