@@ -97,7 +97,8 @@ public class UI_InGameCameraButton : MonoBehaviour
         else
         {
             // 沈黙処理
-            m_CachedMode = m_CurrentMode;
+            if (m_CurrentMode != Mode.Deactive)
+                m_CachedMode = m_CurrentMode;
             ChangeMode(Mode.Deactive);
         }
     }
