@@ -108,8 +108,9 @@ public class UI_InGameCaption_Quiz : MonoBehaviour
                                                         })
                                                         , "oncomplete", (System.Action<Vector3>)((v) =>
                                                         {
+                                                            iTweenWait--;
                                                         })));
-            iTweenWait++;
+            iTweenWait += 2;
 
             iTween.ValueTo(gameObject, iTween.Hash("from", 1.0f, "to", 0.0f, "time", 1f, "easetype", iTween.EaseType.easeInQuad,
                                           "onupdate", (iTween.OnUpdateDelegate)((value) =>
