@@ -1,3 +1,4 @@
+using System.Globalization;
 using UnityEngine;
 
 public class UI_InGameCrusade : MonoBehaviour
@@ -9,7 +10,7 @@ public class UI_InGameCrusade : MonoBehaviour
     {
         get
         {
-            return int.Parse(scoreLabel.text);
+            return int.Parse(scoreLabel.text, NumberStyles.Integer | NumberStyles.AllowThousands);
         }
         set
         {
