@@ -30,6 +30,7 @@ public class UI_JetTravel : UIController
 	private JetTravelTopModel.Param m_TopData = null;
 	private UI_JetTravelViewBase m_CurrentView = null;
 	private ViewType m_CurrentViewType = ViewType.None;
+	private bool m_IsClosingView = false;
 
 	// 選択中のイベント
 	public JetTravelTopModel.JetTravelEventInfo SelectedEvent { get; private set; }
@@ -153,6 +154,10 @@ public class UI_JetTravel : UIController
 
 	private void ChangeView(ViewType type)
 	{
+		if (m_IsClosingView)
+		{
+			return;
+		}
 		UI_JetTravelViewBase prev = m_CurrentView;
 		m_CurrentView = null;
 		m_CurrentViewType = type;
@@ -172,8 +177,10 @@ public class UI_JetTravel : UIController
 			open();
 			return;
 		}
+		m_IsClosingView = true;
 		prev.Close(() =>
 		{
+			m_IsClosingView = false;
 			Destroy(prev.gameObject);
 			open();
 		});
