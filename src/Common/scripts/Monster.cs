@@ -319,7 +319,7 @@ public partial class Monster : Character, ICatchable {
 		float height = (float)args[2];
 		Vector3 color = (Vector3)args[3];
 		if(null != effectArea) {
-			GameObject.Destroy(effectArea);
+			GameObject.Destroy(effectArea.gameObject);
 		}
 		effectArea = CreateAngleArea(inner, outer, height, new Color(color.x, color.y, color.z, 1f));
 		
