@@ -123,6 +123,9 @@ public abstract class UI_AccessoryListBase : MonoBehaviour
     //EDITした時に戻る場所を処理する為に保存
     protected UnitModel.Param m_Owner;
 
+    // Setup時に指定されたリストアイテムのオーナー
+    private UnitModel.Param m_ListOwner;
+
     public System.Action<List<AccessoryModel.Param>> m_OnClose;                   // 装備リストを閉じたときのコールバック
     public System.Action<AccessoryModel.Param> m_OnClickWeapon;                   // 装備をタップした時のコールバック
     public System.Action m_OnClickDescription;                    // 説明文ボタンがクリックされたとき
@@ -459,6 +462,7 @@ public abstract class UI_AccessoryListBase : MonoBehaviour
     {
         m_UnitList = GetAccessoryEquipmentList();
         m_Accessories = accessoryList;
+        m_ListOwner = owner;
         SetupAccessorySortList(accessoryList, m_TempAccessory, m_Equipments);
         SetupPageJumpDialog();
         if (accessoryList.Count == 0)
@@ -1113,7 +1117,7 @@ public abstract class UI_AccessoryListBase : MonoBehaviour
         }
 
         //リスト入れ替え
-        SetupAccessoryList(m_Accessories);
+        SetupAccessoryList(m_Accessories, m_ListOwner);
         UpdateSelectIcons();
         StartCoroutine(Util.GCCollectAsync());
 
@@ -1265,7 +1269,7 @@ public abstract class UI_AccessoryListBase : MonoBehaviour
                 m_showWearableOnly = param.showWearableOnly;
             }
 
-            SetupAccessoryList(accessories);
+            SetupAccessoryList(accessories, m_ListOwner);
             UpdateSelectIcons();
         };
     }
