@@ -201,7 +201,7 @@ public partial class CoopManager : Singleton<CoopManager>
 			}
 			if (onComplete != null)
 			{
-				onComplete(Error.None);
+				onComplete((!ack.positive) ? Error.ERR_UNKNOWN : Error.None);
 			}
 			return true;
 		};
@@ -622,8 +622,8 @@ public partial class CoopManager : Singleton<CoopManager>
 			}
 			Singleton<ValnetixWebSocket>.I.useMsgPack = RoomInfo.isUseMessagePack;
 			SetPubishInfo(resultData.result.publishInfo, true);
-			UpdateClientInfo();
 			gameType = resultData.result.GameType;
+			UpdateClientInfo();
 			yield return StartCoroutine(RequestCoroutineConnect(RoomInfo.userLobby.wsHost, RoomInfo.userLobby.wsPorts, GetLocalAccessId(), GetLocalClientInfo().slotIndex));
 			isCodeRequest = false;
 			if (Singleton<StampManager>.IsValid())
