@@ -137,7 +137,7 @@ namespace CoopPortal
 						if( coopQuestData == null || coopQuestData.Error != Error.None )
 						{
 							Singleton<UIManager>.I.CommonUI.OpenDialog( 
-								Dialog.Type.YesNo, coopQuestData.Error, ( Dialog.Result sel ) =>  {
+								Dialog.Type.YesNo, coopQuestData != null ? coopQuestData.Error : Error.None, ( Dialog.Result sel ) =>  {
 									if( sel == Dialog.Result.Yes ){
 										RequestCoopQuestData( onComplete );
 									}else{
