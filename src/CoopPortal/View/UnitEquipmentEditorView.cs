@@ -67,8 +67,11 @@ namespace CoopPortal
 		{
 			m_UIStacker.CommonActivator.Reset();
 			m_UIStacker.CommonActivator.SetHeaderEnable(true);
-			ResetCamera();
-			DestroyEditor();
+			if (m_WeaponEditor != null)
+			{
+				ResetCamera();
+				DestroyEditor();
+			}
 			yield break;
 		}
 
