@@ -91,7 +91,28 @@ public partial class Character : StageObject
                 // 控えを含むフレンドに掛かる物
                 if (hit.target == (int)Refer.AttackTarget.FriendAndReservesWithoutMyself)
                 {
-                    EvaluateStatusRecovery(status);
+                    foreach (Character friend in Singleton<CharacterManager>.I.GetFriends())
+                    {
+                        // 自身にはかからない
+                        if (friend == characterManager.myChara)
+                        {
+                            continue;
+                        }
+
+                        // ヘルパーはかからない
+                        if (characterManager.CheckHelper(friend))
+                        {
+                            continue;
+                        }
+
+                        // アビリティスキルによる自動発動中はかからない
+                        if (friend.IsAutoSupportSkillActive)
+                        {
+                            continue;
+                        }
+
+                        friend.EvaluateStatusRecovery(status);
+                    }   // foreach
                 }
             }
             // 他キャラ
@@ -815,7 +836,7 @@ public partial class Character : StageObject
         case Refer.AttackTarget.FriendAndReservesWithoutMyself:
             if (atkObj != null && IsMatchedRerationShip(atkObj, Relationship.Type.Friend))
             {
-                return true;
+                return atkObj != this;
             }
             break;
         case Refer.AttackTarget.PlacementObject:
