@@ -207,7 +207,7 @@ public class UI_TradeShop : MonoBehaviour
 				UIManager.I.CommonUI.OpenDialog(Dialog.Type.YesNo, ret.Error, delegate (Dialog.Result sel) {
 					if(sel == Dialog.Result.Yes)
 					{
-						this.SetupTradeShopList(buildingId, areaId, 0);
+						this.SetupTradeShopList(buildingId, areaId, groupId);
 					}
 					else
 					{
