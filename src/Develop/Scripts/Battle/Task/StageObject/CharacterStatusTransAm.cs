@@ -19,7 +19,7 @@ public class CharacterStatusTransAm : CharacterStatusSpaceTimeEffectBase
         m_effectId = (int)TransAmEffectId.firstEffect;
 
         intervalTime = hit.num1;
-        float rate = Util.Ftoi(hit.num2 * 0.01f);
+        float rate = hit.num2 * 0.01f;
         poisonDamageValue = Util.Ftoi(owner.MaxHp * rate);
         poisonDamageValue = Mathf.Max(1, poisonDamageValue);
 
