@@ -18,8 +18,8 @@ public class UI_MessageList : MonoBehaviour
 
 	public void MessageListItemCreate(Chat.ChatModel chatModel)
 	{
-		chatModel.param = new Chat.ChatModel.Param();
-		chatModel.param.chatInfo = new List<Chat.ChatInfo>();
+		if (chatModel.param == null) chatModel.param = new Chat.ChatModel.Param();
+		if (chatModel.param.chatInfo == null) chatModel.param.chatInfo = new List<Chat.ChatInfo>();
 		for(int i = 0; i < chatModel.param.chatInfo.Count; i++)
 		{
 			GameObject item = Instantiate(Resources.Load("UI/Prefabs/UI_MessageListItem")) as GameObject;
