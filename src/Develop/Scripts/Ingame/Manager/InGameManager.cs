@@ -390,7 +390,7 @@ public partial class InGameManager : Singleton<InGameManager>
 		public Enemy()
 		{
 		}
-		public Enemy(Enemy enemy):this(enemy.param, enemy.data)
+		public Enemy(Enemy enemy):this(enemy.param, enemy.data, enemy.step)
 		{
 		}
 		public Enemy(QuestGenerateModel.Stage.EnemyParam param, QuestGenerateModel.Stage.Enemy data):this(param, data, null)
