@@ -293,7 +293,10 @@ public class UI_PortalRoomMenu : UI_PortalRoomBase {
                 restrictLabel.GetComponent<TweenAlpha>().enabled = false;
             }
         }
-        partyNumberLabel.text = Singleton<CoopManager>.I.RoomInfo.userLobby.partyNumber;
+        if (Singleton<CoopManager>.I.RoomInfo != null && Singleton<CoopManager>.I.RoomInfo.userLobby != null)
+        {
+            partyNumberLabel.text = Singleton<CoopManager>.I.RoomInfo.userLobby.partyNumber;
+        }
 
         this.partySlotObjectsHost.SetActive(Singleton<CoopManager>.I.IsCoop2p);
         this.slotObjectsHost.SetActive(!Singleton<CoopManager>.I.IsCoop2p);
@@ -1002,7 +1005,7 @@ public class UI_PortalRoomMenu : UI_PortalRoomBase {
 
             if(weapon != null)
             {
-                changed = (clientInfo.UnitParam.Weapon.weaponId != weapon.weaponId) ||
+                changed = (clientInfo.UnitParam.Weapon.uwId != weapon.uwId) ||
                           (weaponEditList.m_IsWeaponAppearanceChanged == true);
             }
 
