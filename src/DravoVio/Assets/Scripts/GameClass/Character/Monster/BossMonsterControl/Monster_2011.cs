@@ -112,6 +112,11 @@ public class Monster_2011 : BossMonster
 					{
 						isValidPuppetParameter.Value = false;
 					}
+					enemyCount = airController.controller.GetParameter("EnemyCount") as AISystem.IntParameter;
+					if (null != enemyCount)
+					{
+						enemyCount.Value = 0;
+					}
 
 					SetHitMode(true);
 					SetShowRender(true);
@@ -138,7 +143,7 @@ public class Monster_2011 : BossMonster
 	{
 		if (null == mirrorRMonster)
 		{
-			mirrorRMonster = Singleton<CharacterManager>.I.GetEnemiesFromGroup(GroupID).Find((Character o) => o.stageEnemyData.data.val1 == mirrorRMonsterData.data.val1) as Monster_2014;
+			mirrorRMonster = Singleton<CharacterManager>.I.GetEnemiesFromGroup(GroupID).Find((Character o) => null != mirrorRMonsterData && o.stageEnemyData.data.val1 == mirrorRMonsterData.data.val1) as Monster_2014;
 			if (null != mirrorRMonster)
 			{
 				Transform mirrorR = SearchTransform("Mirror_Pos_R", false);
@@ -157,7 +162,7 @@ public class Monster_2011 : BossMonster
 
 		if (null == mirrorLMonster)
 		{
-			mirrorLMonster = Singleton<CharacterManager>.I.GetEnemiesFromGroup(GroupID).Find((Character o) => o.stageEnemyData.data.val1 == mirrorLMonsterData.data.val1) as Monster_2014;
+			mirrorLMonster = Singleton<CharacterManager>.I.GetEnemiesFromGroup(GroupID).Find((Character o) => null != mirrorLMonsterData && o.stageEnemyData.data.val1 == mirrorLMonsterData.data.val1) as Monster_2014;
 			if (null != mirrorLMonster)
 			{
 				Transform mirrorL = SearchTransform("Mirror_Pos_L", false);
