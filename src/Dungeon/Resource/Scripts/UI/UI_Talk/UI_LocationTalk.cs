@@ -107,7 +107,7 @@ public class UI_LocationTalk : MonoBehaviour, UI_TalkListItem.IHandler
 		public override void Play()
 		{
 			if (m_Owner.TalkItem != null) {
-				Object.Destroy (m_Owner.TalkItem);
+				Object.Destroy (m_Owner.TalkItem.gameObject);
 			}
 
 			m_TalkItem = UI_Util.CreateUI<UI_LocationTalkItem>(m_Owner.Root);
@@ -464,6 +464,7 @@ public class UI_LocationTalk : MonoBehaviour, UI_TalkListItem.IHandler
 
 		public override void Play()
 		{
+			m_WasFinished = false;
 			UI_TalkListItem talkListItem = m_Owner.TalkItem.TalkItem;
 			m_DefaultNameBGLength = talkListItem.SpriteNameBG.width;
 
