@@ -90,7 +90,7 @@ public class UI_RuneDriverAreaSelectView : UI_RuneDriverViewBase
 
         // NOTE : ループ切り替えで前ワールド要素と次ワールド要素を先頭と末尾に配置するためにカウンターを初期値-1の状態からからスタートする
         int counter = m_indexOffset - 1;
-        for (var i = 0; i < areaCount; ++i)
+        for (var i = 0; i <= areaCount; ++i)
         {
             counter++;
             if (counter >= areaCount)
@@ -117,6 +117,11 @@ public class UI_RuneDriverAreaSelectView : UI_RuneDriverViewBase
 
                 // NOTE : 前ワールド・エリア・次ワールド要素を末尾の先頭配置に作成した状態なのでカウンターから要素数分引いた値を取得
                 counter -= areaCount;
+            }
+
+            if (i == areaCount)
+            {
+                break;
             }
 
             AreaModel.Param areaInfo = m_Owner.AreaList[counter];
