@@ -343,7 +343,7 @@ public class UI_RuneDriverAreaSelectItem : MonoBehaviour
 
     public void SetBadgeEnable(bool enable)
     {
-        if (!m_areaInfo.HasRuneDriverBadge)
+        if (m_areaInfo == null || !m_areaInfo.HasRuneDriverBadge)
         {
             return;
         }
