@@ -636,6 +636,36 @@ public class UI_CardTradeMaterialList : UI_UnitSelectList
 	}
 
 
+	// 素材アイテムが先頭の枠を使うので、1ページのユニット数はその分減る
+	private int UnitsPerPage { get { return Math.Max(1, UnitNumParPage - m_StockItems.Count); } }
+
+	// 次のページを開く
+	protected override void Open(int page)
+	{
+		if (page < 0 || ((CountDisplayUnits() - 1) / UnitsPerPage) < page)
+		{
+			return;
+		}
+
+		Singleton<SoundManager>.I.Play(SoundManager.SE.off);
+		m_PrevPage = m_Page;
+		m_Page = page;
+
+		foreach (var item in m_StockUnitListItems)
+		{
+			item.gameObject.SetActive(false);
+		}
+		UpdateStockItems(true);
+		UpdateSelectItems();
+
+		m_PrevPage = m_Page;
+
+		if (m_OnOpenPage != null)
+		{
+			m_OnOpenPage();
+		}
+	}
+
 	/// <summary>
 	/// 開く
 	/// </summary>
@@ -710,7 +740,8 @@ public class UI_CardTradeMaterialList : UI_UnitSelectList
 			? (IOrderedEnumerable<UnitModel.Param>)(m_StockUnits.Where(u => this.FilterUnit(u)).OrderBy(u => sortFunc(u)))
 			: (IOrderedEnumerable<UnitModel.Param>)(m_StockUnits.Where(u => this.FilterUnit(u)).OrderByDescending(u => sortFunc(u)));
 
-		var unit_params = order.Skip(this.m_Page * 15).Take(15).ToList();
+		var perPage = UnitsPerPage;
+		var unit_params = order.Skip(this.m_Page * perPage).Take(perPage).ToList();
 
 		var item_params = new List<ItemModel.Param>();
 		item_params.AddRange(m_StockItems);
@@ -767,7 +798,7 @@ public class UI_CardTradeMaterialList : UI_UnitSelectList
 			}
 		}
 
-		m_LabelPage.text = string.Format("{0}/{1}", (m_Page + 1), ((this.CountDisplayUnits() - 1) / 15 + 1));
+		m_LabelPage.text = string.Format("{0}/{1}", (m_Page + 1), ((this.CountDisplayUnits() - 1) / perPage + 1));
 		m_LabelUnitNum.text = string.Format("{0}", m_StockUnits.Count);
 
 		this.UpdateHeadLine();
@@ -787,7 +818,7 @@ public class UI_CardTradeMaterialList : UI_UnitSelectList
 			m_ButtonArrowL.gameObject.SetActive(false);
 		}
 
-		if (this.CountDisplayUnits() > (m_Page + 1) * 15)
+		if (this.CountDisplayUnits() > (m_Page + 1) * perPage)
 		{
 			m_ButtonArrowR.gameObject.SetActive(true);
 			Vector3[] path = new Vector3[2];
