@@ -12,6 +12,10 @@ public class UI_MonsterBingoDetailReward : MonoBehaviour {
 
 	public void Setup(BingoInfoModel.SquareInfo squareInfo)
 	{
+		if (m_RewardIcon != null)
+		{
+			Destroy(m_RewardIcon.gameObject);
+		}
 		m_RewardIcon = UI_Util.CreateUI<UI_PresentIcon>(m_RewardRoot);
 		m_RewardIcon.SetPresent(UI_TownMissionIcon.ToIconInfo(squareInfo.mission), 0);
 		// 「報酬名前テキスト」および「報酬数」
