@@ -463,7 +463,7 @@ public partial class CoopManager : Singleton<CoopManager> {
 					};
 					param.SetUaIds(equipments[i].CreateUaIdArray());
 					param.Card = GetCard(param.ucId);
-					param.Weapon = GetWeapon(param.uwId, param.Card.WeaponType);
+					param.Weapon = (param.Card != null) ? GetWeapon(param.uwId, param.Card.WeaponType) : null;
 					param.Accessories = GetAccessories(equipments[i].CreateUaIdArray());
 
 					if( param.Card != null ) {
