@@ -108,7 +108,7 @@ public class LocationManager : Singleton<LocationManager> {
 		}
 		
 		// 位置情報の取得に失敗したらエラー
-		if (Input.location.status == LocationServiceStatus.Failed)
+		if (Input.location.status != LocationServiceStatus.Running)
 		{
 			// 位置情報取得失敗
 			CurrentStatus = STATUS.FAILED;
