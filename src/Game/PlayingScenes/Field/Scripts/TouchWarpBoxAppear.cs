@@ -228,7 +228,7 @@ public class TouchWarpBoxAppear : TouchWarpBox
 				}
 			}
 			
-			if (wariti == reqNum)
+			if (wariti >= reqNum)
 			{
 				this.Appear();
 			}
