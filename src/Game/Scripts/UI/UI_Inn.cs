@@ -365,11 +365,13 @@ public partial class UI_Inn : UIController
 			{
 				//ベース武器非選択は不正な遷移なので先頭に戻る
 				owner.m_StateContext.ChangeState(State.WeaponTop);
+				return;
 			}
 			if (null == m_SelectedMaterials || null == m_SelectedAccessories) 
 			{
 				//素材がnullは不正な遷移なので先頭に戻る
 				owner.m_StateContext.ChangeState(State.WeaponTop);
+				return;
 			}
 
 			// 強化費用確認
