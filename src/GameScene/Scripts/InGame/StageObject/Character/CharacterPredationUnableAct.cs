@@ -17,7 +17,7 @@ public class CharacterPredationUnableAct : MonoBehaviour
 	private float m_rotateY = 0;
 
 	/// <summary>無視レイヤ.</summary>
-	private int m_ignorLayer = LayerMask.NameToLayer("CharacterIgnore");
+	private int m_ignorLayer = -1;
 
 	/// <summary>プレイヤーの座標.</summary>
 	private Vector3 m_PlayerPosition = Vector3.zero;
@@ -117,6 +117,11 @@ public class CharacterPredationUnableAct : MonoBehaviour
 		m_owner.Idle();   //待機にする
 
 		m_isEnable = true; // 動かない用のフラグを立てる
+	}
+
+	private void Awake()
+	{
+		m_ignorLayer = LayerMask.NameToLayer("CharacterIgnore");
 	}
 
 	private void Update()
