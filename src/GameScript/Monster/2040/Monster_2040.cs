@@ -311,7 +311,12 @@ public class Monster_2040 : Monster_2000
     public void OmegaSetJumpCornerTarget(bool oppositeSide)
     {
         stageTargetPos = OmegaTargetClosestStageCorner();
-        if (oppositeSide) stageTargetPos *= -1;
+        if (oppositeSide)
+        {
+            // 中心を挟んだ反対側の点（端: 0<->3, 1<->2 / 中腹: 0<->1, 2<->3）
+            int cornerIndex = Array.IndexOf(OmegaStageCornerList, stageTargetPos);
+            stageTargetPos = cornerIndex >= 0 ? OmegaStageCornerList[cornerIndex ^ 3] : OmegaStageMidpointList[Array.IndexOf(OmegaStageMidpointList, stageTargetPos) ^ 1];
+        }
         SendWarpPosition();
     }
 
@@ -402,20 +407,21 @@ public class Monster_2040 : Monster_2000
         // ネストラムからプレイヤーへの方向とのずれが最も小さい点を選ぶ
         Vector3 selectPos = new Vector3();
         float minAngle = float.MaxValue;
+        bool anyTargetable = Array.Exists(OmegaStageCornerList, CornerTargetable) || (!forceCorner && Array.Exists(OmegaStageMidpointList, CornerTargetable));
         foreach (Vector3 corner in OmegaStageCornerList)
         {
-            if (!CornerTargetable(corner)) continue;
+            if (anyTargetable && !CornerTargetable(corner)) continue;
             Vector3 forwardL = corner - myTransform.position, forwardR = targetPos - myTransform.position;
-            float angle = Vector3.Cross(forwardL, forwardR).magnitude;
+            float angle = Vector3.Angle(forwardL, forwardR);
             if (angle < minAngle) { selectPos = corner; minAngle = angle; }
         }
         if (!forceCorner)
         {
             foreach (Vector3 mid in OmegaStageMidpointList)
             {
-                if (!CornerTargetable(mid)) continue;
+                if (anyTargetable && !CornerTargetable(mid)) continue;
                 Vector3 forwardL = mid - myTransform.position, forwardR = targetPos - myTransform.position;
-                float angle = Vector3.Cross(forwardL, forwardR).magnitude;
+                float angle = Vector3.Angle(forwardL, forwardR);
                 if (angle < minAngle) { selectPos = mid; minAngle = angle; }
             }
         }
