@@ -53,7 +53,7 @@ public class UI_TownItemTab : UI_ItemTab {
 	
 	protected int GetMaxTargetItemCount()
 	{
-		return m_Items.Where(w=>w.CategoryGroup_ == ItemModel.Param.CategoryGroup.TownItem).Count();
+		return getDisplayItems().Count;
 	}	
 	
 	public override Vector3 GetItemPosOffset()
