@@ -184,7 +184,7 @@ public partial class Character : StageObject
 			AttackTable.Data attack = AttackTable.Datas[attackSkillId];
 
 			// 装備なしモーションを使うようにする
-			list = CardModel.Param.GetMotionNameFromActionId(attack.actionId, 0);
+			list.AddRange(CardModel.Param.GetMotionNameFromActionId(attack.actionId, 0));
 		}
 		return list;
 	}
