@@ -194,7 +194,7 @@ public static class InGameSkillUtillty
                 {
                     continue;
                 }
-                else if (IsInside(centerPoint, placementObj, searchRange))
+                else if (IsInside(centerPoint, placementObj, searchRange < 0f ? float.PositiveInfinity : searchRange))
                 {
                     breakableObjs.Add(placementObj);
                 }
@@ -225,7 +225,7 @@ public static class InGameSkillUtillty
             return charactersList;
         }
 
-        return null;
+        return (searchRange < 0f) ? charactersList : null;
     }
 
     /// <summary>
