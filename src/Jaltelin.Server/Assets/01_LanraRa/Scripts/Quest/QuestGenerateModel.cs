@@ -1878,10 +1878,13 @@ public class QuestGenerateModel : BaseModel
 				cardIds.Add(enemy.cardId);
 			}
 
-			foreach (var t in stageTreasures.FindAll(
-				(i) => (i.treasureDatas[0].cardId > 0)))
+			foreach (var t in stageTreasures)
 			{
-				cardIds.Add(t.treasureDatas[0].cardId);
+				foreach (var d in t.treasureDatas.FindAll(
+					(i) => (i.cardId > 0)))
+				{
+					cardIds.Add(d.cardId);
+				}
 			}
 
 			foreach (var o in stageObjects.FindAll(
@@ -2565,6 +2568,10 @@ public class QuestGenerateModel : BaseModel
 
 			foreach ( int adId in lsAttackTableId )
 			{
+				if ( !AttackTable.Datas.ContainsKey( adId ) )
+				{
+					continue;
+				}
 				AttackTable.Data ad = AttackTable.Datas[ adId ];
 				for ( int i = 0; i < TouchActionLength; ++i )
 				{
@@ -2572,7 +2579,10 @@ public class QuestGenerateModel : BaseModel
 
 					ActionObjectTable ao = Singleton< CharacterManager >.I.LoadAction( actId ) as ActionObjectTable;
 
-					lsEffectId.AddRange( ao.GetEffectIds() );
+					if ( ao != null )
+					{
+						lsEffectId.AddRange( ao.GetEffectIds() );
+					}
 				}
 			}
 
@@ -2738,12 +2748,19 @@ public class QuestGenerateModel : BaseModel
 
 			foreach ( int adId in lsAttackTableId )
 			{
+				if ( !AttackTable.Datas.ContainsKey( adId ) )
+				{
+					continue;
+				}
 				AttackTable.Data ad = AttackTable.Datas[ adId ];
 				for ( int i = 0; i < TouchActionLength; ++i )
 				{
 					string actId = CharacterStateAction.GetTapActId( ad, i );
 					ActionObjectTable ao = Singleton< CharacterManager >.I.LoadAction( actId ) as ActionObjectTable;
-                    prefabIds.AddRange( ao.GetBulletPrefabIds() );
+                    if ( ao != null )
+                    {
+                        prefabIds.AddRange( ao.GetBulletPrefabIds() );
+                    }
 				}
 			}
         }
