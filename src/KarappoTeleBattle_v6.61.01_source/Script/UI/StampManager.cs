@@ -449,6 +449,8 @@ public class StampManager : Singleton<StampManager>
         if (parent != null)
         {
             StampObject stamp = stampMaker.CreateStamp(stampId, StampObject.StampStyleName.InGame, player);
+            if (stamp == null)
+                return;
             stamp.SetParent(parent);
             stamp.ShowStamp(null, -1);
 
