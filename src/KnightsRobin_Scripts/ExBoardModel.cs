@@ -257,7 +257,7 @@ public class ExBoardModel : BaseModel
 		if (exboard != null && exboard.HasSkill && exboard.fs1Type == 2) {
 			
 			var tType = PassiveSkill.TargetType.Own;
-			if (exboard.fs1Target.value == 1) {
+			if (exboard.fs1Target.value == 0) {
 				tType = PassiveSkill.TargetType.All;
 			}
 
