@@ -157,7 +157,9 @@ public class UI_QuestListTalkItem : UI_QuestListItem
 	//============================================================================
 	public void Open(CoopQuestModel.Quest quest, System.Action<UI_QuestListTalkItem, string> onButton = null)
 	{
-		m_Quest.questId		= quest.questId;
+		if (quest != null) {
+			m_Quest.questId		= quest.questId;
+		}
 
 		m_OnButtonAction	= onButton;
 		m_ButtonBG.collider.enabled = (m_OnButtonAction != null);
@@ -190,7 +192,7 @@ public class UI_QuestListTalkItem : UI_QuestListItem
 		m_SpriteGateway.gameObject.SetActive(false);
 
 		m_TextureRight.gameObject.SetActive(false);
-		if (quest.HasTalkImg == true) {
+		if (quest != null && quest.HasTalkImg == true) {
 			SetRightTexture(quest.GetTalkImgPath(), quest.GetTalkImgOffset());
 		}
 
