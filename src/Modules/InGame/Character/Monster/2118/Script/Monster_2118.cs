@@ -126,6 +126,7 @@ public class Monster_2118 : BossMonster {
         if( !this.GetParameter<bool>( PARAMETER_KEY_DEATH_CHANGE ) )
         {
             base.PlayMotionDieLoop();
+            return;
         }
         currentAnimationName = "anm_12118006_l";
         Motion.CrossFade(this.animation, currentAnimationName);
