@@ -68,6 +68,7 @@ public class UI_LocationDialogAddInfo : MonoBehaviour
 
 				//複製インスタンス化
 				GameObject cloneObj = Instantiate( m_ObjIconOriginal ) as GameObject;
+				cloneObj.SetActive( true );
 				cloneObj.transform.parent = m_ListPanel.cachedTransform;
 				float iconLocalPosX = baseLocalPos.x + posNum % m_maxIconNum * m_offsetX;
 				float iconLocalPosY = baseLocalPos.y - posNum / m_maxIconNum * m_offsetY;
