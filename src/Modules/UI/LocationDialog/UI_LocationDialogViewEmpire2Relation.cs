@@ -132,6 +132,7 @@ public class UI_LocationDialogViewEmpire2Relation : UI_LocationDialogViewBase
 		|| asset.asset == null
 		|| (m_DownloadTexture = asset.asset as Texture) == null)
 		{
+			Singleton<UIManager>.I.CommonUI.FrontalCollider	= false;
 			return;
 		}
 
