@@ -38,7 +38,10 @@ public class MonsterBehaviourMoveSpeed : MonsterBehaviour
 
     public void SetSpeedRate(float rate, float time)
     {
-        beforeSpeedRate = speedRate;
+        if (timer <= 0)
+        {
+            beforeSpeedRate = speedRate;
+        }
         speedRate = rate;
         timer = time;
     }
