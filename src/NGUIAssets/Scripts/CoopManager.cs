@@ -891,7 +891,7 @@ public partial class CoopManager : Singleton<CoopManager> {
 	public void CreateRoom(int questId, string partyNumber, RoomModel.SlotInfo.Status slotStatus, bool isEventQuest, bool isGuild, int userLobbyId, Action<bool> onComplete, bool isPublished = false)
 	{
 		NowStatus = RoomStatus.NONE;
-		StartCoroutine(RequestCoroutineCreateRoom(questId, partyNumber, slotStatus, isEventQuest, isGuild, userLobbyId, false, onComplete));
+		StartCoroutine(RequestCoroutineCreateRoom(questId, partyNumber, slotStatus, isEventQuest, isGuild, userLobbyId, isPublished, onComplete));
 	}
 
 	/// <summary>
