@@ -73,6 +73,10 @@ public class PassiveSkillModel : BaseModel
 		{
 			int first = this.passiveSkillSubGroupMasterArr.FindIndex(g => g.groupId == groupId);
 			int last = this.passiveSkillSubGroupMasterArr.FindLastIndex(g => g.groupId == groupId);
+			if (first < 0)
+			{
+				return new PassiveSkillSubGroup[0];
+			}
 
 			PassiveSkillSubGroup[] subGroupArr = this.passiveSkillSubGroupMasterArr.GetRange(first, last - first + 1).ToArray();
 
