@@ -324,6 +324,10 @@ public abstract class LockOnCtrl
 	public void HandlePlayEffectEvent(Coop_Model_LockOnAttack model)
 	{
 		StageObject stageObject = Singleton<StageManager>.I.GetStageObject(model.targetObjectId);
+		if (stageObject == null)
+		{
+			return;
+		}
 		EffectController effectController = LockOnCtrl.CreateEffect(stageObject, model.effectId);
 		effectController.SetLifeTime(model.effectLifeTime);
 	}
