@@ -102,6 +102,12 @@ public class PumpkinBombCage : PumpkinBomb
 
 	protected void TryDeleteBullet()
 	{
+		// オーナーがいない
+		if( Shooter == null )
+		{
+			return;
+		}
+
 		List<Character> targetList = GetEnemies();
 
 		for ( int i = 0; i < Util.Size( targetList ); i ++ )
