@@ -112,7 +112,9 @@ public class PumpkinBombComboCage : PumpkinBombCage
 			burst.o += m_buffLevel;
 
 			// 間隔を空けて出現させる
-			if ( this.CreateBurst( atkData, burst, boxCollider, Quaternion.identity ) )
+			var created = this.CreateBurst( atkData, burst, boxCollider, Quaternion.identity );
+			burst.o = number;
+			if ( created )
 			{
 				if ( burst.Interval > 0 && burstSpeed > 0 )
 				{
@@ -120,8 +122,6 @@ public class PumpkinBombComboCage : PumpkinBombCage
 					yield return new WaitForSeconds( waitTime );
 				}
 			}
-
-			burst.o = number;
 		}
 
 		RemoveBullet( 0 );
