@@ -315,7 +315,7 @@ namespace AISystem.Actions
 				}
 				score = 0;
 				foreach (var chara in friends) {
-					if (chara == null) {
+					if (chara == null || chara.IsDead()) {
 						continue;
 					}
 					
