@@ -47,7 +47,8 @@ public class RejectBurstParam
 		m_currentDamage = Mathf.Min( m_currentDamage + addDamage , m_lastPhaseDamage );
 
 		// 次のフェイズに移行したか
-		if( m_currentDamage >= ( m_params[m_currentPhase + 1] ).damageMax )
+		while( m_currentPhase + 1 < m_params.Count &&
+			m_currentDamage >= ( m_params[m_currentPhase + 1] ).damageMax )
 		{
 			UpdatePhase( m_currentPhase + 1 );
 		}
