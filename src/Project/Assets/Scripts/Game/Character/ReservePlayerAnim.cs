@@ -13,7 +13,7 @@ public class ReservePlayerAnim
 		// カードモデル
 		//-----------------
 		int cardId = -1;
-		if( parentPlayer.unit != null )
+		if( reservePlayer.unit != null )
 		{
 			cardId = reservePlayer.unit.Card.GetModelId();
 		}
