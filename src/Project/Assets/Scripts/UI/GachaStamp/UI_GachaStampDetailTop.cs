@@ -47,6 +47,7 @@ public class UI_GachaStampDetailTop : MonoBehaviour
 		else
 		{
 			//	ボタン位置修正
+			m_ButtonList.gameObject.SetActive(true);
 			m_ButtonList.transform.localPosition = new Vector3( 170, -300, 0 );
 			m_ButtonDetail.transform.localPosition = new Vector3( -170, -300, 0 ) ;
 		}
