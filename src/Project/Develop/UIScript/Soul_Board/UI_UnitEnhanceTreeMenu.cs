@@ -1429,6 +1429,10 @@ public partial class UI_UnitEnhanceTreeMenu : MonoBehaviour
 
 	public void OpenExBoardDetailAll(List<UI_UnitEnhanceTreeItem> items)
 	{
+		if (items == null || items.Count == 0)
+		{
+			return;
+		}
 		PreviewItems(items);
 		OpenUI_UnitEnhanceDetail();
 
