@@ -28,7 +28,7 @@ public partial class Player : Character
 	private void SetupSpecialAttackExtendData(Refer.SpecialActionType specialAction, ref float specialActionLimit)
 	{
 		var extData = GetExtendData();
-		int specialActionIdx = extData.GetSpecialAttackIdx((int)specialAction);
+		int specialActionIdx = extData != null ? extData.GetSpecialAttackIdx((int)specialAction) : -1;
 		if(0 <= specialActionIdx && extData.attack.chargeTime.Count > specialActionIdx)
 		{
 			specialActionLimit = extData.attack.chargeTime[specialActionIdx];
