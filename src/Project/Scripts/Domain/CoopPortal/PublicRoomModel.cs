@@ -10,7 +10,7 @@ namespace CoopPortal
     LobbyInfo m_Param;
     HelperInfo[] m_Member;
 
-    public string BannerImgPath { get{ return AreaModel.GetEventImageAssetPath( m_Param.locationInfo.bannerImg ); } }
+    public string BannerImgPath { get{ return ( m_Param.locationInfo != null ) ? AreaModel.GetEventImageAssetPath( m_Param.locationInfo.bannerImg ) : string.Empty; } }
     public int Difficulty { get { return m_Param.questInfo.difficulty; } }
     public string QuestName { get { return m_Param.questInfo.name; } }
     public RoomTag[] RoomTagList { get { return RoomFilterModel.IntToArray( m_Param.filterTag ); } }
