@@ -29,6 +29,7 @@ public class UI_AreaMenuRow : MonoBehaviour
 	public bool IsOpen { get { return CurrentViewState == ViewState.Open || CurrentViewState == ViewState.OpenMove; } }
 
 	private UnityEngine.Coroutine m_UpdatePosition;
+	private MonoBehaviour m_UpdatePositionOwner;
 
 	public float slidePosX;
 	private float defaultPosX;
@@ -229,11 +230,13 @@ public class UI_AreaMenuRow : MonoBehaviour
 		{
 			// AreaMenuはOutGameManagerがあると消えてしまうため、いつも消えないように指定しています
 			// nullチェックしないのはAreaMenuを自分で管理しなおすため
-			Singleton<OutGameManager>.I.StartCoroutine(_UpdatePosition(start, end, time, delay, onComplete, isEaseCirc));
+			m_UpdatePositionOwner = Singleton<OutGameManager>.I;
+			m_UpdatePosition = m_UpdatePositionOwner.StartCoroutine(_UpdatePosition(start, end, time, delay, onComplete, isEaseCirc));
 		}
 		else
 		{
-			StartCoroutine(_UpdatePosition(start, end, time, delay, onComplete, isEaseCirc));
+			m_UpdatePositionOwner = this;
+			m_UpdatePosition = StartCoroutine(_UpdatePosition(start, end, time, delay, onComplete, isEaseCirc));
 		}
 	}
 
@@ -241,7 +244,7 @@ public class UI_AreaMenuRow : MonoBehaviour
 	{
 		if (m_UpdatePosition != null)
 		{
-			StopCoroutine(m_UpdatePosition);
+			if (m_UpdatePositionOwner != null) { m_UpdatePositionOwner.StopCoroutine(m_UpdatePosition); }
 			m_UpdatePosition = null;
 		}
 	}
