@@ -171,6 +171,7 @@ public class UI_WeaponSlotOpenResult : MonoBehaviour
 						SceneManager.ChangeOutGame(OutGameManager.Scene.Fatal);
 					}
 				});
+				return;
 			}
 			SetupSkills();
 			SetupSkillDetailItems();
