@@ -223,7 +223,7 @@ public partial class Player : Character
     {
         float monsterRadius = monster.characterController.radius;
         Vector3 playerCenter = myTransform.position;
-        playerCenter.y = monsterRadius;
+        playerCenter.y += monsterRadius;
         Vector3 listDir = monster.myTransform.localPosition - myTransform.localPosition;
         listDir.y = 0f;
         float castDistance = listDir.magnitude;
