@@ -52,6 +52,7 @@ public class CharacterStatusDevilFreeze : CharacterStatus
 			}
 		}
 		
+		this.hit = hit;
 		this.Setup(owner, setTime,setDamageCount);
 	}
 
@@ -74,6 +75,7 @@ public class CharacterStatusDevilFreeze : CharacterStatus
 		}
 			
 		SetBadStatusTimeUpRate(owner, attacker);
+		this.hit = hit;
 		this.Setup(owner, setTime, setDamageCount);
 	}
 
