@@ -1479,7 +1479,13 @@ public class UI_Friend : UIController
 
                     // 該当データのDB処理エラー系は、エラー表示するだけ.
                     case App.Network.Error.ERR_FRIEND_UNFOLLOW_SET_DB_ERROR:
-                        Singleton<UIManager>.I.CommonUI.OpenDialog(Dialog.Type.OK, ret.Error, null);
+                        Singleton<UIManager>.I.CommonUI.OpenDialog(
+                                Dialog.Type.OK,
+                                ret.Error,
+                                new Action<Dialog.Result>(res =>
+                                    {
+                                        Singleton<UIManager>.I.CommonUI.FrontalCollider = false;
+                                    }));
                         break;
 
                     default:
@@ -1532,7 +1538,13 @@ public class UI_Friend : UIController
 
                     // 該当データのDB処理エラー系は、エラー表示するだけ.
                     case App.Network.Error.ERR_FRIEND_UNFOLLOW_SET_DB_ERROR:
-                        Singleton<UIManager>.I.CommonUI.OpenDialog(Dialog.Type.OK, ret.Error, null);
+                        Singleton<UIManager>.I.CommonUI.OpenDialog(
+                                Dialog.Type.OK,
+                                ret.Error,
+                                new Action<Dialog.Result>(res =>
+                                    {
+                                        Singleton<UIManager>.I.CommonUI.FrontalCollider = false;
+                                    }));
                         break;
 
                     default:
