@@ -176,6 +176,11 @@ public class UI_ShareHouseSns : MonoBehaviour
 
         // ローカルポジションを変えることで表示位置を決めているため、最初に初期化を行っておく
         OnMoveFooter(Vector3.zero);
+
+        if (type != UI_ShareHouseSnsFooterButton.Type.Mission)
+        {
+            Util.SafeInvoke(onOpenComplete);
+        }
     }
 
     // 画面を閉じる
