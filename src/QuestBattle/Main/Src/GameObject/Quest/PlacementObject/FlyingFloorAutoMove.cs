@@ -331,7 +331,7 @@ public class FlyingFloorAutoMove : PlacementObject
                 sp_move += transform.forward * (look_offset.z + look_offset_target_bias.z * target_search_last_radius);
 
                 var look = sp_move - transform.position;
-                look.y = transform.position.y;
+                look.y = 0;
 
                 float angle = Vector3.Angle(transform.forward, look.normalized);
 
