@@ -429,7 +429,7 @@ public class MountableCar : BreakableObjectBase
 		if (Singleton<StageManager>.IsValid ()) 
 		{
 			FieldCamera fieldCameraForDestroy = Singleton<StageManager>.I.mainCamera;
-			if (fieldCameraForDestroy)
+			if (fieldCameraForDestroy && isPostCamSaved)
 			{
 				fieldCameraForDestroy.endPolar.d = postCamD;
 				fieldCameraForDestroy.endPolar.v = postCamV;
@@ -611,6 +611,7 @@ public class MountableCar : BreakableObjectBase
 				postCamV = fieldCamera.endPolar.v;
 				postCamH = fieldCamera.endPolar.h;
 				postCamOfs = fieldCamera.lookOffset;
+				isPostCamSaved = true;
 				fieldCamera.endPolar.d = CamD;
 				fieldCamera.endPolar.v = CamV;
 				fieldCamera.endPolar.h = -(baseTransform.eulerAngles.y + 90);
@@ -1775,6 +1776,7 @@ public class MountableCar : BreakableObjectBase
 	float postCamV;
 	float postCamH;
 	Vector3 postCamOfs;
+	bool isPostCamSaved = false;
 
 	protected Vector3 speed = Vector3.zero;
 	Vector3 posPrev = new Vector3(0, 0, 0);
