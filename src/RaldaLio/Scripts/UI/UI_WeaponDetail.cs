@@ -777,7 +777,9 @@ public class UI_WeaponDetail : MonoBehaviour
 			));
 		}
 
-		SetTotalEvolutionRequireGold();
+		if (m_Type == Type.Evolve) {
+			SetTotalEvolutionRequireGold();
+		}
 	}
 	
 	private void SetTotalEvolutionRequireGold(){
