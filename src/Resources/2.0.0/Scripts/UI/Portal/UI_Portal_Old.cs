@@ -521,20 +521,20 @@ public class UI_Portal_Old : UIController {
 			};
 
 			iTween.MoveTo(m_HeaderInfo, iTween.Hash(
-				"x", Vector3.left * m_EaseHeaderOffset,
+				"x", -m_EaseHeaderOffset,
 				"islocal", true, "time", m_EaseTimePanelOut,
 				"easetype", m_EaseTypeHeaderOut,
 				"oncomplete", checker));
 
 			iTween.MoveTo(m_NumPanel, iTween.Hash(
-				"x", Vector3.left * m_EasePanelOffset,
+				"x", -m_EasePanelOffset,
 				"islocal", true, "time", m_EaseTimePanelOut,
 				"easetype", m_EaseTypePanelOut,
 				"oncomplete", checker));
 
 			iTween.MoveTo(m_FooterInfo, iTween.Hash(
-				"y", Vector3.down * m_EaseFooterOffset,
-				"islocal", true, "time", m_EaseTypeFooterOut,
+				"y", -m_EaseFooterOffset,
+				"islocal", true, "time", m_EaseTimeFooterOut,
 				"easetype", m_EaseTypeFooterOut,
 				"oncomplete", checker));
 		}
@@ -1988,6 +1988,7 @@ public class UI_Portal_Old : UIController {
 						SceneManager.ChangeOutGame(OutGameManager.Scene.Fatal);
 					}
 				});
+				return;
 			}
 			
 			onLoaded();
