@@ -81,6 +81,7 @@ public class UI_TradeDialog : MonoBehaviour
 			{
 				if (this)
 				{
+					Singleton<UIManager>.I.CommonUI.FrontalCollider = false;
 					if (asset.Error != App.Network.Error.NONE)
 						return;
 					Texture2D texture = asset.asset as Texture2D;
