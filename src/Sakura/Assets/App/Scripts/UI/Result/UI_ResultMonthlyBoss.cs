@@ -324,7 +324,7 @@ public class UI_ResultMonthlyBoss : MonoBehaviour
 
         m_ratingAfter.gameObject.SetActive(false);
 
-        int ratingIndex = m_rewards.rate.before >= m_rewards.rate.after ? 
+        int ratingIndex = m_rewards.rate.before <= m_rewards.rate.after ? 
             m_rewards.rate.before != m_rewards.rate.after ? 2 : 1 : 0; // index:1=前回と評点に変更なし. index:2=前回から評点UP. index:0=前回から評点DOWN.
 		for (int index=0; index < m_rationgMarks.Length; ++index)
 		{
