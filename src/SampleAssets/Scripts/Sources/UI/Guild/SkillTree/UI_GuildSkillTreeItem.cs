@@ -60,7 +60,9 @@ public class UI_GuildSkillTreeItem : MonoBehaviour {
 			m_Gem.transform.localScale = Vector3.one;
 		}
 		
-		m_Gem.Setup(m_Skill, m_ParentTree);
+		if (m_Gem != null) {
+			m_Gem.Setup(m_Skill, m_ParentTree);
+		}
 
 		UpdateView();
 	}
@@ -75,7 +77,9 @@ public class UI_GuildSkillTreeItem : MonoBehaviour {
 	public void SetPrevItem( UI_GuildSkillTreeItem prevItem ) {
 		m_PrevItem = prevItem;
 		SetPrevPoint( prevItem.transform );
-		m_Gem.SetPrev(m_PrevItem.m_Skill);
+		if (m_Gem != null) {
+			m_Gem.SetPrev(m_PrevItem.m_Skill);
+		}
 
 		UpdateView();
 	} 
@@ -173,6 +177,8 @@ public class UI_GuildSkillTreeItem : MonoBehaviour {
 
 		palseBlight = nd * 0.2f;
 
-		m_Gem.SetPalse (nd);
+		if (m_Gem != null) {
+			m_Gem.SetPalse (nd);
+		}
 	}
 }
