@@ -285,6 +285,10 @@ public class UI_GachaCharaCrystal : MonoBehaviour
                         step = Step.Start;
                     });
                 }
+                else
+                {
+                    step = Step.Start;
+                }
                 break;
             case Step.Loading:
                 break;
