@@ -604,6 +604,11 @@ public class UserController : UserControllerBase
 
 	protected virtual void SetupComboUpAfterSpecialAttack(int weaponIndex, int cardSubType)
 	{
+		int id;
+		for (int i = 0; i < atkInfoIds.Count; i++) {
+			id = atkInfoIds[i];
+			atkInfos[id].comboUpAfterSpecialAttack.Clear();
+		}
 		int time = 0;
 		for (int i = 0; i < 39; i++) {
 			if (0 < cardSubType) {
@@ -3011,7 +3016,7 @@ public class UserController : UserControllerBase
 
 			// ユニットデータから指定秒数を抽出 ぷにコン表示
 			var extendData = player.GetExtendData();
-			if (extendData != null && extendData.attack.drawingPuniconTime.Count > 0) {
+			if (extendData != null && state.Skill != null && extendData.attack.drawingPuniconTime.Count > 0) {
 				int idx = extendData.GetSpecialAttackIdx(state.Skill.subType);
 				if (0 <= idx && extendData.attack.drawingPuniconTime.Count > idx ) {
 					float requireTime = extendData.attack.drawingPuniconTime[idx];
