@@ -66,7 +66,7 @@ public class AdditionalEventButtonInfo
 		private static void SetDataValue(AdditionalEventButtonInfo info, string[] value)
 		{
 			for (int valueArrayIndex = 0; valueArrayIndex < value.Length; valueArrayIndex++) {
-				string[] splitedValue = value[valueArrayIndex].Split(KEYVAL_SEPARATOR);
+				string[] splitedValue = value[valueArrayIndex].Split(new char[] { KEYVAL_SEPARATOR }, 2);
 
 				if (splitedValue.Length < 2) {
 					continue;
