@@ -68,8 +68,8 @@ public class StatusAilmentCondition
 
             actionSkillUpRate = ps.StatusAilmentUpActionSkillRate;
             damageCutRate = ps.StatusAilmentUpDamageCutRate;
-            StatusAilmentUpElementUpRateArray = ps.StatusAilmentUpElementUpRateArray;
-            StatusElementDamageCutRateArray = ps.StatusDamageElementDamageCutRateArray;
+            StatusAilmentUpElementUpRateArray = (float[])ps.StatusAilmentUpElementUpRateArray.Clone();
+            StatusElementDamageCutRateArray = (float[])ps.StatusDamageElementDamageCutRateArray?.Clone();
             badStatusBlock = ps.StatusAilmentBadStatusBlock;
             downStatusBlock = ps.StatusAilmentDownStatusBlock;
             int max = Enum.GetNames(typeof(Refer.ElementType)).Length;
@@ -295,8 +295,7 @@ public class StatusAilmentCondition
     {
         float value = 0.0f;
         foreach (var param in ConditionStatus.Values) {
-            CharacterStatus status = chara.GetStatus(param.targetStatus);
-            if (status != null) {
+            if (CheckTargetStatus(chara, param)) {
                 value += param.StatusAilmentUpElementUpRateArray[targetElement];
             }
         }
