@@ -35,10 +35,16 @@ public class LockonBulletController : BulletController
 
     protected override void Update()
     {   
-        myTransform.LookAt(LockonTarget.transform.position);
+        if (LockonTarget != null)
+        {
+            myTransform.LookAt(LockonTarget.transform.position);
+        }
 
         base.Update();
-        bezier.p3 = LockonTarget.transform.position;
+        if (LockonTarget != null)
+        {
+            bezier.p3 = LockonTarget.transform.position;
+        }
         var t = Mathf.Clamp01(timer / burstLimitTime);
         Vector3 point=bezier.GetPointAtTime(t);
 
