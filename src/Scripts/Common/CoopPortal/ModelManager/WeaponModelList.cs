@@ -76,7 +76,7 @@ namespace CoopPortal
             var resultList = this.Where(w => w.WeaponType == type).Select(w => w.Param).ToList();
             var defaultWeapon = global::WeaponModel.GetDefaultWeapon(type);
 
-            if (defaultWeapon != null)
+            if (isInDefault && defaultWeapon != null)
             {
                 resultList.Insert(0, defaultWeapon);
             }
