@@ -160,6 +160,8 @@ public class TravelListMenu : MonoBehaviour
 		// フレンドお気に入り表示フラグ
 		Singleton<GlobalDataManager>.I.IsFavoriteFriendOpen = friendModel.result.IsFavoriteOpen;
         this.m_PageNumMax = friendModel.result.pageNumMax;
+        m_FriendInfoLists.Clear();
+        m_LoadingPageIndex = -1;
         m_FriendInfoLists.Add(friendModel.result.friendInfoList);
 
         // アイテムリスト最上部のみ別座標
