@@ -225,6 +225,10 @@ namespace CoopPortal
 
 				Singleton<ResourceManager>.I.LoadAsyncRequest(path, this, (asset) =>
 					{
+						if ((asset == null) || (asset.asset == null)) {
+							Util.SafeInvoke (onComplete);
+							return;
+						}
 						if (m_renderTexture) {
 							GameObject.Destroy (m_renderTexture);
 						}
@@ -238,7 +242,12 @@ namespace CoopPortal
 						m_locationPrefab.transform.SetParent (Singleton<OutGameManager>.I.transform, false);
 
 						// ロケーションカメラ取って来る
-						Camera  locationCamera = m_locationPrefab.transform.FindChild ("BGCamera").GetComponent<Camera> ();
+						Transform bgCameraTrans = m_locationPrefab.transform.FindChild ("BGCamera");
+						Camera  locationCamera = (bgCameraTrans != null) ? bgCameraTrans.GetComponent<Camera> () : null;
+						if (locationCamera == null) {
+							Util.SafeInvoke (onComplete);
+							return;
+						}
 						var rect = locationCamera.rect;
 						// Cameraとテクスチャを関連付ける
 						locationCamera.targetTexture = m_renderTexture;
@@ -318,6 +327,8 @@ namespace CoopPortal
 		{
 			if (m_RaidStatusView == null)
 			{
+				Util.SafeInvoke(onComplete);
+				Util.SafeInvoke(onCompleteDestroyAct);
 				return;
 			}
 			m_RaidStatusView.UpdateRaidStatusView(raidBossData, onComplete, onCompleteDestroyAct);
