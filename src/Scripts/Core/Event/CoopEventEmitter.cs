@@ -36,6 +36,7 @@ public abstract class CoopEventEmitter : UnityEngine.MonoBehaviour
 			if (!Singleton<StageManager>.IsValid() || !Singleton<StageManager>.I.IsUserControlable())
 			{
 				yield return new WaitForEndOfFrame(); 
+				continue;
 			}
 
 			var model = this.CreateCoopEvent();
