@@ -424,7 +424,12 @@ public partial class Player : Character
         }
 
         //向きを合わせる
-        csa.moveRotation = Quaternion.Euler( pursuitOnHitPosition.normalized - myTransform.forward );
+        Vector3 lookDir = pursuitOnHitPosition - myTransform.position;
+        lookDir.y = 0;
+        if (lookDir.sqrMagnitude > 0.0f)
+        {
+            csa.moveRotation = Quaternion.FromToRotation( myTransform.forward, lookDir );
+        }
 
         //そこに辿り着くだけの移動速度を求め
         Vector3 d = pursuitOnHitPosition;
