@@ -110,7 +110,7 @@ public class UI_InGameRacingRemainStart : MonoBehaviour
                 break;
             case SubState.end:
                 {
-                    Close(null);
+                    Close(onComplete);
                 }
                 break;
         }
