@@ -66,7 +66,7 @@ public class SpecialActionParry : SpecialAction
         }
         else
         {
-            motionName = owner.GetSkillChargeMotion();
+            judgingMotionName = owner.GetSkillChargeMotion();
         }
 
         GameObject obj = Instantiate( Resources.Load( "Common/Prefabs/ParryFont" ) )as GameObject;
