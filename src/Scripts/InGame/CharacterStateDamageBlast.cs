@@ -25,6 +25,8 @@ public class CharacterStateDamageBlast : CharacterState
 
     public override void Start()
     {
+        this.timer = 0f;
+        this.isStandUp = false;
         owner.OnStateDamageBlastStart();
         owner.MoveSpeed = Velocity.magnitude;
         owner.MoveDirection = owner.MoveSpeed > 0f ? Velocity / owner.MoveSpeed : Vector3.zero;
