@@ -27,6 +27,7 @@ public class CharacterStateDamageUpper : CharacterState
         owner.OnStateDamageBlastStart();
         owner.MoveSpeed = 0f;
         Velocity = Vector3.up * UPPER_SPEED;
+        this.isStandUp = false;
     }
 
     public override IState Update()
