@@ -258,6 +258,11 @@ public class CharacterStateStandbyCannonWarp : CharacterStateStandbyWarp
     /// <summary>位置補正</summary>
     private void CorrectPosition()
     {
+        if (CannonWarp == null)
+        {
+            return;
+        }
+
         // 角度
         owner.myTransform.rotation = CannonWarp.axisY.rotation;
         owner.myTransform.position = new Vector3(CannonWarp.myTransform.position.x, 0.3f, CannonWarp.myTransform.position.z);
