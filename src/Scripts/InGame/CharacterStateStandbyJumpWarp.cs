@@ -122,7 +122,10 @@ public class CharacterStateStandbyJumpWarp : CharacterStateStandbyWarp
         // 親を戻す
         owner.myTransform.parent = CharacterManager.I.FriendRootTransform;
 
-        ResetScale();
+        if (JumpWarp != null)
+        {
+            ResetScale();
+        }
 
         if (CoopManager.I.IsCoop && JumpWarp != null)
         {
@@ -212,6 +215,11 @@ public class CharacterStateStandbyJumpWarp : CharacterStateStandbyWarp
 
     private void CorrectPosition()
     {
+        if (JumpWarp == null)
+        {
+            return;
+        }
+
         // 角度
         owner.myTransform.rotation = JumpWarp.axisY.rotation;
         owner.myTransform.position = new UnityEngine.Vector3(JumpWarp.myTransform.position.x, 0.3f, JumpWarp.myTransform.position.z);
