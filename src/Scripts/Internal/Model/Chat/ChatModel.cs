@@ -10,7 +10,7 @@ namespace Chat
         }
     }
 
-    [UnityEngine.SerializeField]
+    [System.Serializable]
     public class ChatInfo
     {
         public int LeaderChara;
