@@ -119,7 +119,7 @@ public class Monster_1059 : MiddleMonster
 		}
 		if (!StageManager.IsUseVal1SpawnTrigger((Refer.SpawnTrigger)this.stageEnemyData.data.appear))
 		{
-			this.angryCountDownTimer = this.stageEnemyData.data.val1;
+			this.angryCountDownTime = this.stageEnemyData.data.val1;
 		}
 		if (!StageManager.IsUseVal2SpawnTrigger((Refer.SpawnTrigger)this.stageEnemyData.data.appear))
 		{
