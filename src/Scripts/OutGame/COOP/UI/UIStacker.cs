@@ -84,7 +84,7 @@ namespace CoopPortal
 		private bool IsToSameUI(Type nextType)
 		{
 			var curType = this.PeekType();
-			var isSame = curType == nextType;
+			var isSame = nextType != null && curType == nextType;
 			if(isSame)
 			{
 				// 重複許可チェック
@@ -127,7 +127,10 @@ namespace CoopPortal
 
 			{
 				var ui = this.PeekOrPush(type, prefab);
-				yield return StartCoroutine(ui.Show(param));
+				if (ui != null)
+				{
+					yield return StartCoroutine(ui.Show(param));
+				}
 			}
 
 			yield return StartCoroutine(this.OnPostChange());
@@ -248,7 +251,7 @@ namespace CoopPortal
 
 		private IStackableUI PeekOrPush(Type type, UnityEngine.Object prefab)
 		{
-			var isStacked = this.IsStacked(type, prefab.name);
+			var isStacked = this.IsStacked(type, prefab != null ? prefab.name : null);
 			if (!isStacked)
 			{
 				return this.InstantiatePush(type, prefab);
