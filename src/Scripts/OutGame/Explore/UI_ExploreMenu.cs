@@ -687,6 +687,7 @@ public partial class UI_ExploreMenu : MonoBehaviour
                 break;
                 default:
                 {
+                    Singleton<UIManager>.I.CommonUI.FrontalCollider = false;
                     Singleton<UIManager>.I.CommonUI.OpenDialog (Dialog.Type.YesNo, ret.Error, (sel) =>
                     {
                         if(sel == Dialog.Result.Yes)
