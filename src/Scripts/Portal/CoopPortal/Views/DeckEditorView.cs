@@ -306,6 +306,7 @@ public class DeckEditorView : StackableViewBase{
 					SceneManager.ChangeOutGame(OutGameManager.Scene.Fatal);
 				}
 			});
+			yield break;
 		}
 		m_UnitEditList.SetupWeapon(unit.Param, weapon.Param);
 
