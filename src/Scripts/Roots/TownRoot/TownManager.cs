@@ -44,6 +44,10 @@ public partial class TownManager : Singleton<TownManager>
 				{
 					SetWaitRequest(false);
 					StartBuildingComposeActing(ret);
+					if (oncomplete != null)
+					{
+						oncomplete();
+					}
 				}
 			},
 			string.Empty
