@@ -180,6 +180,10 @@ public class UI_VoteMatchUpResultView : UI_VoteMatchUpViewBase
 	{
 		m_Work = work;
 
+		m_SectionIndex = 0;
+		m_StartIndex = 0;
+		m_VisibleCount = 0;
+
 		SetupResultNormal(round);
 	}
 
