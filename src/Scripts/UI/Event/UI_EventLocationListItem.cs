@@ -302,7 +302,8 @@ public class UI_EventLocationListItem : MonoBehaviour
 
         if (m_LoadBannerImageRoutine != null)
         {
-            StopCoroutine(m_LoadBannerImageRoutine);
+            if (ResourceManager.IsValid())
+                ResourceManager.I.StopCoroutine(m_LoadBannerImageRoutine);
 
             // イベント遷移時にロード中だったらダウンロードもキャンセル処理を行う
             if (ResourceManager.IsValid() && ResourceManager.I.m_IsExec)
@@ -314,7 +315,8 @@ public class UI_EventLocationListItem : MonoBehaviour
 
         if (m_LoadStampPrefabRoutine != null)
         {
-            StopCoroutine(m_LoadStampPrefabRoutine);
+            if (ResourceManager.IsValid())
+                ResourceManager.I.StopCoroutine(m_LoadStampPrefabRoutine);
 
             // イベント遷移時にロード中だったらダウンロードもキャンセル処理を行う
             if (ResourceManager.IsValid() &&
