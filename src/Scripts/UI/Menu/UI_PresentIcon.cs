@@ -490,9 +490,16 @@ public class UI_PresentIcon : MonoBehaviour
 	protected string m_pathAsset;
 	
 	private bool m_isThunmbNail = false;
+
+	private GameObject m_unitListItemObject;
 	
 	public virtual void SetPresent(IconInfo info, int num = 0)
 	{
+		if (m_unitListItemObject != null)
+		{
+			UnityEngine.Object.Destroy(m_unitListItemObject);
+			m_unitListItemObject = null;
+		}
 		m_SpriteIcon.gameObject.SetActive(false);
 		m_SpriteIconSmall.gameObject.SetActive(false);
 		m_TextureIcon.gameObject.SetActive(false);
@@ -528,6 +535,7 @@ public class UI_PresentIcon : MonoBehaviour
 			{
 				// プレゼントのカードアイコン.
 				GameObject itemObject = UnityEngine.Object.Instantiate(UnityEngine.Resources.Load("UI/Prefabs/UI_UnitListItem")) as GameObject;
+				m_unitListItemObject = itemObject;
 				itemObject.transform.parent = m_PlaceUnitListItem.transform;
 				itemObject.transform.localScale = Vector3.one;
 				itemObject.transform.localPosition = Vector3.zero;
