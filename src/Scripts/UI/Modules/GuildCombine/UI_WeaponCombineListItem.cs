@@ -111,6 +111,7 @@ public class UI_WeaponCombineListItem : MonoBehaviour
 		//属性
 		if(m_SpriteTypeIcon != null)
 		{
+			m_SpriteTypeIcon.gameObject.SetActive(true);
 			m_SpriteTypeIcon.spriteName = m_Weapon.GetSpriteElmName();
             int lv = m_Weapon.advancedJobLevel;
             m_weaponIconAdjuster.Apply(lv,m_SpriteTypeIcon);
@@ -152,6 +153,14 @@ public class UI_WeaponCombineListItem : MonoBehaviour
 
 		m_Starts[0].gameObject.SetActive(false);
         m_SpriteFrame.spriteName = m_DefaultFrameName;
+        if (m_SpriteElemIcon != null)
+        {
+            m_SpriteElemIcon.gameObject.SetActive(false);
+        }
+        if (m_SpriteBG != null)
+        {
+            m_SpriteBG.spriteName = "pl_weaponframe";
+        }
 
 		//属性
 		if(m_SpriteTypeIcon != null)
@@ -496,7 +505,7 @@ public class UI_WeaponCombineListItem : MonoBehaviour
 		m_Starts[0].alpha = 1.0f;
 		if(m_SpriteCustomIcons != null && m_SpriteCustomIcons.Count > 0)
 		{
-        	m_SpriteCustomIcons[0].gameObject.SetActive(false);
+        	m_SpriteCustomIcons.ForEach(icon => icon.gameObject.SetActive(false));
 			if(m_Weapon != null)
 			{
 				// カスタムIcon表示設定
