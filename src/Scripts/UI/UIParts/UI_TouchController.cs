@@ -25,6 +25,10 @@ public class UI_TouchController : MonoBehaviour
 	
 	public UI_TouchController()
 	{
+	}
+
+	protected virtual void Awake()
+	{
 		if(Application.isPlaying && Singleton<UIManager>.IsValid())
 		{
 			SetTouchArea(AreaType.All);
