@@ -209,6 +209,7 @@ public class UI_ResultTimeAttack : UI_ResultGameTypeBase
 	// カード
 	protected virtual void SumupCard()
 	{
+		if (m_GetCards == null) return;
 		foreach (var card in m_GetCards)
 		{
 			var query = Singleton<GlobalDataManager>.I.m_Player.stockCards.Where(c => c.ucId == card);
@@ -224,6 +225,7 @@ public class UI_ResultTimeAttack : UI_ResultGameTypeBase
 	// 武器
 	protected virtual void SumupWeapon()
 	{
+		if (m_GetWeapons == null) return;
 		foreach (var weapon in m_GetWeapons)
 		{
 			var query = Singleton<GlobalDataManager>.I.m_Player.stockWeapons.Where(w => w.uwId == weapon);
@@ -241,6 +243,7 @@ public class UI_ResultTimeAttack : UI_ResultGameTypeBase
 	// アイテム
 	protected virtual void SumupItem()
 	{
+		if (m_GetItems == null) return;
 		var groups = m_GetItems.GroupBy(i => i);
 		var counts = groups.Select(g => new { iId = g.Key, num = g.Count() });
 		foreach (var item in counts)
