@@ -79,6 +79,7 @@ public class UI_TextureDialog : MonoBehaviour
 		m_OnCancel = onOk;
 
 		m_TextureList.Clear();
+		m_NowPage = 1;
 
 		m_MenuBase.SetActive( false );
 		UIManager.I.CommonUI.FrontalCollider = true;
@@ -98,6 +99,8 @@ public class UI_TextureDialog : MonoBehaviour
 				{
 					if ( assets.Error != App.Network.Error.None )
 					{
+						UIManager.I.CommonUI.FrontalCollider = false;
+						Close();
 						return;
 					}
 
@@ -274,6 +277,13 @@ public class UI_TextureDialog : MonoBehaviour
 
 	private void MakePageDot()
 	{
+		if ( m_PageDotList != null )
+		{
+			foreach ( var dot in m_PageDotList )
+			{
+				GameObject.Destroy( dot.gameObject );
+			}
+		}
 		m_PageDotList = new List<UISprite>();
 
 		int page = m_TextureList.Count;
