@@ -73,8 +73,17 @@ public class UI_UnitMenu : MonoBehaviour,EquipmentSet.IManagerObserver {
     m_isCloseEquipmentSet = isClose;
   }
 
+  private bool m_OpenEnableJoin = true;
+  private bool m_OpenEnableLeave = true;
+  private bool m_OpenDisableButton = false;
+  private bool m_OpenDiableSoul = false;
+
   public void Open(UnitModel.Param unit, bool enableJoin = true, bool enableLeave = true, bool disableButton = false, bool diableSoul = false)
   {
+    m_OpenEnableJoin = enableJoin;
+    m_OpenEnableLeave = enableLeave;
+    m_OpenDisableButton = disableButton;
+    m_OpenDiableSoul = diableSoul;
 
     m_Unit = unit;
 
@@ -454,7 +463,7 @@ public class UI_UnitMenu : MonoBehaviour,EquipmentSet.IManagerObserver {
 
       if (unit != null)
       {
-        Open(unit);
+        Open(unit, m_OpenEnableJoin, m_OpenEnableLeave, m_OpenDisableButton, m_OpenDiableSoul);
 
         Util.SafeInvoke(m_OnClickCostumeChange);
 
