@@ -515,8 +515,8 @@ public class UI_UnitDetail : MonoBehaviour
         string noSkillMsg = Singleton<MessageManager>.I.GetMessage(Message.Common_msg.HUD_NOSKILL_L);
         string PASSIVE_SKILL = Singleton<MessageManager>.I.GetMessage(Message.Common_msg.CMN_PASSIVE_SKILL);
 
-        m_LabelWeapomName.text = weaponData.name;
-        m_LabelWeapomLevel.text = string.Format("Lv.{0}", weaponData.level);
+        m_LabelWeapomName.text = weaponData != null ? weaponData.name : string.Empty;
+        m_LabelWeapomLevel.text = weaponData != null ? string.Format("Lv.{0}", weaponData.level) : string.Empty;
         m_LabelWeapomDescription.text = "-";
 
         bool hasWeaponSkill = weaponData != null ? weaponData.HasWewponSkill : false;
@@ -571,7 +571,7 @@ public class UI_UnitDetail : MonoBehaviour
 
         if (m_WeapomPowerUpIcon != null)
         {
-            m_WeapomPowerUpIcon.SetActive(weaponData.IsPowerUpByDedicatedWeapon(unitParam));
+            m_WeapomPowerUpIcon.SetActive(weaponData != null && weaponData.IsPowerUpByDedicatedWeapon(unitParam));
         }
     }
 
