@@ -1903,7 +1903,9 @@ public class Command_REWARDCHARA : CommandBase
 
     public override bool Skip()
     {
+        owner.m_IsRewardSkipping = true;
         Play();
+        owner.m_IsRewardSkipping = false;
         return m_IsSkipOK;
     }
 
@@ -3343,6 +3345,9 @@ protected List<CommandBase> m_Commands = new List<CommandBase>();
 // 実行中のコマンド番号
 protected int m_CommandIndex = -1;
 
+// 報酬キャラコマンドのスキップ処理中か
+private bool m_IsRewardSkipping = false;
+
 // コントローラ
 public Controller m_Controller = new Controller();
 
@@ -4101,7 +4106,10 @@ public bool OpenRewardChara( int modelId
     }
     else 
     {
-        this.Next();
+        if (!m_IsRewardSkipping)
+        {
+            this.Next();
+        }
     }
 
     return bReward;
@@ -4388,8 +4396,10 @@ private void ParseEventData(string text, Action onComplete)
             }
         }
     }
-    catch (Exception)
+    catch (Exception e)
     {
+        Debug.LogError("ParseEventData failed at " + commandName + ": " + e.Message);
+        hasInvalid = true;
     }
 
     if (!hasInvalid || hasImportant)
