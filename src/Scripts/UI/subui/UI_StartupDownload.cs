@@ -82,7 +82,7 @@ public class UI_StartupDownload : UIController {
 					this.nums.gameObject.SetActive(true);
 					this.checkNum = dList.Count;
 					ResourceManager.I.LoadAsyncRequest (dList, GlobalDataManager.I, (assets) => {
-						if (asset.Error != App.Network.Error.None){
+						if (assets.Error != App.Network.Error.None){
 							OutGameManager.I.ChangeScene (OutGameManager.Scene.Fatal);
 						} else {
 							ChangeScene();
