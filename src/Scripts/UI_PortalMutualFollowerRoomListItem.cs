@@ -97,6 +97,11 @@ public class UI_PortalMutualFollowerRoomListItem : MonoBehaviour
 			m_ObjIconNohelper.SetActive(false);
 		}
 
+		if (this.FriendInfo == null)
+		{
+			return;
+		}
+
 		GameObject obj = Instantiate(Resources.Load("UI/Prefabs/UI_UnitListItem")) as GameObject;
 		obj.transform.parent = m_UnitIconParent.transform;
 		obj.transform.localScale = Vector3.one;
