@@ -89,6 +89,7 @@ public class UI_PortalOpenOnlineDialog : MonoBehaviour
 				}
 				);
 
+			retType = UI_PortalRoomMenu.OpenSlotType.NONE;
 			Close();
 			break;
 
