@@ -263,6 +263,10 @@ public class UI_WeaponSkillDetail : MonoBehaviour
 		{
 			m_accessories = m_Unit.Accessories;
 		}
+		else
+		{
+			m_accessories = new List<AccessoryModel.Param>();
+		}
         m_OnClose = onComplete;
         m_ForceNoDetailFlag = forceNoDetail;
 		bool acsFlag = isShowAccessory && unit != null;
