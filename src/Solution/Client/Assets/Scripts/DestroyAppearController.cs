@@ -276,7 +276,7 @@ public class DestroyAppearController : PlacementObject {
 
 	protected void OnTriggerStay(Collider collider)
 	{
-		if (!IsPlayerCollider(collider))
+		if (this.isActiveControll || !IsPlayerCollider(collider))
 		{
 			return;
 		}
