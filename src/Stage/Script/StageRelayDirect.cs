@@ -200,6 +200,8 @@ public class StageRelayDirect
 				}
 			};
 
+			if (m_Owner.NextPlayer == null)
+				return;
 			string nextAnimName = Singleton<InGameManager>.I.generate.GetRelayActionName(m_Owner.NextPlayer.unit.Card.cId, QuestGenerateModel.RelayQuestAction.FloorInActionIndex);
 			var nextActionState = m_Owner.NextPlayer.PlayActionPath(nextAnimName, Character.ActingActionMode.IsCancelable, true);
 			nextActionState.isChangeIdleAfterAction = false;
@@ -335,7 +337,8 @@ public class StageRelayDirect
 		void OnCompleteFadeOut()
 		{
 			m_IsCompleteFadeOut = true;
-			m_Owner.NextPlayer.Idle(false);
+			if (m_Owner != null && m_Owner.NextPlayer != null)
+				m_Owner.NextPlayer.Idle(false);
 		}
 
 		public override System.Type GetNext()
