@@ -245,6 +245,7 @@ public class StampMaker : MonoBehaviour {
 
 		do 
 		{
+			isStampLoadFinish = false;
 			Singleton<ResourceManager>.I.LoadAsyncRequest(imgPaths, this, (imgAsset) => {
 				if (Singleton<StampManager>.IsValid() ){
 					Singleton<StampManager>.I.AddStampData(imgAsset, stampList);
