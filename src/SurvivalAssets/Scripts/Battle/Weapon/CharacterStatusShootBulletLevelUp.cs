@@ -525,7 +525,7 @@ public class CharacterStatusShootBulletLevelUp : CharacterStatusShootBullet
         Transform trans = bulletControllers[index].myTransform;
         Transform parent = trans.parent;
         trans.parent = owner.myTransform;
-        trans.position = Vector3.zero;
+        trans.localPosition = Vector3.zero;
 
         Animation animation = trans.animation;
         animation.wrapMode = WrapMode.Once;
