@@ -898,7 +898,7 @@ public class Monster_1806 : MiddleMonster
 
 		//アクション開始設定
 		MonsterStateModeChange state = new MonsterStateModeChange( this);
-		state.Setup( mode, action, bodyMonster.myTransform.rotation.eulerAngles.y);
+		state.Setup( mode, action, null != bodyMonster ? bodyMonster.myTransform.rotation.eulerAngles.y : myTransform.rotation.eulerAngles.y);
 
 		StateContext.SetState( state);
 	}
