@@ -688,7 +688,7 @@ public class RotatingObject : PlacementObject
 				//方向を計算
 				Vector3 tmp = pos - transform.position;
 				tmp.y = 0;
-				vectorFromCenter = Vector3.Angle(transform.forward, tmp) * tmp;
+				vectorFromCenter = Vector3.Cross(RotatingObjectData.isRotate ? Vector3.up : Vector3.down, tmp) * Mathf.Sign(rotateAngle);
 				vectorFromCenter.Normalize();
 			}
 
