@@ -52,7 +52,7 @@ public class TownRegionCarpenterController : ControllerBase
 		case StepID.Working:
 			break;
 		case StepID.ReturnToAjito:
-			distance = Singleton<TownManager>.I.CityBases.ModelObject.transform.position - owner.myTransform.position;
+			distance = Singleton<TownManager>.I.CityBases.GetFrontPosition() - owner.myTransform.position;
 			if (distance.sqrMagnitude < 0.25f) 
 			{
 				owner.MovePos(Singleton<TownManager>.I.CityBases.ModelObject.transform.position, false, false); 
