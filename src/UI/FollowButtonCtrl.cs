@@ -130,7 +130,10 @@ public class UI_FollowButtonCtrl : MonoBehaviour {
         case App.Network.Error.ERR_FRIEND_UNFOLLOW_SET_DB_ERROR:
           Singleton<UIManager>.I.CommonUI.OpenDialog(
             Dialog.Type.OK,
-            ret.Error
+            ret.Error,
+            (Dialog.Result res)=>{
+              Singleton<UIManager>.I.CommonUI.FrontalCollider = false;
+            }
           );
           //フォローは外部から取得し直して更新するので、ここではしない
           break;
