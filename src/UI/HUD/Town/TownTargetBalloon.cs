@@ -136,6 +136,7 @@ public class TownTargetBalloon : MonoBehaviour
             targetBuilding = target;
             var tmp = targetBuilding.ModelObject.gameObject.name;
             // ビルの先端を拾ってくる
+            viewPos = null;
             if ( targetBuilding.gameObject.transform.Find(tmp + "/viewPos") != null )
             {
                 viewPos = targetBuilding.gameObject.transform.Find(tmp + "/viewPos").gameObject;
