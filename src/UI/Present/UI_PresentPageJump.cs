@@ -21,6 +21,7 @@ public class UI_PresentPageJump : MonoBehaviour {
 	// インナーデータ.
 	private OnClose m_OnClose;		//!< 閉じるときに.
 	private List<UI_NumberDrumRoll> m_RollList = new List<UI_NumberDrumRoll>();
+	private int m_TotalPage;		//!< 総ページ数.
 
 	
 	/// <summary>
@@ -87,6 +88,7 @@ public class UI_PresentPageJump : MonoBehaviour {
 
 	void SetTotalPage(int totalPage)
 	{
+		m_TotalPage = totalPage;
 		m_TotalPageLabel.text = totalPage.ToString();
 	}
 
@@ -104,7 +106,7 @@ public class UI_PresentPageJump : MonoBehaviour {
 			currentPage += drumRoll.GetCurrentValue() * digit;
 			digit *= 10;
 		}
-		return Mathf.Max(1, currentPage);
+		return Mathf.Max(1, Mathf.Min(currentPage, m_TotalPage));
 	}
 
 	void OnChangeValue(int value)
