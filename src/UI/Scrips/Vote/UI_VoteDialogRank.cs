@@ -27,7 +27,7 @@ public class UI_VoteDialogRank : MonoBehaviour
 		{
 			for (int i = 0; i < m_ListItem.Count; i++)
 			{
-				Destroy(m_ListItem[i]);
+				Destroy(m_ListItem[i].gameObject);
 			}
 			m_ListItem.Clear();
 
