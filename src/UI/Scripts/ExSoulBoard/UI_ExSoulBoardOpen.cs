@@ -59,10 +59,12 @@ public class UI_ExSoulBoardOpen : MonoBehaviour
 		}
 
 		// prefabロード
+		bool loadError = false;
 		yield return StartCoroutine(Singleton<ResourceManager>.I.LoadAsync(m_path, this, (AssetModel asset) =>
 			{
 				if (asset.Error != App.Network.Error.Success)
 				{
+					loadError = true;
 					Singleton<UIManager>.I.CommonUI.OpenDialog(Dialog.Type.YesNo, asset.Error, (Dialog.Result sel) =>
 						{
 							if (sel == Dialog.Result.Yes)
@@ -76,6 +78,11 @@ public class UI_ExSoulBoardOpen : MonoBehaviour
 						});
 				}
 			}));
+
+		if (loadError)
+		{
+			yield break;
+		}
 
 		logoObject = (Instantiate(Singleton<ResourceManager>.I.Load(m_path)) as GameObject);
 		logoObject.transform.parent = Singleton<OutGameManager>.I.transform;
