@@ -435,6 +435,7 @@ public class UI_InGameTowerAttackRemain : MonoBehaviour
         }
         // 数値の表示可否の設定.
         i = 0;
+        float floorBaseX = iconPos.x;
         foreach( UI_InGameTimeAttackRemainTimeNum num in m_nowFloorNums ) {
 
           if ( max > i ) {
@@ -465,7 +466,7 @@ public class UI_InGameTowerAttackRemain : MonoBehaviour
               num.transform.localScale = Vector3.Lerp( nowNumScale * 5 , nowNumScale,iTweenValue);
 
               //位置
-              num.transform.localPosition = new Vector3(iconPos.x
+              num.transform.localPosition = new Vector3(floorBaseX
                                                         + 30.0f*(max - i),
                                                         3.0f,
                                                         0.0f);
@@ -539,6 +540,7 @@ public class UI_InGameTowerAttackRemain : MonoBehaviour
 
         //ここから下は位置用
         float total_scale = 0.5f;
+        float totalBaseX = iconPos.x;
         div = 1;
         // 数値の表示可否の設定.
         for ( i = 0; i< m_totalFloorNums.Count; i++ ) {
@@ -570,7 +572,7 @@ public class UI_InGameTowerAttackRemain : MonoBehaviour
                                                        1.0f);
 
                 //位置
-                num.transform.localPosition = new Vector3(iconPos.x
+                num.transform.localPosition = new Vector3(totalBaseX
                                                           + 20.0f*(total_max - i),
                                                           -12.0f,
                                                           0.0f);
