@@ -941,7 +941,7 @@ public class UI_UnitListItem : MonoBehaviour
 		UpdateFavoriteMarker();
 		
 		SetupAttributeIcon(isHideAttribute?0:m_Unit.Card.elementType, m_FaceIcon != null);
-		SetupWeaponAttributeIcon((int)m_Unit.Weapon.WeaponAttribute, false);
+		SetupWeaponAttributeIcon(m_Unit.Weapon != null ? (int)m_Unit.Weapon.WeaponAttribute : 0, false);
 	}
 
 	public void UpdateFavoriteMarker()
