@@ -88,7 +88,7 @@ public class UI_UseItemEnhanceDialog : UI_EventObjectEnhanceDialog
 		if(0 <= index && index < m_viewItemList.Count)
 		{
 			m_viewItemList[index].statusObj.SetActive(true);
-			if (index < m_viewItemList[index].images.Count)
+			if (GetNowEnhanceStage-1 < m_viewItemList[index].images.Count)
 			{
 				imgObj.mainTexture = m_viewItemList[index].images[GetNowEnhanceStage-1];
 			}
