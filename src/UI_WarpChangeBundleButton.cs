@@ -122,12 +122,14 @@ public class UI_WarpChangeBundleButton : MonoBehaviour
 	// シーンを変更をキャンセルする
 	public void CancelChangeOutGame()
 	{
+		time = 0f;
 		if(m_nowAreaWarpId != INVALID_WARP_ID)
 		{
 			// 同じAreaに戻ってきた場合もある仕様とのことなので、
 			// isEventWarpIdChangeは強制的にはリセットはしないでおく
 			// warpIdをもとに戻す
 			int index = m_warpIdList.IndexOf(m_nowAreaWarpId);
+			selectWarpIdListNum = index;
 			SetParam(index);
 		}
 	}
