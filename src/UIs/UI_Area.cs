@@ -646,7 +646,7 @@ public partial class UI_Area : UIController
     public void WalkCharacter( int locationId )
     {
         var locations = m_AreaLocations.Select( (areaLocation,i) => new { location=areaLocation, index=i } );
-        var loc = locations.FirstOrDefault(lv => lv.location.LocationParam.locationId == locationId );
+        var loc = locations.FirstOrDefault(lv => lv.location.LocationParam != null && lv.location.LocationParam.locationId == locationId );
         if ( loc != null ) {
             // 移動先のlocationが発見できた場合
             int index = loc.index;
