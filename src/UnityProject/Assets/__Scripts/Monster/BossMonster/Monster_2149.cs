@@ -266,16 +266,20 @@ public class Monster_2149 : BossMonster
 			beforeRotateSpeed = null;
 		}
 	}
+	private Coroutine moveCoroutine;
 	public void MoveSpawnPoint( object[] args )
 	{
 		int number = (int)args[ 0 ];
 		float moveSecTime = (float)args[ 1 ];
-		StopCoroutine( "Move" );
+		if ( moveCoroutine != null ) {
+			StopCoroutine( moveCoroutine );
+			moveCoroutine = null;
+		}
 		EnemySpawnPoint point = Singleton<StageManager>.I.GetEnemySpawnPoint( number );
 		if ( point == null ) {
 			return;
 		}
-		StartCoroutine( Move( this.transform, point.transform, moveSecTime ) );
+		moveCoroutine = StartCoroutine( Move( this.transform, point.transform, moveSecTime ) );
 	}
 
 	private IEnumerator Move( Transform beginTrans, Transform targetTrans, float moveSecTime )
