@@ -296,13 +296,14 @@ public class UI_UnitSortList : MonoBehaviour
 			return;
 		case "Button Reset Filter":
 			m_FilterTypes.Clear();
-			foreach (UIButtonMessage current in base.gameObject.GetComponentsInChildren<UIButtonMessage>())
+			foreach (UIButtonMessage current in base.gameObject.GetComponentsInChildren<UIButtonMessage>(true))
 			{
 				if (((UnityEngine.Object)current).name.Contains("Button Filter "))
 				{
 					SetFilterButton(((Component)current).gameObject, flag: true);
 				}
 			}
+			SetAllOpenFilterWindowButtons();
 			return;
 		case "All On":
 			SetAllSubWindowButtons(isSetOn: true);
