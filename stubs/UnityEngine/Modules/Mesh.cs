@@ -12,12 +12,16 @@ namespace UnityEngine
 		Vector2[] m_UV = new Vector2[0];
 		Color[] m_Colors = new Color[0];
 		List<int[]> m_SubMeshes = new List<int[]> { new int[0] };
+		BoneWeight[] m_BoneWeights = new BoneWeight[0];
+		Matrix4x4[] m_Bindposes = new Matrix4x4[0];
 
 		public Mesh() { }
 
 		public Vector3[] vertices { get { return (Vector3[])m_Vertices.Clone(); } set { m_Vertices = value != null ? (Vector3[])value.Clone() : new Vector3[0]; RecalculateBounds(); } }
 		public Vector2[] uv { get { return (Vector2[])m_UV.Clone(); } set { m_UV = value != null ? (Vector2[])value.Clone() : new Vector2[0]; } }
 		public Color[] colors { get { return (Color[])m_Colors.Clone(); } set { m_Colors = value != null ? (Color[])value.Clone() : new Color[0]; } }
+		public BoneWeight[] boneWeights { get { return (BoneWeight[])m_BoneWeights.Clone(); } set { m_BoneWeights = value != null ? (BoneWeight[])value.Clone() : new BoneWeight[0]; } }
+		public Matrix4x4[] bindposes { get { return (Matrix4x4[])m_Bindposes.Clone(); } set { m_Bindposes = value != null ? (Matrix4x4[])value.Clone() : new Matrix4x4[0]; } }
 		public int vertexCount { get { return m_Vertices.Length; } }
 		public Bounds bounds { get; set; }
 
@@ -35,6 +39,7 @@ namespace UnityEngine
 		public void Clear()
 		{
 			m_Vertices = new Vector3[0]; m_Normals = new Vector3[0]; m_UV = new Vector2[0]; m_Colors = new Color[0];
+			m_BoneWeights = new BoneWeight[0];
 			m_SubMeshes = new List<int[]> { new int[0] };
 			bounds = new Bounds();
 		}
@@ -99,6 +104,19 @@ namespace UnityEngine
 			m_SubMeshes = mergeSubMeshes ? new List<int[]> { merged.ToArray() } : (subs.Count > 0 ? subs : new List<int[]> { new int[0] });
 			RecalculateBounds();
 		}
+	}
+
+	// 頂点ごとのボーン4本までの番号と重み
+	public struct BoneWeight
+	{
+		public int boneIndex0 { get; set; }
+		public int boneIndex1 { get; set; }
+		public int boneIndex2 { get; set; }
+		public int boneIndex3 { get; set; }
+		public float weight0 { get; set; }
+		public float weight1 { get; set; }
+		public float weight2 { get; set; }
+		public float weight3 { get; set; }
 	}
 
 	public struct CombineInstance

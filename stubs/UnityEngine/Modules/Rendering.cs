@@ -78,6 +78,8 @@ namespace UnityEngine
 	public class SkinnedMeshRenderer : Renderer
 	{
 		public Mesh sharedMesh { get; set; }
+		public Transform[] bones { get { return (Transform[])m_Bones.Clone(); } set { m_Bones = value != null ? (Transform[])value.Clone() : new Transform[0]; } }
+		Transform[] m_Bones = new Transform[0];
 		public bool updateWhenOffscreen { get; set; }
 		public Bounds localBounds { get; set; }
 		internal override Mesh LocalMesh() { return sharedMesh; }

@@ -38,13 +38,31 @@ public class SkinnedMeshCombiner : MonoBehaviour
 			List<SkinnedMeshRenderer> list = groups[mat];
 			if (list.Count < 2) continue;
 			var instances = new CombineInstance[list.Count];
+			var bones = new List<Transform>();
+			var bindposes = new List<Matrix4x4>();
+			var weights = new List<BoneWeight>();
 			for (int i = 0; i < list.Count; i++)
 			{
 				instances[i] = new CombineInstance { mesh = list[i].sharedMesh, transform = Matrix4x4.identity };
+				int offset = bones.Count;
+				foreach (BoneWeight src in list[i].sharedMesh.boneWeights)
+				{
+					BoneWeight w = src;
+					w.boneIndex0 += offset;
+					w.boneIndex1 += offset;
+					w.boneIndex2 += offset;
+					w.boneIndex3 += offset;
+					weights.Add(w);
+				}
+				bones.AddRange(list[i].bones);
+				bindposes.AddRange(list[i].sharedMesh.bindposes);
 			}
 			var mesh = new Mesh();
 			mesh.name = mat.name + "_combined";
 			mesh.CombineMeshes(instances, true, false);
+			mesh.boneWeights = weights.ToArray();
+			mesh.bindposes = bindposes.ToArray();
+			list[0].bones = bones.ToArray();
 			list[0].sharedMesh = mesh;
 			for (int i = 1; i < list.Count; i++)
 			{
