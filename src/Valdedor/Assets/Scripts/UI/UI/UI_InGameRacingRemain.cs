@@ -426,7 +426,7 @@ public class UI_InGameRacingRemain : MonoBehaviour
 		wk = 1;
 		for (var i = 0; i < this.m_totalLapNums.Count; i++) {
 			UI_InGameTimeAttackRemainTimeNum uiLapNum = this.m_totalLapNums [i];
-			if (digitCount > digit) {
+			if (digitTotalCount > digit) {
 				int numWk = number;
 				if (digit > 0) {
 					numWk /= wk;
@@ -437,7 +437,7 @@ public class UI_InGameRacingRemain : MonoBehaviour
 				uiLapNum.gameObject.SetActive (true);
 				uiLapNum.SetColor (color);
 				uiLapNum.transform.localScale = new Vector3 (scale, scale, 1f);
-				uiLapNum.transform.localPosition = new Vector3 (pos.x + 20f * (digitCount - digit), -12f, 0f);
+				uiLapNum.transform.localPosition = new Vector3 (pos.x + 20f * (digitTotalCount - digit), -12f, 0f);
 				if (digit == 0) {
 					pos.x = uiLapNum.transform.localPosition.x + 10f;
 				}
