@@ -139,7 +139,7 @@ public class UI_InGameRacingRemainLap : MonoBehaviour
 		if(time_counter > 1.5f)
 		{
 
-			this.Close(null);
+			this.Close(this.onComplete);
 		}
 	}
 
