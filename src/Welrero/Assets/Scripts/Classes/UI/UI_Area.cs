@@ -381,8 +381,8 @@ public partial class UI_Area : UIController
 			return string.Empty;
 		}
 		string bgmName = Singleton<GlobalDataManager>.I.m_CurrentLocation.bgm;
-		List<LocationEventModel.Param> events = Singleton<GlobalDataManager>.I.m_CurrentEvent.events;
-		LocationEventModel.Param eventLocation = events.Find(e => e.locationId == Singleton<GlobalDataManager>.I.m_CurrentLocation.locationId);
+		List<LocationEventModel.Param> events = Singleton<GlobalDataManager>.I.m_CurrentEvent != null ? Singleton<GlobalDataManager>.I.m_CurrentEvent.events : null;
+		LocationEventModel.Param eventLocation = events != null ? events.Find(e => e.locationId == Singleton<GlobalDataManager>.I.m_CurrentLocation.locationId) : null;
 		if (eventLocation != null && eventLocation.HasGroupInfo)
 		{
 			int groupId = Singleton<GlobalDataManager>.I.m_CommonSaveData.GetLastSelectEventGroupId(eventLocation.locationId);
