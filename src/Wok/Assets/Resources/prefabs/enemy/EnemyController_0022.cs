@@ -183,7 +183,7 @@ public class Monster_0022 : LowMonster {
 				this.StateContext.SetState(state);
 				break;
 			case 4:
-				state.Setup((int)AttackModes.NORMAL, "", 0f);
+				state.Setup((int)AttackModes.NORMAL_NO_ACTION, "", 0f);
 				this.StateContext.SetState(state);
 				break;
 			case 1:
