@@ -70,7 +70,7 @@ public class Monster_2108 : BossMonster
 		{
 			this.SetParameter(KEY_FIGHT_STYLE, (int)Style.LongRange);
 		}
-		this.SetParameter(KEY_ATK_FIELD_ON, true);
+		this.SetParameter(KEY_ATK_FIELD_ON, bAtkField);
 
 		var attackData = GetEnemyAttackDataWithEnemySkillNo(LONG_STYLE_CHANGE_NO);
 		if (attackData != null)
