@@ -37,6 +37,7 @@ public partial class Monster_Behigon : BossMonster
                 {
                     this.gameObject.SetActive(false);
                 }
+                return;
             }
             parentMonster = parent;
             Transform attachPoint = parentMonster.GetBodyRegionAttachTransform(myType);
