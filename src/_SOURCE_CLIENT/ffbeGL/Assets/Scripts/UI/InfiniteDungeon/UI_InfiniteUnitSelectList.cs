@@ -478,7 +478,7 @@ public class UI_InfiniteUnitSelectList : UI_UnitSelectList
             // 初回時のサーバからデータを引いてくるのと差し替わったので再度引く
             if (0 <= m_UpdateDeckNo && m_UpdateDeckNo != m_OpenDeckNo)
             {
-                UpdateDeck(this.GetDeckModel(m_CurrentData.currentDeckNo).HandUnits.ToArray(), () => base.Close(isDecide));
+                UpdateDeck(this.GetDeckModel(m_CurrentData.currentDeckNo - m_CurrentData.deckNoStart).HandUnits.ToArray(), () => base.Close(isDecide));
             }
             else
             {
