@@ -376,6 +376,14 @@ public partial class UI_Area : UIController
         ));
         if (isFailedDownload)
         {
+            Singleton<OutGameManager>.I.Menu.OpenTopMenu();
+            Singleton<OutGameManager>.I.Menu.OpenBottomMenu();
+            m_ChapterTitleInfo.m_ChapterTitle.gameObject.SetActive(false);
+            Singleton<SoundManager>.I.ResumeBGM();
+            if (onComplete != null)
+            {
+                onComplete();
+            }
             yield break;
         }
 
@@ -388,6 +396,10 @@ public partial class UI_Area : UIController
             Singleton<GlobalDataManager>.I.m_CommonSaveData.read.SetLocationTalk(this.GetTitleName());
             // 演出が再生できなかった場合は、BGMを再開
             Singleton<SoundManager>.I.ResumeBGM();
+            if (onComplete != null)
+            {
+                onComplete();
+            }
             yield break;
         }
 
