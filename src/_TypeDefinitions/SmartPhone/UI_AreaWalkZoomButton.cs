@@ -67,6 +67,10 @@ public class UI_AreaWalkZoomButton : MonoBehaviour
         }
 
 		this.isReady = true;
+		this.texButton.gameObject.SetActive( true );
+		if( null == this.active_parent ) {
+			this.button.gameObject.SetActive( true );
+		}
 
 		yield return 0;
     }
