@@ -335,8 +335,8 @@ public class UI_VoteMatchUpListItem : MonoBehaviour {
 	/// <param name="data">読み込むデータ</param>
 	/// <param name="onLoadEnd">読み込みが終了したとき</param>
 	void LoadTexturesAsync( List< ViewData > data, System.Action onLoadEnd ) {
-		// すでにロードが完了していたら、一旦破棄する
-		if ( m_IsLoaded ){
+		// すでにロードが完了または要求済みなら、一旦破棄する
+		if ( m_IsLoaded || m_LoadPaths.Count > 0 ){
 			UnLoad();
 		}
 
