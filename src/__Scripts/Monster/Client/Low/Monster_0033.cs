@@ -53,7 +53,7 @@ public class Monster_0033 : LowMonster
 	{
 		base.Update();
 
-		if(null == aiController)
+		if(null == aiRuntimeController)
 		{
 			aiController = controller as EnemyAIController;
 			if(null != aiController && null != aiController.aiRuntimeController && null == aiRuntimeController)
