@@ -620,6 +620,7 @@ public partial class TownManager : Singleton<TownManager>
                     UIManager.Instance.CommonUI.OpenDialog(Dialog.Type.OK, MessageManager.Instance.GetMessage(Message.Common_msg.TOWN_ERROR_JEWEL_GENERATOR_NOT_AVAILABLE), (Dialog.Result sel) =>
                     {
                         RequestJewelGeneratorInfo(null);
+                        m_isProgressJewelGetConnecting = false;
                     });
                     UIManager.Instance.CommonUI.FrontalCollider = false;
                     break;
