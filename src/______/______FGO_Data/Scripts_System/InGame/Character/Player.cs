@@ -1046,6 +1046,7 @@ public partial class Player : Character
 		if (1 >= maxTapNumOnSkill || tapIndexes[0] != 0)
 		{
 			IsSkipMissAction = true;
+			IsTouchableOnSkill2 = true;
 			StopTapOnSkill2();
 			return;
 		}
