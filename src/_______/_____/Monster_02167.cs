@@ -177,7 +177,7 @@ public class Monster_2167 : BossMonster {
 	public override void SetTargetable(bool enable)
 	{
 		IsTargetable = enable;
-		IsNonTarget = enable;
+		IsNonTarget = !enable;
 	}
 	/// <summary>
 	/// ダメージを受けれるかの確認
