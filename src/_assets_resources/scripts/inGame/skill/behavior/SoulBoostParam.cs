@@ -66,7 +66,7 @@ public class SoulBoostParam
         int consumSp = Util.Ftoi(player.Sp * (hit.value * 0.01f));
         int realConsumSp = Mathf.Min(consumSp, hit.num1);
 
-        atkUpRate = (float)realConsumSp / (float)hit.num1 * (hit.num2 / 1000);
+        atkUpRate = (float)realConsumSp / (float)hit.num1 * (hit.num2 / 1000f);
 
         player.AddSp(-realConsumSp, false, false);
     }
