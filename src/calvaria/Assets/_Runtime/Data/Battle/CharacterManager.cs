@@ -520,7 +520,7 @@ public partial class CharacterManager : Singleton<CharacterManager> {
                 continue;
             }
 
-            if (pCharacter.stageEnemyData.data.excludeType == 1)
+            if (pCharacter.stageEnemyData == null || pCharacter.stageEnemyData.data.excludeType == 1)
             {
                 continue;
             }
@@ -571,7 +571,7 @@ public partial class CharacterManager : Singleton<CharacterManager> {
                 continue;
             }
 
-            if (pCharacter.stageEnemyData.data.excludeType == 1)
+            if (pCharacter.stageEnemyData != null && pCharacter.stageEnemyData.data.excludeType == 1)
             {
                 continue;
             }
