@@ -279,7 +279,7 @@ public class OrderingAction
 
         if (id != -1)
         {
-            string eventArg = eventArgs[id];
+            string eventArg = id < eventArgs.Length ? eventArgs[id] : string.Empty;
 
             if ( eventArg == string.Empty )
             {
@@ -1075,13 +1075,17 @@ public class OrderingAction
 	private void GetStringArgs(OrderingActionTable.Executer exec, string argPos, out string arg)
 	{
         int id = GetFixArgID(argPos);
-		if (id == -1 && args.Count > id)
+		if (id == -1)
 		{
-			arg = args[id].defaultValue;
+			arg = argPos;
 		}
 		else if (exec.args.Count > id)
 		{
 			arg = exec.args[id];
+		}
+		else if (args.Count > id)
+		{
+			arg = args[id].defaultValue;
 		}
 		else
 		{
