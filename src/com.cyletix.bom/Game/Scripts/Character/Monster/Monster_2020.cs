@@ -256,7 +256,7 @@ public class Monster_2020 : BossMonster
 			for (int i = 0; i < list2.Count; i++)
 			{
 				Character character = list2[i];
-				if ((character.IsOriginal || character.IsStandalone) && ((System.Linq.Enumerable.Contains(array, character) == true) ? true : ((character.GetCenterPosition() - vector).sqrMagnitude < num * num)))
+				if ((character.IsOriginal || character.IsStandalone) && ((array != null && System.Linq.Enumerable.Contains(array, character)) ? true : ((character.GetCenterPosition() - vector).sqrMagnitude < num * num)))
 				{
 					list.Add(character);
 				}
