@@ -77,7 +77,7 @@ public partial class Character : StageObject
 		// 吸出しようにすでに生成されているエフェクトがあるなら消してから生成する
 		if (null != effectArea)
 		{
-			GameObject.Destroy(effectArea);
+			GameObject.Destroy(effectArea.gameObject);
 		}
 
 		effectArea = CreateAngleArea(degree, radius, time, new Color(color.x, color.y, color.z, 1f));
@@ -101,7 +101,7 @@ public partial class Character : StageObject
 		// 吸出しようにすでに生成されているエフェクトがあるなら消してから生成する
 		if (null != effectArea)
 		{
-			GameObject.Destroy(effectArea);
+			GameObject.Destroy(effectArea.gameObject);
 		}
 
 		effectArea = CreateAngleAreaWithOffset(degree, radius, time, new Color(color.x, color.y, color.z, 1f), offset);
@@ -125,7 +125,7 @@ public partial class Character : StageObject
 		// 吸出しようにすでに生成されているエフェクトがあるなら消してから生成する
 		if (null != effectArea)
 		{
-			GameObject.Destroy(effectArea);
+			GameObject.Destroy(effectArea.gameObject);
 		}
 
 		Transform parent = CreateExternalTransform(transformName);
@@ -291,7 +291,7 @@ public partial class Character : StageObject
 		// 吸出しようにすでに生成されているエフェクトがあるなら消してから生成する
 		if (null != effectArea)
 		{
-			GameObject.Destroy(effectArea);
+			GameObject.Destroy(effectArea.gameObject);
 		}
 
 		AngleArea area = null;
