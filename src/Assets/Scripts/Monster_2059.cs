@@ -186,7 +186,7 @@ public class Monster_2059 : BossMonster
     {
         if (null != effectArea)
         {
-            GameObject.Destroy(effectArea);
+            GameObject.Destroy(effectArea.gameObject);
         }
 
         float width = (float)args[0];
