@@ -158,6 +158,20 @@ public class EventScreenTests
 	}
 
 	[Fact]
+	public void JetTravelEventTappedTwiceOpensOneLocationList()
+	{
+		Run(OutGameManager.Scene.JetTravel, null, () =>
+		{
+			UI_JetTravelEventListItem spring = Wait(() => UnityEngine.Object.FindObjectsOfType<UI_JetTravelEventListItem>().FirstOrDefault(i => TitleScreenTests.Get<JetTravelTopModel.JetTravelEventInfo>(i, "eventInfo").name == "Spring Festival"));
+			spring.OnButton();
+			spring.OnButton();	// the row touched again while the event list fades out
+			Wait(() => UnityEngine.Object.FindObjectOfType<UI_JetTravelEventSelectView>() == null ? UnityEngine.Object.FindObjectOfType<UI_JetTravelLocationSelectView>() : null);
+			EngineLoop.RunFrames(30);
+			Assert.Single(UnityEngine.Object.FindObjectsOfType<UI_JetTravelLocationSelectView>());	// no second list left behind on the screen
+		});
+	}
+
+	[Fact]
 	public void JetTravelShowsNothingToAnAccountWithNoTrips()
 	{
 		Run(OutGameManager.Scene.MonsterBook, null, () =>	// player2: no "jetTravel" (and no monsters in its book)
