@@ -45,7 +45,10 @@ public class MonsterBehaviourAtkSpeed : MonsterBehaviour
 
     public void SpeedUp(float speedRate, float time)
     {
-        beforeSpeedRate = owner.AttackSpeedRate;
+        if (timer <= 0)
+        {
+            beforeSpeedRate = owner.AttackSpeedRate;
+        }
         owner.SetupAttackSpeedRate(speedRate);
         timer = time;
     }
