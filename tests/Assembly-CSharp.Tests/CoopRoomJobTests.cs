@@ -263,6 +263,22 @@ public class CoopRoomJobTests : IDisposable
 			.Where(t => t.IsActive).Select(t => t.CurrentTag));
 	}
 
+	// The Area's co-op room made with its publish setting on (UI_Area.CoopInfo.CreateRoom, CoopManager's eight-argument
+	// CreateRoom): the room is published, so the room list shows it with the random match's tag
+	[Fact]
+	public void AreasRoomCreatedPublishedShowsInTheRoomList()
+	{
+		bool? created = null;
+		CoopManager.I.CreateRoom(9001, string.Empty, RoomModel.SlotInfo.Status.WAITING, false, false, 0, ok => created = ok, true);
+		Assert.True(RunUntil(() => created.HasValue));
+		Assert.True(created.Value);
+		PublicRoomListModel.Param list = Request<PublicRoomListModel.SendData, PublicRoomListModel>(PublicRoomListModel.URL, new PublicRoomListModel.SendData()).result;
+		LobbyInfo lobby = Assert.Single(list.lobbies);
+		Assert.Equal(100001, lobby.hostUserId);
+		Assert.Equal("Forest Hunt", lobby.questInfo.name);
+		Assert.Equal(new[] { CoopPortal.RoomTag.Free }, CoopPortal.RoomFilterModel.IntToArray(lobby.filterTag));
+	}
+
 	// The room's owner alone once its member has left, the quest changed: its frames lag (a frame a second: its 5-s status
 	// requests count its game time), the socket's answers to its pings (every 3 s) keep the game's 10-s watch from taking
 	// the socket as lost and the room as dissolved (ERR_COOP_CANCEL_ALREADY: the owner left, its room read as none)
