@@ -132,7 +132,10 @@ public class CharacterStateStandbyCannonWarp : CharacterStateStandbyWarp
         // 親を戻す
         owner.myTransform.parent = CharacterManager.I.FriendRootTransform;
 
-        ResetScale();
+        if (CannonWarp != null)
+        {
+            ResetScale();
+        }
 
         if (CoopManager.I.IsCoop && CannonWarp != null)
         {
