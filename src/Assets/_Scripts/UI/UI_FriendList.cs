@@ -568,7 +568,7 @@ public class UI_FriendList : MonoBehaviour
 					}
 					break;
 				case App.Network.Error.ERR_FRIEND_UNFOLLOW_SET_DB_ERROR:
-					Singleton<UIManager>.I.CommonUI.OpenDialog(Dialog.Type.OK, ret.Error, null);
+					Singleton<UIManager>.I.CommonUI.OpenDialog(Dialog.Type.OK, ret.Error, delegate(Dialog.Result res){ Singleton<UIManager>.I.CommonUI.FrontalCollider = false; });
 					break;
 				default:
 					Singleton<UIManager>.I.CommonUI.OpenDialog(Dialog.Type.YesNo, ret.Error, delegate(Dialog.Result sel) {
@@ -611,7 +611,7 @@ public class UI_FriendList : MonoBehaviour
 					}
 					break;
 				case App.Network.Error.ERR_FRIEND_UNFOLLOW_SET_DB_ERROR:
-					Singleton<UIManager>.I.CommonUI.OpenDialog(Dialog.Type.OK, ret.Error, null);
+					Singleton<UIManager>.I.CommonUI.OpenDialog(Dialog.Type.OK, ret.Error, delegate(Dialog.Result res){ Singleton<UIManager>.I.CommonUI.FrontalCollider = false; });
 					break;
 				default:
 					Singleton<UIManager>.I.CommonUI.OpenDialog(Dialog.Type.YesNo, ret.Error, delegate(Dialog.Result sel) {
