@@ -129,7 +129,7 @@ public partial class UI_Area : UIController
 				m_LocationInfo.m_Quests = Singleton<GlobalDataManager>.I.m_CurrentArea.questList.quests;
 				ChangePlace(Place.Location, null, false);
 			}
-			var lv = m_AreaLocations.Select((a, i) => new {location = a, index = i}).FirstOrDefault(x => x.location.LocationParam.locationId == item.locationId);
+			var lv = m_AreaLocations.Select((a, i) => new {location = a, index = i}).FirstOrDefault(x => x.location.LocationParam != null && x.location.LocationParam.locationId == item.locationId);
 			if (lv != null)
 			{
 				int index = lv.index;
