@@ -809,7 +809,7 @@ public class Monster_2007 : BossMonster
                     continue;
                 }
 
-                if (catchArray.Contains(item))
+                if (null != catchArray && catchArray.Contains(item))
                 {
                     targets.Add(item);
                 }
