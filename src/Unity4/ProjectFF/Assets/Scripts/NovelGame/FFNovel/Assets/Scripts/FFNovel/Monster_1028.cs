@@ -135,7 +135,7 @@ public class Monster_1028 : MiddleMonster
                 if(!chara.IsOriginal && !chara.IsStandalone)
                     continue;
 
-                if(catchCharas.Contains(chara))
+                if(null != catchCharas && catchCharas.Contains(chara))
                 {
                     damageCharas.Add(chara);
                     continue;
