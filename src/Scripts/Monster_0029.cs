@@ -79,7 +79,7 @@ public class Monster_0029 : LowMonster
         base.Update();
 
         // コントローラ更新
-        if ( null == aiController )
+        if ( null == aiRuntimeController )
         {
             aiController = controller as EnemyAIController;
             if ( null != aiController && null != aiController.aiRuntimeController && null == aiRuntimeController )
