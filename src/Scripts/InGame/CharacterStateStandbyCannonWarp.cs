@@ -132,7 +132,10 @@ public class CharacterStateStandbyCannonWarp : CharacterStateStandbyWarp
         // 親を戻す
         owner.myTransform.parent = CharacterManager.I.FriendRootTransform;
 
-        ResetScale();
+        if (CannonWarp != null)
+        {
+            ResetScale();
+        }
 
         if (CoopManager.I.IsCoop && CannonWarp != null)
         {
@@ -258,6 +261,11 @@ public class CharacterStateStandbyCannonWarp : CharacterStateStandbyWarp
     /// <summary>位置補正</summary>
     private void CorrectPosition()
     {
+        if (CannonWarp == null)
+        {
+            return;
+        }
+
         // 角度
         owner.myTransform.rotation = CannonWarp.axisY.rotation;
         owner.myTransform.position = new Vector3(CannonWarp.myTransform.position.x, 0.3f, CannonWarp.myTransform.position.z);
