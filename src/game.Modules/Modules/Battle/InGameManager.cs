@@ -737,9 +737,9 @@ public partial class InGameManager : Singleton<InGameManager>
                 for (int i = 0; i < friends.Count; i++)
                 {
                     Character friend = friends[i];
-                    if (friend != appearedPlayer && appearedPlayer.controller != null)
+                    if (friend != appearedPlayer && friend.controller != null)
                     {
-                        appearedPlayer.controller.SetLeaderCharacter(appearedPlayer);
+                        friend.controller.SetLeaderCharacter(appearedPlayer);
                     }
                 }
                 //AI時はキャラのステータスを追加する
