@@ -323,7 +323,7 @@ public class Monster_1007 : MiddleMonster {
 				if ( c ) {
 					// 向きもゲストに合わせる
 					Coop_Model_Position	packet	= new Coop_Model_Position();
-					packet.position				= this.gameObject.transform.position;
+					packet.position				= this.tailMonster.myTransform.position;
 					packet.direction			= spawn.myTransform.rotation.eulerAngles.y;
 					packet.dest_object_id		= StageManager.I.GetStageObjectId( this.tailMonster );
 					CoopManager.I.SendInGameEventPacketBroadcast< Coop_Model_Position >( packet );
