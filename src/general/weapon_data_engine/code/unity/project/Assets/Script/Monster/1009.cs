@@ -33,7 +33,7 @@ public class Monster_1009 : MiddleMonster {
 	{
 		base.Update();
 
-		if ( null == this.enemyAIController ) {
+		if ( null == this.enemyAIController || null == this.isEscapedAIParameter ) {
 			this.enemyAIController = this.controller as EnemyAIController;
 			if ( null != this.enemyAIController && null != this.enemyAIController.aiRuntimeController ) {
 				this.isEscapedAIParameter = (AISystem.BoolParameter)this.enemyAIController.aiRuntimeController.controller.GetParameter( "IsEscaped" );
@@ -102,7 +102,7 @@ public class Monster_1009 : MiddleMonster {
 
 	// 粘着エリア破棄
 	public void DestroySlowArea(){
-		Destroy( this.EAngleArea );
+		if ( null != this.EAngleArea ) Destroy( this.EAngleArea.gameObject );
 		this.EAngleArea = null;
 	}
 
