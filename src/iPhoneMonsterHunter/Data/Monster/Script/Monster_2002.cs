@@ -236,7 +236,7 @@ public class Monster_2002 : BossMonster
 
 		if (!IsAngry)
 		{
-			if (!isWaitAngryParameter.Value)
+			if (isWaitAngryParameter.Value)
 			{
 				angryTimer += Singleton<TimeManager>.I.DeltaTime3D;
 				
