@@ -220,7 +220,7 @@ public class ConditionalChecker
                 return false;
             }
             Player player = attacker as Player;
-            if (attackableAccessoryIds != null && attackableAccessoryIds.Count >= 1)
+            if (player != null && attackableAccessoryIds != null && attackableAccessoryIds.Count >= 1)
             {
                 System.Collections.Generic.List<AccessoryModel.Param> accessoryList = player.unit.Accessories;
                 for (int i = 0,max=accessoryList.Count; i < max; ++i)
@@ -231,7 +231,7 @@ public class ConditionalChecker
                     }
                 }
             }
-            if (attackableWeaponIds != null && attackableWeaponIds.Count >= 1)
+            if (player != null && attackableWeaponIds != null && attackableWeaponIds.Count >= 1)
             {
                 if (attackableWeaponIds.Contains(player.unit.Weapon.weaponId))
                 {
@@ -245,7 +245,7 @@ public class ConditionalChecker
                     return true;
                 }
             }
-            if (attackableJobIds != null && attackableJobIds.Count >= 1)
+            if (player != null && attackableJobIds != null && attackableJobIds.Count >= 1)
             {
                 if (attackableJobIds.Contains((int)player.EquipWeapon.type))
                 {
