@@ -38,6 +38,11 @@ public class UI_RuneTab : MonoBehaviour
 		}
 		else
 		{
+			foreach (var row in m_RuneListRows)
+			{
+				Destroy(row.Value.gameObject);
+			}
+			m_RuneListRows.Clear();
 			m_LabelItemNotFound.gameObject.SetActive(true);
 		}
 	}
