@@ -397,6 +397,7 @@ public class UI_WeaponEnhanceDetail : MonoBehaviour
 			{
 				m_LabelElm.text = header + elemAtk_edited.ToString("#,0");
 				m_SpriteElmName.spriteName = _m_Weapon.GetSpriteElementName();
+				m_LabelElmAfter.gameObject.SetActive(true);
 				m_SpriteElm.gameObject.SetActive(true);
 			}
 			else
@@ -410,6 +411,7 @@ public class UI_WeaponEnhanceDetail : MonoBehaviour
 			{
 				m_LabelBad.text = string.Format("{0}{1}", Singleton<MessageManager>.I.GetMessage(Message.Common_msg.CMN_LV), _m_Weapon.statLv);
 				m_SpriteBadName.spriteName = _m_Weapon.GetSpriteBadStatusName();
+				m_LabelBadAfter.gameObject.SetActive(true);
 				m_SpriteBad.gameObject.SetActive(true);
 			}
 			else
