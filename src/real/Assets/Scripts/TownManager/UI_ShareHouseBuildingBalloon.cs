@@ -44,7 +44,7 @@ public class UI_ShareHouseBuildingBalloon : UI_AreaBalloon
         while (true)
         {
             ShareHouseStatusModel.Param param = Singleton<GlobalDataManager>.I.ShareHouseStatus;
-            if (param == null)
+            if (param == null || param.building == null)
             {
                 break;
             }
