@@ -34,10 +34,11 @@ public class UI_ActionSkillDetail : MonoBehaviour
 		// nullならreplacerに定義されたメッセージを採用
 		if( titleName != null && titleLabel != null )
 		{
+			if( titleReplacer != null ) titleReplacer.enabled = false;
 			titleLabel.text = titleName;
 		} else if( titleReplacer != null )
 		{
-			titleReplacer.enabled = false;
+			titleReplacer.enabled = true;
 		}
 		UI_Util.SetLabelSPValue( actionSkillCost, m_Skill.Cost, m_Skill.BaseCost);
 	}
