@@ -2079,7 +2079,7 @@ public class UI_InGame : UIController
         for (int i = playerInfos.Length - 1; i >= 0; --i)
 		{
 			if( playerInfos[i] == null ) {
-                return;
+                break;
 			}
 			UI_InGamePlayer p = playerInfos[i];
 
@@ -2175,6 +2175,9 @@ public class UI_InGame : UIController
 				}
 				cursor++;
 			}
+		}
+		if (tweenCount <= 0) {
+			IsAppearing = false;
 		}
 	}
 
