@@ -71,6 +71,33 @@ public class PouchTests
 		});
 	}
 
+	// every rune sold, the rune tab opened again shows none of the old rows beside its not-found label
+	[Fact]
+	public void AllRunesSoldLeaveTheRuneTabEmpty()
+	{
+		MenuScreenTests.OnArea(menu =>
+		{
+			UI_ItemList pouch = ConsumptionTab(menu).GetComponentInParent<UI_ItemList>();
+			Tap(pouch, "OnButton", "Button Rune");
+			foreach ((int iId, int held) in new[] { (3, 4), (2, 2) })
+			{
+				Tap(Row(iId), "OnButton", "Button Item");
+				UI_ItemSale sale = Wait(() => Object.FindObjectOfType<UI_ItemSale>());
+				for (int n = 0; n < held; n++) Tap(sale, "OnButton", "Button Sell Num +");
+				Tap(sale, "OnButton", "Button Sell OK");
+				Tap(Wait(OpenDialog), "OnButton", "Button Yes");
+				Wait(() => OpenDialog() == null ? "closed" : null);
+				Tap(Wait(OpenDialog), "OnButton", "Button OK");
+				Wait(() => OpenDialog() == null && GlobalDataManager.I.m_Player.GetStockItemNum(iId) == 0 ? "sold" : null);
+			}
+			Tap(pouch, "OnButton", "Button Consumption");
+			Tap(pouch, "OnButton", "Button Rune");
+			UI_RuneTab tab = Wait(() => Object.FindObjectOfType<UI_RuneTab>());
+			Wait(() => TitleScreenTests.Get<UILabel>(tab, "m_LabelItemNotFound").gameObject.activeSelf ? "shown" : null);
+			Wait(() => Object.FindObjectOfType<UI_RuneListRow>() == null ? "gone" : null);
+		});
+	}
+
 	// the Inn's unit bar: the costume change opens on the photo studio's answer with the card's three costumes; the locked
 	// one is refused with the server's reason, another is worn and read back
 	[Fact]
