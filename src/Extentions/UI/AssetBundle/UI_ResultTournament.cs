@@ -159,7 +159,7 @@ public class UI_ResultTournament : UI_ResultGameTypeBase
 
 	void SumupItem()
 	{
-		var groupByItemId = m_Result.retRewards.rankingRewards.rewards.getItems.GroupBy(i => i).Select(g => new clq<int, int>(g.Key, g.Count()));
+		var groupByItemId = m_Result.retRewards.rankingRewards.rewards.getItems.GroupBy(i => i).Select(g => new ItemIdCount<int, int>(g.Key, g.Count()));
 		foreach (var g in groupByItemId)
 		{
 			// アイテムの画像

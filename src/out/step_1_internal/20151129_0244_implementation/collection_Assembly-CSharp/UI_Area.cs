@@ -818,15 +818,15 @@ public partial class UI_Area : UIController
 		Singleton<OutGameManager>.I.ChangeScene(OutGameManager.Scene.Paddock,true);
 	}
 
-	private static global::bdj<LocationModel.Param,int> ToLocationIndexPair(LocationModel.Param v,int i) {
-		return new bdj<LocationModel.Param,int>( v, i );
+	private static global::ValueIndexPair<LocationModel.Param,int> ToLocationIndexPair(LocationModel.Param v,int i) {
+		return new ValueIndexPair<LocationModel.Param,int>( v, i );
 	}
 	
 	private static bool IsQuestInCurrentLocation(QuestModel.Param q) {
 		return ( q.locationId == Singleton<GlobalDataManager>.I.m_CurrentLocation.locationId );
 	}
 	
-	private static global::bdj<QuestModel.Param,int> ToQuestIndexPair(QuestModel.Param v, int i) {
-		return new bdj<QuestModel.Param,int>( v, i );
+	private static global::ValueIndexPair<QuestModel.Param,int> ToQuestIndexPair(QuestModel.Param v, int i) {
+		return new ValueIndexPair<QuestModel.Param,int>( v, i );
 	}
 }

@@ -284,7 +284,7 @@ public class Monster_1005 : MiddleMonster
 			if (array != null)
 			{
 				int[] array2 = array;
-				foreach (bdj<int, int> current2 in array2.Select((int v, int i) => new bdj<int, int>(v, i)))
+				foreach (ValueIndexPair<int, int> current2 in array2.Select((int v, int i) => new ValueIndexPair<int, int>(v, i)))
 				{
 					Character spawnedCharacter = Singleton<StageManager> .I.GetStageObject(current2.v) as Character;
 					if (!(null == spawnedCharacter))

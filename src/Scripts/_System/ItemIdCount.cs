@@ -1,12 +1,12 @@
 /// <summary>
 /// アイテムIDと個数の組（匿名型 new { iId, num } の名前つき版）
 /// </summary>
-public sealed class clq<TId, TNum>
+public sealed class ItemIdCount<TId, TNum>
 {
 	public TId iId { get; private set; }
 	public TNum num { get; private set; }
 
-	public clq(TId iId, TNum num)
+	public ItemIdCount(TId iId, TNum num)
 	{
 		this.iId = iId;
 		this.num = num;
