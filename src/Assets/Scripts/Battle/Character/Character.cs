@@ -99,11 +99,11 @@ public partial class Character : StageObject
 	{
 		Vector3 vector = obj.GetWeakPointTransform(null).position - (base.transform.position + offset);
 		vector.y = 0f;
-		float num = radius + obj.GetWeakPointRadius();
-		if (vector.sqrMagnitude < num * num)
+		float reach = radius + obj.GetWeakPointRadius();
+		if (vector.sqrMagnitude < reach * reach)
 		{
-			float num2 = Vector3.Dot(myTransform.forward, vector.normalized);
-			return num2 > Mathf.Cos(Mathf.Deg2Rad * degree * 0.5f);
+			float dot = Vector3.Dot(myTransform.forward, vector.normalized);
+			return dot > Mathf.Cos(Mathf.Deg2Rad * degree * 0.5f);
 		}
 		return false;
 	}
@@ -615,13 +615,13 @@ public partial class Character : StageObject
 		Vector3 position = CharacterUtility.CalcAttackCollisionPoint(target, character);
 		position.y = 2.5f;
 		attackCollision.transform.position = position;
-		float num = 0.5f;
-		float num2 = CharacterUtility.CalcAttackTargetRadius(target, character);
-		if (num2 > 0f)
+		float width = 0.5f;
+		float targetRadius = CharacterUtility.CalcAttackTargetRadius(target, character);
+		if (targetRadius > 0f)
 		{
-			num = num2 * 0.5f;
+			width = targetRadius * 0.5f;
 		}
-		Vector3 localScale = new Vector3(num, 5f, num);
+		Vector3 localScale = new Vector3(width, 5f, width);
 		attackCollision.transform.localScale = localScale;
 		return attackCollision;
 	}
@@ -635,10 +635,10 @@ public partial class Character : StageObject
 	{
 		if (stageEnemyData != null && stageEnemyData.param != null)
 		{
-			int num = (int)stageEnemyData.param.defEffectId;
-			if (num > 0)
+			int effectId = (int)stageEnemyData.param.defEffectId;
+			if (effectId > 0)
 			{
-				defaultEffectController = PlayEffect(num, statusTransform, Vector3.zero);
+				defaultEffectController = PlayEffect(effectId, statusTransform, Vector3.zero);
 			}
 		}
 	}
@@ -693,10 +693,10 @@ public partial class Character : StageObject
 	protected void TelepotationMove(object[] args)
 	{
 		float moveDistanceScale = (float)args[0];
-		float num = (float)args[1];
+		float jumpTime = (float)args[1];
 		LongWarpStartTime = Time.time;
-		LongWarpJumpTime = num;
-		SetTeleportationMoveAction(moveDistanceScale, num);
+		LongWarpJumpTime = jumpTime;
+		SetTeleportationMoveAction(moveDistanceScale, jumpTime);
 	}
 
 	public void UpdateMonsterAdvice(MonsterAdvice.ConditionCategory _conditionCategory, string _target = null)
@@ -749,8 +749,8 @@ public partial class Character : StageObject
 			anyDamageArgsList.Add(new AnyDamageArgs(this, damage, damageValue, elementDamageValue));
 			return;
 		}
-		int damageValue2 = damage.DamageValue;
-		int elementDamageValue2 = damage.ElementDamageValue;
+		int savedDamageValue = damage.DamageValue;
+		int savedElementDamageValue = damage.ElementDamageValue;
 		damage.DamageValue = damageValue;
 		damage.ElementDamageValue = elementDamageValue;
 		StageObject attacker = damage.Attacker;
@@ -770,8 +770,8 @@ public partial class Character : StageObject
 			}
 		}
 		AnyDamage(this, attacker, damage);
-		damage.DamageValue = damageValue2;
-		damage.ElementDamageValue = elementDamageValue2;
+		damage.DamageValue = savedDamageValue;
+		damage.ElementDamageValue = savedElementDamageValue;
 	}
 
 	private void AnyRollOverDamageProcess()
@@ -798,8 +798,7 @@ public partial class Character : StageObject
 	private void SetBarrier(CharacterStatusDamageBarrierBase damageBarrier, DamageData damage, ref bool cancelDamage, ref float elementDamageCutRate)
 	{
 		CharacterStatusDamageBarrierBase.DamageState damageState = (CharacterStatusDamageBarrierBase.DamageState)damageBarrier.OnDamage(damage);
-		CharacterStatusDamageBarrierBase.DamageState damageState2 = damageState;
-		switch (damageState2)
+		switch (damageState)
 		{
 		case CharacterStatusDamageBarrierBase.DamageState.CancelDamageAndGurd:
 			damage.IsGuard = true;
@@ -838,52 +837,52 @@ public partial class Character : StageObject
 
 	protected int SatisfyActionSkipCondition(object[] args, CharacterStateAction stateAction)
 	{
-		int num = (int)args[0];
+		int conditionType = (int)args[0];
 		bool flag = (int)args[1] == 1;
 		int num2 = (int)args[2];
 		int num3 = ((args.Length > 3) ? ((int)args[3]) : (-1));
 		int num4 = ((args.Length > 4) ? ((int)args[4]) : (-1));
 		int num5 = ((args.Length > 5) ? ((int)args[5]) : (-1));
-		int num6 = 0;
-		switch (num)
+		int skipIndex = 0;
+		switch (conditionType)
 		{
 		case 0:
 		{
-			int num10 = num2;
-			if (num10 > 0)
+			int prevSkillId = num2;
+			if (prevSkillId > 0)
 			{
 				PlayerStateAction playerStateAction = stateAction as PlayerStateAction;
-				if (num10 == playerStateAction.PrevActionSkillId)
+				if (prevSkillId == playerStateAction.PrevActionSkillId)
 				{
-					return (!flag) ? (-1) : num6;
+					return (!flag) ? (-1) : skipIndex;
 				}
 			}
 			break;
 		}
 		case 1:
 		{
-			num6 = (int)args[3];
+			skipIndex = (int)args[3];
 			QuestGenerateModel.AdventureSkill adventureSkill = Singleton<GlobalDataManager>.I.m_CurrentGeneratedQuest.GetAdventureSkill(9);
 			if (adventureSkill != null && adventureSkill.adParam < num2)
 			{
-				return (!flag) ? (-1) : num6;
+				return (!flag) ? (-1) : skipIndex;
 			}
 			break;
 		}
 		case 2:
 		{
 			AISystem.FloatComparer floatComparer = (AISystem.FloatComparer)(int)args[3];
-			num6 = (int)args[4];
+			skipIndex = (int)args[4];
 			if (CheckHpCondition(num2, AISystem.ValueType.Rate, floatComparer))
 			{
-				return (!flag) ? (-1) : num6;
+				return (!flag) ? (-1) : skipIndex;
 			}
 			break;
 		}
 		case 3:
 		{
-			Player player2 = this as Player;
-			return (!(player2 != null) || flag != player2.IsSnipeMode()) ? (-1) : num6;
+			Player player = this as Player;
+			return (!(player != null) || flag != player.IsSnipeMode()) ? (-1) : skipIndex;
 		}
 		case 4:
 		{
@@ -914,12 +913,12 @@ public partial class Character : StageObject
 		case 5:
 			if (num2 < num3)
 			{
-				int num8 = UnityEngine.Random.Range(num2, num3);
-				if (stateAction.nowPlayingActionId == num8)
+				int randomIndex = UnityEngine.Random.Range(num2, num3);
+				if (stateAction.nowPlayingActionId == randomIndex)
 				{
-					num8 = -1;
+					randomIndex = -1;
 				}
-				return num8;
+				return randomIndex;
 			}
 			break;
 		case 6:
@@ -931,26 +930,26 @@ public partial class Character : StageObject
 				return -1;
 			}
 			m_LoopCount = 0;
-			return num6;
+			return skipIndex;
 		case 8:
 		{
-			Player player3 = this as Player;
-			if (player3 != null && player3.CheckSpCondition(num2, (AISystem.ValueType)num3, AISystem.FloatComparer.Greater))
+			Player player = this as Player;
+			if (player != null && player.CheckSpCondition(num2, (AISystem.ValueType)num3, AISystem.FloatComparer.Greater))
 			{
-				return (!flag) ? (-1) : num6;
+				return (!flag) ? (-1) : skipIndex;
 			}
 			break;
 		}
 		case 9:
 		{
-			bool flag2 = IsOriginal || IsStandalone;
-			if (CoopManager.IsSynchronize && !flag2)
+			bool isOriginalOrStandalone = IsOriginal || IsStandalone;
+			if (CoopManager.IsSynchronize && !isOriginalOrStandalone)
 			{
 				return -1;
 			}
 			if (targetObject != null && (1 << (int)targetObject.stageObjectType & num2) != 0)
 			{
-				return (!flag) ? (-1) : num6;
+				return (!flag) ? (-1) : skipIndex;
 			}
 			break;
 		}
@@ -973,32 +972,32 @@ public partial class Character : StageObject
 			break;
 		}
 		case 11:
-			num6 = ((num3 <= 0) ? num6 : num3);
+			skipIndex = ((num3 <= 0) ? skipIndex : num3);
 			if ((bool)GetStatus((Refer.Status)num2))
 			{
-				return (!flag) ? (-1) : num6;
+				return (!flag) ? (-1) : skipIndex;
 			}
-			return (!flag) ? num6 : (-1);
+			return (!flag) ? skipIndex : (-1);
 		case 12:
 		{
-			Player player7 = this as Player;
-			if (player7 == null)
+			Player player = this as Player;
+			if (player == null)
 			{
 				break;
 			}
-			if (player7.GetShieldLevel() == num2)
+			if (player.GetShieldLevel() == num2)
 			{
-				return (!flag) ? (-1) : num6;
+				return (!flag) ? (-1) : skipIndex;
 			}
-			return (!flag) ? num6 : (-1);
+			return (!flag) ? skipIndex : (-1);
 		}
 		case 13:
 			if (!m_tapLoopRegistered)
 			{
-				UserController userController2 = controller as UserController;
-				if (userController2 != null)
+				UserController userController = controller as UserController;
+				if (userController != null)
 				{
-					userController2.OnShortTapDelegate = (Action<Vector2>)Delegate.Combine(userController2.OnShortTapDelegate, new Action<Vector2>(OnTapLoopSkill));
+					userController.OnShortTapDelegate = (Action<Vector2>)Delegate.Combine(userController.OnShortTapDelegate, new Action<Vector2>(OnTapLoopSkill));
 				}
 			}
 			m_tapLoopNeedSp = num2;
@@ -1019,10 +1018,10 @@ public partial class Character : StageObject
 					userController.OnShortTapDelegate = (Action<Vector2>)Delegate.Remove(userController.OnShortTapDelegate, new Action<Vector2>(OnTapLoopSkill));
 				}
 			}
-			bool flag3 = false;
+			bool isTapMatched = false;
 			if (m_tapLoopRegistered && m_tapLoopIndex < 0)
 			{
-				flag3 = flag == m_tapLoopTapped;
+				isTapMatched = flag == m_tapLoopTapped;
 			}
 			m_tapLoopRegistered = false;
 			if (!m_tapLoopTapped)
@@ -1030,34 +1029,34 @@ public partial class Character : StageObject
 				m_tapLoopCount = 0;
 			}
 			m_tapLoopTapped = false;
-			num6 = ((num3 <= 0) ? 0 : num3);
-			return (!flag3) ? (-1) : num6;
+			skipIndex = ((num3 <= 0) ? 0 : num3);
+			return (!isTapMatched) ? (-1) : skipIndex;
 		}
 		case 15:
 		{
-			Player player4 = this as Player;
-			if (player4 == null)
+			Player player = this as Player;
+			if (player == null)
 			{
 				break;
 			}
-			if (player4.IsChangingChanger())
+			if (player.IsChangingChanger())
 			{
-				return (!flag) ? (-1) : num6;
+				return (!flag) ? (-1) : skipIndex;
 			}
-			return (!flag) ? num6 : (-1);
+			return (!flag) ? skipIndex : (-1);
 		}
 		case 16:
 		{
 			System.Random random = GetRandom();
-			int num7 = ((random == null) ? UnityEngine.Random.Range(0, num2) : random.Next(num2));
-			if (num7 < num3)
+			int roll = ((random == null) ? UnityEngine.Random.Range(0, num2) : random.Next(num2));
+			if (roll < num3)
 			{
 				return (!flag) ? num5 : num4;
 			}
 			return (!flag) ? num4 : num5;
 		}
 		}
-		return (!flag) ? num6 : (-1);
+		return (!flag) ? skipIndex : (-1);
 	}
 
 	public void SkipCurrentAction(object[] args)
@@ -1069,10 +1068,10 @@ public partial class Character : StageObject
 		CharacterStateAction characterStateAction = StateContext.CurrentState as CharacterStateAction;
 		if (characterStateAction != null)
 		{
-			int num = SatisfyActionSkipCondition(args, characterStateAction);
-			if (num >= 0)
+			int skipIndex = SatisfyActionSkipCondition(args, characterStateAction);
+			if (skipIndex >= 0)
 			{
-				StartCoroutine(SkipCurrentAction(characterStateAction, num));
+				StartCoroutine(SkipCurrentAction(characterStateAction, skipIndex));
 			}
 		}
 	}
