@@ -70,15 +70,15 @@ public partial class UI_Gacha : UIController
 			}
 		}
 		this.m_ObjectListItems.Clear();
-		float num = 0f;
-		using (List<GachaWeaponInfoModel.Param.Info>.Enumerator enumerator2 = this.m_GachaWeaponInfo.gachaMasterList.GetEnumerator())
+		float posY = 0f;
+		using (List<GachaWeaponInfoModel.Param.Info>.Enumerator masterEnumerator = this.m_GachaWeaponInfo.gachaMasterList.GetEnumerator())
 		{
-			while (enumerator2.MoveNext())
+			while (masterEnumerator.MoveNext())
 			{
-				GachaWeaponInfoModel.Param.Info current2 = enumerator2.Current;
-				if (!string.IsNullOrEmpty(current2.PathBannerImg) && current2.AdPlacementType == GachaWeaponInfoModel.Param.Info.AD_PLACEMENT_TYPE.Top)
+				GachaWeaponInfoModel.Param.Info masterInfo = masterEnumerator.Current;
+				if (!string.IsNullOrEmpty(masterInfo.PathBannerImg) && masterInfo.AdPlacementType == GachaWeaponInfoModel.Param.Info.AD_PLACEMENT_TYPE.Top)
 				{
-					num -= this.CreateBanner(current2, num);
+					posY -= this.CreateBanner(masterInfo, posY);
 				}
 			}
 		}
@@ -132,21 +132,21 @@ public partial class UI_Gacha : UIController
 			i++;
 		}
 
-		int num2 = 0;
-		using (List<GachaWeaponInfoModel.Param.Info[]>.Enumerator enumerator3 = list.GetEnumerator())
+		int groupIndex = 0;
+		using (List<GachaWeaponInfoModel.Param.Info[]>.Enumerator groupEnumerator = list.GetEnumerator())
 		{
-			while (enumerator3.MoveNext())
+			while (groupEnumerator.MoveNext())
 			{
-				GachaWeaponInfoModel.Param.Info[] currents = enumerator3.Current;
-				GachaWeaponInfoModel.Param.Info info2 = (from gachaMaster in currents
+				GachaWeaponInfoModel.Param.Info[] currents = groupEnumerator.Current;
+				GachaWeaponInfoModel.Param.Info firstInfo = (from gachaMaster in currents
 														 where gachaMaster != null
 														 select gachaMaster).FirstOrDefault<GachaWeaponInfoModel.Param.Info>();
-				if (!string.IsNullOrEmpty(info2.PathBannerImg) && info2.AdPlacementType == GachaWeaponInfoModel.Param.Info.AD_PLACEMENT_TYPE.ImmediatelyAbove)
+				if (!string.IsNullOrEmpty(firstInfo.PathBannerImg) && firstInfo.AdPlacementType == GachaWeaponInfoModel.Param.Info.AD_PLACEMENT_TYPE.ImmediatelyAbove)
 				{
-					num -= this.CreateBanner(info2, num);
+					posY -= this.CreateBanner(firstInfo, posY);
 				}
 				string path = (!Singleton<GlobalDataManager>.I.m_Player.IsEnableWeaponSkill) ? "UI/Prefabs/Gacha/UI_GachaWeaponCrystal" : "UI/Prefabs/Gacha/UI_GachaWeaponCrystal_v2";
-				if (!info2.isCrystalGacha)
+				if (!firstInfo.isCrystalGacha)
 				{
 					path = CatoraWeaponGachaPrefabPath;
 				}
@@ -155,8 +155,8 @@ public partial class UI_Gacha : UIController
 				this.m_ObjectListItems.Add(gameObject);
 				gameObject.transform.parent = this.m_PanelGacha.transform;
 				gameObject.transform.localScale = Vector3.one;
-				gameObject.transform.localPosition = new Vector3(0f, num, 0f);
-				component.Setup(currents, num2 == 0, delegate(GachaWeaponInfoModel.Param.Info info)
+				gameObject.transform.localPosition = new Vector3(0f, posY, 0f);
+				component.Setup(currents, groupIndex == 0, delegate(GachaWeaponInfoModel.Param.Info info)
 				{
 					this.RequestWeaponGacha(info, delegate(bool b, bool shouldReload)
 					{
@@ -177,10 +177,10 @@ public partial class UI_Gacha : UIController
 						}
 					});
 				}, this.m_AssetsGachaWeaponImg);
-				num -= component.GetHeight();
-				num -= 6f;
+				posY -= component.GetHeight();
+				posY -= 6f;
 				gameObject.SetActive(false);
-				num2++;
+				groupIndex++;
 			}
 		}
 		if (this.m_ObjectListItems.Count > 0)
@@ -191,27 +191,27 @@ public partial class UI_Gacha : UIController
 			});
 			if (string.IsNullOrEmpty(this.m_GachaWeaponInfo.rateUrl))
 			{
-				GameObject gameObject2 = Instantiate(Resources.Load("UI/Prefabs/Gacha/UI_GachaTermsWeapon")) as GameObject;
-				this.m_ObjectListItems.Add(gameObject2);
-				gameObject2.transform.parent = this.m_PanelGacha.transform;
-				gameObject2.transform.localScale = Vector3.one;
-				gameObject2.transform.localPosition = new Vector3(0f, num, 0f);
+				GameObject termsObject = Instantiate(Resources.Load("UI/Prefabs/Gacha/UI_GachaTermsWeapon")) as GameObject;
+				this.m_ObjectListItems.Add(termsObject);
+				termsObject.transform.parent = this.m_PanelGacha.transform;
+				termsObject.transform.localScale = Vector3.one;
+				termsObject.transform.localPosition = new Vector3(0f, posY, 0f);
 				if (!string.IsNullOrEmpty(this.m_GachaWeaponInfo.termsRune))
 				{
-					UI_GachaTermsRune component2 = gameObject2.GetComponent<UI_GachaTermsRune>();
-					if (null != component2)
+					UI_GachaTermsRune termsRuneComponent = termsObject.GetComponent<UI_GachaTermsRune>();
+					if (null != termsRuneComponent)
 					{
-						component2.SetTerms(false, this.m_GachaWeaponInfo.termsRune, this.m_GachaWeaponInfo.linkWard, this.m_GachaWeaponInfo.linkUrl);
+						termsRuneComponent.SetTerms(false, this.m_GachaWeaponInfo.termsRune, this.m_GachaWeaponInfo.linkWard, this.m_GachaWeaponInfo.linkUrl);
 					}
 				}
-				num -= gameObject2.GetComponent<UI_GachaTermsRune>().Height;
+				posY -= termsObject.GetComponent<UI_GachaTermsRune>().Height;
 			}
-			num -= 6f;
-			GameObject gameObject3 = Instantiate(Resources.Load("UI/Prefabs/Gacha/UI_GachaTermsLink")) as GameObject;
-			this.m_ObjectListItems.Add(gameObject3);
-			gameObject3.transform.parent = this.m_PanelGacha.transform;
-			gameObject3.transform.localScale = Vector3.one;
-			gameObject3.transform.localPosition = new Vector3(0f, num, 0f);
+			posY -= 6f;
+			GameObject termsLinkObject = Instantiate(Resources.Load("UI/Prefabs/Gacha/UI_GachaTermsLink")) as GameObject;
+			this.m_ObjectListItems.Add(termsLinkObject);
+			termsLinkObject.transform.parent = this.m_PanelGacha.transform;
+			termsLinkObject.transform.localScale = Vector3.one;
+			termsLinkObject.transform.localPosition = new Vector3(0f, posY, 0f);
 			this.m_LabelNotFound.gameObject.SetActive(false);
 		}
 		else
@@ -227,11 +227,11 @@ public partial class UI_Gacha : UIController
 		if (gachaInfo.isCrystalGacha)
 		{
 			weaponprismchk = gachaInfo.isCrystalGacha;
-			bool flag = gachaInfo.crystalNum > Singleton<GlobalDataManager>.I.m_Player.status.crystal;
-			bool flag2 = gachaInfo.costItem != null && gachaInfo.costItem.num > GetVisibleTickets(gachaInfo.costItem.iIds).GetTotalCount();
-			if (flag || flag2)
+			bool lacksCrystal = gachaInfo.crystalNum > Singleton<GlobalDataManager>.I.m_Player.status.crystal;
+			bool lacksTicket = gachaInfo.costItem != null && gachaInfo.costItem.num > GetVisibleTickets(gachaInfo.costItem.iIds).GetTotalCount();
+			if (lacksCrystal || lacksTicket)
 			{
-				Dialog.Type type = (!flag2) ? Dialog.Type.Shortage_Crystal : Dialog.Type.YesNo;
+				Dialog.Type type = (!lacksTicket) ? Dialog.Type.Shortage_Crystal : Dialog.Type.YesNo;
 				string weaponGachaShortageMessage = GetWeaponGachaShortageMessage(gachaInfo);
 				Singleton<UIManager>.I.CommonUI.OpenDialog(type, weaponGachaShortageMessage, delegate (Dialog.Result s)
 				{
