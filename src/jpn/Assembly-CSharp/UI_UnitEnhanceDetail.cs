@@ -340,34 +340,34 @@ public partial class UI_UnitEnhanceDetail : MonoBehaviour
 		{
 			//ワイアードモデルのクローンしたものを使う
 			GameObject itemObject = (GameObject)Instantiate(listItemPrefab, this.transform.position, this.transform.rotation);
-			UI_UnitEnhanceDetailRune item2 = itemObject.GetComponent<UI_UnitEnhanceDetailRune>();
+			UI_UnitEnhanceDetailRune runeItem = itemObject.GetComponent<UI_UnitEnhanceDetailRune>();
 			
 			// リストに浮遊状態で生成されるので、リストの親子関係を再度構築
-			item2.transform.parent = (this.listPanel.transform);
-			item2.transform.localPosition = new Vector3((itemList.Count % 5 - 2) * 135 , (itemList.Count / 5) * -150 , 0); 
+			runeItem.transform.parent = (this.listPanel.transform);
+			runeItem.transform.localPosition = new Vector3((itemList.Count % 5 - 2) * 135 , (itemList.Count / 5) * -150 , 0); 
 			//見た目の大きさをもとに戻す
-			item2.transform.localScale = Vector3.one;
+			runeItem.transform.localScale = Vector3.one;
 			
-			SetRune(item2, costItem);
+			SetRune(runeItem, costItem);
 
 			ItemModel.Param stockItem = Singleton<GlobalDataManager>.I.m_Player.stockItems.Find(i => i.iId == costItem.iId);
 			int stockNum = stockItem == null ? 0 : stockItem.num;
-			item2.needNum.text = string.Format(Singleton<MessageManager>.I.GetMessage(Message.Common_msg.CMN_NUM_X), costItem.num);
-			item2.stockNum.text = string.Format(Singleton<MessageManager>.I.GetMessage(Message.Common_msg.CMN_HOLDER_NUM_RUNE), stockNum);
+			runeItem.needNum.text = string.Format(Singleton<MessageManager>.I.GetMessage(Message.Common_msg.CMN_NUM_X), costItem.num);
+			runeItem.stockNum.text = string.Format(Singleton<MessageManager>.I.GetMessage(Message.Common_msg.CMN_HOLDER_NUM_RUNE), stockNum);
 			
-			TweenColor tweenColor = item2.stockNum.GetComponent<TweenColor>();
+			TweenColor tweenColor = runeItem.stockNum.GetComponent<TweenColor>();
 			if (stockNum >= costItem.num)
 			{
 				Destroy(tweenColor);
-				item2.black.gameObject.SetActive(false);
-				item2.stockNum.color = UI_UnitEnhanceTree.stockStringColor;
+				runeItem.black.gameObject.SetActive(false);
+				runeItem.stockNum.color = UI_UnitEnhanceTree.stockStringColor;
 			}
 			else
 			{
-				item2.black.gameObject.SetActive(true);
+				runeItem.black.gameObject.SetActive(true);
 				if (tweenColor == null)
 				{
-					tweenColor = item2.stockNum.gameObject.AddComponent<TweenColor>();
+					tweenColor = runeItem.stockNum.gameObject.AddComponent<TweenColor>();
 				}
 				tweenColor.from = UI_UnitEnhanceTree.stockStringColor;
 				tweenColor.to = Color.red;
@@ -376,7 +376,7 @@ public partial class UI_UnitEnhanceDetail : MonoBehaviour
 				enable = false;
 			}
 
-			itemList.Add(item2);
+			itemList.Add(runeItem);
 		}
 		
 		ResetScrollView();
@@ -504,34 +504,34 @@ public partial class UI_UnitEnhanceDetail : MonoBehaviour
 		{
 			//ワイアードモデルのクローンしたものを使う
 			GameObject itemObject = (GameObject)Instantiate(listItemPrefab, this.transform.position, this.transform.rotation);
-			UI_UnitEnhanceDetailRune item2 = itemObject.GetComponent<UI_UnitEnhanceDetailRune>();
+			UI_UnitEnhanceDetailRune runeItem = itemObject.GetComponent<UI_UnitEnhanceDetailRune>();
 			
 			// リストに浮遊状態で生成されるので、リストの親子関係を再度構築
-			item2.transform.parent = (this.listPanel.transform);
-			item2.transform.localPosition = new Vector3((itemList.Count % 5 - 2) * 135 , (itemList.Count / 5) * -150 , 0); 
+			runeItem.transform.parent = (this.listPanel.transform);
+			runeItem.transform.localPosition = new Vector3((itemList.Count % 5 - 2) * 135 , (itemList.Count / 5) * -150 , 0); 
 			//見た目の大きさをもとに戻す
-			item2.transform.localScale = Vector3.one;
+			runeItem.transform.localScale = Vector3.one;
 			
-			SetRune(item2, costItem);
+			SetRune(runeItem, costItem);
 
 			ItemModel.Param stockItem = Singleton<GlobalDataManager>.I.m_Player.stockItems.Find(i => i.iId == costItem.iId);
 			int stockNum = stockItem == null ? 0 : stockItem.num;
-			item2.needNum.text = string.Format(Singleton<MessageManager>.I.GetMessage(Message.Common_msg.CMN_NUM_X), costItem.num);
-			item2.stockNum.text = string.Format(Singleton<MessageManager>.I.GetMessage(Message.Common_msg.CMN_HOLDER_NUM_RUNE), stockNum);
+			runeItem.needNum.text = string.Format(Singleton<MessageManager>.I.GetMessage(Message.Common_msg.CMN_NUM_X), costItem.num);
+			runeItem.stockNum.text = string.Format(Singleton<MessageManager>.I.GetMessage(Message.Common_msg.CMN_HOLDER_NUM_RUNE), stockNum);
 			
-			TweenColor tweenColor = item2.stockNum.GetComponent<TweenColor>();
+			TweenColor tweenColor = runeItem.stockNum.GetComponent<TweenColor>();
 			if (stockNum >= costItem.num)
 			{
 				Destroy(tweenColor);
-				item2.black.gameObject.SetActive(false);
-				item2.stockNum.color = UI_UnitEnhanceTree.stockStringColor;
+				runeItem.black.gameObject.SetActive(false);
+				runeItem.stockNum.color = UI_UnitEnhanceTree.stockStringColor;
 			}
 			else
 			{
-				item2.black.gameObject.SetActive(true);
+				runeItem.black.gameObject.SetActive(true);
 				if (tweenColor == null)
 				{
-					tweenColor = item2.stockNum.gameObject.AddComponent<TweenColor>();
+					tweenColor = runeItem.stockNum.gameObject.AddComponent<TweenColor>();
 				}
 				tweenColor.from = UI_UnitEnhanceTree.stockStringColor;
 				tweenColor.to = Color.red;
@@ -540,7 +540,7 @@ public partial class UI_UnitEnhanceDetail : MonoBehaviour
 				enable = false;
 			}
 
-			itemList.Add(item2);
+			itemList.Add(runeItem);
 		}
 		
 		ResetScrollView();
