@@ -37,8 +37,8 @@ public partial class StageManager : Singleton<StageManager>
 		{
 			DestroyCloudDome();
 		}
-		bool flag = Singleton<GlobalDataManager>.I.m_Config.IsRenderingAll;
-		if (flag)
+		bool isRenderingAll = Singleton<GlobalDataManager>.I.m_Config.IsRenderingAll;
+		if (isRenderingAll)
 		{
 			RenderSettings.fog = env.isFog;
 		}
@@ -66,7 +66,7 @@ public partial class StageManager : Singleton<StageManager>
 			UnityEngine.Object.Destroy(environmentScreenEffect);
 			environmentScreenEffect = null;
 		}
-		if (!string.IsNullOrEmpty(env.screenPrefabName) && flag)
+		if (!string.IsNullOrEmpty(env.screenPrefabName) && isRenderingAll)
 		{
 			if (environmentScreenEffect == null)
 			{
@@ -88,7 +88,7 @@ public partial class StageManager : Singleton<StageManager>
 			return;
 		}
 		FieldModel.UpdateMaterials(data);
-		if (!string.IsNullOrEmpty(env.projectorName) && flag)
+		if (!string.IsNullOrEmpty(env.projectorName) && isRenderingAll)
 		{
 			SetProjectorColor(env.projectorColor, env.projectorColor.a);
 			FieldModel.SetupProjectorTexture((Texture2D)Resources.Load("Common/Models/" + env.projectorName));
@@ -103,23 +103,23 @@ public partial class StageManager : Singleton<StageManager>
 
 	public void SetEnvironmentEffect(GlobalDataManager.StageEnvironment env)
 	{
-		bool flag = Singleton<GlobalDataManager>.I.m_Config.IsRenderingAll;
-		int num = env.spaceEffectId;
+		bool showEffect = Singleton<GlobalDataManager>.I.m_Config.IsRenderingAll;
+		int effectId = env.spaceEffectId;
 		if (Singleton<InGameManager>.IsValid() && Singleton<InGameManager>.I.terrainEffectData.IsActive)
 		{
-			num = Singleton<InGameManager>.I.terrainEffectData.TerrainEffectId;
-			flag = true;
+			effectId = Singleton<InGameManager>.I.terrainEffectData.TerrainEffectId;
+			showEffect = true;
 		}
-		if (environmentEffect != null && environmentEffect.Id != num)
+		if (environmentEffect != null && environmentEffect.Id != effectId)
 		{
 			Singleton<EffectManager>.I.Destroy(environmentEffect, true);
 			environmentEffect = null;
 		}
-		if (num != -1 && flag)
+		if (effectId != -1 && showEffect)
 		{
 			if (environmentEffect == null)
 			{
-				environmentEffect = Singleton<EffectManager>.I.Create(num, Singleton<StageManager>.I.fieldRoot.transform);
+				environmentEffect = Singleton<EffectManager>.I.Create(effectId, Singleton<StageManager>.I.fieldRoot.transform);
 			}
 		}
 		else if (environmentEffect != null)
@@ -174,15 +174,15 @@ public partial class StageManager : Singleton<StageManager>
 			}
 			if (environmentEffect != null)
 			{
-				FieldCamera component = Singleton<CameraManager>.I.root3D.GetComponent<FieldCamera>();
-				environmentEffect.Position = component.lookPosition;
+				FieldCamera fieldCamera = Singleton<CameraManager>.I.root3D.GetComponent<FieldCamera>();
+				environmentEffect.Position = fieldCamera.lookPosition;
 			}
 			MightActiveEnvironmentScreenEffect();
 		}
 		if (RenderSettings.fog && Map != null)
 		{
-			GlobalDataManager.StageEnvironment environment2 = GetEnvironment();
-			RenderSettings.fogColor = backGroundMulColor * environment2.backColor;
+			GlobalDataManager.StageEnvironment environment = GetEnvironment();
+			RenderSettings.fogColor = backGroundMulColor * environment.backColor;
 		}
 		Shader.SetGlobalColor(BackGroundMulColorName, backGroundMulColor);
 		Shader.SetGlobalColor(SkillMulColorName, skillMulColor);
@@ -355,35 +355,35 @@ public partial class StageManager : Singleton<StageManager>
 
 	private GameObject CreateFieldStopper()
 	{
-		GameObject gameObject = new GameObject();
-		gameObject.layer = LayerMask.NameToLayer("StageCharaHit");
-		gameObject.name = "StopperRoot";
-		gameObject.transform.parent = fieldRoot.transform;
-		GameObject gameObject2 = GameObject.CreatePrimitive(PrimitiveType.Cube);
-		SetStopperTransform(gameObject2, StopperType.RightStopper);
-		gameObject2.layer = LayerMask.NameToLayer("StageCharaHit");
-		gameObject2.transform.parent = gameObject.transform;
-		gameObject2.name = "RightStopper";
-		gameObject2.renderer.enabled = false;
-		GameObject gameObject3 = GameObject.CreatePrimitive(PrimitiveType.Cube);
-		SetStopperTransform(gameObject3, StopperType.LeftStopper);
-		gameObject3.layer = LayerMask.NameToLayer("StageCharaHit");
-		gameObject3.transform.parent = gameObject.transform;
-		gameObject3.name = "LeftStopper";
-		gameObject3.renderer.enabled = false;
-		GameObject gameObject4 = GameObject.CreatePrimitive(PrimitiveType.Cube);
-		SetStopperTransform(gameObject4, StopperType.UpperStopper);
-		gameObject4.layer = LayerMask.NameToLayer("StageCharaHit");
-		gameObject4.transform.parent = gameObject.transform;
-		gameObject4.name = "UpperStopper";
-		gameObject4.renderer.enabled = false;
-		GameObject gameObject5 = GameObject.CreatePrimitive(PrimitiveType.Cube);
-		SetStopperTransform(gameObject5, StopperType.BottomStopper);
-		gameObject5.layer = LayerMask.NameToLayer("StageCharaHit");
-		gameObject5.transform.parent = gameObject.transform;
-		gameObject5.name = "BottomStopper";
-		gameObject5.renderer.enabled = false;
-		return gameObject;
+		GameObject stopperRoot = new GameObject();
+		stopperRoot.layer = LayerMask.NameToLayer("StageCharaHit");
+		stopperRoot.name = "StopperRoot";
+		stopperRoot.transform.parent = fieldRoot.transform;
+		GameObject rightStopper = GameObject.CreatePrimitive(PrimitiveType.Cube);
+		SetStopperTransform(rightStopper, StopperType.RightStopper);
+		rightStopper.layer = LayerMask.NameToLayer("StageCharaHit");
+		rightStopper.transform.parent = stopperRoot.transform;
+		rightStopper.name = "RightStopper";
+		rightStopper.renderer.enabled = false;
+		GameObject leftStopper = GameObject.CreatePrimitive(PrimitiveType.Cube);
+		SetStopperTransform(leftStopper, StopperType.LeftStopper);
+		leftStopper.layer = LayerMask.NameToLayer("StageCharaHit");
+		leftStopper.transform.parent = stopperRoot.transform;
+		leftStopper.name = "LeftStopper";
+		leftStopper.renderer.enabled = false;
+		GameObject upperStopper = GameObject.CreatePrimitive(PrimitiveType.Cube);
+		SetStopperTransform(upperStopper, StopperType.UpperStopper);
+		upperStopper.layer = LayerMask.NameToLayer("StageCharaHit");
+		upperStopper.transform.parent = stopperRoot.transform;
+		upperStopper.name = "UpperStopper";
+		upperStopper.renderer.enabled = false;
+		GameObject bottomStopper = GameObject.CreatePrimitive(PrimitiveType.Cube);
+		SetStopperTransform(bottomStopper, StopperType.BottomStopper);
+		bottomStopper.layer = LayerMask.NameToLayer("StageCharaHit");
+		bottomStopper.transform.parent = stopperRoot.transform;
+		bottomStopper.name = "BottomStopper";
+		bottomStopper.renderer.enabled = false;
+		return stopperRoot;
 	}
 
 	private void SetStopperTransform(GameObject obj, StopperType stopperType)
