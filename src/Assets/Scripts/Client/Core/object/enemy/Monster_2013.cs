@@ -1572,8 +1572,8 @@ public class Monster_2013 : BossMonster
 
         // 本体.
 
-        CharacterStateAction state2 = new CharacterStateAction(this);
-        state2.SetupSkillPath("act_12013004", Character.ActingActionMode.Normal, delegate ()
+        CharacterStateAction deathAction = new CharacterStateAction(this);
+        deathAction.SetupSkillPath("act_12013004", Character.ActingActionMode.Normal, delegate ()
         {
             // 倒れるモーションが終わった時点で左右を撃破させる.
             lMonster.DeathSubMonster();
@@ -1581,7 +1581,7 @@ public class Monster_2013 : BossMonster
             // Dead遷移で自身が消える.
             base.Death();
         });
-        this.StateContext.SetState(state2, true);
+        this.StateContext.SetState(deathAction, true);
     }
 
     /// <summary>
