@@ -254,8 +254,8 @@ public class UI_ResultRaid : MonoBehaviour
 		m_LabelSumScoreHead.text = Singleton<MessageManager>.I.GetMessage(Message.Common_msg.RESULT_RAID_GET_POINT);
 		m_LabelSumScoreUnit.text = m_Result.unit;
 		m_PartyDamageLabel.gameObject.SetActive(value: false);
-		bool flag = m_Result.getPointRates != null && m_Result.getPointRates.Length > 0;
-		m_RootBonusRate.SetActive(flag);
+		bool hasBonusRate = m_Result.getPointRates != null && m_Result.getPointRates.Length > 0;
+		m_RootBonusRate.SetActive(hasBonusRate);
 		if (bonusRateUI != null)
 		{
 			for (int i = 0; i < bonusRateUI.Count; i++)
@@ -581,7 +581,7 @@ public class UI_ResultRaid : MonoBehaviour
 		waitStep = true;
 		float from = 30f;
 		float to = 0f;
-		float num = 0.3f;
+		float duration = 0.3f;
 		m_PartyDamageLabel.gameObject.SetActive(value: true);
 		Action<float> onupdate = OnUpdateDamageShow;
 		Action oncomplete = delegate
@@ -592,7 +592,7 @@ public class UI_ResultRaid : MonoBehaviour
 				onComplete();
 			}
 		};
-		iTween.ValueTo(base.gameObject, iTween.Hash("name", "iTweenSkipOK", "from", from, "to", to, "time", Mathf.Max(num, 0.01f), "onupdate", onupdate, "easetype", iTween.EaseType.easeOutBack, "oncomplete", oncomplete));
+		iTween.ValueTo(base.gameObject, iTween.Hash("name", "iTweenSkipOK", "from", from, "to", to, "time", Mathf.Max(duration, 0.01f), "onupdate", onupdate, "easetype", iTween.EaseType.easeOutBack, "oncomplete", oncomplete));
 	}
 
 	private void OnUpdateDamageShow(float val)
@@ -608,22 +608,22 @@ public class UI_ResultRaid : MonoBehaviour
 			return;
 		}
 		int overDamage = 0;
-		long num = currentBoss.HpBefore - damageVal;
-		if (num < 0)
+		long hpAfter = currentBoss.HpBefore - damageVal;
+		if (hpAfter < 0)
 		{
-			overDamage = (int)num * -1;
-			num = 0L;
+			overDamage = (int)hpAfter * -1;
+			hpAfter = 0L;
 		}
 		double from = (double)currentBoss.HpBefore / (double)currentBoss.HpMax;
-		double num2 = (double)num / (double)currentBoss.HpMax;
-		float num3 = currentBoss.HpBefore - num;
-		float num4 = m_Result.raidBossInfo.damage;
-		float num5 = (num4 <= 0f) ? 0f : (2f * num3 / num4);
+		double hpRateAfter = (double)hpAfter / (double)currentBoss.HpMax;
+		float damageDealt = currentBoss.HpBefore - hpAfter;
+		float totalDamage = m_Result.raidBossInfo.damage;
+		float duration = (totalDamage <= 0f) ? 0f : (2f * damageDealt / totalDamage);
 		Action<float> onupdate = OnUpdateBossHp;
 		Action oncomplete = delegate
 		{
-			long num6 = (currentBoss.HpBefore - damageVal >= 0) ? (currentBoss.HpBefore - damageVal) : 0;
-			m_BossStatusUI.SetHp(num6, currentBoss.HpMax);
+			long remainingHp = (currentBoss.HpBefore - damageVal >= 0) ? (currentBoss.HpBefore - damageVal) : 0;
+			m_BossStatusUI.SetHp(remainingHp, currentBoss.HpMax);
 			if (overDamage > 0)
 			{
 				StartCoroutine(ShowNextBoss(0.2f, delegate
@@ -638,7 +638,7 @@ public class UI_ResultRaid : MonoBehaviour
 		};
 		if (!auto_skip)
 		{
-			iTween.ValueTo(base.gameObject, iTween.Hash("name", "iTweenSkipOK", "from", from, "to", num2, "time", Mathf.Max(num5, 0.01f), "onupdate", onupdate, "oncomplete", oncomplete));
+			iTween.ValueTo(base.gameObject, iTween.Hash("name", "iTweenSkipOK", "from", from, "to", hpRateAfter, "time", Mathf.Max(duration, 0.01f), "onupdate", onupdate, "oncomplete", oncomplete));
 		}
 		else
 		{
@@ -651,8 +651,8 @@ public class UI_ResultRaid : MonoBehaviour
 		waitStep = true;
 		float from = befVal;
 		float to = aftVal;
-		float num = to - from;
-		float time = (!(num > 0f)) ? 0f : 1.5f;
+		float delta = to - from;
+		float time = (!(delta > 0f)) ? 0f : 1.5f;
 		Action<float> onupdate = OnUpdateSumScore;
 		Action oncomplete = delegate
 		{
@@ -690,10 +690,10 @@ public class UI_ResultRaid : MonoBehaviour
 		{
 			animPlaying = false;
 		};
-		float num = end - start;
-		float num2 = Mathf.Min(m_Result.fromScore, m_Result.nextInfo.score);
-		float num3 = (float)m_Result.currentScore - num2;
-		float time = (!(num3 > 0f)) ? 0f : (2f * num / num3);
+		float delta = end - start;
+		float baseScore = Mathf.Min(m_Result.fromScore, m_Result.nextInfo.score);
+		float scoreRange = (float)m_Result.currentScore - baseScore;
+		float time = (!(scoreRange > 0f)) ? 0f : (2f * delta / scoreRange);
 		if ((m_Result.getRewards == null || (m_Result.getRewards != null && idxAchieveScore >= m_Result.getRewards.Length)) && m_Result.currentScore > m_Result.nextInfo.score)
 		{
 			time = 0.01f;
@@ -725,8 +725,8 @@ public class UI_ResultRaid : MonoBehaviour
 			StartCoroutine(ShowBorderOverScore(onComplete));
 			return;
 		}
-		int num = (int)Mathf.Min((float)m_Result.currentScore, GetAchieveScoreNext());
-		m_LabelTotalScore.text = num.ToString("#,0");
+		int shownScore = (int)Mathf.Min((float)m_Result.currentScore, GetAchieveScoreNext());
+		m_LabelTotalScore.text = shownScore.ToString("#,0");
 		if (isNoNext(m_Result.currentScore))
 		{
 			m_LabelNoNextVal.gameObject.SetActive(value: true);
