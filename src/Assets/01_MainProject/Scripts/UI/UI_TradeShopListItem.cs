@@ -130,14 +130,14 @@ public class UI_TradeShopListItem : MonoBehaviour
 
 			// アイテムのアイコン生成
 			GameObject o = (GameObject)Instantiate (load);
-			UI_TradeShopListIconItem item2 = o.GetComponent<UI_TradeShopListIconItem>();
-			Transform t = item2.transform;
+			UI_TradeShopListIconItem iconItem = o.GetComponent<UI_TradeShopListIconItem>();
+			Transform t = iconItem.transform;
 			t.parent = m_needItemRoot.transform;
 			t.localPosition = Vector3.zero;
 			t.localScale = Vector3.one;
-			item2.AddString = requirementItem.GetExtString( (m_Info.eventRequirement.Count == 1 && i == 0) );
-			item2.IconInit (requirementItem);
-			m_needItems.Add (item2);
+			iconItem.AddString = requirementItem.GetExtString( (m_Info.eventRequirement.Count == 1 && i == 0) );
+			iconItem.IconInit (requirementItem);
+			m_needItems.Add (iconItem);
 		}
 
 		// 限定アイテムのパターン
@@ -150,14 +150,14 @@ public class UI_TradeShopListItem : MonoBehaviour
 
 			// アイテムのアイコン生成
 			GameObject o = (GameObject)Instantiate (load);
-			UI_TradeShopListIconItem item2 = o.GetComponent<UI_TradeShopListIconItem>();
-			Transform t = item2.transform;
+			UI_TradeShopListIconItem iconItem = o.GetComponent<UI_TradeShopListIconItem>();
+			Transform t = iconItem.transform;
 			t.parent = m_needItemRoot.transform;
 			t.localPosition = Vector3.zero;
 			t.localScale = Vector3.one;
-			item2.AddString = requirementItem.GetExtString( (m_Info.eventRequirement.Count == 1 && i == 0) );
-			item2.IconInit (requirementItem);
-			m_needItems.Add (item2);
+			iconItem.AddString = requirementItem.GetExtString( (m_Info.eventRequirement.Count == 1 && i == 0) );
+			iconItem.IconInit (requirementItem);
+			m_needItems.Add (iconItem);
 		}
 
 
