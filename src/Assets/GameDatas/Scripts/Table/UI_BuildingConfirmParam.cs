@@ -206,8 +206,8 @@ public class UI_BuildingConfirmParam : MonoBehaviour
 				localPosition.y = -55f;
 				maxStatusObject.LoveObject.transform.localPosition = localPosition;
 				int loveUp = nextInfo.loveUp;
-				int num = ((prevInfo == null) ? 0 : prevInfo.loveUp);
-				if (loveUp == num)
+				int prevLoveUp = ((prevInfo == null) ? 0 : prevInfo.loveUp);
+				if (loveUp == prevLoveUp)
 				{
 					maxStatusObject.LoveNowObject.SetActive(true);
 					maxStatusObject.LoveUpObject.SetActive(false);
@@ -217,9 +217,9 @@ public class UI_BuildingConfirmParam : MonoBehaviour
 				{
 					maxStatusObject.LoveNowObject.SetActive(false);
 					maxStatusObject.LoveUpObject.SetActive(true);
-					maxStatusObject.LovePrevValueLabel.text = num.ToString();
+					maxStatusObject.LovePrevValueLabel.text = prevLoveUp.ToString();
 					maxStatusObject.LoveNextValueLabel.text = loveUp.ToString();
-					if (num < loveUp)
+					if (prevLoveUp < loveUp)
 					{
 						maxStatusObject.LoveNextValueLabel.color = new Color(0.001f, 0.69f, 0.98f);
 					}
@@ -310,40 +310,40 @@ public class UI_BuildingConfirmParam : MonoBehaviour
 			}
 			maxStatusObject.ProductionNowObject.SetActive(false);
 			maxStatusObject.ProductionUpObject.SetActive(true);
-			bool flag = true;
+			bool isIncreased = true;
 			if (resourceType == BuildingResourceType.Soul)
 			{
 				maxStatusObject.ProductionPrevValueLabel.text = prevInfo.addSoul.ToString("F3");
 				maxStatusObject.ProductionNextValueLabel.text = nextInfo.addSoul.ToString("F3");
-				flag = prevInfo.addSoul < nextInfo.addSoul;
+				isIncreased = prevInfo.addSoul < nextInfo.addSoul;
 			}
 			else
 			{
 				maxStatusObject.ProductionPrevValueLabel.text = prevInfo.addMoney.ToString("F2");
 				maxStatusObject.ProductionNextValueLabel.text = nextInfo.addMoney.ToString("F2");
-				flag = prevInfo.addMoney < nextInfo.addMoney;
+				isIncreased = prevInfo.addMoney < nextInfo.addMoney;
 			}
-			maxStatusObject.ProductionNextValueLabel.color = ((!flag) ? new Color(0.26f, 0.18f, 0.01f) : new Color(0.001f, 0.69f, 0.98f));
+			maxStatusObject.ProductionNextValueLabel.color = ((!isIncreased) ? new Color(0.26f, 0.18f, 0.01f) : new Color(0.001f, 0.69f, 0.98f));
 			break;
 		}
 		case MaxStatusType.Gallery:
 			if (!(maxStatusObject.GalleryObject == null))
 			{
 				maxStatusObject.GalleryObject.SetActive(true);
-				int num = 5;
+				int baseRoomCount = 5;
 				if (prevInfo == null)
 				{
 					maxStatusObject.GalleryNextValueLabel.color = new Color(0.001f, 0.69f, 0.98f);
 					maxStatusObject.GalleryNowObject.SetActive(false);
 					maxStatusObject.GalleryUpObject.SetActive(true);
-					maxStatusObject.GalleryPrevValueLabel.text = num + "(+0)";
-					maxStatusObject.GalleryNextValueLabel.text = num + nextInfo.roomUp + "(+" + nextInfo.roomUp + ")";
+					maxStatusObject.GalleryPrevValueLabel.text = baseRoomCount + "(+0)";
+					maxStatusObject.GalleryNextValueLabel.text = baseRoomCount + nextInfo.roomUp + "(+" + nextInfo.roomUp + ")";
 					break;
 				}
 				maxStatusObject.GalleryNowObject.SetActive(false);
 				maxStatusObject.GalleryUpObject.SetActive(true);
-				maxStatusObject.GalleryPrevValueLabel.text = num + prevInfo.roomUp + "(+" + prevInfo.roomUp + ")";
-				maxStatusObject.GalleryNextValueLabel.text = num + nextInfo.roomUp + "(+" + nextInfo.roomUp + ")";
+				maxStatusObject.GalleryPrevValueLabel.text = baseRoomCount + prevInfo.roomUp + "(+" + prevInfo.roomUp + ")";
+				maxStatusObject.GalleryNextValueLabel.text = baseRoomCount + nextInfo.roomUp + "(+" + nextInfo.roomUp + ")";
 				if (prevInfo.roomUp < nextInfo.roomUp)
 				{
 					maxStatusObject.GalleryNextValueLabel.color = new Color(0.001f, 0.69f, 0.98f);
@@ -358,23 +358,23 @@ public class UI_BuildingConfirmParam : MonoBehaviour
 			if (!(maxStatusObject.ExploreObject == null))
 			{
 				maxStatusObject.ExploreObject.SetActive(true);
-				int num = 3;
+				int baseDeckCount = 3;
 				if (prevInfo == null)
 				{
 					maxStatusObject.ExploreTimeNextValueLabel.color = (maxStatusObject.ExploreDeckNextValueLabel.color = new Color(0.001f, 0.69f, 0.98f));
 					maxStatusObject.ExploreNowObject.SetActive(false);
 					maxStatusObject.ExploreUpObject.SetActive(true);
-					maxStatusObject.ExploreDeckPrevValueLabel.text = $"{num}(+0)";
+					maxStatusObject.ExploreDeckPrevValueLabel.text = $"{baseDeckCount}(+0)";
 					maxStatusObject.ExploreTimePrevValueLabel.text = "0%";
-					maxStatusObject.ExploreDeckNextValueLabel.text = num + nextInfo.exploreDeckUp + "(+" + nextInfo.exploreDeckUp + ")";
+					maxStatusObject.ExploreDeckNextValueLabel.text = baseDeckCount + nextInfo.exploreDeckUp + "(+" + nextInfo.exploreDeckUp + ")";
 					maxStatusObject.ExploreTimeNextValueLabel.text = nextInfo.durationRate + "%";
 					break;
 				}
 				maxStatusObject.ExploreNowObject.SetActive(false);
 				maxStatusObject.ExploreUpObject.SetActive(true);
-				maxStatusObject.ExploreDeckPrevValueLabel.text = num + prevInfo.exploreDeckUp + "(+" + prevInfo.exploreDeckUp + ")";
+				maxStatusObject.ExploreDeckPrevValueLabel.text = baseDeckCount + prevInfo.exploreDeckUp + "(+" + prevInfo.exploreDeckUp + ")";
 				maxStatusObject.ExploreTimePrevValueLabel.text = prevInfo.durationRate + "%";
-				maxStatusObject.ExploreDeckNextValueLabel.text = num + nextInfo.exploreDeckUp + "(+" + nextInfo.exploreDeckUp + ")";
+				maxStatusObject.ExploreDeckNextValueLabel.text = baseDeckCount + nextInfo.exploreDeckUp + "(+" + nextInfo.exploreDeckUp + ")";
 				maxStatusObject.ExploreTimeNextValueLabel.text = nextInfo.durationRate + "%";
 				if (prevInfo.exploreDeckUp < nextInfo.exploreDeckUp)
 				{
@@ -401,74 +401,74 @@ public class UI_BuildingConfirmParam : MonoBehaviour
 	{
 		weaponStatusObject.BaseObject.SetActive(true);
 		int characterStatusUpCount = UITownUtility.GetCharacterStatusUpCount(nextInfo);
-		WeaponStatus.ParamObject[] array = new WeaponStatus.ParamObject[3];
+		WeaponStatus.ParamObject[] paramObjects = new WeaponStatus.ParamObject[3];
 		if (3 <= characterStatusUpCount)
 		{
 			weaponStatusObject.Param1.SetActive(false);
 			weaponStatusObject.Param2.SetActive(false);
 			weaponStatusObject.Param3.SetActive(true);
-			array[0] = weaponStatusObject.Param3_1;
-			array[1] = weaponStatusObject.Param3_2;
-			array[2] = weaponStatusObject.Param3_3;
+			paramObjects[0] = weaponStatusObject.Param3_1;
+			paramObjects[1] = weaponStatusObject.Param3_2;
+			paramObjects[2] = weaponStatusObject.Param3_3;
 		}
 		else if (characterStatusUpCount == 2)
 		{
 			weaponStatusObject.Param1.SetActive(false);
 			weaponStatusObject.Param2.SetActive(true);
 			weaponStatusObject.Param3.SetActive(false);
-			array[0] = weaponStatusObject.Param2_1;
-			array[1] = weaponStatusObject.Param2_2;
-			array[2] = null;
+			paramObjects[0] = weaponStatusObject.Param2_1;
+			paramObjects[1] = weaponStatusObject.Param2_2;
+			paramObjects[2] = null;
 		}
 		else
 		{
 			weaponStatusObject.Param1.SetActive(true);
 			weaponStatusObject.Param2.SetActive(false);
 			weaponStatusObject.Param3.SetActive(false);
-			array[0] = weaponStatusObject.Param1_1;
-			array[1] = null;
-			array[2] = null;
+			paramObjects[0] = weaponStatusObject.Param1_1;
+			paramObjects[1] = null;
+			paramObjects[2] = null;
 		}
-		for (int i = 0; i < array.Length; i++)
+		for (int i = 0; i < paramObjects.Length; i++)
 		{
-			WeaponStatus.ParamObject paramObject = array[i];
+			WeaponStatus.ParamObject paramObject = paramObjects[i];
 			if (paramObject != null && !(paramObject.LabelGrid == null))
 			{
 				m_GridList.Add(paramObject.LabelGrid);
 			}
 		}
-		UITownUtility.BuildCharaParamUpWork[] array2 = UITownUtility.CreateBuildCharaParamUpWorkList(null, prevInfo, nextInfo);
-		int num = Mathf.Min(array.Length, array2.Length);
-		for (int j = 0; j < num; j++)
+		UITownUtility.BuildCharaParamUpWork[] paramUpWorks = UITownUtility.CreateBuildCharaParamUpWorkList(null, prevInfo, nextInfo);
+		int count = Mathf.Min(paramObjects.Length, paramUpWorks.Length);
+		for (int j = 0; j < count; j++)
 		{
-			UITownUtility.BuildCharaParamUpWork buildCharaParamUpWork = array2[j];
-			if (array[j] == null)
+			UITownUtility.BuildCharaParamUpWork buildCharaParamUpWork = paramUpWorks[j];
+			if (paramObjects[j] == null)
 			{
 				continue;
 			}
-			bool flag = prevInfo != null && buildCharaParamUpWork.nextValue == buildCharaParamUpWork.prevValue;
-			UISpriteExtension.SetSprite(array[j].ParamNameSprite, buildCharaParamUpWork.spriteName, true);
+			bool isUnchanged = prevInfo != null && buildCharaParamUpWork.nextValue == buildCharaParamUpWork.prevValue;
+			UISpriteExtension.SetSprite(paramObjects[j].ParamNameSprite, buildCharaParamUpWork.spriteName, true);
 			if (!string.IsNullOrEmpty(buildCharaParamUpWork.titleIconName))
 			{
-				array[j].LabelIconRoot.SetActive(true);
-				array[j].LabelIcon.spriteName = buildCharaParamUpWork.titleIconName;
+				paramObjects[j].LabelIconRoot.SetActive(true);
+				paramObjects[j].LabelIcon.spriteName = buildCharaParamUpWork.titleIconName;
 			}
 			else
 			{
-				array[j].LabelIconRoot.SetActive(false);
+				paramObjects[j].LabelIconRoot.SetActive(false);
 			}
-			if (prevInfo == null || flag)
+			if (prevInfo == null || isUnchanged)
 			{
-				array[j].ParamNowObject.SetActive(true);
-				array[j].ParamUpObject.SetActive(false);
-				array[j].ParamNowValueLabel.text = UITownUtility.BuildCharaParamUpWork.GetParamString(buildCharaParamUpWork.statusUpType, buildCharaParamUpWork.nextValue);
+				paramObjects[j].ParamNowObject.SetActive(true);
+				paramObjects[j].ParamUpObject.SetActive(false);
+				paramObjects[j].ParamNowValueLabel.text = UITownUtility.BuildCharaParamUpWork.GetParamString(buildCharaParamUpWork.statusUpType, buildCharaParamUpWork.nextValue);
 			}
 			else
 			{
-				array[j].ParamNowObject.SetActive(false);
-				array[j].ParamUpObject.SetActive(true);
-				array[j].ParamPrevValueLabel.text = UITownUtility.BuildCharaParamUpWork.GetParamString(buildCharaParamUpWork.statusUpType, buildCharaParamUpWork.prevValue);
-				SetAddValue(array[j].ParamNextValueLabel, buildCharaParamUpWork);
+				paramObjects[j].ParamNowObject.SetActive(false);
+				paramObjects[j].ParamUpObject.SetActive(true);
+				paramObjects[j].ParamPrevValueLabel.text = UITownUtility.BuildCharaParamUpWork.GetParamString(buildCharaParamUpWork.statusUpType, buildCharaParamUpWork.prevValue);
+				SetAddValue(paramObjects[j].ParamNextValueLabel, buildCharaParamUpWork);
 			}
 		}
 	}
@@ -497,76 +497,76 @@ public class UI_BuildingConfirmParam : MonoBehaviour
 
 	public int GetHeight(BuildingModel.Param data, BuildingModel.BuildingInfo info)
 	{
-		int num = 0;
+		int heightOffset = 0;
 		if (Singleton<TownManager>.I.BuildingConfirmMenu.confirmCarpenter.IsValid(info))
 		{
-			num = -10;
+			heightOffset = -10;
 		}
 		if (IsManyParams(info))
 		{
-			return 85 + num;
+			return 85 + heightOffset;
 		}
 		if (0 < info.followUp && 0 < info.loveUp)
 		{
-			return 100 + num;
+			return 100 + heightOffset;
 		}
 		if (0 < info.costUp || 0 < info.followUp || 0 < info.weaponUp || (0f < info.addMoney && 0 < info.addMoneyMax) || (0f < info.addSoul && 0 < info.addSoulMax) || 0 < info.roomUp)
 		{
-			return 45 + num;
+			return 45 + heightOffset;
 		}
 		if (UITownUtility.HasBuildCharacterStatusUp(info))
 		{
-			return 85 + num;
+			return 85 + heightOffset;
 		}
 		if (0 < info.durationRate || 0 < info.exploreDeckUp)
 		{
-			return 85 + num;
+			return 85 + heightOffset;
 		}
 		return 0;
 	}
 
 	private bool IsManyParams(BuildingModel.BuildingInfo info)
 	{
-		float num = 0f;
-		float num2 = 0f;
-		num = UITownUtility.GetCharacterStatusUpCount(info);
+		float statusUpCount = 0f;
+		float paramCount = 0f;
+		statusUpCount = UITownUtility.GetCharacterStatusUpCount(info);
 		if (0 < info.costUp)
 		{
-			num2 += 1f;
+			paramCount += 1f;
 		}
 		if (0 < info.followUp)
 		{
-			num2 += 1f;
+			paramCount += 1f;
 		}
 		if (0 < info.loveUp)
 		{
-			num2 += 1f;
+			paramCount += 1f;
 		}
 		if (0 < info.weaponUp)
 		{
-			num2 += 1f;
+			paramCount += 1f;
 		}
 		if (0 < info.roomUp)
 		{
-			num2 += 1f;
+			paramCount += 1f;
 		}
 		if (0f < info.addMoney)
 		{
-			num2 += 1f;
+			paramCount += 1f;
 		}
 		if (0f < info.addSoul)
 		{
-			num2 += 1f;
+			paramCount += 1f;
 		}
-		if (3f < num)
+		if (3f < statusUpCount)
 		{
 			return true;
 		}
-		if (1f < num2)
+		if (1f < paramCount)
 		{
 			return true;
 		}
-		if (0f < num && 0f < num2)
+		if (0f < statusUpCount && 0f < paramCount)
 		{
 			return true;
 		}
