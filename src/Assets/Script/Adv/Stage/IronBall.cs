@@ -140,17 +140,17 @@ public class IronBall : RockBall
 		string variable = placementObject.generateData.variable;
 		if (!string.IsNullOrEmpty(variable))
 		{
-			string[] array = variable.Split(':');
-			if (1 <= array.Length && array.Length <= 3)
+			string[] variableParts = variable.Split(':');
+			if (1 <= variableParts.Length && variableParts.Length <= 3)
 			{
-				int.TryParse(array[0], out this.appearType);
-				if (array.Length > 1)
+				int.TryParse(variableParts[0], out this.appearType);
+				if (variableParts.Length > 1)
 				{
-					int.TryParse(array[1], out this.appearVal1);
+					int.TryParse(variableParts[1], out this.appearVal1);
 				}
-				if (array.Length > 2)
+				if (variableParts.Length > 2)
 				{
-					int.TryParse(array[2], out this.appearVal2);
+					int.TryParse(variableParts[2], out this.appearVal2);
 				}
 			}
 		}
@@ -246,7 +246,7 @@ public class IronBall : RockBall
 			{
 				break;
 			}
-			int num = 0;
+			int deadCount = 0;
 			using (List<InGameManager.Enemy>.Enumerator enumerator = this.checkEnemyList.GetEnumerator())
 			{
 				while (enumerator.MoveNext())
@@ -254,18 +254,18 @@ public class IronBall : RockBall
 					InGameManager.Enemy current = enumerator.Current;
 					if (!current.IsAlive)
 					{
-						num++;
+						deadCount++;
 					}
 				}
 			}
 			if (this.appearVal2 == -1)
 			{
-				if (this.checkEnemyList.Count <= num)
+				if (this.checkEnemyList.Count <= deadCount)
 				{
 					this.Appear();
 				}
 			}
-			else if (this.appearVal2 <= num)
+			else if (this.appearVal2 <= deadCount)
 			{
 				this.Appear();
 			}
@@ -330,16 +330,16 @@ public class IronBall : RockBall
 		case 5:
 			if (null != this.Events)
 			{
-				bool flag = false;
+				bool hasTouchTrigger = false;
 				for (int k = 0; k < this.Events.Count; k++)
 				{
 					if (this.Events[k].IsTouchTrigger)
 					{
-						flag = true;
+						hasTouchTrigger = true;
 						break;
 					}
 				}
-				if (flag)
+				if (hasTouchTrigger)
 				{
 					this.Appear();
 				}
