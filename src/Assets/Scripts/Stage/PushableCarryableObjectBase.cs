@@ -4,17 +4,17 @@ public class PushableCarryableObjectBase : CarryableObjectBase
 {
 	protected virtual void OnTriggerStay(Collider collider)
 	{
-		bool flag = false;
-		CharacterPushListener component = collider.gameObject.GetComponent<CharacterPushListener>();
-		if (component != null)
+		bool isCharacter = false;
+		CharacterPushListener pushListener = collider.gameObject.GetComponent<CharacterPushListener>();
+		if (pushListener != null)
 		{
-			Character component2 = component.parentChara.gameObject.GetComponent<Character>();
-			if (component2 != null)
+			Character character = pushListener.parentChara.gameObject.GetComponent<Character>();
+			if (character != null)
 			{
-				flag = true;
+				isCharacter = true;
 			}
 		}
-		if (!flag)
+		if (!isCharacter)
 		{
 			return;
 		}
@@ -31,9 +31,9 @@ public class PushableCarryableObjectBase : CarryableObjectBase
 		{
 			return false;
 		}
-		float num = ((!(base.collider.bounds.size.x < base.collider.bounds.size.z)) ? base.collider.bounds.size.x : base.collider.bounds.size.z);
-		float num2 = getCenterDistance(base.collider, playerCollider);
-		if (num2 < num / 2f)
+		float minSize = ((!(base.collider.bounds.size.x < base.collider.bounds.size.z)) ? base.collider.bounds.size.x : base.collider.bounds.size.z);
+		float centerDistance = getCenterDistance(base.collider, playerCollider);
+		if (centerDistance < minSize / 2f)
 		{
 			return true;
 		}
@@ -42,10 +42,10 @@ public class PushableCarryableObjectBase : CarryableObjectBase
 
 	private bool IsPenetrateColliderSize(Collider placementCollider, Collider playerCollider)
 	{
-		float num = ((!(playerCollider.bounds.size.x < playerCollider.bounds.size.z)) ? playerCollider.bounds.size.x : playerCollider.bounds.size.z);
-		if (num < base.collider.bounds.size.x)
+		float playerMinSize = ((!(playerCollider.bounds.size.x < playerCollider.bounds.size.z)) ? playerCollider.bounds.size.x : playerCollider.bounds.size.z);
+		if (playerMinSize < base.collider.bounds.size.x)
 		{
-			if (num < base.collider.bounds.size.z)
+			if (playerMinSize < base.collider.bounds.size.z)
 			{
 				return true;
 			}
@@ -55,29 +55,29 @@ public class PushableCarryableObjectBase : CarryableObjectBase
 
 	private float getCenterDistance(Collider placementCollider, Collider playerCollider)
 	{
-		Vector3 zero = Vector3.zero;
-		CharacterPushListener component = playerCollider.gameObject.GetComponent<CharacterPushListener>();
-		if (component != null)
+		Vector3 playerPosition = Vector3.zero;
+		CharacterPushListener pushListener = playerCollider.gameObject.GetComponent<CharacterPushListener>();
+		if (pushListener != null)
 		{
-			Player component2 = component.parentChara.gameObject.GetComponent<Player>();
-			if (component2 != null)
+			Player player = pushListener.parentChara.gameObject.GetComponent<Player>();
+			if (player != null)
 			{
-				zero = component2.transform.position;
+				playerPosition = player.transform.position;
 			}
 		}
-		zero.y = 0f;
+		playerPosition.y = 0f;
 		Vector3 center = base.collider.bounds.center;
 		center.y = 0f;
-		return Vector3.Distance(zero, center);
+		return Vector3.Distance(playerPosition, center);
 	}
 
 	private void OnTriggerExit(Collider collider)
 	{
-		CharacterPushListener component = collider.gameObject.GetComponent<CharacterPushListener>();
-		if (component != null)
+		CharacterPushListener pushListener = collider.gameObject.GetComponent<CharacterPushListener>();
+		if (pushListener != null)
 		{
-			Player component2 = component.parentChara.gameObject.GetComponent<Player>();
-			if (component2 != null)
+			Player player = pushListener.parentChara.gameObject.GetComponent<Player>();
+			if (player != null)
 			{
 				base.collider.enabled = true;
 			}
