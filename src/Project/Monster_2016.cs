@@ -672,54 +672,54 @@ public class Monster_2016 : BossMonster
 			return;
 		}
 
-		Dictionary< int, List< InGameManager.Enemy > > list = new Dictionary<int, List<InGameManager.Enemy>>();
+		Dictionary< int, List< InGameManager.Enemy > > enemiesBySpawnId = new Dictionary<int, List<InGameManager.Enemy>>();
 		if( null != popMonsterData1 &&
 			0 < popMonsterData1.data.val2 )
 		{
-			if( !list.ContainsKey( popMonsterData1.data.spawnId ) )
+			if( !enemiesBySpawnId.ContainsKey( popMonsterData1.data.spawnId ) )
 			{
-				list.Add( popMonsterData1.data.spawnId, new List<InGameManager.Enemy>() );
+				enemiesBySpawnId.Add( popMonsterData1.data.spawnId, new List<InGameManager.Enemy>() );
 			}
 			for( int i = 0; i < popMonsterData1.data.val2; ++i )
 			{
 				InGameManager.Enemy copyData = new InGameManager.Enemy(
 					popMonsterData1.param, popMonsterData1.data );
 				copyData.isItemDroped = true;
-				list[ copyData.data.spawnId ].Add( copyData );
+				enemiesBySpawnId[ copyData.data.spawnId ].Add( copyData );
 			}
 		}
 		if( null != popMonsterData2 &&
 			0 < popMonsterData2.data.val2 )
 		{
-			if( !list.ContainsKey( popMonsterData2.data.spawnId ) )
+			if( !enemiesBySpawnId.ContainsKey( popMonsterData2.data.spawnId ) )
 			{
-				list.Add( popMonsterData2.data.spawnId, new List<InGameManager.Enemy>() );
+				enemiesBySpawnId.Add( popMonsterData2.data.spawnId, new List<InGameManager.Enemy>() );
 			}
 			for( int i = 0; i < popMonsterData2.data.val2; ++i )
 			{
 				InGameManager.Enemy copyData = new InGameManager.Enemy(
 					popMonsterData2.param, popMonsterData2.data );
 				copyData.isItemDroped = true;
-				list[ copyData.data.spawnId ].Add( copyData );
+				enemiesBySpawnId[ copyData.data.spawnId ].Add( copyData );
 			}
 		}
 		if( null != popMonsterData3 &&
 			0 < popMonsterData3.data.val2 )
 		{
-			if( !list.ContainsKey( popMonsterData3.data.spawnId ) )
+			if( !enemiesBySpawnId.ContainsKey( popMonsterData3.data.spawnId ) )
 			{
-				list.Add( popMonsterData3.data.spawnId, new List<InGameManager.Enemy>() );
+				enemiesBySpawnId.Add( popMonsterData3.data.spawnId, new List<InGameManager.Enemy>() );
 			}
 			for( int i = 0; i < popMonsterData3.data.val2; ++i )
 			{
 				InGameManager.Enemy copyData = new InGameManager.Enemy(
 					popMonsterData3.param, popMonsterData3.data );
 				copyData.isItemDroped = true;
-				list[ copyData.data.spawnId ].Add( copyData );
+				enemiesBySpawnId[ copyData.data.spawnId ].Add( copyData );
 			}
 		}
 
-		foreach( var data in list )
+		foreach( var data in enemiesBySpawnId )
 		{
 			int[] indices = Singleton< StageManager >.I.SpawnEnemies( data, false, false );
 			if( null == indices )
