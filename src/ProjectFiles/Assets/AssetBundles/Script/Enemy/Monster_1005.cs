@@ -170,8 +170,8 @@ public class Monster_1005 : MiddleMonster
 	{
 		if (this.m_PopMonsterData != null && null != this.popCountParameter)
 		{
-			List<Character> list = Singleton<CharacterManager> .I.GetEnemies(false).FindAll((Character o) => o.stageEnemyData.data.group == this.m_PopMonsterData.data.group && o.stageEnemyData.data.val1 == this.m_PopMonsterData.data.val1 && o.stageEnemyData.data.appear == this.m_PopMonsterData.data.appear);
-			this.popCountParameter.Value = list.Count;
+			List<Character> sameGroupEnemies = Singleton<CharacterManager> .I.GetEnemies(false).FindAll((Character o) => o.stageEnemyData.data.group == this.m_PopMonsterData.data.group && o.stageEnemyData.data.val1 == this.m_PopMonsterData.data.val1 && o.stageEnemyData.data.appear == this.m_PopMonsterData.data.appear);
+			this.popCountParameter.Value = sameGroupEnemies.Count;
 		}
 		if (null != this.isValidPopParameter && !this.isValidPopParameter.Value)
 		{
@@ -246,9 +246,9 @@ public class Monster_1005 : MiddleMonster
 			return;
 		}
 		int popNum = this.m_PopNum;
-		bool flag = CoopManager.IsSynchronize;
-		bool flag2 = flag && Singleton<CoopManager> .I.IsRoomOwner();
-		if (flag && !flag2)
+		bool isSynchronize = CoopManager.IsSynchronize;
+		bool isRoomOwner = isSynchronize && Singleton<CoopManager> .I.IsRoomOwner();
+		if (isSynchronize && !isRoomOwner)
 		{
 			return;
 		}
@@ -274,44 +274,43 @@ public class Monster_1005 : MiddleMonster
 		}
 		for (int i = 0; i < popNum; i++)
 		{
-			InGameManager.Enemy enemy2 = new InGameManager.Enemy(this.m_PopMonsterData.param, this.m_PopMonsterData.data);
-			enemy2.isItemDroped = true;
-			dictionary[enemy2.data.spawnId].Add(enemy2);
+			InGameManager.Enemy newEnemy = new InGameManager.Enemy(this.m_PopMonsterData.param, this.m_PopMonsterData.data);
+			newEnemy.isItemDroped = true;
+			dictionary[newEnemy.data.spawnId].Add(newEnemy);
 		}
 		foreach (KeyValuePair<int, List<InGameManager.Enemy>> current in dictionary)
 		{
-			int[] array = Singleton<StageManager> .I.SpawnEnemies(current, false, false);
-			if (array != null)
+			int[] spawnedIds = Singleton<StageManager> .I.SpawnEnemies(current, false, false);
+			if (spawnedIds != null)
 			{
-				int[] array2 = array;
-				foreach (bdj<int, int> current2 in array2.Select((int v, int i) => new bdj<int, int>(v, i)))
+				foreach (bdj<int, int> indexedId in spawnedIds.Select((int v, int i) => new bdj<int, int>(v, i)))
 				{
-					Character spawnedCharacter = Singleton<StageManager> .I.GetStageObject(current2.v) as Character;
+					Character spawnedCharacter = Singleton<StageManager> .I.GetStageObject(indexedId.v) as Character;
 					if (!(null == spawnedCharacter))
 					{
 						if (!(null == this.characterController))
 						{
-							float num = 360f / (float)array2.Count<int>();
-							Vector3 vector = this.myTransform.position + this.myTransform.rotation * Quaternion.Euler(0f, num * (float)current2.i, 0f) * Vector3.forward * (this.characterController.radius * this.stageEnemyData.param.scale * 2f);
-							vector = CharacterUtility.CorrectPosition(vector, this.myTransform.position, spawnedCharacter);
-							int num2 = 0;
-							num2 |= 1 << (LayerMask.NameToLayer("Stage") & 31);
-							num2 |= 1 << (LayerMask.NameToLayer("StageCharaHit") & 31);
-							if (!Physics.Raycast(new Ray(vector, Vector3.down), float.PositiveInfinity, num2))
+							float angleStep = 360f / (float)spawnedIds.Count<int>();
+							Vector3 spawnPosition = this.myTransform.position + this.myTransform.rotation * Quaternion.Euler(0f, angleStep * (float)indexedId.i, 0f) * Vector3.forward * (this.characterController.radius * this.stageEnemyData.param.scale * 2f);
+							spawnPosition = CharacterUtility.CorrectPosition(spawnPosition, this.myTransform.position, spawnedCharacter);
+							int layerMask = 0;
+							layerMask |= 1 << (LayerMask.NameToLayer("Stage") & 31);
+							layerMask |= 1 << (LayerMask.NameToLayer("StageCharaHit") & 31);
+							if (!Physics.Raycast(new Ray(spawnPosition, Vector3.down), float.PositiveInfinity, layerMask))
 							{
-								vector = this.myTransform.position;
+								spawnPosition = this.myTransform.position;
 							}
-							else if (!Physics.Raycast(new Ray(vector, Vector3.forward), float.PositiveInfinity, num2) || !Physics.Raycast(new Ray(vector, Vector3.back), float.PositiveInfinity, num2) || !Physics.Raycast(new Ray(vector, Vector3.right), float.PositiveInfinity, num2) || !Physics.Raycast(new Ray(vector, Vector3.left), float.PositiveInfinity, num2))
+							else if (!Physics.Raycast(new Ray(spawnPosition, Vector3.forward), float.PositiveInfinity, layerMask) || !Physics.Raycast(new Ray(spawnPosition, Vector3.back), float.PositiveInfinity, layerMask) || !Physics.Raycast(new Ray(spawnPosition, Vector3.right), float.PositiveInfinity, layerMask) || !Physics.Raycast(new Ray(spawnPosition, Vector3.left), float.PositiveInfinity, layerMask))
 							{
-								vector = this.myTransform.position;
+								spawnPosition = this.myTransform.position;
 							}
-							spawnedCharacter.myTransform.position = vector;
+							spawnedCharacter.myTransform.position = spawnPosition;
 							spawnedCharacter.myTransform.rotation = this.myTransform.rotation;
 							if (null != base.TargetObject)
 							{
 								spawnedCharacter.AddHate(base.TargetObject, 0f, 1f);
 							}
-							if (flag)
+							if (isSynchronize)
 							{
 								Coop_Model_Position coop_Model_Position = new Coop_Model_Position();
 								coop_Model_Position.position = spawnedCharacter.myTransform.position;
