@@ -91,9 +91,9 @@ public class CharacterStatusRoundBullet : CharacterStatusShadowCloneRound
 	}
 
 	public static void GetEffectIds( QuestGenerateModel.Attack.HitInfo hitInfo, List<QuestGenerateModel.Attack.HitInfo> hits, List<int> ids ){
-		int num = hitInfo.num0;
+		int bulletCount = hitInfo.num0;
 		int baseOrderId = hitInfo.orderId;
-		for (int i = 1; i <= num; ++i) {
+		for (int i = 1; i <= bulletCount; ++i) {
 			QuestGenerateModel.Attack.HitInfo bulletInfo = hits.Find(
 				delegate(QuestGenerateModel.Attack.HitInfo hit) {
 					return hit.orderId == (baseOrderId + i);
@@ -120,9 +120,9 @@ public class CharacterStatusRoundBullet : CharacterStatusShadowCloneRound
 	public static int[] GetProjectileWeaponIds( QuestGenerateModel.Attack.HitInfo hitInfo, List<QuestGenerateModel.Attack.HitInfo> hits ){
 		if(hitInfo.statVal1 != (int)FunnelType.RoundAutoAttackBullet)	return null;
 		List<int> ids = new List<int>();
-		int num = hitInfo.num0;
+		int bulletCount = hitInfo.num0;
 		int baseOrderId = hitInfo.orderId;
-		for (int i = 1; i <= num; ++i) {
+		for (int i = 1; i <= bulletCount; ++i) {
 			QuestGenerateModel.Attack.HitInfo bulletInfo = hits.Find(
 				delegate(QuestGenerateModel.Attack.HitInfo hit) {
 				return hit.orderId == (baseOrderId + i);
