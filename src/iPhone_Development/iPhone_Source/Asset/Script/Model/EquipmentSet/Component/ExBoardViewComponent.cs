@@ -25,8 +25,8 @@ namespace EquipmentSet
 		private void Awake()
 		{
 			int i = 0;
-			int num = Util.Size(this.m_iconComponents);
-			while (i < num)
+			int iconCount = Util.Size(this.m_iconComponents);
+			while (i < iconCount)
 			{
 				this.m_iconComponents[i].SetSlotNo(i);
 				this.m_iconComponents[i].Subscribe(this);
@@ -42,23 +42,23 @@ namespace EquipmentSet
 		public void Refresh(ExBoardSetData data, bool isForceOpen)
 		{
 			ExBoardData[] exBoards = data.exBoards;
-			int num = Util.Size(this.m_iconComponents);
-			for (int i = 0; i < num; i++)
+			int iconCount = Util.Size(this.m_iconComponents);
+			for (int i = 0; i < iconCount; i++)
 			{
 				ExBoardData exBoardData = exBoards[i];
 				this.m_iconComponents[i].Refresh(isForceOpen || exBoardData.isOpen, exBoardData.exBoard);
 			}
 			int j = 0;
-			int num2 = Util.Size(this.m_exBoardLine);
-			while (j < num2)
+			int lineCount = Util.Size(this.m_exBoardLine);
+			while (j < lineCount)
 			{
 				this.m_exBoardLine[j].gameObject.SetActive(false);
 				j++;
 			}
-			int num3 = -1;
-			int num4 = 0;
+			int lastLinkedIndex = -1;
+			int lineIndex = 0;
 			int k = 0;
-			while (k < num - 1)
+			while (k < iconCount - 1)
 			{
 				ExBoardModel.Param exBoard = exBoards[k].exBoard;
 				if (exBoard.Size != 1)
@@ -66,17 +66,17 @@ namespace EquipmentSet
 					string ufId = exBoard.ufId;
 					Transform transform = this.m_iconComponents[k].transform;
 					int l = k + 1;
-					while (l < num)
+					while (l < iconCount)
 					{
 						if (exBoards[l].exBoard.ufId == ufId)
 						{
-							UISprite uISprite = this.m_exBoardLine[num4];
+							UISprite uISprite = this.m_exBoardLine[lineIndex];
 							uISprite.transform.SetLocalPositionX(transform.localPosition.x - this.m_iconComponents[0].transform.localPosition.x);
 							uISprite.width = Mathf.CeilToInt(Mathf.Abs(transform.localPosition.x - this.m_iconComponents[l].transform.localPosition.x));
-							uISprite.height = ((num3 < k) ? this.m_exBoardLineHeight[0] : this.m_exBoardLineHeight[1]);
+							uISprite.height = ((lastLinkedIndex < k) ? this.m_exBoardLineHeight[0] : this.m_exBoardLineHeight[1]);
 							uISprite.gameObject.SetActive(true);
-							num3 = l;
-							num4++;
+							lastLinkedIndex = l;
+							lineIndex++;
 						}
 						l++;
 					}
@@ -88,8 +88,8 @@ namespace EquipmentSet
 		public void SetButtonsEnabled(bool isEnabled)
 		{
 			int i = 0;
-			int num = Util.Size(this.m_iconComponents);
-			while (i < num)
+			int iconCount = Util.Size(this.m_iconComponents);
+			while (i < iconCount)
 			{
 				this.m_iconComponents[i].SetButtonEnabled(isEnabled);
 				i++;
@@ -99,8 +99,8 @@ namespace EquipmentSet
 		public void SetButtonsDisabledColor(Color color)
 		{
 			int i = 0;
-			int num = Util.Size(this.m_iconComponents);
-			while (i < num)
+			int iconCount = Util.Size(this.m_iconComponents);
+			while (i < iconCount)
 			{
 				this.m_iconComponents[i].SetDisabledButtonColor(color);
 				i++;
