@@ -155,11 +155,11 @@ public class Monster_2145 : BossMonster
 				m_modeDataList.Add(modeData);
 			}
 		}
-		int num = CLUSTER_ID_MODE_DATA_MAX - CLUSTER_ID_MODE_DATA_MIN + 1;
-		for (int num2 = m_modeDataList.Count - 1; num2 >= 0; num2--)
+		int mode = CLUSTER_ID_MODE_DATA_MAX - CLUSTER_ID_MODE_DATA_MIN + 1;
+		for (int index = m_modeDataList.Count - 1; index >= 0; index--)
 		{
-			m_modeDataList[num2].Mode = num;
-			num--;
+			m_modeDataList[index].Mode = mode;
+			mode--;
 		}
 	}
 
@@ -169,9 +169,9 @@ public class Monster_2145 : BossMonster
 		{
 			return false;
 		}
-		int num = stageEnemyData.data.clusterId + 3;
-		int num2 = stageEnemyData.data.clusterId + 5;
-		if (enemyData.data.clusterId < num || enemyData.data.clusterId > num2)
+		int minClusterId = stageEnemyData.data.clusterId + 3;
+		int maxClusterId = stageEnemyData.data.clusterId + 5;
+		if (enemyData.data.clusterId < minClusterId || enemyData.data.clusterId > maxClusterId)
 		{
 			return false;
 		}
@@ -181,11 +181,11 @@ public class Monster_2145 : BossMonster
 	private void SetupMode(int modeIndex)
 	{
 		m_modeIndex = modeIndex;
-		int num = m_modeDataList[m_modeIndex].Mode;
-		m_animator.SetInteger("mode", num);
+		int mode = m_modeDataList[m_modeIndex].Mode;
+		m_animator.SetInteger("mode", mode);
 		if (modeIndexParameter != null)
 		{
-			modeIndexParameter.Value = num;
+			modeIndexParameter.Value = mode;
 		}
 		SetupDefenceDataParam(m_modeIndex, 3 + m_modeIndex);
 		SetDefenceDataParamCurrentKey(m_modeIndex);
@@ -209,10 +209,10 @@ public class Monster_2145 : BossMonster
 	private void SetupModeChangeOnStart(int modeIndex)
 	{
 		m_modeIndex = modeIndex;
-		int num = m_modeDataList[m_modeIndex].Mode;
+		int mode = m_modeDataList[m_modeIndex].Mode;
 		if (modeIndexParameter != null)
 		{
-			modeIndexParameter.Value = num;
+			modeIndexParameter.Value = mode;
 		}
 		SetupDefenceDataParam(m_modeIndex, 3 + m_modeIndex);
 		SetDefenceDataParamCurrentKey(m_modeIndex);
@@ -238,8 +238,8 @@ public class Monster_2145 : BossMonster
 
 	private void SetupModeChangeOnComplete()
 	{
-		int num = m_modeDataList[m_modeIndex].Mode;
-		m_animator.SetInteger("mode", num);
+		int mode = m_modeDataList[m_modeIndex].Mode;
+		m_animator.SetInteger("mode", mode);
 	}
 
 	private void SetupAIController()
@@ -269,16 +269,16 @@ public class Monster_2145 : BossMonster
 
 	private int GetPopEnemyCount()
 	{
-		int num = GetPopEnemyParamPopedCountAll();
+		int count = GetPopEnemyParamPopedCountAll();
 		if (GetParameter<bool>("isHornActive"))
 		{
-			num--;
+			count--;
 		}
 		if (GetParameter<bool>("isTailActive"))
 		{
-			num--;
+			count--;
 		}
-		return num;
+		return count;
 	}
 
 	private void UpdateDamageablePart()
@@ -286,9 +286,9 @@ public class Monster_2145 : BossMonster
 		if (!m_isDamageableAll)
 		{
 			SetBodyDamageable(false);
-			for (int num = 1; num - 1 < m_damageablePartsList.Count; num++)
+			for (int i = 1; i - 1 < m_damageablePartsList.Count; i++)
 			{
-				SetPartsDamageable(num - 1, false);
+				SetPartsDamageable(i - 1, false);
 			}
 		}
 		else if (Singleton<CharacterManager>.IsValid())
@@ -451,9 +451,9 @@ public class Monster_2145 : BossMonster
 		Monster_2152 part = monster as Monster_2152;
 		if (!(part == null))
 		{
-			int num = monster.stageEnemyData.data.clusterId - stageEnemyData.data.clusterId;
+			int clusterOffset = monster.stageEnemyData.data.clusterId - stageEnemyData.data.clusterId;
 			m_damageablePartsList.Remove(part);
-			OnMessageTrriger("OnDeadPartial_" + (PartsKey)(num - 1));
+			OnMessageTrriger("OnDeadPartial_" + (PartsKey)(clusterOffset - 1));
 		}
 	}
 
