@@ -141,10 +141,10 @@ public class DragLockOnCtrl : LockOnCtrl
 		{
 			return;
 		}
-		float num = Vector3.Distance(pos, this.baseGesturePos.Value);
-		num *= this.LockOnAreaScale;
-		num = Mathf.Min(num, this.MaxLockOnAreaDistance);
-		if (num < 0.3f)
+		float areaLength = Vector3.Distance(pos, this.baseGesturePos.Value);
+		areaLength *= this.LockOnAreaScale;
+		areaLength = Mathf.Min(areaLength, this.MaxLockOnAreaDistance);
+		if (areaLength < 0.3f)
 		{
 			this.HideLockOnSearchAreaEffect();
 		}
@@ -152,50 +152,50 @@ public class DragLockOnCtrl : LockOnCtrl
 		{
 			this.ShowLockOnSearchAreaEffect();
 		}
-		Vector3 vector = new Vector3(this.baseGesturePos.Value.x, 0f, this.baseGesturePos.Value.y);
-		Vector3 vector2 = new Vector3(pos.x, 0f, pos.y);
-		Vector3 normalized = (vector - vector2).normalized;
+		Vector3 basePos = new Vector3(this.baseGesturePos.Value.x, 0f, this.baseGesturePos.Value.y);
+		Vector3 currentPos = new Vector3(pos.x, 0f, pos.y);
+		Vector3 normalized = (basePos - currentPos).normalized;
 		this.Owner.myTransform.rotation = Quaternion.FromToRotation(Vector3.forward, normalized);
 		this.Owner.myTransform.localEulerAngles = new Vector3(0f, this.Owner.myTransform.localEulerAngles.y, 0f);
 		FieldCamera fieldCamera = Singleton<CameraManager>.I.root3DFieldCamera;
 		this.Owner.myTransform.localEulerAngles += new Vector3(0f, 1f, 0f) * fieldCamera.transform.localEulerAngles.y;
-		this.lockOnAreaEffect.transform.localScale = new Vector3(1f, 1f, num);
+		this.lockOnAreaEffect.transform.localScale = new Vector3(1f, 1f, areaLength);
 	}
 
 	private void SearchLockOnAreaInside()
 	{
-		List<StageObject> list = new List<StageObject>();
-		int num = Util.Size(Singleton<StageManager>.I.targetableObjects);
-		for (int i = 0; i < num; i++)
+		List<StageObject> candidates = new List<StageObject>();
+		int targetableCount = Util.Size(Singleton<StageManager>.I.targetableObjects);
+		for (int i = 0; i < targetableCount; i++)
 		{
 			StageObject stageObject = Singleton<StageManager>.I.targetableObjects[i];
 			if (stageObject != null)
 			{
-				list.Add(stageObject);
+				candidates.Add(stageObject);
 			}
 		}
-		int num2 = Util.Size(Singleton<CharacterManager>.I.characters);
-		for (int j = 0; j < num2; j++)
+		int characterCount = Util.Size(Singleton<CharacterManager>.I.characters);
+		for (int j = 0; j < characterCount; j++)
 		{
 			Character character = Singleton<CharacterManager>.I.characters[j];
 			if (character != null)
 			{
-				list.Add(character);
+				candidates.Add(character);
 			}
 		}
-		int num3 = Util.Size(list);
-		for (int k = 0; k < num3; k++)
+		int candidateCount = Util.Size(candidates);
+		for (int k = 0; k < candidateCount; k++)
 		{
-			if (!(list[k] == null))
+			if (!(candidates[k] == null))
 			{
-				if (list[k].TeamID != this.Owner.TeamID)
+				if (candidates[k].TeamID != this.Owner.TeamID)
 				{
-					if (base.CanLock(list[k]))
+					if (base.CanLock(candidates[k]))
 					{
-						bool flag = PlaneArea.CheckInsidePos(this.checkLockAreaPoints, list[k].myTransform);
-						if (flag)
+						bool isInside = PlaneArea.CheckInsidePos(this.checkLockAreaPoints, candidates[k].myTransform);
+						if (isInside)
 						{
-							this.LockOn(list[k]);
+							this.LockOn(candidates[k]);
 						}
 					}
 				}
@@ -232,15 +232,15 @@ public class DragLockOnCtrl : LockOnCtrl
 		{
 			return null;
 		}
-		Transform[] array = new Transform[pointNames.Length];
+		Transform[] points = new Transform[pointNames.Length];
 		for (int i = 0; i < pointNames.Length; i++)
 		{
-			array[i] = rectVertexParent.FindChild(pointNames[i]);
-			if (array[i] == null)
+			points[i] = rectVertexParent.FindChild(pointNames[i]);
+			if (points[i] == null)
 			{
 				return null;
 			}
 		}
-		return array;
+		return points;
 	}
 }
