@@ -47,9 +47,9 @@ namespace EquipmentSet
 				this.RaiseEventTypeOf(MainViewEvent.EventType.WEAPON);
 			});
 			this.m_weaponComponent.SetButtonEnabled(true, false);
-			int num = Util.Size(this.m_accessoryParents);
-			this.m_accessoryComponents = new AccessoryViewComponent[num];
-			for (int i = 0; i < num; i++)
+			int accessoryCount = Util.Size(this.m_accessoryParents);
+			this.m_accessoryComponents = new AccessoryViewComponent[accessoryCount];
+			for (int i = 0; i < accessoryCount; i++)
 			{
 				AccessoryViewComponent accessoryViewComponent = AccessoryViewComponent.Create(this.m_accessoryParents[i]);
 				MainViewEvent ev = new MainViewEvent
@@ -78,8 +78,8 @@ namespace EquipmentSet
 			this.m_visibleSwitchObject.SetActive(true);
 			this.m_weaponComponent.RefreshTexture();
 			int i = 0;
-			int num = Util.Size(this.m_accessoryComponents);
-			while (i < num)
+			int accessoryCount = Util.Size(this.m_accessoryComponents);
+			while (i < accessoryCount)
 			{
 				this.m_accessoryComponents[i].RefreshTexture();
 				i++;
