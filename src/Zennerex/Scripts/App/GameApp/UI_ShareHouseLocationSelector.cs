@@ -24,10 +24,10 @@ public class UI_ShareHouseLocationSelector : UI_LocationTab
 		{
 			string assetPath = groupInfo.locations[i].GetAssetPath();
 			UnityEngine.Object original = (!groupInfo.locations[i].IsExternalAsset) ? Resources.Load(assetPath) : Singleton<ResourceManager>.I.Load(assetPath);
-			GameObject gameObject = UnityEngine.Object.Instantiate(original) as GameObject;
-			gameObject.transform.SetParent(base.transform, false);
-			gameObject.SetActive(false);
-			this.m_locationIconPool[i] = gameObject;
+			GameObject locationIcon = UnityEngine.Object.Instantiate(original) as GameObject;
+			locationIcon.transform.SetParent(base.transform, false);
+			locationIcon.SetActive(false);
+			this.m_locationIconPool[i] = locationIcon;
 		}
 		this.m_groupInfo = groupInfo;
 		this.SetSelected(groupInfo.locations.FindIndex((QuestListModel.LocationGroupInfo.Member m) => m.locationId == currentLocationId));
@@ -38,16 +38,16 @@ public class UI_ShareHouseLocationSelector : UI_LocationTab
 		this.m_locationIndex = locationIndex;
 		this.m_CurrentLocationId = this.m_groupInfo.locations[locationIndex].locationId;
 		int count = this.m_groupInfo.locations.Count;
-		int num = (locationIndex - 1 + count) % count;
-		int num2 = (locationIndex + 1) % count;
+		int prevIndex = (locationIndex - 1 + count) % count;
+		int nextIndex = (locationIndex + 1) % count;
 		for (int i = 0; i < count; i++)
 		{
-			if (i == num)
+			if (i == prevIndex)
 			{
 				this.m_locationIconPool[i].transform.SetParent(this.m_leftIcon, false);
 				this.m_locationIconPool[i].SetActive(true);
 			}
-			else if (i == num2)
+			else if (i == nextIndex)
 			{
 				this.m_locationIconPool[i].transform.SetParent(this.m_rightIcon, false);
 				this.m_locationIconPool[i].SetActive(true);
