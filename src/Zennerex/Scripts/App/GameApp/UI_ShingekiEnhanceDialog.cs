@@ -43,10 +43,10 @@ public class UI_ShingekiEnhanceDialog : UI_EventObjectEnhanceDialog
 		this.Title = param.supplement.title;
 		this.CurrentLevel = param.userEventStatusLv;
 		this.MaxLevel = param.maxValue;
-		int num = this.m_selectId - 1;
-		if (0 <= num && num < this.textLabels.Count)
+		int labelIndex = this.m_selectId - 1;
+		if (0 <= labelIndex && labelIndex < this.textLabels.Count)
 		{
-			this.textLabels[num].SetActive(true);
+			this.textLabels[labelIndex].SetActive(true);
 			this.LevelupTargetTitle = string.Empty;
 		}
 		else
@@ -55,17 +55,17 @@ public class UI_ShingekiEnhanceDialog : UI_EventObjectEnhanceDialog
 		}
 		this.locationDialogParam = param.locationDialogParam;
 		this.costItems.Clear();
-		foreach (ObjectLevelModel.DisplayObjectStatus.ReceiveParam.Param.EnhanceRecipe current in param.shopTradeSourceList)
+		foreach (ObjectLevelModel.DisplayObjectStatus.ReceiveParam.Param.EnhanceRecipe recipe in param.shopTradeSourceList)
 		{
-			List<ItemModel.Param> list = new List<ItemModel.Param>();
-			foreach (ObjectLevelModel.DisplayObjectStatus.ReceiveParam.Param.EnhanceRecipe.SourceItem current2 in current.sourceList)
+			List<ItemModel.Param> recipeItems = new List<ItemModel.Param>();
+			foreach (ObjectLevelModel.DisplayObjectStatus.ReceiveParam.Param.EnhanceRecipe.SourceItem sourceItem in recipe.sourceList)
 			{
-				ItemModel.Param param2 = new ItemModel.Param();
-				param2.iId = current2.id;
-				param2.num = current2.num;
-				list.Add(param2);
+				ItemModel.Param costItem = new ItemModel.Param();
+				costItem.iId = sourceItem.id;
+				costItem.num = sourceItem.num;
+				recipeItems.Add(costItem);
 			}
-			this.costItems.Add(list);
+			this.costItems.Add(recipeItems);
 		}
 		this.stageObjectStatusList = param.stageObjectStatusList;
 		ObjectLevelModel.DisplayObjectStatus.ReceiveParam.Param.StageObjectStatusList stageObjectStatusList = param.stageObjectStatusList.Find((ObjectLevelModel.DisplayObjectStatus.ReceiveParam.Param.StageObjectStatusList v) => v.lv == this.CurrentLevel);
@@ -83,55 +83,55 @@ public class UI_ShingekiEnhanceDialog : UI_EventObjectEnhanceDialog
 		{
 			return;
 		}
-		GameObject gameObject = (GameObject)UnityEngine.Object.Instantiate(Singleton<ResourceManager>.I.Load(assetName));
-		if (gameObject == null)
+		GameObject locationObject = (GameObject)UnityEngine.Object.Instantiate(Singleton<ResourceManager>.I.Load(assetName));
+		if (locationObject == null)
 		{
 			return;
 		}
-		gameObject.transform.parent = this.objectRoot;
-		gameObject.layer = this.objectRoot.gameObject.layer;
-		gameObject.transform.localPosition = Vector3.zero;
-		gameObject.transform.localScale = Vector3.one;
-		UI_AreaLocationShingeki component = gameObject.GetComponent<UI_AreaLocationShingeki>();
-		component.Open(null, QuestModel.Param.Status.Normal, false, false, null, null, 1f, null, null);
-		component.SetButtonEnable(false);
-		component.SetButtonReactionEnable(false);
+		locationObject.transform.parent = this.objectRoot;
+		locationObject.layer = this.objectRoot.gameObject.layer;
+		locationObject.transform.localPosition = Vector3.zero;
+		locationObject.transform.localScale = Vector3.one;
+		UI_AreaLocationShingeki areaLocation = locationObject.GetComponent<UI_AreaLocationShingeki>();
+		areaLocation.Open(null, QuestModel.Param.Status.Normal, false, false, null, null, 1f, null, null);
+		areaLocation.SetButtonEnable(false);
+		areaLocation.SetButtonReactionEnable(false);
 		int wallType = this.locationDialogParam.baseInfo.GetInt("wall", -1);
 		int cannonNum = this.locationDialogParam.baseInfo.GetInt("cannon", -1);
-		component.UpdateDisplay(wallType, cannonNum);
+		areaLocation.UpdateDisplay(wallType, cannonNum);
 	}
 
 	protected override List<ItemModel.Param> GetCostItems(int currentLv, int targetLv)
 	{
-		Dictionary<int, int> dictionary = new Dictionary<int, int>();
+		Dictionary<int, int> numById = new Dictionary<int, int>();
 		for (int i = currentLv; i < targetLv; i++)
 		{
 			if (this.costItems.Count <= i)
 			{
 				break;
 			}
-			List<ItemModel.Param> list = this.costItems[i];
-			foreach (ItemModel.Param current in list)
+			List<ItemModel.Param> levelItems = this.costItems[i];
+			foreach (ItemModel.Param item in levelItems)
 			{
-				if (dictionary.ContainsKey(current.iId))
+				if (numById.ContainsKey(item.iId))
 				{
-					dictionary[current.iId] += current.num;
+					numById[item.iId] += item.num;
 				}
 				else
 				{
-					dictionary[current.iId] = current.num;
+					numById[item.iId] = item.num;
 				}
 			}
 		}
-		List<ItemModel.Param> list2 = new List<ItemModel.Param>();
-		foreach (KeyValuePair<int, int> current2 in dictionary)
+		List<ItemModel.Param> totalItems = new List<ItemModel.Param>();
+		foreach (KeyValuePair<int, int> entry in numById)
 		{
-			ItemModel.Param param = new ItemModel.Param();
-			param.iId = current2.Key;
-			param.num = current2.Value;
-			list2.Add(param);
+			ItemModel.Param costItem = new ItemModel.Param();
+			costItem.iId = entry.Key;
+			costItem.num = entry.Value;
+			totalItems.Add(costItem);
 		}
-		return list2;
+		return totalItems;
 	}
 
 	protected override int GetTargetValue(int targetLv)
