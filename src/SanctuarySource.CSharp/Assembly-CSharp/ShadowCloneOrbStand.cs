@@ -65,12 +65,12 @@ public class ShadowCloneOrbStand : ShadowCloneStand
             {
                 return true;
             }
-            StageObject component = c.GetComponent<StageObject>();
-            if (null == component)
+            StageObject stageObject = c.GetComponent<StageObject>();
+            if (null == stageObject)
             {
-                component = c.GetComponentInParent<StageObject>();
+                stageObject = c.GetComponentInParent<StageObject>();
             }
-            return component == null || !component.gameObject.activeSelf || component.IsDead();
+            return stageObject == null || !stageObject.gameObject.activeSelf || stageObject.IsDead();
         });
         if (hitIntervalCount <= 0f && hitColliderList.Count > 0)
         {
@@ -88,24 +88,24 @@ public class ShadowCloneOrbStand : ShadowCloneStand
             using List<Character>.Enumerator enumerator = charactersInside.GetEnumerator();
             while (enumerator.MoveNext())
             {
-                Character current = enumerator.Current;
-                GameObject gameObject = current.gameObject;
-                Transform weakPointTransform = current.GetWeakPointTransform(owner);
+                Character character = enumerator.Current;
+                GameObject hitObject = character.gameObject;
+                Transform weakPointTransform = character.GetWeakPointTransform(owner);
                 if (null != weakPointTransform)
                 {
-                    gameObject = weakPointTransform.gameObject;
+                    hitObject = weakPointTransform.gameObject;
                 }
-                current.BeHurt(gameObject, ac);
+                character.BeHurt(hitObject, ac);
             }
         }
         List<PlacementObject> placementObjectsInside = InGameSkillUtillty.GetPlacementObjectsInside(base.transform.position, burstRange);
         if (placementObjectsInside != null)
         {
-            using List<PlacementObject>.Enumerator enumerator2 = placementObjectsInside.GetEnumerator();
-            while (enumerator2.MoveNext())
+            using List<PlacementObject>.Enumerator placementEnumerator = placementObjectsInside.GetEnumerator();
+            while (placementEnumerator.MoveNext())
             {
-                PlacementObject current2 = enumerator2.Current;
-                current2.BeHurt(ac);
+                PlacementObject placementObject = placementEnumerator.Current;
+                placementObject.BeHurt(ac);
             }
         }
     }
