@@ -206,7 +206,7 @@ public class ItemModel : BaseModel
 			};
 		}
 		int count = srcModel.dateInfoList.Count;
-		ItemModel.Param[] array = new ItemModel.Param[count];
+		ItemModel.Param[] splitParams = new ItemModel.Param[count];
 		for (int i = 0; i < count; i++)
 		{
 			ItemModel.Param.ExpireDateInfo expireDateInfo = srcModel.dateInfoList[i];
@@ -214,24 +214,24 @@ public class ItemModel : BaseModel
 			param.clone(srcModel);
 			param.dateInfoList.Add(expireDateInfo);
 			param.num = expireDateInfo.num;
-			array[i] = param;
+			splitParams[i] = param;
 		}
-		return array;
+		return splitParams;
 	}
 
 	public static int SortByExpireDate(ItemModel.Param x, ItemModel.Param y)
 	{
-		bool flag = x.HasExpireDate();
-		bool flag2 = y.HasExpireDate();
-		if (!flag && !flag2)
+		bool xHasExpireDate = x.HasExpireDate();
+		bool yHasExpireDate = y.HasExpireDate();
+		if (!xHasExpireDate && !yHasExpireDate)
 		{
 			return 0;
 		}
-		if (!flag)
+		if (!xHasExpireDate)
 		{
 			return 1;
 		}
-		if (!flag2)
+		if (!yHasExpireDate)
 		{
 			return -1;
 		}
