@@ -522,9 +522,9 @@ public partial class Monster : Character, ICatchable
     {
         if (PairMonster == null) return;
 
-        Vector3 f = PairMonster.myTransform.position - myTransform.position;
+        Vector3 toPartner = PairMonster.myTransform.position - myTransform.position;
         CharacterStateRotate state = new CharacterStateRotate(this);
-        state.TargetRotate = Util.LookRotation(f);
+        state.TargetRotate = Util.LookRotation(toPartner);
         state.IsStopWhenLookToTarget = true;
         state.Margin = 20.0f;
 
@@ -884,17 +884,17 @@ public partial class Monster : Character, ICatchable
         if (isValidCatchCharacterBase(target) == false) return false;
 
         // キャラとの間にステージがあるなら取り込まない
-        int flag = 0;
-        flag |= 1 << (LayerMask.NameToLayer("Stage") & 0x1F);
-        flag |= 1 << (LayerMask.NameToLayer("StageAction") & 0x1F);
-        flag |= 1 << (LayerMask.NameToLayer("StageObject") & 0x1F);
-        flag |= 1 << (LayerMask.NameToLayer("BreakableStageObject") & 0x1F);
-        flag |= 1 << (LayerMask.NameToLayer("StageCharaHit") & 0x1F);
-        flag |= 1 << (LayerMask.NameToLayer("HitStageOnly") & 0x1F);
+        int layerMask = 0;
+        layerMask |= 1 << (LayerMask.NameToLayer("Stage") & 0x1F);
+        layerMask |= 1 << (LayerMask.NameToLayer("StageAction") & 0x1F);
+        layerMask |= 1 << (LayerMask.NameToLayer("StageObject") & 0x1F);
+        layerMask |= 1 << (LayerMask.NameToLayer("BreakableStageObject") & 0x1F);
+        layerMask |= 1 << (LayerMask.NameToLayer("StageCharaHit") & 0x1F);
+        layerMask |= 1 << (LayerMask.NameToLayer("HitStageOnly") & 0x1F);
         Vector3 d = target.myTransform.position - myTransform.position;
         Ray ray = new Ray(myTransform.position, d);
         RaycastHit hit = new RaycastHit();
-        if (Physics.Raycast(ray, out hit, d.magnitude, flag)) return false;
+        if (Physics.Raycast(ray, out hit, d.magnitude, layerMask)) return false;
 
         return true;
     }
