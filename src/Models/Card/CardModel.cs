@@ -775,14 +775,14 @@ public partial class CardModel : BaseModel {
 		// 開放中の並列情報のスロット数
 		public int ExBoardOpenSlotNum()
 		{
-			int num = 0;
+			int count = 0;
 
-			if (IsFSlot1) ++num;
-			if (IsFSlot2) ++num;
-			if (IsFSlot3) ++num;
-			if (IsFSlot4) ++num;
+			if (IsFSlot1) ++count;
+			if (IsFSlot2) ++count;
+			if (IsFSlot3) ++count;
+			if (IsFSlot4) ++count;
 
-			return num;
+			return count;
 		}
 
 		// 並列情報 装備アイテムID取得
