@@ -10,27 +10,27 @@ public class CharacterStatusNogateAttackBarrier : CharacterStatus
 
 	public override void Setup(Character owner, AttackTable.HitData hit)
 	{
-		int num = 0;
+		int effectId = 0;
 		if (0 < hit.num2)
 		{
-			num = hit.num2;
+			effectId = hit.num2;
 		}
 		m_thresholdHpRate = (float)hit.Num0 * 0.001f;
 		m_maxThresholdHp = hit.statVal1;
-		base.Setup(owner, hit, num);
+		base.Setup(owner, hit, effectId);
 		statusId = 98;
 	}
 
 	public bool OnDamage(int damage)
 	{
-		int num = Util.Ftoi((float)owner.Hp * m_thresholdHpRate);
-		num = Mathf.Min(num, m_maxThresholdHp);
-		return damage <= num;
+		int thresholdHp = Util.Ftoi((float)owner.Hp * m_thresholdHpRate);
+		thresholdHp = Mathf.Min(thresholdHp, m_maxThresholdHp);
+		return damage <= thresholdHp;
 	}
 
 	public int GetDamage()
 	{
-		return 1;
+		return Damage;
 	}
 
 	public override bool IsBad()
