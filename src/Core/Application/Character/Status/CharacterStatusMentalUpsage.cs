@@ -269,38 +269,38 @@ public class CharacterStatusMentalUpsage : CharacterStatus
 			}
 			if (player.IsGlove)
 			{
-				int num = buffLevel - 1;
-				if (mentalUpsage.tm.Count > num)
+				int levelIndex = buffLevel - 1;
+				if (mentalUpsage.tm.Count > levelIndex)
 				{
-					buff_time = mentalUpsage.tm[num];
+					buff_time = mentalUpsage.tm[levelIndex];
 				}
-				if (mentalUpsage.nmr.Count > num)
+				if (mentalUpsage.nmr.Count > levelIndex)
 				{
-					normal_damage_up = mentalUpsage.nmr[num];
+					normal_damage_up = mentalUpsage.nmr[levelIndex];
 				}
-				if (mentalUpsage.act.Count > num)
+				if (mentalUpsage.act.Count > levelIndex)
 				{
-					action_skill_up = mentalUpsage.act[num];
+					action_skill_up = mentalUpsage.act[levelIndex];
 				}
-				if (mentalUpsage.dmr.Count > num)
+				if (mentalUpsage.dmr.Count > levelIndex)
 				{
-					damage_cut_rate = mentalUpsage.dmr[num];
+					damage_cut_rate = mentalUpsage.dmr[levelIndex];
 				}
-				if (mentalUpsage.param.Count > num)
+				if (mentalUpsage.param.Count > levelIndex)
 				{
-					BuffParamData.Param param = mentalUpsage.param[num];
+					BuffParamData.Param param = mentalUpsage.param[levelIndex];
 					if (param != null && !param.IsEmpty())
 					{
 						buffParam = param;
 						registerParam = true;
 					}
 				}
-				if (mentalUpsage.col.Count > num)
+				if (mentalUpsage.col.Count > levelIndex)
 				{
-					effectColor.r = mentalUpsage.col[num].R;
-					effectColor.g = mentalUpsage.col[num].G;
-					effectColor.b = mentalUpsage.col[num].B;
-					effectColor.a = mentalUpsage.col[num].A;
+					effectColor.r = mentalUpsage.col[levelIndex].R;
+					effectColor.g = mentalUpsage.col[levelIndex].G;
+					effectColor.b = mentalUpsage.col[levelIndex].B;
+					effectColor.a = mentalUpsage.col[levelIndex].A;
 					isNeedChangeColor = true;
 				}
 			}
