@@ -30,23 +30,23 @@ public class ShadowCloneFunnelAuto : ShadowCloneFunnel
 		
 		this.skillId = this.owner.GetNormalAttackSkillId(0);
 		
-		var anme = anim.GetEnumerator();
-		int num  = 0;
-		while(anme.MoveNext())
+		var animEnumerator = anim.GetEnumerator();
+		int animIndex  = 0;
+		while(animEnumerator.MoveNext())
 		{
-			if(num == 0)
+			if(animIndex == 0)
 			{
-				loopAnimName  = ((AnimationState)anme.Current).name;
+				loopAnimName  = ((AnimationState)animEnumerator.Current).name;
 			}
-			else if(num == 1)
+			else if(animIndex == 1)
 			{
-				shootAnimName1 = ((AnimationState)anme.Current).name;
+				shootAnimName1 = ((AnimationState)animEnumerator.Current).name;
 			}
-			else if(num == 2)
+			else if(animIndex == 2)
 			{
-				shootAnimName2 = ((AnimationState)anme.Current).name;
+				shootAnimName2 = ((AnimationState)animEnumerator.Current).name;
 			}
-			num++;
+			animIndex++;
 		}
 		
 		this.shootSpeed    = DEFAULT_SHOOT_SPEED;
