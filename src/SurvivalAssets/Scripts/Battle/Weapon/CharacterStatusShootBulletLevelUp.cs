@@ -573,14 +573,14 @@ public class CharacterStatusShootBulletLevelUp : CharacterStatusShootBullet
     // 指定された数値からレベルアップ時のSEを取得
     public static string GetLevelupSeIdFromSettingData(int n)
     {
-        int num = (n / 100);
-        if (num <= 0)
+        int seId = (n / 100);
+        if (seId <= 0)
         {
             return string.Empty;
         }
 
         // SE名の生成
-        return SoundManager.GetSeName(num);
+        return SoundManager.GetSeName(seId);
     }
 
     public void KeepPosition()
