@@ -172,14 +172,14 @@ namespace CoopPortal
         IEnumerator
         _CompleteEditUnit(ulong ueid, Action< bool > onComplete)
         {
-            bool flag0 = false;
-            bool success0 = false;
+            bool isDeckUpdated = false;
+            bool isDeckUpdateSuccess = false;
             Singleton< CoopManager >.I.UpdateDeck(ueid, (bool success) => {
-                flag0 = true;
-                success0 = success;
+                isDeckUpdated = true;
+                isDeckUpdateSuccess = success;
             });
-            while (!flag0) { yield return null; }
-            if (!success0) {
+            while (!isDeckUpdated) { yield return null; }
+            if (!isDeckUpdateSuccess) {
                 onComplete.SafeInvoke(false);
                 yield break;
             }
