@@ -192,8 +192,8 @@ public class Monster_1021 : MiddleMonster
 		state.moveSpeed				= state.moveTime * 2f;
 		state.stepMove				= true;
 		if( isTarget && TargetObject != null ) {
-			Vector3 vector = TargetObject.myTransform.position - myTransform.position;
-			state.moveDirection = vector.normalized;
+			Vector3 toTarget = TargetObject.myTransform.position - myTransform.position;
+			state.moveDirection = toTarget.normalized;
 			if( Random.Range( 0f, 1f ) >= 0.5f ) {
 				state.moveDirection.x *= Random.Range( 0f, 1f );
 			} else {
