@@ -107,11 +107,11 @@ public class UI_ExploreDeckListItem : MonoBehaviour
                 if (kvp.i >= m_HandUnitListItemParents.Count)
                     continue;
 
-                GameObject obj = Instantiate(Resources.Load("UI/Prefabs/UI_UnitListItem")) as GameObject;
-                obj.transform.parent = m_HandUnitListItemParents[kvp.i].transform;
-                obj.transform.localScale = Vector3.one;
-                obj.transform.localPosition = Vector3.zero;
-                item = obj.GetComponent<UI_UnitListItem>();
+                GameObject itemObject = Instantiate(Resources.Load("UI/Prefabs/UI_UnitListItem")) as GameObject;
+                itemObject.transform.parent = m_HandUnitListItemParents[kvp.i].transform;
+                itemObject.transform.localScale = Vector3.one;
+                itemObject.transform.localPosition = Vector3.zero;
+                item = itemObject.GetComponent<UI_UnitListItem>();
                 m_HandUnitListItems.Add(item);
             }
             if (item == null)
