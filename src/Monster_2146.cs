@@ -24,10 +24,10 @@ public class Monster_2146 : BossMonster
 
 	protected override void SetupShadow()
 	{
-		Transform transform = SearchTransform("Root");
-		if (transform != null)
+		Transform rootTransform = SearchTransform("Root");
+		if (rootTransform != null)
 		{
-			shadows.Add(transform.gameObject);
+			shadows.Add(rootTransform.gameObject);
 		}
 		base.SetupShadow(1.25f);
 	}
