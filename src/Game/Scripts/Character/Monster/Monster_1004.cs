@@ -145,10 +145,10 @@ public class Monster_1004 : MiddleMonster
 		for( int i = 0; i < popEnemyDataList.Count; ++i ){
 			InGameManager.Enemy popEnemyData = popEnemyDataList[i];
 			
-			int current = CharacterManager.I.GetEnemiesFromGroup(GroupID).FindAll(o => {
+			int currentCount = CharacterManager.I.GetEnemiesFromGroup(GroupID).FindAll(o => {
 				return o.stageEnemyData.data.id == popEnemyData.data.id;
 			}).Count;
-			int diff = Mathf.Min( popEnemyData.data.val1 - current, popEnemyData.data.val2 );
+			int diff = Mathf.Min( popEnemyData.data.val1 - currentCount, popEnemyData.data.val2 );
 			if( diff <= 0 ){
 				continue;
 			}
