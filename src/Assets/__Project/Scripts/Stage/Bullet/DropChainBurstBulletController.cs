@@ -179,15 +179,15 @@ public class DropChainBurstBulletController : BulletDropFixedBurstController
             for (int i = 0, size = hitCharacters.Count; i < size; ++i)
             {
                 var character = hitCharacters[i];
-                var obj = character.gameObject;
+                var hitObject = character.gameObject;
 
                 var weakpointTransform = character.GetWeakPointTransform(this.Shooter);
                 if (null != weakpointTransform)
                 {
-                    obj = weakpointTransform.gameObject;
+                    hitObject = weakpointTransform.gameObject;
                 }
 
-                character.BeHurt(obj, ac);
+                character.BeHurt(hitObject, ac);
 
                 if(hitObj != character) // 次弾当てる候補に自分を入れないように
                 {
