@@ -10,7 +10,7 @@ public class CharacterStatusWeakDebuff : CharacterStatus
 	
 	public override void Setup( Character pOwner, AttackTable.HitData pHit )
 	{
-		base.Setup( pOwner, pHit, (int)pHit.num2 );
+		base.Setup( pOwner, pHit, pHit.num2 );
 		statusId = (int)Refer.Status.WeakDebuff;
 		m_downVal = pHit.statVal1;
 		ThinkDelayTime = pHit.statVal2 / 100f;
@@ -22,7 +22,7 @@ public class CharacterStatusWeakDebuff : CharacterStatus
 				Singleton<EffectManager>.I.Destroy( m_effect2, true );
 			}
 
-			int effectId = (int)pHit.num2 + 1;
+			int effectId = pHit.num2 + 1;
 
 			Transform t = owner.statusTransform;
 
@@ -54,7 +54,7 @@ public class CharacterStatusWeakDebuff : CharacterStatus
 		if( (bool)owner
 		&&  hit.num0 > 0 )
 		{
-			SetStatusBlock(statusId, (int)hit.num0);
+			SetStatusBlock(statusId, hit.num0);
 		}
 
 		return base.OnTimeupStatus();
