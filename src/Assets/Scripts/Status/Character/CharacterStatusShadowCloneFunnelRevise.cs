@@ -41,7 +41,7 @@ public class CharacterStatusShadowCloneFunnelRevise : CharacterStatusShadowClone
 			float shootSpeed				= funnelInfoHitData.value <= 0 ? DEFAULT_SHOOT_SPEED : funnelInfoHitData.value;
 			float shootInterval				= funnelInfoHitData.num2 <= 0 ? DEFAULT_SHOOT_INTERVAL : funnelInfoHitData.num2 / 100.0f;
 			ShadowCloneFunnelRevise shadowCloneFunnel = owner.gameObject.AddComponent< ShadowCloneFunnelRevise >();
-			GlobalDataManager.ProjectileWeapon projectileWeapon = Singleton<ProjectileWeaponManager>.I.GetProjectileWeapon((int)funnelInfoHitData.num0);
+			GlobalDataManager.ProjectileWeapon projectileWeapon = Singleton<ProjectileWeaponManager>.I.GetProjectileWeapon(funnelInfoHitData.num0);
 			AttackTable.HitData eventHitData = hitDatas.Find(v => v.orderId == funnelInfoHitData.num1);
 			Vector3 funnelPosition = GetEffectPosition(funnelLoop);
 			shadowCloneFunnel.Setup(funnelLoop, position, owner, funnelEffectId - funnelLoop, funnelPosition, projectileWeapon, eventHitData, shootSpeed, shootInterval, IsAutoMode);
