@@ -457,14 +457,14 @@ public partial class Player : Character
         // 最大値に依存した現在の値を取得
         public int GetCurrentValue(int max)
         {
-            int v = baseValue + updateParamValue;
+            int currentValue = baseValue + updateParamValue;
 
             if (baseRate != 0f || updateParanRate != 0f)
             {
-                v += Util.Ftoi(max * (baseRate + updateParanRate));
+                currentValue += Util.Ftoi(max * (baseRate + updateParanRate));
             }
 
-            return v;
+            return currentValue;
         }
     }
 
