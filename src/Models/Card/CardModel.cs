@@ -3318,8 +3318,7 @@ public partial class CardModel : BaseModel {
 		// カードテクスチャのマスク画像のパスを取得
 		public static string GetIconMaskPath(int cardId)
 		{
-			string path = string.Format("Card/0_icon/card_{0}_0_m.png", cardId);
-			return path;
+			return string.Format("Card/0_icon/card_{0}_0_m.png", cardId);
 		}
 
         // カードテクスチャのお画像のパスを取得
@@ -3337,8 +3336,7 @@ public partial class CardModel : BaseModel {
 		// 武器の画像を取得
 		public string GetWeaponTypeImagePath()
 		{
-			string path = string.Format("TexturesDL/TradeShop/TradeShop_weapon_type_{0:D2}.png", weaponId);
-			return path;
+			return string.Format("TexturesDL/TradeShop/TradeShop_weapon_type_{0:D2}.png", weaponId);
 		}
 
 		// static な gameObject を持つキャラのアイコンを取得 #12971
