@@ -332,8 +332,7 @@ public partial class Character : StageObject
 
 	public virtual bool OnPlayerControlCharaChangeWithIconPush(Player player)
 	{
-		bool result = true;
-		return result;
+		return true;
 	}
 
 	public virtual void ForceRollingToLeader()
