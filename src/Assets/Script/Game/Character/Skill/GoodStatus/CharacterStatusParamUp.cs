@@ -124,9 +124,7 @@ public abstract class CharacterStatusParamUp : CharacterStatusGoodStatus
 
         param.SetupParameter( parameters , string.Empty );
 
-        Condition newCondition = new Condition( param );
-
-        return newCondition;
+        return new Condition( param );
     }
 
     /// <summary>
