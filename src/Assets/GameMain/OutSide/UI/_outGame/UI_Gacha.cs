@@ -65,8 +65,8 @@ public partial class UI_Gacha : UIController
 		{
 			while (enumerator.MoveNext())
 			{
-				GameObject current = enumerator.Current;
-				UnityEngine.Object.Destroy(current);
+				GameObject listItem = enumerator.Current;
+				UnityEngine.Object.Destroy(listItem);
 			}
 		}
 		this.m_ObjectListItems.Clear();
@@ -344,8 +344,8 @@ public partial class UI_Gacha : UIController
 			{
 				while (enumerator.MoveNext())
 				{
-					string current = enumerator.Current;
-					Singleton<ResourceManager>.I.Unload(current, this);
+					string assetPath = enumerator.Current;
+					Singleton<ResourceManager>.I.Unload(assetPath, this);
 				}
 			}
 			this.m_AssetsGachaWeaponImg.results.Clear();
@@ -360,22 +360,22 @@ public partial class UI_Gacha : UIController
 		{
 			while (enumerator.MoveNext())
 			{
-				GachaWeaponInfoModel.Param.Info current = enumerator.Current;
-				if (!string.IsNullOrEmpty(current.PathBannerImg))
+				GachaWeaponInfoModel.Param.Info masterInfo = enumerator.Current;
+				if (!string.IsNullOrEmpty(masterInfo.PathBannerImg))
 				{
-					list.Add(current.PathBannerImg);
+					list.Add(masterInfo.PathBannerImg);
 				}
-				if (!string.IsNullOrEmpty(current.buttonImg))
+				if (!string.IsNullOrEmpty(masterInfo.buttonImg))
 				{
-					list.Add(current.PathButtonImg);
+					list.Add(masterInfo.PathButtonImg);
 				}
-				if (!string.IsNullOrEmpty(current.PathBalloonImg))
+				if (!string.IsNullOrEmpty(masterInfo.PathBalloonImg))
 				{
-					list.Add(current.PathBalloonImg);
+					list.Add(masterInfo.PathBalloonImg);
 				}
-				if (current.costItem != null)
+				if (masterInfo.costItem != null)
 				{
-					list.Add(current.costItem.GetImagePath());
+					list.Add(masterInfo.costItem.GetImagePath());
 				}
 			}
 		}
