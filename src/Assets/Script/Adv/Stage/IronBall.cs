@@ -251,8 +251,8 @@ public class IronBall : RockBall
 			{
 				while (enumerator.MoveNext())
 				{
-					InGameManager.Enemy current = enumerator.Current;
-					if (!current.IsAlive)
+					InGameManager.Enemy enemy = enumerator.Current;
+					if (!enemy.IsAlive)
 					{
 						deadCount++;
 					}
