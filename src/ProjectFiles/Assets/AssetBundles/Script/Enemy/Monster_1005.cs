@@ -278,9 +278,9 @@ public class Monster_1005 : MiddleMonster
 			newEnemy.isItemDroped = true;
 			dictionary[newEnemy.data.spawnId].Add(newEnemy);
 		}
-		foreach (KeyValuePair<int, List<InGameManager.Enemy>> current in dictionary)
+		foreach (KeyValuePair<int, List<InGameManager.Enemy>> spawnGroup in dictionary)
 		{
-			int[] spawnedIds = Singleton<StageManager> .I.SpawnEnemies(current, false, false);
+			int[] spawnedIds = Singleton<StageManager> .I.SpawnEnemies(spawnGroup, false, false);
 			if (spawnedIds != null)
 			{
 				foreach (bdj<int, int> indexedId in spawnedIds.Select((int v, int i) => new bdj<int, int>(v, i)))
