@@ -183,16 +183,16 @@ public class TouchWarpBoxAppear : TouchWarpBox
 				// 全てのスイッチ
 				reqNum = switches.Count;
 			}
-			int wariti = 0;
+			int validCount = 0;
 			for (int i = 0; i < switches.Count; ++i)
 			{
 				if (switches[i].IsValid)
 				{
-					++wariti;
+					++validCount;
 				}
 			}
 			
-			if (wariti == reqNum)
+			if (validCount == reqNum)
 			{
 				this.Appear();
 			}
@@ -219,16 +219,16 @@ public class TouchWarpBoxAppear : TouchWarpBox
 				// 全てのスイッチ
 				reqNum = switches.Count;
 			}
-			int wariti = 0;
+			int invalidCount = 0;
 			for (int i = 0; i < switches.Count; ++i)
 			{
 				if (!switches[i].IsValid)
 				{
-					++wariti;
+					++invalidCount;
 				}
 			}
 			
-			if (wariti >= reqNum)
+			if (invalidCount >= reqNum)
 			{
 				this.Appear();
 			}
