@@ -6,14 +6,14 @@ public class CharacterStatusHitUp : CharacterStatus
 
 	public override void Setup(Character owner, AttackTable.HitData hit)
 	{
-		int esn = 0;
+		int effectId = 0;
 		if (0 < hit.num2)
 		{
-			esn = hit.num2;
+			effectId = hit.num2;
 		}
 
-		base.Setup(owner, hit, esn);
-		statusId = 26;
+		base.Setup(owner, hit, effectId);
+		statusId = (int)Refer.Status.HitUp;
 	}
 
 	public override float GetRate()
