@@ -28,7 +28,7 @@ public class CharacterStatusFlameVeil : CharacterStatusParamUp
 
 	protected override int GetStatusId()
 	{
-		return 253;
+		return (int)Refer.Status.FlameVeil;
 	}
 
 	protected override ParamUpData CreateParamUpData(AttackTable.HitData hit)
