@@ -27,7 +27,7 @@ public class CharacterStatusFly : CharacterStatus
 	{
 		this.m_FlyType = (CharacterStatusFly.FlyType)hit.num0;
 		this.cancelFlag = (CharacterStatusFly.ECancelType)hit.type;
-		this.statusId = 149;
+		this.statusId = (int)Refer.Status.FlyBuff;
 		base.Setup(owner, hit);
 	}
 
