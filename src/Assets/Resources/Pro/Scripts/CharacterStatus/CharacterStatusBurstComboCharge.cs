@@ -15,7 +15,7 @@ public class CharacterStatusBurstComboCharge : CharacterStatus
 		isEnableTimeUp = hit.num1 > 0;
 		esn= hit.num2;
 		Setup(owner, hit, esn);	// 開始EffectのみSetup.
-		statusId = 250;
+		statusId = (int)Refer.Status.BurstComboCharge;
 	}
 
 	protected override void UpdateTimer()
