@@ -64,7 +64,7 @@ public class CharacterStatusChangeNormalAttack : CharacterStatus
 		}
 
 		base.Setup(owner, hit, buffEffectId);
-		statusId = 83;
+		statusId = (int)Refer.Status.ChangeNormalAttack;
 	}
 
 	protected override void PlayEffect(int id)
