@@ -16,7 +16,7 @@ public class CharacterStatusChangeSubWeaponType : CharacterStatus
 	public override void Setup(Character owner, AttackTable.HitData hit)
 	{
 		cancelFlag = (ECancelType)hit.type;
-		statusId = 202;
+		statusId = (int)Refer.Status.ChangeSubWeaponType;
 
 		base.Setup(owner, hit);
 
