@@ -540,7 +540,7 @@ public class CharacterStatusOrchestraBuff : CharacterStatus
 
         base.Setup(owner, hit);
         //ステータスID
-        statusId = 64;
+        statusId = (int)Refer.Status.OrchestraBuff;
 
         // リミットブレイク.
         SetupEffectLimitBreak(hit);
