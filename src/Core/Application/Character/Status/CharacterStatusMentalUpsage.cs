@@ -69,7 +69,7 @@ public class CharacterStatusMentalUpsage : CharacterStatus
 	private void SetupImpl(Character owner, AttackTable.HitData hit)
 	{
 		DestoryEffect();
-		statusId = 92;
+		statusId = (int)Refer.Status.MentalUpsage;
 		UpdateParameter(owner);
 		if (owner.IsGlove)
 		{
