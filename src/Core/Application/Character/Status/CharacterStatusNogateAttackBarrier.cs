@@ -18,7 +18,7 @@ public class CharacterStatusNogateAttackBarrier : CharacterStatus
 		m_thresholdHpRate = (float)hit.Num0 * 0.001f;
 		m_maxThresholdHp = hit.statVal1;
 		base.Setup(owner, hit, effectId);
-		statusId = 98;
+		statusId = (int)Refer.Status.NogateAttackBarrier;
 	}
 
 	public bool OnDamage(int damage)
