@@ -31,7 +31,7 @@ public class CharacterStatusRoundBullet : CharacterStatusShadowCloneRound
 		mineEffectTime = hit.Num1;
 
 		base.Setup(owner, hit, 0);
-		statusId	= 104;
+		statusId	= (int)Refer.Status.RoundBullet;
 
 		AllDestroyMine();
 		if (0 < hit.statVal1) {
