@@ -114,7 +114,7 @@ public class CharacterStatusShootBulletLevelUp : CharacterStatusShootBullet
     }
     protected override int GetStatusId()
     {
-        return 181;
+        return (int)Refer.Status.ShootBulletLevelup;
     }
 
     protected virtual void SetupBullet()
