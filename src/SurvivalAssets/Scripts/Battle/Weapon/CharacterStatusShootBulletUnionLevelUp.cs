@@ -54,7 +54,7 @@ public class CharacterStatusShootBulletUnionLevelUp : CharacterStatusShootBullet
 
     protected override int GetStatusId()
     {
-        return 256;
+        return (int)Refer.Status.ShootBulletUnionLevelup;
     }
 
     protected override bool CheckValidProjectileWeapon()
