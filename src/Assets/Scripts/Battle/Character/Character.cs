@@ -903,8 +903,7 @@ public partial class Character : StageObject
 				{
 					Coop_Model_ActionSkip coop_Model_ActionSkip = new Coop_Model_ActionSkip(num9, 4, true);
 					coop_Model_ActionSkip.dest_object_id = Singleton<StageManager>.I.GetStageObjectId(this);
-					Coop_Model_ActionSkip packetStruct = coop_Model_ActionSkip;
-					Singleton<CoopManager>.I.SendInGameEventPacketBroadcast(packetStruct, false, null);
+					Singleton<CoopManager>.I.SendInGameEventPacketBroadcast(coop_Model_ActionSkip, false, null);
 				}
 			}
 			return num9;
