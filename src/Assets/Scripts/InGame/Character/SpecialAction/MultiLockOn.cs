@@ -270,23 +270,23 @@ public class MultiLockOn : SpecialAction
 
         Vector3 v = lhs.myTransform.position - myPosCache;
         v.y = 0;
-        float d0 = 0f;
+        float lhsDot = 0f;
         if (v.sqrMagnitude > 0.0001f)
         {
             v.Normalize();
-            d0 = (myFwdCache.x * v.x + myFwdCache.z * v.z);
+            lhsDot = (myFwdCache.x * v.x + myFwdCache.z * v.z);
         }
 
         v = rhs.myTransform.position - myPosCache;
         v.y = 0;
-        float d1 = 0f;
+        float rhsDot = 0f;
         if (v.sqrMagnitude > 0.0001f)
         {
             v.Normalize();
-            d1 = (myFwdCache.x * v.x + myFwdCache.z * v.z);
+            rhsDot = (myFwdCache.x * v.x + myFwdCache.z * v.z);
         }
 
-        return (d0 < d1 ? 1 : (d1 < d0 ? -1 : 0));
+        return (lhsDot < rhsDot ? 1 : (rhsDot < lhsDot ? -1 : 0));
     }
 
     /// <summary>
