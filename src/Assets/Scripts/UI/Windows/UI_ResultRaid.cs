@@ -205,30 +205,30 @@ public class UI_ResultRaid : MonoBehaviour
 
 	public List<string> GetPreLoadPaths()
 	{
-		List<string> list = new List<string>();
-		list.Add(AssetModel.Effect.GetAssetPath(11946));
-		list.Add(AssetModel.Sound.GetAssetPath("dl_raid_result_damage"));
-		if (!list.Contains(AssetModel.Sound.GetAssetPath("dl_raid_result_damage")))
+		List<string> paths = new List<string>();
+		paths.Add(AssetModel.Effect.GetAssetPath(11946));
+		paths.Add(AssetModel.Sound.GetAssetPath("dl_raid_result_damage"));
+		if (!paths.Contains(AssetModel.Sound.GetAssetPath("dl_raid_result_damage")))
 		{
-			list.Add(AssetModel.Sound.GetAssetPath("dl_raid_result_damage"));
+			paths.Add(AssetModel.Sound.GetAssetPath("dl_raid_result_damage"));
 		}
-		if (!list.Contains(AssetModel.Effect.GetAssetPath(11946)))
+		if (!paths.Contains(AssetModel.Effect.GetAssetPath(11946)))
 		{
-			list.Add(AssetModel.Effect.GetAssetPath(11946));
+			paths.Add(AssetModel.Effect.GetAssetPath(11946));
 		}
 		if (m_Result != null)
 		{
-			list.Add(GetTitleTexturePath(m_Result.theme));
+			paths.Add(GetTitleTexturePath(m_Result.theme));
 			if (m_Result.raidBossInfo != null && m_Result.raidBossInfo.raidBosses != null)
 			{
 				List<string> iconPaths = m_Result.raidBossInfo.GetIconPaths();
 				if (iconPaths != null && iconPaths.Count > 0)
 				{
-					list.AddRange(iconPaths);
+					paths.AddRange(iconPaths);
 				}
 			}
 		}
-		return list;
+		return paths;
 	}
 
 	public void Init(QuestCompleteModel.Param in_result)
