@@ -83,14 +83,14 @@ public partial class UI_Gacha : UIController
 			}
 		}
 
-		List<GachaWeaponInfoModel.Param.Info[]> list = new List<GachaWeaponInfoModel.Param.Info[]>();
+		List<GachaWeaponInfoModel.Param.Info[]> infoGroups = new List<GachaWeaponInfoModel.Param.Info[]>();
 		int i = 0;
 		int count = this.m_GachaWeaponInfo.gachaMasterList.Count;
 		while (i < count)
 		{
 			if (this.m_GachaWeaponInfo.gachaMasterList[i].num == 1 && i + 1 < count && this.m_GachaWeaponInfo.gachaMasterList[i + 1].num == 5 && i + 2 < count && this.m_GachaWeaponInfo.gachaMasterList[i + 2].num == 10)
 			{
-				list.Add(new GachaWeaponInfoModel.Param.Info[]
+				infoGroups.Add(new GachaWeaponInfoModel.Param.Info[]
 				{
 					this.m_GachaWeaponInfo.gachaMasterList[i],
 					this.m_GachaWeaponInfo.gachaMasterList[i + 1],
@@ -103,7 +103,7 @@ public partial class UI_Gacha : UIController
 				GachaWeaponInfoModel.Param.Info info = this.m_GachaWeaponInfo.gachaMasterList[i];
 				if (info.num == 1)
 				{
-					list.Add(new GachaWeaponInfoModel.Param.Info[]
+					infoGroups.Add(new GachaWeaponInfoModel.Param.Info[]
 					{
 						info,
 						null,
@@ -112,7 +112,7 @@ public partial class UI_Gacha : UIController
 				}
 				else if (info.num == 5)
 				{
-					list.Add(new GachaWeaponInfoModel.Param.Info[]
+					infoGroups.Add(new GachaWeaponInfoModel.Param.Info[]
 					{
 						null,
 						info,
@@ -121,7 +121,7 @@ public partial class UI_Gacha : UIController
 				}
 				else
 				{
-					list.Add(new GachaWeaponInfoModel.Param.Info[]
+					infoGroups.Add(new GachaWeaponInfoModel.Param.Info[]
 					{
 						null,
 						null,
@@ -133,7 +133,7 @@ public partial class UI_Gacha : UIController
 		}
 
 		int groupIndex = 0;
-		using (List<GachaWeaponInfoModel.Param.Info[]>.Enumerator groupEnumerator = list.GetEnumerator())
+		using (List<GachaWeaponInfoModel.Param.Info[]>.Enumerator groupEnumerator = infoGroups.GetEnumerator())
 		{
 			while (groupEnumerator.MoveNext())
 			{
@@ -355,7 +355,7 @@ public partial class UI_Gacha : UIController
 	private void LoadAllGachaWeaponImg(GachaWeaponInfoModel.Param gachaInfo, System.Action onComplete)
 	{
 		this.UnloadAssetsGachaWeaponImg();
-		List<string> list = new List<string>();
+		List<string> imagePaths = new List<string>();
 		using (List<GachaWeaponInfoModel.Param.Info>.Enumerator enumerator = gachaInfo.gachaMasterList.GetEnumerator())
 		{
 			while (enumerator.MoveNext())
@@ -363,36 +363,36 @@ public partial class UI_Gacha : UIController
 				GachaWeaponInfoModel.Param.Info masterInfo = enumerator.Current;
 				if (!string.IsNullOrEmpty(masterInfo.PathBannerImg))
 				{
-					list.Add(masterInfo.PathBannerImg);
+					imagePaths.Add(masterInfo.PathBannerImg);
 				}
 				if (!string.IsNullOrEmpty(masterInfo.buttonImg))
 				{
-					list.Add(masterInfo.PathButtonImg);
+					imagePaths.Add(masterInfo.PathButtonImg);
 				}
 				if (!string.IsNullOrEmpty(masterInfo.PathBalloonImg))
 				{
-					list.Add(masterInfo.PathBalloonImg);
+					imagePaths.Add(masterInfo.PathBalloonImg);
 				}
 				if (masterInfo.costItem != null)
 				{
-					list.Add(masterInfo.costItem.GetImagePath());
+					imagePaths.Add(masterInfo.costItem.GetImagePath());
 				}
 			}
 		}
 		if (gachaInfo.revivalGachaInfo != null)
 		{
-			list.AddRange(from gacha in gachaInfo.revivalGachaInfo.gachaList
+			imagePaths.AddRange(from gacha in gachaInfo.revivalGachaInfo.gachaList
 						  select gacha.PathRevivalImg into path
 						  where !string.IsNullOrEmpty(path)
 						  select path);
 		}
 		if (gachaInfo.ticketGachaInfo != null)
 		{
-			list.AddRange(from gacha in gachaInfo.ticketGachaInfo.gachaList
+			imagePaths.AddRange(from gacha in gachaInfo.ticketGachaInfo.gachaList
 						  select gacha.PathRevivalImg into path
 						  where !string.IsNullOrEmpty(path)
 						  select path);
-			list.AddRange(from x in (from gacha in gachaInfo.ticketGachaInfo.gachaList
+			imagePaths.AddRange(from x in (from gacha in gachaInfo.ticketGachaInfo.gachaList
 									 select gacha.ticketIds into tId
 									 from id in tId
 									 select id).Distinct<int>()
@@ -400,9 +400,9 @@ public partial class UI_Gacha : UIController
 		}
 		if (!string.IsNullOrEmpty(gachaInfo.PurchaseBannerPath))
 		{
-			list.Add(gachaInfo.PurchaseBannerPath);
+			imagePaths.Add(gachaInfo.PurchaseBannerPath);
 		}
-		Singleton<ResourceManager>.I.LoadAsyncRequest(list, this, delegate (AssetsModel assetsModel)
+		Singleton<ResourceManager>.I.LoadAsyncRequest(imagePaths, this, delegate (AssetsModel assetsModel)
 		{
 			this.m_AssetsGachaWeaponImg = assetsModel;
 			onComplete();
