@@ -267,18 +267,18 @@ public class Monster_1005 : MiddleMonster
 		{
 			return;
 		}
-		Dictionary<int, List<InGameManager.Enemy>> dictionary = new Dictionary<int, List<InGameManager.Enemy>>();
-		if (!dictionary.ContainsKey(this.m_PopMonsterData.data.spawnId))
+		Dictionary<int, List<InGameManager.Enemy>> enemiesBySpawnId = new Dictionary<int, List<InGameManager.Enemy>>();
+		if (!enemiesBySpawnId.ContainsKey(this.m_PopMonsterData.data.spawnId))
 		{
-			dictionary.Add(this.m_PopMonsterData.data.spawnId, new List<InGameManager.Enemy>());
+			enemiesBySpawnId.Add(this.m_PopMonsterData.data.spawnId, new List<InGameManager.Enemy>());
 		}
 		for (int i = 0; i < popNum; i++)
 		{
 			InGameManager.Enemy newEnemy = new InGameManager.Enemy(this.m_PopMonsterData.param, this.m_PopMonsterData.data);
 			newEnemy.isItemDroped = true;
-			dictionary[newEnemy.data.spawnId].Add(newEnemy);
+			enemiesBySpawnId[newEnemy.data.spawnId].Add(newEnemy);
 		}
-		foreach (KeyValuePair<int, List<InGameManager.Enemy>> spawnGroup in dictionary)
+		foreach (KeyValuePair<int, List<InGameManager.Enemy>> spawnGroup in enemiesBySpawnId)
 		{
 			int[] spawnedIds = Singleton<StageManager> .I.SpawnEnemies(spawnGroup, false, false);
 			if (spawnedIds != null)
