@@ -248,7 +248,7 @@ public partial class CardModel : BaseModel {
 		public string bgType = string.Empty;        // 背景タイプ
 		public int cutinType1;                 // Boss用カットイン切り替え1
 		public int cutinType2;                 // Boss用カットイン切り替え2
-		public int voiceType;                       // ボイスID(ランダム) // #11358
+		public int voiceType;                       // ボイスID(ランダム)
 		public int modelId;                         // モデルID
 		public ModelChangeData modelChangeData;	// 期間限定モデル変更情報
 		public string spoilerAlert;                 // ネタバレ範囲
@@ -3341,7 +3341,7 @@ public partial class CardModel : BaseModel {
 			return path;
 		}
 
-		// static な gameObject を持つキャラのアイコンを取得 #12971
+		// static な gameObject を持つキャラのアイコンを取得
 		public static Refer.WeaponType GetStaticCharacterIconWeaponType(int cId) {
 			switch (cId) {
 				case 10400010:
