@@ -169,12 +169,12 @@ public class UI_AreaEventUIButton : MonoBehaviour
 		}
 
 		var areaId = Singleton<GlobalDataManager>.I.m_CurrentArea.areaId;
-		// [#28634]初回表示演出を行うかチェックしてフラグ保持。
+		// 初回表示演出を行うかチェックしてフラグ保持。
 		if (m_EventButtonInfo.IsFirstAppearEffect && SetShowAreaUIFirstAppearEffect(areaId, m_EventButtonInfo.iconAssetName))
 		{
 			m_firstAppearEffect = true;
 
-			// [#28648]ダミーボタンを生成して大きくする（一旦覆い隠す）
+			// ダミーボタンを生成して大きくする（一旦覆い隠す）
 			var dummyButtonInfo = new AdditionalEventButtonInfo();
 			dummyButtonInfo.iconAssetName = m_EventButtonInfo.iconAssetName;
 			dummyButtonInfo.offSetX = m_EventButtonInfo.offSetX;
@@ -191,7 +191,7 @@ public class UI_AreaEventUIButton : MonoBehaviour
 			}
 			m_dummyButton.SetEnabled(false);
 
-			// [#28648]このボタンを押せなくしておく
+			// このボタンを押せなくしておく
 			SetEnabled(false);
 		}
 
@@ -230,7 +230,7 @@ public class UI_AreaEventUIButton : MonoBehaviour
 				else
 				{
 					var done = false;
-					// [#28637] url判定
+					// url判定
 					if (!string.IsNullOrEmpty(m_EventButtonInfo.helpUrl))
 					{
 						// 既読判定
@@ -420,7 +420,7 @@ public class UI_AreaEventUIButton : MonoBehaviour
 		m_TexButton.enabled = isEnable;
 	}
 
-	// [#28648]最初の演出
+	// 最初の演出
 	public void PlayFirstAnimation(System.Action onComplete = null)
 	{
 		if (m_dummyButton != null)
@@ -438,7 +438,7 @@ public class UI_AreaEventUIButton : MonoBehaviour
 		// 少しウェイト
 		yield return new WaitForSeconds(0.3f);
 
-		// td [#28648]演出がいいかんじに見えるように登場時は一番上に出しておく(演出が終わり次第、応じたDepthにします）
+		// td 演出がいいかんじに見えるように登場時は一番上に出しておく(演出が終わり次第、応じたDepthにします）
 		m_TexButton.depth = 11;
 
 		// ボタンの有効化
@@ -465,7 +465,7 @@ public class UI_AreaEventUIButton : MonoBehaviour
 	}
 
 	/// <summary>
-	/// [#28648]派手にはねる演出のために、一旦親を交換しているので、戻すときに使用
+	/// 派手にはねる演出のために、一旦親を交換しているので、戻すときに使用
 	/// </summary>
 	/// <param name="parent">Parent.</param>
 	public void SetParent(Transform parent)
