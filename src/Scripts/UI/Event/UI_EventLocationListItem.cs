@@ -343,7 +343,7 @@ public class UI_EventLocationListItem : MonoBehaviour
         else
         {
             // ロケーションに紐付くクエストを全取得
-            var questList = GlobalDataManager.I.m_CurrentEvent.GetAllDifficultyQuestList(m_EventLocation.locationId);  // #12033
+            var questList = GlobalDataManager.I.m_CurrentEvent.GetAllDifficultyQuestList(m_EventLocation.locationId);
             questStatus = m_EventLocation.GetStatus();
             submissionComplete = questList.FindAll(q => q.IsSubMissionComplete).Count == questList.Count;
         }
@@ -394,7 +394,6 @@ public class UI_EventLocationListItem : MonoBehaviour
                     m_SpriteNewShine.gameObject.SetActive(false);
                     m_SpriteClearedQuestion.gameObject.SetActive(false);
 
-                    // #12417
                     if (subMissionComplete)
                     {
                         m_SpriteCleared.gameObject.SetActive(false);
