@@ -287,8 +287,8 @@ public partial class UI_Area : UIController
 	/// <param name="onComplete"></param>
 	private void ShowRecommendAdvancedRegister(Action onComplete)
 	{
-		if( m_DailyBonus != null){	// TKGUI-3857 ログインボーナス初期化中に表示する
-			if( m_DailyBonus.rouletteReward != null ){	// TKGUI-3834 ルーレット設定されている場合で
+		if( m_DailyBonus != null){	// ログインボーナス初期化中に表示する
+			if( m_DailyBonus.rouletteReward != null ){	// ルーレット設定されている場合で
 				if (Singleton<GlobalDataManager>.I.m_Tutorial.IsTutorial() == false) { // チュートリアル中ではない
 					if (Singleton<GlobalDataManager>.I.m_Player.info.IsAdvanced == false) {	// 会員データダウンロードが出来ている
 						if (string.IsNullOrEmpty(Singleton<GlobalDataManager>.I.m_Player.info.birthday) == false) {
@@ -525,7 +525,7 @@ public partial class UI_Area : UIController
 		bool showing = false;
 		EventLevelUpBonusInfo eventLevelUp = Singleton<GlobalDataManager>.I.m_CurrentEventLevelUpBonus;
 		List<UI_AreaShiratamaLevelUpDialog.Info> rewardList = Singleton<GlobalDataManager>.I.m_CurrentEventLevelUpBonusRewardList;
-		if (!nowShiratamaDialogVisible && eventLevelUp != null && rewardList != null && rewardList.Count > 0) { // TKGUI#3754 表示中だったらshowしない
+		if (!nowShiratamaDialogVisible && eventLevelUp != null && rewardList != null && rewardList.Count > 0) { // 表示中だったらshowしない
 			nowShiratamaDialogVisible = true;
 
 			GameObject dialogObject = Instantiate(Resources.Load("UI/Prefabs/Area/Shiratama/UI_AreaShiratamaLevelUpDialog")) as GameObject;
@@ -707,7 +707,7 @@ public partial class UI_Area : UIController
 			}
 		}
 
-		//#1897 クエスト報酬でアイテムがもらえた場合は、掲示板を再設置するための処理です。
+		//クエスト報酬でアイテムがもらえた場合は、掲示板を再設置するための処理です。
 		for( int i = 0; i < area.questList.specialLocationActs.Count; ++i )
 		{
 			SpecialLocationActionParam actData = area.questList.specialLocationActs[i];
