@@ -734,7 +734,7 @@ public partial class UI_Area : UIController
 		SetOverAll(false);
 		ForceRefresh();
 
-		// 不具合取り対応(FIX #418 #428)
+		// 不具合取り対応
 		// 戻った時や進んだ時にIDリスト表示を途切れさせないために
 		// 上下移動させる処理を、連番号リスト(IDリスト)工程が終了するまで遅延させていた。
 		// さらに、IDリスト画面は背後の更新の影響を削りたいということで
