@@ -819,7 +819,7 @@ public partial class Player : Character
             spBeforeSkill = Sp;
         }
 
-        // G00-02 実装用 #3316対応  ソウル追加
+        // G00-02 実装用 ソウル追加
         if (unit.Card.cardId == 10180530 || unit.Card.cardId == 10180520)
         {
             CharacterStatusSpMax maxUp = GetStatus(Refer.Status.SpMax) as CharacterStatusSpMax;
@@ -827,7 +827,7 @@ public partial class Player : Character
             {
                 return 0;
             }
-            // #7987対応 ソウル最大時にアクションスキル使用でソウルが+4後に-5ではなく、+3後に-5にする為に+4後に一用変数に保存しておく
+            // ソウル最大時にアクションスキル使用でソウルが+4後に-5ではなく、+3後に-5にする為に+4後に一用変数に保存しておく
 
             spBeforeSkill = Sp;
         }

@@ -17,7 +17,7 @@ public class HelixBulletController : PenetrateBulletController
     Vector3 m_offsetPos = Vector3.zero;
 
     /// <summary>
-    /// 一人当たりの最大所持数 #44403対応, /Phoenix向け二百個所持不具合.
+    /// 一人当たりの最大所持数 /Phoenix向け二百個所持不具合.
     /// </summary>
     public int BulletCountMax { get { return 3; } }
     
@@ -26,7 +26,7 @@ public class HelixBulletController : PenetrateBulletController
         base.Start();
 
         // すでに自分と同名のバレットすでに存在している場合は削除
-        // #44403対応, /Phoenix向け二百個所持不具合.
+        // Phoenix向け二百個所持不具合.
         List<GameObject> sameNameBullets = GetSameNameBullets();
         if (sameNameBullets.Count > BulletCountMax)
         {
