@@ -976,7 +976,6 @@ public abstract class UI_AccessoryListBase : MonoBehaviour
             {
                 StockAccessories = ret.result.accessories;
 
-                // @fix 901
                 Singleton<GlobalDataManager>.I.m_Player.RefreshDecks();
 
                 Singleton<UIManager>.I.CommonUI.FrontalCollider = false;

@@ -216,7 +216,7 @@ public class UI_ResultTournament : UI_ResultGameTypeBase
 
 		m_LabelGoldAdd.text = string.Empty;
 		m_LabelSoulAdd.text = string.Empty;
-		// task #24384 ドロップアイテムが0.5s分見えるので予めデフォルトの表示はOFFにしておく.
+		// ドロップアイテムが0.5s分見えるので予めデフォルトの表示はOFFにしておく.
 		m_LabelRewardTitle.text = string.Empty;
 		m_LabelCardNothing.gameObject.SetActive(false);
 		m_PlaceLogoItemBoost.gameObject.SetActive(false);

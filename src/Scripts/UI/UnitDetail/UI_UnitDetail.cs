@@ -499,7 +499,7 @@ public class UI_UnitDetail : MonoBehaviour
 
         if (isMine)
         {
-            // [GUI-1968] 起動時に最初から首振りをさせるための都合
+            // 起動時に最初から首振りをさせるための都合
             OnCenterOfChild();
         }
     }
