@@ -381,7 +381,7 @@ public class StampManager : Singleton<StampManager>
         if (!m_StampParentCoopPortal.activeInHierarchy)
             return;
 
-        if (!stampData.IsPreloaded(stampId)) // #37558 アセットが欠損したのを防ぐ
+        if (!stampData.IsPreloaded(stampId)) // アセットが欠損したのを防ぐ
             return;
 
         Player slotPlayer = Singleton<CoopManager>.I.SlotList[slotIndex].lobbyPlayer;

@@ -370,7 +370,7 @@ public class Monster_2044 : BossMonster
 			m_notChergeAttackCount = 0;
 			break;
 		case ActionSlot.BackStepAttack:
-			//#9459 バックステップ攻撃後の回り込み防止
+			//バックステップ攻撃後の回り込み防止
 			if(m_attackNo == (int)ActionSlot.ChergeAttack ) break;
 			if(m_attackNo == (int)ActionSlot.AngryChergeAttack ) break;
 			m_notChergeAttackCount++;
