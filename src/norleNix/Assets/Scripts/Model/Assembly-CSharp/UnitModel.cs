@@ -1689,7 +1689,7 @@ public class UnitModel : BaseModel
 					{
 						if ((int)addPassiveSkill.psAdvancedJobLevel <= level)
 						{
-							bool flag2 = false;
+							bool isTarget = false;
 							if (addPassiveSkill.allFlag == 0)
 							{
 								if (addPassiveSkill.cardIds != null && addPassiveSkill.cardIds.Count > 0)
@@ -1699,7 +1699,7 @@ public class UnitModel : BaseModel
 										int item = addPassiveSkill.cardIds[m];
 										if (item == this.Card.cId)
 										{
-											flag2 = true;
+											isTarget = true;
 											break;
 										}
 									}
@@ -1708,22 +1708,22 @@ public class UnitModel : BaseModel
 								{
 									for (int n = 0; n < addPassiveSkill.tribeTypes.Count; n++)
 									{
-										int num = addPassiveSkill.tribeTypes[n];
-										if (num == this.Card.tribeType1 || num == this.Card.tribeType2)
+										int tribeType = addPassiveSkill.tribeTypes[n];
+										if (tribeType == this.Card.tribeType1 || tribeType == this.Card.tribeType2)
 										{
-											flag2 = true;
+											isTarget = true;
 											break;
 										}
 									}
 								}
 								else if (addPassiveSkill.jobTypes != null && addPassiveSkill.jobTypes.Count > 0)
 								{
-									for (int num2 = 0; num2 < addPassiveSkill.jobTypes.Count; num2++)
+									for (int jobIndex = 0; jobIndex < addPassiveSkill.jobTypes.Count; jobIndex++)
 									{
-										int num3 = addPassiveSkill.jobTypes[num2];
-										if (num3 == (int)this.Card.WeaponType)
+										int jobType = addPassiveSkill.jobTypes[jobIndex];
+										if (jobType == (int)this.Card.WeaponType)
 										{
-											flag2 = true;
+											isTarget = true;
 											break;
 										}
 									}
@@ -1731,9 +1731,9 @@ public class UnitModel : BaseModel
 							}
 							else
 							{
-								flag2 = true;
+								isTarget = true;
 							}
-							if (flag2)
+							if (isTarget)
 							{
 								passiveSkill = new PassiveSkill(addPassiveSkill);
 								this.m_passiveSkills.Add(passiveSkill);
@@ -1747,16 +1747,16 @@ public class UnitModel : BaseModel
 				if (Singleton<InGameManager>.I.generate.addPS != null)
 				{
 					List<UserStatusModel.AddPassiveSkill> addPS = Singleton<InGameManager>.I.generate.addPS;
-					int num4 = 0;
-					while (num4 < addPS.Count)
+					int psIndex = 0;
+					while (psIndex < addPS.Count)
 					{
-						UserStatusModel.AddPassiveSkill addPassiveSkill2 = addPS[num4];
-						if (level >= (int)addPS[num4].psAdvancedJobLevel)
+						UserStatusModel.AddPassiveSkill addPassiveSkill2 = addPS[psIndex];
+						if (level >= (int)addPS[psIndex].psAdvancedJobLevel)
 						{
 							passiveSkill = new PassiveSkill(addPassiveSkill2);
 							this.m_passiveSkills.Add(passiveSkill);
 						}
-						num4++;
+						psIndex++;
 					}
 				}
 				List<UserStatusModel.AddUserPassiveSkill> playerExtraAddPassiveSkills = Singleton<InGameManager>.I.generate.playerExtraAddPassiveSkills;
@@ -1787,12 +1787,12 @@ public class UnitModel : BaseModel
 				List<UserStatusModel.AddPassiveSkill> coopResonancePassiveSkillList = Singleton<CoopManager>.I.GetCoopResonancePassiveSkillList(this.Card.cId);
 				if (coopResonancePassiveSkillList != null && coopResonancePassiveSkillList.Count > 0)
 				{
-					for (int num5 = 0; num5 < coopResonancePassiveSkillList.Count; num5++)
+					for (int resonanceIndex = 0; resonanceIndex < coopResonancePassiveSkillList.Count; resonanceIndex++)
 					{
-						UserStatusModel.AddPassiveSkill addPassiveSkill3 = coopResonancePassiveSkillList[num5];
+						UserStatusModel.AddPassiveSkill addPassiveSkill3 = coopResonancePassiveSkillList[resonanceIndex];
 						if (level >= (int)addPassiveSkill3.psAdvancedJobLevel)
 						{
-							passiveSkill = new PassiveSkill(coopResonancePassiveSkillList[num5]);
+							passiveSkill = new PassiveSkill(coopResonancePassiveSkillList[resonanceIndex]);
 							this.m_passiveSkills.Add(passiveSkill);
 						}
 					}
@@ -1803,9 +1803,9 @@ public class UnitModel : BaseModel
 
 		public int GetSPCostWithPassiveSkill(int sp)
 		{
-			float num = 1f - this.SkillSpCostReductionRate;
-			float num2 = (float)sp * num;
-			return (int)num2;
+			float costRate = 1f - this.SkillSpCostReductionRate;
+			float reducedSp = (float)sp * costRate;
+			return (int)reducedSp;
 		}
 
 		public int GetNeedSp(int needSp, int spType, int maxSp, int nowSp)
@@ -1981,12 +1981,12 @@ public class UnitModel : BaseModel
 			}
 			if (this.m_accessoryPassiveSkills != null)
 			{
-				using (List<PassiveSkill>.Enumerator enumerator2 = this.m_accessoryPassiveSkills.GetEnumerator())
+				using (List<PassiveSkill>.Enumerator accessoryEnumerator = this.m_accessoryPassiveSkills.GetEnumerator())
 				{
-					while (enumerator2.MoveNext())
+					while (accessoryEnumerator.MoveNext())
 					{
-						PassiveSkill current2 = enumerator2.Current;
-						list.AddRange(current2.GetEffectIds());
+						PassiveSkill accessorySkill = accessoryEnumerator.Current;
+						list.AddRange(accessorySkill.GetEffectIds());
 					}
 				}
 			}
@@ -1995,7 +1995,7 @@ public class UnitModel : BaseModel
 
 		public List<string> GetPassiveSkillMotion(bool bPath)
 		{
-			List<int> list = new List<int>();
+			List<int> motionIds = new List<int>();
 			if (this.m_passiveSkills != null)
 			{
 				using (List<PassiveSkill>.Enumerator enumerator = this.m_passiveSkills.GetEnumerator())
@@ -2003,41 +2003,41 @@ public class UnitModel : BaseModel
 					while (enumerator.MoveNext())
 					{
 						PassiveSkill current = enumerator.Current;
-						list.AddRange(current.GetMotionIds());
+						motionIds.AddRange(current.GetMotionIds());
 					}
 				}
 			}
 			if (this.m_accessoryPassiveSkills != null)
 			{
-				using (List<PassiveSkill>.Enumerator enumerator2 = this.m_accessoryPassiveSkills.GetEnumerator())
+				using (List<PassiveSkill>.Enumerator accessoryEnumerator = this.m_accessoryPassiveSkills.GetEnumerator())
 				{
-					while (enumerator2.MoveNext())
+					while (accessoryEnumerator.MoveNext())
 					{
-						PassiveSkill current2 = enumerator2.Current;
-						list.AddRange(current2.GetMotionIds());
+						PassiveSkill accessorySkill = accessoryEnumerator.Current;
+						motionIds.AddRange(accessorySkill.GetMotionIds());
 					}
 				}
 			}
-			List<string> list2 = new List<string>(list.Count);
-			using (List<int>.Enumerator enumerator3 = list.GetEnumerator())
+			List<string> motionNames = new List<string>(motionIds.Count);
+			using (List<int>.Enumerator motionIdEnumerator = motionIds.GetEnumerator())
 			{
-				while (enumerator3.MoveNext())
+				while (motionIdEnumerator.MoveNext())
 				{
-					int current3 = enumerator3.Current;
-					if (current3 > 0)
+					int motionId = motionIdEnumerator.Current;
+					if (motionId > 0)
 					{
 						if (bPath)
 						{
-							list2.Add(CharacterManager.GetPlayerAnimationPath("anm_" + current3.ToString("D8")));
+							motionNames.Add(CharacterManager.GetPlayerAnimationPath("anm_" + motionId.ToString("D8")));
 						}
 						else
 						{
-							list2.Add("anm_" + current3.ToString("D8"));
+							motionNames.Add("anm_" + motionId.ToString("D8"));
 						}
 					}
 				}
 			}
-			return list2;
+			return motionNames;
 		}
 
 		public void GetPassiveSkilSeNameList(List<string> o_seNameList)
@@ -2055,12 +2055,12 @@ public class UnitModel : BaseModel
 			}
 			if (this.m_accessoryPassiveSkills != null)
 			{
-				using (List<PassiveSkill>.Enumerator enumerator2 = this.m_accessoryPassiveSkills.GetEnumerator())
+				using (List<PassiveSkill>.Enumerator accessoryEnumerator = this.m_accessoryPassiveSkills.GetEnumerator())
 				{
-					while (enumerator2.MoveNext())
+					while (accessoryEnumerator.MoveNext())
 					{
-						PassiveSkill current2 = enumerator2.Current;
-						current2.GetSeNameList(this, o_seNameList);
+						PassiveSkill accessorySkill = accessoryEnumerator.Current;
+						accessorySkill.GetSeNameList(this, o_seNameList);
 					}
 				}
 			}
