@@ -79,16 +79,14 @@ public class UI_AreaBG2D : MonoBehaviour
 	private void Adjust()
 	{
 		Bounds bounds = m_Filter.mesh.bounds;
-		float num = bounds.extents.x * base.transform.lossyScale.x;
-		float num2 = bounds.extents.y * base.transform.lossyScale.x;
-		float num3 = m_TargetCamera.fieldOfView * Mathf.Deg2Rad;
-		float num4 = 0f;
-		num4 = num2 / Mathf.Tan(num3 * 0.5f);
-		float num5 = 0f;
-		num5 = num / Mathf.Tan(num3 * 0.5f);
-		float num6 = Mathf.Min(num4, num5);
-		Vector3 vector = Quaternion.LookRotation(m_TargetCamera.transform.forward) * new Vector3(0f, 0f, num6);
-		base.transform.position = m_TargetCamera.transform.position + vector;
+		float halfWidth = bounds.extents.x * base.transform.lossyScale.x;
+		float halfHeight = bounds.extents.y * base.transform.lossyScale.x;
+		float fovRadian = m_TargetCamera.fieldOfView * Mathf.Deg2Rad;
+		float heightFitDistance = halfHeight / Mathf.Tan(fovRadian * 0.5f);
+		float widthFitDistance = halfWidth / Mathf.Tan(fovRadian * 0.5f);
+		float distance = Mathf.Min(heightFitDistance, widthFitDistance);
+		Vector3 offset = Quaternion.LookRotation(m_TargetCamera.transform.forward) * new Vector3(0f, 0f, distance);
+		base.transform.position = m_TargetCamera.transform.position + offset;
 		base.transform.rotation = m_TargetCamera.transform.rotation * Quaternion.Euler(0f, 180f, 0f);
 	}
 
@@ -139,24 +137,24 @@ public class UI_AreaBalloon : MonoBehaviour {
 
 		for (int i = 0; i < transform.childCount; i++) {
 			Transform child = transform.GetChild(i);
-			UIWidget component = child.gameObject.GetComponent<UIWidget>();
+			UIWidget widget = child.gameObject.GetComponent<UIWidget>();
 
-			if (component)
-				m_widgets.Add(component);
+			if (widget)
+				m_widgets.Add(widget);
 
-			UIPanel component2 = child.gameObject.GetComponent<UIPanel>();
+			UIPanel panel = child.gameObject.GetComponent<UIPanel>();
 
-			if (component2)
-				m_panels.Add(component2);
+			if (panel)
+				m_panels.Add(panel);
 		}
 	}
 
 	public void SetDepth(int depth) {
-		foreach(UIWidget item in m_widgets)
-			item.depth = depth;
+		foreach(UIWidget widget in m_widgets)
+			widget.depth = depth;
 
-		foreach(UIPanel item2 in m_panels)
-			item2.depth = depth;
+		foreach(UIPanel panel in m_panels)
+			panel.depth = depth;
 	}
 
 	public void OnButton() {
@@ -265,9 +263,8 @@ public class UI_AreaBalloonManager : MonoBehaviour {
 		item = default(BalloonObject);
 		item.target = obj;
 		item.balloon = component;
-		BalloonObject item2 = item;
-		m_balloons.Add(item2);
-		return item2.balloon;
+		m_balloons.Add(item);
+		return item.balloon;
 	}
 
 	protected void LateUpdate() {
@@ -276,21 +273,21 @@ public class UI_AreaBalloonManager : MonoBehaviour {
 			Vector3 to = m_balloons[i].target.position - m_targetCamera.transform.position;
 			value.distance = to.sqrMagnitude;
 			m_balloons[i] = value;
-			float num = Vector3.Dot(to, m_targetCamera.transform.forward);
-			value.balloon.gameObject.SetActive(num > 0f);
+			float forwardDot = Vector3.Dot(to, m_targetCamera.transform.forward);
+			value.balloon.gameObject.SetActive(forwardDot > 0f);
 		}
 
-		int num2 = -1;
+		int depth = -1;
 
 		foreach(BalloonObject item in m_balloons.OrderBy((BalloonObject b) => b.distance)) {
 			Vector3 position = item.target.position;
 			position += item.balloon.GetOffset() * Singleton<UIManager>.I.DefaultPerActiveHeightRatio;
-			Vector3 position2 = m_targetCamera.WorldToViewportPoint(position);
-			Vector3 position3 = m_uiCamera.ViewportToWorldPoint(position2);
-			position3.z = 0f;
-			item.balloon.transform.position = position3;
-			item.balloon.SetDepth(num2 * 10);
-			num2--;
+			Vector3 viewportPosition = m_targetCamera.WorldToViewportPoint(position);
+			Vector3 uiPosition = m_uiCamera.ViewportToWorldPoint(viewportPosition);
+			uiPosition.z = 0f;
+			item.balloon.transform.position = uiPosition;
+			item.balloon.SetDepth(depth * 10);
+			depth--;
 		}
 	}
 }
