@@ -277,13 +277,13 @@ public partial class UI_Inn : UIController
 				this.OnButton(obj);
 			};
 		}
-		GameObject gameObject2 = UnityEngine.Object.Instantiate(Resources.Load("UI/Prefabs/UI_InnWeaponTopMenu")) as GameObject;
-		if (gameObject2 != null)
+		GameObject weaponTopObject = UnityEngine.Object.Instantiate(Resources.Load("UI/Prefabs/UI_InnWeaponTopMenu")) as GameObject;
+		if (weaponTopObject != null)
 		{
-			gameObject2.transform.parent = this.m_PlaceWeaponTop.transform;
-			gameObject2.transform.localScale = Vector3.one;
-			gameObject2.transform.localPosition = Vector3.zero;
-			this.MenuWeaponTop = gameObject2.GetComponent<UI_InnWeaponTop>();
+			weaponTopObject.transform.parent = this.m_PlaceWeaponTop.transform;
+			weaponTopObject.transform.localScale = Vector3.one;
+			weaponTopObject.transform.localPosition = Vector3.zero;
+			this.MenuWeaponTop = weaponTopObject.GetComponent<UI_InnWeaponTop>();
 			this.MenuWeaponTop.m_OnButton = delegate(GameObject obj)
 			{
 				this.OnButton(obj);
@@ -319,11 +319,11 @@ public partial class UI_Inn : UIController
 		gameObject.transform.localPosition = Vector3.zero;
 		this.m_InnUnitEditList = gameObject.GetComponent<UI_UnitEditList>();
 		this.m_InnUnitEditList.gameObject.SetActive(false);
-		GameObject gameObject2 = UnityEngine.Object.Instantiate(Resources.Load("UI/Prefabs/UI_UnitBar")) as GameObject;
-		gameObject2.transform.parent = this.m_InnUnitBarParent.transform;
-		gameObject2.transform.localScale = Vector3.one;
-		gameObject2.transform.localPosition = Vector3.zero;
-		this.m_InnUnitBar = gameObject2.GetComponent<UI_UnitBar>();
+		GameObject unitBarObject = UnityEngine.Object.Instantiate(Resources.Load("UI/Prefabs/UI_UnitBar")) as GameObject;
+		unitBarObject.transform.parent = this.m_InnUnitBarParent.transform;
+		unitBarObject.transform.localScale = Vector3.one;
+		unitBarObject.transform.localPosition = Vector3.zero;
+		this.m_InnUnitBar = unitBarObject.GetComponent<UI_UnitBar>();
 		this.m_unitMenu = UI_Util.CreateUI<UI_UnitMenu>(base.transform);
 		this.m_unitMenu.gameObject.SetActive(false);
 		this.m_InnUnitEditList.SetUnitMenu(this.m_unitMenu);
@@ -364,7 +364,7 @@ public partial class UI_Inn : UIController
 	private void CreateWeaponUI()
 	{
 		string name = "UI/Prefabs/UI_WeaponEditList_v3";
-		string name2 = "UI/Prefabs/UI_WeaponEditListStorage";
+		string storageListPath = "UI/Prefabs/UI_WeaponEditListStorage";
 		if (Singleton<GlobalDataManager>.I.isWeaponCombineOpen)
 		{
 			name = "UI/Prefabs/UI_WeaponEditList_v4";
@@ -390,55 +390,55 @@ public partial class UI_Inn : UIController
 		{
 			this.m_CacheLeveledUpData.Clear();
 		}
-		GameObject gameObject2 = UnityEngine.Object.Instantiate(Resources.Load(name)) as GameObject;
-		gameObject2.transform.parent = this.m_PlaceWeaponCreate.transform;
-		gameObject2.transform.localScale = Vector3.one;
-		gameObject2.transform.localPosition = Vector3.zero;
-		this.m_WeaponEvolutionList = gameObject2.GetComponent<UI_WeaponEditList>();
+		GameObject evolutionListObject = UnityEngine.Object.Instantiate(Resources.Load(name)) as GameObject;
+		evolutionListObject.transform.parent = this.m_PlaceWeaponCreate.transform;
+		evolutionListObject.transform.localScale = Vector3.one;
+		evolutionListObject.transform.localPosition = Vector3.zero;
+		this.m_WeaponEvolutionList = evolutionListObject.GetComponent<UI_WeaponEditList>();
 		this.m_WeaponEvolutionList.mMode = UI_WeaponEditList.MODE.EVOL;
 		this.m_WeaponEvolutionList.gameObject.SetActive(false);
-		GameObject gameObject3 = UnityEngine.Object.Instantiate(Resources.Load(name2)) as GameObject;
-		gameObject3.transform.parent = this.m_PlaceWeaponSell.transform;
-		gameObject3.transform.localScale = Vector3.one;
-		gameObject3.transform.localPosition = Vector3.zero;
-		this.m_WeaponSellList = gameObject3.GetComponent<UI_WeaponEditList>();
+		GameObject sellListObject = UnityEngine.Object.Instantiate(Resources.Load(storageListPath)) as GameObject;
+		sellListObject.transform.parent = this.m_PlaceWeaponSell.transform;
+		sellListObject.transform.localScale = Vector3.one;
+		sellListObject.transform.localPosition = Vector3.zero;
+		this.m_WeaponSellList = sellListObject.GetComponent<UI_WeaponEditList>();
 		this.m_WeaponSellList.mMode = UI_WeaponEditList.MODE.SELL;
 		this.m_WeaponSellList.gameObject.SetActive(false);
-		GameObject gameObject4 = UnityEngine.Object.Instantiate(Resources.Load(name)) as GameObject;
-		gameObject4.transform.parent = this.m_PlaceWeaponCreate.transform;
-		gameObject4.transform.localScale = Vector3.one;
-		gameObject4.transform.localPosition = Vector3.zero;
-		this.m_WeaponTradeList = gameObject4.GetComponent<UI_WeaponEditList>();
+		GameObject tradeListObject = UnityEngine.Object.Instantiate(Resources.Load(name)) as GameObject;
+		tradeListObject.transform.parent = this.m_PlaceWeaponCreate.transform;
+		tradeListObject.transform.localScale = Vector3.one;
+		tradeListObject.transform.localPosition = Vector3.zero;
+		this.m_WeaponTradeList = tradeListObject.GetComponent<UI_WeaponEditList>();
 		this.m_WeaponTradeList.mMode = UI_WeaponEditList.MODE.TRADE_PRIZE;
 		this.m_WeaponTradeList.gameObject.SetActive(false);
 		this.m_weaponTicketTradeList = UI_WeaponEditList.CreateTicketTradeUI(this.m_PlaceWeaponCreate.transform);
 		this.m_weaponTicketTradeList.gameObject.SetActive(false);
-		GameObject gameObject5 = UnityEngine.Object.Instantiate(Resources.Load(name)) as GameObject;
-		gameObject5.transform.parent = this.m_PlaceWeaponCustom.transform;
-		gameObject5.transform.localScale = Vector3.one;
-		gameObject5.transform.localPosition = Vector3.zero;
-		this.m_WeaponCustomList = gameObject5.GetComponent<UI_WeaponEditList>();
+		GameObject customListObject = UnityEngine.Object.Instantiate(Resources.Load(name)) as GameObject;
+		customListObject.transform.parent = this.m_PlaceWeaponCustom.transform;
+		customListObject.transform.localScale = Vector3.one;
+		customListObject.transform.localPosition = Vector3.zero;
+		this.m_WeaponCustomList = customListObject.GetComponent<UI_WeaponEditList>();
 		this.m_WeaponCustomList.mMode = UI_WeaponEditList.MODE.CUSTOM_SELECT;
 		this.m_WeaponCustomList.gameObject.SetActive(false);
-		GameObject gameObject6 = UnityEngine.Object.Instantiate(Resources.Load(name2)) as GameObject;
-		gameObject6.transform.parent = this.m_PlaceWeaponCustom.transform;
-		gameObject6.transform.localScale = Vector3.one;
-		gameObject6.transform.localPosition = Vector3.zero;
-		this.m_WeaponCustomMaterialList = gameObject6.GetComponent<UI_WeaponEditList>();
+		GameObject customMaterialListObject = UnityEngine.Object.Instantiate(Resources.Load(storageListPath)) as GameObject;
+		customMaterialListObject.transform.parent = this.m_PlaceWeaponCustom.transform;
+		customMaterialListObject.transform.localScale = Vector3.one;
+		customMaterialListObject.transform.localPosition = Vector3.zero;
+		this.m_WeaponCustomMaterialList = customMaterialListObject.GetComponent<UI_WeaponEditList>();
 		this.m_WeaponCustomMaterialList.mMode = UI_WeaponEditList.MODE.CUSTOM_MATERIAL;
 		this.m_WeaponCustomMaterialList.gameObject.SetActive(false);
-		GameObject gameObject7 = UnityEngine.Object.Instantiate(Resources.Load("UI/Prefabs/UI_WeaponCombineList")) as GameObject;
-		gameObject7.transform.parent = this.m_PlaceWeaponCombine.transform;
-		gameObject7.transform.localScale = Vector3.one;
-		gameObject7.transform.localPosition = Vector3.zero;
-		this.m_WeaponCombineList = gameObject7.GetComponent<UI_WeaponEditList>();
+		GameObject combineListObject = UnityEngine.Object.Instantiate(Resources.Load("UI/Prefabs/UI_WeaponCombineList")) as GameObject;
+		combineListObject.transform.parent = this.m_PlaceWeaponCombine.transform;
+		combineListObject.transform.localScale = Vector3.one;
+		combineListObject.transform.localPosition = Vector3.zero;
+		this.m_WeaponCombineList = combineListObject.GetComponent<UI_WeaponEditList>();
 		this.m_WeaponCombineList.mMode = UI_WeaponEditList.MODE.COMBINE_DETAIL;
 		this.m_WeaponCombineList.gameObject.SetActive(false);
-		GameObject gameObject8 = UnityEngine.Object.Instantiate(Resources.Load(name2)) as GameObject;
-		gameObject8.transform.parent = this.m_PlaceWeaponStorage.transform;
-		gameObject8.transform.localScale = Vector3.one;
-		gameObject8.transform.localPosition = Vector3.zero;
-		this.m_WeaponStorageList = gameObject8.GetComponent<UI_WeaponEditList>();
+		GameObject storageListObject = UnityEngine.Object.Instantiate(Resources.Load(storageListPath)) as GameObject;
+		storageListObject.transform.parent = this.m_PlaceWeaponStorage.transform;
+		storageListObject.transform.localScale = Vector3.one;
+		storageListObject.transform.localPosition = Vector3.zero;
+		this.m_WeaponStorageList = storageListObject.GetComponent<UI_WeaponEditList>();
 		this.m_WeaponStorageList.mMode = UI_WeaponEditList.MODE.STORAGE;
 		this.m_WeaponStorageList.gameObject.SetActive(false);
 	}
@@ -515,20 +515,20 @@ public partial class UI_Inn : UIController
 		this.m_AccessoryEditList = gameObject.GetComponent<UI_AccessoryEditList>();
 		this.m_AccessoryEditList.Mode = UI_AccessoryEditList.MODE.SELL;
 		this.m_AccessoryEditList.gameObject.SetActive(false);
-		GameObject gameObject2 = UnityEngine.Object.Instantiate(Resources.Load(name)) as GameObject;
-		gameObject2.transform.parent = this.m_PlaceWeaponStorage.transform;
-		gameObject2.transform.localScale = Vector3.one;
-		gameObject2.transform.localPosition = Vector3.zero;
-		this.m_AccessoryStorageList = gameObject2.GetComponent<UI_AccessoryEditList>();
+		GameObject storageListObject = UnityEngine.Object.Instantiate(Resources.Load(name)) as GameObject;
+		storageListObject.transform.parent = this.m_PlaceWeaponStorage.transform;
+		storageListObject.transform.localScale = Vector3.one;
+		storageListObject.transform.localPosition = Vector3.zero;
+		this.m_AccessoryStorageList = storageListObject.GetComponent<UI_AccessoryEditList>();
 		this.m_AccessoryStorageList.Mode = UI_AccessoryEditList.MODE.STORAGE;
 		this.m_AccessoryStorageList.ChangeOKButtonToStorage();
 		this.m_AccessoryStorageList.gameObject.SetActive(false);
-		string name2 = "UI/Prefabs/UI_AccessoryCustomListStorage";
-		GameObject gameObject3 = UnityEngine.Object.Instantiate(Resources.Load(name2)) as GameObject;
-		gameObject3.transform.parent = this.m_PlaceWeaponCustom.transform;
-		gameObject3.transform.localScale = Vector3.one;
-		gameObject3.transform.localPosition = Vector3.zero;
-		this.m_AccessoryCustomList = gameObject3.GetComponent<UI_AccessoryCustomList>();
+		string customListPath = "UI/Prefabs/UI_AccessoryCustomListStorage";
+		GameObject customListObject = UnityEngine.Object.Instantiate(Resources.Load(customListPath)) as GameObject;
+		customListObject.transform.parent = this.m_PlaceWeaponCustom.transform;
+		customListObject.transform.localScale = Vector3.one;
+		customListObject.transform.localPosition = Vector3.zero;
+		this.m_AccessoryCustomList = customListObject.GetComponent<UI_AccessoryCustomList>();
 		this.m_AccessoryCustomList.gameObject.SetActive(false);
 	}
 
