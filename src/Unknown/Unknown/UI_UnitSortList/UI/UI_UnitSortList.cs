@@ -140,17 +140,17 @@ public class UI_UnitSortList : MonoBehaviour
 				}
 				if (((UnityEngine.Object)current).name.Contains("Button Filter "))
 				{
-					string text = ((UnityEngine.Object)current).name.Replace("Button Filter ", string.Empty);
-					Param.FilterTypeCharacter val = (Param.FilterTypeCharacter)(int)Enum.Parse(typeof(Param.FilterTypeCharacter), text);
-					SetFilterButton(((Component)current).gameObject, !m_FilterTypes.Contains(val));
+					string filterName = ((UnityEngine.Object)current).name.Replace("Button Filter ", string.Empty);
+					Param.FilterTypeCharacter filterType = (Param.FilterTypeCharacter)(int)Enum.Parse(typeof(Param.FilterTypeCharacter), filterName);
+					SetFilterButton(((Component)current).gameObject, !m_FilterTypes.Contains(filterType));
 				}
 				if (!((UnityEngine.Object)current).name.Contains("Button Filter2 "))
 				{
 					continue;
 				}
-				string text2 = ((UnityEngine.Object)current).name.Replace("Button Filter2 ", string.Empty);
-				Param.FilterTypeCharacter val2 = (Param.FilterTypeCharacter)(int)Enum.Parse(typeof(Param.FilterTypeCharacter), text2);
-				SetFilterButton(((Component)current).gameObject, !m_FilterTypes.Contains(val2));
+				string filter2Name = ((UnityEngine.Object)current).name.Replace("Button Filter2 ", string.Empty);
+				Param.FilterTypeCharacter filter2Type = (Param.FilterTypeCharacter)(int)Enum.Parse(typeof(Param.FilterTypeCharacter), filter2Name);
+				SetFilterButton(((Component)current).gameObject, !m_FilterTypes.Contains(filter2Type));
 			}
 		}
 		switch (m_SortOrder)
@@ -314,24 +314,24 @@ public class UI_UnitSortList : MonoBehaviour
 		}
 		if (((UnityEngine.Object)buttonObj).name.Contains("Button Sort "))
 		{
-			string text2 = ((UnityEngine.Object)buttonObj).name.Replace("Button Sort ", string.Empty);
-			m_SortType = (Param.SortTypeCharacter)(int)Enum.Parse(typeof(Param.SortTypeCharacter), text2);
+			string sortName = ((UnityEngine.Object)buttonObj).name.Replace("Button Sort ", string.Empty);
+			m_SortType = (Param.SortTypeCharacter)(int)Enum.Parse(typeof(Param.SortTypeCharacter), sortName);
 			((Component)m_SpriteCursorType).transform.localPosition = m_ObjSortButtons.transform.localPosition + buttonObj.transform.localPosition;
 		}
 		if (!((UnityEngine.Object)buttonObj).name.Contains("Button Filter "))
 		{
 			return;
 		}
-		string text3 = ((UnityEngine.Object)buttonObj).name.Replace("Button Filter ", string.Empty);
-		Param.FilterTypeCharacter val = (Param.FilterTypeCharacter)(int)Enum.Parse(typeof(Param.FilterTypeCharacter), text3);
-		if (m_FilterTypes.Contains(val))
+		string filterName = ((UnityEngine.Object)buttonObj).name.Replace("Button Filter ", string.Empty);
+		Param.FilterTypeCharacter filterType = (Param.FilterTypeCharacter)(int)Enum.Parse(typeof(Param.FilterTypeCharacter), filterName);
+		if (m_FilterTypes.Contains(filterType))
 		{
-			m_FilterTypes.Remove(val);
+			m_FilterTypes.Remove(filterType);
 			SetFilterButton(buttonObj, flag: true);
 		}
 		else
 		{
-			m_FilterTypes.Add(val);
+			m_FilterTypes.Add(filterType);
 			SetFilterButton(buttonObj, flag: false);
 		}
 		SetAllOpenFilterWindowButtons();
@@ -463,20 +463,19 @@ public class UI_UnitSortList : MonoBehaviour
 			buttonObj.gameObject.SetActive(value: false);
 			return;
 		}
-		Color val = (!flag) ? Color.gray : Color.white;
-		UISprite component = buttonObj.GetComponent<UISprite>();
-		component.color = val;
-		foreach (Transform item in buttonObj.transform)
+		Color color = (!flag) ? Color.gray : Color.white;
+		UISprite sprite = buttonObj.GetComponent<UISprite>();
+		sprite.color = color;
+		foreach (Transform child in buttonObj.transform)
 		{
-			Transform val2 = item;
-			UISprite component2 = ((Component)val2).GetComponent<UISprite>();
-			if ((UnityEngine.Object)component2 != (UnityEngine.Object)null)
+			UISprite childSprite = child.GetComponent<UISprite>();
+			if ((UnityEngine.Object)childSprite != (UnityEngine.Object)null)
 			{
-				component2.color = val;
+				childSprite.color = color;
 			}
-			if (((UnityEngine.Object)val2).name == "Label OFF")
+			if (child.name == "Label OFF")
 			{
-				((Component)val2).gameObject.SetActive(!flag);
+				child.gameObject.SetActive(!flag);
 			}
 		}
 	}
