@@ -90,23 +90,23 @@ public class AngleArea : AreaBase
 		}
 		vector.y = 0f;
 		sqrDistance = vector.sqrMagnitude;
-		float num = radius + chara.GetWeakPointRadius();
-		float num2 = ignoreRadius - chara.GetWeakPointRadius();
-		if (num2 < 0f)
+		float outerRadius = radius + chara.GetWeakPointRadius();
+		float innerRadius = ignoreRadius - chara.GetWeakPointRadius();
+		if (innerRadius < 0f)
 		{
-			num2 = 0f;
+			innerRadius = 0f;
 		}
-		if (sqrDistance < num * num && sqrDistance >= num2 * num2)
+		if (sqrDistance < outerRadius * outerRadius && sqrDistance >= innerRadius * innerRadius)
 		{
 			if (degree >= 360f)
 			{
 				return true;
 			}
-			float num3 = Vector3.Dot(myForward, vector.normalized);
-			float num4 = Mathf.Cos(Mathf.Deg2Rad * degree * 0.5f);
-			num3 = (float)Math.Round(num3, 3, MidpointRounding.AwayFromZero);
-			num4 = (float)Math.Round(num4, 3, MidpointRounding.AwayFromZero);
-			return num3 >= num4;
+			float forwardCos = Vector3.Dot(myForward, vector.normalized);
+			float halfAngleCos = Mathf.Cos(Mathf.Deg2Rad * degree * 0.5f);
+			forwardCos = (float)Math.Round(forwardCos, 3, MidpointRounding.AwayFromZero);
+			halfAngleCos = (float)Math.Round(halfAngleCos, 3, MidpointRounding.AwayFromZero);
+			return forwardCos >= halfAngleCos;
 		}
 		return false;
 	}
@@ -123,24 +123,24 @@ public class AngleArea : AreaBase
 			return false;
 		}
 		vector.y = 0f;
-		float num = radius + weakPoint.radius;
-		float num2 = ignoreRadius - weakPoint.radius;
-		if (num2 < 0f)
+		float outerRadius = radius + weakPoint.radius;
+		float innerRadius = ignoreRadius - weakPoint.radius;
+		if (innerRadius < 0f)
 		{
-			num2 = 0f;
+			innerRadius = 0f;
 		}
-		if (vector.sqrMagnitude < num * num && vector.sqrMagnitude >= num2 * num2)
+		if (vector.sqrMagnitude < outerRadius * outerRadius && vector.sqrMagnitude >= innerRadius * innerRadius)
 		{
 			if (degree >= 360f)
 			{
 				return true;
 			}
 			Vector3 myForward = (owner == null) ? (Quaternion.Euler(0f, degree * 0.5f + offsetDegree, 0f) * myTransform.forward) : (Quaternion.Euler(0f, offsetDegree, 0f) * owner.myTransform.forward);
-			float num3 = Vector3.Dot(myForward, vector.normalized);
-			float num4 = Mathf.Cos(Mathf.Deg2Rad * degree * 0.5f);
-			num3 = (float)Math.Round(num3, 3, MidpointRounding.AwayFromZero);
-			num4 = (float)Math.Round(num4, 3, MidpointRounding.AwayFromZero);
-			return num3 >= num4;
+			float forwardCos = Vector3.Dot(myForward, vector.normalized);
+			float halfAngleCos = Mathf.Cos(Mathf.Deg2Rad * degree * 0.5f);
+			forwardCos = (float)Math.Round(forwardCos, 3, MidpointRounding.AwayFromZero);
+			halfAngleCos = (float)Math.Round(halfAngleCos, 3, MidpointRounding.AwayFromZero);
+			return forwardCos >= halfAngleCos;
 		}
 		return false;
 	}
@@ -246,20 +246,20 @@ public class AngleArea : AreaBase
 		if (Singleton<TownManager>.IsValid())
 		{
 			List<StageObject> list = new List<StageObject>();
-			List<StageObject> list2 = new List<StageObject>(Singleton<TownManager>.I.Buildings.ToArray());
-			foreach (StageObject item in list2)
+			List<StageObject> buildings = new List<StageObject>(Singleton<TownManager>.I.Buildings.ToArray());
+			foreach (StageObject building in buildings)
 			{
-				if (!item.IsTargetable)
+				if (!building.IsTargetable)
 				{
 					continue;
 				}
-				if (owner.TeamID == item.TeamID)
+				if (owner.TeamID == building.TeamID)
 				{
 					continue;
 				}
-				if (IsInside(item))
+				if (IsInside(building))
 				{
-					list.Add(item);
+					list.Add(building);
 				}
 			}
 			return list;
