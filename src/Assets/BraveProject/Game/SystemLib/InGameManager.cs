@@ -7,36 +7,36 @@ public partial class InGameManager : Singleton<InGameManager>
 {
 	private void PreCacheObjects()
 	{
-		GameObject original = Resources.Load("Common/Prefabs/ImageNumber") as GameObject;
-		GameObject original2 = Resources.Load("Common/Prefabs/DamageFont") as GameObject;
-		GameObject original3 = Resources.Load("Common/Prefabs/AggregateDamageFont") as GameObject;
-		GameObject original4 = Resources.Load("Common/Prefabs/ElementDamageFont") as GameObject;
-		GameObject original5 = Resources.Load("Common/Prefabs/HitCounter") as GameObject;
-		GameObject original6 = Resources.Load("Character/Prefabs/CharacterHit") as GameObject;
-		GameObject original7 = Resources.Load("Common/Prefabs/GuardFont") as GameObject;
-		GameObject original8 = Resources.Load("Common/Prefabs/CriticalFont") as GameObject;
-		GameObject original9 = Resources.Load("Common/Prefabs/SpDamageFont") as GameObject;
-		GameObject original10 = Resources.Load("Common/Prefabs/HealFont") as GameObject;
-		GameObject original11 = Resources.Load("Common/Prefabs/SpHealFont") as GameObject;
-		GameObject original12 = Resources.Load("Common/Prefabs/JustGuardFont") as GameObject;
-		GameObject original13 = Resources.Load("Common/Prefabs/WeakFont") as GameObject;
-		GameObject original14 = Resources.Load("Common/Prefabs/ResistFont") as GameObject;
-		int num = (!Singleton<GlobalDataManager>.I.m_Tutorial.IsTutorial()) ? 200 : 50;
-		int num2 = num / 10;
-		Singleton<CachedObjectManager>.I.PreCacheObject(original, num);
-		Singleton<CachedObjectManager>.I.PreCacheObject(original2, num);
-		Singleton<CachedObjectManager>.I.PreCacheObject(original3, num2);
-		Singleton<CachedObjectManager>.I.PreCacheObject(original4, num2);
-		Singleton<CachedObjectManager>.I.PreCacheObject(original5, num2);
-		Singleton<CachedObjectManager>.I.PreCacheObject(original6, 10);
-		Singleton<CachedObjectManager>.I.PreCacheObject(original7, 5);
-		Singleton<CachedObjectManager>.I.PreCacheObject(original8, 5);
-		Singleton<CachedObjectManager>.I.PreCacheObject(original9, 10);
-		Singleton<CachedObjectManager>.I.PreCacheObject(original10, 20);
-		Singleton<CachedObjectManager>.I.PreCacheObject(original11, 10);
-		Singleton<CachedObjectManager>.I.PreCacheObject(original12, 5);
-		Singleton<CachedObjectManager>.I.PreCacheObject(original13, num2);
-		Singleton<CachedObjectManager>.I.PreCacheObject(original14, num2);
+		GameObject imageNumberPrefab = Resources.Load("Common/Prefabs/ImageNumber") as GameObject;
+		GameObject damageFontPrefab = Resources.Load("Common/Prefabs/DamageFont") as GameObject;
+		GameObject aggregateDamageFontPrefab = Resources.Load("Common/Prefabs/AggregateDamageFont") as GameObject;
+		GameObject elementDamageFontPrefab = Resources.Load("Common/Prefabs/ElementDamageFont") as GameObject;
+		GameObject hitCounterPrefab = Resources.Load("Common/Prefabs/HitCounter") as GameObject;
+		GameObject characterHitPrefab = Resources.Load("Character/Prefabs/CharacterHit") as GameObject;
+		GameObject guardFontPrefab = Resources.Load("Common/Prefabs/GuardFont") as GameObject;
+		GameObject criticalFontPrefab = Resources.Load("Common/Prefabs/CriticalFont") as GameObject;
+		GameObject spDamageFontPrefab = Resources.Load("Common/Prefabs/SpDamageFont") as GameObject;
+		GameObject healFontPrefab = Resources.Load("Common/Prefabs/HealFont") as GameObject;
+		GameObject spHealFontPrefab = Resources.Load("Common/Prefabs/SpHealFont") as GameObject;
+		GameObject justGuardFontPrefab = Resources.Load("Common/Prefabs/JustGuardFont") as GameObject;
+		GameObject weakFontPrefab = Resources.Load("Common/Prefabs/WeakFont") as GameObject;
+		GameObject resistFontPrefab = Resources.Load("Common/Prefabs/ResistFont") as GameObject;
+		int cacheCount = (!Singleton<GlobalDataManager>.I.m_Tutorial.IsTutorial()) ? 200 : 50;
+		int smallCacheCount = cacheCount / 10;
+		Singleton<CachedObjectManager>.I.PreCacheObject(imageNumberPrefab, cacheCount);
+		Singleton<CachedObjectManager>.I.PreCacheObject(damageFontPrefab, cacheCount);
+		Singleton<CachedObjectManager>.I.PreCacheObject(aggregateDamageFontPrefab, smallCacheCount);
+		Singleton<CachedObjectManager>.I.PreCacheObject(elementDamageFontPrefab, smallCacheCount);
+		Singleton<CachedObjectManager>.I.PreCacheObject(hitCounterPrefab, smallCacheCount);
+		Singleton<CachedObjectManager>.I.PreCacheObject(characterHitPrefab, 10);
+		Singleton<CachedObjectManager>.I.PreCacheObject(guardFontPrefab, 5);
+		Singleton<CachedObjectManager>.I.PreCacheObject(criticalFontPrefab, 5);
+		Singleton<CachedObjectManager>.I.PreCacheObject(spDamageFontPrefab, 10);
+		Singleton<CachedObjectManager>.I.PreCacheObject(healFontPrefab, 20);
+		Singleton<CachedObjectManager>.I.PreCacheObject(spHealFontPrefab, 10);
+		Singleton<CachedObjectManager>.I.PreCacheObject(justGuardFontPrefab, 5);
+		Singleton<CachedObjectManager>.I.PreCacheObject(weakFontPrefab, smallCacheCount);
+		Singleton<CachedObjectManager>.I.PreCacheObject(resistFontPrefab, smallCacheCount);
 	}
 
 	public void ResetInGameUI()
@@ -238,8 +238,8 @@ public partial class InGameManager : Singleton<InGameManager>
 		Vector3 vector = info.position + info.bulletInfo.Offset;
 		if (info.startTransform != null)
 		{
-			Vector4 vector2 = info.startTransform.localToWorldMatrix * new Vector4(info.bulletInfo.Offset.x, info.bulletInfo.Offset.y, info.bulletInfo.Offset.z, 0f);
-			vector = info.startTransform.position + new Vector3(vector2.x, vector2.y, vector2.z);
+			Vector4 worldOffset = info.startTransform.localToWorldMatrix * new Vector4(info.bulletInfo.Offset.x, info.bulletInfo.Offset.y, info.bulletInfo.Offset.z, 0f);
+			vector = info.startTransform.position + new Vector3(worldOffset.x, worldOffset.y, worldOffset.z);
 		}
 		if (info.shooter == null)
 		{
@@ -486,45 +486,45 @@ public partial class InGameManager : Singleton<InGameManager>
 		if (myCharaRevivalParam == null)
 		{
 			myCharaRevivalParam = new CharacterRevivalField.Param();
-			int num = 0;
-			int num2 = 0;
-			int num3 = players.Length;
-			for (int i = 0; i < num3; i++)
+			int bestRevivalLimit = 0;
+			int bestRaysAddCount = 0;
+			int playerCount = players.Length;
+			for (int i = 0; i < playerCount; i++)
 			{
 				Player player = Singleton<InGameManager>.I.players[i];
 				if (!(player == null) && player.PlayerSlotNo >= 0)
 				{
-					bool flag = false;
+					bool isMyChara = false;
 					if (Singleton<CoopManager>.I.IsCoop)
 					{
-						flag = Singleton<CoopManager>.I.IsMyChara(player.PlayerSlotNo);
+						isMyChara = Singleton<CoopManager>.I.IsMyChara(player.PlayerSlotNo);
 					}
 					else if (player.PlayerSlotNo != 4 && !Singleton<InGameManager>.I.CheckPluralHelper(player.PlayerSlotNo))
 					{
-						flag = true;
+						isMyChara = true;
 					}
-					if (flag)
+					if (isMyChara)
 					{
 						int revivalLimit = player.GetRevivalLimit();
 						if (revivalLimit > 0)
 						{
 							PassiveSkill.RaysPowerUp getRaysPowerUpParam = player.GetRaysPowerUpParam;
-							int num4 = 0;
+							int raysAddCount = 0;
 							if (getRaysPowerUpParam != null)
 							{
-								num4 = getRaysPowerUpParam.raysAddCount;
+								raysAddCount = getRaysPowerUpParam.raysAddCount;
 							}
-							if (num + num2 < revivalLimit + num4)
+							if (bestRevivalLimit + bestRaysAddCount < revivalLimit + raysAddCount)
 							{
-								num = revivalLimit;
-								num2 = num4;
+								bestRevivalLimit = revivalLimit;
+								bestRaysAddCount = raysAddCount;
 							}
 						}
 					}
 				}
 			}
-			myCharaRevivalParam.limitCount = num + num2;
-			myCharaRevivalParam.defaultLimitCount = num - 1;
+			myCharaRevivalParam.limitCount = bestRevivalLimit + bestRaysAddCount;
+			myCharaRevivalParam.defaultLimitCount = bestRevivalLimit - 1;
 		}
 	}
 
