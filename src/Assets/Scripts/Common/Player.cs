@@ -90,9 +90,9 @@ public partial class Player : Character
 	public override HealData CreateHealData(AttackTable.HitData hit, float upRate, bool isDrawFont, int skillId, StageObject target, bool isAddActionSkillUpRate = true, bool isOverFlowHeal = false, bool isTargetOfHpOverflow = true)
 	{
 		float healUpRate = GetHealUpRate();
-		float num = healUpRate + upRate;
+		float totalHealUpRate = healUpRate + upRate;
 		int healUpValue = GetHealUpValue();
-		return new HealData(AttackValue, hit, this, (!isAddActionSkillUpRate) ? 0f : GetActionSkillUpRate(skillId), isDrawFont, num, healUpValue, false, isOverFlowHeal, isTargetOfHpOverflow, target);
+		return new HealData(AttackValue, hit, this, (!isAddActionSkillUpRate) ? 0f : GetActionSkillUpRate(skillId), isDrawFont, totalHealUpRate, healUpValue, false, isOverFlowHeal, isTargetOfHpOverflow, target);
 	}
 
 	public override SpHealData CreateSpHealData(AttackTable.HitData hit, float upRate, bool isDrawFont, StageObject attacker, int skillId, bool isAddActionSkillUpRate = true)
@@ -132,7 +132,7 @@ public partial class Player : Character
 
 	public int GetMinNeedSPForActionSkill()
 	{
-		int num = 2147483647;
+		int minNeedSp = int.MaxValue;
 		for (int i = 0; i < 4; i++)
 		{
 			int slotActionSkillId = GetSlotActionSkillId(i);
@@ -145,12 +145,12 @@ public partial class Player : Character
 				continue;
 			}
 			int needSPforActionSkill = GetNeedSPforActionSkill(slotActionSkillId);
-			if (needSPforActionSkill < num)
+			if (needSPforActionSkill < minNeedSp)
 			{
-				num = needSPforActionSkill;
+				minNeedSp = needSPforActionSkill;
 			}
 		}
-		return num;
+		return minNeedSp;
 	}
 
 	public override int GetCachedSkillAttackValueForAI(ActionSkillTable.Data asData, StageObject target)
@@ -162,9 +162,9 @@ public partial class Player : Character
 		}
 		float healUpRate = GetHealUpRate();
 		int healUpValue = GetHealUpValue();
-		int num = ActionSkillTable.CalculateAttackValueForAI(AttackValue, GetActionSkillUpRate(skillId), asData, healUpRate, healUpValue, this, target);
-		_cachedSkillAttackValueDic[skillId] = num;
-		return num;
+		int skillAttackValue = ActionSkillTable.CalculateAttackValueForAI(AttackValue, GetActionSkillUpRate(skillId), asData, healUpRate, healUpValue, this, target);
+		_cachedSkillAttackValueDic[skillId] = skillAttackValue;
+		return skillAttackValue;
 	}
 
 	public bool IsHealer()
@@ -257,7 +257,7 @@ public partial class Player : Character
 			return 0f;
 		}
 		float result = 0f;
-		bool flag = false;
+		bool hasResult = false;
 		RaceKillerMasterModel.Param mRaceKillerMaster = Singleton<GlobalDataManager>.I.m_RaceKillerMaster;
 		RaceKillerMasterModel.TargetGroup targetGroup = mRaceKillerMaster.groups.Find((RaceKillerMasterModel.TargetGroup grp) => grp.groupId == groupId);
 		if (targetGroup != null)
@@ -271,11 +271,11 @@ public partial class Player : Character
 					{
 						continue;
 					}
-					float num = (float)current.ratio / 100f;
-					if (result < num || !flag)
+					float ratio = (float)current.ratio / 100f;
+					if (result < ratio || !hasResult)
 					{
-						result = num;
-						flag = true;
+						result = ratio;
+						hasResult = true;
 					}
 				}
 			}
@@ -285,102 +285,102 @@ public partial class Player : Character
 
 	public float GetRaceKillerRatePS(List<int> targetRaces)
 	{
-		float num = 0f;
+		float totalRate = 0f;
 		using (List<RaceKillerSkillData>.Enumerator enumerator = psRaceKillerSkillData.GetEnumerator())
 		{
 			while (enumerator.MoveNext())
 			{
 				RaceKillerSkillData current = enumerator.Current;
-				bool flag = false;
-				float num2 = 0f;
-				bool flag2 = false;
-				using (List<int>.Enumerator enumerator2 = targetRaces.GetEnumerator())
+				bool isTarget = false;
+				float maxRate = 0f;
+				bool hasMaxRate = false;
+				using (List<int>.Enumerator targetRaceEnumerator = targetRaces.GetEnumerator())
 				{
-					while (enumerator2.MoveNext())
+					while (targetRaceEnumerator.MoveNext())
 					{
-						int current2 = enumerator2.Current;
-						if (IsRaceKillerTarget(current2, current.groupId))
+						int targetRace = targetRaceEnumerator.Current;
+						if (IsRaceKillerTarget(targetRace, current.groupId))
 						{
-							flag = true;
-							float raceKillerRateTarget = getRaceKillerRateTarget(current2, current.groupId);
-							if (num2 < raceKillerRateTarget || !flag2)
+							isTarget = true;
+							float raceKillerRateTarget = getRaceKillerRateTarget(targetRace, current.groupId);
+							if (maxRate < raceKillerRateTarget || !hasMaxRate)
 							{
-								num2 = raceKillerRateTarget;
-								flag2 = true;
+								maxRate = raceKillerRateTarget;
+								hasMaxRate = true;
 							}
 						}
 					}
 				}
-				if (flag)
+				if (isTarget)
 				{
-					num += num2;
+					totalRate += maxRate;
 				}
 			}
 		}
-		return num;
+		return totalRate;
 	}
 
 	public float GetRaceKillerRateAS(List<int> targetRaces, int groupId)
 	{
-		float num = 0f;
-		bool flag = false;
-		float num2 = 0f;
-		bool flag2 = false;
+		float totalRate = 0f;
+		bool isTarget = false;
+		float maxRate = 0f;
+		bool hasMaxRate = false;
 		using (List<int>.Enumerator enumerator = targetRaces.GetEnumerator())
 		{
 			while (enumerator.MoveNext())
 			{
-				int current = enumerator.Current;
-				if (IsRaceKillerTarget(current, groupId))
+				int targetRace = enumerator.Current;
+				if (IsRaceKillerTarget(targetRace, groupId))
 				{
-					flag = true;
-					float raceKillerRateTarget = getRaceKillerRateTarget(current, groupId);
-					if (num2 < raceKillerRateTarget || !flag2)
+					isTarget = true;
+					float raceKillerRateTarget = getRaceKillerRateTarget(targetRace, groupId);
+					if (maxRate < raceKillerRateTarget || !hasMaxRate)
 					{
-						num2 = raceKillerRateTarget;
-						flag2 = true;
+						maxRate = raceKillerRateTarget;
+						hasMaxRate = true;
 					}
 				}
 			}
 		}
-		if (flag)
+		if (isTarget)
 		{
-			num += num2;
+			totalRate += maxRate;
 		}
-		return num;
+		return totalRate;
 	}
 
 	public float GetRaceKillerRateAdd(List<int> targetRaces, int groupId)
 	{
-		float num = 0f;
+		float killerRate = 0f;
 		if (groupId > 0)
 		{
-			bool flag = false;
-			float num2 = 0f;
-			bool flag2 = false;
+			bool isTarget = false;
+			float maxRate = 0f;
+			bool hasMaxRate = false;
 			using (List<int>.Enumerator enumerator = targetRaces.GetEnumerator())
 			{
 				while (enumerator.MoveNext())
 				{
-					int current = enumerator.Current;
-					if (IsRaceKillerTarget(current, groupId))
+					int targetRace = enumerator.Current;
+					if (IsRaceKillerTarget(targetRace, groupId))
 					{
-						flag = true;
-						float raceKillerRateTarget = getRaceKillerRateTarget(current, groupId);
-						if (num2 < raceKillerRateTarget || !flag2)
+						isTarget = true;
+						float raceKillerRateTarget = getRaceKillerRateTarget(targetRace, groupId);
+						if (maxRate < raceKillerRateTarget || !hasMaxRate)
 						{
-							num2 = raceKillerRateTarget;
-							flag2 = true;
+							maxRate = raceKillerRateTarget;
+							hasMaxRate = true;
 						}
 					}
 				}
 			}
-			if (flag)
+			if (isTarget)
 			{
-				num = num2 + BuffBoostRate;
+				killerRate = maxRate + BuffBoostRate;
 			}
 		}
-		return num;
+		return killerRate;
 	}
 
 	protected void PlaySEVoice(string se)
@@ -402,24 +402,24 @@ public partial class Player : Character
 		if (!(Singleton<GlobalDataManager>.I.m_Config.volumeVoice <= 0f))
 		{
 			string se = (string)args[0];
-			bool flag = (bool)args[1];
-			int num = (int)args[2];
-			int num2 = 0;
+			bool playIfHasStatus = (bool)args[1];
+			int statusId = (int)args[2];
+			int conditionValue = 0;
 			if (3 < args.Length)
 			{
-				num2 = (int)args[3];
+				conditionValue = (int)args[3];
 			}
-			if (num > 0)
+			if (statusId > 0)
 			{
-				CharacterStatus status = GetStatus((Refer.Status)num);
-				if (0 < num2)
+				CharacterStatus status = GetStatus((Refer.Status)statusId);
+				if (0 < conditionValue)
 				{
-					if (status != null && status.CheckPlaySEVoiceCondition(num2))
+					if (status != null && status.CheckPlaySEVoiceCondition(conditionValue))
 					{
 						Singleton<SoundManager>.I.PlaySplitSE(se, false, 0f, true);
 					}
 				}
-				else if (flag ? (status != null) : (status == null))
+				else if (playIfHasStatus ? (status != null) : (status == null))
 				{
 					Singleton<SoundManager>.I.PlaySplitSE(se, false, 0f, true);
 				}
@@ -541,12 +541,12 @@ public partial class Player : Character
 
 	private void SetupShieldType()
 	{
-		bool flag = IsStyleJob();
-		if (IsSwordMaster() && flag)
+		bool isStyleJob = IsStyleJob();
+		if (IsSwordMaster() && isStyleJob)
 		{
 			m_shieldType = ShieldType.SWORD_GUARD;
 		}
-		else if (IsAdvancedLancer() && flag)
+		else if (IsAdvancedLancer() && isStyleJob)
 		{
 			m_shieldType = ShieldType.ADV_LANCER_GUARD;
 		}
@@ -776,8 +776,8 @@ public partial class Player : Character
 			if (particle.renderer.material.HasProperty("_AlphaPower"))
 			{
 				float mShieldEffectDefaultAlphaPower = m_ShieldEffectDefaultAlphaPower;
-				float num = 0.2f;
-				float value = mShieldEffectDefaultAlphaPower + (num - mShieldEffectDefaultAlphaPower) * (shieldHitEffectTimer / shieldHitEffectTimerMax);
+				float hitAlphaPower = 0.2f;
+				float value = mShieldEffectDefaultAlphaPower + (hitAlphaPower - mShieldEffectDefaultAlphaPower) * (shieldHitEffectTimer / shieldHitEffectTimerMax);
 				particle.renderer.material.SetFloat("_AlphaPower", value);
 			}
 		}
