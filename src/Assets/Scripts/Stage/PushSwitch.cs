@@ -27,16 +27,15 @@ public class PushSwitch : SwitchBase
 		if (data != null && data.generateData != null && !string.IsNullOrEmpty(data.generateData.variable))
 		{
 			string text = data.generateData.variable;
-			string[] array = text.Split('|');
-			string[] array2 = array;
-			foreach (string text2 in array2)
+			string[] variableEntries = text.Split('|');
+			foreach (string variableEntry in variableEntries)
 			{
-				if (!string.IsNullOrEmpty(text2))
+				if (!string.IsNullOrEmpty(variableEntry))
 				{
-					string[] array3 = text2.Split(':');
-					if (array3.Count() == 2)
+					string[] keyAndValue = variableEntry.Split(':');
+					if (keyAndValue.Count() == 2)
 					{
-						SetParameter(array3[0], array3[1]);
+						SetParameter(keyAndValue[0], keyAndValue[1]);
 					}
 				}
 			}
@@ -47,22 +46,21 @@ public class PushSwitch : SwitchBase
 	{
 		if (!string.IsNullOrEmpty(key) && !string.IsNullOrEmpty(value))
 		{
-			bool flag = string.Equals("StatusW", key, StringComparison.OrdinalIgnoreCase);
-			bool flag2 = string.Equals("StatusB", key, StringComparison.OrdinalIgnoreCase);
-			if (flag || flag2)
+			bool isWhiteList = string.Equals("StatusW", key, StringComparison.OrdinalIgnoreCase);
+			bool isBlackList = string.Equals("StatusB", key, StringComparison.OrdinalIgnoreCase);
+			if (isWhiteList || isBlackList)
 			{
-				string[] array = value.Split('_');
-				string[] array2 = array;
-				foreach (string text in array2)
+				string[] statusIds = value.Split('_');
+				foreach (string statusIdText in statusIds)
 				{
 					int result;
-					if (int.TryParse(text, out result))
+					if (int.TryParse(statusIdText, out result))
 					{
-						if (flag && !statusIdWhiteList.Contains(result))
+						if (isWhiteList && !statusIdWhiteList.Contains(result))
 						{
 							statusIdWhiteList.Add(result);
 						}
-						else if (flag2 && !statusIdBlackList.Contains(result))
+						else if (isBlackList && !statusIdBlackList.Contains(result))
 						{
 							statusIdBlackList.Add(result);
 						}
@@ -85,24 +83,23 @@ public class PushSwitch : SwitchBase
 	protected override void Update()
 	{
 		base.Update();
-		int num = 0;
+		int validUserCount = 0;
 		using (List<Character>.Enumerator enumerator = usersOnMyself.GetEnumerator())
 		{
 			while (enumerator.MoveNext())
 			{
-				Character current = enumerator.Current;
-				if (!(current == null))
+				Character user = enumerator.Current;
+				if (!(user == null))
 				{
-					CharacterStatus[] statusList = current.GetStatusList();
-					bool flag = CheckList(statusIdWhiteList, statusIdBlackList, (int sId) => statusList[sId] != null);
-					if (flag)
+					CharacterStatus[] statusList = user.GetStatusList();
+					if (CheckList(statusIdWhiteList, statusIdBlackList, (int sId) => statusList[sId] != null))
 					{
-						num++;
+						validUserCount++;
 					}
 				}
 			}
 		}
-		AddTotalUserCountOnSwitch(num);
+		AddTotalUserCountOnSwitch(validUserCount);
 		UpdateSwitchState();
 	}
 
@@ -192,22 +189,21 @@ public class PushSwitch : SwitchBase
 		if (CoopMode != StageObject.CoopModeType.MIRROR)
 		{
 			GameObject gameObject = collider.gameObject;
-			int num = gameObject.layer;
-			if (num == LayerMask.NameToLayer("CharacterPusher"))
+			if (gameObject.layer == LayerMask.NameToLayer("CharacterPusher"))
 			{
-				CharacterPushListener component = gameObject.GetComponent<CharacterPushListener>();
-				Character parentChara = component.parentChara;
+				CharacterPushListener pushListener = gameObject.GetComponent<CharacterPushListener>();
+				Character parentChara = pushListener.parentChara;
 				if (!IgnoreChara(parentChara))
 				{
-					bool flag = usersOnMyself.Contains(parentChara);
+					bool isUserOnSwitch = usersOnMyself.Contains(parentChara);
 					if (IsRemoveCharacter(parentChara))
 					{
-						if (flag)
+						if (isUserOnSwitch)
 						{
 							RemoveCharaFromCollider(collider);
 						}
 					}
-					else if (!flag)
+					else if (!isUserOnSwitch)
 					{
 						usersOnMyself.Add(parentChara);
 						OnAddUserValidList();
@@ -226,11 +222,10 @@ public class PushSwitch : SwitchBase
 		if (CoopMode != StageObject.CoopModeType.MIRROR)
 		{
 			GameObject gameObject = collider.gameObject;
-			int num = gameObject.layer;
-			if (num == LayerMask.NameToLayer("CharacterPusher"))
+			if (gameObject.layer == LayerMask.NameToLayer("CharacterPusher"))
 			{
-				CharacterPushListener component = gameObject.GetComponent<CharacterPushListener>();
-				Character parentChara = component.parentChara;
+				CharacterPushListener pushListener = gameObject.GetComponent<CharacterPushListener>();
+				Character parentChara = pushListener.parentChara;
 				if (!(parentChara == null) && usersOnMyself.Contains(parentChara))
 				{
 					usersOnMyself.Remove(parentChara);
@@ -248,8 +243,7 @@ public class PushSwitch : SwitchBase
 		bool result = false;
 		foreach (int black in blackList)
 		{
-			bool flag = onCheck(black);
-			if (flag)
+			if (onCheck(black))
 			{
 				return result;
 			}
@@ -262,8 +256,7 @@ public class PushSwitch : SwitchBase
 		{
 			foreach (int white in whiteList)
 			{
-				bool flag2 = onCheck(white);
-				if (flag2)
+				if (onCheck(white))
 				{
 					result = true;
 					break;
@@ -338,15 +331,15 @@ public class PushSwitch : SwitchBase
 
 	protected void RemoveUserListFromIgnoreCharacter()
 	{
-		for (int num = usersOnMyself.Count - 1; num >= 0; num--)
+		for (int i = usersOnMyself.Count - 1; i >= 0; i--)
 		{
-			Character character = usersOnMyself[num];
+			Character character = usersOnMyself[i];
 			if (!(character.HitForOtherChara == null))
 			{
-				CapsuleCollider component = character.HitForOtherChara.GetComponent<CapsuleCollider>();
-				if (!(component == null) && (IgnoreChara(character) || IsRemoveCharacter(character)))
+				CapsuleCollider hitCollider = character.HitForOtherChara.GetComponent<CapsuleCollider>();
+				if (!(hitCollider == null) && (IgnoreChara(character) || IsRemoveCharacter(character)))
 				{
-					RemoveCharaFromCollider(component);
+					RemoveCharaFromCollider(hitCollider);
 				}
 			}
 		}
@@ -369,13 +362,13 @@ public class PushSwitch : SwitchBase
 	{
 		if (Singleton<CoopManager>.I.IsCoop && !Singleton<CoopManager>.I.IsRoomOwner() && Singleton<ValnetixWebSocket>.I.IsConnected())
 		{
-			StageObject component = collider.gameObject.GetComponent<StageObject>();
-			if (!(component == null) && !(Singleton<CharacterManager>.I.myChara != component))
+			StageObject stageObject = collider.gameObject.GetComponent<StageObject>();
+			if (!(stageObject == null) && !(Singleton<CharacterManager>.I.myChara != stageObject))
 			{
 				Coop_Model_Position coop_Model_Position = new Coop_Model_Position();
-				coop_Model_Position.position = component.myTransform.position;
-				coop_Model_Position.direction = component.myTransform.rotation.eulerAngles.y;
-				coop_Model_Position.dest_object_id = Singleton<StageManager>.I.GetStageObjectId(component);
+				coop_Model_Position.position = stageObject.myTransform.position;
+				coop_Model_Position.direction = stageObject.myTransform.rotation.eulerAngles.y;
+				coop_Model_Position.dest_object_id = Singleton<StageManager>.I.GetStageObjectId(stageObject);
 				try
 				{
 					Singleton<CoopManager>.I.SendInGameEventPacketBroadcast(coop_Model_Position, coop_Model_Position.GetType(), true, null);
