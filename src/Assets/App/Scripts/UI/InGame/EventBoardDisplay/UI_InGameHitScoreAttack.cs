@@ -384,8 +384,8 @@ public class UI_InGameHitScoreAttack : QuestTypeEventListener
         PlayAddScore(score, obj.GetCenterPosition());
 
         // ノーツドロップ
-        var val2 = obj.GetScoreValue1_2(this.m_questGameType);
-        DropNote(score, val2, obj.GetCenterPosition(), Vector3.one);
+        var gauge = obj.GetScoreValue1_2(this.m_questGameType);
+        DropNote(score, gauge, obj.GetCenterPosition(), Vector3.one);
 
         // アイテム数計算
         int loopCount = Mathf.Clamp(score / m_scoreUnit, 1, m_info.maxDropItemNum) - 1;
@@ -414,8 +414,8 @@ public class UI_InGameHitScoreAttack : QuestTypeEventListener
         PlayAddScore(score, chara.GetCenterPosition());
 
         // ノーツドロップ
-        var val2 = chara.GetScoreValue2();
-        DropNote(score, val2, chara.GetCenterPosition(), Vector3.one);
+        var gauge = chara.GetScoreValue2();
+        DropNote(score, gauge, chara.GetCenterPosition(), Vector3.one);
 
         // アイテム数計算
         var loopCount = Mathf.Clamp(score / this.m_scoreUnit, 1, this.m_info.maxDropItemNum) - 1;
@@ -451,16 +451,16 @@ public class UI_InGameHitScoreAttack : QuestTypeEventListener
             return;
         }
 
-        var val2 = obj.GetScoreValue1_2(m_questGameType);
-        if (val2 <= 0)
+        var gauge = obj.GetScoreValue1_2(m_questGameType);
+        if (gauge <= 0)
         {
             return;
         }
 
-        DropNote(0, val2, obj.GetCenterPosition(), Vector3.one);
+        DropNote(0, gauge, obj.GetCenterPosition(), Vector3.one);
 
         // アイテム数計算
-        int loopCount = Mathf.Clamp(val2 / m_scoreUnit, 1, m_info.maxDropItemNum) - 1;
+        int loopCount = Mathf.Clamp(gauge / m_scoreUnit, 1, m_info.maxDropItemNum) - 1;
 
         for (int i = 0; i < loopCount; ++i)
         {
@@ -488,8 +488,8 @@ public class UI_InGameHitScoreAttack : QuestTypeEventListener
             PlayAddScore(score, obj.GetCenterPosition());
 
             // ノーツドロップ
-            var val2 = obj.GetScoreValue2();
-            DropNote(score, val2, obj.GetCenterPosition(), Vector3.one);
+            var gauge = obj.GetScoreValue2();
+            DropNote(score, gauge, obj.GetCenterPosition(), Vector3.one);
 
             // アイテム数計算
             var loopCount = Mathf.Clamp(score / this.m_scoreUnit, 1, this.m_info.maxDropItemNum) - 1;
@@ -760,10 +760,10 @@ public class UI_InGameHitScoreAttack : QuestTypeEventListener
         int work = this.m_score;
         for (int i = 0; i < this.scoreNums.Length; ++i)
         {
-            int val = work % 10;
+            int digit = work % 10;
             var scoreNum = this.scoreNums[i];
             scoreNum.color    = activeScoreColor;
-            scoreNum.spriteName = string.Format("txt_{0}", val);
+            scoreNum.spriteName = string.Format("txt_{0}", digit);
             work /= 10;
             scoreNum.gameObject.SetActive(true);
             if (work == 0)
