@@ -206,8 +206,8 @@ public abstract class LockOnCtrl
 
 	public void Attack(LockOnCtrl.LockOnAttackData lockOnAttackData)
 	{
-		int num = Util.Size(this.currentLockList);
-		for (int i = 0; i < num; i++)
+		int lockCount = Util.Size(this.currentLockList);
+		for (int i = 0; i < lockCount; i++)
 		{
 			LockOnCtrl.LockOnAttacking lockOnAttacking = new LockOnCtrl.LockOnAttacking(this.Owner, this.currentLockList[i].Target);
 			lockOnAttacking.attackFlow = lockOnAttacking.Attack(lockOnAttackData, new Action<StageObject, int, float>(this.SendPlayEffectEvent), this.subLoopAttackCtrl.currentId);
@@ -223,33 +223,32 @@ public abstract class LockOnCtrl
 
 	public bool UpdateAttackFlow()
 	{
-		int num = Util.Size(this.lockOnAttackers);
-		if (num <= 0)
+		int attackerCount = Util.Size(this.lockOnAttackers);
+		if (attackerCount <= 0)
 		{
 			return false;
 		}
-		List<LockOnCtrl.LockOnAttacking> list = new List<LockOnCtrl.LockOnAttacking>();
-		for (int i = 0; i < num; i++)
+		List<LockOnCtrl.LockOnAttacking> finishedAttackers = new List<LockOnCtrl.LockOnAttacking>();
+		for (int i = 0; i < attackerCount; i++)
 		{
 			if (!(this.lockOnAttackers[i] == null))
 			{
 				if (this.lockOnAttackers[i].attackFlow != null)
 				{
-					bool flag = this.lockOnAttackers[i].attackFlow.MoveNext();
-					if (!flag)
+					if (!this.lockOnAttackers[i].attackFlow.MoveNext())
 					{
-						list.Add(this.lockOnAttackers[i]);
+						finishedAttackers.Add(this.lockOnAttackers[i]);
 					}
 				}
 			}
 		}
-		int num2 = Util.Size(list);
-		for (int j = 0; j < num2; j++)
+		int finishedCount = Util.Size(finishedAttackers);
+		for (int j = 0; j < finishedCount; j++)
 		{
-			this.lockOnAttackers.Remove(list[j]);
+			this.lockOnAttackers.Remove(finishedAttackers[j]);
 		}
-		num = Util.Size(this.lockOnAttackers);
-		return num > 0;
+		attackerCount = Util.Size(this.lockOnAttackers);
+		return attackerCount > 0;
 	}
 
 	protected void LockOn(StageObject target)
@@ -260,8 +259,8 @@ public abstract class LockOnCtrl
 
 	public void ClearAllLockOn()
 	{
-		int num = Util.Size(this.currentLockList);
-		for (int i = 0; i < num; i++)
+		int lockCount = Util.Size(this.currentLockList);
+		for (int i = 0; i < lockCount; i++)
 		{
 			this.currentLockList[i].EndLock();
 		}
@@ -270,8 +269,8 @@ public abstract class LockOnCtrl
 
 	private bool IsLockTargetContains(List<LockOnCtrl.LockTarget> lockList, StageObject target)
 	{
-		int num = Util.Size(lockList);
-		for (int i = 0; i < num; i++)
+		int lockCount = Util.Size(lockList);
+		for (int i = 0; i < lockCount; i++)
 		{
 			if (lockList[i].Target == target)
 			{
