@@ -265,11 +265,11 @@ public partial class InGameManager : Singleton<InGameManager>
 				GlobalDataManager.PlacementObjectData[] datas = Singleton<GlobalDataManager>.I.placementObjectDatas[gid];
 				if(datas == null) continue;
 				if(kid >= datas.Length) continue;
-				GlobalDataManager.PlacementObjectData obj2 = datas[kid];
-				if(obj2 == null) continue;
+				GlobalDataManager.PlacementObjectData placementData = datas[kid];
+				if(placementData == null) continue;
 
 				//種別チェック
-				switch(obj2.script)
+				switch(placementData.script)
 				{
 					case "CannonWarp": existCannonWarp = true; break;
 					case "JetCannon": existJetCannon = true; break;
@@ -283,7 +283,7 @@ public partial class InGameManager : Singleton<InGameManager>
 				}
 
 				//スクリプトからインスタンスを作る
-				System.Type scripttype = System.Type.GetType(obj2.script);
+				System.Type scripttype = System.Type.GetType(placementData.script);
 
 				//持ち運びが可能かどうか確認
 				if(scripttype.IsSubclassOf(typeof(CarryableObjectBase)) || scripttype == typeof(CarryableObjectBase))
