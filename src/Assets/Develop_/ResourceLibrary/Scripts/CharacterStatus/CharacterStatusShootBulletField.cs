@@ -18,7 +18,7 @@ public class CharacterStatusShootBulletField : CharacterStatusAttackInsideField
 		SettingFieldNum( hit.num2 );
 
 		// 領域展開中のキャラのAction動作(true:空中静止のみ)
-		bool flag = hit.statVal1 == 1 ? true : false;
+		bool isHoverOnly = hit.statVal1 == 1 ? true : false;
 
 		base.Setup( owner, hit, 0 );
 
@@ -49,7 +49,7 @@ public class CharacterStatusShootBulletField : CharacterStatusAttackInsideField
         }
 
 		//Actionの動作を停止
-		if (flag) {
+		if (isHoverOnly) {
 			UpdateParameter ();
 		}
 
