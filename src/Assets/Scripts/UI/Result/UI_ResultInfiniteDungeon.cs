@@ -62,20 +62,20 @@ public class UI_ResultInfiniteDungeon : UI_ResultDungeonTypeBase
 
 	protected override IEnumerator AfterStampActionEffect()
 	{
-		int num = 0;
-		foreach (InfiniteUnitItem val in m_UnitItems)
+		int tweenCount = 0;
+		foreach (InfiniteUnitItem unitItem in m_UnitItems)
 		{
-			if (val.IsTween())
+			if (unitItem.IsTween())
 			{
-				num++;
+				tweenCount++;
 			}
 		}
-		if (num > 0)
+		if (tweenCount > 0)
 		{
 			Singleton<SoundManager>.I.Play(SoundManager.SE.dungeon_pie_reduce, false, 0f);
-			foreach (InfiniteUnitItem val2 in m_UnitItems)
+			foreach (InfiniteUnitItem unitItem in m_UnitItems)
 			{
-				val2.StartTween();
+				unitItem.StartTween();
 				yield return new WaitForSeconds(0.2f);
 			}
 			yield return new WaitForSeconds(1.1f);
@@ -107,16 +107,16 @@ public class UI_ResultInfiniteDungeon : UI_ResultDungeonTypeBase
 
 		public void Setup(UnitModel.Param unit, bool isChallenge, bool isStaminaFree)
 		{
-			int num = 1;
+			int lastPieIndex = 1;
 			if (isChallenge || isStaminaFree)
 			{
 				m_TweenTarget = null;
-				num = m_StaminaVal - 1;
+				lastPieIndex = m_StaminaVal - 1;
 			}
 			else
 			{
 				m_TweenTarget = m_PieSprite[m_StaminaVal];
-				num = m_StaminaVal;
+				lastPieIndex = m_StaminaVal;
 			}
 			if (m_ObjPieRoot != null && isStaminaFree == true)
 			{
@@ -126,7 +126,7 @@ public class UI_ResultInfiniteDungeon : UI_ResultDungeonTypeBase
 			{
 				for (int i = 0; i < m_PieSprite.Length; i++)
 				{
-					m_PieSprite[i].gameObject.SetActive(i <= num);
+					m_PieSprite[i].gameObject.SetActive(i <= lastPieIndex);
 				}
 			}
 			m_UnitIcon.gameObject.SetActive(true);
