@@ -173,9 +173,9 @@ public class AttackHitParam
 
 	private void UpdateAttackHitHeal(Character targetChara)
 	{
-		int num = 0;
-		int num2 = 0;
-		int num3 = 0;
+		int hpHealValue = 0;
+		int spHealValue = 0;
+		int burstGaugeHealValue = 0;
 		for (int i = 0; i < this.attackHitHeals.Count; i++)
 		{
 			AttackHitParam.AttackHitHeal attackHitHeal = this.attackHitHeals[i];
@@ -186,28 +186,28 @@ public class AttackHitParam
 				switch (attackHitHeal.m_healType)
 				{
 				case AttackHitParam.AttackHitHeal.HealType.HP:
-					num += attackHitHeal.m_healValue;
+					hpHealValue += attackHitHeal.m_healValue;
 					break;
 				case AttackHitParam.AttackHitHeal.HealType.SP:
-					num2 += attackHitHeal.m_healValue;
+					spHealValue += attackHitHeal.m_healValue;
 					break;
 				case AttackHitParam.AttackHitHeal.HealType.BurstGauge:
-					num3 += attackHitHeal.m_healValue;
+					burstGaugeHealValue += attackHitHeal.m_healValue;
 					break;
 				}
 			}
 		}
-		if (num > 0)
+		if (hpHealValue > 0)
 		{
-			targetChara.Heal(new HealData(num, true, null, Refer.AttackTarget.Myself, false, false, true));
+			targetChara.Heal(new HealData(hpHealValue, true, null, Refer.AttackTarget.Myself, false, false, true));
 		}
-		if (num2 > 0)
+		if (spHealValue > 0)
 		{
-			targetChara.SpHeal(new SpHealData(num2, true), false);
+			targetChara.SpHeal(new SpHealData(spHealValue, true), false);
 		}
-		if (num3 > 0)
+		if (burstGaugeHealValue > 0)
 		{
-			targetChara.BurstGaugeHeal(new BurstGaugeHealData(num3), false);
+			targetChara.BurstGaugeHeal(new BurstGaugeHealData(burstGaugeHealValue), false);
 		}
 	}
 
