@@ -221,10 +221,10 @@ public class UI_AreaBalloonManager : MonoBehaviour {
 	}
 
 	public UI_AreaBalloon AddBalloon(Transform obj, QuestListModel.ModelPosition model, Action onButton) {
-		GameObject gameObject;
+		GameObject balloonObject;
 
 		if (model.type == "ShareHouse_Build") {
-			gameObject = (GameObject)UnityEngine.Object.Instantiate(Resources.Load("UI/Prefabs/Area/ShareHouse/UI_ShareHouseBuildingBalloon"));
+			balloonObject = (GameObject)UnityEngine.Object.Instantiate(Resources.Load("UI/Prefabs/Area/ShareHouse/UI_ShareHouseBuildingBalloon"));
 		} else
 		if (model.type == "NoTouchLocation") {
 			return null;
@@ -241,28 +241,28 @@ public class UI_AreaBalloonManager : MonoBehaviour {
 
 			List<QuestModel.Param> quests = areaQuest.quests.Where((QuestModel.Param q) => locationsIds.Contains(q.locationId)).ToList();
 
-			QuestModel.Param[] array = quests.Where((QuestModel.Param q) => Singleton<GlobalDataManager>.I.m_CommonSaveData.IsCheckQuestNew(q, quests)).ToArray();
+			QuestModel.Param[] newQuests = quests.Where((QuestModel.Param q) => Singleton<GlobalDataManager>.I.m_CommonSaveData.IsCheckQuestNew(q, quests)).ToArray();
 
-			if (array.Length == 0) {
+			if (newQuests.Length == 0) {
 				return null;
 			}
 
-			gameObject = (GameObject)UnityEngine.Object.Instantiate(Resources.Load("UI/Prefabs/UI_AreaAnimationBalloon"));
+			balloonObject = (GameObject)UnityEngine.Object.Instantiate(Resources.Load("UI/Prefabs/UI_AreaAnimationBalloon"));
 		} else
 		if (!string.IsNullOrEmpty(model.icon)) {
-			gameObject = (GameObject)UnityEngine.Object.Instantiate(Resources.Load("UI/Prefabs/UI_AreaBalloon"));
+			balloonObject = (GameObject)UnityEngine.Object.Instantiate(Resources.Load("UI/Prefabs/UI_AreaBalloon"));
 		} else {
 			return null;
 		}
-		gameObject.transform.SetParent(base.transform);
-		gameObject.transform.localScale = new Vector3(model.iconScale, model.iconScale, model.iconScale);
-		UI_AreaBalloon component = gameObject.GetComponent<UI_AreaBalloon>();
-		component.SetOffset(new Vector3(model.iconPosX, model.iconPosY, model.iconPosZ));
-		component.SetUp(model.icon, onButton);
+		balloonObject.transform.SetParent(base.transform);
+		balloonObject.transform.localScale = new Vector3(model.iconScale, model.iconScale, model.iconScale);
+		UI_AreaBalloon balloon = balloonObject.GetComponent<UI_AreaBalloon>();
+		balloon.SetOffset(new Vector3(model.iconPosX, model.iconPosY, model.iconPosZ));
+		balloon.SetUp(model.icon, onButton);
 		BalloonObject item;
 		item = default(BalloonObject);
 		item.target = obj;
-		item.balloon = component;
+		item.balloon = balloon;
 		m_balloons.Add(item);
 		return item.balloon;
 	}
@@ -362,18 +362,18 @@ public class UI_AreaBanner : MonoBehaviour {
 		m_Data = data;
 		m_OnClick = onClick;
 		m_IsTapEnable = isTapEnable;
-		Transform transform = base.transform.FindChild("QuestGoButton");
+		Transform questGoButton = base.transform.FindChild("QuestGoButton");
 
-		if (transform != null)
+		if (questGoButton != null)
 		{
-			transform.gameObject.SetActive(isTapEnable);
+			questGoButton.gameObject.SetActive(isTapEnable);
 		}
 
-		UIPlaySound component = m_Texture.GetComponent<UIPlaySound>();
+		UIPlaySound playSound = m_Texture.GetComponent<UIPlaySound>();
 
-		if (component != null)
+		if (playSound != null)
 		{
-			component.enabled = isTapEnable;
+			playSound.enabled = isTapEnable;
 		}
 
 		StopLoad();
