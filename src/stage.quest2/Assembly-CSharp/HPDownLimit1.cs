@@ -41,13 +41,13 @@ public class HPDownLimit1 : AffectingFloor
 	{
 		if (chara.Hp > 1)
 		{
-			int num2 = Mathf.FloorToInt((float)chara.MaxHp * ((float)ratio / 100f));
-			if (chara.Hp - num2 < 1)
+			int damageValue = Mathf.FloorToInt((float)chara.MaxHp * ((float)ratio / 100f));
+			if (chara.Hp - damageValue < 1)
 			{
-				num2 = chara.Hp - 1;
+				damageValue = chara.Hp - 1;
 			}
 			DamageData damageData = new DamageData();
-			damageData.DamageValue = num2;
+			damageData.DamageValue = damageValue;
 			damageData.IsIgnoreDamageCut = true;
 			damageData.IsAbsoluteDamage = true;
 			damageData.HitSE = SoundManager.SE.damage;
