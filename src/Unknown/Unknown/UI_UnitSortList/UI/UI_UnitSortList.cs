@@ -517,16 +517,15 @@ public class UI_UnitSortList : MonoBehaviour
 
 	private void SetAllSubWindowButtons(bool isSetOn)
 	{
-		List<int> list = new List<int>();
+		List<int> filterIds = new List<int>();
 		switch (m_subWindowMode)
 		{
 		case SubWindowMode.WEAPON:
 		{
-			IEnumerable<int> collection2 = Enumerable.Range(1, 10);
-			list.AddRange(collection2);
+			filterIds.AddRange(Enumerable.Range(1, 10));
 			if (Singleton<GlobalDataManager>.I.dummyOpen)
 			{
-				list.Add(1001);
+				filterIds.Add((int)Param.FilterTypeCharacter.RuneSaber);
 			}
 			for (int l = 0; l < buttonFilterWeapon.Count; l++)
 			{
@@ -537,8 +536,7 @@ public class UI_UnitSortList : MonoBehaviour
 		}
 		case SubWindowMode.RARITY:
 		{
-			IEnumerable<int> collection3 = Enumerable.Range(11, 10);
-			list.AddRange(collection3);
+			filterIds.AddRange(Enumerable.Range(11, 10));
 			for (int j = 0; j < buttonFilterRarity.Count; j++)
 			{
 				SetFilterButton(buttonFilterRarity[j], isSetOn);
@@ -548,8 +546,7 @@ public class UI_UnitSortList : MonoBehaviour
 		}
 		case SubWindowMode.TRIBE:
 		{
-			IEnumerable<int> collection4 = Enumerable.Range(21, 7);
-			list.AddRange(collection4);
+			filterIds.AddRange(Enumerable.Range(21, 7));
 			for (int n = 0; n < buttonFilterTribe.Count; n++)
 			{
 				SetFilterButton(buttonFilterTribe[n], isSetOn);
@@ -559,8 +556,7 @@ public class UI_UnitSortList : MonoBehaviour
 		}
 		case SubWindowMode.EVENT:
 		{
-			IEnumerable<int> collection = Enumerable.Range(28, 5);
-			list.AddRange(collection);
+			filterIds.AddRange(Enumerable.Range(28, 5));
 			for (int i = 0; i < buttonFilterEvent.Count; i++)
 			{
 				SetFilterButton(buttonFilterEvent[i], isSetOn);
@@ -570,8 +566,7 @@ public class UI_UnitSortList : MonoBehaviour
 		}
 		case SubWindowMode.ELEMENT:
 		{
-			IEnumerable<int> collection = Enumerable.Range(40, 6);
-			list.AddRange(collection);
+			filterIds.AddRange(Enumerable.Range(40, 6));
 			for (int k = 0; k < buttonFilterElement.Count; k++)
 			{
 				SetFilterButton(buttonFilterElement[k], isSetOn);
@@ -580,16 +575,16 @@ public class UI_UnitSortList : MonoBehaviour
 			break;
 		}
 		}
-		foreach (int item in list)
+		foreach (int filterId in filterIds)
 		{
-			Param.FilterTypeCharacter val = (Param.FilterTypeCharacter)item;
-			if (isSetOn && m_FilterTypes.Contains(val))
+			Param.FilterTypeCharacter filterType = (Param.FilterTypeCharacter)filterId;
+			if (isSetOn && m_FilterTypes.Contains(filterType))
 			{
-				m_FilterTypes.Remove(val);
+				m_FilterTypes.Remove(filterType);
 			}
-			else if (!isSetOn && !m_FilterTypes.Contains(val))
+			else if (!isSetOn && !m_FilterTypes.Contains(filterType))
 			{
-				m_FilterTypes.Add(val);
+				m_FilterTypes.Add(filterType);
 			}
 		}
 	}
