@@ -257,20 +257,20 @@ public partial class InGameManager : Singleton<InGameManager>
 			bulletController.usedSpBySkill = info.usedSpBySkill;
 			bulletController.OffsetOrderId = info.bulletInfo.AttackNo;
 			bulletController.SetupShootAttackCollision(info.shooter, projectileWeapon.lifeTime, hitData, info.shooter.AttackValue + bulletController.AttackBoostValue, info.shooter.Hit);
-			AttackCollision component = bulletController.GetComponent<AttackCollision>();
-			if (null != component)
+			AttackCollision attackCollision = bulletController.GetComponent<AttackCollision>();
+			if (null != attackCollision)
 			{
 				Player player = info.shooter as Player;
 				if (player == null || (!GlobalDataManager.IsBerumeru(player.unit.Card) && !GlobalDataManager.IsTWSpecialChar(player.unit.Card)))
 				{
-					component.skillId = info.skillId;
+					attackCollision.skillId = info.skillId;
 				}
-				component.attack.ActionUpRateToTheEnd = bulletController.ActionUpRateToTheEnd;
-				component.attack.SkillDamageUpRate = bulletController.skillDamageUpRate;
-				component.attack.SoulBoostDamageUpRate = bulletController.soulBoostDamageUpRate;
-				component.attack.RejectBurstDamageUpRate = bulletController.rejectBurstDamageUpRate;
-				component.attack.ChainDamageNum = bulletController.ChainDamageNum;
-				component.attack.UsedSpBySkill = bulletController.usedSpBySkill;
+				attackCollision.attack.ActionUpRateToTheEnd = bulletController.ActionUpRateToTheEnd;
+				attackCollision.attack.SkillDamageUpRate = bulletController.skillDamageUpRate;
+				attackCollision.attack.SoulBoostDamageUpRate = bulletController.soulBoostDamageUpRate;
+				attackCollision.attack.RejectBurstDamageUpRate = bulletController.rejectBurstDamageUpRate;
+				attackCollision.attack.ChainDamageNum = bulletController.ChainDamageNum;
+				attackCollision.attack.UsedSpBySkill = bulletController.usedSpBySkill;
 			}
 		}
 	}
@@ -376,8 +376,8 @@ public partial class InGameManager : Singleton<InGameManager>
 	{
 		if ((Singleton<CoopManager>.I.IsCoop && chara.IsOriginal) || (!Singleton<CoopManager>.I.IsCoop && chara is Player && !Singleton<CharacterManager>.I.IsHelper(chara)))
 		{
-			int num = Math.Min((int)Singleton<InGameManager>.I.result.TotalActionTime + Util.Ftoi((float)(Singleton<TimeManager>.I.DeltaTime3D * 1000f)), 2147482647);
-			Singleton<InGameManager>.I.result.TotalActionTime = num;
+			int totalActionTime = Math.Min((int)Singleton<InGameManager>.I.result.TotalActionTime + Util.Ftoi((float)(Singleton<TimeManager>.I.DeltaTime3D * 1000f)), 2147482647);
+			Singleton<InGameManager>.I.result.TotalActionTime = totalActionTime;
 		}
 	}
 
@@ -403,24 +403,24 @@ public partial class InGameManager : Singleton<InGameManager>
 
 	public List<QuestGenerateModel.PlayableAIInfo> LookUpPlayableAIInfoList(CardModel.Param card)
 	{
-		List<QuestGenerateModel.PlayableAIInfo> list = new List<QuestGenerateModel.PlayableAIInfo>();
+		List<QuestGenerateModel.PlayableAIInfo> aiInfoList = new List<QuestGenerateModel.PlayableAIInfo>();
 		if (generate == null || generate.playableAiInfoList == null)
 		{
-			return list;
+			return aiInfoList;
 		}
-		PickUpPlayableAIInfoList(generate.playableAiInfoList, card, list);
-		return list;
+		PickUpPlayableAIInfoList(generate.playableAiInfoList, card, aiInfoList);
+		return aiInfoList;
 	}
 
 	public List<QuestGenerateModel.PlayableAIInfo> LookUpSummonPlayerAIInfoList(CardModel.Param card)
 	{
-		List<QuestGenerateModel.PlayableAIInfo> list = new List<QuestGenerateModel.PlayableAIInfo>();
+		List<QuestGenerateModel.PlayableAIInfo> aiInfoList = new List<QuestGenerateModel.PlayableAIInfo>();
 		if (generate == null || generate.summonPlayerAiInfoList == null)
 		{
-			return list;
+			return aiInfoList;
 		}
-		PickUpPlayableAIInfoList(generate.summonPlayerAiInfoList, card, list);
-		return list;
+		PickUpPlayableAIInfoList(generate.summonPlayerAiInfoList, card, aiInfoList);
+		return aiInfoList;
 	}
 
 	public QuestGenerateModel.ExtraCameraInfo GetExtraCameraInfo()
@@ -612,17 +612,17 @@ public partial class InGameManager : Singleton<InGameManager>
 
 	public UI_InGameHpGauge CreateHpGauge(string prefabName)
 	{
-		UnityEngine.Object original = Resources.Load("UI/Prefabs/UI_InGameHpGauge" + prefabName);
-		m_hpGaugeObject = (UnityEngine.Object.Instantiate(original) as GameObject);
-		UI_InGameHpGauge component = m_hpGaugeObject.GetComponent<UI_InGameHpGauge>();
-		component.transform.parent = InGameUI.transform;
-		component.transform.localPosition = Vector3.zero;
-		component.transform.localScale = Vector3.one;
+		UnityEngine.Object prefab = Resources.Load("UI/Prefabs/UI_InGameHpGauge" + prefabName);
+		m_hpGaugeObject = (UnityEngine.Object.Instantiate(prefab) as GameObject);
+		UI_InGameHpGauge hpGauge = m_hpGaugeObject.GetComponent<UI_InGameHpGauge>();
+		hpGauge.transform.parent = InGameUI.transform;
+		hpGauge.transform.localPosition = Vector3.zero;
+		hpGauge.transform.localScale = Vector3.one;
 		if (Singleton<InGameEventObserver>.IsValid())
 		{
 			Singleton<InGameEventObserver>.I.NotifyEvent(new InGameEventChangeHandednessType(Singleton<GlobalDataManager>.I.m_Config.IsFriendIconLeft));
 		}
-		return component;
+		return hpGauge;
 	}
 
 	public void DestroyHpGauge()
