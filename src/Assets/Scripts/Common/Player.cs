@@ -563,12 +563,12 @@ public partial class Player : Character
 	private void InitializeShieldParam()
 	{
 		m_shieldLevel = 0;
-		bool flag = IsStyleJob();
-		if (IsSwordMaster() && flag)
+		bool isStyleJob = IsStyleJob();
+		if (IsSwordMaster() && isStyleJob)
 		{
 			InitializeSwordMasterShieldParam();
 		}
-		else if (IsAdvancedLancer() && flag)
+		else if (IsAdvancedLancer() && isStyleJob)
 		{
 			InitializeAdvancedLancerShieldParam();
 		}
@@ -663,10 +663,10 @@ public partial class Player : Character
 	protected void CreateShieldEffect()
 	{
 		DeleteShieldEffect();
-		int num = 1334;
+		int shieldEffectId = 1334;
 		if (LancerImproveEnable)
 		{
-			num = 4173;
+			shieldEffectId = 4173;
 			Singleton<SoundManager>.I.PlaySE(SoundManager.SE.skill_ch_L_01.ToString(), false);
 		}
 		if (HasGuardField)
@@ -674,10 +674,10 @@ public partial class Player : Character
 			PassiveSkill.GuardField currentGuardFieldData = GetCurrentGuardFieldData();
 			if (currentGuardFieldData != null)
 			{
-				num = currentGuardFieldData.shieldEffectId;
+				shieldEffectId = currentGuardFieldData.shieldEffectId;
 			}
 		}
-		m_ShieldEffect = Singleton<EffectManager>.I.Create(num, myTransform);
+		m_ShieldEffect = Singleton<EffectManager>.I.Create(shieldEffectId, myTransform);
 		m_ShieldEffect.Parent = myTransform;
 		m_ShieldEffect.LocalPosition = Vector3.zero;
 		m_ShieldEffect.isDependRotation = false;
@@ -782,38 +782,38 @@ public partial class Player : Character
 			}
 		}
 		Color color = CalculateShieldEffectColor(m_ShieldEffectDefaultColor, CalculateShieldEffectColorRate());
-		foreach (ParticleSystem particle2 in m_ShieldEffect.particles)
+		foreach (ParticleSystem particle in m_ShieldEffect.particles)
 		{
-			if (!(particle2.name != "Ig_ring_A") || !(particle2.name != "Ig_ring_B"))
+			if (!(particle.name != "Ig_ring_A") || !(particle.name != "Ig_ring_B"))
 			{
 				continue;
 			}
-			if (particle2.name != "damagemax_onoff")
+			if (particle.name != "damagemax_onoff")
 			{
-				ChangeShieldEffectColor(particle2, color);
+				ChangeShieldEffectColor(particle, color);
 			}
 		}
 		if (m_shieldType != ShieldType.ADV_LANCER_GUARD)
 		{
 			return;
 		}
-		bool flag = m_rejectBurstParam.IsAccumulationMaxDamage() && burstSkillGaugeController.CanPlay;
+		bool showDamageMax = m_rejectBurstParam.IsAccumulationMaxDamage() && burstSkillGaugeController.CanPlay;
 		color = CalculateShieldEffectColor(m_RejectBurstEffectDefaultColor, CalculateShieldEffectColorRate());
-		foreach (ParticleSystem particle3 in m_ShieldEffect.particles)
+		foreach (ParticleSystem particle in m_ShieldEffect.particles)
 		{
-			if (particle3.name == "damagemax_onoff")
+			if (particle.name == "damagemax_onoff")
 			{
-				if (flag != particle3.isPlaying)
+				if (showDamageMax != particle.isPlaying)
 				{
-					ChangeShieldEffectColor(particle3, color);
-					if (flag)
+					ChangeShieldEffectColor(particle, color);
+					if (showDamageMax)
 					{
-						particle3.Play();
+						particle.Play();
 					}
 					else
 					{
-						particle3.Clear();
-						particle3.Stop();
+						particle.Clear();
+						particle.Stop();
 					}
 				}
 			}
@@ -902,8 +902,8 @@ public partial class Player : Character
 		{
 			if (EquipWeapon.HasChangeAppearance())
 			{
-				float num = skillRecastTimer[2];
-				if (num > 0f && !EquipWeapon.IsChangeAppearanceActive())
+				float recastTime = skillRecastTimer[2];
+				if (recastTime > 0f && !EquipWeapon.IsChangeAppearanceActive())
 				{
 					EquipWeapon.ChangeAppearance(WeaponAppearance.AppearanceIndex.DEFAULT);
 				}
@@ -925,16 +925,16 @@ public partial class Player : Character
 
 	private void UpdateCoolTime()
 	{
-		bool flag = false;
+		bool isCoolTimeEnded = false;
 		for (int i = 0; i < 4; i++)
 		{
 			if (enableSkillCoolTime[i] && !(skillRecastTimer[i] > 0f))
 			{
 				enableSkillCoolTime[i] = false;
-				flag = true;
+				isCoolTimeEnded = true;
 			}
 		}
-		if (flag)
+		if (isCoolTimeEnded)
 		{
 			UserController userController = controller as UserController;
 			if (!(userController == null))
