@@ -829,12 +829,12 @@ public class UnitModel : BaseModel
 		{
 			get
 			{
-				int num = Util.DtoI((double)this.Atk * (1.0 + (double)this.SkillAddAtkRate) + (double)this.SkillAddAtkValue);
+				int skilledAtk = Util.DtoI((double)this.Atk * (1.0 + (double)this.SkillAddAtkRate) + (double)this.SkillAddAtkValue);
 				if (this.Card != null && this.Card.IsAdvancedJob)
 				{
-					num += this.TownAddAtk;
+					skilledAtk += this.TownAddAtk;
 				}
-				return Mathf.Max(0, num);
+				return Mathf.Max(0, skilledAtk);
 			}
 		}
 
@@ -1678,13 +1678,13 @@ public class UnitModel : BaseModel
 				this.m_passiveSkills.Add(this.m_exboardPassiveSkills[k]);
 			}
 			UserStatusModel.AddParameter addParameter = (this.UserTownParam != null) ? this.UserTownParam : Singleton<GlobalDataManager>.I.m_Player.addParameter;
-			bool flag = Singleton<InGameManager>.IsValid() && Singleton<InGameManager>.I.generate.handicap.IsNoTown;
-			List<UserStatusModel.AddPassiveSkill> list = (!flag) ? addParameter.addPS : null;
-			if (list != null)
+			bool isNoTown = Singleton<InGameManager>.IsValid() && Singleton<InGameManager>.I.generate.handicap.IsNoTown;
+			List<UserStatusModel.AddPassiveSkill> townPassiveSkills = (!isNoTown) ? addParameter.addPS : null;
+			if (townPassiveSkills != null)
 			{
-				for (int l = 0; l < list.Count; l++)
+				for (int l = 0; l < townPassiveSkills.Count; l++)
 				{
-					UserStatusModel.AddPassiveSkill addPassiveSkill = list[l];
+					UserStatusModel.AddPassiveSkill addPassiveSkill = townPassiveSkills[l];
 					if (addPassiveSkill != null)
 					{
 						if ((int)addPassiveSkill.psAdvancedJobLevel <= level)
@@ -1762,15 +1762,15 @@ public class UnitModel : BaseModel
 				List<UserStatusModel.AddUserPassiveSkill> playerExtraAddPassiveSkills = Singleton<InGameManager>.I.generate.playerExtraAddPassiveSkills;
 				if (playerExtraAddPassiveSkills != null)
 				{
-					foreach (UserStatusModel.AddUserPassiveSkill current in playerExtraAddPassiveSkills)
+					foreach (UserStatusModel.AddUserPassiveSkill userPassiveSkill in playerExtraAddPassiveSkills)
 					{
-						if (current.userId == 0 || current.userId == this.Card.uId)
+						if (userPassiveSkill.userId == 0 || userPassiveSkill.userId == this.Card.uId)
 						{
-							foreach (UserStatusModel.AddPassiveSkill current2 in current.passiveSkillList)
+							foreach (UserStatusModel.AddPassiveSkill extraPassiveSkill in userPassiveSkill.passiveSkillList)
 							{
-								if (current2.psAdvancedJobLevel == null || (int)current2.psAdvancedJobLevel <= level)
+								if (extraPassiveSkill.psAdvancedJobLevel == null || (int)extraPassiveSkill.psAdvancedJobLevel <= level)
 								{
-									this.m_passiveSkills.Add(new PassiveSkill(current2));
+									this.m_passiveSkills.Add(new PassiveSkill(extraPassiveSkill));
 								}
 							}
 						}
@@ -1882,21 +1882,21 @@ public class UnitModel : BaseModel
 			this.m_CachedSkillParamExtWithoutAcs.atk = this.m_CachedSkillParamExt.atk;
 			this.m_CachedSkillParamExtWithoutAcs.def = this.m_CachedSkillParamExt.def;
 			this.m_CachedSkillParamExtWithoutAcs.hit = this.m_CachedSkillParamExt.hit;
-			using (List<PassiveSkill>.Enumerator enumerator = this.m_accessoryPassiveSkills.GetEnumerator())
+			using (List<PassiveSkill>.Enumerator accessoryEnumerator = this.m_accessoryPassiveSkills.GetEnumerator())
 			{
-				while (enumerator.MoveNext())
+				while (accessoryEnumerator.MoveNext())
 				{
-					PassiveSkill current2 = enumerator.Current;
-					this.m_CachedSkillParamWithoutAcs.hp -= current2.HpUpRate;
-					this.m_CachedSkillParamWithoutAcs.sp -= current2.SpUpRate;
-					this.m_CachedSkillParamWithoutAcs.atk -= current2.AtkUpRate;
-					this.m_CachedSkillParamWithoutAcs.def -= current2.DefUpRate;
-					this.m_CachedSkillParamWithoutAcs.hit -= current2.HitUpRate;
-					this.m_CachedSkillParamExtWithoutAcs.hp -= current2.HpUpValue;
-					this.m_CachedSkillParamExtWithoutAcs.sp -= current2.SpUpValue;
-					this.m_CachedSkillParamExtWithoutAcs.atk -= current2.AtkUpValue;
-					this.m_CachedSkillParamExtWithoutAcs.def -= current2.DefUpValue;
-					this.m_CachedSkillParamExtWithoutAcs.hit -= current2.HitUpValue;
+					PassiveSkill accessorySkill = accessoryEnumerator.Current;
+					this.m_CachedSkillParamWithoutAcs.hp -= accessorySkill.HpUpRate;
+					this.m_CachedSkillParamWithoutAcs.sp -= accessorySkill.SpUpRate;
+					this.m_CachedSkillParamWithoutAcs.atk -= accessorySkill.AtkUpRate;
+					this.m_CachedSkillParamWithoutAcs.def -= accessorySkill.DefUpRate;
+					this.m_CachedSkillParamWithoutAcs.hit -= accessorySkill.HitUpRate;
+					this.m_CachedSkillParamExtWithoutAcs.hp -= accessorySkill.HpUpValue;
+					this.m_CachedSkillParamExtWithoutAcs.sp -= accessorySkill.SpUpValue;
+					this.m_CachedSkillParamExtWithoutAcs.atk -= accessorySkill.AtkUpValue;
+					this.m_CachedSkillParamExtWithoutAcs.def -= accessorySkill.DefUpValue;
+					this.m_CachedSkillParamExtWithoutAcs.hit -= accessorySkill.HitUpValue;
 				}
 			}
 		}
@@ -1904,8 +1904,8 @@ public class UnitModel : BaseModel
 		public CardModel.Param GetAccessoriesAddParameter(List<AccessoryModel.Param> accessories, int advancedJobLevel)
 		{
 			CardModel.Param param = new CardModel.Param();
-			UnitModel.Param.SkillParamInfo skillParamInfo = new UnitModel.Param.SkillParamInfo();
-			UnitModel.Param.SkillParamInfo skillParamInfo2 = new UnitModel.Param.SkillParamInfo();
+			UnitModel.Param.SkillParamInfo skillUpRate = new UnitModel.Param.SkillParamInfo();
+			UnitModel.Param.SkillParamInfo skillUpValue = new UnitModel.Param.SkillParamInfo();
 			param.hp = 0;
 			param.sp = 0;
 			param.atk = 0;
@@ -1915,47 +1915,47 @@ public class UnitModel : BaseModel
 			{
 				return param;
 			}
-			skillParamInfo.hp = this.SkillAddHPWithoutAcsRate;
-			skillParamInfo.sp = this.SkillAddSPWithoutAcsRate;
-			skillParamInfo.atk = this.SkillAddAtkWithoutAcsRate;
-			skillParamInfo.def = this.SkillAddDefWithoutAcsRate;
-			skillParamInfo.hit = this.SkillAddHitWithoutAcsRate;
-			skillParamInfo2.hp = this.SkillAddHPWithoutAcsValue;
-			skillParamInfo2.sp = this.SkillAddSPWithoutAcsValue;
-			skillParamInfo2.atk = this.SkillAddAtkWithoutAcsValue;
-			skillParamInfo2.def = this.SkillAddDefWithoutAcsValue;
-			skillParamInfo2.hit = this.SkillAddHitWithoutAcsValue;
+			skillUpRate.hp = this.SkillAddHPWithoutAcsRate;
+			skillUpRate.sp = this.SkillAddSPWithoutAcsRate;
+			skillUpRate.atk = this.SkillAddAtkWithoutAcsRate;
+			skillUpRate.def = this.SkillAddDefWithoutAcsRate;
+			skillUpRate.hit = this.SkillAddHitWithoutAcsRate;
+			skillUpValue.hp = this.SkillAddHPWithoutAcsValue;
+			skillUpValue.sp = this.SkillAddSPWithoutAcsValue;
+			skillUpValue.atk = this.SkillAddAtkWithoutAcsValue;
+			skillUpValue.def = this.SkillAddDefWithoutAcsValue;
+			skillUpValue.hit = this.SkillAddHitWithoutAcsValue;
 			List<PassiveSkill> accessoriesPassiveSkillList = AccessoryModel.GetAccessoriesPassiveSkillList(this.m_CachedCard.cId, accessories, advancedJobLevel);
 			using (List<PassiveSkill>.Enumerator enumerator = accessoriesPassiveSkillList.GetEnumerator())
 			{
 				while (enumerator.MoveNext())
 				{
 					PassiveSkill current = enumerator.Current;
-					skillParamInfo.hp += current.HpUpRate;
-					skillParamInfo.sp += current.SpUpRate;
-					skillParamInfo.atk += current.AtkUpRate;
-					skillParamInfo.def += current.DefUpRate;
-					skillParamInfo.hit += current.HitUpRate;
-					skillParamInfo2.hp += current.HpUpValue;
-					skillParamInfo2.sp += current.SpUpValue;
-					skillParamInfo2.atk += current.AtkUpValue;
-					skillParamInfo2.def += current.DefUpValue;
-					skillParamInfo2.hit += current.HitUpValue;
+					skillUpRate.hp += current.HpUpRate;
+					skillUpRate.sp += current.SpUpRate;
+					skillUpRate.atk += current.AtkUpRate;
+					skillUpRate.def += current.DefUpRate;
+					skillUpRate.hit += current.HitUpRate;
+					skillUpValue.hp += current.HpUpValue;
+					skillUpValue.sp += current.SpUpValue;
+					skillUpValue.atk += current.AtkUpValue;
+					skillUpValue.def += current.DefUpValue;
+					skillUpValue.hit += current.HitUpValue;
 				}
 			}
-			param.hp = this.HP + Util.DtoI((double)this.HP * (double)skillParamInfo.hp + (double)skillParamInfo2.hp);
-			param.sp = this.SP + Util.DtoI((double)this.SP * (double)skillParamInfo.sp + (double)skillParamInfo2.sp);
+			param.hp = this.HP + Util.DtoI((double)this.HP * (double)skillUpRate.hp + (double)skillUpValue.hp);
+			param.sp = this.SP + Util.DtoI((double)this.SP * (double)skillUpRate.sp + (double)skillUpValue.sp);
 			if (this.Card.IsAdvancedJob)
 			{
-				param.atk = Util.DtoI((double)this.Atk * (1.0 + (double)this.TownAddAtkRate + (double)skillParamInfo.atk) + (double)skillParamInfo2.atk);
+				param.atk = Util.DtoI((double)this.Atk * (1.0 + (double)this.TownAddAtkRate + (double)skillUpRate.atk) + (double)skillUpValue.atk);
 			}
 			else
 			{
-				param.atk = Util.DtoI((double)this.Atk * (1.0 + (double)skillParamInfo.atk) + (double)skillParamInfo2.atk);
+				param.atk = Util.DtoI((double)this.Atk * (1.0 + (double)skillUpRate.atk) + (double)skillUpValue.atk);
 			}
-			param.def = Util.DtoI((double)this.Def * (1.0 + (double)skillParamInfo.def) + (double)skillParamInfo2.def);
-			param.hit = Util.DtoI((double)this.Hit * (1.0 + (double)skillParamInfo.hit) + (double)skillParamInfo2.hit);
-			param.agi = Util.DtoI((double)this.Agi * (1.0 + (double)skillParamInfo.agi) + (double)skillParamInfo2.agi);
+			param.def = Util.DtoI((double)this.Def * (1.0 + (double)skillUpRate.def) + (double)skillUpValue.def);
+			param.hit = Util.DtoI((double)this.Hit * (1.0 + (double)skillUpRate.hit) + (double)skillUpValue.hit);
+			param.agi = Util.DtoI((double)this.Agi * (1.0 + (double)skillUpRate.agi) + (double)skillUpValue.agi);
 			param.hp -= this.SkilledHPWithoutAcs;
 			param.sp -= this.SkilledSPWithoutAcs;
 			param.atk -= this.SkilledAtkWithoutAcs;
