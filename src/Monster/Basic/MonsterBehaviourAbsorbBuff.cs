@@ -79,11 +79,11 @@ public class MonsterBehaviourAbsorbBuff : MonsterBehaviour
             return;
 
         // 吸収エフェクトと輪っかの演出
-        var effect1 = Singleton<EffectManager>.I.Create(2065, character.myTransform);
-        effect1.Parent = character.myTransform;
+        var absorbEffect = Singleton<EffectManager>.I.Create(2065, character.myTransform);
+        absorbEffect.Parent = character.myTransform;
 
-        var effect2 = Singleton<EffectManager>.I.Create(2833, owner.myTransform);
-        effect2.Parent = owner.myTransform;
+        var ringEffect = Singleton<EffectManager>.I.Create(2833, owner.myTransform);
+        ringEffect.Parent = owner.myTransform;
     }
 
     public void BuffAbsorb()
