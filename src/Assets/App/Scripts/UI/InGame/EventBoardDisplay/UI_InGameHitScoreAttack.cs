@@ -224,10 +224,10 @@ public class UI_InGameHitScoreAttack : QuestTypeEventListener
     public override void Setup(QuestGenerateModel.Param generate)
     {
         // 情報設定
-        var generate2 = InGameManager.I.generate;
-        m_info = generate2.hitScoreAttackInfo;
-        m_gauge = generate2.hitScoreAttackInfo.gaugeDefault;
-        m_model.Setup(generate2);
+        var inGameGenerate = InGameManager.I.generate;
+        m_info = inGameGenerate.hitScoreAttackInfo;
+        m_gauge = inGameGenerate.hitScoreAttackInfo.gaugeDefault;
+        m_model.Setup(inGameGenerate);
 
         // ステートコンテキストを作成
         SetupStateContext();
@@ -239,7 +239,7 @@ public class UI_InGameHitScoreAttack : QuestTypeEventListener
 
         // ステージから、敵のスコア、キルゲージの最低単位を求める。
         // 現状、ドロップアイテムが1度の攻撃で加算するものが決まっている。
-        var enemies = generate2.stageDatas.SelectMany(s => s.stageEnemyParams).ToList();
+        var enemies = inGameGenerate.stageDatas.SelectMany(s => s.stageEnemyParams).ToList();
         var nums = enemies.Select(e => e.scoreVal1_2).Concat(enemies.Select(e => e.scoreVal2)).Where(val => val != 0);
         var min = int.MaxValue;
 
