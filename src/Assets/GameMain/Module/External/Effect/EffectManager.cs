@@ -72,10 +72,10 @@ public partial class EffectManager : Singleton<EffectManager>
 				EffectController effectController = cachedEffects.Dequeue();
 				if(effectController == null)
 					continue;
-				GameObject gameObject = effectController.gameObject;
-				if(gameObject == null)
+				GameObject effectObject = effectController.gameObject;
+				if(effectObject == null)
 					continue;
-				GameObject.Destroy(gameObject);
+				GameObject.Destroy(effectObject);
 			}
 		}
 	}
