@@ -6,7 +6,7 @@ public class UnitModel : BaseModel
 {
 	public static List<int> GetEffectIds(List<UnitModel.Param> units)
 	{
-		List<int> list = new List<int>();
+		List<int> effectIds = new List<int>();
 		foreach (UnitModel.Param unit in units)
 		{
 			if (unit == null)
@@ -14,15 +14,15 @@ public class UnitModel : BaseModel
 				continue;
 			}
 			unit.SetupPassiveSkill(false);
-			list.AddRange(unit.GetPassiveSkilEffectIds());
+			effectIds.AddRange(unit.GetPassiveSkilEffectIds());
 			if (unit.Card != null)
 			{
 				if (unit.Card.defaultData != null)
 				{
-					list.AddRange(UnitModel.GetEffectIdsInDefaultData(unit.Card.GetDefaultData(0)));
+					effectIds.AddRange(UnitModel.GetEffectIdsInDefaultData(unit.Card.GetDefaultData(0)));
 					if (unit.Card.WeaponSubType != 0)
 					{
-						list.AddRange(UnitModel.GetEffectIdsInDefaultData(unit.Card.GetDefaultData(unit.Card.WeaponSubType)));
+						effectIds.AddRange(UnitModel.GetEffectIdsInDefaultData(unit.Card.GetDefaultData(unit.Card.WeaponSubType)));
 					}
 				}
 				CardModel.Param.ExtendData extendData = unit.GetExtendData();
@@ -30,65 +30,65 @@ public class UnitModel : BaseModel
 				{
 					if (0 < extendData.runEffect)
 					{
-						list.Add(extendData.runEffect);
+						effectIds.Add(extendData.runEffect);
 					}
 					if (0 < extendData.chargeData.chargeEffects.Count)
 					{
 						for (int i = 0; i < extendData.chargeData.chargeEffects.Count; i++)
 						{
-							list.Add(extendData.chargeData.chargeEffects[i]);
+							effectIds.Add(extendData.chargeData.chargeEffects[i]);
 						}
 					}
 				}
 				switch (unit.Card.WeaponType)
 				{
 				case Refer.WeaponType.Berserker:
-					list.Add(QuestGenerateModel.ActionSkill.SpecialActionGaugeEffectId);
-					list.Add(QuestGenerateModel.ActionSkill.SpecialActionGaugePlayerEffectId);
-					list.Add(QuestGenerateModel.ActionSkill.SpecialActionChargeEffectId);
+					effectIds.Add(QuestGenerateModel.ActionSkill.SpecialActionGaugeEffectId);
+					effectIds.Add(QuestGenerateModel.ActionSkill.SpecialActionGaugePlayerEffectId);
+					effectIds.Add(QuestGenerateModel.ActionSkill.SpecialActionChargeEffectId);
 					break;
 				case Refer.WeaponType.Rod:
-					list.Add(QuestGenerateModel.ActionSkill.SpecialActionGaugeEffectId);
-					list.Add(QuestGenerateModel.ActionSkill.SpecialActionGaugePlayerEffectId);
-					list.Add(QuestGenerateModel.ActionSkill.SpecialActionChargeEffectId);
-					list.Add(QuestGenerateModel.ActionSkill.SpecialActionChargeEffectIdForRod);
+					effectIds.Add(QuestGenerateModel.ActionSkill.SpecialActionGaugeEffectId);
+					effectIds.Add(QuestGenerateModel.ActionSkill.SpecialActionGaugePlayerEffectId);
+					effectIds.Add(QuestGenerateModel.ActionSkill.SpecialActionChargeEffectId);
+					effectIds.Add(QuestGenerateModel.ActionSkill.SpecialActionChargeEffectIdForRod);
 					break;
 				default:
 					if (unit.Card.IsStyleJob)
 					{
-						list.Add(QuestGenerateModel.ActionSkill.SpecialActionGaugeEffectId);
-						list.Add(QuestGenerateModel.ActionSkill.SpecialActionGaugePlayerEffectId);
-						list.Add(QuestGenerateModel.ActionSkill.SpecialActionChargeEffectId);
+						effectIds.Add(QuestGenerateModel.ActionSkill.SpecialActionGaugeEffectId);
+						effectIds.Add(QuestGenerateModel.ActionSkill.SpecialActionGaugePlayerEffectId);
+						effectIds.Add(QuestGenerateModel.ActionSkill.SpecialActionChargeEffectId);
 					}
 					break;
 				}
 			}
 			if (unit.Weapon != null)
 			{
-				list.AddRange(unit.Weapon.GetEffectIds());
+				effectIds.AddRange(unit.Weapon.GetEffectIds());
 			}
 		}
-		return list;
+		return effectIds;
 	}
 
 	private static List<int> GetEffectIdsInDefaultData(CardModel.Param.DefaultData defaultData)
 	{
-		List<int> list = new List<int>();
+		List<int> effectIds = new List<int>();
 		if (defaultData != null)
 		{
 			if (0 < defaultData.runEffect)
 			{
-				list.Add(defaultData.runEffect);
+				effectIds.Add(defaultData.runEffect);
 			}
 			if (defaultData.chargeData != null && defaultData.chargeData.chargeEffects != null)
 			{
 				for (int i = 0; i < defaultData.chargeData.chargeEffects.Count; i++)
 				{
-					list.Add(defaultData.chargeData.chargeEffects[i]);
+					effectIds.Add(defaultData.chargeData.chargeEffects[i]);
 				}
 			}
 		}
-		return list;
+		return effectIds;
 	}
 
 	public static void GetSeNameList(List<UnitModel.Param> units, List<string> o_seNameList)
@@ -1967,7 +1967,7 @@ public class UnitModel : BaseModel
 
 		public List<int> GetPassiveSkilEffectIds()
 		{
-			List<int> list = new List<int>();
+			List<int> effectIds = new List<int>();
 			if (this.m_passiveSkills != null)
 			{
 				using (List<PassiveSkill>.Enumerator enumerator = this.m_passiveSkills.GetEnumerator())
@@ -1975,7 +1975,7 @@ public class UnitModel : BaseModel
 					while (enumerator.MoveNext())
 					{
 						PassiveSkill current = enumerator.Current;
-						list.AddRange(current.GetEffectIds());
+						effectIds.AddRange(current.GetEffectIds());
 					}
 				}
 			}
@@ -1986,11 +1986,11 @@ public class UnitModel : BaseModel
 					while (accessoryEnumerator.MoveNext())
 					{
 						PassiveSkill accessorySkill = accessoryEnumerator.Current;
-						list.AddRange(accessorySkill.GetEffectIds());
+						effectIds.AddRange(accessorySkill.GetEffectIds());
 					}
 				}
 			}
-			return list;
+			return effectIds;
 		}
 
 		public List<string> GetPassiveSkillMotion(bool bPath)
