@@ -627,8 +627,8 @@ public partial class Character : StageObject
     {
         AttackTable.HitData hit = null;
         Refer.AbnormalState abnormal = Refer.AbnormalState.None;
-        int val1 = 0;
-        int val2 = 0;
+        int weaponStatVal1 = 0;
+        int weaponStatVal2 = 0;
 
         if (isFaint)
         {
@@ -681,8 +681,8 @@ public partial class Character : StageObject
             {
                 WeaponModel.Param param = chara.EquipWeapon.param;
 
-                val1 = param.statVal1;
-                val2 = param.statVal2;
+                weaponStatVal1 = param.statVal1;
+                weaponStatVal2 = param.statVal2;
                 abnormal = (Refer.AbnormalState)param.stat;
             }
         }
@@ -706,19 +706,19 @@ public partial class Character : StageObject
                     break;
                 case Refer.AbnormalState.Flame:             // 炎.
                     if (this.defence.IsPreventStatusAilments == false && (blockValue != 0 || isDebuffStatusDown))
-                        return this.SetupBurning(hit, isFromHit, val1, val2, attacker);
+                        return this.SetupBurning(hit, isFromHit, weaponStatVal1, weaponStatVal2, attacker);
                     break;
                 case Refer.AbnormalState.Freeze:            // 凍結.
                     if (this.defence.IsPreventStatusAilments == false && (blockValue != 0 || isDebuffStatusDown))
-                        return this.Freeze(hit, isFromHit, val1, val2, attacker);
+                        return this.Freeze(hit, isFromHit, weaponStatVal1, weaponStatVal2, attacker);
                     break;
                 case Refer.AbnormalState.DevilFreeze:       // デビル凍結(HPが２０％以下になると発動する凍結効果.)
                     if (this.defence.IsPreventStatusAilments == false && (blockValue != 0 || isDebuffStatusDown))
-                        return this.DevilFreeze(hit, isFromHit, val1, val2, attacker);
+                        return this.DevilFreeze(hit, isFromHit, weaponStatVal1, weaponStatVal2, attacker);
                     break;
                 case Refer.AbnormalState.Poison:            // 毒.
                     if (this.defence.IsPreventStatusAilments == false && (blockValue != 0 || isDebuffStatusDown))
-                        return this.Poison(hit, isFromHit, val1, val2, attacker);
+                        return this.Poison(hit, isFromHit, weaponStatVal1, weaponStatVal2, attacker);
                     break;
                 case Refer.AbnormalState.SuperiorPoison:    // 猛毒.
                     if (this.defence.IsPreventStatusAilments == false && (blockValue != 0 || isDebuffStatusDown))
@@ -726,39 +726,39 @@ public partial class Character : StageObject
                     break;
                 case Refer.AbnormalState.SpPoison:          // SP毒.
                     if (this.defence.IsPreventStatusAilments == false && (blockValue != 0 || isDebuffStatusDown))
-                        return this.SpPoison(hit, isFromHit, val1, attacker);
+                        return this.SpPoison(hit, isFromHit, weaponStatVal1, attacker);
                     break;
                 case Refer.AbnormalState.Shock:             // 衝撃.
                     if (this.defence.IsPreventStatusAilments == false && (blockValue != 0 || isDebuffStatusDown))
-                        return this.Shock(hit, isFromHit, val1, val2, attacker);
+                        return this.Shock(hit, isFromHit, weaponStatVal1, weaponStatVal2, attacker);
                     break;
                 case Refer.AbnormalState.DontMove:          // 拘束.
                     if (this.defence.IsPreventStatusAilments == false && (blockValue != 0 || isDebuffStatusDown))
-                        return this.DontMove(hit, isFromHit, val1, val2, attacker);
+                        return this.DontMove(hit, isFromHit, weaponStatVal1, weaponStatVal2, attacker);
                     break;
                 case Refer.AbnormalState.Slow:              // 減速.
                     if (this.defence.IsPreventStatusAilments == false && (blockValue != 0 || isDebuffStatusDown))
-                        return this.SpeedDown(hit, isFromHit, val1, val2, attacker);
+                        return this.SpeedDown(hit, isFromHit, weaponStatVal1, weaponStatVal2, attacker);
                     break;
                 case Refer.AbnormalState.Sleep:             // 睡眠.
                     if (this.defence.IsPreventStatusAilments == false && (blockValue != 0 || isDebuffStatusDown))
-                        return this.Sleep(hit, isFromHit, val1, val2, attacker);
+                        return this.Sleep(hit, isFromHit, weaponStatVal1, weaponStatVal2, attacker);
                     break;
                 case Refer.AbnormalState.Confusion:         // 混乱.
                     if (this.defence.IsPreventStatusAilments == false && (blockValue != 0 || isDebuffStatusDown))
-                        return this.Confusion(hit, isFromHit, val1, val2);
+                        return this.Confusion(hit, isFromHit, weaponStatVal1, weaponStatVal2);
                     break;
                 case Refer.AbnormalState.ChocolateCovered:  // チョコがけ状態.
                     if (this.defence.IsPreventStatusAilments == false && (blockValue != 0 || isDebuffStatusDown))
-                        return this.ChocolateCovered(hit, isFromHit, val1, val2);
+                        return this.ChocolateCovered(hit, isFromHit, weaponStatVal1, weaponStatVal2);
                     break;
                 case Refer.AbnormalState.Infect:            // 細菌感染.
                     if (this.defence.IsPreventStatusAilments == false && (blockValue != 0 || isDebuffStatusDown))
-                        return this.Infect(hit, isFromHit, val1, val2, attacker);
+                        return this.Infect(hit, isFromHit, weaponStatVal1, weaponStatVal2, attacker);
                     break;
                 case Refer.AbnormalState.Stickiness:        // ネバネバ状態.
                     if (this.defence.IsPreventStatusAilments == false && (blockValue != 0 || isDebuffStatusDown))
-                        return this.Stickiness(hit, isFromHit, val2, attacker);
+                        return this.Stickiness(hit, isFromHit, weaponStatVal2, attacker);
                     break;
                 case Refer.AbnormalState.SuperiorSleep:    // 猛烈睡眠.
                     if (this.defence.IsPreventStatusAilments == false && (blockValue != 0 || isDebuffStatusDown))
@@ -770,7 +770,7 @@ public partial class Character : StageObject
                     break;
                 case Refer.AbnormalState.LockOn:           // 被ロックオン.
                     if (this.defence.IsPreventStatusAilments == false && (blockValue != 0 || isDebuffStatusDown))
-                        return this.LockOn(hit, isFromHit, val1, val2, attacker);
+                        return this.LockOn(hit, isFromHit, weaponStatVal1, weaponStatVal2, attacker);
                     break;
                 case Refer.AbnormalState.Dominant:         // 支配.
                     if (this.defence.IsPreventStatusAilments == false && (blockValue != 0 || isDebuffStatusDown))
@@ -778,35 +778,35 @@ public partial class Character : StageObject
                     break;
                 case Refer.AbnormalState.DebuffAtkDown:         // (デバフ)攻撃ダウン.
                     if (this.defence.StatusDebuffBlock.atkDown != 0)
-                      return this.DebuffSetup<CharacterStatusDebuffAtkDown>(hit, isFromHit, val1, val2, Refer.Status.DebuffAtkDown);
+                      return this.DebuffSetup<CharacterStatusDebuffAtkDown>(hit, isFromHit, weaponStatVal1, weaponStatVal2, Refer.Status.DebuffAtkDown);
                     break;
                 case Refer.AbnormalState.DebuffDefDown:         // (デバフ)防御ダウン.
                     if (this.defence.StatusDebuffBlock.defDown != 0)
-                      return this.DebuffSetup<CharacterStatusDebuffDefDown>(hit, isFromHit, val1, val2, Refer.Status.DebuffDefDown);
+                      return this.DebuffSetup<CharacterStatusDebuffDefDown>(hit, isFromHit, weaponStatVal1, weaponStatVal2, Refer.Status.DebuffDefDown);
                     break;
                 case Refer.AbnormalState.DebuffAllElementDown:         // (デバフ)全属性攻撃土防御ダウン.
                     if (this.defence.StatusDebuffBlock.allElementDown != 0)
-                      return this.DebuffSetup<CharacterStatusDebuffAllElementDown>(hit, isFromHit, val1, val2, Refer.Status.DebuffAllElementDown);
+                      return this.DebuffSetup<CharacterStatusDebuffAllElementDown>(hit, isFromHit, weaponStatVal1, weaponStatVal2, Refer.Status.DebuffAllElementDown);
                     break;
                 case Refer.AbnormalState.DebuffSprDown:         // (デバフ)魔法防御ダウン.
                     if (this.defence.StatusDebuffBlock.sprDown != 0)
-                      return this.DebuffSetup<CharacterStatusDebuffSprDown>(hit, isFromHit, val1, val2, Refer.Status.DebuffSprDown);
+                      return this.DebuffSetup<CharacterStatusDebuffSprDown>(hit, isFromHit, weaponStatVal1, weaponStatVal2, Refer.Status.DebuffSprDown);
                     break;
                 case Refer.AbnormalState.DebuffAllStatusDown:         // (デバフ)全ステータスダウン.
                     if (this.defence.StatusDebuffBlock.allStatusDown != 0)
-                      return this.DebuffSetup<CharacterStatusDebuffAllStatusDown>(hit, isFromHit, val1, val2, Refer.Status.DebuffAllStatusDown);
+                      return this.DebuffSetup<CharacterStatusDebuffAllStatusDown>(hit, isFromHit, weaponStatVal1, weaponStatVal2, Refer.Status.DebuffAllStatusDown);
                     break;
                 case Refer.AbnormalState.DebuffParamDown:         // (デバフ)ステータスダウン.
                     if (this.defence.StatusDebuffBlock.paramDown != 0)
-                      return this.DebuffSetup<CharacterStatusDebuffParamDown>(hit, isFromHit, val1, val2, Refer.Status.DebuffParamDown);
+                      return this.DebuffSetup<CharacterStatusDebuffParamDown>(hit, isFromHit, weaponStatVal1, weaponStatVal2, Refer.Status.DebuffParamDown);
                     break;
                 case Refer.AbnormalState.DebuffHealEnhanceBlock:         // (デバフ)回復と強化阻害.
                     if (this.defence.StatusDebuffBlock.healAndEnhanceBlock != 0)
-                      return this.DebuffSetup<CharacterStatusDebuffHealEnhanceBlock>(hit, isFromHit, val1, val2, Refer.Status.DebuffHealEnhanceBlock);
+                      return this.DebuffSetup<CharacterStatusDebuffHealEnhanceBlock>(hit, isFromHit, weaponStatVal1, weaponStatVal2, Refer.Status.DebuffHealEnhanceBlock);
                     break;
                 case Refer.AbnormalState.DebuffWeakBlockDown:         // 弱体ブロックダウン
                     if (this.defence.StatusDebuffBlock.weakBlockDown != 0)
-                      return this.DebuffSetup<CharacterStatusDebuffWeakBlockDown>(hit, isFromHit, val1, val2, Refer.Status.DebuffWeakBlockDown);
+                      return this.DebuffSetup<CharacterStatusDebuffWeakBlockDown>(hit, isFromHit, weaponStatVal1, weaponStatVal2, Refer.Status.DebuffWeakBlockDown);
                     break;
             }
         }
