@@ -28,9 +28,9 @@ public class AngleArea : AreaBase
 
 	private int lastCalcFrameCount = -1;
 
-	private List<Character> temporaryCacheInsideCharacters = new List<Character>(10);
+	private List<Character> temporaryCacheInsideCharacters = new List<Character>(TemporaryCapacityNum);
 
-	private List<StageObject> insideTargetableObject = new List<StageObject>(30);
+	private List<StageObject> insideTargetableObject = new List<StageObject>(TemporaryCapacityNumForTargetable);
 
 	protected void Awake()
 	{
@@ -179,7 +179,7 @@ public class AngleArea : AreaBase
 
 	public override List<StageObject> GetStageObjectsInside(Func<StageObject, StageObject, bool> filter = null)
 	{
-		List<StageObject> list = new List<StageObject>(10);
+		List<StageObject> insideObjects = new List<StageObject>(10);
 		if (Singleton<StageManager>.IsValid())
 		{
 			foreach (StageObject stageObject in Singleton<StageManager>.I.stageObjects)
@@ -190,11 +190,11 @@ public class AngleArea : AreaBase
 				}
 				if (IsInside(stageObject))
 				{
-					list.Add(stageObject);
+					insideObjects.Add(stageObject);
 				}
 			}
 		}
-		return list;
+		return insideObjects;
 	}
 
 	public List<PlacementObject> GetPlacementObjectsInside(ref List<PlacementObject> ret, Func<StageObject, PlacementObject, bool> filter = null)
@@ -245,7 +245,7 @@ public class AngleArea : AreaBase
 		}
 		if (Singleton<TownManager>.IsValid())
 		{
-			List<StageObject> list = new List<StageObject>();
+			List<StageObject> insideBuildings = new List<StageObject>();
 			List<StageObject> buildings = new List<StageObject>(Singleton<TownManager>.I.Buildings.ToArray());
 			foreach (StageObject building in buildings)
 			{
@@ -259,17 +259,17 @@ public class AngleArea : AreaBase
 				}
 				if (IsInside(building))
 				{
-					list.Add(building);
+					insideBuildings.Add(building);
 				}
 			}
-			return list;
+			return insideBuildings;
 		}
 		return new List<StageObject>();
 	}
 
 	public List<StageObject> GetPlayerCharaInside(Func<StageObject, StageObject, bool> filter = null)
 	{
-		List<StageObject> list = new List<StageObject>(10);
+		List<StageObject> insidePlayers = new List<StageObject>(10);
 		if (Singleton<CharacterManager>.IsValid())
 		{
 			foreach (Character item in Singleton<CharacterManager>.I.GetActiveFriends())
@@ -280,11 +280,11 @@ public class AngleArea : AreaBase
 				}
 				if (IsInside(item))
 				{
-					list.Add(item);
+					insidePlayers.Add(item);
 				}
 			}
 		}
-		return list;
+		return insidePlayers;
 	}
 
 	public bool FilterOwner(StageObject owner, StageObject chara)
