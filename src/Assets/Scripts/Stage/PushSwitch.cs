@@ -26,8 +26,7 @@ public class PushSwitch : SwitchBase
 		base.SetupQuestData(data);
 		if (data != null && data.generateData != null && !string.IsNullOrEmpty(data.generateData.variable))
 		{
-			string text = data.generateData.variable;
-			string[] variableEntries = text.Split('|');
+			string[] variableEntries = data.generateData.variable.Split('|');
 			foreach (string variableEntry in variableEntries)
 			{
 				if (!string.IsNullOrEmpty(variableEntry))
