@@ -241,8 +241,7 @@ public class UI_UnitSortList : MonoBehaviour
 
 	public void OnButton(GameObject buttonObj)
 	{
-		string text = ((UnityEngine.Object)buttonObj).name;
-		switch (text)
+		switch (buttonObj.name)
 		{
 		case "Button OK":
 			if (IsAllFilteringInWeaponType())
