@@ -134,36 +134,36 @@ public class UI_UnitSortList : MonoBehaviour
 			while (enumerator.MoveNext())
 			{
 				UIButtonMessage current = enumerator.Current;
-				if (((UnityEngine.Object)current).name == "Button Sort " + m_SortType)
+				if (current.name == "Button Sort " + m_SortType)
 				{
-					((Component)m_SpriteCursorType).transform.localPosition = m_ObjSortButtons.transform.localPosition + ((Component)current).transform.localPosition;
+					m_SpriteCursorType.transform.localPosition = m_ObjSortButtons.transform.localPosition + current.transform.localPosition;
 				}
-				if (((UnityEngine.Object)current).name.Contains("Button Filter "))
+				if (current.name.Contains("Button Filter "))
 				{
-					string filterName = ((UnityEngine.Object)current).name.Replace("Button Filter ", string.Empty);
+					string filterName = current.name.Replace("Button Filter ", string.Empty);
 					Param.FilterTypeCharacter filterType = (Param.FilterTypeCharacter)(int)Enum.Parse(typeof(Param.FilterTypeCharacter), filterName);
-					SetFilterButton(((Component)current).gameObject, !m_FilterTypes.Contains(filterType));
+					SetFilterButton(current.gameObject, !m_FilterTypes.Contains(filterType));
 				}
-				if (!((UnityEngine.Object)current).name.Contains("Button Filter2 "))
+				if (!current.name.Contains("Button Filter2 "))
 				{
 					continue;
 				}
-				string filter2Name = ((UnityEngine.Object)current).name.Replace("Button Filter2 ", string.Empty);
+				string filter2Name = current.name.Replace("Button Filter2 ", string.Empty);
 				Param.FilterTypeCharacter filter2Type = (Param.FilterTypeCharacter)(int)Enum.Parse(typeof(Param.FilterTypeCharacter), filter2Name);
-				SetFilterButton(((Component)current).gameObject, !m_FilterTypes.Contains(filter2Type));
+				SetFilterButton(current.gameObject, !m_FilterTypes.Contains(filter2Type));
 			}
 		}
 		switch (m_SortOrder)
 		{
 		case Param.SortOrder.Desc:
-			((Component)m_SpriteCursorOrder).transform.localPosition = ((Component)m_ButtonOrderDesc).transform.localPosition;
+			m_SpriteCursorOrder.transform.localPosition = m_ButtonOrderDesc.transform.localPosition;
 			break;
 		case Param.SortOrder.Asc:
 		default:
-			((Component)m_SpriteCursorOrder).transform.localPosition = ((Component)m_ButtonOrderAsc).transform.localPosition;
+			m_SpriteCursorOrder.transform.localPosition = m_ButtonOrderAsc.transform.localPosition;
 			break;
 		}
-		if ((UnityEngine.Object)m_ToggleShowFavoriteOnly != (UnityEngine.Object)null)
+		if (m_ToggleShowFavoriteOnly != null)
 		{
 			m_ToggleShowFavoriteOnly.IsValid = m_ShowFavoriteOnlyOld;
 		}
@@ -287,19 +287,19 @@ public class UI_UnitSortList : MonoBehaviour
 			return;
 		case "Button Order Asc":
 			m_SortOrder = Param.SortOrder.Asc;
-			((Component)m_SpriteCursorOrder).transform.localPosition = ((Component)m_ButtonOrderAsc).transform.localPosition;
+			m_SpriteCursorOrder.transform.localPosition = m_ButtonOrderAsc.transform.localPosition;
 			return;
 		case "Button Order Desc":
 			m_SortOrder = Param.SortOrder.Desc;
-			((Component)m_SpriteCursorOrder).transform.localPosition = ((Component)m_ButtonOrderDesc).transform.localPosition;
+			m_SpriteCursorOrder.transform.localPosition = m_ButtonOrderDesc.transform.localPosition;
 			return;
 		case "Button Reset Filter":
 			m_FilterTypes.Clear();
 			foreach (UIButtonMessage current in base.gameObject.GetComponentsInChildren<UIButtonMessage>(true))
 			{
-				if (((UnityEngine.Object)current).name.Contains("Button Filter "))
+				if (current.name.Contains("Button Filter "))
 				{
-					SetFilterButton(((Component)current).gameObject, flag: true);
+					SetFilterButton(current.gameObject, flag: true);
 				}
 			}
 			SetAllOpenFilterWindowButtons();
@@ -311,17 +311,17 @@ public class UI_UnitSortList : MonoBehaviour
 			SetAllSubWindowButtons(isSetOn: false);
 			return;
 		}
-		if (((UnityEngine.Object)buttonObj).name.Contains("Button Sort "))
+		if (buttonObj.name.Contains("Button Sort "))
 		{
-			string sortName = ((UnityEngine.Object)buttonObj).name.Replace("Button Sort ", string.Empty);
+			string sortName = buttonObj.name.Replace("Button Sort ", string.Empty);
 			m_SortType = (Param.SortTypeCharacter)(int)Enum.Parse(typeof(Param.SortTypeCharacter), sortName);
-			((Component)m_SpriteCursorType).transform.localPosition = m_ObjSortButtons.transform.localPosition + buttonObj.transform.localPosition;
+			m_SpriteCursorType.transform.localPosition = m_ObjSortButtons.transform.localPosition + buttonObj.transform.localPosition;
 		}
-		if (!((UnityEngine.Object)buttonObj).name.Contains("Button Filter "))
+		if (!buttonObj.name.Contains("Button Filter "))
 		{
 			return;
 		}
-		string filterName = ((UnityEngine.Object)buttonObj).name.Replace("Button Filter ", string.Empty);
+		string filterName = buttonObj.name.Replace("Button Filter ", string.Empty);
 		Param.FilterTypeCharacter filterType = (Param.FilterTypeCharacter)(int)Enum.Parse(typeof(Param.FilterTypeCharacter), filterName);
 		if (m_FilterTypes.Contains(filterType))
 		{
@@ -339,7 +339,7 @@ public class UI_UnitSortList : MonoBehaviour
 	private void OnClose()
 	{
 		bool showFavoriteOnly = false;
-		if ((UnityEngine.Object)m_ToggleShowFavoriteOnly != (UnityEngine.Object)null)
+		if (m_ToggleShowFavoriteOnly != null)
 		{
 			showFavoriteOnly = m_ToggleShowFavoriteOnly.IsValid;
 		}
@@ -452,12 +452,12 @@ public class UI_UnitSortList : MonoBehaviour
 
 	private void SetFilterButton(GameObject buttonObj, bool flag)
 	{
-		if (!Singleton<GlobalDataManager>.I.dammyOpen && ((UnityEngine.Object)buttonObj).name.Contains(Param.FilterTypeWeapon.Berserker.ToString()))
+		if (!Singleton<GlobalDataManager>.I.dammyOpen && buttonObj.name.Contains(Param.FilterTypeWeapon.Berserker.ToString()))
 		{
 			buttonObj.gameObject.SetActive(value: false);
 			return;
 		}
-		if (!Singleton<GlobalDataManager>.I.dummyOpen && ((UnityEngine.Object)buttonObj).name.Contains(Param.FilterTypeWeapon.RuneSaber.ToString()))
+		if (!Singleton<GlobalDataManager>.I.dummyOpen && buttonObj.name.Contains(Param.FilterTypeWeapon.RuneSaber.ToString()))
 		{
 			buttonObj.gameObject.SetActive(value: false);
 			return;
@@ -468,7 +468,7 @@ public class UI_UnitSortList : MonoBehaviour
 		foreach (Transform child in buttonObj.transform)
 		{
 			UISprite childSprite = child.GetComponent<UISprite>();
-			if ((UnityEngine.Object)childSprite != (UnityEngine.Object)null)
+			if (childSprite != null)
 			{
 				childSprite.color = color;
 			}
