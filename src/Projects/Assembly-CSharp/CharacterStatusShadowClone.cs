@@ -36,7 +36,7 @@ public class CharacterStatusShadowClone : CharacterStatus
         this.attackValueScale = this.attackValueScaleDefault;
         for (int index = 0; index < 2; ++index)
         {
-            if ((UnityEngine.Object)this.shadowCloneEffects[index] == (UnityEngine.Object)null)
+            if (this.shadowCloneEffects[index] == null)
             {
                 this.shadowCloneEffects[index] = Singleton<EffectManager>.I.Create(effectId, this.owner.transform);
                 EffectController effectController = this.shadowCloneEffects[index];
@@ -44,7 +44,7 @@ public class CharacterStatusShadowClone : CharacterStatus
                 effectController.myTransform.parent = this.owner.transform;
                 effectController.myTransform.localPosition = CharacterStatusShadowClone.INIT_LOCAL_POSION[index];
                 effectController.myTransform.localRotation = UnityEngine.Quaternion.identity;
-                this.shadowClones[index] = ((Component)effectController).gameObject.AddComponent<ShadowClone>();
+                this.shadowClones[index] = effectController.gameObject.AddComponent<ShadowClone>();
                 ShadowClone shadowClone = this.shadowClones[index];
                 shadowClone.id = index;
                 shadowClone.owner = this.owner;
@@ -68,7 +68,7 @@ public class CharacterStatusShadowClone : CharacterStatus
         for (int index = 0; index < 2; ++index)
         {
             EffectController effectController = this.shadowCloneEffects[index];
-            if ((UnityEngine.Object)effectController != (UnityEngine.Object)null)
+            if (effectController != null)
             {
                 effectController.myTransform.parent = this.owner.transform;
                 effectController.myTransform.localPosition = CharacterStatusShadowClone.INIT_LOCAL_POSION[index];
@@ -96,9 +96,9 @@ public class CharacterStatusShadowClone : CharacterStatus
     protected override void Update()
     {
         base.Update();
-        if (!((UnityEngine.Object)this.shadowCloneEffects[0] == (UnityEngine.Object)null) || !((UnityEngine.Object)this.shadowCloneEffects[1] == (UnityEngine.Object)null))
+        if (!(this.shadowCloneEffects[0] == null) || !(this.shadowCloneEffects[1] == null))
             return;
-        UnityEngine.Object.Destroy((UnityEngine.Object)this);
+        UnityEngine.Object.Destroy(this);
     }
 
     protected override void OnDestroy()
@@ -109,7 +109,7 @@ public class CharacterStatusShadowClone : CharacterStatus
 
     public void DestroyShadowClone(int id)
     {
-        if (id != 0 && id != 1 || (UnityEngine.Object)this.shadowClones[id] == (UnityEngine.Object)null)
+        if (id != 0 && id != 1 || this.shadowClones[id] == null)
             return;
         UnityEngine.Object.Destroy((UnityEngine.Object)((Component)this.shadowClones[id]).gameObject);
     }
