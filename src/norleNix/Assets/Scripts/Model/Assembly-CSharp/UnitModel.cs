@@ -1696,8 +1696,8 @@ public class UnitModel : BaseModel
 								{
 									for (int m = 0; m < addPassiveSkill.cardIds.Count; m++)
 									{
-										int item = addPassiveSkill.cardIds[m];
-										if (item == this.Card.cId)
+										int cId = addPassiveSkill.cardIds[m];
+										if (cId == this.Card.cId)
 										{
 											isTarget = true;
 											break;
@@ -1849,23 +1849,23 @@ public class UnitModel : BaseModel
 			{
 				return;
 			}
-			using (List<PassiveSkill>.Enumerator enumerator = this.m_passiveSkills.GetEnumerator())
+			using (List<PassiveSkill>.Enumerator passiveSkillEnumerator = this.m_passiveSkills.GetEnumerator())
 			{
-				while (enumerator.MoveNext())
+				while (passiveSkillEnumerator.MoveNext())
 				{
-					PassiveSkill current = enumerator.Current;
-					this.m_CachedSkillParam.hp += current.HpUpRate;
-					this.m_CachedSkillParam.sp += current.SpUpRate;
-					this.m_CachedSkillParam.atk += current.AtkUpRate;
-					this.m_CachedSkillParam.def += current.DefUpRate;
-					this.m_CachedSkillParam.hit += current.HitUpRate;
-					this.m_CachedSkillParam.SpCostReductionRate += current.SpOffRate;
-					this.m_CachedSkillParam.SpCostReductionRate -= current.SpLeakRate;
-					this.m_CachedSkillParamExt.hp += current.HpUpValue;
-					this.m_CachedSkillParamExt.sp += current.SpUpValue;
-					this.m_CachedSkillParamExt.atk += current.AtkUpValue;
-					this.m_CachedSkillParamExt.def += current.DefUpValue;
-					this.m_CachedSkillParamExt.hit += current.HitUpValue;
+					PassiveSkill passiveSkill = passiveSkillEnumerator.Current;
+					this.m_CachedSkillParam.hp += passiveSkill.HpUpRate;
+					this.m_CachedSkillParam.sp += passiveSkill.SpUpRate;
+					this.m_CachedSkillParam.atk += passiveSkill.AtkUpRate;
+					this.m_CachedSkillParam.def += passiveSkill.DefUpRate;
+					this.m_CachedSkillParam.hit += passiveSkill.HitUpRate;
+					this.m_CachedSkillParam.SpCostReductionRate += passiveSkill.SpOffRate;
+					this.m_CachedSkillParam.SpCostReductionRate -= passiveSkill.SpLeakRate;
+					this.m_CachedSkillParamExt.hp += passiveSkill.HpUpValue;
+					this.m_CachedSkillParamExt.sp += passiveSkill.SpUpValue;
+					this.m_CachedSkillParamExt.atk += passiveSkill.AtkUpValue;
+					this.m_CachedSkillParamExt.def += passiveSkill.DefUpValue;
+					this.m_CachedSkillParamExt.hit += passiveSkill.HitUpValue;
 				}
 			}
 			if (this.m_CachedSkillParam.SpCostReductionRate > 1f)
@@ -1926,21 +1926,21 @@ public class UnitModel : BaseModel
 			skillUpValue.def = this.SkillAddDefWithoutAcsValue;
 			skillUpValue.hit = this.SkillAddHitWithoutAcsValue;
 			List<PassiveSkill> accessoriesPassiveSkillList = AccessoryModel.GetAccessoriesPassiveSkillList(this.m_CachedCard.cId, accessories, advancedJobLevel);
-			using (List<PassiveSkill>.Enumerator enumerator = accessoriesPassiveSkillList.GetEnumerator())
+			using (List<PassiveSkill>.Enumerator accessoryEnumerator = accessoriesPassiveSkillList.GetEnumerator())
 			{
-				while (enumerator.MoveNext())
+				while (accessoryEnumerator.MoveNext())
 				{
-					PassiveSkill current = enumerator.Current;
-					skillUpRate.hp += current.HpUpRate;
-					skillUpRate.sp += current.SpUpRate;
-					skillUpRate.atk += current.AtkUpRate;
-					skillUpRate.def += current.DefUpRate;
-					skillUpRate.hit += current.HitUpRate;
-					skillUpValue.hp += current.HpUpValue;
-					skillUpValue.sp += current.SpUpValue;
-					skillUpValue.atk += current.AtkUpValue;
-					skillUpValue.def += current.DefUpValue;
-					skillUpValue.hit += current.HitUpValue;
+					PassiveSkill accessorySkill = accessoryEnumerator.Current;
+					skillUpRate.hp += accessorySkill.HpUpRate;
+					skillUpRate.sp += accessorySkill.SpUpRate;
+					skillUpRate.atk += accessorySkill.AtkUpRate;
+					skillUpRate.def += accessorySkill.DefUpRate;
+					skillUpRate.hit += accessorySkill.HitUpRate;
+					skillUpValue.hp += accessorySkill.HpUpValue;
+					skillUpValue.sp += accessorySkill.SpUpValue;
+					skillUpValue.atk += accessorySkill.AtkUpValue;
+					skillUpValue.def += accessorySkill.DefUpValue;
+					skillUpValue.hit += accessorySkill.HitUpValue;
 				}
 			}
 			param.hp = this.HP + Util.DtoI((double)this.HP * (double)skillUpRate.hp + (double)skillUpValue.hp);
@@ -1970,12 +1970,12 @@ public class UnitModel : BaseModel
 			List<int> effectIds = new List<int>();
 			if (this.m_passiveSkills != null)
 			{
-				using (List<PassiveSkill>.Enumerator enumerator = this.m_passiveSkills.GetEnumerator())
+				using (List<PassiveSkill>.Enumerator passiveSkillEnumerator = this.m_passiveSkills.GetEnumerator())
 				{
-					while (enumerator.MoveNext())
+					while (passiveSkillEnumerator.MoveNext())
 					{
-						PassiveSkill current = enumerator.Current;
-						effectIds.AddRange(current.GetEffectIds());
+						PassiveSkill passiveSkill = passiveSkillEnumerator.Current;
+						effectIds.AddRange(passiveSkill.GetEffectIds());
 					}
 				}
 			}
@@ -1998,12 +1998,12 @@ public class UnitModel : BaseModel
 			List<int> motionIds = new List<int>();
 			if (this.m_passiveSkills != null)
 			{
-				using (List<PassiveSkill>.Enumerator enumerator = this.m_passiveSkills.GetEnumerator())
+				using (List<PassiveSkill>.Enumerator passiveSkillEnumerator = this.m_passiveSkills.GetEnumerator())
 				{
-					while (enumerator.MoveNext())
+					while (passiveSkillEnumerator.MoveNext())
 					{
-						PassiveSkill current = enumerator.Current;
-						motionIds.AddRange(current.GetMotionIds());
+						PassiveSkill passiveSkill = passiveSkillEnumerator.Current;
+						motionIds.AddRange(passiveSkill.GetMotionIds());
 					}
 				}
 			}
@@ -2044,12 +2044,12 @@ public class UnitModel : BaseModel
 		{
 			if (this.m_passiveSkills != null)
 			{
-				using (List<PassiveSkill>.Enumerator enumerator = this.m_passiveSkills.GetEnumerator())
+				using (List<PassiveSkill>.Enumerator passiveSkillEnumerator = this.m_passiveSkills.GetEnumerator())
 				{
-					while (enumerator.MoveNext())
+					while (passiveSkillEnumerator.MoveNext())
 					{
-						PassiveSkill current = enumerator.Current;
-						current.GetSeNameList(this, o_seNameList);
+						PassiveSkill passiveSkill = passiveSkillEnumerator.Current;
+						passiveSkill.GetSeNameList(this, o_seNameList);
 					}
 				}
 			}
