@@ -266,12 +266,12 @@ public partial class Player : Character
 			{
 				while (enumerator.MoveNext())
 				{
-					RaceKillerMasterModel.RaceParam current = enumerator.Current;
-					if (current.race != race)
+					RaceKillerMasterModel.RaceParam raceParam = enumerator.Current;
+					if (raceParam.race != race)
 					{
 						continue;
 					}
-					float ratio = (float)current.ratio / 100f;
+					float ratio = (float)raceParam.ratio / 100f;
 					if (result < ratio || !hasResult)
 					{
 						result = ratio;
@@ -290,7 +290,7 @@ public partial class Player : Character
 		{
 			while (enumerator.MoveNext())
 			{
-				RaceKillerSkillData current = enumerator.Current;
+				RaceKillerSkillData killerSkillData = enumerator.Current;
 				bool isTarget = false;
 				float maxRate = 0f;
 				bool hasMaxRate = false;
@@ -299,10 +299,10 @@ public partial class Player : Character
 					while (targetRaceEnumerator.MoveNext())
 					{
 						int targetRace = targetRaceEnumerator.Current;
-						if (IsRaceKillerTarget(targetRace, current.groupId))
+						if (IsRaceKillerTarget(targetRace, killerSkillData.groupId))
 						{
 							isTarget = true;
-							float raceKillerRateTarget = getRaceKillerRateTarget(targetRace, current.groupId);
+							float raceKillerRateTarget = getRaceKillerRateTarget(targetRace, killerSkillData.groupId);
 							if (maxRate < raceKillerRateTarget || !hasMaxRate)
 							{
 								maxRate = raceKillerRateTarget;
