@@ -133,24 +133,24 @@ public class UI_UnitSortList : MonoBehaviour
 		{
 			while (enumerator.MoveNext())
 			{
-				UIButtonMessage current = enumerator.Current;
-				if (current.name == "Button Sort " + m_SortType)
+				UIButtonMessage button = enumerator.Current;
+				if (button.name == "Button Sort " + m_SortType)
 				{
-					m_SpriteCursorType.transform.localPosition = m_ObjSortButtons.transform.localPosition + current.transform.localPosition;
+					m_SpriteCursorType.transform.localPosition = m_ObjSortButtons.transform.localPosition + button.transform.localPosition;
 				}
-				if (current.name.Contains("Button Filter "))
+				if (button.name.Contains("Button Filter "))
 				{
-					string filterName = current.name.Replace("Button Filter ", string.Empty);
+					string filterName = button.name.Replace("Button Filter ", string.Empty);
 					Param.FilterTypeCharacter filterType = (Param.FilterTypeCharacter)(int)Enum.Parse(typeof(Param.FilterTypeCharacter), filterName);
-					SetFilterButton(current.gameObject, !m_FilterTypes.Contains(filterType));
+					SetFilterButton(button.gameObject, !m_FilterTypes.Contains(filterType));
 				}
-				if (!current.name.Contains("Button Filter2 "))
+				if (!button.name.Contains("Button Filter2 "))
 				{
 					continue;
 				}
-				string filter2Name = current.name.Replace("Button Filter2 ", string.Empty);
+				string filter2Name = button.name.Replace("Button Filter2 ", string.Empty);
 				Param.FilterTypeCharacter filter2Type = (Param.FilterTypeCharacter)(int)Enum.Parse(typeof(Param.FilterTypeCharacter), filter2Name);
-				SetFilterButton(current.gameObject, !m_FilterTypes.Contains(filter2Type));
+				SetFilterButton(button.gameObject, !m_FilterTypes.Contains(filter2Type));
 			}
 		}
 		switch (m_SortOrder)
@@ -295,11 +295,11 @@ public class UI_UnitSortList : MonoBehaviour
 			return;
 		case "Button Reset Filter":
 			m_FilterTypes.Clear();
-			foreach (UIButtonMessage current in base.gameObject.GetComponentsInChildren<UIButtonMessage>(true))
+			foreach (UIButtonMessage button in base.gameObject.GetComponentsInChildren<UIButtonMessage>(true))
 			{
-				if (current.name.Contains("Button Filter "))
+				if (button.name.Contains("Button Filter "))
 				{
-					SetFilterButton(current.gameObject, flag: true);
+					SetFilterButton(button.gameObject, flag: true);
 				}
 			}
 			SetAllOpenFilterWindowButtons();
