@@ -67,13 +67,13 @@ public class ShopMenuLevelUp : MonoBehaviour, ShopMenuInterface
 		this.callbackComplete = onComplete;
 		base.gameObject.SetActive(true);
 		this.shopBuildingParamList = new List<BuildingModel.Param>();
-		foreach (TownModel.BuiltBuildingInfo current in Singleton<TownManager>.I.Data.userCityBuildingArr)
+		foreach (TownModel.BuiltBuildingInfo builtBuilding in Singleton<TownManager>.I.Data.userCityBuildingArr)
 		{
-			if (current.status != 2)
+			if (builtBuilding.status != 2)
 			{
-				if (Singleton<GlobalDataManager>.I.buildingMaster.ContainsKey(current.bId))
+				if (Singleton<GlobalDataManager>.I.buildingMaster.ContainsKey(builtBuilding.bId))
 				{
-					BuildingModel.Param param = Singleton<GlobalDataManager>.I.buildingMaster[current.bId];
+					BuildingModel.Param param = Singleton<GlobalDataManager>.I.buildingMaster[builtBuilding.bId];
 					this.shopBuildingParamList.Add(param);
 				}
 			}
