@@ -6,7 +6,7 @@ public class UnitModel : BaseModel
 {
 	public static List<int> GetEffectIds(List<UnitModel.Param> units)
 	{
-		List<int> list = new List<int>();
+		List<int> effectIds = new List<int>();
 		foreach (UnitModel.Param unit in units)
 		{
 			if (unit == null)
@@ -14,15 +14,15 @@ public class UnitModel : BaseModel
 				continue;
 			}
 			unit.SetupPassiveSkill(false);
-			list.AddRange(unit.GetPassiveSkilEffectIds());
+			effectIds.AddRange(unit.GetPassiveSkilEffectIds());
 			if (unit.Card != null)
 			{
 				if (unit.Card.defaultData != null)
 				{
-					list.AddRange(UnitModel.GetEffectIdsInDefaultData(unit.Card.GetDefaultData(0)));
+					effectIds.AddRange(UnitModel.GetEffectIdsInDefaultData(unit.Card.GetDefaultData(0)));
 					if (unit.Card.WeaponSubType != 0)
 					{
-						list.AddRange(UnitModel.GetEffectIdsInDefaultData(unit.Card.GetDefaultData(unit.Card.WeaponSubType)));
+						effectIds.AddRange(UnitModel.GetEffectIdsInDefaultData(unit.Card.GetDefaultData(unit.Card.WeaponSubType)));
 					}
 				}
 				CardModel.Param.ExtendData extendData = unit.GetExtendData();
@@ -30,65 +30,65 @@ public class UnitModel : BaseModel
 				{
 					if (0 < extendData.runEffect)
 					{
-						list.Add(extendData.runEffect);
+						effectIds.Add(extendData.runEffect);
 					}
 					if (0 < extendData.chargeData.chargeEffects.Count)
 					{
 						for (int i = 0; i < extendData.chargeData.chargeEffects.Count; i++)
 						{
-							list.Add(extendData.chargeData.chargeEffects[i]);
+							effectIds.Add(extendData.chargeData.chargeEffects[i]);
 						}
 					}
 				}
 				switch (unit.Card.WeaponType)
 				{
 				case Refer.WeaponType.Berserker:
-					list.Add(QuestGenerateModel.ActionSkill.SpecialActionGaugeEffectId);
-					list.Add(QuestGenerateModel.ActionSkill.SpecialActionGaugePlayerEffectId);
-					list.Add(QuestGenerateModel.ActionSkill.SpecialActionChargeEffectId);
+					effectIds.Add(QuestGenerateModel.ActionSkill.SpecialActionGaugeEffectId);
+					effectIds.Add(QuestGenerateModel.ActionSkill.SpecialActionGaugePlayerEffectId);
+					effectIds.Add(QuestGenerateModel.ActionSkill.SpecialActionChargeEffectId);
 					break;
 				case Refer.WeaponType.Rod:
-					list.Add(QuestGenerateModel.ActionSkill.SpecialActionGaugeEffectId);
-					list.Add(QuestGenerateModel.ActionSkill.SpecialActionGaugePlayerEffectId);
-					list.Add(QuestGenerateModel.ActionSkill.SpecialActionChargeEffectId);
-					list.Add(QuestGenerateModel.ActionSkill.SpecialActionChargeEffectIdForRod);
+					effectIds.Add(QuestGenerateModel.ActionSkill.SpecialActionGaugeEffectId);
+					effectIds.Add(QuestGenerateModel.ActionSkill.SpecialActionGaugePlayerEffectId);
+					effectIds.Add(QuestGenerateModel.ActionSkill.SpecialActionChargeEffectId);
+					effectIds.Add(QuestGenerateModel.ActionSkill.SpecialActionChargeEffectIdForRod);
 					break;
 				default:
 					if (unit.Card.IsStyleJob)
 					{
-						list.Add(QuestGenerateModel.ActionSkill.SpecialActionGaugeEffectId);
-						list.Add(QuestGenerateModel.ActionSkill.SpecialActionGaugePlayerEffectId);
-						list.Add(QuestGenerateModel.ActionSkill.SpecialActionChargeEffectId);
+						effectIds.Add(QuestGenerateModel.ActionSkill.SpecialActionGaugeEffectId);
+						effectIds.Add(QuestGenerateModel.ActionSkill.SpecialActionGaugePlayerEffectId);
+						effectIds.Add(QuestGenerateModel.ActionSkill.SpecialActionChargeEffectId);
 					}
 					break;
 				}
 			}
 			if (unit.Weapon != null)
 			{
-				list.AddRange(unit.Weapon.GetEffectIds());
+				effectIds.AddRange(unit.Weapon.GetEffectIds());
 			}
 		}
-		return list;
+		return effectIds;
 	}
 
 	private static List<int> GetEffectIdsInDefaultData(CardModel.Param.DefaultData defaultData)
 	{
-		List<int> list = new List<int>();
+		List<int> effectIds = new List<int>();
 		if (defaultData != null)
 		{
 			if (0 < defaultData.runEffect)
 			{
-				list.Add(defaultData.runEffect);
+				effectIds.Add(defaultData.runEffect);
 			}
 			if (defaultData.chargeData != null && defaultData.chargeData.chargeEffects != null)
 			{
 				for (int i = 0; i < defaultData.chargeData.chargeEffects.Count; i++)
 				{
-					list.Add(defaultData.chargeData.chargeEffects[i]);
+					effectIds.Add(defaultData.chargeData.chargeEffects[i]);
 				}
 			}
 		}
-		return list;
+		return effectIds;
 	}
 
 	public static void GetSeNameList(List<UnitModel.Param> units, List<string> o_seNameList)
@@ -829,12 +829,12 @@ public class UnitModel : BaseModel
 		{
 			get
 			{
-				int num = Util.DtoI((double)this.Atk * (1.0 + (double)this.SkillAddAtkRate) + (double)this.SkillAddAtkValue);
+				int skilledAtk = Util.DtoI((double)this.Atk * (1.0 + (double)this.SkillAddAtkRate) + (double)this.SkillAddAtkValue);
 				if (this.Card != null && this.Card.IsAdvancedJob)
 				{
-					num += this.TownAddAtk;
+					skilledAtk += this.TownAddAtk;
 				}
-				return Mathf.Max(0, num);
+				return Mathf.Max(0, skilledAtk);
 			}
 		}
 
@@ -1678,28 +1678,28 @@ public class UnitModel : BaseModel
 				this.m_passiveSkills.Add(this.m_exboardPassiveSkills[k]);
 			}
 			UserStatusModel.AddParameter addParameter = (this.UserTownParam != null) ? this.UserTownParam : Singleton<GlobalDataManager>.I.m_Player.addParameter;
-			bool flag = Singleton<InGameManager>.IsValid() && Singleton<InGameManager>.I.generate.handicap.IsNoTown;
-			List<UserStatusModel.AddPassiveSkill> list = (!flag) ? addParameter.addPS : null;
-			if (list != null)
+			bool isNoTown = Singleton<InGameManager>.IsValid() && Singleton<InGameManager>.I.generate.handicap.IsNoTown;
+			List<UserStatusModel.AddPassiveSkill> townPassiveSkills = (!isNoTown) ? addParameter.addPS : null;
+			if (townPassiveSkills != null)
 			{
-				for (int l = 0; l < list.Count; l++)
+				for (int l = 0; l < townPassiveSkills.Count; l++)
 				{
-					UserStatusModel.AddPassiveSkill addPassiveSkill = list[l];
+					UserStatusModel.AddPassiveSkill addPassiveSkill = townPassiveSkills[l];
 					if (addPassiveSkill != null)
 					{
 						if ((int)addPassiveSkill.psAdvancedJobLevel <= level)
 						{
-							bool flag2 = false;
+							bool isTarget = false;
 							if (addPassiveSkill.allFlag == 0)
 							{
 								if (addPassiveSkill.cardIds != null && addPassiveSkill.cardIds.Count > 0)
 								{
 									for (int m = 0; m < addPassiveSkill.cardIds.Count; m++)
 									{
-										int item = addPassiveSkill.cardIds[m];
-										if (item == this.Card.cId)
+										int cId = addPassiveSkill.cardIds[m];
+										if (cId == this.Card.cId)
 										{
-											flag2 = true;
+											isTarget = true;
 											break;
 										}
 									}
@@ -1708,22 +1708,22 @@ public class UnitModel : BaseModel
 								{
 									for (int n = 0; n < addPassiveSkill.tribeTypes.Count; n++)
 									{
-										int num = addPassiveSkill.tribeTypes[n];
-										if (num == this.Card.tribeType1 || num == this.Card.tribeType2)
+										int tribeType = addPassiveSkill.tribeTypes[n];
+										if (tribeType == this.Card.tribeType1 || tribeType == this.Card.tribeType2)
 										{
-											flag2 = true;
+											isTarget = true;
 											break;
 										}
 									}
 								}
 								else if (addPassiveSkill.jobTypes != null && addPassiveSkill.jobTypes.Count > 0)
 								{
-									for (int num2 = 0; num2 < addPassiveSkill.jobTypes.Count; num2++)
+									for (int jobIndex = 0; jobIndex < addPassiveSkill.jobTypes.Count; jobIndex++)
 									{
-										int num3 = addPassiveSkill.jobTypes[num2];
-										if (num3 == (int)this.Card.WeaponType)
+										int jobType = addPassiveSkill.jobTypes[jobIndex];
+										if (jobType == (int)this.Card.WeaponType)
 										{
-											flag2 = true;
+											isTarget = true;
 											break;
 										}
 									}
@@ -1731,9 +1731,9 @@ public class UnitModel : BaseModel
 							}
 							else
 							{
-								flag2 = true;
+								isTarget = true;
 							}
-							if (flag2)
+							if (isTarget)
 							{
 								passiveSkill = new PassiveSkill(addPassiveSkill);
 								this.m_passiveSkills.Add(passiveSkill);
@@ -1747,30 +1747,30 @@ public class UnitModel : BaseModel
 				if (Singleton<InGameManager>.I.generate.addPS != null)
 				{
 					List<UserStatusModel.AddPassiveSkill> addPS = Singleton<InGameManager>.I.generate.addPS;
-					int num4 = 0;
-					while (num4 < addPS.Count)
+					int psIndex = 0;
+					while (psIndex < addPS.Count)
 					{
-						UserStatusModel.AddPassiveSkill addPassiveSkill2 = addPS[num4];
-						if (level >= (int)addPS[num4].psAdvancedJobLevel)
+						UserStatusModel.AddPassiveSkill addPassiveSkill2 = addPS[psIndex];
+						if (level >= (int)addPS[psIndex].psAdvancedJobLevel)
 						{
 							passiveSkill = new PassiveSkill(addPassiveSkill2);
 							this.m_passiveSkills.Add(passiveSkill);
 						}
-						num4++;
+						psIndex++;
 					}
 				}
 				List<UserStatusModel.AddUserPassiveSkill> playerExtraAddPassiveSkills = Singleton<InGameManager>.I.generate.playerExtraAddPassiveSkills;
 				if (playerExtraAddPassiveSkills != null)
 				{
-					foreach (UserStatusModel.AddUserPassiveSkill current in playerExtraAddPassiveSkills)
+					foreach (UserStatusModel.AddUserPassiveSkill userPassiveSkill in playerExtraAddPassiveSkills)
 					{
-						if (current.userId == 0 || current.userId == this.Card.uId)
+						if (userPassiveSkill.userId == 0 || userPassiveSkill.userId == this.Card.uId)
 						{
-							foreach (UserStatusModel.AddPassiveSkill current2 in current.passiveSkillList)
+							foreach (UserStatusModel.AddPassiveSkill extraPassiveSkill in userPassiveSkill.passiveSkillList)
 							{
-								if (current2.psAdvancedJobLevel == null || (int)current2.psAdvancedJobLevel <= level)
+								if (extraPassiveSkill.psAdvancedJobLevel == null || (int)extraPassiveSkill.psAdvancedJobLevel <= level)
 								{
-									this.m_passiveSkills.Add(new PassiveSkill(current2));
+									this.m_passiveSkills.Add(new PassiveSkill(extraPassiveSkill));
 								}
 							}
 						}
@@ -1787,12 +1787,12 @@ public class UnitModel : BaseModel
 				List<UserStatusModel.AddPassiveSkill> coopResonancePassiveSkillList = Singleton<CoopManager>.I.GetCoopResonancePassiveSkillList(this.Card.cId);
 				if (coopResonancePassiveSkillList != null && coopResonancePassiveSkillList.Count > 0)
 				{
-					for (int num5 = 0; num5 < coopResonancePassiveSkillList.Count; num5++)
+					for (int resonanceIndex = 0; resonanceIndex < coopResonancePassiveSkillList.Count; resonanceIndex++)
 					{
-						UserStatusModel.AddPassiveSkill addPassiveSkill3 = coopResonancePassiveSkillList[num5];
+						UserStatusModel.AddPassiveSkill addPassiveSkill3 = coopResonancePassiveSkillList[resonanceIndex];
 						if (level >= (int)addPassiveSkill3.psAdvancedJobLevel)
 						{
-							passiveSkill = new PassiveSkill(coopResonancePassiveSkillList[num5]);
+							passiveSkill = new PassiveSkill(coopResonancePassiveSkillList[resonanceIndex]);
 							this.m_passiveSkills.Add(passiveSkill);
 						}
 					}
@@ -1803,9 +1803,9 @@ public class UnitModel : BaseModel
 
 		public int GetSPCostWithPassiveSkill(int sp)
 		{
-			float num = 1f - this.SkillSpCostReductionRate;
-			float num2 = (float)sp * num;
-			return (int)num2;
+			float costRate = 1f - this.SkillSpCostReductionRate;
+			float reducedSp = (float)sp * costRate;
+			return (int)reducedSp;
 		}
 
 		public int GetNeedSp(int needSp, int spType, int maxSp, int nowSp)
@@ -1849,23 +1849,23 @@ public class UnitModel : BaseModel
 			{
 				return;
 			}
-			using (List<PassiveSkill>.Enumerator enumerator = this.m_passiveSkills.GetEnumerator())
+			using (List<PassiveSkill>.Enumerator passiveSkillEnumerator = this.m_passiveSkills.GetEnumerator())
 			{
-				while (enumerator.MoveNext())
+				while (passiveSkillEnumerator.MoveNext())
 				{
-					PassiveSkill current = enumerator.Current;
-					this.m_CachedSkillParam.hp += current.HpUpRate;
-					this.m_CachedSkillParam.sp += current.SpUpRate;
-					this.m_CachedSkillParam.atk += current.AtkUpRate;
-					this.m_CachedSkillParam.def += current.DefUpRate;
-					this.m_CachedSkillParam.hit += current.HitUpRate;
-					this.m_CachedSkillParam.SpCostReductionRate += current.SpOffRate;
-					this.m_CachedSkillParam.SpCostReductionRate -= current.SpLeakRate;
-					this.m_CachedSkillParamExt.hp += current.HpUpValue;
-					this.m_CachedSkillParamExt.sp += current.SpUpValue;
-					this.m_CachedSkillParamExt.atk += current.AtkUpValue;
-					this.m_CachedSkillParamExt.def += current.DefUpValue;
-					this.m_CachedSkillParamExt.hit += current.HitUpValue;
+					PassiveSkill passiveSkill = passiveSkillEnumerator.Current;
+					this.m_CachedSkillParam.hp += passiveSkill.HpUpRate;
+					this.m_CachedSkillParam.sp += passiveSkill.SpUpRate;
+					this.m_CachedSkillParam.atk += passiveSkill.AtkUpRate;
+					this.m_CachedSkillParam.def += passiveSkill.DefUpRate;
+					this.m_CachedSkillParam.hit += passiveSkill.HitUpRate;
+					this.m_CachedSkillParam.SpCostReductionRate += passiveSkill.SpOffRate;
+					this.m_CachedSkillParam.SpCostReductionRate -= passiveSkill.SpLeakRate;
+					this.m_CachedSkillParamExt.hp += passiveSkill.HpUpValue;
+					this.m_CachedSkillParamExt.sp += passiveSkill.SpUpValue;
+					this.m_CachedSkillParamExt.atk += passiveSkill.AtkUpValue;
+					this.m_CachedSkillParamExt.def += passiveSkill.DefUpValue;
+					this.m_CachedSkillParamExt.hit += passiveSkill.HitUpValue;
 				}
 			}
 			if (this.m_CachedSkillParam.SpCostReductionRate > 1f)
@@ -1882,21 +1882,21 @@ public class UnitModel : BaseModel
 			this.m_CachedSkillParamExtWithoutAcs.atk = this.m_CachedSkillParamExt.atk;
 			this.m_CachedSkillParamExtWithoutAcs.def = this.m_CachedSkillParamExt.def;
 			this.m_CachedSkillParamExtWithoutAcs.hit = this.m_CachedSkillParamExt.hit;
-			using (List<PassiveSkill>.Enumerator enumerator = this.m_accessoryPassiveSkills.GetEnumerator())
+			using (List<PassiveSkill>.Enumerator accessoryEnumerator = this.m_accessoryPassiveSkills.GetEnumerator())
 			{
-				while (enumerator.MoveNext())
+				while (accessoryEnumerator.MoveNext())
 				{
-					PassiveSkill current2 = enumerator.Current;
-					this.m_CachedSkillParamWithoutAcs.hp -= current2.HpUpRate;
-					this.m_CachedSkillParamWithoutAcs.sp -= current2.SpUpRate;
-					this.m_CachedSkillParamWithoutAcs.atk -= current2.AtkUpRate;
-					this.m_CachedSkillParamWithoutAcs.def -= current2.DefUpRate;
-					this.m_CachedSkillParamWithoutAcs.hit -= current2.HitUpRate;
-					this.m_CachedSkillParamExtWithoutAcs.hp -= current2.HpUpValue;
-					this.m_CachedSkillParamExtWithoutAcs.sp -= current2.SpUpValue;
-					this.m_CachedSkillParamExtWithoutAcs.atk -= current2.AtkUpValue;
-					this.m_CachedSkillParamExtWithoutAcs.def -= current2.DefUpValue;
-					this.m_CachedSkillParamExtWithoutAcs.hit -= current2.HitUpValue;
+					PassiveSkill accessorySkill = accessoryEnumerator.Current;
+					this.m_CachedSkillParamWithoutAcs.hp -= accessorySkill.HpUpRate;
+					this.m_CachedSkillParamWithoutAcs.sp -= accessorySkill.SpUpRate;
+					this.m_CachedSkillParamWithoutAcs.atk -= accessorySkill.AtkUpRate;
+					this.m_CachedSkillParamWithoutAcs.def -= accessorySkill.DefUpRate;
+					this.m_CachedSkillParamWithoutAcs.hit -= accessorySkill.HitUpRate;
+					this.m_CachedSkillParamExtWithoutAcs.hp -= accessorySkill.HpUpValue;
+					this.m_CachedSkillParamExtWithoutAcs.sp -= accessorySkill.SpUpValue;
+					this.m_CachedSkillParamExtWithoutAcs.atk -= accessorySkill.AtkUpValue;
+					this.m_CachedSkillParamExtWithoutAcs.def -= accessorySkill.DefUpValue;
+					this.m_CachedSkillParamExtWithoutAcs.hit -= accessorySkill.HitUpValue;
 				}
 			}
 		}
@@ -1904,8 +1904,8 @@ public class UnitModel : BaseModel
 		public CardModel.Param GetAccessoriesAddParameter(List<AccessoryModel.Param> accessories, int advancedJobLevel)
 		{
 			CardModel.Param param = new CardModel.Param();
-			UnitModel.Param.SkillParamInfo skillParamInfo = new UnitModel.Param.SkillParamInfo();
-			UnitModel.Param.SkillParamInfo skillParamInfo2 = new UnitModel.Param.SkillParamInfo();
+			UnitModel.Param.SkillParamInfo skillUpRate = new UnitModel.Param.SkillParamInfo();
+			UnitModel.Param.SkillParamInfo skillUpValue = new UnitModel.Param.SkillParamInfo();
 			param.hp = 0;
 			param.sp = 0;
 			param.atk = 0;
@@ -1915,47 +1915,47 @@ public class UnitModel : BaseModel
 			{
 				return param;
 			}
-			skillParamInfo.hp = this.SkillAddHPWithoutAcsRate;
-			skillParamInfo.sp = this.SkillAddSPWithoutAcsRate;
-			skillParamInfo.atk = this.SkillAddAtkWithoutAcsRate;
-			skillParamInfo.def = this.SkillAddDefWithoutAcsRate;
-			skillParamInfo.hit = this.SkillAddHitWithoutAcsRate;
-			skillParamInfo2.hp = this.SkillAddHPWithoutAcsValue;
-			skillParamInfo2.sp = this.SkillAddSPWithoutAcsValue;
-			skillParamInfo2.atk = this.SkillAddAtkWithoutAcsValue;
-			skillParamInfo2.def = this.SkillAddDefWithoutAcsValue;
-			skillParamInfo2.hit = this.SkillAddHitWithoutAcsValue;
+			skillUpRate.hp = this.SkillAddHPWithoutAcsRate;
+			skillUpRate.sp = this.SkillAddSPWithoutAcsRate;
+			skillUpRate.atk = this.SkillAddAtkWithoutAcsRate;
+			skillUpRate.def = this.SkillAddDefWithoutAcsRate;
+			skillUpRate.hit = this.SkillAddHitWithoutAcsRate;
+			skillUpValue.hp = this.SkillAddHPWithoutAcsValue;
+			skillUpValue.sp = this.SkillAddSPWithoutAcsValue;
+			skillUpValue.atk = this.SkillAddAtkWithoutAcsValue;
+			skillUpValue.def = this.SkillAddDefWithoutAcsValue;
+			skillUpValue.hit = this.SkillAddHitWithoutAcsValue;
 			List<PassiveSkill> accessoriesPassiveSkillList = AccessoryModel.GetAccessoriesPassiveSkillList(this.m_CachedCard.cId, accessories, advancedJobLevel);
-			using (List<PassiveSkill>.Enumerator enumerator = accessoriesPassiveSkillList.GetEnumerator())
+			using (List<PassiveSkill>.Enumerator accessoryEnumerator = accessoriesPassiveSkillList.GetEnumerator())
 			{
-				while (enumerator.MoveNext())
+				while (accessoryEnumerator.MoveNext())
 				{
-					PassiveSkill current = enumerator.Current;
-					skillParamInfo.hp += current.HpUpRate;
-					skillParamInfo.sp += current.SpUpRate;
-					skillParamInfo.atk += current.AtkUpRate;
-					skillParamInfo.def += current.DefUpRate;
-					skillParamInfo.hit += current.HitUpRate;
-					skillParamInfo2.hp += current.HpUpValue;
-					skillParamInfo2.sp += current.SpUpValue;
-					skillParamInfo2.atk += current.AtkUpValue;
-					skillParamInfo2.def += current.DefUpValue;
-					skillParamInfo2.hit += current.HitUpValue;
+					PassiveSkill accessorySkill = accessoryEnumerator.Current;
+					skillUpRate.hp += accessorySkill.HpUpRate;
+					skillUpRate.sp += accessorySkill.SpUpRate;
+					skillUpRate.atk += accessorySkill.AtkUpRate;
+					skillUpRate.def += accessorySkill.DefUpRate;
+					skillUpRate.hit += accessorySkill.HitUpRate;
+					skillUpValue.hp += accessorySkill.HpUpValue;
+					skillUpValue.sp += accessorySkill.SpUpValue;
+					skillUpValue.atk += accessorySkill.AtkUpValue;
+					skillUpValue.def += accessorySkill.DefUpValue;
+					skillUpValue.hit += accessorySkill.HitUpValue;
 				}
 			}
-			param.hp = this.HP + Util.DtoI((double)this.HP * (double)skillParamInfo.hp + (double)skillParamInfo2.hp);
-			param.sp = this.SP + Util.DtoI((double)this.SP * (double)skillParamInfo.sp + (double)skillParamInfo2.sp);
+			param.hp = this.HP + Util.DtoI((double)this.HP * (double)skillUpRate.hp + (double)skillUpValue.hp);
+			param.sp = this.SP + Util.DtoI((double)this.SP * (double)skillUpRate.sp + (double)skillUpValue.sp);
 			if (this.Card.IsAdvancedJob)
 			{
-				param.atk = Util.DtoI((double)this.Atk * (1.0 + (double)this.TownAddAtkRate + (double)skillParamInfo.atk) + (double)skillParamInfo2.atk);
+				param.atk = Util.DtoI((double)this.Atk * (1.0 + (double)this.TownAddAtkRate + (double)skillUpRate.atk) + (double)skillUpValue.atk);
 			}
 			else
 			{
-				param.atk = Util.DtoI((double)this.Atk * (1.0 + (double)skillParamInfo.atk) + (double)skillParamInfo2.atk);
+				param.atk = Util.DtoI((double)this.Atk * (1.0 + (double)skillUpRate.atk) + (double)skillUpValue.atk);
 			}
-			param.def = Util.DtoI((double)this.Def * (1.0 + (double)skillParamInfo.def) + (double)skillParamInfo2.def);
-			param.hit = Util.DtoI((double)this.Hit * (1.0 + (double)skillParamInfo.hit) + (double)skillParamInfo2.hit);
-			param.agi = Util.DtoI((double)this.Agi * (1.0 + (double)skillParamInfo.agi) + (double)skillParamInfo2.agi);
+			param.def = Util.DtoI((double)this.Def * (1.0 + (double)skillUpRate.def) + (double)skillUpValue.def);
+			param.hit = Util.DtoI((double)this.Hit * (1.0 + (double)skillUpRate.hit) + (double)skillUpValue.hit);
+			param.agi = Util.DtoI((double)this.Agi * (1.0 + (double)skillUpRate.agi) + (double)skillUpValue.agi);
 			param.hp -= this.SkilledHPWithoutAcs;
 			param.sp -= this.SkilledSPWithoutAcs;
 			param.atk -= this.SkilledAtkWithoutAcs;
@@ -1967,100 +1967,100 @@ public class UnitModel : BaseModel
 
 		public List<int> GetPassiveSkilEffectIds()
 		{
-			List<int> list = new List<int>();
+			List<int> effectIds = new List<int>();
 			if (this.m_passiveSkills != null)
 			{
-				using (List<PassiveSkill>.Enumerator enumerator = this.m_passiveSkills.GetEnumerator())
+				using (List<PassiveSkill>.Enumerator passiveSkillEnumerator = this.m_passiveSkills.GetEnumerator())
 				{
-					while (enumerator.MoveNext())
+					while (passiveSkillEnumerator.MoveNext())
 					{
-						PassiveSkill current = enumerator.Current;
-						list.AddRange(current.GetEffectIds());
+						PassiveSkill passiveSkill = passiveSkillEnumerator.Current;
+						effectIds.AddRange(passiveSkill.GetEffectIds());
 					}
 				}
 			}
 			if (this.m_accessoryPassiveSkills != null)
 			{
-				using (List<PassiveSkill>.Enumerator enumerator2 = this.m_accessoryPassiveSkills.GetEnumerator())
+				using (List<PassiveSkill>.Enumerator accessoryEnumerator = this.m_accessoryPassiveSkills.GetEnumerator())
 				{
-					while (enumerator2.MoveNext())
+					while (accessoryEnumerator.MoveNext())
 					{
-						PassiveSkill current2 = enumerator2.Current;
-						list.AddRange(current2.GetEffectIds());
+						PassiveSkill accessorySkill = accessoryEnumerator.Current;
+						effectIds.AddRange(accessorySkill.GetEffectIds());
 					}
 				}
 			}
-			return list;
+			return effectIds;
 		}
 
 		public List<string> GetPassiveSkillMotion(bool bPath)
 		{
-			List<int> list = new List<int>();
+			List<int> motionIds = new List<int>();
 			if (this.m_passiveSkills != null)
 			{
-				using (List<PassiveSkill>.Enumerator enumerator = this.m_passiveSkills.GetEnumerator())
+				using (List<PassiveSkill>.Enumerator passiveSkillEnumerator = this.m_passiveSkills.GetEnumerator())
 				{
-					while (enumerator.MoveNext())
+					while (passiveSkillEnumerator.MoveNext())
 					{
-						PassiveSkill current = enumerator.Current;
-						list.AddRange(current.GetMotionIds());
+						PassiveSkill passiveSkill = passiveSkillEnumerator.Current;
+						motionIds.AddRange(passiveSkill.GetMotionIds());
 					}
 				}
 			}
 			if (this.m_accessoryPassiveSkills != null)
 			{
-				using (List<PassiveSkill>.Enumerator enumerator2 = this.m_accessoryPassiveSkills.GetEnumerator())
+				using (List<PassiveSkill>.Enumerator accessoryEnumerator = this.m_accessoryPassiveSkills.GetEnumerator())
 				{
-					while (enumerator2.MoveNext())
+					while (accessoryEnumerator.MoveNext())
 					{
-						PassiveSkill current2 = enumerator2.Current;
-						list.AddRange(current2.GetMotionIds());
+						PassiveSkill accessorySkill = accessoryEnumerator.Current;
+						motionIds.AddRange(accessorySkill.GetMotionIds());
 					}
 				}
 			}
-			List<string> list2 = new List<string>(list.Count);
-			using (List<int>.Enumerator enumerator3 = list.GetEnumerator())
+			List<string> motionNames = new List<string>(motionIds.Count);
+			using (List<int>.Enumerator motionIdEnumerator = motionIds.GetEnumerator())
 			{
-				while (enumerator3.MoveNext())
+				while (motionIdEnumerator.MoveNext())
 				{
-					int current3 = enumerator3.Current;
-					if (current3 > 0)
+					int motionId = motionIdEnumerator.Current;
+					if (motionId > 0)
 					{
 						if (bPath)
 						{
-							list2.Add(CharacterManager.GetPlayerAnimationPath("anm_" + current3.ToString("D8")));
+							motionNames.Add(CharacterManager.GetPlayerAnimationPath("anm_" + motionId.ToString("D8")));
 						}
 						else
 						{
-							list2.Add("anm_" + current3.ToString("D8"));
+							motionNames.Add("anm_" + motionId.ToString("D8"));
 						}
 					}
 				}
 			}
-			return list2;
+			return motionNames;
 		}
 
 		public void GetPassiveSkilSeNameList(List<string> o_seNameList)
 		{
 			if (this.m_passiveSkills != null)
 			{
-				using (List<PassiveSkill>.Enumerator enumerator = this.m_passiveSkills.GetEnumerator())
+				using (List<PassiveSkill>.Enumerator passiveSkillEnumerator = this.m_passiveSkills.GetEnumerator())
 				{
-					while (enumerator.MoveNext())
+					while (passiveSkillEnumerator.MoveNext())
 					{
-						PassiveSkill current = enumerator.Current;
-						current.GetSeNameList(this, o_seNameList);
+						PassiveSkill passiveSkill = passiveSkillEnumerator.Current;
+						passiveSkill.GetSeNameList(this, o_seNameList);
 					}
 				}
 			}
 			if (this.m_accessoryPassiveSkills != null)
 			{
-				using (List<PassiveSkill>.Enumerator enumerator2 = this.m_accessoryPassiveSkills.GetEnumerator())
+				using (List<PassiveSkill>.Enumerator accessoryEnumerator = this.m_accessoryPassiveSkills.GetEnumerator())
 				{
-					while (enumerator2.MoveNext())
+					while (accessoryEnumerator.MoveNext())
 					{
-						PassiveSkill current2 = enumerator2.Current;
-						current2.GetSeNameList(this, o_seNameList);
+						PassiveSkill accessorySkill = accessoryEnumerator.Current;
+						accessorySkill.GetSeNameList(this, o_seNameList);
 					}
 				}
 			}
