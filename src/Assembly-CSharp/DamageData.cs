@@ -547,49 +547,48 @@ public class DamageData
 
 	private float CalcBaseDamage(float attackerBaseAttack, float defenderBaseDefense)
 	{
-		float num = attackerBaseAttack;
-		float num2 = defenderBaseDefense;
-		float num3 = 0f;
-		if (num2 < 130f)
+		float restDefense = defenderBaseDefense;
+		float defenseReduction = 0f;
+		if (restDefense < th1)
 		{
-			num3 = num2 / 2f;
+			defenseReduction = restDefense / lowDefenceCoeff;
 		}
 		else
 		{
-			num3 += 65f;
-			num2 -= 130f;
-			if (num2 < 70f)
+			defenseReduction += 65f;
+			restDefense -= th1;
+			if (restDefense < 70f)
 			{
-				num3 += num2 / 3.5f;
+				defenseReduction += restDefense / midDefenceCoeff;
 			}
 			else
 			{
-				num3 += 20f;
-				num2 -= 70f;
-				num3 += num2 / 5f;
+				defenseReduction += 20f;
+				restDefense -= 70f;
+				defenseReduction += restDefense / highDefenceCoeff;
 			}
 		}
 		if (this.IsCritical)
 		{
-			num3 /= 2f;
+			defenseReduction /= 2f;
 		}
 		if (this.IsAttackerAdvancedJob())
 		{
-			return Mathf.Max(1f, num - num3 / 2f);
+			return Mathf.Max(1f, attackerBaseAttack - defenseReduction / 2f);
 		}
-		return Mathf.Max(1f, (num - num3) / 2f);
+		return Mathf.Max(1f, (attackerBaseAttack - defenseReduction) / 2f);
 	}
 
 	private bool CheckCriticalOccur(int hitValue, bool isBackAttack, float occurrenceUpRate = 0f)
 	{
-		float num = 0f;
-		num = this.CalculateCriticalOccurrenceRate(hitValue);
-		num += occurrenceUpRate;
+		float occurrenceRate = 0f;
+		occurrenceRate = this.CalculateCriticalOccurrenceRate(hitValue);
+		occurrenceRate += occurrenceUpRate;
 		if (isBackAttack)
 		{
-			num = 1f;
+			occurrenceRate = 1f;
 		}
-		return !this.IsGuard && !this.IsBarrier && UnityEngine.Random.Range(0f, 1f) <= num;
+		return !this.IsGuard && !this.IsBarrier && UnityEngine.Random.Range(0f, 1f) <= occurrenceRate;
 	}
 
 	private float CalculateCriticalOccurrenceRate(int hitValue)
@@ -604,26 +603,26 @@ public class DamageData
 
 	private float CalculateAccumuratedRate(int hitValue, List<int> thresholds, List<float> coefficients, UserInfoModel.CriticalRange range)
 	{
-		float num = 0f;
-		float num2 = 0f;
-		int num3 = hitValue;
+		float rate = 0f;
+		float coefficient = 0f;
+		int originalHitValue = hitValue;
 		for (int i = 0; i < thresholds.Count; i++)
 		{
-			int num4 = thresholds[i];
-			num2 = coefficients[i] * 0.001f;
-			if (num3 < num4)
+			int threshold = thresholds[i];
+			coefficient = coefficients[i] * 0.001f;
+			if (originalHitValue < threshold)
 			{
-				num += (float)hitValue * num2;
+				rate += (float)hitValue * coefficient;
 				break;
 			}
 			if (i > 0)
 			{
-				num4 -= thresholds[i - 1];
+				threshold -= thresholds[i - 1];
 			}
-			num += (float)num4 * num2;
-			hitValue -= num4;
+			rate += (float)threshold * coefficient;
+			hitValue -= threshold;
 		}
-		return Mathf.Clamp(num, range.min, range.max);
+		return Mathf.Clamp(rate, range.min, range.max);
 	}
 
 	private void SetupHitEfficacyWithSkill()
