@@ -667,13 +667,13 @@ public class DamageData
 
 	private int CalculateNormalDamage(AttackCollision.Attack attack, StageObject.Defence defense, AttackTable.HitData hitData, int? damageValue)
 	{
-		int num = 0;
+		int damage = 0;
 		if (this.IsGuard || this.IsBarrier || this.IsIgnoreDamage || defense.IsInvalidNormalDamage)
 		{
 			return 0;
 		}
 		Refer.ValueType? valueType = (hitData == null) ? null : new Refer.ValueType?((Refer.ValueType)hitData.type);
-		bool flag = false;
+		bool atLeastOne = false;
 		if (valueType != null && damageValue != null)
 		{
 			float rand = UnityEngine.Random.Range(0.95f, 1.05f);
@@ -693,48 +693,48 @@ public class DamageData
 				{
 				case Refer.ValueType.Rate:
 				case Refer.ValueType.Rate10:
-					num = this.CalcRateDamage(attack, defense, rand, damageValue.Value);
-					flag = true;
+					damage = this.CalcRateDamage(attack, defense, rand, damageValue.Value);
+					atLeastOne = true;
 					break;
 				case Refer.ValueType.Value:
-					num = damageValue.Value;
+					damage = damageValue.Value;
 					break;
 				case Refer.ValueType.DeffenseIgnore:
 				{
-					float num2 = this.CalcBaseDamage(attack.AttackValue, 0f);
+					float baseDamage = this.CalcBaseDamage(attack.AttackValue, 0f);
 					if (this.Attacker != null && this.Attacker.IsPenetrateWeaponRegist(this.IsCritical))
 					{
 						float val = this.GetNormalDamageAttributeCorrection(defense);
 						val = Mathf.Max(val, 0f);
-						num = (int)(num2 * (1f + val) * rand);
+						damage = (int)(baseDamage * (1f + val) * rand);
 					}
 					else
 					{
-						num = (int)(num2 * (1f + this.GetNormalDamageAttributeCorrection(defense)) * rand);
+						damage = (int)(baseDamage * (1f + this.GetNormalDamageAttributeCorrection(defense)) * rand);
 					}
-					num = (int)((float)num * (float)damageValue.Value / 100f);
-					flag = true;
+					damage = (int)((float)damage * (float)damageValue.Value / 100f);
+					atLeastOne = true;
 					break;
 				}
 				case Refer.ValueType.MaxHpRateFix:
-					num = this.CalcHpRateDamage(defense, false, damageValue.Value);
-					flag = true;
+					damage = this.CalcHpRateDamage(defense, false, damageValue.Value);
+					atLeastOne = true;
 					break;
 				case Refer.ValueType.NowHpRateFix:
-					num = this.CalcHpRateDamage(defense, true, damageValue.Value);
-					flag = true;
+					damage = this.CalcHpRateDamage(defense, true, damageValue.Value);
+					atLeastOne = true;
 					break;
 				case Refer.ValueType.AbsoluteHpRate:
 				{
-					bool flag2 = Singleton<StageManager>.IsValid() && Singleton<StageManager>.I.IsBossMap();
-					bool flag3 = Singleton<GlobalDataManager>.IsValid() && Singleton<GlobalDataManager>.I.m_Player != null && Singleton<GlobalDataManager>.I.m_Player.info != null && Singleton<GlobalDataManager>.I.m_Player.info.IsAbsoluteBossHit;
+					bool isBossMap = Singleton<StageManager>.IsValid() && Singleton<StageManager>.I.IsBossMap();
+					bool isAbsoluteBossHit = Singleton<GlobalDataManager>.IsValid() && Singleton<GlobalDataManager>.I.m_Player != null && Singleton<GlobalDataManager>.I.m_Player.info != null && Singleton<GlobalDataManager>.I.m_Player.info.IsAbsoluteBossHit;
 					if (defense.defencer != null)
 					{
-						if (flag3 && !flag2)
+						if (isAbsoluteBossHit && !isBossMap)
 						{
-							num = this.CalcHpRateDamage(defense, true, hitData.value);
+							damage = this.CalcHpRateDamage(defense, true, hitData.value);
 						}
-						flag = true;
+						atLeastOne = true;
 					}
 					break;
 				}
@@ -742,22 +742,22 @@ public class DamageData
 					if (defense.defencer != null)
 					{
 						this.HpRateDamageValue = this.CalcHpRateDamage(defense, true, this.damageHpRate);
-						num = this.CalcRateDamage(attack, defense, rand, damageValue.Value);
-						flag = true;
+						damage = this.CalcRateDamage(attack, defense, rand, damageValue.Value);
+						atLeastOne = true;
 					}
 					break;
 				}
 			}
-			if (flag && num <= 0)
+			if (atLeastOne && damage <= 0)
 			{
-				num = 1;
+				damage = 1;
 			}
 		}
 		else
 		{
-			num = attack.AttackValue;
+			damage = attack.AttackValue;
 		}
-		return num;
+		return damage;
 	}
 
 	private int CalculateDamage(AttackCollision.Attack attack, StageObject.Defence defense, AttackTable.HitData hitData, int? damageValue, float damageUpRate, float criticalDamageUpRate)
@@ -766,12 +766,12 @@ public class DamageData
 		{
 			return hitData.value;
 		}
-		int num = 0;
-		num = this.CalculateNormalDamage(attack, defense, hitData, damageValue);
+		int damage = 0;
+		damage = this.CalculateNormalDamage(attack, defense, hitData, damageValue);
 		Refer.ValueType? valueType = (hitData == null) ? null : new Refer.ValueType?((Refer.ValueType)hitData.type);
 		if (this.IsUpperLimit())
 		{
-			this.LimitDamageValue = num + Util.Ftoi((float)num * (float)this.LimitDamageUpRate * 0.01f);
+			this.LimitDamageValue = damage + Util.Ftoi((float)damage * (float)this.LimitDamageUpRate * 0.01f);
 		}
 		if (this.IsBlockTypePerfect)
 		{
@@ -779,11 +779,11 @@ public class DamageData
 		}
 		if (this.IsNotCorrection(attack, defense, valueType))
 		{
-			return num;
+			return damage;
 		}
-		num += (int)((float)num * (attack.DamageUpRate + damageUpRate));
-		num += (int)((float)num * criticalDamageUpRate);
-		return num;
+		damage += (int)((float)damage * (attack.DamageUpRate + damageUpRate));
+		damage += (int)((float)damage * criticalDamageUpRate);
+		return damage;
 	}
 
 	private bool IsNotCorrection(AttackCollision.Attack attack, StageObject.Defence defense, Refer.ValueType? damageValueType)
@@ -809,10 +809,10 @@ public class DamageData
 
 	private int CalcRateDamage(AttackCollision.Attack attack, StageObject.Defence defense, float rand, int damageValue)
 	{
-		int num = 0;
-		float num2 = this.CalcBaseDamage(attack.AttackValue, defense.DefenseValue);
-		num = Util.Ftoi(num2 * (1f + this.GetNormalDamageAttributeCorrection(defense)) * rand);
-		return Util.Ftoi((float)num * (float)damageValue / 100f);
+		int damage = 0;
+		float baseDamage = this.CalcBaseDamage(attack.AttackValue, defense.DefenseValue);
+		damage = Util.Ftoi(baseDamage * (1f + this.GetNormalDamageAttributeCorrection(defense)) * rand);
+		return Util.Ftoi((float)damage * (float)damageValue / 100f);
 	}
 
 	private int CalcHpRateDamage(StageObject.Defence defense, bool currentHp, int damageValue)
@@ -820,16 +820,16 @@ public class DamageData
 		int result = 0;
 		if (defense.defencer != null)
 		{
-			float num;
+			float hp;
 			if (currentHp)
 			{
-				num = (float)defense.defencer.Hp;
+				hp = (float)defense.defencer.Hp;
 			}
 			else
 			{
-				num = (float)defense.defencer.MaxHp;
+				hp = (float)defense.defencer.MaxHp;
 			}
-			result = Mathf.CeilToInt(num * ((float)damageValue / 100f));
+			result = Mathf.CeilToInt(hp * ((float)damageValue / 100f));
 		}
 		return result;
 	}
@@ -851,8 +851,7 @@ public class DamageData
 			character.UpdateMonsterAdvice(MonsterAdvice.ConditionCategory.AbsorptElement, null);
 			return (long)this.ElementAttack;
 		}
-		long num = (long)this.ElementAttack * (long)this.GetDefenseElementAttributeCorrection(this.Element, defence) / 100L;
-		return num;
+		return (long)this.ElementAttack * (long)this.GetDefenseElementAttributeCorrection(this.Element, defence) / 100L;
 	}
 
 	public float GetAbsorptRate(StageObject obj)
@@ -890,13 +889,13 @@ public class DamageData
 
 	private int CulcBaseElementNormalAtk(Character i_chara, Refer.ElementType i_elmType, int elementVal)
 	{
-		int num = elementVal;
+		int elementAtk = elementVal;
 		if (i_chara == null)
 		{
-			return num;
+			return elementAtk;
 		}
-		num = Util.Ftoi((float)num * i_chara.GetBaseElmNorAtkAddRate(i_elmType));
-		return num + i_chara.GetBaseElmNorAtkAddValue(i_elmType);
+		elementAtk = Util.Ftoi((float)elementAtk * i_chara.GetBaseElmNorAtkAddRate(i_elmType));
+		return elementAtk + i_chara.GetBaseElmNorAtkAddValue(i_elmType);
 	}
 
 	public void CalculateFinalDamage(ref int damageValue, ref int elementDamageValue)
@@ -934,23 +933,23 @@ public class DamageData
 		Player player = attacker as Player;
 		SummonsMonster summonsMonster = attacker as SummonsMonster;
 		Character character = defence.defencer as Character;
-		bool flag = InGameUtility.IsAllUnitActionSkill(skillId);
+		bool isAllUnitActionSkill = InGameUtility.IsAllUnitActionSkill(skillId);
 		bool isSkillID = false;
-		Refer.ValueType? a = null;
-		int? b = null;
-		float num = 0f;
-		float num2 = 0f;
-		float num3 = 0f;
+		Refer.ValueType? valueType = null;
+		int? damageValue = null;
+		float damageUpRate = 0f;
+		float elementDamageUpRate = 0f;
+		float criticalDamageUpRate = 0f;
 		if (hitData != null)
 		{
-			a = new Refer.ValueType?((Refer.ValueType)hitData.type);
-			b = new int?(hitData.value);
-			if (a == Refer.ValueType.NoDamageHit && a != null)
+			valueType = new Refer.ValueType?((Refer.ValueType)hitData.type);
+			damageValue = new int?(hitData.value);
+			if (valueType == Refer.ValueType.NoDamageHit && valueType != null)
 			{
 				this.SetupNoDamageWithEffect();
 				return;
 			}
-			if (a == Refer.ValueType.AbsoluteHpRateOnce && a != null)
+			if (valueType == Refer.ValueType.AbsoluteHpRateOnce && valueType != null)
 			{
 				this.damageHpRate = hitData.rate;
 			}
@@ -962,7 +961,7 @@ public class DamageData
 				CharacterStatus status = player.GetStatus((Refer.Status)hitData.num0);
 				if (status != null)
 				{
-					num += (float)hitData.Num1 / 100f;
+					damageUpRate += (float)hitData.Num1 / 100f;
 				}
 			}
 			isSkillID = player.IsActionSkill(skillId);
@@ -971,23 +970,23 @@ public class DamageData
 				this.AttackerWeaponAttribute = this.GetActionWeaponAttribute(hitData.attribute, player.EquipWeapon.WeaponAttribute);
 				this.Element = player.GetElement(hitData, true);
 				this.ElementAttack = player.GetElementAttack(hitData, true);
-				if (this.CanAddBuffRate(player, hitData, defence) && !flag)
+				if (this.CanAddBuffRate(player, hitData, defence) && !isAllUnitActionSkill)
 				{
 					this.ElementAttack += this.GetElemetAttackForActionSkillValue((int)this.Element, player);
-					num2 += player.GetActionSkillUpRate(this.SkillId);
-					num2 += player.GetActionSkillCategoryElementAtkBuffRate(this.SkillId);
-					num2 += attack.GetActionUpRate();
-					num2 += this.GetElemetAttackForActionSkillRate((int)this.Element, player, defence, this.IsCritical, hitData, attack);
-					num += player.GetActionSkillUpRate(this.SkillId);
-					num += player.GetActionSkillCategoryAtkBuffRate(this.SkillId);
-					num += attack.SkillDamageUpRate;
-					num += player.ActionSkillDamageRate;
+					elementDamageUpRate += player.GetActionSkillUpRate(this.SkillId);
+					elementDamageUpRate += player.GetActionSkillCategoryElementAtkBuffRate(this.SkillId);
+					elementDamageUpRate += attack.GetActionUpRate();
+					elementDamageUpRate += this.GetElemetAttackForActionSkillRate((int)this.Element, player, defence, this.IsCritical, hitData, attack);
+					damageUpRate += player.GetActionSkillUpRate(this.SkillId);
+					damageUpRate += player.GetActionSkillCategoryAtkBuffRate(this.SkillId);
+					damageUpRate += attack.SkillDamageUpRate;
+					damageUpRate += player.ActionSkillDamageRate;
 					if (this.IsCritical)
 					{
-						num3 += player.CriticalActionDamageUpRate + player.BuffParams.addParam.criticalDamageUpRate;
+						criticalDamageUpRate += player.CriticalActionDamageUpRate + player.BuffParams.addParam.criticalDamageUpRate;
 						if (attack.IsEnableChargeParamUp())
 						{
-							num3 += player.GetParameterRateChargeParamUp(Refer.PassiveSkillParameterUpCategory.CriticaldamageUp);
+							criticalDamageUpRate += player.GetParameterRateChargeParamUp(Refer.PassiveSkillParameterUpCategory.CriticaldamageUp);
 						}
 					}
 				}
@@ -1005,20 +1004,20 @@ public class DamageData
 				this.ElementAttack += this.GetElemetAttackForNormalValue((int)this.Element, player);
 				this.ElementAttack += player.GetBaseElmNorAtkAddValue(this.Element);
 				float[] townAddElmAtkRate = player.unit.GetTownAddElmAtkRate();
-				num2 += player.GetBaseElmNorAtkAddRate(this.Element) - 1f;
-				num2 += this.GetElemetAttackForNormalRate((int)this.Element, player, defence, this.IsCritical, hitData, attack);
+				elementDamageUpRate += player.GetBaseElmNorAtkAddRate(this.Element) - 1f;
+				elementDamageUpRate += this.GetElemetAttackForNormalRate((int)this.Element, player, defence, this.IsCritical, hitData, attack);
 				if (InGameUtility.IsNormalAttack(skillId))
 				{
-					num += player.AttackNormalDamageUpRate;
+					damageUpRate += player.AttackNormalDamageUpRate;
 				}
-				num += player.AttackDamageUpRate;
-				num += attack.RejectBurstDamageUpRate;
+				damageUpRate += player.AttackDamageUpRate;
+				damageUpRate += attack.RejectBurstDamageUpRate;
 				if (player.IsJustDodgeAttack(skillId))
 				{
-					num += player.GetStatusUpRate(Refer.Status.CounterAttackBuff) + player.CounterAttackDamageUpRate;
+					damageUpRate += player.GetStatusUpRate(Refer.Status.CounterAttackBuff) + player.CounterAttackDamageUpRate;
 				}
 				int specialAttackSkillIndex = player.GetSpecialAttackSkillIndex(skillId);
-				num += player.GetSpecialActionDamageUpRate(specialAttackSkillIndex);
+				damageUpRate += player.GetSpecialActionDamageUpRate(specialAttackSkillIndex);
 				CharacterStatusShowEnemyRegist characterStatusShowEnemyRegist = player.GetStatus(Refer.Status.ShowEnemyRegist) as CharacterStatusShowEnemyRegist;
 				if (defence.defencer != null && characterStatusShowEnemyRegist != null && ((character != null && characterStatusShowEnemyRegist.IsShowEnemyRegist()) || (player.TargetObject != null && Singleton<StageManager>.I.GetStageObjectId(player.TargetObject) == Singleton<StageManager>.I.GetStageObjectId(defence.defencer))))
 				{
@@ -1026,35 +1025,35 @@ public class DamageData
 				}
 				if (this.IsCritical)
 				{
-					num3 += player.CriticalNormalDamageUpRate + player.BuffParams.addParam.criticalDamageUpRate;
+					criticalDamageUpRate += player.CriticalNormalDamageUpRate + player.BuffParams.addParam.criticalDamageUpRate;
 					if (attack.IsEnableChargeParamUp())
 					{
-						num3 += player.GetParameterRateChargeParamUp(Refer.PassiveSkillParameterUpCategory.CriticaldamageUp);
+						criticalDamageUpRate += player.GetParameterRateChargeParamUp(Refer.PassiveSkillParameterUpCategory.CriticaldamageUp);
 					}
 				}
 			}
-			num += this.GetDamageUpRateWithSkillEffect(hitData, attack, player);
+			damageUpRate += this.GetDamageUpRateWithSkillEffect(hitData, attack, player);
 			if (attack.SimultaneousAtkNum > 1)
 			{
 				float simultaneousAtkDamageRate = this.GetSimultaneousAtkDamageRate(attack, hitData);
-				num += simultaneousAtkDamageRate;
-				num2 += simultaneousAtkDamageRate;
+				damageUpRate += simultaneousAtkDamageRate;
+				elementDamageUpRate += simultaneousAtkDamageRate;
 			}
 			if (this.IsBackAttack)
 			{
-				num += player.BackAttackDamageUpRate;
+				damageUpRate += player.BackAttackDamageUpRate;
 			}
 			if (character != null)
 			{
-				num += this.CalculateRaceKillerDamageAddRate(character);
+				damageUpRate += this.CalculateRaceKillerDamageAddRate(character);
 				this.SetPreStatusDamageAmp(character, hitData);
-				num += this.StatusDamageAmpRate;
-				num += this.GetLvGapDamageUpRate(character);
-				num += this.GetDistanceAmplificationSkillCorrection();
+				damageUpRate += this.StatusDamageAmpRate;
+				damageUpRate += this.GetLvGapDamageUpRate(character);
+				damageUpRate += this.GetDistanceAmplificationSkillCorrection();
 			}
 			if (this.IsCritical && Singleton<GlobalDataManager>.I.m_Player.info.isNewHitSpecification && !player.IsEnemy())
 			{
-				num3 += this.CalculateCriticalDamageUpRate(attack.HitValue);
+				criticalDamageUpRate += this.CalculateCriticalDamageUpRate(attack.HitValue);
 			}
 		}
 		else if (hitData != null && attacker.IsUsing)
@@ -1064,70 +1063,70 @@ public class DamageData
 				CharacterStatus status2 = summonsMonster.GetStatus((Refer.Status)hitData.num0);
 				if (status2 != null)
 				{
-					num += (float)hitData.Num1 / 100f;
+					damageUpRate += (float)hitData.Num1 / 100f;
 				}
 			}
 			this.Element = (Refer.ElementType)hitData.elem;
 			this.ElementAttack = hitData.elemAtk;
 			this.ElementAttack += summonsMonster.GetBaseElmNorAtkAddValue(this.Element);
-			num2 += summonsMonster.GetBaseElmNorAtkAddRate(this.Element) - 1f;
-			num2 += Singleton<InGameManager>.I.terrainEffectData.GetElementUpRate(this.Element);
+			elementDamageUpRate += summonsMonster.GetBaseElmNorAtkAddRate(this.Element) - 1f;
+			elementDamageUpRate += Singleton<InGameManager>.I.terrainEffectData.GetElementUpRate(this.Element);
 		}
 		this.SetupHitEfficacyWithSkill();
 		this.SetupHitEffect();
 		this.SetupWeakResist(character);
-		if (!flag)
+		if (!isAllUnitActionSkill)
 		{
-			num += attack.GetActionUpRate();
-			num += this.GetDamageUpRate(hitData, player, character, isSkillID, attack);
+			damageUpRate += attack.GetActionUpRate();
+			damageUpRate += this.GetDamageUpRate(hitData, player, character, isSkillID, attack);
 		}
-		num += attack.DamageUpRate;
-		long num4 = 0L;
-		long num5 = 0L;
-		num4 = (long)this.CalculateNormalDamage(attack, defence, hitData, b);
-		num5 = this.CalculateElementDamage(attack, defence);
+		damageUpRate += attack.DamageUpRate;
+		long damage = 0L;
+		long elementDamage = 0L;
+		damage = (long)this.CalculateNormalDamage(attack, defence, hitData, damageValue);
+		elementDamage = this.CalculateElementDamage(attack, defence);
 		if (this.IsUpperLimit())
 		{
-			long num6 = num4 + num4 * (long)this.LimitDamageUpRate / 100L;
-			if (num6 > 2147483647L)
+			long limitDamage = damage + damage * (long)this.LimitDamageUpRate / 100L;
+			if (limitDamage > int.MaxValue)
 			{
-				num6 = 2147483647L;
+				limitDamage = int.MaxValue;
 			}
-			this.LimitDamageValue = (int)num6;
+			this.LimitDamageValue = (int)limitDamage;
 		}
-		if (!this.IsNotCorrection(attack, defence, a))
+		if (!this.IsNotCorrection(attack, defence, valueType))
 		{
 			UserInfoModel.Param.AdvancedJobCalcInfo advancedJobCalcInfo = Singleton<GlobalDataManager>.I.m_Player.info.advancedJobCalcInfo;
 			if (!this.IsInvalidNormalDamage)
 			{
-				num4 += num4 * (long)Util.Ftoi(num * 10000f) / 10000L;
-				num4 += num4 * (long)Util.Ftoi(num3 * 10000f) / 10000L;
+				damage += damage * (long)Util.Ftoi(damageUpRate * 10000f) / 10000L;
+				damage += damage * (long)Util.Ftoi(criticalDamageUpRate * 10000f) / 10000L;
 				if (attack.DivergenceNum > 1)
 				{
-					num4 = this.DivergenceDamageValue(num4, attack.DivergenceNum);
+					damage = this.DivergenceDamageValue(damage, attack.DivergenceNum);
 				}
-				num4 = num4 * (long)advancedJobCalcInfo.damageRate / 100L;
+				damage = damage * (long)advancedJobCalcInfo.damageRate / 100L;
 			}
-			num5 += num5 * (long)Util.Ftoi(num2 * 10000f) / 10000L;
+			elementDamage += elementDamage * (long)Util.Ftoi(elementDamageUpRate * 10000f) / 10000L;
 			if (attack.DivergenceNum > 1)
 			{
-				num5 = this.DivergenceDamageValue(num5, attack.DivergenceNum);
+				elementDamage = this.DivergenceDamageValue(elementDamage, attack.DivergenceNum);
 			}
-			num5 = num5 * (long)advancedJobCalcInfo.elementDamageRate / 100L;
+			elementDamage = elementDamage * (long)advancedJobCalcInfo.elementDamageRate / 100L;
 		}
 		if (this.IsBlockTypePerfect)
 		{
-			num4 = (long)((!this.IsCritical) ? 1 : 2);
-			num5 = 0L;
+			damage = (long)((!this.IsCritical) ? 1 : 2);
+			elementDamage = 0L;
 		}
 		if (defence.defencer != null)
 		{
-			num4 = num4 * (long)Util.Ftoi(defence.defencer.ReceiveDamageUpRate() * 10000f) / 10000L;
+			damage = damage * (long)Util.Ftoi(defence.defencer.ReceiveDamageUpRate() * 10000f) / 10000L;
 		}
 		if (this.IsBlockTypeSqrt)
 		{
-			num4 = (long)Math.Pow((double)num4, Singleton<GlobalDataManager>.I.monsterMultiInfo);
-			num5 = (long)Math.Pow((double)num5, Singleton<GlobalDataManager>.I.monsterMultiInfo);
+			damage = (long)Math.Pow((double)damage, Singleton<GlobalDataManager>.I.monsterMultiInfo);
+			elementDamage = (long)Math.Pow((double)elementDamage, Singleton<GlobalDataManager>.I.monsterMultiInfo);
 		}
 		if (this.IsFixDamageBarrier)
 		{
@@ -1138,7 +1137,7 @@ public class DamageData
 				if (status3 != null)
 				{
 					CharacterStatusHpDamageBarrier characterStatusHpDamageBarrier = status3 as CharacterStatusHpDamageBarrier;
-					characterStatusHpDamageBarrier.CalculateFinalDamage(ref num4, ref num5);
+					characterStatusHpDamageBarrier.CalculateFinalDamage(ref damage, ref elementDamage);
 				}
 			}
 		}
@@ -1148,17 +1147,17 @@ public class DamageData
 			this.ElementDamageValue = this.ElementAttack;
 			return;
 		}
-		if (num4 < 2147483647L)
+		if (damage < int.MaxValue)
 		{
-			this.DamageValue = (int)num4;
+			this.DamageValue = (int)damage;
 		}
 		else
 		{
 			this.DamageValue = int.MaxValue;
 		}
-		if (num5 < 2147483647L)
+		if (elementDamage < int.MaxValue)
 		{
-			this.ElementDamageValue = (int)num5;
+			this.ElementDamageValue = (int)elementDamage;
 		}
 		else
 		{
@@ -1228,8 +1227,8 @@ public class DamageData
 			}
 			if (player.HasInstantDeath)
 			{
-				float num = UnityEngine.Random.Range(0f, 1f);
-				if (num < player.InstantDeathRate)
+				float roll = UnityEngine.Random.Range(0f, 1f);
+				if (roll < player.InstantDeathRate)
 				{
 					this.IsInstantDeath = true;
 				}
@@ -1264,8 +1263,8 @@ public class DamageData
 			{
 				if (attackerCharacter != null && !attackerCharacter.IsActionSkill(skillId))
 				{
-					int num2 = Player.STAND_STATUS.Length;
-					for (int i = 0; i < num2; i++)
+					int standStatusCount = Player.STAND_STATUS.Length;
+					for (int i = 0; i < standStatusCount; i++)
 					{
 						if (player != null)
 						{
@@ -1296,7 +1295,7 @@ public class DamageData
 		}
 		if (!this.IsSlipDamage && !defence.IsInvalidCritical)
 		{
-			bool flag = defence.IsDeterminedCritical;
+			bool isCertainCritical = defence.IsDeterminedCritical;
 			if (player != null)
 			{
 				for (int j = 0; j < player.passiveSkillStatusRateConditions.Count; j++)
@@ -1307,20 +1306,20 @@ public class DamageData
 						bool[] allAttackCritical = passiveSkillStatusRateCondition.allAttackCritical;
 						if (allAttackCritical[0])
 						{
-							flag = true;
+							isCertainCritical = true;
 						}
 						else if (InGameUtility.IsActionSkill(this.SkillId))
 						{
-							flag |= allAttackCritical[2];
+							isCertainCritical |= allAttackCritical[2];
 						}
 						else
 						{
-							flag |= allAttackCritical[1];
+							isCertainCritical |= allAttackCritical[1];
 						}
 					}
 				}
 			}
-			if (flag)
+			if (isCertainCritical)
 			{
 				this.IsCritical = true;
 			}
@@ -1360,14 +1359,13 @@ public class DamageData
 		}
 		defenceCharacter.SetRecentAttacker(this.Attacker);
 		int weakResistThreshold = defenceCharacter.GetWeakResistThreshold();
-		int num = weakResistThreshold;
-		int num2 = (weakResistThreshold != 0) ? weakResistThreshold : 30;
+		int resistThreshold = (weakResistThreshold != 0) ? weakResistThreshold : 30;
 		int guardValue = this.GetGuardValue(this.AttackerWeaponAttribute);
-		if (guardValue < num)
+		if (guardValue < weakResistThreshold)
 		{
 			this.WeakResist = DamageData.WeakResistType.Weak;
 		}
-		else if (guardValue > num2)
+		else if (guardValue > resistThreshold)
 		{
 			this.WeakResist = DamageData.WeakResistType.Resist;
 		}
@@ -1384,20 +1382,20 @@ public class DamageData
 		{
 			return 0f;
 		}
-		float num = 0f;
+		float rate = 0f;
 		AttackTable.HitData hitData = this.GetHitData(0);
 		if (hitData != null && DamageData.IsAddRaceKillerAS(player, hitData, defenceCharacter.defence))
 		{
-			num += player.GetRaceKillerRateAS(defenceCharacter.Races, (int)hitData.Num0);
+			rate += player.GetRaceKillerRateAS(defenceCharacter.Races, (int)hitData.Num0);
 		}
-		num += player.GetRaceKillerRatePS(defenceCharacter.Races);
-		num += player.GetRaceKillerRateAdd(defenceCharacter.Races, this.RaceKillerGroupId);
-		num += player.GetRaceKillerRateAdd(defenceCharacter.Races, this.RaceKillerSecondGroupId);
-		if (this.KillerBoostRate > 0f && num > 0f)
+		rate += player.GetRaceKillerRatePS(defenceCharacter.Races);
+		rate += player.GetRaceKillerRateAdd(defenceCharacter.Races, this.RaceKillerGroupId);
+		rate += player.GetRaceKillerRateAdd(defenceCharacter.Races, this.RaceKillerSecondGroupId);
+		if (this.KillerBoostRate > 0f && rate > 0f)
 		{
-			num += this.KillerBoostRate;
+			rate += this.KillerBoostRate;
 		}
-		return num;
+		return rate;
 	}
 
 	public void SetPreStatusDamageAmp(Character defenceCharacter, AttackTable.HitData hitData)
@@ -1410,13 +1408,13 @@ public class DamageData
 		{
 			return;
 		}
-		float num = 0f;
+		float damageAmpRate = 0f;
 		float sleep = Singleton<GlobalDataManager>.I.m_Player.info.badstatusDamageUp.sleep;
 		float freeze = Singleton<GlobalDataManager>.I.m_Player.info.badstatusDamageUp.freeze;
 		float stickiness = Singleton<GlobalDataManager>.I.m_Player.info.badstatusDamageUp.stickiness;
 		if (defenceCharacter.GetStatus(Refer.Status.Sleep) != null || defenceCharacter.GetStatus(Refer.Status.SuperiorSleep))
 		{
-			num += sleep;
+			damageAmpRate += sleep;
 		}
 		CharacterStatus characterStatus = null;
 		if (this.Attacker != null)
@@ -1428,41 +1426,41 @@ public class DamageData
 				{
 					if (this.AttackerWeaponAttribute == Refer.WeaponAttribute.Beat)
 					{
-						num += freeze;
+						damageAmpRate += freeze;
 					}
 				}
 				if (defenceCharacter.GetStatus(Refer.Status.Stickiness) != null && Singleton<InGameManager>.I.IsEnemy(defenceCharacter) && !InGameUtility.IsActionSkill(this.SkillId) && !InGameUtility.IsAdventureSkill(this.SkillId))
 				{
-					num += stickiness;
+					damageAmpRate += stickiness;
 				}
 				characterStatus = player.GetStatus(Refer.Status.StatusKillerAdd);
 			}
-			float num2 = num;
+			float rateBeforeStatusKiller = damageAmpRate;
 			if (this.Attacker.HasBadStatusKiller || hitData.effect == 136 || hitData.effect == 237 || characterStatus != null)
 			{
-				int num3 = 290;
-				bool flag = false;
-				bool flag2 = false;
+				int statusCount = (int)Refer.Status.Max;
+				bool addedBadStatusKiller = false;
+				bool addedSkillStatusKiller = false;
 				CharacterStatus[] statusList = defenceCharacter.GetStatusList();
-				for (int i = 1; i < num3; i++)
+				for (int i = 1; i < statusCount; i++)
 				{
 					if (statusList[i] != null)
 					{
 						if (this.Attacker.HasBadStatusKiller)
 						{
-							if (!flag && Character.CheckCharacterBadStates((Refer.Status)i))
+							if (!addedBadStatusKiller && Character.CheckCharacterBadStates((Refer.Status)i))
 							{
-								num += this.Attacker.GetBadStatusKillerAmp(0);
-								flag = true;
+								damageAmpRate += this.Attacker.GetBadStatusKillerAmp(0);
+								addedBadStatusKiller = true;
 							}
-							num += this.Attacker.GetBadStatusKillerAmp(i);
+							damageAmpRate += this.Attacker.GetBadStatusKillerAmp(i);
 						}
 						if (characterStatus != null)
 						{
 							CharacterStatusStatusKillerAdd characterStatusStatusKillerAdd = characterStatus as CharacterStatusStatusKillerAdd;
 							if (characterStatusStatusKillerAdd != null && i == characterStatusStatusKillerAdd.TargetStatusId)
 							{
-								num += characterStatusStatusKillerAdd.GetRate();
+								damageAmpRate += characterStatusStatusKillerAdd.GetRate();
 							}
 						}
 						if (hitData.effect == 136 || hitData.effect == 237)
@@ -1470,51 +1468,51 @@ public class DamageData
 							switch (hitData.num1)
 							{
 							case -7:
-								if (!flag2 && statusList[i].IsDebuff())
+								if (!addedSkillStatusKiller && statusList[i].IsDebuff())
 								{
-									num += (float)hitData.num0 * 0.01f;
-									flag2 = true;
+									damageAmpRate += (float)hitData.num0 * 0.01f;
+									addedSkillStatusKiller = true;
 								}
 								break;
 							case -6:
-								if (!flag2 && statusList[i].IsRule())
+								if (!addedSkillStatusKiller && statusList[i].IsRule())
 								{
-									num += (float)hitData.num0 * 0.01f;
-									flag2 = true;
+									damageAmpRate += (float)hitData.num0 * 0.01f;
+									addedSkillStatusKiller = true;
 								}
 								break;
 							case -5:
-								if (!flag2 && Character.CheckCharacterBadStates((Refer.Status)i) && statusList[i].IsBad())
+								if (!addedSkillStatusKiller && Character.CheckCharacterBadStates((Refer.Status)i) && statusList[i].IsBad())
 								{
-									num += (float)hitData.num0 * 0.01f;
-									flag2 = true;
+									damageAmpRate += (float)hitData.num0 * 0.01f;
+									addedSkillStatusKiller = true;
 								}
 								break;
 							case -4:
-								if (!flag2 && !statusList[i].IsBad() && !statusList[i].IsRule() && !statusList[i].IsDebuff())
+								if (!addedSkillStatusKiller && !statusList[i].IsBad() && !statusList[i].IsRule() && !statusList[i].IsDebuff())
 								{
-									num += (float)hitData.num0 * 0.01f;
-									flag2 = true;
+									damageAmpRate += (float)hitData.num0 * 0.01f;
+									addedSkillStatusKiller = true;
 								}
 								break;
 							case -3:
-								if (!flag2 && statusList[i].IsBad())
+								if (!addedSkillStatusKiller && statusList[i].IsBad())
 								{
-									num += (float)hitData.num0 * 0.01f;
-									flag2 = true;
+									damageAmpRate += (float)hitData.num0 * 0.01f;
+									addedSkillStatusKiller = true;
 								}
 								break;
 							case -2:
-								if (!flag2)
+								if (!addedSkillStatusKiller)
 								{
-									num += (float)hitData.num0 * 0.01f;
-									flag2 = true;
+									damageAmpRate += (float)hitData.num0 * 0.01f;
+									addedSkillStatusKiller = true;
 								}
 								break;
 							default:
 								if (i == hitData.num1 || i == hitData.num2)
 								{
-									num += (float)hitData.num0 * 0.01f;
+									damageAmpRate += (float)hitData.num0 * 0.01f;
 								}
 								break;
 							}
@@ -1522,17 +1520,17 @@ public class DamageData
 					}
 				}
 			}
-			if (this.KillerBoostRate > 0f && num > num2)
+			if (this.KillerBoostRate > 0f && damageAmpRate > rateBeforeStatusKiller)
 			{
-				num += this.KillerBoostRate;
+				damageAmpRate += this.KillerBoostRate;
 			}
 		}
-		this.StatusDamageAmpRate = num;
+		this.StatusDamageAmpRate = damageAmpRate;
 	}
 
 	public float GetLvGapDamageUpRate(Character defenceCharacter)
 	{
-		float num = 0f;
+		float rate = 0f;
 		if (this.IsDestruct)
 		{
 			return 0f;
@@ -1543,17 +1541,17 @@ public class DamageData
 		}
 		if (this.Attacker != null)
 		{
-			float num2 = this.CalculateDamageUpLvGapAddRate(defenceCharacter);
-			num += num2;
+			float lvGapAddRate = this.CalculateDamageUpLvGapAddRate(defenceCharacter);
+			rate += lvGapAddRate;
 		}
-		return num;
+		return rate;
 	}
 
 	public float CalculateDamageUpLvGapAddRate(Character defenceCharacter)
 	{
-		float num = 0f;
-		int num2 = -1;
-		int num3 = -1;
+		float rate = 0f;
+		int attackerLevel = -1;
+		int defenderLevel = -1;
 		AttackTable.HitData hitData = this.GetHitData(0);
 		Refer.Status status = Refer.Status.None;
 		if (hitData != null)
@@ -1572,72 +1570,72 @@ public class DamageData
 		}
 		if (player != null)
 		{
-			num2 = player.unit.Level;
+			attackerLevel = player.unit.Level;
 		}
 		else
 		{
 			Monster monster = this.Attacker as Monster;
 			if (monster != null)
 			{
-				num2 = (int)monster.stageEnemyData.param.level;
+				attackerLevel = (int)monster.stageEnemyData.param.level;
 			}
 		}
 		Player player2 = defenceCharacter as Player;
 		if (player2 != null)
 		{
-			num3 = player2.unit.Level;
+			defenderLevel = player2.unit.Level;
 		}
 		else
 		{
 			Monster monster2 = defenceCharacter as Monster;
 			if (monster2 != null)
 			{
-				num3 = (int)monster2.stageEnemyData.param.level;
+				defenderLevel = (int)monster2.stageEnemyData.param.level;
 			}
 		}
-		if (num2 > 0 && num3 > 0)
+		if (attackerLevel > 0 && defenderLevel > 0)
 		{
-			int lvGap = num3 - num2;
+			int lvGap = defenderLevel - attackerLevel;
 			if (player != null && list != null && list.Count > 0)
 			{
 				for (int i = list.Count - 1; i >= 0; i--)
 				{
-					num += this.CalcDamageUpLvGapRate(lvGap, list[i].hiDamageRate, list[i].lowDamageRate, list[i].limitRate);
+					rate += this.CalcDamageUpLvGapRate(lvGap, list[i].hiDamageRate, list[i].lowDamageRate, list[i].limitRate);
 				}
 			}
 			if (status == Refer.Status.DamageUpLvGap)
 			{
-				num += this.CalcDamageUpLvGapRate(lvGap, (float)hitData.num0 * 0.001f, (float)hitData.num1 * 0.001f, (float)hitData.num2 * 0.001f);
+				rate += this.CalcDamageUpLvGapRate(lvGap, (float)hitData.num0 * 0.001f, (float)hitData.num1 * 0.001f, (float)hitData.num2 * 0.001f);
 			}
 		}
-		return num;
+		return rate;
 	}
 
 	private float CalcDamageUpLvGapRate(int lvGap, float hi, float low, float max)
 	{
-		float num = 0f;
+		float rate = 0f;
 		if (lvGap > 0)
 		{
-			num += (float)lvGap * hi;
+			rate += (float)lvGap * hi;
 		}
 		if (lvGap < 0)
 		{
-			num += (float)(-(float)lvGap) * low;
+			rate += (float)(-(float)lvGap) * low;
 		}
-		if (num > max)
+		if (rate > max)
 		{
-			num = max;
+			rate = max;
 		}
-		if (num < -max)
+		if (rate < -max)
 		{
-			num = -max;
+			rate = -max;
 		}
-		return num;
+		return rate;
 	}
 
 	public float GetDistanceAmplificationSkillCorrection()
 	{
-		float num = 0f;
+		float rate = 0f;
 		Player player = this.Attacker as Player;
 		if (player != null)
 		{
@@ -1648,16 +1646,16 @@ public class DamageData
 					return 0f;
 				}
 				List<PassiveSkill.DistanceAmplificationInfo> distanceAmplificationInfos = player.GetDistanceAmplificationInfos();
-				bool flag = player.IsActionSkill(this.SkillId);
+				bool isActionSkill = player.IsActionSkill(this.SkillId);
 				float distance = this.Distance;
 				using (List<PassiveSkill.DistanceAmplificationInfo>.Enumerator enumerator = distanceAmplificationInfos.GetEnumerator())
 				{
 					while (enumerator.MoveNext())
 					{
 						PassiveSkill.DistanceAmplificationInfo current = enumerator.Current;
-						if ((!flag && current.mode == 0) || ((flag && current.mode == 1) || current.mode == 2))
+						if ((!isActionSkill && current.mode == 0) || ((isActionSkill && current.mode == 1) || current.mode == 2))
 						{
-							num += Math.Min(current.maxAmplification, current.amplification * distance);
+							rate += Math.Min(current.maxAmplification, current.amplification * distance);
 						}
 					}
 				}
@@ -1668,35 +1666,35 @@ public class DamageData
 				Refer.Status effect = (Refer.Status)hitData.effect;
 				if (effect == Refer.Status.DistanceAmplificationFar || effect == Refer.Status.DistanceAmplificationNear)
 				{
-					float num2 = (float)hitData.Num0 / 100f;
-					float num3 = (float)hitData.Num1;
-					float num4 = (float)hitData.Num2;
-					bool flag2 = hitData.effect == 142;
-					float num5 = this.Distance;
-					num5 = Mathf.Max(num5 - num3, 0f);
-					num4 = Mathf.Max(num4 - num3, 1f);
-					float num6 = Mathf.Clamp01(num5 / num4);
-					num6 = num2 * ((!flag2) ? num6 : (1f - num6));
-					num += num6;
+					float maxRate = (float)hitData.Num0 / 100f;
+					float nearDistance = (float)hitData.Num1;
+					float farDistance = (float)hitData.Num2;
+					bool isNear = hitData.effect == 142;
+					float overDistance = this.Distance;
+					overDistance = Mathf.Max(overDistance - nearDistance, 0f);
+					farDistance = Mathf.Max(farDistance - nearDistance, 1f);
+					float amplification = Mathf.Clamp01(overDistance / farDistance);
+					amplification = maxRate * ((!isNear) ? amplification : (1f - amplification));
+					rate += amplification;
 				}
 			}
 		}
-		return num;
+		return rate;
 	}
 
 	private float GetSimultaneousAtkDamageRate(AttackCollision.Attack attack, AttackTable.HitData hitData)
 	{
-		int num = attack.SimultaneousAtkNum;
-		if (num < 1)
+		int atkNum = attack.SimultaneousAtkNum;
+		if (atkNum < 1)
 		{
 			return 0f;
 		}
-		if (num >= hitData.num1)
+		if (atkNum >= hitData.num1)
 		{
-			num = hitData.num1;
+			atkNum = hitData.num1;
 		}
-		float num2 = (float)hitData.num0 * 0.01f * (float)num;
-		return num2 - 1f;
+		float rate = (float)hitData.num0 * 0.01f * (float)atkNum;
+		return rate - 1f;
 	}
 
 	public void Setup(AttackCollision.Attack attack, StageObject attacker, int skillId, StageObject.Defence defence, AttackTable.HitData hitData, bool isBackAttack, bool isSlipDamage, bool isForcedCutSpAdd, DamageFontBase.ColorType fontColorType = DamageFontBase.ColorType.ToEnemy, bool isDistanceAttenator = true, StageObject badStatusDamageAttacker = null)
@@ -1710,18 +1708,18 @@ public class DamageData
 		this.SetParameter(attack, attacker, skillId, defence, hitData, isBackAttack, isSlipDamage, isForcedCutSpAdd, fontColorType, isDistanceAttenator);
 		Character character = this.Defencer as Character;
 		Refer.ValueType? valueType = null;
-		int? num = null;
-		float num2 = 0f;
-		float num3 = 0f;
-		bool flag = InGameUtility.IsAllUnitActionSkill(skillId);
-		Character character2 = null;
+		int? damageValue = null;
+		float damageUpRate = 0f;
+		float criticalDamageUpRate = 0f;
+		bool isAllUnitActionSkill = InGameUtility.IsAllUnitActionSkill(skillId);
+		Character attackerCharacter = null;
 		PlacementObject placementObject = null;
 		Player player = null;
 		bool isSkillID = false;
 		if (hitData != null)
 		{
 			valueType = new Refer.ValueType?((Refer.ValueType)hitData.type);
-			num = new int?(hitData.value);
+			damageValue = new int?(hitData.value);
 			if (valueType == Refer.ValueType.NoDamageHit && valueType != null)
 			{
 				this.SetupNoDamageWithEffect();
@@ -1731,52 +1729,52 @@ public class DamageData
 			{
 				this.damageHpRate = hitData.rate;
 			}
-			character2 = (attacker as Character);
+			attackerCharacter = (attacker as Character);
 			placementObject = (attacker as PlacementObject);
-			if (character2 != null)
+			if (attackerCharacter != null)
 			{
 				if (hitData.effect == 213)
 				{
-					CharacterStatus status = character2.GetStatus((Refer.Status)hitData.num0);
+					CharacterStatus status = attackerCharacter.GetStatus((Refer.Status)hitData.num0);
 					if (status != null)
 					{
-						num2 += (float)hitData.Num1 / 100f;
+						damageUpRate += (float)hitData.Num1 / 100f;
 					}
 				}
-				if (character2.EquipWeapon != null)
+				if (attackerCharacter.EquipWeapon != null)
 				{
-					player = (character2 as Player);
-					isSkillID = character2.IsActionSkill(skillId);
+					player = (attackerCharacter as Player);
+					isSkillID = attackerCharacter.IsActionSkill(skillId);
 					if (isSkillID)
 					{
-						this.AttackerWeaponAttribute = this.GetActionWeaponAttribute(hitData.attribute, character2.EquipWeapon.WeaponAttribute);
+						this.AttackerWeaponAttribute = this.GetActionWeaponAttribute(hitData.attribute, attackerCharacter.EquipWeapon.WeaponAttribute);
 						this.Element = player.GetElement(hitData, true);
 						int elementAttack = player.GetElementAttack(hitData, true);
-						if (this.CanAddBuffRate(attacker, hitData, defence) && !flag)
+						if (this.CanAddBuffRate(attacker, hitData, defence) && !isAllUnitActionSkill)
 						{
-							float num4 = player.GetActionSkillUpRate(this.SkillId) + player.GetActionSkillCategoryElementAtkBuffRate(this.SkillId);
-							this.ElementAttack = elementAttack + Util.Ftoi((float)elementAttack * num4);
+							float elementAtkUpRate = player.GetActionSkillUpRate(this.SkillId) + player.GetActionSkillCategoryElementAtkBuffRate(this.SkillId);
+							this.ElementAttack = elementAttack + Util.Ftoi((float)elementAttack * elementAtkUpRate);
 							this.ElementAttack = this.CalcElemetAttackForActionSkill(this.ElementAttack, (int)this.Element, player, defence, this.IsCritical, hitData, attack);
-							float num5 = (float)this.ElementAttack * attack.GetActionUpRate();
-							this.ElementAttack = Util.Ftoi((float)this.ElementAttack + num5);
-							float num6 = player.GetActionSkillUpRate(this.SkillId) + player.GetActionSkillCategoryAtkBuffRate(this.SkillId) + attack.SkillDamageUpRate;
+							float actionUpElementAttack = (float)this.ElementAttack * attack.GetActionUpRate();
+							this.ElementAttack = Util.Ftoi((float)this.ElementAttack + actionUpElementAttack);
+							float skillDamageUpRate = player.GetActionSkillUpRate(this.SkillId) + player.GetActionSkillCategoryAtkBuffRate(this.SkillId) + attack.SkillDamageUpRate;
 							int? num7;
-							if (num == null)
+							if (damageValue == null)
 							{
 								num7 = null;
 							}
 							else
 							{
-								num7 = new int?(num.Value + Util.Ftoi((float)num.Value * num6));
+								num7 = new int?(damageValue.Value + Util.Ftoi((float)damageValue.Value * skillDamageUpRate));
 							}
-							num = num7;
-							num2 += player.ActionSkillDamageRate + this.GetDamageUpRateWithSkillEffect(hitData, attack, player);
+							damageValue = num7;
+							damageUpRate += player.ActionSkillDamageRate + this.GetDamageUpRateWithSkillEffect(hitData, attack, player);
 							if (this.IsCritical)
 							{
-								num3 += player.CriticalActionDamageUpRate + player.BuffParams.addParam.criticalDamageUpRate;
+								criticalDamageUpRate += player.CriticalActionDamageUpRate + player.BuffParams.addParam.criticalDamageUpRate;
 								if (attack.IsEnableChargeParamUp())
 								{
-									num3 += player.GetParameterRateChargeParamUp(Refer.PassiveSkillParameterUpCategory.CriticaldamageUp);
+									criticalDamageUpRate += player.GetParameterRateChargeParamUp(Refer.PassiveSkillParameterUpCategory.CriticaldamageUp);
 								}
 							}
 						}
@@ -1792,28 +1790,28 @@ public class DamageData
 					}
 					else
 					{
-						this.AttackerWeaponAttribute = this.GetActionWeaponAttribute(hitData.attribute, character2.EquipWeapon.WeaponAttribute);
+						this.AttackerWeaponAttribute = this.GetActionWeaponAttribute(hitData.attribute, attackerCharacter.EquipWeapon.WeaponAttribute);
 						this.Element = player.GetElement(hitData, 0 != hitData.elem);
-						int elementVal = this.CulcBaseElementNormalAtk(character2, this.Element, player.GetElementAttack(hitData, 0 != hitData.elem));
+						int elementVal = this.CulcBaseElementNormalAtk(attackerCharacter, this.Element, player.GetElementAttack(hitData, 0 != hitData.elem));
 						this.ElementAttack = this.CalcElementAttackForNormal(elementVal, (int)this.Element, player, defence, this.IsCritical, hitData, attack);
 						if (InGameUtility.IsNormalAttack(skillId))
 						{
-							num2 += player.AttackNormalDamageUpRate;
+							damageUpRate += player.AttackNormalDamageUpRate;
 						}
-						num2 += player.AttackDamageUpRate;
-						num2 += attack.RejectBurstDamageUpRate;
+						damageUpRate += player.AttackDamageUpRate;
+						damageUpRate += attack.RejectBurstDamageUpRate;
 						if (player.IsJustDodgeAttack(skillId))
 						{
-							num2 += character2.GetStatusUpRate(Refer.Status.CounterAttackBuff) + player.CounterAttackDamageUpRate;
+							damageUpRate += attackerCharacter.GetStatusUpRate(Refer.Status.CounterAttackBuff) + player.CounterAttackDamageUpRate;
 						}
 						int specialAttackSkillIndex = player.GetSpecialAttackSkillIndex(skillId);
-						num2 += player.GetSpecialActionDamageUpRate(specialAttackSkillIndex);
+						damageUpRate += player.GetSpecialActionDamageUpRate(specialAttackSkillIndex);
 						if (this.IsCritical)
 						{
-							num3 += player.CriticalNormalDamageUpRate + player.BuffParams.addParam.criticalDamageUpRate;
+							criticalDamageUpRate += player.CriticalNormalDamageUpRate + player.BuffParams.addParam.criticalDamageUpRate;
 							if (attack.IsEnableChargeParamUp())
 							{
-								num3 += player.GetParameterRateChargeParamUp(Refer.PassiveSkillParameterUpCategory.CriticaldamageUp);
+								criticalDamageUpRate += player.GetParameterRateChargeParamUp(Refer.PassiveSkillParameterUpCategory.CriticaldamageUp);
 							}
 						}
 						CharacterStatusShowEnemyRegist characterStatusShowEnemyRegist = player.GetStatus(Refer.Status.ShowEnemyRegist) as CharacterStatusShowEnemyRegist;
@@ -1824,18 +1822,18 @@ public class DamageData
 					}
 					if (this.IsBackAttack)
 					{
-						num2 += player.BackAttackDamageUpRate;
+						damageUpRate += player.BackAttackDamageUpRate;
 					}
-					if (this.IsCritical && Singleton<GlobalDataManager>.I.m_Player.info.isNewHitSpecification && !character2.IsEnemy())
+					if (this.IsCritical && Singleton<GlobalDataManager>.I.m_Player.info.isNewHitSpecification && !attackerCharacter.IsEnemy())
 					{
-						num3 += this.CalculateCriticalDamageUpRate(attack.HitValue);
+						criticalDamageUpRate += this.CalculateCriticalDamageUpRate(attack.HitValue);
 					}
 				}
 				else
 				{
 					this.Element = (Refer.ElementType)hitData.elem;
-					this.ElementAttack = this.CulcBaseElementNormalAtk(character2, this.Element, hitData.elemAtk);
-					this.ElementAttack = this.CalcElementAttackForMonster(this.ElementAttack, this.Element, character2);
+					this.ElementAttack = this.CulcBaseElementNormalAtk(attackerCharacter, this.Element, hitData.elemAtk);
+					this.ElementAttack = this.CalcElementAttackForMonster(this.ElementAttack, this.Element, attackerCharacter);
 				}
 			}
 			else if (placementObject != null)
@@ -1846,7 +1844,7 @@ public class DamageData
 				SummonsMonster summonsMonster = this.Defencer as SummonsMonster;
 				if (monster != null && summonsMonster == null && placementObject.IsSpecialMonsterAttack() && placementObject.GetSpecialMonsterAttackValue() > 0)
 				{
-					int? num8 = num;
+					int? num8 = damageValue;
 					int? num9;
 					if (num8 == null)
 					{
@@ -1856,7 +1854,7 @@ public class DamageData
 					{
 						num9 = new int?(num8.Value * placementObject.GetSpecialMonsterAttackValue());
 					}
-					num = num9;
+					damageValue = num9;
 				}
 			}
 		}
@@ -1867,14 +1865,14 @@ public class DamageData
 		{
 			this.SetPreStatusDamageAmp(character, hitData);
 		}
-		if (!flag)
+		if (!isAllUnitActionSkill)
 		{
-			num2 += attack.GetActionUpRate();
-			num2 += this.GetDamageUpRate(hitData, player, character, isSkillID, attack);
+			damageUpRate += attack.GetActionUpRate();
+			damageUpRate += this.GetDamageUpRate(hitData, player, character, isSkillID, attack);
 		}
-		this.DamageValue = this.CalculateDamage(attack, defence, hitData, num, num2, num3);
+		this.DamageValue = this.CalculateDamage(attack, defence, hitData, damageValue, damageUpRate, criticalDamageUpRate);
 		this.ElementDamageValue = (int)this.CalculateElementDamage(attack, defence);
-		this.ApplyEnemyDamageRate(character, character2);
+		this.ApplyEnemyDamageRate(character, attackerCharacter);
 	}
 
 	private void ApplyEnemyDamageRate(Character defender, Character attacker)
@@ -1899,29 +1897,29 @@ public class DamageData
 		{
 			return;
 		}
-		bool flag = InGameDefines.IsThirdForceTeam(attacker.TeamID);
-		bool flag2 = InGameDefines.IsThirdForceTeam(defender.TeamID);
-		int num = (int)attacker.stageEnemyData.param.enemyDamageRate;
-		int num2 = (int)defender.stageEnemyData.param.enemyDamageRate;
-		int num3;
-		if (!flag && num > 0)
+		bool isAttackerThirdForce = InGameDefines.IsThirdForceTeam(attacker.TeamID);
+		bool isDefenderThirdForce = InGameDefines.IsThirdForceTeam(defender.TeamID);
+		int attackerDamageRate = (int)attacker.stageEnemyData.param.enemyDamageRate;
+		int defenderDamageRate = (int)defender.stageEnemyData.param.enemyDamageRate;
+		int damageRate;
+		if (!isAttackerThirdForce && attackerDamageRate > 0)
 		{
-			num3 = num;
+			damageRate = attackerDamageRate;
 		}
-		else if (flag)
+		else if (isAttackerThirdForce)
 		{
-			num3 = num;
+			damageRate = attackerDamageRate;
 		}
 		else
 		{
-			if (!flag2)
+			if (!isDefenderThirdForce)
 			{
 				return;
 			}
-			num3 = num2;
+			damageRate = defenderDamageRate;
 		}
-		this.DamageValue = Util.Ftoi((float)this.DamageValue * ((float)num3 / 100f));
-		this.ElementDamageValue = Util.Ftoi((float)this.ElementDamageValue * (float)num3 / 100f);
+		this.DamageValue = Util.Ftoi((float)this.DamageValue * ((float)damageRate / 100f));
+		this.ElementDamageValue = Util.Ftoi((float)this.ElementDamageValue * (float)damageRate / 100f);
 	}
 
 	private void SetupActionEffect(AttackTable.HitData hitData)
@@ -1945,40 +1943,40 @@ public class DamageData
 
 	private float GetDamageUpRateWithSkillEffect(AttackTable.HitData hitData, AttackCollision.Attack attack, Player attackPlayer)
 	{
-		float num = 0f;
-		float num2 = 0.01f;
+		float rate = 0f;
+		float percent = 0.01f;
 		switch (hitData.effect)
 		{
 		case 152:
 		{
-			float num3 = Mathf.Clamp01((float)(this.Attacker.MaxHp - hitData.num2) / (float)(hitData.num1 - hitData.num2));
-			num += (float)hitData.num0 * num2 * num3;
+			float hpFactor = Mathf.Clamp01((float)(this.Attacker.MaxHp - hitData.num2) / (float)(hitData.num1 - hitData.num2));
+			rate += (float)hitData.num0 * percent * hpFactor;
 			break;
 		}
 		case 168:
 		{
-			float num4 = (float)hitData.Num0 * num2 * (float)attack.ChainDamageNum;
-			num += num4;
+			float chainRate = (float)hitData.Num0 * percent * (float)attack.ChainDamageNum;
+			rate += chainRate;
 			break;
 		}
 		case 221:
 			if (attackPlayer != null && attackPlayer.GetReserverElement(hitData.num0) == 0)
 			{
-				num += (float)hitData.num1 * num2;
+				rate += (float)hitData.num1 * percent;
 			}
 			break;
 		case 255:
-			num += (1f - this.Attacker.HpRate) * (float)hitData.Num0 * num2;
+			rate += (1f - this.Attacker.HpRate) * (float)hitData.Num0 * percent;
 			break;
 		case 285:
 		{
-			int num5 = hitData.num0 * Mathf.Min(hitData.num2, attackPlayer.GetAddStatusCount());
-			num5 = Mathf.Max(0, num5);
-			num += (float)num5 * 0.1f * num2;
+			int addStatusValue = hitData.num0 * Mathf.Min(hitData.num2, attackPlayer.GetAddStatusCount());
+			addStatusValue = Mathf.Max(0, addStatusValue);
+			rate += (float)addStatusValue * 0.1f * percent;
 			break;
 		}
 		}
-		return num + attack.SoulBoostDamageUpRate;
+		return rate + attack.SoulBoostDamageUpRate;
 	}
 
 	public void ApplyDivergenceDamage(int divisionNum)
@@ -2006,9 +2004,9 @@ public class DamageData
 		{
 			simNum = hitData.num1;
 		}
-		float num = (float)hitData.num0 * 0.01f;
-		this.DamageValue = (int)((float)this.DamageValue * (float)simNum * num);
-		this.ElementDamageValue = (int)((float)this.ElementDamageValue * (float)simNum * num);
+		float rate = (float)hitData.num0 * 0.01f;
+		this.DamageValue = (int)((float)this.DamageValue * (float)simNum * rate);
+		this.ElementDamageValue = (int)((float)this.ElementDamageValue * (float)simNum * rate);
 	}
 
 	private Refer.WeaponAttribute GetActionWeaponAttribute(int attribute, Refer.WeaponAttribute attackerEquipWeaponAttribute)
@@ -2323,89 +2321,89 @@ public class DamageData
 
 	private int GetDefenseElementAttributeCorrection(Refer.ElementType type, StageObject.Defence defence)
 	{
-		int num = 0;
-		int num2 = 0;
+		int correction = 0;
+		int allElementDown = 0;
 		Character character = defence.defencer as Character;
 		if (character != null)
 		{
 			CharacterStatusDebuffAllElementDown characterStatusDebuffAllElementDown = character.GetStatus(Refer.Status.DebuffAllElementDown) as CharacterStatusDebuffAllElementDown;
 			if (characterStatusDebuffAllElementDown != null)
 			{
-				num2 = characterStatusDebuffAllElementDown.GetValue();
+				allElementDown = characterStatusDebuffAllElementDown.GetValue();
 			}
 		}
 		switch (type)
 		{
 		case Refer.ElementType.None:
-			num = 0;
+			correction = 0;
 			break;
 		case Refer.ElementType.Fire:
 			if (this.elementInvalid.IsFireInvalid)
 			{
-				num = 0;
+				correction = 0;
 			}
 			else
 			{
-				num = 100 - (this.defenderAttributeBlock.FireBlock + num2);
+				correction = 100 - (this.defenderAttributeBlock.FireBlock + allElementDown);
 			}
 			break;
 		case Refer.ElementType.Water:
 			if (this.elementInvalid.IsWaterInvalid)
 			{
-				num = 0;
+				correction = 0;
 			}
 			else
 			{
-				num = 100 - (this.defenderAttributeBlock.WaterBlock + num2);
+				correction = 100 - (this.defenderAttributeBlock.WaterBlock + allElementDown);
 			}
 			break;
 		case Refer.ElementType.Thunder:
 			if (this.elementInvalid.IsThunderInvalid)
 			{
-				num = 0;
+				correction = 0;
 			}
 			else
 			{
-				num = 100 - (this.defenderAttributeBlock.ThunderBlock + num2);
+				correction = 100 - (this.defenderAttributeBlock.ThunderBlock + allElementDown);
 			}
 			break;
 		case Refer.ElementType.Dark:
 			if (this.elementInvalid.IsDarkInvalid)
 			{
-				num = 0;
+				correction = 0;
 			}
 			else
 			{
-				num = 100 - (this.defenderAttributeBlock.DarkBlock + num2);
+				correction = 100 - (this.defenderAttributeBlock.DarkBlock + allElementDown);
 			}
 			break;
 		case Refer.ElementType.Light:
 			if (this.elementInvalid.IsLightInvalid)
 			{
-				num = 0;
+				correction = 0;
 			}
 			else
 			{
-				num = 100 - (this.defenderAttributeBlock.LightBlock + num2);
+				correction = 100 - (this.defenderAttributeBlock.LightBlock + allElementDown);
 			}
 			break;
 		}
 		if (character != null)
 		{
-			if (0 <= num && num < 100)
+			if (0 <= correction && correction < 100)
 			{
 				character.UpdateMonsterAdvice(MonsterAdvice.ConditionCategory.ResistElement, null);
 			}
-			else if (num < 0)
+			else if (correction < 0)
 			{
 				character.UpdateMonsterAdvice(MonsterAdvice.ConditionCategory.AbsorptElement, null);
 			}
 		}
-		if (num < -100)
+		if (correction < -100)
 		{
-			num = -100;
+			correction = -100;
 		}
-		return num;
+		return correction;
 	}
 
 	private float GetNormalDamageAttributeCorrection(StageObject.Defence defence)
@@ -2460,8 +2458,8 @@ public class DamageData
 
 	private bool CanAddBuffRate(StageObject attacker, AttackTable.HitData hitData, StageObject.Defence defence)
 	{
-		Character attacker2 = attacker as Character;
-		if (attacker2 != null && attacker2.IsEnemy())
+		Character attackerCharacter = attacker as Character;
+		if (attackerCharacter != null && attackerCharacter.IsEnemy())
 		{
 			return false;
 		}
@@ -2493,23 +2491,23 @@ public class DamageData
 
 	private int CalcElemetAttackForActionSkill(int elementAttack, int element, Player attackerPlayer, StageObject.Defence defence, bool IsCritical, AttackTable.HitData hitData, AttackCollision.Attack attack)
 	{
-		int num = Util.Ftoi((float)elementAttack * this.GetAddElementRate(element, attackerPlayer, defence, IsCritical, false, hitData, attack));
-		int num2 = elementAttack + attackerPlayer.GetElementActionSkillUpFixed(element);
-		num2 += attackerPlayer.GetElementUpFixed(element);
+		int rateBonus = Util.Ftoi((float)elementAttack * this.GetAddElementRate(element, attackerPlayer, defence, IsCritical, false, hitData, attack));
+		int upElementAttack = elementAttack + attackerPlayer.GetElementActionSkillUpFixed(element);
+		upElementAttack += attackerPlayer.GetElementUpFixed(element);
 		InGameLeaderSkill validLeaderSkill = attackerPlayer.GetValidLeaderSkill();
 		if (validLeaderSkill != null)
 		{
-			num2 += validLeaderSkill.GetElementActionSkillUpFixed(attackerPlayer.EquipWeapon.type, element);
-			num2 += validLeaderSkill.GetElementUpFixed(attackerPlayer.EquipWeapon.type, element);
+			upElementAttack += validLeaderSkill.GetElementActionSkillUpFixed(attackerPlayer.EquipWeapon.type, element);
+			upElementAttack += validLeaderSkill.GetElementUpFixed(attackerPlayer.EquipWeapon.type, element);
 		}
-		num2 += attackerPlayer.GetElementActionSkillUpRateValue(num2, element);
-		num2 += Util.Ftoi((float)num2 * attackerPlayer.GetElementUpRate(element));
+		upElementAttack += attackerPlayer.GetElementActionSkillUpRateValue(upElementAttack, element);
+		upElementAttack += Util.Ftoi((float)upElementAttack * attackerPlayer.GetElementUpRate(element));
 		if (validLeaderSkill != null)
 		{
-			num2 += Util.Ftoi((float)num2 * validLeaderSkill.GetElementActionSkillUpRate(attackerPlayer.EquipWeapon.type, element));
-			num2 += Util.Ftoi((float)num2 * validLeaderSkill.GetElementUpRate(attackerPlayer.EquipWeapon.type, element, attackerPlayer.unit.Card.TribeTypes));
+			upElementAttack += Util.Ftoi((float)upElementAttack * validLeaderSkill.GetElementActionSkillUpRate(attackerPlayer.EquipWeapon.type, element));
+			upElementAttack += Util.Ftoi((float)upElementAttack * validLeaderSkill.GetElementUpRate(attackerPlayer.EquipWeapon.type, element, attackerPlayer.unit.Card.TribeTypes));
 		}
-		return num2 + num;
+		return upElementAttack + rateBonus;
 	}
 
 	private float GetElemetAttackForActionSkillRate(int element, Player attackerPlayer, StageObject.Defence defence, bool IsCritical, AttackTable.HitData hitData, AttackCollision.Attack attack)
@@ -2566,23 +2564,23 @@ public class DamageData
 
 	private int CalcElementAttackForNormal(int elementAttack, int element, Player attackerPlayer, StageObject.Defence defence, bool IsCritical, AttackTable.HitData hitData, AttackCollision.Attack attack)
 	{
-		int num = Util.Ftoi((float)elementAttack * this.GetAddElementRate(element, attackerPlayer, defence, IsCritical, true, hitData, attack));
-		int num2 = elementAttack + attackerPlayer.GetElementNormalUpFixed(element);
-		num2 += attackerPlayer.GetElementUpFixed(element);
+		int rateBonus = Util.Ftoi((float)elementAttack * this.GetAddElementRate(element, attackerPlayer, defence, IsCritical, true, hitData, attack));
+		int upElementAttack = elementAttack + attackerPlayer.GetElementNormalUpFixed(element);
+		upElementAttack += attackerPlayer.GetElementUpFixed(element);
 		InGameLeaderSkill validLeaderSkill = attackerPlayer.GetValidLeaderSkill();
 		if (validLeaderSkill != null)
 		{
-			num2 += validLeaderSkill.GetElementNormalUpFixed(attackerPlayer.EquipWeapon.type, element);
-			num2 += validLeaderSkill.GetElementUpFixed(attackerPlayer.EquipWeapon.type, element);
+			upElementAttack += validLeaderSkill.GetElementNormalUpFixed(attackerPlayer.EquipWeapon.type, element);
+			upElementAttack += validLeaderSkill.GetElementUpFixed(attackerPlayer.EquipWeapon.type, element);
 		}
-		num2 += attackerPlayer.GetElementNormalUpRateValue(num2, element);
-		num2 += Util.Ftoi((float)num2 * attackerPlayer.GetElementUpRate(element));
+		upElementAttack += attackerPlayer.GetElementNormalUpRateValue(upElementAttack, element);
+		upElementAttack += Util.Ftoi((float)upElementAttack * attackerPlayer.GetElementUpRate(element));
 		if (validLeaderSkill != null)
 		{
-			num2 += Util.Ftoi((float)num2 * validLeaderSkill.GetElementNormalUpRate(attackerPlayer.EquipWeapon.type, element));
-			num2 += Util.Ftoi((float)num2 * validLeaderSkill.GetElementUpRate(attackerPlayer.EquipWeapon.type, element, attackerPlayer.unit.Card.TribeTypes));
+			upElementAttack += Util.Ftoi((float)upElementAttack * validLeaderSkill.GetElementNormalUpRate(attackerPlayer.EquipWeapon.type, element));
+			upElementAttack += Util.Ftoi((float)upElementAttack * validLeaderSkill.GetElementUpRate(attackerPlayer.EquipWeapon.type, element, attackerPlayer.unit.Card.TribeTypes));
 		}
-		return num2 + num;
+		return upElementAttack + rateBonus;
 	}
 
 	private float GetElemetAttackForNormalRate(int element, Player attackerPlayer, StageObject.Defence defence, bool IsCritical, AttackTable.HitData hitData, AttackCollision.Attack attack)
@@ -2675,9 +2673,9 @@ public class DamageData
 		}
 		if (attackerPlayer.HasBadStatusKillerElement && character != null)
 		{
-			int num2 = 290;
+			int statusCount = (int)Refer.Status.Max;
 			List<int> list = new List<int>(4);
-			for (int j = 1; j < num2 && character != null; j++)
+			for (int j = 1; j < statusCount && character != null; j++)
 			{
 				if (character.GetStatus((Refer.Status)j))
 				{
@@ -2703,9 +2701,9 @@ public class DamageData
 			}
 			if (hitData.effect == 285)
 			{
-				int num3 = hitData.num1 * Mathf.Min(hitData.num2, attackerPlayer.GetAddStatusCount());
-				num3 = Mathf.Max(0, num3);
-				num += (float)num3 / 1000f;
+				int addStatusValue = hitData.num1 * Mathf.Min(hitData.num2, attackerPlayer.GetAddStatusCount());
+				addStatusValue = Mathf.Max(0, addStatusValue);
+				num += (float)addStatusValue / 1000f;
 			}
 		}
 		num += this.GetEnemySizeDamageUpRate(hitData, character, true);
@@ -2730,17 +2728,17 @@ public class DamageData
 		{
 			return null;
 		}
-		AttackTable.Data data2 = null;
-		AttackTable.Datas.TryGetValue(data.attackIds[index], out data2);
-		if (data2 == null)
+		AttackTable.Data attackData = null;
+		AttackTable.Datas.TryGetValue(data.attackIds[index], out attackData);
+		if (attackData == null)
 		{
 			return null;
 		}
-		if (this.HitId >= data2.hitDatas.Count)
+		if (this.HitId >= attackData.hitDatas.Count)
 		{
 			return null;
 		}
-		return data2.hitDatas[this.HitId];
+		return attackData.hitDatas[this.HitId];
 	}
 
 	public static bool IsAddRaceKillerAS(StageObject attacker, AttackTable.HitData hitData, StageObject.Defence defence)
@@ -2814,37 +2812,37 @@ public class DamageData
 			return 0f;
 		}
 		float questHeight = enemy.GetQuestHeight();
-		float num = questHeight - (float)hitData.Num0 * 0.01f;
-		if (num <= 0f)
+		float overHeight = questHeight - (float)hitData.Num0 * 0.01f;
+		if (overHeight <= 0f)
 		{
 			return 0f;
 		}
 		AttackTable.Data data = AttackTable.Datas[hitData.attackId];
-		AttackTable.HitData hitData2 = data.hitDatas[hitData.orderId + 1];
-		float num2 = (float)hitData2.Num0 * 0.01f;
-		float num3 = 0f;
-		float num4 = 0f;
+		AttackTable.HitData nextHitData = data.hitDatas[hitData.orderId + 1];
+		float heightStep = (float)nextHitData.Num0 * 0.01f;
+		float maxRate = 0f;
+		float rateStep = 0f;
 		if (IsElement)
 		{
-			num3 = (float)hitData.Num2 * 0.01f;
-			num4 = (float)hitData2.Num2 * 0.01f;
+			maxRate = (float)hitData.Num2 * 0.01f;
+			rateStep = (float)nextHitData.Num2 * 0.01f;
 		}
 		else
 		{
-			num3 = (float)hitData.Num1 * 0.01f;
-			num4 = (float)hitData2.Num1 * 0.01f;
+			maxRate = (float)hitData.Num1 * 0.01f;
+			rateStep = (float)nextHitData.Num1 * 0.01f;
 		}
-		float num5 = num / num2;
-		float num6 = num4 * num5;
-		if (num6 > num3)
+		float steps = overHeight / heightStep;
+		float rate = rateStep * steps;
+		if (rate > maxRate)
 		{
-			num6 = num3;
+			rate = maxRate;
 		}
-		if (this.KillerBoostRate > 0f && num6 > 0f)
+		if (this.KillerBoostRate > 0f && rate > 0f)
 		{
-			num6 += this.KillerBoostRate;
+			rate += this.KillerBoostRate;
 		}
-		return num6;
+		return rate;
 	}
 
 	private float GetBackAttackDamageUpRate(AttackTable.HitData hitData, Character enemy, bool IsElement)
