@@ -57,10 +57,10 @@ public partial class TownManager : Singleton<TownManager>
 		}
 		if (null == this.tapTarget)
 		{
-			Vector3 vector = Vector3.zero;
-			if (Singleton<CameraManager>.I.Get3DHitPositionAtRayCastfromScreen(screen_pos, ref vector, 1 << LayerMask.NameToLayer("Stage")))
+			Vector3 hitPosition = Vector3.zero;
+			if (Singleton<CameraManager>.I.Get3DHitPositionAtRayCastfromScreen(screen_pos, ref hitPosition, 1 << LayerMask.NameToLayer("Stage")))
 			{
-				this.tapTarget = this.GetInsideBuilding(new Rect(vector.x, vector.z, 1f, 1f));
+				this.tapTarget = this.GetInsideBuilding(new Rect(hitPosition.x, hitPosition.z, 1f, 1f));
 			}
 		}
 		if (null != this.tapTarget)
@@ -77,16 +77,16 @@ public partial class TownManager : Singleton<TownManager>
 					return;
 				}
 				Building targetBuilding = this.GetTargetBuilding();
-				bool flag = false;
+				bool canOpenMission = false;
 				if (null == targetBuilding)
 				{
-					flag = true;
+					canOpenMission = true;
 				}
 				else if (targetBuilding.MoveStateMode == Building.MoveMode.None)
 				{
-					flag = true;
+					canOpenMission = true;
 				}
-				if (flag)
+				if (canOpenMission)
 				{
 					Singleton<OutGameManager>.I.Menu.OpenTownMission(delegate()
 					{
@@ -178,36 +178,36 @@ public partial class TownManager : Singleton<TownManager>
 		}
 		Building building = this.tapTarget;
 		this.ClearTapTargetBuilding();
-		Building building2 = null;
+		Building tappedBuilding = null;
 		if (Singleton<CameraManager>.I.GetHitInfoAtRayCastfromScreen(screen_pos, out hit, 1 << LayerMask.NameToLayer("StageObject")))
 		{
-			building2 = hit.collider.GetComponentInParent<Building>();
+			tappedBuilding = hit.collider.GetComponentInParent<Building>();
 		}
-		if (null == building2)
+		if (null == tappedBuilding)
 		{
-			Vector3 vector = Vector3.zero;
-			if (Singleton<CameraManager>.I.Get3DHitPositionAtRayCastfromScreen(screen_pos, ref vector, 1 << LayerMask.NameToLayer("Stage")))
+			Vector3 hitPosition = Vector3.zero;
+			if (Singleton<CameraManager>.I.Get3DHitPositionAtRayCastfromScreen(screen_pos, ref hitPosition, 1 << LayerMask.NameToLayer("Stage")))
 			{
-				building2 = this.GetInsideBuilding(new Rect(vector.x, vector.z, 1f, 1f));
+				tappedBuilding = this.GetInsideBuilding(new Rect(hitPosition.x, hitPosition.z, 1f, 1f));
 			}
 		}
-		if (null == building2)
+		if (null == tappedBuilding)
 		{
 			return;
 		}
-		if (building != building2)
+		if (building != tappedBuilding)
 		{
-			building2 = null;
+			tappedBuilding = null;
 		}
-		Building building3 = this.GetTargetBuilding();
-		if (null != building3 && building3.MoveStateMode != Building.MoveMode.None)
+		Building targetBuilding = this.GetTargetBuilding();
+		if (null != targetBuilding && targetBuilding.MoveStateMode != Building.MoveMode.None)
 		{
 			return;
 		}
-		this.SelectBuilding(building2);
-		if (null != building3 && building2 != building3)
+		this.SelectBuilding(tappedBuilding);
+		if (null != targetBuilding && tappedBuilding != targetBuilding)
 		{
-			building3.OnUnselect();
+			targetBuilding.OnUnselect();
 		}
 	}
 
@@ -218,16 +218,16 @@ public partial class TownManager : Singleton<TownManager>
 		{
 			return null;
 		}
-		TownCharacter component = raycastHit.collider.gameObject.GetComponent<TownCharacter>();
-		if (component == null)
+		TownCharacter townCharacter = raycastHit.collider.gameObject.GetComponent<TownCharacter>();
+		if (townCharacter == null)
 		{
 			return null;
 		}
-		if (!this.walkCharas.Contains(component))
+		if (!this.walkCharas.Contains(townCharacter))
 		{
 			return null;
 		}
-		return component;
+		return townCharacter;
 	}
 
 	private void SelectPlayer(TownCharacter target)
@@ -275,16 +275,16 @@ public partial class TownManager : Singleton<TownManager>
 		{
 			if (this.isFullScreenMode)
 			{
-				float num = Time.time - this.screenOutBeginTime;
-				if (num > this.timeForScreenShotMode)
+				float elapsedTime = Time.time - this.screenOutBeginTime;
+				if (elapsedTime > this.timeForScreenShotMode)
 				{
 					this.ScreenInForScreenShot(this.timeForScreenShotMode);
 				}
 			}
 			else
 			{
-				float num2 = Time.time - this.screenOutBeginTime;
-				if (num2 > this.timeForScreenShotMode / 2f)
+				float elapsedTime = Time.time - this.screenOutBeginTime;
+				if (elapsedTime > this.timeForScreenShotMode / 2f)
 				{
 					this.ScreenOutTopStatus(this.timeForScreenShotMode);
 				}
@@ -463,15 +463,15 @@ public partial class TownManager : Singleton<TownManager>
 		{
 			TownModel.BuiltBuildingInfo builtInfo = building.Info;
 			this.AddKeepInfoList(builtInfo.bId, builtInfo.bLevel, builtInfo.ubId);
-			int num = Singleton<GlobalDataManager>.I.m_Player.town.userCityBuildingArr.FindIndex((TownModel.BuiltBuildingInfo o) => o.ubId == builtInfo.ubId);
-			if (num != -1)
+			int userBuildingIndex = Singleton<GlobalDataManager>.I.m_Player.town.userCityBuildingArr.FindIndex((TownModel.BuiltBuildingInfo o) => o.ubId == builtInfo.ubId);
+			if (userBuildingIndex != -1)
 			{
-				Singleton<GlobalDataManager>.I.m_Player.town.userCityBuildingArr.RemoveAt(num);
+				Singleton<GlobalDataManager>.I.m_Player.town.userCityBuildingArr.RemoveAt(userBuildingIndex);
 			}
-			int num2 = this.buildings.FindIndex((Building o) => o.Info.ubId == builtInfo.ubId);
-			if (num2 != -1)
+			int buildingIndex = this.buildings.FindIndex((Building o) => o.Info.ubId == builtInfo.ubId);
+			if (buildingIndex != -1)
 			{
-				this.buildings.RemoveAt(num2);
+				this.buildings.RemoveAt(buildingIndex);
 			}
 			UnityEngine.Object.Destroy(building.gameObject);
 		}
@@ -544,9 +544,9 @@ public partial class TownManager : Singleton<TownManager>
 			{
 				MainMenu.ScreenIn(0.5f);
 			}
-			TownCamera component = Singleton<CameraManager>.I.root3D.GetComponent<TownCamera>();
-			component.IsEnableMove = true;
-			component.IsEnableZoom = true;
+			TownCamera rootTownCamera = Singleton<CameraManager>.I.root3D.GetComponent<TownCamera>();
+			rootTownCamera.IsEnableMove = true;
+			rootTownCamera.IsEnableZoom = true;
 		}
 		this.BuildingMenu.targetBuilding = null;
 	}
