@@ -130,60 +130,60 @@ public class ShadowCloneRoundAutoAttackBullet : ShadowCloneRoundBullet
 
     private Character SearchTarget()
     {
-        List<Character> list = ((owner.TeamID != InGameManager.GetUserTeamId()) ? Singleton<CharacterManager>.I.GetUserPlayers() : Singleton<CharacterManager>.I.GetEnemies());
-        if (list == null)
+        List<Character> candidates = ((owner.TeamID != InGameManager.GetUserTeamId()) ? Singleton<CharacterManager>.I.GetUserPlayers() : Singleton<CharacterManager>.I.GetEnemies());
+        if (candidates == null)
         {
             return null;
         }
-        list = list.FindAll(delegate(Character o)
+        candidates = candidates.FindAll(delegate(Character o)
         {
             return IsValidEnemy(o);
         });
         if (0f < searchRadius)
         {
-            list = list.FindAll(delegate(Character o)
+            candidates = candidates.FindAll(delegate(Character o)
             {
                 return IsInsideRadius(o, searchRadius);
             });
         }
-        if (list.Count <= 0)
+        if (candidates.Count <= 0)
         {
             return null;
         }
-        if (list.Count <= 1)
+        if (candidates.Count <= 1)
         {
-            return list[0];
+            return candidates[0];
         }
-        list.Sort(delegate(Character a, Character b)
+        candidates.Sort(delegate(Character a, Character b)
         {
-            Vector3 rhs = a.myTransform.position - effectController.myTransform.position;
-            rhs.y = 0f;
-            Vector3 rhs2 = b.myTransform.position - effectController.myTransform.position;
-            rhs2.y = 0f;
-            float magnitude = rhs.magnitude;
-            float magnitude2 = rhs2.magnitude;
-            if (magnitude < magnitude2)
+            Vector3 toA = a.myTransform.position - effectController.myTransform.position;
+            toA.y = 0f;
+            Vector3 toB = b.myTransform.position - effectController.myTransform.position;
+            toB.y = 0f;
+            float distanceA = toA.magnitude;
+            float distanceB = toB.magnitude;
+            if (distanceA < distanceB)
             {
                 return -1;
             }
-            return (magnitude > magnitude2) ? 1 : 0;
+            return (distanceA > distanceB) ? 1 : 0;
         });
-        return list[0];
+        return candidates[0];
     }
 
-    private bool IsInsideRadius(StageObject obj, float radius)
+    private bool IsInsideRadius(StageObject target, float radius)
     {
-        if (obj == null)
+        if (target == null)
         {
             return false;
         }
-        Vector3 vector = obj.GetWeakPointTransform().position - effectController.myTransform.position;
-        vector.y = 0f;
-        float num = radius + obj.GetWeakPointRadius();
-        if (vector.sqrMagnitude < num * num)
+        Vector3 toTarget = target.GetWeakPointTransform().position - effectController.myTransform.position;
+        toTarget.y = 0f;
+        float reachRadius = radius + target.GetWeakPointRadius();
+        if (toTarget.sqrMagnitude < reachRadius * reachRadius)
         {
-            float num2 = Vector3.Dot(effectController.myTransform.forward, vector.normalized);
-            return num2 > Mathf.Cos(Mathf.Deg2Rad * 180f);
+            float facingDot = Vector3.Dot(effectController.myTransform.forward, toTarget.normalized);
+            return facingDot > Mathf.Cos(Mathf.Deg2Rad * 180f);
         }
         return false;
     }

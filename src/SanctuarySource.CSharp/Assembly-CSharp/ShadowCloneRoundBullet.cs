@@ -70,8 +70,8 @@ public class ShadowCloneRoundBullet : ShadowCloneRound
 
     protected override void Update()
     {
-        bool flag = attackWaitTime <= 0f || 0 < hitColliderList.Count;
-        if (0f < hitIntervalCount && flag)
+        bool isAttackReady = attackWaitTime <= 0f || 0 < hitColliderList.Count;
+        if (0f < hitIntervalCount && isAttackReady)
         {
             hitIntervalCount -= Singleton<TimeManager>.I.DeltaTime3D;
             if (hitIntervalCount <= 0f)
@@ -85,12 +85,12 @@ public class ShadowCloneRoundBullet : ShadowCloneRound
             {
                 return true;
             }
-            StageObject component = c.GetComponent<StageObject>();
-            if (null == component)
+            StageObject stageObject = c.GetComponent<StageObject>();
+            if (null == stageObject)
             {
-                component = c.GetComponentInParent<StageObject>();
+                stageObject = c.GetComponentInParent<StageObject>();
             }
-            return component == null || !component.gameObject.activeSelf || component.IsDead();
+            return stageObject == null || !stageObject.gameObject.activeSelf || stageObject.IsDead();
         });
         if (hitIntervalCount <= 0f && hitColliderList.Count > 0)
         {
@@ -99,13 +99,13 @@ public class ShadowCloneRoundBullet : ShadowCloneRound
         }
         if (rootTransform != null)
         {
-            bool flag2 = false;
+            bool isReturning = false;
             if (owner is Player)
             {
                 Player player = owner as Player;
-                flag2 = player.IsReturning;
+                isReturning = player.IsReturning;
             }
-            if (!flag2)
+            if (!isReturning)
             {
                 effectController.myTransform.position = owner.myTransform.position;
                 Vector3 position = effectController.myTransform.position;
