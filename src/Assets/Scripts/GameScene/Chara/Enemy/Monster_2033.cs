@@ -370,16 +370,16 @@ public class Monster_2033 : BossMonster
 		{
 			return null;
 		}
-		EffectController obj = Singleton<EffectManager>.I.Create(id, this.weakpointTransform);
-		if (obj == null)
+		EffectController weakpointEffect = Singleton<EffectManager>.I.Create(id, this.weakpointTransform);
+		if (weakpointEffect == null)
 		{
 			return null;
 		}
-		obj.Parent = this.weakpointTransform;
-		obj.LocalPosition = Vector3.zero;
-		obj.LocalRotation = Quaternion.identity;
-		obj.LocalScale = Vector3.one;
-		return obj;
+		weakpointEffect.Parent = this.weakpointTransform;
+		weakpointEffect.LocalPosition = Vector3.zero;
+		weakpointEffect.LocalRotation = Quaternion.identity;
+		weakpointEffect.LocalScale = Vector3.one;
+		return weakpointEffect;
 	}
 
 	public override bool HandleCoopEvent(Coop_Model_Base model)
@@ -660,8 +660,8 @@ public class Monster_2033 : BossMonster
 
 		if (0 < quizParam.quiz_list.Count)
 		{
-			int num = quizEnableList.Count;
-			quizEnableIdx = UnityEngine.Random.Range(0, num);
+			int enableCount = quizEnableList.Count;
+			quizEnableIdx = UnityEngine.Random.Range(0, enableCount);
 			
 			quizIdx = quizEnableList[quizEnableIdx];
 			if (quizEnableList.Count <= 1)
@@ -709,11 +709,11 @@ public class Monster_2033 : BossMonster
 		
 		if (QuizCaptionObj == null)
 		{
-			GameObject obj = UnityEngine.Object.Instantiate(Resources.Load("UI/Prefabs/UI_InGameCaption_Quiz")) as GameObject;
-			obj.transform.parent = Singleton<InGameManager>.I.InGameUI.topAnchor.gameObject.transform;
-			obj.transform.localPosition = Vector3.zero;
-			obj.transform.localScale = Vector3.one;
-			QuizCaptionObj = obj.GetComponent<UI_InGameCaption_Quiz>();
+			GameObject captionObject = UnityEngine.Object.Instantiate(Resources.Load("UI/Prefabs/UI_InGameCaption_Quiz")) as GameObject;
+			captionObject.transform.parent = Singleton<InGameManager>.I.InGameUI.topAnchor.gameObject.transform;
+			captionObject.transform.localPosition = Vector3.zero;
+			captionObject.transform.localScale = Vector3.one;
+			QuizCaptionObj = captionObject.GetComponent<UI_InGameCaption_Quiz>();
 			QuizCaptionObj.setShowWait(true);
 			QuizCaptionObj.Open(1, quizCaption, quizCount, time,
 			                    () =>
