@@ -252,9 +252,9 @@ public class Monster_2021 : BossMonster
 
 	private void AiMsgPlayAction(int actionId)
 	{
-		string text = "act_" + actionId;
+		string actionPath = "act_" + actionId;
 		CharacterStateAction characterStateAction = new CharacterStateAction(this);
-		characterStateAction.SetupSkillPath(text, ActingActionMode.Normal);
+		characterStateAction.SetupSkillPath(actionPath, ActingActionMode.Normal);
 		base.StateContext.SetState(characterStateAction);
 	}
 
@@ -438,9 +438,9 @@ public class Monster_2021 : BossMonster
 	private void PopOptParts()
 	{
 		isOptShooted = false;
-		bool flag = CoopManager.IsSynchronize;
-		bool flag2 = flag && Singleton<CoopManager>.I.IsRoomOwner();
-		if (flag && !flag2)
+		bool isSynchronize = CoopManager.IsSynchronize;
+		bool isRoomOwner = isSynchronize && Singleton<CoopManager>.I.IsRoomOwner();
+		if (isSynchronize && !isRoomOwner)
 		{
 			return;
 		}
@@ -466,20 +466,20 @@ public class Monster_2021 : BossMonster
 			{
 				dictionary.Add(popOptPartsDataList[i].data.spawnId, new System.Collections.Generic.List<InGameManager.Enemy>());
 			}
-			InGameManager.Enemy enemy2 = new InGameManager.Enemy(popOptPartsDataList[i].param, popOptPartsDataList[i].data);
-			enemy2.isItemDroped = true;
-			dictionary[enemy2.data.spawnId].Add(enemy2);
+			InGameManager.Enemy optPartsEnemy = new InGameManager.Enemy(popOptPartsDataList[i].param, popOptPartsDataList[i].data);
+			optPartsEnemy.isItemDroped = true;
+			dictionary[optPartsEnemy.data.spawnId].Add(optPartsEnemy);
 		}
 		foreach (System.Collections.Generic.KeyValuePair<int, System.Collections.Generic.List<InGameManager.Enemy>> item in dictionary)
 		{
-			int[] array = Singleton<StageManager>.I.SpawnEnemies(item, false);
-			if (array == null)
+			int[] spawnedIds = Singleton<StageManager>.I.SpawnEnemies(item, false);
+			if (spawnedIds == null)
 			{
 				continue;
 			}
-			foreach (var item2 in System.Linq.Enumerable.Select(array, (v, i) => new { v, i }))
+			foreach (var spawned in System.Linq.Enumerable.Select(spawnedIds, (v, i) => new { v, i }))
 			{
-				Character character = Singleton<StageManager>.I.GetStageObject(item2.v) as Character;
+				Character character = Singleton<StageManager>.I.GetStageObject(spawned.v) as Character;
 				if (null == character)
 				{
 					continue;
@@ -488,18 +488,18 @@ public class Monster_2021 : BossMonster
 				{
 					continue;
 				}
-				if (popPosTransformList.Count <= item2.i)
+				if (popPosTransformList.Count <= spawned.i)
 				{
 					continue;
 				}
-				Vector3 position = popPosTransformList[item2.i].position;
+				Vector3 position = popPosTransformList[spawned.i].position;
 				character.myTransform.position = position;
 				character.myTransform.rotation = myTransform.rotation;
 				if (null != TargetObject)
 				{
 					character.AddHate(TargetObject, 0f, 1f);
 				}
-				if (flag)
+				if (isSynchronize)
 				{
 					Coop_Model_Position data = new Coop_Model_Position();
 					data.position = character.myTransform.position;
