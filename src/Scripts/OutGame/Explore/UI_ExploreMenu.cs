@@ -329,9 +329,9 @@ public partial class UI_ExploreMenu : MonoBehaviour
             go.transform.parent        = m_DeckSelectParentObj.transform;
             go.transform.localScale    = Vector3.one;
             go.transform.localPosition = Vector3.right * 720 * item.i;
-            var item2 = go.GetComponent<UI_ExploreDeckListItem>();
-            m_UI_ExploreDeckListItems.Add(item2);
-            item2.Open(item.v, UI_ExploreDeckListItem.ShowMode.List);
+            var deckListItem = go.GetComponent<UI_ExploreDeckListItem>();
+            m_UI_ExploreDeckListItems.Add(deckListItem);
+            deckListItem.Open(item.v, UI_ExploreDeckListItem.ShowMode.List);
 
             offset -= 20.0f;
             m_ExploreDeckInfo.m_SpritePageIcons[item.i].gameObject.SetActive(true);
@@ -401,11 +401,11 @@ public partial class UI_ExploreMenu : MonoBehaviour
         Singleton<GlobalDataManager>.I.m_CommonSaveData.exploreDeckNo = userExplore.deckNo;
 
         m_ResultRootObj.gameObject.SetActive(true);
-        var obj = Instantiate(Resources.Load("UI/Prefabs/Explore/UI_ExploreMap")) as GameObject;
-        obj.transform.parent = m_ResultRootObj.transform;
-        obj.transform.localScale = Vector3.one;
-        obj.transform.localPosition = Vector3.zero;
-        m_UI_ExploreMap = obj.GetComponent<UI_ExploreMap>();
+        var mapObject = Instantiate(Resources.Load("UI/Prefabs/Explore/UI_ExploreMap")) as GameObject;
+        mapObject.transform.parent = m_ResultRootObj.transform;
+        mapObject.transform.localScale = Vector3.one;
+        mapObject.transform.localPosition = Vector3.zero;
+        m_UI_ExploreMap = mapObject.GetComponent<UI_ExploreMap>();
         var onAbortCallback = new System.Action(() => 
         { 
             BackFromResult();
@@ -1150,12 +1150,12 @@ public partial class UI_ExploreMenu : MonoBehaviour
                     var openResult = new System.Action(() =>
                     {
                         m_ResultRootObj.gameObject.SetActive(true);
-                        var obj = Instantiate(Resources.Load("UI/Prefabs/Explore/UI_ExploreResult")) as GameObject;
-                        obj.transform.parent        = m_ResultRootObj.transform;
-                        obj.transform.localPosition = Vector3.zero;
-                        obj.transform.localScale    = Vector3.one;
+                        var resultObject = Instantiate(Resources.Load("UI/Prefabs/Explore/UI_ExploreResult")) as GameObject;
+                        resultObject.transform.parent        = m_ResultRootObj.transform;
+                        resultObject.transform.localPosition = Vector3.zero;
+                        resultObject.transform.localScale    = Vector3.one;
                         
-                        m_ExploreResult = obj.GetComponent<UI_ExploreResult>();
+                        m_ExploreResult = resultObject.GetComponent<UI_ExploreResult>();
 
                         var onOpen = new System.Action(() => 
                         {
