@@ -335,19 +335,19 @@ namespace CoopPortal
 
 		private void OnCreateCharacterModel()
 		{
-			int num = 0;
+			int maxDepth = 0;
 			RoomCharacterView[] characterList = m_CharacterList;
 			foreach (RoomCharacterView roomCharacterView in characterList)
 			{
 				roomCharacterView.UpdateClassEffect();
-				if (num < roomCharacterView.GetPanelDepth())
+				if (maxDepth < roomCharacterView.GetPanelDepth())
 				{
-					num = roomCharacterView.GetPanelDepth();
+					maxDepth = roomCharacterView.GetPanelDepth();
 				}
 			}
-			if (m_Panel.depth <= num)
+			if (m_Panel.depth <= maxDepth)
 			{
-				m_Panel.depth = num + 1;
+				m_Panel.depth = maxDepth + 1;
 			}
 		}
 
@@ -653,12 +653,12 @@ namespace CoopPortal
 
 		private RoomCamera CreateCamera(RoomModel room, Transform parent, Transform[] locatorList)
 		{
-			int num = 0;
+			int slotIndex = 0;
 			RoomSlotModel localSlotModel;
 			try
 			{
 				localSlotModel = room.GetLocalSlotModel();
-				num = localSlotModel.SlotIndex;
+				slotIndex = localSlotModel.SlotIndex;
 			}
 			catch (Exception)
 			{
@@ -672,9 +672,9 @@ namespace CoopPortal
 			}
 			GameObject gameObject = (GameObject)UnityEngine.Object.Instantiate(original);
 			gameObject.transform.SetParent(parent, false);
-			RoomCamera component = gameObject.GetComponent<RoomCamera>();
-			component.Setup(num, locatorList);
-			return component;
+			RoomCamera roomCamera = gameObject.GetComponent<RoomCamera>();
+			roomCamera.Setup(slotIndex, locatorList);
+			return roomCamera;
 		}
 
 		private void SetRoomNumber(string roomNumber)
@@ -770,8 +770,8 @@ namespace CoopPortal
 
 		private void OnButtonOpenOnline()
 		{
-			bool flag = !Singleton<GlobalDataManager>.I.m_CommonSaveData.read.IsTutorial(ReadFlagOnlineMatching);
-			if (flag)
+			bool isFirstOpen = !Singleton<GlobalDataManager>.I.m_CommonSaveData.read.IsTutorial(ReadFlagOnlineMatching);
+			if (isFirstOpen)
 			{
 				Singleton<UIManager>.I.CommonUI.OpenDialog(Dialog.Type.YesNo, Singleton<MessageManager>.I.GetMessage(Common_msg.ONLINE_MATCH_FIRST), delegate(Dialog.Result sel)
 				{
@@ -790,8 +790,8 @@ namespace CoopPortal
 
 		private void OpenOnline()
 		{
-			bool flag = Singleton<GlobalDataManager>.I.isEnableFollowMatch && OnlineMode.Follower != m_OnlineMode;
-			if (flag)
+			bool canFollowMatch = Singleton<GlobalDataManager>.I.isEnableFollowMatch && OnlineMode.Follower != m_OnlineMode;
+			if (canFollowMatch)
 			{
 				bool hasMonthlyView = m_monthlyView != null;
 				OpenOnlineDialog.CreateAndOpen(base.transform, delegate(OnlineMode mode, RoomTag[] tags)
@@ -807,8 +807,8 @@ namespace CoopPortal
 				}, hasMonthlyView, string.Empty);
 				return;
 			}
-			bool flag2 = m_OnlineMode == OnlineMode.Follower;
-			if (flag2)
+			bool isFollower = m_OnlineMode == OnlineMode.Follower;
+			if (isFollower)
 			{
 				Singleton<UIManager>.I.CommonUI.OpenDialog(Dialog.Type.YesNo, Singleton<MessageManager>.I.GetMessage(Common_msg.PORTAL_OPEN_RANDOMMATCHING_CONFIRM), delegate(Dialog.Result sel)
 				{
@@ -919,9 +919,9 @@ namespace CoopPortal
 			gameObject.transform.parent = base.transform;
 			gameObject.transform.localScale = UnityEngine.Vector3.one;
 			gameObject.transform.localPosition = new UnityEngine.Vector3(0f, 257f, 0f);
-			UI_MonsterInfoListItem component = gameObject.GetComponent<UI_MonsterInfoListItem>();
-			component.gameObject.SetActive(true);
-			component.Setup(monster, 9, 36f);
+			UI_MonsterInfoListItem monsterInfoItem = gameObject.GetComponent<UI_MonsterInfoListItem>();
+			monsterInfoItem.gameObject.SetActive(true);
+			monsterInfoItem.Setup(monster, 9, 36f);
 			m_monthlyView = gameObject;
 		}
 
@@ -931,9 +931,9 @@ namespace CoopPortal
 			gameObject.transform.parent = base.transform;
 			gameObject.transform.localScale = UnityEngine.Vector3.one;
 			gameObject.transform.localPosition = new UnityEngine.Vector3(0f, 257f, 0f);
-			UI_MonsterInfoListMonthly component = gameObject.GetComponent<UI_MonsterInfoListMonthly>();
-			component.gameObject.SetActive(true);
-			component.Setup(monsters, 5, 42f);
+			UI_MonsterInfoListMonthly monthlyList = gameObject.GetComponent<UI_MonsterInfoListMonthly>();
+			monthlyList.gameObject.SetActive(true);
+			monthlyList.Setup(monsters, 5, 42f);
 			m_monthlyView = gameObject;
 		}
 
