@@ -141,7 +141,7 @@ public class CharacterStatusModeChange : CharacterStatusTransform
 			break;
 		}
 		base.Setup(owner, hit);
-		statusId = 115;
+		statusId = (int)Refer.Status.ModeChange;
 		if (player != null)
 		{
 			backupVoiceType = player.CurrentVoiceType;

@@ -26,7 +26,7 @@ public class CharacterStatusDamageBarrierSkill : CharacterStatusDamageBarrierBas
 
         base.Setup(owner, hit, timer);
 
-        statusId = 277;
+        statusId = (int)Refer.Status.DamageBarrierSkill;
 
         int hitCount = (int)hit.Num0;
         if (hitCount > 0)

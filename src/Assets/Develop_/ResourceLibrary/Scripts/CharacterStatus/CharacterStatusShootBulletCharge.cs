@@ -162,7 +162,7 @@ public class CharacterStatusShootBulletCharge : CharacterStatus
 	{
 		base.Setup( owner, hit );
 		
-		this.statusId = 182;
+		this.statusId = (int)Refer.Status.ChargeShootBullet;
 		
 		if ( 0 < hit.num0 ) { this.needChargeTime = (float)hit.num0 / 100f; }
 		if ( 0 < hit.num1 ) { this.chargeStartTapTime = (float)hit.num1 / 100f; }

@@ -12,7 +12,7 @@ public class CharacterStatusForceActionCancel : CharacterStatus
 		}
 
 		base.Setup(owner, hit, hit.num2);
-		this.statusId = 200;
+		this.statusId = (int)Refer.Status.ForcedCancelAttack;
 
 		this.owner.Idle();
 

@@ -32,7 +32,7 @@ public class CharacterStatusCarrying : CharacterStatus
 
 	public override void Setup(Character owner, AttackTable.HitData hit)
 	{
-		statusId = 101;
+		statusId = (int)Refer.Status.Carrying;
 		int effectId = 0;
 		if (hit.num2 > 0)
 		{

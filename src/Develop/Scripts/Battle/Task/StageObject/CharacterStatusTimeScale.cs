@@ -29,7 +29,7 @@ public class CharacterStatusTimeScale : CharacterStatus
         }
 
         base.Setup(owner, hit, buffIconEffectId);
-        this.statusId = 199;
+        this.statusId = (int)Refer.Status.TimeScale;
         if (0 < hit.num1)
         {
             this.timeScale = CalcTimeScale(owner, hit);

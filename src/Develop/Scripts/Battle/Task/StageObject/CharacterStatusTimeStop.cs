@@ -78,7 +78,7 @@ public class CharacterStatusTimeStop : CharacterStatus
         base.Setup(owner, hit, GetEffectId(hit.num0));
 
         // ステータス取得
-        this.statusId = 203;
+        this.statusId = (int)Refer.Status.TimeStop;
 
         // ロックオン解除
         owner.SetTargetObject(null);

@@ -67,7 +67,7 @@ public class CharacterStatusTransform : CharacterStatus
         }
 
         base.Setup(owner, hit, this.buffEffectId);
-        this.statusId = 73;
+        this.statusId = (int)Refer.Status.Transform;
 
         this.playFlag = true;
         if (!IsChangeBody)
