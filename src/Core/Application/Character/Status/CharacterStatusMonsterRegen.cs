@@ -2,9 +2,9 @@ public class CharacterStatusMonsterRegen : CharacterStatusRegen
 {
 	public void Setup(Character owner, HealData healData, AttackTable.HitData hit)
 	{
-		int num = ((hit.num2 > 0) ? hit.num2 : 463);
-		base.Setup(owner, hit, num);
-		statusId = 172;
+		int statusEffectId = ((hit.num2 > 0) ? hit.num2 : 463);
+		base.Setup(owner, hit, statusEffectId);
+		statusId = (int)Refer.Status.MonsterRegen;
 		heal = healData;
 	}
 
@@ -19,12 +19,12 @@ public class CharacterStatusMonsterRegen : CharacterStatusRegen
 
 	protected override void OnSlipAction()
 	{
-		bool flag = true;
+		bool canHeal = true;
 		if (Singleton<CoopManager>.IsValid() && Singleton<CoopManager>.I.IsCoop)
 		{
-			flag = Singleton<CoopManager>.I.IsRoomOwner();
+			canHeal = Singleton<CoopManager>.I.IsRoomOwner();
 		}
-		if (owner.Hp > 0 && flag)
+		if (owner.Hp > 0 && canHeal)
 		{
 			owner.Heal(heal);
 		}

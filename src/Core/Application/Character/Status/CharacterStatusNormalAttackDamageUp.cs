@@ -2,13 +2,13 @@ public class CharacterStatusNormalAttackDamageUp : ComparableStatus
 {
 	public override void Setup(Character owner, AttackTable.HitData hit)
 	{
-		int num = 0;
+		int statusEffectId = 0;
 		if (0 < hit.num2)
 		{
-			num = hit.num2;
+			statusEffectId = hit.num2;
 		}
-		base.Setup(owner, hit, num);
-		statusId = 131;
+		base.Setup(owner, hit, statusEffectId);
+		statusId = (int)Refer.Status.NormalAttackDamageUp;
 	}
 
 	public override float GetRate()
