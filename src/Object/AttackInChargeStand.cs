@@ -72,8 +72,8 @@ public class AttackInChargeStand : ShadowCloneAutoStand
 		}
 		else if (this.standAttackType == AttackInChargeStand.StandAttackType.ChargeAndAuto && this.owner.TargetObject != null && !(this.owner.TargetObject is PlacementObject))
 		{
-			int num = this.owner.GetCurrentSkillId();
-			if (!InGameUtility.IsActionSkill(num) && this.CheckTargetDist())
+			int currentSkillId = this.owner.GetCurrentSkillId();
+			if (!InGameUtility.IsActionSkill(currentSkillId) && this.CheckTargetDist())
 			{
 				this.doAttack = true;
 				this.SetAnimationTypeIndex(0);
@@ -87,8 +87,8 @@ public class AttackInChargeStand : ShadowCloneAutoStand
 		{
 			return false;
 		}
-		float num = Util.SqrMagnitudeIgnoreHeight(this.owner.myTransform.position, this.owner.TargetObject.myTransform.position);
-		return this.targetSqrDist <= 0f || num < this.targetSqrDist * this.targetSqrDist;
+		float sqrDist = Util.SqrMagnitudeIgnoreHeight(this.owner.myTransform.position, this.owner.TargetObject.myTransform.position);
+		return this.targetSqrDist <= 0f || sqrDist < this.targetSqrDist * this.targetSqrDist;
 	}
 
 	public override void PlayAttack(CharacterStateAction.SKILL_TYPE skillType = CharacterStateAction.SKILL_TYPE.NONE)
@@ -123,43 +123,43 @@ public class AttackInChargeStand : ShadowCloneAutoStand
 
 	protected override bool IsValidAutoAttack()
 	{
-		bool flag = true;
+		bool isValid = true;
 		if (this.isCannonWarp)
 		{
-			flag = false;
+			isValid = false;
 		}
 		Player player = this.owner as Player;
 		if (player != null && player.IsReturning)
 		{
-			flag = false;
+			isValid = false;
 		}
 		PlayerStateAction playerStateAction = this.owner.StateContext.CurrentState as PlayerStateAction;
 		if (playerStateAction != null && InGameUtility.IsActionSkill(playerStateAction.SkillId))
 		{
-			flag = false;
+			isValid = false;
 		}
-		bool flag2 = false;
-		if (flag)
+		bool isAttackInCharge = false;
+		if (isValid)
 		{
 			if (this.standAttackType == AttackInChargeStand.StandAttackType.ChargeAndAuto && this.animationTypeIndex != 1)
 			{
-				flag = (this.owner.TargetObject != null && !(this.owner.TargetObject as PlacementObject) && this.CheckTargetDist());
+				isValid = (this.owner.TargetObject != null && !(this.owner.TargetObject as PlacementObject) && this.CheckTargetDist());
 			}
 			else
 			{
-				flag = this.IsCharge();
-				flag2 = flag;
+				isValid = this.IsCharge();
+				isAttackInCharge = isValid;
 			}
 		}
 		if (this.userController != null)
 		{
-			this.userController.IsAttackInChargeFromStatus = flag2;
+			this.userController.IsAttackInChargeFromStatus = isAttackInCharge;
 		}
-		if (!flag && this.owner != null && this.owner.TargetObject == null)
+		if (!isValid && this.owner != null && this.owner.TargetObject == null)
 		{
 			this.ResetStandRotation();
 		}
-		return flag;
+		return isValid;
 	}
 
 	private void ResetStandRotation()
