@@ -46,26 +46,26 @@ public class UI_ConsumptionItemTab : UI_ItemTab {
 
 	protected override List<ItemModel.Param> getDisplayItems()
 	{
-		List<ItemModel.Param> list = Enumerable.ToList<ItemModel.Param>(this.m_Items.Where((ItemModel.Param w) => w.CategoryGroup_ == ItemModel.Param.CategoryGroup.Consumption && !w.HasExpireDate()));
-		List<ItemModel.Param> list2 = Enumerable.ToList<ItemModel.Param>(this.m_Items.Where((ItemModel.Param w) => w.CategoryGroup_ == ItemModel.Param.CategoryGroup.Consumption && w.HasExpireDate()));
-		if (0 < list2.Count)
+		List<ItemModel.Param> displayItems = Enumerable.ToList<ItemModel.Param>(this.m_Items.Where((ItemModel.Param w) => w.CategoryGroup_ == ItemModel.Param.CategoryGroup.Consumption && !w.HasExpireDate()));
+		List<ItemModel.Param> expiringItems = Enumerable.ToList<ItemModel.Param>(this.m_Items.Where((ItemModel.Param w) => w.CategoryGroup_ == ItemModel.Param.CategoryGroup.Consumption && w.HasExpireDate()));
+		if (0 < expiringItems.Count)
 		{
-			for (int i = 0; i < list2.Count; i++)
+			for (int i = 0; i < expiringItems.Count; i++)
 			{
-				ItemModel.Param param = list2[i];
+				ItemModel.Param param = expiringItems[i];
 				for (int j = 0; j < param.dateInfoList.Count; j++)
 				{
 					ItemModel.Param.ExpireDateInfo expireDateInfo = param.dateInfoList[j];
-					ItemModel.Param param2 = new ItemModel.Param();
-					param2.clone(param);
-					param2.text = expireDateInfo.text;
-					param2.dateInfoList.Add(expireDateInfo);
-					param2.num = expireDateInfo.num;
-					list.Add(param2);
+					ItemModel.Param datedItem = new ItemModel.Param();
+					datedItem.clone(param);
+					datedItem.text = expireDateInfo.text;
+					datedItem.dateInfoList.Add(expireDateInfo);
+					datedItem.num = expireDateInfo.num;
+					displayItems.Add(datedItem);
 				}
 			}
 		}
-		return list;
+		return displayItems;
 	}
 
 	public void OnButton(GameObject buttonObj)
@@ -78,12 +78,12 @@ public class UI_ConsumptionItemTab : UI_ItemTab {
 					itemShopObj.transform.parent = Singleton<UIManager>.I.SystemGUICamera.transform;
 					itemShopObj.transform.localScale = Vector3.one;
 					itemShopObj.transform.localPosition = Vector3.zero;
-					UI_ItemShop component = itemShopObj.GetComponent<UI_ItemShop>();
-					component.m_OnRequestBuyComplete = delegate(List<ItemModel.Param> resultItems)
+					UI_ItemShop itemShop = itemShopObj.GetComponent<UI_ItemShop>();
+					itemShop.m_OnRequestBuyComplete = delegate(List<ItemModel.Param> resultItems)
 					{
 						this.RefreshItems(resultItems);
 					};
-					component.m_OnClose = delegate(bool itemBought, bool jewelPurchased)
+					itemShop.m_OnClose = delegate(bool itemBought, bool jewelPurchased)
 					{
 						this.m_ItemBought |= itemBought;
 						this.m_JewelPurchased |= jewelPurchased;
@@ -93,11 +93,11 @@ public class UI_ConsumptionItemTab : UI_ItemTab {
 				}
 				case "Catora Shop Items":
 				{
-					GameObject gameObject = UnityEngine.Object.Instantiate(Resources.Load("UI/Prefabs/UI_CatoraShop")) as GameObject;
-					gameObject.transform.parent = Singleton<UIManager>.I.SystemGUICamera.transform;
-					gameObject.transform.localScale = Vector3.one;
-					gameObject.transform.localPosition = Vector3.zero;
-					UI_CatoraShop component2 = gameObject.GetComponent<UI_CatoraShop>();
+					GameObject catoraShopObj = UnityEngine.Object.Instantiate(Resources.Load("UI/Prefabs/UI_CatoraShop")) as GameObject;
+					catoraShopObj.transform.parent = Singleton<UIManager>.I.SystemGUICamera.transform;
+					catoraShopObj.transform.localScale = Vector3.one;
+					catoraShopObj.transform.localPosition = Vector3.zero;
+					UI_CatoraShop catoraShop = catoraShopObj.GetComponent<UI_CatoraShop>();
 					break;
 				}
 				case "Terms1":
