@@ -228,9 +228,9 @@ public class CharacterStatusLevelupAttackRect : CharacterStatusTouchSkill
 		katamariEffect.IsAutoDestroy = false;
 
 		for(int i=0; i<katamariEffectChildren.Length; ++i) {
-			Transform obj = katamariEffect.myTransform.Find(katamariEffectChildren[i]);
-			if(null == obj) { continue; }
-			obj.gameObject.SetActive((i == currentLevel));
+			Transform effectChild = katamariEffect.myTransform.Find(katamariEffectChildren[i]);
+			if(null == effectChild) { continue; }
+			effectChild.gameObject.SetActive((i == currentLevel));
 		}
 
 		ShadowCloneAttackInsideField.Builder<ShadowCloneAttackRect> builder = new ShadowCloneAttackInsideField.Builder<ShadowCloneAttackRect>();

@@ -131,8 +131,8 @@ public class Monster_2026 : BossMonster
 	{
 	}
 
-	private static int GetDamageEffectId(int val2)
+	private static int GetDamageEffectId(int effectId)
 	{
-		return (val2 > 0) ? val2 : 2137;
+		return (effectId > 0) ? effectId : 2137;
 	}
 }
