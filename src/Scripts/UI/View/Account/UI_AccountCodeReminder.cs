@@ -62,20 +62,20 @@ public class UI_AccountCodeReminder : MonoBehaviour
 		//=====================================
 		// 계정 종류 : 아이디
 		//=====================================
-		string item1 = Singleton<MessageManager>.I.GetMessage(Message.Common_msg.ACCOUNT_REGISTER_SELECT_MAIL);
-		popupListAccountType.items.Add(item1);
+		string mailTypeItem = Singleton<MessageManager>.I.GetMessage(Message.Common_msg.ACCOUNT_REGISTER_SELECT_MAIL);
+		popupListAccountType.items.Add(mailTypeItem);
 
 		//=====================================
 		// 계정 종류 : 구글이메일
 		//=====================================
-		string item2 = Singleton<MessageManager>.I.GetMessage(Message.Common_msg.ACCOUNT_REGISTER_SELECT_GOOGLE);
-		popupListAccountType.items.Add(item2);
+		string googleTypeItem = Singleton<MessageManager>.I.GetMessage(Message.Common_msg.ACCOUNT_REGISTER_SELECT_GOOGLE);
+		popupListAccountType.items.Add(googleTypeItem);
 
-		popupListAccountType.value = item1;
+		popupListAccountType.value = mailTypeItem;
 		mailType = popupListAccountType.value;
 
-		string item = Singleton<MessageManager>.I.GetMessage(Message.Common_msg.ACCOUNT_REGISTER_SQ_Q_INPUT);
-		popupListSecretQuestion.items.Add(item);
+		string questionPromptItem = Singleton<MessageManager>.I.GetMessage(Message.Common_msg.ACCOUNT_REGISTER_SQ_Q_INPUT);
+		popupListSecretQuestion.items.Add(questionPromptItem);
 		popupListSecretQuestion.items.Add(Singleton<MessageManager>.I.GetMessage(Message.Common_msg.SECRET_Q_1));
 		popupListSecretQuestion.items.Add(Singleton<MessageManager>.I.GetMessage(Message.Common_msg.SECRET_Q_2));
 		popupListSecretQuestion.items.Add(Singleton<MessageManager>.I.GetMessage(Message.Common_msg.SECRET_Q_3));
@@ -83,7 +83,7 @@ public class UI_AccountCodeReminder : MonoBehaviour
 		popupListSecretQuestion.items.Add(Singleton<MessageManager>.I.GetMessage(Message.Common_msg.SECRET_Q_5));
 		popupListSecretQuestion.items.Add(Singleton<MessageManager>.I.GetMessage(Message.Common_msg.SECRET_Q_6));
 		popupListSecretQuestion.items.Add(Singleton<MessageManager>.I.GetMessage(Message.Common_msg.SECRET_Q_7));
-		popupListSecretQuestion.value = item;
+		popupListSecretQuestion.value = questionPromptItem;
 
 		//=====================================
 		// 계정 목록
@@ -91,10 +91,10 @@ public class UI_AccountCodeReminder : MonoBehaviour
 		NetworkNative.GoogleAccountInfo googleAccounts = NetworkNative.getGoogleAccounts();
 		var googleAccountNames = googleAccounts.googleAccounts.Where((a) => !string.IsNullOrEmpty(a.name)).Select((a) => a.name);
 
-		string item3 = Singleton<MessageManager>.I.GetMessage(Message.Common_msg.HARDCODE_UI_ACCOUNT_REGISTER_PLEASE_SELECT);
-		popupListMail.items.Add(item3);
+		string pleaseSelectItem = Singleton<MessageManager>.I.GetMessage(Message.Common_msg.HARDCODE_UI_ACCOUNT_REGISTER_PLEASE_SELECT);
+		popupListMail.items.Add(pleaseSelectItem);
 		popupListMail.items.AddRange(googleAccountNames.ToList());
-		popupListMail.value = item3;
+		popupListMail.value = pleaseSelectItem;
 
 		inputMail.value = string.Empty;
 		inputSecretAnswer.value = string.Empty;
