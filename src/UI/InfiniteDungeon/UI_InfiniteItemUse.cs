@@ -62,20 +62,20 @@ public class UI_InfiniteItemUse : MonoBehaviour
 
 	private void UpdateDisplay()
 	{
-		bool num = true;
+		bool canUse = true;
 		if (m_Items.Count <= 0)
 		{
-			num = false;
+			canUse = false;
 			m_ItemNum.text = string.Format(Singleton<MessageManager>.I.GetMessage(Message.Common_msg.CMN_HOLDER_NUM_RUNE), 0);
 		}
 		else
 		{
-			int num2 = m_Items[0].num;
-			m_ItemNum.text = string.Format(Singleton<MessageManager>.I.GetMessage(Message.Common_msg.CMN_HOLDER_NUM_RUNE), num2);
-			num = num2 > 0;
+			int itemNum = m_Items[0].num;
+			m_ItemNum.text = string.Format(Singleton<MessageManager>.I.GetMessage(Message.Common_msg.CMN_HOLDER_NUM_RUNE), itemNum);
+			canUse = itemNum > 0;
 		}
-		m_NotEnableTween.enabled = !num;
-		UpdateUseButtonEnable(num);
+		m_NotEnableTween.enabled = !canUse;
+		UpdateUseButtonEnable(canUse);
 	}
 
 	private void UpdateUseButtonEnable(bool enable)
@@ -159,18 +159,18 @@ public class UI_InfiniteItemUse : MonoBehaviour
 
 	public void OnPressed(GameObject buttonObj)
 	{
-		string text = buttonObj.name;
-		string text2;
-		if (text != null)
+		string buttonName = buttonObj.name;
+		string confirmMessage;
+		if (buttonName != null)
 		{
-			switch (text)
+			switch (buttonName)
 			{
 			case "Button Back":
 				Close();
 				break;
 			case "Button Use":
-				text2 = string.Format(Singleton<MessageManager>.I.GetMessage(Message.Common_msg.ITEM_USE_CONFIRM), m_Items[0].name);
-				Singleton<UIManager>.I.CommonUI.OpenDialog(Dialog.Type.YesNo, text2, delegate(Dialog.Result sel)
+				confirmMessage = string.Format(Singleton<MessageManager>.I.GetMessage(Message.Common_msg.ITEM_USE_CONFIRM), m_Items[0].name);
+				Singleton<UIManager>.I.CommonUI.OpenDialog(Dialog.Type.YesNo, confirmMessage, delegate(Dialog.Result sel)
 				{
 					if (sel == Dialog.Result.Yes)
 					{
