@@ -1060,8 +1060,8 @@ public class DamageData
 		{
 			if (hitData.effect == 213)
 			{
-				CharacterStatus status2 = summonsMonster.GetStatus((Refer.Status)hitData.num0);
-				if (status2 != null)
+				CharacterStatus summonsStatus = summonsMonster.GetStatus((Refer.Status)hitData.num0);
+				if (summonsStatus != null)
 				{
 					damageUpRate += (float)hitData.Num1 / 100f;
 				}
@@ -1130,13 +1130,13 @@ public class DamageData
 		}
 		if (this.IsFixDamageBarrier)
 		{
-			Character character2 = ((this.Defencer == null) ? this.ReceivedDefencer : this.Defencer) as Character;
-			if (character2 != null)
+			Character barrierCharacter = ((this.Defencer == null) ? this.ReceivedDefencer : this.Defencer) as Character;
+			if (barrierCharacter != null)
 			{
-				CharacterStatus status3 = character2.GetStatus(Refer.Status.HpDamageBarrier);
-				if (status3 != null)
+				CharacterStatus barrierStatus = barrierCharacter.GetStatus(Refer.Status.HpDamageBarrier);
+				if (barrierStatus != null)
 				{
-					CharacterStatusHpDamageBarrier characterStatusHpDamageBarrier = status3 as CharacterStatusHpDamageBarrier;
+					CharacterStatusHpDamageBarrier characterStatusHpDamageBarrier = barrierStatus as CharacterStatusHpDamageBarrier;
 					characterStatusHpDamageBarrier.CalculateFinalDamage(ref damage, ref elementDamage);
 				}
 			}
@@ -1241,10 +1241,10 @@ public class DamageData
 			CharacterStatusMultiBuff characterStatusMultiBuff = player.GetStatus(Refer.Status.MultiBuff) as CharacterStatusMultiBuff;
 			if (characterStatusMultiBuff != null)
 			{
-				CharacterStatusRaceKillerAdd characterStatusRaceKillerAdd2 = characterStatusMultiBuff.GetStatus(Refer.Status.RaceKillerAdd) as CharacterStatusRaceKillerAdd;
-				if (characterStatusRaceKillerAdd2 != null)
+				CharacterStatusRaceKillerAdd multiBuffRaceKillerAdd = characterStatusMultiBuff.GetStatus(Refer.Status.RaceKillerAdd) as CharacterStatusRaceKillerAdd;
+				if (multiBuffRaceKillerAdd != null)
 				{
-					this.RaceKillerSecondGroupId = characterStatusRaceKillerAdd2.GroupId;
+					this.RaceKillerSecondGroupId = multiBuffRaceKillerAdd.GroupId;
 				}
 			}
 		}
@@ -1580,17 +1580,17 @@ public class DamageData
 				attackerLevel = (int)monster.stageEnemyData.param.level;
 			}
 		}
-		Player player2 = defenceCharacter as Player;
-		if (player2 != null)
+		Player defencePlayer = defenceCharacter as Player;
+		if (defencePlayer != null)
 		{
-			defenderLevel = player2.unit.Level;
+			defenderLevel = defencePlayer.unit.Level;
 		}
 		else
 		{
-			Monster monster2 = defenceCharacter as Monster;
-			if (monster2 != null)
+			Monster defenceMonster = defenceCharacter as Monster;
+			if (defenceMonster != null)
 			{
-				defenderLevel = (int)monster2.stageEnemyData.param.level;
+				defenderLevel = (int)defenceMonster.stageEnemyData.param.level;
 			}
 		}
 		if (attackerLevel > 0 && defenderLevel > 0)
@@ -2752,12 +2752,12 @@ public class DamageData
 		{
 			return false;
 		}
-		Character character = attacker as Character;
-		if (character == null)
+		Character attackerCharacter = attacker as Character;
+		if (attackerCharacter == null)
 		{
 			return false;
 		}
-		if (character.IsEnemy())
+		if (attackerCharacter.IsEnemy())
 		{
 			return false;
 		}
@@ -2765,8 +2765,8 @@ public class DamageData
 		{
 			return false;
 		}
-		Character character2 = defence.defencer as Character;
-		return !(character2 == null) && character2.IsEnemy();
+		Character defenceCharacter = defence.defencer as Character;
+		return !(defenceCharacter == null) && defenceCharacter.IsEnemy();
 	}
 
 	private float CalculateRaceKillerElementDamageAddRate(Player attackerPlayer, StageObject.Defence defence)
