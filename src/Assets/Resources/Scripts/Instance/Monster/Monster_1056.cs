@@ -210,12 +210,12 @@ public class Monster_1056 : MiddleMonster
 		{
 			return SleepMode.Normal;
 		}
-		int data = stageEnemyData.data.val2;
-		if (data < 0 || data >= (int)SleepMode.Max)
+		int modeValue = stageEnemyData.data.val2;
+		if (modeValue < 0 || modeValue >= (int)SleepMode.Max)
 		{
 			return SleepMode.Normal;
 		}
-		mode = (SleepMode)data;
+		mode = (SleepMode)modeValue;
 		return mode;
 	}
 

@@ -498,8 +498,8 @@ public partial class Monster_Behigon : BossMonster
 
     private InGameManager.Enemy[] GetPopEnemiesData(int clusterId)
     {
-        var num = stageEnemyData.data.val2;
-        if (num <= 0)
+        var popCount = stageEnemyData.data.val2;
+        if (popCount <= 0)
         {
             return null;
         }
@@ -551,7 +551,7 @@ public partial class Monster_Behigon : BossMonster
                 popMonsterList.OrderBy (
                 (InGameManager.Enemy i)=> {
                     return System.Guid.NewGuid();
-                }).Take(num).ToArray();
+                }).Take(popCount).ToArray();
         }
 
         return null;
