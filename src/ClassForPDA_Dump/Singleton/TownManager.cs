@@ -110,15 +110,15 @@ public partial class TownManager : Singleton<TownManager>
 		}
 		else
 		{
-			Building targetBuilding2 = this.GetTargetBuilding();
-			if (null != targetBuilding2)
+			Building targetBuilding = this.GetTargetBuilding();
+			if (null != targetBuilding)
 			{
-				if (targetBuilding2.MoveStateMode != Building.MoveMode.None)
+				if (targetBuilding.MoveStateMode != Building.MoveMode.None)
 				{
 					return;
 				}
 				this.SelectBuilding(null);
-				targetBuilding2.OnUnselect();
+				targetBuilding.OnUnselect();
 			}
 			if (MainMenu.SliderMenu.IsOpen && !MainMenu.SliderMenu.IsMoving)
 			{
