@@ -83,17 +83,15 @@ public class UI_InfiniteItemUse : MonoBehaviour
 		m_UseButton.@collider.enabled = enable;
 		if (enable)
 		{
-			UISprite useButtonSprite = m_UseButtonSprite;
 			Color color = Color.white;
 			m_UseButtonTextSprite.color = color;
-			useButtonSprite.color = color;
+			m_UseButtonSprite.color = color;
 		}
 		else
 		{
-			UISprite useButtonSprite2 = m_UseButtonSprite;
 			Color color = new Color(0.5f, 0.5f, 0.5f);
 			m_UseButtonTextSprite.color = color;
-			useButtonSprite2.color = color;
+			m_UseButtonSprite.color = color;
 		}
 	}
 
@@ -110,10 +108,10 @@ public class UI_InfiniteItemUse : MonoBehaviour
 			{
 				if (asset.results != null && asset.results.Count > 0)
 				{
-					AssetModel value = asset.results[image];
-					m_SmallIconTexture.mainTexture = (value.asset as Texture2D);
-					AssetModel value2 = asset.results[image_l];
-					m_LargeIconTexture.mainTexture = (value2.asset as Texture2D);
+					AssetModel smallIconAsset = asset.results[image];
+					m_SmallIconTexture.mainTexture = (smallIconAsset.asset as Texture2D);
+					AssetModel largeIconAsset = asset.results[image_l];
+					m_LargeIconTexture.mainTexture = (largeIconAsset.asset as Texture2D);
 				}
 			}, true, false, true, false));
 		}
