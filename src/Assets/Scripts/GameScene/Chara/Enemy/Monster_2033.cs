@@ -1010,19 +1010,19 @@ public class Monster_2033 : BossMonster
 				{
 					if( Singleton<CoopManager>.I.IsCoop2p )
 					{
-						Player p1 = Singleton<InGameManager>.I.players[Singleton<InGameManager>.I.CurrentCharacterSlotNo];
-						Player p2 = Singleton<InGameManager>.I.players[Singleton<CoopManager>.I.buddyPlayerSlotNo];
-						if( null != p1 &&
-							p1.IsAlive() )
+						Player selfPlayer = Singleton<InGameManager>.I.players[Singleton<InGameManager>.I.CurrentCharacterSlotNo];
+						Player buddyPlayer = Singleton<InGameManager>.I.players[Singleton<CoopManager>.I.buddyPlayerSlotNo];
+						if( null != selfPlayer &&
+							selfPlayer.IsAlive() )
 						{
 							isCoopPlyaerSet = true;
-							centerPos = p1.GetCenterPosition();
+							centerPos = selfPlayer.GetCenterPosition();
 						}
-						else if( null != p2 &&
-							p2.IsAlive() )
+						else if( null != buddyPlayer &&
+							buddyPlayer.IsAlive() )
 						{
 							isCoopPlyaerSet = true;
-							centerPos = p2.GetCenterPosition();
+							centerPos = buddyPlayer.GetCenterPosition();
 						}
 					}
 					else if( Singleton<CoopManager>.I.IsCoop4 )
