@@ -2474,19 +2474,19 @@ public class DamageData
 
 	private float GetDamageUpRate(AttackTable.HitData hitData, Player attacker, Character defencer, bool isActionSkill, AttackCollision.Attack attack)
 	{
-		float num = 0f;
-		num += this.GetEnemySizeDamageUpRate(hitData, defencer, false);
-		num += this.GetBackAttackDamageUpRate(hitData, defencer, false);
-		num += this.GetRevengeDamageUpRate(hitData, attacker, defencer, false);
-		num += this.GetSameEnemyChainDamageUpRate(hitData, attacker, defencer, false);
+		float rate = 0f;
+		rate += this.GetEnemySizeDamageUpRate(hitData, defencer, false);
+		rate += this.GetBackAttackDamageUpRate(hitData, defencer, false);
+		rate += this.GetRevengeDamageUpRate(hitData, attacker, defencer, false);
+		rate += this.GetSameEnemyChainDamageUpRate(hitData, attacker, defencer, false);
 		if (isActionSkill)
 		{
 			for (int i = 0; i < attacker.GetSkillDamageUpByUsedSpParams.Count; i++)
 			{
-				num += attacker.GetSkillDamageUpByUsedSpParams[i].GetSkillDamageUpRateByUsedSp(attack.UsedSpBySkill);
+				rate += attacker.GetSkillDamageUpByUsedSpParams[i].GetSkillDamageUpRateByUsedSp(attack.UsedSpBySkill);
 			}
 		}
-		return num;
+		return rate;
 	}
 
 	private int CalcElemetAttackForActionSkill(int elementAttack, int element, Player attackerPlayer, StageObject.Defence defence, bool IsCritical, AttackTable.HitData hitData, AttackCollision.Attack attack)
@@ -2512,31 +2512,31 @@ public class DamageData
 
 	private float GetElemetAttackForActionSkillRate(int element, Player attackerPlayer, StageObject.Defence defence, bool IsCritical, AttackTable.HitData hitData, AttackCollision.Attack attack)
 	{
-		float num = 0f;
-		num += this.GetAddElementRate(element, attackerPlayer, defence, IsCritical, false, hitData, attack);
-		num += attackerPlayer.GetElementActionSkillUpRate(element);
-		num += attackerPlayer.GetElementUpRate(element);
+		float rate = 0f;
+		rate += this.GetAddElementRate(element, attackerPlayer, defence, IsCritical, false, hitData, attack);
+		rate += attackerPlayer.GetElementActionSkillUpRate(element);
+		rate += attackerPlayer.GetElementUpRate(element);
 		InGameLeaderSkill validLeaderSkill = attackerPlayer.GetValidLeaderSkill();
 		if (validLeaderSkill != null)
 		{
-			num += validLeaderSkill.GetElementActionSkillUpRate(attackerPlayer.EquipWeapon.type, element);
-			num += validLeaderSkill.GetElementUpRate(attackerPlayer.EquipWeapon.type, element, attackerPlayer.unit.Card.TribeTypes);
+			rate += validLeaderSkill.GetElementActionSkillUpRate(attackerPlayer.EquipWeapon.type, element);
+			rate += validLeaderSkill.GetElementUpRate(attackerPlayer.EquipWeapon.type, element, attackerPlayer.unit.Card.TribeTypes);
 		}
-		return num;
+		return rate;
 	}
 
 	private int GetElemetAttackForActionSkillValue(int element, Player attackerPlayer)
 	{
-		int num = 0;
-		num += attackerPlayer.GetElementActionSkillUpFixed(element);
-		num += attackerPlayer.GetElementUpFixed(element);
+		int addValue = 0;
+		addValue += attackerPlayer.GetElementActionSkillUpFixed(element);
+		addValue += attackerPlayer.GetElementUpFixed(element);
 		InGameLeaderSkill validLeaderSkill = attackerPlayer.GetValidLeaderSkill();
 		if (validLeaderSkill != null)
 		{
-			num += validLeaderSkill.GetElementActionSkillUpFixed(attackerPlayer.EquipWeapon.type, element);
-			num += validLeaderSkill.GetElementUpFixed(attackerPlayer.EquipWeapon.type, element);
+			addValue += validLeaderSkill.GetElementActionSkillUpFixed(attackerPlayer.EquipWeapon.type, element);
+			addValue += validLeaderSkill.GetElementUpFixed(attackerPlayer.EquipWeapon.type, element);
 		}
-		return num;
+		return addValue;
 	}
 
 	private float CalcElemetAttackForActionSkillHit(StageObject.Defence defence, AttackTable.HitData hitData)
@@ -2546,20 +2546,20 @@ public class DamageData
 		{
 			return 0f;
 		}
-		float num = 0f;
+		float rate = 0f;
 		if (hitData.effect == 215 || hitData.effect == 237)
 		{
 			Func<int, bool> func = (int index) => target.GetStatusByRealStatusId((Refer.Status)index) != null || target.IsEnableStatusRecovery(index);
 			if (func(hitData.num1) || func(hitData.num2))
 			{
-				num += (float)hitData.num0 * 0.01f;
+				rate += (float)hitData.num0 * 0.01f;
 			}
 		}
 		if (hitData.effect == 235 && InGameUtility.GetWeakPointElementTypes(defence).FindIndex((Refer.ElementType elementType) => (int)elementType == hitData.num1) != -1)
 		{
-			num += (float)hitData.num0 * 0.01f;
+			rate += (float)hitData.num0 * 0.01f;
 		}
-		return num;
+		return rate;
 	}
 
 	private int CalcElementAttackForNormal(int elementAttack, int element, Player attackerPlayer, StageObject.Defence defence, bool IsCritical, AttackTable.HitData hitData, AttackCollision.Attack attack)
@@ -2585,31 +2585,31 @@ public class DamageData
 
 	private float GetElemetAttackForNormalRate(int element, Player attackerPlayer, StageObject.Defence defence, bool IsCritical, AttackTable.HitData hitData, AttackCollision.Attack attack)
 	{
-		float num = 0f;
-		num += this.GetAddElementRate(element, attackerPlayer, defence, IsCritical, true, hitData, attack);
-		num += attackerPlayer.GetElementNormalUpRate(element);
-		num += attackerPlayer.GetElementUpRate(element);
+		float rate = 0f;
+		rate += this.GetAddElementRate(element, attackerPlayer, defence, IsCritical, true, hitData, attack);
+		rate += attackerPlayer.GetElementNormalUpRate(element);
+		rate += attackerPlayer.GetElementUpRate(element);
 		InGameLeaderSkill validLeaderSkill = attackerPlayer.GetValidLeaderSkill();
 		if (validLeaderSkill != null)
 		{
-			num += validLeaderSkill.GetElementNormalUpRate(attackerPlayer.EquipWeapon.type, element);
-			num += validLeaderSkill.GetElementUpRate(attackerPlayer.EquipWeapon.type, element, attackerPlayer.unit.Card.TribeTypes);
+			rate += validLeaderSkill.GetElementNormalUpRate(attackerPlayer.EquipWeapon.type, element);
+			rate += validLeaderSkill.GetElementUpRate(attackerPlayer.EquipWeapon.type, element, attackerPlayer.unit.Card.TribeTypes);
 		}
-		return num;
+		return rate;
 	}
 
 	private int GetElemetAttackForNormalValue(int element, Player attackerPlayer)
 	{
-		int num = 0;
-		num += attackerPlayer.GetElementNormalUpFixed(element);
-		num += attackerPlayer.GetElementUpFixed(element);
+		int addValue = 0;
+		addValue += attackerPlayer.GetElementNormalUpFixed(element);
+		addValue += attackerPlayer.GetElementUpFixed(element);
 		InGameLeaderSkill validLeaderSkill = attackerPlayer.GetValidLeaderSkill();
 		if (validLeaderSkill != null)
 		{
-			num += validLeaderSkill.GetElementNormalUpFixed(attackerPlayer.EquipWeapon.type, element);
-			num += validLeaderSkill.GetElementUpFixed(attackerPlayer.EquipWeapon.type, element);
+			addValue += validLeaderSkill.GetElementNormalUpFixed(attackerPlayer.EquipWeapon.type, element);
+			addValue += validLeaderSkill.GetElementUpFixed(attackerPlayer.EquipWeapon.type, element);
 		}
-		return num;
+		return addValue;
 	}
 
 	private float GetAddElementRate(int element, Player attackerPlayer, StageObject.Defence defence, bool isCritical, bool isNormal, AttackTable.HitData hitData, AttackCollision.Attack attack)
@@ -2618,58 +2618,58 @@ public class DamageData
 		{
 			return 0f;
 		}
-		float num = 0f;
+		float rate = 0f;
 		Character character = defence.defencer as Character;
 		if (isCritical)
 		{
-			num += attackerPlayer.GetElementCriticalDamageUp(element);
+			rate += attackerPlayer.GetElementCriticalDamageUp(element);
 		}
 		if (attack.IsEnableChargeParamUp())
 		{
-			num += attackerPlayer.GetElementChargeUpDamageUp(element);
+			rate += attackerPlayer.GetElementChargeUpDamageUp(element);
 		}
 		if (!isNormal)
 		{
-			num += attackerPlayer.GetElementChargeLevelDamageUp(element, attack.ChargeModeValue);
+			rate += attackerPlayer.GetElementChargeLevelDamageUp(element, attack.ChargeModeValue);
 		}
-		num += attackerPlayer.passiveElementUpRate[element];
+		rate += attackerPlayer.passiveElementUpRate[element];
 		for (int i = 0; i < attackerPlayer.passiveSkillStatusRateConditions.Count; i++)
 		{
 			PassiveSkillStatusRateCondition passiveSkillStatusRateCondition = attackerPlayer.passiveSkillStatusRateConditions[i];
 			if (passiveSkillStatusRateCondition.IsEffective(attackerPlayer))
 			{
-				num += passiveSkillStatusRateCondition.elementBoostRate[element];
+				rate += passiveSkillStatusRateCondition.elementBoostRate[element];
 				if (isNormal)
 				{
-					num += passiveSkillStatusRateCondition.normalElementDamageUpRate[element];
+					rate += passiveSkillStatusRateCondition.normalElementDamageUpRate[element];
 				}
 				else
 				{
-					num += passiveSkillStatusRateCondition.actionElementDamageUpRate[element];
+					rate += passiveSkillStatusRateCondition.actionElementDamageUpRate[element];
 				}
 			}
 		}
 		int specialAttackSkillIndex = attackerPlayer.GetSpecialAttackSkillIndex(this.SkillId);
-		num += attackerPlayer.GetSpecialActionElementDamageUpRate(specialAttackSkillIndex);
+		rate += attackerPlayer.GetSpecialActionElementDamageUpRate(specialAttackSkillIndex);
 		if (isNormal && attackerPlayer.GetNormalAtkChainDamageUp != null)
 		{
-			num += attackerPlayer.GetNormalAtkChainDamageUp.GetElementDamageUpRate();
+			rate += attackerPlayer.GetNormalAtkChainDamageUp.GetElementDamageUpRate();
 		}
 		else if (!isNormal && attackerPlayer.GetSkillAtkChainDamageUp != null)
 		{
-			num += attackerPlayer.GetSkillAtkChainDamageUp.GetElementDamageUpRate();
+			rate += attackerPlayer.GetSkillAtkChainDamageUp.GetElementDamageUpRate();
 		}
 		InGameLeaderSkill validLeaderSkill = attackerPlayer.GetValidLeaderSkill();
 		if (validLeaderSkill != null)
 		{
-			num += validLeaderSkill.GetAddElementUpRate(attackerPlayer);
-			num += validLeaderSkill.GetAdditionalElementUpRate();
-			num += validLeaderSkill.GetTargetEventTypeParamUp(Refer.LeaderSkillCategory.AllElementUp, attackerPlayer.EquipWeapon.type, attackerPlayer.unit.Card.TribeTypes, attackerPlayer.unit.Card.eventType, element);
+			rate += validLeaderSkill.GetAddElementUpRate(attackerPlayer);
+			rate += validLeaderSkill.GetAdditionalElementUpRate();
+			rate += validLeaderSkill.GetTargetEventTypeParamUp(Refer.LeaderSkillCategory.AllElementUp, attackerPlayer.EquipWeapon.type, attackerPlayer.unit.Card.TribeTypes, attackerPlayer.unit.Card.eventType, element);
 		}
-		num += this.CalculateRaceKillerElementDamageAddRate(attackerPlayer, defence);
+		rate += this.CalculateRaceKillerElementDamageAddRate(attackerPlayer, defence);
 		if (Singleton<InGameManager>.IsValid() && Singleton<InGameManager>.I.terrainEffectData.IsActive)
 		{
-			num += Singleton<InGameManager>.I.terrainEffectData.GetElementUpRate((Refer.ElementType)element);
+			rate += Singleton<InGameManager>.I.terrainEffectData.GetElementUpRate((Refer.ElementType)element);
 		}
 		if (attackerPlayer.HasBadStatusKillerElement && character != null)
 		{
@@ -2682,42 +2682,42 @@ public class DamageData
 					list.Add(j);
 				}
 			}
-			num += attackerPlayer.CalcBadStatusKillerElementAmp(list);
+			rate += attackerPlayer.CalcBadStatusKillerElementAmp(list);
 		}
 		if (hitData.effect == 213)
 		{
 			CharacterStatus status = attackerPlayer.GetStatus((Refer.Status)hitData.num0);
 			if (status != null)
 			{
-				num += (float)hitData.Num2 / 100f;
+				rate += (float)hitData.Num2 / 100f;
 			}
 		}
 		if (!isNormal)
 		{
-			num += this.CalcElemetAttackForActionSkillHit(defence, hitData);
+			rate += this.CalcElemetAttackForActionSkillHit(defence, hitData);
 			for (int k = 0; k < attackerPlayer.GetSkillDamageUpByUsedSpParams.Count; k++)
 			{
-				num += attackerPlayer.GetSkillDamageUpByUsedSpParams[k].GetSkillElementDamageUpRateByUsedSp(attack.UsedSpBySkill);
+				rate += attackerPlayer.GetSkillDamageUpByUsedSpParams[k].GetSkillElementDamageUpRateByUsedSp(attack.UsedSpBySkill);
 			}
 			if (hitData.effect == 285)
 			{
 				int addStatusValue = hitData.num1 * Mathf.Min(hitData.num2, attackerPlayer.GetAddStatusCount());
 				addStatusValue = Mathf.Max(0, addStatusValue);
-				num += (float)addStatusValue / 1000f;
+				rate += (float)addStatusValue / 1000f;
 			}
 		}
-		num += this.GetEnemySizeDamageUpRate(hitData, character, true);
-		num += this.GetBackAttackDamageUpRate(hitData, character, true);
-		num += this.GetRevengeDamageUpRate(hitData, attackerPlayer, character, true);
-		num += this.GetSameEnemyChainDamageUpRate(hitData, attackerPlayer, character, true);
-		return num;
+		rate += this.GetEnemySizeDamageUpRate(hitData, character, true);
+		rate += this.GetBackAttackDamageUpRate(hitData, character, true);
+		rate += this.GetRevengeDamageUpRate(hitData, attackerPlayer, character, true);
+		rate += this.GetSameEnemyChainDamageUpRate(hitData, attackerPlayer, character, true);
+		return rate;
 	}
 
 	private int CalcElementAttackForMonster(int elementAttack, Refer.ElementType elementType, Character chara)
 	{
-		float num = 0f;
-		num += Singleton<InGameManager>.I.terrainEffectData.GetElementUpRate(elementType);
-		return elementAttack + Util.Ftoi((float)elementAttack * num);
+		float rate = 0f;
+		rate += Singleton<InGameManager>.I.terrainEffectData.GetElementUpRate(elementType);
+		return elementAttack + Util.Ftoi((float)elementAttack * rate);
 	}
 
 	public AttackTable.HitData GetHitData(int index = 0)
@@ -2784,17 +2784,17 @@ public class DamageData
 		{
 			return 0f;
 		}
-		float num = 0f;
+		float rate = 0f;
 		AttackTable.HitData hitData = this.GetHitData(0);
 		if (hitData != null && DamageData.IsAddRaceKillerAS(attackerPlayer, hitData, defence))
 		{
-			num += attackerPlayer.GetRaceKillerRateAS(character.Races, (int)hitData.Num1);
+			rate += attackerPlayer.GetRaceKillerRateAS(character.Races, (int)hitData.Num1);
 		}
-		if (this.KillerBoostRate > 0f && num > 0f)
+		if (this.KillerBoostRate > 0f && rate > 0f)
 		{
-			num += this.KillerBoostRate;
+			rate += this.KillerBoostRate;
 		}
-		return num;
+		return rate;
 	}
 
 	public float GetEnemySizeDamageUpRate(AttackTable.HitData hitData, Character enemy, bool IsElement)
