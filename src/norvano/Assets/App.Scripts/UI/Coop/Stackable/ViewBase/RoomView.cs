@@ -120,49 +120,49 @@ namespace CoopPortal
 			}
 			case ModelEventId.UpdateCampaignMessage:
 			{
-				UpdateCampaignMessageEvent ev2 = (UpdateCampaignMessageEvent)evBase;
-				OnInvokeCampaignMessage(ev2);
+				UpdateCampaignMessageEvent ev = (UpdateCampaignMessageEvent)evBase;
+				OnInvokeCampaignMessage(ev);
 				break;
 			}
 			case ModelEventId.InvokeMatchEvent:
 			{
-				InvokeMatchEvent ev7 = (InvokeMatchEvent)evBase;
-				OnInvokeMatch(ev7);
+				InvokeMatchEvent ev = (InvokeMatchEvent)evBase;
+				OnInvokeMatch(ev);
 				break;
 			}
 			case ModelEventId.ChangeRoomSlotClientStatus:
 			{
-				ChangeRoomSlotClientStatus ev6 = (ChangeRoomSlotClientStatus)evBase;
-				OnChangeClientStatus(ev6);
+				ChangeRoomSlotClientStatus ev = (ChangeRoomSlotClientStatus)evBase;
+				OnChangeClientStatus(ev);
 				break;
 			}
 			case ModelEventId.ChangeOnlineMode:
 			{
-				ChangeOnlineMode e4 = (ChangeOnlineMode)evBase;
-				OnChangeOnlineMode(e4);
+				ChangeOnlineMode ev = (ChangeOnlineMode)evBase;
+				OnChangeOnlineMode(ev);
 				break;
 			}
 			case ModelEventId.RefreshRoomInfo:
 			{
-				RefreshRoomInfoEvent e3 = (RefreshRoomInfoEvent)evBase;
-				OnRefreshRoomInfo(e3);
+				RefreshRoomInfoEvent ev = (RefreshRoomInfoEvent)evBase;
+				OnRefreshRoomInfo(ev);
 				break;
 			}
 			case ModelEventId.ChangeRoomQuest:
 			{
-				ChangeRoomQuest e5 = (ChangeRoomQuest)evBase;
-				OnChangeRoomQuest(e5.Status, e5.Room);
+				ChangeRoomQuest ev = (ChangeRoomQuest)evBase;
+				OnChangeRoomQuest(ev.Status, ev.Room);
 				break;
 			}
 			case ModelEventId.ChangeSlotUnitValidateStatus:
 			{
-				ChangeSlotUnitValidateStatus ev5 = (ChangeSlotUnitValidateStatus)evBase;
-				OnChangeUnitValidateStatus(ev5.Slot);
+				ChangeSlotUnitValidateStatus ev = (ChangeSlotUnitValidateStatus)evBase;
+				OnChangeUnitValidateStatus(ev.Slot);
 				break;
 			}
 			case ModelEventId.CreateCharacterModel:
 			{
-				CreateCharacterModelEvent ev4 = (CreateCharacterModelEvent)evBase;
+				CreateCharacterModelEvent ev = (CreateCharacterModelEvent)evBase;
 				OnCreateCharacterModel();
 				break;
 			}
