@@ -69,12 +69,12 @@ public class Monster_2025 : BossMonster
 
 	private void AddSphereCollider(string name, float radius, Vector3 center)
 	{
-		Transform transform = SearchTransform(name);
-		if (null == transform)
+		Transform bone = SearchTransform(name);
+		if (null == bone)
 		{
 			return;
 		}
-		SphereCollider sphereCollider = transform.gameObject.AddComponent<SphereCollider>();
+		SphereCollider sphereCollider = bone.gameObject.AddComponent<SphereCollider>();
 		sphereCollider.radius = radius;
 		sphereCollider.center = center;
 	}

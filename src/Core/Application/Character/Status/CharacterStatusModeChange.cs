@@ -127,10 +127,10 @@ public class CharacterStatusModeChange : CharacterStatusTransform
 			break;
 		case EChangeType.eSpineEffect:
 		{
-			Transform transform = owner.SearchTransform("Spine");
-			if (transform != null)
+			Transform spineBone = owner.SearchTransform("Spine");
+			if (spineBone != null)
 			{
-				effectAttachTrans = transform;
+				effectAttachTrans = spineBone;
 				isDependEffect = false;
 			}
 			break;
