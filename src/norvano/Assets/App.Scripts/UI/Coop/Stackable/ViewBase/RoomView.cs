@@ -670,9 +670,9 @@ namespace CoopPortal
 			{
 				return null;
 			}
-			GameObject gameObject = (GameObject)UnityEngine.Object.Instantiate(original);
-			gameObject.transform.SetParent(parent, false);
-			RoomCamera roomCamera = gameObject.GetComponent<RoomCamera>();
+			GameObject cameraObject = (GameObject)UnityEngine.Object.Instantiate(original);
+			cameraObject.transform.SetParent(parent, false);
+			RoomCamera roomCamera = cameraObject.GetComponent<RoomCamera>();
 			roomCamera.Setup(slotIndex, locatorList);
 			return roomCamera;
 		}
@@ -710,11 +710,11 @@ namespace CoopPortal
 		private void OnButtonInvite(GameObject btn)
 		{
 			DestroyInviteUI();
-			GameObject gameObject = UnityEngine.Object.Instantiate(Resources.Load(InviteDialogAssetPath)) as GameObject;
-			gameObject.transform.parent = base.transform;
-			gameObject.transform.localPosition = Vector3.zero;
-			gameObject.transform.localScale = Vector3.one;
-			m_InviteUI = gameObject.GetComponent<UI_InviteToMulti>();
+			GameObject inviteObject = UnityEngine.Object.Instantiate(Resources.Load(InviteDialogAssetPath)) as GameObject;
+			inviteObject.transform.parent = base.transform;
+			inviteObject.transform.localPosition = Vector3.zero;
+			inviteObject.transform.localScale = Vector3.one;
+			m_InviteUI = inviteObject.GetComponent<UI_InviteToMulti>();
 			m_InviteUI.Open(delegate
 			{
 				DestroyInviteUI();
@@ -915,26 +915,26 @@ namespace CoopPortal
 
 		private void SetupMonthlyView(global::QuestModel.Param.MonsterInfo monster)
 		{
-			GameObject gameObject = (GameObject)UnityEngine.Object.Instantiate(Resources.Load("UI/Prefabs/UI_MonsterInfoView"));
-			gameObject.transform.parent = base.transform;
-			gameObject.transform.localScale = UnityEngine.Vector3.one;
-			gameObject.transform.localPosition = new UnityEngine.Vector3(0f, 257f, 0f);
-			UI_MonsterInfoListItem monsterInfoItem = gameObject.GetComponent<UI_MonsterInfoListItem>();
+			GameObject monsterInfoView = (GameObject)UnityEngine.Object.Instantiate(Resources.Load("UI/Prefabs/UI_MonsterInfoView"));
+			monsterInfoView.transform.parent = base.transform;
+			monsterInfoView.transform.localScale = UnityEngine.Vector3.one;
+			monsterInfoView.transform.localPosition = new UnityEngine.Vector3(0f, 257f, 0f);
+			UI_MonsterInfoListItem monsterInfoItem = monsterInfoView.GetComponent<UI_MonsterInfoListItem>();
 			monsterInfoItem.gameObject.SetActive(true);
 			monsterInfoItem.Setup(monster, 9, 36f);
-			m_monthlyView = gameObject;
+			m_monthlyView = monsterInfoView;
 		}
 
 		private void SetupMonthlyAnyBossView(global::QuestModel.Param.MonsterInfo[] monsters)
 		{
-			GameObject gameObject = (GameObject)UnityEngine.Object.Instantiate(Resources.Load("UI/Prefabs/UI_TwinMonsterInfoView"));
-			gameObject.transform.parent = base.transform;
-			gameObject.transform.localScale = UnityEngine.Vector3.one;
-			gameObject.transform.localPosition = new UnityEngine.Vector3(0f, 257f, 0f);
-			UI_MonsterInfoListMonthly monthlyList = gameObject.GetComponent<UI_MonsterInfoListMonthly>();
+			GameObject twinMonsterInfoView = (GameObject)UnityEngine.Object.Instantiate(Resources.Load("UI/Prefabs/UI_TwinMonsterInfoView"));
+			twinMonsterInfoView.transform.parent = base.transform;
+			twinMonsterInfoView.transform.localScale = UnityEngine.Vector3.one;
+			twinMonsterInfoView.transform.localPosition = new UnityEngine.Vector3(0f, 257f, 0f);
+			UI_MonsterInfoListMonthly monthlyList = twinMonsterInfoView.GetComponent<UI_MonsterInfoListMonthly>();
 			monthlyList.gameObject.SetActive(true);
 			monthlyList.Setup(monsters, 5, 42f);
-			m_monthlyView = gameObject;
+			m_monthlyView = twinMonsterInfoView;
 		}
 
 		private void SetupCampaignMessage(EventCampaignMessageData campaignMessage)
