@@ -124,14 +124,14 @@ public class ShadowCloneRoundBullet : ShadowCloneRound
             {
                 while (enumerator.MoveNext())
                 {
-                    Character current = enumerator.Current;
-                    GameObject gameObject = current.gameObject;
-                    Transform weakPointTransform = current.GetWeakPointTransform(owner);
+                    Character character = enumerator.Current;
+                    GameObject hitObject = character.gameObject;
+                    Transform weakPointTransform = character.GetWeakPointTransform(owner);
                     if (null != weakPointTransform)
                     {
-                        gameObject = weakPointTransform.gameObject;
+                        hitObject = weakPointTransform.gameObject;
                     }
-                    current.BeHurt(gameObject, ac);
+                    character.BeHurt(hitObject, ac);
                 }
             }
         }
@@ -142,8 +142,8 @@ public class ShadowCloneRoundBullet : ShadowCloneRound
             {
                 while (enumerator2.MoveNext())
                 {
-                    PlacementObject current2 = enumerator2.Current;
-                    current2.BeHurt(ac);
+                    PlacementObject placementObject = enumerator2.Current;
+                    placementObject.BeHurt(ac);
                 }
             }
         }
