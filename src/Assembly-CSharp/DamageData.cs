@@ -2285,11 +2285,11 @@ public class DamageData
 		if (this.IsGuard)
 		{
 			CachedObject cachedObject = Singleton<CachedObjectManager>.I.BorrowObject(Resources.Load("Common/Prefabs/GuardFont") as GameObject);
-			GameObject gameObject = cachedObject.gameObject;
-			gameObject.transform.parent = Singleton<InGameManager>.I.InGameUI.damageFontRoot;
+			GameObject guardFont = cachedObject.gameObject;
+			guardFont.transform.parent = Singleton<InGameManager>.I.InGameUI.damageFontRoot;
 			Vector3 position = Singleton<CameraManager>.I.root2D.camera.ScreenToWorldPoint(Singleton<CameraManager>.I.root3D.camera.WorldToScreenPoint(parentTransform.position));
 			position.z = -0.05f;
-			gameObject.transform.position = position;
+			guardFont.transform.position = position;
 		}
 		else
 		{
