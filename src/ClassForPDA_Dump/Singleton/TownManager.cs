@@ -782,12 +782,12 @@ public partial class TownManager : Singleton<TownManager>
 
 	private Building InstantiateBuilding(TownModel.BuiltBuildingInfo info, BuildingModel.Param param)
 	{
-		GameObject gameObject = null;
+		GameObject buildingObject = null;
 		Building building;
-		this.InstantiateBuildingByScriptName(param.scriptName, out gameObject, out building);
-		gameObject.transform.parent = this.buildingRoot.transform;
-		gameObject.transform.position = Vector3.zero;
-		gameObject.transform.rotation = Quaternion.Euler(0f, 0f, 0f);
+		this.InstantiateBuildingByScriptName(param.scriptName, out buildingObject, out building);
+		buildingObject.transform.parent = this.buildingRoot.transform;
+		buildingObject.transform.position = Vector3.zero;
+		buildingObject.transform.rotation = Quaternion.Euler(0f, 0f, 0f);
 		building.Level = info.bLevel;
 		building.Data = param;
 		building.GridX = param.gridX;
