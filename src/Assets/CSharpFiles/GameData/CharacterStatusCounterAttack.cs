@@ -49,8 +49,8 @@ public class CharacterStatusCounterAttack : CharacterStatusGoodStatus
 	//エフェクト時間取得
 	protected override float GetEffectTime()
 	{
-		float a = GetEffectTime( true );
-		return owner.GetBuffTime( a );
+		float effectTime = GetEffectTime( true );
+		return owner.GetBuffTime( effectTime );
 	}
 
 
@@ -89,8 +89,8 @@ public class CharacterStatusCounterAttack : CharacterStatusGoodStatus
 			return;
 		}
 
-		Character a = damageData.Attacker as Character;
-		if( a == null )
+		Character attacker = damageData.Attacker as Character;
+		if( attacker == null )
 		{
 			return;
 		}
@@ -147,7 +147,7 @@ public class CharacterStatusCounterAttack : CharacterStatusGoodStatus
 		ac.attack.ActionUpRate = m_actionUpRate;
 		ac.attack.ActionUpRateToTheEnd = m_actionUpRateToTheEnd;
 
-		a.BeHurt( a.gameObject, ac );
+		attacker.BeHurt( attacker.gameObject, ac );
 
 		//エフェクト 出現予定。なしの場合に-1
 		if( 0 < hit.statVal1 ) {

@@ -41,7 +41,7 @@ public class CharacterStatusCounterAttackBuff : CharacterStatus {
 	//エフェクト時間取得
 	protected override float GetEffectTime()
 	{
-		float a = base.GetEffectTime();
-		return owner.GetBuffTime( a );
+		float effectTime = base.GetEffectTime();
+		return owner.GetBuffTime( effectTime );
 	}
 }
