@@ -59,11 +59,11 @@ public class CharacterStatusTransform : CharacterStatus
 
             //攻撃力を変えるデータ取得
             AttackTable.Data data = AttackTable.Datas[attackId];
-            AttackTable.HitData hit2 = data.hitDatas[hitIndex];
-            this.buffData.upRate = hit2.value * 0.01f;
-            this.buffData.checkCategory1 = hit2.num0;
-            this.buffData.checkCategory2 = hit2.num1;
-            this.buffData.checkCategory3 = hit2.num2;
+            AttackTable.HitData buffHitData = data.hitDatas[hitIndex];
+            this.buffData.upRate = buffHitData.value * 0.01f;
+            this.buffData.checkCategory1 = buffHitData.num0;
+            this.buffData.checkCategory2 = buffHitData.num1;
+            this.buffData.checkCategory3 = buffHitData.num2;
         }
 
         base.Setup(owner, hit, this.buffEffectId);
