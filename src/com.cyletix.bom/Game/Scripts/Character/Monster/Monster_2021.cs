@@ -530,10 +530,10 @@ public class Monster_2021 : BossMonster
 			list = Singleton<CharacterManager>.I.GetEnemies().FindAll((Character o) => o.stageEnemyData.data.group == popOptPartsDataList[idx].data.group && o.stageEnemyData.data.appear == popOptPartsDataList[idx].data.appear && o.stageEnemyData.data.clusterId == popOptPartsDataList[idx].data.clusterId && o.stageEnemyData.data.val1 == popOptPartsDataList[idx].data.val1);
 			foreach (Character item in list)
 			{
-				Monster_2036 monster_ = item as Monster_2036;
-				if (null != monster_)
+				Monster_2036 optPartsMonster = item as Monster_2036;
+				if (null != optPartsMonster)
 				{
-					monster_.RequestShootAttack();
+					optPartsMonster.RequestShootAttack();
 				}
 			}
 		}
