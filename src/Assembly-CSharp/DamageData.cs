@@ -2895,9 +2895,9 @@ public class DamageData
 		int stageObjectId = Singleton<StageManager>.I.GetStageObjectId(enemy);
 		int rootSkillId = attacker.skillHierarchyMemory.GetRootSkillId(this.SkillId);
 		int count = attacker.sameEnemyChain.GetCount(rootSkillId, stageObjectId);
-		int a = (!IsElement) ? hitData.num0 : hitData.num1;
-		int b = (!IsElement) ? hitData.statVal1 : hitData.statVal2;
-		return (float)Mathf.Min(a * count, b) * 0.01f;
+		int ratePerChain = (!IsElement) ? hitData.num0 : hitData.num1;
+		int maxRate = (!IsElement) ? hitData.statVal1 : hitData.statVal2;
+		return (float)Mathf.Min(ratePerChain * count, maxRate) * 0.01f;
 	}
 
 	public void SetPerfect(Character owner)
