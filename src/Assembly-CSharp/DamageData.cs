@@ -956,7 +956,7 @@ public class DamageData
 		}
 		if (hitData != null && player != null)
 		{
-			if (hitData.effect == 213)
+			if (hitData.effect == (int)Refer.Status.CheckStatusDamageUp)
 			{
 				CharacterStatus status = player.GetStatus((Refer.Status)hitData.num0);
 				if (status != null)
@@ -1058,7 +1058,7 @@ public class DamageData
 		}
 		else if (hitData != null && attacker.IsUsing)
 		{
-			if (hitData.effect == 213)
+			if (hitData.effect == (int)Refer.Status.CheckStatusDamageUp)
 			{
 				CharacterStatus summonsStatus = summonsMonster.GetStatus((Refer.Status)hitData.num0);
 				if (summonsStatus != null)
@@ -1209,7 +1209,7 @@ public class DamageData
 				attack.HitValue += (int)player.unit.ExtraParam.hit;
 			}
 			this.KillerBoostRate += player.KillerBoostRate;
-			if (hitData != null && hitData.effect == 168)
+			if (hitData != null && hitData.effect == (int)Refer.Status.ChainDamage)
 			{
 				this.ChainCount = player.ChainCount;
 			}
@@ -1252,14 +1252,14 @@ public class DamageData
 		{
 			this.HitId = hitData.orderId;
 			this.IsLongRange = hitData.IsLongRange;
-			this.IsDestruct = (hitData.effect == 33);
+			this.IsDestruct = (hitData.effect == (int)Refer.Status.Destruct);
 			if (this.IsDestruct || hitData.type == 6)
 			{
 				this.IsCritical = false;
 			}
 			this.IsFixDamage = (hitData.type == 8);
 			this.DrainSkillId = -1;
-			if (hitData.effect == 24 || hitData.effect == 25 || hitData.effect == 267 || hitData.effect == 268 || hitData.effect == 96 || hitData.effect == 97 || hitData.effect == 232 || hitData.effect == 233)
+			if (hitData.effect == (int)Refer.Status.DrainMyself || hitData.effect == (int)Refer.Status.DrainFriend || hitData.effect == (int)Refer.Status.DrainMyself2 || hitData.effect == (int)Refer.Status.DrainFriend2 || hitData.effect == (int)Refer.Status.DrainSpMyself || hitData.effect == (int)Refer.Status.DrainSpFriend || hitData.effect == (int)Refer.Status.DrainSpMyself2 || hitData.effect == (int)Refer.Status.DrainSpFriend2)
 			{
 				if (attackerCharacter != null && !attackerCharacter.IsActionSkill(skillId))
 				{
@@ -1323,7 +1323,7 @@ public class DamageData
 			{
 				this.IsCritical = true;
 			}
-			else if (hitData != null && (hitData.effect == 113 || hitData.effect == 198))
+			else if (hitData != null && (hitData.effect == (int)Refer.Status.CriticalAttack || hitData.effect == (int)Refer.Status.CriticalSingleHit))
 			{
 				this.IsCritical = true;
 			}
@@ -1436,7 +1436,7 @@ public class DamageData
 				characterStatus = player.GetStatus(Refer.Status.StatusKillerAdd);
 			}
 			float rateBeforeStatusKiller = damageAmpRate;
-			if (this.Attacker.HasBadStatusKiller || hitData.effect == 136 || hitData.effect == 237 || characterStatus != null)
+			if (this.Attacker.HasBadStatusKiller || hitData.effect == (int)Refer.Status.StatusKiller || hitData.effect == (int)Refer.Status.StatusKillerRevised || characterStatus != null)
 			{
 				int statusCount = (int)Refer.Status.Max;
 				bool addedBadStatusKiller = false;
@@ -1463,7 +1463,7 @@ public class DamageData
 								damageAmpRate += characterStatusStatusKillerAdd.GetRate();
 							}
 						}
-						if (hitData.effect == 136 || hitData.effect == 237)
+						if (hitData.effect == (int)Refer.Status.StatusKiller || hitData.effect == (int)Refer.Status.StatusKillerRevised)
 						{
 							switch (hitData.num1)
 							{
@@ -1669,7 +1669,7 @@ public class DamageData
 					float maxRate = (float)hitData.Num0 / 100f;
 					float nearDistance = (float)hitData.Num1;
 					float farDistance = (float)hitData.Num2;
-					bool isNear = hitData.effect == 142;
+					bool isNear = hitData.effect == (int)Refer.Status.DistanceAmplificationNear;
 					float overDistance = this.Distance;
 					overDistance = Mathf.Max(overDistance - nearDistance, 0f);
 					farDistance = Mathf.Max(farDistance - nearDistance, 1f);
@@ -1733,7 +1733,7 @@ public class DamageData
 			placementObject = (attacker as PlacementObject);
 			if (attackerCharacter != null)
 			{
-				if (hitData.effect == 213)
+				if (hitData.effect == (int)Refer.Status.CheckStatusDamageUp)
 				{
 					CharacterStatus status = attackerCharacter.GetStatus((Refer.Status)hitData.num0);
 					if (status != null)
@@ -1932,10 +1932,10 @@ public class DamageData
 		}
 		switch (hitData.effect)
 		{
-		case 155:
+		case (int)Refer.Status.WeaponWeakPointKiller:
 			this.weaponWeakPointKillerRate = (float)hitData.Num0 * 0.01f;
 			break;
-		case 156:
+		case (int)Refer.Status.KillerBoost:
 			this.KillerBoostRate = (float)hitData.Num0 * 0.01f;
 			break;
 		}
@@ -1947,28 +1947,28 @@ public class DamageData
 		float percent = 0.01f;
 		switch (hitData.effect)
 		{
-		case 152:
+		case (int)Refer.Status.AttackDependOnMAXHP:
 		{
 			float hpFactor = Mathf.Clamp01((float)(this.Attacker.MaxHp - hitData.num2) / (float)(hitData.num1 - hitData.num2));
 			rate += (float)hitData.num0 * percent * hpFactor;
 			break;
 		}
-		case 168:
+		case (int)Refer.Status.ChainDamage:
 		{
 			float chainRate = (float)hitData.Num0 * percent * (float)attack.ChainDamageNum;
 			rate += chainRate;
 			break;
 		}
-		case 221:
+		case (int)Refer.Status.UseReserverElement:
 			if (attackPlayer != null && attackPlayer.GetReserverElement(hitData.num0) == 0)
 			{
 				rate += (float)hitData.num1 * percent;
 			}
 			break;
-		case 255:
+		case (int)Refer.Status.RevengeAttack:
 			rate += (1f - this.Attacker.HpRate) * (float)hitData.Num0 * percent;
 			break;
-		case 285:
+		case (int)Refer.Status.BuffNumActUp:
 		{
 			int addStatusValue = hitData.num0 * Mathf.Min(hitData.num2, attackPlayer.GetAddStatusCount());
 			addStatusValue = Mathf.Max(0, addStatusValue);
@@ -2547,7 +2547,7 @@ public class DamageData
 			return 0f;
 		}
 		float rate = 0f;
-		if (hitData.effect == 215 || hitData.effect == 237)
+		if (hitData.effect == (int)Refer.Status.ElementDamageUpToBadStatus || hitData.effect == (int)Refer.Status.StatusKillerRevised)
 		{
 			Func<int, bool> func = (int index) => target.GetStatusByRealStatusId((Refer.Status)index) != null || target.IsEnableStatusRecovery(index);
 			if (func(hitData.num1) || func(hitData.num2))
@@ -2555,7 +2555,7 @@ public class DamageData
 				rate += (float)hitData.num0 * 0.01f;
 			}
 		}
-		if (hitData.effect == 235 && InGameUtility.GetWeakPointElementTypes(defence).FindIndex((Refer.ElementType elementType) => (int)elementType == hitData.num1) != -1)
+		if (hitData.effect == (int)Refer.Status.ElementWeakPointKiller && InGameUtility.GetWeakPointElementTypes(defence).FindIndex((Refer.ElementType elementType) => (int)elementType == hitData.num1) != -1)
 		{
 			rate += (float)hitData.num0 * 0.01f;
 		}
@@ -2684,7 +2684,7 @@ public class DamageData
 			}
 			rate += attackerPlayer.CalcBadStatusKillerElementAmp(list);
 		}
-		if (hitData.effect == 213)
+		if (hitData.effect == (int)Refer.Status.CheckStatusDamageUp)
 		{
 			CharacterStatus status = attackerPlayer.GetStatus((Refer.Status)hitData.num0);
 			if (status != null)
@@ -2699,7 +2699,7 @@ public class DamageData
 			{
 				rate += attackerPlayer.GetSkillDamageUpByUsedSpParams[k].GetSkillElementDamageUpRateByUsedSp(attack.UsedSpBySkill);
 			}
-			if (hitData.effect == 285)
+			if (hitData.effect == (int)Refer.Status.BuffNumActUp)
 			{
 				int addStatusValue = hitData.num1 * Mathf.Min(hitData.num2, attackerPlayer.GetAddStatusCount());
 				addStatusValue = Mathf.Max(0, addStatusValue);
@@ -2807,7 +2807,7 @@ public class DamageData
 		{
 			return 0f;
 		}
-		if (hitData.effect != 225 && hitData.effect != 234)
+		if (hitData.effect != (int)Refer.Status.GiantKiller && hitData.effect != (int)Refer.Status.SingleGiantKiller)
 		{
 			return 0f;
 		}
@@ -2852,7 +2852,7 @@ public class DamageData
 		{
 			return 0f;
 		}
-		if (hitData == null || hitData.effect != 261)
+		if (hitData == null || hitData.effect != (int)Refer.Status.BackAttackDamageUp)
 		{
 			return 0f;
 		}
@@ -2888,7 +2888,7 @@ public class DamageData
 		{
 			return 0f;
 		}
-		if (hitData.effect != 283)
+		if (hitData.effect != (int)Refer.Status.SameEnemyChainDamageUp)
 		{
 			return 0f;
 		}
