@@ -884,7 +884,7 @@ public class Monster_2033 : BossMonster
 		int SPValue = -1;
 		foreach (AttackTable.HitData hitData in currentAttack.hitDatas)
 		{
-			if (hitData.effect == 35)
+			if (hitData.effect == (int)Refer.Status.SpHeal)
 			{
 				SPValue = hitData.value;
 			}
