@@ -27,7 +27,7 @@ public partial class Player : Character
 				
 				foreach( AttackTable.HitData hit in atk.hitDatas )
 				{
-					if( hit.effect != 105 ) { continue; }
+					if( hit.effect != (int)Refer.Status.SummonsMonster ) { continue; }
 					if( atk.hitDatas.Count <= hit.orderId + 1 ) { continue; }
 					
 					InGameManager.Enemy data = new InGameManager.Enemy();
