@@ -205,7 +205,7 @@ public class PumpkinBombThroughBulletExtension : PumpkinBombThroughBulletControl
         }
 
         // 1つでも対象のものであれば対象
-        if( attackCollision.hit.effect != 228 ) {
+        if( attackCollision.hit.effect != (int)Refer.Status.DeletePumpkinThroughBullet ) {
             return false;
         }
         if( attackCollision.hit.statVal1 != (int)DeletePumpkinBombType.ThroughExtention ) {
