@@ -1253,11 +1253,11 @@ public class DamageData
 			this.HitId = hitData.orderId;
 			this.IsLongRange = hitData.IsLongRange;
 			this.IsDestruct = (hitData.effect == (int)Refer.Status.Destruct);
-			if (this.IsDestruct || hitData.type == 6)
+			if (this.IsDestruct || hitData.type == (int)Refer.ValueType.AbsoluteHpRate)
 			{
 				this.IsCritical = false;
 			}
-			this.IsFixDamage = (hitData.type == 8);
+			this.IsFixDamage = (hitData.type == (int)Refer.ValueType.Fix);
 			this.DrainSkillId = -1;
 			if (hitData.effect == (int)Refer.Status.DrainMyself || hitData.effect == (int)Refer.Status.DrainFriend || hitData.effect == (int)Refer.Status.DrainMyself2 || hitData.effect == (int)Refer.Status.DrainFriend2 || hitData.effect == (int)Refer.Status.DrainSpMyself || hitData.effect == (int)Refer.Status.DrainSpFriend || hitData.effect == (int)Refer.Status.DrainSpMyself2 || hitData.effect == (int)Refer.Status.DrainSpFriend2)
 			{
