@@ -1620,7 +1620,7 @@ public class DamageData
 		}
 		if (lvGap < 0)
 		{
-			rate += (float)(-(float)lvGap) * low;
+			rate += -(float)lvGap * low;
 		}
 		if (rate > max)
 		{
