@@ -183,17 +183,17 @@ namespace CoopPortal
 			case InvokeMatchEvent.StatusType.Restricted:
 				if (m_IsRestrict && !string.IsNullOrEmpty(m_RestrictText))
 				{
-					string message2 = Singleton<MessageManager>.I.GetMessage(Common_msg.COOP_QUESTCHANGE_RESTRICT_MESSAGE);
-					message2 = message2.Replace("<BR>", Environment.NewLine);
-					message2 = string.Format(message2, m_RestrictText);
-					Singleton<UIManager>.I.CommonUI.OpenDialog(Dialog.Type.OK, message2);
+					string restrictMessage = Singleton<MessageManager>.I.GetMessage(Common_msg.COOP_QUESTCHANGE_RESTRICT_MESSAGE);
+					restrictMessage = restrictMessage.Replace("<BR>", Environment.NewLine);
+					restrictMessage = string.Format(restrictMessage, m_RestrictText);
+					Singleton<UIManager>.I.CommonUI.OpenDialog(Dialog.Type.OK, restrictMessage);
 				}
 				break;
 			case InvokeMatchEvent.StatusType.HasRestrictedMember:
 			{
-				string message3 = Singleton<MessageManager>.I.GetMessage(Common_msg.COOP_QUESTCHANGE_INVOKE_RESTRICT_MEMBER);
-				message3 = message3.Replace("<BR>", Environment.NewLine);
-				Singleton<UIManager>.I.CommonUI.OpenDialog(Dialog.Type.YesNo, message3, delegate(Dialog.Result ret)
+				string restrictMemberMessage = Singleton<MessageManager>.I.GetMessage(Common_msg.COOP_QUESTCHANGE_INVOKE_RESTRICT_MEMBER);
+				restrictMemberMessage = restrictMemberMessage.Replace("<BR>", Environment.NewLine);
+				Singleton<UIManager>.I.CommonUI.OpenDialog(Dialog.Type.YesNo, restrictMemberMessage, delegate(Dialog.Result ret)
 				{
 					if (ret == Dialog.Result.Yes)
 					{
@@ -839,8 +839,8 @@ namespace CoopPortal
 			}
 			else if (m_OnlineMode == OnlineMode.Random)
 			{
-				string message2 = "以「和大家配對」進行過協力的房間無法變更任務";
-				Singleton<UIManager>.I.CommonUI.OpenDialog(Dialog.Type.OK, message2);
+				string message = "以「和大家配對」進行過協力的房間無法變更任務";
+				Singleton<UIManager>.I.CommonUI.OpenDialog(Dialog.Type.OK, message);
 			}
 			else
 			{
