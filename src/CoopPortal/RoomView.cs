@@ -120,49 +120,49 @@ namespace CoopPortal
 			}
 			case ModelEventId.UpdateCampaignMessage:
 			{
-				UpdateCampaignMessageEvent ev2 = (UpdateCampaignMessageEvent)evBase;
-				OnInvokeCampaignMessage(ev2);
+				UpdateCampaignMessageEvent ev = (UpdateCampaignMessageEvent)evBase;
+				OnInvokeCampaignMessage(ev);
 				break;
 			}
 			case ModelEventId.InvokeMatchEvent:
 			{
-				InvokeMatchEvent ev7 = (InvokeMatchEvent)evBase;
-				OnInvokeMatch(ev7);
+				InvokeMatchEvent ev = (InvokeMatchEvent)evBase;
+				OnInvokeMatch(ev);
 				break;
 			}
 			case ModelEventId.ChangeRoomSlotClientStatus:
 			{
-				ChangeRoomSlotClientStatus ev6 = (ChangeRoomSlotClientStatus)evBase;
-				OnChangeClientStatus(ev6);
+				ChangeRoomSlotClientStatus ev = (ChangeRoomSlotClientStatus)evBase;
+				OnChangeClientStatus(ev);
 				break;
 			}
 			case ModelEventId.ChangeOnlineMode:
 			{
-				ChangeOnlineMode e4 = (ChangeOnlineMode)evBase;
-				OnChangeOnlineMode(e4);
+				ChangeOnlineMode ev = (ChangeOnlineMode)evBase;
+				OnChangeOnlineMode(ev);
 				break;
 			}
 			case ModelEventId.RefreshRoomInfo:
 			{
-				RefreshRoomInfoEvent e3 = (RefreshRoomInfoEvent)evBase;
-				OnRefreshRoomInfo(e3);
+				RefreshRoomInfoEvent ev = (RefreshRoomInfoEvent)evBase;
+				OnRefreshRoomInfo(ev);
 				break;
 			}
 			case ModelEventId.ChangeRoomQuest:
 			{
-				ChangeRoomQuest e5 = (ChangeRoomQuest)evBase;
-				OnChangeRoomQuest(e5.Status, e5.Room);
+				ChangeRoomQuest ev = (ChangeRoomQuest)evBase;
+				OnChangeRoomQuest(ev.Status, ev.Room);
 				break;
 			}
 			case ModelEventId.ChangeSlotUnitValidateStatus:
 			{
-				ChangeSlotUnitValidateStatus ev5 = (ChangeSlotUnitValidateStatus)evBase;
-				OnChangeUnitValidateStatus(ev5.Slot);
+				ChangeSlotUnitValidateStatus ev = (ChangeSlotUnitValidateStatus)evBase;
+				OnChangeUnitValidateStatus(ev.Slot);
 				break;
 			}
 			case ModelEventId.CreateCharacterModel:
 			{
-				CreateCharacterModelEvent ev4 = (CreateCharacterModelEvent)evBase;
+				CreateCharacterModelEvent ev = (CreateCharacterModelEvent)evBase;
 				OnCreateCharacterModel();
 				break;
 			}
@@ -183,17 +183,17 @@ namespace CoopPortal
 			case InvokeMatchEvent.StatusType.Restricted:
 				if (m_IsRestrict && !string.IsNullOrEmpty(m_RestrictText))
 				{
-					string message2 = Singleton<MessageManager>.I.GetMessage(Common_msg.COOP_QUESTCHANGE_RESTRICT_MESSAGE);
-					message2 = message2.Replace("<BR>", Environment.NewLine);
-					message2 = string.Format(message2, m_RestrictText);
-					Singleton<UIManager>.I.CommonUI.OpenDialog(Dialog.Type.OK, message2);
+					string restrictMessage = Singleton<MessageManager>.I.GetMessage(Common_msg.COOP_QUESTCHANGE_RESTRICT_MESSAGE);
+					restrictMessage = restrictMessage.Replace("<BR>", Environment.NewLine);
+					restrictMessage = string.Format(restrictMessage, m_RestrictText);
+					Singleton<UIManager>.I.CommonUI.OpenDialog(Dialog.Type.OK, restrictMessage);
 				}
 				break;
 			case InvokeMatchEvent.StatusType.HasRestrictedMember:
 			{
-				string message3 = Singleton<MessageManager>.I.GetMessage(Common_msg.COOP_QUESTCHANGE_INVOKE_RESTRICT_MEMBER);
-				message3 = message3.Replace("<BR>", Environment.NewLine);
-				Singleton<UIManager>.I.CommonUI.OpenDialog(Dialog.Type.YesNo, message3, delegate(Dialog.Result ret)
+				string restrictMemberMessage = Singleton<MessageManager>.I.GetMessage(Common_msg.COOP_QUESTCHANGE_INVOKE_RESTRICT_MEMBER);
+				restrictMemberMessage = restrictMemberMessage.Replace("<BR>", Environment.NewLine);
+				Singleton<UIManager>.I.CommonUI.OpenDialog(Dialog.Type.YesNo, restrictMemberMessage, delegate(Dialog.Result ret)
 				{
 					if (ret == Dialog.Result.Yes)
 					{
@@ -335,19 +335,19 @@ namespace CoopPortal
 
 		private void OnCreateCharacterModel()
 		{
-			int num = 0;
+			int maxDepth = 0;
 			RoomCharacterView[] characterList = m_CharacterList;
 			foreach (RoomCharacterView roomCharacterView in characterList)
 			{
 				roomCharacterView.UpdateClassEffect();
-				if (num < roomCharacterView.GetPanelDepth())
+				if (maxDepth < roomCharacterView.GetPanelDepth())
 				{
-					num = roomCharacterView.GetPanelDepth();
+					maxDepth = roomCharacterView.GetPanelDepth();
 				}
 			}
-			if (m_Panel.depth <= num)
+			if (m_Panel.depth <= maxDepth)
 			{
-				m_Panel.depth = num + 1;
+				m_Panel.depth = maxDepth + 1;
 			}
 		}
 
@@ -653,12 +653,12 @@ namespace CoopPortal
 
 		private RoomCamera CreateCamera(RoomModel room, Transform parent, Transform[] locatorList)
 		{
-			int num = 0;
+			int slotIndex = 0;
 			RoomSlotModel localSlotModel;
 			try
 			{
 				localSlotModel = room.GetLocalSlotModel();
-				num = localSlotModel.SlotIndex;
+				slotIndex = localSlotModel.SlotIndex;
 			}
 			catch (Exception)
 			{
@@ -670,11 +670,11 @@ namespace CoopPortal
 			{
 				return null;
 			}
-			GameObject gameObject = (GameObject)UnityEngine.Object.Instantiate(original);
-			gameObject.transform.SetParent(parent, false);
-			RoomCamera component = gameObject.GetComponent<RoomCamera>();
-			component.Setup(num, locatorList);
-			return component;
+			GameObject cameraObject = (GameObject)UnityEngine.Object.Instantiate(original);
+			cameraObject.transform.SetParent(parent, false);
+			RoomCamera roomCamera = cameraObject.GetComponent<RoomCamera>();
+			roomCamera.Setup(slotIndex, locatorList);
+			return roomCamera;
 		}
 
 		private void SetRoomNumber(string roomNumber)
@@ -710,11 +710,11 @@ namespace CoopPortal
 		private void OnButtonInvite(GameObject btn)
 		{
 			DestroyInviteUI();
-			GameObject gameObject = UnityEngine.Object.Instantiate(Resources.Load(InviteDialogAssetPath)) as GameObject;
-			gameObject.transform.parent = base.transform;
-			gameObject.transform.localPosition = Vector3.zero;
-			gameObject.transform.localScale = Vector3.one;
-			m_InviteUI = gameObject.GetComponent<UI_InviteToMulti>();
+			GameObject inviteObject = UnityEngine.Object.Instantiate(Resources.Load(InviteDialogAssetPath)) as GameObject;
+			inviteObject.transform.parent = base.transform;
+			inviteObject.transform.localPosition = Vector3.zero;
+			inviteObject.transform.localScale = Vector3.one;
+			m_InviteUI = inviteObject.GetComponent<UI_InviteToMulti>();
 			m_InviteUI.Open(delegate
 			{
 				DestroyInviteUI();
@@ -770,8 +770,8 @@ namespace CoopPortal
 
 		private void OnButtonOpenOnline()
 		{
-			bool flag = !Singleton<GlobalDataManager>.I.m_CommonSaveData.read.IsTutorial(ReadFlagOnlineMatching);
-			if (flag)
+			bool isFirstOpen = !Singleton<GlobalDataManager>.I.m_CommonSaveData.read.IsTutorial(ReadFlagOnlineMatching);
+			if (isFirstOpen)
 			{
 				Singleton<UIManager>.I.CommonUI.OpenDialog(Dialog.Type.YesNo, Singleton<MessageManager>.I.GetMessage(Common_msg.ONLINE_MATCH_FIRST), delegate(Dialog.Result sel)
 				{
@@ -790,8 +790,8 @@ namespace CoopPortal
 
 		private void OpenOnline()
 		{
-			bool flag = Singleton<GlobalDataManager>.I.isEnableFollowMatch && OnlineMode.Follower != m_OnlineMode;
-			if (flag)
+			bool canFollowMatch = Singleton<GlobalDataManager>.I.isEnableFollowMatch && OnlineMode.Follower != m_OnlineMode;
+			if (canFollowMatch)
 			{
 				bool hasMonthlyView = m_monthlyView != null;
 				OpenOnlineDialog.CreateAndOpen(base.transform, delegate(OnlineMode mode, RoomTag[] tags)
@@ -807,8 +807,8 @@ namespace CoopPortal
 				}, hasMonthlyView, string.Empty);
 				return;
 			}
-			bool flag2 = m_OnlineMode == OnlineMode.Follower;
-			if (flag2)
+			bool isFollower = m_OnlineMode == OnlineMode.Follower;
+			if (isFollower)
 			{
 				Singleton<UIManager>.I.CommonUI.OpenDialog(Dialog.Type.YesNo, Singleton<MessageManager>.I.GetMessage(Common_msg.PORTAL_OPEN_RANDOMMATCHING_CONFIRM), delegate(Dialog.Result sel)
 				{
@@ -839,8 +839,8 @@ namespace CoopPortal
 			}
 			else if (m_OnlineMode == OnlineMode.Random)
 			{
-				string message2 = "以「和大家配對」進行過協力的房間無法變更任務";
-				Singleton<UIManager>.I.CommonUI.OpenDialog(Dialog.Type.OK, message2);
+				string message = "以「和大家配對」進行過協力的房間無法變更任務";
+				Singleton<UIManager>.I.CommonUI.OpenDialog(Dialog.Type.OK, message);
 			}
 			else
 			{
@@ -915,26 +915,26 @@ namespace CoopPortal
 
 		private void SetupMonthlyView(global::QuestModel.Param.MonsterInfo monster)
 		{
-			GameObject gameObject = (GameObject)UnityEngine.Object.Instantiate(Resources.Load("UI/Prefabs/UI_MonsterInfoView"));
-			gameObject.transform.parent = base.transform;
-			gameObject.transform.localScale = UnityEngine.Vector3.one;
-			gameObject.transform.localPosition = new UnityEngine.Vector3(0f, 257f, 0f);
-			UI_MonsterInfoListItem component = gameObject.GetComponent<UI_MonsterInfoListItem>();
-			component.gameObject.SetActive(true);
-			component.Setup(monster, 9, 36f);
-			m_monthlyView = gameObject;
+			GameObject monsterInfoView = (GameObject)UnityEngine.Object.Instantiate(Resources.Load("UI/Prefabs/UI_MonsterInfoView"));
+			monsterInfoView.transform.parent = base.transform;
+			monsterInfoView.transform.localScale = UnityEngine.Vector3.one;
+			monsterInfoView.transform.localPosition = new UnityEngine.Vector3(0f, 257f, 0f);
+			UI_MonsterInfoListItem monsterInfoItem = monsterInfoView.GetComponent<UI_MonsterInfoListItem>();
+			monsterInfoItem.gameObject.SetActive(true);
+			monsterInfoItem.Setup(monster, 9, 36f);
+			m_monthlyView = monsterInfoView;
 		}
 
 		private void SetupMonthlyAnyBossView(global::QuestModel.Param.MonsterInfo[] monsters)
 		{
-			GameObject gameObject = (GameObject)UnityEngine.Object.Instantiate(Resources.Load("UI/Prefabs/UI_TwinMonsterInfoView"));
-			gameObject.transform.parent = base.transform;
-			gameObject.transform.localScale = UnityEngine.Vector3.one;
-			gameObject.transform.localPosition = new UnityEngine.Vector3(0f, 257f, 0f);
-			UI_MonsterInfoListMonthly component = gameObject.GetComponent<UI_MonsterInfoListMonthly>();
-			component.gameObject.SetActive(true);
-			component.Setup(monsters, 5, 42f);
-			m_monthlyView = gameObject;
+			GameObject twinMonsterInfoView = (GameObject)UnityEngine.Object.Instantiate(Resources.Load("UI/Prefabs/UI_TwinMonsterInfoView"));
+			twinMonsterInfoView.transform.parent = base.transform;
+			twinMonsterInfoView.transform.localScale = UnityEngine.Vector3.one;
+			twinMonsterInfoView.transform.localPosition = new UnityEngine.Vector3(0f, 257f, 0f);
+			UI_MonsterInfoListMonthly monthlyList = twinMonsterInfoView.GetComponent<UI_MonsterInfoListMonthly>();
+			monthlyList.gameObject.SetActive(true);
+			monthlyList.Setup(monsters, 5, 42f);
+			m_monthlyView = twinMonsterInfoView;
 		}
 
 		private void SetupCampaignMessage(EventCampaignMessageData campaignMessage)
