@@ -61,8 +61,8 @@ public class Monster_2148 : BossMonster
 		{
 			return false;
 		}
-		float num = Vector3.Angle(rhs, normalized);
-		if (num > diffenceAngle)
+		float hitAngle = Vector3.Angle(rhs, normalized);
+		if (hitAngle > diffenceAngle)
 		{
 			return false;
 		}
@@ -154,22 +154,22 @@ public class Monster_2148 : BossMonster
 		if (spawnCount != 0)
 		{
 			SetupPopEnemyParam(key, clusterId);
-			float num = Mathf.Min(360 / spawnCount, angleSpace);
-			float num2 = num / 2f;
-			float num3 = 0f;
-			int num4 = spawnCount;
+			float angleStep = Mathf.Min(360 / spawnCount, angleSpace);
+			float halfStep = angleStep / 2f;
+			float usedAngle = 0f;
+			int remainingCount = spawnCount;
 			for (int i = 0; i < spawnCount; i++)
 			{
-				num4--;
-				float num5 = num3 + num2;
-				float max = 360f - (num2 + num * (float)num4);
-				float num6 = UnityEngine.Random.Range(num5, max);
-				num3 = num6 + num2;
-				Vector3 euler = Vector3.up * num6;
-				Vector3 b = Quaternion.Euler(euler) * Vector3.forward;
-				float d = UnityEngine.Random.Range(minRadius, maxRadius);
-				Vector3 vector = b * d;
-				catchBulletSpawnTrans.position = myTransform.position + vector;
+				remainingCount--;
+				float minAngle = usedAngle + halfStep;
+				float maxAngle = 360f - (halfStep + angleStep * (float)remainingCount);
+				float spawnAngle = UnityEngine.Random.Range(minAngle, maxAngle);
+				usedAngle = spawnAngle + halfStep;
+				Vector3 euler = Vector3.up * spawnAngle;
+				Vector3 spawnDirection = Quaternion.Euler(euler) * Vector3.forward;
+				float spawnDistance = UnityEngine.Random.Range(minRadius, maxRadius);
+				Vector3 spawnOffset = spawnDirection * spawnDistance;
+				catchBulletSpawnTrans.position = myTransform.position + spawnOffset;
 				PopEnemyAtPosition(key, catchBulletSpawnTrans);
 			}
 		}
