@@ -226,8 +226,8 @@ public class UI_ResultRankTournament : UI_ResultTournament
 			{
 				Singleton<SoundManager>.I.Play(SoundManager.SE.count, false, 5f);
 			}
-			float num = (float)getScore * val;
-			this.m_LabelGetPoint.text = num.ToString("#,0") + " " + this.m_scoreInfo.unit;
+			float shownScore = (float)getScore * val;
+			this.m_LabelGetPoint.text = shownScore.ToString("#,0") + " " + this.m_scoreInfo.unit;
 		};
 		Action CompleteGetScore = delegate
 		{
@@ -302,15 +302,15 @@ public class UI_ResultRankTournament : UI_ResultTournament
 
 	private void StartTotalCountUp()
 	{
-		float num = (float)this.m_nowCountValue;
-		float num2 = (float)this.m_scoreInfo.currentScore;
+		float startScore = (float)this.m_nowCountValue;
+		float endScore = (float)this.m_scoreInfo.currentScore;
 		if (!this.isNoNext(this.m_nowCountValue))
 		{
-			num2 = (float)Mathf.Min((float)this.m_scoreInfo.currentScore, this.GetAchieveScoreNext());
+			endScore = Mathf.Min((float)this.m_scoreInfo.currentScore, this.GetAchieveScoreNext());
 		}
-		float num3 = num2 - num;
-		float num4 = (float)(this.m_scoreInfo.currentScore - this.m_scoreInfo.fromScore);
-		float time = (num4 <= 0f) ? 0f : (2f * num3 / num4);
+		float scoreDiff = endScore - startScore;
+		float totalGain = (float)(this.m_scoreInfo.currentScore - this.m_scoreInfo.fromScore);
+		float time = (totalGain <= 0f) ? 0f : (2f * scoreDiff / totalGain);
 		Action<float> action = new Action<float>(this.OnUpdateTotalCountUp);
 		Action onComplete = new Action(this.OnCompleteTotalCountUp);
 		iTween.ValueTo(base.gameObject, iTween.Hash(new object[]
@@ -318,9 +318,9 @@ public class UI_ResultRankTournament : UI_ResultTournament
 			"name",
 			"iTweenSkipOK",
 			"from",
-			num,
+			startScore,
 			"to",
-			num2,
+			endScore,
 			"time",
 			Mathf.Max(time, 0.01f),
 			"delay",
