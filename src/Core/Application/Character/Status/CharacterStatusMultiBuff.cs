@@ -54,8 +54,7 @@ public class CharacterStatusMultiBuff : ComparableStatus
 		float _timer = data.timer;
 		SetupImpl(data.owner, data.hitData, data.skillId);
 		timer = _timer;
-		CharacterStatus[] array = addBuffStatus;
-		foreach (CharacterStatus characterStatus in array)
+		foreach (CharacterStatus characterStatus in addBuffStatus)
 		{
 			characterStatus.timer = _timer;
 		}
@@ -65,7 +64,7 @@ public class CharacterStatusMultiBuff : ComparableStatus
 	{
 		buffEffectId = _hit.num0;
 		base.SetupImpl(_owner, _hit, buffEffectId);
-		statusId = 114;
+		statusId = (int)Refer.Status.MultiBuff;
 		attackId = hit.attackId;
 		buffEffectId = hit.num0;
 		buffNum = hit.num2;
@@ -88,45 +87,44 @@ public class CharacterStatusMultiBuff : ComparableStatus
 		}
 		addBuffStatus = new CharacterStatus[buffNum];
 		healUpRate = _owner.GetHealUpRate();
-		CharacterStatus[] array = (CharacterStatus[])_owner.GetStatusList().Clone();
+		CharacterStatus[] savedStatusList = (CharacterStatus[])_owner.GetStatusList().Clone();
 		CharacterStatus[] statusList = _owner.GetStatusList();
 		for (int i = 0; i < _owner.GetStatusList().Length; i++)
 		{
 			statusList[i] = null;
 		}
 		int orderId = hit.orderId;
-		int num = 0;
+		int buffIndex = 0;
 		for (int j = orderId; j < orderId + buffNum; j++)
 		{
-			if (addBuffStatus.Length <= num)
+			if (addBuffStatus.Length <= buffIndex)
 			{
 				break;
 			}
-			float num2 = upRate;
+			float statusUpRate = upRate;
 			if (healUpRate != 0f && AttackTable.Datas.ContainsKey(attackId) && j + 1 < AttackTable.Datas[attackId].hitDatas.Count)
 			{
 				int statId = AttackTable.Datas[attackId].hitDatas[j + 1].effect;
 				if (IsRegen(statId))
 				{
-					num2 += healUpRate;
+					statusUpRate += healUpRate;
 				}
 			}
-			addBuffStatus[num] = _owner.SetupStatusImpl(_owner, num2, attackId, j + 1, _effectId);
-			addBuffStatus[num].timer = GetEffectTime();
-			addBuffStatus[num].IsMultiBuffContained = true;
-			if (addBuffStatus[num] != null)
+			addBuffStatus[buffIndex] = _owner.SetupStatusImpl(_owner, statusUpRate, attackId, j + 1, _effectId);
+			addBuffStatus[buffIndex].timer = GetEffectTime();
+			addBuffStatus[buffIndex].IsMultiBuffContained = true;
+			if (addBuffStatus[buffIndex] != null)
 			{
-				addBuffStatus[num].DeleteEffect();
+				addBuffStatus[buffIndex].DeleteEffect();
 			}
-			num++;
+			buffIndex++;
 		}
-		_owner.SetStatusList(array);
+		_owner.SetStatusList(savedStatusList);
 	}
 
 	public CharacterStatus GetStatus(Refer.Status status)
 	{
-		CharacterStatus[] array = addBuffStatus;
-		foreach (CharacterStatus characterStatus in array)
+		foreach (CharacterStatus characterStatus in addBuffStatus)
 		{
 			if (characterStatus != null && characterStatus.statusId == (int)status)
 			{
@@ -211,9 +209,9 @@ public class CharacterStatusMultiBuff : ComparableStatus
 	{
 		switch (id)
 		{
-		case 23:
-		case 56:
-		case 75:
+		case (int)Refer.Status.Regen:
+		case (int)Refer.Status.PartyRegen:
+		case (int)Refer.Status.SimpleRegen:
 			return true;
 		default:
 			return false;
