@@ -14,14 +14,14 @@ public class CharacterStatusExtremeKnockDown : CharacterStatus
 	public override void Setup(Character owner, AttackTable.HitData hit)
 	{
 		base.Setup(owner, hit);
-		this.statusId = 187;
+		this.statusId = (int)Refer.Status.ExtremeKnockDown;
 		Player player = owner as Player;
 		if (player != null)
 		{
-			float num0 = hit.Num0;
-			float num1 = hit.Num1;
-			int num2 = hit.num2;
-			player.ExtremeKnockDown(this.attacker, num0, num1, num2);
+			float knockBackDistance = hit.Num0;
+			float knockDownTime = hit.Num1;
+			int knockDownEffectId = hit.num2;
+			player.ExtremeKnockDown(this.attacker, knockBackDistance, knockDownTime, knockDownEffectId);
 		}
 	}
 
