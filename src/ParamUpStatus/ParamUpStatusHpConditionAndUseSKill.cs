@@ -18,21 +18,21 @@ public class ParamUpStatusHpConditionAndUseSkill : ParamUpStatusRateCondition
 		this.firstParameter = new int[this.conditionAndUseSkillLength];
 		this.addParameter = new int[this.conditionAndUseSkillLength];
 		string format = "{0:D" + this.conditionAndUseSkillLength * 3 + "}";
-		string text = string.Format(format, numsList[2]);
-		string text2 = string.Format(format, numsList[3]);
+		string firstParameterText = string.Format(format, numsList[2]);
+		string addParameterText = string.Format(format, numsList[3]);
 		this.limitAddtiveNum = numsList[4];
 		for (int i = 0; i < this.conditionAndUseSkillLength; i++)
 		{
-			this.firstParameter[i] = int.Parse(text.Substring(i * 3, 3));
-			this.addParameter[i] = int.Parse(text2.Substring(i * 3, 3));
+			this.firstParameter[i] = int.Parse(firstParameterText.Substring(i * 3, 3));
+			this.addParameter[i] = int.Parse(addParameterText.Substring(i * 3, 3));
 		}
-		int num = 2;
+		int numIndex = 2;
 		for (int j = 0; j < this.m_SetParameterTypeList.Count; j++)
 		{
 			int paramType = this.m_SetParameterTypeList[j];
-			this.m_ParameterUpData.SetParam(paramType, this.addParameter[num - 2]);
-			num++;
-			if (num > 5)
+			this.m_ParameterUpData.SetParam(paramType, this.addParameter[numIndex - 2]);
+			numIndex++;
+			if (numIndex > 5)
 			{
 				break;
 			}

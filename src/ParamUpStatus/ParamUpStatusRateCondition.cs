@@ -21,21 +21,21 @@ public class ParamUpStatusRateCondition : PassiveSkillParameterUpBase
 		{
 			return;
 		}
-		string[] array = addInfo1.Split(new char[]
+		string[] entries = addInfo1.Split(new char[]
 		{
 			'|'
 		});
-		for (int i = 0; i < array.Length; i++)
+		for (int i = 0; i < entries.Length; i++)
 		{
-			string text = array[i];
-			string[] array2 = text.Split(new char[]
+			string entry = entries[i];
+			string[] keyValue = entry.Split(new char[]
 			{
 				':'
 			});
-			if (array2[0] == "charisma")
+			if (keyValue[0] == "charisma")
 			{
-				int num = 0;
-				if (int.TryParse(array2[1], out num) && 0 < num)
+				int charismaValue = 0;
+				if (int.TryParse(keyValue[1], out charismaValue) && 0 < charismaValue)
 				{
 					this.IsCharismaSkill = true;
 				}
@@ -45,13 +45,13 @@ public class ParamUpStatusRateCondition : PassiveSkillParameterUpBase
 
 	protected override void SetParameterUpData(List<int> numsList)
 	{
-		int num = 2;
+		int numIndex = 2;
 		for (int i = 0; i < this.m_SetParameterTypeList.Count; i++)
 		{
 			int paramType = this.m_SetParameterTypeList[i];
-			this.m_ParameterUpData.SetParam(paramType, numsList[num]);
-			num++;
-			if (num > 5)
+			this.m_ParameterUpData.SetParam(paramType, numsList[numIndex]);
+			numIndex++;
+			if (numIndex > 5)
 			{
 				break;
 			}
