@@ -45,24 +45,23 @@ public class PushableCarryableObjectDispModel : PushableCarryableObjectBase
 		{
 			return;
 		}
-		string[] array = variable.Split('|');
-		string[] array2 = array;
-		foreach (string text in array2)
+		string[] entries = variable.Split('|');
+		foreach (string entry in entries)
 		{
-			if (!string.IsNullOrEmpty(text))
+			if (!string.IsNullOrEmpty(entry))
 			{
-				string[] array3 = text.Split(':');
-				if (array3.Count() == 2)
+				string[] keyValue = entry.Split(':');
+				if (keyValue.Count() == 2)
 				{
-					if (array3[0] == "jntTrg")
+					if (keyValue[0] == "jntTrg")
 					{
-						attach_target_name = array3[1];
+						attach_target_name = keyValue[1];
 						continue;
 					}
 					int result = 0;
-					if (int.TryParse(array3[1], out result))
+					if (int.TryParse(keyValue[1], out result))
 					{
-						switch (array3[0])
+						switch (keyValue[0])
 						{
 						case "ofsX":
 							attach_offset_pos.x = (float)result * 0.001f;
