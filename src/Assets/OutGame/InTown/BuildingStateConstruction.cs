@@ -106,31 +106,31 @@ public class BuildingStateConstruction : BuildingStateBase
 			}
 			this.owner.CreateModelObject(model, false);
 			this.owner.isStartup = true;
-			int num = this.owner.useCarpenterNum;
-			if (num == 0 && this.owner.Info != null)
+			int carpenterNum = this.owner.useCarpenterNum;
+			if (carpenterNum == 0 && this.owner.Info != null)
 			{
-				num = this.owner.Info.useCarpenterNum;
+				carpenterNum = this.owner.Info.useCarpenterNum;
 			}
-			float num2 = (float)((this.owner.GridX >= this.owner.GridZ) ? this.owner.GridZ : this.owner.GridX);
+			float gridSize = (float)((this.owner.GridX >= this.owner.GridZ) ? this.owner.GridZ : this.owner.GridX);
 			Vector3 offset = new Vector3(0f, 0f, 0f);
-			for (int j = 0; j < num; j++)
+			for (int j = 0; j < carpenterNum; j++)
 			{
-				if (num == 1)
+				if (carpenterNum == 1)
 				{
 					offset = new Vector3(0f, 0f, 0f);
 				}
-				else if (num == 2)
+				else if (carpenterNum == 2)
 				{
-					offset = this.carpenterPos2[j] * num2;
+					offset = this.carpenterPos2[j] * gridSize;
 				}
-				else if (num == 3)
+				else if (carpenterNum == 3)
 				{
-					offset = this.carpenterPos3[j] * num2;
+					offset = this.carpenterPos3[j] * gridSize;
 				}
 				else
 				{
-					offset.x = num2 * 0.8f * Mathf.Sin(6.28318548f / (float)num * (float)j);
-					offset.z = num2 * 0.8f * Mathf.Cos(6.28318548f / (float)num * (float)j);
+					offset.x = gridSize * 0.8f * Mathf.Sin(6.28318548f / (float)carpenterNum * (float)j);
+					offset.z = gridSize * 0.8f * Mathf.Cos(6.28318548f / (float)carpenterNum * (float)j);
 				}
 				Character carpenter = Singleton<TownManager>.I.GetCarpenter(this.owner, offset, (float)j * this.moveCarpenterInterval);
 				if (carpenter != null)
