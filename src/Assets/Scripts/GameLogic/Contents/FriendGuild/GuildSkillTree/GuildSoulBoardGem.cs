@@ -114,10 +114,10 @@ public class GuildSoulBoardGem : MonoBehaviour
 				gem.renderer.sharedMaterial = soulBoard.openMaterials[(int)colorType];
 				gem.renderer.sharedMaterial.color = colors[2, (int)colorType];
 				gem.renderer.sharedMaterial.SetFloat("_RefractPower", 1.0f );
-				float num = 1.0f;
-				float num2 = 0.017453292f * timer * 120f;
-				float x = Mathf.Sin( num2 ) * num;
-				float y = Mathf.Cos( num2 ) * num;
+				float offsetRadius = 1.0f;
+				float offsetAngle = Mathf.Deg2Rad * timer * 120f;
+				float x = Mathf.Sin( offsetAngle ) * offsetRadius;
+				float y = Mathf.Cos( offsetAngle ) * offsetRadius;
 				gem.renderer.sharedMaterial.SetTextureOffset("_RefractTex", new Vector2( x, y ));
 				
 			}
