@@ -57,16 +57,16 @@ public class Monster_2020 : BossMonster
 			{
 				continue;
 			}
-			Vector3 vector = myTransform.position + myTransform.forward * characterController.radius;
-			Vector3 vector2 = character.myTransform.position - vector;
-			vector2.y = 0f;
+			Vector3 frontPosition = myTransform.position + myTransform.forward * characterController.radius;
+			Vector3 toCharacter = character.myTransform.position - frontPosition;
+			toCharacter.y = 0f;
 			Vector3 right = myTransform.right;
 			right.y = 0f;
-			Vector3 vector3 = Vector3.Cross(right, vector2);
-			if (!(vector3.y < 0f))
+			Vector3 crossVector = Vector3.Cross(right, toCharacter);
+			if (!(crossVector.y < 0f))
 			{
-				float d = Mathf.Sqrt(vector3.sqrMagnitude / right.sqrMagnitude);
-				character.characterController.Move(myTransform.forward * d);
+				float pushDistance = Mathf.Sqrt(crossVector.sqrMagnitude / right.sqrMagnitude);
+				character.characterController.Move(myTransform.forward * pushDistance);
 			}
 		}
 		Vector3 position = myTransform.position;
@@ -156,10 +156,10 @@ public class Monster_2020 : BossMonster
 		{
 			return false;
 		}
-		Vector3 vector = myTransform.forward;
-		Vector3 vector2 = obj.myTransform.position - myTransform.position;
-		float num = Vector3.Angle(vector, vector2);
-		return 90f < Mathf.Abs(num);
+		Vector3 myForward = myTransform.forward;
+		Vector3 toObject = obj.myTransform.position - myTransform.position;
+		float angleToObject = Vector3.Angle(myForward, toObject);
+		return 90f < Mathf.Abs(angleToObject);
 	}
 
 	public override float GetMoveToActionRotationSpeed()
@@ -191,8 +191,8 @@ public class Monster_2020 : BossMonster
 			Object.Destroy(howlingArea.gameObject);
 			howlingArea = null;
 		}
-		bool flag = (bool)args[0];
-		if (flag)
+		bool isCreate = (bool)args[0];
+		if (isCreate)
 		{
 			float range = (float)args[1];
 			float num = (float)args[2];
@@ -202,18 +202,18 @@ public class Monster_2020 : BossMonster
 
 	private void CatchChara(object[] args)
 	{
-		string text = (string)args[0];
-		float num = (float)args[1];
-		Transform transform = SearchTransform(text);
+		string boneName = (string)args[0];
+		float catchRange = (float)args[1];
+		Transform transform = SearchTransform(boneName);
 		if (!(transform == null))
 		{
 			SetCatchTransform(transform);
-			Vector3 vector = (myTransform.position + CatchTransform.position) * 0.5f;
-			List<Character> list = Singleton<CharacterManager>.I.SearchValidFriends();
-			for (int i = 0; i < list.Count; i++)
+			Vector3 catchCenter = (myTransform.position + CatchTransform.position) * 0.5f;
+			List<Character> validFriends = Singleton<CharacterManager>.I.SearchValidFriends();
+			for (int i = 0; i < validFriends.Count; i++)
 			{
-				Character character = list[i];
-				if ((character.IsOriginal || character.IsStandalone) && (character.GetCenterPosition() - vector).sqrMagnitude < num * num)
+				Character character = validFriends[i];
+				if ((character.IsOriginal || character.IsStandalone) && (character.GetCenterPosition() - catchCenter).sqrMagnitude < catchRange * catchRange)
 				{
 					CatchCharacter(character);
 				}
@@ -244,29 +244,29 @@ public class Monster_2020 : BossMonster
 	private void Stump(object[] args)
 	{
 		int attackId = (int)args[0];
-		string text = (string)args[1];
-		float num = (float)args[2];
-		Transform transform = SearchTransform(text);
-		List<Character> list = new List<Character>();
+		string boneName = (string)args[1];
+		float stumpRange = (float)args[2];
+		Transform transform = SearchTransform(boneName);
+		List<Character> hitTargets = new List<Character>();
 		if (null != transform)
 		{
-			Vector3 vector = (myTransform.position + transform.position) * 0.5f;
-			Character[] array = GetCatchCharacters();
-			List<Character> list2 = Singleton<CharacterManager>.I.SearchValidFriends();
-			for (int i = 0; i < list2.Count; i++)
+			Vector3 stumpCenter = (myTransform.position + transform.position) * 0.5f;
+			Character[] catchCharacters = GetCatchCharacters();
+			List<Character> validFriends = Singleton<CharacterManager>.I.SearchValidFriends();
+			for (int i = 0; i < validFriends.Count; i++)
 			{
-				Character character = list2[i];
-				if ((character.IsOriginal || character.IsStandalone) && ((array != null && System.Linq.Enumerable.Contains(array, character)) ? true : ((character.GetCenterPosition() - vector).sqrMagnitude < num * num)))
+				Character character = validFriends[i];
+				if ((character.IsOriginal || character.IsStandalone) && ((catchCharacters != null && System.Linq.Enumerable.Contains(catchCharacters, character)) ? true : ((character.GetCenterPosition() - stumpCenter).sqrMagnitude < stumpRange * stumpRange)))
 				{
-					list.Add(character);
+					hitTargets.Add(character);
 				}
 			}
 		}
 		AttackCollision attackCollision = AttackCollision.CreateAttackBoxCollision(this, base.gameObject, currentAttack, attackId, Vector3.zero, Vector3.one, string.Empty);
-		for (int j = 0; j < list.Count; j++)
+		for (int j = 0; j < hitTargets.Count; j++)
 		{
-			Character character2 = list[j];
-			character2.BeHurt(character2.GetWeakPointTransform(this).gameObject, attackCollision);
+			Character hitCharacter = hitTargets[j];
+			hitCharacter.BeHurt(hitCharacter.GetWeakPointTransform(this).gameObject, attackCollision);
 		}
 		ReleaseAllCatchCharacter(true);
 	}
