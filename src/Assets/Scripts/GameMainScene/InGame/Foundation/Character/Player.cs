@@ -30,11 +30,11 @@ public partial class Player : Character
 
     private int CountOfCharacterType(int CharacterType)
     {
-        int num = 0;
+        int tribeCount = 0;
         if (Singleton<CoopManager>.IsValid() && Singleton<CoopManager>.I.IsCoop2p)
         {
-            bool flag = Singleton<GlobalDataManager>.I.m_Player.stockCards.Where((CardModel.Param c) => c.ucId == this.unit.Card.ucId).Count<CardModel.Param>() > 0;
-            if (flag)
+            bool isMyUnit = Singleton<GlobalDataManager>.I.m_Player.stockCards.Where((CardModel.Param c) => c.ucId == this.unit.Card.ucId).Count<CardModel.Param>() > 0;
+            if (isMyUnit)
             {
                 using (List<UnitModel.Param>.Enumerator enumerator = Singleton<GlobalDataManager>.I.m_Player.CurrentDeck.HandUnits.GetEnumerator())
                 {
@@ -43,21 +43,21 @@ public partial class Player : Character
                         UnitModel.Param param = enumerator.Current;
                         if (param.Card.IsTribe(CharacterType))
                         {
-                            num++;
+                            tribeCount++;
                         }
                     }
-                    return num;
+                    return tribeCount;
                 }
             }
             if (Singleton<CoopManager>.I.buddyInfo == null)
             {
-                return num;
+                return tribeCount;
             }
             foreach (UnitModel.Param param2 in Singleton<CoopManager>.I.buddyInfo.UnitParams)
             {
                 if (param2.Card.IsTribe(CharacterType))
                 {
-                    num++;
+                    tribeCount++;
                 }
             }
         }
@@ -75,7 +75,7 @@ public partial class Player : Character
                         {
                             if (unitParam.Card.IsTribe(CharacterType))
                             {
-                                num++;
+                                tribeCount++;
                             }
                         }
                     }
@@ -91,17 +91,17 @@ public partial class Player : Character
                     UnitModel.Param param3 = enumerator2.Current;
                     if (param3.Card.IsTribe(CharacterType))
                     {
-                        num++;
+                        tribeCount++;
                     }
                 }
             }
             UnitModel.Param helper = Singleton<GlobalDataManager>.I.m_Helper;
             if (helper != null && helper.Card.IsTribe(CharacterType))
             {
-                num++;
+                tribeCount++;
             }
         }
-        return num;
+        return tribeCount;
     }
 
     private void AddLoneWolfUp(PassiveSkill ps)
@@ -110,22 +110,22 @@ public partial class Player : Character
         {
             return;
         }
-        bool flag = false;
+        bool isAlone = false;
         if (Singleton<CoopManager>.IsValid() && Singleton<CoopManager>.I.IsCoop2p)
         {
-            bool flag2 = Singleton<GlobalDataManager>.I.m_Player.stockCards.Where((CardModel.Param c) => c.ucId == this.unit.Card.ucId).Count<CardModel.Param>() > 0;
-            if (flag2)
+            bool isMyUnit = Singleton<GlobalDataManager>.I.m_Player.stockCards.Where((CardModel.Param c) => c.ucId == this.unit.Card.ucId).Count<CardModel.Param>() > 0;
+            if (isMyUnit)
             {
-                flag = (Singleton<GlobalDataManager>.I.m_Player.CurrentDeck.HandUnits.Count == 1);
+                isAlone = (Singleton<GlobalDataManager>.I.m_Player.CurrentDeck.HandUnits.Count == 1);
             }
             else
             {
-                flag = (Singleton<CoopManager>.I.buddyInfo != null && Singleton<CoopManager>.I.buddyInfo.UnitParams.Length == 1);
+                isAlone = (Singleton<CoopManager>.I.buddyInfo != null && Singleton<CoopManager>.I.buddyInfo.UnitParams.Length == 1);
             }
         }
         else if (Singleton<CoopManager>.IsValid() && Singleton<CoopManager>.I.IsCoop4)
         {
-            int num = 0;
+            int appliedCount = 0;
             for (int i = 0; i < 4; i++)
             {
                 if (Singleton<CoopManager>.I.SlotList[i].status == RoomModel.SlotInfo.Status.APPLIED)
@@ -136,22 +136,22 @@ public partial class Player : Character
                         UnitModel.Param unitParam = clientInfo.UnitParam;
                         if (unitParam != null)
                         {
-                            num++;
+                            appliedCount++;
                         }
                     }
                 }
             }
-            flag = (num == 1);
+            isAlone = (appliedCount == 1);
         }
         else
         {
-            bool flag3 = Singleton<GlobalDataManager>.I.m_Player.CurrentDeck.HandUnits.Count((UnitModel.Param x) => x.UcId == this.unit.Card.UcId) == 0;
-            if (!flag3)
+            bool isNotInHand = Singleton<GlobalDataManager>.I.m_Player.CurrentDeck.HandUnits.Count((UnitModel.Param x) => x.UcId == this.unit.Card.UcId) == 0;
+            if (!isNotInHand)
             {
-                flag = (Singleton<GlobalDataManager>.I.m_Player.CurrentDeck.HandUnits.Count == 1);
+                isAlone = (Singleton<GlobalDataManager>.I.m_Player.CurrentDeck.HandUnits.Count == 1);
             }
         }
-        if (!flag)
+        if (!isAlone)
         {
             return;
         }
@@ -202,17 +202,17 @@ public partial class Player : Character
     {
         if (Singleton<CoopManager>.IsValid() && Singleton<CoopManager>.I.IsCoop2p)
         {
-            bool flag = false;
+            bool isMyUnit = false;
             for (int i = 0; i < Singleton<GlobalDataManager>.I.m_Player.stockCards.Count; i++)
             {
                 CardModel.Param param = Singleton<GlobalDataManager>.I.m_Player.stockCards[i];
                 if (this.unit.Card.ucId == param.ucId)
                 {
-                    flag = true;
+                    isMyUnit = true;
                     break;
                 }
             }
-            if (flag)
+            if (isMyUnit)
             {
                 for (int j = 0; j < Singleton<GlobalDataManager>.I.m_Player.CurrentDeck.HandUnits.Count; j++)
                 {
@@ -443,21 +443,21 @@ public partial class Player : Character
         }
         if (this.hasShadow)
         {
-            bool flag = false;
+            bool isShadowSet = false;
             if (this.unit != null && this.unit.Card != null)
             {
                 if (this.unit.Card.cardId == 10803530)
                 {
                     this.SetupShadow(1.5f, false, false);
-                    flag = true;
+                    isShadowSet = true;
                 }
                 else if (this.unit.Card.cardId == 10203880 || this.unit.Card.cardId == 40203880)
                 {
                     this.SetupSimpleShadow(Player.DefaultWalkSpeed, false);
-                    flag = true;
+                    isShadowSet = true;
                 }
             }
-            if (!flag)
+            if (!isShadowSet)
             {
                 this.SetupShadow(0.2f, false, false);
             }
