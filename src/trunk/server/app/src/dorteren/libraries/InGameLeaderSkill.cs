@@ -761,25 +761,25 @@ public class InGameLeaderSkill
 
     public float GetElementUpRate(Refer.WeaponType type, int elementType, List<int> tribeTypes)
     {
-        int num = 0;
-        num = this.ElementUpRate[(int)GetLeaderSKillTargetTypeByWeaponType(type), elementType];
-        num += this.ElementUpRate[(int)Refer.LeaderSkillTargetType.All, elementType];
-        num += this.AllElementUpRate[(int)GetLeaderSKillTargetTypeByWeaponType(type)];
-        num += this.AllElementUpRate[(int)Refer.LeaderSkillTargetType.All];
+        int upRate = 0;
+        upRate = this.ElementUpRate[(int)GetLeaderSKillTargetTypeByWeaponType(type), elementType];
+        upRate += this.ElementUpRate[(int)Refer.LeaderSkillTargetType.All, elementType];
+        upRate += this.AllElementUpRate[(int)GetLeaderSKillTargetTypeByWeaponType(type)];
+        upRate += this.AllElementUpRate[(int)Refer.LeaderSkillTargetType.All];
         // attackerType に応じて、加算値がは変わる
         foreach (int ii in tribeTypes)
         {
             if ((0 <= ii) && (ii < this.TribeElementUpRate.GetLength(1)))
             {
-                num += this.TribeElementUpRate[elementType, ii];
+                upRate += this.TribeElementUpRate[elementType, ii];
             }
             if ((0 <= ii) && (ii < this.TribeAllElementUpRate.Length))
             {
-                num += this.TribeAllElementUpRate[ii];
+                upRate += this.TribeAllElementUpRate[ii];
             }
         }
 
-        return (float)num / 10000;
+        return (float)upRate / 10000;
     }
 
     /// <summary>
@@ -814,10 +814,10 @@ public class InGameLeaderSkill
 
     public float GetElementNormalUpRate(Refer.WeaponType type, int elementType)
     {
-        int num = 0;
-        num = this.ElementNormalUpRate[(int)GetLeaderSKillTargetTypeByWeaponType(type), elementType];
-        num += this.ElementNormalUpRate[(int)Refer.LeaderSkillTargetType.All, elementType];
-        return (float)num / 10000.0f;
+        int upRate = 0;
+        upRate = this.ElementNormalUpRate[(int)GetLeaderSKillTargetTypeByWeaponType(type), elementType];
+        upRate += this.ElementNormalUpRate[(int)Refer.LeaderSkillTargetType.All, elementType];
+        return (float)upRate / 10000.0f;
     }
     public float GetAdditionalElementUpRate()
     {
@@ -826,26 +826,26 @@ public class InGameLeaderSkill
 
     public int GetElementNormalUpFixed(Refer.WeaponType type, int elementType)
     {
-        int num = 0;
-        num = this.ElementNormalUpFixed[(int)GetLeaderSKillTargetTypeByWeaponType(type), elementType];
-        num += this.ElementNormalUpFixed[(int)Refer.LeaderSkillTargetType.All, elementType];
-        return num;
+        int upValue = 0;
+        upValue = this.ElementNormalUpFixed[(int)GetLeaderSKillTargetTypeByWeaponType(type), elementType];
+        upValue += this.ElementNormalUpFixed[(int)Refer.LeaderSkillTargetType.All, elementType];
+        return upValue;
     }
 
     public float GetElementActionSkillUpRate(Refer.WeaponType type, int elementType)
     {
-        int num = 0;
-        num = this.ElementActionSkillUpRate[(int)GetLeaderSKillTargetTypeByWeaponType(type), elementType];
-        num += this.ElementActionSkillUpRate[(int)Refer.LeaderSkillTargetType.All, elementType];
-        return (float)num / 10000.0f;
+        int upRate = 0;
+        upRate = this.ElementActionSkillUpRate[(int)GetLeaderSKillTargetTypeByWeaponType(type), elementType];
+        upRate += this.ElementActionSkillUpRate[(int)Refer.LeaderSkillTargetType.All, elementType];
+        return (float)upRate / 10000.0f;
     }
 
     public int GetElementActionSkillUpFixed(Refer.WeaponType type, int elementType)
     {
-        int num = 0;
-        num = this.ElementActionSkillUpFixed[(int)GetLeaderSKillTargetTypeByWeaponType(type), elementType];
-        num += this.ElementActionSkillUpFixed[(int)Refer.LeaderSkillTargetType.All, elementType];
-        return num;
+        int upValue = 0;
+        upValue = this.ElementActionSkillUpFixed[(int)GetLeaderSKillTargetTypeByWeaponType(type), elementType];
+        upValue += this.ElementActionSkillUpFixed[(int)Refer.LeaderSkillTargetType.All, elementType];
+        return upValue;
     }
 
     public float GetAttackSpeedUpRate(Refer.WeaponType type, List<int> tribeTypes)
@@ -866,19 +866,19 @@ public class InGameLeaderSkill
 
     public float GetActionSkillUpRate(Refer.WeaponType type, List<int> tribeTypes)
     {
-        int num = 0;
-        num = this.ActionSkillUpRate[(int)GetLeaderSKillTargetTypeByWeaponType(type)];
-        num += this.ActionSkillUpRate[(int)Refer.LeaderSkillTargetType.All];
+        int upRate = 0;
+        upRate = this.ActionSkillUpRate[(int)GetLeaderSKillTargetTypeByWeaponType(type)];
+        upRate += this.ActionSkillUpRate[(int)Refer.LeaderSkillTargetType.All];
         // type に応じて、加算値がは変わる
         foreach (int ii in tribeTypes)
         {
             if ((0 <= ii) && (ii < this.TribeActionSkillUpRate.Length))
             {
-                num += this.TribeActionSkillUpRate[ii];
+                upRate += this.TribeActionSkillUpRate[ii];
             }
         }
 
-        return (float)num / 10000;
+        return (float)upRate / 10000;
     }
 
     public float GetCategoryActionSkillUpRate(Refer.WeaponType type, List<int> tribeTypes, int category)
@@ -888,19 +888,19 @@ public class InGameLeaderSkill
         if (category < 0 || category >= max)
             return 0.0f;
 
-        int num = 0;
-        num = this.CategoryActionSkillUpArray[category].CategoryActionSkillUpRate[(int)GetLeaderSKillTargetTypeByWeaponType(type)];
-        num += this.CategoryActionSkillUpArray[category].CategoryActionSkillUpRate[(int)Refer.LeaderSkillTargetType.All];
+        int upRate = 0;
+        upRate = this.CategoryActionSkillUpArray[category].CategoryActionSkillUpRate[(int)GetLeaderSKillTargetTypeByWeaponType(type)];
+        upRate += this.CategoryActionSkillUpArray[category].CategoryActionSkillUpRate[(int)Refer.LeaderSkillTargetType.All];
         // type に応じて、加算値がは変わる
         foreach (int ii in tribeTypes)
         {
             if ((0 <= ii) && (ii < this.CategoryActionSkillUpArray[category].TribeCategoryActionSkillUpRate.Length))
             {
-                num += this.CategoryActionSkillUpArray[category].TribeCategoryActionSkillUpRate[ii];
+                upRate += this.CategoryActionSkillUpArray[category].TribeCategoryActionSkillUpRate[ii];
             }
         }
 
-        return (float)num * 0.0001f;
+        return (float)upRate * 0.0001f;
     }
 
     public float GetBadStatusAddUpRate(Refer.WeaponType type, List<int> tribeTypes)
