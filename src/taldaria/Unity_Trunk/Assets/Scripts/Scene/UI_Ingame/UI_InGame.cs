@@ -2609,10 +2609,10 @@ public class UI_InGame : UIController
 		
 		AdventureButtonoRoot.gameObject.SetActive(true);
 		int bID 	= 0;
-		foreach (var tmp in GlobalDataManager.I.m_CurrentGeneratedQuest.adventureSkills)
+		foreach (var adventureSkill in GlobalDataManager.I.m_CurrentGeneratedQuest.adventureSkills)
 		{
 			string path;
-			switch (tmp.adType)
+			switch (adventureSkill.adType)
 			{
 				case (int)Refer.AdventureSkill.SummonMonster:
 					path = "UI/Prefabs/UI_AdventureSkillStatus";
@@ -2630,14 +2630,14 @@ public class UI_InGame : UIController
 			
 			UI_AdventureSkillStatus ui	= obj.GetComponent<UI_AdventureSkillStatus>();
 			ui_adventureButtons.Add( ui );
-			ui.Setup(tmp);
+			ui.Setup(adventureSkill);
 			bID++;
-			if (tmp.adType == (int)Refer.AdventureSkill.Sniping)
+			if (adventureSkill.adType == (int)Refer.AdventureSkill.Sniping)
 			{
 				if (snipe == null)
 				{
 					ActionSkillTable.Data skillData;
-					if (!ActionSkillTable.Datas.TryGetValue(tmp.adSkillId, out skillData))
+					if (!ActionSkillTable.Datas.TryGetValue(adventureSkill.adSkillId, out skillData))
 						continue;
 					AttackTable.Data attackData;
 					if (!AttackTable.Datas.TryGetValue(skillData.attackIds[0], out attackData))
@@ -2645,7 +2645,7 @@ public class UI_InGame : UIController
 					int requireSP = attackData.hitDatas[0].num0;
 					GameObject snipeObj = ((GameObject)Instantiate(Resources.Load("UI/Prefabs/UI_InGameSnipe")));
 					snipe = snipeObj.GetComponent<UI_InGameSnipe>();
-					snipe.Setup(tmp.adSkillId, tmp.adSkillIdRider, requireSP);
+					snipe.Setup(adventureSkill.adSkillId, adventureSkill.adSkillIdRider, requireSP);
 					snipeObj.SetActive(false);
 					snipeObj.transform.SetParent(transform, false);
 				}
@@ -2653,7 +2653,7 @@ public class UI_InGame : UIController
 		}
 
 		// アドベンチャー攻撃ボタン関連
-		foreach(var temp2 in GlobalDataManager.I.m_CurrentGeneratedQuest.adventureAttacks) {
+		foreach(var adventureAttack in GlobalDataManager.I.m_CurrentGeneratedQuest.adventureAttacks) {
 			GameObject adAttackButton	= ((GameObject)Object.Instantiate(Resources.Load("UI/Prefabs/UI_AdventureAttackButton")));
 			adAttackButton.transform.parent 		= AdventureButtonoRoot.gameObject.transform;
 			adAttackButton.transform.localPosition 	= Vector3.zero;
@@ -2661,7 +2661,7 @@ public class UI_InGame : UIController
 			adAttackButton.transform.localScale   	= Vector3.one;
 			UI_AdventureAttackButton attackButtonCtrl= adAttackButton.GetComponent<UI_AdventureAttackButton>();
 			ui_adventureButtons.Add( attackButtonCtrl );
-			attackButtonCtrl.SetupAdventureAttackBtn(temp2);
+			attackButtonCtrl.SetupAdventureAttackBtn(adventureAttack);
 
 			bID++;
 		}
@@ -2670,13 +2670,13 @@ public class UI_InGame : UIController
 
 	public void ResetAdventureButton(Refer.AdventureSkill skillType,bool isNeedRecast)
 	{
-		foreach (var tmp in ui_adventureButtons)
+		foreach (var adventureButton in ui_adventureButtons)
 		{
-			if (tmp.AdventureSkill.adType == (int)skillType)
+			if (adventureButton.AdventureSkill.adType == (int)skillType)
 			{
-				tmp.ChangeMode( UI_AdventureSkillStatus.Mode.ON );
+				adventureButton.ChangeMode( UI_AdventureSkillStatus.Mode.ON );
 				if( isNeedRecast ) { 
-					Singleton<InGameManager>.I.SetAdventureSkillStartTime(tmp.AdventureSkill.adSkillId);
+					Singleton<InGameManager>.I.SetAdventureSkillStartTime(adventureButton.AdventureSkill.adSkillId);
 				}
 				break;
 			}
