@@ -276,13 +276,13 @@ public class CharacterStatusMultiBuff : ComparableStatus
 		}
 		for (int j = 0; j < effectCount; j++)
 		{
-			int num = j + 1;
-			Transform transform = owner.SearchTransform("Effect" + num + "_pos");
+			int effectNo = j + 1;
+			Transform transform = owner.SearchTransform("Effect" + effectNo + "_pos");
 			if (!(transform != null))
 			{
 				continue;
 			}
-			EffectController effectController = Singleton<EffectManager>.I.Create(id + num, transform);
+			EffectController effectController = Singleton<EffectManager>.I.Create(id + effectNo, transform);
 			if (effectController != null)
 			{
 				effectController.Parent = transform;
