@@ -20,7 +20,7 @@ public class CharacterStatusMoveSpeedScale : CharacterStatus
 			effectTime = (float)hit.num0 / 1000f;
 		}
 		base.Setup(owner, hit, hit.num2);
-		statusId = 272;
+		statusId = (int)Refer.Status.MoveSpeedScale;
 		speedScale = CalcSppedScale(owner, hit);
 		if (0 < hit.attackId)
 		{
@@ -35,12 +35,12 @@ public class CharacterStatusMoveSpeedScale : CharacterStatus
 
 	public bool IsHightPriority(AttackTable.HitData tar)
 	{
-		float num = CalcSppedScale(owner, tar);
-		if (speedScale < 0f && num < 0f)
+		float hitSpeedScale = CalcSppedScale(owner, tar);
+		if (speedScale < 0f && hitSpeedScale < 0f)
 		{
-			return speedScale <= num;
+			return speedScale <= hitSpeedScale;
 		}
-		return speedScale >= num;
+		return speedScale >= hitSpeedScale;
 	}
 
 	protected override float GetDefaultTime()
