@@ -59,17 +59,17 @@ public abstract class CharacterStatusLevelupParamUp : CharacterStatusParamUp
 		{
 			return;
 		}
-		int num = this.hit.orderId + 1;
+		int hitIndex = this.hit.orderId + 1;
 		for (int i = 0; i < this.MaxLv; i++)
 		{
-			if (hitDatas.Count > num)
+			if (hitDatas.Count > hitIndex)
 			{
-				AttackTable.HitData data = hitDatas[num];
+				AttackTable.HitData data = hitDatas[hitIndex];
 				CharacterStatusLevelupParamUp.LevelSettingData levelSettingData = this.CreateLevelSettingData(data);
 				if (levelSettingData != null)
 				{
 					this.levelSettingDatas.Add(levelSettingData);
-					num += levelSettingData.paramUpDataNum + 1;
+					hitIndex += levelSettingData.paramUpDataNum + 1;
 				}
 			}
 		}
@@ -179,12 +179,12 @@ public abstract class CharacterStatusLevelupParamUp : CharacterStatusParamUp
 	public static void AddLoadEffectIds(QuestGenerateModel.Attack.HitInfo hitInfo, List<QuestGenerateModel.Attack.HitInfo> hits, List<int> ids)
 	{
 		CharacterStatusLevelupParamUp.BuffSettingData buffSettingData = new CharacterStatusLevelupParamUp.BuffSettingData(hitInfo);
-		int num = hitInfo.orderId + 1;
+		int hitIndex = hitInfo.orderId + 1;
 		for (int i = 0; i < buffSettingData.maxLv; i++)
 		{
-			if (hits.Count > num)
+			if (hits.Count > hitIndex)
 			{
-				QuestGenerateModel.Attack.HitInfo data = hits[num];
+				QuestGenerateModel.Attack.HitInfo data = hits[hitIndex];
 				CharacterStatusLevelupParamUp.LevelSettingData levelSettingData = new CharacterStatusLevelupParamUp.LevelSettingData(data);
 				if (levelSettingData != null)
 				{
@@ -192,7 +192,7 @@ public abstract class CharacterStatusLevelupParamUp : CharacterStatusParamUp
 					{
 						ids.Add(levelSettingData.effectId);
 					}
-					num += levelSettingData.paramUpDataNum + 1;
+					hitIndex += levelSettingData.paramUpDataNum + 1;
 				}
 			}
 		}
@@ -201,12 +201,12 @@ public abstract class CharacterStatusLevelupParamUp : CharacterStatusParamUp
 	public static void AddLoadSeNames(QuestGenerateModel.Attack.HitInfo hitInfo, List<QuestGenerateModel.Attack.HitInfo> hits, List<string> ses)
 	{
 		CharacterStatusLevelupParamUp.BuffSettingData buffSettingData = new CharacterStatusLevelupParamUp.BuffSettingData(hitInfo);
-		int num = hitInfo.orderId + 1;
+		int hitIndex = hitInfo.orderId + 1;
 		for (int i = 0; i < buffSettingData.maxLv; i++)
 		{
-			if (hits.Count > num)
+			if (hits.Count > hitIndex)
 			{
-				QuestGenerateModel.Attack.HitInfo data = hits[num];
+				QuestGenerateModel.Attack.HitInfo data = hits[hitIndex];
 				CharacterStatusLevelupParamUp.LevelSettingData levelSettingData = new CharacterStatusLevelupParamUp.LevelSettingData(data);
 				if (levelSettingData != null)
 				{
@@ -214,7 +214,7 @@ public abstract class CharacterStatusLevelupParamUp : CharacterStatusParamUp
 					{
 						ses.Add(levelSettingData.levelUpSe);
 					}
-					num += levelSettingData.paramUpDataNum + 1;
+					hitIndex += levelSettingData.paramUpDataNum + 1;
 				}
 			}
 		}
