@@ -615,31 +615,30 @@ public class FieldModel : MonoBehaviour
 		int j = 0;
 		mapChipXSize = x;
 		mapChipZSize = z;
-		List<GameObject> obj = new List<GameObject>();
+		List<GameObject> chipObjects = new List<GameObject>();
 		for(i = 0;i < mapChipXSize;i++)
 		{
 			for(j = 0;j < mapChipZSize;j++)
 			{
-				GameObject obj2 = GameObject.Instantiate(Resources.Load("MapChip/9000/Prefabs/mdl_bg_9000000" + ((i + j) % 2)), new Vector3((float)((i - 0.5f * (mapChipXSize - 1)) * meter), 0f, (float)((j - 0.5f * (mapChipZSize - 1)) * meter)), Quaternion.identity) as GameObject;
-				obj2.transform.parent = base.transform;
-				obj.Add(obj2);
+				GameObject chipObject = GameObject.Instantiate(Resources.Load("MapChip/9000/Prefabs/mdl_bg_9000000" + ((i + j) % 2)), new Vector3((float)((i - 0.5f * (mapChipXSize - 1)) * meter), 0f, (float)((j - 0.5f * (mapChipZSize - 1)) * meter)), Quaternion.identity) as GameObject;
+				chipObject.transform.parent = base.transform;
+				chipObjects.Add(chipObject);
 			}
 		}
 		this.CombineMeshs(base.gameObject, false);
-		List<GameObject> destroyList = obj;
 		if(FieldModel.frp == null)
 		{
-			FieldModel.frp = delegate(GameObject obj2)
+			FieldModel.frp = delegate(GameObject chipObject)
 			{
-				if(obj2.GetComponent<MeshFilter>() != null)
+				if(chipObject.GetComponent<MeshFilter>() != null)
 				{
-					Mesh sharedMesh = obj2.GetComponent<MeshFilter>().sharedMesh;
-					if(sharedMesh != null) obj2.GetComponent<MeshFilter>().sharedMesh = null;
+					Mesh sharedMesh = chipObject.GetComponent<MeshFilter>().sharedMesh;
+					if(sharedMesh != null) chipObject.GetComponent<MeshFilter>().sharedMesh = null;
 				}
-				UnityEngine.GameObject.DestroyImmediate(obj2);
+				UnityEngine.GameObject.DestroyImmediate(chipObject);
 			};
 		}
-		destroyList.ForEach(FieldModel.frp);
+		chipObjects.ForEach(FieldModel.frp);
 		Util.GCCollect();
 		BoxCollider boxCollider = base.gameObject.AddComponent<BoxCollider>();
 		boxCollider.size = new Vector3((float)(mapChipXSize * meter * 2 * 2), 1f, (float)(mapChipZSize * meter * 2 * 2));
