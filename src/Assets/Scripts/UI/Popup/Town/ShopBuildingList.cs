@@ -113,8 +113,8 @@ public class ShopBuildingList : MonoBehaviour
 				}
 				else
 				{
-					GameObject obj1 = (GameObject)Instantiate(listItemPrefab, transform.position, transform.rotation);
-					ShopBuildingListItem item = obj1.GetComponent<ShopBuildingListItem>();
+					GameObject itemObject = (GameObject)Instantiate(listItemPrefab, transform.position, transform.rotation);
+					ShopBuildingListItem item = itemObject.GetComponent<ShopBuildingListItem>();
 					item.transform.parent = listPanel.transform;
 					item.transform.localScale = Vector3.one;
 					item.Setup(building, category, param.sortId, onNotify);
@@ -183,17 +183,17 @@ public class ShopBuildingList : MonoBehaviour
 					}
 
 					int idx = itemList.Count;
-					GameObject obj1 = (GameObject)Instantiate(listItemPrefab, transform.position, transform.rotation);
-					ShopBuildingListItem item1 = obj1.GetComponent<ShopBuildingListItem>();
-					item1.transform.parent = listPanel.transform;
-					item1.transform.localPosition = new Vector3(0, listPanel.height * 0.5f + listPanel.baseClipRegion.y - listItemHeight * idx, 0);
-					item1.DispPosMax = listPanel.height * 0.5f + listPanel.baseClipRegion.y;
-					item1.DispPosMin = item1.DispPosMax - listPanel.height;
-					item1.transform.localScale = Vector3.one;
-					item1.name = param.bId.ToString();
-					item1.Setup(param.bId, category, onNotify);
+					GameObject itemObject = (GameObject)Instantiate(listItemPrefab, transform.position, transform.rotation);
+					ShopBuildingListItem item = itemObject.GetComponent<ShopBuildingListItem>();
+					item.transform.parent = listPanel.transform;
+					item.transform.localPosition = new Vector3(0, listPanel.height * 0.5f + listPanel.baseClipRegion.y - listItemHeight * idx, 0);
+					item.DispPosMax = listPanel.height * 0.5f + listPanel.baseClipRegion.y;
+					item.DispPosMin = item.DispPosMax - listPanel.height;
+					item.transform.localScale = Vector3.one;
+					item.name = param.bId.ToString();
+					item.Setup(param.bId, category, onNotify);
 
-					itemList.Add(item1);
+					itemList.Add(item);
 
 				}
 			}
