@@ -73,21 +73,21 @@ public class UI_AccessorySortList : MonoBehaviour
 		m_FilterTypes = new List<ConfigModel.Param.FilterTypeAccessory>(defaultFilterTypes);
 		m_SelectedSkillFilterIds = new List<int>(defaultPassiveSkillFilterIds);
 		m_OnClose = onClose;
-		Transform[] childButtons = GetChildButtons(m_SortButtonsRoot);
-		foreach (Transform transform in childButtons)
+		Transform[] sortButtons = GetChildButtons(m_SortButtonsRoot);
+		foreach (Transform sortButton in sortButtons)
 		{
-			if (transform.name == "Button Sort " + m_SortType)
+			if (sortButton.name == "Button Sort " + m_SortType)
 			{
-				m_SpriteCursorType.transform.localPosition = m_SortButtonsRoot.localPosition + transform.localPosition;
+				m_SpriteCursorType.transform.localPosition = m_SortButtonsRoot.localPosition + sortButton.localPosition;
 			}
 		}
-		Transform[] childButtons2 = GetChildButtons(m_FilterButtonsRoot);
-		foreach (Transform transform2 in childButtons2)
+		Transform[] filterButtons = GetChildButtons(m_FilterButtonsRoot);
+		foreach (Transform filterButton in filterButtons)
 		{
-			string input = transform2.name.Replace("Button Filter ", string.Empty);
+			string input = filterButton.name.Replace("Button Filter ", string.Empty);
 			ConfigModel.Param.FilterTypeAccessory result = (ConfigModel.Param.FilterTypeAccessory)Enum.Parse(typeof(ConfigModel.Param.FilterTypeAccessory), input);
-			SetFilterButton(transform2.gameObject, !m_FilterTypes.Contains(result));
-			transform2.gameObject.SetActive(true);
+			SetFilterButton(filterButton.gameObject, !m_FilterTypes.Contains(result));
+			filterButton.gameObject.SetActive(true);
 		}
 		SetAllSkillFilterButtons();
 		switch (m_SortOrder)
@@ -205,13 +205,13 @@ public class UI_AccessorySortList : MonoBehaviour
 		}
 	}
 
-	private void SetFilterButton(GameObject buttonObj, bool flag)
+	private void SetFilterButton(GameObject buttonObj, bool isOn)
 	{
 		foreach (Transform item in buttonObj.transform)
 		{
 			if (item.name == "Label OFF")
 			{
-				item.gameObject.SetActive(!flag);
+				item.gameObject.SetActive(!isOn);
 			}
 		}
 	}
@@ -377,11 +377,11 @@ public class UI_AccessorySortList : MonoBehaviour
 
 	private Transform[] GetChildButtons(Transform parent)
 	{
-		Transform[] array = new Transform[parent.childCount];
+		Transform[] childButtons = new Transform[parent.childCount];
 		for (int i = 0; i < parent.childCount; i++)
 		{
-			array[i] = parent.GetChild(i);
+			childButtons[i] = parent.GetChild(i);
 		}
-		return array;
+		return childButtons;
 	}
 }
