@@ -259,19 +259,18 @@ public class TownEvolMenu : MonoBehaviour
         var sortFavoriteFunc = getFavoriteSortFunc(SortType);
         var sortForseFunc = getSortForeceFunc(SortType);
 
-        IOrderedEnumerable<UnitModel.Param> list1 = null;
+        IOrderedEnumerable<UnitModel.Param> orderedList = null;
         if (SortOrder == ConfigModel.Param.SortOrder.Asc)
         {
-            list1 = list.Where(u => FilterCard(u.Card)).OrderBy(u => sortFavoriteFunc(u)).ThenBy(u => sortFunc(u));
+            orderedList = list.Where(u => FilterCard(u.Card)).OrderBy(u => sortFavoriteFunc(u)).ThenBy(u => sortFunc(u));
         }
         else
         {
-            list1 = list.Where(u => FilterCard(u.Card)).OrderBy(u => sortFavoriteFunc(u)).ThenByDescending(u => sortFunc(u));
+            orderedList = list.Where(u => FilterCard(u.Card)).OrderBy(u => sortFavoriteFunc(u)).ThenByDescending(u => sortFunc(u));
         }
 
-        IOrderedEnumerable<UnitModel.Param> list2 = list1.ToList().Where(u => FilterCard(u.Card)).OrderBy(u => sortForseFunc(u)).ThenBy(u => sortForseFunc(u));
-        var sorted = list2.Select(o => o.Card).ToList();
-        return sorted;
+        IOrderedEnumerable<UnitModel.Param> forceOrderedList = orderedList.ToList().Where(u => FilterCard(u.Card)).OrderBy(u => sortForseFunc(u)).ThenBy(u => sortForseFunc(u));
+        return forceOrderedList.Select(o => o.Card).ToList();
     }
 
     private void Close(bool isReOpen)
