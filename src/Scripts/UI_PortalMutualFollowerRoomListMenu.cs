@@ -120,9 +120,9 @@ public class UI_PortalMutualFollowerRoomListMenu : MonoBehaviour
 			}
 
 			item.Setup(HelpersInfo[i], LobbiesInfo[i]);
-			item.m_OnButton = delegate(UI_PortalMutualFollowerRoomListItem item2)
+			item.m_OnButton = delegate(UI_PortalMutualFollowerRoomListItem selectedItem)
 			{
-				Portal.IntoRoomWithInviteCode(item2.LobbyInfo.inviteCode, delegate(){
+				Portal.IntoRoomWithInviteCode(selectedItem.LobbyInfo.inviteCode, delegate(){
 					Portal.ChangePlace(UI_Portal_Old.Place.MutualFollowerRoom);
 				});
 

@@ -222,17 +222,17 @@ public class UI_AreaWalkDropItem : MonoBehaviour
 	{
 		okButton.GetComponent<UIButtonMessage>().enabled = false;
 		int i = 0;
-		foreach(var obj2 in itemList)
+		foreach(var itemObject in itemList)
 		{
 			Vector3 offset = Vector3.up * (menu_offset_y * i + menu_pos_y);
 			i++;
 			if(i == itemList.Count)
 			{
-				iTween.MoveTo(obj2, iTween.Hash("position", offset - Vector3.right * 800.0f, "islocal", true, "time", 0.5f, "oncomplete", "OnCompleteTalkReadResultRemove", "oncompletetarget", this.gameObject));
+				iTween.MoveTo(itemObject, iTween.Hash("position", offset - Vector3.right * 800.0f, "islocal", true, "time", 0.5f, "oncomplete", "OnCompleteTalkReadResultRemove", "oncompletetarget", this.gameObject));
 			}
 			else
 			{
-				iTween.MoveTo(obj2, iTween.Hash("position", offset - Vector3.right * 800.0f, "islocal", true, "time", 0.5f));
+				iTween.MoveTo(itemObject, iTween.Hash("position", offset - Vector3.right * 800.0f, "islocal", true, "time", 0.5f));
 			}
 		}
 		iTween.ScaleTo(okButton.gameObject, iTween.Hash("scale",Vector3.zero, "time",0.5f));
