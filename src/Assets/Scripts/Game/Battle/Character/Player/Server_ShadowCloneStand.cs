@@ -1122,12 +1122,12 @@ public class ShadowCloneStand : MonoBehaviour {
             return;
         }
 
-        int tmp = GetCurrentSpecialActionDataIndex();
-        if( IsWaitBerserkerLoop( tmp ) == true ) {
+        int specialActionDataIndex = GetCurrentSpecialActionDataIndex();
+        if( IsWaitBerserkerLoop( specialActionDataIndex ) == true ) {
             this.waitPreBerserkerEnd = true;
             return;
         }
-        this.nowSpecialAttack = tmp;
+        this.nowSpecialAttack = specialActionDataIndex;
         if( this.nowSpecialAttack != INVALID_SP_ACTION_DATA ) {
             //特殊行動
             if( bulletControllerOne != null || bulletControllerTwo != null ) {
