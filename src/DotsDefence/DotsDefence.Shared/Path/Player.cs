@@ -991,8 +991,8 @@ public float ActionSkillDamageRate { get; set; }
 
             if (statusShadow != null || statusNormalAttack != null || statusMode != null || statusSuperParamUp != null || statusShadowDownClear != null)
             {
-                Refer.ElementType temp = (Refer.ElementType)hit.elem;
-                if (temp != 0) return temp;
+                Refer.ElementType hitElement = (Refer.ElementType)hit.elem;
+                if (hitElement != 0) return hitElement;
             }
         }
 
