@@ -47,8 +47,8 @@ public class CharacterStatusCounterHeal : CharacterStatusGoodStatus
 	//エフェクト時間取得
 	protected override float GetEffectTime()
 	{
-		float a = GetEffectTime( true );
-		return owner.GetBuffTime( a );
+		float time = GetEffectTime( true );
+		return owner.GetBuffTime( time );
 	}
 
 
