@@ -494,25 +494,25 @@ public class StageManagerStateStageClear : StageManagerStateBase
 				this.step = StageManagerStateStageClear.Step.In;
 				Singleton<InGameManager>.I.virtualStick.gameObject.SetActive(false);
 				Singleton<InGameManager>.I.InGameUI.gameObject.SetActive(false);
-				using (List<Character>.Enumerator enumerator2 = Singleton<CharacterManager>.I.GetFriends(null).GetEnumerator())
+				using (List<Character>.Enumerator enumerator = Singleton<CharacterManager>.I.GetFriends(null).GetEnumerator())
 				{
-					while (enumerator2.MoveNext())
+					while (enumerator.MoveNext())
 					{
-						Character current2 = enumerator2.Current;
-						current2.SetActiveUIName(false);
-						if (null != current2.controller)
+						Character current = enumerator.Current;
+						current.SetActiveUIName(false);
+						if (null != current.controller)
 						{
 							UserController userController = this.appearlChara.controller as UserController;
 							if (userController != null)
 							{
 								userController.ResetCharge(false);
 							}
-							UnityEngine.Object.Destroy(current2.controller);
-							current2.controller = null;
+							UnityEngine.Object.Destroy(current.controller);
+							current.controller = null;
 						}
-						if (!current2.IsDead())
+						if (!current.IsDead())
 						{
-							current2.Idle(false);
+							current.Idle(false);
 						}
 					}
 				}
@@ -523,31 +523,31 @@ public class StageManagerStateStageClear : StageManagerStateBase
 		case StageManagerStateStageClear.Step.In:
 			if (!Singleton<InGameManager>.I.IsPlayingLogo() && this.isCoopWaitComplete)
 			{
-				using (List<Character>.Enumerator enumerator3 = Singleton<CharacterManager>.I.GetCharas().GetEnumerator())
+				using (List<Character>.Enumerator enumerator = Singleton<CharacterManager>.I.GetCharas().GetEnumerator())
 				{
-					while (enumerator3.MoveNext())
+					while (enumerator.MoveNext())
 					{
-						Character current3 = enumerator3.Current;
-						if (!(null == current3))
+						Character current = enumerator.Current;
+						if (!(null == current))
 						{
-							current3.RemoveAllBullets(false);
+							current.RemoveAllBullets(false);
 						}
 					}
 				}
-				List<StageObject> stageObjects2 = new List<StageObject>(Singleton<StageManager>.I.stageObjects);
-				using (List<StageObject>.Enumerator enumerator4 = stageObjects2.GetEnumerator())
+				List<StageObject> stageObjects = new List<StageObject>(Singleton<StageManager>.I.stageObjects);
+				using (List<StageObject>.Enumerator enumerator = stageObjects.GetEnumerator())
 				{
-					while (enumerator4.MoveNext())
+					while (enumerator.MoveNext())
 					{
-						StageObject current4 = enumerator4.Current;
-						PlacementObject placementObject2 = current4 as PlacementObject;
-						if (!(null == placementObject2))
+						StageObject current = enumerator.Current;
+						PlacementObject placementObject = current as PlacementObject;
+						if (!(null == placementObject))
 						{
-							if (placementObject2.IsBreakTarget || placementObject2.IsDefenceTarget)
+							if (placementObject.IsBreakTarget || placementObject.IsDefenceTarget)
 							{
-								if (placementObject2.IsStageClearDestory)
+								if (placementObject.IsStageClearDestory)
 								{
-									Singleton<StageManager>.I.DestroyObject(placementObject2);
+									Singleton<StageManager>.I.DestroyObject(placementObject);
 								}
 							}
 						}
