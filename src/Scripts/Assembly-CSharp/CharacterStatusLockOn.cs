@@ -36,7 +36,7 @@ public class CharacterStatusLockOn : CharacterStatus
 		this.playEffect = hit.num0;
 		this.attackCount = hit.num1;
 		base.Setup(owner, hit, this.playEffect);
-		this.statusId = 230;
+		this.statusId = (int)Refer.Status.LockOn;
 	}
 
 	protected override float GetEffectTime()

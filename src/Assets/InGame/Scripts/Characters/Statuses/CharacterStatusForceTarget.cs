@@ -15,7 +15,7 @@ public class CharacterStatusForceTarget : CharacterStatus
 		}
 		base.Setup(owner, hit, Effect);
 
-		this.statusId = 47;
+		this.statusId = (int)Refer.Status.ForceTarget;
 
 		foreach (Character enemy in Singleton<CharacterManager>.I.GetEnemies(false))
 		{

@@ -7,7 +7,7 @@ public class CharacterStatusBlockParam : CharacterStatus
 
 	public override void Setup( Character owner, AttackTable.HitData hit )
 	{
-		statusId = 264;
+		statusId = (int)Refer.Status.BlockParam;
 
 		// 無効化するStatusを登録しておく.
 		if(AttackTable.Datas.ContainsKey(hit.attackId))

@@ -8,7 +8,7 @@ public class CharacterStatusCarryingStyleChange : CharacterStatusCarrying
 
 	public override void Setup(Character owner, AttackTable.HitData hit)
 	{
-		statusId = 153;
+		statusId = (int)Refer.Status.CarryingStyleChange;
 		carryingStyleId = hit.num0;
 
 		int effectId = 0;

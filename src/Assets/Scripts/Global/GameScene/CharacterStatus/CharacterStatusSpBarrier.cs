@@ -21,7 +21,7 @@ public class CharacterStatusSpBarrier : CharacterStatusDamageBarrierBase
     {
         hitCount = -1;
 
-        statusId = 167;
+        statusId = (int)Refer.Status.SpDamageBarrier;
         esn = 1493;
         if (hit.num2 > 0)
         {
