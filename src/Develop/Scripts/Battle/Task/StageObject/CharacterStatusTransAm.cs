@@ -24,7 +24,7 @@ public class CharacterStatusTransAm : CharacterStatusSpaceTimeEffectBase
         poisonDamageValue = Mathf.Max(1, poisonDamageValue);
 
         base.Setup(owner, hit, m_effectId);
-        this.statusId = (int)Refer.Status.TranAmSytem;
+        this.statusId = (int)Refer.Status.TransAmSystem;
         spaceTimer = 0;
 
 
