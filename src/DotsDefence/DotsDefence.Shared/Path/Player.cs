@@ -953,7 +953,7 @@ public float ActionSkillDamageRate { get; set; }
         if (isActionSkill && hit != null)
         {
             bool ignoreReserverElement = !Singleton<CoopManager>.I.IsCoop2p && PlayerSlotNo == 4 && !Singleton<InGameManager>.I.IsAllPlayableModeAI();
-            if (hit != null && hit.effect == 221 && !ignoreReserverElement)
+            if (hit != null && hit.effect == (int)Refer.Status.UseReserverElement && !ignoreReserverElement)
             {
                 int reserverElement = GetReserverElement(hit.num0);
                 if (reserverElement == -1)
@@ -1015,7 +1015,7 @@ public float ActionSkillDamageRate { get; set; }
         if (isActionSkill)
         {
             bool ignoreReserverElement = !Singleton<CoopManager>.I.IsCoop2p && PlayerSlotNo == 4 && !Singleton<InGameManager>.I.IsAllPlayableModeAI();
-            if (hit != null && hit.effect == 221 && !ignoreReserverElement)
+            if (hit != null && hit.effect == (int)Refer.Status.UseReserverElement && !ignoreReserverElement)
             {
                 return GetReserverElementAttack(hit.num0, addAttack);
             }
