@@ -131,8 +131,8 @@ public class Monster_2028 : BossMonster
 	{
 	}
 
-	private static int GetDamageEffectId(int val2)
+	private static int GetDamageEffectId(int effectId)
 	{
-		return (val2 > 0) ? val2 : 2138;
+		return (effectId > 0) ? effectId : 2138;
 	}
 }
