@@ -36,7 +36,7 @@ public class PropagationBullet : PenetrateWallButEnemyBulletController
 	public override void Setup(GlobalDataManager.ProjectileWeapon weaponData, Transform startTransform)
 	{
 		base.Setup(weaponData, startTransform);
-		AttackCollision ac = this.gameObject.AddComponent<AttackCollision>() as AttackCollision;
+		AttackCollision ac = this.gameObject.AddComponent<AttackCollision>();
 		this.attackCollision = ac;
 		SetupShootAttackCollision(this.shooter, weaponData.lifeTime, m_hitData, m_NowAttackValue, this.Shooter.Hit);
 		//計算用のダメージ情報を作成
