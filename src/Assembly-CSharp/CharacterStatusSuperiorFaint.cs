@@ -11,12 +11,12 @@ public class CharacterStatusSuperiorFaint : CharacterStatus
         {
             return;
         }
-        int effectTime = pHit.num2;
-        if ( effectTime <= 0)
+        int faintEffectId = pHit.num2;
+        if ( faintEffectId <= 0)
         {
-            effectTime = 25;
+            faintEffectId = 25;
         }
-        base.Setup(pOwner, pHit, effectTime );
+        base.Setup(pOwner, pHit, faintEffectId );
 
         this.statusId = (int)Refer.Status.SuperiorFaint;
         this.timer   *= 1.0f + this.badStatusTimeUpRate;
