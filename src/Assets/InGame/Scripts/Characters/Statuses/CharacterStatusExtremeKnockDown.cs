@@ -27,7 +27,7 @@ public class CharacterStatusExtremeKnockDown : CharacterStatus
 
 	protected override void UpdateTimer()
 	{
-		if (this.owner.StateContext.CurrentState == null || this.owner.StateContext.CurrentState.GetID() != 38)
+		if (this.owner.StateContext.CurrentState == null || this.owner.StateContext.CurrentState.GetID() != (int)Character.StateID.ExtremeKnockDown)
 		{
 			this.OnTimeupStatus();
 		}
