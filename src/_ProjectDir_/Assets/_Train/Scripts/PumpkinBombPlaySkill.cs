@@ -63,7 +63,7 @@ public class PumpkinBombPlaySkill : PumpkinBombHeal
         }
 
         if( Singleton<StageManager>.IsValid() ) {
-            if( Singleton<StageManager>.I.StateContext.CurrentState.GetID() != 3 ) {
+            if( Singleton<StageManager>.I.StateContext.CurrentState.GetID() != (int)StageManager.StateID.Playing ) {
                 return false;
             }
         }
