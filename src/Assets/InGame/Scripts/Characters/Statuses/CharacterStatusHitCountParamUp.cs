@@ -8,7 +8,7 @@ public class CharacterStatusHitCountParamUp : CharacterStatusLevelupParamUp
 
 	protected override int GetStatusId()
 	{
-		return 278;
+		return (int)Refer.Status.HitCountParamUp;
 	}
 
 	public override void Setup(Character owner, AttackTable.HitData hit)

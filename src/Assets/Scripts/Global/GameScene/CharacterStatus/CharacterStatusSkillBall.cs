@@ -17,7 +17,7 @@ public class CharacterStatusSkillBall : CharacterStatusSkillBallBase
 
     protected override int GetStatusId()
     {
-        return 192;
+        return (int)Refer.Status.SkillBall;
     }
 
     #region スキルイベント
