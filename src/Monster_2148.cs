@@ -55,13 +55,13 @@ public class Monster_2148 : BossMonster
 		{
 			return false;
 		}
-		Vector3 normalized = (attacker.myTransform.position - myTransform.position).normalized;
-		Vector3 rhs = myTransform.forward * -1f;
-		if (Vector3.Dot(normalized, rhs) <= 0f)
+		Vector3 toAttacker = (attacker.myTransform.position - myTransform.position).normalized;
+		Vector3 backward = myTransform.forward * -1f;
+		if (Vector3.Dot(toAttacker, backward) <= 0f)
 		{
 			return false;
 		}
-		float hitAngle = Vector3.Angle(rhs, normalized);
+		float hitAngle = Vector3.Angle(backward, toAttacker);
 		if (hitAngle > diffenceAngle)
 		{
 			return false;
