@@ -178,11 +178,11 @@ public class PushableCarryableObjectDispModel : PushableCarryableObjectBase
 		}
 		if (myTransform.parent == attach_parent_last)
 		{
-			Vector3 one = Vector3.one;
-			one.x = 1f / attach_parent_last.localScale.x;
-			one.y = 1f / attach_parent_last.localScale.y;
-			one.z = 1f / attach_parent_last.localScale.z;
-			myTransform.localScale = Vector3.Scale(one, defaultScale) * attach_offset_scale;
+			Vector3 inverseParentScale = Vector3.one;
+			inverseParentScale.x = 1f / attach_parent_last.localScale.x;
+			inverseParentScale.y = 1f / attach_parent_last.localScale.y;
+			inverseParentScale.z = 1f / attach_parent_last.localScale.z;
+			myTransform.localScale = Vector3.Scale(inverseParentScale, defaultScale) * attach_offset_scale;
 			if (CurrentStateId == StateID.Carryed)
 			{
 				MoveTransformPosition = attach_parent_last.position;
