@@ -573,8 +573,8 @@ public class StageManagerStateStageClear : StageManagerStateBase
 						this.appearlChara.Idle(false);
 					}
 					this.appearlChara.myTransform.position = transform.position + transform.right * 5f;
-					Vector3 normalized = (transform.position - this.appearlChara.myTransform.position).normalized;
-					this.appearlChara.TargetRotate = Quaternion.LookRotation(normalized, Vector3.up);
+					Vector3 lookDirection = (transform.position - this.appearlChara.myTransform.position).normalized;
+					this.appearlChara.TargetRotate = Quaternion.LookRotation(lookDirection, Vector3.up);
 					this.appearlChara.myTransform.rotation = this.appearlChara.TargetRotate;
 					this.appearlChara.PlayMotionRun();
 					this.timer = 0f;
