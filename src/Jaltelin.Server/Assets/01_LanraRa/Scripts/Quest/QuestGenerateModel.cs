@@ -3047,8 +3047,8 @@ public class QuestGenerateModel : BaseModel
 					return new int[] { num0 };
 				case 205:
 					{
-						int num = Mathf.Max(1, this.val);
-						int[] t = new int[ num ];
+						int idCount = Mathf.Max(1, this.val);
+						int[] t = new int[ idCount ];
 						for (int i = 0; i < t.Length; ++i)
 						{
 							t[i] = num0 + i;
