@@ -25,14 +25,14 @@ public class Monster_2028 : BossMonster
 	public override void SetHitMode(bool bHit)
 	{
 		base.SetHitMode(bHit);
-		Transform transform = SearchTransform("Root");
+		Transform rootBone = SearchTransform("Root");
 		if (bHit)
 		{
-			transform.gameObject.layer = LayerMask.NameToLayer("Monster");
+			rootBone.gameObject.layer = LayerMask.NameToLayer("Monster");
 		}
 		else
 		{
-			transform.gameObject.layer = LayerMask.NameToLayer("CharacterIgnore");
+			rootBone.gameObject.layer = LayerMask.NameToLayer("CharacterIgnore");
 		}
 	}
 
@@ -80,10 +80,10 @@ public class Monster_2028 : BossMonster
 			parentMonster = (Singleton<CharacterManager>.I.GetEnemiesFromGroup(base.GroupID).Find((Character o) => o.stageEnemyData == parentEnemy) as Monster);
 			if (null != parentMonster)
 			{
-				Transform transform = parentMonster.SearchTransform("Tail3_pos");
-				if (null != transform)
+				Transform tailTransform = parentMonster.SearchTransform("Tail3_pos");
+				if (null != tailTransform)
 				{
-					base.myTransform.parent = transform;
+					base.myTransform.parent = tailTransform;
 					base.myTransform.localPosition = Vector3.zero;
 					base.myTransform.localRotation = Quaternion.identity;
 				}
