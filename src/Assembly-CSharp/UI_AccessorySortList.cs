@@ -257,11 +257,11 @@ public class UI_AccessorySortList : MonoBehaviour
 			}
 			else
 			{
-				GameObject gameObject = (GameObject)UnityEngine.Object.Instantiate(m_SkillMenu_ItemPrefab);
-				gameObject.transform.SetParent(m_SkillMenu_ListItemRoot.transform);
-				gameObject.transform.rotation = Quaternion.identity;
-				gameObject.transform.localScale = Vector3.one;
-				listItem = gameObject.GetComponent<UI_AccessoryPassiveSkillListItem>();
+				GameObject itemObject = (GameObject)UnityEngine.Object.Instantiate(m_SkillMenu_ItemPrefab);
+				itemObject.transform.SetParent(m_SkillMenu_ListItemRoot.transform);
+				itemObject.transform.rotation = Quaternion.identity;
+				itemObject.transform.localScale = Vector3.one;
+				listItem = itemObject.GetComponent<UI_AccessoryPassiveSkillListItem>();
 				listItem.Init(OnSelectSkill);
 				m_SkillListItems.Add(listItem);
 			}
@@ -300,13 +300,13 @@ public class UI_AccessorySortList : MonoBehaviour
 		int index = 0;
 		while (index < childButtons.Length)
 		{
-			Transform transform = childButtons[index];
-			if (!(transform.name == buttonName))
+			Transform skillButton = childButtons[index];
+			if (!(skillButton.name == buttonName))
 			{
 				index++;
 				continue;
 			}
-			SetSkillFilterButton(transform, GetSkillFilterMode(m_SkillMenu_GroupId));
+			SetSkillFilterButton(skillButton, GetSkillFilterMode(m_SkillMenu_GroupId));
 			break;
 		}
 		m_SkillMenu.SetActive(false);
