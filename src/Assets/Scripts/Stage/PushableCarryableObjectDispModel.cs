@@ -129,10 +129,10 @@ public class PushableCarryableObjectDispModel : PushableCarryableObjectBase
 			Player player = (Player)Singleton<StageManager>.I.GetStageObject(m_carryPlayerId);
 			if (null != player)
 			{
-				Transform transform = player.SearchTransform(attach_target_name, false);
-				if (transform != null)
+				Transform attachTarget = player.SearchTransform(attach_target_name, false);
+				if (attachTarget != null)
 				{
-					myTransform.parent = (attach_parent_last = transform);
+					myTransform.parent = (attach_parent_last = attachTarget);
 					myTransform.localPosition = attach_offset_pos;
 					myTransform.localRotation = Quaternion.Euler(attach_offset_rot);
 					myTransform.localScale = defaultScale * attach_offset_scale;
