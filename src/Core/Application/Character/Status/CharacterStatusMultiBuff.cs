@@ -277,15 +277,15 @@ public class CharacterStatusMultiBuff : ComparableStatus
 		for (int j = 0; j < effectCount; j++)
 		{
 			int effectNo = j + 1;
-			Transform transform = owner.SearchTransform("Effect" + effectNo + "_pos");
-			if (!(transform != null))
+			Transform effectParent = owner.SearchTransform("Effect" + effectNo + "_pos");
+			if (!(effectParent != null))
 			{
 				continue;
 			}
-			EffectController effectController = Singleton<EffectManager>.I.Create(id + effectNo, transform);
+			EffectController effectController = Singleton<EffectManager>.I.Create(id + effectNo, effectParent);
 			if (effectController != null)
 			{
-				effectController.Parent = transform;
+				effectController.Parent = effectParent;
 				effectController.LocalPosition = Vector3.zero;
 				effectController.LocalScale = Vector3.one;
 				optionalEffects.Add(effectController);
