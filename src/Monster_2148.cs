@@ -77,8 +77,8 @@ public class Monster_2148 : BossMonster
 	protected override void Start()
 	{
 		base.Start();
-		GameObject gameObject = new GameObject("CatchBulletSpawnLocation");
-		catchBulletSpawnTrans = gameObject.transform;
+		GameObject spawnLocation = new GameObject("CatchBulletSpawnLocation");
+		catchBulletSpawnTrans = spawnLocation.transform;
 		SetAvoidInstantDeathTargetHp(1);
 		isModeChange = false;
 	}
