@@ -566,14 +566,14 @@ public class StageManagerStateStageClear : StageManagerStateBase
 				if (this.compMissionVariety == 6)
 				{
 					this.stepDown.gameObject.SetActive(true);
-					Transform transform = this.stepDown.transform;
+					Transform stepDownTransform = this.stepDown.transform;
 					if (this.appearlChara.IsDead() && this.appearlChara.Hp == 0)
 					{
 						this.appearlChara.Hp = 1;
 						this.appearlChara.Idle(false);
 					}
-					this.appearlChara.myTransform.position = transform.position + transform.right * 5f;
-					Vector3 lookDirection = (transform.position - this.appearlChara.myTransform.position).normalized;
+					this.appearlChara.myTransform.position = stepDownTransform.position + stepDownTransform.right * 5f;
+					Vector3 lookDirection = (stepDownTransform.position - this.appearlChara.myTransform.position).normalized;
 					this.appearlChara.TargetRotate = Quaternion.LookRotation(lookDirection, Vector3.up);
 					this.appearlChara.myTransform.rotation = this.appearlChara.TargetRotate;
 					this.appearlChara.PlayMotionRun();
@@ -644,10 +644,10 @@ public class StageManagerStateStageClear : StageManagerStateBase
 						if (cameraAsset != null)
 						{
 							this.cameraAnimePlayer = Singleton<CameraManager>.I.CameraAnimationAddComponentWithRoot3D<CameraAnimePlayer>();
-							GameObject gameObject = (GameObject)UnityEngine.Object.Instantiate(cameraAsset);
-							gameObject.transform.parent = this.appearlChara.myTransform;
+							GameObject cameraObject = (GameObject)UnityEngine.Object.Instantiate(cameraAsset);
+							cameraObject.transform.parent = this.appearlChara.myTransform;
 							this.cameraAnimePlayer.IsAutoDestroy = false;
-							this.cameraAnimePlayer.SetAnim(gameObject);
+							this.cameraAnimePlayer.SetAnim(cameraObject);
 							this.cameraAnimePlayer.Play();
 						}
 					}
