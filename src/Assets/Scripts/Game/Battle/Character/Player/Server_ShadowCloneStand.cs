@@ -665,9 +665,9 @@ public class ShadowCloneStand : MonoBehaviour {
 
         shootPos = standEffectController.transform.FindChild( "ShootPos" );
 
-        var transform = standEffectController.transform.FindChild("majin");
-        if (transform != null) {
-            standAnimation = transform.GetComponent<Animation>();
+        var majinTransform = standEffectController.transform.FindChild("majin");
+        if (majinTransform != null) {
+            standAnimation = majinTransform.GetComponent<Animation>();
             this.animationClips = new string[standAnimation.GetClipCount()];
             int tmpCnt = 0;
             foreach( AnimationState animState in standAnimation ) {
