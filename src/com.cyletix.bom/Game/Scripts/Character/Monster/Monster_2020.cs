@@ -204,10 +204,10 @@ public class Monster_2020 : BossMonster
 	{
 		string boneName = (string)args[0];
 		float catchRange = (float)args[1];
-		Transform transform = SearchTransform(boneName);
-		if (!(transform == null))
+		Transform catchBone = SearchTransform(boneName);
+		if (!(catchBone == null))
 		{
-			SetCatchTransform(transform);
+			SetCatchTransform(catchBone);
 			Vector3 catchCenter = (myTransform.position + CatchTransform.position) * 0.5f;
 			List<Character> validFriends = Singleton<CharacterManager>.I.SearchValidFriends();
 			for (int i = 0; i < validFriends.Count; i++)
@@ -246,11 +246,11 @@ public class Monster_2020 : BossMonster
 		int attackId = (int)args[0];
 		string boneName = (string)args[1];
 		float stumpRange = (float)args[2];
-		Transform transform = SearchTransform(boneName);
+		Transform stumpBone = SearchTransform(boneName);
 		List<Character> hitTargets = new List<Character>();
-		if (null != transform)
+		if (null != stumpBone)
 		{
-			Vector3 stumpCenter = (myTransform.position + transform.position) * 0.5f;
+			Vector3 stumpCenter = (myTransform.position + stumpBone.position) * 0.5f;
 			Character[] catchCharacters = GetCatchCharacters();
 			List<Character> validFriends = Singleton<CharacterManager>.I.SearchValidFriends();
 			for (int i = 0; i < validFriends.Count; i++)
