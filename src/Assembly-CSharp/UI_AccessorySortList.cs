@@ -84,9 +84,9 @@ public class UI_AccessorySortList : MonoBehaviour
 		Transform[] filterButtons = GetChildButtons(m_FilterButtonsRoot);
 		foreach (Transform filterButton in filterButtons)
 		{
-			string input = filterButton.name.Replace("Button Filter ", string.Empty);
-			ConfigModel.Param.FilterTypeAccessory result = (ConfigModel.Param.FilterTypeAccessory)Enum.Parse(typeof(ConfigModel.Param.FilterTypeAccessory), input);
-			SetFilterButton(filterButton.gameObject, !m_FilterTypes.Contains(result));
+			string filterTypeName = filterButton.name.Replace("Button Filter ", string.Empty);
+			ConfigModel.Param.FilterTypeAccessory filterTypeAccessory = (ConfigModel.Param.FilterTypeAccessory)Enum.Parse(typeof(ConfigModel.Param.FilterTypeAccessory), filterTypeName);
+			SetFilterButton(filterButton.gameObject, !m_FilterTypes.Contains(filterTypeAccessory));
 			filterButton.gameObject.SetActive(true);
 		}
 		SetAllSkillFilterButtons();
@@ -183,16 +183,16 @@ public class UI_AccessorySortList : MonoBehaviour
 		}
 		if (buttonObj.name.Contains("Button Sort "))
 		{
-			string input = buttonObj.name.Replace("Button Sort ", string.Empty);
-			m_SortType = (ConfigModel.Param.SortTypeAccessory)Enum.Parse(typeof(ConfigModel.Param.SortTypeAccessory), input);
+			string sortTypeName = buttonObj.name.Replace("Button Sort ", string.Empty);
+			m_SortType = (ConfigModel.Param.SortTypeAccessory)Enum.Parse(typeof(ConfigModel.Param.SortTypeAccessory), sortTypeName);
 			m_SpriteCursorType.transform.localPosition = m_SortButtonsRoot.localPosition + buttonObj.transform.localPosition;
 		}
 		if (!buttonObj.name.Contains("Button Filter "))
 		{
 			return;
 		}
-		string input2 = buttonObj.name.Replace("Button Filter ", string.Empty);
-		ConfigModel.Param.FilterTypeAccessory filterTypeAccessory = (ConfigModel.Param.FilterTypeAccessory)Enum.Parse(typeof(ConfigModel.Param.FilterTypeAccessory), input2);
+		string filterTypeName = buttonObj.name.Replace("Button Filter ", string.Empty);
+		ConfigModel.Param.FilterTypeAccessory filterTypeAccessory = (ConfigModel.Param.FilterTypeAccessory)Enum.Parse(typeof(ConfigModel.Param.FilterTypeAccessory), filterTypeName);
 		if (m_FilterTypes.Contains(filterTypeAccessory))
 		{
 			m_FilterTypes.Remove(filterTypeAccessory);
