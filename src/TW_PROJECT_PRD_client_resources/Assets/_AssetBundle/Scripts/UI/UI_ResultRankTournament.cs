@@ -101,16 +101,16 @@ public class UI_ResultRankTournament : UI_ResultTournament
 
 	public override List<string> GetPreLoadAssets()
 	{
-		List<string> list = new List<string>();
-		list.AddRange(base.GetPreLoadAssets());
-		list.Add(this.GetRankIconPath(this.m_scoreInfo.lastInfo.rank));
-		list.Add("Logo/Prefabs/Tournament/logo_get_reward.prefab");
+		List<string> assetPaths = new List<string>();
+		assetPaths.AddRange(base.GetPreLoadAssets());
+		assetPaths.Add(this.GetRankIconPath(this.m_scoreInfo.lastInfo.rank));
+		assetPaths.Add("Logo/Prefabs/Tournament/logo_get_reward.prefab");
 		for (int i = 0; i < this.m_scoreInfo.getRewards.Count; i++)
 		{
-			list.Add(this.GetRankIconPath(this.m_scoreInfo.getRewards[i].rank));
-			list.Add(this.GetRankLogoPath(this.m_scoreInfo.getRewards[i].rank));
+			assetPaths.Add(this.GetRankIconPath(this.m_scoreInfo.getRewards[i].rank));
+			assetPaths.Add(this.GetRankLogoPath(this.m_scoreInfo.getRewards[i].rank));
 		}
-		return list;
+		return assetPaths;
 	}
 
 	private string GetRankIconPath(int rank)
