@@ -359,26 +359,26 @@ public class UI_GachaWeaponResult : MonoBehaviour
 				int x2 = 360;
 				//文字があるもののみで座標を設定する
 				int validCount = weaponInfo.weaponSkillNameList.Count(label => !string.IsNullOrEmpty(label.text));
-				var l = weaponInfo.weaponSkillNameList;
+				var skillNameLabels = weaponInfo.weaponSkillNameList;
 				switch (validCount)
 				{
 					case 1:
-						if (l[0] != null) l[0].transform.localPosition = new Vector3(x0, y0, 0);
+						if (skillNameLabels[0] != null) skillNameLabels[0].transform.localPosition = new Vector3(x0, y0, 0);
 						break;
 					case 2:
-						if (l[0] != null) l[0].transform.localPosition = new Vector3(x1, y0, 0);
-						if (l[1] != null) l[1].transform.localPosition = new Vector3(x2, y0, 0);
+						if (skillNameLabels[0] != null) skillNameLabels[0].transform.localPosition = new Vector3(x1, y0, 0);
+						if (skillNameLabels[1] != null) skillNameLabels[1].transform.localPosition = new Vector3(x2, y0, 0);
 						break;
 					case 3:
-						if (l[0] != null) l[0].transform.localPosition = new Vector3(x1, y1, 0);
-						if (l[1] != null) l[1].transform.localPosition = new Vector3(x2, y1, 0);
-						if (l[2] != null) l[2].transform.localPosition = new Vector3(x1, y2, 0);
+						if (skillNameLabels[0] != null) skillNameLabels[0].transform.localPosition = new Vector3(x1, y1, 0);
+						if (skillNameLabels[1] != null) skillNameLabels[1].transform.localPosition = new Vector3(x2, y1, 0);
+						if (skillNameLabels[2] != null) skillNameLabels[2].transform.localPosition = new Vector3(x1, y2, 0);
 						break;
 					case 4:
-						if (l[0] != null) l[0].transform.localPosition = new Vector3(x1, y1, 0);
-						if (l[1] != null) l[1].transform.localPosition = new Vector3(x2, y1, 0);
-						if (l[2] != null) l[2].transform.localPosition = new Vector3(x1, y2, 0);
-						if (l[3] != null) l[3].transform.localPosition = new Vector3(x2, y2, 0);
+						if (skillNameLabels[0] != null) skillNameLabels[0].transform.localPosition = new Vector3(x1, y1, 0);
+						if (skillNameLabels[1] != null) skillNameLabels[1].transform.localPosition = new Vector3(x2, y1, 0);
+						if (skillNameLabels[2] != null) skillNameLabels[2].transform.localPosition = new Vector3(x1, y2, 0);
+						if (skillNameLabels[3] != null) skillNameLabels[3].transform.localPosition = new Vector3(x2, y2, 0);
 						break;
 				}
 			}
@@ -463,11 +463,11 @@ public class UI_GachaWeaponResult : MonoBehaviour
 		DestroySimpleTalk( );
 
 		GameObject rsc = Resources.Load("UI/Prefabs/UI_SimpleTalk") as GameObject;
-		GameObject obj = Instantiate(rsc) as GameObject;
-		obj.transform.parent = parent.transform;
-		obj.transform.localScale = Vector3.one;
+		GameObject talkObject = Instantiate(rsc) as GameObject;
+		talkObject.transform.parent = parent.transform;
+		talkObject.transform.localScale = Vector3.one;
 
-		this.m_SimpleTalk = obj.GetComponent<UI_SimpleTalk>();
+		this.m_SimpleTalk = talkObject.GetComponent<UI_SimpleTalk>();
 
 		return this.m_SimpleTalk;
 	}
