@@ -104,11 +104,11 @@ public class UI_PortalMutualFollowerRoomListMenu : MonoBehaviour
 		float y = itemBaseHeight;
 		for(int i = 0; i < LobbiesInfo.Count; ++i)
 		{
-			GameObject obj = (GameObject)Instantiate (Resources.Load("UI/Prefabs/UI_PortalMutualFollowerRoomListItem"));
-			obj.transform.parent = itemRoot.transform;
-			obj.transform.localPosition = Vector3.up * y;
-			obj.transform.localScale = Vector3.one;		
-			UI_PortalMutualFollowerRoomListItem item = obj.GetComponent<UI_PortalMutualFollowerRoomListItem>();
+			GameObject itemObject = (GameObject)Instantiate (Resources.Load("UI/Prefabs/UI_PortalMutualFollowerRoomListItem"));
+			itemObject.transform.parent = itemRoot.transform;
+			itemObject.transform.localPosition = Vector3.up * y;
+			itemObject.transform.localScale = Vector3.one;		
+			UI_PortalMutualFollowerRoomListItem item = itemObject.GetComponent<UI_PortalMutualFollowerRoomListItem>();
 
 			if(CampaignIconNames != null && LobbiesInfo[i].campaignIcon != null)
 			{
@@ -128,7 +128,7 @@ public class UI_PortalMutualFollowerRoomListMenu : MonoBehaviour
 
 
 			};
-			itemList.Add (obj);
+			itemList.Add (itemObject);
 			y-= 160;
 		}
 		Util.ClearPanelScroll(itemRoot.GetComponent<UIPanel>(), Vector3.zero);

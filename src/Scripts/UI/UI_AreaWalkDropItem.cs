@@ -124,10 +124,10 @@ public class UI_AreaWalkDropItem : MonoBehaviour
 	/// <param name="item_param">Item_param.</param>
 	void GenerateMenuItem(AreaWalkDropItemModel.Reward item_param)
 	{
-		GameObject	obj	= Instantiate(Resources.Load("UI/Prefabs/UI_ResultRewardListItem")) as GameObject;
-		obj.transform.parent = transform;
-		Util.SetLayerInChildren(obj.transform, "SystemGUI");
-		UI_ResultRewardListItem	item = obj.GetComponent<UI_ResultRewardListItem>();
+		GameObject	itemObject	= Instantiate(Resources.Load("UI/Prefabs/UI_ResultRewardListItem")) as GameObject;
+		itemObject.transform.parent = transform;
+		Util.SetLayerInChildren(itemObject.transform, "SystemGUI");
+		UI_ResultRewardListItem	item = itemObject.GetComponent<UI_ResultRewardListItem>();
 		
 		item.transform.localScale = Vector3.one;
 		Vector3 offset = Vector3.up * (menu_offset_y * itemList.Count + menu_pos_y);
@@ -156,7 +156,7 @@ public class UI_AreaWalkDropItem : MonoBehaviour
 		
 		item.SetItem(data);
 		
-		itemList.Add(obj);
+		itemList.Add(itemObject);
 	}
 	
 	/// <summary>
@@ -200,10 +200,10 @@ public class UI_AreaWalkDropItem : MonoBehaviour
 	{
 		onCloseComplete = null;
 
-		foreach(var obj in itemList)
+		foreach(var itemObject in itemList)
 		{
-			iTween.Stop(obj);
-			Destroy(obj);
+			iTween.Stop(itemObject);
+			Destroy(itemObject);
 		}
 		itemList.Clear();
 
