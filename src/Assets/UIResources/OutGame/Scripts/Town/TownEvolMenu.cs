@@ -97,12 +97,12 @@ public class TownEvolMenu : MonoBehaviour
     {
         if (m_SortList == null)
         {
-            var obj = Instantiate(Resources.Load("UI/Prefabs/UI_UnitSortList")) as GameObject;
-            obj.transform.parent = m_FilterRoot;
-            obj.transform.localScale = Vector3.one;
-            obj.transform.localPosition = Vector3.zero;
-            Util.SetLayerInChildren(obj.transform, "SystemGUI");
-            m_SortList = obj.GetComponent<UI_UnitSortList>();
+            var sortListObject = Instantiate(Resources.Load("UI/Prefabs/UI_UnitSortList")) as GameObject;
+            sortListObject.transform.parent = m_FilterRoot;
+            sortListObject.transform.localScale = Vector3.one;
+            sortListObject.transform.localPosition = Vector3.zero;
+            Util.SetLayerInChildren(sortListObject.transform, "SystemGUI");
+            m_SortList = sortListObject.GetComponent<UI_UnitSortList>();
             m_SortList.gameObject.SetActive(false);
         }
 
@@ -313,8 +313,8 @@ public class TownEvolMenu : MonoBehaviour
         {
             var card = cardList[i];
 
-            var obj = Instantiate(m_ItemPrefab) as GameObject;
-            var item = obj.GetComponent<TownEvolMenuItem>();
+            var itemObject = Instantiate(m_ItemPrefab) as GameObject;
+            var item = itemObject.GetComponent<TownEvolMenuItem>();
             item.transform.SetParent(m_CharaListGrid.transform, false);
             item.Setup(card, this.OnStartAwakeOrMemory, this.OnOpenCharacterDetail);
             m_ItemList.Add(item);
