@@ -40,8 +40,8 @@ public partial class Player : Character
                 {
                     while (enumerator.MoveNext())
                     {
-                        UnitModel.Param param = enumerator.Current;
-                        if (param.Card.IsTribe(CharacterType))
+                        UnitModel.Param handUnit = enumerator.Current;
+                        if (handUnit.Card.IsTribe(CharacterType))
                         {
                             tribeCount++;
                         }
@@ -53,9 +53,9 @@ public partial class Player : Character
             {
                 return tribeCount;
             }
-            foreach (UnitModel.Param param2 in Singleton<CoopManager>.I.buddyInfo.UnitParams)
+            foreach (UnitModel.Param buddyUnit in Singleton<CoopManager>.I.buddyInfo.UnitParams)
             {
-                if (param2.Card.IsTribe(CharacterType))
+                if (buddyUnit.Card.IsTribe(CharacterType))
                 {
                     tribeCount++;
                 }
@@ -84,12 +84,12 @@ public partial class Player : Character
         }
         else
         {
-            using (List<UnitModel.Param>.Enumerator enumerator2 = Singleton<GlobalDataManager>.I.m_Player.CurrentDeck.HandUnits.GetEnumerator())
+            using (List<UnitModel.Param>.Enumerator enumerator = Singleton<GlobalDataManager>.I.m_Player.CurrentDeck.HandUnits.GetEnumerator())
             {
-                while (enumerator2.MoveNext())
+                while (enumerator.MoveNext())
                 {
-                    UnitModel.Param param3 = enumerator2.Current;
-                    if (param3.Card.IsTribe(CharacterType))
+                    UnitModel.Param handUnit = enumerator.Current;
+                    if (handUnit.Card.IsTribe(CharacterType))
                     {
                         tribeCount++;
                     }
@@ -216,8 +216,8 @@ public partial class Player : Character
             {
                 for (int j = 0; j < Singleton<GlobalDataManager>.I.m_Player.CurrentDeck.HandUnits.Count; j++)
                 {
-                    UnitModel.Param param2 = Singleton<GlobalDataManager>.I.m_Player.CurrentDeck.HandUnits[j];
-                    if (targets.Contains((int)param2.Card.WeaponType))
+                    UnitModel.Param handUnit = Singleton<GlobalDataManager>.I.m_Player.CurrentDeck.HandUnits[j];
+                    if (targets.Contains((int)handUnit.Card.WeaponType))
                     {
                         return true;
                     }
@@ -227,8 +227,8 @@ public partial class Player : Character
             {
                 for (int k = 0; k < Singleton<CoopManager>.I.buddyInfo.UnitParams.Length; k++)
                 {
-                    UnitModel.Param param3 = Singleton<CoopManager>.I.buddyInfo.UnitParams[k];
-                    if (targets.Contains((int)param3.Card.WeaponType))
+                    UnitModel.Param buddyUnit = Singleton<CoopManager>.I.buddyInfo.UnitParams[k];
+                    if (targets.Contains((int)buddyUnit.Card.WeaponType))
                     {
                         return true;
                     }
@@ -260,8 +260,8 @@ public partial class Player : Character
         {
             for (int m = 0; m < Singleton<GlobalDataManager>.I.m_Player.CurrentDeck.HandUnits.Count; m++)
             {
-                UnitModel.Param param4 = Singleton<GlobalDataManager>.I.m_Player.CurrentDeck.HandUnits[m];
-                if (targets.Contains((int)param4.Card.WeaponType))
+                UnitModel.Param handUnit = Singleton<GlobalDataManager>.I.m_Player.CurrentDeck.HandUnits[m];
+                if (targets.Contains((int)handUnit.Card.WeaponType))
                 {
                     return true;
                 }
@@ -475,13 +475,13 @@ public partial class Player : Character
         {
             if (null != this.EquipWeapon.model)
             {
-                Renderer[] componentsInChildren = this.EquipWeapon.model.GetComponentsInChildren<Renderer>();
-                foreach (Renderer item in componentsInChildren)
+                Renderer[] weaponRenderers = this.EquipWeapon.model.GetComponentsInChildren<Renderer>();
+                foreach (Renderer item in weaponRenderers)
                 {
                     this.toonRenderers.Remove(item);
                 }
-                MeshRenderer[] componentsInChildren2 = this.EquipWeapon.model.GetComponentsInChildren<MeshRenderer>();
-                foreach (MeshRenderer meshRenderer in componentsInChildren2)
+                MeshRenderer[] weaponMeshRenderers = this.EquipWeapon.model.GetComponentsInChildren<MeshRenderer>();
+                foreach (MeshRenderer meshRenderer in weaponMeshRenderers)
                 {
                     if (!Singleton<GraphicsManager>.I.IsToonRenderesMaterial(meshRenderer.sharedMaterial))
                     {
@@ -499,26 +499,26 @@ public partial class Player : Character
             }
             if (this.EquipWeapon.model2 != null)
             {
-                Renderer[] componentsInChildren3 = this.EquipWeapon.model2.GetComponentsInChildren<Renderer>();
-                foreach (Renderer item2 in componentsInChildren3)
+                Renderer[] weaponRenderers = this.EquipWeapon.model2.GetComponentsInChildren<Renderer>();
+                foreach (Renderer item in weaponRenderers)
                 {
-                    this.toonRenderers.Remove(item2);
+                    this.toonRenderers.Remove(item);
                 }
-                MeshRenderer[] componentsInChildren4 = this.EquipWeapon.model2.GetComponentsInChildren<MeshRenderer>();
-                foreach (MeshRenderer meshRenderer2 in componentsInChildren4)
+                MeshRenderer[] weaponMeshRenderers = this.EquipWeapon.model2.GetComponentsInChildren<MeshRenderer>();
+                foreach (MeshRenderer meshRenderer in weaponMeshRenderers)
                 {
-                    if (!Singleton<GraphicsManager>.I.IsToonRenderesMaterial(meshRenderer2.sharedMaterial))
+                    if (!Singleton<GraphicsManager>.I.IsToonRenderesMaterial(meshRenderer.sharedMaterial))
                     {
-                        foreach (Material material2 in meshRenderer2.materials)
+                        foreach (Material material in meshRenderer.materials)
                         {
-                            if (Singleton<GraphicsManager>.I.IsToonRenderesMaterial(material2))
+                            if (Singleton<GraphicsManager>.I.IsToonRenderesMaterial(material))
                             {
-                                material2.shader = this.GetDefaultShader();
+                                material.shader = this.GetDefaultShader();
                             }
-                            material2.SetColor("_OutlineColor", Character.defaultOutlineColor);
+                            material.SetColor("_OutlineColor", Character.defaultOutlineColor);
                         }
                     }
-                    CharacterUtility.CheckShader(meshRenderer2);
+                    CharacterUtility.CheckShader(meshRenderer);
                 }
             }
             this.justTouchAttackLimit += this.justTouchAttackLimit * this.JustTouchTimeUpRate;
