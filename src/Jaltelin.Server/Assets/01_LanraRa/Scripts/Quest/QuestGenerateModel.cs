@@ -2803,223 +2803,223 @@ public class QuestGenerateModel : BaseModel
 			/// <returns></returns>
 			public int GetEffectId()
 			{
-				if ( effect == 32 && num0 > 0 )
+				if ( effect == (int)Refer.Status.ShadowClone && num0 > 0 )
 				{
 					return num0;
 				}
-				if ( effect == 46 && num2 > 0 )
+				if ( effect == (int)Refer.Status.DamageBarrier && num2 > 0 )
 				{
 					return num2;
 				}
-				if ( effect == 126 && num2 > 0 )
+				if ( effect == (int)Refer.Status.DamageBarrierHeal && num2 > 0 )
 				{
 					return num2;
 				}
-				if ( effect == 53 && num2 > 0 )
+				if ( effect == (int)Refer.Status.RaceKillerAdd && num2 > 0 )
 				{
 					return num2;
 				}
-				if ( effect == 163 && num2 > 0 )
+				if ( effect == (int)Refer.Status.StatusKillerAdd && num2 > 0 )
 				{
 					return num2;
 				}
-				if( effect == 60 && num2 > 0 )
+				if( effect == (int)Refer.Status.RevengeBarrier && num2 > 0 )
 				{
 					return num2;
 				}
-				if( effect == 125 && num2 > 0 )
+				if( effect == (int)Refer.Status.RaceRevengeBarrier && num2 > 0 )
 				{
 					return num2;
 				}
-				if( effect == 77 && num2 > 0 )
+				if( effect == (int)Refer.Status.StatusBarrier && num2 > 0 )
 				{
 					return num2;
 				}
-				if( effect == 81 && num2 > 0 )
+				if( effect == (int)Refer.Status.CounterAttackBuff && num2 > 0 )
 				{
 					return num2;
 				}
-				if( effect == 82 && num2 > 0 )
+				if( effect == (int)Refer.Status.Absorption && num2 > 0 )
 				{
 					return num2;
 				}
-				if( effect == 83 && num0 > 0 )
+				if( effect == (int)Refer.Status.ChangeNormalAttack && num0 > 0 )
 				{
 					return num0;
 				}
-				if( effect == 98 && num2 > 0 )
+				if( effect == (int)Refer.Status.NogateAttackBarrier && num2 > 0 )
 				{
 					return num2;
 				}
-				if( effect == 84 && num2 > 0 )
+				if( effect == (int)Refer.Status.GenericAbsorption && num2 > 0 )
 				{
 					return num2;
 				}
-				if( effect == 100 && num2 > 0 )
+				if( effect == (int)Refer.Status.DamageBarrierOfDefence && num2 > 0 )
 				{
 					return num2;
 				}
-				if( effect == 102 && num0 > 0 )
+				if( effect == (int)Refer.Status.AbnormalAcumulationGrant && num0 > 0 )
 				{
 					return num0;
 				}
-				if( effect == 101 && num2 > 0 )
+				if( effect == (int)Refer.Status.Carrying && num2 > 0 )
 				{
 					return num2;
 				}
-				if( effect == 47 && num2 > 0 )
+				if( effect == (int)Refer.Status.ForceTarget && num2 > 0 )
 				{
 					return num2;
 				}
-				if( effect == 105 && val > 0 )
+				if( effect == (int)Refer.Status.SummonsMonster && val > 0 )
 				{
 					return val;
 				}
-				if( effect == 26 && num2 > 0 )
+				if( effect == (int)Refer.Status.HitUp && num2 > 0 )
 				{
 					return num2;
 				}
-				if( effect == 93 && num2 > 0)
+				if( effect == (int)Refer.Status.ReduceChargeTimeBuff && num2 > 0)
 				{
 					return num2;
 				}
-				if( effect == 114 && num0 > 0 )
+				if( effect == (int)Refer.Status.MultiBuff && num0 > 0 )
 				{
 					return num0;
 				}
-				if( effect == 131 && num2 > 0 )
+				if( effect == (int)Refer.Status.NormalAttackDamageUp && num2 > 0 )
 				{
 					return num2;
 				}
-				if( effect == 132 && num2 > 0 )
+				if( effect == (int)Refer.Status.DamageBarrierLongRange && num2 > 0 )
 				{
 					return num2;
 				}
-				if( effect == 134 && num2 > 0 )
+				if( effect == (int)Refer.Status.AccumulationDamageBarrier && num2 > 0 )
 				{
 					return num2;
 				}
-				if( effect == 226 && num2 > 0 )
+				if( effect == (int)Refer.Status.HealOverFlow && num2 > 0 )
 				{
 					return num2;
 				}
-				if( effect == 138 && num2 > 0 )
+				if( effect == (int)Refer.Status.CriticalUpBuff && num2 > 0 )
 				{
 					return num2;
 				}
-				if( effect == 137 && num2 > 0 )
+				if( effect == (int)Refer.Status.SprUpBuff && num2 > 0 )
 				{
 					return num2;
 				}
-				if( effect == 153 && num2 > 0 )
+				if( effect == (int)Refer.Status.CarryingStyleChange && num2 > 0 )
 				{
 					return num2;
 				}
-				if( effect == 28 && num2 > 0 )
+				if( effect == (int)Refer.Status.ElementDamageUp && num2 > 0 )
 				{
 					return num2;
 				}
-				if( effect == 165 && num0 > 0 )
+				if( effect == (int)Refer.Status.DebuffGrant && num0 > 0 )
 				{
 					return num0;
 				}
-				if( effect == 167 && num2 > 0 )
+				if( effect == (int)Refer.Status.SpDamageBarrier && num2 > 0 )
 				{
 					return num2;
 				}
-				if( effect == 166 && val > 0 )
+				if( effect == (int)Refer.Status.AtkUpDependOnHp && val > 0 )
 				{
 					return val;
 				}
-				if( effect == 169 && num2 > 0 )
+				if( effect == (int)Refer.Status.ReinforcedInvalidAtk && num2 > 0 )
 				{
 					return num2;
 				}
-				if( effect == 140 && num2 > 0 )
+				if( effect == (int)Refer.Status.ShowEnemyRegist && num2 > 0 )
 				{
 					return num2;
 				}
-				if( effect == 172 && num2 > 0 )
+				if( effect == (int)Refer.Status.MonsterRegen && num2 > 0 )
 				{
 					return num2;
 				}
-				if( effect == 27 && num2 > 0 )
+				if( effect == (int)Refer.Status.StatusRecovery && num2 > 0 )
 				{
 					return num2;
 				}
-				if( effect == 175 && num2 > 0 )
+				if( effect == (int)Refer.Status.DefenceChangeDamageBarrier && num2 > 0 )
 				{
 					return num2;
 				}
-				if( effect == 176 && num2 > 0 )
+				if( effect == (int)Refer.Status.EnemyBarrierBreakAttack && num2 > 0 )
 				{
 					return num2;
 				}
-				if( effect == 187 && num2 > 0 )
+				if( effect == (int)Refer.Status.ExtremeKnockDown && num2 > 0 )
 				{
 					return num2;
 				}
-				if( effect == 196 && num2 > 0 )
+				if( effect == (int)Refer.Status.ElementDamageCut && num2 > 0 )
 				{
 					return num2;
 				}
-				if( effect == 200 && num2 > 0 )
+				if( effect == (int)Refer.Status.ForcedCancelAttack && num2 > 0 )
 				{
 					return num2;
 				}
-				if( effect == 206 && num2 > 0 )
+				if( effect == (int)Refer.Status.SpecialStatusUp && num2 > 0 )
 				{
 					return num2;
 				}
-				if( effect == 218 && num2 > 0 )
+				if( effect == (int)Refer.Status.BerserkGaugeUpBuff && num2 > 0 )
 				{
 					return num2;
 				}
-				if( effect == 230 && num0 > 0 )
+				if( effect == (int)Refer.Status.LockOn && num0 > 0 )
 				{
 					return num0;
 				}
-				if( effect == 241 && num2 > 0 )
+				if( effect == (int)Refer.Status.StandbyHeal && num2 > 0 )
 				{
 					return num2;
 				}
-				if( effect == 244 && num2 > 0 )
+				if( effect == (int)Refer.Status.SuperiorFaint && num2 > 0 )
 				{
 					return num2;
 				}
-				if( effect == 248 && num1 > 0 )
+				if( effect == (int)Refer.Status.SwordChargeAttackBuff && num1 > 0 )
 				{
 					return num1;
 				}
-				if( effect == 250 && num2 > 0 )
+				if( effect == (int)Refer.Status.BurstComboCharge && num2 > 0 )
 				{
 					return num2;
 				}
-				if( effect == 261 && num2 > 0 )
+				if( effect == (int)Refer.Status.BackAttackDamageUp && num2 > 0 )
 				{
 					return num2;
 				}
-				if( effect == 263 && num2 > 0 )
+				if( effect == (int)Refer.Status.CreateAreaAttack && num2 > 0 )
 				{
 					return num2;
 				}
-				if( effect == 269 && num1 > 0 )
+				if( effect == (int)Refer.Status.WeaponModelChangeParamUp && num1 > 0 )
 				{
 					return num1;
 				}
-				if( effect == 277 && num2 > 0 )
+				if( effect == (int)Refer.Status.DamageBarrierSkill && num2 > 0 )
 				{
 					return num2;
 				}
-				if( effect == 273 && num2 > 0 )
+				if( effect == (int)Refer.Status.PropagationAttack && num2 > 0 )
 				{
 					return num2;
 				}
-				if( effect == 271 && num2 > 0 )
+				if( effect == (int)Refer.Status.StatusDownBarrier && num2 > 0 )
 				{
 					return num2;
 				}
-				if( effect == 278 && num1 > 0 )
+				if( effect == (int)Refer.Status.HitCountParamUp && num1 > 0 )
 				{
 					return num1;
 				}
@@ -3034,18 +3034,18 @@ public class QuestGenerateModel : BaseModel
 			{
 				switch (effect)
 				{
-				case 71:
-				case 89:
-				case 133:
-				case 143:
-				case 197:
+				case (int)Refer.Status.ShadowCloneFunnel:
+				case (int)Refer.Status.ShadowCloneFunnelAuto:
+				case (int)Refer.Status.ShadowCloneFunnelAutoDownClear:
+				case (int)Refer.Status.EnemyDropBullet:
+				case (int)Refer.Status.ShadowCloneFunnelDownClear:
 					return new int[] { num1 };
-				case 80:
-				case 161:
+				case (int)Refer.Status.ShadowCloneChase:
+				case (int)Refer.Status.ShootBulletField:
 					return new int[] { val };
-				case 181:
+				case (int)Refer.Status.ShootBulletLevelup:
 					return new int[] { num0 };
-				case 205:
+				case (int)Refer.Status.ShootVarietyBulletLevelup:
 					{
 						int idCount = Mathf.Max(1, this.val);
 						int[] t = new int[ idCount ];
@@ -3055,19 +3055,19 @@ public class QuestGenerateModel : BaseModel
 						}
 						return t;
 					}
-				case 91:
-				case 146:
-				case 158:
-				case 162:
-				case 180:
-				case 191:
-				case 208:
-				case 209:
-				case 214:
-				case 220:
-				case 224:
-				case 236:
-				case 251:
+				case (int)Refer.Status.ShadowCloneStand:
+				case (int)Refer.Status.ShadowCloneOrbStand:
+				case (int)Refer.Status.ShadowCloneAutoStand:
+				case (int)Refer.Status.ShadowCloneLongAtkStand:
+				case (int)Refer.Status.AttackInChargeStand:
+				case (int)Refer.Status.ShootInChargeStand:
+				case (int)Refer.Status.AttackInAtkChargeStand:
+				case (int)Refer.Status.ShootInAtkChargeStand:
+				case (int)Refer.Status.ChargeAndAutoShootStand:
+				case (int)Refer.Status.ChargeAndGuardStand:
+				case (int)Refer.Status.ChainChaseStand:
+				case (int)Refer.Status.ChargeAndAutoAttackAlma:
+				case (int)Refer.Status.ShadowCloneChargeChainChase:
 					{
 						if( this.orderId > 0 )
 						{
@@ -3075,7 +3075,7 @@ public class QuestGenerateModel : BaseModel
 						}
 					}
 					break;
-				case 139:
+				case (int)Refer.Status.ShadowCloneFunnelRevise:
 					if (num0 > 0)
 					{
 						int limitFrame = 2;
@@ -3098,7 +3098,7 @@ public class QuestGenerateModel : BaseModel
 						return lsWeaponId.ToArray();
 					}
 					break;
-				case 179:
+				case (int)Refer.Status.ShadowCloneFunnelCharge:
 					{
 						int range = num1 % 10;
 						if( range <= 0 )
@@ -3114,9 +3114,9 @@ public class QuestGenerateModel : BaseModel
 						}
 					}
 					break;
-				case 104:
+				case (int)Refer.Status.RoundBullet:
 					return CharacterStatusRoundBullet.GetProjectileWeaponIds( this, hits );
-				case 256:
+				case (int)Refer.Status.ShootBulletUnionLevelup:
 					return CharacterStatusShootBulletUnionLevelUp.GetProjectileWeaponIds( this, hits );
 				default:
 					break;
@@ -3921,7 +3921,7 @@ public class QuestGenerateModel : BaseModel
 
 				switch( hit.effect )
 				{
-					case 179:
+					case (int)Refer.Status.ShadowCloneFunnelCharge:
 					{
 						foreach( HitInfo info in hits )
 						{
@@ -3937,23 +3937,23 @@ public class QuestGenerateModel : BaseModel
 						break;
 					}
 
-					case 181:
-					case 205:
-					case 256:
+					case (int)Refer.Status.ShootBulletLevelup:
+					case (int)Refer.Status.ShootVarietyBulletLevelup:
+					case (int)Refer.Status.ShootBulletUnionLevelup:
 					{
 						CharacterStatusShootBulletLevelUp.GetSeNameList( hit, o_seNameList );
 						break;
 					}
 
-					case 182:
+					case (int)Refer.Status.ChargeShootBullet:
 					{
 						CharacterStatusShootBulletCharge.GetSeNameList( hit, o_seNameList );
 						break;
 					}
 					
-					case 239:
-					case 240:
-					case 241:
+					case (int)Refer.Status.CounterAttack:
+					case (int)Refer.Status.CounterHeal:
+					case (int)Refer.Status.StandbyHeal:
 					{
 						string seName = CharacterStatus.GetSeName(hit.statGain);
 						if(!string.IsNullOrEmpty(seName))
@@ -3963,66 +3963,66 @@ public class QuestGenerateModel : BaseModel
 						break;
 					}
 					
-					case 246:
+					case (int)Refer.Status.ParamUpBuffChargeAttack:
 					{
 						CharacterStatusLevelupParamUpChargeAttack.GetSeNameList( hit, this.hits, o_seNameList );
 						break;
 					}
 
-                    case 265:
+                    case (int)Refer.Status.CounterVeil:
                     {
                         CharacterStatusCounterVeil.GetSeNameList( hit, o_seNameList );
                         break;
                     }
 
-                    case 266:
+                    case (int)Refer.Status.CounterDiffuser:
                     {
                         CharacterStatusCounterDiffuser.GetSeNameList( hit, o_seNameList );
                         break;
                     }
 
-                    case 269:
-                    case 278:
+                    case (int)Refer.Status.WeaponModelChangeParamUp:
+                    case (int)Refer.Status.HitCountParamUp:
                     {
 						CharacterStatusLevelupParamUp.AddLoadSeNames(hit, this.hits, o_seNameList);
                         break;
                     }
 
-                    case 175:
+                    case (int)Refer.Status.DefenceChangeDamageBarrier:
 					{
 						CharacterStatusDefenceChangeDamageBarrier.AddLoadSeNames( hit, this.hits, o_seNameList );
 						break;
 					}
 
-                    case 270:
+                    case (int)Refer.Status.HpDamageBarrier:
                     {
                         CharacterStatusHpDamageBarrier.GetSeNameList( hit, o_seNameList );
                         break;
                     }
 
-                    case 190:
+                    case (int)Refer.Status.LevelupAttackRect:
 					{
 						CharacterStatusLevelupAttackRect.GetSeNameList(hit, o_seNameList);
                         break;
                     }
                     	
-                    case 192:
+                    case (int)Refer.Status.SkillBall:
 					{
 						CharacterStatusSkillBall.GetSeNameList(hit, o_seNameList);
                         break;
                     }
 
-                    case 276:
+                    case (int)Refer.Status.SongDiffuser:
                     {
                         CharacterStatusSongDiffuser.GetSeNameList(hit, o_seNameList);
                         break;
                     }
-					case 253:
+					case (int)Refer.Status.FlameVeil:
                         CharacterStatusFlameVeil.GetSeNameList( hit, o_seNameList ); break;
-                    case 254:
+                    case (int)Refer.Status.FlameDiffuser:
 						CharacterStatusFlameDiffuser.GetSeNameList( hit, o_seNameList ); break;
-                    case 118:
-                    case 287:
+                    case (int)Refer.Status.AttackInsideField:
+                    case (int)Refer.Status.AttackInsideStepUpField:
                         CharacterStatusAttackInsideField.GetSeNameList( hit, o_seNameList ); break;
                 }
 			}
@@ -4055,7 +4055,7 @@ public class QuestGenerateModel : BaseModel
 				string bgmName = string.Empty;
                 switch( hitInfo.effect )
 				{
-                    case 65:
+                    case (int)Refer.Status.OrchestraAtkBuff:
                     {
                         if( 0 < hitInfo.statVal1 )
                         {
@@ -4072,7 +4072,7 @@ public class QuestGenerateModel : BaseModel
                         }
                         break;
                     }
-                    case 286:
+                    case (int)Refer.Status.OrchestraLimitBreak:
                     {
                         int id = CharacterStatusOrchestraBuff.GetLimitBreakBGMID( hitInfo.statVal2 );
                         if( 0 < id )
