@@ -194,9 +194,9 @@ public class Monster_2020 : BossMonster
 		bool isCreate = (bool)args[0];
 		if (isCreate)
 		{
-			float range = (float)args[1];
-			float num = (float)args[2];
-			howlingArea = CreateAngleArea(range, num, 0f, Color.red);
+			float fanDegree = (float)args[1];
+			float fanRadius = (float)args[2];
+			howlingArea = CreateAngleArea(fanDegree, fanRadius, 0f, Color.red);
 		}
 	}
 
@@ -291,13 +291,13 @@ public class Monster_2020 : BossMonster
 
 	public void MoveRotateEasing(object[] args)
 	{
-		float a = (float)args[0];
-		float a2 = (float)args[1];
-		float num = (float)args[2];
+		float easingAngle = (float)args[0];
+		float easingTime = (float)args[1];
+		float rotateRange = (float)args[2];
 		CharacterStateAction characterStateAction = base.StateContext.CurrentState as CharacterStateAction;
 		if (!(characterStateAction == null))
 		{
-			characterStateAction.StartMoveRotateEasing(a, a2, num);
+			characterStateAction.StartMoveRotateEasing(easingAngle, easingTime, rotateRange);
 		}
 	}
 
