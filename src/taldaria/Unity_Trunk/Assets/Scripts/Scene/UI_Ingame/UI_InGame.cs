@@ -821,31 +821,31 @@ public class UI_InGame : UIController
 	void UpdateTimeAttackUI()
 	{
 		if(!Singleton<InGameManager>.I.IsTimeAttack) { return; }
-		List<AddTimeScore> remove1 = new List<AddTimeScore>();
+		List<AddTimeScore> endedAddTimeScores = new List<AddTimeScore>();
 		foreach (var ats in addTimeScores)
 		{
 			if (ats.IsEnd)
 			{
-				remove1.Add(ats);
+				endedAddTimeScores.Add(ats);
 			}
 		}
 
-		foreach (var ats in remove1)
+		foreach (var ats in endedAddTimeScores)
 		{
 			GameObject.Destroy(ats.gameObject);
 			addTimeScores.Remove(ats);
 		}
 
 		//終了したScoreAddを消す
-		List<TimeScoreSub> remove2 = new List<TimeScoreSub>();
+		List<TimeScoreSub> endedTimeScoreSubs = new List<TimeScoreSub>();
 		foreach (var tss in timeScoreSubs)
 		{
 			if (tss.IsEnd)
 			{
-				remove2.Add(tss);
+				endedTimeScoreSubs.Add(tss);
 			}
 		}
-		foreach (var tss in remove2)
+		foreach (var tss in endedTimeScoreSubs)
 		{
 			GameObject.Destroy(tss.gameObject);
 			timeScoreSubs.Remove(tss);
@@ -965,27 +965,27 @@ public class UI_InGame : UIController
 			return;
 		}
 
-		List<AddTimeScore> remove1 = new List<AddTimeScore>();
+		List<AddTimeScore> endedAddTimeScores = new List<AddTimeScore>();
 		foreach( var ats in addTimeScores ) {
 			if( ats.IsEnd ) {
-				remove1.Add( ats );
+				endedAddTimeScores.Add( ats );
 			}
 		}
-		foreach( var ats in remove1 ) {
+		foreach( var ats in endedAddTimeScores ) {
 			GameObject.Destroy( ats.gameObject );
 			addTimeScores.Remove( ats );
 		}
 		
 
 		//終了したScoreAddを消す
-		List<TimeScoreSub> remove2 = new List<TimeScoreSub>();
+		List<TimeScoreSub> endedTimeScoreSubs = new List<TimeScoreSub>();
 		
 		foreach( var tss in timeScoreSubs ) {
 			if( tss.IsEnd ) {
-				remove2.Add( tss );
+				endedTimeScoreSubs.Add( tss );
 			}
 		}
-		foreach( var tss in remove2 ) {
+		foreach( var tss in endedTimeScoreSubs ) {
 			GameObject.Destroy( tss.gameObject );
 			timeScoreSubs.Remove( tss );
 		}
@@ -1036,26 +1036,26 @@ public class UI_InGame : UIController
 			return;
 		}
 		
-		List<AddTimeScore> remove1 = new List<AddTimeScore>();
+		List<AddTimeScore> endedAddTimeScores = new List<AddTimeScore>();
 		foreach( var ats in addTimeScores ) {
 			if( ats.IsEnd ) {
-				remove1.Add( ats );
+				endedAddTimeScores.Add( ats );
 			}
 		}
-		foreach( var ats in remove1 ) {
+		foreach( var ats in endedAddTimeScores ) {
 			GameObject.Destroy( ats.gameObject );
 			addTimeScores.Remove( ats );
 		}
 		
 		
 		//終了したScoreAddを消す
-		List<TimeScoreSub> remove2 = new List<TimeScoreSub>();
+		List<TimeScoreSub> endedTimeScoreSubs = new List<TimeScoreSub>();
 		foreach( var tss in timeScoreSubs ) {
 			if( tss.IsEnd ) {
-				remove2.Add( tss );
+				endedTimeScoreSubs.Add( tss );
 			}
 		}
-		foreach( var tss in remove2 ) {
+		foreach( var tss in endedTimeScoreSubs ) {
 			GameObject.Destroy( tss.gameObject );
 			timeScoreSubs.Remove( tss );
 		}
