@@ -24,11 +24,11 @@ public class Monster_2148 : BossMonster
 
 	public void OnHeal(float healRate)
 	{
-		int param = (int)((float)MaxHp * healRate);
-		HealData param2 = new HealData(param);
+		int healValue = (int)((float)MaxHp * healRate);
+		HealData healData = new HealData(healValue);
 		if (!CoopManager.IsSynchronize || IsOriginal || IsStandalone)
 		{
-			Heal(param2);
+			Heal(healData);
 		}
 	}
 
