@@ -25,9 +25,9 @@ public partial class CharacterManager : Singleton<CharacterManager>
                 if (StyleTable.Datas.ContainsKey(id))
                 {
                     StyleTable.Data styleData = StyleTable.Datas[id];
-                    foreach (StyleTable.Data.SkillList list in styleData.skills)
+                    foreach (StyleTable.Data.SkillList styleSkill in styleData.skills)
                     {
-                        SetActionSkillAnimationClip(player, list.skillId);
+                        SetActionSkillAnimationClip(player, styleSkill.skillId);
                     }
                     player.SetAttackSkillId(styleData);
                 }
@@ -39,9 +39,9 @@ public partial class CharacterManager : Singleton<CharacterManager>
             if (StyleTable.Datas.ContainsKey(id))
             {
                 StyleTable.Data styleData = StyleTable.Datas[id];
-                foreach (StyleTable.Data.SkillList list in styleData.skills)
+                foreach (StyleTable.Data.SkillList styleSkill in styleData.skills)
                 {
-                    SetActionSkillAnimationClip(player, list.skillId);
+                    SetActionSkillAnimationClip(player, styleSkill.skillId);
                 }
                 AddActionSkillAnimation(player);
                 player.SetAttackSkillId(styleData);
@@ -749,8 +749,8 @@ public partial class CharacterManager : Singleton<CharacterManager>
             try {
                 // JSONにデコード
                 // HACK:TextAssetがEncodeしているよう
-                string jsonStr2 = Regex.Unescape(textAsset.text);
-                defaultDataJson = JSONSerializer.Deserialize<CardModel.Param.DefaultDataJson>(jsonStr2);
+                string jsonStr = Regex.Unescape(textAsset.text);
+                defaultDataJson = JSONSerializer.Deserialize<CardModel.Param.DefaultDataJson>(jsonStr);
             }
             catch(System.Exception) {
                 SceneManager.ChangeOutGame(OutGameManager.Scene.Fatal);
@@ -820,8 +820,8 @@ public partial class CharacterManager : Singleton<CharacterManager>
             {
                 // JSONにデコード
                 // HACK:TextAssetがEncodeしているよう
-                string jsonStr2 = Regex.Unescape(textAsset.text);
-                CardModel.Param.ExtendData extendData = JSONSerializer.Deserialize<CardModel.Param.ExtendData>(jsonStr2);
+                string jsonStr = Regex.Unescape(textAsset.text);
+                CardModel.Param.ExtendData extendData = JSONSerializer.Deserialize<CardModel.Param.ExtendData>(jsonStr);
 
                 Util.SafeInvoke(setExtendData, extendData);
             }
