@@ -306,12 +306,12 @@ public class Monster_2119 : BossMonster
 		}
 
 		// 吸収される側
-		EffectController eff = Singleton<EffectManager>.I.Create(2065, this.TargetObject.myTransform);
-		eff.Parent = this.TargetObject.myTransform;
+		EffectController absorbedEffect = Singleton<EffectManager>.I.Create(2065, this.TargetObject.myTransform);
+		absorbedEffect.Parent = this.TargetObject.myTransform;
 
 		// 吸収する側
-		EffectController eff2 = Singleton<EffectManager>.I.Create(2833, myTransform);
-		eff2.Parent = myTransform;
+		EffectController absorbingEffect = Singleton<EffectManager>.I.Create(2833, myTransform);
+		absorbingEffect.Parent = myTransform;
 	}
 
 	private void BuffAbsorb()
