@@ -727,11 +727,11 @@ public class Monster_2032 : BossMonster
                     layerMask = layerMask | (1 << LayerMask.NameToLayer("HitStageOnly"));
 
                     Vector3 distVec = character.myTransform.position - this.myTransform.position;
-                    Ray ray1 = new Ray(this.myTransform.position, distVec);
+                    Ray toCharaRay = new Ray(this.myTransform.position, distVec);
 
                     RaycastHit hit;
 
-                    if (Physics.Raycast(ray1, out hit, distVec.magnitude, layerMask))
+                    if (Physics.Raycast(toCharaRay, out hit, distVec.magnitude, layerMask))
                     {
                         Vector3 tmpPopPos = hit.point + distVec.normalized * -1 * (character.characterController.radius * 4);
 
