@@ -24,11 +24,11 @@ public class Monster_2148 : BossMonster
 
 	public void OnHeal(float healRate)
 	{
-		int param = (int)((float)MaxHp * healRate);
-		HealData param2 = new HealData(param);
+		int healValue = (int)((float)MaxHp * healRate);
+		HealData healData = new HealData(healValue);
 		if (!CoopManager.IsSynchronize || IsOriginal || IsStandalone)
 		{
-			Heal(param2);
+			Heal(healData);
 		}
 	}
 
@@ -55,14 +55,14 @@ public class Monster_2148 : BossMonster
 		{
 			return false;
 		}
-		Vector3 normalized = (attacker.myTransform.position - myTransform.position).normalized;
-		Vector3 rhs = myTransform.forward * -1f;
-		if (Vector3.Dot(normalized, rhs) <= 0f)
+		Vector3 toAttacker = (attacker.myTransform.position - myTransform.position).normalized;
+		Vector3 backward = myTransform.forward * -1f;
+		if (Vector3.Dot(toAttacker, backward) <= 0f)
 		{
 			return false;
 		}
-		float num = Vector3.Angle(rhs, normalized);
-		if (num > diffenceAngle)
+		float hitAngle = Vector3.Angle(backward, toAttacker);
+		if (hitAngle > diffenceAngle)
 		{
 			return false;
 		}
@@ -77,8 +77,8 @@ public class Monster_2148 : BossMonster
 	protected override void Start()
 	{
 		base.Start();
-		GameObject gameObject = new GameObject("CatchBulletSpawnLocation");
-		catchBulletSpawnTrans = gameObject.transform;
+		GameObject spawnLocation = new GameObject("CatchBulletSpawnLocation");
+		catchBulletSpawnTrans = spawnLocation.transform;
 		SetAvoidInstantDeathTargetHp(1);
 		isModeChange = false;
 	}
@@ -154,22 +154,22 @@ public class Monster_2148 : BossMonster
 		if (spawnCount != 0)
 		{
 			SetupPopEnemyParam(key, clusterId);
-			float num = Mathf.Min(360 / spawnCount, angleSpace);
-			float num2 = num / 2f;
-			float num3 = 0f;
-			int num4 = spawnCount;
+			float angleStep = Mathf.Min(360 / spawnCount, angleSpace);
+			float halfStep = angleStep / 2f;
+			float usedAngle = 0f;
+			int remainingCount = spawnCount;
 			for (int i = 0; i < spawnCount; i++)
 			{
-				num4--;
-				float num5 = num3 + num2;
-				float max = 360f - (num2 + num * (float)num4);
-				float num6 = UnityEngine.Random.Range(num5, max);
-				num3 = num6 + num2;
-				Vector3 euler = Vector3.up * num6;
-				Vector3 b = Quaternion.Euler(euler) * Vector3.forward;
-				float d = UnityEngine.Random.Range(minRadius, maxRadius);
-				Vector3 vector = b * d;
-				catchBulletSpawnTrans.position = myTransform.position + vector;
+				remainingCount--;
+				float minAngle = usedAngle + halfStep;
+				float maxAngle = 360f - (halfStep + angleStep * (float)remainingCount);
+				float spawnAngle = UnityEngine.Random.Range(minAngle, maxAngle);
+				usedAngle = spawnAngle + halfStep;
+				Vector3 euler = Vector3.up * spawnAngle;
+				Vector3 spawnDirection = Quaternion.Euler(euler) * Vector3.forward;
+				float spawnDistance = UnityEngine.Random.Range(minRadius, maxRadius);
+				Vector3 spawnOffset = spawnDirection * spawnDistance;
+				catchBulletSpawnTrans.position = myTransform.position + spawnOffset;
 				PopEnemyAtPosition(key, catchBulletSpawnTrans);
 			}
 		}

@@ -73,21 +73,21 @@ public class UI_AccessorySortList : MonoBehaviour
 		m_FilterTypes = new List<ConfigModel.Param.FilterTypeAccessory>(defaultFilterTypes);
 		m_SelectedSkillFilterIds = new List<int>(defaultPassiveSkillFilterIds);
 		m_OnClose = onClose;
-		Transform[] childButtons = GetChildButtons(m_SortButtonsRoot);
-		foreach (Transform transform in childButtons)
+		Transform[] sortButtons = GetChildButtons(m_SortButtonsRoot);
+		foreach (Transform sortButton in sortButtons)
 		{
-			if (transform.name == "Button Sort " + m_SortType)
+			if (sortButton.name == "Button Sort " + m_SortType)
 			{
-				m_SpriteCursorType.transform.localPosition = m_SortButtonsRoot.localPosition + transform.localPosition;
+				m_SpriteCursorType.transform.localPosition = m_SortButtonsRoot.localPosition + sortButton.localPosition;
 			}
 		}
-		Transform[] childButtons2 = GetChildButtons(m_FilterButtonsRoot);
-		foreach (Transform transform2 in childButtons2)
+		Transform[] filterButtons = GetChildButtons(m_FilterButtonsRoot);
+		foreach (Transform filterButton in filterButtons)
 		{
-			string input = transform2.name.Replace("Button Filter ", string.Empty);
-			ConfigModel.Param.FilterTypeAccessory result = (ConfigModel.Param.FilterTypeAccessory)Enum.Parse(typeof(ConfigModel.Param.FilterTypeAccessory), input);
-			SetFilterButton(transform2.gameObject, !m_FilterTypes.Contains(result));
-			transform2.gameObject.SetActive(true);
+			string filterTypeName = filterButton.name.Replace("Button Filter ", string.Empty);
+			ConfigModel.Param.FilterTypeAccessory filterTypeAccessory = (ConfigModel.Param.FilterTypeAccessory)Enum.Parse(typeof(ConfigModel.Param.FilterTypeAccessory), filterTypeName);
+			SetFilterButton(filterButton.gameObject, !m_FilterTypes.Contains(filterTypeAccessory));
+			filterButton.gameObject.SetActive(true);
 		}
 		SetAllSkillFilterButtons();
 		switch (m_SortOrder)
@@ -183,16 +183,16 @@ public class UI_AccessorySortList : MonoBehaviour
 		}
 		if (buttonObj.name.Contains("Button Sort "))
 		{
-			string input = buttonObj.name.Replace("Button Sort ", string.Empty);
-			m_SortType = (ConfigModel.Param.SortTypeAccessory)Enum.Parse(typeof(ConfigModel.Param.SortTypeAccessory), input);
+			string sortTypeName = buttonObj.name.Replace("Button Sort ", string.Empty);
+			m_SortType = (ConfigModel.Param.SortTypeAccessory)Enum.Parse(typeof(ConfigModel.Param.SortTypeAccessory), sortTypeName);
 			m_SpriteCursorType.transform.localPosition = m_SortButtonsRoot.localPosition + buttonObj.transform.localPosition;
 		}
 		if (!buttonObj.name.Contains("Button Filter "))
 		{
 			return;
 		}
-		string input2 = buttonObj.name.Replace("Button Filter ", string.Empty);
-		ConfigModel.Param.FilterTypeAccessory filterTypeAccessory = (ConfigModel.Param.FilterTypeAccessory)Enum.Parse(typeof(ConfigModel.Param.FilterTypeAccessory), input2);
+		string filterTypeName = buttonObj.name.Replace("Button Filter ", string.Empty);
+		ConfigModel.Param.FilterTypeAccessory filterTypeAccessory = (ConfigModel.Param.FilterTypeAccessory)Enum.Parse(typeof(ConfigModel.Param.FilterTypeAccessory), filterTypeName);
 		if (m_FilterTypes.Contains(filterTypeAccessory))
 		{
 			m_FilterTypes.Remove(filterTypeAccessory);
@@ -205,13 +205,13 @@ public class UI_AccessorySortList : MonoBehaviour
 		}
 	}
 
-	private void SetFilterButton(GameObject buttonObj, bool flag)
+	private void SetFilterButton(GameObject buttonObj, bool isOn)
 	{
 		foreach (Transform item in buttonObj.transform)
 		{
 			if (item.name == "Label OFF")
 			{
-				item.gameObject.SetActive(!flag);
+				item.gameObject.SetActive(!isOn);
 			}
 		}
 	}
@@ -257,11 +257,11 @@ public class UI_AccessorySortList : MonoBehaviour
 			}
 			else
 			{
-				GameObject gameObject = (GameObject)UnityEngine.Object.Instantiate(m_SkillMenu_ItemPrefab);
-				gameObject.transform.SetParent(m_SkillMenu_ListItemRoot.transform);
-				gameObject.transform.rotation = Quaternion.identity;
-				gameObject.transform.localScale = Vector3.one;
-				listItem = gameObject.GetComponent<UI_AccessoryPassiveSkillListItem>();
+				GameObject itemObject = (GameObject)UnityEngine.Object.Instantiate(m_SkillMenu_ItemPrefab);
+				itemObject.transform.SetParent(m_SkillMenu_ListItemRoot.transform);
+				itemObject.transform.rotation = Quaternion.identity;
+				itemObject.transform.localScale = Vector3.one;
+				listItem = itemObject.GetComponent<UI_AccessoryPassiveSkillListItem>();
 				listItem.Init(OnSelectSkill);
 				m_SkillListItems.Add(listItem);
 			}
@@ -300,13 +300,13 @@ public class UI_AccessorySortList : MonoBehaviour
 		int index = 0;
 		while (index < childButtons.Length)
 		{
-			Transform transform = childButtons[index];
-			if (!(transform.name == buttonName))
+			Transform skillButton = childButtons[index];
+			if (!(skillButton.name == buttonName))
 			{
 				index++;
 				continue;
 			}
-			SetSkillFilterButton(transform, GetSkillFilterMode(m_SkillMenu_GroupId));
+			SetSkillFilterButton(skillButton, GetSkillFilterMode(m_SkillMenu_GroupId));
 			break;
 		}
 		m_SkillMenu.SetActive(false);
@@ -377,11 +377,11 @@ public class UI_AccessorySortList : MonoBehaviour
 
 	private Transform[] GetChildButtons(Transform parent)
 	{
-		Transform[] array = new Transform[parent.childCount];
+		Transform[] childButtons = new Transform[parent.childCount];
 		for (int i = 0; i < parent.childCount; i++)
 		{
-			array[i] = parent.GetChild(i);
+			childButtons[i] = parent.GetChild(i);
 		}
-		return array;
+		return childButtons;
 	}
 }

@@ -124,10 +124,10 @@ public class UI_AreaWalkDropItem : MonoBehaviour
 	/// <param name="item_param">Item_param.</param>
 	void GenerateMenuItem(AreaWalkDropItemModel.Reward item_param)
 	{
-		GameObject	obj	= Instantiate(Resources.Load("UI/Prefabs/UI_ResultRewardListItem")) as GameObject;
-		obj.transform.parent = transform;
-		Util.SetLayerInChildren(obj.transform, "SystemGUI");
-		UI_ResultRewardListItem	item = obj.GetComponent<UI_ResultRewardListItem>();
+		GameObject	itemObject	= Instantiate(Resources.Load("UI/Prefabs/UI_ResultRewardListItem")) as GameObject;
+		itemObject.transform.parent = transform;
+		Util.SetLayerInChildren(itemObject.transform, "SystemGUI");
+		UI_ResultRewardListItem	item = itemObject.GetComponent<UI_ResultRewardListItem>();
 		
 		item.transform.localScale = Vector3.one;
 		Vector3 offset = Vector3.up * (menu_offset_y * itemList.Count + menu_pos_y);
@@ -156,7 +156,7 @@ public class UI_AreaWalkDropItem : MonoBehaviour
 		
 		item.SetItem(data);
 		
-		itemList.Add(obj);
+		itemList.Add(itemObject);
 	}
 	
 	/// <summary>
@@ -200,10 +200,10 @@ public class UI_AreaWalkDropItem : MonoBehaviour
 	{
 		onCloseComplete = null;
 
-		foreach(var obj in itemList)
+		foreach(var itemObject in itemList)
 		{
-			iTween.Stop(obj);
-			Destroy(obj);
+			iTween.Stop(itemObject);
+			Destroy(itemObject);
 		}
 		itemList.Clear();
 
@@ -222,17 +222,17 @@ public class UI_AreaWalkDropItem : MonoBehaviour
 	{
 		okButton.GetComponent<UIButtonMessage>().enabled = false;
 		int i = 0;
-		foreach(var obj2 in itemList)
+		foreach(var itemObject in itemList)
 		{
 			Vector3 offset = Vector3.up * (menu_offset_y * i + menu_pos_y);
 			i++;
 			if(i == itemList.Count)
 			{
-				iTween.MoveTo(obj2, iTween.Hash("position", offset - Vector3.right * 800.0f, "islocal", true, "time", 0.5f, "oncomplete", "OnCompleteTalkReadResultRemove", "oncompletetarget", this.gameObject));
+				iTween.MoveTo(itemObject, iTween.Hash("position", offset - Vector3.right * 800.0f, "islocal", true, "time", 0.5f, "oncomplete", "OnCompleteTalkReadResultRemove", "oncompletetarget", this.gameObject));
 			}
 			else
 			{
-				iTween.MoveTo(obj2, iTween.Hash("position", offset - Vector3.right * 800.0f, "islocal", true, "time", 0.5f));
+				iTween.MoveTo(itemObject, iTween.Hash("position", offset - Vector3.right * 800.0f, "islocal", true, "time", 0.5f));
 			}
 		}
 		iTween.ScaleTo(okButton.gameObject, iTween.Hash("scale",Vector3.zero, "time",0.5f));

@@ -45,24 +45,23 @@ public class PushableCarryableObjectDispModel : PushableCarryableObjectBase
 		{
 			return;
 		}
-		string[] array = variable.Split('|');
-		string[] array2 = array;
-		foreach (string text in array2)
+		string[] entries = variable.Split('|');
+		foreach (string entry in entries)
 		{
-			if (!string.IsNullOrEmpty(text))
+			if (!string.IsNullOrEmpty(entry))
 			{
-				string[] array3 = text.Split(':');
-				if (array3.Count() == 2)
+				string[] keyValue = entry.Split(':');
+				if (keyValue.Count() == 2)
 				{
-					if (array3[0] == "jntTrg")
+					if (keyValue[0] == "jntTrg")
 					{
-						attach_target_name = array3[1];
+						attach_target_name = keyValue[1];
 						continue;
 					}
 					int result = 0;
-					if (int.TryParse(array3[1], out result))
+					if (int.TryParse(keyValue[1], out result))
 					{
-						switch (array3[0])
+						switch (keyValue[0])
 						{
 						case "ofsX":
 							attach_offset_pos.x = (float)result * 0.001f;
@@ -130,10 +129,10 @@ public class PushableCarryableObjectDispModel : PushableCarryableObjectBase
 			Player player = (Player)Singleton<StageManager>.I.GetStageObject(m_carryPlayerId);
 			if (null != player)
 			{
-				Transform transform = player.SearchTransform(attach_target_name, false);
-				if (transform != null)
+				Transform attachTarget = player.SearchTransform(attach_target_name, false);
+				if (attachTarget != null)
 				{
-					myTransform.parent = (attach_parent_last = transform);
+					myTransform.parent = (attach_parent_last = attachTarget);
 					myTransform.localPosition = attach_offset_pos;
 					myTransform.localRotation = Quaternion.Euler(attach_offset_rot);
 					myTransform.localScale = defaultScale * attach_offset_scale;
@@ -179,11 +178,11 @@ public class PushableCarryableObjectDispModel : PushableCarryableObjectBase
 		}
 		if (myTransform.parent == attach_parent_last)
 		{
-			Vector3 one = Vector3.one;
-			one.x = 1f / attach_parent_last.localScale.x;
-			one.y = 1f / attach_parent_last.localScale.y;
-			one.z = 1f / attach_parent_last.localScale.z;
-			myTransform.localScale = Vector3.Scale(one, defaultScale) * attach_offset_scale;
+			Vector3 inverseParentScale = Vector3.one;
+			inverseParentScale.x = 1f / attach_parent_last.localScale.x;
+			inverseParentScale.y = 1f / attach_parent_last.localScale.y;
+			inverseParentScale.z = 1f / attach_parent_last.localScale.z;
+			myTransform.localScale = Vector3.Scale(inverseParentScale, defaultScale) * attach_offset_scale;
 			if (CurrentStateId == StateID.Carryed)
 			{
 				MoveTransformPosition = attach_parent_last.position;
