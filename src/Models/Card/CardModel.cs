@@ -248,7 +248,7 @@ public partial class CardModel : BaseModel {
 		public string bgType = string.Empty;        // 背景タイプ
 		public int cutinType1;                 // Boss用カットイン切り替え1
 		public int cutinType2;                 // Boss用カットイン切り替え2
-		public int voiceType;                       // ボイスID(ランダム) // #11358
+		public int voiceType;                       // ボイスID(ランダム)
 		public int modelId;                         // モデルID
 		public ModelChangeData modelChangeData;	// 期間限定モデル変更情報
 		public string spoilerAlert;                 // ネタバレ範囲
@@ -775,14 +775,14 @@ public partial class CardModel : BaseModel {
 		// 開放中の並列情報のスロット数
 		public int ExBoardOpenSlotNum()
 		{
-			int num = 0;
+			int count = 0;
 
-			if (IsFSlot1) ++num;
-			if (IsFSlot2) ++num;
-			if (IsFSlot3) ++num;
-			if (IsFSlot4) ++num;
+			if (IsFSlot1) ++count;
+			if (IsFSlot2) ++count;
+			if (IsFSlot3) ++count;
+			if (IsFSlot4) ++count;
 
-			return num;
+			return count;
 		}
 
 		// 並列情報 装備アイテムID取得
@@ -3318,8 +3318,7 @@ public partial class CardModel : BaseModel {
 		// カードテクスチャのマスク画像のパスを取得
 		public static string GetIconMaskPath(int cardId)
 		{
-			string path = string.Format("Card/0_icon/card_{0}_0_m.png", cardId);
-			return path;
+			return string.Format("Card/0_icon/card_{0}_0_m.png", cardId);
 		}
 
         // カードテクスチャのお画像のパスを取得
@@ -3337,11 +3336,10 @@ public partial class CardModel : BaseModel {
 		// 武器の画像を取得
 		public string GetWeaponTypeImagePath()
 		{
-			string path = string.Format("TexturesDL/TradeShop/TradeShop_weapon_type_{0:D2}.png", weaponId);
-			return path;
+			return string.Format("TexturesDL/TradeShop/TradeShop_weapon_type_{0:D2}.png", weaponId);
 		}
 
-		// static な gameObject を持つキャラのアイコンを取得 #12971
+		// static な gameObject を持つキャラのアイコンを取得
 		public static Refer.WeaponType GetStaticCharacterIconWeaponType(int cId) {
 			switch (cId) {
 				case 10400010:

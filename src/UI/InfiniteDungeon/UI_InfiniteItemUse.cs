@@ -62,20 +62,20 @@ public class UI_InfiniteItemUse : MonoBehaviour
 
 	private void UpdateDisplay()
 	{
-		bool num = true;
+		bool canUse = true;
 		if (m_Items.Count <= 0)
 		{
-			num = false;
+			canUse = false;
 			m_ItemNum.text = string.Format(Singleton<MessageManager>.I.GetMessage(Message.Common_msg.CMN_HOLDER_NUM_RUNE), 0);
 		}
 		else
 		{
-			int num2 = m_Items[0].num;
-			m_ItemNum.text = string.Format(Singleton<MessageManager>.I.GetMessage(Message.Common_msg.CMN_HOLDER_NUM_RUNE), num2);
-			num = num2 > 0;
+			int itemNum = m_Items[0].num;
+			m_ItemNum.text = string.Format(Singleton<MessageManager>.I.GetMessage(Message.Common_msg.CMN_HOLDER_NUM_RUNE), itemNum);
+			canUse = itemNum > 0;
 		}
-		m_NotEnableTween.enabled = !num;
-		UpdateUseButtonEnable(num);
+		m_NotEnableTween.enabled = !canUse;
+		UpdateUseButtonEnable(canUse);
 	}
 
 	private void UpdateUseButtonEnable(bool enable)
@@ -83,17 +83,15 @@ public class UI_InfiniteItemUse : MonoBehaviour
 		m_UseButton.@collider.enabled = enable;
 		if (enable)
 		{
-			UISprite useButtonSprite = m_UseButtonSprite;
 			Color color = Color.white;
 			m_UseButtonTextSprite.color = color;
-			useButtonSprite.color = color;
+			m_UseButtonSprite.color = color;
 		}
 		else
 		{
-			UISprite useButtonSprite2 = m_UseButtonSprite;
 			Color color = new Color(0.5f, 0.5f, 0.5f);
 			m_UseButtonTextSprite.color = color;
-			useButtonSprite2.color = color;
+			m_UseButtonSprite.color = color;
 		}
 	}
 
@@ -110,10 +108,10 @@ public class UI_InfiniteItemUse : MonoBehaviour
 			{
 				if (asset.results != null && asset.results.Count > 0)
 				{
-					AssetModel value = asset.results[image];
-					m_SmallIconTexture.mainTexture = (value.asset as Texture2D);
-					AssetModel value2 = asset.results[image_l];
-					m_LargeIconTexture.mainTexture = (value2.asset as Texture2D);
+					AssetModel smallIconAsset = asset.results[image];
+					m_SmallIconTexture.mainTexture = (smallIconAsset.asset as Texture2D);
+					AssetModel largeIconAsset = asset.results[image_l];
+					m_LargeIconTexture.mainTexture = (largeIconAsset.asset as Texture2D);
 				}
 			}, true, false, true, false));
 		}
@@ -159,18 +157,18 @@ public class UI_InfiniteItemUse : MonoBehaviour
 
 	public void OnPressed(GameObject buttonObj)
 	{
-		string text = buttonObj.name;
-		string text2;
-		if (text != null)
+		string buttonName = buttonObj.name;
+		string confirmMessage;
+		if (buttonName != null)
 		{
-			switch (text)
+			switch (buttonName)
 			{
 			case "Button Back":
 				Close();
 				break;
 			case "Button Use":
-				text2 = string.Format(Singleton<MessageManager>.I.GetMessage(Message.Common_msg.ITEM_USE_CONFIRM), m_Items[0].name);
-				Singleton<UIManager>.I.CommonUI.OpenDialog(Dialog.Type.YesNo, text2, delegate(Dialog.Result sel)
+				confirmMessage = string.Format(Singleton<MessageManager>.I.GetMessage(Message.Common_msg.ITEM_USE_CONFIRM), m_Items[0].name);
+				Singleton<UIManager>.I.CommonUI.OpenDialog(Dialog.Type.YesNo, confirmMessage, delegate(Dialog.Result sel)
 				{
 					if (sel == Dialog.Result.Yes)
 					{

@@ -90,9 +90,9 @@ public partial class Player : Character
 	public override HealData CreateHealData(AttackTable.HitData hit, float upRate, bool isDrawFont, int skillId, StageObject target, bool isAddActionSkillUpRate = true, bool isOverFlowHeal = false, bool isTargetOfHpOverflow = true)
 	{
 		float healUpRate = GetHealUpRate();
-		float num = healUpRate + upRate;
+		float totalHealUpRate = healUpRate + upRate;
 		int healUpValue = GetHealUpValue();
-		return new HealData(AttackValue, hit, this, (!isAddActionSkillUpRate) ? 0f : GetActionSkillUpRate(skillId), isDrawFont, num, healUpValue, false, isOverFlowHeal, isTargetOfHpOverflow, target);
+		return new HealData(AttackValue, hit, this, (!isAddActionSkillUpRate) ? 0f : GetActionSkillUpRate(skillId), isDrawFont, totalHealUpRate, healUpValue, false, isOverFlowHeal, isTargetOfHpOverflow, target);
 	}
 
 	public override SpHealData CreateSpHealData(AttackTable.HitData hit, float upRate, bool isDrawFont, StageObject attacker, int skillId, bool isAddActionSkillUpRate = true)
@@ -132,7 +132,7 @@ public partial class Player : Character
 
 	public int GetMinNeedSPForActionSkill()
 	{
-		int num = 2147483647;
+		int minNeedSp = int.MaxValue;
 		for (int i = 0; i < 4; i++)
 		{
 			int slotActionSkillId = GetSlotActionSkillId(i);
@@ -145,12 +145,12 @@ public partial class Player : Character
 				continue;
 			}
 			int needSPforActionSkill = GetNeedSPforActionSkill(slotActionSkillId);
-			if (needSPforActionSkill < num)
+			if (needSPforActionSkill < minNeedSp)
 			{
-				num = needSPforActionSkill;
+				minNeedSp = needSPforActionSkill;
 			}
 		}
-		return num;
+		return minNeedSp;
 	}
 
 	public override int GetCachedSkillAttackValueForAI(ActionSkillTable.Data asData, StageObject target)
@@ -162,9 +162,9 @@ public partial class Player : Character
 		}
 		float healUpRate = GetHealUpRate();
 		int healUpValue = GetHealUpValue();
-		int num = ActionSkillTable.CalculateAttackValueForAI(AttackValue, GetActionSkillUpRate(skillId), asData, healUpRate, healUpValue, this, target);
-		_cachedSkillAttackValueDic[skillId] = num;
-		return num;
+		int skillAttackValue = ActionSkillTable.CalculateAttackValueForAI(AttackValue, GetActionSkillUpRate(skillId), asData, healUpRate, healUpValue, this, target);
+		_cachedSkillAttackValueDic[skillId] = skillAttackValue;
+		return skillAttackValue;
 	}
 
 	public bool IsHealer()
@@ -257,7 +257,7 @@ public partial class Player : Character
 			return 0f;
 		}
 		float result = 0f;
-		bool flag = false;
+		bool hasResult = false;
 		RaceKillerMasterModel.Param mRaceKillerMaster = Singleton<GlobalDataManager>.I.m_RaceKillerMaster;
 		RaceKillerMasterModel.TargetGroup targetGroup = mRaceKillerMaster.groups.Find((RaceKillerMasterModel.TargetGroup grp) => grp.groupId == groupId);
 		if (targetGroup != null)
@@ -266,16 +266,16 @@ public partial class Player : Character
 			{
 				while (enumerator.MoveNext())
 				{
-					RaceKillerMasterModel.RaceParam current = enumerator.Current;
-					if (current.race != race)
+					RaceKillerMasterModel.RaceParam raceParam = enumerator.Current;
+					if (raceParam.race != race)
 					{
 						continue;
 					}
-					float num = (float)current.ratio / 100f;
-					if (result < num || !flag)
+					float ratio = (float)raceParam.ratio / 100f;
+					if (result < ratio || !hasResult)
 					{
-						result = num;
-						flag = true;
+						result = ratio;
+						hasResult = true;
 					}
 				}
 			}
@@ -285,102 +285,102 @@ public partial class Player : Character
 
 	public float GetRaceKillerRatePS(List<int> targetRaces)
 	{
-		float num = 0f;
+		float totalRate = 0f;
 		using (List<RaceKillerSkillData>.Enumerator enumerator = psRaceKillerSkillData.GetEnumerator())
 		{
 			while (enumerator.MoveNext())
 			{
-				RaceKillerSkillData current = enumerator.Current;
-				bool flag = false;
-				float num2 = 0f;
-				bool flag2 = false;
-				using (List<int>.Enumerator enumerator2 = targetRaces.GetEnumerator())
+				RaceKillerSkillData killerSkillData = enumerator.Current;
+				bool isTarget = false;
+				float maxRate = 0f;
+				bool hasMaxRate = false;
+				using (List<int>.Enumerator targetRaceEnumerator = targetRaces.GetEnumerator())
 				{
-					while (enumerator2.MoveNext())
+					while (targetRaceEnumerator.MoveNext())
 					{
-						int current2 = enumerator2.Current;
-						if (IsRaceKillerTarget(current2, current.groupId))
+						int targetRace = targetRaceEnumerator.Current;
+						if (IsRaceKillerTarget(targetRace, killerSkillData.groupId))
 						{
-							flag = true;
-							float raceKillerRateTarget = getRaceKillerRateTarget(current2, current.groupId);
-							if (num2 < raceKillerRateTarget || !flag2)
+							isTarget = true;
+							float raceKillerRateTarget = getRaceKillerRateTarget(targetRace, killerSkillData.groupId);
+							if (maxRate < raceKillerRateTarget || !hasMaxRate)
 							{
-								num2 = raceKillerRateTarget;
-								flag2 = true;
+								maxRate = raceKillerRateTarget;
+								hasMaxRate = true;
 							}
 						}
 					}
 				}
-				if (flag)
+				if (isTarget)
 				{
-					num += num2;
+					totalRate += maxRate;
 				}
 			}
 		}
-		return num;
+		return totalRate;
 	}
 
 	public float GetRaceKillerRateAS(List<int> targetRaces, int groupId)
 	{
-		float num = 0f;
-		bool flag = false;
-		float num2 = 0f;
-		bool flag2 = false;
+		float totalRate = 0f;
+		bool isTarget = false;
+		float maxRate = 0f;
+		bool hasMaxRate = false;
 		using (List<int>.Enumerator enumerator = targetRaces.GetEnumerator())
 		{
 			while (enumerator.MoveNext())
 			{
-				int current = enumerator.Current;
-				if (IsRaceKillerTarget(current, groupId))
+				int targetRace = enumerator.Current;
+				if (IsRaceKillerTarget(targetRace, groupId))
 				{
-					flag = true;
-					float raceKillerRateTarget = getRaceKillerRateTarget(current, groupId);
-					if (num2 < raceKillerRateTarget || !flag2)
+					isTarget = true;
+					float raceKillerRateTarget = getRaceKillerRateTarget(targetRace, groupId);
+					if (maxRate < raceKillerRateTarget || !hasMaxRate)
 					{
-						num2 = raceKillerRateTarget;
-						flag2 = true;
+						maxRate = raceKillerRateTarget;
+						hasMaxRate = true;
 					}
 				}
 			}
 		}
-		if (flag)
+		if (isTarget)
 		{
-			num += num2;
+			totalRate += maxRate;
 		}
-		return num;
+		return totalRate;
 	}
 
 	public float GetRaceKillerRateAdd(List<int> targetRaces, int groupId)
 	{
-		float num = 0f;
+		float killerRate = 0f;
 		if (groupId > 0)
 		{
-			bool flag = false;
-			float num2 = 0f;
-			bool flag2 = false;
+			bool isTarget = false;
+			float maxRate = 0f;
+			bool hasMaxRate = false;
 			using (List<int>.Enumerator enumerator = targetRaces.GetEnumerator())
 			{
 				while (enumerator.MoveNext())
 				{
-					int current = enumerator.Current;
-					if (IsRaceKillerTarget(current, groupId))
+					int targetRace = enumerator.Current;
+					if (IsRaceKillerTarget(targetRace, groupId))
 					{
-						flag = true;
-						float raceKillerRateTarget = getRaceKillerRateTarget(current, groupId);
-						if (num2 < raceKillerRateTarget || !flag2)
+						isTarget = true;
+						float raceKillerRateTarget = getRaceKillerRateTarget(targetRace, groupId);
+						if (maxRate < raceKillerRateTarget || !hasMaxRate)
 						{
-							num2 = raceKillerRateTarget;
-							flag2 = true;
+							maxRate = raceKillerRateTarget;
+							hasMaxRate = true;
 						}
 					}
 				}
 			}
-			if (flag)
+			if (isTarget)
 			{
-				num = num2 + BuffBoostRate;
+				killerRate = maxRate + BuffBoostRate;
 			}
 		}
-		return num;
+		return killerRate;
 	}
 
 	protected void PlaySEVoice(string se)
@@ -402,24 +402,24 @@ public partial class Player : Character
 		if (!(Singleton<GlobalDataManager>.I.m_Config.volumeVoice <= 0f))
 		{
 			string se = (string)args[0];
-			bool flag = (bool)args[1];
-			int num = (int)args[2];
-			int num2 = 0;
+			bool playIfHasStatus = (bool)args[1];
+			int statusId = (int)args[2];
+			int conditionValue = 0;
 			if (3 < args.Length)
 			{
-				num2 = (int)args[3];
+				conditionValue = (int)args[3];
 			}
-			if (num > 0)
+			if (statusId > 0)
 			{
-				CharacterStatus status = GetStatus((Refer.Status)num);
-				if (0 < num2)
+				CharacterStatus status = GetStatus((Refer.Status)statusId);
+				if (0 < conditionValue)
 				{
-					if (status != null && status.CheckPlaySEVoiceCondition(num2))
+					if (status != null && status.CheckPlaySEVoiceCondition(conditionValue))
 					{
 						Singleton<SoundManager>.I.PlaySplitSE(se, false, 0f, true);
 					}
 				}
-				else if (flag ? (status != null) : (status == null))
+				else if (playIfHasStatus ? (status != null) : (status == null))
 				{
 					Singleton<SoundManager>.I.PlaySplitSE(se, false, 0f, true);
 				}
@@ -541,12 +541,12 @@ public partial class Player : Character
 
 	private void SetupShieldType()
 	{
-		bool flag = IsStyleJob();
-		if (IsSwordMaster() && flag)
+		bool isStyleJob = IsStyleJob();
+		if (IsSwordMaster() && isStyleJob)
 		{
 			m_shieldType = ShieldType.SWORD_GUARD;
 		}
-		else if (IsAdvancedLancer() && flag)
+		else if (IsAdvancedLancer() && isStyleJob)
 		{
 			m_shieldType = ShieldType.ADV_LANCER_GUARD;
 		}
@@ -563,12 +563,12 @@ public partial class Player : Character
 	private void InitializeShieldParam()
 	{
 		m_shieldLevel = 0;
-		bool flag = IsStyleJob();
-		if (IsSwordMaster() && flag)
+		bool isStyleJob = IsStyleJob();
+		if (IsSwordMaster() && isStyleJob)
 		{
 			InitializeSwordMasterShieldParam();
 		}
-		else if (IsAdvancedLancer() && flag)
+		else if (IsAdvancedLancer() && isStyleJob)
 		{
 			InitializeAdvancedLancerShieldParam();
 		}
@@ -663,10 +663,10 @@ public partial class Player : Character
 	protected void CreateShieldEffect()
 	{
 		DeleteShieldEffect();
-		int num = 1334;
+		int shieldEffectId = 1334;
 		if (LancerImproveEnable)
 		{
-			num = 4173;
+			shieldEffectId = 4173;
 			Singleton<SoundManager>.I.PlaySE(SoundManager.SE.skill_ch_L_01.ToString(), false);
 		}
 		if (HasGuardField)
@@ -674,10 +674,10 @@ public partial class Player : Character
 			PassiveSkill.GuardField currentGuardFieldData = GetCurrentGuardFieldData();
 			if (currentGuardFieldData != null)
 			{
-				num = currentGuardFieldData.shieldEffectId;
+				shieldEffectId = currentGuardFieldData.shieldEffectId;
 			}
 		}
-		m_ShieldEffect = Singleton<EffectManager>.I.Create(num, myTransform);
+		m_ShieldEffect = Singleton<EffectManager>.I.Create(shieldEffectId, myTransform);
 		m_ShieldEffect.Parent = myTransform;
 		m_ShieldEffect.LocalPosition = Vector3.zero;
 		m_ShieldEffect.isDependRotation = false;
@@ -776,44 +776,44 @@ public partial class Player : Character
 			if (particle.renderer.material.HasProperty("_AlphaPower"))
 			{
 				float mShieldEffectDefaultAlphaPower = m_ShieldEffectDefaultAlphaPower;
-				float num = 0.2f;
-				float value = mShieldEffectDefaultAlphaPower + (num - mShieldEffectDefaultAlphaPower) * (shieldHitEffectTimer / shieldHitEffectTimerMax);
+				float hitAlphaPower = 0.2f;
+				float value = mShieldEffectDefaultAlphaPower + (hitAlphaPower - mShieldEffectDefaultAlphaPower) * (shieldHitEffectTimer / shieldHitEffectTimerMax);
 				particle.renderer.material.SetFloat("_AlphaPower", value);
 			}
 		}
 		Color color = CalculateShieldEffectColor(m_ShieldEffectDefaultColor, CalculateShieldEffectColorRate());
-		foreach (ParticleSystem particle2 in m_ShieldEffect.particles)
+		foreach (ParticleSystem particle in m_ShieldEffect.particles)
 		{
-			if (!(particle2.name != "Ig_ring_A") || !(particle2.name != "Ig_ring_B"))
+			if (!(particle.name != "Ig_ring_A") || !(particle.name != "Ig_ring_B"))
 			{
 				continue;
 			}
-			if (particle2.name != "damagemax_onoff")
+			if (particle.name != "damagemax_onoff")
 			{
-				ChangeShieldEffectColor(particle2, color);
+				ChangeShieldEffectColor(particle, color);
 			}
 		}
 		if (m_shieldType != ShieldType.ADV_LANCER_GUARD)
 		{
 			return;
 		}
-		bool flag = m_rejectBurstParam.IsAccumulationMaxDamage() && burstSkillGaugeController.CanPlay;
+		bool showDamageMax = m_rejectBurstParam.IsAccumulationMaxDamage() && burstSkillGaugeController.CanPlay;
 		color = CalculateShieldEffectColor(m_RejectBurstEffectDefaultColor, CalculateShieldEffectColorRate());
-		foreach (ParticleSystem particle3 in m_ShieldEffect.particles)
+		foreach (ParticleSystem particle in m_ShieldEffect.particles)
 		{
-			if (particle3.name == "damagemax_onoff")
+			if (particle.name == "damagemax_onoff")
 			{
-				if (flag != particle3.isPlaying)
+				if (showDamageMax != particle.isPlaying)
 				{
-					ChangeShieldEffectColor(particle3, color);
-					if (flag)
+					ChangeShieldEffectColor(particle, color);
+					if (showDamageMax)
 					{
-						particle3.Play();
+						particle.Play();
 					}
 					else
 					{
-						particle3.Clear();
-						particle3.Stop();
+						particle.Clear();
+						particle.Stop();
 					}
 				}
 			}
@@ -902,8 +902,8 @@ public partial class Player : Character
 		{
 			if (EquipWeapon.HasChangeAppearance())
 			{
-				float num = skillRecastTimer[2];
-				if (num > 0f && !EquipWeapon.IsChangeAppearanceActive())
+				float recastTime = skillRecastTimer[2];
+				if (recastTime > 0f && !EquipWeapon.IsChangeAppearanceActive())
 				{
 					EquipWeapon.ChangeAppearance(WeaponAppearance.AppearanceIndex.DEFAULT);
 				}
@@ -925,16 +925,16 @@ public partial class Player : Character
 
 	private void UpdateCoolTime()
 	{
-		bool flag = false;
+		bool isCoolTimeEnded = false;
 		for (int i = 0; i < 4; i++)
 		{
 			if (enableSkillCoolTime[i] && !(skillRecastTimer[i] > 0f))
 			{
 				enableSkillCoolTime[i] = false;
-				flag = true;
+				isCoolTimeEnded = true;
 			}
 		}
-		if (flag)
+		if (isCoolTimeEnded)
 		{
 			UserController userController = controller as UserController;
 			if (!(userController == null))

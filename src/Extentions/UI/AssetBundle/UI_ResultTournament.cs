@@ -159,7 +159,7 @@ public class UI_ResultTournament : UI_ResultGameTypeBase
 
 	void SumupItem()
 	{
-		var groupByItemId = m_Result.retRewards.rankingRewards.rewards.getItems.GroupBy(i => i).Select(g => new clq<int, int>(g.Key, g.Count()));
+		var groupByItemId = m_Result.retRewards.rankingRewards.rewards.getItems.GroupBy(i => i).Select(g => new ItemIdCount<int, int>(g.Key, g.Count()));
 		foreach (var g in groupByItemId)
 		{
 			// アイテムの画像
@@ -216,7 +216,7 @@ public class UI_ResultTournament : UI_ResultGameTypeBase
 
 		m_LabelGoldAdd.text = string.Empty;
 		m_LabelSoulAdd.text = string.Empty;
-		// task #24384 ドロップアイテムが0.5s分見えるので予めデフォルトの表示はOFFにしておく.
+		// ドロップアイテムが0.5s分見えるので予めデフォルトの表示はOFFにしておく.
 		m_LabelRewardTitle.text = string.Empty;
 		m_LabelCardNothing.gameObject.SetActive(false);
 		m_PlaceLogoItemBoost.gameObject.SetActive(false);

@@ -127,10 +127,10 @@ public class CharacterStatusModeChange : CharacterStatusTransform
 			break;
 		case EChangeType.eSpineEffect:
 		{
-			Transform transform = owner.SearchTransform("Spine");
-			if (transform != null)
+			Transform spineBone = owner.SearchTransform("Spine");
+			if (spineBone != null)
 			{
-				effectAttachTrans = transform;
+				effectAttachTrans = spineBone;
 				isDependEffect = false;
 			}
 			break;
@@ -141,7 +141,7 @@ public class CharacterStatusModeChange : CharacterStatusTransform
 			break;
 		}
 		base.Setup(owner, hit);
-		statusId = 115;
+		statusId = (int)Refer.Status.ModeChange;
 		if (player != null)
 		{
 			backupVoiceType = player.CurrentVoiceType;

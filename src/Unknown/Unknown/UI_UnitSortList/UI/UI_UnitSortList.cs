@@ -133,37 +133,37 @@ public class UI_UnitSortList : MonoBehaviour
 		{
 			while (enumerator.MoveNext())
 			{
-				UIButtonMessage current = enumerator.Current;
-				if (((UnityEngine.Object)current).name == "Button Sort " + m_SortType)
+				UIButtonMessage button = enumerator.Current;
+				if (button.name == "Button Sort " + m_SortType)
 				{
-					((Component)m_SpriteCursorType).transform.localPosition = m_ObjSortButtons.transform.localPosition + ((Component)current).transform.localPosition;
+					m_SpriteCursorType.transform.localPosition = m_ObjSortButtons.transform.localPosition + button.transform.localPosition;
 				}
-				if (((UnityEngine.Object)current).name.Contains("Button Filter "))
+				if (button.name.Contains("Button Filter "))
 				{
-					string text = ((UnityEngine.Object)current).name.Replace("Button Filter ", string.Empty);
-					Param.FilterTypeCharacter val = (Param.FilterTypeCharacter)(int)Enum.Parse(typeof(Param.FilterTypeCharacter), text);
-					SetFilterButton(((Component)current).gameObject, !m_FilterTypes.Contains(val));
+					string filterName = button.name.Replace("Button Filter ", string.Empty);
+					Param.FilterTypeCharacter filterType = (Param.FilterTypeCharacter)(int)Enum.Parse(typeof(Param.FilterTypeCharacter), filterName);
+					SetFilterButton(button.gameObject, !m_FilterTypes.Contains(filterType));
 				}
-				if (!((UnityEngine.Object)current).name.Contains("Button Filter2 "))
+				if (!button.name.Contains("Button Filter2 "))
 				{
 					continue;
 				}
-				string text2 = ((UnityEngine.Object)current).name.Replace("Button Filter2 ", string.Empty);
-				Param.FilterTypeCharacter val2 = (Param.FilterTypeCharacter)(int)Enum.Parse(typeof(Param.FilterTypeCharacter), text2);
-				SetFilterButton(((Component)current).gameObject, !m_FilterTypes.Contains(val2));
+				string filter2Name = button.name.Replace("Button Filter2 ", string.Empty);
+				Param.FilterTypeCharacter filter2Type = (Param.FilterTypeCharacter)(int)Enum.Parse(typeof(Param.FilterTypeCharacter), filter2Name);
+				SetFilterButton(button.gameObject, !m_FilterTypes.Contains(filter2Type));
 			}
 		}
 		switch (m_SortOrder)
 		{
 		case Param.SortOrder.Desc:
-			((Component)m_SpriteCursorOrder).transform.localPosition = ((Component)m_ButtonOrderDesc).transform.localPosition;
+			m_SpriteCursorOrder.transform.localPosition = m_ButtonOrderDesc.transform.localPosition;
 			break;
 		case Param.SortOrder.Asc:
 		default:
-			((Component)m_SpriteCursorOrder).transform.localPosition = ((Component)m_ButtonOrderAsc).transform.localPosition;
+			m_SpriteCursorOrder.transform.localPosition = m_ButtonOrderAsc.transform.localPosition;
 			break;
 		}
-		if ((UnityEngine.Object)m_ToggleShowFavoriteOnly != (UnityEngine.Object)null)
+		if (m_ToggleShowFavoriteOnly != null)
 		{
 			m_ToggleShowFavoriteOnly.IsValid = m_ShowFavoriteOnlyOld;
 		}
@@ -241,8 +241,7 @@ public class UI_UnitSortList : MonoBehaviour
 
 	public void OnButton(GameObject buttonObj)
 	{
-		string text = ((UnityEngine.Object)buttonObj).name;
-		switch (text)
+		switch (buttonObj.name)
 		{
 		case "Button OK":
 			if (IsAllFilteringInWeaponType())
@@ -288,19 +287,19 @@ public class UI_UnitSortList : MonoBehaviour
 			return;
 		case "Button Order Asc":
 			m_SortOrder = Param.SortOrder.Asc;
-			((Component)m_SpriteCursorOrder).transform.localPosition = ((Component)m_ButtonOrderAsc).transform.localPosition;
+			m_SpriteCursorOrder.transform.localPosition = m_ButtonOrderAsc.transform.localPosition;
 			return;
 		case "Button Order Desc":
 			m_SortOrder = Param.SortOrder.Desc;
-			((Component)m_SpriteCursorOrder).transform.localPosition = ((Component)m_ButtonOrderDesc).transform.localPosition;
+			m_SpriteCursorOrder.transform.localPosition = m_ButtonOrderDesc.transform.localPosition;
 			return;
 		case "Button Reset Filter":
 			m_FilterTypes.Clear();
-			foreach (UIButtonMessage current in base.gameObject.GetComponentsInChildren<UIButtonMessage>(true))
+			foreach (UIButtonMessage button in base.gameObject.GetComponentsInChildren<UIButtonMessage>(true))
 			{
-				if (((UnityEngine.Object)current).name.Contains("Button Filter "))
+				if (button.name.Contains("Button Filter "))
 				{
-					SetFilterButton(((Component)current).gameObject, flag: true);
+					SetFilterButton(button.gameObject, flag: true);
 				}
 			}
 			SetAllOpenFilterWindowButtons();
@@ -312,26 +311,26 @@ public class UI_UnitSortList : MonoBehaviour
 			SetAllSubWindowButtons(isSetOn: false);
 			return;
 		}
-		if (((UnityEngine.Object)buttonObj).name.Contains("Button Sort "))
+		if (buttonObj.name.Contains("Button Sort "))
 		{
-			string text2 = ((UnityEngine.Object)buttonObj).name.Replace("Button Sort ", string.Empty);
-			m_SortType = (Param.SortTypeCharacter)(int)Enum.Parse(typeof(Param.SortTypeCharacter), text2);
-			((Component)m_SpriteCursorType).transform.localPosition = m_ObjSortButtons.transform.localPosition + buttonObj.transform.localPosition;
+			string sortName = buttonObj.name.Replace("Button Sort ", string.Empty);
+			m_SortType = (Param.SortTypeCharacter)(int)Enum.Parse(typeof(Param.SortTypeCharacter), sortName);
+			m_SpriteCursorType.transform.localPosition = m_ObjSortButtons.transform.localPosition + buttonObj.transform.localPosition;
 		}
-		if (!((UnityEngine.Object)buttonObj).name.Contains("Button Filter "))
+		if (!buttonObj.name.Contains("Button Filter "))
 		{
 			return;
 		}
-		string text3 = ((UnityEngine.Object)buttonObj).name.Replace("Button Filter ", string.Empty);
-		Param.FilterTypeCharacter val = (Param.FilterTypeCharacter)(int)Enum.Parse(typeof(Param.FilterTypeCharacter), text3);
-		if (m_FilterTypes.Contains(val))
+		string filterName = buttonObj.name.Replace("Button Filter ", string.Empty);
+		Param.FilterTypeCharacter filterType = (Param.FilterTypeCharacter)(int)Enum.Parse(typeof(Param.FilterTypeCharacter), filterName);
+		if (m_FilterTypes.Contains(filterType))
 		{
-			m_FilterTypes.Remove(val);
+			m_FilterTypes.Remove(filterType);
 			SetFilterButton(buttonObj, flag: true);
 		}
 		else
 		{
-			m_FilterTypes.Add(val);
+			m_FilterTypes.Add(filterType);
 			SetFilterButton(buttonObj, flag: false);
 		}
 		SetAllOpenFilterWindowButtons();
@@ -340,7 +339,7 @@ public class UI_UnitSortList : MonoBehaviour
 	private void OnClose()
 	{
 		bool showFavoriteOnly = false;
-		if ((UnityEngine.Object)m_ToggleShowFavoriteOnly != (UnityEngine.Object)null)
+		if (m_ToggleShowFavoriteOnly != null)
 		{
 			showFavoriteOnly = m_ToggleShowFavoriteOnly.IsValid;
 		}
@@ -453,30 +452,29 @@ public class UI_UnitSortList : MonoBehaviour
 
 	private void SetFilterButton(GameObject buttonObj, bool flag)
 	{
-		if (!Singleton<GlobalDataManager>.I.dammyOpen && ((UnityEngine.Object)buttonObj).name.Contains(Param.FilterTypeWeapon.Berserker.ToString()))
+		if (!Singleton<GlobalDataManager>.I.dammyOpen && buttonObj.name.Contains(Param.FilterTypeWeapon.Berserker.ToString()))
 		{
 			buttonObj.gameObject.SetActive(value: false);
 			return;
 		}
-		if (!Singleton<GlobalDataManager>.I.dummyOpen && ((UnityEngine.Object)buttonObj).name.Contains(Param.FilterTypeWeapon.RuneSaber.ToString()))
+		if (!Singleton<GlobalDataManager>.I.dummyOpen && buttonObj.name.Contains(Param.FilterTypeWeapon.RuneSaber.ToString()))
 		{
 			buttonObj.gameObject.SetActive(value: false);
 			return;
 		}
-		Color val = (!flag) ? Color.gray : Color.white;
-		UISprite component = buttonObj.GetComponent<UISprite>();
-		component.color = val;
-		foreach (Transform item in buttonObj.transform)
+		Color color = (!flag) ? Color.gray : Color.white;
+		UISprite sprite = buttonObj.GetComponent<UISprite>();
+		sprite.color = color;
+		foreach (Transform child in buttonObj.transform)
 		{
-			Transform val2 = item;
-			UISprite component2 = ((Component)val2).GetComponent<UISprite>();
-			if ((UnityEngine.Object)component2 != (UnityEngine.Object)null)
+			UISprite childSprite = child.GetComponent<UISprite>();
+			if (childSprite != null)
 			{
-				component2.color = val;
+				childSprite.color = color;
 			}
-			if (((UnityEngine.Object)val2).name == "Label OFF")
+			if (child.name == "Label OFF")
 			{
-				((Component)val2).gameObject.SetActive(!flag);
+				child.gameObject.SetActive(!flag);
 			}
 		}
 	}
@@ -518,16 +516,15 @@ public class UI_UnitSortList : MonoBehaviour
 
 	private void SetAllSubWindowButtons(bool isSetOn)
 	{
-		List<int> list = new List<int>();
+		List<int> filterIds = new List<int>();
 		switch (m_subWindowMode)
 		{
 		case SubWindowMode.WEAPON:
 		{
-			IEnumerable<int> collection2 = Enumerable.Range(1, 10);
-			list.AddRange(collection2);
+			filterIds.AddRange(Enumerable.Range(1, 10));
 			if (Singleton<GlobalDataManager>.I.dummyOpen)
 			{
-				list.Add(1001);
+				filterIds.Add((int)Param.FilterTypeCharacter.RuneSaber);
 			}
 			for (int l = 0; l < buttonFilterWeapon.Count; l++)
 			{
@@ -538,8 +535,7 @@ public class UI_UnitSortList : MonoBehaviour
 		}
 		case SubWindowMode.RARITY:
 		{
-			IEnumerable<int> collection3 = Enumerable.Range(11, 10);
-			list.AddRange(collection3);
+			filterIds.AddRange(Enumerable.Range(11, 10));
 			for (int j = 0; j < buttonFilterRarity.Count; j++)
 			{
 				SetFilterButton(buttonFilterRarity[j], isSetOn);
@@ -549,8 +545,7 @@ public class UI_UnitSortList : MonoBehaviour
 		}
 		case SubWindowMode.TRIBE:
 		{
-			IEnumerable<int> collection4 = Enumerable.Range(21, 7);
-			list.AddRange(collection4);
+			filterIds.AddRange(Enumerable.Range(21, 7));
 			for (int n = 0; n < buttonFilterTribe.Count; n++)
 			{
 				SetFilterButton(buttonFilterTribe[n], isSetOn);
@@ -560,8 +555,7 @@ public class UI_UnitSortList : MonoBehaviour
 		}
 		case SubWindowMode.EVENT:
 		{
-			IEnumerable<int> collection = Enumerable.Range(28, 5);
-			list.AddRange(collection);
+			filterIds.AddRange(Enumerable.Range(28, 5));
 			for (int i = 0; i < buttonFilterEvent.Count; i++)
 			{
 				SetFilterButton(buttonFilterEvent[i], isSetOn);
@@ -571,8 +565,7 @@ public class UI_UnitSortList : MonoBehaviour
 		}
 		case SubWindowMode.ELEMENT:
 		{
-			IEnumerable<int> collection = Enumerable.Range(40, 6);
-			list.AddRange(collection);
+			filterIds.AddRange(Enumerable.Range(40, 6));
 			for (int k = 0; k < buttonFilterElement.Count; k++)
 			{
 				SetFilterButton(buttonFilterElement[k], isSetOn);
@@ -581,16 +574,16 @@ public class UI_UnitSortList : MonoBehaviour
 			break;
 		}
 		}
-		foreach (int item in list)
+		foreach (int filterId in filterIds)
 		{
-			Param.FilterTypeCharacter val = (Param.FilterTypeCharacter)item;
-			if (isSetOn && m_FilterTypes.Contains(val))
+			Param.FilterTypeCharacter filterType = (Param.FilterTypeCharacter)filterId;
+			if (isSetOn && m_FilterTypes.Contains(filterType))
 			{
-				m_FilterTypes.Remove(val);
+				m_FilterTypes.Remove(filterType);
 			}
-			else if (!isSetOn && !m_FilterTypes.Contains(val))
+			else if (!isSetOn && !m_FilterTypes.Contains(filterType))
 			{
-				m_FilterTypes.Add(val);
+				m_FilterTypes.Add(filterType);
 			}
 		}
 	}

@@ -65,32 +65,32 @@ public partial class UI_Gacha : UIController
 		{
 			while (enumerator.MoveNext())
 			{
-				GameObject current = enumerator.Current;
-				UnityEngine.Object.Destroy(current);
+				GameObject listItem = enumerator.Current;
+				UnityEngine.Object.Destroy(listItem);
 			}
 		}
 		this.m_ObjectListItems.Clear();
-		float num = 0f;
-		using (List<GachaWeaponInfoModel.Param.Info>.Enumerator enumerator2 = this.m_GachaWeaponInfo.gachaMasterList.GetEnumerator())
+		float posY = 0f;
+		using (List<GachaWeaponInfoModel.Param.Info>.Enumerator masterEnumerator = this.m_GachaWeaponInfo.gachaMasterList.GetEnumerator())
 		{
-			while (enumerator2.MoveNext())
+			while (masterEnumerator.MoveNext())
 			{
-				GachaWeaponInfoModel.Param.Info current2 = enumerator2.Current;
-				if (!string.IsNullOrEmpty(current2.PathBannerImg) && current2.AdPlacementType == GachaWeaponInfoModel.Param.Info.AD_PLACEMENT_TYPE.Top)
+				GachaWeaponInfoModel.Param.Info masterInfo = masterEnumerator.Current;
+				if (!string.IsNullOrEmpty(masterInfo.PathBannerImg) && masterInfo.AdPlacementType == GachaWeaponInfoModel.Param.Info.AD_PLACEMENT_TYPE.Top)
 				{
-					num -= this.CreateBanner(current2, num);
+					posY -= this.CreateBanner(masterInfo, posY);
 				}
 			}
 		}
 
-		List<GachaWeaponInfoModel.Param.Info[]> list = new List<GachaWeaponInfoModel.Param.Info[]>();
+		List<GachaWeaponInfoModel.Param.Info[]> infoGroups = new List<GachaWeaponInfoModel.Param.Info[]>();
 		int i = 0;
 		int count = this.m_GachaWeaponInfo.gachaMasterList.Count;
 		while (i < count)
 		{
 			if (this.m_GachaWeaponInfo.gachaMasterList[i].num == 1 && i + 1 < count && this.m_GachaWeaponInfo.gachaMasterList[i + 1].num == 5 && i + 2 < count && this.m_GachaWeaponInfo.gachaMasterList[i + 2].num == 10)
 			{
-				list.Add(new GachaWeaponInfoModel.Param.Info[]
+				infoGroups.Add(new GachaWeaponInfoModel.Param.Info[]
 				{
 					this.m_GachaWeaponInfo.gachaMasterList[i],
 					this.m_GachaWeaponInfo.gachaMasterList[i + 1],
@@ -103,7 +103,7 @@ public partial class UI_Gacha : UIController
 				GachaWeaponInfoModel.Param.Info info = this.m_GachaWeaponInfo.gachaMasterList[i];
 				if (info.num == 1)
 				{
-					list.Add(new GachaWeaponInfoModel.Param.Info[]
+					infoGroups.Add(new GachaWeaponInfoModel.Param.Info[]
 					{
 						info,
 						null,
@@ -112,7 +112,7 @@ public partial class UI_Gacha : UIController
 				}
 				else if (info.num == 5)
 				{
-					list.Add(new GachaWeaponInfoModel.Param.Info[]
+					infoGroups.Add(new GachaWeaponInfoModel.Param.Info[]
 					{
 						null,
 						info,
@@ -121,7 +121,7 @@ public partial class UI_Gacha : UIController
 				}
 				else
 				{
-					list.Add(new GachaWeaponInfoModel.Param.Info[]
+					infoGroups.Add(new GachaWeaponInfoModel.Param.Info[]
 					{
 						null,
 						null,
@@ -132,21 +132,21 @@ public partial class UI_Gacha : UIController
 			i++;
 		}
 
-		int num2 = 0;
-		using (List<GachaWeaponInfoModel.Param.Info[]>.Enumerator enumerator3 = list.GetEnumerator())
+		int groupIndex = 0;
+		using (List<GachaWeaponInfoModel.Param.Info[]>.Enumerator groupEnumerator = infoGroups.GetEnumerator())
 		{
-			while (enumerator3.MoveNext())
+			while (groupEnumerator.MoveNext())
 			{
-				GachaWeaponInfoModel.Param.Info[] currents = enumerator3.Current;
-				GachaWeaponInfoModel.Param.Info info2 = (from gachaMaster in currents
+				GachaWeaponInfoModel.Param.Info[] currents = groupEnumerator.Current;
+				GachaWeaponInfoModel.Param.Info firstInfo = (from gachaMaster in currents
 														 where gachaMaster != null
 														 select gachaMaster).FirstOrDefault<GachaWeaponInfoModel.Param.Info>();
-				if (!string.IsNullOrEmpty(info2.PathBannerImg) && info2.AdPlacementType == GachaWeaponInfoModel.Param.Info.AD_PLACEMENT_TYPE.ImmediatelyAbove)
+				if (!string.IsNullOrEmpty(firstInfo.PathBannerImg) && firstInfo.AdPlacementType == GachaWeaponInfoModel.Param.Info.AD_PLACEMENT_TYPE.ImmediatelyAbove)
 				{
-					num -= this.CreateBanner(info2, num);
+					posY -= this.CreateBanner(firstInfo, posY);
 				}
 				string path = (!Singleton<GlobalDataManager>.I.m_Player.IsEnableWeaponSkill) ? "UI/Prefabs/Gacha/UI_GachaWeaponCrystal" : "UI/Prefabs/Gacha/UI_GachaWeaponCrystal_v2";
-				if (!info2.isCrystalGacha)
+				if (!firstInfo.isCrystalGacha)
 				{
 					path = CatoraWeaponGachaPrefabPath;
 				}
@@ -155,8 +155,8 @@ public partial class UI_Gacha : UIController
 				this.m_ObjectListItems.Add(gameObject);
 				gameObject.transform.parent = this.m_PanelGacha.transform;
 				gameObject.transform.localScale = Vector3.one;
-				gameObject.transform.localPosition = new Vector3(0f, num, 0f);
-				component.Setup(currents, num2 == 0, delegate(GachaWeaponInfoModel.Param.Info info)
+				gameObject.transform.localPosition = new Vector3(0f, posY, 0f);
+				component.Setup(currents, groupIndex == 0, delegate(GachaWeaponInfoModel.Param.Info info)
 				{
 					this.RequestWeaponGacha(info, delegate(bool b, bool shouldReload)
 					{
@@ -177,10 +177,10 @@ public partial class UI_Gacha : UIController
 						}
 					});
 				}, this.m_AssetsGachaWeaponImg);
-				num -= component.GetHeight();
-				num -= 6f;
+				posY -= component.GetHeight();
+				posY -= 6f;
 				gameObject.SetActive(false);
-				num2++;
+				groupIndex++;
 			}
 		}
 		if (this.m_ObjectListItems.Count > 0)
@@ -191,27 +191,27 @@ public partial class UI_Gacha : UIController
 			});
 			if (string.IsNullOrEmpty(this.m_GachaWeaponInfo.rateUrl))
 			{
-				GameObject gameObject2 = Instantiate(Resources.Load("UI/Prefabs/Gacha/UI_GachaTermsWeapon")) as GameObject;
-				this.m_ObjectListItems.Add(gameObject2);
-				gameObject2.transform.parent = this.m_PanelGacha.transform;
-				gameObject2.transform.localScale = Vector3.one;
-				gameObject2.transform.localPosition = new Vector3(0f, num, 0f);
+				GameObject termsObject = Instantiate(Resources.Load("UI/Prefabs/Gacha/UI_GachaTermsWeapon")) as GameObject;
+				this.m_ObjectListItems.Add(termsObject);
+				termsObject.transform.parent = this.m_PanelGacha.transform;
+				termsObject.transform.localScale = Vector3.one;
+				termsObject.transform.localPosition = new Vector3(0f, posY, 0f);
 				if (!string.IsNullOrEmpty(this.m_GachaWeaponInfo.termsRune))
 				{
-					UI_GachaTermsRune component2 = gameObject2.GetComponent<UI_GachaTermsRune>();
-					if (null != component2)
+					UI_GachaTermsRune termsRuneComponent = termsObject.GetComponent<UI_GachaTermsRune>();
+					if (null != termsRuneComponent)
 					{
-						component2.SetTerms(false, this.m_GachaWeaponInfo.termsRune, this.m_GachaWeaponInfo.linkWard, this.m_GachaWeaponInfo.linkUrl);
+						termsRuneComponent.SetTerms(false, this.m_GachaWeaponInfo.termsRune, this.m_GachaWeaponInfo.linkWard, this.m_GachaWeaponInfo.linkUrl);
 					}
 				}
-				num -= gameObject2.GetComponent<UI_GachaTermsRune>().Height;
+				posY -= termsObject.GetComponent<UI_GachaTermsRune>().Height;
 			}
-			num -= 6f;
-			GameObject gameObject3 = Instantiate(Resources.Load("UI/Prefabs/Gacha/UI_GachaTermsLink")) as GameObject;
-			this.m_ObjectListItems.Add(gameObject3);
-			gameObject3.transform.parent = this.m_PanelGacha.transform;
-			gameObject3.transform.localScale = Vector3.one;
-			gameObject3.transform.localPosition = new Vector3(0f, num, 0f);
+			posY -= 6f;
+			GameObject termsLinkObject = Instantiate(Resources.Load("UI/Prefabs/Gacha/UI_GachaTermsLink")) as GameObject;
+			this.m_ObjectListItems.Add(termsLinkObject);
+			termsLinkObject.transform.parent = this.m_PanelGacha.transform;
+			termsLinkObject.transform.localScale = Vector3.one;
+			termsLinkObject.transform.localPosition = new Vector3(0f, posY, 0f);
 			this.m_LabelNotFound.gameObject.SetActive(false);
 		}
 		else
@@ -227,11 +227,11 @@ public partial class UI_Gacha : UIController
 		if (gachaInfo.isCrystalGacha)
 		{
 			weaponprismchk = gachaInfo.isCrystalGacha;
-			bool flag = gachaInfo.crystalNum > Singleton<GlobalDataManager>.I.m_Player.status.crystal;
-			bool flag2 = gachaInfo.costItem != null && gachaInfo.costItem.num > GetVisibleTickets(gachaInfo.costItem.iIds).GetTotalCount();
-			if (flag || flag2)
+			bool lacksCrystal = gachaInfo.crystalNum > Singleton<GlobalDataManager>.I.m_Player.status.crystal;
+			bool lacksTicket = gachaInfo.costItem != null && gachaInfo.costItem.num > GetVisibleTickets(gachaInfo.costItem.iIds).GetTotalCount();
+			if (lacksCrystal || lacksTicket)
 			{
-				Dialog.Type type = (!flag2) ? Dialog.Type.Shortage_Crystal : Dialog.Type.YesNo;
+				Dialog.Type type = (!lacksTicket) ? Dialog.Type.Shortage_Crystal : Dialog.Type.YesNo;
 				string weaponGachaShortageMessage = GetWeaponGachaShortageMessage(gachaInfo);
 				Singleton<UIManager>.I.CommonUI.OpenDialog(type, weaponGachaShortageMessage, delegate (Dialog.Result s)
 				{
@@ -344,8 +344,8 @@ public partial class UI_Gacha : UIController
 			{
 				while (enumerator.MoveNext())
 				{
-					string current = enumerator.Current;
-					Singleton<ResourceManager>.I.Unload(current, this);
+					string assetPath = enumerator.Current;
+					Singleton<ResourceManager>.I.Unload(assetPath, this);
 				}
 			}
 			this.m_AssetsGachaWeaponImg.results.Clear();
@@ -355,44 +355,44 @@ public partial class UI_Gacha : UIController
 	private void LoadAllGachaWeaponImg(GachaWeaponInfoModel.Param gachaInfo, System.Action onComplete)
 	{
 		this.UnloadAssetsGachaWeaponImg();
-		List<string> list = new List<string>();
+		List<string> imagePaths = new List<string>();
 		using (List<GachaWeaponInfoModel.Param.Info>.Enumerator enumerator = gachaInfo.gachaMasterList.GetEnumerator())
 		{
 			while (enumerator.MoveNext())
 			{
-				GachaWeaponInfoModel.Param.Info current = enumerator.Current;
-				if (!string.IsNullOrEmpty(current.PathBannerImg))
+				GachaWeaponInfoModel.Param.Info masterInfo = enumerator.Current;
+				if (!string.IsNullOrEmpty(masterInfo.PathBannerImg))
 				{
-					list.Add(current.PathBannerImg);
+					imagePaths.Add(masterInfo.PathBannerImg);
 				}
-				if (!string.IsNullOrEmpty(current.buttonImg))
+				if (!string.IsNullOrEmpty(masterInfo.buttonImg))
 				{
-					list.Add(current.PathButtonImg);
+					imagePaths.Add(masterInfo.PathButtonImg);
 				}
-				if (!string.IsNullOrEmpty(current.PathBalloonImg))
+				if (!string.IsNullOrEmpty(masterInfo.PathBalloonImg))
 				{
-					list.Add(current.PathBalloonImg);
+					imagePaths.Add(masterInfo.PathBalloonImg);
 				}
-				if (current.costItem != null)
+				if (masterInfo.costItem != null)
 				{
-					list.Add(current.costItem.GetImagePath());
+					imagePaths.Add(masterInfo.costItem.GetImagePath());
 				}
 			}
 		}
 		if (gachaInfo.revivalGachaInfo != null)
 		{
-			list.AddRange(from gacha in gachaInfo.revivalGachaInfo.gachaList
+			imagePaths.AddRange(from gacha in gachaInfo.revivalGachaInfo.gachaList
 						  select gacha.PathRevivalImg into path
 						  where !string.IsNullOrEmpty(path)
 						  select path);
 		}
 		if (gachaInfo.ticketGachaInfo != null)
 		{
-			list.AddRange(from gacha in gachaInfo.ticketGachaInfo.gachaList
+			imagePaths.AddRange(from gacha in gachaInfo.ticketGachaInfo.gachaList
 						  select gacha.PathRevivalImg into path
 						  where !string.IsNullOrEmpty(path)
 						  select path);
-			list.AddRange(from x in (from gacha in gachaInfo.ticketGachaInfo.gachaList
+			imagePaths.AddRange(from x in (from gacha in gachaInfo.ticketGachaInfo.gachaList
 									 select gacha.ticketIds into tId
 									 from id in tId
 									 select id).Distinct<int>()
@@ -400,9 +400,9 @@ public partial class UI_Gacha : UIController
 		}
 		if (!string.IsNullOrEmpty(gachaInfo.PurchaseBannerPath))
 		{
-			list.Add(gachaInfo.PurchaseBannerPath);
+			imagePaths.Add(gachaInfo.PurchaseBannerPath);
 		}
-		Singleton<ResourceManager>.I.LoadAsyncRequest(list, this, delegate (AssetsModel assetsModel)
+		Singleton<ResourceManager>.I.LoadAsyncRequest(imagePaths, this, delegate (AssetsModel assetsModel)
 		{
 			this.m_AssetsGachaWeaponImg = assetsModel;
 			onComplete();

@@ -97,12 +97,12 @@ public class TownEvolMenu : MonoBehaviour
     {
         if (m_SortList == null)
         {
-            var obj = Instantiate(Resources.Load("UI/Prefabs/UI_UnitSortList")) as GameObject;
-            obj.transform.parent = m_FilterRoot;
-            obj.transform.localScale = Vector3.one;
-            obj.transform.localPosition = Vector3.zero;
-            Util.SetLayerInChildren(obj.transform, "SystemGUI");
-            m_SortList = obj.GetComponent<UI_UnitSortList>();
+            var sortListObject = Instantiate(Resources.Load("UI/Prefabs/UI_UnitSortList")) as GameObject;
+            sortListObject.transform.parent = m_FilterRoot;
+            sortListObject.transform.localScale = Vector3.one;
+            sortListObject.transform.localPosition = Vector3.zero;
+            Util.SetLayerInChildren(sortListObject.transform, "SystemGUI");
+            m_SortList = sortListObject.GetComponent<UI_UnitSortList>();
             m_SortList.gameObject.SetActive(false);
         }
 
@@ -259,19 +259,18 @@ public class TownEvolMenu : MonoBehaviour
         var sortFavoriteFunc = getFavoriteSortFunc(SortType);
         var sortForseFunc = getSortForeceFunc(SortType);
 
-        IOrderedEnumerable<UnitModel.Param> list1 = null;
+        IOrderedEnumerable<UnitModel.Param> orderedList = null;
         if (SortOrder == ConfigModel.Param.SortOrder.Asc)
         {
-            list1 = list.Where(u => FilterCard(u.Card)).OrderBy(u => sortFavoriteFunc(u)).ThenBy(u => sortFunc(u));
+            orderedList = list.Where(u => FilterCard(u.Card)).OrderBy(u => sortFavoriteFunc(u)).ThenBy(u => sortFunc(u));
         }
         else
         {
-            list1 = list.Where(u => FilterCard(u.Card)).OrderBy(u => sortFavoriteFunc(u)).ThenByDescending(u => sortFunc(u));
+            orderedList = list.Where(u => FilterCard(u.Card)).OrderBy(u => sortFavoriteFunc(u)).ThenByDescending(u => sortFunc(u));
         }
 
-        IOrderedEnumerable<UnitModel.Param> list2 = list1.ToList().Where(u => FilterCard(u.Card)).OrderBy(u => sortForseFunc(u)).ThenBy(u => sortForseFunc(u));
-        var sorted = list2.Select(o => o.Card).ToList();
-        return sorted;
+        IOrderedEnumerable<UnitModel.Param> forceOrderedList = orderedList.ToList().Where(u => FilterCard(u.Card)).OrderBy(u => sortForseFunc(u)).ThenBy(u => sortForseFunc(u));
+        return forceOrderedList.Select(o => o.Card).ToList();
     }
 
     private void Close(bool isReOpen)
@@ -314,8 +313,8 @@ public class TownEvolMenu : MonoBehaviour
         {
             var card = cardList[i];
 
-            var obj = Instantiate(m_ItemPrefab) as GameObject;
-            var item = obj.GetComponent<TownEvolMenuItem>();
+            var itemObject = Instantiate(m_ItemPrefab) as GameObject;
+            var item = itemObject.GetComponent<TownEvolMenuItem>();
             item.transform.SetParent(m_CharaListGrid.transform, false);
             item.Setup(card, this.OnStartAwakeOrMemory, this.OnOpenCharacterDetail);
             m_ItemList.Add(item);

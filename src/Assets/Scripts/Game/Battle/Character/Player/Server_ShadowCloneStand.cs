@@ -665,9 +665,9 @@ public class ShadowCloneStand : MonoBehaviour {
 
         shootPos = standEffectController.transform.FindChild( "ShootPos" );
 
-        var transform = standEffectController.transform.FindChild("majin");
-        if (transform != null) {
-            standAnimation = transform.GetComponent<Animation>();
+        var majinTransform = standEffectController.transform.FindChild("majin");
+        if (majinTransform != null) {
+            standAnimation = majinTransform.GetComponent<Animation>();
             this.animationClips = new string[standAnimation.GetClipCount()];
             int tmpCnt = 0;
             foreach( AnimationState animState in standAnimation ) {
@@ -1122,12 +1122,12 @@ public class ShadowCloneStand : MonoBehaviour {
             return;
         }
 
-        int tmp = GetCurrentSpecialActionDataIndex();
-        if( IsWaitBerserkerLoop( tmp ) == true ) {
+        int specialActionDataIndex = GetCurrentSpecialActionDataIndex();
+        if( IsWaitBerserkerLoop( specialActionDataIndex ) == true ) {
             this.waitPreBerserkerEnd = true;
             return;
         }
-        this.nowSpecialAttack = tmp;
+        this.nowSpecialAttack = specialActionDataIndex;
         if( this.nowSpecialAttack != INVALID_SP_ACTION_DATA ) {
             //特殊行動
             if( bulletControllerOne != null || bulletControllerTwo != null ) {

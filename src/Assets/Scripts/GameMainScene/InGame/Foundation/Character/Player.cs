@@ -30,34 +30,34 @@ public partial class Player : Character
 
     private int CountOfCharacterType(int CharacterType)
     {
-        int num = 0;
+        int tribeCount = 0;
         if (Singleton<CoopManager>.IsValid() && Singleton<CoopManager>.I.IsCoop2p)
         {
-            bool flag = Singleton<GlobalDataManager>.I.m_Player.stockCards.Where((CardModel.Param c) => c.ucId == this.unit.Card.ucId).Count<CardModel.Param>() > 0;
-            if (flag)
+            bool isMyUnit = Singleton<GlobalDataManager>.I.m_Player.stockCards.Where((CardModel.Param c) => c.ucId == this.unit.Card.ucId).Count<CardModel.Param>() > 0;
+            if (isMyUnit)
             {
                 using (List<UnitModel.Param>.Enumerator enumerator = Singleton<GlobalDataManager>.I.m_Player.CurrentDeck.HandUnits.GetEnumerator())
                 {
                     while (enumerator.MoveNext())
                     {
-                        UnitModel.Param param = enumerator.Current;
-                        if (param.Card.IsTribe(CharacterType))
+                        UnitModel.Param handUnit = enumerator.Current;
+                        if (handUnit.Card.IsTribe(CharacterType))
                         {
-                            num++;
+                            tribeCount++;
                         }
                     }
-                    return num;
+                    return tribeCount;
                 }
             }
             if (Singleton<CoopManager>.I.buddyInfo == null)
             {
-                return num;
+                return tribeCount;
             }
-            foreach (UnitModel.Param param2 in Singleton<CoopManager>.I.buddyInfo.UnitParams)
+            foreach (UnitModel.Param buddyUnit in Singleton<CoopManager>.I.buddyInfo.UnitParams)
             {
-                if (param2.Card.IsTribe(CharacterType))
+                if (buddyUnit.Card.IsTribe(CharacterType))
                 {
-                    num++;
+                    tribeCount++;
                 }
             }
         }
@@ -75,7 +75,7 @@ public partial class Player : Character
                         {
                             if (unitParam.Card.IsTribe(CharacterType))
                             {
-                                num++;
+                                tribeCount++;
                             }
                         }
                     }
@@ -84,24 +84,24 @@ public partial class Player : Character
         }
         else
         {
-            using (List<UnitModel.Param>.Enumerator enumerator2 = Singleton<GlobalDataManager>.I.m_Player.CurrentDeck.HandUnits.GetEnumerator())
+            using (List<UnitModel.Param>.Enumerator enumerator = Singleton<GlobalDataManager>.I.m_Player.CurrentDeck.HandUnits.GetEnumerator())
             {
-                while (enumerator2.MoveNext())
+                while (enumerator.MoveNext())
                 {
-                    UnitModel.Param param3 = enumerator2.Current;
-                    if (param3.Card.IsTribe(CharacterType))
+                    UnitModel.Param handUnit = enumerator.Current;
+                    if (handUnit.Card.IsTribe(CharacterType))
                     {
-                        num++;
+                        tribeCount++;
                     }
                 }
             }
             UnitModel.Param helper = Singleton<GlobalDataManager>.I.m_Helper;
             if (helper != null && helper.Card.IsTribe(CharacterType))
             {
-                num++;
+                tribeCount++;
             }
         }
-        return num;
+        return tribeCount;
     }
 
     private void AddLoneWolfUp(PassiveSkill ps)
@@ -110,22 +110,22 @@ public partial class Player : Character
         {
             return;
         }
-        bool flag = false;
+        bool isAlone = false;
         if (Singleton<CoopManager>.IsValid() && Singleton<CoopManager>.I.IsCoop2p)
         {
-            bool flag2 = Singleton<GlobalDataManager>.I.m_Player.stockCards.Where((CardModel.Param c) => c.ucId == this.unit.Card.ucId).Count<CardModel.Param>() > 0;
-            if (flag2)
+            bool isMyUnit = Singleton<GlobalDataManager>.I.m_Player.stockCards.Where((CardModel.Param c) => c.ucId == this.unit.Card.ucId).Count<CardModel.Param>() > 0;
+            if (isMyUnit)
             {
-                flag = (Singleton<GlobalDataManager>.I.m_Player.CurrentDeck.HandUnits.Count == 1);
+                isAlone = (Singleton<GlobalDataManager>.I.m_Player.CurrentDeck.HandUnits.Count == 1);
             }
             else
             {
-                flag = (Singleton<CoopManager>.I.buddyInfo != null && Singleton<CoopManager>.I.buddyInfo.UnitParams.Length == 1);
+                isAlone = (Singleton<CoopManager>.I.buddyInfo != null && Singleton<CoopManager>.I.buddyInfo.UnitParams.Length == 1);
             }
         }
         else if (Singleton<CoopManager>.IsValid() && Singleton<CoopManager>.I.IsCoop4)
         {
-            int num = 0;
+            int appliedCount = 0;
             for (int i = 0; i < 4; i++)
             {
                 if (Singleton<CoopManager>.I.SlotList[i].status == RoomModel.SlotInfo.Status.APPLIED)
@@ -136,22 +136,22 @@ public partial class Player : Character
                         UnitModel.Param unitParam = clientInfo.UnitParam;
                         if (unitParam != null)
                         {
-                            num++;
+                            appliedCount++;
                         }
                     }
                 }
             }
-            flag = (num == 1);
+            isAlone = (appliedCount == 1);
         }
         else
         {
-            bool flag3 = Singleton<GlobalDataManager>.I.m_Player.CurrentDeck.HandUnits.Count((UnitModel.Param x) => x.UcId == this.unit.Card.UcId) == 0;
-            if (!flag3)
+            bool isNotInHand = Singleton<GlobalDataManager>.I.m_Player.CurrentDeck.HandUnits.Count((UnitModel.Param x) => x.UcId == this.unit.Card.UcId) == 0;
+            if (!isNotInHand)
             {
-                flag = (Singleton<GlobalDataManager>.I.m_Player.CurrentDeck.HandUnits.Count == 1);
+                isAlone = (Singleton<GlobalDataManager>.I.m_Player.CurrentDeck.HandUnits.Count == 1);
             }
         }
-        if (!flag)
+        if (!isAlone)
         {
             return;
         }
@@ -202,22 +202,22 @@ public partial class Player : Character
     {
         if (Singleton<CoopManager>.IsValid() && Singleton<CoopManager>.I.IsCoop2p)
         {
-            bool flag = false;
+            bool isMyUnit = false;
             for (int i = 0; i < Singleton<GlobalDataManager>.I.m_Player.stockCards.Count; i++)
             {
                 CardModel.Param param = Singleton<GlobalDataManager>.I.m_Player.stockCards[i];
                 if (this.unit.Card.ucId == param.ucId)
                 {
-                    flag = true;
+                    isMyUnit = true;
                     break;
                 }
             }
-            if (flag)
+            if (isMyUnit)
             {
                 for (int j = 0; j < Singleton<GlobalDataManager>.I.m_Player.CurrentDeck.HandUnits.Count; j++)
                 {
-                    UnitModel.Param param2 = Singleton<GlobalDataManager>.I.m_Player.CurrentDeck.HandUnits[j];
-                    if (targets.Contains((int)param2.Card.WeaponType))
+                    UnitModel.Param handUnit = Singleton<GlobalDataManager>.I.m_Player.CurrentDeck.HandUnits[j];
+                    if (targets.Contains((int)handUnit.Card.WeaponType))
                     {
                         return true;
                     }
@@ -227,8 +227,8 @@ public partial class Player : Character
             {
                 for (int k = 0; k < Singleton<CoopManager>.I.buddyInfo.UnitParams.Length; k++)
                 {
-                    UnitModel.Param param3 = Singleton<CoopManager>.I.buddyInfo.UnitParams[k];
-                    if (targets.Contains((int)param3.Card.WeaponType))
+                    UnitModel.Param buddyUnit = Singleton<CoopManager>.I.buddyInfo.UnitParams[k];
+                    if (targets.Contains((int)buddyUnit.Card.WeaponType))
                     {
                         return true;
                     }
@@ -260,8 +260,8 @@ public partial class Player : Character
         {
             for (int m = 0; m < Singleton<GlobalDataManager>.I.m_Player.CurrentDeck.HandUnits.Count; m++)
             {
-                UnitModel.Param param4 = Singleton<GlobalDataManager>.I.m_Player.CurrentDeck.HandUnits[m];
-                if (targets.Contains((int)param4.Card.WeaponType))
+                UnitModel.Param handUnit = Singleton<GlobalDataManager>.I.m_Player.CurrentDeck.HandUnits[m];
+                if (targets.Contains((int)handUnit.Card.WeaponType))
                 {
                     return true;
                 }
@@ -443,21 +443,21 @@ public partial class Player : Character
         }
         if (this.hasShadow)
         {
-            bool flag = false;
+            bool isShadowSet = false;
             if (this.unit != null && this.unit.Card != null)
             {
                 if (this.unit.Card.cardId == 10803530)
                 {
                     this.SetupShadow(1.5f, false, false);
-                    flag = true;
+                    isShadowSet = true;
                 }
                 else if (this.unit.Card.cardId == 10203880 || this.unit.Card.cardId == 40203880)
                 {
                     this.SetupSimpleShadow(Player.DefaultWalkSpeed, false);
-                    flag = true;
+                    isShadowSet = true;
                 }
             }
-            if (!flag)
+            if (!isShadowSet)
             {
                 this.SetupShadow(0.2f, false, false);
             }
@@ -475,13 +475,13 @@ public partial class Player : Character
         {
             if (null != this.EquipWeapon.model)
             {
-                Renderer[] componentsInChildren = this.EquipWeapon.model.GetComponentsInChildren<Renderer>();
-                foreach (Renderer item in componentsInChildren)
+                Renderer[] weaponRenderers = this.EquipWeapon.model.GetComponentsInChildren<Renderer>();
+                foreach (Renderer item in weaponRenderers)
                 {
                     this.toonRenderers.Remove(item);
                 }
-                MeshRenderer[] componentsInChildren2 = this.EquipWeapon.model.GetComponentsInChildren<MeshRenderer>();
-                foreach (MeshRenderer meshRenderer in componentsInChildren2)
+                MeshRenderer[] weaponMeshRenderers = this.EquipWeapon.model.GetComponentsInChildren<MeshRenderer>();
+                foreach (MeshRenderer meshRenderer in weaponMeshRenderers)
                 {
                     if (!Singleton<GraphicsManager>.I.IsToonRenderesMaterial(meshRenderer.sharedMaterial))
                     {
@@ -499,26 +499,26 @@ public partial class Player : Character
             }
             if (this.EquipWeapon.model2 != null)
             {
-                Renderer[] componentsInChildren3 = this.EquipWeapon.model2.GetComponentsInChildren<Renderer>();
-                foreach (Renderer item2 in componentsInChildren3)
+                Renderer[] weaponRenderers = this.EquipWeapon.model2.GetComponentsInChildren<Renderer>();
+                foreach (Renderer item in weaponRenderers)
                 {
-                    this.toonRenderers.Remove(item2);
+                    this.toonRenderers.Remove(item);
                 }
-                MeshRenderer[] componentsInChildren4 = this.EquipWeapon.model2.GetComponentsInChildren<MeshRenderer>();
-                foreach (MeshRenderer meshRenderer2 in componentsInChildren4)
+                MeshRenderer[] weaponMeshRenderers = this.EquipWeapon.model2.GetComponentsInChildren<MeshRenderer>();
+                foreach (MeshRenderer meshRenderer in weaponMeshRenderers)
                 {
-                    if (!Singleton<GraphicsManager>.I.IsToonRenderesMaterial(meshRenderer2.sharedMaterial))
+                    if (!Singleton<GraphicsManager>.I.IsToonRenderesMaterial(meshRenderer.sharedMaterial))
                     {
-                        foreach (Material material2 in meshRenderer2.materials)
+                        foreach (Material material in meshRenderer.materials)
                         {
-                            if (Singleton<GraphicsManager>.I.IsToonRenderesMaterial(material2))
+                            if (Singleton<GraphicsManager>.I.IsToonRenderesMaterial(material))
                             {
-                                material2.shader = this.GetDefaultShader();
+                                material.shader = this.GetDefaultShader();
                             }
-                            material2.SetColor("_OutlineColor", Character.defaultOutlineColor);
+                            material.SetColor("_OutlineColor", Character.defaultOutlineColor);
                         }
                     }
-                    CharacterUtility.CheckShader(meshRenderer2);
+                    CharacterUtility.CheckShader(meshRenderer);
                 }
             }
             this.justTouchAttackLimit += this.justTouchAttackLimit * this.JustTouchTimeUpRate;
