@@ -240,6 +240,21 @@ public class CoopRoomJobTests : IDisposable
 		Assert.Equal(9002, GlobalDataManager.I.m_CurrentQuest.questId);
 	}
 
+	// The old portal's random match (UI_PortalSelectMenu's ButtonRandom) when no published room of the quest is open: the
+	// join's error (TRY_CREATE, for which the join itself shows nothing) gets the game's failed-join message, in no room
+	[Fact]
+	public void OldPortalsRandomMatchThatFindsNoRoomShowsTheFailedJoin()
+	{
+		UI_Portal_Old portal = new GameObject("UI_Portal").AddComponent<UI_Portal_Old>();
+		typeof(UI_Portal_Old).GetProperty("SelectQuest").SetValue(portal, new CoopQuestModel.Quest { questId = 9001 });
+		UI_PortalSelectMenu menu = new GameObject("UI_PortalSelectMenu").AddComponent<UI_PortalSelectMenu>();
+		menu.Owner = portal;
+		menu.SendMessage("OnButton", new GameObject("ButtonRandom"));
+		Assert.True(RunUntil(() => UIManager.I.CommonUI.IsOpenDialog()));
+		Assert.Equal(MessageManager.I.GetMessage(Message.Common_msg.PORTAL_FAILED_JOIN), UIManager.I.CommonUI.CurrentDialog.LabelBody.text);
+		Assert.True(string.IsNullOrEmpty(CoopManager.I.GetRoomId()));
+	}
+
 	// A published room as the random match opens it (filterTag 1), joined from its row of the room list (its invite code,
 	// StateSelectInviteRoom): the row reads the room's tag, and the room shows it (RoomView.OnRefreshRoomInfo, every frame) in
 	// the tag slots of its prefab as the start builds it

@@ -215,6 +215,9 @@ public class UI_PortalSelectMenu : MonoBehaviour {
 				Owner.OnSelectCoopRoom();
 				return;
 			}
+			CoopManager.I.CancelRoom((cancelRet) => {
+				Singleton<UIManager>.I.CommonUI.OpenDialog(Dialog.Type.OK, Singleton<MessageManager>.I.GetMessage(Message.Common_msg.PORTAL_FAILED_JOIN), null, false);
+			});
 		});
 	}
 
