@@ -13,10 +13,10 @@ public class UnitModel : BaseModel
 			{
 				continue;
 			}
-			unit.SetupPassiveSkill(false);
-			effectIds.AddRange(unit.GetPassiveSkilEffectIds());
 			if (unit.Card != null)
 			{
+				unit.SetupPassiveSkill(false);
+				effectIds.AddRange(unit.GetPassiveSkilEffectIds());
 				if (unit.Card.defaultData != null)
 				{
 					effectIds.AddRange(UnitModel.GetEffectIdsInDefaultData(unit.Card.GetDefaultData(0)));

@@ -26,6 +26,14 @@ public class BattleTests : InGameBattleScene
 		Assert.Equal(CharacterState.ID.Dead, m.StateContext.CurrentState.GetID());
 	}
 
+	// the effects loaded for the quest's party (UnitModel.GetEffectIds, from EffectManager.LoadQuestEffectBundles): a unit whose
+	// card is not set yet adds none
+	[Fact]
+	public void UnitWithoutItsCardAddsNoEffectIds()
+	{
+		Assert.Empty(UnitModel.GetEffectIds(new System.Collections.Generic.List<UnitModel.Param> { null, new UnitModel.Param() }));
+	}
+
 	[Fact]
 	public void HitsAreCappedByTheServerLimitsAndFallingOffKills()
 	{
