@@ -109,6 +109,33 @@ public class CoopRoomJobTests : IDisposable
 		Assert.Equal("Forest Boss", CoopManager.I.RoomInfo.coopQuestInfo.coopQuest.name);
 	}
 
+	// The room's quest changed from the portal's quest changer (RoomQuestChangerView's UpdateRoomQuestChangeViewEvent, handled by
+	// RoomController) by the owner alone in its room: the change done, the view is told it succeeded
+	[Fact]
+	public void RoomControllersQuestChangeTellsTheViewItSucceeded()
+	{
+		GameObject outGame = new GameObject("OutGame", typeof(Camera));
+		outGame.AddComponent<OutGameManager>().enabled = false;	// its change-scene hook only (PortalScreenTests)
+		GlobalDataManager.I.m_Player.decks.Add(new DeckModel.Param());	// the portal's user model reads the party
+		CoopPortal.ModelManager portal = new GameObject("CoopModelManager").AddComponent<CoopPortal.ModelManager>();
+		portal.StartPortal(CoopPortal.SceneChangeListener.Create(new GameObject("UI_Portal").transform));
+		Assert.True(RunUntil(() => portal.Portal.CurrentStateId == CoopPortal.CoopStateId.SelectLocation));
+		portal.SetSelectLocation(1);
+		portal.SetSelectDifficultyFromQuestId(9001);
+		portal.SetSelectQuest(9001);
+		CreateRoom(9001);
+		CoopManager.I.IsCoop = true;	// in the portal: the room's packets are sent
+		portal.CreateRoom(CoopPortal.OnlineMode.None);	// the room's model, as the portal's join state makes it
+		CoopPortal.RoomController controller = new GameObject("RoomController").AddComponent<CoopPortal.RoomController>();
+		controller.SetManager(null, portal);
+
+		Error told = Error.Unknown;
+		controller.OnRecvViewEvent(new CoopPortal.UpdateRoomQuestChangeViewEvent(1, 0, 9002, e => told = e));
+		Assert.True(RunUntil(() => told != Error.Unknown));
+		Assert.Equal(Error.None, told);
+		Assert.Equal(9002, portal.CurrentQuest.QuestId);
+	}
+
 	[Fact]
 	public void RoomHandsOnTheStampDecksAndTheDeckSetIsTheNextRoomsDeck()
 	{

@@ -316,7 +316,7 @@ namespace CoopPortal
             }
             m_ModelManager.Room.UpdateQuest(locationId, difficulty, questId, (bool success) =>
             {
-                Util.SafeInvoke(onComplete, App.Network.Error.ERR_UNKNOWN);
+                Util.SafeInvoke(onComplete, success ? App.Network.Error.None : App.Network.Error.ERR_UNKNOWN);
             });
         }
 
