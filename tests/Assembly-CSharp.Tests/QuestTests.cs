@@ -41,6 +41,32 @@ public class QuestTests
 		});
 	}
 
+	// The co-op result's praise of a member (UI_ResultCoopPraiseNode.Init, the battle's player in its slot) who is another user the
+	// player follows: its follow button shows the member followed and answers with the result's follow and unfollow
+	[Fact]
+	public void PraiseOfAFollowedMemberShowsItFollowedAndHoldsTheResultsFollowAnswers()
+	{
+		AccountLoginTests.Run(() =>
+		{
+			SceneManager.ChangeOutGame(OutGameManager.Scene.Title);
+			EventScreenTests.Login();
+			Wait(() => TopMenuGold() == "12,000");
+			Challenge(0, 0);	// Green Field's Slime Hunt: the battle's player
+			Wait(() => StageManager.IsValid() && StageManager.I.StateContext.CurrentState is StageManagerStatePlaying);
+			CoopManager.I.SlotList[0].clientInfo = new CoopManager.ClientInfo { userId = 100002, level = 7 };	// the member in its slot
+			UI_ResultCoopPraiseNode node = ((GameObject)Object.Instantiate(Resources.Load("UI_ResultCoopPraiseNode"))).GetComponent<UI_ResultCoopPraiseNode>();
+			System.Action onFollow = () => { }, onUnFollow = () => { };
+			node.Init(UI_ResultCoopPraise.PraiseGenre.BestAttacker, 0, "100", new System.Collections.Generic.List<QuestCompleteModel.PartyInfo>
+				{ new QuestCompleteModel.PartyInfo { following = true, userInfo = new UserInfoModel.Param { id = 100002 } } }, onFollow, onUnFollow);
+			UI_FollowButtonCtrl follow = TitleScreenTests.Get<UI_FollowButtonCtrl>(node, "followCtrl");
+			Assert.True(follow.gameObject.activeSelf);
+			Assert.True(TitleScreenTests.Get<UISprite>(follow, "followedSprite").gameObject.activeSelf);
+			Assert.False(TitleScreenTests.Get<UIButton>(follow, "followButton").gameObject.activeSelf);
+			Assert.Same(onFollow, follow.OnFollow);
+			Assert.Same(onUnFollow, follow.OnUnFollow);
+		});
+	}
+
 	[Fact]
 	public void AQuestLostWhenItsTimeIsUpIsRetiredWithNothingAddedAndShowsTheFailureThenTheArea()
 	{

@@ -149,6 +149,9 @@ public class UI_ResultCoopPraiseNode : MonoBehaviour {
                     break;
                 }
             }
+            followCtrl.OnFollow   = onFollow;
+            followCtrl.OnUnFollow = onUnFollow;
+            followCtrl.Init(userId, isFollow);
 
             int myUserId = Singleton<GlobalDataManager>.I.m_Player.info.id;
             if (userId == myUserId)
