@@ -41,6 +41,25 @@ public class QuestTests
 		});
 	}
 
+	// a quest's special box (UI_SpBoxNormalAnimation): its crystals shown with the crystal's icon and their number
+	[Fact]
+	public void ASpecialBoxsCrystalsShowTheCrystalsIcon()
+	{
+		using (OutGameFixture game = new OutGameFixture())
+		{
+			UI_SpBoxNormalAnimation box = game.Screen<UI_SpBoxNormalAnimation>();
+			UI_InfiniteRewardItem icon = game.Screen<UI_InfiniteRewardItem>();	// the prefab's icon, in its frame
+			icon.transform.parent = game.Make<UIWidget>().transform;
+			OutGameFixture.Set(box, "m_Icon", icon);
+			System.Collections.IEnumerator adding = box.AddListItemData(null, new QuestCompleteModel.RewardInfo { getCrystal = 30 });
+			while (adding.MoveNext()) { }
+
+			UI_InfiniteRewardItem shown = TitleScreenTests.Get<Transform>(box, "m_IconRoot").GetComponentInChildren<UI_InfiniteRewardItem>(true);
+			Assert.Equal("icn_crystal_reward", TitleScreenTests.Get<UISprite>(shown, "m_SpriteIcon").spriteName);
+			Assert.Equal("×30", shown.m_NumLabel.text);
+		}
+	}
+
 	[Fact]
 	public void AQuestLostWhenItsTimeIsUpIsRetiredWithNothingAddedAndShowsTheFailureThenTheArea()
 	{

@@ -297,7 +297,7 @@ public class UI_SpBoxNormalAnimation : MonoBehaviour, ISpBoxAnimation
         }
         if (rewardInfo.getCrystal > 0)
         {
-            AddListItemData(boxAsset, UI_PresentIcon.CreateGoldIconInfo(), rewardInfo.getCrystal);
+            AddListItemData(boxAsset, UI_PresentIcon.CreateCrystalIconInfo(), rewardInfo.getCrystal);
         }
         if (rewardInfo.getAether > 0)
         {
