@@ -186,6 +186,23 @@ public class AccountScreenTests
 	}
 
 	[Fact]
+	public void EliteInfosRewardsShowTheirKindAndNumber()
+	{
+		OnAreaAs("standin-token-0001", menu =>
+		{
+			Wait(() => Object.FindObjectOfType<UI_FunctionBarMenu_TW>()).SendMessage("OnButtonGuild");
+			UI_GuildListItem dawn = Wait(() => Object.FindObjectsOfType<UI_GuildListItem>().FirstOrDefault(r => r.gameObject.activeInHierarchy && r.m_guildInfo.name == "Dawn Knights"));
+			Tap(dawn, "OnClickButton", "Dawn Knights");
+			Tap(Wait(() => Object.FindObjectOfType<UI_GuildShowInfo>()), "OnClickEliteButton", "Button Elite");
+			UI_EliteInfo elite = Wait(() => Object.FindObjectOfType<UI_EliteInfo>() is UI_EliteInfo e && !UIManager.I.CommonUI.FrontalCollider ? e : null);
+			UI_TownMissionIcon[] icons = TitleScreenTests.Get<UI_EliteInfo.RewardInfoLocator[]>(elite, "rankLocators").Single()
+				.iconLocators.Select(at => at.GetComponentInChildren<UI_TownMissionIcon>()).ToArray();
+			Assert.Equal(new[] { "icn_crystal_large", "icn_money" }, icons.Select(i => TitleScreenTests.Get<UISprite>(i, "m_SpriteIcon").spriteName));	// Crystal x100, Gold x10000
+			Assert.Equal(new[] { "×100", "×10000" }, icons.Select(i => Text(i, "m_LabelValue")));
+		});
+	}
+
+	[Fact]
 	public void EliteInfoOfAGuildShowsTheRanksThresholds()
 	{
 		OnAreaAs("standin-token-0001", menu =>

@@ -96,6 +96,10 @@ public class UI_EliteInfo : MonoBehaviour
 		rewardTable.transform.localPosition = Vector3.zero;
 		
 		UI_TownMissionIcon rewardIcon = rewardTable.GetComponent<UI_TownMissionIcon>();
+		UI_PresentIcon.IconInfo iconInfo = new UI_PresentIcon.IconInfo();
+		iconInfo.type = (UI_PresentIcon.IconInfo.Type)reward.type;
+		iconInfo.id = reward.id;
+		rewardIcon.setIcon(iconInfo, reward.Num);
 		
 		return rewardIcon;
 	}
