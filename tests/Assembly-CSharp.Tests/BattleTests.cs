@@ -41,6 +41,19 @@ public class BattleTests : InGameBattleScene
 		Assert.True(m.IsDead());
 	}
 
+	// A jagger's jump: after its 0.25 s charge it moves at the speed that reaches the target in 0.3 s and stops there.
+	[Fact]
+	public void AJaggersJumpReachesItsTarget()
+	{
+		Monster m = Pop(500, 10);
+		m.gameObject.AddComponent<Animation>();	// in the model's prefab
+		JaggerStateJump jump = new JaggerStateJump(m);
+		jump.Setup(new Vector3(6f, 0f, 0f), false);
+		m.StateContext.SetState(jump);
+		for (int i = 0; i < 60 && m.StateContext.CurrentState == jump; i++) EngineLoop.RunFrame();
+		Assert.InRange(m.transform.position.x, 5f, 7f);
+	}
+
 	static int Hit(Monster m, int atk, AttackTable.HitData hit)
 	{
 		DamageData d = new DamageData();

@@ -109,10 +109,6 @@ public class JaggerStateJump : CharacterState
                     // ジャンプ後
                     step = Step.Stop;
                 }
-                else
-                {
-                    time += TimeManager.I.DeltaTime3D;
-                }
                 break;
             // ジャンプ後硬直
             case Step.Stop:
