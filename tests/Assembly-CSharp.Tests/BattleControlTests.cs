@@ -65,6 +65,28 @@ public class BattleControlTests
 		});
 	}
 
+	// A stage's block set (its variable) to show its dialog and to break: the player walking into it sees the dialog,
+	// and the block breaks and is kept broken (hp -1).
+	[Fact]
+	public void ABlockThatShowsItsDialogAndBreaksBreaksWhenThePlayerWalksIntoIt()
+	{
+		Battle(() =>
+		{
+			Play(1001, false);
+			QuestGenerateModel.Stage.PlacementObject data = new QuestGenerateModel.Stage.PlacementObject { hp = 1, te = "A dark aura blocks the way.", variable = "dialogText:1|break:1" };
+			GameObject go = new GameObject("obj_block");
+			go.SetActive(false);
+			go.AddComponent<BoxCollider>().isTrigger = true;
+			DialogBlockObject block = go.AddComponent<DialogBlockObject>();
+			block.SetupQuestData(new InGameManager.PlacementObject(new PlacementObject.SaveData(), data, true));
+			go.transform.position = CharacterManager.I.myChara.transform.position;
+			go.SetActive(true);
+			QuestTests.Wait(() => UIManager.I.CommonUI.IsOpenDialog());
+			Assert.False(go.activeSelf);
+			Assert.Equal(-1, data.hp);
+		});
+	}
+
 	// The pause's retry (retryInfo in the generate answer): asked, confirmed, the quest generated again and played anew.
 	[Fact]
 	public void ThePausesRetryGeneratesTheQuestAgainAndPlaysItAnew()

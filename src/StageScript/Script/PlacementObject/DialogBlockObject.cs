@@ -206,8 +206,8 @@ public class DialogBlockObject : PlacementObject
 	//ダイアログウィンドウを表示する
 	private void ShowMessageDialog()
 	{
-		//次回触られないよう通行不能設定する
-		m_disableHit = true;
+		//次回触られないよう通行不能設定する（破壊する時は破壊処理で設定する）
+		m_disableHit = !m_breakdown;
 
 		Singleton<InGameManager>.I.ShowMessageDialog(m_dialogText);
 	}
