@@ -31,6 +31,22 @@ public class CharacterStatusTests : InGameBattleScene
 	}
 
 	[Fact]
+	public void DefUpOnAPlayerAddsItsBonusForTheCardsAttribute()
+	{
+		GameObject go = new GameObject("Player");
+		go.transform.parent = m_Root.transform;
+		Player p = go.AddComponent<Player>();
+		p.unit = new UnitModel.Param { Card = new CardModel.Param { elementType = 3, tribeType1 = 5 } };
+		AttackTable.Data a = new AttackTable.Data { attackId = AttackId };
+		a.hitDatas.Add(new AttackTable.HitData { attackId = AttackId, effect = (int)Refer.Status.DefUp, type = (int)Refer.ValueType.Rate10,
+			num0 = 200, num1 = 50, statVal1 = 300, statVal2 = 30 });	// +30 for attribute 3
+		AttackTable.Datas[AttackId] = a;
+		CharacterStatus up = p.SetupStatus(null, 0f, AttackId, 0, false, -1);
+		Assert.IsType<CharacterStatusDefUp>(up);
+		Assert.Equal(0.5f, up.GetRate(), 3);
+	}
+
+	[Fact]
 	public void BuffIsNotBadAndGivingItAgainRestartsItsTime()
 	{
 		Monster m = Pop(500, 10, 0);

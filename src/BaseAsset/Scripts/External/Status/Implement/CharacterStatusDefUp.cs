@@ -69,7 +69,7 @@ public class CharacterStatusDefUp : ComparableStatus
                 int tagId = inHitData.statVal1 % 100;
 
                 if (0 < tagId && player.unit.Card.IsTribe(tagId) ||
-                    (0 < attbType && player.unit.Card.IsTribe(attbType)) ||
+                    (0 < attbType && player.unit.Card.IsElementType(attbType)) ||
                     0 < eventType && player.unit.Card.IsEventType(eventType))
                 {
                     result += inHitData.statVal2;
