@@ -31,6 +31,24 @@ public class CharacterStatusTests : InGameBattleScene
 	}
 
 	[Fact]
+	public void MultiBuffKeepsTheOtherStatusesWhenOneOfItsBuffsIsNotGiven()
+	{
+		Monster m = Pop(500, 10, 0);	// poison resistance 0: the multi buff's poison is not given
+		CharacterStatus up = Afflict(m, Refer.Status.AtkUp, 300, 50);
+		AttackTable.Data a = new AttackTable.Data { attackId = AttackId };
+		a.hitDatas.Add(new AttackTable.HitData { attackId = AttackId, orderId = 0, effect = (int)Refer.Status.MultiBuff, num1 = 50, num2 = 2 });
+		a.hitDatas.Add(new AttackTable.HitData { attackId = AttackId, effect = (int)Refer.Status.Poison, type = (int)Refer.ValueType.Rate10, num0 = 70, num1 = 25 });
+		a.hitDatas.Add(new AttackTable.HitData { attackId = AttackId, effect = (int)Refer.Status.DefUp, type = (int)Refer.ValueType.Rate10, num0 = 200, num1 = 50 });
+		AttackTable.Datas[AttackId] = a;
+		CharacterStatusMultiBuff multi = Assert.IsType<CharacterStatusMultiBuff>(m.SetupStatus(null, 0f, AttackId, 0, false, -1));
+		Assert.Null(multi.ContainedBuffs[0]);
+		Assert.IsType<CharacterStatusDefUp>(multi.ContainedBuffs[1]);
+		Assert.Same(up, m.GetStatus(Refer.Status.AtkUp));
+		Assert.Same(multi, m.GetStatus(Refer.Status.MultiBuff));
+		Assert.True(multi.OnActionSkillFinish(null));	// the buff not given is passed over
+	}
+
+	[Fact]
 	public void DefUpOnAPlayerAddsItsBonusForTheCardsAttribute()
 	{
 		GameObject go = new GameObject("Player");

@@ -56,7 +56,10 @@ public class CharacterStatusMultiBuff : ComparableStatus
 		timer = _timer;
 		foreach (CharacterStatus characterStatus in addBuffStatus)
 		{
-			characterStatus.timer = _timer;
+			if (characterStatus != null)
+			{
+				characterStatus.timer = _timer;
+			}
 		}
 	}
 
@@ -111,10 +114,10 @@ public class CharacterStatusMultiBuff : ComparableStatus
 				}
 			}
 			addBuffStatus[buffIndex] = _owner.SetupStatusImpl(_owner, statusUpRate, attackId, j + 1, _effectId);
-			addBuffStatus[buffIndex].timer = GetEffectTime();
-			addBuffStatus[buffIndex].IsMultiBuffContained = true;
 			if (addBuffStatus[buffIndex] != null)
 			{
+				addBuffStatus[buffIndex].timer = GetEffectTime();
+				addBuffStatus[buffIndex].IsMultiBuffContained = true;
 				addBuffStatus[buffIndex].DeleteEffect();
 			}
 			buffIndex++;
@@ -224,7 +227,10 @@ public class CharacterStatusMultiBuff : ComparableStatus
 		for (int i = 0; i < addBuffStatus.Length; i++)
 		{
 			CharacterStatus characterStatus = addBuffStatus[i];
-			flag &= characterStatus.OnActionSkillFinish(skill);
+			if (characterStatus != null)
+			{
+				flag &= characterStatus.OnActionSkillFinish(skill);
+			}
 		}
 		return flag;
 	}
@@ -234,7 +240,10 @@ public class CharacterStatusMultiBuff : ComparableStatus
 		for (int i = 0; i < addBuffStatus.Length; i++)
 		{
 			CharacterStatus characterStatus = addBuffStatus[i];
-			characterStatus.OnCompleteCharaChangeApper();
+			if (characterStatus != null)
+			{
+				characterStatus.OnCompleteCharaChangeApper();
+			}
 		}
 	}
 
@@ -243,7 +252,10 @@ public class CharacterStatusMultiBuff : ComparableStatus
 		for (int i = 0; i < addBuffStatus.Length; i++)
 		{
 			CharacterStatus characterStatus = addBuffStatus[i];
-			characterStatus.OnCompleteCharaChangeDisapper();
+			if (characterStatus != null)
+			{
+				characterStatus.OnCompleteCharaChangeDisapper();
+			}
 		}
 	}
 
