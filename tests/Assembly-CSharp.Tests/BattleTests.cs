@@ -41,6 +41,31 @@ public class BattleTests : InGameBattleScene
 		Assert.True(m.IsDead());
 	}
 
+	// the trial quest's adventure attack, once per character: a tap while the character may not use it (moving outside the area) keeps the use
+	[Fact]
+	public void AdventureAttackTappedWhileMovingOutsideKeepsItsOncePerCharaUse()
+	{
+		GameObject go = new GameObject("Player");
+		go.SetActive(false);
+		go.transform.parent = m_Root.transform;
+		Player me = go.AddComponent<Player>();
+		me.unit = new UnitModel.Param { UcId = 7 };
+		me.StateContext = new StateContext<Character> { CurrentState = (IState)System.Runtime.CompilerServices.RuntimeHelpers.GetUninitializedObject(typeof(PlayerStateMoveOutside)) };
+		CharacterManager.I.myChara = me;
+		GameObject buttonObj = new GameObject("UI_AdventureAttackButton");
+		buttonObj.SetActive(false);
+		buttonObj.transform.parent = m_Root.transform;
+		UI_AdventureAttackButton button = buttonObj.AddComponent<UI_AdventureAttackButton>();
+		UI_AdventureAttackButton.RecastController recast = new UI_AdventureAttackButton.RecastController.RecastOncePerChara();
+		BindingFlags f = BindingFlags.NonPublic | BindingFlags.Instance;
+		typeof(UI_AdventureAttackButton).GetField("m_recast", f).SetValue(button, recast);
+		typeof(UI_AdventureAttackButton).GetField("m_attack", f).SetValue(button, new UI_AdventureAttackButton.AttackController.AttackPlayer());
+		typeof(UI_AdventureAttackButton).GetField("m_hit", f).SetValue(button, new AttackTable.Data { attackId = AttackId });
+		Assert.Equal(1f, recast.GetRecastPercent(me));
+		typeof(UI_AdventureAttackButton).GetMethod("OnClickAdventureBtn", f).Invoke(button, new object[] { buttonObj });
+		Assert.Equal(1f, recast.GetRecastPercent(me));
+	}
+
 	static int Hit(Monster m, int atk, AttackTable.HitData hit)
 	{
 		DamageData d = new DamageData();

@@ -81,14 +81,14 @@ public partial class UI_AdventureAttackButton : UI_AdventureButton
             return;
         }
 
-        // 利用時に行う処理
-        if (!m_recast.Use(chara))
+        // 状態チェック
+        if (!IsValidState(chara))
         {
             return;
         }
 
-        // 状態チェック
-        if (!IsValidState(chara))
+        // 利用時に行う処理
+        if (!m_recast.Use(chara))
         {
             return;
         }
