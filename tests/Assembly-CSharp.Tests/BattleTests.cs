@@ -41,6 +41,29 @@ public class BattleTests : InGameBattleScene
 		Assert.True(m.IsDead());
 	}
 
+	// the projectile weapons asked again once loaded and cached: nothing to load, the caller still told it is done
+	[Fact]
+	public void ProjectileWeaponDataAskedAgainOnceCachedCallsItsComplete()
+	{
+		const string path = "Data/ProjectileWeapon.json";
+		GlobalDataManager.I.projectileWeapons.Add(new GlobalDataManager.ProjectileWeapon());
+		System.IO.Directory.CreateDirectory(NetworkManager.CacheDirectory);
+		NetworkManager.IsVersionCached(NetworkManager.GetRequestURL(path), NetworkManager.GetAssetVersion(path), out string file);
+		bool kept = System.IO.File.Exists(file);
+		if (!kept) System.IO.File.WriteAllBytes(file, new byte[0]);
+		try
+		{
+			bool done = false;
+			GlobalDataManager.I.LoadProjectileWeaponDataRequest(() => done = true);
+			EngineLoop.RunFrame();
+			Assert.True(done);
+		}
+		finally
+		{
+			if (!kept) System.IO.File.Delete(file);
+		}
+	}
+
 	// the trial quest's adventure attack, once per character: a tap while the character may not use it (moving outside the area) keeps the use
 	[Fact]
 	public void AdventureAttackTappedWhileMovingOutsideKeepsItsOncePerCharaUse()

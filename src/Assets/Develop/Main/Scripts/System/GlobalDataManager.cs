@@ -1901,6 +1901,7 @@ public class GlobalDataManager : Singleton<GlobalDataManager>
 		string path = AssetModel.Data.GetBytesAssetPath("PlacementObject");
 		if (placementObjectDatas != null && NetworkManager.IsCached(path))
 		{
+			Util.SafeInvoke( onComplete );
 			yield break;
 		}
 
@@ -2326,6 +2327,7 @@ public class GlobalDataManager : Singleton<GlobalDataManager>
 		string path = "Data/ProjectileWeapon.json";
 		if (Enumerable.Any(this.projectileWeapons) && NetworkManager.IsCached(path))
 		{
+			Util.SafeInvoke( onComplete );
 			yield break;
 		}
 
@@ -2364,6 +2366,7 @@ public class GlobalDataManager : Singleton<GlobalDataManager>
 		string path = AssetModel.Data.GetBytesAssetPath("Environment");
 		if (Enumerable.Any(this.stageEnvironments) && NetworkManager.IsCached(path))
 		{
+			Util.SafeInvoke( onComplete );
 			yield break;
 		}
 
