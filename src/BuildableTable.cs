@@ -72,7 +72,7 @@ public class BuildableTable
                 //同じidのデータはスルー(先勝ち)
                 try
                 {                                                                                 
-                    Datas.Add(value.buildId, value);            
+                    Datas.Add(value.brigadeLv, value);            
                 }
                 catch (System.ArgumentException) {}
             }

@@ -99,6 +99,28 @@ public class TownTests : IDisposable
 		Assert.Equal(3, m_Game.Shown.count);
 	}
 
+	// the buildable counts by the base's (brigade's) level: a building in the row of each level keeps every level's count
+	[Fact]
+	public void BuildableTableKeepsTheRowOfEachBrigadeLevel()
+	{
+		const string path = "Table/BuildableTableTest";
+		TextAsset csv = new TextAsset("buildable\n#\nbrigadeLv,buildId_0,buildLv_0,buildNum_0\n1,10,1,1\n2,10,2,2\n3,10,3,4\n");
+		var loaded = (Dictionary<string, UnityEngine.Object>)typeof(Resources).GetField("s_loaded", BindingFlags.NonPublic | BindingFlags.Static).GetValue(null);
+		loaded[typeof(UnityEngine.Object).FullName + ":" + path] = csv;	// the table's text asset, as the build's Resources holds it
+		try
+		{
+			BuildableTable table = new BuildableTable();
+			table.Load(path);
+			Assert.Equal(3, table.Datas.Count);
+			Assert.Equal(4, table.Datas[3].buildNum);
+			Assert.Equal(10, table.Datas[3].buildId);
+		}
+		finally
+		{
+			Resources.UnloadAsset(csv);
+		}
+	}
+
 	[Fact]
 	public void BuildStatesAndShorteningTickets()
 	{
