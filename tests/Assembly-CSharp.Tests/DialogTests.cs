@@ -31,6 +31,24 @@ public class DialogTests
 		finally { TitleScreenTests.CloseOutGame(); }
 	}
 
+	[Fact]
+	public void ItemsDialogOpensAndItsOKReachesTheCaller()
+	{
+		UI_Common common = TitleScreenTests.OpenOutGame(OutGameManager.Scene.Title, () => Object.FindObjectOfType<UI_Title>() is UI_Title t && t.gameObject.activeInHierarchy);
+		try
+		{
+			Assert.False(common.IsOpenItemsDialog());
+			Dialog.Result answer = Dialog.Result.None;
+			common.OpenItemsDialog(Dialog.Type.OK, "Reward", "", new System.Collections.Generic.List<GlobalDataManager.Item>(), r => answer = r);
+			Assert.True(common.IsOpenItemsDialog());
+			common.ItemsDialog.OnButton(Button(common.ItemsDialog, "Button OK"));
+			EngineLoop.RunFrames(90);
+			Assert.Equal(Dialog.Result.Yes, answer);
+			Assert.False(common.IsOpenItemsDialog());
+		}
+		finally { TitleScreenTests.CloseOutGame(); }
+	}
+
 	// the tapped object, named as the prefab's button is (the handlers switch on the name)
 	static GameObject Button(Component under, string name)
 	{

@@ -588,6 +588,12 @@ public class UI_Common : UIController
         savedlg.transform.localPosition = Vector3.zero;
         m_SaveDialog = savedlg;
 
+        UI_ItemsDialog itemsdlg = ((GameObject)Instantiate(Resources.Load("UI/Prefabs/UI_ItemsDialog"))).GetComponent<UI_ItemsDialog>();
+        itemsdlg.transform.parent = m_ObjectLayer[6].transform;
+        itemsdlg.transform.localScale = Vector3.one;
+        itemsdlg.transform.localPosition = Vector3.zero;
+        m_ItemsDialog = itemsdlg;
+
         CreateTalk(m_CurrentTalkMode);
         m_Talk.gameObject.SetActive(false);
 
@@ -1003,6 +1009,7 @@ public class UI_Common : UIController
         m_LineDialog.gameObject.SetActive(false);
         m_CoopStatusDialog.gameObject.SetActive(false);
         m_SaveDialog.gameObject.SetActive(false);
+        m_ItemsDialog.Init();
         m_FrontalCollider.gameObject.SetActive(false);
         m_WindowHint.gameObject.SetActive(false);
         m_TouchEffect.gameObject.SetActive(false);
