@@ -296,6 +296,25 @@ public class TownActionTests : IClassFixture<TownActionTests.Town>
 	}
 
 	[Fact]
+	public void WalkEndedStartsTheCameraWhereTheWalkerStood()
+	{
+		TownMainMenu menu = TownManager.I.MainMenu;
+		Until(() => !menu.SliderMenu.IsMoving && TownManager.I.State.CurrentState.GetID() != (int)TownManager.StateID.Setup);	// the opening zoom over
+		Tap(menu, "OnClickWalk");	// the walker stands at the town's front
+		Character walker = CharacterManager.I.myChara;
+		Assert.NotNull(walker);
+		Vector3 stood = walker.transform.position;
+		Assert.NotEqual(Vector3.zero, stood);
+		GameObject pressed = new GameObject("x");
+		pressed.transform.parent = menu.transform;
+		menu.gameObject.SendMessage("OnClickWalk", pressed);	// the walk ended: the walker gone, the camera set where it stood (not at the field's origin)
+		TownCamera camera = CameraManager.I.root3D.GetComponent<TownCamera>();
+		Assert.Null(CharacterManager.I.myChara);
+		Assert.Equal((stood, stood), (camera.lookPosition, camera.lookPositionEnd));
+		EngineLoop.RunFrames(5);
+	}
+
+	[Fact]
 	public void CollectAllTakesTheGoldMinesMoney()
 	{
 		int money = Money;	// the mine has made a gold a second for 5 minutes and more

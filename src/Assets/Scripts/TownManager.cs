@@ -306,8 +306,6 @@ public partial class TownManager : Singleton<TownManager>
         }
         odekakeMenu.ShowWalkButton(true, true);
 
-        CleanupWalkingCharacter();
-
         // バルーンだけは消しておく.
         Singleton<TownManager>.I.DeleteTargetBalloon();
 
@@ -319,6 +317,8 @@ public partial class TownManager : Singleton<TownManager>
         {
             lookPos = Singleton<CharacterManager>.I.myChara.transform.position;
         }
+
+        CleanupWalkingCharacter();
 
         // 船
         // カメラを根本巻き戻しツール位置に設置.
