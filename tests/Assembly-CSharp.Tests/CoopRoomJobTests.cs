@@ -130,6 +130,23 @@ public class CoopRoomJobTests : IDisposable
 		Assert.Equal(new[] { 6, 5, 4, 3, 2, 1 }, StampManager.I.GetMyStampDeckIds(StampData.DeckType.Ingame));
 	}
 
+	// The stamp deck menu (the Portal's stamp edit) opened: the stamps held that are in the deck shown are covered
+	[Fact]
+	public void StampDeckMenuCoversTheStampsInTheDeck()
+	{
+		UI_StampDeckMenu menu = ((GameObject)UnityEngine.Object.Instantiate(Resources.Load("UI/Prefabs/UI_StampDeckMenu"))).GetComponent<UI_StampDeckMenu>();
+		UI_StampListItem[] slots = TitleScreenTests.Get<UI_StampListItem[]>(menu, "equipStampItems");
+		for (int i = 0; i < slots.Length; i++)	// the deck's six slots, numbered as the prefab holds them
+			typeof(UI_StampListItem).GetField("m_SlotNo", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic).SetValue(slots[i], i);
+		menu.Open();
+		List<UI_StampListItem> items = TitleScreenTests.Get<List<UI_StampListItem>>(menu, "m_StampListItems");
+		Assert.True(RunUntil(() => items.Count > 0 && TitleScreenTests.Get<GameObject>(menu, "root").activeSelf));	// stamp/alllist answered, the stock shown
+		List<UI_StampListItem> held = items.Where(i => i.GetStampId() > 0).ToList();
+		Assert.Equal(new[] { 1, 2, 3, 4, 5, 6 }, held.Select(i => i.GetStampId()));	// player 1 holds six, all in the room's deck
+		Assert.All(held, i => Assert.True(TitleScreenTests.Get<GameObject>(i, "m_Cover").activeSelf));
+		menu.Close();
+	}
+
 	// The battle's stamp buttons (UI_InGame's emotion menu) hold the battle's deck: its UI is made before the stage-in
 	// sets the co-op status to PLAY_INGAME, so the menu's Awake alone took the room's
 	[Fact]

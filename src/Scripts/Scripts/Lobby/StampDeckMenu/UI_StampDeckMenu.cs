@@ -638,14 +638,14 @@ public class UI_StampDeckMenu : MonoBehaviour {
 
 			for(int j = 0; j < equipStampItems.Length; ++j ) {
 				if(IsSetDeck( m_StampListItems[i].GetStampId())) {
-					m_StampListItems[i].SetCoverEnable( false );
+					m_StampListItems[i].SetCoverEnable( true );
 					isSetDeck = true;
 					break;
 				}
 			}
 
 			if(!isSetDeck ) {
-				m_StampListItems[i].SetCoverEnable( true );
+				m_StampListItems[i].SetCoverEnable( false );
 			}
 		}
 	}
