@@ -258,6 +258,24 @@ public class ShareHouseAreaTests : IClassFixture<ShareHouseAreaTests.Player1>
 		Wait(() => !dialog.gameObject.activeSelf || !UIManager.I.CommonUI.IsOpenDialog());
 	}
 
+	// the visitor list's sort by a favorite reads the slot its filters read (a visitor's favorites: wall, furniture, floor)
+	[Fact]
+	public void VisitorListSortsByTheFavoriteFloorAndFurniture()
+	{
+		var list = ((GameObject)UnityEngine.Object.Instantiate(Resources.Load("UI/Prefabs/Area/ShareHouse2/UI_ShareHouse2VisitorList"))).GetComponent<UI_ShareHouse2VisitorList>();
+		PeopleItemModel a = new PeopleItemModel { id = 1, favorites = new[] { "wall", "furniture-b", "floor-a" } };
+		PeopleItemModel b = new PeopleItemModel { id = 2, favorites = new[] { "wall", "furniture-a", "floor-b" } };
+		typeof(UI_ShareHouse2VisitorList).GetField("m_orgItems", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic).SetValue(list, new[] { b, a });
+		try
+		{
+			list.Sort(new UI_ShareHouse2VisitorList.SortData { sortType = UI_ShareHouse2VisitorList.SortData.SortType.FavoriteFloor });
+			Assert.Equal(new[] { 1, 2 }, TitleScreenTests.Get<PeopleItemModel[]>(list, "m_items").Select(p => p.id));
+			list.Sort(new UI_ShareHouse2VisitorList.SortData { sortType = UI_ShareHouse2VisitorList.SortData.SortType.FavoriteFurniture });
+			Assert.Equal(new[] { 2, 1 }, TitleScreenTests.Get<PeopleItemModel[]>(list, "m_items").Select(p => p.id));
+		}
+		finally { UnityEngine.Object.Destroy(list.gameObject); }
+	}
+
 	[Fact]
 	public void RandomInviteBringsAVisitorWhoseResultShowsAndTheHouseKeepsThemForItsMoney()
 	{

@@ -259,10 +259,10 @@ public class UI_ShareHouse2VisitorList : UI_ShareHouseSnsViewBase
 				list.Sort((a, b) => order * string.CompareOrdinal(a.favorites[0], b.favorites[0]));
 				break;
 			case SortData.SortType.FavoriteFloor:
-				list.Sort((a, b) => order * string.CompareOrdinal(a.favorites[1], b.favorites[1]));
+				list.Sort((a, b) => order * string.CompareOrdinal(a.favorites[2], b.favorites[2]));
 				break;
 			case SortData.SortType.FavoriteFurniture:
-				list.Sort((a, b) => order * string.CompareOrdinal(a.favorites[2], b.favorites[2]));
+				list.Sort((a, b) => order * string.CompareOrdinal(a.favorites[1], b.favorites[1]));
 				break;
 			case SortData.SortType.Rarity:
 				list.Sort((a, b) => order * (a.rarity - b.rarity));
