@@ -140,6 +140,25 @@ public class MenuScreenTests
 		});
 	}
 
+	// the emblem's picture set again with the one already shown (none reloaded) stays shown
+	[Fact]
+	public void ProfileEmblemSetAgainWithTheSamePictureStaysShown()
+	{
+		OnArea(menu =>
+		{
+			Tap(menu, "OnButtonUserStatus", "Button Status");
+			UI_UserStatus status = Wait(() => Object.FindObjectOfType<UI_UserStatus>());
+			System.Reflection.MethodInfo set = typeof(UI_UserStatus).GetMethod("SetEmblemImage", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic);
+			string path = EmblemModel.Info.GetLargeImagePath("emblem_0002");
+			set.Invoke(status, new object[] { path });
+			Wait(() => Emblem(status) is string name && name.EndsWith("emblem_0002_l") ? name : null);
+			set.Invoke(status, new object[] { path });
+			EngineLoop.RunFrames(30);
+			Assert.EndsWith("emblem_0002_l", Emblem(status));
+			Assert.False(Shown(status, "m_LabelNoEmblem"));
+		});
+	}
+
 	[Fact]
 	public void PresentsReceivedMoveIntoTheAccount()
 	{

@@ -289,10 +289,10 @@ public class UI_UserStatus : MonoBehaviour
 	/// </summary>
 	private void SetEmblemImage(string path)
 	{
-		m_TextureEmblem.gameObject.TrySetActive(false);
 		m_LabelNoEmblem.gameObject.TrySetActive(false);
 		if (m_EmblemPath != path)
 		{
+			m_TextureEmblem.gameObject.TrySetActive(false);
 			UnloadEmblemPath();
 			m_EmblemPath = path;
 
