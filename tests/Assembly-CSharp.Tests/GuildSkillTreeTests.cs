@@ -60,6 +60,7 @@ public class GuildSkillTreeTests
 			Assert.True(learn.isEnabled);
 			Tap(tree.m_Menu, "OnClickLearn");
 			Wait(() => node(1).m_Skill.IsLearned());
+			EngineLoop.RunFrame();	// the gems read it in their Update, the frame after the answer
 			Assert.Equal(2, player.stockItems.First(i => i.iId == 2).num);	// of 3
 			Assert.Equal(3f, player.guildAddParam.atk);
 			Assert.False(learn.isEnabled);
