@@ -26,6 +26,14 @@ public class BattleTests : InGameBattleScene
 		Assert.Equal(CharacterState.ID.Dead, m.StateContext.CurrentState.GetID());
 	}
 
+	// the effects loaded for the quest's party (UnitModel.GetEffectIds, from EffectManager.LoadQuestEffectBundles): a unit whose
+	// card is not set yet adds none
+	[Fact]
+	public void UnitWithoutItsCardAddsNoEffectIds()
+	{
+		Assert.Empty(UnitModel.GetEffectIds(new System.Collections.Generic.List<UnitModel.Param> { null, new UnitModel.Param() }));
+	}
+
 	[Fact]
 	public void HitsAreCappedByTheServerLimitsAndFallingOffKills()
 	{
@@ -39,6 +47,67 @@ public class BattleTests : InGameBattleScene
 		Assert.True(m.transform.position.y < StageObject.LOWER_LIMIT);
 		Assert.Equal(0, m.Hp);
 		Assert.True(m.IsDead());
+	}
+
+	// A jagger's jump: after its 0.25 s charge it moves at the speed that reaches the target in 0.3 s and stops there.
+	[Fact]
+	public void AJaggersJumpReachesItsTarget()
+	{
+		Monster m = Pop(500, 10);
+		m.gameObject.AddComponent<Animation>();	// in the model's prefab
+		JaggerStateJump jump = new JaggerStateJump(m);
+		jump.Setup(new Vector3(6f, 0f, 0f), false);
+		m.StateContext.SetState(jump);
+		for (int i = 0; i < 60 && m.StateContext.CurrentState == jump; i++) EngineLoop.RunFrame();
+		Assert.InRange(m.transform.position.x, 5f, 7f);
+	}
+
+	// the projectile weapons asked again once loaded and cached: nothing to load, the caller still told it is done
+	[Fact]
+	public void ProjectileWeaponDataAskedAgainOnceCachedCallsItsComplete()
+	{
+		const string path = "Data/ProjectileWeapon.json";
+		GlobalDataManager.I.projectileWeapons.Add(new GlobalDataManager.ProjectileWeapon());
+		System.IO.Directory.CreateDirectory(NetworkManager.CacheDirectory);
+		NetworkManager.IsVersionCached(NetworkManager.GetRequestURL(path), NetworkManager.GetAssetVersion(path), out string file);
+		bool kept = System.IO.File.Exists(file);
+		if (!kept) System.IO.File.WriteAllBytes(file, new byte[0]);
+		try
+		{
+			bool done = false;
+			GlobalDataManager.I.LoadProjectileWeaponDataRequest(() => done = true);
+			EngineLoop.RunFrame();
+			Assert.True(done);
+		}
+		finally
+		{
+			if (!kept) System.IO.File.Delete(file);
+		}
+	}
+
+	// the trial quest's adventure attack, once per character: a tap while the character may not use it (moving outside the area) keeps the use
+	[Fact]
+	public void AdventureAttackTappedWhileMovingOutsideKeepsItsOncePerCharaUse()
+	{
+		GameObject go = new GameObject("Player");
+		go.SetActive(false);
+		go.transform.parent = m_Root.transform;
+		Player me = go.AddComponent<Player>();
+		me.unit = new UnitModel.Param { UcId = 7 };
+		me.StateContext = new StateContext<Character> { CurrentState = (IState)System.Runtime.CompilerServices.RuntimeHelpers.GetUninitializedObject(typeof(PlayerStateMoveOutside)) };
+		CharacterManager.I.myChara = me;
+		GameObject buttonObj = new GameObject("UI_AdventureAttackButton");
+		buttonObj.SetActive(false);
+		buttonObj.transform.parent = m_Root.transform;
+		UI_AdventureAttackButton button = buttonObj.AddComponent<UI_AdventureAttackButton>();
+		UI_AdventureAttackButton.RecastController recast = new UI_AdventureAttackButton.RecastController.RecastOncePerChara();
+		BindingFlags f = BindingFlags.NonPublic | BindingFlags.Instance;
+		typeof(UI_AdventureAttackButton).GetField("m_recast", f).SetValue(button, recast);
+		typeof(UI_AdventureAttackButton).GetField("m_attack", f).SetValue(button, new UI_AdventureAttackButton.AttackController.AttackPlayer());
+		typeof(UI_AdventureAttackButton).GetField("m_hit", f).SetValue(button, new AttackTable.Data { attackId = AttackId });
+		Assert.Equal(1f, recast.GetRecastPercent(me));
+		typeof(UI_AdventureAttackButton).GetMethod("OnClickAdventureBtn", f).Invoke(button, new object[] { buttonObj });
+		Assert.Equal(1f, recast.GetRecastPercent(me));
 	}
 
 	static int Hit(Monster m, int atk, AttackTable.HitData hit)

@@ -109,6 +109,33 @@ public class CoopRoomJobTests : IDisposable
 		Assert.Equal("Forest Boss", CoopManager.I.RoomInfo.coopQuestInfo.coopQuest.name);
 	}
 
+	// The room's quest changed from the portal's quest changer (RoomQuestChangerView's UpdateRoomQuestChangeViewEvent, handled by
+	// RoomController) by the owner alone in its room: the change done, the view is told it succeeded
+	[Fact]
+	public void RoomControllersQuestChangeTellsTheViewItSucceeded()
+	{
+		GameObject outGame = new GameObject("OutGame", typeof(Camera));
+		outGame.AddComponent<OutGameManager>().enabled = false;	// its change-scene hook only (PortalScreenTests)
+		GlobalDataManager.I.m_Player.decks.Add(new DeckModel.Param());	// the portal's user model reads the party
+		CoopPortal.ModelManager portal = new GameObject("CoopModelManager").AddComponent<CoopPortal.ModelManager>();
+		portal.StartPortal(CoopPortal.SceneChangeListener.Create(new GameObject("UI_Portal").transform));
+		Assert.True(RunUntil(() => portal.Portal.CurrentStateId == CoopPortal.CoopStateId.SelectLocation));
+		portal.SetSelectLocation(1);
+		portal.SetSelectDifficultyFromQuestId(9001);
+		portal.SetSelectQuest(9001);
+		CreateRoom(9001);
+		CoopManager.I.IsCoop = true;	// in the portal: the room's packets are sent
+		portal.CreateRoom(CoopPortal.OnlineMode.None);	// the room's model, as the portal's join state makes it
+		CoopPortal.RoomController controller = new GameObject("RoomController").AddComponent<CoopPortal.RoomController>();
+		controller.SetManager(null, portal);
+
+		Error told = Error.Unknown;
+		controller.OnRecvViewEvent(new CoopPortal.UpdateRoomQuestChangeViewEvent(1, 0, 9002, e => told = e));
+		Assert.True(RunUntil(() => told != Error.Unknown));
+		Assert.Equal(Error.None, told);
+		Assert.Equal(9002, portal.CurrentQuest.QuestId);
+	}
+
 	[Fact]
 	public void RoomHandsOnTheStampDecksAndTheDeckSetIsTheNextRoomsDeck()
 	{
@@ -128,6 +155,23 @@ public class CoopRoomJobTests : IDisposable
 		Assert.True(RunUntil(() => updated.HasValue));
 		CoopManager.I.CreateStampData(CoopManager.I.RoomInfo.userLobby.slotInfos);
 		Assert.Equal(new[] { 6, 5, 4, 3, 2, 1 }, StampManager.I.GetMyStampDeckIds(StampData.DeckType.Ingame));
+	}
+
+	// The stamp deck menu (the Portal's stamp edit) opened: the stamps held that are in the deck shown are covered
+	[Fact]
+	public void StampDeckMenuCoversTheStampsInTheDeck()
+	{
+		UI_StampDeckMenu menu = ((GameObject)UnityEngine.Object.Instantiate(Resources.Load("UI/Prefabs/UI_StampDeckMenu"))).GetComponent<UI_StampDeckMenu>();
+		UI_StampListItem[] slots = TitleScreenTests.Get<UI_StampListItem[]>(menu, "equipStampItems");
+		for (int i = 0; i < slots.Length; i++)	// the deck's six slots, numbered as the prefab holds them
+			typeof(UI_StampListItem).GetField("m_SlotNo", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic).SetValue(slots[i], i);
+		menu.Open();
+		List<UI_StampListItem> items = TitleScreenTests.Get<List<UI_StampListItem>>(menu, "m_StampListItems");
+		Assert.True(RunUntil(() => items.Count > 0 && TitleScreenTests.Get<GameObject>(menu, "root").activeSelf));	// stamp/alllist answered, the stock shown
+		List<UI_StampListItem> held = items.Where(i => i.GetStampId() > 0).ToList();
+		Assert.Equal(new[] { 1, 2, 3, 4, 5, 6 }, held.Select(i => i.GetStampId()));	// player 1 holds six, all in the room's deck
+		Assert.All(held, i => Assert.True(TitleScreenTests.Get<GameObject>(i, "m_Cover").activeSelf));
+		menu.Close();
 	}
 
 	// The battle's stamp buttons (UI_InGame's emotion menu) hold the battle's deck: its UI is made before the stage-in
@@ -238,6 +282,21 @@ public class CoopRoomJobTests : IDisposable
 		Assert.Equal(Error.None, joined);
 		Assert.Equal(100002, CoopManager.I.RoomInfo.userLobby.hostUserId);
 		Assert.Equal(9002, GlobalDataManager.I.m_CurrentQuest.questId);
+	}
+
+	// The old portal's random match (UI_PortalSelectMenu's ButtonRandom) when no published room of the quest is open: the
+	// join's error (TRY_CREATE, for which the join itself shows nothing) gets the game's failed-join message, in no room
+	[Fact]
+	public void OldPortalsRandomMatchThatFindsNoRoomShowsTheFailedJoin()
+	{
+		UI_Portal_Old portal = new GameObject("UI_Portal").AddComponent<UI_Portal_Old>();
+		typeof(UI_Portal_Old).GetProperty("SelectQuest").SetValue(portal, new CoopQuestModel.Quest { questId = 9001 });
+		UI_PortalSelectMenu menu = new GameObject("UI_PortalSelectMenu").AddComponent<UI_PortalSelectMenu>();
+		menu.Owner = portal;
+		menu.SendMessage("OnButton", new GameObject("ButtonRandom"));
+		Assert.True(RunUntil(() => UIManager.I.CommonUI.IsOpenDialog()));
+		Assert.Equal(MessageManager.I.GetMessage(Message.Common_msg.PORTAL_FAILED_JOIN), UIManager.I.CommonUI.CurrentDialog.LabelBody.text);
+		Assert.True(string.IsNullOrEmpty(CoopManager.I.GetRoomId()));
 	}
 
 	// A published room as the random match opens it (filterTag 1), joined from its row of the room list (its invite code,
