@@ -13,7 +13,7 @@ using static CoopRelayTests;
 // followers' room list, the quest changed in a room, the stamp decks a room hands on, a fallen member's continue, the
 // random join of a location's difficulty, a fallen member raised by a rod wielder, a talk row of the co-op quest list, the
 // battle's stamp buttons, a published room's tag, the owner left alone while its frames lag, the room's quest detail, the
-// host's leave.
+// host's leave, the quest list's random match that finds no room.
 public class CoopRoomJobTests : IDisposable
 {
 	const string Token1 = "standin-token-0001", Token2 = "standin-token-0002";
@@ -297,6 +297,33 @@ public class CoopRoomJobTests : IDisposable
 		Assert.True(RunUntil(() => UIManager.I.CommonUI.IsOpenDialog()));
 		Assert.Equal(MessageManager.I.GetMessage(Message.Common_msg.PORTAL_FAILED_JOIN), UIManager.I.CommonUI.CurrentDialog.LabelBody.text);
 		Assert.True(string.IsNullOrEmpty(CoopManager.I.GetRoomId()));
+	}
+
+	// The new portal's random match from its quest list (QuestSelectorView's m_BtnRandomMatch: a room of the location's
+	// difficulty) when no room is open: after the join's own message the quest list shows the portal's failed search
+	[Fact]
+	public void QuestListsRandomMatchThatFindsNoRoomShowsTheFailedSearch()
+	{
+		QuestTests.LoadPlayer();	// the portal's user model reads the party
+		GlobalDataManager.I.m_CurrentArea = new AreaModel.Param { areaId = 2 };	// past the tutorial
+		SceneManager.ChangeOutGame(OutGameManager.Scene.Portal);
+		CoopPortal.ModelManager portal = QuestTests.Wait(() => UnityEngine.Object.FindObjectOfType<CoopPortal.ModelManager>());
+		Assert.True(RunUntil(() => portal.Portal.CurrentStateId == CoopPortal.CoopStateId.SelectLocation));
+		CoopPortal.ViewManager views = UnityEngine.Object.FindObjectOfType<CoopPortal.ViewManager>();
+		views.SendViewEvent(new CoopPortal.SelectLocationViewEvent(1));	// the Forest's row, its first difficulty
+		Assert.True(RunUntil(() => portal.Portal.CurrentStateId == CoopPortal.CoopStateId.SelectDifficulty));
+		views.SendViewEvent(new CoopPortal.SelectDifficultViewEvent(0));
+		CoopPortal.QuestSelectorView quests = null;
+		Assert.True(RunUntil(() => (quests = UnityEngine.Object.FindObjectOfType<CoopPortal.QuestSelectorView>()) != null));
+		EngineLoop.RunFrames(60);
+		AccountLoginTests.Tap(quests, "OnButtonRandomMatch", "x");
+		Assert.True(RunUntil(() => UIManager.I.CommonUI.IsOpenDialog()));	// the join's ERR_COOP_SEARCH_NOT_FOUND_LOBBY
+		EngineLoop.RunFrames(30);
+		UI_Dialog dialog = UIManager.I.CommonUI.CurrentDialog;
+		dialog.SendMessage("OnButton", new GameObject("Button OK"));
+		Assert.True(RunUntil(() => TitleScreenTests.Get<Action<Dialog.Result>>(dialog, "m_CompleteHandle") == null));	// closed, its answer handed on
+		Assert.True(RunUntil(() => UIManager.I.CommonUI.IsOpenDialog()));
+		Assert.Equal(MessageManager.I.GetMessage(Message.Common_msg.PORTAL_FAILED_SEARCH), dialog.LabelBody.text);
 	}
 
 	// A published room as the random match opens it (filterTag 1), joined from its row of the room list (its invite code,

@@ -178,19 +178,19 @@ namespace CoopPortal
         private void OnCreateRoomEvent(ModelEventBase evBase)
         {
             CreateRoomStatusEvent createRoomEvent = (CreateRoomStatusEvent)evBase;
-            if (createRoomEvent.Status == CreateRoomStatusEvent.StatusType.End)
+            if (createRoomEvent.Status != CreateRoomStatusEvent.StatusType.Failed)
                 return;
             switch (createRoomEvent.Error)
             {
             case Error.ERR_COOP_SEARCH_NOT_FOUND_LOBBY:
-                Singleton<MessageManager>.I.GetMessage(Common_msg.PORTAL_FAILED_SEARCH);
+                Singleton<UIManager>.I.CommonUI.OpenDialog(Dialog.Type.OK, Singleton<MessageManager>.I.GetMessage(Common_msg.PORTAL_FAILED_SEARCH), null);
                 break;
             case Error.ERR_COOP_APPLY_ERR_ALREADY_NO_SLOT:
-                Singleton<MessageManager>.I.GetMessage(Common_msg.PORTAL_FAILED_NO_SLOT);
+                Singleton<UIManager>.I.CommonUI.OpenDialog(Dialog.Type.OK, Singleton<MessageManager>.I.GetMessage(Common_msg.PORTAL_FAILED_NO_SLOT), null);
                 break;
             case Error.ERR_QUEST_RESTRICT_VIOLATE:
             default:
-                Singleton<MessageManager>.I.GetMessage(Common_msg.PORTAL_FAILED_JOIN);
+                Singleton<UIManager>.I.CommonUI.OpenDialog(Dialog.Type.OK, Singleton<MessageManager>.I.GetMessage(Common_msg.PORTAL_FAILED_JOIN), null);
                 break;
             }
         }
