@@ -125,6 +125,27 @@ public class ShareHouseAreaTests : IClassFixture<ShareHouseAreaTests.Player1>
 		Tap(UnityEngine.Object.FindObjectOfType<UI_ShareHouseMissionList>(), "OnClickClose", "x");
 	}
 
+	// a row's picture given another while its own downloads: the old download's hold let go, the new one runs at once;
+	// given none: the picture shown cleared (UI_ShareHouseTextureLoader.Setup)
+	[Fact]
+	public void MissionRowsPictureChangedLetsTheOldDownloadGoAndNoPictureClearsIt()
+	{
+		StoneValley();
+		Balloon(4);
+		Wait(() => UnityEngine.Object.FindObjectOfType<UI_ShareHouseSns>() != null && Talks().Length == 3);
+		UI_ShareHouseTextureLoader icon = TitleScreenTests.Get<UI_ShareHouseTextureLoader>(TalkOf("Gatekeeper"), "m_CharaTex");
+		Wait(() => icon.Texture != null && !ResourceManager.I.m_IsExec);
+		icon.Setup(UI_ShareHouseUtil.CreateCharacterIconPath("icn_face_90000001"), false);	// not loaded yet: its download runs
+		string next = UI_ShareHouseUtil.CreateCharacterIconPath("icn_face_90000002");
+		icon.Setup(next, false);
+		Assert.Equal(ResourceManager.CalculateDownloadHash(next), ResourceManager.I.CurrentDownloadHash);
+		Wait(() => icon.Texture != null && !NetworkManager.I.IsLoading() && !ResourceManager.I.m_IsExec);
+		EngineLoop.RunFrames(10);
+		icon.Setup("", false);
+		Assert.Null(icon.Texture);
+		Tap(UnityEngine.Object.FindObjectOfType<UI_ShareHouseMissionList>(), "OnClickClose", "x");
+	}
+
 	static UI_ShareHouseMissionListItem[] Talks() { return UnityEngine.Object.FindObjectsOfType<UI_ShareHouseMissionListItem>().Where(t => t.Data != null).ToArray(); }
 
 	static UILabel Unread(UI_ShareHouseSns sns) { return TitleScreenTests.Get<UILabel>(TitleScreenTests.Get<UI_ShareHouseSnsFooterButton[]>(sns, "m_Buttons")[0], "m_NewCountLabel"); }

@@ -47,8 +47,8 @@ public class UI_ShareHouseTextureLoader : MonoBehaviour
 			return;
 		}
 
-		m_Path = path;
 		Unload();
+		m_Path = path;
 		StartLoad();
 	}
 
