@@ -47,6 +47,36 @@ public class SaveDataTests
 		PlayerPrefs.DeleteAll();
 	}
 
+	// a device that saved its account but whose config and common save data can no longer be read: the start keeps the account and its token, those two begin anew
+	[Fact]
+	public void StartWithUnreadableConfigKeepsTheSavedAccount()
+	{
+		PlayerPrefs.DeleteAll();
+		SaveData.DeleteKey(SaveData.Key.Config);
+		SaveData.DeleteKey(SaveData.Key.CommonSaveData);
+		CryptoPrefs.SetString(SaveData.Key.Config.ToString(), "{}");
+		CryptoPrefs.SetString(SaveData.Key.CommonSaveData.ToString(), "{}");
+		foreach (string stored in StoredKeys()) PlayerPrefs.SetString(stored, "#broken#");
+		SaveData.SetData(SaveData.Key.Account, new GlobalDataManager.Account { token = "saved-token" });
+		GameObject system = new GameObject("System");
+		try
+		{
+			NetworkManager network = system.AddComponent<NetworkManager>();
+			GlobalDataManager data = system.AddComponent<GlobalDataManager>();	// Awake: the device's save read
+			Assert.Equal("saved-token", network.m_Token);
+			Assert.Equal(0.7f, data.m_Config.volumeSe);
+			Assert.NotNull(data.m_CommonSaveData);
+		}
+		finally
+		{
+			Object.DestroyImmediate(system);
+			SaveData.DeleteKey(SaveData.Key.Account);
+			SaveData.DeleteKey(SaveData.Key.Config);
+			SaveData.DeleteKey(SaveData.Key.CommonSaveData);
+			PlayerPrefs.DeleteAll();
+		}
+	}
+
 	// the keys the engine stand-in holds
 	static List<string> StoredKeys()
 	{

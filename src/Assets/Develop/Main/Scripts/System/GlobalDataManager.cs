@@ -1499,8 +1499,8 @@ public class GlobalDataManager : Singleton<GlobalDataManager>
 			m_Account = SaveData.GetData<Account>(SaveData.Key.Account);
 			Singleton<NetworkManager>.I.m_TokenTemp = null;
 			Cookie.setCookieToken(m_Account.token);
-			m_Config = SaveData.GetData<ConfigModel.Param>(SaveData.Key.Config);
-			m_CommonSaveData = SaveData.GetData<CommonSaveData>(SaveData.Key.CommonSaveData);
+			m_Config = SaveData.GetData<ConfigModel.Param>(SaveData.Key.Config) ?? new ConfigModel.Param();
+			m_CommonSaveData = SaveData.GetData<CommonSaveData>(SaveData.Key.CommonSaveData) ?? new CommonSaveData();
 		}
 		catch
 		{
