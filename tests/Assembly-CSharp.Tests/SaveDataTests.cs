@@ -77,6 +77,30 @@ public class SaveDataTests
 		}
 	}
 
+	// the login bonus clock saved in one locale's form (17.12.2026) and read in another's (month first): the check is due, no crash
+	[Fact]
+	public void LoginBonusClockSavedInAnotherLocaleIsDue()
+	{
+		System.Globalization.CultureInfo culture = System.Globalization.CultureInfo.CurrentCulture;
+		System.Globalization.CultureInfo.CurrentCulture = System.Globalization.CultureInfo.InvariantCulture;
+		SaveData.SetData(SaveData.Key.CommonSaveData, new GlobalDataManager.CommonSaveData { lastCheckLoginBonusClock = "17.12.2026 08:00:00" });
+		SaveData.SetData(SaveData.Key.Account, new GlobalDataManager.Account { token = "saved-token" });
+		GameObject system = new GameObject("System");
+		try
+		{
+			system.AddComponent<NetworkManager>();
+			GlobalDataManager data = system.AddComponent<GlobalDataManager>();	// Awake: the device's save read
+			Assert.True(data.m_CommonSaveData.IsCheckLoginBonusClock());
+		}
+		finally
+		{
+			System.Globalization.CultureInfo.CurrentCulture = culture;
+			Object.DestroyImmediate(system);
+			SaveData.DeleteKey(SaveData.Key.Account);
+			SaveData.DeleteKey(SaveData.Key.CommonSaveData);
+		}
+	}
+
 	// the keys the engine stand-in holds
 	static List<string> StoredKeys()
 	{

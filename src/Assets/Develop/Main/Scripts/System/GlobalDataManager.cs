@@ -3484,7 +3484,7 @@ public class GlobalDataManager : Singleton<GlobalDataManager>
 				}
 				return true;
 			}
-			catch (UnityException)
+			catch (FormatException)
 			{
 				return true;
 			}
