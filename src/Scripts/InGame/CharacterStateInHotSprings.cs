@@ -1,5 +1,5 @@
 /// <summary>
-/// 温泉効果ゾーンの中で浸かっている状態. 止まって待機モーション、移動操作はできない（回復は温泉側が行う）.
+/// 温泉効果ゾーンの中で浸かっている状態. 止まって待機モーション、移動すると湯船から上がる（回復は温泉側が行う）.
 /// </summary>
 public class CharacterStateInHotSprings : CharacterState
 {
