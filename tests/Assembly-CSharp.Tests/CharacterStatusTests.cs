@@ -81,4 +81,28 @@ public class CharacterStatusTests : InGameBattleScene
 		Assert.Null(m.GetStatus(Refer.Status.AtkUp));
 		Assert.Empty(m.GetComponents<CharacterStatus>());
 	}
+
+	// the orbiting mines given again with fewer: the mines over the new count go too
+	[Fact]
+	public void ShadowCloneRoundGivenAgainWithFewerMinesLeavesNoneOver()
+	{
+		Monster m = Pop(500, 10, 0);
+		m.stageEnemyData = new InGameManager.Enemy(new QuestGenerateModel.Stage.EnemyParam { scale = 1f }, new QuestGenerateModel.Stage.Enemy());	// as EnemySpawnPoint sets it
+		string path = AssetModel.Effect.GetAssetPath(1);	// the mine's effect, downloaded
+		typeof(ResourceManager).GetMethod("AddAsset", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).Invoke(ResourceManager.I,
+			new object[] { path, new AssetModel { asset = Resources.Load(path) }, m_Root });
+		AttackTable.Data a = new AttackTable.Data { attackId = AttackId };
+		a.hitDatas.Add(new AttackTable.HitData { attackId = AttackId, effect = (int)Refer.Status.ShadowCloneRound, num0 = 1, num1 = 50, num2 = 4, value = 100 });
+		a.hitDatas.Add(new AttackTable.HitData { attackId = AttackId, orderId = 1 });
+		AttackTable.Datas[AttackId] = a;
+		CharacterStatus round = m.SetupStatus(null, 0f, AttackId, 0, false, -1);
+		Assert.IsType<CharacterStatusShadowCloneRound>(round);
+		EngineLoop.RunFrame();
+		Assert.Equal(4, m.GetComponentsInChildren<ShadowCloneRound>().Length);
+		a.hitDatas[0].num2 = 2;
+		Assert.Same(round, m.SetupStatus(null, 0f, AttackId, 0, false, -1));
+		EngineLoop.RunFrame();
+		Assert.Equal(2, m.GetComponentsInChildren<ShadowCloneRound>().Length);
+	}
+
 }

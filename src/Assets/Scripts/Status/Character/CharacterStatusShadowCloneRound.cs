@@ -137,7 +137,7 @@ public class CharacterStatusShadowCloneRound : CharacterStatus
 
 	public virtual void DestroyMine(int id, bool isBurst = false, bool isChase = false, bool isSend = true)
 	{
-		if (id < 0 || mineNum <= id || shadowCloneMine[id] == null) { return; }
+		if (id < 0 || MAX_CLONE <= id || shadowCloneMine[id] == null) { return; }
 
 		shadowCloneMine[id].IsSendPacket = isSend;
 		if (isBurst) { shadowCloneMine[id].OnBurstDestory(); }
@@ -154,7 +154,7 @@ public class CharacterStatusShadowCloneRound : CharacterStatus
 
 	protected void AllDestroyMine(bool isSend = true)
 	{
-		for(int mineLoop = 0; mineLoop < mineNum; mineLoop++)
+		for(int mineLoop = 0; mineLoop < MAX_CLONE; mineLoop++)
 		{
 			DestroyMine(mineLoop, isSend: isSend);
 		}
