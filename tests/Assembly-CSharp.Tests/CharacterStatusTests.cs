@@ -105,4 +105,28 @@ public class CharacterStatusTests : InGameBattleScene
 		Assert.Equal(2, m.GetComponentsInChildren<ShadowCloneRound>().Length);
 	}
 
+	// the same for the chasing clones, their own DestroyMine
+	[Fact]
+	public void ShadowCloneChaseGivenAgainWithFewerClonesLeavesNoneOver()
+	{
+		Monster m = Pop(500, 10, 0);
+		m.stageEnemyData = new InGameManager.Enemy(new QuestGenerateModel.Stage.EnemyParam { scale = 1f }, new QuestGenerateModel.Stage.Enemy());
+		string path = AssetModel.Effect.GetAssetPath(1);
+		typeof(ResourceManager).GetMethod("AddAsset", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).Invoke(ResourceManager.I,
+			new object[] { path, new AssetModel { asset = Resources.Load(path) }, m_Root });
+		m_Root.AddComponent<ProjectileWeaponManager>();
+		GlobalDataManager.I.projectileWeapons.Add(new GlobalDataManager.ProjectileWeapon { bid = 77001 });
+		AttackTable.Data a = new AttackTable.Data { attackId = AttackId };
+		a.hitDatas.Add(new AttackTable.HitData { attackId = AttackId, effect = (int)Refer.Status.ShadowCloneChase, num0 = 1, num1 = 50, num2 = 50, statVal1 = 4, value = 77001 });
+		a.hitDatas.Add(new AttackTable.HitData { attackId = AttackId, orderId = 1 });
+		AttackTable.Datas[AttackId] = a;
+		CharacterStatus chase = m.SetupStatus(null, 0f, AttackId, 0, false, -1);
+		Assert.IsType<CharacterStatusShadowCloneChase>(chase);
+		EngineLoop.RunFrame();
+		Assert.Equal(4, m.GetComponentsInChildren<ShadowCloneChase>().Length);
+		a.hitDatas[0].statVal1 = 2;
+		Assert.Same(chase, m.SetupStatus(null, 0f, AttackId, 0, false, -1));
+		EngineLoop.RunFrame();
+		Assert.Equal(2, m.GetComponentsInChildren<ShadowCloneChase>().Length);
+	}
 }

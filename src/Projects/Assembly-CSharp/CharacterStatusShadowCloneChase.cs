@@ -99,7 +99,7 @@ public class CharacterStatusShadowCloneChase : CharacterStatusShadowCloneRound
 	}
 
 	public override void DestroyMine( int id, bool isBurst = false, bool isChase = false, bool isSend = true ) {
-		if ( id < 0 || mineNum <= id || shadowCloneMine[id] == null ) {
+		if ( id < 0 || MAX_CLONE <= id || shadowCloneMine[id] == null ) {
 			return;
 		}
 		shadowCloneMine[id].IsSendPacket	= isSend;
