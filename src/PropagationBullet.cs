@@ -95,7 +95,12 @@ public class PropagationBullet : PenetrateWallButEnemyBulletController
 		if (AttackTable.Datas[this.AttackId].hitDatas.Count > orderId)
 		{
 			AttackTable.HitData HitData = AttackTable.Datas[this.AttackId].hitDatas[orderId];
+			//弾自身の判定とは別に作る
+			tempAttackCollision = this.gameObject.AddComponent<AttackCollision>();
+			tempAttackCollision.attack.IsFlying = true;
+			tempAttackCollision.SetupAttacker(this.shooter);
 			tempAttackCollision.hit = HitData;
+			tempAttackCollision.SetCollisionData(weaponData.lifeTime, m_NowAttackValue, this.Shooter.Hit);
 			this.m_propagationParam = new PropagationParam(HitData);
 		}
 		return tempAttackCollision;

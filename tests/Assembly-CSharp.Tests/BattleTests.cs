@@ -139,6 +139,33 @@ public class BattleTests : InGameBattleScene
 		m.defence.IsDeterminedCritical = true;			// a critical halves the defence part
 		Assert.InRange(Hit(m, 200, rate), 83, 92);		// 87.5
 	}
+
+	// a bullet whose attack's next hit is its propagation (radius, count): the bullet hits with its own hit, the monsters
+	// near the one it hit take the propagation's hit 0.3 s later
+	[Fact]
+	public void PropagationBulletHitsWithItsOwnHitAndSpreadsTheNextOne()
+	{
+		Monster hit = Pop(500, 10);
+		Monster near = Pop(500, 10);
+		Monster shooter = Pop(500, 10);
+		near.transform.position = new Vector3(3f, 0f, 0f);
+		shooter.transform.position = new Vector3(-20f, 0f, 0f);
+		hit.gameObject.layer = near.gameObject.layer = LayerMask.NameToLayer("Monster");	// as their prefab
+		AttackTable.Data a = new AttackTable.Data { attackId = AttackId };
+		a.hitDatas.Add(new AttackTable.HitData { attackId = AttackId, orderId = 0, type = (int)Refer.ValueType.Value, value = 80, target = (int)Refer.AttackTarget.All });
+		a.hitDatas.Add(new AttackTable.HitData { attackId = AttackId, orderId = 1, type = (int)Refer.ValueType.Value, value = 20, target = (int)Refer.AttackTarget.All, num0 = 5, num1 = 3 });
+		AttackTable.Datas[AttackId] = a;
+		m_Root.AddComponent<ProjectileWeaponManager>();
+		m_Root.AddComponent<StageManager>();
+		GlobalDataManager.ProjectileWeapon weapon = new GlobalDataManager.ProjectileWeapon { bid = 77003, pid = -1, sn = "PropagationBullet", lt = 5f };
+		weapon.bs.Add(new GlobalDataManager.ProjectileWeapon.Burst { o = 9 });	// a burst with no hit of its own
+		GlobalDataManager.I.projectileWeapons.Add(weapon);
+		InGameManager.I.objectRoot = m_Root;		// the scene's root of the field's objects
+		shooter.Shoot(a.hitDatas[0], 77003, 0f, Vector3.zero, Quaternion.identity, 100, 100, shooter.transform);	// with no prefab: made at the field's origin, on the monster
+		EngineLoop.RunFrames(30);
+		Assert.Equal(420, hit.Hp);
+		Assert.Equal(480, near.Hp);
+	}
 }
 
 // The managers the Common and InGame scenes hold, with the player data the server gave before the quest.
