@@ -128,10 +128,7 @@ public class AccountLoginTests
 	internal static void Run(System.Action steps)
 	{
 		TitleScreenTests.ClearScene();
-		System.Net.Sockets.TcpListener free = new System.Net.Sockets.TcpListener(System.Net.IPAddress.Loopback, 0);
-		free.Start();
-		int port = ((System.Net.IPEndPoint)free.LocalEndpoint).Port;
-		free.Stop();
+		int port = CoopRelayTests.FreePort();
 		string host = "http://127.0.0.1:" + port + "/";
 		using GameServer server = new GameServer(host, s => { }) { RelayPort = CoopRelayTests.FreePort() };
 		server.Start();

@@ -24,13 +24,23 @@ public class CoopRelayTests : IDisposable
 	readonly string m_Host;
 	string m_StartupList;
 
+	// a free port below the range the system gives outgoing connections, so that none of them takes it before the server binds it
 	internal static int FreePort()
 	{
-		TcpListener listener = new TcpListener(IPAddress.Loopback, 0);
-		listener.Start();
-		int port = ((IPEndPoint)listener.LocalEndpoint).Port;
-		listener.Stop();
-		return port;
+		const string Range = "/proc/sys/net/ipv4/ip_local_port_range";
+		int low = File.Exists(Range) ? int.Parse(File.ReadAllText(Range).Split('\t', ' ')[0]) : 49152;
+		while (true)
+		{
+			int port = System.Random.Shared.Next(10000, low);
+			try
+			{
+				TcpListener listener = new TcpListener(IPAddress.Loopback, port);
+				listener.Start();
+				listener.Stop();
+				return port;
+			}
+			catch (SocketException) { }
+		}
 	}
 
 	static string Account(string token, int id, string name)

@@ -253,10 +253,7 @@ public class EventScreenTests
 	{
 		TitleScreenTests.ClearScene();
 		s_Log.Clear();
-		System.Net.Sockets.TcpListener free = new System.Net.Sockets.TcpListener(System.Net.IPAddress.Loopback, 0);
-		free.Start();
-		int port = ((System.Net.IPEndPoint)free.LocalEndpoint).Port;
-		free.Stop();
+		int port = CoopRelayTests.FreePort();
 		string host = "http://127.0.0.1:" + port + "/";
 		using GameServer server = new GameServer(host, s => { lock (s_Log) s_Log.Add(s); }) { RelayPort = CoopRelayTests.FreePort() };
 		server.Start();

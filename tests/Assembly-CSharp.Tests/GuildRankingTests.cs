@@ -12,10 +12,7 @@ public class GuildRankingTests
 	{
 		TitleScreenTests.ClearScene();
 		s_Log.Clear();
-		System.Net.Sockets.TcpListener free = new System.Net.Sockets.TcpListener(System.Net.IPAddress.Loopback, 0);
-		free.Start();
-		string host = "http://127.0.0.1:" + ((System.Net.IPEndPoint)free.LocalEndpoint).Port + "/";
-		free.Stop();
+		string host = "http://127.0.0.1:" + CoopRelayTests.FreePort() + "/";
 		using GameServer server = new GameServer(host, s => { lock (s_Log) s_Log.Add(s); }) { RelayPort = CoopRelayTests.FreePort() };
 		server.Start();
 		try

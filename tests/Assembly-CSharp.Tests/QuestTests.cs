@@ -223,10 +223,7 @@ public class QuestTests
 	internal static void Run(System.Action steps)
 	{
 		TitleScreenTests.ClearScene();
-		System.Net.Sockets.TcpListener free = new System.Net.Sockets.TcpListener(System.Net.IPAddress.Loopback, 0);
-		free.Start();
-		int port = ((System.Net.IPEndPoint)free.LocalEndpoint).Port;
-		free.Stop();
+		int port = CoopRelayTests.FreePort();
 		using GameServer server = new GameServer("http://127.0.0.1:" + port + "/", s => { }) { RelayPort = CoopRelayTests.FreePort() };
 		server.Start();
 		string[] cached = System.IO.Directory.Exists(NetworkManager.CacheDirectory) ? System.IO.Directory.GetFiles(NetworkManager.CacheDirectory) : new string[0];

@@ -170,10 +170,7 @@ public class TalkTests
 	{
 		TitleScreenTests.ClearScene();
 		s_Log.Clear();
-		System.Net.Sockets.TcpListener free = new System.Net.Sockets.TcpListener(System.Net.IPAddress.Loopback, 0);
-		free.Start();
-		s_Host = "http://127.0.0.1:" + ((System.Net.IPEndPoint)free.LocalEndpoint).Port + "/";
-		free.Stop();
+		s_Host = "http://127.0.0.1:" + CoopRelayTests.FreePort() + "/";
 		using GameServer server = new GameServer(s_Host, s => { lock (s_Log) s_Log.Add(s); }) { RelayPort = CoopRelayTests.FreePort() };
 		server.Start();
 		try

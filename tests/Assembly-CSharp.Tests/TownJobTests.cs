@@ -18,10 +18,7 @@ public class TownJobTests : IDisposable
 
 	public TownJobTests()
 	{
-		TcpListener free = new TcpListener(IPAddress.Loopback, 0);
-		free.Start();
-		int port = ((IPEndPoint)free.LocalEndpoint).Port;
-		free.Stop();
+		int port = CoopRelayTests.FreePort();
 		string host = "http://127.0.0.1:" + port + "/";
 		m_Server = new GameServer(host, s => { }) { RelayPort = CoopRelayTests.FreePort() };
 		m_Server.Start();
